@@ -1,0 +1,24 @@
+using DALVEREX.Genamo;
+using DALVEREX.DORROTRA;
+using System.Windows.Forms;
+using ad;
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Shows only a notice; it changes neither the machine nor the material.
+	/// </summary>
+	internal class CommandMaterialSetup : IUserCommand
+	{
+		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
+		{
+			name = LTF.MaterialSetup;
+			unique_id = CommandMaterialSetup_GetCommandInfo_1();
+		}
+
+		public void Execute()
+		{
+			MessageBox.Show(CommandMaterialSetup_Execute_1());
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Serializable: stored values are numeric, so keep this order and append only.
+	/// </summary>
+	[Serializable]
+	public enum MachineType
+	{
+		AWJ,
+		WATER,
+		PLASMA,
+		GAS,
+		LASER
+	}
+}

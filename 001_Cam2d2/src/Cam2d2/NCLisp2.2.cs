@@ -1,0 +1,761 @@
+namespace Cam2d2 {
+	using global::System;
+	using global::System.IO;
+	using ad;
+	using Cam2d2.Tube;
+	using DALVEREX.CAD.Settings;
+	using DALVEREX.Genamo;
+	using DALVEREX.DORROTRA;
+	using DALVEREX.DORROTRA.CAD;
+	using DALVEREX.DORROTRA.NC;
+	using global::System.Collections;
+	using global::System.Collections.Generic;
+	using global::System.Collections.Specialized;
+	using global::System.Diagnostics;
+	using global::System.Drawing;
+	using global::System.Linq;
+	using global::System.Windows.Forms;
+	using ILISP = global::DORROTRA.ILISP;
+	/// <summary>
+	/// Script-callable CAM helpers. The LISP* methods each read their arguments from a Lisp cons
+	/// list in a fixed order, so the order of the Get* calls is the script-facing signature and
+	/// must not be rearranged.
+	/// </summary>
+	public class NCLisp2 : DORROTRALispEngine {
+		private TextBox textout;
+		public List<SimNode> SimNodes;
+		private ProcessSettings procSet;
+		public string GeneratedOutFile;
+		private EntityTube tube;
+		private double tube_cntr_length;
+		private List<EntityHeightfield> HeightFields;
+		public bool IsInitialized;
+		private int numtools;
+		/// <summary>
+		/// Projects the points onto the height field whose extents lie closest to the first point,
+		/// so pts must hold at least one point. Returns null when there are no height fields or
+		/// nothing projects.
+		/// </summary>
+		private object HMZ(List<Point2d> pts, double dx, double dy) {
+			EntityHeightfield entityHeightfield = null;
+			double num = double.MaxValue;
+			foreach (EntityHeightfield heightField in HeightFields) {
+				double num2 = heightField.Extents.Distance(pts[0]);
+				if (num2 < num) {
+					num = num2;
+					entityHeightfield = heightField;
+				}
+			}
+			if (entityHeightfield == null) {
+				return null;
+			}
+			// The normals are negated before they are returned. A single hit returns one ((x y z)
+			// (nx ny nz)) pair, and several hits return a list of such pairs.
+			List<Pair<Point3d, Vector3d>> list = entityHeightfield.Project(pts);
+			if (list.Count <= 0) {
+				return null;
+			}
+			if (list.Count == 1) {
+				Pair<Point3d, Vector3d> pair = list[0];
+				pair.Second = -pair.Second;
+				ILISP.Cons cons = null;
+				ILISP.Cons lst = null;
+				// Only x and y are shifted back by dx/dy. Z is returned as projected.
+				ILISP.LispEngine.GrowList(ref lst, ref cons, pair.First.x - dx);
+				ILISP.LispEngine.GrowList(ref lst, ref cons, pair.First.y - dy);
+				ILISP.LispEngine.GrowList(ref lst, ref cons, pair.First.z);
+				ILISP.Cons cons2 = null;
+				ILISP.Cons lst2 = null;
+				ILISP.LispEngine.GrowList(ref lst2, ref cons2, pair.Second.x);
+				ILISP.LispEngine.GrowList(ref lst2, ref cons2, pair.Second.y);
+				ILISP.LispEngine.GrowList(ref lst2, ref cons2, pair.Second.z);
+				ILISP.Cons cons3 = null;
+				ILISP.Cons lst3 = null;
+				ILISP.LispEngine.GrowList(ref lst3, ref cons3, cons);
+				ILISP.LispEngine.GrowList(ref lst3, ref cons3, cons2);
+				return cons3;
+			}
+			List<object> list2 = new List<object>();
+			foreach (Pair<Point3d, Vector3d> item in list) {
+				item.Second = -item.Second;
+				ILISP.Cons cons4 = null;
+				ILISP.Cons lst4 = null;
+				ILISP.LispEngine.GrowList(ref lst4, ref cons4, item.First.x - dx);
+				ILISP.LispEngine.GrowList(ref lst4, ref cons4, item.First.y - dy);
+				ILISP.LispEngine.GrowList(ref lst4, ref cons4, item.First.z);
+				ILISP.Cons cons5 = null;
+				ILISP.Cons lst5 = null;
+				ILISP.LispEngine.GrowList(ref lst5, ref cons5, item.Second.x);
+				ILISP.LispEngine.GrowList(ref lst5, ref cons5, item.Second.y);
+				ILISP.LispEngine.GrowList(ref lst5, ref cons5, item.Second.z);
+				ILISP.Cons cons6 = null;
+				ILISP.Cons lst6 = null;
+				ILISP.LispEngine.GrowList(ref lst6, ref cons6, cons4);
+				ILISP.LispEngine.GrowList(ref lst6, ref cons6, cons5);
+				list2.Add(cons6);
+			}
+			return ILISP.LispEngine.ArrayToList(list2);
+		}
+		/// <summary>
+		/// Arguments are read in the order angle A, axial A, angle B, axial B; the second number is
+		/// stored in arg. Angles are in radians. Returns null when no tube is set.
+		/// </summary>
+		private object LISPTubeDist(ILISP.LispEngine L, ILISP.Cons args) {
+			double arg = 0.0;
+			double arg2 = 0.0;
+			double arg3 = 0.0;
+			double arg4 = 0.0;
+			L.GetNumberArg(ref args, ref arg2);
+			L.GetNumberArg(ref args, ref arg);
+			L.GetNumberArg(ref args, ref arg4);
+			L.GetNumberArg(ref args, ref arg3);
+			L.CheckArgSentinel(args);
+			if (tube == null) {
+				return null;
+			}
+			double num = arg4 - arg2;
+			// Whole turns are counted separately. For example, a delta of 7π gives 3.5 turns: 3 ×
+			// tube_cntr_length, with 0.5 left over.
+			double num2 = Math.Abs(num / (Math.PI * 2.0));
+			double num3 = arg3 - arg;
+			double num4 = 0.0;
+			num4 += tube_cntr_length * Math.Floor(num2);
+			// The fractional remainder is computed here, but the contour arc below comes from the
+			// contour parameters of the two points, not from this value.
+			num2 -= Math.Floor(num2);
+			double num5 = tube.Contour.Param(tube.GetPointOnTube(arg2));
+			double num6 = tube.Contour.Param(tube.GetPointOnTube(arg4));
+			double num7;
+			// The contour parameter wraps in [0,1). It is unwrapped in the direction of rotation.
+			// For example, start 0.9 and end 0.1 with a positive delta gives 1.1 − 0.9 = 0.2 of
+			// the contour length.
+			if (num > 0.0) {
+				if (num6 < num5) {
+					num6 += 1.0;
+				}
+				num7 = num6 - num5;
+			} else {
+				if (num6 > num5) {
+					num6 -= 1.0;
+				}
+				num7 = num5 - num6;
+			}
+			num4 += tube_cntr_length * num7;
+			// The tube is treated as unrolled flat: the result is the straight-line distance of
+			// the axial offset and the length around the contour.
+			return Math.Sqrt(num3 * num3 + num4 * num4);
+		}
+		/// <summary>
+		/// Takes a list of (x y extra...) points and a sort mode from 0 to 8 or more. Any extra
+		/// items on a point are kept and appended after x and y in the output.
+		/// </summary>
+		internal static object LISPPointSort(ILISP.LispEngine L, ILISP.Cons args) {
+			object arg = null;
+			L.GetArg(ref args, ref arg, true);
+			ILISP.Cons cons = arg as ILISP.Cons;
+			ILISP.Cons cons2 = cons;
+			if (cons == null) {
+                ILISP.Errors.BadArgumentType(L, ajm.zez(), arg);
+			}
+			List<Point2d> list = new List<Point2d>();
+			while (cons != null) {
+				list.Add(GetPointSortPointArg(L, ref cons));
+			}
+			// With zero or one point, the input list is returned unchanged. The mode argument is
+			// not read and the sentinel is not checked.
+			if (list.Count <= 1) {
+				return cons2;
+			}
+			int arg2 = 0;
+			L.GetIntArg(ref args, ref arg2);
+			L.CheckArgSentinel(args);
+			PointSort pointSort;
+			switch (arg2) {
+				case 0:
+					pointSort = new PointSortSide(upper: true, 0.1);
+					break;
+				case 1:
+					pointSort = new PointSortSide(upper: false, 0.1);
+					break;
+				case 2:
+					pointSort = new PointSortUpDown(left: true, 0.1);
+					break;
+				case 3:
+					pointSort = new PointSortUpDown(left: false, 0.1);
+					break;
+				case 4:
+					pointSort = new PointSortClosest();
+					break;
+				case 5:
+					pointSort = new PointSortZigZag(xfirst: true, left: true, SheetCorner.LowerLeft, closed: false, 3.0);
+					break;
+				case 6:
+					pointSort = new PointSortZigZag(xfirst: true, left: true, SheetCorner.LowerRight, closed: false, 3.0);
+					break;
+				case 7:
+					pointSort = new PointSortZigZag(xfirst: true, left: true, SheetCorner.UpperLeft, closed: false, 3.0);
+					break;
+				// Modes 8 and above, and negative modes, all fall back to the upper-right zig-zag.
+				default:
+					pointSort = new PointSortZigZag(xfirst: true, left: true, SheetCorner.UpperRight, closed: false, 3.0);
+					break;
+			}
+			// Sorting starts from the first input point.
+			List<Point2d> list2 = pointSort.Sort(list, new Point2d(list[0]), null);
+			ILISP.Cons cons3 = null;
+			ILISP.Cons lst = null;
+			foreach (Point2d item in list2) {
+				ILISP.Cons cons4 = null;
+				ILISP.Cons lst2 = null;
+				ILISP.LispEngine.GrowList(ref lst2, ref cons4, item.x);
+				ILISP.LispEngine.GrowList(ref lst2, ref cons4, item.y);
+				if (item.Tag is List<object> list3) {
+					foreach (object item2 in list3) {
+						ILISP.LispEngine.GrowList(ref lst2, ref cons4, item2);
+					}
+				}
+				ILISP.LispEngine.GrowList(ref lst, ref cons3, cons4);
+			}
+			return cons3;
+		}
+		/// <summary>
+		/// Arguments: centre x, centre y, inner radius, outer radius, step, offset. The spiral is
+		/// built from points 0.5 rad apart. Each point advances the radius by the area-based pitch.
+		/// </summary>
+		private object LISPSpiral(ILISP.LispEngine L, ILISP.Cons args) {
+			double arg = 0.0;
+			double arg2 = 0.0;
+			double arg3 = 0.0;
+			double arg4 = 0.0;
+			double arg5 = 0.0;
+			double arg6 = 0.0;
+			L.GetNumberArg(ref args, ref arg);
+			L.GetNumberArg(ref args, ref arg2);
+			L.GetNumberArg(ref args, ref arg3);
+			L.GetNumberArg(ref args, ref arg4);
+			L.GetNumberArg(ref args, ref arg5);
+			L.GetNumberArg(ref args, ref arg6);
+			if (arg4 < arg3) {
+                ILISP.Errors.Error(L, ajm.zfa());
+			}
+			// Pitch per turn = π(R²−r²)/step, then scaled to the 0.5 rad step. For example, r=0,
+			// R=10 and step=1 give 314.16 per turn, which is 25 per point.
+			double num = Math.PI * (arg4 * arg4 - arg3 * arg3) / arg5;
+			double num2 = 0.5;
+			double num3 = 0.0;
+			double num4 = num / (Math.PI * 2.0 / num2);
+			Poly2d poly2d = new Poly2d();
+			poly2d.Add(arg3, 0.0);
+			double num5 = arg3;
+			// The spiral is grown out to twice the outer radius, so that the later trim against
+			// the circle always finds a crossing. The 1000-node cap stops runaway growth when the
+			// pitch is tiny, zero or negative.
+			while (num5 < arg4 * 2.0) {
+				num3 += num2;
+				num5 += num4;
+				poly2d.Add(Math.Cos(num3) * num5, Math.Sin(num3) * num5);
+				if (poly2d.NodeCount > 1000) {
+					MessageBox.Show(ajm.zfb());
+					throw new Exception(ajm.zfc());
+				}
+			}
+			if (poly2d.EdgeCount > 0) {
+				// Rotates the path about its start so that the first segment leaves at +90°.
+				poly2d.Rotate(Math.PI / 2.0 - poly2d.Arc(0).StartTangent, poly2d.Start);
+			}
+			Arc2d arc2d = null;
+			// An offset is only applied above 0.0001. Each arc is offset on its own and the pieces
+			// are chained by their start points, and the final end point is appended.
+			if (arg6 > 0.0001) {
+				Poly2d poly2d2 = new Poly2d();
+				foreach (Arc2d item in poly2d) {
+					arc2d = item.Offset(arg6);
+					poly2d2.AddRaw(new PolyPoint2d(arc2d.Start.x, arc2d.Start.y, arc2d.Bulge));
+				}
+				if (arc2d != null) {
+					poly2d2.Add(arc2d.End);
+				}
+				poly2d = poly2d2;
+			}
+			if (poly2d.NodeCount >= 2) {
+				// The path is trimmed at its first crossing with the outer radius plus the offset.
+				Circle2d c = new Circle2d(0.0, 0.0, arg4 + arg6);
+				List<Point2d> list = Intersect2d.PolyCircle(poly2d, c);
+				if (list.Count > 0) {
+					poly2d.Split(poly2d.Param(list[0]), out var poly2d1, out var _);
+					poly2d = poly2d1;
+				}
+			}
+			// The spiral is built around the origin and moved to the requested centre only after
+			// trimming.
+			poly2d.Translate(arg, arg2);
+			List<object> list2 = new List<object>();
+			// Each segment is returned as (endX endY centreX centreY).
+			foreach (Arc2d item2 in poly2d) {
+				ILISP.Cons cons = null;
+				ILISP.Cons lst = null;
+				ILISP.LispEngine.GrowList(ref lst, ref cons, item2.End.x);
+				ILISP.LispEngine.GrowList(ref lst, ref cons, item2.End.y);
+				ILISP.LispEngine.GrowList(ref lst, ref cons, item2.Center.x);
+				ILISP.LispEngine.GrowList(ref lst, ref cons, item2.Center.y);
+				list2.Add(cons);
+			}
+			return ILISP.LispEngine.ArrayToList(list2);
+		}
+		private object LISPNoLicenseOpen(ILISP.LispEngine L, ILISP.Cons args) {
+			MessageBox.Show(ajm.zfd());
+			throw new ILISP.QuitException(ajm.zfe());
+		}
+		/// <summary>
+		/// Reads one point entry. It must be a list whose first two items are numbers. Any further
+		/// items are kept unchanged in Tag.
+		/// </summary>
+		private static Point2d GetPointSortPointArg(ILISP.LispEngine L, ref ILISP.Cons args) {
+			object arg = null;
+			L.GetArg(ref args, ref arg, false);
+			ILISP.Cons cons = arg as ILISP.Cons;
+			if (cons == null) {
+				throw new Exception(ajm.zff());
+			}
+			double arg2 = 0.0;
+			double arg3 = 0.0;
+			L.GetNumberArg(ref cons, ref arg2);
+			L.GetNumberArg(ref cons, ref arg3);
+			Point2d point2d = new Point2d(arg2, arg3);
+			List<object> list = new List<object>();
+			point2d.Tag = list;
+			while (cons != null) {
+				object arg4 = null;
+				L.GetArg(ref cons, ref arg4, true);
+				list.Add(arg4);
+			}
+			return point2d;
+		}
+		private object LISPSetOutFile(ILISP.LispEngine L, ILISP.Cons args) {
+			string arg = null;
+			L.GetStringArg(ref args, ref arg);
+			L.CheckArgSentinel(args);
+			GeneratedOutFile = arg;
+			return arg;
+		}
+		/// <summary>
+		/// Diameters are passed in and stored as radii (halved). The last two flags are optional
+		/// and default to false.
+		/// </summary>
+		private object LISPCAMInitialize(ILISP.LispEngine L, ILISP.Cons args) {
+			double arg = 1.0;
+			double arg2 = 1.0;
+			bool arg3 = true;
+			bool arg4 = false;
+			bool prematureAbrasiveSplit = false;
+			bool applyVOC = false;
+			bool piercingAlways = false;
+			bool printJob = false;
+			bool printCost = false;
+			L.GetNumberArg(ref args, ref arg);
+			L.GetNumberArg(ref args, ref arg2);
+			// The flags are read in the order TAC, VOC, LAG, split, piercing, which differs from
+			// the order in which they are assigned below.
+			arg3 = GetBool(L, ref args);
+			applyVOC = GetBool(L, ref args);
+			arg4 = GetBool(L, ref args);
+			prematureAbrasiveSplit = GetBool(L, ref args);
+			piercingAlways = GetBool(L, ref args);
+			if (args != null) {
+				printJob = GetBool(L, ref args);
+			}
+			if (args != null) {
+				printCost = GetBool(L, ref args);
+			}
+			procSet.CompensationRadius = arg * 0.5;
+			procSet.BevelCompensationRadius = arg2 * 0.5;
+			procSet.ApplyTAC = arg3;
+			procSet.ApplyLAG = arg4;
+			procSet.ApplyVOC = applyVOC;
+			procSet.PrematureAbrasiveSplit = prematureAbrasiveSplit;
+			procSet.PiercingAlways = piercingAlways;
+			procSet.PrintJob = printJob;
+			procSet.PrintCost = printCost;
+			IsInitialized = true;
+			return null;
+		}
+		private object LISPCLS(ILISP.LispEngine L, ILISP.Cons args) {
+			textout?.Clear();
+			return null;
+		}
+		private object LISPInclAngle(ILISP.LispEngine L, ILISP.Cons args) {
+			Point2d point2d = GetPointArg(L, ref args, false, true);
+			Point2d point2d2 = GetPointArg(L, ref args, false, true);
+			Point2d point2d3 = GetPointArg(L, ref args, false, true);
+			object arg = null;
+			L.GetArg(ref args, ref arg, true);
+			CheckArgSentinel(args);
+			// Any non-nil fourth argument selects the CW direction; omitting it selects CCW.
+			Direction ccw = ((arg != null) ? Direction.CW : Direction.CCW);
+			return Arc2d.CreateCSE(point2d, point2d2, point2d3, ccw).SweepAngle;
+		}
+		private object LISPTransPt(ILISP.LispEngine L, ILISP.Cons args) {
+			double arg = 0.0;
+			double arg2 = 0.0;
+			double arg3 = 0.0;
+			Point2d point2d = GetPointArg(L, ref args, false, true);
+			L.GetNumberArg(ref args, ref arg);
+			L.GetNumberArg(ref args, ref arg2);
+			L.GetNumberArg(ref args, ref arg3);
+			// The point is rotated first and then translated, so the rotation is about the origin,
+			// not about the target position.
+			point2d.Rotate(arg3);
+			point2d.Translate(arg, arg2);
+			return new ILISP.Cons(point2d.x, new ILISP.Cons(point2d.y, null));
+		}
+		/// <summary>
+		/// Turns text into marking commands by writing them as Lisp source and then scanning that
+		/// text back into a single form. The first form scanned is returned.
+		/// </summary>
+		private object LISPGenText(ILISP.LispEngine L, ILISP.Cons args) {
+			double arg = 0.0;
+			double arg2 = 0.0;
+			double arg3 = 0.0;
+			double arg4 = 0.0;
+			double arg5 = 0.0;
+			string arg6 = ajm.dkb();
+			string arg7 = ajm.dkb();
+			string arg8 = ajm.dkb();
+			// Returns null when GetMatMac fails, before any arguments are read.
+			if (!CamAPI.GetMatMac(out var material, out var m))
+			{
+				return null;
+			}
+			bool arg9 = false;
+			L.GetStringArg(ref args, ref arg6);
+			L.GetNumberArg(ref args, ref arg);
+			L.GetNumberArg(ref args, ref arg2);
+			L.GetNumberArg(ref args, ref arg3);
+			L.GetNumberArg(ref args, ref arg4);
+			L.GetNumberArg(ref args, ref arg5);
+			L.GetStringArg(ref args, ref arg7);
+			// The font argument and the flag are optional together. When they are omitted, a
+			// default font is used and method 4 applies.
+			if (args != null) {
+				L.GetStringArg(ref args, ref arg8);
+				arg9 = GetBoolArg(L, ref args);
+			} else {
+				arg8 = ajm.edn();
+			}
+			EntityText entityText = new EntityText(arg8, arg6, new Point2d(arg, arg2), arg4, arg5);
+			entityText.XJustify = TextJustify.Center;
+			entityText.YJustify = TextJustify.Center;
+			Point2d center = entityText.Extents.Center;
+			// After centring, the text extents are shifted so that their centre lands on the given
+			// point.
+			Vector2d vector2d = new Point2d(arg, arg2) - entityText.Extents.Center;
+			Region2d region2d = entityText.ToRegion(0.01);
+			region2d.Translate(vector2d.x, vector2d.y);
+			StringWriter stringWriter = new StringWriter();
+			object obj = 0.0;
+			if (m.UseDORROTRA2LSP) {
+				obj = new Vector3d(0.0, 0.0, 0.0);
+			}
+			int method = 4;
+			if (arg9) {
+				method = 128;
+			}
+			// The global ProcessForm2 flag is switched to the machine setting while writing and
+			// restored afterwards. If an exception is thrown in between, the flag is not restored.
+			bool useDORROTRA2LSP = ProcessForm2.UseDORROTRA2LSP;
+			ProcessForm2.UseDORROTRA2LSP = m.UseDORROTRA2LSP;
+			stringWriter.Write(ajm.hhj());
+			Vector3d vector3d = Vector3d.NegZAxis;
+			for (int i = 0; i < region2d.Polys.Count; i++) {
+				Poly2d poly2d = PrepMark.DivideMarkingPolyGeometry(m, region2d.Polys[i]);
+				// Polylines that are left with no edges after division are skipped, so they
+				// produce no start or end commands.
+				if (poly2d.EdgeCount <= 0) {
+					continue;
+				}
+				PolyPoint2d start = poly2d.Start;
+				if (m.UseDORROTRA2LSP) {
+					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqn(), useStdArgs: false, new Point3d(start.x, start.y, arg3), arg7, poly2d.Length, obj, arg9, null, poly2d.Arc(0).StartAngle, 0.0, false);
+				} else {
+					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqn(), start.x, start.y, arg3, arg7, poly2d.Length, obj, null, null, poly2d.Arc(0).StartAngle, 0.0, false);
+				}
+				for (int j = 0; j < poly2d.EdgeCount; j++) {
+					Arc2d a = poly2d.Arc(j);
+					// Each arc receives the next arc so the turn angle can be computed. The last
+					// arc gets null.
+					Arc2d b = ((j < poly2d.EdgeCount - 1) ? poly2d.Arc(j + 1) : null);
+					CommandProcess2.WriteArcOrLine(stringWriter, a, arg3, 0.0, 0.0, 0, material.MarkingSpeed, material.MarkingSpeed, method, PrepCut.TurnAngle(a, b), vector3d, 0.0, jetted: false, obj, -1.0);
+				}
+				if (m.UseDORROTRA2LSP) {
+					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqq(), useStdArgs: false, 0, new Point3d(0.0, 0.0, 0.0));
+				} else {
+					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqq(), useStdArgs: true, 0, 0, 0, 0);
+				}
+			}
+			ProcessForm2.UseDORROTRA2LSP = useDORROTRA2LSP;
+			stringWriter.Write(ajm.zfg());
+			return (new ILISP.Scanner().Scan(L, stringWriter.ToString(), ajm.zfh()) as List<object>)[0];
+		}
+		private object LISPIndexToObj(ILISP.LispEngine L, ILISP.Cons args) {
+			int arg = 0;
+			L.GetIntArg(ref args, ref arg);
+			if (procSet.PartEntityLUT.TryGetValue(arg, out var value))
+			{
+				return value;
+			}
+			return null;
+		}
+		/// <summary>
+		/// Any non-nil argument counts as true. A missing argument counts as false.
+		/// </summary>
+		private bool GetBool(ILISP.LispEngine L, ref ILISP.Cons args) {
+			object arg = null;
+			L.GetArg(ref args, ref arg, true);
+			return arg != null;
+		}
+		private int GetInt(ILISP.LispEngine L, ref ILISP.Cons args) {
+			int arg = 0;
+			L.GetIntArg(ref args, ref arg);
+			return arg;
+		}
+		private double GetDouble(ILISP.LispEngine L, ref ILISP.Cons args) {
+			double arg = 0.0;
+			L.GetNumberArg(ref args, ref arg);
+			return arg;
+		}
+		private double GetSpeed(ILISP.LispEngine L, ref ILISP.Cons args) {
+			double num = GetDouble(L, ref args);
+			if (num <= 0.0) {
+				ILISP.Errors.Error(L, ajm.zfi());
+			}
+			return num;
+		}
+		private double GetAcceleration(ILISP.LispEngine L, ref ILISP.Cons args) {
+			double num = GetDouble(L, ref args);
+			if (num <= 0.0) {
+				ILISP.Errors.Error(L, ajm.zfj());
+			}
+			return num;
+		}
+		/// <summary>
+		/// A nil argument gives an empty list. A non-list argument raises a bad-type error.
+		/// </summary>
+		private List<double> GetDoubleArray(ILISP.LispEngine L, ref ILISP.Cons args) {
+			ILISP.Cons cons = null;
+			object arg = null;
+			L.GetArg(ref args, ref arg, true);
+			List<double> list = new List<double>();
+			if (arg == null) {
+				return list;
+			}
+			cons = arg as ILISP.Cons;
+			if (cons == null) {
+                ILISP.Errors.BadArgumentType(L, ajm.zez(), arg);
+			}
+			while (cons != null) {
+				double item = GetDouble(L, ref cons);
+				list.Add(item);
+			}
+			return list;
+		}
+		/// <summary>
+		/// The list must hold exactly three numbers.
+		/// </summary>
+		private Vector3d GetVector3d(ILISP.LispEngine L, ref ILISP.Cons args) {
+			List<double> doubleArray = GetDoubleArray(L, ref args);
+			if (doubleArray.Count != 3) {
+                ILISP.Errors.BadArgumentType(L, ajm.zfk(), args);
+			}
+			return new Vector3d(doubleArray[0], doubleArray[1], doubleArray[2]);
+		}
+		private Point3d GetPoint3d(ILISP.LispEngine L, ref ILISP.Cons args) {
+			List<double> doubleArray = GetDoubleArray(L, ref args);
+			if (doubleArray.Count != 3) {
+                ILISP.Errors.BadArgumentType(L, ajm.zfk(), args);
+			}
+			return new Point3d(doubleArray[0], doubleArray[1], doubleArray[2]);
+		}
+		private string GetString(ILISP.LispEngine L, ref ILISP.Cons args) {
+			string arg = ajm.dkb();
+			L.GetStringArg(ref args, ref arg);
+			return arg;
+		}
+		private object LISPSimSetup(ILISP.LispEngine L, ILISP.Cons args) {
+			// The setup call also records the tool count in numtools, which the later tool-set
+			// calls check their offset lists against.
+			SimNodes.Add(new SimSetup(GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), numtools = GetInt(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetBool(L, ref args), GetInt(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimToolSet(ILISP.LispEngine L, ILISP.Cons args) {
+			int index = GetInt(L, ref args);
+			List<double> doubleArray = GetDoubleArray(L, ref args);
+			// At least numtools − 1 offsets are required. Extra offsets are accepted.
+			if (doubleArray.Count < numtools - 1) {
+				ILISP.Errors.Error(L, ajm.zfl());
+			}
+			SimNodes.Add(new SimToolset(index, doubleArray, GetSpeed(L, ref args), GetInt(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimToolSet2(ILISP.LispEngine L, ILISP.Cons args) {
+			int index = GetInt(L, ref args);
+			List<double> list = new List<double>();
+			// When no offset list is given, numtools − 1 zeros are used. In that case the speed
+			// and the numbers read after it are taken from an empty argument list.
+			if (args != null) {
+				list = GetDoubleArray(L, ref args);
+			} else {
+				for (int i = 0; i < numtools - 1; i++) {
+					list.Add(0.0);
+				}
+			}
+			if (list.Count < numtools - 1) {
+				ILISP.Errors.Error(L, ajm.zfm());
+			}
+			SimNodes.Add(new SimToolset(index, list, GetSpeed(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimDraw(ILISP.LispEngine L, ILISP.Cons args) {
+			bool arg = GetBool(L, ref args);
+			L.CheckArgSentinel(args);
+			SimNodes.Add(new SimDraw(arg));
+			return null;
+		}
+		private object LISPSimDrawRectangle(ILISP.LispEngine L, ILISP.Cons args) {
+			double left = GetDouble(L, ref args);
+			double bottom = GetDouble(L, ref args);
+			double right = GetDouble(L, ref args);
+			double top = GetDouble(L, ref args);
+			int colorEntry = GetInt(L, ref args);
+			double width = GetDouble(L, ref args);
+			L.CheckArgSentinel(args);
+			SimNodes.Add(new SimDrawRectangle(new Extents2d(left, bottom, right, top), colorEntry, width));
+			return null;
+		}
+		private object LISPSimRapid(ILISP.LispEngine L, ILISP.Cons args) {
+			SimNodes.Add(new SimRapid(GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetSpeed(L, ref args), GetAcceleration(L, ref args), GetDouble(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimDown(ILISP.LispEngine L, ILISP.Cons args) {
+			SimNodes.Add(new SimDown(GetDouble(L, ref args), GetSpeed(L, ref args), GetAcceleration(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimZ(ILISP.LispEngine L, ILISP.Cons args) {
+			SimNodes.Add(new SimZ(GetDouble(L, ref args), GetSpeed(L, ref args), GetAcceleration(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimOn(ILISP.LispEngine L, ILISP.Cons args) {
+			SimNodes.Add(new SimOn(GetBool(L, ref args), GetSpeed(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimLine(ILISP.LispEngine L, ILISP.Cons args) {
+			double xpos = GetDouble(L, ref args);
+			double ypos = GetDouble(L, ref args);
+			double zpos = GetDouble(L, ref args);
+			double speed = GetSpeed(L, ref args);
+			// The acceleration is checked with the speed rule, so it must be greater than 0.
+			double accel = GetSpeed(L, ref args);
+			double angle = GetDouble(L, ref args);
+			double xa = xpos;
+			double ya = ypos;
+			double za = zpos;
+			double bulge = 0.0;
+			// The second point is optional and defaults to the first. The bulge can only be given
+			// after the second point.
+			if (args != null) {
+				xa = GetDouble(L, ref args);
+				ya = GetDouble(L, ref args);
+				za = GetDouble(L, ref args);
+			}
+			if (args != null) {
+				bulge = GetDouble(L, ref args);
+			}
+			L.CheckArgSentinel(args);
+			SimNodes.Add(new SimLine(xpos, ypos, zpos, speed, accel, angle, xa, ya, za, bulge));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimTubeMove(ILISP.LispEngine L, ILISP.Cons args) {
+			SimNodes.Add(new SimTubeMove(GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimMoveModel(ILISP.LispEngine L, ILISP.Cons args) {
+			SimNodes.Add(new SimMoveModel(GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimIAIP(ILISP.LispEngine L, ILISP.Cons args) {
+			SimNodes.Add(new SimIAIP(GetBool(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimDrawLine(ILISP.LispEngine L, ILISP.Cons args) {
+			SimNodes.Add(new SimDrawLine(GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), GetDouble(L, ref args), ColorUtil.DORROTRAIntToColor(GetInt(L, ref args)), (float)GetDouble(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimHeadUnit(ILISP.LispEngine L, ILISP.Cons args) {
+			string s = GetString(L, ref args);
+			bool b = GetBool(L, ref args);
+			double x = GetDouble(L, ref args);
+			double y = GetDouble(L, ref args);
+			double z = GetDouble(L, ref args);
+			SimNodes.Add(new SimHeadUnit(s, b, x, y, z));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimProbe(ILISP.LispEngine L, ILISP.Cons args) {
+			double probeTip = GetDouble(L, ref args);
+			double xPos = GetDouble(L, ref args);
+			double yPos = GetDouble(L, ref args);
+			double zPos = GetDouble(L, ref args);
+			int colorIndex = GetInt(L, ref args);
+			Color c = ColorUtil.DORROTRAIntToColor(colorIndex);
+			float probeLineWidth = (float)GetDouble(L, ref args);
+			double probeSpeed = GetDouble(L, ref args);
+			SimNodes.Add(new SimProbe(probeTip, xPos, yPos, zPos, c, probeLineWidth, probeSpeed));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimStop(ILISP.LispEngine L, ILISP.Cons args) {
+			SimNodes.Add(new SimStop(GetString(L, ref args)));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimArc(ILISP.LispEngine L, ILISP.Cons args) {
+			double xPos = GetDouble(L, ref args);
+			double yPos = GetDouble(L, ref args);
+			double zPos = GetDouble(L, ref args);
+			double radius = GetDouble(L, ref args);
+			double angle = GetDouble(L, ref args);
+			// Any non-nil flag selects CW.
+			Direction dir = (GetBool(L, ref args) ? Direction.CW : Direction.CCW);
+			double speed = GetSpeed(L, ref args);
+			double accel = GetSpeed(L, ref args);
+			double turnAngle = GetDouble(L, ref args);
+			double xA = xPos;
+			double yA = yPos;
+			double zA = zPos;
+			if (args != null) {
+				xA = GetDouble(L, ref args);
+				yA = GetDouble(L, ref args);
+				zA = GetDouble(L, ref args);
+			}
+			SimNodes.Add(new SimArc(xPos, yPos, zPos, radius, angle, dir, speed, accel, turnAngle, xA, yA, zA));
+			L.CheckArgSentinel(args);
+			return null;
+		}
+		private object LISPSimOff(ILISP.LispEngine L, ILISP.Cons args) {
+			SimNodes.Add(new SimOff());
+			L.CheckArgSentinel(args);
+			return null;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using DALVEREX.Properties;
+using DALVEREX.Genamo;
+
+namespace DALVEREX.DORROTRA
+{    
+}

@@ -1,0 +1,322 @@
+using System;
+using System.Collections.Generic;
+using DALVEREX.Genamo;
+using ad;
+namespace DALVEREX.DORROTRA.CAD
+{
+	/// <summary>
+	/// Repeatedly extends the picked end of an open line, arc, polyline or elliptical arc to the
+	/// nearest cutting edge until the input is not OK or Escape is pressed.
+	/// </summary>
+	public class CommandExtend : IUserCommand
+	{
+		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
+		{
+			name = LTF.Extend;
+			unique_id = ajm.yji();
+		}
+
+		public void Execute()
+		{
+			Drawing drawingOrExcept = CoreAPI.GetDrawingOrExcept();
+			CoreAPI.UnselectAll();
+			// Cutting edges with their extents cached once, so the overlap tests do not recompute
+			// them for every pick.
+			List<Pair<LinkListNode<Entity>, Extents2d>> list = new List<Pair<LinkListNode<Entity>, Extents2d>>();
+			ExtendSelect extendSelect = new ExtendSelect(drawingOrExcept);
+			for (;;)
+			{
+				if (CoreAPI.IsEscapeDown())
+				{
+					return;
+				}
+				if (extendSelect.Activate() != InputResult.OK)
+				{
+					break;
+				}
+				if (extendSelect.specifycuttingedges)
+				{
+					InputSelect inputSelect = new InputSelect(LTF.SpecifyCuttingEdges, null, InputSelectStyle.UseExisting);
+					if (inputSelect.Activate() == InputResult.OK)
+					{
+						// A new edge set replaces the old one; a cancelled edge selection keeps
+						// the previous set.
+						list.Clear();
+						foreach (LinkListNode<Entity> linkListNode in inputSelect.SelectedEntites)
+						{
+							list.Add(new Pair<LinkListNode<Entity>, Extents2d>(linkListNode, linkListNode.Data.Extents));
+						}
+					}
+					CoreAPI.EchoLine(ajm.dkb());
+				}
+				else
+				{
+					// With no edges chosen, every entity on a visible layer in model space becomes
+					// a cutting edge, including the entity being extended.
+					if (list.Count <= 0)
+					{
+						for (LinkListNode<Entity> linkListNode2 = drawingOrExcept.ModelSpace.Data.Entities.First; linkListNode2 != null; linkListNode2 = linkListNode2.Next)
+						{
+							if (linkListNode2.Data.Layer != null && linkListNode2.Data.Layer.Data.Visible)
+							{
+								list.Add(new Pair<LinkListNode<Entity>, Extents2d>(linkListNode2, linkListNode2.Data.Extents));
+							}
+						}
+					}
+					CoreAPI.EchoLine(ajm.dkb());
+					if (extendSelect.SelectedEntity.Data is EntityEllipse)
+					{
+						Ellipse2d ellipse = new Ellipse2d((extendSelect.SelectedEntity.Data as EntityEllipse).Ellipse);
+						if (ellipse.IsArc())
+						{
+							// Normalised 0..1 position of the pick along the arc: below 0.5 means
+							// the start end is extended, otherwise the end.
+							double num = ellipse.Param01(ellipse.Param(ellipse.ClosestPoint(extendSelect.PickedPoint)));
+							// The complementary arc, from EndParam round to StartParam, is the gap
+							// the extension may cover; intersections are searched only there.
+							Ellipse2d ellipse2d = new Ellipse2d(ellipse);
+							ellipse2d.StartParam = ellipse.EndParam;
+							ellipse2d.EndParam = ellipse.StartParam;
+							Point2d pt = null;
+							if (this.FindClosestInt(ellipse2d, list, num, ref pt))
+							{
+								if (num < 0.5)
+								{
+									ellipse.StartParam = ellipse.Param(pt);
+								}
+								else
+								{
+									ellipse.EndParam = ellipse.Param(pt);
+								}
+								EntityEllipse entityEllipse = new EntityEllipse(ellipse);
+								LinkListNode<Entity> linkListNode3 = CoreAPI.AddEntity(drawingOrExcept, entityEllipse);
+								extendSelect.SelectedEntity.Data.CopyBasePropertiesTo(linkListNode3.Data);
+								drawingOrExcept.EraseEntity(extendSelect.SelectedEntity);
+							}
+						}
+					}
+					else
+					{
+						// Only lines, arcs and open polylines can be extended; other picks are
+						// ignored.
+						if (!(extendSelect.SelectedEntity.Data is EntityArc) && !(extendSelect.SelectedEntity.Data is EntityPoly) && !(extendSelect.SelectedEntity.Data is EntityLine))
+						{
+							continue;
+						}
+						if (extendSelect.SelectedEntity.Data is EntityPoly && (extendSelect.SelectedEntity.Data as EntityPoly).Poly.Closed)
+						{
+							continue;
+						}
+						Poly2d poly2d = extendSelect.SelectedEntity.Data.ToRegion(0.0)[0];
+						// The poly is treated as parameterised 0..1 here, so 0.5 splits it into
+						// the start half and the end half.
+						double num2 = poly2d.Param(poly2d.ClosestPoint(extendSelect.PickedPoint));
+						Arc2d arc2d = poly2d.LastEdge;
+						// The first edge is reversed so its End is the point to move, letting one
+						// FindClosestInt serve both ends.
+						if (num2 < 0.5)
+						{
+							arc2d = poly2d.FirstEdge;
+							arc2d.Reverse();
+						}
+						Point2d pt2 = null;
+						if (this.FindClosestInt(arc2d, list, ref pt2))
+						{
+							arc2d.SetEnd(pt2);
+							if (num2 < 0.5)
+							{
+								// Reversed back, so Start is the new first vertex and the bulge
+								// again runs forward along the poly.
+								arc2d.Reverse();
+								poly2d.Points[0] = new PolyPoint2d(arc2d.Start.X, arc2d.Start.Y, arc2d.Bulge);
+							}
+							else
+							{
+								// For the last edge the bulge sits on the second-to-last vertex;
+								// the final vertex carries bulge 0.
+								poly2d.Points[poly2d.Points.Count - 2] = new PolyPoint2d(arc2d.Start.X, arc2d.Start.Y, arc2d.Bulge);
+								poly2d.Points[poly2d.Points.Count - 1] = new PolyPoint2d(arc2d.End.X, arc2d.End.Y, 0.0);
+							}
+							LinkListNode<Entity> linkListNode4 = CadAPI.SmartAddPoly(poly2d, 1);
+							extendSelect.SelectedEntity.Data.CopyBasePropertiesTo(linkListNode4.Data);
+							drawingOrExcept.EraseEntity(extendSelect.SelectedEntity);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// True when the extents' corners are not all on the same side of the line, that is the
+		/// infinite line crosses the box.
+		/// </summary>
+		private bool ExtentsLineOverlap(Extents2d ex, Line2d l)
+		{
+			Side side = l.Side(ex.BottomLeft, 1E-06);
+			return l.Side(ex.BottomRight, 1E-06) != side || l.Side(ex.TopRight, 1E-06) != side || l.Side(ex.TopLeft, 1E-06) != side;
+		}
+
+		/// <summary>
+		/// Picks the intersection on the gap arc nearest the extended end: the largest 0..1
+		/// parameter when extending the start, the smallest when extending the end.
+		/// </summary>
+		private bool FindClosestInt(Ellipse2d e1, List<Pair<LinkListNode<Entity>, Extents2d>> cutting, double par, ref Point2d pt)
+		{
+			double num = -1.0;
+			Extents2d extents = e1.Extents;
+			int num2 = 0;
+			while (num2 < cutting.Count)
+			{
+				Pair<LinkListNode<Entity>, Extents2d> pair = cutting[num2];
+				if (pair.Second.Overlaps(extents))
+				{
+					List<Point2d> list = new List<Point2d>();
+					if (pair.First.Data is EntityEllipse)
+					{
+						Ellipse2d ellipse = (pair.First.Data as EntityEllipse).Ellipse;
+						list = Intersect2d.EllipseEllipse(e1, ellipse);
+					}
+					else
+					{
+						list = Intersect2d.RegionEllipse(pair.First.Data.ToRegion(CoreAPI.SystemVariables.FlattenAccuracy), e1);
+					}
+					for (int i = 0; i < list.Count; i++)
+					{
+						Point2d point2d = e1.ClosestPoint(list[i]);
+						// Hits at the gap's ends are the existing arc endpoints and are skipped so
+						// the arc does not extend onto itself.
+						if (!point2d.Equals(e1.End, 0.0001) && !point2d.Equals(e1.Start, 0.0001))
+						{
+							double num3 = e1.Param01(e1.Param(point2d));
+							if (par < 0.5)
+							{
+								if (num < 0.0 || num3 > num)
+								{
+									pt = point2d;
+									num = num3;
+								}
+							}
+							else if (num < 0.0 || num3 < num)
+							{
+								pt = point2d;
+								num = num3;
+							}
+						}
+					}
+				}
+				num2++;
+			}
+			// A found hit at parameter exactly 0 counts as not found.
+			return num > 0.0;
+		}
+
+		private bool FindClosestInt(Arc2d a1, List<Pair<LinkListNode<Entity>, Extents2d>> cutting, ref Point2d pt)
+		{
+			double num = -1.0;
+			// A 100-unit ray from the end along its tangent; only hits ahead of the end (Param >
+			// 0) are taken.
+			Line2d line2d = new Line2d(a1.End, a1.End.Polar(a1.EndTangent, 100.0));
+			// The remainder of the full circle, from the arc's end back to its start, for
+			// extending along the curve.
+			Arc2d arc2d = Arc2d.CreateCRAA(a1.Center, a1.Radius, a1.EndAngle, a1.StartAngle, a1.Direction);
+			for (int i = 0; i < cutting.Count; i++)
+			{
+				Pair<LinkListNode<Entity>, Extents2d> pair = cutting[i];
+				if (pair.First.Data is EntityEllipse)
+				{
+					Ellipse2d ellipse = (pair.First.Data as EntityEllipse).Ellipse;
+					if (a1.Linear)
+					{
+						// Once a hit exists, the ray is cut at it, so later edges must overlap the
+						// shorter segment to be tested.
+						if (this.ExtentsLineOverlap(pair.Second, line2d) && (num < 0.0 || pair.Second.Overlaps(line2d.Extents)))
+						{
+							foreach (Point2d point2d in Intersect2d.EllipseLine(ellipse, line2d))
+							{
+								if (!point2d.Equals(a1.End, 1E-06))
+								{
+									double num2 = line2d.Start.Distance(point2d);
+									if (line2d.Param(point2d) > 0.0 && num2 > 0.0 && (num < 0.0 || num2 < num))
+									{
+										num = num2;
+										pt = point2d;
+										// Shortening the ray means any later hit must lie nearer
+										// than this one.
+										line2d.End = pt;
+									}
+								}
+							}
+						}
+						continue;
+					}
+					if (pair.Second.Overlaps(arc2d.Extents))
+					{
+						List<Point2d> list = Intersect2d.EllipseArc(ellipse, arc2d);
+						for (int j = 0; j < list.Count; j++)
+						{
+							Point2d point2d2 = arc2d.ClosestPoint(list[j]);
+							if (!point2d2.Equals(a1.End, 0.0001) && !point2d2.Equals(a1.Start, 0.0001))
+							{
+								// Smallest positive parameter on the remainder arc is the first
+								// boundary met after the end.
+								double num2 = arc2d.Param(point2d2);
+								if (num2 > 0.0 && (num < 0.0 || num2 < num))
+								{
+									num = num2;
+									pt = point2d2;
+								}
+							}
+						}
+					}
+				}
+				else
+				{
+					Region2d region2d = pair.First.Data.ToRegion(CoreAPI.SystemVariables.FlattenAccuracy);
+					if (a1.Linear)
+					{
+						if (this.ExtentsLineOverlap(pair.Second, line2d) && (num < 0.0 || pair.Second.Overlaps(line2d.Extents)))
+						{
+							List<Point2d> list2 = new List<Point2d>();
+							Intersect2d.RegionLine(region2d, line2d, list2);
+							foreach (Point2d point2d3 in list2)
+							{
+								if (!point2d3.Equals(a1.End, 1E-06))
+								{
+									double num2 = line2d.Start.Distance(point2d3);
+									if (line2d.Param(point2d3) > 0.0 && num2 > 0.0 && (num < 0.0 || num2 < num))
+									{
+										num = num2;
+										pt = point2d3;
+										line2d.End = pt;
+									}
+								}
+							}
+						}
+					}
+					else
+					{
+						if (pair.Second.Overlaps(arc2d.Extents))
+						{
+							List<Point2d> list3 = new List<Point2d>();
+							Intersect2d.RegionArc(region2d, arc2d, list3);
+							for (int k = 0; k < list3.Count; k++)
+							{
+								Point2d point2d4 = arc2d.ClosestPoint(list3[k]);
+								if (!point2d4.Equals(a1.End, 0.0001) && !point2d4.Equals(a1.Start, 0.0001))
+								{
+									double num2 = arc2d.Param(point2d4);
+									if (num2 > 0.0 && (num < 0.0 || num2 < num))
+									{
+										num = num2;
+										pt = point2d4;
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			return num > 0.0;
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using System;
+using DALVEREX.Genamo;
+using DALVEREX.Vectors;
+
+namespace DALVEREX.DORROTRA
+{
+    internal class CommandLayer : IUserCommand
+    {
+        public void GetCommandInfo(out String name, out String unique_id, ref ShortCutEx shortcut)
+        {
+
+            name = LTF.Layer;
+            unique_id = nze.m;
+        }
+
+        public void Execute()
+        {
+            // Without an open drawing the layer dialog is not shown.
+            if (CoreAPI.CurrentDrawing == null)
+                return;
+
+            using (LayerForm frm = new LayerForm())
+                frm.ShowDialog();
+        }
+    }
+}

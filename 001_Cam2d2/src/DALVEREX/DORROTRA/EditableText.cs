@@ -1,0 +1,7 @@
+using System.Drawing.Drawing2D;
+using DALVEREX.Genamo;
+
+
+namespace DALVEREX.DORROTRA
+{
+}

@@ -1,0 +1,3 @@
+namespace DALVEREX.DORROTRA
+{
+}

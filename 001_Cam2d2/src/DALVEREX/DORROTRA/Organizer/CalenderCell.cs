@@ -1,0 +1,45 @@
+using System;
+using System.Windows.Forms;
+
+namespace DALVEREX.DORROTRA.Organizer {
+    /// <summary>
+    /// Text cell whose value is a DateTime edited through CalendarEditingControl. New cells and new
+    /// rows start at the current time.
+    /// </summary>
+    public class CalenderCell : DataGridViewTextBoxCell {
+        public CalenderCell() : base() {
+            this.Style.Format = String.Empty;
+            this.Value = DateTime.Now;
+        }
+        
+        public override void InitializeEditingControl(int rowIndex,
+            object initialFormattedValue, DataGridViewCellStyle dataGridViewCellStyle) {
+            base.InitializeEditingControl(rowIndex,
+                initialFormattedValue, dataGridViewCellStyle);
+            CalendarEditingControl ctl =
+                DataGridView.EditingControl as CalendarEditingControl;
+            // The cast requires Value to hold a DateTime. The as-check skips the step when the
+            // grid hosts a different editor.
+            if (ctl != null)
+                ctl.Value = (DateTime)this.Value;
+        }
+
+        public override Type EditType {
+            get {
+                return typeof(CalendarEditingControl);
+            }
+        }
+
+        public override Type ValueType {
+            get {
+                return typeof(DateTime);
+            }
+        }
+
+        public override object DefaultNewRowValue {
+            get {
+                return DateTime.Now;
+            }
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using DALVEREX.Genamo;
+
+namespace DALVEREX.DORROTRA
+{
+}

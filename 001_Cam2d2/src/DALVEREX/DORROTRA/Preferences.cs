@@ -1,0 +1,7 @@
+using DALVEREX.Genamo;
+using DALVEREX.DORROTRA;
+
+
+namespace DALVEREX.DORROTRA
+{
+}
