@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Builds the solution and runs every test under Mono; ends with the line "N passed, N failed".
+set -uo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+dotnet build CAM.slnx -nologo -v:q -clp:NoSummary || exit 1
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+out=$(mktemp)
+xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none 2>&1 | tee "$out"
+line=$(grep -E 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+' "$out" | tail -1)
+total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$line"); errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$line")
+failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$line"); skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$line")
+[ -n "$line" ] || { echo "0 passed, 1 failed"; exit 1; }
+echo "$((total - failed - skipped)) passed, $((failed + errors)) failed"
+[ "$((failed + errors))" -eq 0 ]
