@@ -12,6 +12,90 @@ namespace DALVEREX.Genamo
 		public Point2d End;
 		public double Bulge;
 
+		public Arc2d()
+		{
+			Start = new Point2d();
+			End = new Point2d();
+		}
+
+		public Arc2d(Arc2d a) : this(a.Start, a.End, a.Bulge)
+		{
+		}
+
+		/// <summary>
+		/// A straight edge.
+		/// </summary>
+		public Arc2d(Point2d start, Point2d end) : this(start, end, 0)
+		{
+		}
+
+		public Arc2d(Line2d l) : this(l.Start, l.End, 0)
+		{
+		}
+
+		public static Arc2d CreateFromLine(Line2d l)
+		{
+			return new Arc2d(l.Start, l.End, 0);
+		}
+
+		/// <summary>
+		/// Arc from p1 through p2 to p3; straight when the points are in line.
+		/// </summary>
+		public static Arc2d Create3p(Point2d p1, Point2d p2, Point2d p3)
+		{
+			Vector2d a = p1 - p2, b = p3 - p2;
+			double cross = (p3.x - p1.x) * (p2.y - p1.y) - (p3.y - p1.y) * (p2.x - p1.x);
+			if (Math.Abs(cross) < 1e-12 * (a.SquaredLength + b.SquaredLength))
+				return new Arc2d(p1, p3, 0);
+			// the angle at p2 is half of the rest of the circle: bulge = cot(angle / 2)
+			double alpha = a.SmallestAngle(b);
+			double bulge = 1.0 / Math.Tan(alpha / 2);
+			// a counter clockwise arc passes right of its chord
+			return new Arc2d(p1, p3, cross < 0 ? bulge : -bulge);
+		}
+
+		/// <summary>
+		/// Arc from start to end leaving start in the direction startangle.
+		/// </summary>
+		public static Arc2d CreateSED(Point2d start, Point2d end, double startangle)
+		{
+			double d = start.Angle(end) - startangle;
+			d = Math.Atan2(Math.Sin(d), Math.Cos(d));
+			return new Arc2d(start, end, Math.Tan(d / 2));
+		}
+
+		/// <summary>
+		/// Arc from start to end with the given radius, turning in dir; large picks the arc over
+		/// half a circle.
+		/// </summary>
+		public static Arc2d CreateSER(Point2d start, Point2d end, double radius, Direction dir, bool large)
+		{
+			double half = Math.Min(1.0, start.Distance(end) / (2 * radius));
+			double sweep = 2 * Math.Asin(half);
+			if (large)
+				sweep = Math.PI * 2 - sweep;
+			double b = Math.Tan(sweep / 4);
+			return new Arc2d(start, end, dir == Direction.CCW ? b : -b);
+		}
+
+		/// <summary>
+		/// Arc around center from start, sweeping angle in dir.
+		/// </summary>
+		public static Arc2d CreateCSA(Point2d center, Point2d start, double angle, Direction dir)
+		{
+			double sweep = dir == Direction.CCW ? Math.Abs(angle) : -Math.Abs(angle);
+			Point2d end = center.Polar(center.Angle(start) + sweep, center.Distance(start));
+			return new Arc2d(start, end, Math.Tan(sweep / 4));
+		}
+
+		/// <summary>
+		/// Arc around center from start with the given length, turning in dir.
+		/// </summary>
+		public static Arc2d CreateCSL(Point2d center, Point2d start, double length, Direction dir)
+		{
+			return CreateCSA(center, start, length / center.Distance(start), dir);
+		}
+
 		public Arc2d(double x1, double y1, double x2, double y2, double bulge)
 		{
 			Start = new Point2d(x1, y1);
@@ -86,6 +170,229 @@ namespace DALVEREX.Genamo
 			}
 		}
 
+		/// <summary>
+		/// Direction of travel at End, in the range 0 to 2 pi.
+		/// </summary>
+		public double EndTangent
+		{
+			get { return Tangent(End); }
+		}
+
+		/// <summary>
+		/// Direction of travel where the edge passes p (p on the edge's circle), 0 to 2 pi.
+		/// </summary>
+		public double Tangent(Point2d p)
+		{
+			if (Linear)
+				return Start.Angle(End);
+			return Calc.NormalizeAngle(Center.Angle(p) + (Bulge > 0 ? Math.PI / 2 : -Math.PI / 2));
+		}
+
+		public double SweepAngle
+		{
+			get { return Math.Abs(Sweep); }
+		}
+
+		public double SignedSweepAngle
+		{
+			get { return Sweep; }
+		}
+
+		public Point2d MidPoint
+		{
+			get { return PointAt(0.5); }
+		}
+
+		public Point2d Eval(double t)
+		{
+			return PointAt(t);
+		}
+
+		/// <summary>
+		/// Parameter (0 at Start, 1 at End) of the point of the edge nearest p; points beyond the
+		/// ends of an arc give values above 1.
+		/// </summary>
+		public double Param(Point2d p)
+		{
+			if (Linear)
+				return new Line2d(Start, End).Param(p);
+			Point2d c = Center;
+			double d = c.Angle(p) - c.Angle(Start);
+			if (Bulge < 0)
+				d = -d;
+			return Calc.NormalizeAngle(d) / SweepAngle;
+		}
+
+		/// <summary>
+		/// True when p, a point on the edge's circle, lies within the arc.
+		/// </summary>
+		public bool IsCirclePointOnArc(Point2d p)
+		{
+			double t = Param(p);
+			return t <= 1 + 1e-9 || t * SweepAngle >= Math.PI * 2 - 1e-9;
+		}
+
+		public Point2d ClosestPointInfinite(Point2d p)
+		{
+			if (Linear)
+				return new Line2d(Start, End).ClosestPointInfinite(p);
+			Point2d c = Center;
+			return c.Polar(c.Angle(p), Radius);
+		}
+
+		public Point2d ClosestPoint(Point2d p)
+		{
+			if (Linear)
+				return new Line2d(Start, End).ClosestPoint(p);
+			Point2d c = Center;
+			if (p.IsEqualTo(c, 0))
+				return new Point2d(Start);
+			Point2d q = c.Polar(c.Angle(p), Radius);
+			if (IsCirclePointOnArc(q))
+				return q;
+			return p.SquaredDistance(Start) <= p.SquaredDistance(End) ? new Point2d(Start) : new Point2d(End);
+		}
+
+		public override double Distance(Point2d p)
+		{
+			return p.Distance(ClosestPoint(p));
+		}
+
+		/// <summary>
+		/// Moves the start to p, keeping the center and the turning direction of an arc.
+		/// </summary>
+		public void SetStart(Point2d p)
+		{
+			if (!Linear)
+				Bulge = BulgeAround(Center, p, End, Bulge);
+			Start = new Point2d(p);
+		}
+
+		/// <summary>
+		/// Moves the end to p, keeping the center and the turning direction of an arc.
+		/// </summary>
+		public void SetEnd(Point2d p)
+		{
+			if (!Linear)
+				Bulge = BulgeAround(Center, Start, p, Bulge);
+			End = new Point2d(p);
+		}
+
+		static double BulgeAround(Point2d c, Point2d s, Point2d e, double bulge)
+		{
+			double d = c.Angle(e) - c.Angle(s);
+			if (bulge < 0)
+				d = -d;
+			double sweep = Calc.NormalizeAngle(d);
+			return bulge < 0 ? -Math.Tan(sweep / 4) : Math.Tan(sweep / 4);
+		}
+
+		/// <summary>
+		/// The edge moved sideways by dist, to the right of the direction of travel for positive
+		/// values: an arc keeps its center and sweep.
+		/// </summary>
+		public Arc2d Offset(double dist)
+		{
+			if (Linear)
+				return CreateFromLine(new Line2d(Start, End).Offset(dist));
+			Point2d c = Center;
+			double r = Radius;
+			double f = (r + (Bulge > 0 ? dist : -dist)) / r;
+			return new Arc2d(new Point2d(c.x + (Start.x - c.x) * f, c.y + (Start.y - c.y) * f),
+				new Point2d(c.x + (End.x - c.x) * f, c.y + (End.y - c.y) * f), Bulge);
+		}
+
+		public void Split(double t, out Arc2d first, out Arc2d second)
+		{
+			Point2d p = PointAt(t);
+			double b1 = Linear ? 0 : Math.Tan(Sweep * t / 4);
+			double b2 = Linear ? 0 : Math.Tan(Sweep * (1 - t) / 4);
+			first = new Arc2d(Start, p, b1);
+			second = new Arc2d(p, End, b2);
+		}
+
+		public Arc2d[] Split(double t)
+		{
+			Arc2d a, b;
+			Split(t, out a, out b);
+			return new Arc2d[] { a, b };
+		}
+
+		/// <summary>
+		/// The rest of the circle: the same end points, turning the other way.
+		/// </summary>
+		public Arc2d Complement()
+		{
+			return new Arc2d(Start, End, -1.0 / Bulge);
+		}
+
+		/// <summary>
+		/// x where an arc that is monotone in y (or the line) reaches height y.
+		/// </summary>
+		public double GetX(double y)
+		{
+			if (Linear)
+				return Calc.GetX(Start, End, y);
+			Point2d c = Center;
+			double r = Radius, dy = y - c.y;
+			double dx = Math.Sqrt(Math.Max(0, r * r - dy * dy));
+			Point2d p1 = new Point2d(c.x + dx, y), p2 = new Point2d(c.x - dx, y);
+			return Param(p1) <= Param(p2) ? p1.x : p2.x;
+		}
+
+		/// <summary>
+		/// y where an arc that is monotone in x (or the line) reaches x.
+		/// </summary>
+		public double GetY(double x)
+		{
+			if (Linear)
+				return new Line2d(Start, End).GetY(x);
+			Point2d c = Center;
+			double r = Radius, dx = x - c.x;
+			double dy = Math.Sqrt(Math.Max(0, r * r - dx * dx));
+			Point2d p1 = new Point2d(x, c.y + dy), p2 = new Point2d(x, c.y - dy);
+			return Param(p1) <= Param(p2) ? p1.y : p2.y;
+		}
+
+		/// <summary>
+		/// For an arc monotone in y: Left when it bulges toward smaller x than its chord.
+		/// </summary>
+		public Side SideYMonotone()
+		{
+			if (Linear)
+				return Genamo.Side.On;
+			return MidPoint.x < (Start.x + End.x) * 0.5 ? Genamo.Side.Left : Genamo.Side.Right;
+		}
+
+		/// <summary>
+		/// Centroid of the edge as a wire of even density.
+		/// </summary>
+		public Point2d WireCentroid
+		{
+			get
+			{
+				if (Linear)
+					return MidPoint;
+				Point2d c = Center;
+				double h = SweepAngle / 2;
+				double d = Radius * Math.Sin(h) / h;
+				return c.Polar(c.Angle(MidPoint), d);
+			}
+		}
+
+		public Poly2d ToPoly()
+		{
+			Poly2d p = new Poly2d();
+			p.Add(Start.x, Start.y, Bulge);
+			p.Add(End.x, End.y);
+			return p;
+		}
+
+		public Region2d ToRegion(double tol)
+		{
+			return new Region2d(ToPoly());
+		}
+
 		public double Chord
 		{
 			get { return Start.Distance(End); }
@@ -145,11 +452,6 @@ namespace DALVEREX.Genamo
 					return Chord;
 				return Math.Abs(Sweep) * Radius;
 			}
-		}
-
-		public Point2d Midpoint
-		{
-			get { return PointAt(0.5); }
 		}
 
 		/// <summary>

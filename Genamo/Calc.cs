@@ -1,9 +1,183 @@
 using System;
+using System.Collections.Generic;
 
 namespace DALVEREX.Genamo
 {
 	public static class Calc
 	{
+		public const double PI = Math.PI;
+		public const double Pi = Math.PI;
+		public const double PIx2 = Math.PI * 2;
+		public const double TWO_PI = Math.PI * 2;
+		public const double PiOver2 = Math.PI / 2;
+		public const double PI_OVER_2 = Math.PI / 2;
+		public const double HALF_PI = Math.PI / 2;
+		public const double halfpi = Math.PI / 2;
+		public const double DEGTORAD90 = Math.PI / 2;
+		public const double Deg2Rad = Math.PI / 180;
+		public const double DEG2RAD = Math.PI / 180;
+		public const double DegToRad = Math.PI / 180;
+		public const double DTOR = Math.PI / 180;
+		public const double Rad2Deg = 180 / Math.PI;
+		public const double RAD2DEG = 180 / Math.PI;
+		public const double RadToDeg = 180 / Math.PI;
+		public const double RTOD = 180 / Math.PI;
+		public const double TOL0001 = 0.0001;
+		public const double D6 = 1e-6;
+
+		public static double D2R(double degrees)
+		{
+			return degrees * Deg2Rad;
+		}
+
+		public static double Clamp(double v, double min, double max)
+		{
+			return v < min ? min : v > max ? max : v;
+		}
+
+		public static double Interpolate(double a, double b, double t)
+		{
+			return a + (b - a) * t;
+		}
+
+		public static void Swap<T>(ref T a, ref T b)
+		{
+			T t = a;
+			a = b;
+			b = t;
+		}
+
+		/// <summary>
+		/// i modulo n, never negative.
+		/// </summary>
+		public static int Mod(int i, int n)
+		{
+			int r = i % n;
+			return r < 0 ? r + n : r;
+		}
+
+		public static bool IsZero(double v, double tol = 1e-9)
+		{
+			return Math.Abs(v) <= tol;
+		}
+
+		public static bool AlmostZero(double v)
+		{
+			return Math.Abs(v) <= 1e-9;
+		}
+
+		public static bool Equals(double a, double b, double tol = 1e-9)
+		{
+			return Math.Abs(a - b) <= tol;
+		}
+
+		public static bool LessEqual(double a, double b, double tol)
+		{
+			return a <= b + tol;
+		}
+
+		public static bool GreaterEqual(double a, double b, double tol)
+		{
+			return a >= b - tol;
+		}
+
+		/// <summary>
+		/// The angle brought into the range 0 to 2 pi.
+		/// </summary>
+		public static double NormalizeAngle(double a)
+		{
+			a %= Math.PI * 2;
+			return a < 0 ? a + Math.PI * 2 : a;
+		}
+
+		/// <summary>
+		/// Angle to turn from a1 to a2 in dir, 0 to 2 pi.
+		/// </summary>
+		public static double AngularDifferance(double a1, double a2, Direction dir)
+		{
+			return NormalizeAngle(dir == Direction.CCW ? a2 - a1 : a1 - a2);
+		}
+
+		/// <summary>
+		/// True when the angles point the same way within tol, whatever turns lie between them.
+		/// </summary>
+		public static bool AngleEquals(double a1, double a2, double tol = 1e-9)
+		{
+			double d = NormalizeAngle(a1 - a2);
+			return d <= tol || Math.PI * 2 - d <= tol;
+		}
+
+		/// <summary>
+		/// True when a lies on the counter clockwise turn from a1 to a2.
+		/// </summary>
+		public static bool IsAngleBetween(double a, double a1, double a2)
+		{
+			return NormalizeAngle(a - a1) <= NormalizeAngle(a2 - a1);
+		}
+
+		/// <summary>
+		/// The values sorted with those closer than tol to the previous kept one removed.
+		/// </summary>
+		public static List<double> Unique(List<double> values, double tol)
+		{
+			List<double> s = new List<double>(values);
+			s.Sort();
+			List<double> res = new List<double>();
+			foreach (double v in s)
+				if (res.Count == 0 || v - res[res.Count - 1] > tol)
+					res.Add(v);
+			values.Clear();
+			values.AddRange(res);
+			return res;
+		}
+
+		/// <summary>
+		/// The distinct items in their first order.
+		/// </summary>
+		public static List<T> Unique<T>(List<T> items)
+		{
+			List<T> res = new List<T>();
+			HashSet<T> seen = new HashSet<T>();
+			foreach (T t in items)
+				if (seen.Add(t))
+					res.Add(t);
+			return res;
+		}
+
+		/// <summary>
+		/// Fisher-Yates shuffle in place.
+		/// </summary>
+		public static void RandomShuffle<T>(IList<T> list, Random rand)
+		{
+			for (int i = list.Count - 1; i > 0; i--)
+			{
+				int j = rand.Next(i + 1);
+				T t = list[i];
+				list[i] = list[j];
+				list[j] = t;
+			}
+		}
+
+		/// <summary>
+		/// x where the infinite line through p1 and p2 reaches height y.
+		/// </summary>
+		public static double GetX(Point2d p1, Point2d p2, double y)
+		{
+			return p1.x + (y - p1.y) * (p2.x - p1.x) / (p2.y - p1.y);
+		}
+
+		/// <summary>
+		/// A point on the bisector of the corner a-p-b, at unit distance from p.
+		/// </summary>
+		public static Point2d Bisect(Point2d p, Point2d a, Point2d b)
+		{
+			Vector2d v = (a - p).Normalized + (b - p).Normalized;
+			if (v.Length < 1e-12)
+				v = (a - p).Normalized.Perpendicular;
+			v.Normalize();
+			return p + v;
+		}
+
 		/// <summary>
 		/// Maps x from the range min..max linearly to the range a..b.
 		/// </summary>

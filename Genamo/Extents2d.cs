@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace DALVEREX.Genamo
 {
-	public class Extents2d
+	public class Extents2d : Geometry2d
 	{
 		double left;
 		double right;
@@ -45,7 +45,7 @@ namespace DALVEREX.Genamo
 			valid = true;
 		}
 
-		public void Transform (Matrix2d matrix)
+		public override void Transform (Matrix2d matrix)
 		{
 			if (!Valid)
 				return;
@@ -283,12 +283,30 @@ namespace DALVEREX.Genamo
 			return (r - l) * (t - b);
 		}
 
-		public void Translate (double dx, double dy)
+		public new void Translate (double dx, double dy)
 		{
 			left += dx;
 			right += dx;
 			top += dy;
 			bottom += dy;
+		}
+
+		/// <summary>
+		/// Distance to the box: 0 inside.
+		/// </summary>
+		public override double Distance (Point2d p)
+		{
+			double dx = Math.Max (0, Math.Max (left - p.x, p.x - right));
+			double dy = Math.Max (0, Math.Max (bottom - p.y, p.y - top));
+			return Math.Sqrt (dx * dx + dy * dy);
+		}
+
+		/// <summary>
+		/// The box as a region of one closed polygon; a box needs no flattening, so tol is unused.
+		/// </summary>
+		public Region2d ToRegion (double tol = 0)
+		{
+			return new Region2d (ToPoly ());
 		}
 
 		public bool Contains (Point2d pt)
@@ -328,7 +346,7 @@ namespace DALVEREX.Genamo
 		}
 
 
-		public Extents2d Extents
+		public override Extents2d Extents
 		{
 			get { return new Extents2d (this); }
 		}

@@ -1,17 +1,27 @@
 namespace DALVEREX.Genamo
 {
 	/// <summary>
-	/// Base of the 2D geometry: everything can be transformed in place and has extents.
+	/// Base of the 2D geometry: everything can be transformed in place, has extents and a
+	/// distance to a point, and carries a Tag for the caller's own data.
 	/// </summary>
 	public abstract class Geometry2d
 	{
+		public object Tag;
+
 		public abstract void Transform(Matrix2d matrix);
 
 		public abstract Extents2d Extents { get; }
 
+		public abstract double Distance(Point2d p);
+
 		public void Translate(double dx, double dy)
 		{
 			Transform(Matrix2d.CreateTranslation(dx, dy));
+		}
+
+		public void Translate(Vector2d v)
+		{
+			Transform(Matrix2d.CreateTranslation(v.x, v.y));
 		}
 
 		public void Scale(double factor)
@@ -19,9 +29,22 @@ namespace DALVEREX.Genamo
 			Transform(Matrix2d.CreateScaling(factor));
 		}
 
+		public void Scale(double factor, Point2d origo)
+		{
+			Transform(Matrix2d.CreateScaling(factor, origo));
+		}
+
 		public void Rotate(double radians, Point2d origo)
 		{
 			Transform(Matrix2d.CreateRotation(radians, origo));
+		}
+
+		/// <summary>
+		/// Mirrors in the line through p1 and p2.
+		/// </summary>
+		public void Mirror(Point2d p1, Point2d p2)
+		{
+			Transform(Matrix2d.CreateMirroring(p1, p2));
 		}
 	}
 }

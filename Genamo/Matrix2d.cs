@@ -138,6 +138,71 @@ namespace DALVEREX.Genamo
 				CreateTranslation (origo.x, origo.y);
 		}
 
+		/// <summary>
+		/// Mirroring in the line through p1 and p2.
+		/// </summary>
+		public static Matrix2d CreateMirroring (Point2d p1, Point2d p2)
+		{
+			double a = 2 * Math.Atan2 (p2.y - p1.y, p2.x - p1.x);
+			Matrix2d m = new Matrix2d (Math.Cos (a), Math.Sin (a), Math.Sin (a), -Math.Cos (a), 0, 0);
+			return CreateTranslation (-p1.x, -p1.y) * m * CreateTranslation (p1.x, p1.y);
+		}
+
+		/// <summary>
+		/// Skews x by tan(xangle) * y and y by tan(yangle) * x.
+		/// </summary>
+		public static Matrix2d CreateShearing (double xangle, double yangle)
+		{
+			return new Matrix2d (1, Math.Tan (yangle), Math.Tan (xangle), 1, 0, 0);
+		}
+
+		public Vector2d XAxis
+		{
+			get { return new Vector2d (m00, m10); }
+		}
+
+		public Vector2d YAxis
+		{
+			get { return new Vector2d (m01, m11); }
+		}
+
+		public Vector2d Translation
+		{
+			get { return new Vector2d (m02, m12); }
+		}
+
+		/// <summary>
+		/// The rotation of the x axis alone.
+		/// </summary>
+		public Matrix2d ExtractRotation ()
+		{
+			return CreateRotation (Math.Atan2 (m10, m00));
+		}
+
+		/// <summary>
+		/// True when the matrix scales equally in every direction (rotation, mirroring and
+		/// translation allowed), so circles stay circles.
+		/// </summary>
+		public bool IsUniform ()
+		{
+			double lx = m00 * m00 + m10 * m10, ly = m01 * m01 + m11 * m11;
+			double dot = m00 * m01 + m10 * m11;
+			double tol = 1e-9 * Math.Max (lx, ly);
+			return Math.Abs (lx - ly) <= tol && Math.Abs (dot) <= tol;
+		}
+
+		public void Apply (ref double x, ref double y)
+		{
+			double x1 = x * m00 + y * m01 + m02;
+			y = x * m10 + y * m11 + m12;
+			x = x1;
+		}
+
+		public void ApplyInverse (ref double x, ref double y)
+		{
+			Inverse.Apply (ref x, ref y);
+		}
+
 		public bool IsMirroring ()
 		{
 			// A negative determinant means one axis is flipped, as by scaling with -1 on one axis.

@@ -41,6 +41,16 @@ namespace DALVEREX.Genamo
 			get { return new Point2d(0, 0); }
 		}
 
+		public static Point2d XAxis
+		{
+			get { return new Point2d(1, 0); }
+		}
+
+		public static Point2d YAxis
+		{
+			get { return new Point2d(0, 1); }
+		}
+
 		public override string ToString()
 		{
 			return String.Format("{0:F4},{1:F4}", x, y).Replace(",", ".");
@@ -86,7 +96,7 @@ namespace DALVEREX.Genamo
 			return new Point2d(x + Math.Cos(angle) * distance, y + Math.Sin(angle) * distance);
 		}
 
-		public double Distance(Point2d p)
+		public override double Distance(Point2d p)
 		{
 			double dx = p.x - x, dy = p.y - y;
 			return Math.Sqrt(dx * dx + dy * dy);
@@ -96,6 +106,60 @@ namespace DALVEREX.Genamo
 		{
 			double dx = p.x - x, dy = p.y - y;
 			return dx * dx + dy * dy;
+		}
+
+		/// <summary>
+		/// Side of the directed line a-b this point lies on; within tol of the line it is On.
+		/// </summary>
+		public Side Side(Point2d a, Point2d b, double tol)
+		{
+			double dx = b.x - a.x, dy = b.y - a.y;
+			double len = Math.Sqrt(dx * dx + dy * dy);
+			double cross = dx * (y - a.y) - dy * (x - a.x);
+			double d = len > 0 ? cross / len : 0;
+			if (d > tol)
+				return Genamo.Side.Left;
+			if (d < -tol)
+				return Genamo.Side.Right;
+			return Genamo.Side.On;
+		}
+
+		/// <summary>
+		/// The nearest of pts, null when there are none.
+		/// </summary>
+		public Point2d ClosestPoint(System.Collections.Generic.IEnumerable<Point2d> pts)
+		{
+			Point2d best = null;
+			double bd = double.MaxValue;
+			foreach (Point2d p in pts)
+			{
+				double d = SquaredDistance(p);
+				if (d < bd)
+				{
+					bd = d;
+					best = p;
+				}
+			}
+			return best;
+		}
+
+		/// <summary>
+		/// Orders by x, then y.
+		/// </summary>
+		public int CompareToX(Point2d p)
+		{
+			int c = x.CompareTo(p.x);
+			return c != 0 ? c : y.CompareTo(p.y);
+		}
+
+		/// <summary>
+		/// The point as a region of one single-node polygon.
+		/// </summary>
+		public Region2d ToRegion(double tol)
+		{
+			Poly2d p = new Poly2d();
+			p.Add(x, y);
+			return new Region2d(p);
 		}
 
 		public bool IsEqualTo(Point2d p, double tol = 1e-9)
@@ -146,6 +210,16 @@ namespace DALVEREX.Genamo
 		public static Point2d operator +(Point2d p, Vector2d v)
 		{
 			return new Point2d(p.x + v.x, p.y + v.y);
+		}
+
+		public static Point2d operator +(Point2d p1, Point2d p2)
+		{
+			return new Point2d(p1.x + p2.x, p1.y + p2.y);
+		}
+
+		public static Point2d operator *(double f, Point2d p)
+		{
+			return new Point2d(p.x * f, p.y * f);
 		}
 
 		public static Point2d operator -(Point2d p, Vector2d v)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Clipper2Lib;
 
 namespace DALVEREX.Genamo
 {
@@ -19,6 +20,12 @@ namespace DALVEREX.Genamo
 		}
 
 		public Poly2d(IEnumerable<Point2d> pts)
+		{
+			foreach (Point2d p in pts)
+				Add(p);
+		}
+
+		public Poly2d(params Point2d[] pts)
 		{
 			foreach (Point2d p in pts)
 				Add(p);
@@ -51,6 +58,87 @@ namespace DALVEREX.Genamo
 			Points.Add(p);
 		}
 
+		public void AddRaw(PolyPoint2d p)
+		{
+			Points.Add(p);
+		}
+
+		/// <summary>
+		/// Appends the edge: its start becomes a node unless the polygon already ends there.
+		/// </summary>
+		public void Add(Arc2d a)
+		{
+			if (Points.Count == 0 || !End.IsEqualTo(a.Start, 1e-9))
+				Points.Add(new PolyPoint2d(a.Start, a.Bulge));
+			else
+				End.Bulge = a.Bulge;
+			Points.Add(new PolyPoint2d(a.End, 0));
+		}
+
+		public void Add(Line2d l)
+		{
+			Add(new Arc2d(l.Start, l.End, 0));
+		}
+
+		/// <summary>
+		/// Appends the edges of p (run backwards when reverse is set).
+		/// </summary>
+		public void Add(Poly2d p, bool reverse)
+		{
+			Poly2d q = new Poly2d(p);
+			if (reverse)
+				q.Reverse();
+			int n = q.EdgeCount;
+			if (n == 0)
+			{
+				foreach (PolyPoint2d pp in q.Points)
+					Points.Add(pp);
+				return;
+			}
+			for (int i = 0; i < n; i++)
+				Add(q.Arc(i));
+		}
+
+		public void Clear()
+		{
+			Points.Clear();
+		}
+
+		public bool Open
+		{
+			get { return !Closed; }
+		}
+
+		/// <summary>
+		/// Closes the polygon when its ends meet within tol: the repeated end node goes.
+		/// </summary>
+		public bool TryClose(double tol)
+		{
+			if (Closed)
+				return true;
+			if (Points.Count < 3 || !Start.IsEqualTo(End, tol))
+				return false;
+			Points.RemoveAt(Points.Count - 1);
+			Closed = true;
+			return true;
+		}
+
+		/// <summary>
+		/// Removes nodes that repeat the previous one within tol, and the edges of no length.
+		/// </summary>
+		public void Clean(double tol = 1e-6)
+		{
+			for (int i = Points.Count - 1; i > 0; i--)
+			{
+				if (Points[i].Distance(Points[i - 1]) <= tol)
+				{
+					Points[i - 1].Bulge = Points[i].Bulge;
+					Points.RemoveAt(i);
+				}
+			}
+			if (Closed && Points.Count > 1 && End.Distance(Start) <= tol)
+				Points.RemoveAt(Points.Count - 1);
+		}
 		/// <summary>
 		/// Removes the last node.
 		/// </summary>
@@ -77,6 +165,22 @@ namespace DALVEREX.Genamo
 		public PolyPoint2d this[int idx]
 		{
 			get { return Points[idx]; }
+			set { Points[idx] = value; }
+		}
+
+		public PolyPoint2d First
+		{
+			get { return Points[0]; }
+		}
+
+		public Arc2d FirstEdge
+		{
+			get { return Arc(0); }
+		}
+
+		public Arc2d LastEdge
+		{
+			get { return Arc(EdgeCount - 1); }
 		}
 
 		public PolyPoint2d Start
@@ -114,6 +218,522 @@ namespace DALVEREX.Genamo
 		IEnumerator IEnumerable.GetEnumerator()
 		{
 			return GetEnumerator();
+		}
+
+		public bool IsLongerThan(double len)
+		{
+			double l = 0;
+			foreach (Arc2d a in this)
+			{
+				l += a.Length;
+				if (l > len)
+					return true;
+			}
+			return false;
+		}
+
+		double[] CumulativeLengths()
+		{
+			int n = EdgeCount;
+			double[] cum = new double[n + 1];
+			for (int i = 0; i < n; i++)
+				cum[i + 1] = cum[i] + Arc(i).Length;
+			return cum;
+		}
+
+		/// <summary>
+		/// Edge and its own parameter at t, where t runs from 0 at the start to 1 at the end of
+		/// the polygon along its length.
+		/// </summary>
+		void Locate(double t, out int edge, out double local)
+		{
+			double[] cum = CumulativeLengths();
+			int n = cum.Length - 1;
+			double l = t * cum[n];
+			edge = 0;
+			while (edge < n - 1 && cum[edge + 1] < l)
+				edge++;
+			double el = cum[edge + 1] - cum[edge];
+			local = el > 0 ? (l - cum[edge]) / el : 0;
+		}
+
+		/// <summary>
+		/// Point at t, where t runs from 0 at the start to 1 at the end along the length.
+		/// </summary>
+		public Point2d Eval(double t)
+		{
+			double a;
+			return Eval(t, out a);
+		}
+
+		/// <summary>
+		/// Point at t and the direction of travel there.
+		/// </summary>
+		public Point2d Eval(double t, out double angle)
+		{
+			if (EdgeCount == 0)
+			{
+				angle = 0;
+				return new Point2d(Points[0]);
+			}
+			int e;
+			double lt;
+			Locate(t, out e, out lt);
+			Arc2d a = Arc(e);
+			Point2d p = a.PointAt(lt);
+			angle = a.Tangent(p);
+			return p;
+		}
+
+		public Point2d Midpoint()
+		{
+			return Eval(0.5);
+		}
+
+		/// <summary>
+		/// Index of the edge nearest p.
+		/// </summary>
+		public int ClosestSegment(Point2d p)
+		{
+			int best = -1;
+			double bd = double.MaxValue;
+			int n = EdgeCount;
+			for (int i = 0; i < n; i++)
+			{
+				double d = Arc(i).Distance(p);
+				if (d < bd)
+				{
+					bd = d;
+					best = i;
+				}
+			}
+			return best;
+		}
+
+		/// <summary>
+		/// Index of the node nearest p.
+		/// </summary>
+		public int ClosestNode(Point2d p)
+		{
+			int best = -1;
+			double bd = double.MaxValue;
+			for (int i = 0; i < Points.Count; i++)
+			{
+				double d = Points[i].SquaredDistance(p);
+				if (d < bd)
+				{
+					bd = d;
+					best = i;
+				}
+			}
+			return best;
+		}
+
+		public Point2d ClosestPoint(Point2d p)
+		{
+			if (EdgeCount == 0)
+				return new Point2d(Points[0]);
+			return Arc(ClosestSegment(p)).ClosestPoint(p);
+		}
+
+		public override double Distance(Point2d p)
+		{
+			return p.Distance(ClosestPoint(p));
+		}
+
+		/// <summary>
+		/// Length parameter (0 to 1) of the point of the polygon nearest p.
+		/// </summary>
+		public double Param(Point2d p)
+		{
+			if (EdgeCount == 0)
+				return 0;
+			int e = ClosestSegment(p);
+			Arc2d a = Arc(e);
+			double[] cum = CumulativeLengths();
+			double total = cum[cum.Length - 1];
+			if (total == 0)
+				return 0;
+			double lt = a.Param(a.ClosestPoint(p));
+			return (cum[e] + Math.Max(0, Math.Min(1, lt)) * (cum[e + 1] - cum[e])) / total;
+		}
+
+		/// <summary>
+		/// The open polygon from parameter t0 to t1 (0 to 1 along the length, t0 &lt; t1).
+		/// </summary>
+		Poly2d Piece(double t0, double t1)
+		{
+			Poly2d res = new Poly2d();
+			int e0, e1;
+			double l0, l1;
+			Locate(t0, out e0, out l0);
+			Locate(t1, out e1, out l1);
+			for (int i = e0; i <= e1; i++)
+			{
+				Arc2d a = Arc(i);
+				double s = i == e0 ? l0 : 0, t = i == e1 ? l1 : 1;
+				if (t <= s && !(e0 == e1))
+					continue;
+				Arc2d piece = new Arc2d(a.PointAt(s), a.PointAt(t), a.Linear ? 0 : Math.Tan(a.Sweep * (t - s) / 4));
+				res.Add(piece);
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// The pieces between the given length parameters, from the start to the end.
+		/// </summary>
+		public List<Poly2d> Split(params double[] parameters)
+		{
+			return Split(new List<double>(parameters));
+		}
+
+		public List<Poly2d> Split(List<double> parameters)
+		{
+			List<double> ts = new List<double>();
+			foreach (double t in parameters)
+				if (t > 0 && t < 1)
+					ts.Add(t);
+			ts.Sort();
+			List<Poly2d> res = new List<Poly2d>();
+			double prev = 0;
+			foreach (double t in ts)
+			{
+				res.Add(Piece(prev, t));
+				prev = t;
+			}
+			res.Add(Piece(prev, 1));
+			return res;
+		}
+
+		/// <summary>
+		/// The pieces before and after the point of the polygon nearest p.
+		/// </summary>
+		public List<Poly2d> Split(Point2d p)
+		{
+			return Split(Param(p));
+		}
+
+		public void Split(double t, out Poly2d first, out Poly2d second)
+		{
+			first = Piece(0, t);
+			second = Piece(t, 1);
+		}
+
+		/// <summary>
+		/// The piece from length parameter start over length len; on a closed polygon it may run
+		/// on past the start node.
+		/// </summary>
+		public Poly2d SubPoly(double start, double len)
+		{
+			double end = start + len;
+			if (end <= 1 || !Closed)
+				return Piece(start, Math.Min(end, 1));
+			Poly2d res = Piece(start, 1);
+			res.Add(Piece(0, end - 1), false);
+			return res;
+		}
+
+		/// <summary>
+		/// The closed polygon starting at node idx.
+		/// </summary>
+		public Poly2d ChangeStart(int idx)
+		{
+			Poly2d res = new Poly2d();
+			res.Closed = Closed;
+			for (int i = 0; i < Points.Count; i++)
+				res.Points.Add(new PolyPoint2d(Points[(idx + i) % Points.Count]));
+			return res;
+		}
+
+		/// <summary>
+		/// Centroid of the enclosed area (of the wire when the polygon encloses none).
+		/// </summary>
+		public Point2d Centroid
+		{
+			get
+			{
+				Extents2d e = Extents;
+				Poly2d f = Flatten(Math.Max(e.Width, e.Height) * 1e-5 + 1e-12, FlattenMode.Arc);
+				double a = 0, cx = 0, cy = 0;
+				int n = f.NodeCount;
+				for (int i = 0; i < n; i++)
+				{
+					PolyPoint2d p1 = f[i], p2 = f[(i + 1) % n];
+					double c = p1.x * p2.y - p2.x * p1.y;
+					a += c;
+					cx += (p1.x + p2.x) * c;
+					cy += (p1.y + p2.y) * c;
+				}
+				if (Math.Abs(a) < 1e-18)
+					return WireCentroid;
+				return new Point2d(cx / (3 * a), cy / (3 * a));
+			}
+		}
+
+		/// <summary>
+		/// Centroid of the edges as a wire of even density.
+		/// </summary>
+		public Point2d WireCentroid
+		{
+			get
+			{
+				double l = 0, x = 0, y = 0;
+				foreach (Arc2d a in this)
+				{
+					double al = a.Length;
+					Point2d c = a.WireCentroid;
+					x += c.x * al;
+					y += c.y * al;
+					l += al;
+				}
+				if (l == 0)
+					return Points.Count > 0 ? new Point2d(Points[0]) : new Point2d();
+				return new Point2d(x / l, y / l);
+			}
+		}
+
+		/// <summary>
+		/// True for a closed polygon whose nodes and edge middles all lie about equally far from
+		/// its centroid: the smallest distance is at least ratio times the largest.
+		/// </summary>
+		public bool IsCircular(out Circle2d circle, double ratio)
+		{
+			circle = null;
+			if (!Closed || EdgeCount < 2)
+				return false;
+			Point2d c = Centroid;
+			double min = double.MaxValue, max = 0, sum = 0;
+			int cnt = 0;
+			foreach (Arc2d a in this)
+			{
+				foreach (Point2d p in new Point2d[] { a.Start, a.MidPoint })
+				{
+					double d = c.Distance(p);
+					min = Math.Min(min, d);
+					max = Math.Max(max, d);
+					sum += d;
+					cnt++;
+				}
+			}
+			if (max == 0 || min < ratio * max)
+				return false;
+			circle = new Circle2d(c, sum / cnt);
+			return true;
+		}
+
+		public bool IsCircular(double ratio)
+		{
+			Circle2d c;
+			return IsCircular(out c, ratio);
+		}
+
+		public bool Contains(Point2d p)
+		{
+			return Inside(p);
+		}
+
+		public Region2d ToRegion(double tol)
+		{
+			return new Region2d(this);
+		}
+
+		internal PathD ToPath(double tol)
+		{
+			Poly2d f = Flatten(tol, FlattenMode.Arc);
+			PathD path = new PathD(f.NodeCount);
+			foreach (PolyPoint2d pp in f.Points)
+				path.Add(new PointD(pp.x, pp.y));
+			return path;
+		}
+
+		internal static JoinType Join(OffsetGapType gap)
+		{
+			switch (gap)
+			{
+				case OffsetGapType.Extended: return JoinType.Miter;
+				case OffsetGapType.Square: return JoinType.Square;
+				default: return JoinType.Round;
+			}
+		}
+
+		/// <summary>
+		/// The outline at distance dist on the right side of the direction of travel (left for
+		/// negative values), corners filled as gap says; limit caps an extended corner, as a
+		/// multiple of dist. Several pieces of a closed outline give a region.
+		/// </summary>
+		public Region2d OffsetUnion(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
+		{
+			Extents2d e = Extents;
+			double tol = Math.Max(Math.Abs(dist) * 1e-3, Math.Max(e.Width, e.Height) * 1e-6) + 1e-9;
+			PathsD paths = new PathsD();
+			paths.Add(ToPath(tol));
+			PathsD res;
+			if (Closed)
+			{
+				double delta = Direction == Direction.CCW ? dist : -dist;
+				res = Clipper.InflatePaths(paths, delta, Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Region2d.Precision, tol);
+			}
+			else
+				res = OpenOffset(dist, gap, limit, tol);
+			return Region2d.FromPaths(res, Closed);
+		}
+
+		/// <summary>
+		/// One side of an open polyline: each edge moved by dist, joined at outer corners as gap
+		/// says; at inner corners the moved edges are joined end to start.
+		/// </summary>
+		PathsD OpenOffset(double dist, OffsetGapType gap, double limit, double tol)
+		{
+			List<Point2d> res = new List<Point2d>();
+			int n = EdgeCount;
+			Arc2d prev = null;
+			for (int i = 0; i < n; i++)
+			{
+				Arc2d a = Arc(i);
+				if (a.Chord == 0)
+					continue;
+				Arc2d o = a.Offset(dist);
+				if (prev != null)
+				{
+					Arc2d po = prev.Offset(dist);
+					double turn = Calc.NormalizeAngle(a.StartTangent - prev.EndTangent + Math.PI) - Math.PI;
+					bool outer = dist > 0 ? turn > 0 : turn < 0;
+					if (outer && !po.End.IsEqualTo(o.Start, tol))
+					{
+						Point2d corner = a.Start;
+						if (gap == OffsetGapType.Extended)
+						{
+							Point2d ip = LineIntersect(po.End, prev.EndTangent, o.Start, a.StartTangent);
+							if (ip != null && (limit <= 0 || ip.Distance(corner) <= Math.Abs(dist) * limit))
+								res.Add(ip);
+						}
+						else if (gap == OffsetGapType.Round)
+						{
+							Arc2d fill = Arc2d.CreateCSE(corner, po.End, o.Start, turn > 0 ? Direction.CCW : Direction.CW);
+							Poly2d ff = fill.Flatten(tol, FlattenMode.Arc);
+							for (int k = 1; k < ff.NodeCount - 1; k++)
+								res.Add(ff[k]);
+						}
+					}
+				}
+				Poly2d f = o.Flatten(tol, FlattenMode.Arc);
+				foreach (PolyPoint2d p in f.Points)
+					res.Add(p);
+				prev = a;
+			}
+			PathD path = new PathD();
+			foreach (Point2d p in res)
+				path.Add(new PointD(p.x, p.y));
+			PathsD paths = new PathsD();
+			paths.Add(path);
+			return paths;
+		}
+
+		static Point2d LineIntersect(Point2d p1, double a1, Point2d p2, double a2)
+		{
+			double dx1 = Math.Cos(a1), dy1 = Math.Sin(a1), dx2 = Math.Cos(a2), dy2 = Math.Sin(a2);
+			double den = dx1 * dy2 - dy1 * dx2;
+			if (Math.Abs(den) < 1e-12)
+				return null;
+			double t = ((p2.x - p1.x) * dy2 - (p2.y - p1.y) * dx2) / den;
+			return new Point2d(p1.x + dx1 * t, p1.y + dy1 * t);
+		}
+
+		/// <summary>
+		/// The offset outline (see OffsetUnion); where it falls apart, the longest piece.
+		/// </summary>
+		public Poly2d Offset(double dist, OffsetGapType gap, double limit = 0, bool keep = false)
+		{
+			Region2d r = OffsetUnion(dist, gap, limit);
+			Poly2d best = null;
+			foreach (Poly2d p in r)
+				if (best == null || p.Length > best.Length)
+					best = p;
+			if (best == null)
+				return new Poly2d();
+			best.Closed = Closed;
+			if (Closed && best.Direction != Direction)
+				best.Reverse();
+			return best;
+		}
+
+		public Poly2d OffsetRound(double dist)
+		{
+			return Offset(dist, OffsetGapType.Round);
+		}
+
+		/// <summary>
+		/// The outline of everything within r of the polygon (of its area when closed): a closed
+		/// outline grown by r, an open one turned into a band with round ends.
+		/// </summary>
+		public Poly2d Swell(double r)
+		{
+			Extents2d e = Extents;
+			double tol = Math.Max(Math.Abs(r) * 1e-3, Math.Max(e.Width, e.Height) * 1e-6) + 1e-9;
+			PathsD paths = new PathsD();
+			paths.Add(ToPath(tol));
+			PathsD res = Clipper.InflatePaths(paths, r, JoinType.Round, Closed ? EndType.Polygon : EndType.Round, 2.0, Region2d.Precision, tol);
+			Poly2d best = null;
+			foreach (Poly2d p in Region2d.FromPaths(res))
+				if (best == null || p.Area > best.Area)
+					best = p;
+			return best ?? new Poly2d();
+		}
+
+		/// <summary>
+		/// The polygon rebuilt from arcs and lines: runs of nodes are replaced by one edge through
+		/// them where every node lies within tol of it.
+		/// </summary>
+		public Poly2d ArcFit(double tol)
+		{
+			Poly2d f = Flatten(tol * 0.1, FlattenMode.Arc);
+			List<Point2d> pts = f.ToPoints();
+			if (Closed && pts.Count > 0)
+				pts.Add(new Point2d(pts[0]));
+			Poly2d res = new Poly2d();
+			res.Closed = Closed;
+			int i = 0, n = pts.Count;
+			if (n == 0)
+				return res;
+			while (i < n - 1)
+			{
+				int best = i + 1;
+				double bulge = 0;
+				for (int j = i + 2; j < n; j++)
+				{
+					double b;
+					if (!Fits(pts, i, j, tol, out b))
+						break;
+					best = j;
+					bulge = b;
+				}
+				res.Add(pts[i].x, pts[i].y, bulge);
+				i = best;
+			}
+			if (!Closed)
+				res.Add(pts[n - 1]);
+			return res;
+		}
+
+		static bool Fits(List<Point2d> pts, int i, int j, double tol, out double bulge)
+		{
+			Arc2d a = Arc2d.Create3p(pts[i], pts[(i + j) / 2], pts[j]);
+			bulge = a.Bulge;
+			// a tiny bulge is a straight line
+			if (Math.Abs(bulge) < 1e-9)
+				bulge = 0;
+			a.Bulge = bulge;
+			if (Math.Abs(a.Sweep) > Math.PI * 1.5)
+				return false;
+			for (int k = i + 1; k < j; k++)
+			{
+				if (a.Distance(pts[k]) > tol)
+					return false;
+				if (k > i && a.Param(pts[k]) < a.Param(pts[k - 1]) - 1e-9)
+					return false;
+			}
+			return true;
 		}
 
 		public List<Point2d> ToPoints()

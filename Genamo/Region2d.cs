@@ -14,7 +14,7 @@ namespace DALVEREX.Genamo
 		public List<Poly2d> Polys = new List<Poly2d>();
 
 		// Clipper works in fixed decimals; arcs become chords within this tolerance first.
-		const int Precision = 6;
+		internal const int Precision = 6;
 		const double FlattenTolerance = 0.001;
 
 		public Region2d()
@@ -32,9 +32,234 @@ namespace DALVEREX.Genamo
 				Polys.Add(new Poly2d(p));
 		}
 
+		public Region2d(IEnumerable<Poly2d> polys)
+		{
+			Polys.AddRange(polys);
+		}
+
 		public void Add(Poly2d p)
 		{
 			Polys.Add(p);
+		}
+
+		public void Add(Region2d r)
+		{
+			Polys.AddRange(r.Polys);
+		}
+
+		public void Clear()
+		{
+			Polys.Clear();
+		}
+
+		public int PolyCount
+		{
+			get { return Polys.Count; }
+		}
+
+		public void RemoveEmptyPolys()
+		{
+			Polys.RemoveAll(p => p.NodeCount == 0);
+		}
+
+		public void ReversePolys()
+		{
+			foreach (Poly2d p in Polys)
+				p.Reverse();
+		}
+
+		public void Clean(double tol = 1e-6)
+		{
+			foreach (Poly2d p in Polys)
+				p.Clean(tol);
+			RemoveEmptyPolys();
+		}
+
+		public Region2d Flatten(double tol, FlattenMode mode = FlattenMode.Arc)
+		{
+			Region2d res = new Region2d();
+			foreach (Poly2d p in Polys)
+				res.Polys.Add(p.Flatten(tol, mode));
+			return res;
+		}
+
+		public Region2d ArcFit(double tol)
+		{
+			Region2d res = new Region2d();
+			foreach (Poly2d p in Polys)
+				res.Polys.Add(p.ArcFit(tol));
+			return res;
+		}
+
+		public List<Point2d> GetPoints()
+		{
+			List<Point2d> res = new List<Point2d>();
+			foreach (Poly2d p in Polys)
+				res.AddRange(p.ToPoints());
+			return res;
+		}
+
+		public double Length
+		{
+			get
+			{
+				double l = 0;
+				foreach (Poly2d p in Polys)
+					l += p.Length;
+				return l;
+			}
+		}
+
+		/// <summary>
+		/// Index of the outline nearest p and the index of its nearest edge.
+		/// </summary>
+		public void ClosestSegment(Point2d p, out int polyindex, out int segindex)
+		{
+			polyindex = -1;
+			segindex = -1;
+			double bd = double.MaxValue;
+			for (int i = 0; i < Polys.Count; i++)
+			{
+				if (Polys[i].NodeCount == 0)
+					continue;
+				double d = Polys[i].Distance(p);
+				if (d < bd)
+				{
+					bd = d;
+					polyindex = i;
+				}
+			}
+			if (polyindex >= 0)
+				segindex = Polys[polyindex].ClosestSegment(p);
+		}
+
+		public Poly2d ClosestPoly(Point2d p)
+		{
+			int pi, si;
+			ClosestSegment(p, out pi, out si);
+			return pi < 0 ? null : Polys[pi];
+		}
+
+		public Point2d ClosestPoint(Point2d p)
+		{
+			Poly2d ply = ClosestPoly(p);
+			return ply == null ? null : ply.ClosestPoint(p);
+		}
+
+		/// <summary>
+		/// Distance to the nearest outline.
+		/// </summary>
+		public override double Distance(Point2d p)
+		{
+			double bd = double.MaxValue;
+			foreach (Poly2d ply in Polys)
+				if (ply.NodeCount > 0)
+					bd = Math.Min(bd, ply.Distance(p));
+			return bd;
+		}
+
+		public bool Contains(Point2d p)
+		{
+			return Inside(p);
+		}
+
+		/// <summary>
+		/// Number of outlines that hold p.
+		/// </summary>
+		int Depth(Poly2d p)
+		{
+			int depth = 0;
+			foreach (Poly2d o in Polys)
+				if (o != p && o.Closed && o.NodeCount > 2 && p.NodeCount > 0 && o.Inside(p.Start))
+					depth++;
+			return depth;
+		}
+
+		/// <summary>
+		/// Turns the outlines counter clockwise and the holes clockwise.
+		/// </summary>
+		public void Normalize()
+		{
+			foreach (Poly2d p in Polys)
+				p.Direction = Depth(p) % 2 == 0 ? Direction.CCW : Direction.CW;
+		}
+
+		/// <summary>
+		/// One region per outline, holding the outline and its own holes, each normalized.
+		/// </summary>
+		public List<Region2d> NormalizeSplit()
+		{
+			List<Region2d> res = new List<Region2d>();
+			Dictionary<Poly2d, Region2d> outer = new Dictionary<Poly2d, Region2d>();
+			List<Poly2d> holes = new List<Poly2d>();
+			foreach (Poly2d p in Polys)
+			{
+				if (Depth(p) % 2 == 0)
+				{
+					Region2d r = new Region2d(p);
+					p.Direction = Direction.CCW;
+					outer[p] = r;
+					res.Add(r);
+				}
+				else
+					holes.Add(p);
+			}
+			foreach (Poly2d h in holes)
+			{
+				// the hole belongs to the smallest outline around it
+				Poly2d best = null;
+				foreach (Poly2d o in outer.Keys)
+					if (o.Inside(h.Start) && (best == null || o.Area < best.Area))
+						best = o;
+				h.Direction = Direction.CW;
+				if (best != null)
+					outer[best].Polys.Add(h);
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// Centroid of the area, holes taken away.
+		/// </summary>
+		public Point2d Centroid
+		{
+			get
+			{
+				double a = 0, x = 0, y = 0;
+				foreach (Poly2d p in Polys)
+				{
+					if (!p.Closed || p.NodeCount < 2)
+						continue;
+					double pa = Depth(p) % 2 == 0 ? p.Area : -p.Area;
+					Point2d c = p.Centroid;
+					a += pa;
+					x += c.x * pa;
+					y += c.y * pa;
+				}
+				if (Math.Abs(a) < 1e-18)
+					return WireCentroid;
+				return new Point2d(x / a, y / a);
+			}
+		}
+
+		/// <summary>
+		/// Centroid of all outlines as wires of even density.
+		/// </summary>
+		public Point2d WireCentroid
+		{
+			get
+			{
+				double l = 0, x = 0, y = 0;
+				foreach (Poly2d p in Polys)
+				{
+					double pl = p.Length;
+					Point2d c = p.WireCentroid;
+					x += c.x * pl;
+					y += c.y * pl;
+					l += pl;
+				}
+				return l == 0 ? new Point2d() : new Point2d(x / l, y / l);
+			}
 		}
 
 		/// <summary>
@@ -131,7 +356,7 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
-		internal static Region2d FromPaths(PathsD paths)
+		internal static Region2d FromPaths(PathsD paths, bool closed = true)
 		{
 			Region2d res = new Region2d();
 			foreach (PathD path in paths)
@@ -139,20 +364,34 @@ namespace DALVEREX.Genamo
 				Poly2d p = new Poly2d();
 				foreach (PointD pt in path)
 					p.Add(pt.x, pt.y);
-				p.Closed = true;
+				p.Closed = closed;
 				res.Polys.Add(p);
 			}
 			return res;
 		}
 
 		/// <summary>
-		/// The region grown by dist (shrunk when negative), with round corners.
+		/// The region grown by dist (shrunk when negative), corners filled as gap says; limit caps
+		/// an extended corner as a multiple of dist.
 		/// </summary>
-		public Region2d Offset(double dist)
+		public Region2d Offset(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
 			PathsD solid = Clipper.Union(ToPaths(), FillRule.EvenOdd);
-			PathsD res = Clipper.InflatePaths(solid, dist, JoinType.Round, EndType.Polygon, 2.0, Precision, FlattenTolerance);
+			PathsD res = Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Precision, FlattenTolerance);
 			return FromPaths(res);
+		}
+
+		public Region2d OffsetUnion(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
+		{
+			return Offset(dist, gap, limit);
+		}
+
+		/// <summary>
+		/// The region's own outlines merged: overlaps and crossings resolved (even-odd).
+		/// </summary>
+		public Region2d Union()
+		{
+			return FromPaths(Clipper.Union(ToPaths(), FillRule.EvenOdd));
 		}
 
 		static Region2d Boolean(ClipType op, Region2d a, Region2d b)

@@ -23,6 +23,12 @@ namespace DALVEREX.Genamo
 			y = v.y;
 		}
 
+		public Vector2d(Point2d p)
+		{
+			x = p.x;
+			y = p.y;
+		}
+
 		public Vector2d(Point2d from, Point2d to)
 		{
 			x = to.x - from.x;
@@ -83,6 +89,88 @@ namespace DALVEREX.Genamo
 			}
 		}
 
+		/// <summary>
+		/// Angle to turn counter clockwise from this vector to v, 0 to 2 pi.
+		/// </summary>
+		public double AngleCCW(Vector2d v)
+		{
+			double a = v.Angle - Angle;
+			return a < 0 ? a + Math.PI * 2 : a;
+		}
+
+		/// <summary>
+		/// Angle to turn clockwise from this vector to v, 0 to 2 pi.
+		/// </summary>
+		public double AngleCW(Vector2d v)
+		{
+			double a = Angle - v.Angle;
+			return a < 0 ? a + Math.PI * 2 : a;
+		}
+
+		/// <summary>
+		/// Signed turn from this vector to v, -pi to pi, positive counter clockwise.
+		/// </summary>
+		public double DifferentialAngle(Vector2d v)
+		{
+			return Math.Atan2(Cross(v), Dot(v));
+		}
+
+		/// <summary>
+		/// Unsigned angle between the vectors, 0 to pi.
+		/// </summary>
+		public double SmallestAngle(Vector2d v)
+		{
+			return Math.Abs(DifferentialAngle(v));
+		}
+
+		public double DotProduct(Vector2d v)
+		{
+			return Dot(v);
+		}
+
+		/// <summary>
+		/// Dot product with v turned 90 degrees: the z of the cross product.
+		/// </summary>
+		public double PerpendicularDotProduct(Vector2d v)
+		{
+			return Cross(v);
+		}
+
+		/// <summary>
+		/// True when v points the same way within tol radians.
+		/// </summary>
+		public bool DirectionalWith(Vector2d v, double tol)
+		{
+			return Dot(v) > 0 && SmallestAngle(v) <= tol;
+		}
+
+		public void Rotate(double angle)
+		{
+			double c = Math.Cos(angle), s = Math.Sin(angle);
+			double t = x * c - y * s;
+			y = x * s + y * c;
+			x = t;
+		}
+
+		public void Rotate90()
+		{
+			double t = x;
+			x = -y;
+			y = t;
+		}
+
+		public void Rotate270()
+		{
+			double t = x;
+			x = y;
+			y = -t;
+		}
+
+		public Point2d ToPoint()
+		{
+			return new Point2d(x, y);
+		}
+
 		public void Normalize()
 		{
 			double l = Length;
@@ -132,6 +220,11 @@ namespace DALVEREX.Genamo
 			double y1 = x * matrix.m10 + y * matrix.m11;
 			x = x1;
 			y = y1;
+		}
+
+		public override double Distance(Point2d p)
+		{
+			return p.Distance(new Point2d(x, y));
 		}
 
 		public override Extents2d Extents
