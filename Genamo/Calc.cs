@@ -214,6 +214,124 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// Convex hull of the points, counter clockwise (Andrew's monotone chain).
+		/// </summary>
+		public static List<Point2d> ConvexHull(List<Point2d> pts)
+		{
+			List<Point2d> s = new List<Point2d>(pts);
+			s.Sort((a, b) => a.CompareToX(b));
+			List<Point2d> h = new List<Point2d>();
+			for (int pass = 0; pass < 2; pass++)
+			{
+				int start = h.Count;
+				foreach (Point2d p in s)
+				{
+					while (h.Count >= start + 2 && (h[h.Count - 1] - h[h.Count - 2]).Cross(p - h[h.Count - 2]) <= 0)
+						h.RemoveAt(h.Count - 1);
+					h.Add(p);
+				}
+				h.RemoveAt(h.Count - 1);
+				s.Reverse();
+			}
+			return h;
+		}
+
+		/// <summary>
+		/// Direction (0 to pi/2) of a side of the smallest rectangle around the points; turning
+		/// the points by minus this angle makes that rectangle axis aligned.
+		/// </summary>
+		public static double AlignMER(List<Point2d> pts)
+		{
+			double angle, area;
+			Extents2d box;
+			MER(pts, out angle, out area, out box);
+			return angle;
+		}
+
+		public static double AlignMER(Poly2d p)
+		{
+			return AlignMER(p.Flatten(Math.Max(p.Extents.Width, p.Extents.Height) * 1e-4 + 1e-12, FlattenMode.Arc).ToPoints());
+		}
+
+		public static double AlignMER(Region2d r)
+		{
+			return AlignMER(r.Flatten(Math.Max(r.Extents.Width, r.Extents.Height) * 1e-4 + 1e-12, FlattenMode.Arc).GetPoints());
+		}
+
+		public static double AlignBox(List<Point2d> pts)
+		{
+			return AlignMER(pts);
+		}
+
+		/// <summary>
+		/// The smallest rectangle around the points, as a closed polygon.
+		/// </summary>
+		public static Poly2d AlignedBox(List<Point2d> pts)
+		{
+			double angle, area;
+			Extents2d box;
+			MER(pts, out angle, out area, out box);
+			Poly2d p = box.ToPoly();
+			p.Transform(Matrix2d.CreateRotation(angle));
+			return p;
+		}
+
+		// tries each hull edge as a side of the rectangle
+		static void MER(List<Point2d> pts, out double angle, out double area, out Extents2d box)
+		{
+			List<Point2d> h = ConvexHull(pts);
+			angle = 0;
+			area = double.MaxValue;
+			box = new Extents2d();
+			for (int i = 0; i < h.Count; i++)
+			{
+				double a = h[i].Angle(h[(i + 1) % h.Count]) % (Math.PI / 2);
+				Matrix2d m = Matrix2d.CreateRotation(-a);
+				Extents2d e = new Extents2d();
+				foreach (Point2d p in h)
+					e.Append(p * m);
+				if (e.Area < area - 1e-12)
+				{
+					area = e.Area;
+					angle = a;
+					box = e;
+				}
+			}
+			if (h.Count == 1)
+				box.Append(h[0]);
+		}
+
+		/// <summary>
+		/// Two arcs from p1 (leaving along t1) to p2 (arriving along t2) that meet with a common
+		/// tangent, the two tangent lengths taken equal. False when there is none.
+		/// </summary>
+		public static bool Biarc(Point2d p1, Vector2d t1, Point2d p2, Vector2d t2, ref Arc2d a1, ref Arc2d a2)
+		{
+			Vector2d u1 = t1.Normalized, u2 = t2.Normalized;
+			Vector2d v = p2 - p1;
+			Vector2d t = u1 + u2;
+			double a = 2 * (1 - u1.Dot(u2));
+			double b = 2 * v.Dot(t);
+			double c = -v.Dot(v);
+			double d;
+			if (Math.Abs(a) < 1e-12)
+			{
+				if (Math.Abs(b) < 1e-12)
+					return false;
+				d = -c / b;
+			}
+			else
+				d = (-b + Math.Sqrt(b * b - 4 * a * c)) / (2 * a);
+			if (!(d > 0) || double.IsInfinity(d))
+				return false;
+			Point2d q1 = p1 + u1 * d, q2 = p2 - u2 * d;
+			Point2d pm = q1.Midpoint(q2);
+			a1 = Arc2d.CreateSED(p1, pm, u1.Angle);
+			a2 = Arc2d.CreateSED(pm, p2, (q2 - q1).Angle);
+			return true;
+		}
+
+		/// <summary>
 		/// Distance from p to the segment a-b.
 		/// </summary>
 		public static double SegmentDistance(Point2d p, Point2d a, Point2d b)

@@ -5,16 +5,17 @@ namespace DALVEREX.Genamo
 {
 	/// <summary>
 	/// Ellipse or elliptic arc: center, major half axis as a vector, minor radius, and the arc
-	/// from StartAngle to EndAngle counter clockwise. The angles are parameters measured from the
-	/// major axis: Eval(t) = Center + MajorAxis cos t + MinorAxis sin t.
+	/// from StartParam to EndParam counter clockwise. The angles are
+	/// parameters measured from the major axis: Eval(t) = Center + MajorAxis cos t + MinorAxis sin t.
+	/// A full ellipse runs a whole turn from StartParam.
 	/// </summary>
 	public class Ellipse2d : Geometry2d
 	{
 		public Point2d Center;
 		public Vector2d MajorAxis;
 		public double MinorRadius;
-		public double StartAngle;
-		public double EndAngle;
+		public double StartParam;
+		public double EndParam;
 
 		public Ellipse2d(Point2d center, double xradius, double yradius)
 			: this(center, xradius, yradius, 0)
@@ -27,16 +28,40 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Elliptic arc from startangle to endangle, the angles of the end points seen from the
-		/// center in the ellipse's own (unrotated) frame.
+		/// Elliptic arc from startangle to endangle counter clockwise, the angles of the end points
+		/// seen from the center in the ellipse's own (unrotated) frame.
 		/// </summary>
 		public Ellipse2d(Point2d center, double xradius, double yradius, double rotation, double startangle, double endangle)
 		{
-			double t0 = Math.Atan2(Math.Sin(startangle) / yradius, Math.Cos(startangle) / xradius);
-			double t1 = Math.Atan2(Math.Sin(endangle) / yradius, Math.Cos(endangle) / xradius);
-			if (endangle - startangle >= Math.PI * 2)
-				t1 = t0 + Math.PI * 2;
+			double t0 = ToParam(startangle, xradius, yradius);
+			double t1 = endangle - startangle >= Math.PI * 2 ? t0 + Math.PI * 2 : t0 + Calc.NormalizeAngle(ToParam(endangle, xradius, yradius) - t0);
 			Init(center, Vector2d.CreateFromAngleAndLength(rotation, xradius), Vector2d.CreateFromAngleAndLength(rotation + Math.PI / 2, yradius), t0, t1);
+		}
+
+		static double ToParam(double angle, double a, double b)
+		{
+			return Math.Atan2(Math.Sin(angle) / b, Math.Cos(angle) / a);
+		}
+
+		double ToAngle(double t)
+		{
+			return Calc.NormalizeAngle(Math.Atan2(Math.Sin(t) * MinorRadius, Math.Cos(t) * MajorRadius));
+		}
+
+		/// <summary>
+		/// Angle of the start point seen from the center, from the major axis.
+		/// </summary>
+		public double StartAngle
+		{
+			get { return ToAngle(StartParam); }
+		}
+
+		/// <summary>
+		/// Angle of the end point seen from the center, from the major axis.
+		/// </summary>
+		public double EndAngle
+		{
+			get { return ToAngle(EndParam); }
 		}
 
 		public Ellipse2d(Ellipse2d e)
@@ -44,8 +69,8 @@ namespace DALVEREX.Genamo
 			Center = new Point2d(e.Center);
 			MajorAxis = new Vector2d(e.MajorAxis);
 			MinorRadius = e.MinorRadius;
-			StartAngle = e.StartAngle;
-			EndAngle = e.EndAngle;
+			StartParam = e.StartParam;
+			EndParam = e.EndParam;
 		}
 
 		/// <summary>
@@ -72,10 +97,10 @@ namespace DALVEREX.Genamo
 			}
 			MajorAxis = a;
 			MinorRadius = b.Length;
-			StartAngle = Calc.NormalizeAngle(t0);
-			EndAngle = full ? StartAngle + Math.PI * 2 : StartAngle + Calc.NormalizeAngle(t1 - t0);
-			if (!full && EndAngle == StartAngle)
-				EndAngle += Math.PI * 2;
+			StartParam = Calc.NormalizeAngle(t0);
+			EndParam = full ? StartParam + Math.PI * 2 : StartParam + Calc.NormalizeAngle(t1 - t0);
+			if (!full && EndParam == StartParam)
+				EndParam += Math.PI * 2;
 		}
 
 		public double MajorRadius
@@ -93,7 +118,7 @@ namespace DALVEREX.Genamo
 
 		public bool IsArc()
 		{
-			return EndAngle - StartAngle < Math.PI * 2 - 1e-12;
+			return EndParam - StartParam < Math.PI * 2 - 1e-12;
 		}
 
 		public Point2d Eval(double t)
@@ -104,17 +129,17 @@ namespace DALVEREX.Genamo
 
 		public Point2d Start
 		{
-			get { return Eval(StartAngle); }
+			get { return Eval(StartParam); }
 		}
 
 		public Point2d End
 		{
-			get { return Eval(EndAngle); }
+			get { return Eval(EndParam); }
 		}
 
 		public Point2d MidPoint
 		{
-			get { return Eval((StartAngle + EndAngle) * 0.5); }
+			get { return Eval((StartParam + EndParam) * 0.5); }
 		}
 
 		/// <summary>
@@ -138,14 +163,14 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Parameter of p (on or near the ellipse), in the range StartAngle to StartAngle + 2 pi.
+		/// Parameter of p (on or near the ellipse), in the range StartParam to StartParam + 2 pi.
 		/// </summary>
 		public double Param(Point2d p)
 		{
 			Point2d q = new Point2d(p);
 			q.Transform(UnitCircleMatrix);
 			double t = Math.Atan2(q.y, q.x);
-			return StartAngle + Calc.NormalizeAngle(t - StartAngle);
+			return StartParam + Calc.NormalizeAngle(t - StartParam);
 		}
 
 		/// <summary>
@@ -153,7 +178,7 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public double Param01(double t)
 		{
-			return (t - StartAngle) / (EndAngle - StartAngle);
+			return (t - StartParam) / (EndParam - StartParam);
 		}
 
 		/// <summary>
@@ -180,10 +205,10 @@ namespace DALVEREX.Genamo
 		public Point2d ClosestPoint(Point2d p)
 		{
 			int n = 72;
-			double span = EndAngle - StartAngle, best = StartAngle, bd = double.MaxValue;
+			double span = EndParam - StartParam, best = StartParam, bd = double.MaxValue;
 			for (int i = 0; i <= n; i++)
 			{
-				double t = StartAngle + span * i / n;
+				double t = StartParam + span * i / n;
 				double d = Eval(t).SquaredDistance(p);
 				if (d < bd)
 				{
@@ -197,7 +222,7 @@ namespace DALVEREX.Genamo
 				step *= 0.5;
 				foreach (double t in new double[] { best - step, best + step })
 				{
-					if (IsArc() && (t < StartAngle || t > EndAngle))
+					if (IsArc() && (t < StartParam || t > EndParam))
 						continue;
 					double d = Eval(t).SquaredDistance(p);
 					if (d < bd)
@@ -228,10 +253,10 @@ namespace DALVEREX.Genamo
 				return (q - p).Dot(Vector2d.CreateFromAngle(TangentAngle(t)));
 			};
 			int n = 144;
-			double span = EndAngle - StartAngle;
+			double span = EndParam - StartParam;
 			for (int i = 0; i < n; i++)
 			{
-				double a = StartAngle + span * i / n, b = StartAngle + span * (i + 1) / n;
+				double a = StartParam + span * i / n, b = StartParam + span * (i + 1) / n;
 				double fa = f(a), fb = f(b);
 				if (fa == 0)
 					res.Add(Eval(a));
@@ -306,13 +331,13 @@ namespace DALVEREX.Genamo
 			List<double> ts = new List<double>();
 			foreach (double t in parameters)
 			{
-				double x = StartAngle + Calc.NormalizeAngle(t - StartAngle);
-				if (x > StartAngle && x < EndAngle)
+				double x = StartParam + Calc.NormalizeAngle(t - StartParam);
+				if (x > StartParam && x < EndParam)
 					ts.Add(x);
 			}
 			ts.Sort();
 			List<Ellipse2d> res = new List<Ellipse2d>();
-			double prev = StartAngle;
+			double prev = StartParam;
 			if (!IsArc() && ts.Count > 0)
 			{
 				// a closed ellipse starts at the first cut
@@ -321,12 +346,12 @@ namespace DALVEREX.Genamo
 				ts.Add(prev + Math.PI * 2);
 			}
 			else
-				ts.Add(EndAngle);
+				ts.Add(EndParam);
 			foreach (double t in ts)
 			{
 				Ellipse2d e = new Ellipse2d(this);
-				e.StartAngle = prev;
-				e.EndAngle = t;
+				e.StartParam = prev;
+				e.EndParam = t;
 				res.Add(e);
 				prev = t;
 			}
@@ -346,11 +371,11 @@ namespace DALVEREX.Genamo
 			get
 			{
 				int n = 1024;
-				double l = 0, span = EndAngle - StartAngle;
-				Point2d prev = Eval(StartAngle);
+				double l = 0, span = EndParam - StartParam;
+				Point2d prev = Eval(StartParam);
 				for (int i = 1; i <= n; i++)
 				{
-					Point2d p = Eval(StartAngle + span * i / n);
+					Point2d p = Eval(StartParam + span * i / n);
 					l += prev.Distance(p);
 					prev = p;
 				}
@@ -363,7 +388,7 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public Poly2d Flatten(double acc)
 		{
-			Poly2d p = Calc.Flatten(StartAngle, EndAngle, acc, Eval);
+			Poly2d p = Calc.Flatten(StartParam, EndParam, acc, Eval);
 			if (!IsArc())
 			{
 				p.Points.RemoveAt(p.NodeCount - 1);
@@ -392,7 +417,7 @@ namespace DALVEREX.Genamo
 			c.Transform(matrix);
 			u.Transform(matrix);
 			v.Transform(matrix);
-			Init(c, u, v, StartAngle, EndAngle);
+			Init(c, u, v, StartParam, EndParam);
 		}
 
 		public override Extents2d Extents

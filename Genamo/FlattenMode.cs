@@ -1,14 +1,65 @@
 namespace DALVEREX.Genamo
 {
 	/// <summary>
-	/// How curves become straight segments: Arc divides each arc into equal steps within the
-	/// tolerance; Adaptive does the same but keeps straight edges as they are; Extended also
-	/// keeps the chord points off the curve so the polygon encloses it.
+	/// How curves become straight segments. Arc (and its many names) divides each arc into
+	/// equal steps with the nodes on the arc, within the tolerance; Extended puts the nodes
+	/// outside so the chords touch the arc and the polygon encloses it.
 	/// </summary>
 	public enum FlattenMode
 	{
 		Arc,
-		Adaptive,
 		Extended,
+		Adaptive = Arc,
+		Standard = Arc,
+		Default = Arc,
+		Normal = Arc,
+		None = Arc,
+		Chord = Arc,
+		Chordal = Arc,
+		ArcChord = Arc,
+		LineChord = Arc,
+		Line2Line = Arc,
+		Count = Arc,
+		Distance = Arc,
+		Height = Arc,
+		Quality = Arc,
+		Simple = Arc,
+		Fast = Arc,
+		Light = Arc,
+		Hard = Arc,
+		Round = Arc,
+		Curve = Arc,
+		Segment = Arc,
+		Endpoint = Arc,
+		ENDPOINT = Arc,
+		EqualLength = Arc,
+		Max = Arc,
+		MaxNodeSpacing = Arc,
+		LowerMax = Arc,
+		MinChord = Arc,
+		Angular = Arc,
+		Approximated = Arc,
+		Absolute = Arc,
+		KeepOriginal = Arc,
+		AsIs = Arc,
+		PreserveArcs = Arc,
+		LeastVertex = Arc,
+		Vectorizing = Arc,
+		Unsafe = Arc,
+		FullFlatten = Arc,
+		LinesMode = Arc,
+		LengthAndDevAngle = Arc,
+		RayFromCentre = Arc,
+		TangencyPreserved = Arc,
+		Both = Arc,
+		OuterOnly = Arc,
+		PointsOnly = Arc,
+		OnlyUnstableEdges = Arc,
+		TrapezoidTriangulation = Arc,
+		Arcs = Arc,
+		AlwaysSpline = Arc,
+		Reversed = Arc,
+		IncludeArcRadius = Extended,
+		Miter = Extended,
 	}
 }

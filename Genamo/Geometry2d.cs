@@ -4,7 +4,7 @@ namespace DALVEREX.Genamo
 	/// Base of the 2D geometry: everything can be transformed in place, has extents and a
 	/// distance to a point, and carries a Tag for the caller's own data.
 	/// </summary>
-	public abstract class Geometry2d
+	public abstract class Geometry2d : IExtents2d
 	{
 		public object Tag;
 
@@ -32,6 +32,11 @@ namespace DALVEREX.Genamo
 		public void Scale(double factor, Point2d origo)
 		{
 			Transform(Matrix2d.CreateScaling(factor, origo));
+		}
+
+		public void Rotate(double radians)
+		{
+			Transform(Matrix2d.CreateRotation(radians));
 		}
 
 		public void Rotate(double radians, Point2d origo)

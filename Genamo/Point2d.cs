@@ -78,16 +78,6 @@ namespace DALVEREX.Genamo
 			return angle;
 		}
 
-		public void Rotate(double angle)
-		{
-			double cos = Math.Cos(angle);
-			double sin = Math.Sin(angle);
-			double t = x * cos - y * sin;
-			double t2 = y * cos + x * sin;
-			x = t;
-			y = t2;
-		}
-
 		/// <summary>
 		/// The point at distance from this one in the direction angle (radians from +X toward +Y).
 		/// </summary>

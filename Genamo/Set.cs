@@ -14,5 +14,30 @@ namespace DALVEREX.Genamo
 		public Set(IEnumerable<T> items) : base(items)
 		{
 		}
+
+		/// <summary>
+		/// Some item of the set; the default value when it is empty.
+		/// </summary>
+		public T Any
+		{
+			get
+			{
+				foreach (T t in this)
+					return t;
+				return default(T);
+			}
+		}
+
+		public void AddRange(IEnumerable<T> items)
+		{
+			UnionWith(items);
+		}
+
+		public T[] ToArray()
+		{
+			T[] res = new T[Count];
+			CopyTo(res);
+			return res;
+		}
 	}
 }

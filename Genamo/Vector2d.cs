@@ -144,14 +144,6 @@ namespace DALVEREX.Genamo
 			return Dot(v) > 0 && SmallestAngle(v) <= tol;
 		}
 
-		public void Rotate(double angle)
-		{
-			double c = Math.Cos(angle), s = Math.Sin(angle);
-			double t = x * c - y * s;
-			y = x * s + y * c;
-			x = t;
-		}
-
 		public void Rotate90()
 		{
 			double t = x;
