@@ -1926,9 +1926,9 @@ namespace DORROTRA.ILISP
                     if (lists[i] == null)
                         return head;
 
-                    // Each element is quoted back through Eval when the call form is built; the
-                    // whole form is then evaluated by the engine.
-                    LispEngine.GrowList(ref evalCurrent, ref evalHead, L.Eval(lists[i].Car));
+                    // Each element is quoted when the call form is built, so the engine's
+                    // evaluation of the whole form passes it on unchanged.
+                    LispEngine.GrowList(ref evalCurrent, ref evalHead, new Cons(L["QUOTE"], new Cons(lists[i].Car)));
                     lists[i] = lists[i].Cdr as Cons;
                 }
 
@@ -2551,7 +2551,7 @@ namespace DORROTRA.ILISP
             List<object> a = LispEngine.ListToArray(l1);
             a.Sort(delegate(object aa, object b)
             {
-                object res = L.CallLispFunction(f, new Cons(aa, new Cons(b)));
+                object res = L.CallLispFunction(f, new Cons(aa, new Cons(b)), false);
                 double d;
                 if (res is double)
                     d = (double)res;

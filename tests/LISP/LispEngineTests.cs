@@ -1,0 +1,91 @@
+using DORROTRA.ILISP;
+using Xunit;
+
+namespace Tests.LISP
+{
+    public class LispEngineTests
+    {
+        static object Run(string src)
+        {
+            using (var L = new LispEngine())
+                return L.DoString(src, "test");
+        }
+
+        static string Show(string src)
+        {
+            return LispEngine.Prin1String(Run(src));
+        }
+
+        [Fact]
+        public void DoStringEvaluatesTypedExpressionAndReturnsLastForm()
+        {
+            Assert.Equal(7, Run("(+ 1 (* 2 3))"));
+            Assert.Equal(3.5, Run("(setq a 1) (+ a 2.5)"));
+        }
+
+        [Fact]
+        public void DefunLocalsAreRestoredAndLambdasGetListElementsUnevaluated()
+        {
+            Assert.Equal("(6 5)", Show("(setq x 5) (defun f (a / x) (setq x a) (* x 2)) (list (f 3) x)"));
+            Assert.Equal("(1 4 9)", Show("(mapcar (lambda (n) (* n n)) (list 1 2 3))"));
+            Assert.Equal("(1 3)", Show("(mapcar 'car '((1 2) (3 4)))"));
+            Assert.Equal("((1 A) (2 B))", Show("(sort '((2 b) (1 a)) (lambda (p q) (- (car p) (car q))))"));
+        }
+
+        [Fact]
+        public void CondAndIfTakeOnlyTheChosenBranch()
+        {
+            Assert.Equal("b", Run("(cond ((= 1 2) \"a\") ((< 1 2) \"b\") (t (undefined-fn)))"));
+            Assert.Equal(2, Run("(if nil (undefined-fn) 2)"));
+            Assert.Null(Run("(if (> 1 2) 1)"));
+        }
+
+        [Fact]
+        public void ListFunctions()
+        {
+            Assert.Equal("(3 2 1)", Show("(reverse (append '(1) '(2 3)))"));
+            Assert.Equal("(B . 2)", Show("(assoc 'b (list (cons 'a 1) (cons 'b 2)))"));
+            Assert.Equal(3, Run("(nth 2 '(1 2 3))"));
+            Assert.Equal(3, Run("(length '(a b c))"));
+            Assert.Equal("(2 3)", Show("(cdr (member 1 '(1 2 3)))"));
+        }
+
+        [Fact]
+        public void StringNumberConversions()
+        {
+            Assert.Equal(42, Run("(atoi \"42\")"));
+            Assert.Equal(3.5, Run("(atof \"3.5mm\")"));
+            Assert.Equal("1.500", Run("(rtos 1.5 3 t)"));
+            Assert.Equal("x7", Run("(strcat \"x\" (itoa 7))"));
+            Assert.Equal("bcd", Run("(substr \"abcdef\" 2 3)"));
+        }
+
+        [Fact]
+        public void ErrorsThrowLispExceptionAndEngineStaysUsable()
+        {
+            using (var L = new LispEngine())
+            {
+                var e = Assert.Throws<LispException>(() => L.DoString("(undefined-fn 1)", "t"));
+                Assert.Contains("No function definition", e.Message);
+                Assert.Contains("Too few", Assert.Throws<LispException>(() => L.DoString("((lambda (a b) a) 1)", "t")).Message);
+                Assert.Contains("Too many", Assert.Throws<LispException>(() => L.DoString("(car '(1) 2)", "t")).Message);
+                Assert.Contains("Missing end parenthesis", Assert.Throws<LispException>(() => L.DoString("(+ 1 2", "t")).Message);
+                Assert.Contains("Start parenthesis expected", Assert.Throws<LispException>(() => L.DoString(") 1", "t")).Message);
+                Assert.Empty(L.ExecStack);
+                Assert.Equal(3, L.DoString("(+ 1 2)", "t"));
+            }
+        }
+
+        [Fact]
+        public void CallFromCSharpReachesLispAndBuiltinFunctions()
+        {
+            using (var L = new LispEngine())
+            {
+                L.DoString("(defun twice (s) (strcat s s))", "t");
+                Assert.Equal("abab", L.Call("twice", "ab"));
+                Assert.Equal(5, L.Call("+", 2, 3));
+                Assert.Throws<LispException>(() => L.Call("nothing-here"));
+            }
+        }
+    }
+}
