@@ -18,6 +18,11 @@ namespace CaldeRo
         public System.Drawing.PointF[,] MappedPoints;
         public bool HaveValidPoints;
         public string DisplayName;
+        /// <summary>
+        /// Name a camera gives first in its reply to a discovery broadcast ("name,ip"); the same
+        /// name the legacy find message carries (FIND-DORROTRA-CAM in Camera).
+        /// </summary>
+        public static readonly string mfgName = "DORROTRA";
 
         public CameraCalibration(string camid,string displayName,int xcount,int ycount,double xlength,double ylength,double jigthickness,double lensDistance)
         {
