@@ -61,7 +61,7 @@ namespace Tests.LISP
         }
 
         [Fact]
-        public void ErrorsThrowLispExceptionAndEngineStaysUsable()
+        public void ErrorsThrowLispExceptionCallTheErrorHookAndLeaveEngineUsable()
         {
             using (var L = new LispEngine())
             {
@@ -71,6 +71,9 @@ namespace Tests.LISP
                 Assert.Contains("Too many", Assert.Throws<LispException>(() => L.DoString("(car '(1) 2)", "t")).Message);
                 Assert.Contains("Missing end parenthesis", Assert.Throws<LispException>(() => L.DoString("(+ 1 2", "t")).Message);
                 Assert.Contains("Start parenthesis expected", Assert.Throws<LispException>(() => L.DoString(") 1", "t")).Message);
+                L.DoString("(defun *error* (m) (setq got m))", "t");
+                Assert.Throws<LispException>(() => L.DoString("(strcat \"a\" 1)", "t"));
+                Assert.StartsWith("Bad argument type: STRING expected", (string)L["got"]);
                 Assert.Empty(L.ExecStack);
                 Assert.Equal(3, L.DoString("(+ 1 2)", "t"));
             }
