@@ -21,6 +21,21 @@ namespace DALVEREX.Genamo
             Array.Copy(src.m, m, 16);
         }
 
+        /// <summary>The plane transformation, in the XY plane (Z untouched).</summary>
+        public Matrix3d(Matrix2d m2)
+            : this()
+        {
+            m[0, 0] = m2.m00; m[0, 1] = m2.m10;
+            m[1, 0] = m2.m01; m[1, 1] = m2.m11;
+            m[3, 0] = m2.m02; m[3, 1] = m2.m12;
+        }
+
+        /// <summary>The XY part: X and Y axes and translation, dropping Z.</summary>
+        public Matrix2d AsMatrix2d()
+        {
+            return new Matrix2d(m[0, 0], m[0, 1], m[1, 0], m[1, 1], m[3, 0], m[3, 1]);
+        }
+
         public double this[int row, int col]
         {
             get { return m[row, col]; }
