@@ -65,8 +65,8 @@ namespace DALVEREXReader
             {
                 for (int i = 1; i < Points.Count - 1; i += 2)
                 {
-                    Point3d srcpt1 = Points[i];
-                    Point3d srcpt2 = Points[i + 1];
+                    Point3d srcpt1 = new Point3d(Points[i]);
+                    Point3d srcpt2 = new Point3d(Points[i + 1]);
                     srcpt1.Transform(trans);
                     srcpt2.Transform(trans);
                     Poly2d poly = new Poly2d();

@@ -17,7 +17,7 @@ namespace DALVEREXReader
 
         public override Region2d ToRegion(Matrix3d trans, double acc)
         {
-            Point3d pos = Position;
+            Point3d pos = new Point3d(Position);
             pos.Transform(trans);
 
             Poly2d poly = new Poly2d();
