@@ -1,4 +1,3 @@
-using Genamo;
 
 namespace PSN
 {
