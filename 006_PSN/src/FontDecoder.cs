@@ -142,7 +142,6 @@ namespace PSN
 		/// </summary>
 		internal override void BuildChar(ExecutionContext ps, int ch, bool render)
 		{
-			Point2d ptbb = ps.GraphicState.CurrentPoint;
 			TString charstring = GetGlyphData(ch);
 			if (charstring != null)
 			{
@@ -159,6 +158,8 @@ namespace PSN
 				Matrix2d savedctm = ps.GraphicState.ctm;
 				// Charstring units go through the font matrix first, then the current transform.
 				ps.GraphicState.ctm = FontMatrixMatrix * ps.GraphicState.ctm;
+				// The start point is read in character space, where the advance below is added.
+				Point2d ptbb = ps.GraphicState.CurrentPoint;
 				ExecuteEncryptedCharString(ps, charstring);
 				// If the charstring had no hsbw, charwidthx is still Int32.MinValue and this moves
 				// far off.
