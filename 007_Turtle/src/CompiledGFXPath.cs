@@ -1,4 +1,3 @@
-using Genamo;
 using System;
 
 namespace Turtle

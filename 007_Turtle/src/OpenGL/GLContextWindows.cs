@@ -9,7 +9,7 @@ namespace Turtle.OpenGL
 	/// Owns a window's device context and the OpenGL rendering context made on it; Close gives both
 	/// back.
 	/// </summary>
-	public class GLContextWindows : Turtle.OpenGL.GLContext
+	public class GLContextWindows : Turtle.GLContext
 	{
 		public IntPtr HRC = IntPtr.Zero;
 		public IntPtr HDC = IntPtr.Zero;

@@ -1,0 +1,183 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+
+namespace Turtle
+{
+    /// <summary>
+    /// Painter drawing on a PictureGDIPlus through GDI+. Painter coordinates are y up, so the
+    /// picture's rows are flipped: pixel y is image row Height - 1 - y. Also holds the
+    /// conversions between GFXPath and GDI+ paths that the other painters use for text.
+    /// </summary>
+    public class PainterGDIPlus : Painter
+    {
+        private readonly PictureGDIPlus pic;
+        private readonly Graphics gfx;
+
+        public PainterGDIPlus(PictureGDIPlus pic)
+        {
+            this.pic = pic;
+            gfx = Graphics.FromImage(pic.Image);
+            gfx.Transform = new Matrix(1, 0, 0, -1, 0, pic.Height - 1);
+        }
+
+        public static Matrix TransformToMatrix(Transform2 tm)
+        {
+            return new Matrix((float)tm.ax, (float)tm.ay, (float)tm.bx, (float)tm.by, (float)tm.tx, (float)tm.ty);
+        }
+
+        /// <summary>The GDI+ path as a GFXPath: lines, cubic Beziers, closed figures.</summary>
+        public static GFXPath GetGFXPath(GraphicsPath gp)
+        {
+            GFXPath path = new GFXPath();
+            if (gp.PointCount == 0)
+                return path;
+            PointF[] pts = gp.PathPoints;
+            byte[] types = gp.PathTypes;
+            for (int i = 0; i < pts.Length; i++)
+            {
+                int t = types[i] & (int)PathPointType.PathTypeMask;
+                if (t == (int)PathPointType.Start)
+                    path.MoveTo(pts[i].X, pts[i].Y);
+                else if (t == (int)PathPointType.Bezier3 && i + 2 < pts.Length)
+                {
+                    path.BezierTo(pts[i].X, pts[i].Y, pts[i + 1].X, pts[i + 1].Y, pts[i + 2].X, pts[i + 2].Y);
+                    i += 2;
+                }
+                else
+                    path.LineTo(pts[i].X, pts[i].Y);
+                if ((types[i] & (int)PathPointType.CloseSubpath) != 0)
+                    path.CloseSubPath();
+            }
+            return path;
+        }
+
+        /// <summary>The GFXPath flattened into a GDI+ path.</summary>
+        public static GraphicsPath GetGraphicsPath(GFXPath path)
+        {
+            GraphicsPath gp = new GraphicsPath();
+            PointF last = PointF.Empty;
+            bool open = false;
+            path.Flatten(0.25, delegate(double x, double y, FlattenPathOp op)
+            {
+                PointF p = new PointF((float)x, (float)y);
+                if (op == FlattenPathOp.MoveTo)
+                {
+                    gp.StartFigure();
+                    open = false;
+                }
+                else
+                {
+                    gp.AddLine(last, p);
+                    open = true;
+                    if (op == FlattenPathOp.Close)
+                    {
+                        gp.CloseFigure();
+                        open = false;
+                    }
+                }
+                last = p;
+            });
+            return gp;
+        }
+
+        System.Drawing.Color DrawColor
+        {
+            get { return System.Drawing.Color.FromArgb((int)(Math.Max(0, Math.Min(1, Opacity)) * 255), System.Drawing.Color.FromArgb(Color & 0xFFFFFF)); }
+        }
+
+        public override int Width { get { return pic.Width; } }
+        public override int Height { get { return pic.Height; } }
+
+        public override Rectangle2i Clip
+        {
+            get { return base.Clip; }
+            set
+            {
+                base.Clip = value;
+                Rectangle2i c = Clip;
+                gfx.SetClip(new RectangleF(c.XMin, c.YMin, c.Width, c.Height));
+            }
+        }
+
+        public override bool AntiGrain
+        {
+            get { return base.AntiGrain; }
+            set
+            {
+                base.AntiGrain = value;
+                gfx.SmoothingMode = value ? SmoothingMode.AntiAlias : SmoothingMode.None;
+            }
+        }
+
+        public override void SetPixel(int x, int y, int rgb)
+        {
+            if (x >= 0 && y >= 0 && x < Width && y < Height)
+                ((Bitmap)pic.Image).SetPixel(x, Height - 1 - y, System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb));
+        }
+
+        public override int GetPixel(int x, int y)
+        {
+            return ((Bitmap)pic.Image).GetPixel(x, Height - 1 - y).ToArgb() & 0xFFFFFF;
+        }
+
+        public override void Clear(int rgb)
+        {
+            gfx.Clear(System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb));
+        }
+
+        public override void DrawLine(double x1, double y1, double x2, double y2)
+        {
+            using (Pen pen = new Pen(DrawColor, (float)Math.Max(1, LineWidth)))
+                gfx.DrawLine(pen, (float)x1, (float)y1, (float)x2, (float)y2);
+        }
+
+        public override void FillPath(GFXPath path)
+        {
+            using (GraphicsPath gp = GetGraphicsPath(path))
+            using (Brush b = new SolidBrush(DrawColor))
+            {
+                gp.FillMode = FillMode == FillMode.EvenOdd ? System.Drawing.Drawing2D.FillMode.Alternate : System.Drawing.Drawing2D.FillMode.Winding;
+                gfx.FillPath(b, gp);
+            }
+        }
+
+        public override void DrawPicture(Picture p, double x, double y)
+        {
+            Blit(p, (int)x, (int)y, p.Width, p.Height, 0, 0, p.Width, p.Height);
+        }
+
+        public override void Blit(Picture p, int dst_x, int dst_y, int dst_w, int dst_h, int src_x, int src_y, int src_w, int src_h)
+        {
+            PictureGDIPlus gp = p as PictureGDIPlus ?? new PictureGDIPlus(p.ToSoftPicture());
+            // Drawn unflipped: both boxes are given bottom-up, the image is stored top-down.
+            GraphicsState st = gfx.Save();
+            gfx.ResetTransform();
+            gfx.DrawImage(gp.Image, new Rectangle(dst_x, Height - dst_y - dst_h, dst_w, dst_h),
+                new Rectangle(src_x, p.Height - src_y - src_h, src_w, src_h), GraphicsUnit.Pixel);
+            gfx.Restore(st);
+            if (gp != p)
+                gp.Dispose();
+        }
+
+        public override Picture CreatePictureFromSize(int width, int height)
+        {
+            return new PictureGDIPlus(width, height);
+        }
+
+        public override Picture CreatePictureFromSoftPicture(SoftPicture img)
+        {
+            return new PictureGDIPlus(img);
+        }
+
+        public override void Flush()
+        {
+            gfx.Flush();
+        }
+
+        public override void Dispose()
+        {
+            gfx.Dispose();
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+
+namespace Turtle
+{
+    /// <summary>
+    /// Axis-aligned box in drawing coordinates. A new Rectangle2() is empty and grows with
+    /// Append; the extents of an empty box are meaningless.
+    /// </summary>
+    public class Rectangle2
+    {
+        public double XMin = double.MaxValue, YMin = double.MaxValue;
+        public double XMax = double.MinValue, YMax = double.MinValue;
+
+        public Rectangle2()
+        {
+        }
+
+        public Rectangle2(double xmin, double ymin, double xmax, double ymax)
+        {
+            Append(xmin, ymin, xmax, ymax);
+        }
+
+        public bool IsEmpty
+        {
+            get { return XMin > XMax || YMin > YMax; }
+        }
+
+        public double Width
+        {
+            get { return IsEmpty ? 0 : XMax - XMin; }
+        }
+
+        public double Height
+        {
+            get { return IsEmpty ? 0 : YMax - YMin; }
+        }
+
+        public Point2 Center
+        {
+            get { return new Point2((XMin + XMax) / 2, (YMin + YMax) / 2); }
+        }
+
+        public void Append(double x, double y)
+        {
+            if (x < XMin) XMin = x;
+            if (x > XMax) XMax = x;
+            if (y < YMin) YMin = y;
+            if (y > YMax) YMax = y;
+        }
+
+        public void Append(double x1, double y1, double x2, double y2)
+        {
+            Append(x1, y1);
+            Append(x2, y2);
+        }
+
+        public override string ToString()
+        {
+            return "[" + XMin + "," + YMin + " - " + XMax + "," + YMax + "]";
+        }
+    }
+}

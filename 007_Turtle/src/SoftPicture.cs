@@ -1,0 +1,77 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+
+namespace Turtle
+{
+    /// <summary>
+    /// A picture held in memory as 0xRRGGBB ints, row 0 at the bottom (y up, as the painters
+    /// draw). Every picture type converts to and from it.
+    /// </summary>
+    public class SoftPicture : Picture
+    {
+        private readonly int width, height;
+        public readonly int[] Pixels;
+
+        public SoftPicture(int width, int height)
+            : this(width, height, new int[width * height])
+        {
+        }
+
+        /// <summary>pixels is used as it is, width * height ints, bottom row first.</summary>
+        public SoftPicture(int width, int height, int[] pixels)
+        {
+            this.width = width;
+            this.height = height;
+            Pixels = pixels ?? new int[width * height];
+        }
+
+        public override int Width { get { return width; } }
+        public override int Height { get { return height; } }
+
+        public int GetPixel(int x, int y)
+        {
+            return Pixels[y * width + x];
+        }
+
+        public void SetPixel(int x, int y, int rgb)
+        {
+            Pixels[y * width + x] = rgb;
+        }
+
+        public override SoftPicture ToSoftPicture()
+        {
+            return this;
+        }
+
+        public override void Dispose()
+        {
+        }
+
+        /// <summary>Reads any image format GDI+ knows (PNG, BMP, JPEG, ...).</summary>
+        public static SoftPicture FromStream(Stream str)
+        {
+            using (Bitmap bmp = new Bitmap(str))
+                return FromBitmap(bmp);
+        }
+
+        public static SoftPicture FromBitmap(Bitmap bmp)
+        {
+            SoftPicture sp = new SoftPicture(bmp.Width, bmp.Height);
+            for (int y = 0; y < bmp.Height; y++)
+                for (int x = 0; x < bmp.Width; x++)
+                    sp.SetPixel(x, bmp.Height - 1 - y, bmp.GetPixel(x, y).ToArgb() & 0xFFFFFF);
+            return sp;
+        }
+
+        public Bitmap ToBitmap()
+        {
+            Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppRgb);
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                    bmp.SetPixel(x, height - 1 - y, System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | (GetPixel(x, y) & 0xFFFFFF)));
+            return bmp;
+        }
+    }
+}
