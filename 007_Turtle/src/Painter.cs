@@ -32,6 +32,12 @@ namespace Turtle
         private FillMode fillmode = FillMode.EvenOdd;
         private string font = null;
 
+        /// <summary>Buffer the curve clippers write visible pieces to (Clipper.ClipCircle ...).</summary>
+        protected double[] clipbuffer = new double[1000];
+
+        /// <summary>Filled regions brighten from left to right where the backend supports it.</summary>
+        public bool SimpleGradient = false;
+
         /// <summary>Flattening tolerance in pixels for curves drawn by the base class.</summary>
         protected double FlattenTolerance = 0.25;
 

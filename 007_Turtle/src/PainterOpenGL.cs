@@ -710,7 +710,7 @@ namespace Turtle
             double dx = Math.Cos(angle) * radius;
             double dy = Math.Sin(angle) * radius;
 
-            if (cap == EndCap.None)
+            if (cap == EndCap.Flat)
             {
                 GL.Vertex2(x - dx, y - dy);
                 GL.Vertex2(x + dx, y + dy);

@@ -14,5 +14,10 @@ namespace Turtle
         {
             return d.ToString("0.####", CultureInfo.InvariantCulture);
         }
+
+        public static string Format(double[] values)
+        {
+            return string.Join(",", System.Array.ConvertAll(values, Format));
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace Turtle.OpenGL {
 	/// thread, so MakeCurrent must come first. SuppressUnmanagedCodeSecurity skips the runtime's
 	/// security stack walk on each call.
 	/// </summary>
-	public static class GL    {    	
+	public static partial class GL    {    	
 		#region OPENGL32.DLL
 
 		const string module = "opengl32.dll";
