@@ -6,7 +6,7 @@ namespace DALVEREX.Genamo
 	/// A polygon edge: a straight line (Bulge 0) or a circular arc from Start to End. Bulge is tan
 	/// of a quarter of the swept angle; positive turns counter clockwise.
 	/// </summary>
-	public class Arc2d : Geometry2d
+	public class Arc2d : Geometry2d, ICircular2d
 	{
 		public Point2d Start;
 		public Point2d End;

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 
 namespace DALVEREX.Genamo
 {
-	public class Circle2d : Geometry2d
+	public class Circle2d : Geometry2d, ICircular2d
 	{
-		public Point2d Center;
-		public double Radius;
+		public Point2d Center { get; set; }
+		public double Radius { get; set; }
 
 		public Circle2d(double x, double y, double radius)
 		{

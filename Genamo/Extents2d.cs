@@ -302,6 +302,17 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// Distance to the box; filled counts points inside as 0 away, else the distance to the
+		/// nearest side.
+		/// </summary>
+		public double Distance (Point2d p, bool filled)
+		{
+			if (filled || !Contains (p))
+				return Distance (p);
+			return Math.Min (Math.Min (p.x - left, right - p.x), Math.Min (p.y - bottom, top - p.y));
+		}
+
+		/// <summary>
 		/// The box as a region of one closed polygon; a box needs no flattening, so tol is unused.
 		/// </summary>
 		public Region2d ToRegion (double tol = 0)

@@ -32,6 +32,11 @@ namespace DALVEREX.Genamo
 				Polys.Add(new Poly2d(p));
 		}
 
+		public Region2d(params Poly2d[] polys)
+		{
+			Polys.AddRange(polys);
+		}
+
 		public Region2d(IEnumerable<Poly2d> polys)
 		{
 			Polys.AddRange(polys);

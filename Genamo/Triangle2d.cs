@@ -1,0 +1,59 @@
+using System;
+
+namespace DALVEREX.Genamo
+{
+	public class Triangle2d : Geometry2d
+	{
+		public Point2d P1;
+		public Point2d P2;
+		public Point2d P3;
+
+		public Triangle2d(Point2d p1, Point2d p2, Point2d p3)
+		{
+			P1 = new Point2d(p1);
+			P2 = new Point2d(p2);
+			P3 = new Point2d(p3);
+		}
+
+		public bool Inside(Point2d p)
+		{
+			Side s1 = p.Side(P1, P2, 0), s2 = p.Side(P2, P3, 0), s3 = p.Side(P3, P1, 0);
+			bool hasLeft = s1 == Side.Left || s2 == Side.Left || s3 == Side.Left;
+			bool hasRight = s1 == Side.Right || s2 == Side.Right || s3 == Side.Right;
+			return !(hasLeft && hasRight);
+		}
+
+		/// <summary>
+		/// Distance to the edges.
+		/// </summary>
+		public override double Distance(Point2d p)
+		{
+			return Math.Min(new Line2d(P1, P2).Distance(p), Math.Min(new Line2d(P2, P3).Distance(p), new Line2d(P3, P1).Distance(p)));
+		}
+
+		/// <summary>
+		/// Distance to the triangle; filled counts points inside as 0 away.
+		/// </summary>
+		public double Distance(Point2d p, bool filled)
+		{
+			return filled && Inside(p) ? 0 : Distance(p);
+		}
+
+		public override void Transform(Matrix2d matrix)
+		{
+			P1.Transform(matrix);
+			P2.Transform(matrix);
+			P3.Transform(matrix);
+		}
+
+		public override Extents2d Extents
+		{
+			get
+			{
+				Extents2d e = new Extents2d(P1, P2);
+				e.Append(P3);
+				return e;
+			}
+		}
+	}
+}
