@@ -393,6 +393,15 @@ namespace DALVEREX.Genamo
 			return new Region2d(ToPoly());
 		}
 
+		/// <summary>
+		/// Signed height of the edge's middle over its chord, positive when it bulges to the left
+		/// of Start to End (a clockwise arc); 0 for a line.
+		/// </summary>
+		public double LeftDeflection
+		{
+			get { return -Bulge * Chord / 2; }
+		}
+
 		public double Chord
 		{
 			get { return Start.Distance(End); }
