@@ -475,8 +475,8 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Signed area between the chord and the arc, positive when it lies left of the chord
-		/// direction (a counter clockwise bulge).
+		/// Signed area between the chord and the arc: positive for a counter clockwise bulge,
+		/// which lies right of the chord and so adds to a counter clockwise outline.
 		/// </summary>
 		public double SegmentArea
 		{

@@ -776,7 +776,7 @@ namespace DALVEREX.Genamo
 				for (int i = 0; i < n; i++)
 				{
 					if (Points[i].Bulge != 0 && (Closed || i < n - 1))
-						a -= Arc(i).SegmentArea;
+						a += Arc(i).SegmentArea;
 				}
 				return a;
 			}
