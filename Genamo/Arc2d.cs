@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace DALVEREX.Genamo
 {
@@ -153,7 +154,7 @@ namespace DALVEREX.Genamo
 
 		public Direction Direction
 		{
-			get { return Bulge < 0 ? Direction.CW : Direction.CCW; }
+			get { return Bulge < 0 ? Direction.CW : Bulge > 0 ? Direction.CCW : Direction.None; }
 		}
 
 		/// <summary>
@@ -302,6 +303,98 @@ namespace DALVEREX.Genamo
 				new Point2d(c.x + (End.x - c.x) * f, c.y + (End.y - c.y) * f), Bulge);
 		}
 
+		/// <summary>
+		/// As Offset; an arc moved past its center comes out turned half around.
+		/// </summary>
+		public Arc2d Offset2(double dist)
+		{
+			return Offset(dist);
+		}
+
+		/// <summary>
+		/// As Offset; wasoutside tells that an arc was moved past its center.
+		/// </summary>
+		public Arc2d Offset2(double dist, out bool wasoutside)
+		{
+			wasoutside = !Linear && Radius + (Bulge > 0 ? dist : -dist) < 0;
+			return Offset(dist);
+		}
+
+		public bool IsOn(Point2d p, double tol)
+		{
+			return Distance(p) <= tol;
+		}
+
+		/// <summary>
+		/// Unit vector of the direction of travel at Start.
+		/// </summary>
+		public Vector2d StartVector()
+		{
+			return Vector2d.CreateFromAngle(StartTangent);
+		}
+
+		public Vector2d EndVector()
+		{
+			return Vector2d.CreateFromAngle(EndTangent);
+		}
+
+		/// <summary>
+		/// The edge cut where it turns back in y (at the top and bottom of its circle).
+		/// </summary>
+		public List<Arc2d> MakeYMonotone()
+		{
+			return SplitAtAngles(Math.PI / 2, Math.PI * 1.5);
+		}
+
+		/// <summary>
+		/// The edge cut where it turns back in x (at the left and right of its circle).
+		/// </summary>
+		public List<Arc2d> MakeXMonotone()
+		{
+			return SplitAtAngles(0, Math.PI);
+		}
+
+		List<Arc2d> SplitAtAngles(double a1, double a2)
+		{
+			List<Arc2d> res = new List<Arc2d>();
+			if (Linear)
+			{
+				res.Add(new Arc2d(this));
+				return res;
+			}
+			Point2d c = Center;
+			List<double> ts = new List<double>();
+			foreach (double a in new double[] { a1, a2 })
+			{
+				double t = Param(c.Polar(a, Radius));
+				if (t > 1e-12 && t < 1 - 1e-12)
+					ts.Add(t);
+			}
+			ts.Sort();
+			Arc2d rest = this;
+			double done = 0;
+			foreach (double t in ts)
+			{
+				Arc2d a, b;
+				rest.Split((t - done) / (1 - done), out a, out b);
+				res.Add(a);
+				rest = b;
+				done = t;
+			}
+			res.Add(rest == this ? new Arc2d(this) : rest);
+			return res;
+		}
+
+		/// <summary>
+		/// For an arc monotone in x: Bottom (Left) when it bulges below its chord, else Top.
+		/// </summary>
+		public Side SideXMonotone()
+		{
+			if (Linear)
+				return Genamo.Side.On;
+			return MidPoint.y < (Start.y + End.y) * 0.5 ? Genamo.Side.Bottom : Genamo.Side.Top;
+		}
+
 		public void Split(double t, out Arc2d first, out Arc2d second)
 		{
 			Point2d p = PointAt(t);
@@ -380,7 +473,7 @@ namespace DALVEREX.Genamo
 			}
 		}
 
-		public Poly2d ToPoly()
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(Start.x, Start.y, Bulge);

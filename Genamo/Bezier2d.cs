@@ -154,6 +154,11 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
+		public override Poly2d ToPoly()
+		{
+			return ArcFit(Math.Max(P0.Distance(P1) + P1.Distance(P2) + P2.Distance(P3), 1e-9) * 1e-4);
+		}
+
 		public Region2d ToRegion(double tol)
 		{
 			return new Region2d(Flatten(tol));

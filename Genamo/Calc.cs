@@ -22,12 +22,294 @@ namespace DALVEREX.Genamo
 		public const double RAD2DEG = 180 / Math.PI;
 		public const double RadToDeg = 180 / Math.PI;
 		public const double RTOD = 180 / Math.PI;
+		public const double HPI = Math.PI / 2;
+		public const double HalfPi = Math.PI / 2;
+		public const double pi = Math.PI;
+		public const double DEGRAD = Math.PI / 180;
+		public const double deg2rad = Math.PI / 180;
+		public const double GEOMETRIC_TOLERANCE = 1e-6;
 		public const double TOL0001 = 0.0001;
 		public const double D6 = 1e-6;
 
 		public static double D2R(double degrees)
 		{
 			return degrees * Deg2Rad;
+		}
+
+		public static double ToRad(double degrees)
+		{
+			return degrees * Deg2Rad;
+		}
+
+		public static double Max(double a, double b)
+		{
+			return Math.Max(a, b);
+		}
+
+		/// <summary>
+		/// Signed turn from angle a1 to a2, -pi to pi.
+		/// </summary>
+		public static double DifferentialAngle(double a1, double a2)
+		{
+			double d = NormalizeAngle(a2 - a1);
+			return d > Math.PI ? d - Math.PI * 2 : d;
+		}
+
+		/// <summary>
+		/// The angle brought into the range -pi to pi.
+		/// </summary>
+		public static double NormalizeAngleSide(double a)
+		{
+			a = NormalizeAngle(a);
+			return a > Math.PI ? a - Math.PI * 2 : a;
+		}
+
+		/// <summary>
+		/// The direction angle after the matrix: the direction's vector transformed.
+		/// </summary>
+		public static double TransformAngle(double angle, Matrix2d m)
+		{
+			Vector2d v = Vector2d.CreateFromAngle(angle);
+			v.Transform(m);
+			return v.Angle;
+		}
+
+		/// <summary>
+		/// Area of the triangle (positive when counter clockwise).
+		/// </summary>
+		public static double TriangleArea(Point2d a, Point2d b, Point2d c)
+		{
+			return 0.5 * (b - a).Cross(c - a);
+		}
+
+		public static double StandardDeviation(List<double> values)
+		{
+			if (values.Count == 0)
+				return 0;
+			double mean = 0, sq = 0;
+			foreach (double v in values)
+				mean += v;
+			mean /= values.Count;
+			foreach (double v in values)
+				sq += (v - mean) * (v - mean);
+			return Math.Sqrt(sq / values.Count);
+		}
+
+		/// <summary>
+		/// Stable insertion sort in place (fast on lists that are nearly sorted).
+		/// </summary>
+		public static void InsertionSort<T>(IList<T> list, Comparison<T> cmp)
+		{
+			for (int i = 1; i < list.Count; i++)
+			{
+				T t = list[i];
+				int j = i - 1;
+				while (j >= 0 && cmp(list[j], t) > 0)
+				{
+					list[j + 1] = list[j];
+					j--;
+				}
+				list[j + 1] = t;
+			}
+		}
+
+		/// <summary>
+		/// Schlick's bias: bends t (0 to 1) toward 0 for b below 0.5 and toward 1 above.
+		/// </summary>
+		public static double Bias(double b, double t)
+		{
+			return t / ((1 / b - 2) * (1 - t) + 1);
+		}
+
+		/// <summary>
+		/// Real roots of a x^2 + b x + c = 0 added to roots (a linear equation when a is within
+		/// tol of 0).
+		/// </summary>
+		public static void SolveQuadric(double a, double b, double c, List<double> roots, double tol)
+		{
+			if (Math.Abs(a) <= tol)
+			{
+				if (Math.Abs(b) > tol)
+					roots.Add(-c / b);
+				return;
+			}
+			double d = b * b - 4 * a * c;
+			if (d < 0)
+				return;
+			if (d == 0)
+			{
+				roots.Add(-b / (2 * a));
+				return;
+			}
+			double q = -0.5 * (b + Math.Sign(b == 0 ? 1 : b) * Math.Sqrt(d));
+			roots.Add(q / a);
+			roots.Add(c / q);
+		}
+
+		/// <summary>
+		/// Time in milliseconds to travel dist at speed (per minute) with the given acceleration
+		/// (per second squared), starting from rest and, with stop, ending at rest.
+		/// </summary>
+		public static double AccelTime(double dist, double speed, double accel, bool stop = true)
+		{
+			dist = Math.Abs(dist);
+			double v = speed / 60.0;
+			if (v <= 0)
+				return 0;
+			if (accel <= 0)
+				return dist / v * 1000;
+			int ramps = stop ? 2 : 1;
+			double ramp = v * v / (2 * accel);
+			double t;
+			if (dist >= ramp * ramps)
+				t = (dist - ramp * ramps) / v + ramps * v / accel;
+			else
+				t = ramps * Math.Sqrt(dist / ramps * 2 / accel);
+			return t * 1000;
+		}
+
+		/// <summary>
+		/// Pattern search for a minimum of f from start: steps of step both ways, halved when
+		/// neither improves, until the step is below tol (true) or maxiter runs out (false).
+		/// </summary>
+		public static bool FindMin(NumericFunctionDelegate f, object userdata, double tol, int maxiter, double start, double step, out double best)
+		{
+			best = start;
+			double fb = f(best, userdata);
+			for (int i = 0; i < maxiter; i++)
+			{
+				if (Math.Abs(step) < tol)
+					return true;
+				double f1 = f(best + step, userdata), f2 = f(best - step, userdata);
+				if (f1 < fb && f1 <= f2)
+				{
+					best += step;
+					fb = f1;
+				}
+				else if (f2 < fb)
+				{
+					best -= step;
+					fb = f2;
+				}
+				else
+					step *= 0.5;
+			}
+			return Math.Abs(step) < tol;
+		}
+
+		/// <summary>
+		/// The largest value of f found by the same search as FindMin; where in best.
+		/// </summary>
+		public static double FindMax(NumericFunctionDelegate f, object userdata, double tol, int maxiter, double start, double step, out double best)
+		{
+			FindMin((x, u) => -f(x, u), userdata, tol, maxiter, start, step, out best);
+			return f(best, userdata);
+		}
+
+		/// <summary>
+		/// y where the infinite line through p1 and p2 reaches x.
+		/// </summary>
+		public static double GetY(Point2d p1, Point2d p2, double x)
+		{
+			return p1.y + (x - p1.x) * (p2.y - p1.y) / (p2.x - p1.x);
+		}
+
+		/// <summary>
+		/// The matrix that fits ext into target, scaled the same both ways and centered, with
+		/// border left free on every side.
+		/// </summary>
+		public static Matrix2d CalcFit(Extents2d target, double border, Extents2d ext)
+		{
+			double w = Math.Max(ext.Width, 1e-12), h = Math.Max(ext.Height, 1e-12);
+			double s = Math.Min((target.Width - 2 * border) / w, (target.Height - 2 * border) / h);
+			Point2d c = ext.Center, tc = target.Center;
+			return Matrix2d.CreateTranslation(-c.x, -c.y) * Matrix2d.CreateScaling(s) * Matrix2d.CreateTranslation(tc.x, tc.y);
+		}
+
+		/// <summary>
+		/// Line fitted to the points by least squares (through their mean, along the main
+		/// direction), spanning their projections.
+		/// </summary>
+		public static Line2d LeastSquareFit(List<Point2d> pts)
+		{
+			double mx = 0, my = 0;
+			foreach (Point2d p in pts) { mx += p.x; my += p.y; }
+			mx /= pts.Count;
+			my /= pts.Count;
+			double sxx = 0, syy = 0, sxy = 0;
+			foreach (Point2d p in pts)
+			{
+				sxx += (p.x - mx) * (p.x - mx);
+				syy += (p.y - my) * (p.y - my);
+				sxy += (p.x - mx) * (p.y - my);
+			}
+			double a = 0.5 * Math.Atan2(2 * sxy, sxx - syy);
+			Point2d m = new Point2d(mx, my);
+			Line2d l = new Line2d(m, m.Polar(a, 1));
+			double t0 = double.MaxValue, t1 = double.MinValue;
+			foreach (Point2d p in pts)
+			{
+				double t = l.Param(p);
+				t0 = Math.Min(t0, t);
+				t1 = Math.Max(t1, t);
+			}
+			return new Line2d(l.Eval(t0), l.Eval(t1));
+		}
+
+		static double HeightAt(List<Point2d> pts, double a)
+		{
+			Matrix2d m = Matrix2d.CreateRotation(-a);
+			Extents2d e = new Extents2d();
+			foreach (Point2d p in pts)
+				e.Append(p * m);
+			return e.Height;
+		}
+
+		/// <summary>
+		/// The smallest angle (0 to pi) by which the points, turned by minus it, are no higher
+		/// than height; 0 when no turn makes them fit.
+		/// </summary>
+		public static double AlignHeight(List<Point2d> pts, double height)
+		{
+			List<Point2d> h = ConvexHull(pts);
+			if (h.Count < 2 || HeightAt(h, 0) <= height)
+				return 0;
+			int n = 720;
+			for (int i = 1; i <= n; i++)
+			{
+				double a = Math.PI * i / n;
+				if (HeightAt(h, a) <= height)
+				{
+					double lo = Math.PI * (i - 1) / n, hi = a;
+					while (hi - lo > 1e-9)
+					{
+						double m = (lo + hi) / 2;
+						if (HeightAt(h, m) <= height) hi = m;
+						else lo = m;
+					}
+					return hi;
+				}
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Direction (0 to pi) of the longest side of the convex hull.
+		/// </summary>
+		public static double AlignHull(List<Point2d> pts)
+		{
+			List<Point2d> h = ConvexHull(pts);
+			double best = 0, bl = -1;
+			for (int i = 0; i < h.Count; i++)
+			{
+				double l = h[i].Distance(h[(i + 1) % h.Count]);
+				if (l > bl)
+				{
+					bl = l;
+					best = h[i].Angle(h[(i + 1) % h.Count]) % Math.PI;
+				}
+			}
+			return best;
 		}
 
 		public static double Clamp(double v, double min, double max)

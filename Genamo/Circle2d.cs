@@ -155,7 +155,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// The circle as a closed counter clockwise polygon of two half circles, starting at angle 0.
 		/// </summary>
-		public Poly2d ToPoly()
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(Center.x + Radius, Center.y, 1.0);

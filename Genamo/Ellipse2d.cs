@@ -405,6 +405,11 @@ namespace DALVEREX.Genamo
 			return Flatten(tol * 0.1).ArcFit(tol);
 		}
 
+		public override Poly2d ToPoly()
+		{
+			return ArcFit(Math.Max(MajorRadius, 1e-9) * 1e-4);
+		}
+
 		public Region2d ToRegion(double tol)
 		{
 			return new Region2d(Flatten(tol));

@@ -108,7 +108,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// The box as a closed counter clockwise polygon from the bottom left corner.
 		/// </summary>
-		public Poly2d ToPoly ()
+		public override Poly2d ToPoly ()
 		{
 			Poly2d p = new Poly2d ();
 			p.Add (left, bottom);

@@ -14,6 +14,14 @@ namespace DALVEREX.Genamo
 
 		public abstract double Distance(Point2d p);
 
+		/// <summary>
+		/// The geometry as a polygon; kinds without an outline have none.
+		/// </summary>
+		public virtual Poly2d ToPoly()
+		{
+			throw new System.NotSupportedException(GetType().Name + " has no polygon form");
+		}
+
 		public void Translate(double dx, double dy)
 		{
 			Transform(Matrix2d.CreateTranslation(dx, dy));

@@ -175,7 +175,7 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
-		public Poly2d ToPoly()
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(Start);

@@ -143,13 +143,18 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The point as a region of one single-node polygon.
+		/// The point as a polygon of one node.
 		/// </summary>
-		public Region2d ToRegion(double tol)
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(x, y);
-			return new Region2d(p);
+			return p;
+		}
+
+		public Region2d ToRegion(double tol)
+		{
+			return new Region2d(ToPoly());
 		}
 
 		public bool IsEqualTo(Point2d p, double tol = 1e-9)

@@ -533,6 +533,245 @@ namespace DALVEREX.Genamo
 			return Inside(p);
 		}
 
+		public override Poly2d ToPoly()
+		{
+			return new Poly2d(this);
+		}
+
+		public int ClosestNode(Point2d p, out double dist)
+		{
+			int i = ClosestNode(p);
+			dist = i < 0 ? double.MaxValue : Points[i].Distance(p);
+			return i;
+		}
+
+		public double ShortestSeg()
+		{
+			double m = double.MaxValue;
+			foreach (Arc2d a in this)
+				m = Math.Min(m, a.Length);
+			return m;
+		}
+
+		/// <summary>
+		/// The polygon with len taken off its end.
+		/// </summary>
+		public Poly2d Shorten(double len)
+		{
+			double l = Length;
+			return l <= len ? new Poly2d() : Piece(0, (l - len) / l);
+		}
+
+		/// <summary>
+		/// Signed turn at node idx from the edge that ends there to the edge that starts there,
+		/// -pi to pi, positive to the left; 0 at the ends of an open polygon.
+		/// </summary>
+		public double Turn(int idx)
+		{
+			int n = EdgeCount;
+			if (n == 0 || (!Closed && (idx <= 0 || idx >= NodeCount - 1)))
+				return 0;
+			Arc2d prev = Arc((idx - 1 + NodeCount) % NodeCount), next = Arc(idx % NodeCount);
+			return Calc.DifferentialAngle(prev.EndTangent, next.StartTangent);
+		}
+
+		/// <summary>
+		/// True when the polygon turns at node idx by more than angle toward the outside: left for
+		/// a counter clockwise outline (ccw), right otherwise.
+		/// </summary>
+		public bool IsOuterCorner(int idx, double angle, bool ccw)
+		{
+			double t = Turn(idx);
+			return ccw ? t > angle : t < -angle;
+		}
+
+		/// <summary>
+		/// As IsOuterCorner at the node found at length parameter t (false between nodes); the
+		/// outside is taken from the polygon's own direction.
+		/// </summary>
+		public bool IsOuterCornerAtParam(double t, double angle)
+		{
+			double[] cum = CumulativeLengths();
+			double total = cum[cum.Length - 1], l = t * total;
+			for (int i = 0; i < cum.Length; i++)
+				if (Math.Abs(cum[i] - l) <= 1e-9 * Math.Max(1, total))
+					return IsOuterCorner(i % Math.Max(1, NodeCount), angle, Direction != Direction.CW);
+			return false;
+		}
+
+		/// <summary>
+		/// Index of the outer corner (see IsOuterCorner) nearest p; -1 when there is none.
+		/// </summary>
+		public int ClosestOuterCorner(Point2d p, double angle, bool ccw)
+		{
+			int best = -1;
+			double bd = double.MaxValue;
+			for (int i = 0; i < NodeCount; i++)
+			{
+				if (!IsOuterCorner(i, angle, ccw))
+					continue;
+				double d = Points[i].SquaredDistance(p);
+				if (d < bd)
+				{
+					bd = d;
+					best = i;
+				}
+			}
+			return best;
+		}
+
+		public bool IsConvex()
+		{
+			bool left = false, right = false;
+			for (int i = 0; i < NodeCount; i++)
+			{
+				double t = Turn(i);
+				left |= t > 1e-12;
+				right |= t < -1e-12;
+			}
+			foreach (Arc2d a in this)
+			{
+				left |= a.Bulge > 0;
+				right |= a.Bulge < 0;
+			}
+			return !(left && right);
+		}
+
+		/// <summary>
+		/// Joins neighbouring edges that lie on one line or one circle (within tol) into one.
+		/// </summary>
+		public void MergeArcs(double tol = 1e-6)
+		{
+			for (int i = 0; i + 1 < EdgeCount;)
+			{
+				Arc2d a = Arc(i), b = Arc(i + 1);
+				if (a.Linear != b.Linear)
+				{
+					i++;
+					continue;
+				}
+				Arc2d m = a.Linear ? new Arc2d(a.Start, b.End, 0) : Arc2d.CreateCSE(a.Center, a.Start, b.End, a.Direction);
+				bool same = m.Distance(a.End) <= tol && m.Distance(a.MidPoint) <= tol && m.Distance(b.MidPoint) <= tol
+					&& (m.Linear || Math.Abs(m.SweepAngle - a.SweepAngle - b.SweepAngle) <= 1e-9);
+				if (same)
+				{
+					Points[i].Bulge = m.Bulge;
+					Points.RemoveAt(i + 1);
+				}
+				else
+					i++;
+			}
+		}
+
+		/// <summary>
+		/// The polygon with nodes dropped while every dropped node stays within tol of the straight
+		/// edge that replaces it (Douglas-Peucker on the flattened outline).
+		/// </summary>
+		public Poly2d DouglasPeucker(double tol)
+		{
+			List<Point2d> pts = Flatten(tol * 0.1, FlattenMode.Arc).ToPoints();
+			if (Closed && pts.Count > 0)
+				pts.Add(new Point2d(pts[0]));
+			bool[] keep = new bool[pts.Count];
+			if (pts.Count > 0)
+			{
+				keep[0] = keep[pts.Count - 1] = true;
+				Simplify(pts, 0, pts.Count - 1, tol, keep);
+			}
+			Poly2d res = new Poly2d();
+			for (int i = 0; i < pts.Count - (Closed ? 1 : 0); i++)
+				if (keep[i])
+					res.Add(pts[i]);
+			res.Closed = Closed;
+			return res;
+		}
+
+		static void Simplify(List<Point2d> pts, int i, int j, double tol, bool[] keep)
+		{
+			double dmax = 0;
+			int idx = -1;
+			for (int k = i + 1; k < j; k++)
+			{
+				double d = Calc.SegmentDistance(pts[k], pts[i], pts[j]);
+				if (d > dmax)
+				{
+					dmax = d;
+					idx = k;
+				}
+			}
+			if (idx >= 0 && dmax > tol)
+			{
+				keep[idx] = true;
+				Simplify(pts, i, idx, tol, keep);
+				Simplify(pts, idx, j, tol, keep);
+			}
+		}
+
+		public Poly2d LineFit(double tol)
+		{
+			return DouglasPeucker(tol);
+		}
+
+		/// <summary>
+		/// The polygon cut into pieces of length dist (the last one shorter).
+		/// </summary>
+		public List<Poly2d> Measure(double dist)
+		{
+			double l = Length;
+			List<double> ts = new List<double>();
+			if (dist > 0)
+				for (double d = dist; d < l - 1e-9; d += dist)
+					ts.Add(d / l);
+			return Split(ts);
+		}
+
+		/// <summary>
+		/// Points along each edge at most dist apart, the nodes included.
+		/// </summary>
+		public List<Point2d> MeasureEdges(double dist)
+		{
+			List<Point2d> res = new List<Point2d>();
+			foreach (Arc2d a in this)
+			{
+				int n = Math.Max(1, (int)Math.Ceiling(a.Length / dist));
+				for (int i = 0; i < n; i++)
+					res.Add(a.PointAt((double)i / n));
+			}
+			if (!Closed && NodeCount > 0)
+				res.Add(new Point2d(End));
+			return res;
+		}
+
+		/// <summary>
+		/// y of the polygon read as a graph over x: the first edge spanning x, interpolated.
+		/// </summary>
+		public double GetY(double x)
+		{
+			foreach (Arc2d a in this)
+				if ((a.Start.x - x) * (a.End.x - x) <= 0 && a.Start.x != a.End.x)
+					return a.GetY(x);
+			return x <= Start.x ? Start.y : End.y;
+		}
+
+		/// <summary>
+		/// x of the polygon read as a graph over y: the first edge spanning y, interpolated.
+		/// </summary>
+		public double GetX(double y)
+		{
+			foreach (Arc2d a in this)
+				if ((a.Start.y - y) * (a.End.y - y) <= 0 && a.Start.y != a.End.y)
+					return a.GetX(y);
+			return y <= Start.y ? Start.x : End.x;
+		}
+
+		/// <summary>
+		/// The area the outline encloses, with its self crossings resolved (nonzero winding).
+		/// </summary>
+		public Region2d Union()
+		{
+			return ClipperBoolean.Union(new Region2d(this));
+		}
+
 		public Region2d ToRegion(double tol)
 		{
 			return new Region2d(this);
@@ -788,15 +1027,20 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Turning direction of the outline; setting it reverses the polygon when it turns the
-		/// other way.
+		/// Turning direction of the outline (None without area); setting it reverses the polygon
+		/// when it turns the other way, setting None changes nothing.
 		/// </summary>
 		public Direction Direction
 		{
-			get { return SignedArea < 0 ? Direction.CW : Direction.CCW; }
+			get
+			{
+				double a = SignedArea;
+				return a < 0 ? Direction.CW : a > 0 ? Direction.CCW : Direction.None;
+			}
 			set
 			{
-				if (value != Direction)
+				Direction d = Direction;
+				if (value != Direction.None && d != Direction.None && value != d)
 					Reverse();
 			}
 		}

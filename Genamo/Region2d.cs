@@ -163,6 +163,21 @@ namespace DALVEREX.Genamo
 			return bd;
 		}
 
+		/// <summary>
+		/// Area of the outer outlines alone, holes not taken away.
+		/// </summary>
+		public double AreaOuter
+		{
+			get
+			{
+				double a = 0;
+				foreach (Poly2d p in Polys)
+					if (p.Closed && Depth(p) % 2 == 0)
+						a += p.Area;
+				return a;
+			}
+		}
+
 		public bool Contains(Point2d p)
 		{
 			return Inside(p);

@@ -39,6 +39,13 @@ namespace DALVEREX.Genamo
 			return filled && Inside(p) ? 0 : Distance(p);
 		}
 
+		public override Poly2d ToPoly()
+		{
+			Poly2d p = new Poly2d(P1, P2, P3);
+			p.Closed = true;
+			return p;
+		}
+
 		public override void Transform(Matrix2d matrix)
 		{
 			P1.Transform(matrix);
