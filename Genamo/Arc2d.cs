@@ -114,7 +114,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Arc from center, radius, start and end angle, turning in dir.
 		/// </summary>
-		public static Arc2d CreateCRAA(Point2d center, double radius, double startangle, double endangle, Direction dir)
+		public static Arc2d CreateCRAA(Point2d center, double radius, double startangle, double endangle, Direction dir = Direction.CCW)
 		{
 			double sweep = endangle - startangle;
 			if (dir == Direction.CCW)
@@ -133,7 +133,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Arc around center from start to end, turning in dir. The radius is the start point's.
 		/// </summary>
-		public static Arc2d CreateCSE(Point2d center, Point2d start, Point2d end, Direction dir)
+		public static Arc2d CreateCSE(Point2d center, Point2d start, Point2d end, Direction dir = Direction.CCW)
 		{
 			double r = center.Distance(start);
 			Arc2d a = CreateCRAA(center, r, center.Angle(start), center.Angle(end), dir);
@@ -608,7 +608,7 @@ namespace DALVEREX.Genamo
 		/// The edge as a polygon within tol of the arc. Arc and Adaptive put the nodes on the arc;
 		/// Extended puts them outside so the chords touch the arc and the polygon encloses it.
 		/// </summary>
-		public Poly2d Flatten(double tol, FlattenMode mode)
+		public Poly2d Flatten(double tol, FlattenMode mode = FlattenMode.Arc)
 		{
 			Poly2d res = new Poly2d();
 			res.Add(Start.x, Start.y);

@@ -375,7 +375,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Angle to turn from a1 to a2 in dir, 0 to 2 pi.
 		/// </summary>
-		public static double AngularDifferance(double a1, double a2, Direction dir)
+		public static double AngularDifferance(double a1, double a2, Direction dir = Direction.CCW)
 		{
 			return NormalizeAngle(dir == Direction.CCW ? a2 - a1 : a1 - a2);
 		}

@@ -193,22 +193,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Crossings of the two full circles (arcs count as their circles).
 		/// </summary>
-		public static List<Point2d> CircleCircle(Circle2d a, Circle2d b)
-		{
-			return CirclePoints(a.Center, a.Radius, b.Center, b.Radius);
-		}
-
-		public static List<Point2d> CircleCircle(Arc2d a, Arc2d b)
-		{
-			return CirclePoints(a.Center, a.Radius, b.Center, b.Radius);
-		}
-
-		public static List<Point2d> CircleCircle(Circle2d a, Arc2d b)
-		{
-			return CirclePoints(a.Center, a.Radius, b.Center, b.Radius);
-		}
-
-		public static List<Point2d> CircleCircle(Arc2d a, Circle2d b)
+		public static List<Point2d> CircleCircle(ICircular2d a, ICircular2d b)
 		{
 			return CirclePoints(a.Center, a.Radius, b.Center, b.Radius);
 		}
@@ -216,12 +201,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Crossings of the full circle with the infinite line.
 		/// </summary>
-		public static List<Point2d> CircleLine(Circle2d c, Line2d l)
-		{
-			return CircleLinePoints(c.Center, c.Radius, l.Start, l.End);
-		}
-
-		public static List<Point2d> CircleLine(Arc2d c, Line2d l)
+		public static List<Point2d> CircleLine(ICircular2d c, Line2d l)
 		{
 			return CircleLinePoints(c.Center, c.Radius, l.Start, l.End);
 		}
@@ -291,10 +271,9 @@ namespace DALVEREX.Genamo
 			return p != null;
 		}
 
-		public static bool SegmentLine(Line2d seg, Line2d l)
+		public static List<Point2d> SegmentLine(Line2d seg, Line2d l)
 		{
-			Point2d p;
-			return SegmentLine(seg, l, out p);
+			return ArcLine(Edge(seg), l);
 		}
 
 		/// <summary>

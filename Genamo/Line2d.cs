@@ -110,7 +110,7 @@ namespace DALVEREX.Genamo
 			return p.Distance(ClosestPointInfinite(p));
 		}
 
-		public Side Side(Point2d p, double tol)
+		public Side Side(Point2d p, double tol = 0)
 		{
 			return p.Side(Start, End, tol);
 		}

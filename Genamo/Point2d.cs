@@ -101,7 +101,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Side of the directed line a-b this point lies on; within tol of the line it is On.
 		/// </summary>
-		public Side Side(Point2d a, Point2d b, double tol)
+		public Side Side(Point2d a, Point2d b, double tol = 0)
 		{
 			double dx = b.x - a.x, dy = b.y - a.y;
 			double len = Math.Sqrt(dx * dx + dy * dy);

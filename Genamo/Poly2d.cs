@@ -80,6 +80,11 @@ namespace DALVEREX.Genamo
 			Add(new Arc2d(l.Start, l.End, 0));
 		}
 
+		public void Add(Poly2d p)
+		{
+			Add(p, false);
+		}
+
 		/// <summary>
 		/// Appends the edges of p (run backwards when reverse is set).
 		/// </summary>
@@ -112,7 +117,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Closes the polygon when its ends meet within tol: the repeated end node goes.
 		/// </summary>
-		public bool TryClose(double tol)
+		public bool TryClose(double tol = 1e-6)
 		{
 			if (Closed)
 				return true;
@@ -407,11 +412,14 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The pieces before and after the point of the polygon nearest p.
+		/// The pieces between the points of the polygon nearest the given points.
 		/// </summary>
-		public List<Poly2d> Split(Point2d p)
+		public List<Poly2d> Split(params Point2d[] pts)
 		{
-			return Split(Param(p));
+			List<double> ts = new List<double>();
+			foreach (Point2d p in pts)
+				ts.Add(Param(p));
+			return Split(ts);
 		}
 
 		public void Split(double t, out Poly2d first, out Poly2d second)
@@ -579,7 +587,7 @@ namespace DALVEREX.Genamo
 		/// True when the polygon turns at node idx by more than angle toward the outside: left for
 		/// a counter clockwise outline (ccw), right otherwise.
 		/// </summary>
-		public bool IsOuterCorner(int idx, double angle, bool ccw)
+		public bool IsOuterCorner(int idx, double angle, bool ccw = true)
 		{
 			double t = Turn(idx);
 			return ccw ? t > angle : t < -angle;
@@ -1088,7 +1096,7 @@ namespace DALVEREX.Genamo
 			return inside;
 		}
 
-		public Poly2d Flatten(double tol, FlattenMode mode)
+		public Poly2d Flatten(double tol, FlattenMode mode = FlattenMode.Arc)
 		{
 			Poly2d res = new Poly2d();
 			res.Closed = Closed;

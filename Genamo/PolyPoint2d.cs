@@ -26,6 +26,10 @@ namespace DALVEREX.Genamo
 			Bulge = bulge;
 		}
 
+		public PolyPoint2d(Point2d p) : base(p)
+		{
+		}
+
 		public PolyPoint2d(PolyPoint2d p) : base(p)
 		{
 			Bulge = p.Bulge;

@@ -80,7 +80,7 @@ namespace DALVEREX.Genamo
 			RemoveEmptyPolys();
 		}
 
-		public Region2d Flatten(double tol, FlattenMode mode = FlattenMode.Arc)
+		public Region2d Flatten(double tol = FlattenTolerance, FlattenMode mode = FlattenMode.Arc)
 		{
 			Region2d res = new Region2d();
 			foreach (Poly2d p in Polys)
@@ -88,7 +88,7 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
-		public Region2d ArcFit(double tol)
+		public Region2d ArcFit(double tol = FlattenTolerance)
 		{
 			Region2d res = new Region2d();
 			foreach (Poly2d p in Polys)
