@@ -15,6 +15,17 @@ namespace Turtle
         static Dictionary<string, SHXFont> shxfonts = new Dictionary<string, SHXFont>();
         static Dictionary<SHXFont, Dictionary<int, GFNGlyph>> shxglyphs = new Dictionary<SHXFont, Dictionary<int, GFNGlyph>>();
 
+        /// <summary>
+        /// The TrueType font the name gives, or null for an SHX font (a font name GDI+ doesn't
+        /// know may still give a substitute, so SHX names are looked at first).
+        /// </summary>
+        private CachedFont TrueTypeFont()
+        {
+            if (FindSHXFont(Font) != null)
+                return null;
+            return FontUtils.FindOrCreateFont(Font);
+        }
+
         /// <summary>A Graphics to measure text with; disposed by the caller.</summary>
         protected static Graphics CreateMeasureGraphics()
         {
@@ -99,7 +110,7 @@ namespace Turtle
 
         public virtual GFXPath GetTextPath(string txt, double x, double y, double size, double angle, TextAlign align, Transform2 t)
         {
-            CachedFont cf = FontUtils.FindOrCreateFont(Font);
+            CachedFont cf = TrueTypeFont();
             if (cf != null)
             {
                 using (Graphics gfx = CreateMeasureGraphics())
@@ -134,7 +145,7 @@ namespace Turtle
         private void InternalDrawText(string txt, double x, double y, double size, double angle, TextAlign align, Transform2 t)
         {
             GFXPath path = GetTextPath(txt, x, y, size, angle, align, t);
-            if (FontUtils.FindOrCreateFont(Font) != null)
+            if (TrueTypeFont() != null)
             {
                 FillMode old = FillMode;
                 FillMode = FillMode.NonZero;
@@ -157,7 +168,7 @@ namespace Turtle
 
         public virtual void GetTextSize(string txt, double size, out double w, out double h)
         {
-            CachedFont cf = FontUtils.FindOrCreateFont(Font);
+            CachedFont cf = TrueTypeFont();
             if (cf != null)
             {
                 using (Graphics gfx = CreateMeasureGraphics())
@@ -177,7 +188,7 @@ namespace Turtle
         /// <summary>The four corners of the text box, x,y pairs, counter-clockwise from the top left.</summary>
         public virtual double[] GetTextBounds(string txt, double x, double y, double size, double angle, TextAlign align)
         {
-            CachedFont cf = FontUtils.FindOrCreateFont(Font);
+            CachedFont cf = TrueTypeFont();
             double w, h;
             GetTextSize(txt, 1, out w, out h);
             double[] box;
@@ -204,7 +215,7 @@ namespace Turtle
         /// <summary>Line spacing, ascent and descent for text of the given size; filled is false for stroke fonts.</summary>
         public virtual void GetFontDim(double size, out double linespace_pixels, out double ascent_pixels, out double descent_pixels, out bool filled)
         {
-            CachedFont cf = FontUtils.FindOrCreateFont(Font);
+            CachedFont cf = TrueTypeFont();
             if (cf != null)
             {
                 ascent_pixels = cf.AscentPixels * size;
