@@ -52,6 +52,42 @@ namespace Turtle
 
         public override void DrawLine(double x1, double y1, double x2, double y2)
         {
+            double[] dashes = CurrentDashes;
+            if (dashes == null)
+            {
+                SolidLine(x1, y1, x2, y2);
+                return;
+            }
+            List<List<double>> parts;
+            DashGenerator.MakeLine(x1, y1, x2, y2, Math.Max(1, LineWidth), dashes, out parts);
+            foreach (List<double> part in parts)
+                for (int i = 0; i + 3 < part.Count; i += 2)
+                    SolidLine(part[i], part[i + 1], part[i + 2], part[i + 3]);
+        }
+
+        /// <summary>Dashed polylines are cut into dashes once, along their whole length.</summary>
+        public override void DrawPolyLine(bool close, params double[] xy)
+        {
+            if (xy == null || xy.Length < 4)
+                return;
+            double[] dashes = CurrentDashes;
+            if (dashes == null)
+            {
+                for (int i = 0; i + 3 < xy.Length; i += 2)
+                    SolidLine(xy[i], xy[i + 1], xy[i + 2], xy[i + 3]);
+                if (close)
+                    SolidLine(xy[xy.Length - 2], xy[xy.Length - 1], xy[0], xy[1]);
+                return;
+            }
+            List<List<double>> parts;
+            DashGenerator.MakePoly(close, xy, Math.Max(1, LineWidth), dashes, out parts);
+            foreach (List<double> part in parts)
+                for (int i = 0; i + 3 < part.Count; i += 2)
+                    SolidLine(part[i], part[i + 1], part[i + 2], part[i + 3]);
+        }
+
+        private void SolidLine(double x1, double y1, double x2, double y2)
+        {
             if (LineWidth > 1.5)
             {
                 // A thick line is the rectangle around it, with square ends.
