@@ -20,24 +20,32 @@ namespace Turtle
             Append(xmin, ymin, xmax, ymax);
         }
 
-        public bool IsEmpty
+        public bool Empty
         {
             get { return XMin > XMax || YMin > YMax; }
         }
 
         public double Width
         {
-            get { return IsEmpty ? 0 : XMax - XMin; }
+            get { return Empty ? 0 : XMax - XMin; }
         }
 
         public double Height
         {
-            get { return IsEmpty ? 0 : YMax - YMin; }
+            get { return Empty ? 0 : YMax - YMin; }
         }
 
         public Point2 Center
         {
             get { return new Point2((XMin + XMax) / 2, (YMin + YMax) / 2); }
+        }
+
+        /// <summary>A copy grown by d on every side.</summary>
+        public Rectangle2 Offset(double d)
+        {
+            if (Empty)
+                return new Rectangle2();
+            return new Rectangle2(XMin - d, YMin - d, XMax + d, YMax + d);
         }
 
         public void Append(double x, double y)
