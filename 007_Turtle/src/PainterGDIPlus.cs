@@ -6,19 +6,47 @@ namespace Turtle
 {
     /// <summary>
     /// Painter drawing on a PictureGDIPlus through GDI+. Painter coordinates are y up, so the
-    /// picture's rows are flipped: pixel y is image row Height - 1 - y. Also holds the
+    /// picture's rows are flipped: pixel row y is image row Height - 1 - y. Also holds the
     /// conversions between GFXPath and GDI+ paths that the other painters use for text.
     /// </summary>
     public class PainterGDIPlus : Painter
     {
-        private readonly PictureGDIPlus pic;
+        private readonly Bitmap bitmap;
         private readonly Graphics gfx;
+        private readonly bool ownsgfx;
+        private readonly int width, height;
 
         public PainterGDIPlus(PictureGDIPlus pic)
+            : this(Graphics.FromImage(pic.Image), true, pic.Width, pic.Height)
         {
-            this.pic = pic;
-            gfx = Graphics.FromImage(pic.Image);
-            gfx.Transform = new Matrix(1, 0, 0, -1, 0, pic.Height - 1);
+            bitmap = pic.Image as Bitmap;
+        }
+
+        /// <summary>Paints on the caller's Graphics, which stays the caller's.</summary>
+        public PainterGDIPlus(Graphics g)
+            : this(g, false, (int)g.VisibleClipBounds.Width, (int)g.VisibleClipBounds.Height)
+        {
+        }
+
+        /// <summary>Paints on the control's client area.</summary>
+        public PainterGDIPlus(System.Windows.Forms.Control control)
+            : this(control.CreateGraphics(), true, control.ClientSize.Width, control.ClientSize.Height)
+        {
+        }
+
+        /// <summary>A painter on a one-pixel bitmap, for measuring text and fonts.</summary>
+        public PainterGDIPlus(bool offscreen)
+            : this(new PictureGDIPlus(1, 1))
+        {
+        }
+
+        private PainterGDIPlus(Graphics g, bool ownsgfx, int width, int height)
+        {
+            gfx = g;
+            this.ownsgfx = ownsgfx;
+            this.width = width;
+            this.height = height;
+            gfx.Transform = new Matrix(1, 0, 0, -1, 0, height);
         }
 
         public static Matrix TransformToMatrix(Transform2 tm)
@@ -86,8 +114,8 @@ namespace Turtle
             get { return System.Drawing.Color.FromArgb((int)(Math.Max(0, Math.Min(1, Opacity)) * 255), System.Drawing.Color.FromArgb(Color & 0xFFFFFF)); }
         }
 
-        public override int Width { get { return pic.Width; } }
-        public override int Height { get { return pic.Height; } }
+        public override int Width { get { return width; } }
+        public override int Height { get { return height; } }
 
         public override Rectangle2i Clip
         {
@@ -112,13 +140,21 @@ namespace Turtle
 
         public override void SetPixel(int x, int y, int rgb)
         {
-            if (x >= 0 && y >= 0 && x < Width && y < Height)
-                ((Bitmap)pic.Image).SetPixel(x, Height - 1 - y, System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb));
+            if (bitmap == null)
+            {
+                using (Brush b = new SolidBrush(System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb)))
+                    gfx.FillRectangle(b, x, y, 1, 1);
+            }
+            else if (x >= 0 && y >= 0 && x < Width && y < Height)
+                bitmap.SetPixel(x, Height - 1 - y, System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb));
         }
 
         public override int GetPixel(int x, int y)
         {
-            return ((Bitmap)pic.Image).GetPixel(x, Height - 1 - y).ToArgb() & 0xFFFFFF;
+            // Only a bitmap can be read back.
+            if (bitmap == null)
+                return 0;
+            return bitmap.GetPixel(x, Height - 1 - y).ToArgb() & 0xFFFFFF;
         }
 
         public override void Clear(int rgb)
@@ -126,10 +162,36 @@ namespace Turtle
             gfx.Clear(System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb));
         }
 
+        /// <summary>A pen of the current colour, width and dashes (GDI+ scales dashes by the width).</summary>
+        private Pen CreatePen()
+        {
+            Pen pen = new Pen(DrawColor, (float)Math.Max(1, LineWidth));
+            double[] dashes = CurrentDashes;
+            if (dashes != null)
+                pen.DashPattern = Array.ConvertAll(dashes, d => (float)Math.Max(d, 0.01));
+            return pen;
+        }
+
         public override void DrawLine(double x1, double y1, double x2, double y2)
         {
-            using (Pen pen = new Pen(DrawColor, (float)Math.Max(1, LineWidth)))
+            using (Pen pen = CreatePen())
                 gfx.DrawLine(pen, (float)x1, (float)y1, (float)x2, (float)y2);
+        }
+
+        public override void DrawPolyLine(bool close, params double[] xy)
+        {
+            if (xy == null || xy.Length < 4)
+                return;
+            PointF[] pts = new PointF[xy.Length / 2];
+            for (int i = 0; i < pts.Length; i++)
+                pts[i] = new PointF((float)xy[2 * i], (float)xy[2 * i + 1]);
+            using (Pen pen = CreatePen())
+            {
+                if (close)
+                    gfx.DrawPolygon(pen, pts);
+                else
+                    gfx.DrawLines(pen, pts);
+            }
         }
 
         public override void FillPath(GFXPath path)
@@ -177,7 +239,8 @@ namespace Turtle
 
         public override void Dispose()
         {
-            gfx.Dispose();
+            if (ownsgfx)
+                gfx.Dispose();
         }
     }
 }
