@@ -35,8 +35,15 @@ namespace Turtle
             return Pixels[y * width + x];
         }
 
+        /// <summary>A negative x or y sets the background: every pixel takes the colour.</summary>
         public void SetPixel(int x, int y, int rgb)
         {
+            if (x < 0 || y < 0)
+            {
+                for (int i = 0; i < Pixels.Length; i++)
+                    Pixels[i] = rgb;
+                return;
+            }
             Pixels[y * width + x] = rgb;
         }
 

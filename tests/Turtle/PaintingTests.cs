@@ -94,6 +94,11 @@ namespace Tests.Turtle
                 p.Color = Blue;
                 p.LineWidth = 4;
                 p.DrawLine(100, 400, 500, 400);
+                var pic = new SoftPicture(20, 20);  // bottom half red, top half blue
+                for (int y = 0; y < 20; y++)
+                    for (int x = 0; x < 20; x++)
+                        pic.SetPixel(x, y, y < 10 ? Red : Blue);
+                p.DrawPicture(pic, 300, 100);
             }
             // 72 dpi: one PNG pixel per point, 595 x 842.
             var run = Process.Start(new ProcessStartInfo("pdftoppm", "-png -r 72 -singlefile plot.pdf page")
@@ -107,6 +112,8 @@ namespace Tests.Turtle
                 Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), bmp.GetPixel(15, top - 15).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(30, top - 30).ToArgb()); // the hole
                 Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), bmp.GetPixel(300, top - 400).ToArgb());
+                Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), bmp.GetPixel(310, top - 104).ToArgb());
+                Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), bmp.GetPixel(310, top - 116).ToArgb());
             }
             Directory.Delete(dir, true);
         }
