@@ -82,6 +82,21 @@ namespace Tests.Turtle
         }
 
         [Fact]
+        public void DashedLineLeavesGaps()
+        {
+            PictureWinRGB pic;
+            using (var p = NewPainter(60, 20, out pic))
+            {
+                p.Color = Red;
+                p.LineStyle = LineStyle.Dash;   // 9 on, 3 off
+                p.DrawLine(0, 10, 50, 10);
+            }
+            Assert.Equal(Red, pic.GetPixel(5, 10));
+            Assert.Equal(White, pic.GetPixel(11, 10));
+            Assert.Equal(Red, pic.GetPixel(15, 10));
+        }
+
+        [Fact]
         public void PdfShowsThePath()
         {
             string dir = Path.Combine(Path.GetTempPath(), "turtlepdf" + Process.GetCurrentProcess().Id);
@@ -169,14 +184,17 @@ namespace Tests.Turtle
         }
 
         [Fact]
-        public void ShxSubshapeThatCallsItselfIsRejected()
+        public void ShxVerticalOnlyCommandIsSkippedAndSelfReferenceRejected()
         {
-            // Shape 'A' = subshape 'A'.
-            byte[] data = ShxFont(new KeyValuePair<ushort, byte[]>('A', new byte[] { (byte)'A', 0, 0x07, (byte)'A', 0x00 }));
+            // 'V': a vertical-only 8 right (skipped), then 4 right; 'A' = subshape 'A'.
+            byte[] data = ShxFont(new KeyValuePair<ushort, byte[]>('V', new byte[] { (byte)'V', 0, 0x0E, 0x80, 0x40, 0x00 }),
+                new KeyValuePair<ushort, byte[]>('A', new byte[] { (byte)'A', 0, 0x07, (byte)'A', 0x00 }));
             SHXFont f = SHXFont.Read(new MemoryStream(data));
             Assert.Equal("Test font", f.Info);
             Assert.Equal(8, f.BaseUp);
             double adv;
+            f.RawGetGlyph('V', out adv);
+            Assert.Equal(4, adv);
             Assert.Throws<InvalidDataException>(() => f.RawGetGlyph('A', out adv));
         }
     }
