@@ -140,7 +140,7 @@ namespace PSN
 		// get a character at a given (relative) index positoin inside its string substring
 		public char Get(int idx)
 		{
-			if (this.index + idx > (this.index + this.length) || this.index < 0)
+			if (idx < 0 || idx >= this.length)
 			{
 				throw new Stop(PostScriptError.rangecheck, "StringType.Get => index out of bounds");
 			}

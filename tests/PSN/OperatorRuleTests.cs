@@ -22,6 +22,7 @@ namespace Tests.PSN
         [InlineData("newpath 1 1 lineto", "nocurrentpoint")]
         [InlineData("mark 1 2 3 >>", "rangecheck")]
         [InlineData("5 dict readonly /a 1 put", "invalidaccess")]
+        [InlineData("(ab) 2 get", "rangecheck")]
         public void ErrorsInsideStoppedAreCaughtByName(string body, string error)
         {
             Assert.EndsWith("true /" + error, Stack("{ " + body + " } stopped $error /errorname get"));
