@@ -23,6 +23,10 @@ namespace Tests.PSN
         [InlineData("mark 1 2 3 >>", "rangecheck")]
         [InlineData("5 dict readonly /a 1 put", "invalidaccess")]
         [InlineData("(ab) 2 get", "rangecheck")]
+        [InlineData("3 setlinecap", "rangecheck")]
+        [InlineData("[0 0] 0 setdash", "rangecheck")]
+        [InlineData("0.5 setmiterlimit", "rangecheck")]
+        [InlineData("[1 0 0 0 0 0] setmatrix 1 1 itransform", "undefinedresult")]
         public void ErrorsInsideStoppedAreCaughtByName(string body, string error)
         {
             Assert.EndsWith("true /" + error, Stack("{ " + body + " } stopped $error /errorname get"));
@@ -61,6 +65,18 @@ namespace Tests.PSN
         [InlineData("(abc) (abd) lt 2.0 2 eq /a (a) eq 5 3 xor 1 3 bitshift", "true true true 6 8")]
         [InlineData("16#FF 2#101 <4142> (a\\101\\n) length 12 (xxxx) cvs { //add }", "255 5 (AB) 3 (12) {-add-}")]
         public void DictionariesStacksAndTokens(string program, string stack)
+        {
+            Assert.Equal(stack, Stack(program));
+        }
+
+        [Theory]
+        [InlineData("10 20 translate 2 2 scale 1 1 transform", "12 22")]
+        [InlineData("10 20 translate 2 2 scale 12 22 itransform 1 1 dtransform", "1 1 2 2")]
+        [InlineData("[2 0 0 2 5 5] [1 0 0 1 10 0] matrix concatmatrix", "[2 0 0 2 15 5]")]
+        [InlineData("[2 0 0 4 10 20] matrix invertmatrix", "[0.5 0 0 0.25 -5 -5]")]
+        [InlineData("/Helvetica findfont [10 0 0 20 0 0] makefont 2 scalefont /FontMatrix get", "[20 0 0 40 0 0]")]
+        [InlineData("0 1 1 sethsbcolor currentrgbcolor 1 0 0 0 setcmykcolor currentrgbcolor", "1 0 0 0 1 1")]
+        public void MatricesAndColors(string program, string stack)
         {
             Assert.Equal(stack, Stack(program));
         }
