@@ -48,7 +48,8 @@ namespace Tests.PSN
             string head = "%!PS-AdobeFont-1.0: T1 001\n10 dict begin /FontName /T1 def /FontType 1 def\n" +
                 "/FontMatrix [0.01 0 0 0.01 0 0] def /Encoding 256 array dup 65 /A put def\ncurrentdict end currentfile eexec\n";
             string tail = string.Concat(Enumerable.Repeat(new string('0', 64) + "\n", 8)) + "cleartomark\n" +
-                "FontDirectory /T1 get 10 scalefont setfont 100 100 moveto (AA) show currentpoint (A) stringwidth\n";
+                "FontDirectory /T1 get 10 scalefont setfont 100 100 moveto (AA) show currentpoint (A) stringwidth\n" +
+                "0 0 moveto 2 0 (AA) ashow currentpoint 0 0 moveto 3 1 65 (AA) widthshow currentpoint\n";
             return Latin1(head).Concat(body).Concat(Latin1(tail)).ToArray();
         }
 
@@ -62,8 +63,8 @@ namespace Tests.PSN
             ctx.DoStream(new MemoryStream(Font(hex)));
 
             // glyph units are 1/10 point at 10 scalefont: advance 5, outline from x+0.5 to x+4.5, 7 high
-            Assert.Equal("110 100 5 0", string.Join(" ", ctx.OpStack.Select(t => ((TNumber)t).RealValue.ToString("0.###"))));
-            Assert.Equal(2, dev.Fills.Count);
+            Assert.Equal("110 100 5 0 14 0 16 2", string.Join(" ", ctx.OpStack.Select(t => ((TNumber)t).RealValue.ToString("0.###"))));
+            Assert.Equal(6, dev.Fills.Count);
             var second = dev.Fills[1].SubPaths[0].Points;
             Assert.Equal(new[] { 105.5, 109.5, 107.5 }, second.Select(p => System.Math.Round(p.x, 6)).ToArray());
             Assert.Equal(107, second[2].y, 6);
