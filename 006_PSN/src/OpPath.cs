@@ -497,7 +497,7 @@ namespace PSN
         cnt = subpath.Points.Count;
         if (cnt > 0)
         {
-          p1 = subpath.Points[0];
+          p1 = new PathPoint(subpath.Points[0]);
 
           ((Geometry2d)p1).Transform(imatrix);
           ps.PushOp(new TReal(p1.x));
@@ -511,7 +511,7 @@ namespace PSN
             type = subpath.Points[i].Type;
             if (type == PathPointType.LineTo)
             {
-              p1 = subpath.Points[i + 1];
+              p1 = new PathPoint(subpath.Points[i + 1]);
               ((Geometry2d)p1).Transform(imatrix);
 
               ps.PushOp(new TReal(p1.x));
@@ -521,9 +521,9 @@ namespace PSN
             }
             else if (type == PathPointType.CurveTo)
             {
-              p1 = subpath.Points[i + 1];
-              p2 = subpath.Points[i + 2];
-              p3 = subpath.Points[i + 3];
+              p1 = new PathPoint(subpath.Points[i + 1]);
+              p2 = new PathPoint(subpath.Points[i + 2]);
+              p3 = new PathPoint(subpath.Points[i + 3]);
               ((Geometry2d)p1).Transform(imatrix);
               ((Geometry2d)p2).Transform(imatrix);
               ((Geometry2d)p3).Transform(imatrix);

@@ -76,7 +76,8 @@ namespace Tests.PSN
         [InlineData("[2 0 0 4 10 20] matrix invertmatrix", "[0.5 0 0 0.25 -5 -5]")]
         [InlineData("/Helvetica findfont [10 0 0 20 0 0] makefont 2 scalefont /FontMatrix get", "[20 0 0 40 0 0]")]
         [InlineData("0 1 1 sethsbcolor currentrgbcolor 1 0 0 0 setcmykcolor currentrgbcolor", "1 0 0 0 1 1")]
-        public void MatricesAndColors(string program, string stack)
+        [InlineData("100 100 translate 0 0 moveto 10 0 lineto { } { } { } { } pathforall pathbbox", "0 0 10 0 0 0 10 0")]
+        public void MatricesColorsAndPathQueries(string program, string stack)
         {
             Assert.Equal(stack, Stack(program));
         }
