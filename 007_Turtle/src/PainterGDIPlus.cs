@@ -194,10 +194,38 @@ namespace Turtle
             }
         }
 
+        /// <summary>A solid, hatch or picture brush for the current fill style.</summary>
+        private Brush CreateBrush()
+        {
+            if (FillStyle == FillStyle.Hatch)
+            {
+                HatchStyle hs;
+                switch (Hatch)
+                {
+                    case Hatch.Horizontal: hs = HatchStyle.Horizontal; break;
+                    case Hatch.Vertical: hs = HatchStyle.Vertical; break;
+                    case Hatch.ForwardDiagonal: hs = HatchStyle.ForwardDiagonal; break;
+                    case Hatch.BackwardDiagonal: hs = HatchStyle.BackwardDiagonal; break;
+                    case Hatch.Cross: hs = HatchStyle.Cross; break;
+                    case Hatch.DiagonalCross: hs = HatchStyle.DiagonalCross; break;
+                    default: hs = HatchStyle.LargeCheckerBoard; break;
+                }
+                return new HatchBrush(hs, DrawColor, System.Drawing.Color.Transparent);
+            }
+            if (FillStyle == FillStyle.Pattern && Pattern != null)
+            {
+                PictureGDIPlus pp = Pattern as PictureGDIPlus ?? new PictureGDIPlus(Pattern.ToSoftPicture());
+                TextureBrush tb = new TextureBrush(pp.Image, WrapMode.Tile);
+                tb.Transform = TransformToMatrix(PatternTransform);
+                return tb;
+            }
+            return new SolidBrush(DrawColor);
+        }
+
         public override void FillPath(GFXPath path)
         {
             using (GraphicsPath gp = GetGraphicsPath(path))
-            using (Brush b = new SolidBrush(DrawColor))
+            using (Brush b = CreateBrush())
             {
                 gp.FillMode = FillMode == FillMode.EvenOdd ? System.Drawing.Drawing2D.FillMode.Alternate : System.Drawing.Drawing2D.FillMode.Winding;
                 gfx.FillPath(b, gp);

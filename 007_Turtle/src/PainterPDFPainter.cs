@@ -164,9 +164,48 @@ namespace Turtle
             Emit(PathString(path) + "S");
         }
 
+        /// <summary>The tiling pattern for the current hatch, as lines of PDF code in an 8 by 8 cell.</summary>
+        private PDFObjectPattern HatchPattern()
+        {
+            List<string> code = new List<string>();
+            code.Add(ColorString(Color) + " RG 0.5 w");
+            switch (Hatch)
+            {
+                case Hatch.Horizontal: code.Add("0 2 m 8 2 l 0 6 m 8 6 l S"); break;
+                case Hatch.Vertical: code.Add("2 0 m 2 8 l 6 0 m 6 8 l S"); break;
+                case Hatch.ForwardDiagonal: code.Add("0 8 m 8 0 l S"); break;
+                case Hatch.BackwardDiagonal: code.Add("0 0 m 8 8 l S"); break;
+                case Hatch.Cross: code.Add("0 2 m 8 2 l 0 6 m 8 6 l 2 0 m 2 8 l 6 0 m 6 8 l S"); break;
+                case Hatch.DiagonalCross: code.Add("0 8 m 8 0 l 0 0 m 8 8 l S"); break;
+                default: code.Add(ColorString(Color) + " rg 0 0 4 4 re 4 4 4 4 re f"); break;
+            }
+            return PDFObjectPattern.FindOrCreatePattern(this, 8, 8, code.ToArray());
+        }
+
+        /// <summary>The tiling pattern that repeats the Pattern picture, one point per pixel.</summary>
+        private PDFObjectPattern PicturePattern()
+        {
+            PDFObjectImage img = new PDFObjectImage(this, Pattern);
+            PDFObjectPattern pat = PDFObjectPattern.FindOrCreatePattern(this, Pattern.Width, Pattern.Height,
+                "q " + Pattern.Width + " 0 0 " + Pattern.Height + " 0 0 cm /" + img.ResourceName + " Do Q");
+            pat.AddResource(img);
+            return pat;
+        }
+
         public override void FillPath(GFXPath path)
         {
-            Emit(ColorString(Color) + " rg");
+            PDFObjectPattern pat = null;
+            if (FillStyle == FillStyle.Hatch)
+                pat = HatchPattern();
+            else if (FillStyle == FillStyle.Pattern && Pattern != null)
+                pat = PicturePattern();
+            if (pat != null)
+            {
+                page.AddResource(pat);
+                Emit("/Pattern cs /" + pat.ResourceName + " scn");
+            }
+            else
+                Emit(ColorString(Color) + " rg");
             Emit(PathString(path) + (FillMode == FillMode.EvenOdd ? "f*" : "f"));
         }
 

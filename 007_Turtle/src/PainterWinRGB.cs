@@ -152,11 +152,41 @@ namespace Turtle
                     contour.Add(pt);
             });
             int rgb = Color;
+            FillStyle style = FillStyle;
+            Hatch hatch = Hatch;
+            SoftPicture pattern = style == FillStyle.Pattern && Pattern != null ? Pattern.ToSoftPicture() : null;
+            Transform2 pt = PatternTransform;
             FillPoly.ScanConvert(polys, delegate(int x1, int y, int x2)
             {
                 for (int x = x1; x <= x2; x++)
-                    SetPixel(x, y, rgb);
+                {
+                    if (pattern != null)
+                    {
+                        double px, py;
+                        pt.ApplyInverse(x, y, out px, out py, true);
+                        int ix = (int)Math.Floor(px) % pattern.Width, iy = (int)Math.Floor(py) % pattern.Height;
+                        SetPixel(x, y, pattern.GetPixel(ix < 0 ? ix + pattern.Width : ix, iy < 0 ? iy + pattern.Height : iy));
+                    }
+                    else if (style != FillStyle.Hatch || HatchHit(hatch, x, y))
+                        SetPixel(x, y, rgb);
+                }
             }, evenodd);
+        }
+
+        /// <summary>Whether the hatch paints pixel (x,y): lines 4 pixels apart, diagonals 8.</summary>
+        private static bool HatchHit(Hatch hatch, int x, int y)
+        {
+            int mx = x & 7, my = y & 7;
+            switch (hatch)
+            {
+                case Hatch.Horizontal: return (y & 3) == 2;
+                case Hatch.Vertical: return (x & 3) == 2;
+                case Hatch.ForwardDiagonal: return ((mx + my) & 7) == 0;
+                case Hatch.BackwardDiagonal: return mx == my;
+                case Hatch.Cross: return (y & 3) == 2 || (x & 3) == 2;
+                case Hatch.DiagonalCross: return ((mx + my) & 7) == 0 || mx == my;
+                default: return ((x >> 2) + (y >> 2)) % 2 == 0;
+            }
         }
 
         public override void DrawPicture(Picture p, double x, double y)

@@ -114,6 +114,10 @@ namespace Tests.Turtle
                     for (int x = 0; x < 20; x++)
                         pic.SetPixel(x, y, y < 10 ? Red : Blue);
                 p.DrawPicture(pic, 300, 100);
+                p.FillStyle = FillStyle.Hatch;      // a tiling pattern of lines 4 points apart
+                p.Hatch = Hatch.Horizontal;
+                p.Transform = Transform2.Translate(100, 600);
+                p.FillPathT(Frame());
             }
             // 72 dpi: one PNG pixel per point, 595 x 842.
             var run = Process.Start(new ProcessStartInfo("pdftoppm", "-png -r 72 -singlefile plot.pdf page")
@@ -129,6 +133,10 @@ namespace Tests.Turtle
                 Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), bmp.GetPixel(300, top - 400).ToArgb());
                 Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), bmp.GetPixel(310, top - 104).ToArgb());
                 Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), bmp.GetPixel(310, top - 116).ToArgb());
+                int lines = 0;
+                for (int y = 612; y < 620; y++)
+                    if (bmp.GetPixel(115, top - y).B > 200 && bmp.GetPixel(115, top - y).R < 200) lines++;
+                Assert.InRange(lines, 1, 6);        // some rows hatched, not all
             }
             Directory.Delete(dir, true);
         }
