@@ -12,21 +12,8 @@ namespace Turtle
         private List<GFXPathMoveTo> nodes = new List<GFXPathMoveTo>();
         private double penx, peny;
 
-        /// <summary>Backend caches; cleared whenever the path changes.</summary>
-        public GFXPathCache2 Cache;
-
         public GFXPath()
         {
-        }
-
-        public int Count
-        {
-            get { return nodes.Count; }
-        }
-
-        public GFXPathMoveTo this[int index]
-        {
-            get { return nodes[index]; }
         }
 
         private void Add(GFXPathMoveTo node)
@@ -34,7 +21,6 @@ namespace Turtle
             nodes.Add(node);
             penx = node.X;
             peny = node.Y;
-            Cache = null;
         }
 
         private static void Apply(Transform2 t, ref double x, ref double y)
@@ -110,7 +96,6 @@ namespace Turtle
         {
             nodes.Clear();
             penx = peny = 0;
-            Cache = null;
         }
 
         /// <summary>Transforms every command in place.</summary>

@@ -216,7 +216,10 @@ namespace Turtle
             {
                 PictureGDIPlus pp = Pattern as PictureGDIPlus ?? new PictureGDIPlus(Pattern.ToSoftPicture());
                 TextureBrush tb = new TextureBrush(pp.Image, WrapMode.Tile);
-                tb.Transform = TransformToMatrix(PatternTransform);
+                // The bitmap is stored top row first; mirrored so its bottom row sits at y = 0.
+                Matrix m = new Matrix(1, 0, 0, -1, 0, pp.Height);
+                m.Multiply(TransformToMatrix(PatternTransform), MatrixOrder.Append);
+                tb.Transform = m;
                 return tb;
             }
             return new SolidBrush(DrawColor);

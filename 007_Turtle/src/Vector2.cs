@@ -13,10 +13,5 @@ namespace Turtle
             X = x;
             Y = y;
         }
-
-        public double Length
-        {
-            get { return Math.Sqrt(X * X + Y * Y); }
-        }
     }
 }
