@@ -90,7 +90,8 @@ namespace TriangleNet.Meshing
             for (int i = 0; i < ring.Count; i++)
             {
                 double dx = ring[i].X - h.X, dy = ring[i].Y - h.Y, d = dx * dx + dy * dy;
-                if (d >= bestd || !Visible(ring, hole, h, ring[i]))
+                if (d >= bestd || !Visible(ring, hole, h, ring[i]) ||
+                    !LocallyInside(ring[(i + ring.Count - 1) % ring.Count], ring[i], ring[(i + 1) % ring.Count], h))
                     continue;
                 best = i;
                 bestd = d;
@@ -105,6 +106,17 @@ namespace TriangleNet.Meshing
             return r;
         }
 
+        /// <summary>
+        /// Whether h lies in the ring's interior angle at v (prev p, next n), so a bridge from v
+        /// to h starts inside the ring; this picks the right copy of a vertex already bridged.
+        /// </summary>
+        static bool LocallyInside(Vertex p, Vertex v, Vertex n, Vertex h)
+        {
+            if (Cross(p, v, n) > 0)
+                return Cross(p, v, h) > 0 && Cross(v, n, h) > 0;
+            return Cross(p, v, h) > 0 || Cross(v, n, h) > 0;
+        }
+
         static bool Visible(List<Vertex> ring, List<Vertex> hole, Vertex a, Vertex b)
         {
             foreach (List<Vertex> r in new[] { ring, hole })
@@ -116,7 +128,7 @@ namespace TriangleNet.Meshing
 
         static bool PointInTriangle(Vertex p, Vertex a, Vertex b, Vertex c)
         {
-            return Cross(a, b, p) >= 0 && Cross(b, c, p) >= 0 && Cross(c, a, p) >= 0;
+            return Cross(a, b, p) > 0 && Cross(b, c, p) > 0 && Cross(c, a, p) > 0;
         }
 
         static void EarClip(List<Vertex> ring, Mesh mesh)
