@@ -4,7 +4,8 @@ namespace Turtle
 {
     /// <summary>
     /// Where the text's origin point sits on the text: one horizontal and one vertical flag.
-    /// Without a vertical flag the origin is at the bottom of the line.
+    /// Without a vertical flag the origin is at the bottom of the line. The combined names are
+    /// the ones the callers use ("Mit" is the middle).
     /// </summary>
     [Flags]
     public enum TextAlign
@@ -17,16 +18,19 @@ namespace Turtle
         Baseline = 1 << 5,
         Bottom = 1 << 6,
         TopLeft = Top | Left,
+        LeftTop = Top | Left,
         TopCenter = Top | Center,
         TopRight = Top | Right,
-        MiddleLeft = Middle | Left,
+        MitLeft = Middle | Left,
+        MitCenter = Middle | Center,
         MiddleCenter = Middle | Center,
-        MiddleRight = Middle | Right,
+        MitRight = Middle | Right,
         BaseLeft = Baseline | Left,
         BaseCenter = Baseline | Center,
         BaseRight = Baseline | Right,
         BottomLeft = Bottom | Left,
         BottomCenter = Bottom | Center,
-        BottomRight = Bottom | Right,
+        CenterBottom = Bottom | Center,
+        CENTER_BOTTOM = Bottom | Center,
     }
 }
