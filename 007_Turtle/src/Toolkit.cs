@@ -19,6 +19,9 @@ namespace Turtle
 		DashDot,
 		DashDotDot,
 		Custom,
+		// The names the program's callers use for the first two.
+		Solid = Continuous,
+		Dashed = Dash,
 	};
 	public enum Hatch
 	{
