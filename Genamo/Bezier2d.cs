@@ -128,35 +128,41 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Points of the curve whose tangent line passes through p (within tol of the parameter).
+		/// Directions of travel where the curve passes within tol of p (once per pass).
 		/// </summary>
-		public List<Point2d> TangentsAt(Point2d p, double tol)
+		public List<double> TangentsAt(Point2d p, double tol)
 		{
-			List<Point2d> res = new List<Point2d>();
-			Func<double, double> f = t => Derivative(t).Cross(Eval(t) - p);
-			int n = 100;
-			for (int i = 0; i < n; i++)
+			List<double> res = new List<double>();
+			int n = 200;
+			double[] d = new double[n + 1];
+			for (int i = 0; i <= n; i++)
+				d[i] = Eval((double)i / n).Distance(p);
+			for (int i = 0; i <= n; i++)
 			{
-				double a = (double)i / n, b = (double)(i + 1) / n, fa = f(a), fb = f(b);
-				if (fa == 0)
-					res.Add(Eval(a));
-				else if (fa * fb < 0)
+				bool min = (i == 0 || d[i] <= d[i - 1]) && (i == n || d[i] < d[i + 1]);
+				if (!min)
+					continue;
+				// refine the local minimum by halving the step around it
+				double t = (double)i / n, step = 1.0 / n, bd = d[i];
+				while (step > 1e-12)
 				{
-					while (b - a > tol * 1e-3)
+					step *= 0.5;
+					foreach (double c in new double[] { t - step, t + step })
 					{
-						double m = (a + b) / 2, fm = f(m);
-						if (fa * fm <= 0) b = m;
-						else { a = m; fa = fm; }
+						if (c < 0 || c > 1)
+							continue;
+						double dc = Eval(c).Distance(p);
+						if (dc < bd)
+						{
+							bd = dc;
+							t = c;
+						}
 					}
-					res.Add(Eval((a + b) / 2));
 				}
+				if (bd <= tol)
+					res.Add(Derivative(t).Angle);
 			}
 			return res;
-		}
-
-		public override Poly2d ToPoly()
-		{
-			return ArcFit(Math.Max(P0.Distance(P1) + P1.Distance(P2) + P2.Distance(P3), 1e-9) * 1e-4);
 		}
 
 		public Region2d ToRegion(double tol)

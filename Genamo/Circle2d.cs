@@ -8,6 +8,10 @@ namespace DALVEREX.Genamo
 		public Point2d Center { get; set; }
 		public double Radius { get; set; }
 
+		public Circle2d() : this(0, 0, 0)
+		{
+		}
+
 		public Circle2d(double x, double y, double radius)
 		{
 			Center = new Point2d(x, y);

@@ -191,12 +191,11 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Tangent line at the point of the ellipse nearest p.
+		/// Direction of travel at the point of the ellipse nearest p.
 		/// </summary>
-		public Line2d Tangent(Point2d p)
+		public double Tangent(Point2d p)
 		{
-			Point2d q = ClosestPoint(p);
-			return new Line2d(q, q.Polar(TangentAngle(Param(q)), 1.0));
+			return TangentAngle(Param(ClosestPoint(p)));
 		}
 
 		/// <summary>

@@ -414,6 +414,11 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// The pieces between the points of the polygon nearest the given points.
 		/// </summary>
+		public List<Poly2d> Split(List<Point2d> pts)
+		{
+			return Split(pts.ToArray());
+		}
+
 		public List<Poly2d> Split(params Point2d[] pts)
 		{
 			List<double> ts = new List<double>();

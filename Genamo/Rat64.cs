@@ -35,6 +35,22 @@ namespace DALVEREX.Genamo
 			get { return den.IsZero ? BigInteger.One : den; }
 		}
 
+		/// <summary>
+		/// Numerator.
+		/// </summary>
+		public BigInteger A
+		{
+			get { return num; }
+		}
+
+		/// <summary>
+		/// Denominator, always positive.
+		/// </summary>
+		public BigInteger B
+		{
+			get { return Den; }
+		}
+
 		public static Rat64 Zero
 		{
 			get { return new Rat64(BigInteger.Zero, BigInteger.One); }

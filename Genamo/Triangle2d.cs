@@ -15,6 +15,17 @@ namespace DALVEREX.Genamo
 			P3 = new Point2d(p3);
 		}
 
+		/// <summary>
+		/// Weights of the corners that give p as their weighted sum (they add up to 1).
+		/// </summary>
+		public void GetBarycentricWeights(Point2d p, ref double w1, ref double w2, ref double w3)
+		{
+			double d = (P2.y - P3.y) * (P1.x - P3.x) + (P3.x - P2.x) * (P1.y - P3.y);
+			w1 = ((P2.y - P3.y) * (p.x - P3.x) + (P3.x - P2.x) * (p.y - P3.y)) / d;
+			w2 = ((P3.y - P1.y) * (p.x - P3.x) + (P1.x - P3.x) * (p.y - P3.y)) / d;
+			w3 = 1 - w1 - w2;
+		}
+
 		public bool Inside(Point2d p)
 		{
 			Side s1 = p.Side(P1, P2, 0), s2 = p.Side(P2, P3, 0), s3 = p.Side(P3, P1, 0);

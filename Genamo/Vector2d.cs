@@ -67,9 +67,20 @@ namespace DALVEREX.Genamo
 			return new Vector2d(Math.Cos(angle) * length, Math.Sin(angle) * length);
 		}
 
+		/// <summary>
+		/// Length; setting it scales the vector, keeping its direction.
+		/// </summary>
 		public double Length
 		{
 			get { return Math.Sqrt(x * x + y * y); }
+			set
+			{
+				double l = Length;
+				if (l == 0)
+					return;
+				x *= value / l;
+				y *= value / l;
+			}
 		}
 
 		public double SquaredLength
