@@ -396,7 +396,7 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public Region2d Offset(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
-			PathsD solid = Clipper2Lib.Clipper.Union(ToPaths(), FillRule.EvenOdd);
+			PathsD solid = Clipper2Lib.Clipper.BooleanOp(ClipType.Union, ToPaths(), null, FillRule.EvenOdd, Precision);
 			PathsD res = Clipper2Lib.Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Precision, FlattenTolerance);
 			return FromPaths(res);
 		}
@@ -411,7 +411,7 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public Region2d Union()
 		{
-			return FromPaths(Clipper2Lib.Clipper.Union(ToPaths(), FillRule.EvenOdd));
+			return FromPaths(Clipper2Lib.Clipper.BooleanOp(ClipType.Union, ToPaths(), null, FillRule.EvenOdd, Precision));
 		}
 
 		static Region2d Boolean(ClipType op, Region2d a, Region2d b)

@@ -32,6 +32,27 @@ namespace Tests.Genamo
             Assert.Equal(75, a.Difference(b).Area, 6);
             Assert.Equal(25, a.Intersection(b).Area, 6);
             Assert.Equal(175, ClipperBoolean.Union(new Region2d(a.Polys[0], b.Polys[0])).Area, 6);
+            // small parts keep their size (no rounding to the clipper's default two decimals)
+            Assert.Equal(2.5e-5, Square(0, 0, 0.005).Union().Area, 10);
+        }
+
+        [Fact]
+        public void WindingUnionSubtractsClockwiseOutlinesAndJoinClosesChains()
+        {
+            Region2d r = Square(0, 0, 10);
+            Poly2d cut = Square(5, 5, 10).Polys[0];
+            cut.Reverse();
+            r.Add(cut);
+            Assert.Equal(75, PolyClip2d.Union(r, false, false).Area, 6);
+
+            Join2d j = new Join2d();
+            j.Add(new Arc2d(0, 0, 4, 0, 0));
+            j.Add(new Arc2d(0, 4, 4, 0, 0));
+            j.Add(new Arc2d(0, 0, 0, 4, 0));
+            Region2d joined = j.Compute(1e-9);
+            Assert.Single(joined.Polys);
+            Assert.True(joined[0].Closed);
+            Assert.Equal(8, joined[0].Area, 12);
         }
 
         [Fact]

@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+
+namespace DALVEREX.Genamo
+{
+	/// <summary>
+	/// Chains loose edges into polygons: edges whose ends meet within the tolerance are joined
+	/// (turned round where needed), and a chain whose ends meet is closed.
+	/// </summary>
+	public class Join2d
+	{
+		readonly List<Arc2d> edges = new List<Arc2d>();
+
+		public void Add(Arc2d a)
+		{
+			edges.Add(new Arc2d(a));
+		}
+
+		public Region2d Compute(double tol)
+		{
+			Region2d res = new Region2d();
+			bool[] used = new bool[edges.Count];
+			for (int i = 0; i < edges.Count; i++)
+			{
+				if (used[i])
+					continue;
+				used[i] = true;
+				LinkedList<Arc2d> chain = new LinkedList<Arc2d>();
+				chain.AddLast(new Arc2d(edges[i]));
+				// grow the chain at its end, then at its start
+				for (bool grown = true; grown;)
+				{
+					grown = false;
+					Point2d end = chain.Last.Value.End, start = chain.First.Value.Start;
+					if (end.Distance(start) <= tol && chain.Count > 1)
+						break;
+					for (int j = 0; j < edges.Count && !grown; j++)
+					{
+						if (used[j])
+							continue;
+						Arc2d e = new Arc2d(edges[j]);
+						if (e.End.Distance(end) <= tol)
+							e.Reverse();
+						if (e.Start.Distance(end) <= tol)
+						{
+							chain.AddLast(e);
+							used[j] = grown = true;
+							continue;
+						}
+						if (e.Start.Distance(start) <= tol)
+							e.Reverse();
+						if (e.End.Distance(start) <= tol)
+						{
+							chain.AddFirst(e);
+							used[j] = grown = true;
+						}
+					}
+				}
+				Poly2d p = new Poly2d();
+				foreach (Arc2d a in chain)
+				{
+					if (p.NodeCount > 0)
+						a.Start = new Point2d(p.End);
+					p.Add(a);
+				}
+				p.TryClose(tol);
+				res.Add(p);
+			}
+			return res;
+		}
+	}
+}
