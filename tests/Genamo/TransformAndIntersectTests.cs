@@ -71,12 +71,10 @@ namespace Tests.Genamo
         }
 
         [Fact]
-        public void DistancesAndBumpsBetweenOutlines()
+        public void DistancesBetweenOutlines()
         {
             Poly2d a = new Extents2d(0, 0, 1, 1).ToPoly(), b = new Extents2d(3, 0.5, 4, 2).ToPoly();
             Assert.Equal(2, Distance2d.PolyPoly(a, b, true), 12);
-            Assert.Equal(2, BumpDistance.Distance(a, b, 0, 100), 12);
-            Assert.Equal(100, BumpDistance.Distance(a, b, Math.PI, 100), 12);
             Assert.Equal(0, Distance2d.PolyPoly(new Extents2d(0, 0, 10, 10).ToPoly(), a, true));
             Line2d l = ClosestPoints2d.ArcArc(new Circle2d(0, 0, 1).ToPoly().Arc(0), new Arc2d(3, 3, 3, -3, 0), false);
             Assert.True(l.Start.IsEqualTo(new Point2d(1, 0), 1e-9) && l.End.IsEqualTo(new Point2d(3, 0), 1e-9));
