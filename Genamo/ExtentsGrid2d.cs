@@ -1,0 +1,6 @@
+namespace DALVEREX.Genamo
+{
+    public class ExtentsGrid2d<T>
+    {
+    }
+}

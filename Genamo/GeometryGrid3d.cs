@@ -1,0 +1,6 @@
+namespace DALVEREX.Genamo
+{
+    public class GeometryGrid3d<T>
+    {
+    }
+}
