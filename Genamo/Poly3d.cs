@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 
@@ -8,7 +9,7 @@ namespace DALVEREX.Genamo
     /// A polyline of points in space, open or Closed. Parameters run 0 at the start to 1 at the end
     /// by length along the poly (the closing edge included when Closed).
     /// </summary>
-    public class Poly3d
+    public class Poly3d : IEnumerable<Line3d>
     {
         public List<Point3d> Points = new List<Point3d>();
         public bool Closed;
@@ -74,6 +75,18 @@ namespace DALVEREX.Genamo
         public Line3d Segment(int i)
         {
             return new Line3d(Points[i], Points[(i + 1) % Points.Count]);
+        }
+
+        /// <summary>The edges in order.</summary>
+        public IEnumerator<Line3d> GetEnumerator()
+        {
+            for (int i = 0; i < EdgeCount; i++)
+                yield return Segment(i);
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         public double Length
