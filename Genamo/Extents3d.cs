@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace DALVEREX.Genamo
 {
@@ -24,6 +25,12 @@ namespace DALVEREX.Genamo
             Append(p2);
         }
 
+        /// <summary>The cube of half-size radius around center.</summary>
+        public Extents3d(Point3d center, double radius)
+            : this(center.x - radius, center.y - radius, center.z - radius, center.x + radius, center.y + radius, center.z + radius)
+        {
+        }
+
         public Extents3d(Extents3d e)
         {
             MinPoint = new Point3d(e.MinPoint);
@@ -35,6 +42,47 @@ namespace DALVEREX.Genamo
         public double DX { get { return MaxPoint.x - MinPoint.x; } }
         public double DY { get { return MaxPoint.y - MinPoint.y; } }
         public double DZ { get { return MaxPoint.z - MinPoint.z; } }
+
+        public double Diagonal { get { return MinPoint.Distance(MaxPoint); } }
+
+        public double Volume { get { return Valid ? DX * DY * DZ : 0; } }
+
+        /// <summary>Bottom face (min Z) counter-clockwise from MinPoint, then the top face in the same order.</summary>
+        public List<Point3d> Points
+        {
+            get
+            {
+                Point3d a = MinPoint, b = MaxPoint;
+                return new List<Point3d> { new Point3d(a.x, a.y, a.z), new Point3d(b.x, a.y, a.z), new Point3d(b.x, b.y, a.z), new Point3d(a.x, b.y, a.z),
+                    new Point3d(a.x, a.y, b.z), new Point3d(b.x, a.y, b.z), new Point3d(b.x, b.y, b.z), new Point3d(a.x, b.y, b.z) };
+            }
+        }
+
+        public void Translate(double dx, double dy, double dz)
+        {
+            if (!Valid)
+                return;
+            MinPoint.x += dx; MinPoint.y += dy; MinPoint.z += dz;
+            MaxPoint.x += dx; MaxPoint.y += dy; MaxPoint.z += dz;
+        }
+
+        public void Clear()
+        {
+            MinPoint = new Point3d(double.MaxValue, double.MaxValue, double.MaxValue);
+            MaxPoint = new Point3d(double.MinValue, double.MinValue, double.MinValue);
+        }
+
+        /// <summary>The common part; empty when the boxes do not overlap.</summary>
+        public Extents3d GetOverlap(Extents3d e)
+        {
+            Extents3d r = new Extents3d();
+            if (Valid && e.Valid && Overlaps(e))
+            {
+                r.Append(Math.Max(MinPoint.x, e.MinPoint.x), Math.Max(MinPoint.y, e.MinPoint.y), Math.Max(MinPoint.z, e.MinPoint.z));
+                r.Append(Math.Min(MaxPoint.x, e.MaxPoint.x), Math.Min(MaxPoint.y, e.MaxPoint.y), Math.Min(MaxPoint.z, e.MaxPoint.z));
+            }
+            return r;
+        }
 
         public Point3d Center
         {
@@ -69,6 +117,8 @@ namespace DALVEREX.Genamo
         /// <summary>Grows the box by d on every side.</summary>
         public void Offset(double d)
         {
+            if (!Valid)
+                return;
             MinPoint.x -= d; MinPoint.y -= d; MinPoint.z -= d;
             MaxPoint.x += d; MaxPoint.y += d; MaxPoint.z += d;
         }
