@@ -6,7 +6,7 @@ namespace DALVEREX.Genamo
     /// A point in space; a mutable reference type (callers test it against null and transform it
     /// in place).
     /// </summary>
-    public class Point3d
+    public class Point3d : IPosition3d
     {
         public double x, y, z;
 
