@@ -51,6 +51,16 @@ namespace Tests.Genamo
             Near(new Point3d(2, 0, 1), b.Eval(t2));
             Assert.Equal(1.0, a.Distance(new Point3d(5, 0, 0)), 9);
             Assert.Equal(0.0, a.DistanceInfinite(new Point3d(5, 0, 0)), 9);
+
+            var tri = new Triangle3d(new Point3d(0, 0, 1), new Point3d(4, 0, 1), new Point3d(0, 4, 1));
+            Assert.True(Intersect3d.TriangleLineParametric(tri, new Line3d(1, 1, 0, 1, 1, 4), out t));
+            Assert.Equal(0.25, t, 9);
+            Assert.False(Intersect3d.TriangleLineParametric(tri, new Line3d(3, 3, 0, 3, 3, 4), out t));
+            Assert.True(Intersect3d.PlanePlane(pl, new Plane3d(new Point3d(3, 0, 0), Vector3d.XAxis), out Line3d common, 1e-9));
+            Assert.Equal(0.0, common.DistanceInfinite(new Point3d(3, 7, 2)), 9);
+            Assert.True(Intersect3d.LineCylinderParametric(new Line3d(-5, 0, 0, 5, 0, 0), new Point3d(0, 0, 0), new Point3d(0, 0, 1), 2, out t1, out t2));
+            Assert.Equal(new[] { 0.3, 0.7 }, new[] { Math.Round(t1, 9), Math.Round(t2, 9) });
+            Assert.Equal(0.4, Intersect3d.RayCappedCone(new Line3d(-5, 0, 0.5, 5, 0, 0.5), new Point3d(0, 0, 0), new Point3d(0, 0, 1), 1, 1), 6);
         }
 
         [Fact]

@@ -1,0 +1,6 @@
+namespace DALVEREX.Genamo
+{
+    public class OverScan3d<T>
+    {
+    }
+}
