@@ -72,6 +72,26 @@ namespace Tests.Genamo
             Assert.True(calls < 16);
         }
 
+        [Fact]
+        public void SpanGridRastersAndNests()
+        {
+            var sq = new Poly2d();
+            sq.Add(0.2, 0.2); sq.Add(3.8, 0.2); sq.Add(3.8, 3.8); sq.Add(0.2, 3.8);
+            sq.Closed = true;
+            var part = new SpanGrid(new List<Poly2d> { sq }, 1);
+            Assert.Equal(new[] { 4, 4, 16 }, new[] { part.Width, part.Height, part.Area() });
+
+            var sheet = new SpanGrid(10, 4, new System.Drawing.Point(0, 0), 1);
+            sheet.Insert(part, 0, 0);
+            int step = 1;
+            Assert.True(sheet.Overlap(part, 2, 0, ref step));
+            Assert.Equal(2, step);
+            var pos = new System.Drawing.Point();
+            Assert.True(sheet.Nest(part, new System.Drawing.Point(0, 0), new System.Drawing.Rectangle(0, 0, 10, 4), ref pos, 1));
+            Assert.Equal(new System.Drawing.Point(4, 0), pos);
+            Assert.False(sheet.Nest(part, new System.Drawing.Point(0, 0), new System.Drawing.Rectangle(0, 0, 7, 4), ref pos, 1));
+        }
+
         static IEnumerable<Arc2d> Square(double x, double y)
         {
             yield return new Arc2d(x, y, x + 2, y, 0);
