@@ -6,7 +6,7 @@ namespace DALVEREX.Genamo
 	/// A polygon edge: a straight line (Bulge 0) or a circular arc from Start to End. Bulge is tan
 	/// of a quarter of the swept angle; positive turns counter clockwise.
 	/// </summary>
-	public class Arc2d : Geometry2d
+	public class Arc2d : Geometry2d, ICircular2d
 	{
 		public Point2d Start;
 		public Point2d End;
@@ -393,6 +393,15 @@ namespace DALVEREX.Genamo
 			return new Region2d(ToPoly());
 		}
 
+		/// <summary>
+		/// Signed height of the edge's middle over its chord, positive when it bulges to the left
+		/// of Start to End (a clockwise arc); 0 for a line.
+		/// </summary>
+		public double LeftDeflection
+		{
+			get { return -Bulge * Chord / 2; }
+		}
+
 		public double Chord
 		{
 			get { return Start.Distance(End); }
@@ -466,8 +475,8 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Signed area between the chord and the arc, positive when it lies left of the chord
-		/// direction (a counter clockwise bulge).
+		/// Signed area between the chord and the arc: positive for a counter clockwise bulge,
+		/// which lies right of the chord and so adds to a counter clockwise outline.
 		/// </summary>
 		public double SegmentArea
 		{
