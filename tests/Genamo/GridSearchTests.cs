@@ -54,6 +54,27 @@ namespace Tests.Genamo
             Assert.Equal(new[] { "a", "b" }, it.Find(0.75).OrderBy(s => s));
             Assert.Empty(it.Find(2.5));
 
+            var sl = new SkipList<string>();
+            var nodes = new[] { "d", "b", "c", "a", "b" }.Select(x => sl.Add(x)).ToList();
+            sl.Erase(nodes[1]);
+            sl.Erase(sl.First);
+            Assert.Equal(new[] { "b", "c", "d" }, sl.ToArray());
+            Assert.Equal(3, sl.Count);
+
+            // Two overlapping squares: their common part counts as outside (even-odd).
+            var reg = new Region2d();
+            foreach (var sq in new[] { Square(0, 0).Select(a => a.Start), Square(0.5, 0.5).Select(a => a.Start) })
+            {
+                var pl = new Poly2d();
+                foreach (var pt in sq) pl.Add(pt.x, pt.y);
+                pl.Closed = true;
+                reg.Add(pl);
+            }
+            var inside = new FastInside(reg);
+            Assert.True(inside.Contains(new Point2d(0.25, 1)));
+            Assert.False(inside.Contains(new Point2d(1, 1)));
+            Assert.False(inside.Contains(new Point2d(3, 1)));
+
             // Two squares crossing each other: the sweep hands over only pairs from the two sets.
             var sweep = new PlaneSweep2d();
             foreach (var a in Square(0, 0)) sweep.Add(a, 0);

@@ -1,6 +1,0 @@
-namespace DALVEREX.Genamo
-{
-    public class IndexTriangle
-    {
-    }
-}
