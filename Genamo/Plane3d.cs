@@ -8,6 +8,12 @@ namespace DALVEREX.Genamo
         public Point3d Origo;
         public Vector3d Normal;
 
+        /// <summary>The XY plane.</summary>
+        public Plane3d()
+            : this(Point3d.Origo, Vector3d.ZAxis)
+        {
+        }
+
         public Plane3d(Point3d origo, Vector3d normal)
         {
             Origo = new Point3d(origo);

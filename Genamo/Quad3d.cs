@@ -91,6 +91,28 @@ namespace DALVEREX.Genamo
             return np.Distance(p);
         }
 
+        /// <summary>The closest point of the quad.</summary>
+        public Point3d ClosetPoint(Point3d p)
+        {
+            Point3d np;
+            int edge;
+            Distance2(p, out np, out edge);
+            return np;
+        }
+
+        /// <summary>Distance from p to the quad when p lies straight above or below it, else -1.</summary>
+        public double DistanceSpecial(Point3d p)
+        {
+            foreach (Triangle3d t in new[] { new Triangle3d(pts[0], pts[1], pts[2]), new Triangle3d(pts[0], pts[2], pts[3]) })
+            {
+                Plane3d pl = t.Plane;
+                Point3d q = pl.ClosestPoint(p);
+                if (t.ClosestPoint(q).Distance(q) < 1e-9)
+                    return q.Distance(p);
+            }
+            return -1;
+        }
+
         /// <summary>Writes the quad as an AutoCAD 3DFACE in the given colour.</summary>
         public void WriteAutoCADScript(StreamWriter sw, int color)
         {

@@ -73,6 +73,11 @@ namespace DALVEREX.Genamo
             return best;
         }
 
+        public double Distance(Point3d p)
+        {
+            return ClosestPoint(p).Distance(p);
+        }
+
         /// <summary>True when the triangle touches the box (separating axis test).</summary>
         public bool Intersects(Extents3d box)
         {

@@ -119,6 +119,12 @@ namespace DALVEREX.Genamo
             return new Vector3d(x + (v.x - x) * t, y + (v.y - y) * t, z + (v.z - z) * t);
         }
 
+        /// <summary>Halfway to v.</summary>
+        public Vector3d Interpolate(Vector3d v)
+        {
+            return Interpolate(v, 0.5);
+        }
+
         public bool Equals(Vector3d v, double tol)
         {
             return Math.Abs(x - v.x) <= tol && Math.Abs(y - v.y) <= tol && Math.Abs(z - v.z) <= tol;
