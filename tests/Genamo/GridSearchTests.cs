@@ -113,6 +113,23 @@ namespace Tests.Genamo
             Assert.False(sheet.Nest(part, new System.Drawing.Point(0, 0), new System.Drawing.Rectangle(0, 0, 7, 4), ref pos, 1));
         }
 
+        [Fact]
+        public void BumpDistanceStopsAtFirstContact()
+        {
+            Poly2d Box(double x, double y, double w)
+            {
+                var p = new Poly2d();
+                p.Add(x, y); p.Add(x + w, y); p.Add(x + w, y + w); p.Add(x, y + w);
+                p.Closed = true;
+                return p;
+            }
+            var mov = new List<Poly2d> { Box(0, 0, 1) };
+            var stat = new List<Poly2d> { Box(3, 0.5, 1), Box(0.2, -4, 0.5) };
+            Assert.Equal(2.0, BumpDistance.Distance(mov, stat, 0, 10), 9);
+            Assert.Equal(3.5, BumpDistance.Distance(mov, stat, -System.Math.PI / 2, 10), 9);
+            Assert.Equal(10.0, BumpDistance.Distance(mov, stat, System.Math.PI / 2, 10), 9);
+        }
+
         static IEnumerable<Arc2d> Square(double x, double y)
         {
             yield return new Arc2d(x, y, x + 2, y, 0);
