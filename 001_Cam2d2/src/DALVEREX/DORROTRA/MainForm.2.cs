@@ -14,13 +14,11 @@ using System.Globalization;
 using WMPLib;
 using System.Net;
 using System.IO.Compression;
-using DORROTRA.Plot;
 using GuppyGUI;
 using devDept.Eyeshot;
 using TXTextControl.DocumentServer;
 using TXTextControl;
 using TXDocumentServer;
-using ILISP;
 using Ionic.Zlib;
 using Ionic.Zip;
 using devDept.Serialization;
@@ -29,7 +27,6 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using static DALVEREX.DORROTRA.InputSystem;
 using System.Runtime.InteropServices;
-using DALVEREX.CAD;
 
 namespace DALVEREX.DORROTRA
 {
