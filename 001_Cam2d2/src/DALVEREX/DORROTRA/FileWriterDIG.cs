@@ -13,7 +13,7 @@ namespace DALVEREX.DORROTRA
 		/// <summary>
 		/// ビューの図面データをファイルへ出力する
 		/// </summary>
-		public void WriteStream(Stream stream, Drawing source, BlockDefinition rootblock, Genamo.Set<Genamo.LinkListNode<Entity>> filter)
+		public void WriteStream(Stream stream, Drawing source, BlockDefinition rootblock, Genamo.Set<Genamo.LinkListNode<Entity>> filter = null)
 		{
 			try
 			{
