@@ -1,8 +1,6 @@
 using System;
-using DALVEREX.Xml;
 using System.Xml;
 using DALVEREX.Genamo;
-using DrawingFormat;
 
 namespace DALVEREX.DORROTRA
 {

@@ -1,4 +1,3 @@
-using DALVEREX.Properties;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA

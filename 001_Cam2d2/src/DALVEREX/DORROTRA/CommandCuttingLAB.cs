@@ -1,12 +1,10 @@
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.UserInterface;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
-using DALVEREX.Resources;
 
 namespace DALVEREX.DORROTRA
 {

@@ -1,6 +1,5 @@
 using System;
 using DALVEREX.Genamo;
-using DALVEREX.Vectors;
 
 namespace DALVEREX.DORROTRA
 {

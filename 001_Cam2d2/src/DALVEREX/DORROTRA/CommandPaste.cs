@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.Localization;
 using System.IO;
 using System.Collections.Generic;
 using DALVEREX.DORROTRA.CAD;

@@ -1,8 +1,5 @@
 using System;
-using DALVEREX.Xml;
 using DALVEREX.Genamo;
-using DrawingFormat;
-using DxfFormat;
 using System.Collections.Generic;
 
 namespace DALVEREX.DORROTRA

@@ -8,7 +8,6 @@ using System.IO;
 using System.Resources;
 using System.Windows.Forms;
 using ad;
-using Gad;
 
 namespace DALVEREX.DORROTRA
 {

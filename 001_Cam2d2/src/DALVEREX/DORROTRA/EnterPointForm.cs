@@ -1,11 +1,8 @@
 using System;
 using System.Windows.Forms;
-using DALVEREX.CoreGraphics.Xml;
-using DALVEREX.Xml;
 using DALVEREX.Genamo;
 using System.Drawing;
 using System.Globalization;
-using DALVEREX.XMath.Expression;
 using System.Xml.Serialization;
 
 namespace DALVEREX.DORROTRA

@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using Turtle;
 using System.IO;
-using DALVEREX.DORROTRA.Types;
 
 namespace DALVEREX.DORROTRA
 {

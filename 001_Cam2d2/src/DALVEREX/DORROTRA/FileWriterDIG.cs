@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using DALVEREX.DORROTRA.Types;
 
 namespace DALVEREX.DORROTRA
 {

@@ -1,6 +1,4 @@
-using DALVEREX.Plus;
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.DataModel;
 using Turtle;
 using System.Windows.Forms;
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
 using System.Collections.Generic;
-using DALVEREX.DORROTRA.DataModel;
 using System.IO;
 
 namespace DALVEREX.DORROTRA

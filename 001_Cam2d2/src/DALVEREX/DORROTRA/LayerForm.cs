@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Generic;
-using DALVEREX.UI;
-using DALVEREX.Drawing;
 using DALVEREX.Genamo;
 namespace DALVEREX.DORROTRA
 {

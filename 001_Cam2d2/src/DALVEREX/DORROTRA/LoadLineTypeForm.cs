@@ -1,4 +1,3 @@
-using DALVEREX.CoreAPI;
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using DALVEREX.Genamo;
 using System.Drawing.Design;
-using DALVEREX.Properties;
 
 namespace DALVEREX.DORROTRA
 {

@@ -1,12 +1,9 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using DALVEREX.DORROTRA.Localization;
 using DALVEREX.DORROTRA.CAD;
 using System.Globalization;
 using DALVEREX.Genamo;
-using CommandPlotPDFNS;
-using DALVEREX.DORROTRA.Formula;
 
 namespace DALVEREX.DORROTRA
 {

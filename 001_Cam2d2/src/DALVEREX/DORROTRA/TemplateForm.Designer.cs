@@ -1,4 +1,3 @@
-using DALVEREX.Properties;
 
 namespace DALVEREX.DORROTRA
 {

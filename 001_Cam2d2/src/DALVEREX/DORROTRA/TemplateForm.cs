@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using DALVEREX.DORROTRA;
-using DALVEREX.Properties;
-using DALVEREX.Forms;
 using System;
 using System.IO;
 

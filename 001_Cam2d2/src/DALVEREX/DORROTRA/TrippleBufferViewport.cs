@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 
 using Turtle;
 
-using DALVEREX.CoreInterfaces;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA
