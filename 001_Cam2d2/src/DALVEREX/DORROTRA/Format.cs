@@ -1,0 +1,124 @@
+using System;
+using System.Globalization;
+using DALVEREX.Genamo;
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// Numbers as the user sees them: lengths, angles and areas in the units and precision of the
+    /// drawing (values are kept in millimetres, radians counter-clockwise and square
+    /// millimetres), always with a decimal point. trimzeros drops trailing zeros of the
+    /// decimals, showunit appends the unit's symbol.
+    /// </summary>
+    public static class Format
+    {
+        public static readonly CultureInfo USCulture = CultureInfo.GetCultureInfo("en-US");
+
+        public static string RealToString(double value, int decimals, bool trimzeros = false)
+        {
+            string s = value.ToString("F" + Math.Max(decimals, 0).ToString(), CultureInfo.InvariantCulture);
+            if (trimzeros && s.Contains("."))
+                s = s.TrimEnd('0').TrimEnd('.');
+            if (s == "-0")
+                s = "0";
+            return s;
+        }
+
+        /// <summary>
+        /// All the digits needed to read the same number back.
+        /// </summary>
+        public static string RealToStringExact(double value)
+        {
+            return value.ToString("R", CultureInfo.InvariantCulture);
+        }
+
+        static string WithUnit(double value, UnitType unit, int decimals, bool trimzeros, bool showunit)
+        {
+            string s = RealToString(UnitConverter.Convert(value, BaseUnit(unit), unit), decimals, trimzeros);
+            if (showunit && unit != UnitType.None)
+                s += " " + UnitConverter.GetLogic(unit).Symbol;
+            return s;
+        }
+
+        static UnitType BaseUnit(UnitType unit)
+        {
+            switch ((int)unit / 100)
+            {
+                case 1: return UnitType.Millimeter;
+                case 3: return UnitType.SquareMillimeter;
+                case 5: return UnitType.RadiansCCW;
+                default: return unit;
+            }
+        }
+
+        static UnitType LinearUnits(Drawing drw)
+        {
+            return drw == null ? UnitConverter.DefaultLinearUnits : drw.Variables.LinearUnits;
+        }
+
+        static int LinearPrecision(Drawing drw)
+        {
+            return drw == null ? UnitConverter.GetLinearDecimalPlaces() : drw.Variables.LinearPrecision;
+        }
+
+        public static string DistToString(Drawing drw, double dist, int decimals, bool trimzeros, bool showunit, UnitType unit)
+        {
+            if (unit == UnitType.None || unit == UnitType.DefaultLinearUnits)
+                unit = LinearUnits(drw);
+            return WithUnit(dist, unit, decimals, trimzeros, showunit);
+        }
+
+        public static string DistToString(Drawing drw, double dist, bool trimzeros = false, bool showunit = false)
+        {
+            return DistToString(drw, dist, LinearPrecision(drw), trimzeros, showunit, UnitType.None);
+        }
+
+        public static string AngleToString(Drawing drw, double angle, int decimals, bool trimzeros, bool showunit, UnitType unit)
+        {
+            if (unit == UnitType.None || unit == UnitType.DefaultAngularUnits)
+                unit = drw == null ? UnitConverter.DefaultAngularUnits : drw.Variables.AngularUnits;
+            return WithUnit(angle, unit, decimals, trimzeros, showunit);
+        }
+
+        public static string AngleToString(Drawing drw, double angle, bool trimzeros = false, bool showunit = false)
+        {
+            int decimals = drw == null ? UnitConverter.GetAngularDecimalPlaces() : drw.Variables.AngularPrecision;
+            return AngleToString(drw, angle, decimals, trimzeros, showunit, UnitType.None);
+        }
+
+        public static string AreaToString(Drawing drw, double area, int decimals, bool trimzeros, bool showunit, UnitType unit)
+        {
+            if (unit == UnitType.None)
+                unit = CoreAPI.CorrespondingAreaUnit(LinearUnits(drw));
+            return WithUnit(area, unit, decimals, trimzeros, showunit);
+        }
+
+        public static string AreaToString(Drawing drw, double area, bool trimzeros = false, bool showunit = false)
+        {
+            return AreaToString(drw, area, LinearPrecision(drw), trimzeros, showunit, UnitType.None);
+        }
+
+        /// <summary>
+        /// "x, y" in the drawing's linear units.
+        /// </summary>
+        public static string PointToString(Drawing drw, Point2d pt, bool showunit = false)
+        {
+            return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit);
+        }
+
+        public static double ParseReal(string src)
+        {
+            return Cam2d2.Bev5xV2.Format.ParseReal(src);
+        }
+
+        public static double ParseReal(string src, double _default)
+        {
+            return Cam2d2.Bev5xV2.Format.ParseReal(src, _default);
+        }
+
+        public static double ParseReal(string src, out string remenant)
+        {
+            return Cam2d2.Bev5xV2.Format.ParseReal(src, out remenant);
+        }
+    }
+}
