@@ -147,10 +147,3 @@ namespace TXTextControl.DocumentServer.DataSources
         public static bool IsMergeBlock(SubTextPart part) => part != null && part.Name != null && part.Name.StartsWith("txmb_");
     }
 }
-
-namespace TXTextControl.DocumentServer.Windows.Forms
-{
-    public class DocumentServerDialogs
-    {
-    }
-}

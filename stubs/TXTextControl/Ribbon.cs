@@ -105,12 +105,3 @@ namespace TXTextControl.DataVisualization
     public class ChartFrame : FrameBase { }
 }
 
-namespace TXTextControl.Document
-{
-    public class DocumentProperties { }
-}
-
-namespace TXDocumentServer
-{
-    public class ServerTextControl : TXTextControl.TextControl { }
-}
