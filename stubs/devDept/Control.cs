@@ -32,7 +32,8 @@ namespace devDept.Eyeshot.Control
         public event SelectionChangedEventHandler SelectionChanged;
         public event ErrorEventHandler ErrorOccurred;
 
-        public EntityList Entities { get; } = new EntityList();
+        public EntityList Entities { get; }
+        public Workspace() { Entities = new EntityList { Owner = this }; }
         public BlockKeyedCollection Blocks { get; } = new BlockKeyedCollection();
         public LayerKeyedCollection Layers { get; } = new LayerKeyedCollection();
         public LineTypeKeyedCollection LineTypes { get; } = new LineTypeKeyedCollection();
@@ -84,6 +85,7 @@ namespace devDept.Eyeshot.Control
         public virtual void LoadDocument(DesignDocument doc) { }
         public void CompileUserInterfaceElements() { }
         public void ZoomFit() { }
+        public void UpdateBoundingBox() { }
         public void ZoomFit(IList<Entity> entities, bool selectedOnly, int margin = 0) { }
         public void SetView(viewType view) { }
         public void SetView(viewType view, bool zoomFit, bool animate) { }
@@ -154,6 +156,13 @@ namespace devDept.Eyeshot.Control
         public OriginSymbol OriginSymbol { get; set; } = new OriginSymbol();
         public BackgroundSettings Background { get; set; } = new BackgroundSettings();
         public Viewport(params object[] settings) { }
+        public Size Size { get; set; } = new Size(400, 300);
+        public PanSettings Pan { get; set; } = new PanSettings();
+        public RotateSettings Rotate { get; set; } = new RotateSettings();
+        public ZoomSettings Zoom { get; set; } = new ZoomSettings();
+        public ToolBar ToolBar { get; set; } = new ToolBar();
+        public void SetView(viewType view) { }
+        public void ZoomFit() { }
         public void GetViewFrame(out Vector3D x, out Vector3D y, out Vector3D z) => Camera.GetFrame(out x, out y, out z);
     }
 
@@ -172,14 +181,31 @@ namespace devDept.Eyeshot.Control
         public BackgroundSettings(params object[] settings) { }
     }
     public class CoordinateSystemIcon { public bool Visible { get; set; } public CoordinateSystemIcon(params object[] settings) { } }
-    public class Grid { public bool Visible { get; set; } public Grid(params object[] settings) { } }
+    public class Grid
+    {
+        public bool Visible { get; set; }
+        public Plane Plane { get; set; } = Plane.XY;
+        public Grid(params object[] settings) { }
+    }
     public class Histogram { public Histogram(params object[] settings) { } }
     public class Legend { public Legend(params object[] settings) { } }
     public class NavigationSettings { public NavigationSettings(params object[] settings) { } }
     public class OriginSymbol { public bool Visible { get; set; } public OriginSymbol(params object[] settings) { } }
-    public class PanSettings { public PanSettings(params object[] settings) { } }
-    public class RotateSettings { public RotateSettings(params object[] settings) { } }
-    public class ZoomSettings { public ZoomSettings(params object[] settings) { } }
+    public class PanSettings
+    {
+        public MouseButton MouseButton { get; set; }
+        public PanSettings(params object[] settings) { }
+    }
+    public class RotateSettings
+    {
+        public MouseButton MouseButton { get; set; }
+        public RotateSettings(params object[] settings) { }
+    }
+    public class ZoomSettings
+    {
+        public MouseButton MouseButton { get; set; }
+        public ZoomSettings(params object[] settings) { }
+    }
     public class ViewCubeIcon
     {
         public bool Visible { get; set; }
@@ -208,6 +234,7 @@ namespace devDept.Eyeshot.Control
     public class ToolBar
     {
         public enum positionType { HorizontalTopCenter, TopLeft }
+        public bool Visible { get; set; } = true;
         public ToolBar(params object[] settings) { }
     }
     public class ToolBarButton

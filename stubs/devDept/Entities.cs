@@ -66,6 +66,7 @@ namespace devDept.Eyeshot.Entities
         public virtual void Translate(double dx, double dy, double dz = 0) => TransformBy(new Translation(dx, dy, dz));
         public void Translate(Vector3D v) => Translate(v.X, v.Y, v.Z);
         public void Rotate(double angleInRadians, Vector3D axis) => TransformBy(new Rotation(angleInRadians, axis));
+        public void Scale(double sx, double sy, double sz) => TransformBy(new Scaling(sx, sy, sz));
         public void Rotate(double angleInRadians, Vector3D axis, Point3D center) => TransformBy(new Rotation(angleInRadians, axis, center));
 
         public void CopyAttributes(Entity other)
@@ -114,6 +115,8 @@ namespace devDept.Eyeshot.Entities
         Point3D[] IntersectWith(ICurve other);
         Curve GetNurbsForm();
         Point3D[] GetPointsByLength(double length);
+        Surface[] ExtrudeAsSurface(Vector3D dir);
+        Solid ExtrudeAsSolid(Vector3D dir, double tol);
         object Clone();
     }
 
@@ -299,6 +302,7 @@ namespace devDept.Eyeshot.Entities
 
         public Surface[] ExtrudeAsSurface(Vector3D dir) => null;
         public Solid ExtrudeAsSolid(Vector3D dir, double tol) => null;
+        public Surface[] RevolveAsSurface(double startAngle, double endAngle, Vector3D axis, Point3D center) => null;
 
         public override void TransformBy(Transformation t) => base.TransformBy(t);
 
@@ -333,6 +337,7 @@ namespace devDept.Eyeshot.Entities
         public Point(Point3D p) { Vertices = new[] { (Point3D)p.Clone() }; }
         public Point(Point3D p, float size) : this(p) { LineWeight = size; }
         public Point(double x, double y, double z = 0) : this(new Point3D(x, y, z)) { }
+        public Point(double x, double y, double z, float size) : this(new Point3D(x, y, z), size) { }
         public Point3D Position { get => Vertices[0]; set => Vertices[0] = value; }
         public Point3D StartPoint => Vertices[0];
         public double X => Vertices[0].X;
@@ -345,6 +350,7 @@ namespace devDept.Eyeshot.Entities
         public Line(double x1, double y1, double z1, double x2, double y2, double z2) : this(new Point3D(x1, y1, z1), new Point3D(x2, y2, z2)) { }
         public Line(double x1, double y1, double x2, double y2) : this(new Point3D(x1, y1, 0), new Point3D(x2, y2, 0)) { }
         public Line(Plane plane, double x1, double y1, double x2, double y2) : this(plane.PointAt(x1, y1), plane.PointAt(x2, y2)) { }
+        public Line(Plane plane, Point2D start, Point2D end) : this(plane.PointAt(start), plane.PointAt(end)) { }
         public Line(Segment3D s) : this(s.P0, s.P1) { }
         public Line(Line another) : this(another.StartPoint, another.EndPoint) { CopyAttributes(another); }
 
@@ -396,9 +402,14 @@ namespace devDept.Eyeshot.Entities
         }
         public Arc(Point3D center, double radius, double startAngle, double endAngle) : this(Plane.XY, center, radius, startAngle, endAngle) { }
         public Arc(Plane plane, Point3D center, double radius, double angle) : this(plane, center, radius, 0, angle) { }
-        /// <summary>Arc through three points.</summary>
+        /// <summary>Arc through three points in a plane.</summary>
+        public Arc(Plane plane, Point2D p1, Point2D p2, Point2D p3, bool flip) : this(plane.PointAt(p1), plane.PointAt(p2), plane.PointAt(p3)) { }
+        /// <summary>Arc through three points; flip is not needed to tell the side since the middle point gives it.</summary>
+        public Arc(Point3D p1, Point3D p2, Point3D p3, bool flip) : this(p1, p2, p3) { }
+        /// <summary>Arc through three points; throws where they are collinear.</summary>
         public Arc(Point3D p1, Point3D p2, Point3D p3)
         {
+            if (Vector3D.Cross(p2 - p1, p3 - p1).Length < 1e-12) throw new ArgumentException("The three points are collinear.");
             var pl = new Plane(p1, p2, p3);
             Point2D a = pl.Project(p1), b = pl.Project(p2), c = pl.Project(p3);
             double d = 2 * (a.X * (b.Y - c.Y) + b.X * (c.Y - a.Y) + c.X * (a.Y - b.Y));
@@ -538,6 +549,7 @@ namespace devDept.Eyeshot.Entities
             for (int i = 0; i < m; i++)
                 KnotVector[i] = i <= Degree ? 0 : i >= n ? 1 : (double)(i - Degree) / (n - Degree);
         }
+        public Curve(int degree, double[] knots, Point4D[] controlPoints, bool rational) : this(degree, knots, controlPoints) { }
         public Curve(int degree, double[] knots, Point4D[] controlPoints)
         {
             Degree = degree; KnotVector = knots; ControlPoints = controlPoints;
@@ -852,6 +864,13 @@ namespace devDept.Eyeshot.Entities
             foreach (var c in CurveList) ((Entity)c).TransformBy(t);
         }
         public override object Clone() => new CompositeCurve(this);
+    }
+
+    /// <summary>A curve on a surface with its counterpart in the surface's parameter plane.</summary>
+    public class TrimCurve : CompositeCurve
+    {
+        public ICurve ParameterCurve { get; }
+        public TrimCurve(ICurve curve3d, ICurve curve2d) : base(curve3d) { ParameterCurve = curve2d; }
     }
 
     public class Polyline : LinearPath

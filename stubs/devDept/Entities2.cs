@@ -156,7 +156,8 @@ namespace devDept.Eyeshot.Entities
         public Region() { }
         public Region(params ICurve[] contours) { ContourList.AddRange(contours); }
         public Region(IEnumerable<ICurve> contours) { ContourList.AddRange(contours); }
-        public Region(IEnumerable<ICurve> contours, Plane plane, bool sortAndOrient) : this(contours) { }
+        public Region(IEnumerable<ICurve> contours, Plane plane, bool sortAndOrient) : this(contours) { if (sortAndOrient) SortAndOrient(); }
+        public Region(IEnumerable<ICurve> contours, Plane plane) : this(contours) { }
         public Region(Region other) { CopyAttributes(other); ContourList.AddRange(other.ContourList.Select(c => (ICurve)c.Clone())); }
 
         public Plane Plane
@@ -203,6 +204,7 @@ namespace devDept.Eyeshot.Entities
         public Solid ExtrudeAsSolid(double amount, double tol) => null;
         public Solid ExtrudeAsSolid(Vector3D amount, double tol) => null;
         public Brep ExtrudeAsBrep(double amount, double draftAngle = 0, double tol = 0) => null;
+        public Brep ExtrudeAsBrep(Interval amount, double draftAngle, double tol) => null;
         public Brep RevolveAsBrep(double angle, Vector3D axis, Point3D center, double tol) => null;
     }
 
@@ -216,6 +218,10 @@ namespace devDept.Eyeshot.Entities
         public Region Trimming { get; set; }
 
         public Surface() { }
+        public Surface(int degreeU, double[] knotsU, int degreeV, double[] knotsV, Point4D[,] controlPoints)
+        {
+            DegreeU = degreeU; KnotVectorU = knotsU; DegreeV = degreeV; KnotVectorV = knotsV; ControlPoints = controlPoints;
+        }
         public Surface(Surface other)
         {
             CopyAttributes(other);
@@ -226,7 +232,7 @@ namespace devDept.Eyeshot.Entities
         }
 
         public static Surface[] Loft(IList<ICurve> curves) => new Surface[0];
-        public static Surface[] CreatePlanar(ICurve boundary) => new Surface[0];
+        public static Surface CreatePlanar(ICurve boundary) => null;
         public static ICurve[] Section(IEnumerable<Surface> surfaces, Plane plane, double tol) => new ICurve[0];
 
         public bool ClosestPointTo(Point3D p, out double u, out double v) { u = v = 0; return false; }
@@ -253,7 +259,16 @@ namespace devDept.Eyeshot.Entities
             public int[] Parents { get; set; } = new int[0];
             public ICurve Curve { get; set; }
         }
-        public class Face { }
+        public class Face
+        {
+            public Surface Surface { get; set; }
+        }
+
+        public Brep() { }
+        public Brep(Vertex[] vertices, Edge[] edges, Face[] faces, object tolerance)
+        {
+            Vertices = vertices; Edges = edges; Faces = faces;
+        }
 
         public Face[] Faces { get; set; } = new Face[0];
         public Edge[] Edges { get; set; } = new Edge[0];
@@ -272,7 +287,8 @@ namespace devDept.Eyeshot.Entities
         public bool ExtrudeRemove(Region r, double amount) => false;
         public bool RevolveAdd(Region r, double angle, Vector3D axis, Point3D center) => false;
         public bool RevolveRemove(Region r, double angle, Vector3D axis, Point3D center) => false;
-        public booleanFailureType SplitBy(Plane p, out Brep left, out Brep right) { left = right = null; return booleanFailureType.boolFailure; }
+        public booleanFailureType SplitBy(Plane p, out Brep[] left, out Brep[] right) { left = right = null; return booleanFailureType.boolFailure; }
+        public bool ExtrudeRemove(Region r, Interval amount) => false;
         public bool Fillet(int edge, double radius, double tol) => false;
         public bool Chamfer(int edge, double distance, double tol) => false;
         public void Rebuild(double tol, bool healing) { }
@@ -294,6 +310,9 @@ namespace devDept.Eyeshot.Entities
         public List<Portion> Portions { get; set; } = new List<Portion>();
         public bool IsClosed { get; set; }
 
+        public Solid() { }
+        public Solid(bool isClosed, object edges, IEnumerable<Portion> portions) { IsClosed = isClosed; Portions = portions.ToList(); }
+
         public static Solid CreateBox(double dx, double dy, double dz) => FromMesh(Mesh.CreateBox(dx, dy, dz));
         public static Solid CreateCylinder(double radius, Point3D baseCenter, Point3D topCenter, int nFacets) =>
             FromMesh(Mesh.CreateCylinder(radius, baseCenter, topCenter, nFacets));
@@ -308,7 +327,7 @@ namespace devDept.Eyeshot.Entities
         public Mesh ConvertToMesh(bool weld = false) => mesh == null ? null : new Mesh(mesh) { Color = Color, ColorMethod = ColorMethod };
         public static ICurve[] IntersectionLoops(Solid a, Solid b, double tol) => new ICurve[0];
         public bool ExtrudeRemove(Region r, double amount, double tol) => false;
-        public bool SplitBy(Plane p, out Solid left, out Solid right) { left = right = null; return false; }
+        public bool SplitBy(Plane p, out Solid[] left, out Solid[] right) { left = right = null; return false; }
         public override object Clone()
         {
             var s = (Solid)base.Clone();
@@ -339,10 +358,13 @@ namespace devDept.Eyeshot.Entities
         public string Prompt { get; set; }
         public string Value { get => TextString; set => TextString = value; }
         public bool Invisible { get; set; }
+        public Attribute() { }
+        public Attribute(Point3D insertion, string tag, string text, double height) : base(insertion, text, height) { Tag = tag; }
     }
 
     public class AttributeReference
     {
+        public AttributeReference(Point3D insertion, string value, double height) { InsertionPoint = insertion; Value = value; Height = height; }
         public string Value { get; set; }
         public double Height { get; set; }
         public Text.alignmentType Alignment { get; set; }
@@ -357,6 +379,8 @@ namespace devDept.Eyeshot.Entities
 
     public class LinearDim : Dimension
     {
+        public LinearDim(Plane plane, Point2D p1, Point2D p2, Point2D textPosition, double textHeight)
+            : this(plane, plane.PointAt(p1), plane.PointAt(p2), plane.PointAt(textPosition), textHeight) { }
         public LinearDim(Plane plane, Point3D p1, Point3D p2, Point3D textPosition, double textHeight)
         {
             Plane = (Plane)plane.Clone(); Height = textHeight;
@@ -381,6 +405,9 @@ namespace devDept.Eyeshot.Entities
     {
         public byte[] Image { get; set; }
         public Plane Plane { get; set; } = Plane.XY;
+        public double Width { get; set; }
+        public double Height { get; set; }
+        public Picture(Plane plane, double width, double height, byte[] image, bool lighting) { Plane = plane; Width = width; Height = height; Image = image; }
         public Picture ToSoftPicture() => this;
     }
 
@@ -400,6 +427,7 @@ namespace devDept.Eyeshot.Entities
             Transformation = new Translation(x, y, z) * new Rotation(rotation, Vector3D.AxisZ) * new Scaling(sx, sy, sz);
         }
         public BlockReference(BlockReference other) : this(other.Transformation, other.BlockName) { CopyAttributes(other); }
+        public void UpdateBoundingBox(TraversalParams data) { }
 
         public Point3D InsertionPoint => new Point3D(Transformation[0, 3], Transformation[1, 3], Transformation[2, 3]);
         public override void TransformBy(Transformation t) { Transformation = t * Transformation; }
@@ -410,6 +438,11 @@ namespace devDept.Eyeshot.Entities
     {
         public double ChordalError { get; }
         public RegenParams(double chordalError, object owner) { ChordalError = chordalError; }
+    }
+
+    public class TraversalParams
+    {
+        public TraversalParams(object owner, Transformation transformation) { }
     }
 
     public class CompileParams

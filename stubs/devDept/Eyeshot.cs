@@ -42,7 +42,9 @@ namespace devDept.Eyeshot
         public string Name { get; set; }
         public Point3D BasePoint { get; set; } = Point3D.Origin;
         public EntityList Entities { get; } = new EntityList();
+        protected Block() { }
         public Block(string name) { Name = name; }
+        public linearUnitsType Units { get; set; } = linearUnitsType.Millimeters;
         public Block(string name, Point3D basePoint) { Name = name; BasePoint = basePoint; }
         public string GetKey() => Name;
     }
@@ -105,6 +107,16 @@ namespace devDept.Eyeshot
         public void Add(Entity e, string layerName, Color color) { e.LayerName = layerName; Add(e, color); }
         public void Add(Entity e, int layerIndex, Color color) { Add(e, color); }
         public void Regen() { }
+        public void RegenAllCurved(double chordalErr, double angularTol) { }
+        public void SelectAll() { foreach (var e in this) e.Selected = true; }
+        /// <summary>The block reference's entities, moved by its transformation.</summary>
+        public IEnumerable<Entity> Explode(BlockReference br, bool a, bool b, bool c)
+        {
+            var block = Owner?.Blocks[br.BlockName];
+            if (block == null) return new Entity[0];
+            return block.Entities.Select(e => { var x = (Entity)e.Clone(); x.TransformBy(br.Transformation); return x; }).ToList();
+        }
+        internal Control.Workspace Owner { get; set; }
         public void ClearSelection() { foreach (var e in this) e.Selected = false; }
         public void DeleteSelected() { RemoveAll(e => e.Selected); }
         public List<Entity> Selected => this.Where(e => e.Selected).ToList();
@@ -147,6 +159,22 @@ namespace devDept.Eyeshot
         public Point3D Location => Target - ViewNormal * Distance;
         public Plane NearPlane => new Plane(Location + ViewNormal * Near, ViewNormal);
         public Plane FarPlane => new Plane(Location + ViewNormal * Far, ViewNormal);
+
+        /// <summary>World points on a plane (a b c d) under screen points (pixels, y down from the top).</summary>
+        public Point3D[] ScreenToPlane(IList<System.Drawing.Point> points, double[] equation, int height, int[] viewport)
+        {
+            GetFrame(out Vector3D x, out Vector3D y, out Vector3D z);
+            var n = new Vector3D(equation[0], equation[1], equation[2]);
+            var plane = new Plane(new Point3D(0, 0, 0) + n * (-equation[3] / Vector3D.Dot(n, n)), n);
+            int w = viewport != null && viewport.Length > 2 ? viewport[2] : height;
+            double scale = Math.Max(1, Math.Min(w, height)) / Math.Max(1e-9, Distance) * ZoomFactor;
+            return points.Select(p =>
+            {
+                Point3D onScreen = Target + x * ((p.X - w / 2.0) / scale) + y * ((height / 2.0 - p.Y) / scale);
+                plane.Intersection(onScreen, ViewNormal, out Point3D r);
+                return r;
+            }).ToArray();
+        }
 
         /// <summary>The camera's frame: x right, y up, z towards the viewer.</summary>
         public void GetFrame(out Vector3D x, out Vector3D y, out Vector3D z)

@@ -24,6 +24,7 @@ namespace devDept.Geometry
         public static Point2D operator /(Point2D a, double s) => new Point2D(a.X / s, a.Y / s);
         public virtual object Clone() => new Point2D(X, Y);
         public override string ToString() => X + ", " + Y;
+        public static implicit operator Point3D(Point2D p) => new Point3D(p.X, p.Y, 0);
     }
 
     public class Point3D : ICloneable, IEquatable<Point3D>
@@ -42,6 +43,9 @@ namespace devDept.Geometry
             set { if (i == 0) X = value; else if (i == 1) Y = value; else Z = value; }
         }
         public double DistanceTo(Point3D p) => Math.Sqrt(DistanceSquared(this, p));
+        public double DistanceTo(Plane p) => Math.Abs(p.DistanceTo(this));
+        public double DistanceTo(Segment3D s) => DistanceTo(s.PointAt(s.Project(this)));
+        public static implicit operator Point2D(Point3D p) => new Point2D(p.X, p.Y);
         public static double Distance(Point3D a, Point3D b) => a.DistanceTo(b);
         public static double DistanceSquared(Point3D a, Point3D b)
         {
@@ -90,6 +94,10 @@ namespace devDept.Geometry
         public Vector3D(double x, double y, double z) : base(x, y, z) { }
         public Vector3D(Point3D from, Point3D to) : base(to.X - from.X, to.Y - from.Y, to.Z - from.Z) { }
         public Vector3D(double[] xyz) : base(xyz) { }
+        public Vector3D(Vector3D v) : base(v.X, v.Y, v.Z) { }
+        /// <summary>The angle of the vector's projection on XY, from the X axis.</summary>
+        public double AngleInXY => Math.Atan2(Y, X);
+        public double Angle => AngleInXY;
         public static Vector3D AxisX => new Vector3D(1, 0, 0);
         public static Vector3D AxisY => new Vector3D(0, 1, 0);
         public static Vector3D AxisZ => new Vector3D(0, 0, 1);
@@ -131,7 +139,7 @@ namespace devDept.Geometry
             double l = a.Length * b.Length;
             return l == 0 || Math.Abs(Dot(a, b)) / l <= 1e-9;
         }
-        public static Vector3D Subtract(Vector3D a, Vector3D b) => new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+        public static Vector3D Subtract(Point3D a, Point3D b) => new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3D Add(Vector3D a, Vector3D b) => new Vector3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public override object Clone() => new Vector3D(X, Y, Z);
 
@@ -149,6 +157,22 @@ namespace devDept.Geometry
         public Point3D P0 { get; set; }
         public Point3D P1 { get; set; }
         public Segment3D(Point3D p0, Point3D p1) { P0 = p0; P1 = p1; }
+        public Segment3D(double x0, double y0, double z0, double x1, double y1, double z1) : this(new Point3D(x0, y0, z0), new Point3D(x1, y1, z1)) { }
+        public Point3D PointAt(double t) => P0 + (P1 - P0) * t;
+        /// <summary>Parameter of the point's projection on the segment's line (0 at P0, 1 at P1).</summary>
+        public double Project(Point3D p)
+        {
+            Vector3D d = P1 - P0;
+            double l2 = Vector3D.Dot(d, d);
+            return l2 == 0 ? 0 : Vector3D.Dot(p - P0, d) / l2;
+        }
+        /// <summary>Crossing with a plane, within the segment unless infinite is true.</summary>
+        public bool IntersectWith(Plane plane, bool infinite, out Point3D p)
+        {
+            if (!plane.Intersection(P0, P1 - P0, out p)) return false;
+            double t = Project(p);
+            return infinite || (t >= 0 && t <= 1);
+        }
         public double Length => P0.DistanceTo(P1);
         public Point3D MidPoint => Point3D.MidPoint(P0, P1);
         public Vector3D Direction { get { var v = P1 - P0; v.Normalize(); return v; } }
@@ -171,6 +195,9 @@ namespace devDept.Geometry
         public double Max { get; set; }
         public Interval(double min, double max) { Min = min; Max = max; }
         public double Left => Min;
+        public double Low => Min;
+        public double High => Max;
+        public bool Includes(double t, bool closed) => closed ? t >= Min && t <= Max : t > Min && t < Max;
         public double Right => Max;
         public double Length => Max - Min;
         public double Mid => (Min + Max) / 2;
@@ -235,6 +262,7 @@ namespace devDept.Geometry
             AxisY = Vector3D.Cross(AxisZ, AxisX);
         }
         public Plane(Point3D p1, Point3D p2, Point3D p3) : this(p1, p2 - p1, p3 - p1) { }
+        public Plane(Vector3D normal) : this(Point3D.Origin, normal) { }
 
         public static Plane XY => new Plane(Point3D.Origin, Vector3D.AxisX, Vector3D.AxisY);
         public static Plane YZ => new Plane(Point3D.Origin, Vector3D.AxisY, Vector3D.AxisZ);
@@ -285,6 +313,8 @@ namespace devDept.Geometry
             line = new Segment3D(p0, p0 + dir);
             return true;
         }
+        public void Translate(Vector3D v) { Origin = Origin + v; }
+        public void Rotate(double angleInRadians, Vector3D axis, Point3D center) => TransformBy(new Rotation(angleInRadians, axis, center));
         public object Clone() => new Plane((Point3D)Origin.Clone(), (Vector3D)AxisX.Clone(), (Vector3D)AxisY.Clone());
     }
 
@@ -342,6 +372,42 @@ namespace devDept.Geometry
             }
         }
         public void Rotation(double angleInRadians, Vector3D axis) => Rotation(angleInRadians, axis, Point3D.Origin);
+        /// <summary>Rotation around the axis through two points.</summary>
+        public void Rotation(double angleInRadians, Point3D axisStart, Point3D axisEnd) => Rotation(angleInRadians, axisEnd - axisStart, axisStart);
+        /// <summary>The rotation about center that turns direction from into direction to.</summary>
+        public void Rotation(Vector3D from, Vector3D to, Point3D center)
+        {
+            Vector3D axis = Vector3D.Cross(from, to);
+            double angle = Vector3D.AngleBetween(from, to);
+            if (axis.Length < 1e-12)
+            {
+                if (angle < 1e-9) { Identity(); return; }
+                axis = Vector3D.Cross(from, Math.Abs(from.X) < 0.9 ? Vector3D.AxisX : Vector3D.AxisY);
+            }
+            Rotation(angle, axis, center);
+        }
+        /// <summary>Reflection in a plane.</summary>
+        public void Mirror(Plane plane)
+        {
+            Vector3D n = plane.AxisZ;
+            double d = Vector3D.Dot(n, plane.Origin.AsVector);
+            Identity();
+            for (int i = 0; i < 3; i++)
+            {
+                for (int j = 0; j < 3; j++) Matrix[i, j] = (i == j ? 1 : 0) - 2 * n[i] * n[j];
+                Matrix[i, 3] = 2 * d * n[i];
+            }
+        }
+        /// <summary>The 16 entries row by row.</summary>
+        public double[] MatrixAsVectorByRow
+        {
+            get
+            {
+                var v = new double[16];
+                for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) v[4 * r + c] = Matrix[r, c];
+                return v;
+            }
+        }
 
         public void Translation(double dx, double dy, double dz) { Identity(); Matrix[0, 3] = dx; Matrix[1, 3] = dy; Matrix[2, 3] = dz; }
         public void Translation(Vector3D v) => Translation(v.X, v.Y, v.Z);
