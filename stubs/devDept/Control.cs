@@ -181,10 +181,17 @@ namespace devDept.Eyeshot.Control
         public BackgroundSettings(params object[] settings) { }
     }
     public class CoordinateSystemIcon { public bool Visible { get; set; } public CoordinateSystemIcon(params object[] settings) { } }
-    public class Grid
+    public class Grid : ICloneable
     {
         public bool Visible { get; set; }
         public Plane Plane { get; set; } = Plane.XY;
+        public bool AutoSize { get; set; }
+        public bool AutoStep { get; set; }
+        public Color FillColor { get; set; }
+        public bool AlwaysBehind { get; set; }
+        public Point2D Min { get; set; } = new Point2D(-100, -100);
+        public Point2D Max { get; set; } = new Point2D(100, 100);
+        public object Clone() => MemberwiseClone();
         public Grid(params object[] settings) { }
     }
     public class Histogram { public Histogram(params object[] settings) { } }

@@ -116,6 +116,7 @@ namespace devDept.Eyeshot.Entities
         Curve GetNurbsForm();
         Point3D[] GetPointsByLength(double length);
         Surface[] ExtrudeAsSurface(Vector3D dir);
+        Surface[] ExtrudeAsSurface(ICurve rail);
         Solid ExtrudeAsSolid(Vector3D dir, double tol);
         object Clone();
     }
@@ -301,6 +302,7 @@ namespace devDept.Eyeshot.Entities
         }
 
         public Surface[] ExtrudeAsSurface(Vector3D dir) => null;
+        public Surface[] ExtrudeAsSurface(ICurve rail) => null;
         public Solid ExtrudeAsSolid(Vector3D dir, double tol) => null;
         public Surface[] RevolveAsSurface(double startAngle, double endAngle, Vector3D axis, Point3D center) => null;
 
@@ -489,6 +491,12 @@ namespace devDept.Eyeshot.Entities
         public Circle(Plane plane, double radius) : this(plane, plane.Origin, radius) { }
         public Circle(Point3D center, double radius) : this(Plane.XY, center, radius) { }
         public Circle(double x, double y, double z, double radius) : this(new Point3D(x, y, z), radius) { }
+        /// <summary>The circle through three points.</summary>
+        public Circle(Point3D p1, Point3D p2, Point3D p3) : this(Plane.XY, Point3D.Origin, 0)
+        {
+            var a = new Arc(p1, p2, p3);
+            Plane = a.Plane; Radius = a.Radius;
+        }
         public bool Contains(Point3D p) => Plane.Project(p) is Point2D q && q.X * q.X + q.Y * q.Y <= Radius * Radius;
     }
 
@@ -667,7 +675,7 @@ namespace devDept.Eyeshot.Entities
     public class LinearPath : CurveEntity
     {
         public LinearPath(params Point3D[] points) { Vertices = Copy(points); }
-        public LinearPath(IList<Point3D> points) { Vertices = Copy(points); }
+        public LinearPath(IEnumerable<Point3D> points) { Vertices = Copy(points); }
         public LinearPath(Plane plane, params Point2D[] points) { Vertices = points.Select(p => plane.PointAt(p)).ToArray(); }
         public LinearPath(Plane plane, params Point3D[] points) { Vertices = Copy(points); }
         public LinearPath(Line line) : this(line.StartPoint, line.EndPoint) { CopyAttributes(line); }
@@ -866,11 +874,12 @@ namespace devDept.Eyeshot.Entities
         public override object Clone() => new CompositeCurve(this);
     }
 
-    /// <summary>A curve on a surface with its counterpart in the surface's parameter plane.</summary>
-    public class TrimCurve : CompositeCurve
+    /// <summary>A trimming curve in a surface's parameter plane, with the model-space edge it stands for.</summary>
+    public class TrimCurve : Curve
     {
-        public ICurve ParameterCurve { get; }
-        public TrimCurve(ICurve curve3d, ICurve curve2d) : base(curve3d) { ParameterCurve = curve2d; }
+        public ICurve Edge { get; }
+        public TrimCurve(int degree, double[] knots, Point4D[] controlPoints, ICurve edge) : base(degree, knots, controlPoints) { Edge = edge; }
+        public TrimCurve(Curve curve2d, ICurve edge) : base(curve2d.Degree, curve2d.KnotVector, curve2d.ControlPoints) { Edge = edge; }
     }
 
     public class Polyline : LinearPath

@@ -249,6 +249,8 @@ namespace devDept.Eyeshot.Entities
         public override object Clone() => new Surface(this);
     }
 
+    public class AnalyticSurf : Surface { }
+
     public class Brep : Entity
     {
         public class Vertex : Point3D { }
@@ -261,7 +263,7 @@ namespace devDept.Eyeshot.Entities
         }
         public class Face
         {
-            public Surface Surface { get; set; }
+            public AnalyticSurf Surface { get; set; }
         }
 
         public Brep() { }
@@ -284,6 +286,7 @@ namespace devDept.Eyeshot.Entities
         public static bool IntersectionLoops(Brep a, Brep b, out ICurve[] loops) { loops = new ICurve[0]; return false; }
 
         public bool ExtrudeAdd(Region r, double amount) => false;
+        public bool ExtrudeAdd(Region r, Interval amount) => false;
         public bool ExtrudeRemove(Region r, double amount) => false;
         public bool RevolveAdd(Region r, double angle, Vector3D axis, Point3D center) => false;
         public bool RevolveRemove(Region r, double angle, Vector3D axis, Point3D center) => false;

@@ -107,6 +107,7 @@ namespace devDept.Eyeshot
         public void Add(Entity e, string layerName, Color color) { e.LayerName = layerName; Add(e, color); }
         public void Add(Entity e, int layerIndex, Color color) { Add(e, color); }
         public void Regen() { }
+        public void UpdateBoundingBox() { }
         public void RegenAllCurved(double chordalErr, double angularTol) { }
         public void SelectAll() { foreach (var e in this) e.Selected = true; }
         /// <summary>The block reference's entities, moved by its transformation.</summary>
