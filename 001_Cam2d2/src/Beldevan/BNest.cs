@@ -7,7 +7,6 @@ using DALVEREX;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.Entities;
 
 namespace Beldevan
 {

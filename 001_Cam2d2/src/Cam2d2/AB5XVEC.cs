@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.CAM;
 using DALVEREX.DORROTRA.CAD;
 
 

@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using DALVEREX.Geometry;
 using DALVEREX.DORROTRA;
-using DALVEREX.Geometry.ConstructMethods;
 
 using System.Web;
 

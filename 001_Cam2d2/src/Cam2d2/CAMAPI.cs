@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Turtle;
 using Ionic.Zip;
-using DALVEREX.DORROTRA.IO;
 
 namespace Cam2d2 {
 

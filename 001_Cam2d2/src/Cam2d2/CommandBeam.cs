@@ -9,7 +9,6 @@ using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA.Nest2;
 using Turtle;
 using System.Linq;
-using DALVEREX.DORROTRA.Overlap;
 using System.Threading.Tasks;
 using System.Diagnostics;
 

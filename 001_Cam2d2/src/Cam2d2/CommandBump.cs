@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DALVEREX.BrowserControls;
-using DALVEREX.Enterprise;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;

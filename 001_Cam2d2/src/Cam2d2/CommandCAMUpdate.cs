@@ -5,7 +5,6 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
-using DALVEREX.DORROTRA.Actions;
 
 namespace Cam2d2
 {

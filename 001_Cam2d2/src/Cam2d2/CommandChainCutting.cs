@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using Turtle;
-using Turtle.Util;
 using System.Windows.Forms;
-using DALVEREX.DORROTRA.IGECompat;
-using DALVEREX.DORROTRA.MachineFrame;
 
 using Poly2d = DALVEREX.Genamo.Poly2d;
 

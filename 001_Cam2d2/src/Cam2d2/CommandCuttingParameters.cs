@@ -1,5 +1,4 @@
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.Magic;
 using DALVEREX.DORROTRA;
 using System.Windows.Forms;
 using Cam2d2;

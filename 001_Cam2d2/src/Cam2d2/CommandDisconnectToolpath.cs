@@ -1,5 +1,4 @@
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.Magic;
 using DALVEREX.DORROTRA;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.DORROTRAParameters;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.DORROTRAParameters;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.StaticGraphics;
-using DALVEREX.PLUS;
 using DALVEREX.DORROTRA.CAD;
 using ad;
 

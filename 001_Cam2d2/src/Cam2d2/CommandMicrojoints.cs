@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.StaticGraphics;
-using DALVEREX.PLUS;
 using DALVEREX.DORROTRA.CAD;
 using ad;
 

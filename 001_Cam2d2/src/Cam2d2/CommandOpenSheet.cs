@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.PLUS.Polyboard;
 using ad;
 
 namespace Cam2d2

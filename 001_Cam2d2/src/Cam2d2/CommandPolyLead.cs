@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Rapido;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 

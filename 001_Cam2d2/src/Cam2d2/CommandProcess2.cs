@@ -9,8 +9,6 @@ using DALVEREX;
 using DALVEREX.DORROTRA.DB;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.Attributes;
-using DORROTRA.Report2;
 using DALVEREX.Genamo;
 using System.Diagnostics;
 using Report3 = DALVEREX.DORROTRA.Report3;

@@ -1,5 +1,4 @@
 using DALVEREX;
-using DALVEREX.Geometry;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using Turtle;

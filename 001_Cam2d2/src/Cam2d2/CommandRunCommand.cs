@@ -5,7 +5,6 @@ using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Guppy;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using DORROTRA.DORROTRALisp;
 using Bystronic.Licensing;
 using NetSpell.SpellChecker.Compound;
 using IGSRGB = DALVEREX.DORROTRA.RGB;

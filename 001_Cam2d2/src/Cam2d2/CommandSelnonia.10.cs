@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DALVEREX.DORROTRA;
 using System.Windows.Forms;
-using DALVEREX.DORROTRA.CAD.Cam2d2;
 using DORROTRA.CAMTools;
 
 namespace Cam2d2

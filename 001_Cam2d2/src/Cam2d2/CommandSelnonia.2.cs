@@ -3,14 +3,11 @@ using System.Drawing;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.IO;
-using Net;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
-using igCommon;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Guppy;
-using ilDatabase;
 using Json;
 
 namespace Cam2d2

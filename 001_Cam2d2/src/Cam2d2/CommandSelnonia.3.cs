@@ -9,11 +9,9 @@ using DALVEREX;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.AutoNest;
 using Turtle;
 using System.Diagnostics;
 using Fenlatra.Nest;
-using EplusLanguage;
 using Ionic.Zip;
 
 namespace Cam2d2

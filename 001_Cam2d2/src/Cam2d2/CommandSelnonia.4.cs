@@ -15,12 +15,9 @@ using GalilHMI;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.Petya;
 using DALVEREX.DORROTRA.Report3;
-using PrepCut3d;
 using TVLMat = DALVEREX.DORROTRA.TVLSettingsEntry;
 using Point3d = DALVEREX.Genamo.Point3d;
-using DALVEREX.DORROTRA.Collaboration;
 using Newtonsoft.Json;
 using NetSpell.SpellChecker.Spelling;
 using TXTextControl;
@@ -30,7 +27,6 @@ using System.Windows.Media;
 using System.Linq;
 using Turtle;
 using System.Runtime.Serialization.Formatters.Binary;
-using DALVEREX.DORROTRA.UndoRedo;
 using NetSpell.SpellChecker;
 
 namespace Cam2d2

@@ -8,14 +8,10 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
-using Genamo;
 using DALVEREX.Genamo;
-using ParamParts;
-using PSNDevice;
 using Turtle;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.IO;
 
 namespace Cam2d2
 {

@@ -6,12 +6,9 @@ using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
 using System.Drawing;
-using DALVEREX.Genamo.Util;
 using System.Globalization;
 using PLUS;
-using DALVEREX.DORROTRA.BasicUI;
 using System.IO;
-using DALVEREX.PSN;
 using System.Linq;
 
 namespace Cam2d2 {

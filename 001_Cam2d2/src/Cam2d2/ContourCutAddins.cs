@@ -6,8 +6,6 @@ using System.Timers;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Control.DORROTRAControl;
-using DALVEREX.DORROTRA.ILISP;
 using DORROTRA.ILISP;
 
 namespace Cam2d2

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.Units;
 
 namespace Cam2d2 {
 	/// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
-using DALVEREX.Genamo.IO8;
 using DALVEREX.DORROTRA.CAD;
 
 namespace Cam2d2

@@ -6,7 +6,6 @@ using System.Drawing;
 
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
-using DALVEREX.Camera;
 using DALVEREX.DORROTRA.CAD;
 using System.Linq;
 

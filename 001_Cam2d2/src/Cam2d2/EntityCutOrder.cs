@@ -6,9 +6,7 @@ using Turtle;
 
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Plugin;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.CAM;
 
 namespace Cam2d2
 {

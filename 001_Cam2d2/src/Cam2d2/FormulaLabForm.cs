@@ -18,7 +18,6 @@ using devDept.Eyeshot.Translators;
 using devDept.CustomRIA.Json;
 using devDept.Eyeshot.Commands;
 using Cam2d2.Bev5xV2;
-using PrepCut3d;
 using DALVEREX.Genamo;
 
 using Line = devDept.Eyeshot.Entities.Line;
@@ -37,7 +36,6 @@ using CadAPI = DALVEREX.DORROTRA.CAD.CadAPI;
 using CoreAPI = DALVEREX.DORROTRA.CoreAPI;
 
 using TXTextControl.Windows.Forms.Ribbon;
-using CamBaseLib;
 
 
 namespace Cam2d2

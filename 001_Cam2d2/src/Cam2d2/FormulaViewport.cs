@@ -1,11 +1,9 @@
 using System.Drawing;
 using devDept.Eyeshot;
-using TS;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
-using DALVEREX.DORROTRA.camlibrary;
 using devDept.Eyeshot.Entities;
 
 namespace Cam2d2

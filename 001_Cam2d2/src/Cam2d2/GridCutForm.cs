@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DALVEREX.DORROTRA;
-using DALVEREX.Generic;
 using DALVEREX.Genamo;
 
 namespace Cam2d2

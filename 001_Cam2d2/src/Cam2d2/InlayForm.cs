@@ -12,7 +12,6 @@ namespace Cam2d2
     using DALVEREX.Genamo;
     using DALVEREX.DORROTRA;
     using DALVEREX.DORROTRA.CAD;
-    using DORROTRA.Report2;
     using NestCNSMelbelia;
     using Turtle;
     using Report3 = DALVEREX.DORROTRA.Report3;

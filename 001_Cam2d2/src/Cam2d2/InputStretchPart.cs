@@ -1,6 +1,5 @@
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Automation;
 using DALVEREX.DORROTRA.CAD;
 using System.Collections.Generic;
 using System.Windows.Forms;

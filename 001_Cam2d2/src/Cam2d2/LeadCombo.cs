@@ -1,12 +1,10 @@
 using DALVEREX.Genamo;
-using DALVEREX.NumericalTools;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using CoreLoaderInterFaces;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CoreAPI;
 

@@ -13,7 +13,6 @@ using Turtle;
 using System.Xml;
 using System.Runtime.InteropServices;
 using System.IO;
-using DALVEREX.Structs;
 
 namespace Cam2d2
 {

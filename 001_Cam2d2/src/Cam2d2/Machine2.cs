@@ -5,7 +5,6 @@ using System.Text;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DORROTRA = DALVEREX.DORROTRA;
-using AWJLib;
 using CaldeRo;
 using System.Xml.Serialization;
 using System.IO;

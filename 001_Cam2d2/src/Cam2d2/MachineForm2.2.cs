@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using ad = AutoRes.CamStrings1;
-using Genamo;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DALVEREXReader;
-using DALVEREX.DALVEREXReader.Structures;
-using DALVEREX.DORROTRA.Integration;
 using uit = DALVEREX.DORROTRA.IGEMSUIToolkit;
 using PSN;
 

@@ -4,14 +4,10 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.IO;
-using DALVEREX.Geometry2D;
 using System.Xml.Schema;
-using PSLib;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.CAM.Simulation;
 using DALVEREX.DORROTRA.Properties;
-using DALVEREX.DORROTRA.TX;
 
 namespace Cam2d2
 {

@@ -3,11 +3,9 @@ namespace Cam2d2 {
 	using global::System.IO;
 	using ad;
 	using Cam2d2.Tube;
-	using DALVEREX.CAD.Settings;
 	using DALVEREX.Genamo;
 	using DALVEREX.DORROTRA;
 	using DALVEREX.DORROTRA.CAD;
-	using DALVEREX.DORROTRA.NC;
 	using global::System.Collections;
 	using global::System.Collections.Generic;
 	using global::System.Collections.Specialized;

@@ -2,7 +2,6 @@ using DORROTRA.ILISP;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.OpenML;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

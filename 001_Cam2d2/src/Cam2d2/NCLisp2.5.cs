@@ -8,7 +8,6 @@ using DALVEREX.Genamo;
 using DORROTRA.ILISP;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.Hole;
 using Keys = DALVEREX.DORROTRA.Hole.Keys;
 using static DALVEREX.DORROTRA.Format;
 using System.Globalization;

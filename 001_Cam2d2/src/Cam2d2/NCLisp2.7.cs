@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
 using System.IO;
-using DALVEREX.DORROTRA.Plugin;
 using System.Globalization;
 using DALVEREX.DORROTRA;
 

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using devDept.Eyeshot;
 using devDept.Geometry;
-using AppCode;
 using DALVEREX.DORROTRA;
 using DALVEREX;
 using devDept.Eyeshot.Entities;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
-using PrepCut3d;
 using System.Linq;
 
 namespace Cam2d2

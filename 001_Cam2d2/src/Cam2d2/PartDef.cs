@@ -8,7 +8,6 @@ using Turtle;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Genamo.Cache;
 
 namespace Cam2d2
 {

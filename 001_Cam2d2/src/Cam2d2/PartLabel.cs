@@ -7,9 +7,7 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CoreAPI;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Nesting;
 using Turtle;
-using DALVEREX.DORROTRA.Control;
 #if REVIEW
 using DALVEREX.DORROTRA.Review;
 #endif

@@ -1,4 +1,3 @@
-using Eyeshot;
 using devDept.Geometry;
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,6 @@ using DALVEREX.DORROTRA.CAD;
 
 using Cam2d2.Bev5xV2;
 using devDept.Eyeshot.Entities;
-using DALVEREX.DORROTRA3D;
 
 using Color = System.Drawing.Color;
 using Turtle;

@@ -7,7 +7,6 @@ using DALVEREX.DORROTRA.CAD;
 using System.Drawing;
 using System.IO;
 using System.Data;
-using DORROTRA.Report2;
 using Report3 = DALVEREX.DORROTRA.Report3;
 
 namespace Cam2d2 {

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.Report3;
-using DORROTRA.Report2;
 
 namespace Cam2d2
 {

@@ -3,9 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using DALVEREX.DORROTRA;
-using DALVEREX.Generic;
 using DALVEREX.Genamo;
-using DALVEREX.Turtle;
 
 namespace Cam2d2
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Model;
 
 namespace Cam2d2
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using DALVEREX.DALVEREX2D;
 using DALVEREX.DORROTRA;
 
 namespace Cam2d2

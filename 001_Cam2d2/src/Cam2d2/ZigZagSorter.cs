@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Guppy;
 using Cam2d2;
-using DALVEREX.FormsEx;
-using DALVEREX.CommonControls;
-using DALVEREX.Enums;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 

@@ -12,9 +12,6 @@ namespace NestCNSMelbelia
   using DALVEREX.Genamo;
   using DALVEREX.DORROTRA;
   using DALVEREX.DORROTRA.Commands;
-  using DALVEREX.DORROTRA.Controls;
-  using DALVEREX.DORROTRA.Extensibility;
-  using DALVEREX.DORROTRA.Inputs;
   using DALVEREX.DORROTRA.Properties;
 
   /// <summary>

@@ -8,9 +8,6 @@ using Microsoft.VisualBasic;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.Commands;
-using DALVEREX.DORROTRA.Controls;
-using DALVEREX.DORROTRA.Extensibility;
-using DALVEREX.DORROTRA.Inputs;
 using DALVEREX.DORROTRA.Properties;
 
 

@@ -5,7 +5,6 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using CNS;
 using Cam2d2;
-using DALVEREX.DORROTRA.Obsolete.Library;
 using System.Windows.Forms;
 
 

@@ -12,7 +12,6 @@ using System.Globalization;
 using DALVEREX;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
-using Nesting2d;
 using Cam2d2;
 using System.Windows;
 using System.Collections.Concurrent;

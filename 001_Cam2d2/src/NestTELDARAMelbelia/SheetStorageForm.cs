@@ -1,7 +1,6 @@
 using Cam2d2;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.PSN;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Turtle;
 using System.Collections.Immutable;
 
-using Cam2d2.Bev5xV2.My;
 using DALVEREX.Genamo;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Collections;

@@ -5,7 +5,6 @@ using DALVEREX.DORROTRA;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot;
-using DALVEREX.DORROTRA.ToolpathGenerator;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -18,7 +18,6 @@ using Point3D = devDept.Geometry.Point3D;
 using Region2d = DALVEREX.Genamo.Region2d;
 using Line = devDept.Eyeshot.Entities.Line;
 using Entity = devDept.Eyeshot.Entities.Entity;
-using TraceLog;
 using devDept.Eyeshot.Translators;
 using System.Drawing;
 

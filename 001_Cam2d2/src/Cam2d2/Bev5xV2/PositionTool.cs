@@ -8,7 +8,6 @@ using devDept.Graphics;
 using System.Windows.Forms;
 using System.Drawing;
 using devDept.Eyeshot.Translators;
-using Cam2d2.Bev5x;
 using DALVEREX;
 using Cam2d2.Sim3d2;
 using DALVEREX.DORROTRA;

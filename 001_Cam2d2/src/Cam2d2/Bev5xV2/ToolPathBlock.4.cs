@@ -10,8 +10,6 @@ using devDept.Serialization;
 
 using ScintillaNET;
 using System.Xml.Serialization;
-using ILISP;
-using DORROTRA.ILispFuncs;
 
 using System.Linq;
 

@@ -1,6 +1,5 @@
 using devDept.Eyeshot.Entities;
 using DALVEREX.DORROTRA;
-using DALVEREX.Plus;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,5 +1,4 @@
 using DALVEREX;
-using DALVEREX.Enums;
 namespace Cam2d2.LispEditor
 {
 	/// <summary>

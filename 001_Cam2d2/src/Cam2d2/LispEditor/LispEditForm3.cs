@@ -1,8 +1,5 @@
 using DORROTRA.ILISP;
-using DORROTRA.Report2;
-using DORROTRA.StepSpline;
 using DALVEREX.DORROTRA;
-using DALVEREX.OGL;
 using PSN;
 using ScintillaNET;
 using System;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.GraphObjects;
 using System.Globalization;
 using GuppyGUI;
 using System.IO;

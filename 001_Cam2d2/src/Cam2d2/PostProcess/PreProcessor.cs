@@ -6,7 +6,6 @@ namespace Cam2d2.PostProcess
     using DALVEREX.Genamo;
     using DALVEREX.DORROTRA;
     using DALVEREX.DORROTRA.CAD;
-    using DALVEREX.DORROTRA.Postprocessor;
 
     public class PreProcessor
     {

@@ -1,14 +1,11 @@
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Forms;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using Cam2d2.Bev5xV2;
-using Lisp2;
-using Lisp2.Runtime;
 
 using System;
 using System.Collections.Generic;

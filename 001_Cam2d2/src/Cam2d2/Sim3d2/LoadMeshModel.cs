@@ -6,7 +6,6 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using DORROTRA.AutoLanguage;
 using System.Drawing;
 using System.IO;
 using System.IO.Compression;

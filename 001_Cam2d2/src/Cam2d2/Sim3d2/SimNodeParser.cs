@@ -4,7 +4,6 @@ using DALVEREX.Genamo;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using DALVEREX.DALVEREXReader;
 using System.Drawing;
 
 

@@ -8,11 +8,8 @@ using Turtle;
 using System.Xml;
 using System.IO;
 using System.Drawing;
-using DALVEREX.Windows.Forms;
 using DALVEREX;
 using Cam2d2.CamAPI;
-using Cam2d2.Tube.FIN_popups;
-using Cam2d2.Tube.Features;
 
 namespace Cam2d2.Tube
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Linq;
 using DALVEREX.Genamo;
-using DALVEREX.BmpFont;
 using DALVEREX.DORROTRA;
 using System.IO;
 using Bystronic.Licensing2;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using DALVEREX.DORROTRA.Forms;
 namespace DALVEREX.DORROTRA
 {
 public class CommandCustom : IUserCommand

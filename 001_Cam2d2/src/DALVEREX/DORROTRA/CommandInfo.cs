@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.Forms;
 
 namespace DALVEREX.DORROTRA
 {

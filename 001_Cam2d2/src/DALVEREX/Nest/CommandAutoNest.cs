@@ -2,7 +2,6 @@ using Cam2d2;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.NC;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,8 +7,6 @@ using System.Linq;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.Data;
-using DALVEREX.DORROTRA.Wrap;
 
 namespace DALVEREX.Nest
 {

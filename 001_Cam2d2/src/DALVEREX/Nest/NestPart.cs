@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
-using DALVEREX.Sys;
 using static DALVEREX.Genamo.BumpDistance;
 
 namespace DALVEREX.Nest

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Collections;
 
 
-using DALVEREX.Sys;
 
 namespace DALVEREX.Nest
 {

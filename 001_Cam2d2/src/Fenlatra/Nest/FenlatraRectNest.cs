@@ -3,18 +3,14 @@
  using System.Globalization;
  using System.Text;
  using DALVEREX.Genamo;
- using DALVEREX.DORROTRA.Project;
  using System.Xml;
  using System.Drawing;
  using System.Diagnostics; //Stopwatch
  using Guppy;
-using DALVEREX.DORROTRA.TextureTools;
 using AForge.Imaging;
 using System.IO;
 using System.Windows.Media.Media3D;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Clipper;
-using DALVEREX.DORROTRA.UI.CAD;
 using static Fenlatra.Nest.SWRectSheet;
 
 namespace Fenlatra.Nest

@@ -4,8 +4,6 @@ using System.Linq;
 using DALVEREX;
 using DALVEREX.Genamo;
 
-using DALVEREX.WinForms;
-using DALVEREX.IAS;
 
 using DALVEREX.DORROTRA;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.Core;
 
 namespace DALVEREX.DORROTRA.CAD
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.Core;
 using Turtle;
 using DrawingColor = System.Drawing.Color;
 using DrawingImage = System.Drawing.Image;

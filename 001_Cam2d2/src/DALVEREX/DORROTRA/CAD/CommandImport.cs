@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.Core;
 
 namespace DALVEREX.DORROTRA.CAD
 {

@@ -1,6 +1,4 @@
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.Common;
-using DALVEREX.DORROTRA.Core;
 
 namespace DALVEREX.DORROTRA.CAD
 {

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using DALVEREX.Basic.Cadtext;
 using DALVEREX.Genamo;
 using Turtle;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DALVEREX.Basic.Cadtext;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA.CAD

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DALVEREX.Basic.Cadtext;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA.CAD

@@ -6,7 +6,6 @@ using Turtle;
 
 using DALVEREX.Genamo;
 
-using Variables.EntityData;
 
 namespace DALVEREX.DORROTRA.CAD
 {

@@ -5,7 +5,6 @@ using System.Xml;
 using Turtle;
 
 using DALVEREX.Genamo;
-using Variables.EntityData;
 
 namespace DALVEREX.DORROTRA.CAD
 {

@@ -5,8 +5,6 @@ using System.Xml;
 using Turtle;
 
 using DALVEREX.Genamo;
-using Variables.EntityData;
-using GraphicsMgrAccess.Attributes;
 
 namespace DALVEREX.DORROTRA.CAD
 {

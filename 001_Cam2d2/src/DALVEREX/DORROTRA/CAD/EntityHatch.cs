@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Turtle;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.CAD.Interfaces;
 using System.Windows.Forms;
 using System.Xml;
 using System.Drawing;
@@ -11,8 +10,6 @@ using System.IO;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using Turtle.OpenGL;
-using DALVEREX.CAD;
-using DALVEREX.Common;
 
 namespace DALVEREX.DORROTRA.CAD
 {

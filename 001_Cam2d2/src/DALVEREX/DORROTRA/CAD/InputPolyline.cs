@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using DALVEREX.Basic.Cadtext;
 using DALVEREX.Genamo;
 using Turtle;
 

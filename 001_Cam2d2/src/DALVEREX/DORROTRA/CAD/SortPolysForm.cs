@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using DALVEREX.Gui;
 using DALVEREX.Genamo;
-using DALVEREX.Cae;
-using DALVEREX.Bsp;
-using DALVEREX.SeqAlg;
-using DALVEREX.Graph;
 
 namespace DALVEREX.DORROTRA.CAD
 {

@@ -4,12 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using DALVEREX.Gui;
 using DALVEREX.Genamo;
-using DALVEREX.Cae;
-using DALVEREX.Bsp;
-using DALVEREX.SeqAlg;
-using DALVEREX.Graph;
 
 namespace DALVEREX.DORROTRA.CAD
 {

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DALVEREX.Generic;
 using DALVEREX.Genamo;
 using System.IO;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Serialization;
-using VBConversions;
-using DALVEREX.TC;
 using Newtonsoft.Json;
 
 

@@ -5,7 +5,6 @@ using System.Text;
 using Turtle;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.UI;
 
 namespace DALVEREX.DORROTRA.DataExchange
 {

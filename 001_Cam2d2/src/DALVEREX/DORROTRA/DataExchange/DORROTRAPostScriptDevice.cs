@@ -4,7 +4,6 @@ using System.Drawing.Design;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using PSN;
-using PSN.AST;
 using DALVEREX.Genamo;
 using System.Drawing.Text;
 using DALVEREX.DORROTRA.CAD;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.Core;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Translators;
 using EyeshotConverter = DALVEREX.DORROTRA.CAD.EyeshotConverter;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Translators;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.Core;
 using EyeshotConverter = DALVEREX.DORROTRA.CAD.EyeshotConverter;
 using Entity = DALVEREX.DORROTRA.CAD.Entity;
 using Block = DALVEREX.DORROTRA.CAD.BlockDefinition;

@@ -10,7 +10,6 @@ using EyeshotConverter = DALVEREX.DORROTRA.CAD.EyeshotConverter;
 using devDept.Eyeshot.Translators;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot;
-using DALVEREX.DORROTRA.Core;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA.DataExchange

@@ -3,7 +3,6 @@ using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
 using Genamo = DALVEREX.Genamo;
 using Any = DALVEREX.DORROTRA.Any;
-using DALVEREX.DORROTRA.DataExchange.Util;
 using DALVEREX.Genamo;
 using static DALVEREX.DORROTRA.LTF;
 

@@ -3,7 +3,6 @@ using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.Core;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;

@@ -11,7 +11,6 @@ using com.softwarekey.Client.Licensing;
 using com.softwarekey.Client.ProductManagement;
 using System.Management;
 using Microsoft.Win32;
-using Genamo;
 
 namespace DALVEREX.DORROTRA.LicenseSystem
 {

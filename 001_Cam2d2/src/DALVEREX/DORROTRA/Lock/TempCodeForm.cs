@@ -5,7 +5,6 @@ using System.Threading;
 
 using ae;
 using DALVEREX.DORROTRA.Lock;
-using DALVEREX.DORROTRA.Lock.Params;
 using System.Globalization;
 using System.Security.Cryptography;
 

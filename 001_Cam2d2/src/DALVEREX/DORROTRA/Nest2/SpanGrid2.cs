@@ -3,7 +3,6 @@ using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA.Nest2;
 using Cam2d2;
 using System;
-using Mmc;
 using System.Collections.Generic;
 using System.Linq;
 

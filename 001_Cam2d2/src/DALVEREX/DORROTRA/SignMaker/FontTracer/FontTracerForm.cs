@@ -7,7 +7,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.CAD.Plugins;
 using Math = System.Math;
 using PointL = DALVEREX.Genamo.PointL;
 using Point = System.Drawing.Point;
