@@ -320,6 +320,33 @@ namespace DALVEREX.Genamo
 			return Offset(dist);
 		}
 
+		/// <summary>
+		/// Direction vector at t between v1 (at Start) and v2 (at End) for a tool that turns with
+		/// the edge: v1 turned about z with the edge so far, v2 turned back by the rest, and the
+		/// two blended; angular blends by angle instead of along the chord between the tips,
+		/// normalize makes the result unit length.
+		/// </summary>
+		public Vector3d InterpolateVectors(Vector3d v1, Vector3d v2, double t, bool angular = false, bool normalize = false)
+		{
+			double s = Sweep;
+			Vector3d a = new Vector3d(v1), b = new Vector3d(v2);
+			a.RotateZ(s * t);
+			b.RotateZ(-s * (1 - t));
+			Vector3d r;
+			double ang = a.Angle(b);
+			Vector3d axis = a.Cross(b);
+			if (angular && ang > 1e-12 && axis.Length > 1e-12)
+			{
+				r = a.GetRotated(ang * t, axis, true);
+				r = r * (a.Length + (b.Length - a.Length) * t);
+			}
+			else
+				r = a + (b - a) * t;
+			if (normalize)
+				r.Normalize();
+			return r;
+		}
+
 		public bool IsOn(Point2d p, double tol)
 		{
 			return Distance(p) <= tol;

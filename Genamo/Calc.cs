@@ -207,6 +207,81 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// A root of f between a and b (where f changes sign) by Brent's method, to tol; false
+		/// when f has the same sign at both ends. maxiter 0 means 100.
+		/// </summary>
+		public static bool Brent(double a, double b, Func<double, double> f, out double x, double tol = 1e-9, int maxiter = 0)
+		{
+			double fa = f(a), fb = f(b);
+			x = a;
+			if (fa == 0) return true;
+			x = b;
+			if (fb == 0) return true;
+			if (fa * fb > 0)
+				return false;
+			if (maxiter <= 0)
+				maxiter = 100;
+			double c = a, fc = fa, d = b - a, e = d;
+			for (int i = 0; i < maxiter; i++)
+			{
+				if (fb * fc > 0)
+				{
+					c = a; fc = fa; d = b - a; e = d;
+				}
+				if (Math.Abs(fc) < Math.Abs(fb))
+				{
+					a = b; b = c; c = a;
+					fa = fb; fb = fc; fc = fa;
+				}
+				double m = 0.5 * (c - b), t = 2 * 1e-16 * Math.Abs(b) + 0.5 * tol;
+				if (Math.Abs(m) <= t || fb == 0)
+				{
+					x = b;
+					return true;
+				}
+				if (Math.Abs(e) >= t && Math.Abs(fa) > Math.Abs(fb))
+				{
+					// inverse quadratic interpolation, or the secant step
+					double s = fb / fa, p, q;
+					if (a == c)
+					{
+						p = 2 * m * s;
+						q = 1 - s;
+					}
+					else
+					{
+						double r = fb / fc;
+						q = fa / fc;
+						p = s * (2 * m * q * (q - r) - (b - a) * (r - 1));
+						q = (q - 1) * (r - 1) * (s - 1);
+					}
+					if (p > 0) q = -q; else p = -p;
+					if (2 * p < Math.Min(3 * m * q - Math.Abs(t * q), Math.Abs(e * q)))
+					{
+						e = d;
+						d = p / q;
+					}
+					else
+					{
+						d = m;
+						e = m;
+					}
+				}
+				else
+				{
+					d = m;
+					e = m;
+				}
+				a = b;
+				fa = fb;
+				b += Math.Abs(d) > t ? d : (m > 0 ? t : -t);
+				fb = f(b);
+			}
+			x = b;
+			return false;
+		}
+
+		/// <summary>
 		/// y where the infinite line through p1 and p2 reaches x.
 		/// </summary>
 		public static double GetY(Point2d p1, Point2d p2, double x)

@@ -124,6 +124,17 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// x where the infinite line reaches height y; false (x unchanged) for a horizontal line.
+		/// </summary>
+		public bool ProjectHorizontal(double y, ref double x)
+		{
+			if (DY == 0)
+				return false;
+			x = GetX(y);
+			return true;
+		}
+
+		/// <summary>
 		/// y where the infinite line reaches x.
 		/// </summary>
 		public double GetY(double x)
