@@ -74,6 +74,22 @@ namespace Tests.Genamo
         }
 
         [Fact]
+        public void BoundaryScanFindsTheFaceAroundThePickWithItsIslands()
+        {
+            BoundaryPoly2d scan = new BoundaryPoly2d();
+            scan.Add(Square(0, 0, 10));
+            scan.Add(new Arc2d(0, 0, 10, 10, 0));
+            scan.Add(Square(6, 1, 1));
+            Region2d r = scan.Compute(new Point2d(8, 5), null, false);
+            Assert.Single(r.Polys);
+            Assert.Equal(50, r.Area, 9);
+            r = scan.Compute(new Point2d(8, 5), null, true);
+            Assert.Equal(2, r.Count);
+            Assert.Equal(49, r.Area, 9);
+            Assert.Empty(scan.Compute(new Point2d(20, 5), null, true).Polys);
+        }
+
+        [Fact]
         public void PolyOffsetGoesRightOfTheDirectionOfTravel()
         {
             Poly2d sq = Square(0, 0, 10).Polys[0];
