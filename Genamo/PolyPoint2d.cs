@@ -34,5 +34,13 @@ namespace DALVEREX.Genamo
 		{
 			Bulge = p.Bulge;
 		}
+
+		/// <summary>
+		/// The node's point alone, without the bulge.
+		/// </summary>
+		public Point2d ToPoint()
+		{
+			return new Point2d(x, y);
+		}
 	}
 }
