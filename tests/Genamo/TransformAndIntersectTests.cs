@@ -81,6 +81,19 @@ namespace Tests.Genamo
         }
 
         [Fact]
+        public void TouchingCirclesOfPointsAndLines()
+        {
+            List<Circle2d> c = Apollonius2d.ComputeTanTanTan(new Point2d(0, 0), new Point2d(2, 0), new Point2d(0, 2));
+            Assert.Single(c);
+            Assert.True(c[0].Center.IsEqualTo(new Point2d(1, 1), 1e-9));
+            // a triangle's in- and excircles
+            Assert.Equal(4, Apollonius2d.ComputeTanTanTan(new Line2d(0, 0, 4, 0), new Line2d(0, 0, 0, 3), new Line2d(4, 0, 0, 3)).Count);
+            List<Circle2d> f = Apollonius2d.ComputeTanTanRadius(new Line2d(0, 0, 10, 0), new Line2d(0, 0, 0, 10), 1);
+            Assert.Equal(4, f.Count);
+            Assert.Contains(f, x => x.Center.IsEqualTo(new Point2d(1, 1), 1e-12));
+        }
+
+        [Fact]
         public void RationalsStayExact()
         {
             Rat64 tenth = (Rat64)0.1;
