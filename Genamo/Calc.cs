@@ -282,6 +282,17 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// Standoff of the head at tilt a3 when it grows from 0 at tilt a1 to hd at tilt a2:
+		/// hd * cos(a2) / (sin(a2) - sin(a1)) * (sin(a3) - sin(a1)) / cos(a3).
+		/// </summary>
+		public static double GetStandoffDist(double a1, double a2, double hd, double a3)
+		{
+			double draw = ((Math.Sin((Math.PI * 0.5) - (a2)) * hd) / (Math.Sin(a2) - Math.Sin(a1)));
+			double sina = ((Math.PI * 0.5) - a3);
+			return (draw * (Math.Sin(a3) - Math.Sin(a1))) / Math.Sin(sina);
+		}
+
+		/// <summary>
 		/// y where the infinite line through p1 and p2 reaches x.
 		/// </summary>
 		public static double GetY(Point2d p1, Point2d p2, double x)

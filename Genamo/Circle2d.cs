@@ -50,6 +50,64 @@ namespace DALVEREX.Genamo
 			return new Circle2d(c, c.Distance(p1));
 		}
 
+		/// <summary>
+		/// The circle fitted to the points: the algebraic fit refined by Gauss-Newton steps on the
+		/// distances to the rim, at most maxiter of them, until a step moves less than tol.
+		/// </summary>
+		public static Circle2d LeastSquareFit(List<Point2d> pts, int maxiter, double tol)
+		{
+			int n = pts.Count;
+			double mx = 0, my = 0;
+			foreach (Point2d p in pts) { mx += p.x; my += p.y; }
+			mx /= n;
+			my /= n;
+			// algebraic (Kasa) fit about the mean
+			double suu = 0, suv = 0, svv = 0, suuu = 0, svvv = 0, suvv = 0, svuu = 0;
+			foreach (Point2d p in pts)
+			{
+				double u = p.x - mx, v = p.y - my;
+				suu += u * u; suv += u * v; svv += v * v;
+				suuu += u * u * u; svvv += v * v * v; suvv += u * v * v; svuu += v * u * u;
+			}
+			double det = suu * svv - suv * suv;
+			double cx = mx, cy = my;
+			if (Math.Abs(det) > 1e-30)
+			{
+				double bu = 0.5 * (suuu + suvv), bv = 0.5 * (svvv + svuu);
+				cx = mx + (bu * svv - bv * suv) / det;
+				cy = my + (suu * bv - suv * bu) / det;
+			}
+			double r = 0;
+			for (int it = 0; it <= maxiter; it++)
+			{
+				// mean distance is the best radius for this center; then move the center
+				double sr = 0, sdx = 0, sdy = 0;
+				foreach (Point2d p in pts)
+				{
+					double d = Math.Sqrt((p.x - cx) * (p.x - cx) + (p.y - cy) * (p.y - cy));
+					sr += d;
+					if (d > 0)
+					{
+						sdx += (cx - p.x) / d;
+						sdy += (cy - p.y) / d;
+					}
+				}
+				r = sr / n;
+				double nx = mx + r * sdx / n, ny = my + r * sdy / n;
+				double step = Math.Abs(nx - cx) + Math.Abs(ny - cy);
+				cx = nx;
+				cy = ny;
+				if (step < tol)
+					break;
+			}
+			return new Circle2d(cx, cy, r);
+		}
+
+		public Poly2d Flatten(double tol, FlattenMode mode)
+		{
+			return ToPoly().Flatten(tol, mode);
+		}
+
 		public double Area
 		{
 			get { return Math.PI * Radius * Radius; }

@@ -169,6 +169,11 @@ namespace DALVEREX.Genamo
 			get { return Width * 2 + Height * 2; }
 		}
 
+		public double Diagonal
+		{
+			get { return Math.Sqrt (Width * Width + Height * Height); }
+		}
+
 		public double Width
 		{
 			get { return right - left;	}

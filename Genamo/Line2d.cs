@@ -34,6 +34,22 @@ namespace DALVEREX.Genamo
 		{
 		}
 
+		/// <summary>
+		/// The line through the origin fitted to the points by least squares (y = k x), from x0
+		/// to x1.
+		/// </summary>
+		public static Line2d FindLinearLeastSquaresFitOrigo(List<Point2d> pts, double x0, double x1)
+		{
+			double sxy = 0, sxx = 0;
+			foreach (Point2d p in pts)
+			{
+				sxy += p.x * p.y;
+				sxx += p.x * p.x;
+			}
+			double k = sxx == 0 ? 0 : sxy / sxx;
+			return new Line2d(x0, k * x0, x1, k * x1);
+		}
+
 		public static Line2d CreateFromArc(Arc2d a)
 		{
 			return new Line2d(a.Start, a.End);

@@ -239,6 +239,49 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// One region per outline (see NormalizeSplit); without holes, the outlines alone.
+		/// </summary>
+		public List<Region2d> Split(bool holes)
+		{
+			List<Region2d> res = NormalizeSplit();
+			if (!holes)
+				foreach (Region2d r in res)
+					r.Polys.RemoveRange(1, r.Polys.Count - 1);
+			return res;
+		}
+
+		/// <summary>
+		/// A point well inside the area: the centroid when it is inside, else the middle of the
+		/// widest inside stretch of the horizontal line through it.
+		/// </summary>
+		public Point2d GetCentralPoint()
+		{
+			Point2d c = Centroid;
+			if (Inside(c))
+				return c;
+			Extents2d e = Extents;
+			Line2d l = new Line2d(e.Left - 1, c.y, e.Right + 1, c.y);
+			List<double> xs = new List<double>();
+			List<Point2d> hits = new List<Point2d>();
+			Intersect2d.RegionLine(this, l, hits);
+			foreach (Point2d q in hits)
+				xs.Add(q.x);
+			xs.Sort();
+			Point2d best = c;
+			double bw = 0;
+			for (int i = 0; i + 1 < xs.Count; i++)
+			{
+				Point2d m = new Point2d((xs[i] + xs[i + 1]) / 2, c.y);
+				if (xs[i + 1] - xs[i] > bw && Inside(m))
+				{
+					bw = xs[i + 1] - xs[i];
+					best = m;
+				}
+			}
+			return best;
+		}
+
+		/// <summary>
 		/// Centroid of the area, holes taken away.
 		/// </summary>
 		public Point2d Centroid

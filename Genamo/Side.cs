@@ -11,6 +11,7 @@ namespace DALVEREX.Genamo
 		Right,
 		On,
 		LEFT = Left,
+		LINKS = Left,
 		RIGHT = Right,
 		Inside = Left,
 		Outside = Right,
