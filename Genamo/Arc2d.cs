@@ -431,11 +431,11 @@ namespace DALVEREX.Genamo
 			second = new Arc2d(p, End, b2);
 		}
 
-		public Arc2d[] Split(double t)
+		public List<Arc2d> Split(double t)
 		{
 			Arc2d a, b;
 			Split(t, out a, out b);
-			return new Arc2d[] { a, b };
+			return new List<Arc2d> { a, b };
 		}
 
 		/// <summary>

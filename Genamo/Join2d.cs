@@ -15,6 +15,23 @@ namespace DALVEREX.Genamo
 			edges.Add(new Arc2d(a));
 		}
 
+		public void Add(Line2d l)
+		{
+			edges.Add(new Arc2d(l));
+		}
+
+		public void Add(Poly2d p)
+		{
+			foreach (Arc2d a in p)
+				edges.Add(a);
+		}
+
+		public void Add(Region2d r)
+		{
+			foreach (Poly2d p in r)
+				Add(p);
+		}
+
 		public Region2d Compute(double tol)
 		{
 			Region2d res = new Region2d();

@@ -62,9 +62,13 @@ namespace DALVEREX.Genamo
 		public double DX { get { return End.x - Start.x; } }
 		public double DY { get { return End.y - Start.y; } }
 
+		/// <summary>
+		/// Length; setting it moves End along the line.
+		/// </summary>
 		public double Length
 		{
 			get { return Start.Distance(End); }
+			set { End = Start.Polar(Angle, value); }
 		}
 
 		public double Angle

@@ -24,6 +24,12 @@ namespace DALVEREX.Genamo
 			y = p.y;
 		}
 
+		public Point2d(Vector2d v)
+		{
+			x = v.x;
+			y = v.y;
+		}
+
 		public double X
 		{
 			get { return x; }
@@ -210,6 +216,11 @@ namespace DALVEREX.Genamo
 		public static Point2d operator +(Point2d p1, Point2d p2)
 		{
 			return new Point2d(p1.x + p2.x, p1.y + p2.y);
+		}
+
+		public static Point2d operator *(Point2d p, double f)
+		{
+			return new Point2d(p.x * f, p.y * f);
 		}
 
 		public static Point2d operator *(double f, Point2d p)

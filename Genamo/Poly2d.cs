@@ -53,6 +53,11 @@ namespace DALVEREX.Genamo
 			Points.Add(new PolyPoint2d(p.x, p.y));
 		}
 
+		public void Add(Point2d p, double bulge)
+		{
+			Points.Add(new PolyPoint2d(p.x, p.y, bulge));
+		}
+
 		public void Add(PolyPoint2d p)
 		{
 			Points.Add(p);
