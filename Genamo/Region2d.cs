@@ -371,13 +371,13 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Even-odd inside test over all outlines.
+		/// Even-odd inside test over the closed outlines (open ones enclose nothing).
 		/// </summary>
 		public bool Inside(Point2d p)
 		{
 			bool inside = false;
 			foreach (Poly2d ply in Polys)
-				if (ply.Inside(p))
+				if (ply.Closed && ply.Inside(p))
 					inside = !inside;
 			return inside;
 		}
@@ -393,13 +393,9 @@ namespace DALVEREX.Genamo
 				double a = 0;
 				foreach (Poly2d p in Polys)
 				{
-					if (p.NodeCount < 3 && p.EdgeCount < 2)
+					if (!p.Closed || p.EdgeCount < 2)
 						continue;
-					int depth = 0;
-					foreach (Poly2d o in Polys)
-						if (o != p && o.Inside(p.Start))
-							depth++;
-					a += depth % 2 == 0 ? p.Area : -p.Area;
+					a += Depth(p) % 2 == 0 ? p.Area : -p.Area;
 				}
 				return a;
 			}
