@@ -30,9 +30,13 @@ namespace DALVEREX.Genamo
 		{
 		}
 
+		/// <summary>
+		/// A copy of the node with its bulge and Tag.
+		/// </summary>
 		public PolyPoint2d(PolyPoint2d p) : base(p)
 		{
 			Bulge = p.Bulge;
+			Tag = p.Tag;
 		}
 
 		/// <summary>
