@@ -174,7 +174,7 @@ namespace DALVEREX.DORROTRA
     {
       RegenData rd = new RegenData(CoreAPI.CurrentDrawing, painter);
       
-      foreach (DALVEREX.Genamo.Entity ent in CoreAPI.CurrentDrawing.DrawOrder)
+      foreach (Entity ent in CoreAPI.CurrentDrawing.DrawOrder)
       {
           if (IsPlottable(ent))
           {
@@ -278,7 +278,7 @@ namespace DALVEREX.DORROTRA
     /// Entities without a layer always plot; otherwise the layer must be both plottable and
     /// visible.
     /// </summary>
-    private bool IsPlottable(DALVEREX.Genamo.Entity ent)
+    private bool IsPlottable(Entity ent)
     {
       DALVEREX.Genamo.LinkListNode<DALVEREX.Genamo.Layer> layer = ent.Layer;
       if (layer == null || layer.Data == null) return true;
@@ -298,7 +298,7 @@ namespace DALVEREX.DORROTRA
       {
         case 0: ext = DirectDrawUtil.VisibleWorldRect(CoreAPI.CurrentDrawing); break;
         case 1:
-          foreach (DALVEREX.Genamo.Entity entity in CoreAPI.CurrentDrawing.DrawOrder)
+          foreach (Entity entity in CoreAPI.CurrentDrawing.DrawOrder)
           {
             if (IsPlottable(entity))
               ext.Append(entity.Extents);
@@ -520,7 +520,7 @@ namespace DALVEREX.DORROTRA
         if (CoreAPI.CurrentDrawing == null) return;
 
       DALVEREX.Genamo.Extents2d ext = new DALVEREX.Genamo.Extents2d();
-      foreach (DALVEREX.Genamo.Entity entity in CoreAPI.CurrentDrawing.ModelSpace.Data.Entities)
+      foreach (Entity entity in CoreAPI.CurrentDrawing.ModelSpace.Data.Entities)
       {
         if (entity.Layer.Data.Visible)
           ext.Append(entity.Extents);

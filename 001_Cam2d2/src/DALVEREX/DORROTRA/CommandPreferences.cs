@@ -132,7 +132,7 @@ namespace DALVEREX.DORROTRA
       dlg.ShowDialog();
     }
 
-    private int CountEntities(Genamo.Drawing drawing)
+    private int CountEntities(Drawing drawing)
     {
       return 0;
     } 

@@ -1,9 +1,8 @@
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Drawing;
 using DALVEREX.Genamo;
 using System;
 using System.Windows.Forms;
-using static DALVEREX.DORROTRA.Util.ColorUtil;
+using static DALVEREX.DORROTRA.ColorUtil;
 
 namespace DALVEREX.DORROTRA.CAD
 {
