@@ -32,6 +32,11 @@ namespace Tests.Genamo
             Assert.Equal(new[] { arcs[0] }, g2.Collect(new Extents2d(4, 4, 6, 6)));
             Assert.Equal(2, new GeometryGrid2d<Arc2d>(g2).Collect(g2.Extents).Count);
 
+            var sg = new SegmentGrid(new Extents2d(0, 0, 4, 4), 4, 4);
+            var walked = new List<string>();
+            sg.Traverse(new Line2d(0.5, 0.5, 3.5, 1.9), (x, y) => walked.Add(x + "," + y));
+            Assert.Equal(new[] { "0,0", "1,0", "1,1", "2,1", "3,1" }, walked);
+
             var eg = new ExtentsGrid2d<Extents2d>(2);
             var boxes = new[] { new Extents2d(0, 0, 1, 1), new Extents2d(5, 5, 9, 9) };
             foreach (var b in boxes) eg.Add(b);
