@@ -8,6 +8,10 @@ namespace DALVEREX.Genamo
 		public Point2d Center { get; set; }
 		public double Radius { get; set; }
 
+		public Circle2d() : this(0, 0, 0)
+		{
+		}
+
 		public Circle2d(double x, double y, double radius)
 		{
 			Center = new Point2d(x, y);
@@ -155,7 +159,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// The circle as a closed counter clockwise polygon of two half circles, starting at angle 0.
 		/// </summary>
-		public Poly2d ToPoly()
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(Center.x + Radius, Center.y, 1.0);

@@ -80,7 +80,7 @@ namespace DALVEREX.Genamo
 			RemoveEmptyPolys();
 		}
 
-		public Region2d Flatten(double tol, FlattenMode mode = FlattenMode.Arc)
+		public Region2d Flatten(double tol = FlattenTolerance, FlattenMode mode = FlattenMode.Arc)
 		{
 			Region2d res = new Region2d();
 			foreach (Poly2d p in Polys)
@@ -88,7 +88,7 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
-		public Region2d ArcFit(double tol)
+		public Region2d ArcFit(double tol = FlattenTolerance)
 		{
 			Region2d res = new Region2d();
 			foreach (Poly2d p in Polys)
@@ -161,6 +161,21 @@ namespace DALVEREX.Genamo
 				if (ply.NodeCount > 0)
 					bd = Math.Min(bd, ply.Distance(p));
 			return bd;
+		}
+
+		/// <summary>
+		/// Area of the outer outlines alone, holes not taken away.
+		/// </summary>
+		public double AreaOuter
+		{
+			get
+			{
+				double a = 0;
+				foreach (Poly2d p in Polys)
+					if (p.Closed && Depth(p) % 2 == 0)
+						a += p.Area;
+				return a;
+			}
 		}
 
 		public bool Contains(Point2d p)
@@ -381,7 +396,7 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public Region2d Offset(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
-			PathsD solid = Clipper2Lib.Clipper.Union(ToPaths(), FillRule.EvenOdd);
+			PathsD solid = Clipper2Lib.Clipper.BooleanOp(ClipType.Union, ToPaths(), null, FillRule.EvenOdd, Precision);
 			PathsD res = Clipper2Lib.Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Precision, FlattenTolerance);
 			return FromPaths(res);
 		}
@@ -396,7 +411,7 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public Region2d Union()
 		{
-			return FromPaths(Clipper2Lib.Clipper.Union(ToPaths(), FillRule.EvenOdd));
+			return FromPaths(Clipper2Lib.Clipper.BooleanOp(ClipType.Union, ToPaths(), null, FillRule.EvenOdd, Precision));
 		}
 
 		static Region2d Boolean(ClipType op, Region2d a, Region2d b)
