@@ -59,6 +59,13 @@ namespace Tests.Genamo
             Assert.Equal(new[] { "a", "b" }, it.Find(0.75).OrderBy(s => s));
             Assert.Empty(it.Find(2.5));
 
+            var g = new Dijkstra();
+            var n = Enumerable.Range(0, 4).Select(i => new DijkstraNode()).ToArray();
+            foreach (var x in n) g.Add(x);
+            g.Connect(n[0], n[1], 1); g.Connect(n[1], n[3], 5); g.Connect(n[0], n[2], 2); g.Connect(n[2], n[3], 1);
+            g.FindShortestPath(n[0], n[3]);
+            Assert.Equal(new[] { n[2], n[0], null }, new[] { n[3].Previous, n[3].Previous.Previous, n[0].Previous });
+
             var sl = new SkipList<string>();
             var nodes = new[] { "d", "b", "c", "a", "b" }.Select(x => sl.Add(x)).ToList();
             sl.Erase(nodes[1]);
