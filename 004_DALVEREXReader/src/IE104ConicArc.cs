@@ -35,9 +35,9 @@ namespace DALVEREXReader
                         double endang = new Point2d(0, 0).Angle(End);
                         Ellipse2d ell;
                         if (Math.Abs(endang - staang) < 1e-6)
-                            ell = new Ellipse2d(new Point2d(0, 0), -f / a, -f / c, 0);
+                            ell = new Ellipse2d(new Point2d(0, 0), Math.Sqrt(-f / a), Math.Sqrt(-f / c), 0);
                         else
-                            ell = new Ellipse2d(new Point2d(0, 0), -f / a, -f / c, 0, staang, endang);
+                            ell = new Ellipse2d(new Point2d(0, 0), Math.Sqrt(-f / a), Math.Sqrt(-f / c), 0, staang, endang);
                         ell.Transform(projmat);
                         arc = ell.Flatten(acc);
                         break;
