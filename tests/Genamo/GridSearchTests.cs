@@ -123,6 +123,10 @@ namespace Tests.Genamo
             Assert.True(sheet.Nest(part, new System.Drawing.Point(0, 0), new System.Drawing.Rectangle(0, 0, 10, 4), ref pos, 1));
             Assert.Equal(new System.Drawing.Point(4, 0), pos);
             Assert.False(sheet.Nest(part, new System.Drawing.Point(0, 0), new System.Drawing.Rectangle(0, 0, 7, 4), ref pos, 1));
+
+            // The free rest of the sheet is one 6 by 4 remnant.
+            var rest = new BinGrid(sheet).NestRectangles(1, 2, 3).Single();
+            Assert.Equal(new[] { 4.0, 0, 10, 4 }, new[] { rest.Left, rest.Bottom, rest.Right, rest.Top });
         }
 
         [Fact]
