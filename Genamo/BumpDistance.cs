@@ -53,6 +53,11 @@ namespace DALVEREX.Genamo
                 foreach (Point2d v in fe)
                 foreach (Point2d[] e in to)
                 {
+                    // Edges wholly beside the ray's box (from v out to the best distance so far) are passed over.
+                    double rx = v.x + ux * best, ry = v.y + uy * best;
+                    if (Math.Max(e[0].x, e[1].x) < Math.Min(v.x, rx) - 1e-9 || Math.Min(e[0].x, e[1].x) > Math.Max(v.x, rx) + 1e-9
+                        || Math.Max(e[0].y, e[1].y) < Math.Min(v.y, ry) - 1e-9 || Math.Min(e[0].y, e[1].y) > Math.Max(v.y, ry) + 1e-9)
+                        continue;
                     double ex = e[1].x - e[0].x, ey = e[1].y - e[0].y;
                     double den = ux * ey - uy * ex;
                     double wx = e[0].x - v.x, wy = e[0].y - v.y;
