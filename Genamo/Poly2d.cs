@@ -846,54 +846,86 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// One side of an open polyline: each edge moved by dist, joined at outer corners as gap
-		/// says; at inner corners the moved edges are joined end to start.
+		/// One side of an open polyline, as points within tol (see RawOffset).
 		/// </summary>
 		PathsD OpenOffset(double dist, OffsetGapType gap, double limit, double tol)
 		{
-			List<Point2d> res = new List<Point2d>();
-			int n = EdgeCount;
-			Arc2d prev = null;
+			PathsD paths = new PathsD();
+			paths.Add(RawOffset(dist, gap, limit).ToPath(tol));
+			return paths;
+		}
+
+		/// <summary>
+		/// Each edge moved by dist to the right of the direction of travel (left when negative),
+		/// kept as lines and arcs; where a gap opens at a corner it is filled as gap says (an arc
+		/// around the corner, the edges extended to meet while within limit times dist, or a
+		/// straight cut), elsewhere the moved edges are joined end to start. Loops that cross
+		/// themselves are left in.
+		/// </summary>
+		internal Poly2d RawOffset(double dist, OffsetGapType gap, double limit)
+		{
+			List<Arc2d> src = new List<Arc2d>();
+			foreach (Arc2d a in this)
+				if (a.Chord > 0)
+					src.Add(a);
+			Poly2d res = new Poly2d();
+			int n = src.Count;
 			for (int i = 0; i < n; i++)
 			{
-				Arc2d a = Arc(i);
-				if (a.Chord == 0)
-					continue;
+				Arc2d a = src[i];
 				Arc2d o = a.Offset(dist);
-				if (prev != null)
-				{
-					Arc2d po = prev.Offset(dist);
-					double turn = Calc.NormalizeAngle(a.StartTangent - prev.EndTangent + Math.PI) - Math.PI;
-					bool outer = dist > 0 ? turn > 0 : turn < 0;
-					if (outer && !po.End.IsEqualTo(o.Start, tol))
-					{
-						Point2d corner = a.Start;
-						if (gap == OffsetGapType.Extended)
-						{
-							Point2d ip = LineIntersect(po.End, prev.EndTangent, o.Start, a.StartTangent);
-							if (ip != null && (limit <= 0 || ip.Distance(corner) <= Math.Abs(dist) * limit))
-								res.Add(ip);
-						}
-						else if (gap == OffsetGapType.Round)
-						{
-							Arc2d fill = Arc2d.CreateCSE(corner, po.End, o.Start, turn > 0 ? Direction.CCW : Direction.CW);
-							Poly2d ff = fill.Flatten(tol, FlattenMode.Arc);
-							for (int k = 1; k < ff.NodeCount - 1; k++)
-								res.Add(ff[k]);
-						}
-					}
-				}
-				Poly2d f = o.Flatten(tol, FlattenMode.Arc);
-				foreach (PolyPoint2d p in f.Points)
-					res.Add(p);
-				prev = a;
+				if (i > 0)
+					Corner(res, src[i - 1], a, dist, gap, limit);
+				res.Add(o);
 			}
-			PathD path = new PathD();
-			foreach (Point2d p in res)
-				path.Add(new PointD(p.x, p.y));
-			PathsD paths = new PathsD();
-			paths.Add(path);
-			return paths;
+			if (Closed && n > 1)
+			{
+				Corner(res, src[n - 1], src[0], dist, gap, limit);
+				if (!res.TryClose(Math.Abs(dist) * 1e-9 + 1e-12))
+					res.Closed = true;
+			}
+			return res;
+		}
+
+		static void Corner(Poly2d res, Arc2d prev, Arc2d a, double dist, OffsetGapType gap, double limit)
+		{
+			Point2d from = res.End, to = a.Offset(dist).Start;
+			double tol = Math.Abs(dist) * 1e-9 + 1e-12;
+			if (from.IsEqualTo(to, tol))
+				return;
+			double turn = Calc.NormalizeAngle(a.StartTangent - prev.EndTangent + Math.PI) - Math.PI;
+			bool outer = dist > 0 ? turn > 0 : turn < 0;
+			Point2d corner = a.Start;
+			if (outer && gap == OffsetGapType.Round)
+			{
+				res.Add(Arc2d.CreateCSE(corner, from, to, turn > 0 ? Direction.CCW : Direction.CW));
+				return;
+			}
+			Point2d ip = outer ? LineIntersect(from, prev.EndTangent, to, a.StartTangent) : null;
+			if (ip != null)
+			{
+				// the edges meet within reach of the corner, else they are cut square to the
+				// corner's bisector at that reach
+				double reach = Math.Abs(dist) * (gap == OffsetGapType.Extended ? (limit > 0 ? limit : 2.0) : 1.0);
+				if (ip.Distance(corner) <= reach)
+				{
+					res.Add(new Arc2d(from, ip, 0));
+					res.Add(new Arc2d(ip, to, 0));
+					return;
+				}
+				Vector2d bis = (ip - corner).Normalized;
+				Point2d q = corner + bis * reach;
+				double across = bis.Perpendicular.Angle;
+				Point2d q1 = LineIntersect(from, prev.EndTangent, q, across), q2 = LineIntersect(to, a.StartTangent, q, across);
+				if (q1 != null && q2 != null)
+				{
+					res.Add(new Arc2d(from, q1, 0));
+					res.Add(new Arc2d(q1, q2, 0));
+					res.Add(new Arc2d(q2, to, 0));
+					return;
+				}
+			}
+			res.Add(new Arc2d(from, to, 0));
 		}
 
 		static Point2d LineIntersect(Point2d p1, double a1, Point2d p2, double a2)
@@ -992,11 +1024,14 @@ namespace DALVEREX.Genamo
 			a.Bulge = bulge;
 			if (Math.Abs(a.Sweep) > Math.PI * 1.5)
 				return false;
-			for (int k = i + 1; k < j; k++)
+			for (int k = i + 1; k <= j; k++)
 			{
-				if (a.Distance(pts[k]) > tol)
+				// the nodes and the middles of the chords between them stay near the edge
+				if (k < j && a.Distance(pts[k]) > tol)
 					return false;
-				if (k > i && a.Param(pts[k]) < a.Param(pts[k - 1]) - 1e-9)
+				if (a.Distance(pts[k - 1].Midpoint(pts[k])) > tol)
+					return false;
+				if (k < j && a.Param(pts[k]) < a.Param(pts[k - 1]) - 1e-9)
 					return false;
 			}
 			return true;

@@ -98,6 +98,12 @@ namespace Tests.Genamo
             sq.Reverse();
             Assert.Equal(64, sq.Offset(1, OffsetGapType.Extended, 4).Area, 3);
 
+            // the offset command's trimmed offsets keep arcs and cut inner loops away
+            Region2d round = Offset2d.GetTrimmed(Square(0, 0, 10).Polys[0], 1, 0, OffsetGapType.Revolve);
+            Assert.Equal(100 + 40 + Math.PI, round.Area, 3);
+            Assert.Equal(144, Offset2d.GetTrimmed(Square(0, 0, 10).Polys[0], 1, 1000, OffsetGapType.Chamfer).Area, 3);
+            Assert.Equal(64, Offset2d.GetTrimmed(Square(0, 0, 10).Polys[0], -1, 1000, OffsetGapType.Chamfer).Area, 3);
+
             Poly2d line = new Poly2d(new Point2d(0, 0), new Point2d(10, 0));
             Poly2d right = line.Offset(2, OffsetGapType.Round);
             Assert.Equal(-2, right.Start.y, 9);
