@@ -80,6 +80,24 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// Arc leaving start in the direction startangle and ending where it touches the line
+		/// through end in the direction endangle, travelling along it; straight to end when the
+		/// directions are the same.
+		/// </summary>
+		public static Arc2d CreateSACA(Point2d start, double startangle, Point2d end, double endangle)
+		{
+			Vector2d n = Vector2d.CreateFromAngle(startangle).Perpendicular, n2 = Vector2d.CreateFromAngle(endangle).Perpendicular;
+			double den = 1 - n2.Dot(n);
+			if (Math.Abs(den) < 1e-12)
+				return new Arc2d(start, end, 0);
+			// signed radius: the center lies that far left of both lines
+			double r = n2.Dot(start - end) / den;
+			Point2d c = start + n * r;
+			Point2d t = c - n2 * r;
+			return CreateCSE(c, start, t, r > 0 ? Direction.CCW : Direction.CW);
+		}
+
+		/// <summary>
 		/// Arc around center from start, sweeping angle in dir.
 		/// </summary>
 		public static Arc2d CreateCSA(Point2d center, Point2d start, double angle, Direction dir)

@@ -320,6 +320,18 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
+		/// <summary>
+		/// Length parameters on a (0 to 1) where b crosses it, sorted, those closer than tol
+		/// merged.
+		/// </summary>
+		public static List<double> PolyPolyParametric(Poly2d a, Poly2d b, double tol)
+		{
+			List<double> ts = new List<double>();
+			foreach (Point2d p in PolyPoly(a, b))
+				ts.Add(a.Param(p));
+			return Calc.Unique(ts, tol);
+		}
+
 		public static List<Point2d> PolyPoly(Poly2d a, Region2d b)
 		{
 			List<Point2d> res = new List<Point2d>();

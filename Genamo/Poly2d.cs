@@ -928,6 +928,19 @@ namespace DALVEREX.Genamo
 			res.Add(new Arc2d(from, to, 0));
 		}
 
+		/// <summary>
+		/// Where the carriers of the two edges (lines, whole circles) meet nearest near, if within
+		/// maxdist of it; else null.
+		/// </summary>
+		public static Point2d CalcOffsetExtendPointSimple(Arc2d prev, Arc2d next, double maxdist, Point2d near)
+		{
+			Point2d best = null;
+			foreach (Point2d p in Intersect2d.ArcArcInfiniteInfinite(prev, next))
+				if (p.Distance(near) <= maxdist && (best == null || p.Distance(near) < best.Distance(near)))
+					best = p;
+			return best;
+		}
+
 		static Point2d LineIntersect(Point2d p1, double a1, Point2d p2, double a2)
 		{
 			double dx1 = Math.Cos(a1), dy1 = Math.Sin(a1), dx2 = Math.Cos(a2), dy2 = Math.Sin(a2);
