@@ -24,6 +24,9 @@ namespace DALVEREX.Genamo
 
         public Point3d this[int i] { get { return pts[i]; } set { pts[i] = value; } }
 
+        /// <summary>The four corners themselves (moving one moves the quad's corner).</summary>
+        public Point3d[] Points { get { return pts; } }
+
         public Point3d Point(int i)
         {
             return pts[i];
