@@ -136,7 +136,6 @@ namespace devDept.Eyeshot.Control
 
     public class Model : Workspace { }
     public class Design : Model { }
-    public class DesignDocument { }
 
     public class SelectionChangedEventArgs : EventArgs
     {

@@ -95,6 +95,19 @@ namespace devDept.Eyeshot
         public MaterialKeyedCollection() : base(m => m.Name) { }
     }
 
+    public class HatchPattern
+    {
+        public string Name { get; set; }
+    }
+    public class HatchPatternKeyedCollection : KeyedList<HatchPattern>
+    {
+        public HatchPatternKeyedCollection() : base(h => h.Name) { }
+    }
+
+    public class DesignDocument { }
+
+    public class RegenOptions { }
+
     public class EyeshotCollection<T> : List<T>
     {
     }
@@ -107,6 +120,7 @@ namespace devDept.Eyeshot
         public void Add(Entity e, string layerName, Color color) { e.LayerName = layerName; Add(e, color); }
         public void Add(Entity e, int layerIndex, Color color) { Add(e, color); }
         public void Regen() { }
+        public void Regen(RegenOptions options) { }
         public void UpdateBoundingBox() { }
         public void RegenAllCurved(double chordalErr, double angularTol) { }
         public void SelectAll() { foreach (var e in this) e.Selected = true; }

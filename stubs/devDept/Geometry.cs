@@ -205,6 +205,11 @@ namespace devDept.Geometry
         public double ParameterAt(double f) => Min + (Max - Min) * f;
     }
 
+    /// <summary>Named in a using alias (FormulaLabForm.cs); no member is called.</summary>
+    public class BoundingBox
+    {
+    }
+
     public class Quaternion
     {
         public double X { get; set; }

@@ -49,14 +49,6 @@ namespace devDept.Eyeshot.Translators
         }
     }
 
-    public class HatchPattern
-    {
-        public string Name { get; set; }
-    }
-    public class HatchPatternKeyedCollection : KeyedList<HatchPattern>
-    {
-        public HatchPatternKeyedCollection() : base(h => h.Name) { }
-    }
 
     public class Sheet
     {
