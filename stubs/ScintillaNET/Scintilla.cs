@@ -17,12 +17,22 @@ namespace ScintillaNET
         public Color ForeColor { get; set; }
         public Color BackColor { get; set; }
         public Font Font { get; set; }
+        public float Size { get; set; }
     }
 
     public class StyleCollection
     {
         readonly Dictionary<int, Style> styles = new Dictionary<int, Style>();
         public Style this[int index] { get { if (!styles.TryGetValue(index, out Style s)) styles[index] = s = new Style(); return s; } }
+        // The predefined styles, at Scintilla's style numbers.
+        public Style Default => this[32];
+        public Style LineNumber => this[33];
+        public Style BraceLight => this[34];
+        public Style BraceBad => this[35];
+        public Style ControlChar => this[36];
+        public Style IndentGuide => this[37];
+        public Style LastPredefined => this[39];
+        public Style Max => this[127];
     }
 
     /// <summary>The selection of the control's text.</summary>
