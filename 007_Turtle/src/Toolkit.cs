@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using Genamo;
 
 namespace Turtle
 {
@@ -20,6 +19,9 @@ namespace Turtle
 		DashDot,
 		DashDotDot,
 		Custom,
+		// The names the program's callers use for the first two.
+		Solid = Continuous,
+		Dashed = Dash,
 	};
 	public enum Hatch
 	{
