@@ -68,6 +68,8 @@ namespace TXTextControl.DocumentServer.Fields
 
     public enum DialogResult { OK, Cancel }
 
+    public enum TextFormatOptions { None, UppercaseAll, LowercaseAll, UppercaseFirstLetterOfFirstWord, UppercaseFirstLetterOfEachWord }
+
     /// <summary>A DATE application field.</summary>
     public class DateField
     {
@@ -93,7 +95,7 @@ namespace TXTextControl.DocumentServer.Fields
         public string Text { get => ApplicationField.Text; set => ApplicationField.Text = value; }
         public string NumericFormat { get; set; }
         public string DateTimeFormat { get; set; }
-        public string TextFormat { get; set; }
+        public TextFormatOptions TextFormat { get; set; }
         public string TextBefore { get; set; }
         public string TextAfter { get; set; }
         /// <summary>The field's settings dialog; this stand-in shows none.</summary>

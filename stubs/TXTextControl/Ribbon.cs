@@ -75,6 +75,9 @@ namespace TXTextControl.Windows.Forms.Ribbon
 
 namespace TXTextControl.Barcode
 {
+    /// <summary>Where the barcode sits in its frame.</summary>
+    public enum Alignment { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight }
+
     public class BarcodeFrame : FrameBase
     {
         public TXBarcodeControl Barcode { get; set; } = new TXBarcodeControl();
@@ -85,7 +88,7 @@ namespace TXTextControl.Barcode
     public class TXBarcodeControl : UserControl
     {
         public BarcodeType BarcodeType { get; set; }
-        public ContentAlignment Alignment { get; set; }
+        public Alignment Alignment { get; set; }
         public int UpperTextLength { get; set; }
         public bool ShowText { get; set; }
         public int Angle { get; set; }
