@@ -264,6 +264,8 @@ namespace devDept.Eyeshot.Entities
         public class Face
         {
             public AnalyticSurf Surface { get; set; }
+            /// <summary>The face's parametric surfaces; null until Rebuild.</summary>
+            public Surface[] Parametric { get; set; }
         }
 
         public Brep() { }
@@ -294,7 +296,10 @@ namespace devDept.Eyeshot.Entities
         public bool ExtrudeRemove(Region r, Interval amount) => false;
         public bool Fillet(int edge, double radius, double tol) => false;
         public bool Chamfer(int edge, double distance, double tol) => false;
-        public void Rebuild(double tol, bool healing) { }
+        public void Rebuild(double tol, bool healing = false)
+        {
+            foreach (var f in Faces) if (f.Parametric == null) f.Parametric = f.Surface != null ? new Surface[] { f.Surface } : new Surface[0];
+        }
         public void Compile(CompileParams data) { }
         public void SetFaceSelection(int face, bool select) { }
         public void ClearFacesSelectionForAllInstances() { }
@@ -419,7 +424,7 @@ namespace devDept.Eyeshot.Entities
     {
         public string BlockName { get; set; }
         public Transformation Transformation { get; set; } = new Transformation();
-        public Dictionary<string, AttributeReference> Attributes { get; set; } = new Dictionary<string, AttributeReference>();
+        public AttributeReferenceDictionary Attributes { get; set; } = new AttributeReferenceDictionary();
 
         public BlockReference(string blockName) { BlockName = blockName; }
         public BlockReference(Transformation t, string blockName) { Transformation = (Transformation)t.Clone(); BlockName = blockName; }
@@ -436,6 +441,8 @@ namespace devDept.Eyeshot.Entities
         public override void TransformBy(Transformation t) { Transformation = t * Transformation; }
         public override object Clone() => new BlockReference(this);
     }
+
+    public class AttributeReferenceDictionary : Dictionary<string, AttributeReference> { }
 
     public class RegenParams
     {

@@ -106,6 +106,30 @@ namespace devDept.Eyeshot
 
     public class DesignDocument { }
 
+    /// <summary>A picked item of the workspace: an entity, or a face of one (SelectedFace).</summary>
+    public class SelectedItem
+    {
+        public Entity Item { get; }
+        public SelectedItem(Entity item) { Item = item; }
+        public virtual void Select(bool select) { Item.Selected = select; }
+    }
+
+    public class SelectedFace : SelectedItem
+    {
+        public int Index { get; }
+        public SelectedFace(Entity item, int index) : base(item) { Index = index; }
+        public override void Select(bool select) { (Item as Brep)?.SetFaceSelection(Index, select); }
+    }
+
+    /// <summary>The drag handles around a picked entity; this stand-in shows none.</summary>
+    public class ObjectManipulator
+    {
+        public class ObjectManipulatorEventArgs : EventArgs
+        {
+            public Transformation Transformation { get; set; }
+        }
+    }
+
     public class RegenOptions { }
 
     public class EyeshotCollection<T> : List<T>

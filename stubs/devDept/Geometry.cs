@@ -205,6 +205,19 @@ namespace devDept.Geometry
         public double ParameterAt(double f) => Min + (Max - Min) * f;
     }
 
+    public class Polygon2D
+    {
+        public List<Point2D> Points { get; }
+        public Polygon2D(IEnumerable<Point2D> points) { Points = new List<Point2D>(points); }
+        public int VertexCount => Points.Count;
+    }
+
+    public class PolyRegion2D
+    {
+        public List<Polygon2D> ContourList { get; }
+        public PolyRegion2D(IEnumerable<Polygon2D> contours, bool sortAndOrient) { ContourList = new List<Polygon2D>(contours); }
+    }
+
     /// <summary>Named in a using alias (FormulaLabForm.cs); no member is called.</summary>
     public class BoundingBox
     {
@@ -330,6 +343,12 @@ namespace devDept.Geometry
 
         public Transformation() { Identity(); }
         public Transformation(double[,] m) { Array.Copy(m, Matrix, 16); }
+        /// <summary>From 16 values, row by row (byRow) or column by column.</summary>
+        public Transformation(double[] values, bool byRow)
+        {
+            for (int r = 0; r < 4; r++)
+                for (int c = 0; c < 4; c++) Matrix[r, c] = byRow ? values[4 * r + c] : values[4 * c + r];
+        }
         public Transformation(double scale) { Identity(); Matrix[0, 0] = Matrix[1, 1] = Matrix[2, 2] = scale; }
         /// <summary>Maps the world frame to the frame with origin o and axes x, y, z.</summary>
         public Transformation(Point3D o, Vector3D x, Vector3D y, Vector3D z)

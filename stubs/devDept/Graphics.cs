@@ -16,6 +16,15 @@ namespace devDept.Graphics
     public enum primitiveType { Points, Lines, Triangles }
     public enum textureFilteringFunctionType { Linear, Nearest }
 
+    public class OglEntityGraphicsData { }
+
+    public class VBOParams
+    {
+        public float[] vertices;
+        public float[] normals;
+        public primitiveType primitiveMode;
+    }
+
     public class MaterialState { public Color Diffuse { get; set; } = Color.Gray; }
 
     public class RenderContextBase
@@ -52,11 +61,16 @@ namespace devDept.Graphics
         public void DrawQuad(Point3D a, Point3D b, Point3D c, Point3D d) { }
         public void DrawTriangles(Point3D[] pts, Vector3D normal) { }
         public void DrawTriangles(Point3D[] pts, Vector3D[] normals, Color[] colors) { }
+        public void DrawTriangles(Point3D[] pts, Vector3D[] normals, Color[] colors, bool b) { }
         public void DrawTriangles2D(Point3D[] pts) { }
         public void EndDrawBufferedLines() { }
         public void SetTexture(object texture) { }
         public object CreateTexture1D(Color[] colors, textureFilteringFunctionType min, textureFilteringFunctionType mag, bool mip, bool wrap) => colors;
-        public object CompileVBO(object data, System.Action<object, object> fill, primitiveType type) => data;
+        /// <summary>Fills a vertex buffer by calling fill with this context; nothing is kept.</summary>
+        public void CompileVBO(OglEntityGraphicsData data, System.Action<RenderContextBase, object> fill, VBOParams p, bool b)
+        {
+            fill(this, p);
+        }
         public void Draw(object data, primitiveType type) { }
     }
 }
