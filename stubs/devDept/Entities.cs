@@ -500,45 +500,52 @@ namespace devDept.Eyeshot.Entities
         public bool Contains(Point3D p) => Plane.Project(p) is Point2D q && q.X * q.X + q.Y * q.Y <= Radius * Radius;
     }
 
-    public class EllipticalArc : CurveEntity
+    public class Ellipse : CurveEntity
     {
         public Plane Plane { get; set; }
         public double RadiusX { get; set; }
         public double RadiusY { get; set; }
-        public double StartAngle { get; set; }
-        public double EndAngle { get; set; }
-        public EllipticalArc(Plane plane, Point3D center, double radiusX, double radiusY, double startAngle, double endAngle)
+        public Ellipse(Plane plane, Point3D center, double radiusX, double radiusY)
         {
             Plane = new Plane(center, plane.AxisX, plane.AxisY);
-            RadiusX = radiusX; RadiusY = radiusY; StartAngle = startAngle; EndAngle = endAngle;
+            RadiusX = radiusX; RadiusY = radiusY;
         }
         public Point3D Center => Plane.Origin;
-        public double AngleInDegrees => (EndAngle - StartAngle) * 180 / Math.PI;
-        public override Interval Domain => new Interval(StartAngle, EndAngle);
+        public override Interval Domain => new Interval(0, 2 * Math.PI);
         public override Point3D PointAt(double t) => Plane.Origin + Plane.AxisX * (RadiusX * Math.Cos(t)) + Plane.AxisY * (RadiusY * Math.Sin(t));
         public override Point3D[] Vertices
         {
             get => Enumerable.Range(0, 65).Select(i => PointAt(Domain.ParameterAt(i / 64.0))).ToArray();
             set { }
         }
-        public override void Reverse()
-        {
-            double s = StartAngle, e = EndAngle;
-            Plane = new Plane(Center, Plane.AxisX, -Plane.AxisY);
-            StartAngle = -e; EndAngle = -s;
-        }
+        public override void Reverse() { Plane = new Plane(Center, Plane.AxisX, -Plane.AxisY); }
         public override void TransformBy(Transformation t) => Plane.TransformBy(t);
         public override object Clone()
         {
-            var a = (EllipticalArc)MemberwiseClone();
+            var a = (Ellipse)MemberwiseClone();
             a.Plane = (Plane)Plane.Clone();
             return a;
         }
     }
 
-    public class Ellipse : EllipticalArc
+    public class EllipticalArc : Ellipse
     {
-        public Ellipse(Plane plane, Point3D center, double radiusX, double radiusY) : base(plane, center, radiusX, radiusY, 0, 2 * Math.PI) { }
+        /// <summary>Start and end angles in radians.</summary>
+        public double StartAngle { get; set; }
+        public double EndAngle { get; set; }
+        public EllipticalArc(Plane plane, Point3D center, double radiusX, double radiusY, double startAngle, double endAngle)
+            : base(plane, center, radiusX, radiusY)
+        {
+            StartAngle = startAngle; EndAngle = endAngle;
+        }
+        public double AngleInDegrees => (EndAngle - StartAngle) * 180 / Math.PI;
+        public override Interval Domain => new Interval(StartAngle, EndAngle);
+        public override void Reverse()
+        {
+            double s = StartAngle, e = EndAngle;
+            base.Reverse();
+            StartAngle = -e; EndAngle = -s;
+        }
     }
 
     /// <summary>A NURBS curve: degree, knots and control points (weights all 1).</summary>

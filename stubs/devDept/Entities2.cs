@@ -260,10 +260,19 @@ namespace devDept.Eyeshot.Entities
         {
             public int[] Parents { get; set; } = new int[0];
             public ICurve Curve { get; set; }
+            public int StartPointIndex { get; set; }
+            public int EndPointIndex { get; set; }
+            public Edge(ICurve curve, int startPointIndex, int endPointIndex) { Curve = curve; StartPointIndex = startPointIndex; EndPointIndex = endPointIndex; }
         }
         public class Face
         {
+            public Face(AnalyticSurf surface, Loop[] loops, bool sense) { Surface = surface; Loops = loops; Sense = sense; }
             public AnalyticSurf Surface { get; set; }
+            public Loop[] Loops { get; set; } = new Loop[0];
+            public bool Sense { get; set; }
+            public Color? Color { get; set; }
+            /// <summary>The face as trimmed surfaces; the stand-in gives its surface untrimmed.</summary>
+            public Surface[] ConvertToSurface(object data) => Surface != null ? new Surface[] { Surface } : new Surface[0];
             /// <summary>The face's parametric surfaces; null until Rebuild.</summary>
             public Surface[] Parametric { get; set; }
         }
@@ -312,7 +321,12 @@ namespace devDept.Eyeshot.Entities
     public class Solid : Entity
     {
         public class Portion { }
-        public class Face { }
+        public class Face
+        {
+            public int FirstContour { get; set; }
+            public int FaceLabel { get; set; }
+            public Face(int firstContour, int faceLabel) { FirstContour = firstContour; FaceLabel = faceLabel; }
+        }
         public class EdgeData { }
         public class Cycle { }
         public List<Portion> Portions { get; set; } = new List<Portion>();
@@ -377,6 +391,7 @@ namespace devDept.Eyeshot.Entities
         public double Height { get; set; }
         public Text.alignmentType Alignment { get; set; }
         public Point3D InsertionPoint { get; set; }
+        public Plane Plane { get; set; } = Plane.XY;
     }
 
     public class Dimension : Text
