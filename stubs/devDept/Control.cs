@@ -57,7 +57,7 @@ namespace devDept.Eyeshot.Control
         public DisplayModeSettingsRendered Rendered { get; set; } = new DisplayModeSettingsRendered();
         public DisplayModeSettingsRendered Shaded { get; set; } = new DisplayModeSettingsRendered();
         public DisplayModeSettingsRendered Flat { get; set; } = new DisplayModeSettingsRendered();
-        public LightSettings AmbientLight { get; set; } = new LightSettings();
+        public Color AmbientLight { get; set; } = Color.FromArgb(51, 51, 51);
         public LightSettings Light1 { get; set; } = new LightSettings();
         public LightSettings Light2 { get; set; } = new LightSettings();
         public LightSettings Light3 { get; set; } = new LightSettings();
