@@ -63,10 +63,7 @@ namespace NetSpell.SpellChecker
 
     public class SpellingEventArgs : EventArgs
     {
-        public string Word { get; }
-        public int WordIndex { get; }
-        public int TextIndex { get; }
-        public SpellingEventArgs(string word, int wordIndex, int textIndex) { Word = word; WordIndex = wordIndex; TextIndex = textIndex; }
+        public SpellingEventArgs(string word, int wordIndex, int textIndex) { }
     }
 
     public delegate void MisspelledWordEventHandler(object sender, SpellingEventArgs e);

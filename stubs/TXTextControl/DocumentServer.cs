@@ -20,10 +20,7 @@ namespace TXTextControl.DocumentServer
         {
             public Barcode.BarcodeFrame Barcode { get; set; }
         }
-        public class FieldMergedEventArgs : EventArgs
-        {
-            public ApplicationField MailMergeFieldAdapter { get; set; }
-        }
+        public class FieldMergedEventArgs : EventArgs { }
         public class BlockRowMergedEventArgs : EventArgs { }
 
         public event EventHandler<ImageMergedEventArgs> ImageMerged;
@@ -96,7 +93,6 @@ namespace TXTextControl.DocumentServer.Fields
         public string NumericFormat { get; set; }
         public string DateTimeFormat { get; set; }
         public TextFormatOptions TextFormat { get; set; }
-        public string TextBefore { get; set; }
         public string TextAfter { get; set; }
         /// <summary>The field's settings dialog; this stand-in shows none.</summary>
         public DialogResult ShowDialog(System.Windows.Forms.IWin32Window owner, bool rightToLeft) => DialogResult.Cancel;

@@ -31,7 +31,6 @@ namespace TXTextControl
     public class LoadSettings
     {
         public UserDefinedPropertyDictionary UserDefinedDocumentProperties { get; set; } = new UserDefinedPropertyDictionary();
-        public string LoadedFile { get; set; }
     }
 
     public class SaveSettings
@@ -417,17 +416,14 @@ namespace TXTextControl
         {
             data = type == BinaryStreamType.AdobePDF ? Pdf.Write(text) : Encoding.UTF8.GetBytes(text);
         }
-        public void Save(out string data, StringStreamType type) { data = text; }
 
         public void Load(string fileName, StreamType type) => Load(fileName, type, new LoadSettings());
         public void Load(string fileName, StreamType type, LoadSettings settings)
         {
             ResetContents();
             Text = File.ReadAllText(fileName);
-            settings.LoadedFile = fileName;
         }
         public void Load(byte[] data, BinaryStreamType type) { ResetContents(); Text = Encoding.UTF8.GetString(data); }
-        public void Load(string data, StringStreamType type) { ResetContents(); Text = data; }
         /// <summary>Asks for a file to open; cancelled in this stand-in.</summary>
         public DialogResult Load(StreamType types, LoadSettings settings) => DialogResult.Cancel;
 
@@ -436,8 +432,6 @@ namespace TXTextControl
             Text = text + (settings == AppendSettings.None ? "" : "\f") + File.ReadAllText(fileName);
         }
     }
-
-    public enum StringStreamType { PlainText, RichTextFormat, HTMLFormat }
 
     /// <summary>Writes text as a PDF: Helvetica 10 pt on A4 pages, one page per form feed or 60 lines.</summary>
     static class Pdf

@@ -140,7 +140,6 @@ namespace devDept.Eyeshot.Control
     public class SelectionChangedEventArgs : EventArgs
     {
         public List<object> AddedItems { get; } = new List<object>();
-        public List<object> RemovedItems { get; } = new List<object>();
     }
 
     public class Viewport
@@ -235,7 +234,6 @@ namespace devDept.Eyeshot.Control
         public lightType Type { get; set; }
         public Vector3D Direction { get; set; }
         public bool Stationary { get; set; }
-        public bool YieldShadow { get; set; }
     }
     public class ToolBar
     {

@@ -114,7 +114,6 @@ namespace devDept.Eyeshot.Entities
         bool IsPlanar(double tol, out Plane plane);
         Point3D[] IntersectWith(ICurve other);
         Curve GetNurbsForm();
-        Point3D[] GetPointsByLength(double length);
         Surface[] ExtrudeAsSurface(Vector3D dir);
         Surface[] ExtrudeAsSurface(ICurve rail);
         Solid ExtrudeAsSolid(Vector3D dir, double tol);
@@ -286,19 +285,6 @@ namespace devDept.Eyeshot.Entities
         {
             var pts = Polyline(this);
             return new Curve(1, pts);
-        }
-
-        public Point3D[] GetPointsByLength(double length)
-        {
-            double total = Length();
-            int n = Math.Max(1, (int)Math.Ceiling(total / length));
-            var res = new Point3D[n + 1];
-            for (int i = 0; i <= n; i++)
-            {
-                GetParamFromLength(Math.Min(total, i * total / n), out double t);
-                res[i] = PointAt(t);
-            }
-            return res;
         }
 
         public Surface[] ExtrudeAsSurface(Vector3D dir) => null;

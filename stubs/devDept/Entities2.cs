@@ -461,8 +461,7 @@ namespace devDept.Eyeshot.Entities
 
     public class RegenParams
     {
-        public double ChordalError { get; }
-        public RegenParams(double chordalError, object owner) { ChordalError = chordalError; }
+        public RegenParams(double chordalError, object owner) { }
     }
 
     public class TraversalParams

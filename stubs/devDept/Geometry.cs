@@ -101,9 +101,6 @@ namespace devDept.Geometry
         public static Vector3D AxisX => new Vector3D(1, 0, 0);
         public static Vector3D AxisY => new Vector3D(0, 1, 0);
         public static Vector3D AxisZ => new Vector3D(0, 0, 1);
-        public static Vector3D AxisMinusX => new Vector3D(-1, 0, 0);
-        public static Vector3D AxisMinusY => new Vector3D(0, -1, 0);
-        public static Vector3D AxisMinusZ => new Vector3D(0, 0, -1);
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
         public bool IsZero => X == 0 && Y == 0 && Z == 0;
         public bool Normalize()
@@ -113,7 +110,6 @@ namespace devDept.Geometry
             X /= l; Y /= l; Z /= l;
             return true;
         }
-        public Vector3D AsNormalized { get { var v = new Vector3D(X, Y, Z); v.Normalize(); return v; } }
         public override void TransformBy(Transformation t)
         {
             Vector3D v = t * this;
@@ -133,11 +129,6 @@ namespace devDept.Geometry
         {
             double l = a.Length * b.Length;
             return l == 0 || Cross(a, b).Length / l <= tol;
-        }
-        public static bool AreOrthogonal(Vector3D a, Vector3D b)
-        {
-            double l = a.Length * b.Length;
-            return l == 0 || Math.Abs(Dot(a, b)) / l <= 1e-9;
         }
         public static Vector3D Subtract(Point3D a, Point3D b) => new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3D Add(Vector3D a, Vector3D b) => new Vector3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
@@ -543,6 +534,5 @@ namespace devDept.Geometry
     public static class Utility
     {
         public static double DegToRad(double deg) => deg * Math.PI / 180.0;
-        public static double RadToDeg(double rad) => rad * 180.0 / Math.PI;
     }
 }

@@ -41,7 +41,6 @@ namespace devDept.Graphics
         public void SetMaterialFrontAndBackDiffuse(Color c, bool blend = true) { CurrentMaterial.Diffuse = c; CurrentBackMaterial.Diffuse = c; }
         public void SetLineSize(float size, bool updateShader = true) { }
         public void EnableThickLines() { }
-        public void DisableThickLines() { }
         public void EnableLineStipple(bool enable) { }
         public void SetLineStipple(int factor, short pattern, object camera = null) { }
         public void SetState(depthStencilStateType s) { }
