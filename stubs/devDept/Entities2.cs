@@ -200,7 +200,7 @@ namespace devDept.Eyeshot.Entities
         public override object Clone() => new Region(this);
 
         public Mesh ConvertToMesh() => null;
-        public Surface[] ConvertToSurface() => null;
+        public Surface ConvertToSurface() => null;
         public Solid ExtrudeAsSolid(double amount, double tol) => null;
         public Solid ExtrudeAsSolid(Vector3D amount, double tol) => null;
         public Brep ExtrudeAsBrep(double amount, double draftAngle = 0, double tol = 0) => null;

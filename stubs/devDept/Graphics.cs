@@ -61,7 +61,7 @@ namespace devDept.Graphics
         public void DrawTriangles(Point3D[] pts, Vector3D normal) { }
         public void DrawTriangles(Point3D[] pts, Vector3D[] normals, Color[] colors) { }
         public void DrawTriangles(Point3D[] pts, Vector3D[] normals, Color[] colors, bool b) { }
-        public void DrawTriangles2D(Point3D[] pts) { }
+        public void DrawTriangles2D(Point2D[] pts) { }
         public void EndDrawBufferedLines() { }
         public void SetTexture(object texture) { }
         public object CreateTexture1D(Color[] colors, textureFilteringFunctionType min, textureFilteringFunctionType mag, bool mip, bool wrap) => colors;
