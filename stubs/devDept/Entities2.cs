@@ -12,9 +12,9 @@ namespace devDept.Eyeshot.Entities
 {
     public class Mesh : Entity
     {
-        public enum natureType { Plain, Smooth, PlainColor, ColorPlain, ColorSmooth, MulticolorPlain, MulticolorSmooth, RichPlain, RichSmooth }
-        public enum edgeStyleType { None, Free, FeatureEdges, All }
-        public enum normalAveragingType { None, Averaged, AcrossFaces }
+        public enum natureType { Plain, Smooth, PlainColor, ColorSmooth, MulticolorPlain, MulticolorSmooth, RichPlain, RichSmooth, RichMaterial, SmoothPlain, SmoothShrink, SmoothPlainColor, SmoothRichMaterial }
+        public enum edgeStyleType { None, FeatureEdges }
+        public enum normalAveragingType { None, AcrossFaces }
 
         public natureType MeshNature { get; set; }
         public edgeStyleType EdgeStyle { get; set; }

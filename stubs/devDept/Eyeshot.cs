@@ -215,6 +215,13 @@ namespace devDept.Eyeshot
             }).ToArray();
         }
 
+        /// <summary>The camera's frame with its location as origin.</summary>
+        public void GetFrame(out Point3D origin, out Vector3D x, out Vector3D y, out Vector3D z)
+        {
+            origin = Location;
+            GetFrame(out x, out y, out z);
+        }
+
         /// <summary>The camera's frame: x right, y up, z towards the viewer.</summary>
         public void GetFrame(out Vector3D x, out Vector3D y, out Vector3D z)
         {

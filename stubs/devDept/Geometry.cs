@@ -180,6 +180,46 @@ namespace devDept.Geometry
         public virtual object Clone() => new IndexTriangle(V1, V2, V3);
     }
 
+    /// <summary>A triangle with a normal index per vertex.</summary>
+    public class SmoothTriangle : IndexTriangle
+    {
+        public int N1 { get; set; }
+        public int N2 { get; set; }
+        public int N3 { get; set; }
+        public SmoothTriangle() { }
+        public SmoothTriangle(int v1, int v2, int v3) : base(v1, v2, v3) { N1 = v1; N2 = v2; N3 = v3; }
+    }
+
+    /// <summary>A triangle with one colour.</summary>
+    public class ColorTriangle : IndexTriangle
+    {
+        public byte R { get; set; }
+        public byte G { get; set; }
+        public byte B { get; set; }
+    }
+
+    /// <summary>A triangle with a texture-coordinate index per vertex.</summary>
+    public class RichTriangle : IndexTriangle
+    {
+        public int T1 { get; set; }
+        public int T2 { get; set; }
+        public int T3 { get; set; }
+    }
+
+    public class ColorSmoothTriangle : SmoothTriangle
+    {
+        public byte R { get; set; }
+        public byte G { get; set; }
+        public byte B { get; set; }
+    }
+
+    public class RichSmoothTriangle : SmoothTriangle
+    {
+        public int T1 { get; set; }
+        public int T2 { get; set; }
+        public int T3 { get; set; }
+    }
+
     public class Interval
     {
         public double Min { get; set; }
