@@ -243,13 +243,21 @@ namespace devDept.Eyeshot.Entities
         public Surface GetGeneric() => (Surface)Clone();
         public void Untrim() { Trimming = null; }
         public void FlipNormal() { }
+        /// <summary>Reverses the V direction: the rows of control points run the other way.</summary>
+        public void ReverseV()
+        {
+            int nu = ControlPoints.GetLength(0), nv = ControlPoints.GetLength(1);
+            var c = new Point4D[nu, nv];
+            for (int i = 0; i < nu; i++) for (int j = 0; j < nv; j++) c[i, j] = ControlPoints[i, nv - 1 - j];
+            ControlPoints = c;
+            double a = KnotVectorV.Length > 0 ? KnotVectorV[0] : 0, b = KnotVectorV.Length > 0 ? KnotVectorV[KnotVectorV.Length - 1] : 0;
+            KnotVectorV = KnotVectorV.Reverse().Select(k => a + b - k).ToArray();
+        }
         public ICurve[] ExtractEdges() => Trimming != null ? Trimming.ContourList.ToArray() : new ICurve[0];
         public bool IntersectWith(Surface other, double tol, out ICurve[] curves) { curves = new ICurve[0]; return false; }
         public Mesh ConvertToMesh(double tol, double angle, Mesh.natureType nature, bool weld) => null;
         public override object Clone() => new Surface(this);
     }
-
-    public class AnalyticSurf : Surface { }
 
     public class Brep : Entity
     {
