@@ -43,6 +43,8 @@ namespace devDept.Eyeshot.Control
         public RenderContextBase RenderContext { get; } = new RenderContextBase();
         public actionType ActionMode { get; set; }
         public int PickBoxSize { get; set; } = 8;
+        /// <summary>Largest angle (degrees) between neighbouring triangles of one mesh face.</summary>
+        public double FaceSelectionAngle { get; set; } = 30;
         public ButtonSettings ButtonStyle { get; set; }
         public ProgressBar ProgressBar { get; set; }
         public viewportLayoutType LayoutMode { get; set; }

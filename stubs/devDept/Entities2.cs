@@ -44,6 +44,47 @@ namespace devDept.Eyeshot.Entities
 
         public void ApplyMaterial(string materialName, params object[] mapping) { MaterialName = materialName; }
 
+        /// <summary>
+        /// The triangles of the face around a triangle: those reached across shared edges where
+        /// the normals of neighbours differ by at most angle (degrees).
+        /// </summary>
+        public List<int> GetFaceTriangles(int triangle, double angle)
+        {
+            Vector3D Normal(IndexTriangle t)
+            {
+                var n = Vector3D.Cross(Vertices[t.V2] - Vertices[t.V1], Vertices[t.V3] - Vertices[t.V1]);
+                n.Normalize();
+                return n;
+            }
+            var byEdge = new Dictionary<(int, int), List<int>>();
+            for (int i = 0; i < Triangles.Length; i++)
+            {
+                var t = Triangles[i];
+                foreach (var e in new[] { (t.V1, t.V2), (t.V2, t.V3), (t.V3, t.V1) })
+                {
+                    var k = e.Item1 < e.Item2 ? e : (e.Item2, e.Item1);
+                    if (!byEdge.TryGetValue(k, out var l)) byEdge[k] = l = new List<int>();
+                    l.Add(i);
+                }
+            }
+            double limit = angle * Math.PI / 180;
+            var face = new List<int> { triangle };
+            var seen = new HashSet<int> { triangle };
+            for (int q = 0; q < face.Count; q++)
+            {
+                var t = Triangles[face[q]];
+                var n = Normal(t);
+                foreach (var e in new[] { (t.V1, t.V2), (t.V2, t.V3), (t.V3, t.V1) })
+                    foreach (int o in byEdge[e.Item1 < e.Item2 ? e : (e.Item2, e.Item1)])
+                        if (!seen.Contains(o) && Vector3D.AngleBetween(n, Normal(Triangles[o])) <= limit)
+                        {
+                            seen.Add(o);
+                            face.Add(o);
+                        }
+            }
+            return face;
+        }
+
         /// <summary>A box with one corner at the origin.</summary>
         public static Mesh CreateBox(double dx, double dy, double dz, natureType nature = natureType.Plain, edgeStyleType edgeStyle = edgeStyleType.None)
         {

@@ -180,8 +180,16 @@ namespace devDept.Geometry
         public virtual object Clone() => new IndexTriangle(V1, V2, V3);
     }
 
+    /// <summary>A triangle that carries a normal index per vertex.</summary>
+    public interface ITriangleSupportsNormals
+    {
+        int N1 { get; set; }
+        int N2 { get; set; }
+        int N3 { get; set; }
+    }
+
     /// <summary>A triangle with a normal index per vertex.</summary>
-    public class SmoothTriangle : IndexTriangle
+    public class SmoothTriangle : IndexTriangle, ITriangleSupportsNormals
     {
         public int N1 { get; set; }
         public int N2 { get; set; }
