@@ -12,9 +12,9 @@ namespace devDept.Eyeshot.Entities
 {
     public class Mesh : Entity
     {
-        public enum natureType { Plain, Smooth, PlainColor, ColorPlain, ColorSmooth, MulticolorPlain, MulticolorSmooth, RichPlain, RichSmooth }
-        public enum edgeStyleType { None, Free, FeatureEdges, All }
-        public enum normalAveragingType { None, Averaged, AcrossFaces }
+        public enum natureType { Plain, Smooth, PlainColor, ColorSmooth, MulticolorPlain, MulticolorSmooth, RichPlain, RichSmooth, RichMaterial, SmoothPlain, SmoothShrink, SmoothPlainColor, SmoothRichMaterial }
+        public enum edgeStyleType { None, FeatureEdges }
+        public enum normalAveragingType { None, AcrossFaces }
 
         public natureType MeshNature { get; set; }
         public edgeStyleType EdgeStyle { get; set; }
@@ -43,6 +43,47 @@ namespace devDept.Eyeshot.Entities
         }
 
         public void ApplyMaterial(string materialName, params object[] mapping) { MaterialName = materialName; }
+
+        /// <summary>
+        /// The triangles of the face around a triangle: those reached across shared edges where
+        /// the normals of neighbours differ by at most angle (degrees).
+        /// </summary>
+        public List<int> GetFaceTriangles(int triangle, double angle)
+        {
+            Vector3D Normal(IndexTriangle t)
+            {
+                var n = Vector3D.Cross(Vertices[t.V2] - Vertices[t.V1], Vertices[t.V3] - Vertices[t.V1]);
+                n.Normalize();
+                return n;
+            }
+            var byEdge = new Dictionary<(int, int), List<int>>();
+            for (int i = 0; i < Triangles.Length; i++)
+            {
+                var t = Triangles[i];
+                foreach (var e in new[] { (t.V1, t.V2), (t.V2, t.V3), (t.V3, t.V1) })
+                {
+                    var k = e.Item1 < e.Item2 ? e : (e.Item2, e.Item1);
+                    if (!byEdge.TryGetValue(k, out var l)) byEdge[k] = l = new List<int>();
+                    l.Add(i);
+                }
+            }
+            double limit = angle * Math.PI / 180;
+            var face = new List<int> { triangle };
+            var seen = new HashSet<int> { triangle };
+            for (int q = 0; q < face.Count; q++)
+            {
+                var t = Triangles[face[q]];
+                var n = Normal(t);
+                foreach (var e in new[] { (t.V1, t.V2), (t.V2, t.V3), (t.V3, t.V1) })
+                    foreach (int o in byEdge[e.Item1 < e.Item2 ? e : (e.Item2, e.Item1)])
+                        if (!seen.Contains(o) && Vector3D.AngleBetween(n, Normal(Triangles[o])) <= limit)
+                        {
+                            seen.Add(o);
+                            face.Add(o);
+                        }
+            }
+            return face;
+        }
 
         /// <summary>A box with one corner at the origin.</summary>
         public static Mesh CreateBox(double dx, double dy, double dz, natureType nature = natureType.Plain, edgeStyleType edgeStyle = edgeStyleType.None)
@@ -200,7 +241,7 @@ namespace devDept.Eyeshot.Entities
         public override object Clone() => new Region(this);
 
         public Mesh ConvertToMesh() => null;
-        public Surface[] ConvertToSurface() => null;
+        public Surface ConvertToSurface() => null;
         public Solid ExtrudeAsSolid(double amount, double tol) => null;
         public Solid ExtrudeAsSolid(Vector3D amount, double tol) => null;
         public Brep ExtrudeAsBrep(double amount, double draftAngle = 0, double tol = 0) => null;
@@ -243,13 +284,21 @@ namespace devDept.Eyeshot.Entities
         public Surface GetGeneric() => (Surface)Clone();
         public void Untrim() { Trimming = null; }
         public void FlipNormal() { }
+        /// <summary>Reverses the V direction: the rows of control points run the other way.</summary>
+        public void ReverseV()
+        {
+            int nu = ControlPoints.GetLength(0), nv = ControlPoints.GetLength(1);
+            var c = new Point4D[nu, nv];
+            for (int i = 0; i < nu; i++) for (int j = 0; j < nv; j++) c[i, j] = ControlPoints[i, nv - 1 - j];
+            ControlPoints = c;
+            double a = KnotVectorV.Length > 0 ? KnotVectorV[0] : 0, b = KnotVectorV.Length > 0 ? KnotVectorV[KnotVectorV.Length - 1] : 0;
+            KnotVectorV = KnotVectorV.Reverse().Select(k => a + b - k).ToArray();
+        }
         public ICurve[] ExtractEdges() => Trimming != null ? Trimming.ContourList.ToArray() : new ICurve[0];
         public bool IntersectWith(Surface other, double tol, out ICurve[] curves) { curves = new ICurve[0]; return false; }
         public Mesh ConvertToMesh(double tol, double angle, Mesh.natureType nature, bool weld) => null;
         public override object Clone() => new Surface(this);
     }
-
-    public class AnalyticSurf : Surface { }
 
     public class Brep : Entity
     {
@@ -260,10 +309,21 @@ namespace devDept.Eyeshot.Entities
         {
             public int[] Parents { get; set; } = new int[0];
             public ICurve Curve { get; set; }
+            public int StartPointIndex { get; set; }
+            public int EndPointIndex { get; set; }
+            public Edge(ICurve curve, int startPointIndex, int endPointIndex) { Curve = curve; StartPointIndex = startPointIndex; EndPointIndex = endPointIndex; }
         }
         public class Face
         {
+            public Face(AnalyticSurf surface, Loop[] loops, bool sense) { Surface = surface; Loops = loops; Sense = sense; }
             public AnalyticSurf Surface { get; set; }
+            public Loop[] Loops { get; set; } = new Loop[0];
+            public bool Sense { get; set; }
+            public Color? Color { get; set; }
+            /// <summary>The face as trimmed surfaces; the stand-in gives its surface untrimmed.</summary>
+            public Surface[] ConvertToSurface(object data) => Surface != null ? new Surface[] { Surface } : new Surface[0];
+            /// <summary>The face's parametric surfaces; null until Rebuild.</summary>
+            public Surface[] Parametric { get; set; }
         }
 
         public Brep() { }
@@ -294,7 +354,10 @@ namespace devDept.Eyeshot.Entities
         public bool ExtrudeRemove(Region r, Interval amount) => false;
         public bool Fillet(int edge, double radius, double tol) => false;
         public bool Chamfer(int edge, double distance, double tol) => false;
-        public void Rebuild(double tol, bool healing) { }
+        public void Rebuild(double tol, bool healing = false)
+        {
+            foreach (var f in Faces) if (f.Parametric == null) f.Parametric = f.Surface != null ? new Surface[] { f.Surface } : new Surface[0];
+        }
         public void Compile(CompileParams data) { }
         public void SetFaceSelection(int face, bool select) { }
         public void ClearFacesSelectionForAllInstances() { }
@@ -307,7 +370,12 @@ namespace devDept.Eyeshot.Entities
     public class Solid : Entity
     {
         public class Portion { }
-        public class Face { }
+        public class Face
+        {
+            public int FirstContour { get; set; }
+            public int FaceLabel { get; set; }
+            public Face(int firstContour, int faceLabel) { FirstContour = firstContour; FaceLabel = faceLabel; }
+        }
         public class EdgeData { }
         public class Cycle { }
         public List<Portion> Portions { get; set; } = new List<Portion>();
@@ -372,6 +440,7 @@ namespace devDept.Eyeshot.Entities
         public double Height { get; set; }
         public Text.alignmentType Alignment { get; set; }
         public Point3D InsertionPoint { get; set; }
+        public Plane Plane { get; set; } = Plane.XY;
     }
 
     public class Dimension : Text
@@ -419,7 +488,7 @@ namespace devDept.Eyeshot.Entities
     {
         public string BlockName { get; set; }
         public Transformation Transformation { get; set; } = new Transformation();
-        public Dictionary<string, AttributeReference> Attributes { get; set; } = new Dictionary<string, AttributeReference>();
+        public AttributeReferenceDictionary Attributes { get; set; } = new AttributeReferenceDictionary();
 
         public BlockReference(string blockName) { BlockName = blockName; }
         public BlockReference(Transformation t, string blockName) { Transformation = (Transformation)t.Clone(); BlockName = blockName; }
@@ -437,10 +506,11 @@ namespace devDept.Eyeshot.Entities
         public override object Clone() => new BlockReference(this);
     }
 
+    public class AttributeReferenceDictionary : Dictionary<string, AttributeReference> { }
+
     public class RegenParams
     {
-        public double ChordalError { get; }
-        public RegenParams(double chordalError, object owner) { ChordalError = chordalError; }
+        public RegenParams(double chordalError, object owner) { }
     }
 
     public class TraversalParams
