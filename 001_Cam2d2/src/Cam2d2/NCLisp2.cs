@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using ad.ajm.zda.ajm.ipj;
+using DORROTRA.ILISP;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
 using Cam2d2.Tube;
