@@ -1,5 +1,6 @@
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.Forms;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Control;

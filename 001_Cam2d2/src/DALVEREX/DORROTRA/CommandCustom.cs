@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using DALVEREX.DORROTRA.Forms;
 namespace DALVEREX.DORROTRA
 {
 public class CommandCustom : IUserCommand

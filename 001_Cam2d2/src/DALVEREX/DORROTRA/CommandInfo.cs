@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DALVEREX.Genamo;
+using DALVEREX.DORROTRA.Forms;
 
 namespace DALVEREX.DORROTRA
 {

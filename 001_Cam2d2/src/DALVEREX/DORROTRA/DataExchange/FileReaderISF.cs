@@ -1,3 +1,4 @@
+using DALVEREX.DORROTRA.Forms;
 using GuppyGUI;
 using GuppyGUI.Util;
 using Ionic.Zip;
