@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace DALVEREX.Genamo
 {
@@ -113,7 +114,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Arc from center, radius, start and end angle, turning in dir.
 		/// </summary>
-		public static Arc2d CreateCRAA(Point2d center, double radius, double startangle, double endangle, Direction dir)
+		public static Arc2d CreateCRAA(Point2d center, double radius, double startangle, double endangle, Direction dir = Direction.CCW)
 		{
 			double sweep = endangle - startangle;
 			if (dir == Direction.CCW)
@@ -132,7 +133,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Arc around center from start to end, turning in dir. The radius is the start point's.
 		/// </summary>
-		public static Arc2d CreateCSE(Point2d center, Point2d start, Point2d end, Direction dir)
+		public static Arc2d CreateCSE(Point2d center, Point2d start, Point2d end, Direction dir = Direction.CCW)
 		{
 			double r = center.Distance(start);
 			Arc2d a = CreateCRAA(center, r, center.Angle(start), center.Angle(end), dir);
@@ -153,7 +154,7 @@ namespace DALVEREX.Genamo
 
 		public Direction Direction
 		{
-			get { return Bulge < 0 ? Direction.CW : Direction.CCW; }
+			get { return Bulge < 0 ? Direction.CW : Bulge > 0 ? Direction.CCW : Direction.None; }
 		}
 
 		/// <summary>
@@ -302,6 +303,125 @@ namespace DALVEREX.Genamo
 				new Point2d(c.x + (End.x - c.x) * f, c.y + (End.y - c.y) * f), Bulge);
 		}
 
+		/// <summary>
+		/// As Offset; an arc moved past its center comes out turned half around.
+		/// </summary>
+		public Arc2d Offset2(double dist)
+		{
+			return Offset(dist);
+		}
+
+		/// <summary>
+		/// As Offset; wasoutside tells that an arc was moved past its center.
+		/// </summary>
+		public Arc2d Offset2(double dist, out bool wasoutside)
+		{
+			wasoutside = !Linear && Radius + (Bulge > 0 ? dist : -dist) < 0;
+			return Offset(dist);
+		}
+
+		/// <summary>
+		/// Direction vector at t between v1 (at Start) and v2 (at End) for a tool that turns with
+		/// the edge: v1 turned about z with the edge so far, v2 turned back by the rest, and the
+		/// two blended; angular blends by angle instead of along the chord between the tips,
+		/// normalize makes the result unit length.
+		/// </summary>
+		public Vector3d InterpolateVectors(Vector3d v1, Vector3d v2, double t, bool angular = false, bool normalize = false)
+		{
+			double s = Sweep;
+			Vector3d a = new Vector3d(v1), b = new Vector3d(v2);
+			a.RotateZ(s * t);
+			b.RotateZ(-s * (1 - t));
+			Vector3d r;
+			double ang = a.Angle(b);
+			Vector3d axis = a.Cross(b);
+			if (angular && ang > 1e-12 && axis.Length > 1e-12)
+			{
+				r = a.GetRotated(ang * t, axis, true);
+				r = r * (a.Length + (b.Length - a.Length) * t);
+			}
+			else
+				r = a + (b - a) * t;
+			if (normalize)
+				r.Normalize();
+			return r;
+		}
+
+		public bool IsOn(Point2d p, double tol)
+		{
+			return Distance(p) <= tol;
+		}
+
+		/// <summary>
+		/// Unit vector of the direction of travel at Start.
+		/// </summary>
+		public Vector2d StartVector()
+		{
+			return Vector2d.CreateFromAngle(StartTangent);
+		}
+
+		public Vector2d EndVector()
+		{
+			return Vector2d.CreateFromAngle(EndTangent);
+		}
+
+		/// <summary>
+		/// The edge cut where it turns back in y (at the top and bottom of its circle).
+		/// </summary>
+		public List<Arc2d> MakeYMonotone()
+		{
+			return SplitAtAngles(Math.PI / 2, Math.PI * 1.5);
+		}
+
+		/// <summary>
+		/// The edge cut where it turns back in x (at the left and right of its circle).
+		/// </summary>
+		public List<Arc2d> MakeXMonotone()
+		{
+			return SplitAtAngles(0, Math.PI);
+		}
+
+		List<Arc2d> SplitAtAngles(double a1, double a2)
+		{
+			List<Arc2d> res = new List<Arc2d>();
+			if (Linear)
+			{
+				res.Add(new Arc2d(this));
+				return res;
+			}
+			Point2d c = Center;
+			List<double> ts = new List<double>();
+			foreach (double a in new double[] { a1, a2 })
+			{
+				double t = Param(c.Polar(a, Radius));
+				if (t > 1e-12 && t < 1 - 1e-12)
+					ts.Add(t);
+			}
+			ts.Sort();
+			Arc2d rest = this;
+			double done = 0;
+			foreach (double t in ts)
+			{
+				Arc2d a, b;
+				rest.Split((t - done) / (1 - done), out a, out b);
+				res.Add(a);
+				rest = b;
+				done = t;
+			}
+			res.Add(rest == this ? new Arc2d(this) : rest);
+			return res;
+		}
+
+		/// <summary>
+		/// For an arc monotone in x: Bottom (Left) when it bulges below its chord, else Top.
+		/// </summary>
+		public Side SideXMonotone()
+		{
+			if (Linear)
+				return Genamo.Side.On;
+			return MidPoint.y < (Start.y + End.y) * 0.5 ? Genamo.Side.Bottom : Genamo.Side.Top;
+		}
+
 		public void Split(double t, out Arc2d first, out Arc2d second)
 		{
 			Point2d p = PointAt(t);
@@ -380,7 +500,7 @@ namespace DALVEREX.Genamo
 			}
 		}
 
-		public Poly2d ToPoly()
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(Start.x, Start.y, Bulge);
@@ -515,7 +635,7 @@ namespace DALVEREX.Genamo
 		/// The edge as a polygon within tol of the arc. Arc and Adaptive put the nodes on the arc;
 		/// Extended puts them outside so the chords touch the arc and the polygon encloses it.
 		/// </summary>
-		public Poly2d Flatten(double tol, FlattenMode mode)
+		public Poly2d Flatten(double tol, FlattenMode mode = FlattenMode.Arc)
 		{
 			Poly2d res = new Poly2d();
 			res.Add(Start.x, Start.y);

@@ -8,6 +8,10 @@ namespace DALVEREX.Genamo
 		public Point2d Center { get; set; }
 		public double Radius { get; set; }
 
+		public Circle2d() : this(0, 0, 0)
+		{
+		}
+
 		public Circle2d(double x, double y, double radius)
 		{
 			Center = new Point2d(x, y);
@@ -44,6 +48,64 @@ namespace DALVEREX.Genamo
 			double b2 = bx * bx + by * by, c2 = cx * cx + cy * cy;
 			Point2d c = new Point2d(p1.x + (cy * b2 - by * c2) / d, p1.y + (bx * c2 - cx * b2) / d);
 			return new Circle2d(c, c.Distance(p1));
+		}
+
+		/// <summary>
+		/// The circle fitted to the points: the algebraic fit refined by Gauss-Newton steps on the
+		/// distances to the rim, at most maxiter of them, until a step moves less than tol.
+		/// </summary>
+		public static Circle2d LeastSquareFit(List<Point2d> pts, int maxiter, double tol)
+		{
+			int n = pts.Count;
+			double mx = 0, my = 0;
+			foreach (Point2d p in pts) { mx += p.x; my += p.y; }
+			mx /= n;
+			my /= n;
+			// algebraic (Kasa) fit about the mean
+			double suu = 0, suv = 0, svv = 0, suuu = 0, svvv = 0, suvv = 0, svuu = 0;
+			foreach (Point2d p in pts)
+			{
+				double u = p.x - mx, v = p.y - my;
+				suu += u * u; suv += u * v; svv += v * v;
+				suuu += u * u * u; svvv += v * v * v; suvv += u * v * v; svuu += v * u * u;
+			}
+			double det = suu * svv - suv * suv;
+			double cx = mx, cy = my;
+			if (Math.Abs(det) > 1e-30)
+			{
+				double bu = 0.5 * (suuu + suvv), bv = 0.5 * (svvv + svuu);
+				cx = mx + (bu * svv - bv * suv) / det;
+				cy = my + (suu * bv - suv * bu) / det;
+			}
+			double r = 0;
+			for (int it = 0; it <= maxiter; it++)
+			{
+				// mean distance is the best radius for this center; then move the center
+				double sr = 0, sdx = 0, sdy = 0;
+				foreach (Point2d p in pts)
+				{
+					double d = Math.Sqrt((p.x - cx) * (p.x - cx) + (p.y - cy) * (p.y - cy));
+					sr += d;
+					if (d > 0)
+					{
+						sdx += (cx - p.x) / d;
+						sdy += (cy - p.y) / d;
+					}
+				}
+				r = sr / n;
+				double nx = mx + r * sdx / n, ny = my + r * sdy / n;
+				double step = Math.Abs(nx - cx) + Math.Abs(ny - cy);
+				cx = nx;
+				cy = ny;
+				if (step < tol)
+					break;
+			}
+			return new Circle2d(cx, cy, r);
+		}
+
+		public Poly2d Flatten(double tol, FlattenMode mode)
+		{
+			return ToPoly().Flatten(tol, mode);
 		}
 
 		public double Area
@@ -155,7 +217,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// The circle as a closed counter clockwise polygon of two half circles, starting at angle 0.
 		/// </summary>
-		public Poly2d ToPoly()
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(Center.x + Radius, Center.y, 1.0);

@@ -26,9 +26,21 @@ namespace DALVEREX.Genamo
 			Bulge = bulge;
 		}
 
+		public PolyPoint2d(Point2d p) : base(p)
+		{
+		}
+
 		public PolyPoint2d(PolyPoint2d p) : base(p)
 		{
 			Bulge = p.Bulge;
+		}
+
+		/// <summary>
+		/// The node's point alone, without the bulge.
+		/// </summary>
+		public Point2d ToPoint()
+		{
+			return new Point2d(x, y);
 		}
 	}
 }

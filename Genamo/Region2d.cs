@@ -80,7 +80,7 @@ namespace DALVEREX.Genamo
 			RemoveEmptyPolys();
 		}
 
-		public Region2d Flatten(double tol, FlattenMode mode = FlattenMode.Arc)
+		public Region2d Flatten(double tol = FlattenTolerance, FlattenMode mode = FlattenMode.Arc)
 		{
 			Region2d res = new Region2d();
 			foreach (Poly2d p in Polys)
@@ -88,7 +88,7 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
-		public Region2d ArcFit(double tol)
+		public Region2d ArcFit(double tol = FlattenTolerance)
 		{
 			Region2d res = new Region2d();
 			foreach (Poly2d p in Polys)
@@ -163,6 +163,21 @@ namespace DALVEREX.Genamo
 			return bd;
 		}
 
+		/// <summary>
+		/// Area of the outer outlines alone, holes not taken away.
+		/// </summary>
+		public double AreaOuter
+		{
+			get
+			{
+				double a = 0;
+				foreach (Poly2d p in Polys)
+					if (p.Closed && Depth(p) % 2 == 0)
+						a += p.Area;
+				return a;
+			}
+		}
+
 		public bool Contains(Point2d p)
 		{
 			return Inside(p);
@@ -221,6 +236,49 @@ namespace DALVEREX.Genamo
 					outer[best].Polys.Add(h);
 			}
 			return res;
+		}
+
+		/// <summary>
+		/// One region per outline (see NormalizeSplit); without holes, the outlines alone.
+		/// </summary>
+		public List<Region2d> Split(bool holes)
+		{
+			List<Region2d> res = NormalizeSplit();
+			if (!holes)
+				foreach (Region2d r in res)
+					r.Polys.RemoveRange(1, r.Polys.Count - 1);
+			return res;
+		}
+
+		/// <summary>
+		/// A point well inside the area: the centroid when it is inside, else the middle of the
+		/// widest inside stretch of the horizontal line through it.
+		/// </summary>
+		public Point2d GetCentralPoint()
+		{
+			Point2d c = Centroid;
+			if (Inside(c))
+				return c;
+			Extents2d e = Extents;
+			Line2d l = new Line2d(e.Left - 1, c.y, e.Right + 1, c.y);
+			List<double> xs = new List<double>();
+			List<Point2d> hits = new List<Point2d>();
+			Intersect2d.RegionLine(this, l, hits);
+			foreach (Point2d q in hits)
+				xs.Add(q.x);
+			xs.Sort();
+			Point2d best = c;
+			double bw = 0;
+			for (int i = 0; i + 1 < xs.Count; i++)
+			{
+				Point2d m = new Point2d((xs[i] + xs[i + 1]) / 2, c.y);
+				if (xs[i + 1] - xs[i] > bw && Inside(m))
+				{
+					bw = xs[i + 1] - xs[i];
+					best = m;
+				}
+			}
+			return best;
 		}
 
 		/// <summary>
@@ -381,7 +439,7 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public Region2d Offset(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
-			PathsD solid = Clipper2Lib.Clipper.Union(ToPaths(), FillRule.EvenOdd);
+			PathsD solid = Clipper2Lib.Clipper.BooleanOp(ClipType.Union, ToPaths(), null, FillRule.EvenOdd, Precision);
 			PathsD res = Clipper2Lib.Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Precision, FlattenTolerance);
 			return FromPaths(res);
 		}
@@ -396,7 +454,7 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public Region2d Union()
 		{
-			return FromPaths(Clipper2Lib.Clipper.Union(ToPaths(), FillRule.EvenOdd));
+			return FromPaths(Clipper2Lib.Clipper.BooleanOp(ClipType.Union, ToPaths(), null, FillRule.EvenOdd, Precision));
 		}
 
 		static Region2d Boolean(ClipType op, Region2d a, Region2d b)

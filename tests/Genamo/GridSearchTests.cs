@@ -32,6 +32,11 @@ namespace Tests.Genamo
             Assert.Equal(new[] { arcs[0] }, g2.Collect(new Extents2d(4, 4, 6, 6)));
             Assert.Equal(2, new GeometryGrid2d<Arc2d>(g2).Collect(g2.Extents).Count);
 
+            var sg = new SegmentGrid(new Extents2d(0, 0, 4, 4), 4, 4);
+            var walked = new List<string>();
+            sg.Traverse(new Line2d(0.5, 0.5, 3.5, 1.9), (x, y) => walked.Add(x + "," + y));
+            Assert.Equal(new[] { "0,0", "1,0", "1,1", "2,1", "3,1" }, walked);
+
             var eg = new ExtentsGrid2d<Extents2d>(2);
             var boxes = new[] { new Extents2d(0, 0, 1, 1), new Extents2d(5, 5, 9, 9) };
             foreach (var b in boxes) eg.Add(b);
@@ -54,6 +59,34 @@ namespace Tests.Genamo
             Assert.Equal(new[] { "a", "b" }, it.Find(0.75).OrderBy(s => s));
             Assert.Empty(it.Find(2.5));
 
+            var g = new Dijkstra();
+            var n = Enumerable.Range(0, 4).Select(i => new DijkstraNode()).ToArray();
+            foreach (var x in n) g.Add(x);
+            g.Connect(n[0], n[1], 1); g.Connect(n[1], n[3], 5); g.Connect(n[0], n[2], 2); g.Connect(n[2], n[3], 1);
+            g.FindShortestPath(n[0], n[3]);
+            Assert.Equal(new[] { n[2], n[0], null }, new[] { n[3].Previous, n[3].Previous.Previous, n[0].Previous });
+
+            var sl = new SkipList<string>();
+            var nodes = new[] { "d", "b", "c", "a", "b" }.Select(x => sl.Add(x)).ToList();
+            sl.Erase(nodes[1]);
+            sl.Erase(sl.First);
+            Assert.Equal(new[] { "b", "c", "d" }, sl.ToArray());
+            Assert.Equal(3, sl.Count);
+
+            // Two overlapping squares: their common part counts as outside (even-odd).
+            var reg = new Region2d();
+            foreach (var sq in new[] { Square(0, 0).Select(a => a.Start), Square(0.5, 0.5).Select(a => a.Start) })
+            {
+                var pl = new Poly2d();
+                foreach (var pt in sq) pl.Add(pt.x, pt.y);
+                pl.Closed = true;
+                reg.Add(pl);
+            }
+            var inside = new FastInside(reg);
+            Assert.True(inside.Contains(new Point2d(0.25, 1)));
+            Assert.False(inside.Contains(new Point2d(1, 1)));
+            Assert.False(inside.Contains(new Point2d(3, 1)));
+
             // Two squares crossing each other: the sweep hands over only pairs from the two sets.
             var sweep = new PlaneSweep2d();
             foreach (var a in Square(0, 0)) sweep.Add(a, 0);
@@ -70,6 +103,47 @@ namespace Tests.Genamo
             Assert.True(hit);
             Assert.Single(res);
             Assert.True(calls < 16);
+        }
+
+        [Fact]
+        public void SpanGridRastersAndNests()
+        {
+            var sq = new Poly2d();
+            sq.Add(0.2, 0.2); sq.Add(3.8, 0.2); sq.Add(3.8, 3.8); sq.Add(0.2, 3.8);
+            sq.Closed = true;
+            var part = new SpanGrid(new List<Poly2d> { sq }, 1);
+            Assert.Equal(new[] { 4, 4, 16 }, new[] { part.Width, part.Height, part.Area() });
+
+            var sheet = new SpanGrid(10, 4, new System.Drawing.Point(0, 0), 1);
+            sheet.Insert(part, 0, 0);
+            int step = 1;
+            Assert.True(sheet.Overlap(part, 2, 0, ref step));
+            Assert.Equal(2, step);
+            var pos = new System.Drawing.Point();
+            Assert.True(sheet.Nest(part, new System.Drawing.Point(0, 0), new System.Drawing.Rectangle(0, 0, 10, 4), ref pos, 1));
+            Assert.Equal(new System.Drawing.Point(4, 0), pos);
+            Assert.False(sheet.Nest(part, new System.Drawing.Point(0, 0), new System.Drawing.Rectangle(0, 0, 7, 4), ref pos, 1));
+
+            // The free rest of the sheet is one 6 by 4 remnant.
+            var rest = new BinGrid(sheet).NestRectangles(1, 2, 3).Single();
+            Assert.Equal(new[] { 4.0, 0, 10, 4 }, new[] { rest.Left, rest.Bottom, rest.Right, rest.Top });
+        }
+
+        [Fact]
+        public void BumpDistanceStopsAtFirstContact()
+        {
+            Poly2d Box(double x, double y, double w)
+            {
+                var p = new Poly2d();
+                p.Add(x, y); p.Add(x + w, y); p.Add(x + w, y + w); p.Add(x, y + w);
+                p.Closed = true;
+                return p;
+            }
+            var mov = new List<Poly2d> { Box(0, 0, 1) };
+            var stat = new List<Poly2d> { Box(3, 0.5, 1), Box(0.2, -4, 0.5) };
+            Assert.Equal(2.0, BumpDistance.Distance(mov, stat, 0, 10), 9);
+            Assert.Equal(3.5, BumpDistance.Distance(mov, stat, -System.Math.PI / 2, 10), 9);
+            Assert.Equal(10.0, BumpDistance.Distance(mov, stat, System.Math.PI / 2, 10), 9);
         }
 
         static IEnumerable<Arc2d> Square(double x, double y)
