@@ -43,6 +43,8 @@ namespace devDept.Eyeshot.Control
         public RenderContextBase RenderContext { get; } = new RenderContextBase();
         public actionType ActionMode { get; set; }
         public int PickBoxSize { get; set; } = 8;
+        /// <summary>Largest angle (degrees) between neighbouring triangles of one mesh face.</summary>
+        public double FaceSelectionAngle { get; set; } = 30;
         public ButtonSettings ButtonStyle { get; set; }
         public ProgressBar ProgressBar { get; set; }
         public viewportLayoutType LayoutMode { get; set; }
@@ -57,7 +59,7 @@ namespace devDept.Eyeshot.Control
         public DisplayModeSettingsRendered Rendered { get; set; } = new DisplayModeSettingsRendered();
         public DisplayModeSettingsRendered Shaded { get; set; } = new DisplayModeSettingsRendered();
         public DisplayModeSettingsRendered Flat { get; set; } = new DisplayModeSettingsRendered();
-        public LightSettings AmbientLight { get; set; } = new LightSettings();
+        public Color AmbientLight { get; set; } = Color.FromArgb(51, 51, 51);
         public LightSettings Light1 { get; set; } = new LightSettings();
         public LightSettings Light2 { get; set; } = new LightSettings();
         public LightSettings Light3 { get; set; } = new LightSettings();
@@ -136,12 +138,10 @@ namespace devDept.Eyeshot.Control
 
     public class Model : Workspace { }
     public class Design : Model { }
-    public class DesignDocument { }
 
     public class SelectionChangedEventArgs : EventArgs
     {
         public List<object> AddedItems { get; } = new List<object>();
-        public List<object> RemovedItems { get; } = new List<object>();
     }
 
     public class Viewport
@@ -236,7 +236,6 @@ namespace devDept.Eyeshot.Control
         public lightType Type { get; set; }
         public Vector3D Direction { get; set; }
         public bool Stationary { get; set; }
-        public bool YieldShadow { get; set; }
     }
     public class ToolBar
     {

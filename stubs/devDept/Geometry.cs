@@ -101,9 +101,6 @@ namespace devDept.Geometry
         public static Vector3D AxisX => new Vector3D(1, 0, 0);
         public static Vector3D AxisY => new Vector3D(0, 1, 0);
         public static Vector3D AxisZ => new Vector3D(0, 0, 1);
-        public static Vector3D AxisMinusX => new Vector3D(-1, 0, 0);
-        public static Vector3D AxisMinusY => new Vector3D(0, -1, 0);
-        public static Vector3D AxisMinusZ => new Vector3D(0, 0, -1);
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
         public bool IsZero => X == 0 && Y == 0 && Z == 0;
         public bool Normalize()
@@ -113,7 +110,6 @@ namespace devDept.Geometry
             X /= l; Y /= l; Z /= l;
             return true;
         }
-        public Vector3D AsNormalized { get { var v = new Vector3D(X, Y, Z); v.Normalize(); return v; } }
         public override void TransformBy(Transformation t)
         {
             Vector3D v = t * this;
@@ -133,11 +129,6 @@ namespace devDept.Geometry
         {
             double l = a.Length * b.Length;
             return l == 0 || Cross(a, b).Length / l <= tol;
-        }
-        public static bool AreOrthogonal(Vector3D a, Vector3D b)
-        {
-            double l = a.Length * b.Length;
-            return l == 0 || Math.Abs(Dot(a, b)) / l <= 1e-9;
         }
         public static Vector3D Subtract(Point3D a, Point3D b) => new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3D Add(Vector3D a, Vector3D b) => new Vector3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
@@ -189,6 +180,54 @@ namespace devDept.Geometry
         public virtual object Clone() => new IndexTriangle(V1, V2, V3);
     }
 
+    /// <summary>A triangle that carries a normal index per vertex.</summary>
+    public interface ITriangleSupportsNormals
+    {
+        int N1 { get; set; }
+        int N2 { get; set; }
+        int N3 { get; set; }
+    }
+
+    /// <summary>A triangle with a normal index per vertex.</summary>
+    public class SmoothTriangle : IndexTriangle, ITriangleSupportsNormals
+    {
+        public int N1 { get; set; }
+        public int N2 { get; set; }
+        public int N3 { get; set; }
+        public SmoothTriangle() { }
+        public SmoothTriangle(int v1, int v2, int v3) : base(v1, v2, v3) { N1 = v1; N2 = v2; N3 = v3; }
+    }
+
+    /// <summary>A triangle with one colour.</summary>
+    public class ColorTriangle : IndexTriangle
+    {
+        public byte R { get; set; }
+        public byte G { get; set; }
+        public byte B { get; set; }
+    }
+
+    /// <summary>A triangle with a texture-coordinate index per vertex.</summary>
+    public class RichTriangle : IndexTriangle
+    {
+        public int T1 { get; set; }
+        public int T2 { get; set; }
+        public int T3 { get; set; }
+    }
+
+    public class ColorSmoothTriangle : SmoothTriangle
+    {
+        public byte R { get; set; }
+        public byte G { get; set; }
+        public byte B { get; set; }
+    }
+
+    public class RichSmoothTriangle : SmoothTriangle
+    {
+        public int T1 { get; set; }
+        public int T2 { get; set; }
+        public int T3 { get; set; }
+    }
+
     public class Interval
     {
         public double Min { get; set; }
@@ -203,6 +242,24 @@ namespace devDept.Geometry
         public double Mid => (Min + Max) / 2;
         /// <summary>The parameter at the fraction f (0..1) of the interval.</summary>
         public double ParameterAt(double f) => Min + (Max - Min) * f;
+    }
+
+    public class Polygon2D
+    {
+        public List<Point2D> Points { get; }
+        public Polygon2D(IEnumerable<Point2D> points) { Points = new List<Point2D>(points); }
+        public int VertexCount => Points.Count;
+    }
+
+    public class PolyRegion2D
+    {
+        public List<Polygon2D> ContourList { get; }
+        public PolyRegion2D(IEnumerable<Polygon2D> contours, bool sortAndOrient) { ContourList = new List<Polygon2D>(contours); }
+    }
+
+    /// <summary>Named in a using alias (FormulaLabForm.cs); no member is called.</summary>
+    public class BoundingBox
+    {
     }
 
     public class Quaternion
@@ -325,6 +382,12 @@ namespace devDept.Geometry
 
         public Transformation() { Identity(); }
         public Transformation(double[,] m) { Array.Copy(m, Matrix, 16); }
+        /// <summary>From 16 values, row by row (byRow) or column by column.</summary>
+        public Transformation(double[] values, bool byRow)
+        {
+            for (int r = 0; r < 4; r++)
+                for (int c = 0; c < 4; c++) Matrix[r, c] = byRow ? values[4 * r + c] : values[4 * c + r];
+        }
         public Transformation(double scale) { Identity(); Matrix[0, 0] = Matrix[1, 1] = Matrix[2, 2] = scale; }
         /// <summary>Maps the world frame to the frame with origin o and axes x, y, z.</summary>
         public Transformation(Point3D o, Vector3D x, Vector3D y, Vector3D z)
@@ -519,6 +582,5 @@ namespace devDept.Geometry
     public static class Utility
     {
         public static double DegToRad(double deg) => deg * Math.PI / 180.0;
-        public static double RadToDeg(double rad) => rad * 180.0 / Math.PI;
     }
 }
