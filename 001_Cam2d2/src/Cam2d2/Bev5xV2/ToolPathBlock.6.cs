@@ -14,7 +14,6 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Labels;
 using devDept.Geometry;
-using ClipperLib;
 using System.Windows.Media;
 using DALVEREX.Genamo.Data.CuttingMachines;
 using PLUSTool;

@@ -13,7 +13,6 @@ using AForge.Imaging;
 using System.IO;
 using System.Windows.Media.Media3D;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Clipper;
 using DALVEREX.DORROTRA.UI.CAD;
 using static Fenlatra.Nest.SWRectSheet;
 
