@@ -572,7 +572,7 @@ namespace DALVEREX.Genamo
 			if (Closed)
 			{
 				double delta = Direction == Direction.CCW ? dist : -dist;
-				res = Clipper.InflatePaths(paths, delta, Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Region2d.Precision, tol);
+				res = Clipper2Lib.Clipper.InflatePaths(paths, delta, Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Region2d.Precision, tol);
 			}
 			else
 				res = OpenOffset(dist, gap, limit, tol);
@@ -673,7 +673,7 @@ namespace DALVEREX.Genamo
 			double tol = Math.Max(Math.Abs(r) * 1e-3, Math.Max(e.Width, e.Height) * 1e-6) + 1e-9;
 			PathsD paths = new PathsD();
 			paths.Add(ToPath(tol));
-			PathsD res = Clipper.InflatePaths(paths, r, JoinType.Round, Closed ? EndType.Polygon : EndType.Round, 2.0, Region2d.Precision, tol);
+			PathsD res = Clipper2Lib.Clipper.InflatePaths(paths, r, JoinType.Round, Closed ? EndType.Polygon : EndType.Round, 2.0, Region2d.Precision, tol);
 			Poly2d best = null;
 			foreach (Poly2d p in Region2d.FromPaths(res))
 				if (best == null || p.Area > best.Area)

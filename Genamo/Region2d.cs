@@ -381,8 +381,8 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public Region2d Offset(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
-			PathsD solid = Clipper.Union(ToPaths(), FillRule.EvenOdd);
-			PathsD res = Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Precision, FlattenTolerance);
+			PathsD solid = Clipper2Lib.Clipper.Union(ToPaths(), FillRule.EvenOdd);
+			PathsD res = Clipper2Lib.Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Precision, FlattenTolerance);
 			return FromPaths(res);
 		}
 
@@ -396,12 +396,12 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public Region2d Union()
 		{
-			return FromPaths(Clipper.Union(ToPaths(), FillRule.EvenOdd));
+			return FromPaths(Clipper2Lib.Clipper.Union(ToPaths(), FillRule.EvenOdd));
 		}
 
 		static Region2d Boolean(ClipType op, Region2d a, Region2d b)
 		{
-			return FromPaths(Clipper.BooleanOp(op, a.ToPaths(), b.ToPaths(), FillRule.EvenOdd, Precision));
+			return FromPaths(Clipper2Lib.Clipper.BooleanOp(op, a.ToPaths(), b.ToPaths(), FillRule.EvenOdd, Precision));
 		}
 
 		public Region2d Union(Region2d r)
