@@ -304,7 +304,8 @@ public class CNS
   }
   public enum MultiplicityPreference
   {
-    No, Little, Normal, Strong, Aggressive
+    No, Little, Normal, Strong, Aggressive,
+    PreferNoMultiplicity = No, PreferMultiplicity = Normal
   }
   public enum CommonCutSafetyPreference
   {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ad;
-using Genamo;
 using System.Windows.Forms;
 using System.IO;
 using DALVEREX.Genamo;

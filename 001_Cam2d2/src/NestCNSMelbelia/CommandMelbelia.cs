@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using CNS;
+using static CNS;
 using Cam2d2;
 using DALVEREX.DORROTRA.Obsolete.Library;
 using System.Windows.Forms;
