@@ -118,7 +118,7 @@ struct Sheet {
     int quantity;
     Poly outline;
     std::vector<Poly> defects, boundaries;
-    double gl = 0, gr = 0, gb = 0, gt = 0, defect_gap = 0;
+    double gl = 0, gr = 0, gb = 0, gt = 0;
     int priority = 0, objective = -1, index = 0;
     std::string user;
 };
@@ -130,7 +130,7 @@ struct Part {
     int quantity, optional = 0, priority = 0, index = 0;
     std::vector<Poly> outer, holes, paths;
     bool flip_allowed = false, rotation_allowed = false, has_general = false;
-    double rotation_step = 0, extra_gap = 0;
+    double rotation_step = 0;
     std::vector<Orientation> specific;
     std::string user;
 
@@ -181,7 +181,7 @@ struct Placed { Part* part; double x, y; int flip; double angle; Box box; };
 struct Nesting {
     Sheet* sheet;
     std::vector<Placed> parts;
-    double width = 0, height = 0, fill = 0;
+    double width = 0, height = 0;
 };
 
 struct Solution {
@@ -199,8 +199,7 @@ struct AssemblyGroup { Order* order; int quantity; };
 
 struct Order {
     double gap = 0;
-    int objective = MinimizeXThenY, origin = BottomLeft, unlock_key = 0;
-    bool fill_last = false;
+    int objective = MinimizeXThenY, origin = BottomLeft;
     std::vector<Sheet*> sheets;
     std::vector<Part*> parts;
     std::vector<Computation*> computations;
@@ -240,10 +239,10 @@ struct Layout {
     std::vector<Poly> defects;
     Box usable;
     std::vector<Box> placed;
-    double gap, defect_gap;
+    double gap;
     int objective;
 
-    Layout(const Sheet* s, const Order* o) : frame(o->origin), gap(o->gap), defect_gap(s->defect_gap)
+    Layout(const Sheet* s, const Order* o) : frame(o->origin), gap(o->gap)
     {
         objective = s->objective >= 0 ? s->objective : o->objective;
         outline = frame.Map(s->outline);
@@ -253,30 +252,29 @@ struct Layout {
         usable = frame.Map(usable);
     }
 
-    bool Fits(const Box& r, double extra) const
+    bool Fits(const Box& r) const
     {
         const double eps = 1e-9;
         if (r.x0 < usable.x0 - eps || r.x1 > usable.x1 + eps || r.y0 < usable.y0 - eps || r.y1 > usable.y1 + eps) return false;
         Box in = r; in.x0 += eps; in.y0 += eps; in.x1 -= eps; in.y1 -= eps;
         if (!BoxInPoly(outline, in)) return false;
-        double g = gap + extra - eps;
+        double g = gap - eps;
         for (const Box& p : placed)
             if (r.x0 < p.x1 + g && p.x0 < r.x1 + g && r.y0 < p.y1 + g && p.y0 < r.y1 + g) return false;
-        Box grown = r; grown.x0 -= defect_gap; grown.y0 -= defect_gap; grown.x1 += defect_gap; grown.y1 += defect_gap;
         for (const Poly& d : defects)
-            if (PolyMeetsBox(d, defect_gap > 0 ? grown : in)) return false;
+            if (PolyMeetsBox(d, in)) return false;
         return true;
     }
 
     // The lowest position (by the objective) at which a w x h box fits: candidates are the usable
     // corner and the right / top sides of the placed boxes and defects.
-    bool Find(double w, double h, double extra, double& bx, double& by, double& key1, double& key2) const
+    bool Find(double w, double h, double& bx, double& by, double& key1, double& key2) const
     {
         std::vector<double> xs = { usable.x0 }, ys = { usable.y0 };
-        for (const Box& p : placed) { xs.push_back(p.x1 + gap + extra); ys.push_back(p.y1 + gap + extra); }
+        for (const Box& p : placed) { xs.push_back(p.x1 + gap); ys.push_back(p.y1 + gap); }
         for (const Poly& d : defects) {
             Box b; for (const Pt& q : d) b.add(q.x, q.y);
-            xs.push_back(b.x1 + defect_gap); ys.push_back(b.y1 + defect_gap);
+            xs.push_back(b.x1); ys.push_back(b.y1);
         }
         for (const Pt& q : outline) { xs.push_back(q.x); ys.push_back(q.y); }
         struct Cand { double k1, k2, x, y; };
@@ -297,7 +295,7 @@ struct Layout {
         std::sort(cands.begin(), cands.end(), [](const Cand& a, const Cand& b) { return a.k1 < b.k1 || (a.k1 == b.k1 && a.k2 < b.k2); });
         for (const Cand& c : cands) {
             Box r; r.add(c.x, c.y); r.add(c.x + w, c.y + h);
-            if (!Fits(r, extra)) continue;
+            if (!Fits(r)) continue;
             bx = c.x; by = c.y; key1 = c.k1; key2 = c.k2;
             return true;
         }
@@ -317,7 +315,7 @@ bool PlaceOne(Layout& lay, Part* part, Nesting* n)
         if (!b.valid()) continue;
         Box fb = lay.frame.Map(b);
         double x, y, k1, k2;
-        if (!lay.Find(fb.w(), fb.h(), part->extra_gap, x, y, k1, k2)) continue;
+        if (!lay.Find(fb.w(), fb.h(), x, y, k1, k2)) continue;
         if (found && (k1 > best1 + 1e-9 || (std::fabs(k1 - best1) <= 1e-9 && k2 >= best2))) continue;
         found = true; best1 = k1; best2 = k2; bx = x; by = y; bo = o; bb = b;
     }
@@ -373,7 +371,6 @@ void Compute(Computation* c)
             double pa = 0;
             for (const Placed& p : n->parts) pa += p.part->NetArea();
             double sa = std::fabs(Area(s->outline));
-            n->fill = sa > 0 ? pa / sa : 0;
             partarea += pa; sheetarea += sa;
             o->nestings.push_back(n);
             sol->nestings.push_back(n);
@@ -415,8 +412,8 @@ EXPORT(40, void, SetInterpartGap, (Order* o, double gap)) { o->gap = gap; }
 EXPORT(129, void, SetMultiplicityPreference, (Order*, int)) {}
 EXPORT(86, void, SetOrigin, (Order* o, int origin)) { o->origin = origin; }
 EXPORT(79, void, SetObjective, (Order* o, int objective)) { o->objective = objective; }
-EXPORT(145, void, SetFillLastNestingStrategy, (Order* o, int fill)) { o->fill_last = fill != 0; }
-EXPORT(77, void, UnLockLaunchingOrder, (Order* o, int key)) { o->unlock_key = key; }
+EXPORT(145, void, SetFillLastNestingStrategy, (Order*, int)) {}
+EXPORT(77, void, UnLockLaunchingOrder, (Order*, int)) {}
 EXPORT(175, void, SetMultiTorchMode, (Order*, int, int, double, double, int)) {}
 EXPORT(177, void, SetMultiTorchCuttingPreference, (Order*, int, int)) {}
 EXPORT(179, void, SetMultiTorchObjective, (Order*, double, double, int, double)) {}
@@ -488,7 +485,6 @@ EXPORT(94, void, AddPartSpecificAuthorizations, (Part* p, int flip, double min_a
     } while (a < max_angle - 1e-9 && std::fmod(a, 360.0) != std::fmod(min_angle, 360.0));
 }
 EXPORT(167, void, SetPartCommonCutMode, (Part*, int)) {}
-EXPORT(181, void, SetExtraGapOnPart, (Part* p, double gap)) { p->extra_gap = gap; }
 
 EXPORT(309, AssemblyGroup*, CreateAssemblyGroup, (Order* o, int quantity))
 {
@@ -519,7 +515,6 @@ EXPORT(32, Sheet*, GetSheet, (Nesting* n)) { return n->sheet; }
 EXPORT(18, int, GetMultiplicity, (Nesting*)) { return 1; }
 EXPORT(159, int, GetNumberOfCommonCuts, (Nesting*)) { return 0; }
 EXPORT(171, void, GetNestingDimensions, (Nesting* n, double* x, double* y)) { *x = n->width; *y = n->height; }
-EXPORT(193, double, GetNestingFillRatio, (Nesting* n)) { return n->fill; }
 EXPORT(24, int, GetNumberOfNestedParts, (Nesting* n)) { return (int)n->parts.size(); }
 EXPORT(20, void, GetNestedPart, (Nesting* n, int i, Part** part, double* x, double* y, int* flip, double* angle))
 {
