@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using DALVEREX.DORROTRA.Types;
 
 namespace DALVEREX.DORROTRA
 {
@@ -13,7 +12,7 @@ namespace DALVEREX.DORROTRA
 		/// <summary>
 		/// ビューの図面データをファイルへ出力する
 		/// </summary>
-		public void WriteStream(Stream stream, Drawing source, BlockDefinition rootblock, Genamo.Set<Genamo.LinkListNode<Entity>> filter)
+		public void WriteStream(Stream stream, Drawing source, BlockDefinition rootblock, Genamo.Set<Genamo.LinkListNode<Entity>> filter = null)
 		{
 			try
 			{
