@@ -277,6 +277,10 @@ struct Layout {
             xs.push_back(b.x1); ys.push_back(b.y1);
         }
         for (const Pt& q : outline) { xs.push_back(q.x); ys.push_back(q.y); }
+        for (std::vector<double>* v : { &xs, &ys }) {
+            std::sort(v->begin(), v->end());
+            v->erase(std::unique(v->begin(), v->end(), [](double p, double q) { return std::fabs(p - q) < 1e-9; }), v->end());
+        }
         struct Cand { double k1, k2, x, y; };
         std::vector<Cand> cands;
         Box used;
@@ -310,9 +314,15 @@ bool PlaceOne(Layout& lay, Part* part, Nesting* n)
     double best1 = 0, best2 = 0, bx = 0, by = 0;
     Orientation bo = { 0, 0 };
     Box bb;
+    std::vector<std::pair<double, double>> sizes;
     for (const Orientation& o : part->Orientations()) {
         Box b = part->Bounds(o);
         if (!b.valid()) continue;
+        // Orientations with the same box find the same place: the first of them is kept.
+        bool seen = false;
+        for (const auto& z : sizes) seen = seen || (std::fabs(z.first - b.w()) < 1e-9 && std::fabs(z.second - b.h()) < 1e-9);
+        if (seen) continue;
+        sizes.push_back({ b.w(), b.h() });
         Box fb = lay.frame.Map(b);
         double x, y, k1, k2;
         if (!lay.Find(fb.w(), fb.h(), x, y, k1, k2)) continue;
