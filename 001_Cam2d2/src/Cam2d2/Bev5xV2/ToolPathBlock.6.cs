@@ -1,7 +1,5 @@
 using devDept.Eyeshot.Translators;
-using GeneralGraphics;
 using Guppy;
-using DORROTRAInternal;
 using DALVEREX.Genamo;
 using DALVEREX.Guppy.WindowManagement;
 using Ionic.Zip;
@@ -15,8 +13,6 @@ using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Labels;
 using devDept.Geometry;
 using System.Windows.Media;
-using DALVEREX.Genamo.Data.CuttingMachines;
-using PLUSTool;
 using CaldeRo;
 
 
