@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
-using DORROTRA = DALVEREX.DORROTRA;
 
 namespace Cam2d2 {
+  using DORROTRA = DALVEREX.DORROTRA;
   
   /// This class implements the "Break Toolpath" command.
   /// This command allows the user to select a toolpath of a part,

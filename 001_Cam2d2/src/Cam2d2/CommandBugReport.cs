@@ -1,6 +1,6 @@
-using DORROTRA = DALVEREX.DORROTRA;
 
 namespace Cam2d2 {
+  using DORROTRA = DALVEREX.DORROTRA;
 
   /// This class implements the "Report a Bug" command
   internal class CommandBugReport : DORROTRA.IUserCommand {

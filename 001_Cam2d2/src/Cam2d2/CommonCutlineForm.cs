@@ -467,7 +467,7 @@ namespace Cam2d2
             // 
             resources.ApplyResources(qualityCombo1, "qualityCombo1");
             qualityCombo1.Name = "qualityCombo1";
-            qualityCombo1.SelectedQuality = DALVEREX.DORROTRA.Quality.Medium;
+            qualityCombo1.SelectedQuality = Quality.Medium;
             // 
             // label3
             // 

@@ -49,13 +49,13 @@ namespace Cam2d2
 		{
 			using (var config = new DALVEREX.DORROTRA.UserConfig("Cam2d.CutoffForm"))
 			{
-				var quality = (DALVEREX.DORROTRA.Quality)config.Int("Quality", (int)DALVEREX.DORROTRA.Quality.Medium);
-				var pierce = (DALVEREX.DORROTRA.PiercingType)config.Int("Piercing", (int)PiercingType.Direct);
+				var quality = (Quality)config.Int("Quality", (int)Quality.Medium);
+				var pierce = (PiercingType)config.Int("Piercing", (int)PiercingType.Direct);
 				// Defaults to 1.5 times the tool diameter; a 2 mm tool gives 3.
 				var dist = config.Real("Distance", machine.ToolDiameter * 1.5);
 				// Setting Circular first makes the next assignment a change, unless the stored
 				// type is itself Circular.
-				piercingCombo1.SelectedPiercingType = DALVEREX.DORROTRA.PiercingType.Circular;
+				piercingCombo1.SelectedPiercingType = PiercingType.Circular;
 				piercingCombo1.SelectedPiercingType = pierce;
 				qualityCombo1.SelectedQuality = quality;
 				DistanceEdit.Value = dist;
@@ -145,13 +145,13 @@ namespace Cam2d2
 			// 
 			resources.ApplyResources(piercingCombo1, "piercingCombo1");
 			piercingCombo1.Name = "piercingCombo1";
-			piercingCombo1.SelectedPiercingType = DALVEREX.DORROTRA.PiercingType.Direct;
+			piercingCombo1.SelectedPiercingType = PiercingType.Direct;
 			// 
 			// qualityCombo1
 			// 
 			resources.ApplyResources(qualityCombo1, "qualityCombo1");
 			qualityCombo1.Name = "qualityCombo1";
-			qualityCombo1.SelectedQuality = DALVEREX.DORROTRA.Quality.Medium;
+			qualityCombo1.SelectedQuality = Quality.Medium;
 			// 
 			// GridCutForm
 			// 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DORROTRA = DALVEREX.DORROTRA;
 using AWJLib;
 using CaldeRo;
 using System.Xml.Serialization;
@@ -12,6 +11,7 @@ using System.IO;
 
 namespace Cam2d2
 {
+    using DORROTRA = DALVEREX.DORROTRA;
     [Serializable()]
     public class Machine2
     {

@@ -21,16 +21,8 @@ namespace Cam2d2 {
 	/// list in a fixed order, so the order of the Get* calls is the script-facing signature and
 	/// must not be rearranged.
 	/// </summary>
-	public class NCLisp2 : DORROTRALispEngine {
-		private TextBox textout;
-		public List<SimNode> SimNodes;
-		private ProcessSettings procSet;
-		public string GeneratedOutFile;
-		private EntityTube tube;
-		private double tube_cntr_length;
-		private List<EntityHeightfield> HeightFields;
-		public bool IsInitialized;
-		private int numtools;
+	public partial class NCLisp2 : DORROTRALispEngine {
+		// The fields are declared with their initial values in NCLisp2.cs.
 		/// <summary>
 		/// Projects the points onto the height field whose extents lie closest to the first point,
 		/// so pts must hold at least one point. Returns null when there are no height fields or

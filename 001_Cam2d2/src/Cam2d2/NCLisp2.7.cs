@@ -9,7 +9,7 @@ using DALVEREX.DORROTRA;
 
 namespace Cam2d2
 {
-	public partial class NCLisp2 : DALVEREX.DORROTRA.DORROTRALispEngine
+	public partial class NCLisp2 : DORROTRALispEngine
 	{
 		void CalcCutting(CutPartData cpd, List<PrepBase> preps, EntityCutOrder cutorder, bool hasmarking, bool hasdrilling, bool hasprepiercing, ref double maxfeed, ref double minfeed, ref double global_maxslope, ref double maxz3d5x, ref double minz3d5x, ref bool has3d5x,DALVEREX.Genamo.Point2d tpos,bool istilecut)
 		{

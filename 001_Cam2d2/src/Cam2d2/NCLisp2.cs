@@ -1,8 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using ad.ajm.zda.ajm.ipj;
-using DALVEREX.DORROTRA.ILISP;
+using DORROTRA.ILISP;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
 using Cam2d2.Tube;
@@ -10,18 +9,13 @@ using DALVEREX.DORROTRA;
 using System.Linq;
 using System.Globalization;
 using System.Diagnostics;
-using ad.ajm.my;
 using System.IO;
 using System.Drawing;
 using DALVEREX.DORROTRA.Tools;
 using DALVEREX.DORROTRA.Language;
 using static Cam2d2.CamStaticLib;
 using static Cam2d2.SimStaticLib;
-using ad.ajm.btb;
-using ad.ajm.kao;
 using System.Drawing.Imaging;
-using ad.ajm.om.dmb;
-using ad.ajm.igb;
 using System.Runtime.ConstrainedExecution;
 
 namespace Cam2d2

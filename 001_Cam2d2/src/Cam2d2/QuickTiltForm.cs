@@ -150,7 +150,7 @@ namespace Cam2d2
             // 
             resources.ApplyResources(this.qualityCombo1, "qualityCombo1");
             this.qualityCombo1.Name = "qualityCombo1";
-            this.qualityCombo1.SelectedQuality = DALVEREX.DORROTRA.Quality.Medium;
+            this.qualityCombo1.SelectedQuality = Quality.Medium;
             // 
             // label4
             // 
@@ -189,7 +189,7 @@ namespace Cam2d2
             // 
             resources.ApplyResources(this.piercingCombo1, "piercingCombo1");
             this.piercingCombo1.Name = "piercingCombo1";
-            this.piercingCombo1.SelectedPiercingType = DALVEREX.DORROTRA.PiercingType.Direct;
+            this.piercingCombo1.SelectedPiercingType = PiercingType.Direct;
             // 
             // label2
             // 

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using DALVEREX.Genamo;
-using DORROTRA = DALVEREX.DORROTRA;
 
 namespace Cam2d2 {
+  using DORROTRA = DALVEREX.DORROTRA;
 
   public class CommandBridges : DORROTRA.IUserCommand {
     internal class BridgeUndoData {

@@ -3,7 +3,7 @@ using System.Text;
 using System.Windows.Forms;
 using DORROTRA;
 using DALVEREX;
-using static DALVEREX.DORROTRA;
+using ILISP = global::DORROTRA.ILISP;
 
 namespace Cam2d2.PostProcess
 {

@@ -20,7 +20,7 @@ namespace Cam2d2.Tube
 		private DALVEREX.DORROTRA.UniEdit Angle;
 		private DALVEREX.DORROTRA.UniEdit Pos;
 		private System.Windows.Forms.Label label2;
-		private Cam2d2.Tube.QualityCombo qualityCombo1;
+		private Cam2d2.QualityCombo qualityCombo1;
 		private System.Windows.Forms.CheckBox Normal;
         TubeFeatureWrap f;
         /// <summary>
@@ -93,7 +93,7 @@ namespace Cam2d2.Tube
 			this.Angle = new DALVEREX.DORROTRA.UniEdit();
 			this.Pos = new DALVEREX.DORROTRA.UniEdit();
 			this.label2 = new System.Windows.Forms.Label();
-			this.qualityCombo1 = new Cam2d2.Tube.QualityCombo();
+			this.qualityCombo1 = new Cam2d2.QualityCombo();
 			this.Normal = new System.Windows.Forms.CheckBox();
 			this.SuspendLayout();
 			// 
