@@ -21,6 +21,13 @@ namespace Cam2d2
 		public int Index = -1;
 		public string Name = "";
 		public string Attribute = "";
+		/// <summary>
+		/// The machine stops before this operation and shows StopMessage; a conditional stop
+		/// is one the operator can switch off at the controller.
+		/// </summary>
+		public bool Stop;
+		public bool ConditionalStop;
+		public string StopMessage;
 
 		protected PrepBase()
 		{
@@ -43,6 +50,9 @@ namespace Cam2d2
 			Index = tocopy.Index;
 			Name = tocopy.Name;
 			Attribute = tocopy.Attribute;
+			Stop = tocopy.Stop;
+			ConditionalStop = tocopy.ConditionalStop;
+			StopMessage = tocopy.StopMessage;
 		}
 
 		public abstract string TypeString { get; }
@@ -54,6 +64,13 @@ namespace Cam2d2
 		public virtual Point2d PrepStart
 		{
 			get { return CutStart; }
+		}
+		/// <summary>
+		/// Where the operation ends, where the next rapid starts from.
+		/// </summary>
+		public virtual Point2d PrepEnd
+		{
+			get { return CutEnd; }
 		}
 		public abstract Region2d ToRegion();
 		public abstract PrepBase Copy();
@@ -81,6 +98,9 @@ namespace Cam2d2
 			Source = (CuttingSource)rd.ReadInteger(where, "SOURCE", (int)CuttingSource.None);
 			Index = rd.ReadInteger(where, "INDEX", -1);
 			Name = rd.ReadString(where, "NAME", "");
+			Stop = rd.ReadBool(where, "STOP", false);
+			ConditionalStop = rd.ReadBool(where, "CONDSTOP", false);
+			StopMessage = rd.ReadString(where, "STOPMSG", "");
 		}
 
 		public virtual void WriteToXml(DIGWriterData wd, ref XmlNode where)
@@ -88,6 +108,9 @@ namespace Cam2d2
 			wd.WriteInteger(where, "SOURCE", (int)Source);
 			wd.WriteInteger(where, "INDEX", Index);
 			wd.WriteString(where, "NAME", Name);
+			wd.WriteBool(where, "STOP", Stop);
+			wd.WriteBool(where, "CONDSTOP", ConditionalStop);
+			wd.WriteString(where, "STOPMSG", StopMessage ?? "");
 		}
 	}
 }

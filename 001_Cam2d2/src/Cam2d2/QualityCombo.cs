@@ -23,11 +23,8 @@ namespace Cam2d2
 			comboBox1 = new System.Windows.Forms.ComboBox();
 			comboBox1.DropDownStyle = ComboBoxStyle.DropDownList;
 			comboBox1.Dock = DockStyle.Fill;
-			foreach (Quality q in Enum.GetValues(typeof(Quality)))
-			{
-				if (q != Quality.None)
-					comboBox1.Items.Add(new Item<Quality>(q));
-			}
+			for (Quality q = Quality.XRough; q <= Quality.XFine; q++)
+				comboBox1.Items.Add(new Item<Quality>(q));
 			comboBox1.SelectedIndexChanged += comboBox1_SelectedIndexChanged;
 			Controls.Add(comboBox1);
 			Height = comboBox1.Height;
@@ -47,6 +44,18 @@ namespace Cam2d2
 			{
 				comboBox1.SelectedIndex = Item<Quality>.IndexOf(comboBox1, value);
 			}
+		}
+
+		/// <summary>
+		/// The names of the five qualities, XRough to XFine; they are the same for every machine
+		/// type.
+		/// </summary>
+		public static string[] GetQualityStrings(MachineType type)
+		{
+			string[] res = new string[5];
+			for (Quality q = Quality.XRough; q <= Quality.XFine; q++)
+				res[(int)q] = new Item<Quality>(q).ToString();
+			return res;
 		}
 
 		private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)

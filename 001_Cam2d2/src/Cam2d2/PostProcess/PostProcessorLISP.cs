@@ -3,6 +3,8 @@ using System.Text;
 using System.Windows.Forms;
 using DORROTRA;
 using DALVEREX;
+using DALVEREX.DORROTRA;
+using Genamo = DALVEREX.Genamo;
 using ILISP = global::DORROTRA.ILISP;
 
 namespace Cam2d2.PostProcess

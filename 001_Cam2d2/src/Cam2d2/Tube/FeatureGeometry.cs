@@ -12,6 +12,11 @@ namespace Cam2d2.Tube
 		public Quad3d Owner;
 		public int Order = -1;
 		public bool IsLead;
+		/// <summary>
+		/// Tool directions at the start and end, blended along the segment; null when the
+		/// direction is taken from the tube at each point.
+		/// </summary>
+		public Vector3d v1, v2;
 
 		public FeatureGeometry(Point3d start, Point3d end)
 			: base(start, end)
@@ -31,6 +36,10 @@ namespace Cam2d2.Tube
 			Owner = tocopy.Owner;
 			Order = tocopy.Order;
 			IsLead = tocopy.IsLead;
+			if (tocopy.v1 != null)
+				v1 = new Vector3d(tocopy.v1);
+			if (tocopy.v2 != null)
+				v2 = new Vector3d(tocopy.v2);
 		}
 	}
 }
