@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
-using Cam2d2.Converted;
 
 namespace Cam2d2
 {

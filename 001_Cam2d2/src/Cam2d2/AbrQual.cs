@@ -2,7 +2,6 @@ using System;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA;
-using Cam2d2.Converted;
 
 namespace Cam2d2
 {

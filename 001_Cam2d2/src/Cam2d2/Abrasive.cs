@@ -6,7 +6,6 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using Cam2d2;
-using Cam2d2.Converted;
 
 namespace Cam2d2
 {

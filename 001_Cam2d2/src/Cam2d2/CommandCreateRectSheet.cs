@@ -1,4 +1,3 @@
-using Cam2d2.CAM;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;

@@ -1,4 +1,3 @@
-using Cam2d2.CAM;
 using DORROTRA.ILISP;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;

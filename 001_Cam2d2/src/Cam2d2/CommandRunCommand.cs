@@ -6,7 +6,6 @@ using DALVEREX.Guppy;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using DORROTRA.DORROTRALisp;
-using Bystronic.Licensing;
 using NetSpell.SpellChecker.Compound;
 using IGSRGB = DALVEREX.DORROTRA.RGB;
 using DALVEREX.Guppy.Data;

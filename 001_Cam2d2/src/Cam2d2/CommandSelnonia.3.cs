@@ -13,7 +13,6 @@ using DALVEREX.DORROTRA.AutoNest;
 using Turtle;
 using System.Diagnostics;
 using Fenlatra.Nest;
-using EplusLanguage;
 using Ionic.Zip;
 
 namespace Cam2d2

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using CMW;
 
 namespace Cam2d2
 {

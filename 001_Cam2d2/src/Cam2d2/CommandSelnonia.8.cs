@@ -20,13 +20,10 @@ using DateTime = DALVEREX.Genamo.DateTime;
 
 using Activator = DALVEREX.DORROTRA.Activator;
 using DALVEREX.Guppy;
-using CamAtom;
-using CamAtom.IO;
 using DALVEREX.DORROTRA.Config;
 using DALVEREX.DORROTRA.Modules.CameraOverlay;
 using DALVEREX.DORROTRA.TorchHeight;
 using DALVEREX.PSN;
-using CamAtom.Tapping;
 using DALVEREX.DORROTRA.TorchHeight.IHS;
 using System.Windows;
 using DALVEREX.DORROTRA.Cam2;

@@ -10,7 +10,6 @@ using System.Text;
 using System.Windows.Forms;
 using Genamo;
 using DALVEREX.Genamo;
-using ParamParts;
 using PSNDevice;
 using Turtle;
 using DALVEREX.DORROTRA;

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using DALVEREX.Genamo.Util;
 using System.Globalization;
-using PLUS;
 using DALVEREX.DORROTRA.BasicUI;
 using System.IO;
 using DALVEREX.PSN;

@@ -1,6 +1,5 @@
 namespace Cam2d2
 {
-    using Cam2d;
     using DALVEREX;
     using DALVEREX.Genamo;
     using DALVEREX.DORROTRA;

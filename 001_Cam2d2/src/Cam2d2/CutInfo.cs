@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DALVEREX.Genamo;
-using cam;
 
 namespace Cam2d2
 {

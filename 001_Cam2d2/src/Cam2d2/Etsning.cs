@@ -1,4 +1,3 @@
-using Cam2d2.Resources;
 using System;
 using System.Linq;
 using System.Linq.Expressions;

@@ -37,7 +37,6 @@ using CadAPI = DALVEREX.DORROTRA.CAD.CadAPI;
 using CoreAPI = DALVEREX.DORROTRA.CoreAPI;
 
 using TXTextControl.Windows.Forms.Ribbon;
-using CamBaseLib;
 
 
 namespace Cam2d2

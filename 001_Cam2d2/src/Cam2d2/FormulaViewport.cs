@@ -1,6 +1,5 @@
 using System.Drawing;
 using devDept.Eyeshot;
-using TS;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using AWJLib;
 using CaldeRo;
 using System.Xml.Serialization;
 using System.IO;

@@ -13,8 +13,6 @@ using System.IO;
 using System.Drawing;
 using DALVEREX.DORROTRA.Tools;
 using DALVEREX.DORROTRA.Language;
-using static Cam2d2.CamStaticLib;
-using static Cam2d2.SimStaticLib;
 using System.Drawing.Imaging;
 using System.Runtime.ConstrainedExecution;
 

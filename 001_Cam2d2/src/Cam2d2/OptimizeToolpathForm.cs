@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using devDept.Eyeshot;
 using devDept.Geometry;
-using AppCode;
 using DALVEREX.DORROTRA;
 using DALVEREX;
 using devDept.Eyeshot.Entities;

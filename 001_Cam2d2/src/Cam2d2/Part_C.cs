@@ -1,7 +1,5 @@
 using System;
 using DALVEREX.Genamo;
-using Cam2d2.io;
-using CAM2d2;
 using System.Linq;
 
 

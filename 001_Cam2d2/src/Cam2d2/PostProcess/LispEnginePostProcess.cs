@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using DORROTRA.ILISP;
-using Cam2d2.Plus;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.GraphObjects;
 using DALVEREX.DORROTRA;

@@ -7,8 +7,6 @@ using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using Cam2d2.Bev5xV2;
-using Lisp2;
-using Lisp2.Runtime;
 
 using System;
 using System.Collections.Generic;

@@ -11,8 +11,6 @@ using System.Drawing;
 using DALVEREX.Windows.Forms;
 using DALVEREX;
 using Cam2d2.CamAPI;
-using Cam2d2.Tube.FIN_popups;
-using Cam2d2.Tube.Features;
 
 namespace Cam2d2.Tube
 {

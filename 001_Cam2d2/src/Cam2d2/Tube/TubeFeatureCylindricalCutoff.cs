@@ -7,7 +7,6 @@ using DALVEREX.Genamo;
 using DALVEREX.BmpFont;
 using DALVEREX.DORROTRA;
 using System.IO;
-using Bystronic.Licensing2;
 
 
 using ad = DALVEREX.Azure.AzureData;
