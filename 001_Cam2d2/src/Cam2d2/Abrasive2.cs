@@ -179,7 +179,7 @@ namespace Cam2d2
             {
                 return Math.Abs(t / Math.Cos(chamfer.DirectionalAngle));
             }
-            if (bevel == BevelMode.Off)
+            if (bevel == BevelMode.None)
             {
                 return t;
             }
@@ -407,7 +407,7 @@ namespace Cam2d2
 
             // For CNC-driven speeds without bevel, FixTAC adds a node one acceleration step into
             // each edge that speeds up.
-            if (bevel == BevelMode.Off && mac.SpeedMode == SpeedMode.ByCNC)
+            if (bevel == BevelMode.None && mac.SpeedMode == SpeedMode.ByCNC)
             {
                 res = FixTAC(res, mat, mac, finalTac);
             }
@@ -565,7 +565,7 @@ namespace Cam2d2
             double fac1, double fac2, BevelMode bevel, bool reversed, bool speedbythickness)
         {
             if (bevel == BevelMode.Ruled ||
-                bevel == BevelMode.Off ||
+                bevel == BevelMode.None ||
                 bevel == BevelMode.Directional)
             {
                 return;
@@ -713,7 +713,7 @@ namespace Cam2d2
             BevelMode bevel, bool reversed, bool speedbythickness)
         {
             if (bevel == BevelMode.Ruled ||
-                bevel == BevelMode.Off ||
+                bevel == BevelMode.None ||
                 bevel == BevelMode.Directional)
             {
                 return;
@@ -875,7 +875,7 @@ namespace Cam2d2
             BevelMode bevel, bool reversed, bool speedbythickness)
         {
             if (bevel == BevelMode.Ruled ||
-                bevel == BevelMode.Off ||
+                bevel == BevelMode.None ||
                 bevel == BevelMode.Directional)
             {
                 return 1.0;

@@ -383,7 +383,7 @@ namespace Cam2d2
           
           // Without compensation Enter takes the suggested last point; with compensation only an
           // explicit point is accepted.
-          if (form.Compensation == Compensation.None) {
+          if (form.Compensation == Compensation.Off) {
             if (CoreAPI.GetPoint(out p, lastpt, LTF.SpecifyPoint, (s) => {
               s.DrawWorldLine(lastpt, s.TrackingPoint);
               DrawTool(s, lastpt, s.TrackingPoint);
@@ -416,8 +416,8 @@ namespace Cam2d2
       Compensation cmp = leadcompensation;
       // When the lead has no compensation, the side chosen for loops on the form is used instead;
       // with neither, the loop cannot be placed.
-      if (cmp == Compensation.None) cmp = manualform.LoopSide;
-      if (cmp == Compensation.None) { MessageBox.Show(ad.ajm.spj()); return; }
+      if (cmp == Compensation.Off) cmp = manualform.LoopSide;
+      if (cmp == Compensation.Off) { MessageBox.Show(ad.ajm.spj()); return; }
       Vector2d va = Vector2d.CreateFromAngle(prevarc.EndTangent), vb = Vector2d.CreateFromAngle(nextarc.StartTangent);
       double da = va.DifferentialAngle(vb);
       // No loop for a turn toward the tool side or a turn smaller than LoopThreshold; only sharp

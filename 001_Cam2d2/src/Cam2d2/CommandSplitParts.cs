@@ -148,7 +148,7 @@ namespace Cam2d2
 			{
 				PrepBase oncop = o.Copy();
 				if (oncop is PrepCut) ((PrepCut)oncop).InvalidateCache();
-				if (oncop.Source == CuttingSource.Geometry)
+				if (oncop.Source == CuttingSource.Contour)
 				{
 					// Every operation is assumed to point at an item placed above; a missing key
 					// throws here.

@@ -654,7 +654,7 @@ namespace Cam2d2
 				PartInstance pin = new PartInstance(pdef);
 				
 				// Lets save a copy of the operations that are done before
-				Operations opz = Part.Operations;
+				System.Collections.IEnumerable opz = Part.Operations;
                 foreach(PrepBase p in opz)
 				{
                     PrepBase pz = p.Copy();
@@ -1326,7 +1326,7 @@ namespace Cam2d2
 
                         if (lp.Length > Calc.GEOMETRIC_TOLERANCE)
                         {
-                            if (pce.bevel != BevelMode.NoBevel)
+                            if (pce.bevel != BevelMode.None)
                             {
                                 // A beveled lead is closed with its copy shifted by the tool
                                 // vector scaled to reach through the thickness, then widened by
@@ -1363,7 +1363,7 @@ namespace Cam2d2
 
                         if (lo.Length > Calc.GEOMETRIC_TOLERANCE)
                         {
-                            if (pce.bevel != BevelMode.NoBevel)
+                            if (pce.bevel != BevelMode.None)
                             {
                                 Vector3d toolOffset = new Vector3d(comb[comb.NodeCount - 1].ToolDir);
                                 if (pce.bevel == BevelMode.Directional)

@@ -451,7 +451,7 @@ namespace Cam2d2
 
         public static List<Point3DVec> PlanFeeds(List<Point3DVec> pl, Compensation comp, double hfcorner, double lfcorner, bool flin, bool apply_tac, bool apply_voc, bool apply_lag, bool apply_corner, Model vp = null, double err = 0.1, double offset = 0, Vector3d fixedvector = null, double overcut = 0, double arcacc = 0.1, bool noopt = false, double compradius = 0)
         {
-            if (comp == Compensation.Unknown || comp == Compensation.NoCompensation)
+            if (comp == Compensation.Unknown || comp == Compensation.Off)
             {
                 // Without compensation there is no offset side, so the offset is forced to 0.
                 offset = 0;
@@ -519,7 +519,7 @@ namespace Cam2d2
                 bool outer1 = !IsInnerCorner(pl, i, comp);
 
                 // Without compensation there is no inner side, so every node is treated as outer.
-                if (comp == Compensation.Unknown || comp == Compensation.NoCompensation)
+                if (comp == Compensation.Unknown || comp == Compensation.Off)
                 {
                     outer0 = true;
                     outer1 = true;
@@ -1431,7 +1431,7 @@ namespace Cam2d2
             // Sign for the material side. ToolOnLeft flips the tilt direction.
             double f = (comp == Compensation.ToolOnLeft) ? -1 : 1;
 
-            if (comp == Compensation.Unknown || comp == Compensation.NoCompensation)
+            if (comp == Compensation.Unknown || comp == Compensation.Off)
             {
                 apply_tac = false;
             }

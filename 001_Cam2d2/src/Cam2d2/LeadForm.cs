@@ -606,7 +606,7 @@ namespace Cam2d2
 				pp.Add(cp);
 			}
 
-			Compensation comp = ccw ? Compensation.Left : Compensation.Right;
+			Compensation comp = ccw ? Compensation.ToolOnLeft : Compensation.ToolOnRight;
 
 
 			dir = ccw ? 1 : -1;
@@ -614,7 +614,7 @@ namespace Cam2d2
 			if (lstyle == 2 || lstyle == 3)
 			{
 				dir = -1 * dir;
-				comp = ccw ? Compensation.Right : Compensation.Left;
+				comp = ccw ? Compensation.ToolOnRight : Compensation.ToolOnLeft;
 			}
 
 			// In this preview, k is half the largest tool diameter and is used for both the swell
@@ -1000,7 +1000,7 @@ namespace Cam2d2
 				pp.Add(cp);
 			}
 
-			Compensation comp = ccw ? Compensation.Left : Compensation.Right;
+			Compensation comp = ccw ? Compensation.ToolOnLeft : Compensation.ToolOnRight;
 
 			dir = ccw ? 1 : -1;
 
@@ -1009,7 +1009,7 @@ namespace Cam2d2
 			if (lstyle == 2 || lstyle == 3)
 			{
 				dir = -1 * dir;
-				comp = ccw ? Compensation.Right : Compensation.Left;
+				comp = ccw ? Compensation.ToolOnRight : Compensation.ToolOnLeft;
 			}
 
 			// The kerf is half the tool diameter, with a floor of 0.1. This keeps the swell and

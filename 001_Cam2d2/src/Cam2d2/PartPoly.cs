@@ -815,7 +815,7 @@ namespace Cam2d2 {
 		private static double CalcThickness(Vector3d v, double t, BevelMode bevel, ChamferInfo chamfer) {
 			if (bevel == BevelMode.Directional) {
 				return Math.Abs(t / Math.Cos(chamfer.DirectionalAngle));
-			} else if (bevel == BevelMode.Off) {
+			} else if (bevel == BevelMode.None) {
 				return t;
 			} else if (bevel == BevelMode.NormalBevel) {
 				return v.Length;

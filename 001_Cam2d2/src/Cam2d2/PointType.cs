@@ -10,6 +10,7 @@ namespace Cam2d2
 		Piercing,
 		Cutting,
 		Stationary,
-		Subroutine
+		Subroutine,
+		PierceHole
 	}
 }

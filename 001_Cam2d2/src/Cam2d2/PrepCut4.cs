@@ -928,7 +928,7 @@ namespace Cam2d2
             if (this.NoSpeedRamping)
                 cutonFlags |= 0x80;
             if (UseTac(procSet.ApplyTAC, mac) &&
-                Compensation != Compensation.NoCompensation &&
+                Compensation != Compensation.Off &&
                 Compensation != Compensation.Unknown)
                 cutonFlags |= 0x40;
 
@@ -2097,7 +2097,7 @@ namespace Cam2d2
             // half its value, and no compensation sets the radius to 0.
             double toolRadius = ToolDiameter < 0 ? macradius : ToolDiameter * 0.5;
             toolRadius += DeltaKerf * 0.5;
-            if (Compensation == Compensation.NoCompensation)
+            if (Compensation == Compensation.Off)
                 toolRadius = 0;
 
             bool noSpeedOpt = this.TubeAxis != null && mac.SixAxisNoSpeedOpt;

@@ -85,7 +85,7 @@ namespace Cam2d2
 
         public static void MixinTACVectors(Machine2 mac,Material2 mat,PartPoly cutpol, List<Vector3d> tacVectorsForRough, Compensation comp)
         {
-            if(comp == Compensation.None)
+            if(comp == Compensation.Off)
             {
                 return;
             }

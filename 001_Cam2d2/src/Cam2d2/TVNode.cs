@@ -270,7 +270,7 @@ namespace Cam2d2
             // Left compensation flips the side that the taper bisector and the cut-direction cross
             // product point to.
             double sign = comp == Compensation.ToolOnLeft ? -1 : 1;
-            if (comp == Compensation.NoComp || comp == Compensation.Unknown)
+            if (comp == Compensation.Off || comp == Compensation.Unknown)
                 apply_tac = false;  //dont apply in no comp
 
             // With neither correction enabled, the input list is returned unchanged.

@@ -3,9 +3,12 @@ namespace Cam2d2.PostProcess
 	public enum TiltReason
 	{
 		/// <summary>
-		/// Starts at 2: PrepareMajorAxis is 3 and FromFooter is 4.
+		/// The reasons are sent as numbers: VerticalPiercing 0, TiltedCutting 1,
+		/// RotateForTiltedPiercing 2, PrepareMajorAxis 3 and FromFooter 4.
 		/// </summary>
-		RotateForTiltedPiercing = 2,
+		VerticalPiercing,
+		TiltedCutting,
+		RotateForTiltedPiercing,
 		PrepareMajorAxis,
 		FromFooter
 	}

@@ -92,7 +92,7 @@ namespace Cam2d2.Tube
 		/// </summary>
 		/// <param name="subparts">geometries to alert</param>
 		/// <returns>new geometry array</returns>
-		protected List<List<FeatureGeometry>> InsertLeadsIfAny(List<List<FeatureGeometry>> subparts, TubeFeature.GeometryFlags flags)
+		protected List<List<FeatureGeometry>> InsertLeadsIfAny(List<List<FeatureGeometry>> subparts, GeometryFlags flags)
 		{
 			if (!flags.HasFlag(GeometryFlags.CreateLeadIn) || !HasLeadin()) {return subparts;}
 			List<List<FeatureGeometry>> result = new List<List<FeatureGeometry>>();
@@ -119,7 +119,7 @@ namespace Cam2d2.Tube
 			List<List<FeatureGeometry>> result = new List<List<FeatureGeometry>>();
 			// Bridges apply only in overcut mode, with at least one bridge and a bridge length
 			// above 1e-06. Otherwise the whole loop is returned as one part.
-			if (! flags.HasFlag(TubeFeature.GeometryFlags.OverCut) || BridgeCount <= 0 || BridgeLength <= 1e-06) //the shared class doesn't know the bridges, so forget bridging if not in overcut mode, we need at least one bridge and one non-bridged stub of the circle...
+			if (! flags.HasFlag(GeometryFlags.OverCut) || BridgeCount <= 0 || BridgeLength <= 1e-06) //the shared class doesn't know the bridges, so forget bridging if not in overcut mode, we need at least one bridge and one non-bridged stub of the circle...
 			{
 				result.Add(new List<FeatureGeometry>(original)); //take whole geom
 				return result;
@@ -223,13 +223,13 @@ namespace Cam2d2.Tube
 
 			// The tool offset is half the tool diameter, given as a negative value so the path
 			// lies on the waste side.
-			List<List<FeatureGeometry>> fgeomByParts = GetGeometries(bodyent, bodygeom, out closed, GeometryFlags.CreateLeadIn | TubeFeature.GeometryFlags.ToolOffset | TubeFeature.GeometryFlags.OverCut, - machine.ToolDiameter * 0.5);
+			List<List<FeatureGeometry>> fgeomByParts = GetGeometries(bodyent, bodygeom, out closed, GeometryFlags.CreateLeadIn | GeometryFlags.ToolOffset | GeometryFlags.OverCut, - machine.ToolDiameter * 0.5);
 			List<List<FeatureGeometry>> fgeom = null;
 			List<List<Line3d>> newVecs = null;
 			if (hasChamfer) 
 			{ 
-				TubeFeature.GeometryFlags gflag = TubeFeature.GeometryFlags.ToolOffset | TubeFeature.GeometryFlags.OverCut;
-				if (HasStraightCut(TubeFeature.GeometryFlags.None)) {gflag |= TubeFeature.GeometryFlags.ReverseChamfer;}
+				GeometryFlags gflag = GeometryFlags.ToolOffset | GeometryFlags.OverCut;
+				if (HasStraightCut(GeometryFlags.None)) {gflag |= GeometryFlags.ReverseChamfer;}
 				GetChamferGeometries(bodyent, bodygeom, out newVecs, out fgeom, - machine.ToolDiameter * 0.5, gflag); 
 			}
 			bool isFirst = true;
