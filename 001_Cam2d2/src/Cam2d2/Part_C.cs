@@ -259,10 +259,10 @@ namespace Cam2d2
             Arc2d a2;
             a.Split(par,out a1,out a2);
 
-            p1.bulge = a1.Bulge;
+            p1.Bulge = a1.Bulge;
             p2.x = a2.Start.X;
             p2.y = a2.Start.Y;
-            p2.bulge = a2.Bulge;
+            p2.Bulge = a2.Bulge;
 
             return true;
         }
