@@ -347,6 +347,10 @@ namespace Cam2d2
 	/// in step with them.
 	/// </summary>
 	public class CAMVariables : DALVEREX.DORROTRA.VariableSpace {
+		/// <summary>
+		/// The name the CAM variables are kept under in a drawing's DrawingObjects.
+		/// </summary>
+		public const string static_name = "mul.camvariables";
 		private Machine2 machine2;
 		private Material2 material2;
 		public CAMVariables (DALVEREX.DORROTRA.Drawing owner) : base(owner) {

@@ -121,7 +121,7 @@ namespace Cam2d2
         {
             if ((sender == CoreAPI.CurrentDrawing) && (sender != null))
             {
-                object drawingObject = CoreAPI.CurrentDrawing.DrawingObjects[SCG.Name];
+                object drawingObject = CoreAPI.CurrentDrawing.DrawingObjects[CAMVariables.static_name];
             }
         }
 
@@ -205,7 +205,7 @@ namespace Cam2d2
         /// </summary>
         private static void SystemEvents_OnReadDIGVariables(object sender, ReadDIGVariablesEventArgs e)
         {
-            CAMVariables drawingObject = e.Drawing.DrawingObjects[SCG.Name] as CAMVariables;
+            CAMVariables drawingObject = e.Drawing.DrawingObjects[CAMVariables.static_name] as CAMVariables;
             if (drawingObject != null)
             {
                 XmlNode node = e.ReaderData.Document.DocumentElement[SCG.ird];
@@ -238,7 +238,7 @@ namespace Cam2d2
 
         private static void SystemEvents_OnWriteDIGVariables(object sender, WriteDIGVariablesEventArgs e)
         {
-            CAMVariables drawingObject = e.Drawing.DrawingObjects[SCG.Name] as CAMVariables;
+            CAMVariables drawingObject = e.Drawing.DrawingObjects[CAMVariables.static_name] as CAMVariables;
             if (drawingObject != null)
             {
                 XmlNode node;
@@ -260,7 +260,7 @@ namespace Cam2d2
         private static void SystemEvents_OnNewDrawing(object sender, NewDrawingEventArgs e)
         {
             CAMVariables cAMVariables = new CAMVariables(e.Drawing);
-            e.Drawing.AddDrawingObject(SCG.Name, cAMVariables);
+            e.Drawing.AddDrawingObject(CAMVariables.static_name, cAMVariables);
         }
 
         private static void SystemEvents_OnSystemShutdown(object sender, EventArgs e)
