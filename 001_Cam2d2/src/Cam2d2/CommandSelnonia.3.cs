@@ -9,7 +9,6 @@ using DALVEREX;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.AutoNest;
 using Turtle;
 using System.Diagnostics;
 using Fenlatra.Nest;

@@ -4,7 +4,6 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
-using DALVEREX.DORROTRA.camlibrary;
 using devDept.Eyeshot.Entities;
 
 namespace Cam2d2

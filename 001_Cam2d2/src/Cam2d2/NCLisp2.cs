@@ -11,8 +11,6 @@ using System.Globalization;
 using System.Diagnostics;
 using System.IO;
 using System.Drawing;
-using DALVEREX.DORROTRA.Tools;
-using DALVEREX.DORROTRA.Language;
 using System.Drawing.Imaging;
 using System.Runtime.ConstrainedExecution;
 

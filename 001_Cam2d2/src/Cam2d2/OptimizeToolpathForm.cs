@@ -8,7 +8,6 @@ using DALVEREX;
 using devDept.Eyeshot.Entities;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
-using PrepCut3d;
 using System.Linq;
 
 namespace Cam2d2

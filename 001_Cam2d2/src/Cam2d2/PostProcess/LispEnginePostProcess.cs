@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using DORROTRA.ILISP;
 using DALVEREX.Genamo;
-using DALVEREX.DORROTRA.GraphObjects;
 using DALVEREX.DORROTRA;
 
 namespace Cam2d2.PostProcess

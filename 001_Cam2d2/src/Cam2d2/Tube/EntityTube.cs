@@ -8,7 +8,6 @@ using Turtle;
 using System.Xml;
 using System.IO;
 using System.Drawing;
-using DALVEREX.Windows.Forms;
 using DALVEREX;
 using Cam2d2.CamAPI;
 
