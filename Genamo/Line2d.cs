@@ -110,7 +110,7 @@ namespace DALVEREX.Genamo
 			return p.Distance(ClosestPointInfinite(p));
 		}
 
-		public Side Side(Point2d p, double tol)
+		public Side Side(Point2d p, double tol = 0)
 		{
 			return p.Side(Start, End, tol);
 		}
@@ -121,6 +121,17 @@ namespace DALVEREX.Genamo
 		public double GetX(double y)
 		{
 			return Calc.GetX(Start, End, y);
+		}
+
+		/// <summary>
+		/// x where the infinite line reaches height y; false (x unchanged) for a horizontal line.
+		/// </summary>
+		public bool ProjectHorizontal(double y, ref double x)
+		{
+			if (DY == 0)
+				return false;
+			x = GetX(y);
+			return true;
 		}
 
 		/// <summary>
@@ -175,7 +186,7 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
-		public Poly2d ToPoly()
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(Start);

@@ -101,7 +101,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Side of the directed line a-b this point lies on; within tol of the line it is On.
 		/// </summary>
-		public Side Side(Point2d a, Point2d b, double tol)
+		public Side Side(Point2d a, Point2d b, double tol = 0)
 		{
 			double dx = b.x - a.x, dy = b.y - a.y;
 			double len = Math.Sqrt(dx * dx + dy * dy);
@@ -143,13 +143,18 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The point as a region of one single-node polygon.
+		/// The point as a polygon of one node.
 		/// </summary>
-		public Region2d ToRegion(double tol)
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(x, y);
-			return new Region2d(p);
+			return p;
+		}
+
+		public Region2d ToRegion(double tol)
+		{
+			return new Region2d(ToPoly());
 		}
 
 		public bool IsEqualTo(Point2d p, double tol = 1e-9)
