@@ -100,7 +100,7 @@ namespace Cam2d2
                 }
 
                 PrepCut3d.Point3DVec fittedPoint = new PrepCut3d.Point3DVec(pts[start]);
-                fittedPoint.ArcPos = fitArc.Linear ? new Point3d?() : fitArc.MidPoint;
+                fittedPoint.ArcPos = fitArc.Linear ? null : fitArc.MidPoint;
                 fittedPoint.TacPos = tac;
                 fittedPoints.Add(fittedPoint);
                 // end is always greater than start, so the loop moves forward and stops at the
@@ -138,7 +138,7 @@ namespace Cam2d2
                 }
 
                 PrepCut3d.Point3DVec fittedPoint = new PrepCut3d.Point3DVec(pts[start]);
-                fittedPoint.ArcPos = fitArc.Linear ? new Point3d?() : fitArc.MidPoint;
+                fittedPoint.ArcPos = fitArc.Linear ? null : fitArc.MidPoint;
                 fittedPoint.TacPos = tac;
                 fittedPoints.Add(fittedPoint);
                 start = end;

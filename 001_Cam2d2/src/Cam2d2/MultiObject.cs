@@ -58,7 +58,7 @@ namespace Cam2d2
 
 			PartDef part = ep.Part.Part;
 			Poly2d poly;
-			if (Source == CuttingSource.CuttingPath)
+			if (Source == CuttingSource.Contour)
 				poly = part.Geometry[Index].ToPoly();
 			else if (Source == CuttingSource.OtherObject)
 				poly = part.OtherObjects[Index].ToPoly();

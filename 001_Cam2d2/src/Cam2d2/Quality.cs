@@ -5,8 +5,10 @@ namespace Cam2d2
 	public enum Quality
 	{
 		/// <summary>
-		/// None is last (5), so default(Quality) is XRough, not None.
+		/// Undefined is -1 and None is last (5), so default(Quality) is XRough, not None.
 		/// </summary>
+		[Description("Undefined")]
+		Undefined = -1,
 		[Description("X-rough")]
 		XRough,
 		[Description("Rough")]

@@ -26,7 +26,7 @@ namespace Cam2d2.Tube
 
 		public bool DoStraightCut = true;
 
-		public abstract List<FeatureGeometry> GetGeometry( EntityTube bodyent, Tube3d bodygeom, out bool closed, GeometryFlags flags, double offset );
+		public abstract List<FeatureGeometry> GetGeometry( EntityTube bodyent, Tube3d bodygeom, out bool closed, GeometryFlags flags, double offset = 0.0 );
 
 		public abstract bool EditParams( EntityTube tube );
 

@@ -608,7 +608,7 @@ namespace Cam2d2.Tube
                 contour.TryClose();
             }
 
-            var flatBody = new Tube3d(new EntityTube(contour, 25), false);
+            var flatBody = new Tube3d(new EntityTube(contour, 25, Point2d.Origo), false);
             flatBody.Transform(Matrix3d.Rotate(Point3d.Origo, Vector3d.YAxis, -Utils.HalfPi));
 
             var ext = entity.Contour.Extents;

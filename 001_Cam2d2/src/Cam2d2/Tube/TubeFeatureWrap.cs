@@ -111,7 +111,7 @@ namespace Cam2d2.Tube
 			return quadpol.ClosestPoint(point);
 		}
 
-		public override List<FeatureGeometry> GetGeometry(EntityTube bodyent, Tube3d bodygeom, out bool closed, GeometryFlags flags, double offset)
+		public override List<FeatureGeometry> GetGeometry(EntityTube bodyent, Tube3d bodygeom, out bool closed, GeometryFlags flags, double offset = 0.0)
 		{
 			List<FeatureGeometry> result = new List<FeatureGeometry>();
 

@@ -157,7 +157,7 @@ namespace Cam2d2.Tube
 			// 
             resources.ApplyResources(this.qualityCombo1, "qualityCombo1");
 			this.qualityCombo1.Name = "qualityCombo1";
-			this.qualityCombo1.SelectedQuality = Cam2d2.Tube.Quality.Medium;
+			this.qualityCombo1.SelectedQuality = Cam2d2.Quality.Medium;
 			// 
 			// Normal
 			// 
