@@ -1,7 +1,6 @@
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 
-using ad= IGSPASRC;
 
 namespace Cam2d2
 {

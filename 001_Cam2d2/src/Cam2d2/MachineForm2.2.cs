@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using ad = AutoRes.CamStrings1;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using uit = DALVEREX.DORROTRA.IGEMSUIToolkit;
@@ -10,6 +9,7 @@ using PSN;
 
 namespace Cam2d2
 {
+    using ad = AutoRes.CamStrings1;
     public partial class MachineForm2 : Form, DALVEREX.DORROTRA.IHelpIDOverride
     {
         List<TabPage> allpages = new List<TabPage>();

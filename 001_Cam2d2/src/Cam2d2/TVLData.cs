@@ -8,7 +8,6 @@ using System.Security.Claims;
 
 using gn = DALVEREX.Genamo.Point2d;
 
-using ad = IGSPASRC;
 
 namespace Cam2d2
 {

@@ -11,7 +11,6 @@ using System.Text;
 
 using gn = DALVEREX.Genamo.Point2d;
 
-using ad = IGSPASRC;
 using ae = IGSPASRC;
 
 namespace Cam2d2

@@ -8,7 +8,7 @@ using DALVEREX.DORROTRA;
 using System.IO;
 
 
-using ad = DALVEREX.Azure.AzureData;
+using Genamo = DALVEREX.Genamo;
 
 namespace Cam2d2.Tube
 {
