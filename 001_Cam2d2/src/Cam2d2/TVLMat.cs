@@ -11,10 +11,10 @@ using System.Text;
 
 using gn = DALVEREX.Genamo.Point2d;
 
-using ae = IGSPASRC;
 
 namespace Cam2d2
 {
+    using ae = IGSPASRC;
     /// <summary>
     /// Contains cutting data for a material
     /// </summary>
