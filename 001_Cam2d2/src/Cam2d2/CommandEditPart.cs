@@ -806,7 +806,7 @@ namespace Cam2d2
 
 			// An uncompensated open contour in a void part is marked closed so that the new start
 			// parameter can wrap around.
-			if (pc.Source == CuttingSource.Contour && pc.Compensation == CuttingCompensation.Off && pc.Part.VoidPart)
+			if (pc.Source == CuttingSource.Contour && pc.Compensation == Compensation.Off && pc.Part.VoidPart)
 			{
 				pc.Part.Geometry[pc.Index].Closed = true;
 			}

@@ -474,7 +474,7 @@ namespace Cam2d2
 			}
 
 			double overcut = l.Overcut;
-			PartPoly orig2d = (old.Source == PrepOrigen.Geometry) ?
+			PartPoly orig2d = (old.Source == CuttingSource.Contour) ?
 				ep.Part.Part.Geometry[old.Index] :
 				ep.Part.Part.OtherObjects[old.Index];
 

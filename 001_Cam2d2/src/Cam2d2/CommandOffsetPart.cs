@@ -190,7 +190,7 @@ namespace Cam2d2
             for (int i = 0; i < part.OperationsCount; i++)
             {
                 PrepBase b = part.OperationsGet(i);
-                if (b is PrepCut && b.Source == SourceEnum.Part && b.Index == idx)
+                if (b is PrepCut && b.Source == CuttingSource.Contour && b.Index == idx)
                 {
                     PrepCut pc = b as PrepCut;
                     // The end parameter is wrapped into 0..1, e.g. start 0.8 with length 0.5 gives

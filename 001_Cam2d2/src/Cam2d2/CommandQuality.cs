@@ -723,7 +723,7 @@ namespace Cam2d2
                 PrepBase op = pi.OperationsGet(tel);
                 // Only cuts coming from the part definition are used. op.Index is the contour
                 // index into Geometry and plens.
-                if (op is PrepCut && op.Source == PrepSource.PartDef)
+                if (op is PrepCut && op.Source == CuttingSource.Contour)
                 {
                     var cut = op as PrepCut;
                     if (!outdict.ContainsKey(op.Index))

@@ -406,7 +406,7 @@ namespace Cam2d2
                 var op = part.OperationsGet(i);
                 if ((op is PrepCut op_cut))
                 {
-                    if (op_cut.Source == Prep_CoreType.Base && op_cut.Index == idx)
+                    if (op_cut.Source == CuttingSource.Contour && op_cut.Index == idx)
                     {
                         var co = op as PrepCut;
                         // The end parameter is wrapped into 0..1 before remapping. For example,

@@ -100,7 +100,7 @@ namespace Cam2d2
         {
             foreach (var p in part.Part.Operations)
             {
-                if (p.Source == PrepSource.Self && p.Index == idx)
+                if (p.Source == CuttingSource.Contour && p.Index == idx)
                     return true;
             }
 

@@ -794,7 +794,7 @@ namespace Cam2d2.PostProcess {
         /// <param name="pcut"></param>
         /// <returns></returns>
         private static EdgeType CalcInsideCut(PrepCut pcut) {
-            if (pcut.Source == PartSource.External) {
+            if (pcut.Source == CuttingSource.Contour) {
                 // this is an external part, we need to get the direction and whether it is to the left or the right
                 if ((pcut.Index >= 0) && (pcut.Index < pcut.Part.Geometry.Count)) {
                     // A clockwise contour on an external part maps to External and any other
