@@ -1208,7 +1208,7 @@ namespace Cam2d2.PostProcess
             bool isCircular;
             this.CalcPiercingVars(ref piercemode, out isCircular, out pDelay, out pTime, out circFeed, out circRadius, out circTurns);
 
-            PartThickness pt = this.Material.SelectedThickness;
+            MaterialThickness pt = this.Material.SelectedThickness;
             ProcDataPiercing piercing = new ProcDataPiercing();
             piercing.Attribute = attrib;
             piercing.Pressure = this.Header.PiercingPressure;

@@ -735,7 +735,7 @@ namespace Cam2d2.PostProcess {
 
             PartPoly processResult;
             // determine whether to use server center compensation or not
-            if ((machine.InternalToolCompensationI<2) || (pcut.bevel!=Bevel.Off)) {
+            if ((machine.InternalToolCompensationI<2) || (pcut.bevel!=BevelMode.None)) {
                 result.Side = Compensation.Off;
                 // get polygon - offset by half the tool diameter of the machine
                 processResult = pcut.Cutting(out result.lin, out result.lout, machine.ToolDiameter / 2, machine.ToolDiameter / 2, true);
