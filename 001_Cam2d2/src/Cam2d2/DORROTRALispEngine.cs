@@ -2295,7 +2295,7 @@ namespace Cam2d2
             {
                 Object o = null;
                 if (args.Car == null)
-                    L.GetArg(ref args, ref o);
+                    L.GetArg(ref args, ref o, true);
                 else
                     pos = GetPointArg(L, ref args, false, true);
             }

@@ -36,7 +36,7 @@ namespace Cam2d2.PostProcess
         private object LispRTI(LispEngine L, Cons args)
         {
             object a = null;
-            L.GetArg(ref args, ref a);
+            L.GetArg(ref args, ref a, true);
             L.CheckArgSentinel(args);
 
             if (a is int)
