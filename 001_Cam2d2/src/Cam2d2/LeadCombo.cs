@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.CoreAPI;
 
 namespace Cam2d2
 {

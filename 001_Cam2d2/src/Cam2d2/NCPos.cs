@@ -236,7 +236,7 @@ namespace Cam2d2
                 return res;
             }
 
-            if (xbusiness.Side(p1, p2, 1e-6) == Side._Left)
+            if (xbusiness.Side(p1, p2, 1e-6) == Side.Left)
             {
                 Point2d p7;
                 Intersect2d.LineLine(new Line2d(p3, p5), new Line2d(p1, p2), out p7);

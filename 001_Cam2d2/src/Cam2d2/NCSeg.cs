@@ -220,7 +220,7 @@ namespace Cam2d2
 
             // If the crossing point lies above the Feed1–Feed2 line, the commanded feed is reached
             // first, so there is a cruise section.
-            if (p5.Side(p1, p2, 1e-6) == Side._Left)
+            if (p5.Side(p1, p2, 1e-6) == Side.Left)
             {
                 Point2d p6 = new Point2d(t1, p5y1);
                 Point2d p7 = new Point2d(t2, p5y2);

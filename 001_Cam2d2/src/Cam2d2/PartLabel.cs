@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Forms;
-using System.ServiceModel.Configuration;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.CoreAPI;
 using DALVEREX.DORROTRA.CAD;
 using Turtle;
 #if REVIEW

@@ -6,7 +6,6 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
-using System.ServiceModel.Dispatcher;
 
 namespace Cam2d2
 {
