@@ -683,7 +683,7 @@ namespace Cam2d2
                         r2[i].Feed = mat.SelectedThickness.OxyfuelCuttingSpeed;
                     else if (mac.Type == MachineType.LASER)
                     {
-                        if (r2[i].Quality == Quality.XFast)
+                        if (r2[i].Quality == Quality.XRough)
                             r2[i].Feed = mat.SelectedThickness.LaserCuttingSpeedXFast;
                         else if (r2[i].Quality == Quality.Rough)
                             r2[i].Feed = mat.SelectedThickness.LaserCuttingSpeedFast;

@@ -89,9 +89,9 @@ namespace Cam2d2
                 Quality qual = (
                     QualityOverride == Quality.None
                     ) ? pl[i].Quality : QualityOverride;
-                // Quality values outside Separation..XFine would index past the per-quality
+                // Quality values outside XRough..XFine would index past the per-quality
                 // tables, so they fall back to Medium.
-                if (qual < Quality.Separation || qual > Quality.XFine)
+                if (qual < Quality.XRough || qual > Quality.XFine)
                 {
                     qual = Quality.Medium;
                 }
@@ -253,7 +253,7 @@ namespace Cam2d2
                     {
                         // Laser speed is chosen by quality. Any other quality keeps the Feed
                         // copied from pp.
-                        if (res[i].Quality == Quality.Separation)
+                        if (res[i].Quality == Quality.XRough)
                         {
                             res[i].Feed = res[i].Feed2 = mat.SelectedThickness.LaserCuttingSpeedXFast;
                         }
@@ -292,7 +292,7 @@ namespace Cam2d2
                     Quality qual = (
                         QualityOverride == Quality.None
                         ) ? res[i].Quality : QualityOverride;
-                    if (qual < Quality.Separation || qual > Quality.XFine)
+                    if (qual < Quality.XRough || qual > Quality.XFine)
                     {
                         qual = Quality.Medium;
                     }

@@ -746,7 +746,7 @@ namespace Cam2d2
             var prepcut = new PrepCut(part.Part.Part, CuttingSource.Contour, polyidx, startparam, finallen, test, forwardsel ? Compensation.ToolOnRight : Compensation.ToolOnLeft, "Temp")
             { bevel = BevelMode.NormalBevel  };
             prepcut.SpeedByThickness = radioButton1.Checked;
-            prepcut.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.UseCutData;
+            prepcut.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
             prepcut.Standoff = Standoff.Value;
             CreateBevNum(part, prepcut, comboBox1.SelectedIndex);
             //if by some random chance (mat and bev got adjusted after the first cut) the order of the bevels were to create a locked entity, set the bevelmode to directional.
@@ -773,7 +773,7 @@ namespace Cam2d2
             lead.VerticalPiercing = !checkBox1.Checked;
             var prepcut2 = new PrepCut(part.Part.Part, CuttingSource.Contour, polyidx, startparam, finallen, lead, forwardsel ? Compensation.ToolOnRight : Compensation.ToolOnLeft, "Bevel Cutting")  { bevel = BevelMode.NormalBevel };
             prepcut2.SpeedByThickness = radioButton1.Checked;
-            prepcut2.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.UseCutData;
+            prepcut2.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
             prepcut2.Standoff = Standoff.Value;
             CreateBevNum(part, prepcut2, comboBox1.SelectedIndex);
             //if by some random chance (mat and bev got adjusted after the first cut) the order of the bevels were to create a locked entity, set the bevelmode to directional.
@@ -910,7 +910,7 @@ namespace Cam2d2
             var prepcut = new PrepCut(part.Part.Part, CuttingSource.Contour, polyidx, startparam, finallen, test, forward ? Compensation.ToolOnRight : Compensation.ToolOnLeft, "Temp")
             { bevel = BevelMode.NormalBevel };
             prepcut.SpeedByThickness = radioButton1.Checked;
-            prepcut.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.UseCutData;
+            prepcut.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
             prepcut.Standoff = Standoff.Value;
             CreateBevNum(part, prepcut, comboBox1.SelectedIndex);
             Poly2d rootpoly1, lead1;
@@ -931,7 +931,7 @@ namespace Cam2d2
             { bevel = BevelMode.NormalBevel };
             prepcut2.SpeedByThickness = radioButton1.Checked;
             prepcut2.ForceLoops = ForceLoops.Checked;
-            prepcut2.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.UseCutData;
+            prepcut2.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
             prepcut2.Standoff = Standoff.Value;
             CreateBevNum(part, prepcut2, comboBox1.SelectedIndex);
             Poly2d root, lead2;
@@ -1456,7 +1456,7 @@ namespace Cam2d2
             var bev = new PrepCut(part.Part.Part, CuttingSource.AdvancedBevel, adv, adv2.tp, adv2.tl, leadx, right ? Compensation.ToolOnRight : Compensation.ToolOnLeft, "Temp");
             leadx.VerticalPiercing = !checkBox1.Checked;
             bev.SpeedByThickness = radioButton1.Checked;
-            bev.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.UseCutData;
+            bev.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
             bev.Standoff = Standoff.Value;
             bev.bevel = BevelMode.Advanced;
             bev.AdvancedOvercut = overcut;
@@ -1547,7 +1547,7 @@ namespace Cam2d2
             bev.RuledAcc = acc;
             bev.bevel = BevelMode.Ruled;
             bev.AdvancedOvercut = overcut;
-            bev.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.UseCutData;
+            bev.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
             bev.Standoff = Standoff.Value;
             part.Part.OperationsAdd(bev);
             //Config of tool..
