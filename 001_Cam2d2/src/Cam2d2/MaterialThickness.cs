@@ -243,7 +243,7 @@ namespace Cam2d2
 		/// </summary>
 		public bool AvailableForType(MachineType t)
 		{
-			if (t == MachineType.WATERJET && AvailableAWJ) return true;
+			if (t == MachineType.AWJ && AvailableAWJ) return true;
 			if (t == MachineType.WATER && AvailableWater) return true;
 			if (t == MachineType.PLASMA && AvailablePlasma) return true;
 			if (t == MachineType.GAS && AvailableOxyfuel) return true;
@@ -257,7 +257,7 @@ namespace Cam2d2
 		/// </summary>
 		public bool AvailableForType(MachineType t, bool flag)
 		{
-			if (t == MachineType.WATERJET) AvailableAWJ = flag;
+			if (t == MachineType.AWJ) AvailableAWJ = flag;
 			if (t == MachineType.WATER) AvailableWater = flag;
 			if (t == MachineType.PLASMA) AvailablePlasma = flag;
 			if (t == MachineType.GAS) AvailableOxyfuel = flag;

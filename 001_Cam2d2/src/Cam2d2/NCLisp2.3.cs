@@ -453,7 +453,7 @@ namespace Cam2d2
             {
                 // Only waterjet machines contribute abrasive, so every other machine type returns
                 // 0.
-                if (mat.SelectedMachineType == MachineType.Waterjet)
+                if (mat.SelectedMachineType == MachineType.AWJ)
                 {
                     // Piercing
                     Double tmp = (abrasive_pierce * (info.Total.HeadPiercingTime[i] * 0.001 / 60.0) * (i) * 0.001);

@@ -2957,7 +2957,7 @@ namespace Cam2d2
 		/// </summary>
 		public static bool UseTVL(ProcessSettings procSet,Machine2 mac, Material2 mat)
 		{
-			if(mac.SpeedMode==SpeedMode.FixedSpeed || mac.SpeedMode == SpeedMode.BySpark || mac.Type != MachineType.WATERJET)
+			if(mac.SpeedMode==SpeedMode.FixedSpeed || mac.SpeedMode == SpeedMode.BySpark || mac.Type != MachineType.AWJ)
 			{
 				return false;
 			}
