@@ -7,8 +7,6 @@ using System.IO;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using Cam2d2.OSnew2;
-using DALVEREX.DORROTRACore.Cam2d2.Bev5xV2;
 
 namespace Cam2d2.Bev5xV2
 {

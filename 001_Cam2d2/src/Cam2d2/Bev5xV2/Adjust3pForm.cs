@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Resources;
 
 
 namespace Cam2d2.Bev5xV2

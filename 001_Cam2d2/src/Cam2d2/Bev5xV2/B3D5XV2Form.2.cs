@@ -6,12 +6,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Database;
-using DALVEREX.DORROTRA.Config;
-using DALVEREX.DORROTRA.Dialogs;
-using DALVEREX.DORROTRA.DrawingDevices;
 using DALVEREX.DORROTRA.RPTools;
-using DALVEREX.DORROTRA.UI;
 using DORROTRA.ILISP;
 
 namespace Cam2d2.Bev5xV2

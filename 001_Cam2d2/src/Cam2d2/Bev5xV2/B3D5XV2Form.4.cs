@@ -14,8 +14,6 @@ using DALVEREX.Genamo;
 using System.Linq;
 using System.IO;
 using DALVEREX.DORROTRA;
-using DALVEREX.ILISP;
-using PLUS;
 using devDept.Serialization;
 using System.Data.Common;
 using GuppyGUI;

@@ -14,7 +14,6 @@ using DALVEREX.DORROTRA;
 using System.Collections.Immutable;
 using System.Diagnostics;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Bev2;
 using System.Drawing;
 using Microsoft.Win32;
 

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.RPTools;
-using DALVEREX.IGGeometry;
 using System.Linq;
 using System.Security.Policy;
 using devDept.Eyeshot;
@@ -22,7 +21,6 @@ using ad;
 using Point = devDept.Geometry.Point3D;
 using Font = System.Drawing.Font;
 using devDept.Serialization;
-using DALVEREX.DORROTRA.CommTools;
 using Region = DALVEREX.Genamo.Region2d;
 using Poz = DALVEREX.Genamo.IP;
 namespace Cam2d2.Bev5xV2

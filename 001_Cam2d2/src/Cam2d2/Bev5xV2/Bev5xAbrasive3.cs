@@ -6,9 +6,6 @@ using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
 using System.Windows.Forms;
-using DALVEREX.DORROTRA.CAM;
-using DALVEREX.DORROTRA.Events;
-using DALVEREX.DORROTRA.DNC;
 
 namespace Cam2d2.Bev5xV2
 {

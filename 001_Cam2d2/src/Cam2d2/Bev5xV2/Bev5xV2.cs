@@ -11,15 +11,10 @@ using System.Windows.Forms;
 using System.Drawing;
 using devDept.NurbsGeometry;
 using System.Xml.Linq;
-using DORROTRA.Billet;
-using DORROTRA.BevMods;
 using System.Globalization;
 using Bystronic.V6000.Part;
 using Region = DALVEREX.Genamo.Region;
 using TriangleNet.Topology;
-using Cam2d2.Bev5x;
-using ComputerVisionAPI;
-using DORROTRA.BevGUI;
 using TriangleNet.Tools;
 
 namespace Cam2d2.Bev5xV2

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Turtle;
 using System.Collections.Immutable;
 
-using Cam2d2.Bev5xV2.My;
 using DALVEREX.Genamo;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Collections;
@@ -19,6 +18,7 @@ using devDept.Eyeshot.Translators;
 using devDept.Graphics;
 using devDept.Geometry;
 using devDept.Eyeshot;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

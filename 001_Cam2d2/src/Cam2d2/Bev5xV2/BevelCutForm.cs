@@ -9,7 +9,6 @@ using devDept.Eyeshot.Labels;
 using devDept.Geometry;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.Plus;
 using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2;

@@ -1,10 +1,8 @@
-using DALVEREX.DORROTRA.CalcPath;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Chipbreaker;
 using DALVEREX.Genamo;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using System.Data.SqlTypes;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
-using Genamo;
 using Newtonsoft.Json;
 using Guppy;
 

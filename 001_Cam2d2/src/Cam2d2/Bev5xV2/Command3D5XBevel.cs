@@ -4,9 +4,6 @@ using DALVEREX.DORROTRA.CAD;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using System.Windows.Forms;
-using DALVEREX.DORROTRA.App;
-using DALVEREX.Text;
-using Triangulation;
 
 namespace Cam2d2.Bev5xV2
 {

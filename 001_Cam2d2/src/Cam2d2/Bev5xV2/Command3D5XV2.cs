@@ -5,14 +5,10 @@ using System.Drawing;
 using System.Linq;
 using DALVEREX.Genamo;
 using System.Windows.Forms;
-using Flying;
 using DALVEREX.DORROTRA.CAD;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using DALVEREX.DORROTRA.App;
-using DALVEREX.Text;
 using System.IO;
-using Triangulation;
 using Entity = DALVEREX.DORROTRA.Entity;
 
 namespace Cam2d2.Bev5xV2

@@ -5,13 +5,12 @@ using DALVEREX.DORROTRA;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot;
-using DALVEREX.DORROTRA.ToolpathGenerator;
 
 namespace Cam2d2.Bev5xV2
 {
     class CommandAlignAxis
     {
-        [DALVEREX.Command("AlignAxis")]
+        [Command("AlignAxis")]
         public static void AlignAxis()
         {
             BevAPI.SetCommand(LTF.AlignAxis);

@@ -7,7 +7,6 @@ using devDept.Eyeshot.Translators;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
 using DALVEREX.Genamo;
-using DALVEREX.Common.Utility.Graphing.Samples;
 using System.Windows.Forms;
 using DALVEREX.DORROTRA.CAD;
 using Entity = devDept.Eyeshot.Entities.Entity;

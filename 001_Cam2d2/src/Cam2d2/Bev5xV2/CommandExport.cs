@@ -9,7 +9,6 @@ using Cam2d2.Bev5xV2;
 using DALVEREX.Genamo;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
-using PLUSManaged;
 using LTF = DALVEREX.DORROTRA.LTF;
 using Vector3D = devDept.Geometry.Vector3D;
 using Plane = devDept.Geometry.Plane;
@@ -18,7 +17,6 @@ using Point3D = devDept.Geometry.Point3D;
 using Region2d = DALVEREX.Genamo.Region2d;
 using Line = devDept.Eyeshot.Entities.Line;
 using Entity = devDept.Eyeshot.Entities.Entity;
-using TraceLog;
 using devDept.Eyeshot.Translators;
 using System.Drawing;
 

@@ -2,7 +2,6 @@ using DALVEREX.DORROTRA;
 using System.Windows.Forms;
 using System.Drawing;
 using DALVEREX.Genamo;
-using DALVEREX.Graphics;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;

@@ -1,9 +1,6 @@
-using DALVEREX.DORROTRA.CalcPath;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Shapes3D;
-using DALVEREX.Helpers;
 using DALVEREX.Genamo;
 using System;
 using System.Diagnostics;

@@ -1,5 +1,4 @@
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.Lang;
 
 namespace Cam2d2.Bev5xV2
 {

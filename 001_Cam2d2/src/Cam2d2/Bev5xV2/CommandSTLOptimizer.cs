@@ -1,4 +1,3 @@
-using DALVEREX.DORROTRA.CalcPath;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;

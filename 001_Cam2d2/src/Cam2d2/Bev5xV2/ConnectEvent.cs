@@ -7,10 +7,9 @@ using Eyeshot = devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 
-using DALVEREX.CamBam.CAD;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.ToolPath;
 using devDept.Eyeshot.Control;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

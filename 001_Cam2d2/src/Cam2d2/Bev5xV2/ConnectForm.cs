@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Linq;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.Genamo.Types;
 using GuppyGUI;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;

@@ -7,7 +7,6 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.Genamo;
 using System.Windows.Forms;
-using Cam2d2.Bev5xV2.Telemetriebox;
 
 
 namespace Cam2d2.Bev5xV2

@@ -11,7 +11,6 @@ using devDept.Eyeshot.Control;
 using devDept.Eyeshot;
 using System.Drawing;
 using DALVEREX.DORROTRA;
-using DALVEREX.Base.Bev5xV2;
 using Entity = devDept.Eyeshot.Entities.Entity;
 using Region = devDept.Eyeshot.Entities.Region;
 

@@ -3,7 +3,6 @@ using devDept.Eyeshot.Entities;
 using DALVEREX;
 using DALVEREX.DORROTRA;
 using Turtle;
-using Turtle.Graphics;
 using Pencil = Turtle.Pencil;
 using System.Windows.Forms;
 

@@ -1,4 +1,3 @@
-using Genamo;
 
 namespace Cam2d2.Bev5xV2
 {

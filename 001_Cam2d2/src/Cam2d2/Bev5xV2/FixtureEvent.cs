@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Bev5x.Events;
-using Cam2d2_Bev5x_GUI;
-using Geometry;
-using Eyeshot.Zone2d;
 using Guppy;
-using SpellChecker_Win.Alvas_Dictionaries;
 using System.Drawing;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Eyeshot;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

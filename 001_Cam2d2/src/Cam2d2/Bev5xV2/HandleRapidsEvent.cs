@@ -1,19 +1,15 @@
 using Cam2d2;
-using DALVEREX.DORROTRA.NC;
-using DALVEREX.DORROTRA.GPO;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
-using DALVEREX.DORROTRA.Core;
-using Bev5x;
 using DALVEREX.DORROTRA;
 using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using DALVEREX.DORROTRA.Markers;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -6,7 +6,6 @@ using Cam2d2.Sim3d2;
 using devDept.Eyeshot;
 using devDept.Geometry;
 using KDG = DALVEREX.Genamo.KDTree3d<Cam2d2.Bev5xV2.HeadAdjustPos>;
-using PrepCut3d;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using devDept.Eyeshot.Control.Labels;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
 using DALVEREX.DORROTRA;
-using DALVEREX.Plus;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using DALVEREX.DORROTRA;
-using DALVEREX.Plus;
 
 namespace Cam2d2.Bev5xV2
 {

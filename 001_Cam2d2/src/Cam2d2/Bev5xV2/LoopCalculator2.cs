@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DALVEREX.Genamo;
-using PrepCut3d;
 
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;

@@ -7,6 +7,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Graphics;
 using devDept.Geometry;
 using DALVEREX.Genamo;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2 
 {

@@ -3,7 +3,6 @@ using devDept.Eyeshot.Control;
 using devDept.Geometry;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.Plus;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -6,12 +6,6 @@ using System.Linq;
 using System.Net.Mail;
 using System.Text;
 using System.Windows.Forms;
-using Bev5x;
-using Bev5x.BStuff.GCodes;
-using Bev5x.BStuff.Preferences;
-using Bev5x.BStuff.Utility;
-using CamSketchLib;
-using CAMTools;
 using Cam2d2.Bev5xV2;
 using devDept.CommandLine;
 using devDept.Eyeshot;
@@ -29,29 +23,17 @@ using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Serialization;
-using DigitalPerformance;
-using DxfShared;
 using CaldeRo;
-using CaldeRo.Mult;
 using DALVEREX;
-using DALVEREX.CAM;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DALVEREX.Reader;
-using DALVEREX.Shared;
-using DALVEREX.Tasks;
-using DALVEREXClasses;
 using Ionic.Zlib;
-using Math2d;
-using MaxRectanglesBinPack;
-using MaxRectanglesBinPack.Sorters;
-using ObjectsLib;
 
 namespace Cam2d2.Bev5xV2
 {
   class PickFixture
   {
-    [Bev5x.BStuff.Utility.Command("PickFixture")]
+    [Command("PickFixture")]
     public static void Calculate()
     {
       // Nothing is set up unless this check passes, so an early return leaves the viewport

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

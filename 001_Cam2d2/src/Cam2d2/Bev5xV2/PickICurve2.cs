@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using devDept.Eyeshot.Entities;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -8,13 +8,13 @@ using devDept.Graphics;
 using System.Windows.Forms;
 using System.Drawing;
 using devDept.Eyeshot.Translators;
-using Cam2d2.Bev5x;
 using DALVEREX;
 using Cam2d2.Sim3d2;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using vi = ad.ajm;
 using ad;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

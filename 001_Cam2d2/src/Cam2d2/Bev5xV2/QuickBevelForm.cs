@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot;
 using System.Drawing;
-using DALVEREX.DORROTRA.Lang;
 
 namespace Cam2d2.Bev5xV2
 {

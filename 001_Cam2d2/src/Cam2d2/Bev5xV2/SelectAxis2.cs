@@ -10,6 +10,7 @@ using Turtle;
 
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2 {
     /// <summary>

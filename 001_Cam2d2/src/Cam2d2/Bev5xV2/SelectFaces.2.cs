@@ -11,8 +11,6 @@ using devDept.Eyeshot.Labels;
 using devDept.Geometry;
 using devDept.Graphics;
 using Cam2d2;
-using Cam2d2.Panels;
-using CLAMP.Bev5x;
 using System.Windows;
 using devDept.Eyeshot.Entities.Brep;
 using Surface = devDept.Eyeshot.Entities.Surface;

@@ -47,7 +47,7 @@ namespace Cam2d2.Bev5xV2
 			}
 		}
 
-		[DALVEREX.Genamo.Command("SpiralMarking")]
+		[Command("SpiralMarking")]
 		public static void CommandSpiralMarking()
 		{
 

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using DALVEREX.Genamo;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using Bev5X.UI.controls;
 using static DALVEREX.Genamo.Geometry;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.DORROTRA.MachineComponents.Cutters;
 using Poly2d = DALVEREX.Genamo.Poly2d;
 
 namespace Cam2d2.Bev5xV2 {

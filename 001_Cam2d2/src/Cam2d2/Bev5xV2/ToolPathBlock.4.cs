@@ -8,10 +8,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Serialization;
 
-using ScintillaNET;
 using System.Xml.Serialization;
-using ILISP;
-using DORROTRA.ILispFuncs;
 
 using System.Linq;
 
@@ -19,19 +16,6 @@ namespace Cam2d2.Bev5xV2
 {
     public partial class ToolPathBlock : devDept.Eyeshot.Block
     {
-        public CompCurve SubCurve;
-
-        public Vector3D mLeadinArcVec;
-        public Vector3D mLeadoutArcVec;
-        public Arc mLeadinArc;
-        public Arc mLeadoutArc;
-
-        public ToolPathSettings Settings;
-
-        public DoubleMap ExtraStandoff;
-
-        public List<Entity> LeadEnts;
-
         void AddLeads(List<Line> lines, Transformation t)
         {
             if (lines.Count <= 0) return;

@@ -1,7 +1,5 @@
 using devDept.Eyeshot.Translators;
-using GeneralGraphics;
 using Guppy;
-using DORROTRAInternal;
 using DALVEREX.Genamo;
 using DALVEREX.Guppy.WindowManagement;
 using Ionic.Zip;
@@ -14,10 +12,7 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Labels;
 using devDept.Geometry;
-using ClipperLib;
 using System.Windows.Media;
-using DALVEREX.Genamo.Data.CuttingMachines;
-using PLUSTool;
 using CaldeRo;
 
 

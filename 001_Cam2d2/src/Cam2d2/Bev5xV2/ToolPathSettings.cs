@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using devDept.Geometry;
 using devDept.Serialization;
-using Kerf;
 using NestCNSMelbelia;
 
 namespace Cam2d2.Bev5xV2

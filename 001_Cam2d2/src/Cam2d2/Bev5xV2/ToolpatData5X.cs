@@ -6,7 +6,6 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using PrepCut3d;
 
 namespace Cam2d2.Bev5xV2
 {

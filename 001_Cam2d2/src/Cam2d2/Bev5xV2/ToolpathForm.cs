@@ -7,9 +7,7 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.DORROTRA;
-using DALVEREX.UI;
 using DALVEREX.Genamo;
-using DALVEREX.Genamo.Collections;
 
 namespace Cam2d2.Bev5xV2
 {

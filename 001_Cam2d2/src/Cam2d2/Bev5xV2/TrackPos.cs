@@ -1,11 +1,11 @@
 using devDept.Eyeshot.Entities;
 using DALVEREX.DORROTRA;
-using DALVEREX.Plus;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
 
 using Mouse = DALVEREX.Plus.Mouse;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

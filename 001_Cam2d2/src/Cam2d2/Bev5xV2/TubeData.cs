@@ -5,7 +5,6 @@ using System.Linq;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.Genamo;
-using PLUSManaged;
 using DALVEREX;
 using DORROTRA.ParamShape;
 using DALVEREX.Guppy.Internal;

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using devDept.Graphics;
-using cam2d2;
-using cam3d2;
-using bev5x;
 using devDept.Eyeshot.Entities;
 using System.Windows.Forms;
 using devDept.Geometry;
@@ -12,6 +9,7 @@ using ad;
 using System.Drawing;
 using devDept.Eyeshot;
 using DALVEREX.DORROTRA;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using cam2d2;
-using cam3d2;
-using bev5x;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using System.Drawing;
