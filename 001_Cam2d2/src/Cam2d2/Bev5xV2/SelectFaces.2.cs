@@ -12,7 +12,6 @@ using devDept.Geometry;
 using devDept.Graphics;
 using Cam2d2;
 using System.Windows;
-using devDept.Eyeshot.Entities.Brep;
 using Surface = devDept.Eyeshot.Entities.Surface;
 using Region = devDept.Eyeshot.Entities.Region;
 using Line = devDept.Eyeshot.Entities.Line;

@@ -13,7 +13,7 @@ using devDept.Serialization;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Translators;
 using devDept.Eyeshot.Control;
-using MySql.Data.MySqlClient;
+using MySqlConnector;
 using System.Management;
 using Ionic.Zip;
 using Microsoft.VisualBasic;

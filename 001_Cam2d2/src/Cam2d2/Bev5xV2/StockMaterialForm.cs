@@ -11,7 +11,7 @@ using devDept.Serialization;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Translators;
 using devDept.Eyeshot.Control;
-using MySql.Data.MySqlClient;
+using MySqlConnector;
 using System.Management;
 using Ionic.Zip;
 
