@@ -1,5 +1,6 @@
 using devDept.Geometry;
 using DALVEREX.Genamo;
+using Extents3d = DALVEREX.Genamo.Extents3d;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -6,6 +6,7 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
+using Extents3d = DALVEREX.Genamo.Extents3d;
 
 namespace Cam2d2.Bev5xV2
 {

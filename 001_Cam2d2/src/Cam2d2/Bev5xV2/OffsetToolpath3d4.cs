@@ -4,6 +4,7 @@ using System.Drawing;
 using devDept.Eyeshot.Entities;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
+using Extents3d = DALVEREX.Genamo.Extents3d;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -15,7 +15,6 @@ using devDept.Graphics;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Control;
-using Bystronic.Licensing;
 using System.Text;
 
 

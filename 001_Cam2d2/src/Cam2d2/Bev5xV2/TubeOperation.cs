@@ -6,7 +6,6 @@ using DALVEREX.Genamo;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using System.Xml.Linq;
-using Bystronic.LicensingV2;
 
 namespace Cam2d2.Bev5xV2
 {
