@@ -1,0 +1,366 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+using LTF = DALVEREX.DORROTRA.LTF;
+
+namespace Cam2d2.Bev5xV2
+{
+    /// <summary>
+    /// The editor window, its viewport and the user input: each Get/Select member runs one of the
+    /// module's events (GetPoint, PickEntity, SelectEntities, ...) until the user finishes it.
+    /// </summary>
+    public static partial class BevAPI
+    {
+        /// <summary>
+        /// The open editor window (B3D5XV2Form sets Self when it is created).
+        /// </summary>
+        public static B3D5XV2Form MainForm
+        {
+            get { return B3D5XV2Form.Self; }
+        }
+
+        public static Bev5xViewport Viewport
+        {
+            get { return MainForm.viewportLayout1; }
+        }
+
+        public static void Invalidate()
+        {
+            Viewport.Invalidate();
+        }
+
+        /// <summary>
+        /// One turn of the message loop that an event's Run waits in.
+        /// </summary>
+        public static void HandleMessage()
+        {
+            Application.DoEvents();
+            Thread.Sleep(1);
+        }
+
+        public static void SetCommand(string name)
+        {
+            MainForm.SetCommand(name);
+        }
+
+        public static void SetCommand(CustomCommand command)
+        {
+            SetCommand(Enum.GetName(typeof(CustomCommand), command));
+        }
+
+        public static void SetInfo(string text)
+        {
+            SetInfo(text, Color.Black);
+        }
+
+        public static void SetInfo(string text, Color color)
+        {
+            MainForm.SetInfo(text, color);
+        }
+
+        /// <summary>
+        /// The window caption: the edited part's name.
+        /// </summary>
+        public static void SetText(string text)
+        {
+            MainForm.Text = text;
+        }
+
+        private static string fileName = string.Empty;
+
+        /// <summary>
+        /// The file the model was opened from or saved to; setting it shows its name in the
+        /// window caption.
+        /// </summary>
+        public static string FileName
+        {
+            get { return fileName; }
+            set
+            {
+                fileName = value ?? string.Empty;
+                if (MainForm != null && fileName != string.Empty)
+                    SetText(Path.GetFileName(fileName));
+            }
+        }
+
+        public static bool NeedSave
+        {
+            get { return Viewport.NeedSave(); }
+        }
+
+        /// <summary>
+        /// Points picked from a base point are kept on the sketch plane axes.
+        /// </summary>
+        public static bool Ortho { get; set; }
+
+        public static bool UseObjectSnap { get; set; }
+
+        public static SnapEnum ObjectSnap { get; set; }
+
+        public static bool IsControlDown
+        {
+            get { return (Control.ModifierKeys & Keys.Control) == Keys.Control; }
+        }
+
+        public static List<EventOption> ConvertToList(params EventOption[] options)
+        {
+            return new List<EventOption>(options);
+        }
+
+        /// <summary>
+        /// Lets the user pick a point; null when no point was given. show_status false keeps the
+        /// picked point from becoming the last point.
+        /// </summary>
+        public static Point3D GetPoint(string caption, Point3D basepoint = null, Action<Point2D, Point3D> drawfunc = null,
+            GetPointAccept accept_option = GetPointAccept.None, bool show_status = true, string startoption = "")
+        {
+            return GetPoint(caption, out EventOption _, basepoint, drawfunc, null, accept_option, show_status, startoption);
+        }
+
+        /// <summary>
+        /// As GetPoint, with extra options: option is the one the user chose instead of a point
+        /// (null when a point was picked).
+        /// </summary>
+        public static Point3D GetPoint(string caption, out EventOption option, Point3D basepoint = null, Action<Point2D, Point3D> drawfunc = null,
+            IEnumerable<EventOption> options = null, GetPointAccept accept = GetPointAccept.None, bool show_status = true, string startoption = "")
+        {
+            GetPoint gp = new GetPoint(caption, basepoint, drawfunc, options, accept, startoption ?? "");
+            gp.SetLastPoint = show_status;
+            gp.Run();
+            option = gp.SelectedOption;
+            return gp.FinalPos;
+        }
+
+        /// <summary>
+        /// A distance: typed in, or measured from the base point to a picked point.
+        /// </summary>
+        public static double GetDist(string caption, Point3D basepoint = null, Action<Point2D, Point3D> drawfunc = null,
+            IEnumerable<EventOption> options = null)
+        {
+            GetDist gd = new GetDist(caption, basepoint, drawfunc, options);
+            gd.Run();
+            return gd.dist;
+        }
+
+        /// <summary>
+        /// One entity picked in the viewport among those the filter accepts.
+        /// </summary>
+        public static Entity GetEntity(string caption, Func<Entity, bool> filter = null, IEnumerable<EventOption> options = null,
+            Action<Entity> drawfunc = null)
+        {
+            PickEntity pe = new PickEntity(caption, filter, options, drawfunc);
+            pe.Run();
+            return pe.SelectedEntity;
+        }
+
+        /// <summary>
+        /// The entities the user selects (among those the filter accepts); reselect starts from
+        /// the current selection.
+        /// </summary>
+        public static List<Entity> SelectEntitites(string caption, Func<Entity, bool> filter = null, bool reselect = true)
+        {
+            SelectEntities se = new SelectEntities(caption, reselect, filter);
+            se.Run();
+            List<Entity> res = new List<Entity>();
+            foreach (Entity e in Viewport.Entities)
+            {
+                if (e.Selected && (filter == null || filter(e)))
+                    res.Add(e);
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// One of the given curves picked by the user, with the picked point on it; option is set
+        /// instead when the user chose an option.
+        /// </summary>
+        public static ICurve SelectICurve(string caption, List<ICurve> curves, out EventOption option, out Point3D point,
+            Action<Entity> drawfunc = null, IEnumerable<EventOption> options = null)
+        {
+            PickICurve pc = new PickICurve(caption, curves, options, drawfunc);
+            pc.Run();
+            option = pc.SelectedOption;
+            point = pc.SelectedPoint;
+            return pc.SelectedCurve;
+        }
+
+        public static ICurve PickICurve(string caption, List<ICurve> curves)
+        {
+            PickICurve2 pc = new PickICurve2(caption, curves);
+            pc.Run();
+            return pc.SelectedCurve;
+        }
+
+        public static Plane SelectPlane(bool startwithpickpoint)
+        {
+            SelectPlane sp = new SelectPlane(LTF.SelectPlane, null, startwithpickpoint);
+            sp.Run();
+            return sp.SelectedPlane;
+        }
+
+        public static Plane SelectPlane(out EventOption option, IEnumerable<EventOption> options)
+        {
+            SelectPlane sp = new SelectPlane(LTF.SelectPlane, options);
+            sp.Run();
+            option = sp.SelectedOption;
+            return sp.SelectedPlane;
+        }
+
+        public static Vector3D SelectVector(string caption, Vector3D def)
+        {
+            return SelectVector(caption, def, out EventOption _, null);
+        }
+
+        public static Vector3D SelectVector(string caption, Vector3D def, out EventOption option, IEnumerable<EventOption> options)
+        {
+            SelectVector sv = new SelectVector(caption, def, options);
+            sv.Run();
+            option = sv.SelectedOption;
+            return sv.SelectedVector;
+        }
+
+        public static Line GetAxis(string caption)
+        {
+            SelectAxis sa = new SelectAxis(caption);
+            sa.Run();
+            return sa.Axis;
+        }
+
+        public static void ClearSelection()
+        {
+            Viewport.Entities.ClearSelection();
+        }
+
+        /// <summary>
+        /// The sketch plane that new curves are drawn on; null leaves sketch mode.
+        /// </summary>
+        public static void SetSketchPlane(Plane plane)
+        {
+            Viewport.SketchPlane = plane;
+            Viewport.Invalidate();
+        }
+
+        /// <summary>
+        /// Shows each kind of entity as the window's visibility switches say.
+        /// </summary>
+        public static void UpdateVisibility()
+        {
+            B3D5XV2Form f = MainForm;
+            foreach (Entity e in Viewport.Entities)
+            {
+                if (e is EntityToolPath) e.Visible = f.VisibleToolpaths;
+                else if (e is EntityRapid) e.Visible = f.VisibleRapids;
+                else if (e is EntityFixture) e.Visible = f.VisibleFixture;
+                else if (e is ICurve) e.Visible = f.VisibleCurves;
+                else if (e is Surface || e is Brep || e is Mesh) e.Visible = f.VisibleSurfaces;
+            }
+            Viewport.Invalidate();
+        }
+
+        /// <summary>
+        /// Hides the toolpaths while a dialog works on the model; true shows them again as the
+        /// window's switch says.
+        /// </summary>
+        public static void ShowToolpaths(bool show)
+        {
+            foreach (Entity e in Viewport.Entities)
+                if (e is EntityToolPath) e.Visible = show && MainForm.VisibleToolpaths;
+            Viewport.Invalidate();
+        }
+
+        public static void ShowContours(bool show)
+        {
+            foreach (Entity e in Viewport.Entities)
+                if (e is EntityContour) e.Visible = show && MainForm.VisibleCurves;
+            Viewport.Invalidate();
+        }
+
+        public static void ShowRapids(bool show)
+        {
+            foreach (Entity e in Viewport.Entities)
+                if (e is EntityRapid) e.Visible = show && MainForm.VisibleRapids;
+            Viewport.Invalidate();
+        }
+
+        public static void ShowSurfaces(bool show)
+        {
+            foreach (Entity e in Viewport.Entities)
+                if (e is Surface || e is Brep || e is Mesh) e.Visible = show && MainForm.VisibleSurfaces;
+            Viewport.Invalidate();
+        }
+
+        public static List<EntityToolPath> GetAllToolpaths()
+        {
+            List<EntityToolPath> res = new List<EntityToolPath>();
+            foreach (Entity e in Viewport.Entities)
+                if (e is EntityToolPath) res.Add(e as EntityToolPath);
+            return res;
+        }
+
+        /// <summary>
+        /// The rapid moves entity of the model, or null when there is none.
+        /// </summary>
+        public static EntityRapid GetRapids()
+        {
+            foreach (Entity e in Viewport.Entities)
+                if (e is EntityRapid) return e as EntityRapid;
+            return null;
+        }
+
+        public static List<Brep> GetAllSolid3D()
+        {
+            List<Brep> res = new List<Brep>();
+            foreach (Entity e in Viewport.Entities)
+                if (e is Brep) res.Add(e as Brep);
+            return res;
+        }
+
+        public static List<ICurve> GetAllICurves()
+        {
+            List<ICurve> res = new List<ICurve>();
+            foreach (Entity e in Viewport.Entities)
+                if (e is ICurve) res.Add(e as ICurve);
+            return res;
+        }
+
+        public static List<Entity> Copy(List<Entity> ents)
+        {
+            List<Entity> res = new List<Entity>();
+            foreach (Entity e in ents)
+                res.Add((Entity)e.Clone());
+            return res;
+        }
+
+        /// <summary>
+        /// Moves the entities by t (those not in the model yet are added to it) and redraws.
+        /// </summary>
+        public static void Transform(Transformation t, List<Entity> ents)
+        {
+            foreach (Entity e in ents)
+            {
+                e.TransformBy(t);
+                if (!Viewport.Entities.Contains(e))
+                    Viewport.Entities.Add(e);
+            }
+            Viewport.Entities.Regen();
+            Viewport.Invalidate();
+        }
+
+        public static void TransformAll(Transformation t)
+        {
+            Transform(t, new List<Entity>(Viewport.Entities));
+        }
+
+        public static void TranslateAll(Vector3D v)
+        {
+            Transformation t = new Transformation();
+            t.Translation(v);
+            TransformAll(t);
+        }
+    }
+}

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using devDept.Geometry;
+using DALVEREX.Genamo;
+
+namespace Cam2d2.Bev5xV2
+{
+    /// <summary>
+    /// The bevel editor's helpers that its commands, events and toolpath blocks call: numbers,
+    /// conversions between the Genamo and the devDept geometry, and small vector calculations.
+    /// The viewport and user input part is in BevAPI.2.cs.
+    /// </summary>
+    public static partial class BevAPI
+    {
+        public const double DegToRad = Math.PI / 180.0;
+        public const double RadToDeg = 180.0 / Math.PI;
+
+        /// <summary>
+        /// a equals b within tol.
+        /// </summary>
+        public static bool Equals(double a, double b, double tol = 1e-9)
+        {
+            return Math.Abs(a - b) <= tol;
+        }
+
+        /// <summary>
+        /// a is greater than b or equals it within 1e-9.
+        /// </summary>
+        public static bool GreaterEqual(double a, double b)
+        {
+            return a > b || Equals(a, b);
+        }
+
+        public static double Min(params double[] values)
+        {
+            double m = values[0];
+            for (int i = 1; i < values.Length; i++)
+                m = Math.Min(m, values[i]);
+            return m;
+        }
+
+        /// <summary>
+        /// Index i wrapped into 0..n-1, also for negative i: Mod(-1, 4) is 3.
+        /// </summary>
+        public static int Mod(int i, int n)
+        {
+            int r = i % n;
+            return r < 0 ? r + n : r;
+        }
+
+        /// <summary>
+        /// The sorted values with each run of values closer than tol to the value kept before them
+        /// reduced to that first value.
+        /// </summary>
+        public static List<double> Unique(List<double> values, double tol)
+        {
+            List<double> res = new List<double>();
+            foreach (double v in values)
+            {
+                if (res.Count == 0 || Math.Abs(v - res[res.Count - 1]) > tol)
+                    res.Add(v);
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// The direction between v1 (t = 0) and v2 (t = 1), blended linearly and normalized.
+        /// </summary>
+        public static Vector3D Interpolate(Vector3D v1, Vector3D v2, double t)
+        {
+            Vector3D v = new Vector3D(v1.X + (v2.X - v1.X) * t, v1.Y + (v2.Y - v1.Y) * t, v1.Z + (v2.Z - v1.Z) * t);
+            v.Normalize();
+            return v;
+        }
+
+        /// <summary>
+        /// Distance from pt to the line through p1 and p2 (to p1 when they coincide).
+        /// </summary>
+        public static double DistanceLinePoint(Point3D p1, Point3D p2, Point3D pt)
+        {
+            Vector3D d = new Vector3D(p1, p2);
+            Vector3D w = new Vector3D(p1, pt);
+            double len = d.Length;
+            if (len == 0) return w.Length;
+            return Vector3D.Cross(d, w).Length / len;
+        }
+
+        /// <summary>
+        /// par lies in the first half of the interval.
+        /// </summary>
+        public static bool IntervalFirstHalf(Interval domain, double par)
+        {
+            return par <= (domain.Min + domain.Max) * 0.5;
+        }
+
+        /// <summary>
+        /// The closest pair of points between the lines through a and b: P0 on a's line, P1 on
+        /// b's. Null when the lines are parallel.
+        /// </summary>
+        public static Segment3D ClosestSegment(Segment3D a, Segment3D b)
+        {
+            Vector3D u = new Vector3D(a.P0, a.P1);
+            Vector3D v = new Vector3D(b.P0, b.P1);
+            Vector3D w = new Vector3D(b.P0, a.P0);
+            double uu = Vector3D.Dot(u, u), uv = Vector3D.Dot(u, v), vv = Vector3D.Dot(v, v);
+            double uw = Vector3D.Dot(u, w), vw = Vector3D.Dot(v, w);
+            double den = uu * vv - uv * uv;
+            if (Math.Abs(den) <= 1e-12 * uu * vv) return null;
+            double s = (uv * vw - vv * uw) / den;
+            double t = (uu * vw - uv * uw) / den;
+            return new Segment3D(
+                new Point3D(a.P0.X + u.X * s, a.P0.Y + u.Y * s, a.P0.Z + u.Z * s),
+                new Point3D(b.P0.X + v.X * t, b.P0.Y + v.Y * t, b.P0.Z + v.Z * t));
+        }
+
+        public static DALVEREX.Genamo.Point3d Point3d(Point3D p)
+        {
+            return new DALVEREX.Genamo.Point3d(p.X, p.Y, p.Z);
+        }
+
+        public static Point3D Point3D(DALVEREX.Genamo.Point3d p)
+        {
+            return new Point3D(p.x, p.y, p.z);
+        }
+
+        /// <summary>
+        /// The Genamo matrix (row vectors, translation in row 3) of a devDept transformation
+        /// (column vectors, translation in column 3): one is the transpose of the other.
+        /// </summary>
+        public static Matrix3d ToMatrix3d(Transformation t)
+        {
+            Matrix3d m = new Matrix3d();
+            for (int r = 0; r < 4; r++)
+                for (int c = 0; c < 4; c++)
+                    m[r, c] = t[c, r];
+            return m;
+        }
+
+        public static Transformation Matrix3dToTransformation(Matrix3d m)
+        {
+            Transformation t = new Transformation();
+            for (int r = 0; r < 4; r++)
+                for (int c = 0; c < 4; c++)
+                    t[r, c] = m[c, r];
+            return t;
+        }
+
+        /// <summary>
+        /// A part's placement in the sheet as a transformation in the XY plane.
+        /// </summary>
+        public static Transformation Matrix2dToTransform(Matrix2d m)
+        {
+            return Matrix3dToTransformation(new Matrix3d(m));
+        }
+    }
+}
