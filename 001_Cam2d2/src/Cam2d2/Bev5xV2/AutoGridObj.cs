@@ -1,6 +1,5 @@
 using devDept.Geometry;
 using DALVEREX.Genamo;
-using Extents3d = DALVEREX.Genamo.Extents3d;
 
 namespace Cam2d2.Bev5xV2
 {
@@ -13,7 +12,7 @@ namespace Cam2d2.Bev5xV2
         public Segment3D s;
         public EntityContour c;
 
-        private Extents3d bb = new Extents3d();
+        private DALVEREX.Genamo.Extents3d bb = new DALVEREX.Genamo.Extents3d();
 
         public AutoGridObj() { }
 
@@ -21,15 +20,15 @@ namespace Cam2d2.Bev5xV2
         {
             this.s = s;
             // The box spans both segment ends.
-            bb = new Extents3d(s.P0.X, s.P0.Y, s.P0.Z, s.P1.X, s.P1.Y, s.P1.Z);
+            bb = new DALVEREX.Genamo.Extents3d(s.P0.X, s.P0.Y, s.P0.Z, s.P1.X, s.P1.Y, s.P1.Z);
         }
 
         public AutoGridObj(EntityContour c)
         {
             this.c = c;
-            bb = new Extents3d(c.BoxMin.X, c.BoxMin.Y, c.BoxMin.Z, c.BoxMax.X, c.BoxMax.Y, c.BoxMax.Z);
+            bb = new DALVEREX.Genamo.Extents3d(c.BoxMin.X, c.BoxMin.Y, c.BoxMin.Z, c.BoxMax.X, c.BoxMax.Y, c.BoxMax.Z);
         }
 
-        public Extents3d Extents { get { return bb; } }
+        public DALVEREX.Genamo.Extents3d Extents { get { return bb; } }
     }
 }

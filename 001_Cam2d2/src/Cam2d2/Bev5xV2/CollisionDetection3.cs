@@ -6,7 +6,6 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
-using Extents3d = DALVEREX.Genamo.Extents3d;
 
 namespace Cam2d2.Bev5xV2
 {
@@ -16,14 +15,14 @@ namespace Cam2d2.Bev5xV2
     /// </summary>
     public class CollisionDetection3
     {
-        Extents3d bb1;
-        Extents3d bb2;
+        DALVEREX.Genamo.Extents3d bb1;
+        DALVEREX.Genamo.Extents3d bb2;
 
 
         public CollisionDetection3(List<Triangle3d> statictriangles, List<Triangle3d> movingtriangles)
         {
             //determine overall axis aligned bounding box of the static triangles
-            bb1 = new Extents3d();
+            bb1 = new DALVEREX.Genamo.Extents3d();
             foreach (Triangle3d t in statictriangles)
             {
                 bb1.Append(t.Extents);
@@ -39,7 +38,7 @@ namespace Cam2d2.Bev5xV2
             {
                 grid.Add(t);
             }//next
-            bb2 = new Extents3d();
+            bb2 = new DALVEREX.Genamo.Extents3d();
             foreach (Triangle3d t in movingtriangles)
             {
                 bb2.Append(t.Extents);
@@ -55,7 +54,7 @@ namespace Cam2d2.Bev5xV2
         }
 
 
-        public Extents3d ExtentsStatic { get; set; }
+        public DALVEREX.Genamo.Extents3d ExtentsStatic { get; set; }
 
         public int Count { get { return grid.Count; } }
 
@@ -70,19 +69,19 @@ namespace Cam2d2.Bev5xV2
         public bool CollisionOld(double dx, double dy, double dz)
         {
             //determine bounding box of moving triangles
-            Extents3d cbb = new Extents3d(bb1);
-            Extents3d bb2a = new Extents3d(bb2);
+            DALVEREX.Genamo.Extents3d cbb = new DALVEREX.Genamo.Extents3d(bb1);
+            DALVEREX.Genamo.Extents3d bb2a = new DALVEREX.Genamo.Extents3d(bb2);
             bb2a.Translate(dx, dy, dz);
 
             // find intersection of both bounding boxes
-            Extents3d cbb_ = cbb.GetOverlap(bb2a);
+            DALVEREX.Genamo.Extents3d cbb_ = cbb.GetOverlap(bb2a);
 
             // collect all putative overlapping triangles from moving list
             List<Tripple<int, int, int>> putativeTrianglesMovingIdx = grid.CollectCells(cbb_); //list of cell ids
 
             // The overlap box is shifted back by the offset so it can be queried in the moving
             // grid's untranslated coordinates; e.g. an offset of (5,0,0) moves it by -5 in x.
-            Extents3d bb2b = new Extents3d(cbb_);
+            DALVEREX.Genamo.Extents3d bb2b = new DALVEREX.Genamo.Extents3d(cbb_);
             bb2b.Translate(-dx, -dy, -dz); //back to moving bounding box
             List<Tripple<int, int, int>> putativeTrianglesStaticIdx = grid2.CollectCells(bb2b); //list of cell ids
 
@@ -99,7 +98,7 @@ namespace Cam2d2.Bev5xV2
             }
             foreach (Tripple<int, int, int> t in putativeTrianglesStaticIdx)
             {
-                Extents3d bb = grid2.GetBox(t.First, t.Second, t.Third);
+                DALVEREX.Genamo.Extents3d bb = grid2.GetBox(t.First, t.Second, t.Third);
                 // Moving cell boxes are shifted forward so they are compared with static cells in
                 // world coordinates.
                 bb.Translate(dx, dy, dz);
@@ -133,8 +132,8 @@ namespace Cam2d2.Bev5xV2
             {
                 if (d.add)
                 {
-                    List<Pair<Extents3d, Triangle3d>> l = grid.GetTriangles(d.pos.First, d.pos.Second, d.pos.Third);
-                    foreach (Pair<Extents3d, Triangle3d> t in l)
+                    List<Pair<DALVEREX.Genamo.Extents3d, Triangle3d>> l = grid.GetTriangles(d.pos.First, d.pos.Second, d.pos.Third);
+                    foreach (Pair<DALVEREX.Genamo.Extents3d, Triangle3d> t in l)
                     {
                         if (t.First.Overlaps(cbb_))
                         {
@@ -147,8 +146,8 @@ namespace Cam2d2.Bev5xV2
             {
                 if (d.add)
                 {
-                    List<Pair<Extents3d, Triangle3d>> l = grid2.GetTriangles(d.pos.First, d.pos.Second, d.pos.Third);
-                    foreach (Pair<Extents3d, Triangle3d> t in l)
+                    List<Pair<DALVEREX.Genamo.Extents3d, Triangle3d>> l = grid2.GetTriangles(d.pos.First, d.pos.Second, d.pos.Third);
+                    foreach (Pair<DALVEREX.Genamo.Extents3d, Triangle3d> t in l)
                     {
                         if (t.First.Overlaps(bb2b))
                         {
@@ -196,12 +195,12 @@ namespace Cam2d2.Bev5xV2
         public bool Collision(double dx, double dy, double dz)
         {
             //determine bounding box of moving triangles
-            Extents3d cbb = new Extents3d(bb1);
-            Extents3d bb2a = new Extents3d(bb2);
+            DALVEREX.Genamo.Extents3d cbb = new DALVEREX.Genamo.Extents3d(bb1);
+            DALVEREX.Genamo.Extents3d bb2a = new DALVEREX.Genamo.Extents3d(bb2);
             bb2a.Translate(dx, dy, dz);
 
             // find intersection of both bounding boxes
-            Extents3d cbb_ = cbb.GetOverlap(bb2a);
+            DALVEREX.Genamo.Extents3d cbb_ = cbb.GetOverlap(bb2a);
             // If the boxes do not overlap, no triangle can intersect, so the grid queries are
             // skipped.
             if (!cbb_.Valid)
@@ -210,7 +209,7 @@ namespace Cam2d2.Bev5xV2
             // collect all putative overlapping triangles from moving list
             List<Triangle3d> movinglist = grid.Collect(cbb_); //list of triangles in static data within bounding box
 
-            Extents3d bb2b = new Extents3d(cbb_);
+            DALVEREX.Genamo.Extents3d bb2b = new DALVEREX.Genamo.Extents3d(cbb_);
             bb2b.Translate(-dx, -dy, -dz); //back to moving bounding box
             List<Triangle3d> staticlist = grid2.Collect(bb2b); //list of triangles in moving data within bounding box
 
@@ -308,13 +307,13 @@ namespace Cam2d2.Bev5xV2
         public int id;
         public bool add;
 
-        public Col3Data(Tripple<int, int, int> pos, Extents3d bb, int id)
+        public Col3Data(Tripple<int, int, int> pos, DALVEREX.Genamo.Extents3d bb, int id)
         {
             this.pos = pos;
             this.id = id;
             Extents = bb;
         }
 
-        public Extents3d Extents { get; set; }
+        public DALVEREX.Genamo.Extents3d Extents { get; set; }
     }
 }

@@ -6,6 +6,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Graphics;
 using devDept.Geometry;
 using System.Drawing;
+using Region = devDept.Eyeshot.Entities.Region;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -13,6 +13,7 @@ using System.Drawing;
 using DALVEREX.DORROTRA;
 using Entity = devDept.Eyeshot.Entities.Entity;
 using Region = devDept.Eyeshot.Entities.Region;
+using ProgressBar = System.Windows.Forms.ProgressBar;
 
 
 namespace Cam2d2.Bev5xV2

@@ -4,7 +4,6 @@ using System.Drawing;
 using devDept.Eyeshot.Entities;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using Extents3d = DALVEREX.Genamo.Extents3d;
 
 namespace Cam2d2.Bev5xV2
 {
@@ -71,7 +70,7 @@ namespace Cam2d2.Bev5xV2
                 this.Extents = l.Extents;
             }
 
-            public Extents3d Extents { get; set; }
+            public DALVEREX.Genamo.Extents3d Extents { get; set; }
         }
         private class CylCollision : IExtents3d
         {
@@ -106,7 +105,7 @@ namespace Cam2d2.Bev5xV2
                 Extents = q.Extents3;
             }
 
-            public Extents3d Extents { get; set; }
+            public DALVEREX.Genamo.Extents3d Extents { get; set; }
         }
         private class QuadCollision : IExtents3d
         {
@@ -139,7 +138,7 @@ namespace Cam2d2.Bev5xV2
                 Extents = q.Extents3;
             }
 
-            public Extents3d Extents { get; set; }
+            public DALVEREX.Genamo.Extents3d Extents { get; set; }
         }
 
         private class ConeCollision : IExtents3d
@@ -162,7 +161,7 @@ namespace Cam2d2.Bev5xV2
                 Extents.Offset(.1);
             }
 
-            public Extents3d Extents { get; set; }
+            public DALVEREX.Genamo.Extents3d Extents { get; set; }
         }
 
 
@@ -789,7 +788,7 @@ namespace Cam2d2.Bev5xV2
         private static GeometryGrid3d<LineCollision> GetLineGrid(List<CutNode> nodes)
         {
             List<LineCollision> cyls = new List<LineCollision>();
-            Extents3d bb = new Extents3d();
+            DALVEREX.Genamo.Extents3d bb = new DALVEREX.Genamo.Extents3d();
             for (int i = 0; i < nodes.Count - 1; ++i)
             {
                 var line = new Line3d(nodes[i].pt, nodes[i + 1].pt);
@@ -813,7 +812,7 @@ namespace Cam2d2.Bev5xV2
         private static GeometryGrid3d<CylCollision> GetCylGrid(List<CutNode> nodes)
         {
             List<CylCollision> cyls = new List<CylCollision>();
-            Extents3d bb = new Extents3d();
+            DALVEREX.Genamo.Extents3d bb = new DALVEREX.Genamo.Extents3d();
             for (int i = 0; i < nodes.Count - 1; ++i)
             {
                 if (nodes[i].OffsetLine == null)
@@ -843,7 +842,7 @@ namespace Cam2d2.Bev5xV2
         private static GeometryGrid3d<QuadCollision> GetQuadGrid(List<CutNode> nodes)
         {
             List<QuadCollision> cyls = new List<QuadCollision>();
-            Extents3d bb = new Extents3d();
+            DALVEREX.Genamo.Extents3d bb = new DALVEREX.Genamo.Extents3d();
             for (int i = 0; i < nodes.Count - 1; ++i)
             {
                 var coll = new QuadCollision(nodes[i], nodes[i + 1], i);
@@ -864,7 +863,7 @@ namespace Cam2d2.Bev5xV2
             }
             return res;
         }
-        private static void PlotBox(Extents3d bb, System.Drawing.Color color)
+        private static void PlotBox(DALVEREX.Genamo.Extents3d bb, System.Drawing.Color color)
         {
             foreach (var edge in bb.Edges)
             {
@@ -1001,7 +1000,7 @@ namespace Cam2d2.Bev5xV2
         private static GeometryGrid3d<ConeCollision> GetConeGrid(List<CutNode> nodes)
         {
             List<ConeCollision> cyls = new List<ConeCollision>();
-            Extents3d bb = new Extents3d();
+            DALVEREX.Genamo.Extents3d bb = new DALVEREX.Genamo.Extents3d();
             for (int i = 0; i < nodes.Count - 1; ++i)
             {
                 if (nodes[i].pt.Distance(nodes[i + 1].pt) < 1e-9)
@@ -1176,7 +1175,7 @@ namespace Cam2d2.Bev5xV2
         /// </summary>
         private static bool IsValid(Line3d l, double par1, double par2, double r1, double r2, GeometryGrid3d<QuadCollision> grid, int idx)
         {
-            var bb = new Extents3d();
+            var bb = new DALVEREX.Genamo.Extents3d();
 
             var r11 = Calc.Interpolate(r1, r2, par1);
             var r22 = Calc.Interpolate(r1, r2, par2);
@@ -1222,7 +1221,7 @@ namespace Cam2d2.Bev5xV2
         /// </summary>
         private static bool IsValid(Line3d l, double par1, double par2, double r1, double r2, GeometryGrid3d<LineCollision> grid, int idx)
         {
-            var bb = new Extents3d();
+            var bb = new DALVEREX.Genamo.Extents3d();
 
             var r11 = Calc.Interpolate(r1, r2, par1);
             var r22 = Calc.Interpolate(r1, r2, par2);
@@ -1272,7 +1271,7 @@ namespace Cam2d2.Bev5xV2
 
         private static bool IsValid(Point3d pt, double off, GeometryGrid3d<CylCollision> grid, int idx)
         {
-            var bb = new Extents3d(pt, off);
+            var bb = new DALVEREX.Genamo.Extents3d(pt, off);
 
             foreach (var c in grid.Collect(bb))
             {
@@ -1298,7 +1297,7 @@ namespace Cam2d2.Bev5xV2
         /// </summary>
         private static bool IsValid(Point3d pt, List<CutNode> nodes, GeometryGrid3d<ConeCollision> grid)
         {
-            var bb = new Extents3d(pt, pt);
+            var bb = new DALVEREX.Genamo.Extents3d(pt, pt);
 
             foreach (var c in grid.Collect(bb))
             {
@@ -1810,7 +1809,7 @@ namespace Cam2d2.Bev5xV2
         /// </summary>
         private static GeometryGrid3d<CutLine> GetLineLUT(List<CutNode> flattened, bool off2d)
         {
-            Extents3d bb = new Extents3d();
+            DALVEREX.Genamo.Extents3d bb = new DALVEREX.Genamo.Extents3d();
 
             foreach (CutNode node in flattened)
             {
@@ -1826,7 +1825,7 @@ namespace Cam2d2.Bev5xV2
 
                 Line3d l = new Line3d(p1, p2);
 
-                Extents3d tb = new Extents3d();
+                DALVEREX.Genamo.Extents3d tb = new DALVEREX.Genamo.Extents3d();
                 tb.Append(p1);
                 tb.Append(p2);
                 tb.Offset(.1);
@@ -2081,7 +2080,7 @@ namespace Cam2d2.Bev5xV2
         /// </summary>
         private static bool ToolHitsLine(GeometryGrid3d<CutLine> linlut, Line3d tool, int orgIndex,double signedDist, bool debug)
         {
-            Extents3d tb = new Extents3d(tool.Start, tool.Start);
+            DALVEREX.Genamo.Extents3d tb = new DALVEREX.Genamo.Extents3d(tool.Start, tool.Start);
             tb.Offset(Math.Abs(signedDist * 3));
             var others = linlut.Collect(tb);
             double factor = (Math.Abs(signedDist) * 4) / tool.Length;
