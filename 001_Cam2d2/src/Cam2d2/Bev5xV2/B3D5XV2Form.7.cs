@@ -26,7 +26,7 @@ namespace Cam2d2.Bev5xV2 {
 			int recent;
 			int date;
 
-			using (var key = Registry.LocalMachine.OpenSubKey(
+			using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(
 			  @"SOFTWARE\Wildcrest Software Inc")) {
 				if (key != null) {
 					var value = (string)(key.GetValue("TMDataStore"));
@@ -35,7 +35,7 @@ namespace Cam2d2.Bev5xV2 {
 					var dir = new DirectoryInfo(value);
 					basename = dir.Name;
 
-					using (var key2 = Registry.CurrentUser.OpenSubKey(
+					using (var key2 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(
 					  @"SOFTWARE\Wildcrest Software Inc\" + basename + @"\Main Frame\5.0.1\Settings")) {
 
 						if (key2 != null) {
