@@ -113,6 +113,84 @@ namespace Cam2d2.Bev5xV2
                 new Point3D(b.P0.X + v.X * t, b.P0.Y + v.Y * t, b.P0.Z + v.Z * t));
         }
 
+        /// <summary>
+        /// How far from pt along dir the plane lies (negative when it lies behind), at most
+        /// maxval; maxval when dir runs parallel to the plane.
+        /// </summary>
+        public static double VecDistToPlane(Point3D pt, Vector3D dir, Plane plane, double maxval)
+        {
+            Vector3D d = new Vector3D(dir);
+            d.Normalize();
+            Vector3D n = plane.AxisZ;
+            double den = Vector3D.Dot(d, n);
+            if (Math.Abs(den) < 1e-12) return maxval;
+            double t = Vector3D.Dot(new Vector3D(pt, plane.Origin), n) / den;
+            return Math.Min(t, maxval);
+        }
+
+        /// <summary>
+        /// The plane through the points' centre whose normal is the Newell normal of the points
+        /// taken as a polygon; the XY plane's normal when they span no area.
+        /// </summary>
+        public static Plane FindBestPlane(List<Point3D> pts)
+        {
+            double cx = 0, cy = 0, cz = 0, nx = 0, ny = 0, nz = 0;
+            for (int i = 0; i < pts.Count; i++)
+            {
+                Point3D a = pts[i];
+                Point3D b = pts[(i + 1) % pts.Count];
+                cx += a.X; cy += a.Y; cz += a.Z;
+                nx += (a.Y - b.Y) * (a.Z + b.Z);
+                ny += (a.Z - b.Z) * (a.X + b.X);
+                nz += (a.X - b.X) * (a.Y + b.Y);
+            }
+            Point3D c = new Point3D(cx / pts.Count, cy / pts.Count, cz / pts.Count);
+            Vector3D normal = new Vector3D(nx, ny, nz);
+            if (normal.Length < 1e-12) normal = new Vector3D(0, 0, 1);
+            normal.Normalize();
+            return new Plane(c, normal);
+        }
+
+        /// <summary>
+        /// The point at distance len from p in direction angle (radians).
+        /// </summary>
+        public static Point2D Polar(Point2D p, double angle, double len)
+        {
+            return new Point2D(p.X + Math.Cos(angle) * len, p.Y + Math.Sin(angle) * len);
+        }
+
+        /// <summary>
+        /// Orders start/end pairs left to right by their start point (X, then Y).
+        /// </summary>
+        public static void SortLeftRight(List<Pair<Point3D, Point3D>> items)
+        {
+            items.Sort((a, b) =>
+            {
+                int c = a.First.X.CompareTo(b.First.X);
+                return c != 0 ? c : a.First.Y.CompareTo(b.First.Y);
+            });
+        }
+
+        /// <summary>
+        /// The Genamo arc as a model entity: an Arc through its start, middle and end, or a Line
+        /// when it is straight.
+        /// </summary>
+        public static devDept.Eyeshot.Entities.Entity Arc3dToEntity(Arc3d a)
+        {
+            if (a.Linear)
+                return new devDept.Eyeshot.Entities.Line(Point3D(a.StartPoint), Point3D(a.EndPoint));
+            return new devDept.Eyeshot.Entities.Arc(Point3D(a.StartPoint), Point3D(a.MidPoint), Point3D(a.EndPoint));
+        }
+
+        /// <summary>
+        /// The arc entity as a Genamo arc through its start, middle and end points.
+        /// </summary>
+        public static Arc3d ArcToArc3d(devDept.Eyeshot.Entities.Arc a)
+        {
+            Point3D mid = a.PointAt((a.Domain.Min + a.Domain.Max) * 0.5);
+            return new Arc3d(Point3d(a.StartPoint), Point3d(mid), Point3d(a.EndPoint));
+        }
+
         public static DALVEREX.Genamo.Point3d Point3d(Point3D p)
         {
             return new DALVEREX.Genamo.Point3d(p.X, p.Y, p.Z);
