@@ -191,6 +191,58 @@ namespace Cam2d2.Bev5xV2
             return new Arc3d(Point3d(a.StartPoint), Point3d(mid), Point3d(a.EndPoint));
         }
 
+        /// <summary>
+        /// One edge of a 2D contour as a Line or Arc entity, its points placed by map.
+        /// </summary>
+        private static devDept.Eyeshot.Entities.ICurve EdgeToCurve(Arc2d a, Func<Point2d, Point3D> map)
+        {
+            if (a.Linear)
+                return new devDept.Eyeshot.Entities.Line(map(a.Start), map(a.End));
+            return new devDept.Eyeshot.Entities.Arc(map(a.Start), map(a.MidPoint), map(a.End));
+        }
+
+        private static devDept.Eyeshot.Entities.CompositeCurve PolyToCurve(Poly2d p, Func<Point2d, Point3D> map)
+        {
+            devDept.Eyeshot.Entities.CompositeCurve cc = new devDept.Eyeshot.Entities.CompositeCurve();
+            for (int i = 0; i < p.EdgeCount; i++)
+                cc.CurveList.Add(EdgeToCurve(p.Arc(i), map));
+            return cc;
+        }
+
+        /// <summary>
+        /// The 2D contour as a curve at height z.
+        /// </summary>
+        public static devDept.Eyeshot.Entities.CompositeCurve Poly2dToCurve(Poly2d p, double z)
+        {
+            return PolyToCurve(p, q => new Point3D(q.x, q.y, z));
+        }
+
+        /// <summary>
+        /// The 2D contour as a curve in the plane (its X and Y are the plane's coordinates).
+        /// </summary>
+        public static devDept.Eyeshot.Entities.ICurve Poly2dToICurve(Poly2d p, Plane plane)
+        {
+            return PolyToCurve(p, q => plane.PointAt(new Point2D(q.x, q.y)));
+        }
+
+        /// <summary>
+        /// The 2D contour at height z, moved by t.
+        /// </summary>
+        public static devDept.Eyeshot.Entities.ICurve Poly2dToICurve(Poly2d p, double z, Transformation t)
+        {
+            devDept.Eyeshot.Entities.CompositeCurve cc = Poly2dToCurve(p, z);
+            if (t != null) cc.TransformBy(t);
+            return cc;
+        }
+
+        /// <summary>
+        /// One 2D edge at height z as a Line or Arc entity.
+        /// </summary>
+        public static devDept.Eyeshot.Entities.Entity Arc2dToEntity(Arc2d a, double z)
+        {
+            return (devDept.Eyeshot.Entities.Entity)EdgeToCurve(a, q => new Point3D(q.x, q.y, z));
+        }
+
         public static DALVEREX.Genamo.Point3d Point3d(Point3D p)
         {
             return new DALVEREX.Genamo.Point3d(p.X, p.Y, p.Z);
