@@ -243,6 +243,60 @@ namespace Cam2d2.Bev5xV2
             return (devDept.Eyeshot.Entities.Entity)EdgeToCurve(a, q => new Point3D(q.x, q.y, z));
         }
 
+        /// <summary>
+        /// The polyline through the path's vertices.
+        /// </summary>
+        public static Poly3d LinearPathToPoly3d(devDept.Eyeshot.Entities.LinearPath lp)
+        {
+            Poly3d p = new Poly3d();
+            foreach (Point3D v in lp.Vertices)
+                p.Add(v.X, v.Y, v.Z);
+            return p;
+        }
+
+        /// <summary>
+        /// The polyline as a path drawn with the given line weight (a closed polyline ends at its
+        /// first point again).
+        /// </summary>
+        public static devDept.Eyeshot.Entities.LinearPath PolyToLinearPath(Poly3d p, float lineweight)
+        {
+            List<Point3D> pts = new List<Point3D>();
+            foreach (DALVEREX.Genamo.Point3d q in p.Points)
+                pts.Add(Point3D(q));
+            if (p.Closed && pts.Count > 0)
+                pts.Add(Point3D(p.Points[0]));
+            devDept.Eyeshot.Entities.LinearPath lp = new devDept.Eyeshot.Entities.LinearPath(pts);
+            lp.LineWeight = lineweight;
+            return lp;
+        }
+
+        /// <summary>
+        /// The shortest connection between the line through a and the path's segments: P0 on a's
+        /// line, P1 on the path; null when the path has no segment off a's direction.
+        /// </summary>
+        public static Segment3D ClosestSegment(Segment3D a, devDept.Eyeshot.Entities.LinearPath path)
+        {
+            Segment3D best = null;
+            Point3D[] v = path.Vertices;
+            for (int i = 1; i < v.Length; i++)
+            {
+                Segment3D s = ClosestSegment(a, new Segment3D(v[i - 1], v[i]));
+                if (s == null) continue;
+                // The pair found on the segment's line is kept within the segment.
+                Vector3D d = new Vector3D(v[i - 1], v[i]);
+                double t = Vector3D.Dot(new Vector3D(v[i - 1], s.P1), d) / Vector3D.Dot(d, d);
+                if (t < 0 || t > 1)
+                {
+                    Point3D end = t < 0 ? v[i - 1] : v[i];
+                    Vector3D u = new Vector3D(a.P0, a.P1);
+                    double k = Vector3D.Dot(new Vector3D(a.P0, end), u) / Vector3D.Dot(u, u);
+                    s = new Segment3D(new Point3D(a.P0.X + u.X * k, a.P0.Y + u.Y * k, a.P0.Z + u.Z * k), end);
+                }
+                if (best == null || s.Length < best.Length) best = s;
+            }
+            return best;
+        }
+
         public static DALVEREX.Genamo.Point3d Point3d(Point3D p)
         {
             return new DALVEREX.Genamo.Point3d(p.X, p.Y, p.Z);
