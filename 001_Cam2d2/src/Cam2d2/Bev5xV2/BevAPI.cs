@@ -297,6 +297,87 @@ namespace Cam2d2.Bev5xV2
             return best;
         }
 
+        public static devDept.Eyeshot.Entities.CompositeCurve CreateCompositeCurve(params devDept.Eyeshot.Entities.ICurve[] curves)
+        {
+            return CreateCompositeCurve(curves, 0, false);
+        }
+
+        public static devDept.Eyeshot.Entities.CompositeCurve CreateCompositeCurve(IEnumerable<devDept.Eyeshot.Entities.ICurve> curves)
+        {
+            return CreateCompositeCurve(curves, 0, false);
+        }
+
+        /// <summary>
+        /// One curve made of the given ones (composite curves among them contribute their
+        /// pieces), in the given order or, with sort, chained end to start; a gap up to tol
+        /// between two pieces is bridged by a line.
+        /// </summary>
+        public static devDept.Eyeshot.Entities.CompositeCurve CreateCompositeCurve(IEnumerable<devDept.Eyeshot.Entities.ICurve> curves, double tol, bool sort)
+        {
+            List<devDept.Eyeshot.Entities.ICurve> pieces = new List<devDept.Eyeshot.Entities.ICurve>();
+            foreach (devDept.Eyeshot.Entities.ICurve c in curves)
+            {
+                if (c is devDept.Eyeshot.Entities.CompositeCurve)
+                    pieces.AddRange((c as devDept.Eyeshot.Entities.CompositeCurve).CurveList);
+                else
+                    pieces.Add(c);
+            }
+            devDept.Eyeshot.Entities.CompositeCurve cc = new devDept.Eyeshot.Entities.CompositeCurve(pieces, sort);
+            for (int i = cc.CurveList.Count - 1; i > 0; i--)
+            {
+                Point3D a = cc.CurveList[i - 1].EndPoint, b = cc.CurveList[i].StartPoint;
+                double gap = a.DistanceTo(b);
+                if (gap > 1e-9 && gap <= tol)
+                    cc.CurveList.Insert(i, new devDept.Eyeshot.Entities.Line(a, b));
+            }
+            return cc;
+        }
+
+        /// <summary>
+        /// Closes the curve with a line from its end to its start when they lie apart by no more
+        /// than tol.
+        /// </summary>
+        public static void CloseCurve(devDept.Eyeshot.Entities.CompositeCurve cc, double tol = 0.01)
+        {
+            if (cc.CurveList.Count == 0) return;
+            Point3D s = cc.StartPoint, e = cc.EndPoint;
+            double gap = e.DistanceTo(s);
+            if (gap > 1e-9 && gap <= tol)
+                cc.CurveList.Add(new devDept.Eyeshot.Entities.Line(e, s));
+        }
+
+        /// <summary>
+        /// Points along the curve for a quick polyline stand-in: the corners of lines and paths,
+        /// 16 steps along every other piece.
+        /// </summary>
+        public static Point3D[] Vertices(devDept.Eyeshot.Entities.ICurve c)
+        {
+            List<Point3D> pts = new List<Point3D>();
+            List<devDept.Eyeshot.Entities.ICurve> pieces = new List<devDept.Eyeshot.Entities.ICurve>();
+            if (c is devDept.Eyeshot.Entities.CompositeCurve)
+                pieces.AddRange((c as devDept.Eyeshot.Entities.CompositeCurve).CurveList);
+            else
+                pieces.Add(c);
+            foreach (devDept.Eyeshot.Entities.ICurve p in pieces)
+            {
+                if (p is devDept.Eyeshot.Entities.Line || p is devDept.Eyeshot.Entities.LinearPath)
+                {
+                    Point3D[] v = p is devDept.Eyeshot.Entities.Line
+                        ? new[] { p.StartPoint, p.EndPoint }
+                        : (p as devDept.Eyeshot.Entities.LinearPath).Vertices;
+                    foreach (Point3D q in v)
+                        if (pts.Count == 0 || pts[pts.Count - 1].DistanceTo(q) > 1e-9) pts.Add(q);
+                    continue;
+                }
+                for (int i = 0; i <= 16; i++)
+                {
+                    Point3D q = p.PointAt(p.Domain.Min + (p.Domain.Max - p.Domain.Min) * i / 16.0);
+                    if (pts.Count == 0 || pts[pts.Count - 1].DistanceTo(q) > 1e-9) pts.Add(q);
+                }
+            }
+            return pts.ToArray();
+        }
+
         public static DALVEREX.Genamo.Point3d Point3d(Point3D p)
         {
             return new DALVEREX.Genamo.Point3d(p.X, p.Y, p.Z);
