@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using LTF = DALVEREX.DORROTRA.LTF;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {
@@ -292,6 +293,64 @@ namespace Cam2d2.Bev5xV2
             foreach (Entity e in Viewport.Entities)
                 if (e is Surface || e is Brep || e is Mesh) e.Visible = show && MainForm.VisibleSurfaces;
             Viewport.Invalidate();
+        }
+
+        /// <summary>
+        /// The line of sight under the mouse: from the camera's near plane to its far plane.
+        /// </summary>
+        public static Segment3D GetCamRay(Point mouse)
+        {
+            devDept.Eyeshot.Camera cam = Viewport.ActiveViewport.Camera;
+            Viewport.ScreenToPlane(mouse, cam.NearPlane, out Point3D near);
+            Viewport.ScreenToPlane(mouse, cam.FarPlane, out Point3D far);
+            return new Segment3D(near, far);
+        }
+
+        /// <summary>
+        /// The viewing direction under the mouse, of unit length.
+        /// </summary>
+        public static Vector3D CalcDir(Point mouse)
+        {
+            Segment3D ray = GetCamRay(mouse);
+            Vector3D d = new Vector3D(ray.P0, ray.P1);
+            d.Normalize();
+            return d;
+        }
+
+        /// <summary>
+        /// Where the line of sight under the mouse starts (on the camera's near plane).
+        /// </summary>
+        public static Point3D GetCamPos(Point mouse)
+        {
+            return GetCamRay(mouse).P0;
+        }
+
+        /// <summary>
+        /// The box around the entities.
+        /// </summary>
+        public static Extents3d EntitiesExtents(List<Entity> ents)
+        {
+            Extents3d e = new Extents3d();
+            foreach (Entity ent in ents)
+            {
+                e.Append(ent.BoxMin);
+                e.Append(ent.BoxMax);
+            }
+            return e;
+        }
+
+        /// <summary>
+        /// The box around the visible model.
+        /// </summary>
+        public static Extents3d ModelExtents
+        {
+            get
+            {
+                List<Entity> ents = new List<Entity>();
+                foreach (Entity e in Viewport.Entities)
+                    if (e.Visible) ents.Add(e);
+                return EntitiesExtents(ents);
+            }
         }
 
         public static List<EntityToolPath> GetAllToolpaths()
