@@ -39,7 +39,7 @@ namespace Cam2d2.Bev5xV2
             // Skipping the second point makes GetPoint throw; that is treated as a one-point trim.
             try
             {
-                pt2 = BevAPI.GetPoint(DALVEREX.DORROTRA.LTF.SpecifyPoint, accept: GetPointAccept.Ends);
+                pt2 = BevAPI.GetPoint(DALVEREX.DORROTRA.LTF.SpecifyPoint, accept_option: GetPointAccept.Ends);
             }
             catch
             {
