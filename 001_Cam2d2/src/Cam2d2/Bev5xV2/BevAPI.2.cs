@@ -353,6 +353,37 @@ namespace Cam2d2.Bev5xV2
             }
         }
 
+        /// <summary>
+        /// The viewport background is the dark one (SetDark) rather than the light one.
+        /// </summary>
+        public static bool IsDarkBackground { get; private set; }
+
+        public static bool IsGradientBackground
+        {
+            get { return Viewport.ActiveViewport.Background.StyleMode != devDept.Graphics.backgroundStyleType.Solid; }
+        }
+
+        public static void SetDark(bool gradient)
+        {
+            SetBackground(Color.FromArgb(64, 64, 64), Color.Black, gradient);
+            IsDarkBackground = true;
+        }
+
+        public static void SetLight(bool gradient)
+        {
+            SetBackground(Color.White, Color.FromArgb(200, 200, 200), gradient);
+            IsDarkBackground = false;
+        }
+
+        private static void SetBackground(Color top, Color bottom, bool gradient)
+        {
+            devDept.Eyeshot.Control.BackgroundSettings bg = Viewport.ActiveViewport.Background;
+            bg.TopColor = top;
+            bg.BottomColor = gradient ? bottom : top;
+            bg.StyleMode = gradient ? devDept.Graphics.backgroundStyleType.LinearGradient : devDept.Graphics.backgroundStyleType.Solid;
+            Viewport.Invalidate();
+        }
+
         public static List<EntityToolPath> GetAllToolpaths()
         {
             List<EntityToolPath> res = new List<EntityToolPath>();

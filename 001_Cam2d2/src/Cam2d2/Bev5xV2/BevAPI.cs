@@ -378,6 +378,17 @@ namespace Cam2d2.Bev5xV2
             return pts.ToArray();
         }
 
+        private static int shortcuts;
+
+        /// <summary>
+        /// A new id, different from every one given before, for an event option made on the fly.
+        /// </summary>
+        public static string AllocateShortCut()
+        {
+            shortcuts++;
+            return "ShortCut" + shortcuts;
+        }
+
         public static DALVEREX.Genamo.Point3d Point3d(Point3D p)
         {
             return new DALVEREX.Genamo.Point3d(p.X, p.Y, p.Z);
