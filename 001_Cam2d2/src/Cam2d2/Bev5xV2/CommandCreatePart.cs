@@ -16,6 +16,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
 using System.Xml.Linq;
+using DamienG.Security.Cryptography;
 using OpenTK;
 using PSN;
 using static PSN.PSNConvert;

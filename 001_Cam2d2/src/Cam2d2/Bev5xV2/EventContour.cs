@@ -3,6 +3,7 @@ using devDept.Eyeshot.Entities;
 using DALVEREX;
 using DALVEREX.DORROTRA;
 using Turtle;
+using Pencil = Turtle.Pencil;
 using System.Windows.Forms;
 
 namespace Cam2d2.Bev5xV2
