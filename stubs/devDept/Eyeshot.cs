@@ -106,6 +106,30 @@ namespace devDept.Eyeshot
 
     public class DesignDocument { }
 
+    /// <summary>A picked item of the workspace: an entity, or a face of one (SelectedFace).</summary>
+    public class SelectedItem
+    {
+        public Entity Item { get; }
+        public SelectedItem(Entity item) { Item = item; }
+        public virtual void Select(bool select) { Item.Selected = select; }
+    }
+
+    public class SelectedFace : SelectedItem
+    {
+        public int Index { get; }
+        public SelectedFace(Entity item, int index) : base(item) { Index = index; }
+        public override void Select(bool select) { (Item as Brep)?.SetFaceSelection(Index, select); }
+    }
+
+    /// <summary>The drag handles around a picked entity; this stand-in shows none.</summary>
+    public class ObjectManipulator
+    {
+        public class ObjectManipulatorEventArgs : EventArgs
+        {
+            public Transformation Transformation { get; set; }
+        }
+    }
+
     public class RegenOptions { }
 
     public class EyeshotCollection<T> : List<T>
@@ -189,6 +213,13 @@ namespace devDept.Eyeshot
                 plane.Intersection(onScreen, ViewNormal, out Point3D r);
                 return r;
             }).ToArray();
+        }
+
+        /// <summary>The camera's frame with its location as origin.</summary>
+        public void GetFrame(out Point3D origin, out Vector3D x, out Vector3D y, out Vector3D z)
+        {
+            origin = Location;
+            GetFrame(out x, out y, out z);
         }
 
         /// <summary>The camera's frame: x right, y up, z towards the viewer.</summary>
