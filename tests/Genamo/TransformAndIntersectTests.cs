@@ -71,6 +71,29 @@ namespace Tests.Genamo
         }
 
         [Fact]
+        public void DistancesBetweenOutlines()
+        {
+            Poly2d a = new Extents2d(0, 0, 1, 1).ToPoly(), b = new Extents2d(3, 0.5, 4, 2).ToPoly();
+            Assert.Equal(2, Distance2d.PolyPoly(a, b, true), 12);
+            Assert.Equal(0, Distance2d.PolyPoly(new Extents2d(0, 0, 10, 10).ToPoly(), a, true));
+            Line2d l = ClosestPoints2d.ArcArc(new Circle2d(0, 0, 1).ToPoly().Arc(0), new Arc2d(3, 3, 3, -3, 0), false);
+            Assert.True(l.Start.IsEqualTo(new Point2d(1, 0), 1e-9) && l.End.IsEqualTo(new Point2d(3, 0), 1e-9));
+        }
+
+        [Fact]
+        public void TouchingCirclesOfPointsAndLines()
+        {
+            List<Circle2d> c = Apollonius2d.ComputeTanTanTan(new Point2d(0, 0), new Point2d(2, 0), new Point2d(0, 2));
+            Assert.Single(c);
+            Assert.True(c[0].Center.IsEqualTo(new Point2d(1, 1), 1e-9));
+            // a triangle's in- and excircles
+            Assert.Equal(4, Apollonius2d.ComputeTanTanTan(new Line2d(0, 0, 4, 0), new Line2d(0, 0, 0, 3), new Line2d(4, 0, 0, 3)).Count);
+            List<Circle2d> f = Apollonius2d.ComputeTanTanRadius(new Line2d(0, 0, 10, 0), new Line2d(0, 0, 0, 10), 1);
+            Assert.Equal(4, f.Count);
+            Assert.Contains(f, x => x.Center.IsEqualTo(new Point2d(1, 1), 1e-12));
+        }
+
+        [Fact]
         public void RationalsStayExact()
         {
             Rat64 tenth = (Rat64)0.1;
