@@ -6,7 +6,6 @@ using System.Linq;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using System.IO;
-using Bystronic.Licensing2;
 
 
 using ad = DALVEREX.Azure.AzureData;
