@@ -384,6 +384,36 @@ namespace Cam2d2.Bev5xV2
             Viewport.Invalidate();
         }
 
+        /// <summary>
+        /// How far the curve passes from the line of sight under the mouse.
+        /// </summary>
+        public static double DistToCurve(ICurve c, Point mouse)
+        {
+            Segment3D s = ClosestSegment(GetCamRay(mouse), new LinearPath(Vertices(c)));
+            return s == null ? double.MaxValue : s.Length;
+        }
+
+        /// <summary>
+        /// The curve parameter of the point nearest to the line of sight under the mouse.
+        /// </summary>
+        public static bool PointOnCurve(ICurve c, Point mouse, out double param)
+        {
+            param = 0;
+            Point3D p = ClosestPointOnCurve(c, GetCamRay(mouse));
+            return p != null && c.ClosestPointTo(p, out param);
+        }
+
+        /// <summary>
+        /// The curve point nearest to the line of sight under the mouse, with the normal of the
+        /// plane the curve lies in.
+        /// </summary>
+        public static bool PointOnCurve(ICurve c, Point mouse, out Point3D point, out Vector3D normal)
+        {
+            point = ClosestPointOnCurve(c, GetCamRay(mouse));
+            normal = point == null ? null : FindBestPlane(new List<Point3D>(Vertices(c))).AxisZ;
+            return point != null;
+        }
+
         public static List<EntityToolPath> GetAllToolpaths()
         {
             List<EntityToolPath> res = new List<EntityToolPath>();

@@ -389,6 +389,17 @@ namespace Cam2d2.Bev5xV2
             return "ShortCut" + shortcuts;
         }
 
+        /// <summary>
+        /// The point of the curve nearest to the line through ray; null when there is none.
+        /// </summary>
+        public static Point3D ClosestPointOnCurve(devDept.Eyeshot.Entities.ICurve c, Segment3D ray)
+        {
+            Segment3D s = ClosestSegment(ray, new devDept.Eyeshot.Entities.LinearPath(Vertices(c)));
+            if (s == null) return null;
+            if (c.ClosestPointTo(s.P1, out double t)) return c.PointAt(t);
+            return s.P1;
+        }
+
         public static DALVEREX.Genamo.Point3d Point3d(Point3D p)
         {
             return new DALVEREX.Genamo.Point3d(p.X, p.Y, p.Z);
