@@ -6,7 +6,6 @@ using devDept.Eyeshot.Entities;
 using DALVEREX;
 using DALVEREX.DORROTRA;
 using Turtle;
-using Pencil = Turtle.Pencil;
 using Cam2d2.Bev5xV2;
 using devDept.Eyeshot;
 using System.Drawing;

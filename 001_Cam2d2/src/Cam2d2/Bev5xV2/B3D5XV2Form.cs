@@ -22,7 +22,6 @@ using Point = devDept.Geometry.Point3D;
 using Font = System.Drawing.Font;
 using devDept.Serialization;
 using Region = DALVEREX.Genamo.Region2d;
-using Poz = DALVEREX.Genamo.IP;
 namespace Cam2d2.Bev5xV2
 {
     public partial class B3D5XV2Form : Form, IHelpIDOverride

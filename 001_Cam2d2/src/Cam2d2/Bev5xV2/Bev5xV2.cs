@@ -12,7 +12,6 @@ using System.Drawing;
 using devDept.NurbsGeometry;
 using System.Xml.Linq;
 using System.Globalization;
-using Region = DALVEREX.Genamo.Region;
 using TriangleNet.Topology;
 using TriangleNet.Tools;
 

@@ -6,7 +6,7 @@ using DALVEREX.DORROTRA;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using ShortKey = DALVEREX.DORROTRA.ShortKey;
+using ShortKey = Cam2d2.Bev5xV2.ShortKey;
 
 namespace Cam2d2.Bev5xV2
 {

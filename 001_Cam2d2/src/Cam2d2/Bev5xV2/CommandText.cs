@@ -1,6 +1,5 @@
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
-using virtualPanel = Cam2d2.Bev5xV2.VirtualPanelV2;
 using devDept.Geometry;
 
 namespace Cam2d2.Bev5xV2

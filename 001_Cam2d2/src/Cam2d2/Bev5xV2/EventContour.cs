@@ -3,7 +3,6 @@ using devDept.Eyeshot.Entities;
 using DALVEREX;
 using DALVEREX.DORROTRA;
 using Turtle;
-using Pencil = Turtle.Pencil;
 using System.Windows.Forms;
 
 namespace Cam2d2.Bev5xV2

@@ -4,7 +4,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Mouse = DALVEREX.Plus.Mouse;
 using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
