@@ -4,6 +4,7 @@ using DALVEREX;
 using DALVEREX.DORROTRA;
 using Turtle;
 using System.Windows.Forms;
+using DrawSceneParams = devDept.Eyeshot.DrawSceneParams;
 
 namespace Cam2d2.Bev5xV2
 {

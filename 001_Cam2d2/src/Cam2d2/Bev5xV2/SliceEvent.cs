@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System;
 using System.Linq;
+using DrawSceneParams = devDept.Eyeshot.DrawSceneParams;
 
 
 namespace Cam2d2.Bev5xV2

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Point = System.Drawing.Point;
+using DrawSceneParams = devDept.Eyeshot.DrawSceneParams;
 
 namespace Cam2d2.Bev5xV2
 {

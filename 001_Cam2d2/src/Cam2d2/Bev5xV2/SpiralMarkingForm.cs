@@ -6,6 +6,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using DrawSceneParams = devDept.Eyeshot.DrawSceneParams;
 
 #pragma warning disable CS8625
 #pragma warning disable CS8600
