@@ -35,7 +35,7 @@ namespace Cam2d2.Bev5xV2
 {
   class PickFixture
   {
-    [Bev5x.BStuff.Utility.Command("PickFixture")]
+    [Command("PickFixture")]
     public static void Calculate()
     {
       // Nothing is set up unless this check passes, so an early return leaves the viewport
