@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Genamo;
 using ad;
 using System.Collections.Generic;
 using DALVEREX.Genamo;

@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Drawing;
 using System.ComponentModel;
-using DALVEREX.DALVEREXParamShapes.Properties;
 using DALVEREX.DORROTRA;
 
 namespace DORROTRA.ParamShape

@@ -9,16 +9,16 @@ namespace DALVEREX.DORROTRA.LicenseSystem
     /// </summary>
     class RefreshEndDateValidator : SystemValidation
     {
-        LicNew lic;
+        ae.DorrotraLicense lic;
 
-        public RefreshEndDateValidator(LicNew lic)
+        public RefreshEndDateValidator(ae.DorrotraLicense lic)
         {
             this.lic = lic;
         }
 
         public override bool Validate()
         {
-            bool ret = DateTime.UtcNow.Date <= lic.RefreshDate;
+            bool ret = DateTime.UtcNow.Date <= lic.GetRefreshDate();
             if (!ret)
                 LastError = new LicenseError(9203);
             return ret;
@@ -27,9 +27,9 @@ namespace DALVEREX.DORROTRA.LicenseSystem
 
     class DORROTRAVersionValidator : SystemValidation
     {
-        LicNew lic;
+        ae.DorrotraLicense lic;
 
-        public DORROTRAVersionValidator(LicNew lic)
+        public DORROTRAVersionValidator(ae.DorrotraLicense lic)
         {
             this.lic = lic;
         }

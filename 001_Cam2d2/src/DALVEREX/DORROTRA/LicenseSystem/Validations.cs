@@ -11,7 +11,6 @@ using com.softwarekey.Client.Licensing;
 using com.softwarekey.Client.ProductManagement;
 using System.Management;
 using Microsoft.Win32;
-using Genamo;
 
 namespace DALVEREX.DORROTRA.LicenseSystem
 {
@@ -147,7 +146,7 @@ namespace DALVEREX.DORROTRA.LicenseSystem
     public class ManualActivationForm : Form
     {
 
-        LicNew lic;
+        ae.DorrotraLicense lic;
         string activationname;
 
         private IContainer components;
@@ -158,7 +157,7 @@ namespace DALVEREX.DORROTRA.LicenseSystem
         private GroupBox groupBox2;
         private TextBox textBox1;
 
-        public ManualActivationForm(LicNew lic, string activationname)
+        public ManualActivationForm(ae.DorrotraLicense lic, string activationname)
         {
             InitializeComponent();
             Translator.TranslateForm(this, true);
@@ -172,7 +171,7 @@ namespace DALVEREX.DORROTRA.LicenseSystem
         /// True only when a response file was loaded. Cancelling or closing the dialog returns
         /// false.
         /// </summary>
-        public static bool Apply(LicNew lic, string activationname)
+        public static bool Apply(ae.DorrotraLicense lic, string activationname)
         {
             using (ManualActivationForm form = new ManualActivationForm(lic, activationname))
             {
@@ -197,7 +196,7 @@ namespace DALVEREX.DORROTRA.LicenseSystem
             sfd.Filter = "DORROTRA License Files (*.ig)|*.ig";
             if (sfd.ShowDialog() == DialogResult.OK)
             {
-                lic.SaveActivationRequestToFile(sfd.FileName, activationname);
+                lic.WriteActivationRequestFile(sfd.FileName, activationname);
                 groupBox2.Enabled = true;
                 groupBox1.Enabled = false;
             }
@@ -214,7 +213,7 @@ namespace DALVEREX.DORROTRA.LicenseSystem
 
                 string error;
                 // On failure the dialog stays open so another file can be chosen.
-                if (!lic.LoadActivationResponseFromFile(ofd.FileName, out error))
+                if (!lic.ActivateFromFile(ofd.FileName, out error))
                 {
                     System.Windows.Forms.MessageBox.Show(string.jln() + error, string.ast());
                     return;
