@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA;
+using DALVEREX.Genamo;
 
 namespace DORROTRA.CAMTools
 {

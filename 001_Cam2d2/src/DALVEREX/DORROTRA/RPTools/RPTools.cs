@@ -1,4 +1,3 @@
-using DALVEREX.DORROTRA.J;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
