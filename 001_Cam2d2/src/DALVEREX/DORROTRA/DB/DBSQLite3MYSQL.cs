@@ -146,7 +146,7 @@ namespace DALVEREX.DORROTRA.DB
 
         public override void AddField(string table, string field)
         {
-            SQL("ALTER TABLE " + Quote(table) + " ADD COLUMN " + Quote(field) + " TEXT");
+            SQL("ALTER TABLE " + Quote(table) + " ADD COLUMN " + Quote(field) + " LONGTEXT");
         }
 
         /// <summary>
