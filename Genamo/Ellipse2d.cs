@@ -191,12 +191,11 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Tangent line at the point of the ellipse nearest p.
+		/// Direction of travel at the point of the ellipse nearest p.
 		/// </summary>
-		public Line2d Tangent(Point2d p)
+		public double Tangent(Point2d p)
 		{
-			Point2d q = ClosestPoint(p);
-			return new Line2d(q, q.Polar(TangentAngle(Param(q)), 1.0));
+			return TangentAngle(Param(ClosestPoint(p)));
 		}
 
 		/// <summary>
@@ -403,6 +402,11 @@ namespace DALVEREX.Genamo
 		public Poly2d ArcFit(double tol)
 		{
 			return Flatten(tol * 0.1).ArcFit(tol);
+		}
+
+		public override Poly2d ToPoly()
+		{
+			return ArcFit(Math.Max(MajorRadius, 1e-9) * 1e-4);
 		}
 
 		public Region2d ToRegion(double tol)

@@ -80,7 +80,7 @@ namespace DALVEREX.Genamo
 			RemoveEmptyPolys();
 		}
 
-		public Region2d Flatten(double tol, FlattenMode mode = FlattenMode.Arc)
+		public Region2d Flatten(double tol = FlattenTolerance, FlattenMode mode = FlattenMode.Arc)
 		{
 			Region2d res = new Region2d();
 			foreach (Poly2d p in Polys)
@@ -88,7 +88,7 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
-		public Region2d ArcFit(double tol)
+		public Region2d ArcFit(double tol = FlattenTolerance)
 		{
 			Region2d res = new Region2d();
 			foreach (Poly2d p in Polys)
@@ -161,6 +161,21 @@ namespace DALVEREX.Genamo
 				if (ply.NodeCount > 0)
 					bd = Math.Min(bd, ply.Distance(p));
 			return bd;
+		}
+
+		/// <summary>
+		/// Area of the outer outlines alone, holes not taken away.
+		/// </summary>
+		public double AreaOuter
+		{
+			get
+			{
+				double a = 0;
+				foreach (Poly2d p in Polys)
+					if (p.Closed && Depth(p) % 2 == 0)
+						a += p.Area;
+				return a;
+			}
 		}
 
 		public bool Contains(Point2d p)
