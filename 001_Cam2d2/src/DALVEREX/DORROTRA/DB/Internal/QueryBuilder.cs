@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DALVEREX.Genamo.Manufacturing;
 
 namespace DALVEREX.DORROTRA.DB.Internal
 {
