@@ -167,10 +167,19 @@ namespace DALVEREX.Genamo
 			}
 		}
 
+		/// <summary>
+		/// On a closed poly the index wraps round: -1 is the last node, NodeCount the first.
+		/// </summary>
 		public PolyPoint2d this[int idx]
 		{
-			get { return Points[idx]; }
-			set { Points[idx] = value; }
+			get { return Points[Wrap(idx)]; }
+			set { Points[Wrap(idx)] = value; }
+		}
+
+		private int Wrap(int idx)
+		{
+			int n = Points.Count;
+			return Closed && n > 0 ? ((idx % n) + n) % n : idx;
 		}
 
 		public PolyPoint2d First
@@ -208,8 +217,8 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public Arc2d Arc(int idx)
 		{
-			PolyPoint2d p1 = Points[idx];
-			PolyPoint2d p2 = Points[(idx + 1) % Points.Count];
+			PolyPoint2d p1 = Points[Wrap(idx)];
+			PolyPoint2d p2 = Points[(Wrap(idx) + 1) % Points.Count];
 			return new Arc2d(p1, p2, p1.Bulge);
 		}
 

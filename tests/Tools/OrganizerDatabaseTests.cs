@@ -1,0 +1,56 @@
+using DALVEREX.DORROTRA.DB;
+using DALVEREX.DORROTRA.DB.Internal;
+using Xunit;
+
+namespace Tests.Tools
+{
+    /// <summary>
+    /// Organizer records on the MySQL server (MariaDB on this machine, started by .ci/run): the
+    /// program's SQL text (QueryBuilderMYSQL), run and read back as rows (SqlMYSQL, Result, Row).
+    /// </summary>
+    public class OrganizerDatabaseTests
+    {
+        const string Server = "Server=127.0.0.1;Port=3306;Database=organizer;Uid=dorrotra;Pwd=dorrotra;";
+        const string Table = "ToolsTestDrawings";
+
+        static SqlMYSQL NewTable(ConnectionMYSQL con)
+        {
+            var sql = new SqlMYSQL(con);
+            sql.Run("DROP TABLE IF EXISTS " + Table);
+            sql.Run(QueryBuilderMYSQL.CreateTable(Table, "ID INT AUTO_INCREMENT PRIMARY KEY", "PartName TEXT", "Quantity INT", "Thickness DOUBLE"));
+            return sql;
+        }
+
+        [Fact]
+        public void RecordIsSavedAndReadBackUnchanged()
+        {
+            using (var con = new ConnectionMYSQL(Server))
+            {
+                SqlMYSQL sql = NewTable(con);
+                // Quotes and backslashes must survive the literal escaping.
+                sql.Run(QueryBuilderMYSQL.Insert(Table, "PartName", @"Flange 'A' \ 2", "Quantity", 7, "Thickness", 2.5));
+                int id = sql.LastInsertId();
+                Row row = sql.Run("SELECT * FROM " + Table + " WHERE ID = " + id).ToRows()[0];
+                Assert.Equal(@"Flange 'A' \ 2", row.AsString("PartName"));
+                Assert.Equal(7, row.AsInt("Quantity"));
+                Assert.Equal(2.5, row.AsDouble("Thickness"));
+            }
+        }
+
+        [Fact]
+        public void UpdateAndDeleteTouchOnlyTheRecordNamed()
+        {
+            using (var con = new ConnectionMYSQL(Server))
+            {
+                SqlMYSQL sql = NewTable(con);
+                sql.Run(QueryBuilderMYSQL.Insert(Table, "PartName", "a", "Quantity", 1));
+                int first = sql.LastInsertId();
+                sql.Run(QueryBuilderMYSQL.Insert(Table, "PartName", "b", "Quantity", 2));
+                sql.Run(QueryBuilderMYSQL.Update(Table, "ID = " + first, new object[] { "Quantity", 5 }));
+                Assert.Equal("a:5 b:2", string.Join(" ", sql.Run("SELECT * FROM " + Table + " ORDER BY ID").ToRows().ConvertAll(r => r.AsString("PartName") + ":" + r.AsInt("Quantity"))));
+                sql.Run(QueryBuilderMYSQL.Delete(Table, first));
+                Assert.Equal("b", sql.Run("SELECT * FROM " + Table).ToRows()[0].AsString("PartName"));
+            }
+        }
+    }
+}
