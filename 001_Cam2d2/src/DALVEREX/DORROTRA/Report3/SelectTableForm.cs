@@ -12,7 +12,7 @@ namespace DALVEREX.DORROTRA.Report3
 
         private SelectTableForm()
         {
-            Text = LTF.TableDesign;
+            Text = "Insert table";
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = MinimizeBox = false;
