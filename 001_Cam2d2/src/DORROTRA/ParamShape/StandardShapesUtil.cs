@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DALVEREX.Genamo;
+using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 
 namespace DORROTRA.ParamShape
