@@ -30,9 +30,21 @@ namespace DALVEREX.Genamo
 		{
 		}
 
+		/// <summary>
+		/// A copy of the node with its bulge and Tag.
+		/// </summary>
 		public PolyPoint2d(PolyPoint2d p) : base(p)
 		{
 			Bulge = p.Bulge;
+			Tag = p.Tag;
+		}
+
+		/// <summary>
+		/// The node's point alone, without the bulge.
+		/// </summary>
+		public Point2d ToPoint()
+		{
+			return new Point2d(x, y);
 		}
 	}
 }

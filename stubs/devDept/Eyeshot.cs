@@ -95,6 +95,43 @@ namespace devDept.Eyeshot
         public MaterialKeyedCollection() : base(m => m.Name) { }
     }
 
+    public class HatchPattern
+    {
+        public string Name { get; set; }
+    }
+    public class HatchPatternKeyedCollection : KeyedList<HatchPattern>
+    {
+        public HatchPatternKeyedCollection() : base(h => h.Name) { }
+    }
+
+    public class DesignDocument { }
+
+    /// <summary>A picked item of the workspace: an entity, or a face of one (SelectedFace).</summary>
+    public class SelectedItem
+    {
+        public Entity Item { get; }
+        public SelectedItem(Entity item) { Item = item; }
+        public virtual void Select(bool select) { Item.Selected = select; }
+    }
+
+    public class SelectedFace : SelectedItem
+    {
+        public int Index { get; }
+        public SelectedFace(Entity item, int index) : base(item) { Index = index; }
+        public override void Select(bool select) { (Item as Brep)?.SetFaceSelection(Index, select); }
+    }
+
+    /// <summary>The drag handles around a picked entity; this stand-in shows none.</summary>
+    public class ObjectManipulator
+    {
+        public class ObjectManipulatorEventArgs : EventArgs
+        {
+            public Transformation Transformation { get; set; }
+        }
+    }
+
+    public class RegenOptions { }
+
     public class EyeshotCollection<T> : List<T>
     {
     }
@@ -107,6 +144,7 @@ namespace devDept.Eyeshot
         public void Add(Entity e, string layerName, Color color) { e.LayerName = layerName; Add(e, color); }
         public void Add(Entity e, int layerIndex, Color color) { Add(e, color); }
         public void Regen() { }
+        public void Regen(RegenOptions options) { }
         public void UpdateBoundingBox() { }
         public void RegenAllCurved(double chordalErr, double angularTol) { }
         public void SelectAll() { foreach (var e in this) e.Selected = true; }
@@ -175,6 +213,13 @@ namespace devDept.Eyeshot
                 plane.Intersection(onScreen, ViewNormal, out Point3D r);
                 return r;
             }).ToArray();
+        }
+
+        /// <summary>The camera's frame with its location as origin.</summary>
+        public void GetFrame(out Point3D origin, out Vector3D x, out Vector3D y, out Vector3D z)
+        {
+            origin = Location;
+            GetFrame(out x, out y, out z);
         }
 
         /// <summary>The camera's frame: x right, y up, z towards the viewer.</summary>

@@ -32,6 +32,11 @@ namespace Tests.Genamo
             Assert.Equal(new[] { arcs[0] }, g2.Collect(new Extents2d(4, 4, 6, 6)));
             Assert.Equal(2, new GeometryGrid2d<Arc2d>(g2).Collect(g2.Extents).Count);
 
+            var sg = new SegmentGrid(new Extents2d(0, 0, 4, 4), 4, 4);
+            var walked = new List<string>();
+            sg.Traverse(new Line2d(0.5, 0.5, 3.5, 1.9), (x, y) => walked.Add(x + "," + y));
+            Assert.Equal(new[] { "0,0", "1,0", "1,1", "2,1", "3,1" }, walked);
+
             var eg = new ExtentsGrid2d<Extents2d>(2);
             var boxes = new[] { new Extents2d(0, 0, 1, 1), new Extents2d(5, 5, 9, 9) };
             foreach (var b in boxes) eg.Add(b);
@@ -53,6 +58,13 @@ namespace Tests.Genamo
             it.Add("a", 0, 1); it.Add("b", 0.5, 2); it.Add("c", 3, 4);
             Assert.Equal(new[] { "a", "b" }, it.Find(0.75).OrderBy(s => s));
             Assert.Empty(it.Find(2.5));
+
+            var g = new Dijkstra();
+            var n = Enumerable.Range(0, 4).Select(i => new DijkstraNode()).ToArray();
+            foreach (var x in n) g.Add(x);
+            g.Connect(n[0], n[1], 1); g.Connect(n[1], n[3], 5); g.Connect(n[0], n[2], 2); g.Connect(n[2], n[3], 1);
+            g.FindShortestPath(n[0], n[3]);
+            Assert.Equal(new[] { n[2], n[0], null }, new[] { n[3].Previous, n[3].Previous.Previous, n[0].Previous });
 
             var sl = new SkipList<string>();
             var nodes = new[] { "d", "b", "c", "a", "b" }.Select(x => sl.Add(x)).ToList();
@@ -111,6 +123,10 @@ namespace Tests.Genamo
             Assert.True(sheet.Nest(part, new System.Drawing.Point(0, 0), new System.Drawing.Rectangle(0, 0, 10, 4), ref pos, 1));
             Assert.Equal(new System.Drawing.Point(4, 0), pos);
             Assert.False(sheet.Nest(part, new System.Drawing.Point(0, 0), new System.Drawing.Rectangle(0, 0, 7, 4), ref pos, 1));
+
+            // The free rest of the sheet is one 6 by 4 remnant.
+            var rest = new BinGrid(sheet).NestRectangles(1, 2, 3).Single();
+            Assert.Equal(new[] { 4.0, 0, 10, 4 }, new[] { rest.Left, rest.Bottom, rest.Right, rest.Top });
         }
 
         [Fact]
