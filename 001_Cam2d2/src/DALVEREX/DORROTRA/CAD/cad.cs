@@ -73,14 +73,6 @@ namespace DALVEREX.DORROTRA.DB.Internal
     }
 }
 
-namespace DALVEREX.DORROTRA.DataExchange
-{
-    interface INCParser
-    {
-        List<NCLine> ParseLines(String[] lines, bool incremental_arcs);
-        string Name { get; }
-    }
-}
 
 namespace DALVEREX.DORROTRA.DataExchange.SVG
 {
