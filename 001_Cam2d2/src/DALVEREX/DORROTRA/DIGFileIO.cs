@@ -53,9 +53,13 @@ namespace DALVEREX.DORROTRA
             }
 
             wd.WriteRealArray(wd.Root, dig.INSBASE, new double[] { insbase.x, insbase.y });
-            Extents2d view = DirectDrawUtil.VisibleWorldRect(source);
-            if (view != null && view.Valid)
-                wd.WriteRealArray(wd.Root, dig.VIEW, new double[] { view.Left, view.Bottom, view.Right, view.Top });
+            // The view is that of the main window; a drawing saved without one has no view.
+            if (Program.MainForm != null)
+            {
+                Extents2d view = DirectDrawUtil.VisibleWorldRect(source);
+                if (view != null && view.Valid)
+                    wd.WriteRealArray(wd.Root, dig.VIEW, new double[] { view.Left, view.Bottom, view.Right, view.Top });
+            }
 
             if (writevariables)
             {
