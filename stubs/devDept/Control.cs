@@ -84,7 +84,8 @@ namespace devDept.Eyeshot.Control
         protected void OnSelectionChanged(SelectionChangedEventArgs e) => SelectionChanged?.Invoke(this, e);
 
         public void Clear() { Entities.Clear(); Blocks.Clear(); }
-        public virtual void LoadDocument(DesignDocument doc) { }
+        DesignDocument document = new DesignDocument();
+        public virtual void LoadDocument(DesignDocument doc) { document = doc; }
         public void CompileUserInterfaceElements() { }
         public void ZoomFit() { }
         public void UpdateBoundingBox() { }
@@ -100,7 +101,7 @@ namespace devDept.Eyeshot.Control
         public void Purge() { }
         public void SetDefaultCursor() { Cursor = Cursors.Default; }
         public void HideCursor() { }
-        public double GetVisualRefinementDeviation() => 0.1;
+        public virtual double GetVisualRefinementDeviation() => document.GetVisualRefinementDeviation();
         public Bitmap RenderToBitmap(Size size, bool transparentBackground, bool cleanOverlay) => new Bitmap(size.Width, size.Height);
 
         /// <summary>Screen position of a world point (pixels, y up from the bottom; Z is the depth).</summary>

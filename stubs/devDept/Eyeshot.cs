@@ -104,7 +104,11 @@ namespace devDept.Eyeshot
         public HatchPatternKeyedCollection() : base(h => h.Name) { }
     }
 
-    public class DesignDocument { }
+    /// <summary>The document a workspace shows; it sets the chordal error curves are drawn with.</summary>
+    public class DesignDocument
+    {
+        public virtual double GetVisualRefinementDeviation() => 0.1;
+    }
 
     /// <summary>A picked item of the workspace: an entity, or a face of one (SelectedFace).</summary>
     public class SelectedItem
