@@ -36,7 +36,7 @@ namespace TXTextControl.DocumentServer
             {
                 var mf = new Fields.MergeField(f);
                 if (mf.Name == null || !table.Columns.Contains(mf.Name)) continue;
-                string value = Convert.ToString(row[mf.Name]);
+                string value = mf.Format(row[mf.Name]);
                 if (!string.IsNullOrEmpty(f.Text) && text.Contains(f.Text))
                 {
                     int i = text.IndexOf(f.Text, StringComparison.Ordinal);
@@ -90,10 +90,27 @@ namespace TXTextControl.DocumentServer.Fields
             set { ApplicationField.Parameters = new[] { value }; ApplicationField.Name = value; }
         }
         public string Text { get => ApplicationField.Text; set => ApplicationField.Text = value; }
-        public string NumericFormat { get; set; }
-        public string DateTimeFormat { get; set; }
-        public TextFormatOptions TextFormat { get; set; }
-        public string TextAfter { get; set; }
+        public string NumericFormat { get => ApplicationField.NumericFormat; set => ApplicationField.NumericFormat = value; }
+        public string DateTimeFormat { get => ApplicationField.DateTimeFormat; set => ApplicationField.DateTimeFormat = value; }
+        public TextFormatOptions TextFormat { get => (TextFormatOptions)ApplicationField.TextFormat; set => ApplicationField.TextFormat = (int)value; }
+        public string TextAfter { get => ApplicationField.TextAfter; set => ApplicationField.TextAfter = value; }
+
+        /// <summary>The value as the field shows it: its numeric, date or text format, then TextAfter.</summary>
+        internal string Format(object value)
+        {
+            string s;
+            if (value is IFormattable f && !string.IsNullOrEmpty(NumericFormat) && !(value is DateTime)) s = f.ToString(NumericFormat, null);
+            else if (value is DateTime d && !string.IsNullOrEmpty(DateTimeFormat)) s = d.ToString(DateTimeFormat);
+            else s = Convert.ToString(value);
+            switch (TextFormat)
+            {
+                case TextFormatOptions.UppercaseAll: s = s.ToUpper(); break;
+                case TextFormatOptions.LowercaseAll: s = s.ToLower(); break;
+                case TextFormatOptions.UppercaseFirstLetterOfFirstWord: if (s.Length > 0) s = char.ToUpper(s[0]) + s.Substring(1); break;
+                case TextFormatOptions.UppercaseFirstLetterOfEachWord: s = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(s); break;
+            }
+            return s + (TextAfter ?? "");
+        }
         /// <summary>The field's settings dialog; this stand-in shows none.</summary>
         public DialogResult ShowDialog(System.Windows.Forms.IWin32Window owner, bool rightToLeft) => DialogResult.Cancel;
     }

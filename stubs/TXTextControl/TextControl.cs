@@ -93,6 +93,9 @@ namespace TXTextControl
         public bool Deleteable { get; set; } = true;
         public bool Editable { get; set; } = true;
         public ApplicationField(string typeName, string text, string[] parameters) { TypeName = typeName; Text = text; Parameters = parameters; }
+        // The merge formats a MergeField keeps on its field.
+        internal string NumericFormat, DateTimeFormat, TextAfter;
+        internal int TextFormat;
     }
 
     public class ApplicationFieldCollection : ItemCollection<ApplicationField> { }
