@@ -9,7 +9,6 @@ using Cam2d2.Bev5xV2;
 using DALVEREX.Genamo;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
-using PLUSManaged;
 using LTF = DALVEREX.DORROTRA.LTF;
 using Vector3D = devDept.Geometry.Vector3D;
 using Plane = devDept.Geometry.Plane;

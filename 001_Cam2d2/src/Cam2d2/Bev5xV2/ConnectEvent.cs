@@ -9,6 +9,7 @@ using devDept.Geometry;
 
 using DALVEREX.DORROTRA;
 using devDept.Eyeshot.Control;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Guppy;
-using SpellChecker_Win.Alvas_Dictionaries;
 using System.Drawing;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Eyeshot;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -8,7 +8,6 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Serialization;
 
-using ScintillaNET;
 using System.Xml.Serialization;
 
 using System.Linq;
@@ -17,19 +16,6 @@ namespace Cam2d2.Bev5xV2
 {
     public partial class ToolPathBlock : devDept.Eyeshot.Block
     {
-        public CompCurve SubCurve;
-
-        public Vector3D mLeadinArcVec;
-        public Vector3D mLeadoutArcVec;
-        public Arc mLeadinArc;
-        public Arc mLeadoutArc;
-
-        public ToolPathSettings Settings;
-
-        public DoubleMap ExtraStandoff;
-
-        public List<Entity> LeadEnts;
-
         void AddLeads(List<Line> lines, Transformation t)
         {
             if (lines.Count <= 0) return;
