@@ -5,8 +5,9 @@ using Xunit;
 namespace Tests.Tools
 {
     /// <summary>
-    /// Organizer records on the MySQL server (MariaDB on this machine, started by .ci/run): the
-    /// program's SQL text (QueryBuilderMYSQL), run and read back as rows (SqlMYSQL, Result, Row).
+    /// Organizer records in the local SQLite file or on the MySQL server (MariaDB on this machine,
+    /// started by .ci/run): the program's SQL text (QueryBuilder, QueryBuilderMYSQL), run and read
+    /// back as rows (Sql, SqlMYSQL, Result, Row).
     /// </summary>
     public class OrganizerDatabaseTests
     {
@@ -50,6 +51,21 @@ namespace Tests.Tools
                 Assert.Equal("a:5 b:2", string.Join(" ", sql.Run("SELECT * FROM " + Table + " ORDER BY ID").ToRows().ConvertAll(r => r.AsString("PartName") + ":" + r.AsInt("Quantity"))));
                 sql.Run(QueryBuilderMYSQL.Delete(Table, first));
                 Assert.Equal("b", sql.Run("SELECT * FROM " + Table).ToRows()[0].AsString("PartName"));
+            }
+        }
+        [Fact]
+        public void RecordIsSavedAndReadBackInTheLocalFile()
+        {
+            // Without a server the organizer is a SQLite file (Debian's libsqlite3, mapped in Cam2d2.dll.config).
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tools-organizer-test.mdb");
+            System.IO.File.Delete(file);
+            using (var con = new Connection(file))
+            {
+                var sql = new Sql(con);
+                sql.Run(QueryBuilder.CreateTable("Drawings", "ID INTEGER PRIMARY KEY", "PartName", "Quantity", "Thickness"));
+                sql.Run(QueryBuilder.Insert("Drawings", "PartName", "Flange 'A'", "Quantity", 7, "Thickness", 2.5));
+                Row row = sql.Run("SELECT * FROM Drawings WHERE ID = " + sql.LastInsertId()).ToRows()[0];
+                Assert.Equal("Flange 'A' 7 2.5", row.AsString("PartName") + " " + row.AsInt("Quantity") + " " + row.AsDouble("Thickness"));
             }
         }
     }
