@@ -7,7 +7,6 @@ using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Globalization;
-using PLUS;
 using System.IO;
 using System.Linq;
 

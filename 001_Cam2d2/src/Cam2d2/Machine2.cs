@@ -4,13 +4,13 @@ using System.Linq;
 using System.Text;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using DORROTRA = DALVEREX.DORROTRA;
 using CaldeRo;
 using System.Xml.Serialization;
 using System.IO;
 
 namespace Cam2d2
 {
+    using DORROTRA = DALVEREX.DORROTRA;
     [Serializable()]
     public class Machine2
     {

@@ -6,6 +6,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using DrawSceneParams = devDept.Eyeshot.DrawSceneParams;
 
 #pragma warning disable CS8625
 #pragma warning disable CS8600
@@ -47,7 +48,7 @@ namespace Cam2d2.Bev5xV2
 			}
 		}
 
-		[DALVEREX.Genamo.Command("SpiralMarking")]
+		[Command("SpiralMarking")]
 		public static void CommandSpiralMarking()
 		{
 

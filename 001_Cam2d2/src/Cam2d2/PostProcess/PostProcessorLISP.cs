@@ -3,7 +3,9 @@ using System.Text;
 using System.Windows.Forms;
 using DORROTRA;
 using DALVEREX;
-using static DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA;
+using Genamo = DALVEREX.Genamo;
+using ILISP = global::DORROTRA.ILISP;
 
 namespace Cam2d2.PostProcess
 {

@@ -6,10 +6,9 @@ using System.Linq;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using System.IO;
-using Bystronic.Licensing2;
 
 
-using ad = DALVEREX.Azure.AzureData;
+using Genamo = DALVEREX.Genamo;
 
 namespace Cam2d2.Tube
 {
