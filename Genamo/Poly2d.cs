@@ -1102,6 +1102,42 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// The signed area found another way, from a fine straight-edged copy, to check
+		/// SignedArea against.
+		/// </summary>
+		public double SignedAreaOLD
+		{
+			get
+			{
+				Extents2d e = Extents;
+				Poly2d f = Flatten(Math.Max(e.Width, e.Height) * 1e-6 + 1e-12, FlattenMode.Arc);
+				double a = 0;
+				for (int i = 0; i < f.NodeCount; i++)
+				{
+					PolyPoint2d p1 = f.Points[i], p2 = f.Points[(i + 1) % f.NodeCount];
+					a += p1.x * p2.y - p2.x * p1.y;
+				}
+				return a * 0.5;
+			}
+		}
+
+		/// <summary>
+		/// The part of the closed polygon inside the box (the largest piece when it falls apart);
+		/// false when nothing is inside.
+		/// </summary>
+		public bool Clip(Extents2d box, ref Poly2d result)
+		{
+			Poly2d best = null;
+			foreach (Poly2d p in new Region2d(this).Intersection(box.ToRegion()))
+				if (best == null || p.Area > best.Area)
+					best = p;
+			if (best == null)
+				return false;
+			result = best;
+			return true;
+		}
+
+		/// <summary>
 		/// Turning direction of the outline (None without area); setting it reverses the polygon
 		/// when it turns the other way, setting None changes nothing.
 		/// </summary>

@@ -12,6 +12,7 @@ namespace DALVEREX.Genamo
 		On,
 		LEFT = Left,
 		LINKS = Left,
+		_Left = Left,
 		RIGHT = Right,
 		Inside = Left,
 		Outside = Right,
