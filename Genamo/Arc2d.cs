@@ -616,7 +616,7 @@ namespace DALVEREX.Genamo
 		/// Signed area between the chord and the arc: positive for a counter clockwise bulge,
 		/// which lies right of the chord and so adds to a counter clockwise outline.
 		/// </summary>
-		public double SegmentArea
+		internal double SegmentArea
 		{
 			get
 			{
@@ -630,7 +630,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// True when p lies between the chord and the arc.
 		/// </summary>
-		public bool InsideSegment(Point2d p)
+		internal bool InsideSegment(Point2d p)
 		{
 			if (Linear)
 				return false;

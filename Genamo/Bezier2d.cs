@@ -54,7 +54,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// First derivative at t.
 		/// </summary>
-		public Vector2d Derivative(double t)
+		internal Vector2d Derivative(double t)
 		{
 			double u = 1 - t;
 			double a = 3 * u * u, b = 6 * u * t, c = 3 * t * t;
@@ -85,7 +85,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Parameter of the curve point nearest p: a search over the curve, refined by halving.
 		/// </summary>
-		public double ClosestParam(Point2d p)
+		internal double ClosestParam(Point2d p)
 		{
 			int n = 64;
 			double best = 0, bd = double.MaxValue;

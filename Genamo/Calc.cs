@@ -702,7 +702,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Distance from p to the segment a-b.
 		/// </summary>
-		public static double SegmentDistance(Point2d p, Point2d a, Point2d b)
+		internal static double SegmentDistance(Point2d p, Point2d a, Point2d b)
 		{
 			double dx = b.x - a.x, dy = b.y - a.y;
 			double l2 = dx * dx + dy * dy;

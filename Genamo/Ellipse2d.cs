@@ -184,7 +184,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Direction of travel at parameter t.
 		/// </summary>
-		public double TangentAngle(double t)
+		internal double TangentAngle(double t)
 		{
 			Vector2d v = MinorAxis;
 			return new Vector2d(-MajorAxis.x * Math.Sin(t) + v.x * Math.Cos(t), -MajorAxis.y * Math.Sin(t) + v.y * Math.Cos(t)).Angle;
