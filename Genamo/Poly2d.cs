@@ -593,7 +593,7 @@ namespace DALVEREX.Genamo
 		/// Signed turn at node idx from the edge that ends there to the edge that starts there,
 		/// -pi to pi, positive to the left; 0 at the ends of an open polygon.
 		/// </summary>
-		public double Turn(int idx)
+		internal double Turn(int idx)
 		{
 			int n = EdgeCount;
 			if (n == 0 || (!Closed && (idx <= 0 || idx >= NodeCount - 1)))
