@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Clipper2Lib;
 
 namespace DALVEREX.Genamo
@@ -44,6 +45,15 @@ namespace DALVEREX.Genamo
 			foreach (Poly2d q in fitted)
 				q.Direction = p.Direction;
 			return fitted;
+		}
+
+		/// <summary>
+		/// The raw offset with its own distance for each edge, corners extended while within
+		/// limit times the distance.
+		/// </summary>
+		public static Poly2d GetRawOffsetExtend(Poly2d p, List<double> dists, double limit)
+		{
+			return p.RawOffset(dists, OffsetGapType.Extended, limit);
 		}
 
 		/// <summary>

@@ -864,24 +864,41 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		internal Poly2d RawOffset(double dist, OffsetGapType gap, double limit)
 		{
+			List<double> d = new List<double>();
+			for (int i = 0; i < EdgeCount; i++)
+				d.Add(dist);
+			return RawOffset(d, gap, limit);
+		}
+
+		/// <summary>
+		/// As RawOffset with its own distance for each edge (dists[i] for edge i).
+		/// </summary>
+		internal Poly2d RawOffset(IList<double> dists, OffsetGapType gap, double limit)
+		{
 			List<Arc2d> src = new List<Arc2d>();
-			foreach (Arc2d a in this)
+			List<double> d = new List<double>();
+			for (int i = 0; i < EdgeCount; i++)
+			{
+				Arc2d a = Arc(i);
 				if (a.Chord > 0)
+				{
 					src.Add(a);
+					d.Add(dists[i]);
+				}
+			}
 			Poly2d res = new Poly2d();
 			int n = src.Count;
 			for (int i = 0; i < n; i++)
 			{
 				Arc2d a = src[i];
-				Arc2d o = a.Offset(dist);
 				if (i > 0)
-					Corner(res, src[i - 1], a, dist, gap, limit);
-				res.Add(o);
+					Corner(res, src[i - 1], a, d[i], gap, limit);
+				res.Add(a.Offset(d[i]));
 			}
 			if (Closed && n > 1)
 			{
-				Corner(res, src[n - 1], src[0], dist, gap, limit);
-				if (!res.TryClose(Math.Abs(dist) * 1e-9 + 1e-12))
+				Corner(res, src[n - 1], src[0], d[0], gap, limit);
+				if (!res.TryClose(Math.Abs(d[0]) * 1e-9 + 1e-12))
 					res.Closed = true;
 			}
 			return res;

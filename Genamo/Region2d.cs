@@ -440,6 +440,18 @@ namespace DALVEREX.Genamo
 			return FromPaths(res);
 		}
 
+		/// <summary>
+		/// Each outline's raw offset by dist with round corners (see Offset2d), loops left in for
+		/// a winding union to cut away; counter clockwise outlines with clockwise holes grow.
+		/// </summary>
+		public Region2d PSOffset(double dist)
+		{
+			Region2d res = new Region2d();
+			foreach (Poly2d p in Polys)
+				res.Add(p.RawOffset(dist, OffsetGapType.Round, 0));
+			return res;
+		}
+
 		public Region2d OffsetUnion(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
 			return Offset(dist, gap, limit);
