@@ -228,6 +228,16 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// Point at t and the direction of travel there.
+		/// </summary>
+		public Point2d Eval(double t, out double tangentangle)
+		{
+			Point2d p = PointAt(t);
+			tangentangle = Tangent(p);
+			return p;
+		}
+
+		/// <summary>
 		/// Parameter (0 at Start, 1 at End) of the point of the edge nearest p; points beyond the
 		/// ends of an arc give values above 1.
 		/// </summary>

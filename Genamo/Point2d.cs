@@ -176,7 +176,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Orders by y, then x, so sorting goes bottom row first, left to right.
 		/// </summary>
-		public int CompareTo(object pnt)
+		public virtual int CompareTo(object pnt)
 		{
 			Point2d p = pnt as Point2d;
 
