@@ -18,6 +18,7 @@ using devDept.Eyeshot.Translators;
 using devDept.Graphics;
 using devDept.Geometry;
 using devDept.Eyeshot;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

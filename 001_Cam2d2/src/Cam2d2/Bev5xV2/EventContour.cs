@@ -3,8 +3,8 @@ using devDept.Eyeshot.Entities;
 using DALVEREX;
 using DALVEREX.DORROTRA;
 using Turtle;
-using Pencil = Turtle.Pencil;
 using System.Windows.Forms;
+using DrawSceneParams = devDept.Eyeshot.DrawSceneParams;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -14,6 +14,7 @@ using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using vi = ad.ajm;
 using ad;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

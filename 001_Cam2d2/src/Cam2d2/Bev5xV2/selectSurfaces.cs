@@ -9,6 +9,7 @@ using ad;
 using System.Drawing;
 using devDept.Eyeshot;
 using DALVEREX.DORROTRA;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {
