@@ -334,8 +334,9 @@ namespace DALVEREX.Genamo
         }
 
         /// <summary>Where the quads cross: l spans every crossing of their triangles.</summary>
-        public static bool QuadQuad(Quad3d a, Quad3d b, ref Line3d l)
+        public static bool QuadQuad(Quad3d a, Quad3d b, out Line3d l)
         {
+            l = null;
             List<Line3d> lines = new List<Line3d>();
             if (!QuadQuad2(a, b, lines))
                 return false;
