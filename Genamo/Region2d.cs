@@ -239,6 +239,49 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// One region per outline (see NormalizeSplit); without holes, the outlines alone.
+		/// </summary>
+		public List<Region2d> Split(bool holes)
+		{
+			List<Region2d> res = NormalizeSplit();
+			if (!holes)
+				foreach (Region2d r in res)
+					r.Polys.RemoveRange(1, r.Polys.Count - 1);
+			return res;
+		}
+
+		/// <summary>
+		/// A point well inside the area: the centroid when it is inside, else the middle of the
+		/// widest inside stretch of the horizontal line through it.
+		/// </summary>
+		public Point2d GetCentralPoint()
+		{
+			Point2d c = Centroid;
+			if (Inside(c))
+				return c;
+			Extents2d e = Extents;
+			Line2d l = new Line2d(e.Left - 1, c.y, e.Right + 1, c.y);
+			List<double> xs = new List<double>();
+			List<Point2d> hits = new List<Point2d>();
+			Intersect2d.RegionLine(this, l, hits);
+			foreach (Point2d q in hits)
+				xs.Add(q.x);
+			xs.Sort();
+			Point2d best = c;
+			double bw = 0;
+			for (int i = 0; i + 1 < xs.Count; i++)
+			{
+				Point2d m = new Point2d((xs[i] + xs[i + 1]) / 2, c.y);
+				if (xs[i + 1] - xs[i] > bw && Inside(m))
+				{
+					bw = xs[i + 1] - xs[i];
+					best = m;
+				}
+			}
+			return best;
+		}
+
+		/// <summary>
 		/// Centroid of the area, holes taken away.
 		/// </summary>
 		public Point2d Centroid
@@ -328,13 +371,13 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Even-odd inside test over all outlines.
+		/// Even-odd inside test over the closed outlines (open ones enclose nothing).
 		/// </summary>
 		public bool Inside(Point2d p)
 		{
 			bool inside = false;
 			foreach (Poly2d ply in Polys)
-				if (ply.Inside(p))
+				if (ply.Closed && ply.Inside(p))
 					inside = !inside;
 			return inside;
 		}
@@ -350,13 +393,9 @@ namespace DALVEREX.Genamo
 				double a = 0;
 				foreach (Poly2d p in Polys)
 				{
-					if (p.NodeCount < 3 && p.EdgeCount < 2)
+					if (!p.Closed || p.EdgeCount < 2)
 						continue;
-					int depth = 0;
-					foreach (Poly2d o in Polys)
-						if (o != p && o.Inside(p.Start))
-							depth++;
-					a += depth % 2 == 0 ? p.Area : -p.Area;
+					a += Depth(p) % 2 == 0 ? p.Area : -p.Area;
 				}
 				return a;
 			}

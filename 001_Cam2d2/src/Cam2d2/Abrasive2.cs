@@ -89,9 +89,9 @@ namespace Cam2d2
                 Quality qual = (
                     QualityOverride == Quality.None
                     ) ? pl[i].Quality : QualityOverride;
-                // Quality values outside Separation..XFine would index past the per-quality
+                // Quality values outside XRough..XFine would index past the per-quality
                 // tables, so they fall back to Medium.
-                if (qual < Quality.Separation || qual > Quality.XFine)
+                if (qual < Quality.XRough || qual > Quality.XFine)
                 {
                     qual = Quality.Medium;
                 }
@@ -179,7 +179,7 @@ namespace Cam2d2
             {
                 return Math.Abs(t / Math.Cos(chamfer.DirectionalAngle));
             }
-            if (bevel == BevelMode.Off)
+            if (bevel == BevelMode.None)
             {
                 return t;
             }
@@ -253,7 +253,7 @@ namespace Cam2d2
                     {
                         // Laser speed is chosen by quality. Any other quality keeps the Feed
                         // copied from pp.
-                        if (res[i].Quality == Quality.Separation)
+                        if (res[i].Quality == Quality.XRough)
                         {
                             res[i].Feed = res[i].Feed2 = mat.SelectedThickness.LaserCuttingSpeedXFast;
                         }
@@ -292,7 +292,7 @@ namespace Cam2d2
                     Quality qual = (
                         QualityOverride == Quality.None
                         ) ? res[i].Quality : QualityOverride;
-                    if (qual < Quality.Separation || qual > Quality.XFine)
+                    if (qual < Quality.XRough || qual > Quality.XFine)
                     {
                         qual = Quality.Medium;
                     }
@@ -407,7 +407,7 @@ namespace Cam2d2
 
             // For CNC-driven speeds without bevel, FixTAC adds a node one acceleration step into
             // each edge that speeds up.
-            if (bevel == BevelMode.Off && mac.SpeedMode == SpeedMode.ByCNC)
+            if (bevel == BevelMode.None && mac.SpeedMode == SpeedMode.ByCNC)
             {
                 res = FixTAC(res, mat, mac, finalTac);
             }
@@ -565,7 +565,7 @@ namespace Cam2d2
             double fac1, double fac2, BevelMode bevel, bool reversed, bool speedbythickness)
         {
             if (bevel == BevelMode.Ruled ||
-                bevel == BevelMode.Off ||
+                bevel == BevelMode.None ||
                 bevel == BevelMode.Directional)
             {
                 return;
@@ -713,7 +713,7 @@ namespace Cam2d2
             BevelMode bevel, bool reversed, bool speedbythickness)
         {
             if (bevel == BevelMode.Ruled ||
-                bevel == BevelMode.Off ||
+                bevel == BevelMode.None ||
                 bevel == BevelMode.Directional)
             {
                 return;
@@ -875,7 +875,7 @@ namespace Cam2d2
             BevelMode bevel, bool reversed, bool speedbythickness)
         {
             if (bevel == BevelMode.Ruled ||
-                bevel == BevelMode.Off ||
+                bevel == BevelMode.None ||
                 bevel == BevelMode.Directional)
             {
                 return 1.0;

@@ -100,7 +100,7 @@ namespace Cam2d2
         {
             foreach (var p in part.Part.Operations)
             {
-                if (p.Source == PrepSource.Self && p.Index == idx)
+                if (p.Source == CuttingSource.Contour && p.Index == idx)
                     return true;
             }
 
@@ -467,7 +467,7 @@ namespace Cam2d2
             // 
             resources.ApplyResources(qualityCombo1, "qualityCombo1");
             qualityCombo1.Name = "qualityCombo1";
-            qualityCombo1.SelectedQuality = DALVEREX.DORROTRA.Quality.Medium;
+            qualityCombo1.SelectedQuality = Quality.Medium;
             // 
             // label3
             // 

@@ -10,7 +10,7 @@ namespace Cam2d2.Bev5xV2
 {
     class CommandAlignAxis
     {
-        [DALVEREX.Command("AlignAxis")]
+        [Command("AlignAxis")]
         public static void AlignAxis()
         {
             BevAPI.SetCommand(LTF.AlignAxis);
