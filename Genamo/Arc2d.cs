@@ -228,6 +228,16 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// Point at t and the direction of travel there.
+		/// </summary>
+		public Point2d Eval(double t, out double tangentangle)
+		{
+			Point2d p = PointAt(t);
+			tangentangle = Tangent(p);
+			return p;
+		}
+
+		/// <summary>
 		/// Parameter (0 at Start, 1 at End) of the point of the edge nearest p; points beyond the
 		/// ends of an arc give values above 1.
 		/// </summary>
@@ -616,7 +626,7 @@ namespace DALVEREX.Genamo
 		/// Signed area between the chord and the arc: positive for a counter clockwise bulge,
 		/// which lies right of the chord and so adds to a counter clockwise outline.
 		/// </summary>
-		public double SegmentArea
+		internal double SegmentArea
 		{
 			get
 			{
@@ -630,7 +640,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// True when p lies between the chord and the arc.
 		/// </summary>
-		public bool InsideSegment(Point2d p)
+		internal bool InsideSegment(Point2d p)
 		{
 			if (Linear)
 				return false;

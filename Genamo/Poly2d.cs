@@ -593,7 +593,7 @@ namespace DALVEREX.Genamo
 		/// Signed turn at node idx from the edge that ends there to the edge that starts there,
 		/// -pi to pi, positive to the left; 0 at the ends of an open polygon.
 		/// </summary>
-		public double Turn(int idx)
+		internal double Turn(int idx)
 		{
 			int n = EdgeCount;
 			if (n == 0 || (!Closed && (idx <= 0 || idx >= NodeCount - 1)))
@@ -864,24 +864,41 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		internal Poly2d RawOffset(double dist, OffsetGapType gap, double limit)
 		{
+			List<double> d = new List<double>();
+			for (int i = 0; i < EdgeCount; i++)
+				d.Add(dist);
+			return RawOffset(d, gap, limit);
+		}
+
+		/// <summary>
+		/// As RawOffset with its own distance for each edge (dists[i] for edge i).
+		/// </summary>
+		internal Poly2d RawOffset(IList<double> dists, OffsetGapType gap, double limit)
+		{
 			List<Arc2d> src = new List<Arc2d>();
-			foreach (Arc2d a in this)
+			List<double> d = new List<double>();
+			for (int i = 0; i < EdgeCount; i++)
+			{
+				Arc2d a = Arc(i);
 				if (a.Chord > 0)
+				{
 					src.Add(a);
+					d.Add(dists[i]);
+				}
+			}
 			Poly2d res = new Poly2d();
 			int n = src.Count;
 			for (int i = 0; i < n; i++)
 			{
 				Arc2d a = src[i];
-				Arc2d o = a.Offset(dist);
 				if (i > 0)
-					Corner(res, src[i - 1], a, dist, gap, limit);
-				res.Add(o);
+					Corner(res, src[i - 1], a, d[i], gap, limit);
+				res.Add(a.Offset(d[i]));
 			}
 			if (Closed && n > 1)
 			{
-				Corner(res, src[n - 1], src[0], dist, gap, limit);
-				if (!res.TryClose(Math.Abs(dist) * 1e-9 + 1e-12))
+				Corner(res, src[n - 1], src[0], d[0], gap, limit);
+				if (!res.TryClose(Math.Abs(d[0]) * 1e-9 + 1e-12))
 					res.Closed = true;
 			}
 			return res;
@@ -1099,6 +1116,42 @@ namespace DALVEREX.Genamo
 		public double Area
 		{
 			get { return Math.Abs(SignedArea); }
+		}
+
+		/// <summary>
+		/// The signed area found another way, from a fine straight-edged copy, to check
+		/// SignedArea against.
+		/// </summary>
+		public double SignedAreaOLD
+		{
+			get
+			{
+				Extents2d e = Extents;
+				Poly2d f = Flatten(Math.Max(e.Width, e.Height) * 1e-6 + 1e-12, FlattenMode.Arc);
+				double a = 0;
+				for (int i = 0; i < f.NodeCount; i++)
+				{
+					PolyPoint2d p1 = f.Points[i], p2 = f.Points[(i + 1) % f.NodeCount];
+					a += p1.x * p2.y - p2.x * p1.y;
+				}
+				return a * 0.5;
+			}
+		}
+
+		/// <summary>
+		/// The part of the closed polygon inside the box (the largest piece when it falls apart);
+		/// false when nothing is inside.
+		/// </summary>
+		public bool Clip(Extents2d box, ref Poly2d result)
+		{
+			Poly2d best = null;
+			foreach (Poly2d p in new Region2d(this).Intersection(box.ToRegion()))
+				if (best == null || p.Area > best.Area)
+					best = p;
+			if (best == null)
+				return false;
+			result = best;
+			return true;
 		}
 
 		/// <summary>
