@@ -1,18 +1,14 @@
 namespace Cam2d2.PostProcess
 {
-	/// <summary>
-	/// The post-processors' strings. Those whose names say their text (the number format
-	/// prefix, the dot, the comment mark, the empty string, the line-number letter) hold that
-	/// text; the kmk_ ones are hidden strings that no source fills, so each is empty (as the
-	/// other holders of hidden strings, PLAN.md).
-	/// </summary>
+	// The post-processors' string resources; their table is not in the sources, so each string
+	// that the callers name is empty (as with the hidden-string holders ad.ajm and Lex).
 	internal static class Cam2d2ResStr
 	{
-		public const string N_ = "N";
-		public const string dot_ = ".";
-		public const string doubleformat0_ = "0.";
+		public const string N_ = "";
+		public const string dot_ = "";
+		public const string doubleformat0_ = "";
 		public const string empty = "";
-		public const string semicolon_ = ";";
+		public const string semicolon_ = "";
 		public const string kmk_0t4rv8 = "";
 		public const string kmk_1yss9_ = "";
 		public const string kmk_37pwa1 = "";
