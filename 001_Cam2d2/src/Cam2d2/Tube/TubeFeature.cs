@@ -127,7 +127,7 @@ namespace Cam2d2.Tube
 			LeadinLength = rd.ReadReal(where, ad.ajm.jdp(), 0);
 			// A missing piercing value loads as Normal, but a newly constructed feature starts as
 			// Stationary.
-			Piercing = (PiercingType)rd.ReadInteger(where, ad.ajm.jdq(), (int)PiercingType.Normal);
+			Piercing = (PiercingType)rd.ReadInteger(where, ad.ajm.jdq(), (int)PiercingType.Direct);
 			Quality = (Quality)rd.ReadInteger(where, ad.ajm.jdr(), (int)Quality.Medium);
 			Overcut = rd.ReadReal(where, ad.ajm.jds(), 0);
 			// Reads the same "real_overcutdistance" key that WriteToXml fills from LeadinLength,
