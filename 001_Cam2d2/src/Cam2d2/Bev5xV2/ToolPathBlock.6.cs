@@ -12,7 +12,6 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Labels;
 using devDept.Geometry;
-using ClipperLib;
 using System.Windows.Media;
 using CaldeRo;
 
