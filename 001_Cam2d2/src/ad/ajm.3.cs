@@ -5,7 +5,9 @@ namespace ad
         /// <summary>
         /// The byte source and the slot cache are never filled by the sources: djy holds zero bytes as far
         /// as the accessors' ranges reach and djz a slot per accessor. The accessors that the callers name
-        /// and the other pieces of this class do not hold take the slots after 14807, each an empty range.
+        /// and the other pieces of this class do not hold take the slots after 14807, each an empty range,
+        /// but for those that the code searches for with String.Replace, which takes no empty string:
+        /// those get one byte.
         /// </summary>
         static ajm()
         {
@@ -105,9 +107,9 @@ namespace ad
         public static string ffz() => ajm.djz[14897] ?? dka(14897, 0, 0);
         public static string fgc() => ajm.djz[14898] ?? dka(14898, 0, 0);
         public static string fge() => ajm.djz[14899] ?? dka(14899, 0, 0);
-        public static string fgf() => ajm.djz[14900] ?? dka(14900, 0, 0);
+        public static string fgf() => ajm.djz[14900] ?? dka(14900, 0, 1);
         public static string fgg() => ajm.djz[14901] ?? dka(14901, 0, 0);
-        public static string fgh() => ajm.djz[14902] ?? dka(14902, 0, 0);
+        public static string fgh() => ajm.djz[14902] ?? dka(14902, 0, 1);
         public static string fgm() => ajm.djz[14903] ?? dka(14903, 0, 0);
         public static string fgn() => ajm.djz[14904] ?? dka(14904, 0, 0);
         public static string fgp() => ajm.djz[14905] ?? dka(14905, 0, 0);
@@ -372,7 +374,7 @@ namespace ad
         public static string gcd() => ajm.djz[15164] ?? dka(15164, 0, 0);
         public static string gcg() => ajm.djz[15165] ?? dka(15165, 0, 0);
         public static string gch() => ajm.djz[15166] ?? dka(15166, 0, 0);
-        public static string gcn() => ajm.djz[15167] ?? dka(15167, 0, 0);
+        public static string gcn() => ajm.djz[15167] ?? dka(15167, 0, 1);
         public static string gcw() => ajm.djz[15168] ?? dka(15168, 0, 0);
         public static string gcx() => ajm.djz[15169] ?? dka(15169, 0, 0);
         public static string gcy() => ajm.djz[15170] ?? dka(15170, 0, 0);
@@ -778,7 +780,7 @@ namespace ad
         public static string hpo() => ajm.djz[15570] ?? dka(15570, 0, 0);
         public static string hrf() => ajm.djz[15571] ?? dka(15571, 0, 0);
         public static string hrh() => ajm.djz[15572] ?? dka(15572, 0, 0);
-        public static string hrq() => ajm.djz[15573] ?? dka(15573, 0, 0);
+        public static string hrq() => ajm.djz[15573] ?? dka(15573, 0, 1);
         public static string hsx() => ajm.djz[15574] ?? dka(15574, 0, 0);
         public static string htt() => ajm.djz[15575] ?? dka(15575, 0, 0);
         public static string htu() => ajm.djz[15576] ?? dka(15576, 0, 0);
@@ -842,16 +844,16 @@ namespace ad
         public static string idp() => ajm.djz[15634] ?? dka(15634, 0, 0);
         public static string idv() => ajm.djz[15635] ?? dka(15635, 0, 0);
         public static string iea() => ajm.djz[15636] ?? dka(15636, 0, 0);
-        public static string iej() => ajm.djz[15637] ?? dka(15637, 0, 0);
+        public static string iej() => ajm.djz[15637] ?? dka(15637, 0, 1);
         public static string iek() => ajm.djz[15638] ?? dka(15638, 0, 0);
         public static string iel() => ajm.djz[15639] ?? dka(15639, 0, 0);
         public static string iem() => ajm.djz[15640] ?? dka(15640, 0, 0);
         public static string ien() => ajm.djz[15641] ?? dka(15641, 0, 0);
         public static string ieo() => ajm.djz[15642] ?? dka(15642, 0, 0);
         public static string ieq() => ajm.djz[15643] ?? dka(15643, 0, 0);
-        public static string ier() => ajm.djz[15644] ?? dka(15644, 0, 0);
-        public static string ies() => ajm.djz[15645] ?? dka(15645, 0, 0);
-        public static string iet() => ajm.djz[15646] ?? dka(15646, 0, 0);
+        public static string ier() => ajm.djz[15644] ?? dka(15644, 0, 1);
+        public static string ies() => ajm.djz[15645] ?? dka(15645, 0, 1);
+        public static string iet() => ajm.djz[15646] ?? dka(15646, 0, 1);
         public static string ieu() => ajm.djz[15647] ?? dka(15647, 0, 0);
         public static string iev() => ajm.djz[15648] ?? dka(15648, 0, 0);
         public static string iew() => ajm.djz[15649] ?? dka(15649, 0, 0);
@@ -865,7 +867,7 @@ namespace ad
         public static string ife() => ajm.djz[15657] ?? dka(15657, 0, 0);
         public static string iff() => ajm.djz[15658] ?? dka(15658, 0, 0);
         public static string ihr() => ajm.djz[15659] ?? dka(15659, 0, 0);
-        public static string iic() => ajm.djz[15660] ?? dka(15660, 0, 0);
+        public static string iic() => ajm.djz[15660] ?? dka(15660, 0, 1);
         public static string iid() => ajm.djz[15661] ?? dka(15661, 0, 0);
         public static string iie() => ajm.djz[15662] ?? dka(15662, 0, 0);
         public static string iif() => ajm.djz[15663] ?? dka(15663, 0, 0);
