@@ -197,6 +197,55 @@ namespace Cam2d2.Bev5xV2
             return pc.SelectedCurve;
         }
 
+        /// <summary>
+        /// A point picked on one of the curves (or snapped to one of the snap points): idx is the
+        /// index of that curve, option the option chosen instead of a point.
+        /// </summary>
+        public static Point3D GetPointOnCurve(string caption, Point3D basepoint, List<List<Point3D>> snappts,
+            out EventOption option, out int idx, IEnumerable<EventOption> options, params ICurve[] curves)
+        {
+            return GetPointOnCurve(caption, basepoint, snappts, null, out option, out idx, options, curves);
+        }
+
+        public static Point3D GetPointOnCurve(string caption, Point3D basepoint, List<List<Point3D>> snappts, Action<Point3D> drawfunc,
+            out EventOption option, out int idx, IEnumerable<EventOption> options, params ICurve[] curves)
+        {
+            SnapPointOnCurves sp = new SnapPointOnCurves(caption, basepoint, snappts, drawfunc, options, curves);
+            sp.Run();
+            option = sp.SelectedOption;
+            idx = sp.CurveIndex;
+            return sp.FinalPos;
+        }
+
+        /// <summary>
+        /// One surface picked by the user, with the picked point on it and the surface normal
+        /// there; option is the option chosen instead.
+        /// </summary>
+        public static Surface SelectSurface(string caption, out EventOption option, IEnumerable<EventOption> options,
+            out Point3D point, out Vector3D normal)
+        {
+            SelectFace sf = new SelectFace(caption, options);
+            sf.Run();
+            option = sf.SelectedOption;
+            point = sf.SelectedPoint;
+            normal = sf.SelectedNormal;
+            return sf.SelectedSurface;
+        }
+
+        /// <summary>
+        /// The surfaces the user selects.
+        /// </summary>
+        public static List<Surface> SelectSurfaces(string caption, out EventOption option, IEnumerable<EventOption> options)
+        {
+            SelectSurfaces ss = new SelectSurfaces(caption);
+            if (options != null)
+                foreach (EventOption o in options)
+                    ss.AddOption(o);
+            ss.Run();
+            option = ss.SelectedOption;
+            return ss.SelectedSurfaces;
+        }
+
         public static Plane SelectPlane(bool startwithpickpoint)
         {
             SelectPlane sp = new SelectPlane(LTF.SelectPlane, null, startwithpickpoint);
