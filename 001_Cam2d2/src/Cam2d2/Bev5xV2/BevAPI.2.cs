@@ -463,6 +463,37 @@ namespace Cam2d2.Bev5xV2
             return point != null;
         }
 
+        /// <summary>
+        /// The highest the head moves between cuts: the current machine's 5-axis maximum Z.
+        /// </summary>
+        public static double ZMaxMovement
+        {
+            get
+            {
+                CamAPI.GetMatMacOrDefault(out Material2 mat, out Machine2 mac);
+                return mac.ZMaxMovement5x;
+            }
+        }
+
+        /// <summary>
+        /// Computes every toolpath again (after the model, machine or material changed) and then
+        /// the rapids between them.
+        /// </summary>
+        public static void RecalcAllToolpaths()
+        {
+            foreach (EntityToolPath tp in GetAllToolpaths())
+                tp.Recalculate();
+            UpdateRapids();
+        }
+
+        public static void UpdateRapids()
+        {
+            EntityRapid r = GetRapids();
+            if (r != null)
+                r.Update();
+            Viewport.Invalidate();
+        }
+
         public static List<EntityToolPath> GetAllToolpaths()
         {
             List<EntityToolPath> res = new List<EntityToolPath>();
