@@ -6,6 +6,7 @@ using Cam2d2.Sim3d2;
 using devDept.Eyeshot;
 using devDept.Geometry;
 using KDG = DALVEREX.Genamo.KDTree3d<Cam2d2.Bev5xV2.HeadAdjustPos>;
+using static Cam2d2.PrepCut3d;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using devDept.Eyeshot.Control.Labels;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DALVEREX.Genamo;
+using static Cam2d2.PrepCut3d;
 
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;

@@ -3,6 +3,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
+using ScintillaNET;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;

@@ -8,6 +8,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Serialization;
 
+using ScintillaNET;
 using System.Xml.Serialization;
 
 using System.Linq;

@@ -6,6 +6,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
+using static Cam2d2.PrepCut3d;
 
 namespace Cam2d2.Bev5xV2
 {
