@@ -400,6 +400,52 @@ namespace Cam2d2.Bev5xV2
             return s.P1;
         }
 
+        /// <summary>
+        /// Points along the curve, close enough that no chord strays more than acc from it:
+        /// corners of lines and paths as they are, other pieces divided until each chord's middle
+        /// lies within acc of the curve.
+        /// </summary>
+        public static List<Point3D> FlattenICurve(devDept.Eyeshot.Entities.ICurve c, double acc = 0.1)
+        {
+            List<Point3D> pts = new List<Point3D>();
+            List<devDept.Eyeshot.Entities.ICurve> pieces = new List<devDept.Eyeshot.Entities.ICurve>();
+            if (c is devDept.Eyeshot.Entities.CompositeCurve)
+                pieces.AddRange((c as devDept.Eyeshot.Entities.CompositeCurve).CurveList);
+            else
+                pieces.Add(c);
+            foreach (devDept.Eyeshot.Entities.ICurve p in pieces)
+            {
+                if (p is devDept.Eyeshot.Entities.Line || p is devDept.Eyeshot.Entities.LinearPath)
+                {
+                    foreach (Point3D q in Vertices(p))
+                        AddPoint(pts, q);
+                    continue;
+                }
+                double t0 = p.Domain.Min, t1 = p.Domain.Max;
+                AddPoint(pts, p.PointAt(t0));
+                for (int i = 0; i < 8; i++)
+                    Subdivide(p, t0 + (t1 - t0) * i / 8, t0 + (t1 - t0) * (i + 1) / 8, acc, 0, pts);
+            }
+            return pts;
+        }
+
+        private static void AddPoint(List<Point3D> pts, Point3D q)
+        {
+            if (pts.Count == 0 || pts[pts.Count - 1].DistanceTo(q) > 1e-9) pts.Add(q);
+        }
+
+        private static void Subdivide(devDept.Eyeshot.Entities.ICurve c, double ta, double tb, double acc, int depth, List<Point3D> pts)
+        {
+            Point3D a = c.PointAt(ta), b = c.PointAt(tb), m = c.PointAt((ta + tb) * 0.5);
+            if (depth < 16 && DistanceLinePoint(a, b, m) > acc && a.DistanceTo(b) > acc)
+            {
+                Subdivide(c, ta, (ta + tb) * 0.5, acc, depth + 1, pts);
+                Subdivide(c, (ta + tb) * 0.5, tb, acc, depth + 1, pts);
+                return;
+            }
+            AddPoint(pts, b);
+        }
+
         public static DALVEREX.Genamo.Point3d Point3d(Point3D p)
         {
             return new DALVEREX.Genamo.Point3d(p.X, p.Y, p.Z);

@@ -69,7 +69,7 @@ namespace Cam2d2.Bev5xV2
         private static Poly2d Project(ICurve c, devDept.Geometry.Plane p, Vector3D v, double acc)
         {
             Poly2d poly = new Poly2d();
-            Point3D[] points = BevAPI.FlattenICurve(c, acc);
+            Point3D[] points = BevAPI.FlattenICurve(c, acc).ToArray();
             foreach (Point3D p3 in points)
             {
                 Point3D p4;
