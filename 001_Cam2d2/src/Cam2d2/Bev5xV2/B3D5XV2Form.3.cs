@@ -18,6 +18,7 @@ using devDept.Eyeshot;
 using System.Reflection;
 using static ad.ajm;
 using Entity = devDept.Eyeshot.Entities.Entity;
+using Image = System.Drawing.Image;
 
 
 namespace Cam2d2.Bev5xV2

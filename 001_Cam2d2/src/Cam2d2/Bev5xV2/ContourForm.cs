@@ -9,6 +9,7 @@ using devDept.Geometry;
 using DALVEREX.DORROTRA;
 using devDept.Eyeshot;
 using DALVEREX.Genamo;
+using ListBox = System.Windows.Forms.ListBox;
 namespace Cam2d2.Bev5xV2
 {
   public partial class ContourForm : NonModalForm, DALVEREX.DORROTRA.IHelpIDOverride
