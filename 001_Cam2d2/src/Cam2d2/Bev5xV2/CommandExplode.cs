@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using devDept.Eyeshot.Entities;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

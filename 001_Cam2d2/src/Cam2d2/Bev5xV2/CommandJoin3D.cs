@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using DALVEREX.DORROTRA;
 using devDept.Eyeshot.Entities;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -5,6 +5,7 @@ using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using plue = devDept.Geometry;
 using devDept.Eyeshot;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

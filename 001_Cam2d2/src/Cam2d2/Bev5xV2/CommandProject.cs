@@ -7,6 +7,7 @@ using Vector = devDept.Geometry.Vector3D;
 using ICurve = devDept.Eyeshot.Entities.ICurve;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -6,6 +6,7 @@ using Point3d = devDept.Geometry.Point3D;
 using devDept.Eyeshot.Entities;
 using Plane = devDept.Geometry.Plane;
 using System.Windows.Forms;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

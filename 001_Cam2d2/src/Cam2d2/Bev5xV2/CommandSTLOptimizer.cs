@@ -13,6 +13,7 @@ using System.IO;
 using culture = DALVEREX.DORROTRA.LanguageStrings.LTF;
 using Genamo = DALVEREX.Genamo;
 using Triangle = devDept.Eyeshot.Entities.Triangle;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

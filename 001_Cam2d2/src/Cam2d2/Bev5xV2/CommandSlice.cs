@@ -5,6 +5,7 @@ using DALVEREX.DORROTRA;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.Genamo;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

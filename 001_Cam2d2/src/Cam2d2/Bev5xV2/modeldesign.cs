@@ -4,6 +4,7 @@ using DALVEREX.DORROTRA;
 using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using Entity = devDept.Eyeshot.Entities.Entity;
 namespace Cam2d2.Bev5xV2
 {
     /// <summary>
