@@ -103,18 +103,18 @@ namespace Cam2d2.Bev5xV2
 
  
 
-            Ent.Part.Part.SetAttribute(ad.ajm.jnk(), Format.RealToStringExact(maxz));
-            Ent.Part.Part.SetAttribute(ad.ajm.jnl(), Format.RealToStringExact(BevAPI.Viewport.StockDZ));
+            Ent.Part.Part.SetAttribute(ad.ajm.jnk(), DALVEREX.DORROTRA.Format.RealToStringExact(maxz));
+            Ent.Part.Part.SetAttribute(ad.ajm.jnl(), DALVEREX.DORROTRA.Format.RealToStringExact(BevAPI.Viewport.StockDZ));
 
-            Ent.Part.Part.SetAttribute(ad.ajm.hui(), Format.RealToStringExact(BevAPI.Viewport.ZeroPoint.X));
-            Ent.Part.Part.SetAttribute(ad.ajm.huj(), Format.RealToStringExact(BevAPI.Viewport.ZeroPoint.Y));
-            Ent.Part.Part.SetAttribute(ad.ajm.huk(), Format.RealToStringExact(BevAPI.Viewport.ZeroPoint.Z));
+            Ent.Part.Part.SetAttribute(ad.ajm.hui(), DALVEREX.DORROTRA.Format.RealToStringExact(BevAPI.Viewport.ZeroPoint.X));
+            Ent.Part.Part.SetAttribute(ad.ajm.huj(), DALVEREX.DORROTRA.Format.RealToStringExact(BevAPI.Viewport.ZeroPoint.Y));
+            Ent.Part.Part.SetAttribute(ad.ajm.huk(), DALVEREX.DORROTRA.Format.RealToStringExact(BevAPI.Viewport.ZeroPoint.Z));
 
             if (BevAPI.Viewport.ProbePoint != null)
             {
-                Ent.Part.Part.SetAttribute(ad.ajm.jnm(), Format.RealToStringExact(BevAPI.Viewport.ProbePoint.X));
-                Ent.Part.Part.SetAttribute(ad.ajm.jnn(), Format.RealToStringExact(BevAPI.Viewport.ProbePoint.Y));
-                Ent.Part.Part.SetAttribute(ad.ajm.jno(), Format.RealToStringExact(BevAPI.Viewport.ProbePoint.Z));
+                Ent.Part.Part.SetAttribute(ad.ajm.jnm(), DALVEREX.DORROTRA.Format.RealToStringExact(BevAPI.Viewport.ProbePoint.X));
+                Ent.Part.Part.SetAttribute(ad.ajm.jnn(), DALVEREX.DORROTRA.Format.RealToStringExact(BevAPI.Viewport.ProbePoint.Y));
+                Ent.Part.Part.SetAttribute(ad.ajm.jno(), DALVEREX.DORROTRA.Format.RealToStringExact(BevAPI.Viewport.ProbePoint.Z));
             }
 
             string pvecsnames = ad.ajm.dkb();
@@ -126,13 +126,13 @@ namespace Cam2d2.Bev5xV2
                 string noms = point.name.Replace(';', ':');
 
                 pvecsnames += noms + ad.ajm.ejy();
-                pvecsnames += Format.RealToStringExact(point.X) + ad.ajm.ejy();
-                pvecsnames += Format.RealToStringExact(point.Y) + ad.ajm.ejy();
-                pvecsnames += Format.RealToStringExact(point.Z) + ad.ajm.ejy();
+                pvecsnames += DALVEREX.DORROTRA.Format.RealToStringExact(point.X) + ad.ajm.ejy();
+                pvecsnames += DALVEREX.DORROTRA.Format.RealToStringExact(point.Y) + ad.ajm.ejy();
+                pvecsnames += DALVEREX.DORROTRA.Format.RealToStringExact(point.Z) + ad.ajm.ejy();
 
-                vecsdata += Format.RealToStringExact(point.vec.X) + ad.ajm.ejy();
-                vecsdata += Format.RealToStringExact(point.vec.Y) + ad.ajm.ejy();
-                vecsdata += Format.RealToStringExact(point.vec.Z) + ad.ajm.ejy();
+                vecsdata += DALVEREX.DORROTRA.Format.RealToStringExact(point.vec.X) + ad.ajm.ejy();
+                vecsdata += DALVEREX.DORROTRA.Format.RealToStringExact(point.vec.Y) + ad.ajm.ejy();
+                vecsdata += DALVEREX.DORROTRA.Format.RealToStringExact(point.vec.Z) + ad.ajm.ejy();
             }
 
             // Trims the separator appended after the last value. This assumes the separator is a

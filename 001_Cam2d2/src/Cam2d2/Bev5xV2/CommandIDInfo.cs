@@ -12,7 +12,7 @@ namespace Cam2d2.Bev5xV2
             devDept.Geometry.Point3D selPt = BevAPI.GetPoint(LTF.SpecifyPoint);
             if (selPt != null)
             {
-                BevAPI.SetInfo(Format.PointToString(CoreAPI.CurrentDrawing, new Point3d(selPt.X, selPt.Y, selPt.Z), false));
+                BevAPI.SetInfo(DALVEREX.DORROTRA.Format.PointToString(CoreAPI.CurrentDrawing, new Point3d(selPt.X, selPt.Y, selPt.Z), false));
             }
         }
     }

@@ -72,8 +72,8 @@ namespace Cam2d2.Bev5xV2
 						}						
 						// The dimension line runs from the centre to the picked point, so its
 						// length is the radius only when the pick lies on the curve.
-						radialdims.Add(new(new(center, ptsel), ad.ajm.fgg() + Format.DistToString(CoreAPI.CurrentDrawing,radius,false,false)));
-						info = LTF.Radius + ad.ajm.dne() + Format.DistToString(CoreAPI.CurrentDrawing, radius, false, false);
+						radialdims.Add(new(new(center, ptsel), ad.ajm.fgg() + DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing,radius,false,false)));
+						info = LTF.Radius + ad.ajm.dne() + DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, radius, false, false);
 						BevAPI.SetInfo(info);
 						BevAPI.Viewport.Invalidate();
 					}
@@ -89,7 +89,7 @@ namespace Cam2d2.Bev5xV2
 						catch
 						{
 							Point3d pp = new(p1.X, p1.Y, p1.Z);
-							BevAPI.SetInfo(Format.PointToString(CoreAPI.CurrentDrawing, pp, false));
+							BevAPI.SetInfo(DALVEREX.DORROTRA.Format.PointToString(CoreAPI.CurrentDrawing, pp, false));
 							return;
 						}
 						double dist = p1.DistanceTo(p2);
@@ -102,14 +102,14 @@ namespace Cam2d2.Bev5xV2
 							v.Negate();
 						}
 						double angle = Vector3D.AngleBetween(Vector3D.AxisZ, v);
-						string sang = Format.AngleToString(CoreAPI.CurrentDrawing, angle, false, true);
-						string sdist = Format.DistToString(CoreAPI.CurrentDrawing, dist, false, true);
-						string dx = Format.DistToString(CoreAPI.CurrentDrawing, p2.X - p1.X, false, true);
-						string dy = Format.DistToString(CoreAPI.CurrentDrawing, p2.Y - p1.Y, false, true);
-						string dz = Format.DistToString(CoreAPI.CurrentDrawing, p2.Z - p1.Z, false, true);
+						string sang = DALVEREX.DORROTRA.Format.AngleToString(CoreAPI.CurrentDrawing, angle, false, true);
+						string sdist = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, dist, false, true);
+						string dx = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, p2.X - p1.X, false, true);
+						string dy = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, p2.Y - p1.Y, false, true);
+						string dz = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, p2.Z - p1.Z, false, true);
 						info = LTF.Length + ad.ajm.dne() + sdist + ad.ajm.jod() + sang + ad.ajm.joe() + dx + ad.ajm.jof() + dy + ad.ajm.jog() + dz;
 						BevAPI.SetInfo(info);
-						dims.Add(new(new(p1, p2), Format.DistToString(CoreAPI.CurrentDrawing, dist, false, false)));
+						dims.Add(new(new(p1, p2), DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, dist, false, false)));
 						BevAPI.Viewport.Invalidate();
 					}
                 }

@@ -1399,10 +1399,10 @@ namespace Cam2d2.Bev5xV2
       int i = 0;
       try
       {
-        string tstr = Format.DistToString(CoreAPI.CurrentDrawing, ec.Length(), false, true);
+        string tstr = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, ec.Length(), false, true);
         while (true)
         {
-          string cstr = Format.DistToString(CoreAPI.CurrentDrawing, ec.CurveList[i].Length(), false, true);
+          string cstr = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, ec.CurveList[i].Length(), false, true);
           string t2str = ad.ajm.gdr() + cstr + ad.ajm.dox() + tstr + ad.ajm.dmo();
           NextPrevEvent nevent = new NextPrevEvent(LTF.Edge + ad.ajm.dne() + (i + 1).ToString() + ad.ajm.jlp() + ec.CurveList.Count.ToString() + t2str,
             delegate ()

@@ -49,9 +49,9 @@ namespace Cam2d2.Bev5xV2
             if (props.Files.Count > 0)
                 props.File = props.Files[0];
 
-            props.DX = Format.DistToString(CoreAPI.CurrentDrawing, ext.DX, false, true);
-            props.DY = Format.DistToString(CoreAPI.CurrentDrawing, ext.DY, false, true);
-            props.DZ = Format.DistToString(CoreAPI.CurrentDrawing, ext.DZ, false, true);
+            props.DX = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, ext.DX, false, true);
+            props.DY = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, ext.DY, false, true);
+            props.DZ = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, ext.DZ, false, true);
 
             props.Version = ((Control)BevAPI.Viewport).ProductVersion;
 

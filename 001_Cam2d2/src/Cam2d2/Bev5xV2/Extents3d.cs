@@ -279,9 +279,9 @@ namespace Cam2d2.Bev5xV2
       if (!valid)
         return AD.kvm.cvy;
 
-      string sx = Format.RealToString(DX, 3, false);
-      string sy = Format.RealToString(DY, 3, false);
-      string sz = Format.RealToString(DZ, 3, false);
+      string sx = DALVEREX.DORROTRA.Format.RealToString(DX, 3, false);
+      string sy = DALVEREX.DORROTRA.Format.RealToString(DY, 3, false);
+      string sz = DALVEREX.DORROTRA.Format.RealToString(DZ, 3, false);
       return AD.kvm.chl + sx + AD.kvm.dyr + sy + AD.kvm.dki + sz;
     }
 

@@ -123,13 +123,13 @@ namespace Cam2d2.Bev5xV2
                         // gives no output line.
                         if (new Point3D(xxx, yyy, 0).DistanceTo(p1) < 1)
                         {
-                            string x0 = Format.RealToString(xxx, 3, true);
-                            string y0 = Format.RealToString(yyy, 3, true);
-                            string z0 = Format.RealToString(l.StartPoint.Z, 3, true);
+                            string x0 = DALVEREX.DORROTRA.Format.RealToString(xxx, 3, true);
+                            string y0 = DALVEREX.DORROTRA.Format.RealToString(yyy, 3, true);
+                            string z0 = DALVEREX.DORROTRA.Format.RealToString(l.StartPoint.Z, 3, true);
                             double ang1 = AngleInXYPlane(l);
                             double ang2 = AngleFromXYPlane(l);
-                            string a1 = Format.RealToString(ang1, 5, false);
-                            string a2 = Format.RealToString(ang2, 5, false);
+                            string a1 = DALVEREX.DORROTRA.Format.RealToString(ang1, 5, false);
+                            string a2 = DALVEREX.DORROTRA.Format.RealToString(ang2, 5, false);
 
                             // Indexes are 1-based. Fields are X index, Y index, grid X, grid Y,
                             // start Z, angle in XY, angle from XY, separated by tabs.

@@ -136,7 +136,7 @@ namespace Cam2d2.Bev5xV2
 					{
 						z = (double)cur.Vertices[2].Z;
 					}
-					string str = Format.DistToString(CoreAPI.CurrentDrawing, z, false, true);
+					string str = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, z, false, true);
 					Color color = BevAPI.IsDarkBackground ? Color.White : Color.Black;
 					var pt = new Point2D(BevAPI.Viewport.currentMousePos.X + 10, BevAPI.Viewport.Height - BevAPI.Viewport.currentMousePos.Y + 10);
 					BevAPI.Viewport.Draw(str, pt, color, 8.25f, ContentAlignment.BottomLeft, FontStyle.Regular);

@@ -332,7 +332,7 @@ namespace Cam2d2.Bev5xV2
             {
                 color = Color.Red;
             }
-            string txt = LTF.Tilt + ":  " + Format.RealToString(tiltang, 2, true) + ", " + s;
+            string txt = LTF.Tilt + ":  " + DALVEREX.DORROTRA.Format.RealToString(tiltang, 2, true) + ", " + s;
             // The info bar is updated only when the text changes, which avoids a call on every
             // mouse move.
             if (txt != tilttext)

@@ -2810,8 +2810,8 @@ namespace Cam2d2.Bev5xV2
             sw.WriteLine("cylinder: Axis: " + axis.Start.ToString() + " " + axis.End.ToString());
             sw.WriteLine("Axis type: AX_Z");
             sw.WriteLine(Point3d.Origo.ToString());
-            sw.WriteLine(Format.RealToString(rad, 3, true));
-            sw.WriteLine(Format.RealToString(axis.Length, 3, true));
+            sw.WriteLine(DALVEREX.DORROTRA.Format.RealToString(rad, 3, true));
+            sw.WriteLine(DALVEREX.DORROTRA.Format.RealToString(axis.Length, 3, true));
             sw.WriteLine("end");
         }
     }

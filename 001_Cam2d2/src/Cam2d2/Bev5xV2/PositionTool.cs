@@ -632,7 +632,7 @@ namespace Cam2d2.Bev5xV2
             {
                 io = Color.Red;
             }
-            string mit = LTF.Tilt + vi.dvy() + Format.RealToString(tiltang, 2, true) + vi.dne() + collision;
+            string mit = LTF.Tilt + vi.dvy() + DALVEREX.DORROTRA.Format.RealToString(tiltang, 2, true) + vi.dne() + collision;
 
             // The info bar is updated only when the text changes, which avoids redrawing on every
             // mouse move.

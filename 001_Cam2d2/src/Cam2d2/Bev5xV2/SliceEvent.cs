@@ -392,7 +392,7 @@ namespace Cam2d2.Bev5xV2
             plane = new Plane(closest.P1, plane.AxisZ);
             // Shows the signed offset from the original plane as status info.
             double d = plane.Origin.DistanceTo(OrigPlane);
-            BevAPI.SetInfo(Format.DistToString(CoreAPI.CurrentDrawing, d, false, true));
+            BevAPI.SetInfo(DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, d, false, true));
         }
 
         Quad CreateQuad(Plane p)

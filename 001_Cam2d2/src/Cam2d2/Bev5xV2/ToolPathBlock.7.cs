@@ -32,7 +32,7 @@ namespace Cam2d2.Bev5xV2
                 double radius = v.Length;
                 if (radius < 0.0)
                     radius = 0.0;
-                string rs = Format.DistToString(CoreAPI.CurrentDrawing, radius, false, false);
+                string rs = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, radius, false, false);
                 EventOption newvec = new EventOption(CommandMessage.Sketch5X_NewLeadVector, CommandMessage.Sketch_NewVector + rs + CommandMessage.Or, new ShortKey(Keys.Return), true, true, false, null, true);
                 List<EventOption> last = BevAPI.ConvertToList(newvec, autoSelect, snapVertex, flipVertex);
                 // Flat mode offers only accepting the vector, without changing the plane.
@@ -73,7 +73,7 @@ namespace Cam2d2.Bev5xV2
                         BevAPI.Viewport.Draw(curline, 1, Color.Blue);
                         BevAPI.Viewport.Draw(newline, 3, Color.Red);
                         
-                        BevAPI.SetInfo(Format.DistToString(CoreAPI.CurrentDrawing, curline.Length(), false, true));
+                        BevAPI.SetInfo(DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, curline.Length(), false, true));
                     };
                     // A non-null point means a click. A null point means an option key was
                     // pressed.

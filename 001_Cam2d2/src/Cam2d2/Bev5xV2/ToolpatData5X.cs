@@ -587,7 +587,7 @@ namespace Cam2d2.Bev5xV2
             v.Negate();
             // Same tilt as ToolTilt, shown in degrees.
             string tilt = BevAPI.RealToString(Vector3D.AngleBetween(Vector3D.AxisZ, v) * BevAPI.RadToDeg, 2);
-            string dom = Format.DistToString(CoreAPI.CurrentDrawing, Standoff, true);
+            string dom = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, Standoff, true);
             line = parS + ";" + parE + ";" + tilt + ";" + dom;
             return line;
         }

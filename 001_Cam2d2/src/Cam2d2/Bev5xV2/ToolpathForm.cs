@@ -637,17 +637,17 @@ namespace Cam2d2.Bev5xV2
             if (index >= 0)
             {
                 var item = listBox1.Items[index] as ToolpathItem;
-                string tiltLimit1 = Format.AngleToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MaxTilt * BevAPI.DegToRad, 2, true, true, UnitType.DegreesCCW);
-                string tiltLimit2 = Format.AngleToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MinTilt * BevAPI.DegToRad, 2, true, true, UnitType.DegreesCCW);
+                string tiltLimit1 = DALVEREX.DORROTRA.Format.AngleToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MaxTilt * BevAPI.DegToRad, 2, true, true, UnitType.DegreesCCW);
+                string tiltLimit2 = DALVEREX.DORROTRA.Format.AngleToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MinTilt * BevAPI.DegToRad, 2, true, true, UnitType.DegreesCCW);
 
-                string zmin = Format.DistToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MinZ, true, false, 2, 3);
-                string zmax = Format.DistToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MaxZ, true, true, 2, 3);
-                string engmin = Format.DistToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MinEng, true, false, 2, 3);
-                string engmax = Format.DistToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MaxEng, true, true, 2, 3);
+                string zmin = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MinZ, true, false, 2, 3);
+                string zmax = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MaxZ, true, true, 2, 3);
+                string engmin = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MinEng, true, false, 2, 3);
+                string engmax = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, item.tp.Settings.Vectors.MaxEng, true, true, 2, 3);
                 if (SupressTilt.Checked)
                 {
                     MinMaxTilt.Text = ad.ajm.wro()
-                        + Format.AngleToString(CoreAPI.CurrentDrawing, 0, 2, true, true, UnitType.DegreesCCW);
+                        + DALVEREX.DORROTRA.Format.AngleToString(CoreAPI.CurrentDrawing, 0, 2, true, true, UnitType.DegreesCCW);
                 }
                 else if (item.tp.Settings.CutType == CuttingType.Fixed)
                 {
@@ -655,8 +655,8 @@ namespace Cam2d2.Bev5xV2
                     dv.Negate();
                     dv.Normalize();
                     var a = Vector3D.AngleBetween(Vector3D.AxisZ, dv);
-                    tiltLimit1 = Format.AngleToString(CoreAPI.CurrentDrawing, a, 2, true, true, UnitType.DegreesCCW);
-                    tiltLimit2 = Format.AngleToString(CoreAPI.CurrentDrawing, a, 2, true, true, UnitType.DegreesCCW);
+                    tiltLimit1 = DALVEREX.DORROTRA.Format.AngleToString(CoreAPI.CurrentDrawing, a, 2, true, true, UnitType.DegreesCCW);
+                    tiltLimit2 = DALVEREX.DORROTRA.Format.AngleToString(CoreAPI.CurrentDrawing, a, 2, true, true, UnitType.DegreesCCW);
                     MinMaxTilt.Text = ad.ajm.wro() + tiltLimit2 + ad.ajm.ieq() + tiltLimit1;
                 }
                 else
