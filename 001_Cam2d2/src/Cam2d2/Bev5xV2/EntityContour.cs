@@ -17,7 +17,6 @@ using devDept.Serialization;
 using devDept.Eyeshot.Entities.Services;
 
 using Genamo = DALVEREX.Genamo;
-using DORROTRA = DALVEREX.DORROTRA;
 
 #endregion
 
@@ -61,7 +60,7 @@ namespace Cam2d2.Bev5xV2
             CompositeCurve selca;
             // pm is the curve parameter of the picked start point; it is also the end parameter
             // when only one point is picked, giving a full loop or a single point.
-            Point3D pp = BevAPI.GetPointOnCurve(DORROTRA.LTF.SpecifyStartPoint, null, null, out od, out ind, null, new ICurve[] { this });
+            Point3D pp = BevAPI.GetPointOnCurve(DALVEREX.DORROTRA.LTF.SpecifyStartPoint, null, null, out od, out ind, null, new ICurve[] { this });
             ClosestPointTo(pp, out pm);
 
             // 只選擇第一點
@@ -72,8 +71,8 @@ namespace Cam2d2.Bev5xV2
             {
                 if (IsClosed)
                 {
-                    EventOption eo = new EventOption(ad.ajm.efr(), DORROTRA.LTF.Close, new ShortKey(Keys.Enter));
-                    stp = BevAPI.GetPointOnCurve(DORROTRA.LTF.SpecifyEndPoint, null, null, out od, out ind, BevAPI.ConvertToList(new EventOption[] { eo }), new ICurve[] { this });
+                    EventOption eo = new EventOption(ad.ajm.efr(), DALVEREX.DORROTRA.LTF.Close, new ShortKey(Keys.Enter));
+                    stp = BevAPI.GetPointOnCurve(DALVEREX.DORROTRA.LTF.SpecifyEndPoint, null, null, out od, out ind, BevAPI.ConvertToList(new EventOption[] { eo }), new ICurve[] { this });
 
                     // close path function
                     if (od != null)
@@ -83,7 +82,7 @@ namespace Cam2d2.Bev5xV2
                 }
                 else
                 {
-                    stp = BevAPI.GetPointOnCurve(DORROTRA.LTF.SpecifyEndPoint, null, null, out od, out ind, null, new ICurve[] { this });
+                    stp = BevAPI.GetPointOnCurve(DALVEREX.DORROTRA.LTF.SpecifyEndPoint, null, null, out od, out ind, null, new ICurve[] { this });
                     ClosestPointTo(stp, out pm1);
                 }
             }
@@ -232,7 +231,7 @@ namespace Cam2d2.Bev5xV2
             // The callback runs while the mouse moves, highlights whichever half is nearer the
             // cursor and records that choice; the last highlighted half is the one used once the
             // point is accepted.
-            BevAPI.GetPoint(DORROTRA.LTF.SpecifyDirection, null, delegate (Point2D mp, Point3D fp)
+            BevAPI.GetPoint(DALVEREX.DORROTRA.LTF.SpecifyDirection, null, delegate (Point2D mp, Point3D fp)
             {
                 double d1 = BevAPI.DistToCurve(fwd, BevAPI.Viewport.currentMousePos);
                 double d2 = BevAPI.DistToCurve(bck, BevAPI.Viewport.currentMousePos);
@@ -291,8 +290,8 @@ namespace Cam2d2.Bev5xV2
         public override string ToString()
         {
             if (IsClosed)
-                return DORROTRA.LTF.Curve + ad.ajm.dvy() + DORROTRA.LTF.Closed;
-            return DORROTRA.LTF.Curve + ad.ajm.dvy() + DORROTRA.LTF.Open;
+                return DALVEREX.DORROTRA.LTF.Curve + ad.ajm.dvy() + DALVEREX.DORROTRA.LTF.Closed;
+            return DALVEREX.DORROTRA.LTF.Curve + ad.ajm.dvy() + DALVEREX.DORROTRA.LTF.Open;
         }
 
         internal EntityContour ArcFit2(double acc)
