@@ -35,7 +35,7 @@ namespace Cam2d2
         public double maxang = 45.0;
         Machine2 mac;
         Material2 mat;
-        public LinkListNode<DORROTRA.Entity> part;
+        public LinkListNode<DALVEREX.DORROTRA.Entity> part;
         List<Dictionary<TreeNode, ChamferInfo>> undo = 
             new List<Dictionary<TreeNode, ChamferInfo>>();
         PartDef orgpartdef;
@@ -52,7 +52,7 @@ namespace Cam2d2
         Dictionary<int, Dictionary<int, List<devDept.Eyeshot.Entities.Entity>>> bevdict =
             new Dictionary<int, Dictionary<int, List<devDept.Eyeshot.Entities.Entity>>>();
 
-        public DefineBevelForm(LinkListNode<DORROTRA.Entity> part)
+        public DefineBevelForm(LinkListNode<DALVEREX.DORROTRA.Entity> part)
         {
             this.part = part;
 
@@ -1007,7 +1007,7 @@ namespace Cam2d2
         /// entity that shared the old PartDef, are repointed to the new PartDef so they follow the
         /// edited geometry.
         /// </summary>
-        private EntityPart FullCopyPart(LinkListNode<DORROTRA.Entity> workpart)
+        private EntityPart FullCopyPart(LinkListNode<DALVEREX.DORROTRA.Entity> workpart)
         {
             EntityPart prt = workpart.Data as EntityPart;
             EntityPart newpart = new EntityPart(prt);
@@ -1519,8 +1519,8 @@ namespace Cam2d2
             }
             if (orgpartdef == null) return;
             // Find all parts in the drawing that references orgpartdef
-            List<LinkListNode<DORROTRA.Entity>> partstoreplace
-                = new List<LinkListNode<DORROTRA.Entity>>();
+            List<LinkListNode<DALVEREX.DORROTRA.Entity>> partstoreplace
+                = new List<LinkListNode<DALVEREX.DORROTRA.Entity>>();
             CoreAPI.TraverseEntities((e) =>
             {
                 EntityPart p = e.Data as EntityPart;
@@ -1536,7 +1536,7 @@ namespace Cam2d2
             Dictionary<PartInstance, PartInstance> piCons
                 = new Dictionary<PartInstance, PartInstance>();
             PartDef npd = (part.Data as EntityPart).Part.Part;
-            foreach (LinkListNode<DORROTRA.Entity> llen in partstoreplace)
+            foreach (LinkListNode<DALVEREX.DORROTRA.Entity> llen in partstoreplace)
             {
                 EntityPart p = llen.Data as EntityPart;
 

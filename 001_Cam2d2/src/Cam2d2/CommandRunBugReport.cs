@@ -3,7 +3,6 @@ using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
 using System.Management;
-using DALVEREX.Guppy;
 using System.Diagnostics;
 using System.IO;
 using Ionic.Zip;

@@ -2,12 +2,9 @@ using System;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Guppy;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using NetSpell.SpellChecker.Compound;
-using IGSRGB = DALVEREX.DORROTRA.RGB;
-using DALVEREX.Guppy.Data;
 using NetSpell.SpellChecker;
 
 

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Guppy;
 using Json;
 
 namespace Cam2d2

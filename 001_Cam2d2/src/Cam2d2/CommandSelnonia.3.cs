@@ -343,7 +343,7 @@ namespace Cam2d2
             return destImage;
         }
 
-        LinkListNode<Entity> ReplacePart(LinkListNode<Entity> n) {
+        DALVEREX.Genamo.LinkListNode<Entity> ReplacePart(DALVEREX.Genamo.LinkListNode<Entity> n) {
             EntityPart part = n.Data as EntityPart;
             EntityPart p = new EntityPart(part);
             p.Part = new PartInstance(part.Part, true);
@@ -642,7 +642,7 @@ namespace Cam2d2
             return pl;
         }
 
-        EntityPart FullCopyPart(LinkListNode<Entity> workpart) {
+        EntityPart FullCopyPart(DALVEREX.Genamo.LinkListNode<Entity> workpart) {
             EntityPart original = workpart.Data as EntityPart;
             EntityPart partCopy = new EntityPart(original);
             partCopy.Part = new PartInstance(original.Part, true);

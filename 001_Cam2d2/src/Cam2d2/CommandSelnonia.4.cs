@@ -1,3 +1,4 @@
+using Vector2d = DALVEREX.Genamo.Vector2d;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -16,12 +17,10 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA.Report3;
-using TVLMat = DALVEREX.DORROTRA.TVLSettingsEntry;
 using Point3d = DALVEREX.Genamo.Point3d;
 using Newtonsoft.Json;
 using NetSpell.SpellChecker.Spelling;
 using TXTextControl;
-using ParameterInputType = DALVEREX.DORROTRA.Report3.ParameterInputType;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Linq;

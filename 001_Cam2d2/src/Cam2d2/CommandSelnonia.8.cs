@@ -5,21 +5,14 @@ using System.Linq;
 
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using App = DALVEREX.DORROTRA.Application;
-using Gui = DALVEREX.DORROTRA.Gui;
-using IO = DALVEREX.DORROTRA.IO;
 using LTF = DALVEREX.DORROTRA.LTF;
-using UTC = DALVEREX.DORROTRA.UnitTableConst;
 
 using Path = System.IO.Path;
-using Image = DALVEREX.DORROTRA.Base.Image;
 
 using DALVEREX.Genamo;
 using Genamo = DALVEREX.Genamo;
-using DateTime = DALVEREX.Genamo.DateTime;
 
 using Activator = DALVEREX.DORROTRA.Activator;
-using DALVEREX.Guppy;
 using System.Windows;
 using Newtonsoft.Json;
 using System.Windows.Forms;

@@ -2,7 +2,6 @@ using System;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Guppy;
 
 namespace Cam2d2
 {

@@ -1,8 +1,6 @@
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Guppy;
-using DALVEREX.Guppy.Data;
 
 namespace Cam2d2
 {

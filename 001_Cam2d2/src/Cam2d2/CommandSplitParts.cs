@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Guppy;
-using DALVEREX.Guppy.Data;
 using System.Drawing.Drawing2D;
 
 namespace Cam2d2

@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using devDept.Eyeshot;

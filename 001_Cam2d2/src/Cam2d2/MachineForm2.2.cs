@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
-using uit = DALVEREX.DORROTRA.IGEMSUIToolkit;
 using PSN;
 
 namespace Cam2d2

@@ -1,3 +1,5 @@
+using Image = System.Drawing.Image;
+using Button = System.Windows.Forms.Button;
 using DORROTRA.ILISP;
 using DALVEREX;
 using DALVEREX.Genamo;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Guppy;
 using Cam2d2;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;

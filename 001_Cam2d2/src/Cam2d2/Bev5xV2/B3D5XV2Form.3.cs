@@ -1,3 +1,4 @@
+using Image = System.Drawing.Image;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

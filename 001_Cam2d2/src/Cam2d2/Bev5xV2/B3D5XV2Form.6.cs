@@ -38,7 +38,6 @@ using System.ServiceModel.Configuration;
 using Microsoft.Win32;
 using System.Xml.Serialization;
 using System.ServiceModel.Channels;
-using static DALVEREX.DORROTRA.Utilities.DALVEREXObjectManager;
 using System.Collections.Immutable;
 using devDept.Bend;
 using System.Xml.Xsl;

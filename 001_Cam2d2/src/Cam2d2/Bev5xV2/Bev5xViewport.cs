@@ -1,4 +1,3 @@
-using DALVEREX.Guppy;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

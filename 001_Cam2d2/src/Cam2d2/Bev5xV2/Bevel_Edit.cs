@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -13,7 +14,6 @@ using System.Data.SqlTypes;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
-using Guppy;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -22,7 +22,6 @@ using PSN;
 using static PSN.PSNConvert;
 using System.Runtime.Remoting.Contexts;
 using System.Text;
-using Guppy.Utils;
 using Cam2d2.Bev5xV2;
 using Entity = devDept.Eyeshot.Entities.Entity;
 

@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using DALVEREX.DORROTRA;
 using System.Windows.Forms;
 using System.Drawing;

@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using GuppyGUI;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Guppy;
 using System.Drawing;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;

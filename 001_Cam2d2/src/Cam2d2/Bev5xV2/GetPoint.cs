@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;

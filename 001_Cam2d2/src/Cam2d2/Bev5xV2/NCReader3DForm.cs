@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -13,7 +14,7 @@ using System.IO;
 
 namespace Cam2d2.Bev5xV2
 {
-    public class NCReader3DForm : DALVEREX.DORROTRA.NonModalForm, DALVEREX.DORROTRA.IHelpIDOverride
+    public class NCReader3DForm : NonModalForm, DALVEREX.DORROTRA.IHelpIDOverride
     {
         string gcode = "";
         string fname;

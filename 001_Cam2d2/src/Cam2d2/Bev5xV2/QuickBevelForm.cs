@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using System;
 using DALVEREX.Genamo;
 using System.Windows.Forms;

@@ -1,10 +1,10 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA;
-using DALVEREX.Guppy;
 using DALVEREX.Genamo;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;

@@ -1,3 +1,5 @@
+using Layer = devDept.Eyeshot.Layer;
+using Entity = devDept.Eyeshot.Entities.Entity;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;

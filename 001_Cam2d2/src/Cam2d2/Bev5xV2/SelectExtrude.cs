@@ -10,7 +10,6 @@ namespace Cam2d2.Bev5xV2 {
     using devDept.Geometry;
     using DALVEREX.Genamo;
     using DALVEREX.DORROTRA;
-    using Material = DALVEREX.DORROTRA.Material;
     using Point2d = DALVEREX.Genamo.Point2d;
     using Point = System.Drawing.Point;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DALVEREX.Genamo;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using static DALVEREX.Genamo.Geometry;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using Poly2d = DALVEREX.Genamo.Poly2d;

@@ -1,7 +1,5 @@
 using devDept.Eyeshot.Translators;
-using Guppy;
 using DALVEREX.Genamo;
-using DALVEREX.Guppy.WindowManagement;
 using Ionic.Zip;
 using System;
 using System.Collections.Generic;

@@ -20,7 +20,7 @@ using System.Text;
 
 namespace Cam2d2.Bev5xV2
 {
-	public partial class ToolpathForm : DALVEREX.DORROTRA.NonModalForm, DALVEREX.DORROTRA.IHelpIDOverride
+	public partial class ToolpathForm : NonModalForm, DALVEREX.DORROTRA.IHelpIDOverride
 	{
 		#region -- Windows Designer		
 

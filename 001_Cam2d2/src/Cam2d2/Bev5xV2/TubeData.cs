@@ -7,7 +7,6 @@ using devDept.Geometry;
 using DALVEREX.Genamo;
 using DALVEREX;
 using DORROTRA.ParamShape;
-using DALVEREX.Guppy.Internal;
 using System.Xml.Linq;
 using Cam2d2.Bev5xV2;
 

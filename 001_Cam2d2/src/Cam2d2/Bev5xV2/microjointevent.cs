@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using DALVEREX.DORROTRA;
-using Guppy;
 
 namespace Cam2d2.Bev5xV2
 {

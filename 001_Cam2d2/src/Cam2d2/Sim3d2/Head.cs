@@ -1,3 +1,4 @@
+using Extents3d = Cam2d2.Bev5xV2.Extents3d;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.Forms;

@@ -488,7 +488,7 @@ namespace DALVEREX.DORROTRA
             }
         }
 
-        private void trippleBufferViewport2_Tracking(object sender, Cam2d2.PointEventArgs e)
+        private void trippleBufferViewport2_Tracking(object sender, PointEventArgs e)
         {
             curpos.x = 2 * movepos.x - e.Position.X;
             curpos.y = 2 * movepos.y - e.Position.Y;

@@ -6,7 +6,6 @@
  using System.Xml;
  using System.Drawing;
  using System.Diagnostics; //Stopwatch
- using Guppy;
 using AForge.Imaging;
 using System.IO;
 using System.Windows.Media.Media3D;

@@ -1,3 +1,4 @@
+using Picture = Turtle.Picture;
 using System;
 using System.Collections;
 using System.Collections.Generic;

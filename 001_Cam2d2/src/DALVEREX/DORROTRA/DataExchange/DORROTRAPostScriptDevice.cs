@@ -1,3 +1,4 @@
+using FillMode = System.Drawing.Drawing2D.FillMode;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Design;

@@ -6,10 +6,10 @@ using System.Windows.Forms;
 using DALVEREX.DORROTRA.CAD;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Translators;
-using EyeshotConverter = DALVEREX.DORROTRA.CAD.EyeshotConverter;
-using Entity = DALVEREX.DORROTRA.CAD.Entity;
+using EyeshotConverter = DALVEREX.DORROTRA.DataExchange.EyeshotConverter;
+using Entity = DALVEREX.DORROTRA.Entity;
 using System.Reflection;
-using Block = DALVEREX.DORROTRA.CAD.BlockDefinition;
+using Block = DALVEREX.DORROTRA.BlockDefinition;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA.DataExchange

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using Genamo = DALVEREX.Genamo;
-using Any = DALVEREX.DORROTRA.Any;
 using DALVEREX.DORROTRA.CAD;
 using System.Text;
 using static DALVEREX.DORROTRA.LTF;

@@ -6,9 +6,9 @@ using System.Windows.Forms;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Translators;
 using DALVEREX.DORROTRA.CAD;
-using EyeshotConverter = DALVEREX.DORROTRA.CAD.EyeshotConverter;
-using Entity = DALVEREX.DORROTRA.CAD.Entity;
-using Block = DALVEREX.DORROTRA.CAD.BlockDefinition;
+using EyeshotConverter = DALVEREX.DORROTRA.DataExchange.EyeshotConverter;
+using Entity = DALVEREX.DORROTRA.Entity;
+using Block = DALVEREX.DORROTRA.BlockDefinition;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA.DataExchange

@@ -1,3 +1,4 @@
+using Image = System.Drawing.Image;
 using DALVEREX.DORROTRA.Forms;
 using GuppyGUI;
 using GuppyGUI.Util;
@@ -8,8 +9,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using Block = DALVEREX.DORROTRA.CAD.BlockDefinition;
-using Entity = DALVEREX.DORROTRA.CAD.Entity;
+using Block = DALVEREX.DORROTRA.BlockDefinition;
+using Entity = DALVEREX.DORROTRA.Entity;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA.DataExchange

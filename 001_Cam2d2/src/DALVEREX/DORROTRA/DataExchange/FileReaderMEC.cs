@@ -2,7 +2,6 @@ using System.IO;
 using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
 using Genamo = DALVEREX.Genamo;
-using Any = DALVEREX.DORROTRA.Any;
 using DALVEREX.Genamo;
 using static DALVEREX.DORROTRA.LTF;
 

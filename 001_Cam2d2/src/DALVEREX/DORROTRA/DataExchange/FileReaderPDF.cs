@@ -7,9 +7,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using Block = DALVEREX.DORROTRA.CAD.BlockDefinition;
-using Entity = DALVEREX.DORROTRA.CAD.Entity;
-using EyeshotConverter = DALVEREX.DORROTRA.CAD.EyeshotConverter;
+using Block = DALVEREX.DORROTRA.BlockDefinition;
+using Entity = DALVEREX.DORROTRA.Entity;
+using EyeshotConverter = DALVEREX.DORROTRA.DataExchange.EyeshotConverter;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA.DataExchange
