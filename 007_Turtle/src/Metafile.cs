@@ -62,6 +62,8 @@ namespace Turtle {
 		NoOpacityChange = 1 << 1,
 		NoLineStyleChange = 1 << 2,
 		NoFillStyleChange = 1 << 3,
+		/// <summary>Plays in the target's color and opacity (a ghost or selected preview).</summary>
+		Ghost = NoColorChange | NoOpacityChange,
 	}
 
 	internal interface IMetafileRecord {

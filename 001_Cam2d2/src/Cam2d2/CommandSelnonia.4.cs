@@ -19,7 +19,6 @@ using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA.Report3;
 using Point3d = DALVEREX.Genamo.Point3d;
 using Newtonsoft.Json;
-using NetSpell.SpellChecker.Spelling;
 using TXTextControl;
 using System.Windows.Input;
 using System.Windows.Media;

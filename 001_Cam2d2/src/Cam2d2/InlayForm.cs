@@ -1,3 +1,4 @@
+using DORROTRA.Report2;
 namespace Cam2d2
 {
     using System;

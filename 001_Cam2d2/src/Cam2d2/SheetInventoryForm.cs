@@ -1,3 +1,4 @@
+using DORROTRA.Report2;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -426,7 +426,7 @@ namespace Cam2d2
     public class SimProbe : SimNode
     {
         public devDept.Eyeshot.Entities.Entity l;
-        public CAD.EntityCircle c;
+        public DALVEREX.DORROTRA.CAD.EntityCircle c;
         public readonly double Seconds;
 
         public double dx;

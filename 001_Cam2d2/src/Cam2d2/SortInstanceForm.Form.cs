@@ -1,3 +1,4 @@
+using Turtle;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using System;

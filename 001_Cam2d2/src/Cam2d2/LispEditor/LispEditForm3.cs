@@ -1,3 +1,4 @@
+using DORROTRA.Report2;
 using DORROTRA.ILISP;
 using DALVEREX.DORROTRA;
 using PSN;

@@ -9,7 +9,6 @@ using System.Xml;
 using System.IO;
 using System.Drawing;
 using DALVEREX;
-using Cam2d2.CamAPI;
 
 namespace Cam2d2.Tube
 {
@@ -205,7 +204,7 @@ namespace Cam2d2.Tube
 
             Material2 mat;
             Machine2 mach;
-            if (!CamAPI.CamAPI.GetMatMac(out mat, out mach))
+            if (!CamAPI.GetMatMac(out mat, out mach))
                 return;
 
             self.Data.Selected = false;
@@ -436,7 +435,7 @@ namespace Cam2d2.Tube
             {
                 Machine2 machine;
                 Material2 material;
-                CamAPI.CamAPI.GetMatMacOrDefault(out material, out machine);
+                CamAPI.GetMatMacOrDefault(out material, out machine);
                 return machine;
             }
         }
@@ -575,7 +574,7 @@ namespace Cam2d2.Tube
                 }
 
                 painter.LineStyle = LineStyle.Solid;
-                CamAPI.CamAPI.DrawZeroMark(painter, 0, 0);
+                CamAPI.DrawZeroMark(painter, 0, 0);
 
             }
             finally

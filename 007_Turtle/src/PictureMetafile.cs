@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+
+namespace Turtle
+{
+    /// <summary>
+    /// A recorded drawing: the attribute changes and drawing calls a PainterMetafile took, played
+    /// back onto any painter (through its transform, in the order they were made).
+    /// </summary>
+    public class PictureMetafile
+    {
+        internal readonly List<IMetafileRecord> Records = new List<IMetafileRecord>();
+
+        public void Play(Painter target, MetafilePlayFlags flags)
+        {
+            foreach (IMetafileRecord r in Records)
+                r.Play(target, flags);
+        }
+    }
+
+    internal class MetafileRecord : IMetafileRecord
+    {
+        private readonly Action<Painter, MetafilePlayFlags> play;
+        public MetafileRecord(Action<Painter, MetafilePlayFlags> play) { this.play = play; }
+        public void Play(Painter target, MetafilePlayFlags flags) { play(target, flags); }
+    }
+}
