@@ -13,6 +13,7 @@ using OpenTK;
 using Cam2d2.Bev5xV2;
 using GalilHMI;
 using DALVEREX.Genamo;
+using Point3DVec = Cam2d2.PrepCut3d.Point3DVec;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA.Report3;

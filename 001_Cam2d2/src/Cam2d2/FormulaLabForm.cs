@@ -19,6 +19,7 @@ using devDept.CustomRIA.Json;
 using devDept.Eyeshot.Commands;
 using Cam2d2.Bev5xV2;
 using DALVEREX.Genamo;
+using Point3DVec = Cam2d2.PrepCut3d.Point3DVec;
 
 using Line = devDept.Eyeshot.Entities.Line;
 using Arc = devDept.Eyeshot.Entities.Arc;

@@ -8,6 +8,7 @@ using DALVEREX;
 using devDept.Eyeshot.Entities;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
+using Point3DVec = Cam2d2.PrepCut3d.Point3DVec;
 using System.Linq;
 
 namespace Cam2d2

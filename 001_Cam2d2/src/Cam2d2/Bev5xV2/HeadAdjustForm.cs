@@ -8,6 +8,7 @@ using devDept.Geometry;
 using KDG = DALVEREX.Genamo.KDTree3d<Cam2d2.Bev5xV2.HeadAdjustPos>;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
+using Point3DVec = Cam2d2.PrepCut3d.Point3DVec;
 using devDept.Eyeshot.Control.Labels;
 using devDept.Eyeshot.Entities;
 

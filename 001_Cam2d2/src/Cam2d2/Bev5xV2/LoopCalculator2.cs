@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DALVEREX.Genamo;
+using Point3DVec = Cam2d2.PrepCut3d.Point3DVec;
 
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;

@@ -5,6 +5,7 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.Genamo;
+using Point3DVec = Cam2d2.PrepCut3d.Point3DVec;
 using DALVEREX.DORROTRA;
 
 namespace Cam2d2.Bev5xV2
