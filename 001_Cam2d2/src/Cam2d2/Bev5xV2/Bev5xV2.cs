@@ -13,7 +13,6 @@ using devDept.NurbsGeometry;
 using System.Xml.Linq;
 using System.Globalization;
 using TriangleNet.Topology;
-using TriangleNet.Tools;
 
 namespace Cam2d2.Bev5xV2
 {
