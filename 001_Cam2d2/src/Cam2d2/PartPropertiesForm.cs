@@ -13,6 +13,8 @@ using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA.DB;
 using DALVEREX.DORROTRA.Organizer;
+using YesNoConverter = NestCNSMelbelia.YesNoConverter;
+using MyEnumConverter = NestCNSMelbelia.MyEnumConverter;
 
 namespace Cam2d2
 {
