@@ -1,0 +1,56 @@
+using System;
+using System.ComponentModel;
+using DALVEREX.DORROTRA;
+
+namespace Cam2d2
+{
+    /// <summary>
+    /// The property grid name of a part's user variable: the label the user gave it in
+    /// UserVariablesForm (the "User" configuration, keys User1 to User5), else the given name.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class UserDisplayNameAttribute : DisplayNameAttribute
+    {
+        private readonly string key;
+
+        public UserDisplayNameAttribute(string key, string displayName)
+            : base(displayName)
+        {
+            this.key = key;
+        }
+
+        public override string DisplayName
+        {
+            get
+            {
+                using (UserConfig pc = new UserConfig("User", true, false))
+                    return pc.String(key, base.DisplayName);
+            }
+        }
+    }
+
+    public class User1DisplayNameAttribute : UserDisplayNameAttribute
+    {
+        public User1DisplayNameAttribute(string displayName) : base("User1", displayName) { }
+    }
+
+    public class User2DisplayNameAttribute : UserDisplayNameAttribute
+    {
+        public User2DisplayNameAttribute(string displayName) : base("User2", displayName) { }
+    }
+
+    public class User3DisplayNameAttribute : UserDisplayNameAttribute
+    {
+        public User3DisplayNameAttribute(string displayName) : base("User3", displayName) { }
+    }
+
+    public class User4DisplayNameAttribute : UserDisplayNameAttribute
+    {
+        public User4DisplayNameAttribute(string displayName) : base("User4", displayName) { }
+    }
+
+    public class User5DisplayNameAttribute : UserDisplayNameAttribute
+    {
+        public User5DisplayNameAttribute(string displayName) : base("User5", displayName) { }
+    }
+}
