@@ -52,6 +52,11 @@ namespace devDept.Eyeshot.Entities
         }
 
         public virtual bool IsValid() => true;
+        /// <summary>Visibility tests the viewport makes before drawing; the stand-in draws nothing, so an entity counts as inside when visible.</summary>
+        protected virtual bool IsVisibleAndInFrustum(Stack<BlockReference> parents, LayerKeyedCollection layers, attributeReferenceVisibilityType attributeReferenceMode) => Visible;
+        protected virtual bool AllVerticesInFrustum(FrustumParams data) => true;
+        protected virtual bool InsideOrCrossingFrustum(FrustumParams data) => true;
+        public virtual bool IsInFrustum(FrustumParams data, Point3D center, double radius) => true;
         public virtual void Regen(double chordalErr) { }
         protected virtual void Draw(DrawParams data) { }
         protected virtual void Render(RenderParams data) { }

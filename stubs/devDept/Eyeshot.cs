@@ -66,6 +66,11 @@ namespace devDept.Eyeshot
         public Layer(string name, Color color) { Name = name; Color = color; }
     }
 
+    public enum attributeReferenceVisibilityType { Default, Hidden, Visible }
+
+    /// <summary>The viewing volume an entity's frustum tests get.</summary>
+    public class FrustumParams { }
+
     public class LayerKeyedCollection : KeyedList<Layer>
     {
         public LayerKeyedCollection() : base(l => l.Name) { }

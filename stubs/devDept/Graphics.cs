@@ -18,6 +18,13 @@ namespace devDept.Graphics
 
     public class OglEntityGraphicsData { }
 
+    /// <summary>A texture made by the render context: its colours.</summary>
+    public class TextureBase
+    {
+        public Color[] Colors { get; }
+        public TextureBase(Color[] colors) { Colors = colors; }
+    }
+
     public class VBOParams
     {
         public float[] vertices;
@@ -63,8 +70,8 @@ namespace devDept.Graphics
         public void DrawTriangles(Point3D[] pts, Vector3D[] normals, Color[] colors, bool b) { }
         public void DrawTriangles2D(Point2D[] pts) { }
         public void EndDrawBufferedLines() { }
-        public void SetTexture(object texture) { }
-        public object CreateTexture1D(Color[] colors, textureFilteringFunctionType min, textureFilteringFunctionType mag, bool mip, bool wrap) => colors;
+        public void SetTexture(TextureBase texture) { }
+        public TextureBase CreateTexture1D(Color[] colors, textureFilteringFunctionType min, textureFilteringFunctionType mag, bool mip, bool wrap) => new TextureBase(colors);
         /// <summary>Fills a vertex buffer by calling fill with this context; nothing is kept.</summary>
         public void CompileVBO(OglEntityGraphicsData data, System.Action<RenderContextBase, object> fill, VBOParams p, bool b)
         {
