@@ -14,7 +14,7 @@ using gn = DALVEREX.Genamo.Point2d;
 
 namespace Cam2d2
 {
-    using ae = IGSPASRC;
+    using ae = global::ae;
     /// <summary>
     /// Contains cutting data for a material
     /// </summary>

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using System.IO;
-using Bystronic.Licensing;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Translators;

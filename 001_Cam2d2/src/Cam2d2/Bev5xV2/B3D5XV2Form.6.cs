@@ -18,7 +18,6 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;
 using System.Linq.Expressions;
-using static BlueSystems.Menu.IMenuItem;
 using System.Drawing.Imaging;
 using aq = DALVEREX.DORROTRA.LTF;
 using System.Runtime.CompilerServices;
