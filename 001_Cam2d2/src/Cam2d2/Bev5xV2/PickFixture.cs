@@ -28,8 +28,6 @@ using DALVEREX;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using Ionic.Zlib;
-using MaxRectanglesBinPack;
-using MaxRectanglesBinPack.Sorters;
 
 namespace Cam2d2.Bev5xV2
 {
