@@ -8,7 +8,6 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Guppy;
-using Json;
 
 namespace Cam2d2
 {

@@ -14,7 +14,6 @@ using System.Globalization;
 using static DALVEREX.Genamo.Calc;
 using List = System.Collections.Generic.List<object>;
 using Microsoft.Win32;
-using Plus.MCC.Barcode;
 using Cam2d2.Bev5xV2;
 using System.Xml.Linq;
 using Cam2d2.Tube;

@@ -14,7 +14,6 @@ using DALVEREX.Genamo;
 using System.Linq;
 using System.IO;
 using DALVEREX.DORROTRA;
-using PLUS;
 using devDept.Serialization;
 using System.Data.Common;
 using GuppyGUI;
