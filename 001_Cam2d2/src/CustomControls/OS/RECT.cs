@@ -2,7 +2,9 @@ using System.Runtime.InteropServices;
 
 namespace CustomControls.OS
 {
-    /// <summary>The native rectangle: edges in pixels, in this order.</summary>
+    /// <summary>
+    /// The native RECT: left, top, right, bottom in that order, as NCCALCSIZE_PARAMS lays it out.
+    /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     public struct RECT
     {
