@@ -1428,7 +1428,7 @@ namespace Cam2d2
         [LISPName("*ReportCostTemplate*","")]
         public string ReportCostTemplate { get; set; } = "COST_REPORT_TEMPLATE";
 
-        public void Report2(DORROTRA.Report2.DORROTRAReport2 report, Material2 mat)
+        public void Report2(global::DORROTRA.Report2.DORROTRAReport2 report, Material2 mat)
         {
             report.AddString("E1068", this.Name, "");
 
