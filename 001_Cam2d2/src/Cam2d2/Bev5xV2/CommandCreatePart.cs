@@ -20,7 +20,6 @@ using OpenTK;
 using PSN;
 using System.Runtime.Remoting.Contexts;
 using System.Text;
-using Guppy.Utils;
 using Cam2d2.Bev5xV2;
 using Entity = devDept.Eyeshot.Entities.Entity;
 
