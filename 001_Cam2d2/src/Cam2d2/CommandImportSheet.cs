@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DALVEREX.DORROTRA;
 using System.Windows.Forms;
-using DocumentFormat.OpenXml;
-using DocumentFormat.OpenXml.Spreadsheet;
 using DALVEREX.Genamo;
-using DocumentFormat.OpenXml.Packaging;
 using Turtle;
 
 namespace Cam2d2
