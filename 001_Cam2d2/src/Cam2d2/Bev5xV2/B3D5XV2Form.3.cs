@@ -1,3 +1,4 @@
+using Image = System.Drawing.Image;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -5,7 +6,6 @@ using System.Windows.Forms;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 using System.IO;
-using Bystronic.Licensing;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Translators;

@@ -16,13 +16,10 @@ using devDept.Eyeshot.Entities;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
 using System.Xml.Linq;
-using DamienG.Security.Cryptography;
 using OpenTK;
 using PSN;
-using static PSN.PSNConvert;
 using System.Runtime.Remoting.Contexts;
 using System.Text;
-using Guppy.Utils;
 using Cam2d2.Bev5xV2;
 using Entity = devDept.Eyeshot.Entities.Entity;
 

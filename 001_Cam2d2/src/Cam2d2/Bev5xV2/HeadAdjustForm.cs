@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
@@ -9,6 +10,7 @@ using KDG = DALVEREX.Genamo.KDTree3d<Cam2d2.Bev5xV2.HeadAdjustPos>;
 using static Cam2d2.PrepCut3d;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
+using Point3DVec = Cam2d2.PrepCut3d.Point3DVec;
 using devDept.Eyeshot.Control.Labels;
 using devDept.Eyeshot.Entities;
 
