@@ -969,11 +969,17 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The offset outline (see OffsetUnion); where it falls apart, the longest piece.
+		/// The offset outline in lines and arcs, dist to the right of the direction of travel,
+		/// corners filled as gap says (limit caps an extended corner as a multiple of dist): an
+		/// open polygon's moved edges joined, a closed one's trimmed of its loops (Offset2d);
+		/// where a closed outline falls apart, the longest piece.
 		/// </summary>
 		public Poly2d Offset(double dist, OffsetGapType gap, double limit = 0, bool keep = false)
 		{
-			Region2d r = OffsetUnion(dist, gap, limit);
+			if (!Closed)
+				return RawOffset(dist, gap, limit);
+			double reach = gap == OffsetGapType.Square ? Math.Abs(dist) : (limit > 0 ? limit : 2.0) * Math.Abs(dist);
+			Region2d r = Offset2d.GetTrimmed(this, dist, reach, gap);
 			Poly2d best = null;
 			foreach (Poly2d p in r)
 				if (best == null || p.Length > best.Length)
@@ -1026,16 +1032,22 @@ namespace DALVEREX.Genamo
 				return res;
 			while (i < n - 1)
 			{
-				int best = i + 1;
-				double bulge = 0;
-				for (int j = i + 2; j < n; j++)
+				// the longest run from i that one edge fits: steps doubled while it fits, then
+				// halved back to the last end that fits
+				int best = i + 1, step = 1;
+				double bulge = 0, b;
+				while (best + step < n && Fits(pts, i, best + step, tol, out b))
 				{
-					double b;
-					if (!Fits(pts, i, j, tol, out b))
-						break;
-					best = j;
+					best += step;
 					bulge = b;
+					step *= 2;
 				}
+				for (step /= 2; step > 0; step /= 2)
+					if (best + step < n && Fits(pts, i, best + step, tol, out b))
+					{
+						best += step;
+						bulge = b;
+					}
 				res.Add(pts[i].x, pts[i].y, bulge);
 				i = best;
 			}

@@ -104,6 +104,11 @@ namespace Tests.Genamo
             Assert.Equal(144, Offset2d.GetTrimmed(Square(0, 0, 10).Polys[0], 1, 1000, OffsetGapType.Chamfer).Area, 3);
             Assert.Equal(64, Offset2d.GetTrimmed(Square(0, 0, 10).Polys[0], -1, 1000, OffsetGapType.Chamfer).Area, 3);
 
+            // a circle's offset stays a few arcs
+            Poly2d ring = new Circle2d(0, 0, 5).ToPoly().Offset(-1, OffsetGapType.Round);
+            Assert.True(ring.NodeCount <= 6);
+            Assert.Equal(Math.PI * 16, ring.Area, 2);
+
             Poly2d line = new Poly2d(new Point2d(0, 0), new Point2d(10, 0));
             Poly2d right = line.Offset(2, OffsetGapType.Round);
             Assert.Equal(-2, right.Start.y, 9);
