@@ -36,7 +36,7 @@ namespace DALVEREX.Genamo
 			if (!p.Closed)
 				return new Region2d(raw);
 			Extents2d e = raw.Extents;
-			double tol = System.Math.Max(e.Width, e.Height) * 1e-5 + 1e-9;
+			double tol = System.Math.Min(System.Math.Max(e.Width, e.Height) * 1e-5, 1e-4) + 1e-9;
 			PathsD paths = new PathsD();
 			paths.Add(raw.ToPath(tol));
 			FillRule rule = p.Direction == Direction.CW ? FillRule.Negative : FillRule.Positive;
