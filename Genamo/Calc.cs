@@ -122,28 +122,42 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Real roots of a x^2 + b x + c = 0 added to roots (a linear equation when a is within
-		/// tol of 0).
+		/// Real roots of a x^2 + b x + c = 0 (a linear equation when a is within tol of 0) added
+		/// to roots; their number.
 		/// </summary>
-		public static void SolveQuadric(double a, double b, double c, List<double> roots, double tol)
+		public static int SolveQuadric(double a, double b, double c, List<double> roots, double tol)
 		{
 			if (Math.Abs(a) <= tol)
 			{
-				if (Math.Abs(b) > tol)
-					roots.Add(-c / b);
-				return;
+				if (Math.Abs(b) <= tol)
+					return 0;
+				roots.Add(-c / b);
+				return 1;
 			}
 			double d = b * b - 4 * a * c;
 			if (d < 0)
-				return;
+				return 0;
 			if (d == 0)
 			{
 				roots.Add(-b / (2 * a));
-				return;
+				return 1;
 			}
 			double q = -0.5 * (b + Math.Sign(b == 0 ? 1 : b) * Math.Sqrt(d));
 			roots.Add(q / a);
 			roots.Add(c / q);
+			return 2;
+		}
+
+		/// <summary>
+		/// As above, the roots written to the start of solutions.
+		/// </summary>
+		public static int SolveQuadric(double a, double b, double c, double[] solutions, double tol)
+		{
+			List<double> r = new List<double>();
+			int n = SolveQuadric(a, b, c, r, tol);
+			for (int i = 0; i < n && i < solutions.Length; i++)
+				solutions[i] = r[i];
+			return n;
 		}
 
 		/// <summary>
