@@ -5,6 +5,7 @@ using DALVEREX.DORROTRA;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.Genamo;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {
@@ -69,7 +70,7 @@ namespace Cam2d2.Bev5xV2
         private static Poly2d Project(ICurve c, devDept.Geometry.Plane p, Vector3D v, double acc)
         {
             Poly2d poly = new Poly2d();
-            Point3D[] points = BevAPI.FlattenICurve(c, acc);
+            Point3D[] points = BevAPI.FlattenICurve(c, acc).ToArray();
             foreach (Point3D p3 in points)
             {
                 Point3D p4;
