@@ -22,6 +22,8 @@ namespace DALVEREX.DORROTRA
         public Image Glyph;
         public CommandOptionFlag Flags;
         public ShortCutEx Shortcut;
+        /// <summary>The option's tooltip on the command bar (empty unless a command sets it).</summary>
+        public string Description;
 
         public bool ShowInRightMenu
         {

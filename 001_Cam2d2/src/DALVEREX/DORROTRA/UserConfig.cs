@@ -55,7 +55,7 @@ namespace DALVEREX.DORROTRA
 			return defult;
 		}
 		
-		public int Int(string id, int def)
+		public int Int(string id, int def = 0)
 		{
 			// Casts without conversion, so a stored value of another type throws
 			// InvalidCastException.

@@ -358,7 +358,7 @@ namespace DALVEREX.DORROTRA.RPTools
 			rptoolBar.OnMenuHidden(contextMenuStrip, e);
 		}
 
-		public RPMenuItem AddLeftMenuItem(string caption, Image image, string unique_id, bool checkable = false)
+		public RPMenuItem AddLeftMenuItem(string caption, Image image = null, string unique_id = null, bool checkable = false)
 		{
 			if (this.LeftMenu == null)
 			{
