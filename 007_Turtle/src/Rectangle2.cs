@@ -35,6 +35,11 @@ namespace Turtle
             get { return Empty ? 0 : YMax - YMin; }
         }
 
+        public double Area
+        {
+            get { return Width * Height; }
+        }
+
         public Point2 Center
         {
             get { return new Point2((XMin + XMax) / 2, (YMin + YMax) / 2); }
@@ -60,6 +65,14 @@ namespace Turtle
         {
             Append(x1, y1);
             Append(x2, y2);
+        }
+
+        /// <summary>Grows to hold the other rectangle too; an empty one adds nothing.</summary>
+        public void Append(Rectangle2 r)
+        {
+            if (r == null || r.Empty)
+                return;
+            Append(r.XMin, r.YMin, r.XMax, r.YMax);
         }
 
         public override string ToString()

@@ -28,6 +28,12 @@ namespace DALVEREX.DORROTRA
         /// </summary>
         public Point CursorPosition;
 
+        /// <summary>The size in pixels of the cross hair drawn at the cursor (HairCrossPixels).</summary>
+        public int TempGraphicsCursorSize
+        {
+            get { return CoreAPI.SystemVariables.HairCrossPixels; }
+        }
+
         public Painter GetPainter()
         {
             return painter;
