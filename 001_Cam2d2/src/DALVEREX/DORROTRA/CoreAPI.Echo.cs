@@ -65,6 +65,24 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
+        /// Shows the info text for the given milliseconds, then clears it unless it was replaced.
+        /// </summary>
+        public static void ShowInfoMessageMS(string txt, int milliseconds)
+        {
+            TemporaryInfoText = txt;
+            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
+            t.Interval = System.Math.Max(1, milliseconds);
+            t.Tick += delegate
+            {
+                t.Stop();
+                t.Dispose();
+                if (TemporaryInfoText == txt)
+                    TemporaryInfoText = "";
+            };
+            t.Start();
+        }
+
+        /// <summary>
         /// The text that follows the cursor: coordinates or what the active input shows.
         /// </summary>
         public static string RunningInfoText

@@ -20,6 +20,10 @@ namespace DALVEREX.DORROTRA
         /// Non-empty in development set-ups: bug reports go there and no update check is made.
         /// </summary>
         public static string BugReportPath = "";
+        /// <summary>The program version a loaded bug report was written by (FileReaderISF sets it).</summary>
+        public static string BugReportDORROTRAVersion = "";
+        /// <summary>The newer version the update check found; empty when there is none (no update service here).</summary>
+        public static string NewVersionString = "";
 
         /// <summary>
         /// True when the program runs under a debugger.
