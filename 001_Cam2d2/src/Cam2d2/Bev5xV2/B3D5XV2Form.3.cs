@@ -1,4 +1,3 @@
-using Image = System.Drawing.Image;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

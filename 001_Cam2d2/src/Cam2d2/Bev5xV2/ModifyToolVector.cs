@@ -1,3 +1,4 @@
+using Line = devDept.Eyeshot.Entities.Line;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;

@@ -1,3 +1,4 @@
+using Line = devDept.Eyeshot.Entities.Line;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
