@@ -1,0 +1,70 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// Small helpers of the host: color names and swatches, names of drawing objects, paths, and
+    /// keys sent to the focused window.
+    /// </summary>
+    public static class CoreUtil
+    {
+        /// <summary>The name of a color number: ByBlock (0), ByLayer (256), else the number.</summary>
+        public static string ColorName(int index)
+        {
+            if (index == 0) return LTF.ByBlock;
+            if (index == 256) return LTF.ByLayer;
+            return index.ToString();
+        }
+
+        /// <summary>A 16x16 swatch of the color number, outlined, with its top left corner at x, y.</summary>
+        public static void DrawColorBlob(Graphics g, int index, int x, int y)
+        {
+            using (SolidBrush b = new SolidBrush(ColorUtil.RGBToColor(ColorUtil.DORROTRAIntToRGB(index))))
+                g.FillRectangle(b, x, y, 16, 16);
+            g.DrawRectangle(Pens.Black, x, y, 16, 16);
+        }
+
+        /// <summary>
+        /// Trims the name of a layer, line type, block or file; false when it is empty or holds a
+        /// character a file name or a drawing table name can't hold.
+        /// </summary>
+        public static bool ValidateObjectName(ref string name)
+        {
+            if (name == null) return false;
+            name = name.Trim();
+            if (name.Length == 0) return false;
+            if (name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) return false;
+            return name.IndexOfAny(new char[] { '<', '>', '/', '\\', '"', ':', ';', '?', '*', '|', '=', '`' }) < 0;
+        }
+
+        /// <summary>The folder with a closing backslash.</summary>
+        public static string AppendPathSlash(string path)
+        {
+            if (string.IsNullOrEmpty(path) || path.EndsWith("\\") || path.EndsWith("/"))
+                return path;
+            return path + "\\";
+        }
+
+        /// <summary>Sends the key (a character code; 13 is Enter) to the focused control.</summary>
+        public static void SimulateKeyPress(int key)
+        {
+            SendKeys.Send(key == 13 ? "{ENTER}" : ((char)key).ToString());
+        }
+
+        /// <summary>Brings the window to the front and gives it the focus.</summary>
+        public static void ForceForegroundWindow(IntPtr handle)
+        {
+            Control c = Control.FromHandle(handle);
+            Form f = c as Form ?? (c == null ? null : c.FindForm());
+            if (f != null)
+            {
+                if (f.WindowState == FormWindowState.Minimized)
+                    f.WindowState = FormWindowState.Normal;
+                f.Activate();
+            }
+        }
+    }
+}
