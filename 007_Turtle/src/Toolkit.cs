@@ -19,9 +19,10 @@ namespace Turtle
 		DashDot,
 		DashDotDot,
 		Custom,
-		// The names the program's callers use for the first two.
+		// The names the program's callers use for the first two; None: no dash pattern.
 		Solid = Continuous,
 		Dashed = Dash,
+		None = Continuous,
 	};
 	public enum Hatch
 	{

@@ -12,7 +12,7 @@ namespace ad
         static ajm()
         {
             djy = new byte[210832];
-            djz = new string[18969];
+            djz = new string[18970];
         }
 
         public static string dyr() => ajm.djz[14808] ?? dka(14808, 0, 0);
@@ -4176,5 +4176,6 @@ namespace ad
         public static string zoa() => ajm.djz[18966] ?? dka(18966, 0, 0);
         public static string zob() => ajm.djz[18967] ?? dka(18967, 0, 0);
         public static string zoc() => ajm.djz[18968] ?? dka(18968, 0, 0);
+        public static string zod() => ajm.djz[18969] ?? dka(18969, 0, 0);
     }
 }

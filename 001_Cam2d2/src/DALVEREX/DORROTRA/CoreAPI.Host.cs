@@ -12,6 +12,39 @@ namespace DALVEREX.DORROTRA
     /// </summary>
     public static partial class CoreAPI
     {
+        private static readonly object commandlog_lock = new object();
+
+        /// <summary>
+        /// Records that a command was run: one line (time, name) in CommandLog.txt in the data folder.
+        /// Runs on a worker task, so a failure to write is dropped.
+        /// </summary>
+        public static void RegisterCommandLogAsynch(string name)
+        {
+            try
+            {
+                lock (commandlog_lock)
+                    System.IO.File.AppendAllText(PathData + "CommandLog.txt", DateTime.Now.ToString("s") + "\t" + name + Environment.NewLine);
+            }
+            catch (Exception) { }
+        }
+
+        /// <summary>
+        /// Tells the user when the Visual C++ runtime of the given year (the native libraries need
+        /// it) is not installed. Only Windows has it.
+        /// </summary>
+        public static void CheckVSRedistributable(int year)
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return;
+            string ver = year == 2013 ? "12.0" : year == 2015 ? "14.0" : "11.0";
+            string key = @"SOFTWARE\Microsoft\VisualStudio\" + ver + @"\VC\Runtimes\" + (Environment.Is64BitProcess ? "x64" : "x86");
+            object inst = null;
+            using (var k = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key))
+                if (k != null) inst = k.GetValue("Installed");
+            if (inst == null || Convert.ToInt32(inst) != 1)
+                EchoLine("The Visual C++ " + year + " runtime (" + (Environment.Is64BitProcess ? "x64" : "x86") + ") is not installed.");
+        }
+
         /// <summary>
         /// The assemblies whose commands, file formats and modules are loaded.
         /// </summary>

@@ -7,6 +7,12 @@ namespace DALVEREX.DORROTRA
     /// </summary>
     public static class LTF
     {
+        #region DevError
+        public static string DevError
+        {
+            get { return GetString(ad.ajm.zod()); }
+        }
+        #endregion
         #region SheetName
         /// <summary>
         /// Each property asks ad.ajm for a key and passes it to GetString. The key is fetched anew
@@ -6612,13 +6618,13 @@ namespace DALVEREX.DORROTRA
         #endregion
 
         /// <summary>
-        /// This is the single point where every property's key reaches Localization.Translator.
+        /// This is the single point where every property's key reaches Translator.
         /// Whatever that lookup does for an unknown key or a missing language is what every
         /// property returns.
         /// </summary>
         private static string GetString(string str)
         {
-            return Localization.Translator.GetString(str);
+            return Translator.GetString(str);
         }
 
     }

@@ -18,6 +18,7 @@ using System.Threading;
 using ImageTracer;
 using System.Security.Cryptography;
 using System.Globalization;
+using Apps = DALVEREX.DORROTRA;
 
 namespace DALVEREX.DORROTRA
 {
