@@ -15,6 +15,12 @@ namespace DALVEREX.Genamo
 		{
 		}
 
+		/// <summary>A set of the one item.</summary>
+		public Set(T item)
+		{
+			Add(item);
+		}
+
 		/// <summary>
 		/// A set of the one item.
 		/// </summary>
