@@ -220,5 +220,131 @@ namespace DALVEREX.DORROTRA
                 writer.WriteStream(fs, drw, drw.ModelSpace.Data, null);
             }
         }
+        /// <summary>
+        /// Reads a drawing file into a new block named blockname (made unique) and inserts it:
+        /// at insertpoint, or, when that is null, at a point picked in the view (with autoscale;
+        /// the default key takes the origin) or at the origin. With ignorecolors the entities
+        /// take the colour of their layer; unless ignoreextents, the view zooms to the file's
+        /// stored view. With setlastfile the file goes into the recent files. False when the
+        /// file could not be read or the placing was cancelled.
+        /// </summary>
+        public static bool InsertFile(string filename, string blockname, Point2d insertpoint, bool autoscale,
+            bool ignorecolors, bool ignoreextents = true, bool setlastfile = false)
+        {
+            Drawing drw = GetDrawingOrExcept();
+            IFileReader reader = FindFileReaderForFile(filename, false);
+            if (reader == null)
+                return false;
+            LinkListNode<BlockDefinition> block = drw.AddBlock(new BlockDefinition(GenerateBlockName(drw, blockname)));
+            Extents2d ext = new Extents2d();
+            Point2d origo;
+            try
+            {
+                using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
+                {
+                    reader.ReadStream(fs, drw, block, ref ext, out origo, false);
+                }
+            }
+            catch (Exception ex)
+            {
+                drw.EraseBlock(block);
+                EchoLine(ex.Message);
+                return false;
+            }
+            Matrix2d t = origo != null && (origo.x != 0.0 || origo.y != 0.0) ? Matrix2d.CreateTranslation(-origo.x, -origo.y) : null;
+            foreach (Entity ent in block.Data.Entities)
+            {
+                if (t != null)
+                    ent.Transform(t);
+                if (ignorecolors)
+                    ent.Color = CadColor.ByLayer;
+            }
+
+            EntityInsert insert = new EntityInsert(block, Point2d.Origo, 0.0, 1.0, 1.0);
+            Point2d pos = insertpoint;
+            if (pos == null && autoscale)
+            {
+                InputInsertBlock input = new InputInsertBlock(insert);
+                InputResult res = input.Activate();
+                if (res == InputResult.OK)
+                    pos = input.SelectedPoint;
+                else if (res != InputResult.Default)
+                {
+                    drw.EraseBlock(block);
+                    return false;
+                }
+            }
+            if (pos != null)
+                insert.Transform(Matrix2d.CreateTranslation(pos.x, pos.y));
+            AddEntity(drw, insert);
+            if (setlastfile)
+                Program.MainForm.AddToMRU(filename);
+            if (!ignoreextents && ext.Valid)
+                DirectDrawUtil.ZoomWindow(drw, ext);
+            UpdateGFX(UpdateGFXMode.Redraw);
+            return true;
+        }
+
+        /// <summary>
+        /// Writes entities (all of one block) to a drawing file with basept as its base point;
+        /// with createdir the file's folder is made when missing.
+        /// </summary>
+        public static void WriteBlock(string filename, List<LinkListNode<Entity>> ents, bool writevariables, Point2d basept,
+            bool createdir = false)
+        {
+            Drawing drw = GetDrawingOrExcept();
+            if (createdir)
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filename)));
+            BlockDefinition root = ents.Count > 0 ? ents[0].Data.Block.Data : drw.ModelSpace.Data;
+            using (FileStream fs = new FileStream(filename, FileMode.Create))
+            {
+                DIGFileIO.SaveDrawing(fs, drw, root, writevariables, ents, basept);
+            }
+        }
+
+        /// <summary>
+        /// Asks for a drawing file to open: only the program's own format with digonly, else any
+        /// format a reader handles, or only ext when given. startpath is a folder or file the
+        /// dialog starts at. Several names chosen come back joined by '|'.
+        /// </summary>
+        public static bool SelectOpenFileName(out string filename, bool digonly, bool multiselect, string startpath = null,
+            string ext = null)
+        {
+            filename = null;
+            using (System.Windows.Forms.OpenFileDialog dlg = new System.Windows.Forms.OpenFileDialog())
+            {
+                List<string> exts = new List<string>();
+                if (!string.IsNullOrEmpty(ext))
+                    exts.Add(ext.TrimStart('*', '.').ToUpperInvariant());
+                else
+                {
+                    foreach (DrawingFormat format in Program.MainForm.FileReaderFormats)
+                    {
+                        if (!digonly || format.Type == typeof(FileReaderDIG))
+                            exts.AddRange(FormatExtensions(format));
+                    }
+                }
+                List<string> patterns = new List<string>();
+                foreach (string e in exts)
+                    patterns.Add("*." + e);
+                string all = string.Join(";", patterns.ToArray());
+                dlg.Filter = all + "|" + all + "|*.*|*.*";
+                dlg.Multiselect = multiselect;
+                if (!string.IsNullOrEmpty(startpath))
+                {
+                    if (Directory.Exists(startpath))
+                        dlg.InitialDirectory = startpath;
+                    else
+                    {
+                        dlg.InitialDirectory = Path.GetDirectoryName(startpath);
+                        dlg.FileName = Path.GetFileName(startpath);
+                    }
+                }
+                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return false;
+                filename = string.Join("|", dlg.FileNames);
+                return true;
+            }
+        }
     }
 }

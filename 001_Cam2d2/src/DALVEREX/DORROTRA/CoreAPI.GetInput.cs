@@ -1,3 +1,4 @@
+using System;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA
@@ -162,6 +163,159 @@ namespace DALVEREX.DORROTRA
         {
             Point2d pickpoint;
             return SelectEntity(out ent, out pickpoint, prompt, def, filter);
+        }
+        /// <summary>
+        /// A number typed in the numeric entry (a typed digit opens it); the default key keeps
+        /// the value given. Values outside min..max are refused and asked again. A distance is
+        /// typed in the drawing's linear units and returned in millimetres.
+        /// </summary>
+        class InputNumber : EventSink
+        {
+            string prompt;
+            double? min, max;
+            bool integer, distance;
+            public double Value;
+
+            public InputNumber(string prompt, double value, double? min, double? max, bool integer, bool distance)
+            {
+                this.prompt = prompt;
+                this.Value = value;
+                this.min = min;
+                this.max = max;
+                this.integer = integer;
+                this.distance = distance;
+            }
+
+            string ValueString(double v)
+            {
+                if (integer)
+                    return ((long)v).ToString();
+                if (distance)
+                    return Format.DistToString(CurrentDrawing, v, true, false);
+                return Format.RealToStringExact(v);
+            }
+
+            public override void OnKeyDown(System.Windows.Forms.KeyEventArgs ke)
+            {
+                if (IsDefaultKey(ke))
+                {
+                    EchoLine(ValueString(Value));
+                    this.InputResult = InputResult.Default;
+                }
+                else if (ke.KeyCode == System.Windows.Forms.Keys.Escape)
+                {
+                    EchoLine("");
+                    this.InputResult = InputResult.Cancel;
+                }
+                else
+                    base.OnKeyDown(ke);
+            }
+
+            protected override void ShowNumericEntryWin(char ch)
+            {
+                string input = new string(ch, 1);
+                bool first = false;
+                while (InputStringForm.Show(prompt, "", ref input, first, true, false))
+                {
+                    first = true;
+                    double v;
+                    try
+                    {
+                        string remaining = input;
+                        if (remaining.Trim() == "") throw new Exception();
+                        v = ExpressionSolver.Solve(ref remaining);
+                        if (remaining.Trim() != "")
+                            throw new Exception();
+                    }
+                    catch
+                    {
+                        System.Windows.Forms.MessageBox.Show(LTF.InvalidValue);
+                        continue;
+                    }
+                    if (integer)
+                        v = Math.Round(v);
+                    if (distance)
+                        v = UnitConverter.Convert(v, UnitType.DefaultLinearUnits, UnitType.Millimeter);
+                    if ((min != null && v < min.Value) || (max != null && v > max.Value))
+                    {
+                        System.Windows.Forms.MessageBox.Show(LTF.InvalidValue);
+                        continue;
+                    }
+                    Value = v;
+                    EchoLine(ValueString(v));
+                    this.InputResult = InputResult.OK;
+                    return;
+                }
+            }
+
+            public override void OnActivate(bool active)
+            {
+                if (active)
+                    Echo(MakePrompt(prompt, ValueString(Value)));
+                base.OnActivate(active);
+            }
+        }
+
+        static InputResult GetNumber(ref double value, string prompt, double? min, double? max, bool integer, bool distance)
+        {
+            InputNumber input = new InputNumber(prompt, value, min, max, integer, distance);
+            InputResult res = input.Activate();
+            if (res != InputResult.Cancel)
+                value = input.Value;
+            return res;
+        }
+
+        /// <summary>
+        /// A number between min and max (either may be null); the default key keeps value and
+        /// returns Default. The last text is the caller's default label, not shown.
+        /// </summary>
+        public static InputResult GetDouble(ref double value, string prompt, double? min = null, double? max = null, string def = null)
+        {
+            return GetNumber(ref value, prompt, min, max, false, false);
+        }
+
+        public static InputResult GetInt(ref int value, string prompt, int? min = null, int? max = null)
+        {
+            double v = value;
+            InputResult res = GetNumber(ref v, prompt, min, max, true, false);
+            value = (int)v;
+            return res;
+        }
+
+        /// <summary>
+        /// As GetDouble, for a distance typed in the drawing's linear units.
+        /// </summary>
+        public static InputResult GetDoubleDist(ref double value, string prompt, double? min = null, double? max = null, string def = null)
+        {
+            return GetNumber(ref value, prompt, min, max, false, true);
+        }
+
+        /// <summary>
+        /// Waits for a key or a click in the view, so that a step of a long operation can be
+        /// looked at; Escape ends the wait the same way.
+        /// </summary>
+        class InputHalt : EventSink
+        {
+            public override void OnKeyDown(System.Windows.Forms.KeyEventArgs ke)
+            {
+                this.InputResult = InputResult.OK;
+            }
+
+            protected override void OnMouseDown(Point2d pos)
+            {
+                this.InputResult = InputResult.OK;
+            }
+        }
+
+        public static void Halt()
+        {
+            new InputHalt().Activate();
+        }
+
+        public static void RedrawHalt()
+        {
+            Redraw();
+            Halt();
         }
     }
 }

@@ -148,5 +148,37 @@ namespace DALVEREX.DORROTRA
                     return s;
             }
         }
+        /// <summary>
+        /// The ids of the options of the fillet input.
+        /// </summary>
+        public static class SNA
+        {
+            public const string OPolyline = "Polyline";
+            public const string OTrim = "Trim";
+            public const string OZero = "Zero";
+        }
+
+        /// <summary>
+        /// The parametric shapes offered by the shape command, in list order.
+        /// </summary>
+        public static List<ParamShape> ParametricShapes = new List<ParamShape>();
+
+        /// <summary>
+        /// The functions the loaded libraries offer to scripts.
+        /// </summary>
+        public static List<DllAPIInfo> DllCallbacks = new List<DllAPIInfo>();
+
+        /// <summary>
+        /// The help tag of the command running now (its hash tag, or its id) and the help file
+        /// (null: the program's own); null when no command runs.
+        /// </summary>
+        public static Pair<string, string> GetCurrentCommandHelpId()
+        {
+            MainForm form = Program.MainForm;
+            if (form == null || !form.user_command_active || string.IsNullOrEmpty(form.LastCommand))
+                return null;
+            IHelpHashTag tag = form.GetUserCommand(form.LastCommand) as IHelpHashTag;
+            return new Pair<string, string>(tag != null ? tag.HashTag : form.LastCommand, null);
+        }
     }
 }
