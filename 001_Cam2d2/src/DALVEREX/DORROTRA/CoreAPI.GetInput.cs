@@ -171,14 +171,15 @@ namespace DALVEREX.DORROTRA
         /// </summary>
         class InputNumber : EventSink
         {
-            string prompt;
+            string prompt, def;
             double? min, max;
             bool integer, distance;
             public double Value;
 
-            public InputNumber(string prompt, double value, double? min, double? max, bool integer, bool distance)
+            public InputNumber(string prompt, double value, double? min, double? max, bool integer, bool distance, string def)
             {
                 this.prompt = prompt;
+                this.def = def;
                 this.Value = value;
                 this.min = min;
                 this.max = max;
@@ -251,14 +252,15 @@ namespace DALVEREX.DORROTRA
             public override void OnActivate(bool active)
             {
                 if (active)
-                    Echo(MakePrompt(prompt, ValueString(Value)));
+                    Echo(MakePrompt(prompt, def ?? ValueString(Value)));
                 base.OnActivate(active);
             }
         }
 
-        static InputResult GetNumber(ref double value, string prompt, double? min, double? max, bool integer, bool distance)
+        static InputResult GetNumber(ref double value, string prompt, double? min, double? max, bool integer, bool distance,
+            string def = null)
         {
-            InputNumber input = new InputNumber(prompt, value, min, max, integer, distance);
+            InputNumber input = new InputNumber(prompt, value, min, max, integer, distance, def);
             InputResult res = input.Activate();
             if (res != InputResult.Cancel)
                 value = input.Value;
@@ -267,11 +269,11 @@ namespace DALVEREX.DORROTRA
 
         /// <summary>
         /// A number between min and max (either may be null); the default key keeps value and
-        /// returns Default. The last text is the caller's default label, not shown.
+        /// returns Default. def is the default shown in the prompt (the value when null).
         /// </summary>
         public static InputResult GetDouble(ref double value, string prompt, double? min = null, double? max = null, string def = null)
         {
-            return GetNumber(ref value, prompt, min, max, false, false);
+            return GetNumber(ref value, prompt, min, max, false, false, def);
         }
 
         public static InputResult GetInt(ref int value, string prompt, int? min = null, int? max = null)
@@ -287,7 +289,7 @@ namespace DALVEREX.DORROTRA
         /// </summary>
         public static InputResult GetDoubleDist(ref double value, string prompt, double? min = null, double? max = null, string def = null)
         {
-            return GetNumber(ref value, prompt, min, max, false, true);
+            return GetNumber(ref value, prompt, min, max, false, true, def);
         }
 
         /// <summary>
