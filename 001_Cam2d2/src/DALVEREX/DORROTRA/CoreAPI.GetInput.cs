@@ -164,6 +164,7 @@ namespace DALVEREX.DORROTRA
             Point2d pickpoint;
             return SelectEntity(out ent, out pickpoint, prompt, def, filter);
         }
+
         /// <summary>
         /// A number typed in the numeric entry (a typed digit opens it); the default key keeps
         /// the value given. Values outside min..max are refused and asked again. A distance is
