@@ -220,6 +220,7 @@ namespace DALVEREX.DORROTRA
                 writer.WriteStream(fs, drw, drw.ModelSpace.Data, null);
             }
         }
+
         /// <summary>
         /// Reads a drawing file into a new block named blockname (made unique) and inserts it:
         /// at insertpoint, or, when that is null, at a point picked in the view (with autoscale;

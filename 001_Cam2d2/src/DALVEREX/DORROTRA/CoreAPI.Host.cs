@@ -148,6 +148,7 @@ namespace DALVEREX.DORROTRA
                     return s;
             }
         }
+
         /// <summary>
         /// The ids of the options of the fillet input.
         /// </summary>
