@@ -22,14 +22,6 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// A set of the one item.
-		/// </summary>
-		public Set(T item)
-		{
-			Add(item);
-		}
-
-		/// <summary>
 		/// Some item of the set; the default value when it is empty.
 		/// </summary>
 		public T Any
