@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Nest
 {
-    public class RectangleNestTests
+    public class FillPatternTests
     {
         // The fill pattern of the single-part nest: every placed 30 x 20 rectangle (upright or
         // turned) lies on the 100 x 50 sheet, none overlaps another, and turning beats the upright
@@ -30,6 +30,22 @@ namespace Tests.Nest
                 boxes.Add(box);
             }
             Assert.True(placements.Count > RectangleNest.CalculateNoRot(100, 50, 30, 20).Count);
+        }
+
+        // The circle nest's pattern (the circle nest command and the single-part nest): circles of
+        // radius 10 on a 100 x 50 sheet lie on it, 20 apart at least, more than the 10 of a square grid.
+        [Fact]
+        public void CirclePatternStaysOnTheSheetWithoutOverlap()
+        {
+            List<Point2d> centres = CircleNest.Calculate(100, 50, 10, -1);
+            for (int i = 0; i < centres.Count; i++)
+            {
+                Point2d c = centres[i];
+                Assert.True(c.x >= 10 - 1e-9 && c.y >= 10 - 1e-9 && c.x <= 90 + 1e-9 && c.y <= 40 + 1e-9);
+                for (int j = 0; j < i; j++)
+                    Assert.True(Math.Sqrt((c.x - centres[j].x) * (c.x - centres[j].x) + (c.y - centres[j].y) * (c.y - centres[j].y)) >= 20 - 1e-9);
+            }
+            Assert.True(centres.Count > 10);
         }
     }
 }
