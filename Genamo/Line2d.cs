@@ -34,6 +34,22 @@ namespace DALVEREX.Genamo
 		{
 		}
 
+		/// <summary>
+		/// The line through the origin fitted to the points by least squares (y = k x), from x0
+		/// to x1.
+		/// </summary>
+		public static Line2d FindLinearLeastSquaresFitOrigo(List<Point2d> pts, double x0, double x1)
+		{
+			double sxy = 0, sxx = 0;
+			foreach (Point2d p in pts)
+			{
+				sxy += p.x * p.y;
+				sxx += p.x * p.x;
+			}
+			double k = sxx == 0 ? 0 : sxy / sxx;
+			return new Line2d(x0, k * x0, x1, k * x1);
+		}
+
 		public static Line2d CreateFromArc(Arc2d a)
 		{
 			return new Line2d(a.Start, a.End);
@@ -46,9 +62,13 @@ namespace DALVEREX.Genamo
 		public double DX { get { return End.x - Start.x; } }
 		public double DY { get { return End.y - Start.y; } }
 
+		/// <summary>
+		/// Length; setting it moves End along the line.
+		/// </summary>
 		public double Length
 		{
 			get { return Start.Distance(End); }
+			set { End = Start.Polar(Angle, value); }
 		}
 
 		public double Angle
@@ -110,7 +130,7 @@ namespace DALVEREX.Genamo
 			return p.Distance(ClosestPointInfinite(p));
 		}
 
-		public Side Side(Point2d p, double tol)
+		public Side Side(Point2d p, double tol = 0)
 		{
 			return p.Side(Start, End, tol);
 		}
@@ -121,6 +141,17 @@ namespace DALVEREX.Genamo
 		public double GetX(double y)
 		{
 			return Calc.GetX(Start, End, y);
+		}
+
+		/// <summary>
+		/// x where the infinite line reaches height y; false (x unchanged) for a horizontal line.
+		/// </summary>
+		public bool ProjectHorizontal(double y, ref double x)
+		{
+			if (DY == 0)
+				return false;
+			x = GetX(y);
+			return true;
 		}
 
 		/// <summary>
@@ -175,7 +206,7 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
-		public Poly2d ToPoly()
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(Start);

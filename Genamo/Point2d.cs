@@ -24,6 +24,12 @@ namespace DALVEREX.Genamo
 			y = p.y;
 		}
 
+		public Point2d(Vector2d v)
+		{
+			x = v.x;
+			y = v.y;
+		}
+
 		public double X
 		{
 			get { return x; }
@@ -101,7 +107,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Side of the directed line a-b this point lies on; within tol of the line it is On.
 		/// </summary>
-		public Side Side(Point2d a, Point2d b, double tol)
+		public Side Side(Point2d a, Point2d b, double tol = 0)
 		{
 			double dx = b.x - a.x, dy = b.y - a.y;
 			double len = Math.Sqrt(dx * dx + dy * dy);
@@ -143,13 +149,18 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The point as a region of one single-node polygon.
+		/// The point as a polygon of one node.
 		/// </summary>
-		public Region2d ToRegion(double tol)
+		public override Poly2d ToPoly()
 		{
 			Poly2d p = new Poly2d();
 			p.Add(x, y);
-			return new Region2d(p);
+			return p;
+		}
+
+		public Region2d ToRegion(double tol)
+		{
+			return new Region2d(ToPoly());
 		}
 
 		public bool IsEqualTo(Point2d p, double tol = 1e-9)
@@ -205,6 +216,11 @@ namespace DALVEREX.Genamo
 		public static Point2d operator +(Point2d p1, Point2d p2)
 		{
 			return new Point2d(p1.x + p2.x, p1.y + p2.y);
+		}
+
+		public static Point2d operator *(Point2d p, double f)
+		{
+			return new Point2d(p.x * f, p.y * f);
 		}
 
 		public static Point2d operator *(double f, Point2d p)
