@@ -9,19 +9,6 @@ using DALVEREX.DORROTRA;
 using System.Threading.Tasks;
 
 namespace DALVEREX.Nest {
-    /// <summary>
-    /// Holds a copy of the sheet result list, so later changes to the caller's list do not show up
-    /// here.
-    /// </summary>
-    class MultiResult {
-        public List<SheetResult> sres;
-        public TimeSpan time;
-        public MultiResult(List<SheetResult> sres, TimeSpan time) {
-            this.sres = 
-new List<SheetResult>(sres); this.time = time;
-        }
-    }
-
     public class NFP
     {
         static int TOTCNT;
