@@ -605,7 +605,7 @@ namespace Cam2d2
 				pp.Add(cp);
 			}
 
-			Compensation comp = ccw ? Compensation.Left : Compensation.Right;
+			Compensation comp = ccw ? Compensation.ToolOnLeft : Compensation.ToolOnRight;
 
 
 			dir = ccw ? 1 : -1;
@@ -613,7 +613,7 @@ namespace Cam2d2
 			if (lstyle == 2 || lstyle == 3)
 			{
 				dir = -1 * dir;
-				comp = ccw ? Compensation.Right : Compensation.Left;
+				comp = ccw ? Compensation.ToolOnRight : Compensation.ToolOnLeft;
 			}
 
 			// In this preview, k is half the largest tool diameter and is used for both the swell
@@ -999,7 +999,7 @@ namespace Cam2d2
 				pp.Add(cp);
 			}
 
-			Compensation comp = ccw ? Compensation.Left : Compensation.Right;
+			Compensation comp = ccw ? Compensation.ToolOnLeft : Compensation.ToolOnRight;
 
 			dir = ccw ? 1 : -1;
 
@@ -1008,7 +1008,7 @@ namespace Cam2d2
 			if (lstyle == 2 || lstyle == 3)
 			{
 				dir = -1 * dir;
-				comp = ccw ? Compensation.Right : Compensation.Left;
+				comp = ccw ? Compensation.ToolOnRight : Compensation.ToolOnLeft;
 			}
 
 			// The kerf is half the tool diameter, with a floor of 0.1. This keeps the swell and
