@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -8,6 +9,7 @@ using DALVEREX;
 using devDept.Eyeshot.Entities;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
+using Point3DVec = Cam2d2.PrepCut3d.Point3DVec;
 using System.Linq;
 
 namespace Cam2d2

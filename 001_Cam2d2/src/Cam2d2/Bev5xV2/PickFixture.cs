@@ -1,3 +1,4 @@
+using Entity = devDept.Eyeshot.Entities.Entity;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -28,8 +29,6 @@ using DALVEREX;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using Ionic.Zlib;
-using MaxRectanglesBinPack;
-using MaxRectanglesBinPack.Sorters;
 
 namespace Cam2d2.Bev5xV2
 {
