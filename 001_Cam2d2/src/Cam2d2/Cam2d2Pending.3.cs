@@ -1,0 +1,223 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using DALVEREX.DORROTRA;
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Picks the machine and the material with its quality and thickness. Machines are the
+	/// ".IMD" files in the shared Machines folder, materials the ".xml" files in the shared
+	/// material folder of the current drawing's unit system. On OK both are loaded from their
+	/// files into SelectedMachine and SelectedMaterial.
+	/// </summary>
+	public class MacMatForm2 : Form
+	{
+		private ComboBox cbMachine, cbMaterial, cbQuality, cbThickness;
+		private Material2 listed;
+
+		public Machine2 SelectedMachine { get; private set; }
+		public Material2 SelectedMaterial { get; private set; }
+
+		/// <summary>
+		/// mac and mat are what is selected at first; either may be null.
+		/// </summary>
+		public MacMatForm2(Machine2 mac, Material2 mat)
+		{
+			SelectedMachine = mac;
+			SelectedMaterial = mat;
+
+			Text = "Machine and material";
+			FormBorderStyle = FormBorderStyle.FixedDialog;
+			MaximizeBox = false;
+			MinimizeBox = false;
+			StartPosition = FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(320, 170);
+
+			cbMachine = AddCombo("Machine", 0);
+			cbMaterial = AddCombo("Material", 1);
+			cbQuality = AddCombo("Quality", 2);
+			cbThickness = AddCombo("Thickness", 3);
+
+			Button ok = new Button() { Text = "OK", Left = 152, Top = 136, Width = 75 };
+			Button cancel = new Button() { Text = "Cancel", Left = 237, Top = 136, Width = 75, DialogResult = DialogResult.Cancel };
+			ok.Click += ok_Click;
+			AcceptButton = ok;
+			CancelButton = cancel;
+			Controls.AddRange(new Control[] { ok, cancel });
+
+			foreach (string f in Files(CoreAPI.PathShared + "Machines\\", "*.IMD"))
+				cbMachine.Items.Add(f);
+			foreach (string f in Files(MaterialFolder(), "*.xml"))
+				cbMaterial.Items.Add(f);
+
+			cbMaterial.SelectedIndexChanged += delegate { ListQualities(); };
+			cbQuality.SelectedIndexChanged += delegate { ListThicknesses(); };
+
+			Select(cbMachine, mac == null ? null : mac.Name);
+			Select(cbMaterial, mat == null ? null : mat.Name);
+			if (mat != null)
+			{
+				Select(cbQuality, mat.SelectedQuality.Name);
+				cbThickness.SelectedIndex = listed == null ? -1 : Math.Max(0, IndexOfThickness(mat.Thickness));
+			}
+		}
+
+		private ComboBox AddCombo(string label, int row)
+		{
+			Label l = new Label() { Text = label, Left = 8, Top = 12 + row * 30, Width = 90 };
+			ComboBox cb = new ComboBox() { Left = 104, Top = 8 + row * 30, Width = 208, DropDownStyle = ComboBoxStyle.DropDownList };
+			Controls.AddRange(new Control[] { l, cb });
+			return cb;
+		}
+
+		private static string MaterialFolder()
+		{
+			bool metric = CoreAPI.CurrentDrawing.Variables.UnitSystem == UnitSystem.Metric;
+			return CoreAPI.PathShared + @"\" + (metric ? Cam2WPF.LoadMatDir : Cam2WPF.LoadMatDirInch);
+		}
+
+		/// <summary>
+		/// The file names without extension, sorted; none when the folder is missing.
+		/// </summary>
+		private static string[] Files(string folder, string pattern)
+		{
+			if (!Directory.Exists(folder))
+				return new string[0];
+			string[] files = Directory.GetFiles(folder, pattern);
+			for (int i = 0; i < files.Length; i++)
+				files[i] = Path.GetFileNameWithoutExtension(files[i]);
+			Array.Sort(files, StringComparer.OrdinalIgnoreCase);
+			return files;
+		}
+
+		private static void Select(ComboBox cb, string name)
+		{
+			int idx = name == null ? -1 : cb.FindStringExact(name);
+			if (idx < 0 && cb.Items.Count > 0)
+				idx = 0;
+			cb.SelectedIndex = idx;
+		}
+
+		/// <summary>
+		/// Reads the selected material file and lists its qualities.
+		/// </summary>
+		private void ListQualities()
+		{
+			cbQuality.Items.Clear();
+			cbThickness.Items.Clear();
+			listed = cbMaterial.SelectedIndex < 0 ? null : Material2.Load((string)cbMaterial.SelectedItem, 0, "");
+			if (listed == null)
+				return;
+			foreach (MaterialQuality q in listed.AvailableQualities)
+				cbQuality.Items.Add(q.Name);
+			Select(cbQuality, null);
+		}
+
+		/// <summary>
+		/// Lists the thicknesses that have the selected quality.
+		/// </summary>
+		private void ListThicknesses()
+		{
+			cbThickness.Items.Clear();
+			if (listed == null || cbQuality.SelectedIndex < 0)
+				return;
+			foreach (MaterialThickness t in listed.FindThickness(listed.AvailableQualities[cbQuality.SelectedIndex]))
+				cbThickness.Items.Add(t);
+			Select(cbThickness, null);
+		}
+
+		private int IndexOfThickness(double thickness)
+		{
+			for (int i = 0; i < cbThickness.Items.Count; i++)
+			{
+				if (DALVEREX.Genamo.Calc.Equals(((MaterialThickness)cbThickness.Items[i]).Thickness, thickness, 0.005))
+					return i;
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// Loads the chosen machine and material; the dialog stays open when either is not chosen
+		/// or its file can't be read.
+		/// </summary>
+		private void ok_Click(object sender, EventArgs e)
+		{
+			if (cbMachine.SelectedIndex < 0 || cbQuality.SelectedIndex < 0 || cbThickness.SelectedIndex < 0)
+				return;
+			Machine2 mac = Machine2.Load((string)cbMachine.SelectedItem);
+			Material2 mat = Material2.Load((string)cbMaterial.SelectedItem, ((MaterialThickness)cbThickness.SelectedItem).Thickness, (string)cbQuality.SelectedItem);
+			if (mac == null || mat == null)
+				return;
+			SelectedMachine = mac;
+			SelectedMaterial = mat;
+			DialogResult = DialogResult.OK;
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The machine setup: lists the machines of the shared Machines folder and edits the chosen
+	/// one in the machine form, saving it on OK. When the edited machine is the current drawing's,
+	/// the drawing gets the edited one.
+	/// </summary>
+	public class MachineSetupForm : Form
+	{
+		private ListBox listBox1;
+
+		/// <summary>
+		/// name is the machine selected at first; the first one when it isn't listed.
+		/// </summary>
+		public MachineSetupForm(string name)
+		{
+			Text = "Machine setup";
+			FormBorderStyle = FormBorderStyle.FixedDialog;
+			MaximizeBox = false;
+			MinimizeBox = false;
+			StartPosition = FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(300, 260);
+
+			listBox1 = new ListBox() { Left = 8, Top = 8, Width = 200, Height = 244 };
+			Button edit = new Button() { Text = "Edit", Left = 216, Top = 8, Width = 76 };
+			Button close = new Button() { Text = "Close", Left = 216, Top = 228, Width = 76, DialogResult = DialogResult.Cancel };
+			edit.Click += edit_Click;
+			listBox1.DoubleClick += edit_Click;
+			CancelButton = close;
+			Controls.AddRange(new Control[] { listBox1, edit, close });
+
+			string folder = CoreAPI.PathShared + "Machines\\";
+			if (Directory.Exists(folder))
+			{
+				string[] files = Directory.GetFiles(folder, "*.IMD");
+				for (int i = 0; i < files.Length; i++)
+					files[i] = Path.GetFileNameWithoutExtension(files[i]);
+				Array.Sort(files, StringComparer.OrdinalIgnoreCase);
+				listBox1.Items.AddRange(files);
+			}
+			int idx = name == null ? -1 : listBox1.FindStringExact(name);
+			if (idx < 0 && listBox1.Items.Count > 0)
+				idx = 0;
+			listBox1.SelectedIndex = idx;
+		}
+
+		private void edit_Click(object sender, EventArgs e)
+		{
+			if (listBox1.SelectedIndex < 0)
+				return;
+			Machine2 mac = Machine2.Load((string)listBox1.SelectedItem);
+			if (mac == null)
+				return;
+			using (MachineForm2 form = new MachineForm2(mac))
+			{
+				if (form.ShowDialog() != DialogResult.OK)
+					return;
+			}
+			mac.Save();
+			CAMVariables vars = CamAPI.Variables;
+			if (vars != null && vars.Mac2 != null && vars.Mac2.Name == mac.Name)
+				vars.Mac2 = mac;
+		}
+	}
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Data;
+using MySqlConnector;
+
+namespace DALVEREX.DORROTRA.DB.Internal
+{
+    /// <summary>
+    /// An open SQLite database file, through the native library (pinvoke).
+    /// </summary>
+    public class Connection : IDisposable
+    {
+        public Connection(string databasefile)
+        {
+            IntPtr db;
+            if (pinvoke.sqlite3_open(databasefile, out db) != 0)
+            {
+                string msg = pinvoke.sqlite3_errmsg(db);
+                pinvoke.sqlite3_close(db);
+                throw new Exception(msg);
+            }
+            DBHandle = db;
+        }
+
+        public IntPtr DBHandle { get; private set; }
+
+        public bool Connected
+        {
+            get { return DBHandle != IntPtr.Zero; }
+        }
+
+        public void Dispose()
+        {
+            if (Connected)
+                pinvoke.sqlite3_close(DBHandle);
+            DBHandle = IntPtr.Zero;
+        }
+    }
+}
+
+namespace DALVEREX.DORROTRA.DB.Internal
+{
+    /// <summary>
+    /// An open connection to a MySQL/MariaDB server, from a connection string such as
+    /// DBSQLite3.ConStrOrganizer.
+    /// </summary>
+    public class ConnectionMYSQL : IDisposable
+    {
+        public ConnectionMYSQL(string connectionstring)
+        {
+            DBHandle = new MySqlConnection(connectionstring);
+            DBHandle.Open();
+        }
+
+        public MySqlConnection DBHandle { get; private set; }
+
+        public bool Connected
+        {
+            get { return DBHandle != null && DBHandle.State == ConnectionState.Open; }
+        }
+
+        public void Dispose()
+        {
+            if (DBHandle != null)
+                DBHandle.Dispose();
+            DBHandle = null;
+        }
+    }
+}

@@ -1,0 +1,93 @@
+
+namespace DALVEREX.DORROTRA.Organizer
+{
+    /// <summary>
+    /// The databases whose server settings MySQLSettingsForm edits.
+    /// </summary>
+    internal static class DefineConstants
+    {
+        public static class DB
+        {
+            public static class DORROTRACore
+            {
+                public const string Organizer = "Organizer";
+                public const string Sheets = "Sheets";
+            }
+        }
+    }
+}
+
+namespace DALVEREX.DORROTRA.Organizer
+{
+    /// <summary>
+    /// Where the organizer keeps its data, under CoreAPI.PathShared: the database file (when not
+    /// on a MySQL server, see DBSQLite3.Create) and the folder of the registered parts' files.
+    /// </summary>
+    internal static class FilePaths
+    {
+        public const string OrganizerDatabase = @"\organizer.mdb";
+        public const string OrganizerFiles = @"\Organizer\";
+    }
+}
+
+namespace DALVEREX.DORROTRA.Organizer
+{
+    /// <summary>
+    /// The organizer's fixed names: command ids, the columns of its Drawings table (one row per
+    /// registered part, keyed by ID), the files a part is kept in, and its queries' text (the id
+    /// is appended by the caller).
+    /// </summary>
+    internal static class Strings
+    {
+        public const string OrganizerCommand = "DORROTRA.Organizer";
+        public const string RegisterCommand = "DORROTRA.Organizer.Register";
+        public const string PartsOrganizer = "PARTS_ORGANIZER";
+
+        public const string idString = "SELECT * FROM Drawings WHERE ID = ";
+        public const string SelectVariables = "SELECT * FROM VariableNames WHERE VariableRowId = ";
+        public const string OrderVariablePos = " ORDER BY Pos";
+
+        public const string Id = "ID";
+        public const string PartDBID = "PartDBID";
+        public const string PartName = "PartName";
+        public const string Customer = "Customer";
+        public const string Date = "Date";
+        public const string Quantity = "Quantity";
+        public const string Material = "Material";
+        public const string Quality = "Quality";
+        public const string Thickness = "Thickness";
+        public const string Machine = "Machine";
+        public const string Type = "Type";
+        public const string VariableRowId = "VariableRowId";
+        public const string Pos = "Pos";
+
+        /// <summary>
+        /// A registered part's geometry as a file in the organizer folder: ID + extension.
+        /// </summary>
+        public const string Part = ".dig";
+        public const string ActiveCad = ".acd";
+
+        public const string NoValue = "";
+        public const string AutomaticQuality = "Automatic";
+        /// <summary>
+        /// The key the CAM module's variables are kept under in a drawing (Cam2d2.ModuleBoot).
+        /// </summary>
+        public const string CAMVariables = "mul.camvariables";
+
+        public const string AddVariable = "Add variable";
+        public const string RegisterReplaceTitle = "Replace registered part";
+        public const string OK = "OK";
+        public const string Cancel = "Cancel";
+    }
+}
+
+namespace DALVEREX.DORROTRA.Organizer
+{
+    /// <summary>
+    /// The organizer database's tables that the code names.
+    /// </summary>
+    internal static class TableNames
+    {
+        public const string VariableNames = "VariableNames";
+    }
+}
