@@ -1807,4 +1807,12 @@ namespace Cam2d2
 		public static string xRcEDaZ3f5h3j1EhlGPq() => string.Empty;
 		public static string zFXqoTuIqwh7DaaKB3OA() => string.Empty;
 	}
+
+	/// <summary>
+	/// The panel that CADPanelEntity items are drawn in; an entity is handed it while the mouse
+	/// hovers or drags.
+	/// </summary>
+	public class CADPanel : UserControl
+	{
+	}
 }
