@@ -64,7 +64,7 @@ namespace NestCNSMelbelia
     /// One engine solution: its figures for the result list and one SolutionSheet per physical
     /// sheet, which AddToDrawing places in the drawing.
     /// </summary>
-    public class Solution
+    class Solution
     {
         public string Name;
         public CNS.Solution CNSSolution;
