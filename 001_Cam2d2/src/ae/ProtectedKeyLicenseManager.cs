@@ -12,6 +12,9 @@ using DALVEREX.DORROTRA;
 
 namespace ae
 {
+    using afb = ae.LicenseInfo;
+    using afc = ae.User;
+    using afh = ae.LicenseEntry;
     class ProtectedKeyLicenseManager
     {
         private static int I_VERIFY_SEED_NUM = 36;
@@ -335,13 +338,13 @@ namespace ae
             }
 
             uint usbCode = DllGetUSBKeyID(lp1, wHandle);
-            afb tInUseKey = afb.cty(DllReadUSBKey(lp1, wHandle, 121, 150), usbCode);
+            afb tInUseKey = afb.FromString(DllReadUSBKey(lp1, wHandle, 121, 150), usbCode);
             if (tInUseKey != null)
             {
-                if (!bLater || dt > tInUseKey.ctv)
+                if (!bLater || dt > tInUseKey.IssueDate)
                 {
-                    tInUseKey.ctv = dt;
-                    DllSetUSBKey(lp1, wHandle, 121, tInUseKey.cua());
+                    tInUseKey.IssueDate = dt;
+                    DllSetUSBKey(lp1, wHandle, 121, tInUseKey.ToSaveString());
                 }
             }
 
@@ -362,15 +365,15 @@ namespace ae
 
 
                 usbCode = DllGetUSBKeyID(lp1, wHandle);
-                tInUseKey = afb.cty(DllReadUSBKey(lp1, wHandle, 121, 150), usbCode);
+                tInUseKey = afb.FromString(DllReadUSBKey(lp1, wHandle, 121, 150), usbCode);
                 if (tInUseKey != null)
                 {
-                    if (bLater && dt <= tInUseKey.ctv)
+                    if (bLater && dt <= tInUseKey.IssueDate)
                     {
                         continue;
                     }
-                    tInUseKey.ctv = dt;
-                    DllSetUSBKey(lp1, wHandle, 121, tInUseKey.cua());
+                    tInUseKey.IssueDate = dt;
+                    DllSetUSBKey(lp1, wHandle, 121, tInUseKey.ToSaveString());
                 }
             } // wend
         }
@@ -697,11 +700,11 @@ namespace ae
                 {
                     afb tInUse;
 
-                    tInUse = afb.cty(DllReadUSBKey(lp1, pHandle, 121, 150), usbID);
+                    tInUse = afb.FromString(DllReadUSBKey(lp1, pHandle, 121, 150), usbID);
 
                     if (tInUse != null)
                     {
-                        tInUse.ctv = dt;
+                        tInUse.IssueDate = dt;
                         retList.Add(tInUse);
                     }
                     else
@@ -728,11 +731,11 @@ namespace ae
                     {
                         afb tInUse;
 
-                        tInUse = afb.cty(DllReadUSBKey(lp1, pHandle, 121, 150), usbID);
+                        tInUse = afb.FromString(DllReadUSBKey(lp1, pHandle, 121, 150), usbID);
 
                         if (tInUse != null)
                         {
-                            tInUse.ctv = dt;
+                            tInUse.IssueDate = dt;
                             retList.Add(tInUse);
                         }
                         else
@@ -753,7 +756,7 @@ namespace ae
 
         public static bool TryToRenewUsbKey(afb tKey)
         {
-            if (tKey.ctw)
+            if (tKey.IsUnlimited)
             {
                 return false;
             }
@@ -772,11 +775,11 @@ namespace ae
             }
 
             uint usbID = DllGetUSBKeyID(lp1, wHandle);
-            if (usbID > 0 && usbID.ToString() == tKey.ctt)
+            if (usbID > 0 && usbID.ToString() == tKey.Licensee)
             {
-                DllSetUSBKey(lp1, wHandle, 50, FormatDate(tKey.ctv));
+                DllSetUSBKey(lp1, wHandle, 50, FormatDate(tKey.IssueDate));
 
-                string strOld = tKey.cua();
+                string strOld = tKey.ToSaveString();
                 DllSetUSBKey(lp1, wHandle, 121, strOld);
 
                 string strNew = DllReadUSBKey(lp1, wHandle, 121, 150);
@@ -799,10 +802,10 @@ namespace ae
                 }
                 usbID = DllGetUSBKeyID(lp1, wHandle);
             }
-            while (usbID <= 0 || usbID.ToString() != tKey.ctt); // wend
+            while (usbID <= 0 || usbID.ToString() != tKey.Licensee); // wend
 
-            DllSetUSBKey(lp1, wHandle, 50, FormatDate(tKey.ctv));
-            DllSetUSBKey(lp1, wHandle, 121, tKey.cua());
+            DllSetUSBKey(lp1, wHandle, 50, FormatDate(tKey.IssueDate));
+            DllSetUSBKey(lp1, wHandle, 121, tKey.ToSaveString());
 
             return true;
         }
@@ -1429,18 +1432,18 @@ namespace ae
                 foreach (afc keyTag in GetKeyToTagList())
                 {
                     if (
-                        !keyTag.cum() ||
-                        (!(keyTag.cun() < timeNow) &&
-                        !(keyTag.cuo() > timeNow)))
+                        !keyTag.GetPasswordNeverExpires() ||
+                        (!(keyTag.GetPasswordExpirationDate() < timeNow) &&
+                        !(keyTag.GetAccountExpirationDate() > timeNow)))
                     {
                         string strTestID = GenerateKeyTag(
-                            keyTag.cul() + licenseMac + ad.ajm.efy() + qd.ToString() + ad.ajm.dtz() + hd.ToString(),
+                            keyTag.GetUserName() + licenseMac + ad.ajm.efy() + qd.ToString() + ad.ajm.dtz() + hd.ToString(),
                             strInfo);
 
                         if (strTestID.ToUpper() == licenseTag.ToUpper())
                         {
                             fKeyTag = keyTag;
-                            embededLicense = keyTag.cul();
+                            embededLicense = keyTag.GetUserName();
                             return true;
                         }
                     }

@@ -73,12 +73,12 @@ namespace ae {
         }
         
         private bool LoadLicenseFile(string path) {
-            ae.afb license = ae.afb.cty(System.IO.File.ReadAllText(path));
+            ae.LicenseInfo license = ae.LicenseInfo.FromString(System.IO.File.ReadAllText(path));
             if (license == null) {
                 return false;
             }
             int result = default(int);
-            if (!license.cty(out result)) {
+            if (!license.Update(out result)) {
                 return false;
             }
             ae.afd.cuz(license);
@@ -104,7 +104,7 @@ namespace ae {
             this.dongleListBox.Items.Clear();
             ae.afd.cvb();
             ae.afd.cve();
-            foreach (ae.afc dongle in ae.afd.cve()) {
+            foreach (ae.User dongle in ae.afd.cve()) {
                 this.dongleListBox.Items.Add(dongle.ToString());
             }
             this.ShowLicenseCount(this.licenses.cxt());
@@ -146,7 +146,7 @@ namespace ae {
 			int value4; 
 			int value5;
             DALVEREX.DORROTRA.CoreAPI.clu(out value1, out value2, out value3, out value4, out value5);
-            ae.afc dongle;
+            ae.User dongle;
             if (!this.licenses.cxr(text.Split('_')[0], value1, value2, ref message, out dongle)) {
                 brush = Brushes.Red;
                 text = (text + ad.ajm.pqk());

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.LicenseSystem;
 using ad;
+using afl = ae.DorrotraLicense;
 
 namespace ae
 {
@@ -136,10 +137,10 @@ namespace ae
                     }
                     MessageBox.Show(ajm.psy(), ajm.nnt());
                     // After deactivation the license is replaced by a fresh one from
-                    // afl.czd(false). The field and CoreAPI.DALVEREXLicense are kept pointing at the
+                    // afl.Create(false). The field and CoreAPI.DALVEREXLicense are kept pointing at the
                     // same object.
                     license.czv();
-                    CoreAPI.DALVEREXLicense = afl.czd(false);
+                    CoreAPI.DALVEREXLicense = afl.Create(false);
                     license = CoreAPI.DALVEREXLicense;
                     // This returns without RefreshStatus, so the labels still show the old state
                     // until another action refreshes them.
@@ -165,7 +166,7 @@ namespace ae
                         MessageBox.Show(ajm.pta(), ajm.nnt());
                     }
                     license.czv();
-                    CoreAPI.DALVEREXLicense = afl.czd(false);
+                    CoreAPI.DALVEREXLicense = afl.Create(false);
                     license = CoreAPI.DALVEREXLicense;
                 }
             }
