@@ -177,7 +177,7 @@ namespace DALVEREX.DORROTRA
                     EchoLine("No file reader for " + filename);
                 return null;
             }
-            return Activator.CreateInstance(format.Type) as IFileReader;
+            return System.Activator.CreateInstance(format.Type) as IFileReader;
         }
 
         public static IFileWriter FindFileWriterForFile(string filename)
@@ -185,7 +185,7 @@ namespace DALVEREX.DORROTRA
             DrawingFormat format = FindFormat(Program.MainForm.FileWriterFormats, filename);
             if (format == null)
                 return null;
-            return Activator.CreateInstance(format.Type) as IFileWriter;
+            return System.Activator.CreateInstance(format.Type) as IFileWriter;
         }
 
         /// <summary>

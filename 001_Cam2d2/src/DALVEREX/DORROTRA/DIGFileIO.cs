@@ -166,7 +166,7 @@ namespace DALVEREX.DORROTRA
             Type t;
             if (!EntityTypes().TryGetValue(classname ?? "", out t))
                 return null;
-            return Activator.CreateInstance(t, true) as Entity;
+            return System.Activator.CreateInstance(t, true) as Entity;
         }
 
         static Dictionary<string, Type> entitytypes;

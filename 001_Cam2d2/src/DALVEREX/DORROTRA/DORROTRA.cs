@@ -619,3 +619,76 @@ namespace DALVEREX.DORROTRA
         public const string BST_FORMAT_EXTENSION = "*.dig";
     }
 }
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>A version of the change log: its id and the text shown for it.</summary>
+    public class LogVersion
+    {
+        public int id;
+
+        public string version;
+
+        public LogVersion(int id, string version)
+        {
+            this.id = id;
+            this.version = version;
+        }
+
+        public string VerStr()
+        {
+            return version;
+        }
+    }
+
+    /// <summary>
+    /// One change-log entry: the version it belongs to, its kind, flags, text and tags. An id
+    /// below 0 marks an entry not yet stored.
+    /// </summary>
+    public class LogRow
+    {
+        public int id = -1;
+
+        public int version;
+
+        public LogType type;
+
+        public int important;
+
+        public int isprivate;
+
+        public string info = string.Empty;
+
+        public string tags = string.Empty;
+
+        /// <summary>
+        /// The statement that stores the entry (insert when it has no id yet), values as parameters.
+        /// </summary>
+        public MySqlConnector.MySqlCommand SQLUpdate()
+        {
+            MySqlConnector.MySqlCommand command = new MySqlConnector.MySqlCommand(id < 0
+                ? "INSERT INTO changelog (version, type, important, isprivate, info, tags) VALUES (@version, @type, @important, @isprivate, @info, @tags)"
+                : "UPDATE changelog SET version = @version, type = @type, important = @important, isprivate = @isprivate, info = @info, tags = @tags WHERE id = @id");
+            command.Parameters.AddWithValue("@id", id);
+            command.Parameters.AddWithValue("@version", version);
+            command.Parameters.AddWithValue("@type", (int)type);
+            command.Parameters.AddWithValue("@important", important);
+            command.Parameters.AddWithValue("@isprivate", isprivate);
+            command.Parameters.AddWithValue("@info", info);
+            command.Parameters.AddWithValue("@tags", tags);
+            return command;
+        }
+    }
+}
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// Command prompt texts (a hidden-string holder like Lex: each accessor returns an empty
+    /// string). Code of this namespace that means the framework's Activator names System.Activator.
+    /// </summary>
+    public static class Activator
+    {
+        public static string EditLineText { get { return string.Empty; } }
+    }
+}

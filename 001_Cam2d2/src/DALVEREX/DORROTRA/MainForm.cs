@@ -1635,14 +1635,14 @@ namespace DALVEREX.DORROTRA
 
             if (typeof(IFileReader).IsAssignableFrom(t))
             {
-                IFileReader cmd = Activator.CreateInstance(t) as IFileReader;
+                IFileReader cmd = System.Activator.CreateInstance(t) as IFileReader;
                 if (cmd != null)
                     cmd.GetSupportedFormats(filereaderformats);
             }
 
             if (typeof(IFileWriter).IsAssignableFrom(t))
             {
-                IFileWriter cmd = Activator.CreateInstance(t) as IFileWriter;
+                IFileWriter cmd = System.Activator.CreateInstance(t) as IFileWriter;
                 if (cmd != null)
                     cmd.GetSupportedFormats(filewriterformats);
             }
@@ -1659,7 +1659,7 @@ namespace DALVEREX.DORROTRA
                 bool creation_ok = false;
                 try
                 {
-                    cmd = (IUserCommand)Activator.CreateInstance(t);
+                    cmd = (IUserCommand)System.Activator.CreateInstance(t);
                     creation_ok = true;
                 }
                 catch (Exception e)
