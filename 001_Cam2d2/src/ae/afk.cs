@@ -209,22 +209,22 @@ namespace ae
             errorText = ajm.dkb();
             // A license type of 0 is treated as no license, and it takes the same red "needs
             // activation" path as a trial.
-            bool hasLicenseType = this.license.czy() != 0;
-            bool isTrial = this.license.czy() == MyLicenseType.Trial;
-            bool isValid = this.license.daa();
-            bool expireError = this.license.cyz.ExpireError;
-            bool systemError = this.license.cyz.SystemError;
-            int daysLeft = this.license.czh();
-            string moduleText = this.license.czz().ToString();
-            if (this.license.czz() == MyLicenseModule.Standard)
+            bool hasLicenseType = this.license.GetLicenseType() != 0;
+            bool isTrial = this.license.GetLicenseType() == MyLicenseType.Trial;
+            bool isValid = this.license.GetIsValid();
+            bool expireError = this.license.ValidationErrors.ExpireError;
+            bool systemError = this.license.ValidationErrors.SystemError;
+            int daysLeft = this.license.DaysUntilExpiry();
+            string moduleText = this.license.GetLicenseModule().ToString();
+            if (this.license.GetLicenseModule() == MyLicenseModule.Standard)
             {
                 moduleText = ajm.ptf();
             }
-            else if (this.license.czz() == MyLicenseModule.Advanced)
+            else if (this.license.GetLicenseModule() == MyLicenseModule.Advanced)
             {
                 moduleText = ajm.ptg();
             }
-            if (this.license.czy() == MyLicenseType.Temp)
+            if (this.license.GetLicenseType() == MyLicenseType.Temp)
             {
                 moduleText = ajm.pth() + moduleText;
             }
@@ -235,7 +235,7 @@ namespace ae
                 moduleText += ajm.pti();
             }
             // Importing a file is allowed only for a Local license with no usage.
-            licenseFileButton.Enabled = (this.license.czy() == MyLicenseType.Local && !hasUsage);
+            licenseFileButton.Enabled = (this.license.GetLicenseType() == MyLicenseType.Local && !hasUsage);
             if (isOnline)
             {
                 licenseFileButton.Text = ajm.mcj();
@@ -336,7 +336,7 @@ namespace ae
                         {
                             expiryLabel.Text = expiryLabel.Text + ajm.ptr() + daysLeft + ajm.ptt();
                         }
-                        errorText = this.license.cyz.ErrorString;
+                        errorText = this.license.ValidationErrors.ErrorString;
                     }
                 }
             }
@@ -367,7 +367,7 @@ namespace ae
         /// </summary>
         private void RefreshConnection()
         {
-            isOnline = this.license.cze();
+            isOnline = this.license.TestConnection();
             onlineButton.Image = (isOnline ? Glyphs.wi_fi_on : Glyphs.wi_fi_off);
             toolTip.SetToolTip(onlineButton, isOnline ? ajm.pob() : ajm.puc());
             RefreshStatus();

@@ -12,12 +12,12 @@ namespace DALVEREX.DORROTRA.LicenseSystem
             if (CoreAPI.DALVEREXLicense == null)
             {
                 // Create the license on first use, so the dialog never receives null here.
-                CoreAPI.DALVEREXLicense = afl.czd(true);
+                CoreAPI.DALVEREXLicense = DorrotraLicense.Create(true);
             }
             afk.ShowLicenseDialog(CoreAPI.DALVEREXLicense);
             // A valid non-trial license after the dialog clears trial mode. Any other outcome
             // falls through to the clu check.
-            if (CoreAPI.DALVEREXLicense.daa() && CoreAPI.DALVEREXLicense.czy() != MyLicenseType.Trial)
+            if (CoreAPI.DALVEREXLicense.GetIsValid() && CoreAPI.DALVEREXLicense.GetLicenseType() != MyLicenseType.Trial)
             {
                 CoreAPI.TrialLicense = false;
                 return;
