@@ -12,7 +12,7 @@ namespace ad
         static ajm()
         {
             djy = new byte[210832];
-            djz = new string[18970];
+            djz = new string[18972];
         }
 
         public static string dyr() => ajm.djz[14808] ?? dka(14808, 0, 0);
@@ -4177,5 +4177,7 @@ namespace ad
         public static string zob() => ajm.djz[18967] ?? dka(18967, 0, 0);
         public static string zoc() => ajm.djz[18968] ?? dka(18968, 0, 0);
         public static string zod() => ajm.djz[18969] ?? dka(18969, 0, 0);
+        public static string xku() => ajm.djz[18970] ?? dka(18970, 0, 0);
+        public static string xkv() => ajm.djz[18971] ?? dka(18971, 0, 0);
     }
 }

@@ -20,19 +20,19 @@ namespace DALVEREX.DORROTRA
         {
             // A blank name is replaced by a fixed name, and the special marker name gets a GUID
             // appended so each such block is unique.
-            if (name.Trim() == dkb.m)
-                name = fyc.m;
+            if (name.Trim() == ad.ajm.dkb())
+                name = ad.ajm.fyc();
 
             // otherwise create a unique block object
-            else if (name == ffg.m)
-                name = ffg.m + Guid.NewGuid().ToString();
+            else if (name == ad.ajm.ffg())
+                name = ad.ajm.ffg() + Guid.NewGuid().ToString();
 
             this.name = name;
         }
 
         public override string ToString()
         {
-            return name ?? xku.m;
+            return name ?? ad.ajm.xku();
         }
 
         public LinkList<Entity> Entities
@@ -76,7 +76,7 @@ namespace DALVEREX.DORROTRA
             else
             {
                 // Replacement needs an owning drawing for events and undo; without one it throws.
-                throw new Exception(xkv.m);
+                throw new Exception(ad.ajm.xkv());
             }
             return newent;
         }
@@ -105,17 +105,17 @@ namespace DALVEREX.DORROTRA
         public void WriteToXml(DIGWriterData wd, ref XmlNode where)
         {
             int rid;
-            where = wd.CreateFIDObject(wd.Blocks, kxk.m, this, out rid);
+            where = wd.CreateFIDObject(wd.Blocks, ad.ajm.kxk(), this, out rid);
 
             if (where == null)
                 return;
 
-            wd.WriteString(where, eju.m, this.name);
+            wd.WriteString(where, ad.ajm.eju(), this.name);
         }
 
         public void ReadFromXml(DIGReaderData rd, XmlNode where)
         {
-            name = rd.ReadString(where, eju.m);
+            name = rd.ReadString(where, ad.ajm.eju());
             // The loaded name can clash with an existing block, so a new name is generated and an
             // alias is recorded from the stored name to it.
             String new_name = CoreAPI.GenerateBlockName(rd.Drawing, this.name);

@@ -347,5 +347,50 @@ namespace DALVEREX.DORROTRA
                 return true;
             }
         }
+
+        /// <summary>
+        /// Asks for the name to save a drawing under, starting at filename: any format a writer
+        /// handles with allformats, else only the program's own; the writer comes from the
+        /// format chosen, or from the name's extension. overwriteprompt asks before replacing a
+        /// file.
+        /// </summary>
+        public static bool SelectSaveFileName(ref string filename, out IFileWriter writer, bool allformats,
+            bool overwriteprompt, string title)
+        {
+            writer = null;
+            using (System.Windows.Forms.SaveFileDialog dlg = new System.Windows.Forms.SaveFileDialog())
+            {
+                List<DrawingFormat> formats = new List<DrawingFormat>();
+                List<string> filters = new List<string>();
+                foreach (DrawingFormat format in Program.MainForm.FileWriterFormats)
+                {
+                    if (!allformats && format.Type != typeof(FileWriterDIG))
+                        continue;
+                    List<string> patterns = FormatExtensions(format).ConvertAll(e => "*." + e);
+                    if (patterns.Count == 0)
+                        continue;
+                    formats.Add(format);
+                    filters.Add(format.Name + "|" + string.Join(";", patterns.ToArray()));
+                }
+                dlg.Filter = string.Join("|", filters.ToArray());
+                dlg.OverwritePrompt = overwriteprompt;
+                if (!string.IsNullOrEmpty(title))
+                    dlg.Title = title;
+                if (!string.IsNullOrEmpty(filename))
+                {
+                    dlg.FileName = Path.GetFileName(filename);
+                    string dir = Path.GetDirectoryName(filename);
+                    if (!string.IsNullOrEmpty(dir) && Directory.Exists(dir))
+                        dlg.InitialDirectory = dir;
+                }
+                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return false;
+                filename = dlg.FileName;
+                writer = FindFileWriterForFile(filename);
+                if (writer == null && dlg.FilterIndex >= 1 && dlg.FilterIndex <= formats.Count)
+                    writer = Activator.CreateInstance(formats[dlg.FilterIndex - 1].Type) as IFileWriter;
+                return writer != null;
+            }
+        }
     }
 }

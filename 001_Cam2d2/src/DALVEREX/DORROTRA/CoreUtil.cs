@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using DALVEREX.Genamo;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -11,6 +13,34 @@ namespace DALVEREX.DORROTRA
     /// </summary>
     public static class CoreUtil
     {
+        private static LinkListNode<Entity> lastcycled;
+
+        /// <summary>
+        /// Selects among the entities under one pick: with single, one of them, the one after the
+        /// entity this picked last when that is among them (so repeated picks at one place go
+        /// round the pile), else the first; without single, all of them. When add is false the
+        /// others in the list are deselected. Returns the entities it selected.
+        /// </summary>
+        public static List<LinkListNode<Entity>> CycleSelection(List<LinkListNode<Entity>> ents, bool add, bool single)
+        {
+            List<LinkListNode<Entity>> picked = new List<LinkListNode<Entity>>();
+            if (ents.Count == 0)
+                return picked;
+            if (single)
+                picked.Add(ents[(ents.IndexOf(lastcycled) + 1) % ents.Count]);
+            else
+                picked.AddRange(ents);
+            foreach (LinkListNode<Entity> n in ents)
+            {
+                if (picked.Contains(n))
+                    n.Data.Selected = true;
+                else if (!add)
+                    n.Data.Selected = false;
+            }
+            lastcycled = picked[picked.Count - 1];
+            return picked;
+        }
+
         /// <summary>The name of a color number: ByBlock (0), ByLayer (256), else the number.</summary>
         public static string ColorName(int index)
         {

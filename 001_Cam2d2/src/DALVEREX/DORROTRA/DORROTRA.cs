@@ -619,3 +619,13 @@ namespace DALVEREX.DORROTRA
         public const string BST_FORMAT_EXTENSION = "*.dig";
     }
 }
+
+namespace DALVEREX.DORROTRA
+{
+    // Translated labels, a string resource like Strings: its table is not in the sources, so
+    // each label the callers name is empty.
+    internal static class TL
+    {
+        public static string FileInfo2 => string.Empty;
+    }
+}

@@ -260,7 +260,7 @@ namespace DALVEREX.DORROTRA
             quality = null;
             thickness = -1;
 		    object temp;
-		    if (digdoc.DrawingObjects.TryGetValue(tempkeyvalue.CAMVariables, out temp))
+		    if (digdoc.DrawingObjects.TryGetValue(Cam2d2.CAMVariables.static_name, out temp))
 		    {
 		        var camvariables = temp as Cam2d2.CAMVariables;
 		        if (camvariables != null && camvariables.Mat2 != null)

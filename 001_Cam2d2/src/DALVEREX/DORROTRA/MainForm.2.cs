@@ -231,6 +231,7 @@ namespace DALVEREX.DORROTRA
         public static string ToolbarFile = Languages.MultilingualResource.GetMultilingualString("");
         public static bool Terminated = false;
         public static MainForm MainForm;
+        public static string DefaultDrawingFontFamily = "Simplex";
         /// <summary>
         ///  is set to true, causes the systems (main drawing) to render in translation generation mode.
         /// </summary>

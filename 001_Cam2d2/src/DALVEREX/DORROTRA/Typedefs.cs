@@ -187,12 +187,12 @@ namespace DALVEREX.DORROTRA
             if (mode == InputBoxMode.WindowZoom || (mode == InputBoxMode.CrossingWindow && gx2 < gx1))
             {
                 color = 0x008000;
-                s.GetPainter().LineStyle = Turtle.LineStyle.DashedLine;
+                s.GetPainter().LineStyle = Turtle.LineStyle.Dashed;
             }
             else
             {
                 color = 0x0000FF;
-                s.GetPainter().LineStyle = Turtle.LineStyle.SolidLine;
+                s.GetPainter().LineStyle = Turtle.LineStyle.Solid;
             }
 
             // A rectangle with zero width or zero height is drawn as a line.
