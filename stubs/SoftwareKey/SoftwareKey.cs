@@ -36,6 +36,8 @@ namespace com.softwarekey.Client.Licensing
     public class SystemIdentifier
     {
         public string ValueHash { get; set; } = "";
+        public string Type { get; set; } = "";
+        public string Name { get; set; } = "";
     }
 
     public class SystemIdentifierAlgorithm
@@ -79,7 +81,9 @@ namespace com.softwarekey.Client.Licensing
         protected License(AuthorEncryptionKey key, bool a, bool b, int productId, string productVersion, IList<SystemIdentifierAlgorithm> algorithms)
         {
             Product.ProductID = productId;
+            ThisProductID = productId;
         }
+        protected int ThisProductID { get; }
 
         public int LicenseID { get; set; }
         public string InstallationID { get; set; }
@@ -147,7 +151,12 @@ namespace com.softwarekey.Client.Licensing
     }
     public class SystemIdentifierValidation : RefusingValidation
     {
-        public SystemIdentifierValidation(IList<SystemIdentifier> authorized, IList<SystemIdentifier> current, int matchesRequired) { }
+        public SystemIdentifierValidation(IList<SystemIdentifier> authorized, IList<SystemIdentifier> current, int matchesRequired) { RequiredMatches = matchesRequired; }
+        public int RequiredMatches { get; set; }
+        public bool Validate(string identifierType)
+        {
+            return Validate();
+        }
     }
     public class LicenseAliasValidation : RefusingValidation
     {

@@ -12,7 +12,7 @@ namespace ad
         static ajm()
         {
             djy = new byte[210832];
-            djz = new string[18972];
+            djz = new string[18976];
         }
 
         public static string dyr() => ajm.djz[14808] ?? dka(14808, 0, 0);
@@ -4179,5 +4179,9 @@ namespace ad
         public static string zod() => ajm.djz[18969] ?? dka(18969, 0, 0);
         public static string xku() => ajm.djz[18970] ?? dka(18970, 0, 0);
         public static string xkv() => ajm.djz[18971] ?? dka(18971, 0, 0);
+        public static string zoe() => ajm.djz[18972] ?? dka(18972, 0, 0);
+        public static string zof() => ajm.djz[18973] ?? dka(18973, 0, 0);
+        public static string zog() => ajm.djz[18974] ?? dka(18974, 0, 0);
+        public static string zoh() => ajm.djz[18975] ?? dka(18975, 0, 0);
     }
 }

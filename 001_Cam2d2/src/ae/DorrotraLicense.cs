@@ -517,7 +517,7 @@ namespace ae
 				string activationCode = license.GetActivationCode();
 				MyLicenseModule licenseModule = license.GetLicenseModule();
 				string str = Environment.UserName;
-				using (UserConfig userConfig = new UserConfig(ad.ajm.gyj(), useAltName: false, readOnly: false))
+				using (UserConfig userConfig = new UserConfig(ad.ajm.gyj(), false, false))
 				{
 					str = userConfig.String(ad.ajm.jch(), Environment.UserName);
 				}
@@ -585,7 +585,7 @@ namespace ae
 				return;
 			}
 			int lastId = -1;
-			using (UserConfig userConfig = new UserConfig(ad.ajm.pwu(), useAltName: false, readOnly: false))
+			using (UserConfig userConfig = new UserConfig(ad.ajm.pwu(), false, false))
 			{
 				lastId = userConfig.Int(ad.ajm.gdl(), -1);
 			}
@@ -600,7 +600,7 @@ namespace ae
 			}
 			if (list.Count > 0)
 			{
-				using (UserConfig userConfig = new UserConfig(ad.ajm.pwu(), useAltName: false, readOnly: false))
+				using (UserConfig userConfig = new UserConfig(ad.ajm.pwu(), false, false))
 				{
 					userConfig[ad.ajm.gdl()] = list[list.Count - 1].id;
 				}

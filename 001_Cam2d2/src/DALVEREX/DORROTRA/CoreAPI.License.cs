@@ -21,6 +21,11 @@ namespace DALVEREX.DORROTRA
         public static bool TrialLicense;
 
         /// <summary>
+        /// The protection key and the features it holds.
+        /// </summary>
+        public static readonly ProtectionKey Prot = new ProtectionKey();
+
+        /// <summary>
         /// Makes the licence; with load, it is read from its file and its status checked.
         /// </summary>
         public static void clu(bool load)

@@ -65,6 +65,12 @@ namespace DALVEREX.DORROTRA
             set { if (Program.MainForm != null) Program.MainForm.SetTemporaryInfo(value); }
         }
 
+        /// <summary>Shows the info text for the given seconds.</summary>
+        public static void ShowInfoMessage(string txt, int seconds)
+        {
+            ShowInfoMessageMS(txt, seconds * 1000);
+        }
+
         /// <summary>
         /// Shows the info text for the given milliseconds, then clears it unless it was replaced.
         /// </summary>

@@ -3,6 +3,6 @@ namespace DALVEREX.DORROTRA
     /// <summary>
     /// Crossing is zero and so the default value of this type.
     /// </summary>
-    public enum InputBoxMode { Crossing, Window, CrossingWindow }
+    public enum InputBoxMode { Crossing, Window, CrossingWindow, WindowZoom }
     
 }

@@ -13,6 +13,24 @@ namespace DALVEREX.DORROTRA
             get { return GetString(ad.ajm.zod()); }
         }
         #endregion
+        #region LineType
+        public static string LineType
+        {
+            get { return GetString(ad.ajm.zoe()); }
+        }
+        #endregion
+        #region Description
+        public static string Description
+        {
+            get { return GetString(ad.ajm.zof()); }
+        }
+        #endregion
+        #region ReadOnly
+        public static string ReadOnly
+        {
+            get { return GetString(ad.ajm.zog()); }
+        }
+        #endregion
         #region SheetName
         /// <summary>
         /// Each property asks ad.ajm for a key and passes it to GetString. The key is fetched anew
