@@ -12,7 +12,7 @@ namespace ad
         static ajm()
         {
             djy = new byte[210832];
-            djz = new string[18976];
+            djz = new string[18977];
         }
 
         public static string dyr() => ajm.djz[14808] ?? dka(14808, 0, 0);
@@ -4183,5 +4183,6 @@ namespace ad
         public static string zof() => ajm.djz[18973] ?? dka(18973, 0, 0);
         public static string zog() => ajm.djz[18974] ?? dka(18974, 0, 0);
         public static string zoh() => ajm.djz[18975] ?? dka(18975, 0, 0);
+        public static string zoi() => ajm.djz[18976] ?? dka(18976, 0, 0);
     }
 }

@@ -104,6 +104,25 @@ namespace ae
 		}
 	}
 
+	/// <summary>
+	/// Reminders of the licence's end: cxr is true at the first start of a day (and records the
+	/// day), so that reminders further ahead come once a day.
+	/// </summary>
+	internal static class afi
+	{
+		internal static bool cxr()
+		{
+			using (UserConfig config = new UserConfig(ad.ajm.pwu(), false, false))
+			{
+				string today = DateTime.Today.ToString("yyyyMMdd");
+				if (config.String(ad.ajm.zoi(), ad.ajm.dkb()) == today)
+					return false;
+				config[ad.ajm.zoi()] = today;
+				return true;
+			}
+		}
+	}
+
 	internal static class afd
 	{
 		/// <summary>The id of the protection key plugged in, else empty.</summary>
