@@ -42,6 +42,18 @@ namespace Turtle {
 		Floor = 1 << 11,
 		Perpendicular = 1 << 12,
 		Ellipsis = 1 << 13,
+		SquareCorners = 1 << 14,
+		LShapedCorners = 1 << 15,
+		TriangleMidpoint = 1 << 16,
+		NSEWMidpoints = 1 << 17,
+		DiamondMidpoint = 1 << 18,
+		Diagonals = 1 << 19,
+		CircleCorners = 1 << 20,
+		CrossCenter = 1 << 21,
+		SquareMidpoints = 1 << 22,
+		HalfCircleWithCorner = 1 << 23,
+		WarningMark = 1 << 24,
+		Annulus = 1 << 25,
 	}
 
 	public enum HitTestMode {

@@ -1506,6 +1506,60 @@ namespace Turtle
                 DrawLine(x - h, y - h, x + h, y - h);
                 DrawLine(x, y - h, x, y + h);
             }
+            // the snap markers: endpoint, intersection, midpoint, ... of the point input
+            if ((mark & (MarkType.SquareCorners | MarkType.SquareMidpoints)) != 0)
+                DrawPolyLine(true, x - h, y - h, x + h, y - h, x + h, y + h, x - h, y + h);
+            if ((mark & MarkType.SquareMidpoints) != 0)
+            {
+                DrawLine(x - h, y, x + h, y);
+                DrawLine(x, y - h, x, y + h);
+            }
+            if ((mark & MarkType.LShapedCorners) != 0)
+            {
+                double q = h / 2;
+                DrawPolyLine(false, x - h, y - q, x - h, y - h, x - q, y - h);
+                DrawPolyLine(false, x + q, y - h, x + h, y - h, x + h, y - q);
+                DrawPolyLine(false, x + h, y + q, x + h, y + h, x + q, y + h);
+                DrawPolyLine(false, x - q, y + h, x - h, y + h, x - h, y + q);
+            }
+            if ((mark & MarkType.TriangleMidpoint) != 0)
+                DrawPolyLine(true, x - h, y - h, x + h, y - h, x, y + h);
+            if ((mark & MarkType.NSEWMidpoints) != 0)
+            {
+                DrawLine(x - h, y, x - h / 2, y);
+                DrawLine(x + h / 2, y, x + h, y);
+                DrawLine(x, y - h, x, y - h / 2);
+                DrawLine(x, y + h / 2, x, y + h);
+            }
+            if ((mark & MarkType.DiamondMidpoint) != 0)
+                DrawPolyLine(true, x - h, y, x, y - h, x + h, y, x, y + h);
+            if ((mark & MarkType.Diagonals) != 0)
+            {
+                DrawLine(x - h, y - h, x + h, y + h);
+                DrawLine(x - h, y + h, x + h, y - h);
+            }
+            if ((mark & (MarkType.CircleCorners | MarkType.CrossCenter)) != 0)
+                DrawCircle(x, y, h);
+            if ((mark & MarkType.CrossCenter) != 0)
+            {
+                DrawLine(x - h / 2, y, x + h / 2, y);
+                DrawLine(x, y - h / 2, x, y + h / 2);
+            }
+            if ((mark & MarkType.HalfCircleWithCorner) != 0)
+            {
+                DrawArc(x - h, y, x + h, y, 1);
+                DrawLine(x - h, y - h, x + h, y - h);
+            }
+            if ((mark & MarkType.WarningMark) != 0)
+            {
+                DrawLine(x, y - h / 2, x, y + h);
+                DrawLine(x, y - h, x, y - h * 0.8);
+            }
+            if ((mark & MarkType.Annulus) != 0)
+            {
+                DrawCircle(x, y, h);
+                DrawCircle(x, y, h / 2);
+            }
         }
 
         /// <summary>The mark at the transformed point; its size stays in pixels.</summary>

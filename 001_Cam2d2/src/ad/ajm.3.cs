@@ -5,14 +5,14 @@ namespace ad
         /// <summary>
         /// The byte source and the slot cache are never filled by the sources: djy holds zero bytes as far
         /// as the accessors' ranges reach and djz a slot per accessor. The accessors that the callers name
-        /// and the other pieces of this class do not hold take the slots after 14807, each an empty range,
+        /// and the other pieces of this class do not hold take the slots after 14807 (those of the host input and dialogs from 19500), each an empty range,
         /// but for those that the code searches for with String.Replace, which takes no empty string:
         /// those get one byte.
         /// </summary>
         static ajm()
         {
             djy = new byte[210832];
-            djz = new string[18970];
+            djz = new string[19577];
         }
 
         public static string dyr() => ajm.djz[14808] ?? dka(14808, 0, 0);
@@ -4177,5 +4177,82 @@ namespace ad
         public static string zob() => ajm.djz[18967] ?? dka(18967, 0, 0);
         public static string zoc() => ajm.djz[18968] ?? dka(18968, 0, 0);
         public static string zod() => ajm.djz[18969] ?? dka(18969, 0, 0);
+        public static string jui() => ajm.djz[19500] ?? dka(19500, 0, 0);
+        public static string mcz() => ajm.djz[19501] ?? dka(19501, 0, 0);
+        public static string mda() => ajm.djz[19502] ?? dka(19502, 0, 0);
+        public static string mdb() => ajm.djz[19503] ?? dka(19503, 0, 0);
+        public static string mdc() => ajm.djz[19504] ?? dka(19504, 0, 0);
+        public static string mdd() => ajm.djz[19505] ?? dka(19505, 0, 0);
+        public static string mde() => ajm.djz[19506] ?? dka(19506, 0, 0);
+        public static string mdf() => ajm.djz[19507] ?? dka(19507, 0, 0);
+        public static string mdg() => ajm.djz[19508] ?? dka(19508, 0, 0);
+        public static string mdh() => ajm.djz[19509] ?? dka(19509, 0, 0);
+        public static string mdi() => ajm.djz[19510] ?? dka(19510, 0, 0);
+        public static string mdj() => ajm.djz[19511] ?? dka(19511, 0, 0);
+        public static string mdk() => ajm.djz[19512] ?? dka(19512, 0, 0);
+        public static string mdl() => ajm.djz[19513] ?? dka(19513, 0, 0);
+        public static string mdm() => ajm.djz[19514] ?? dka(19514, 0, 0);
+        public static string mdn() => ajm.djz[19515] ?? dka(19515, 0, 0);
+        public static string mdo() => ajm.djz[19516] ?? dka(19516, 0, 0);
+        public static string mdp() => ajm.djz[19517] ?? dka(19517, 0, 0);
+        public static string mdq() => ajm.djz[19518] ?? dka(19518, 0, 0);
+        public static string mdr() => ajm.djz[19519] ?? dka(19519, 0, 0);
+        public static string mds() => ajm.djz[19520] ?? dka(19520, 0, 0);
+        public static string mdt() => ajm.djz[19521] ?? dka(19521, 0, 0);
+        public static string mdu() => ajm.djz[19522] ?? dka(19522, 0, 0);
+        public static string nqx() => ajm.djz[19523] ?? dka(19523, 0, 0);
+        public static string nqy() => ajm.djz[19524] ?? dka(19524, 0, 0);
+        public static string xip() => ajm.djz[19525] ?? dka(19525, 0, 0);
+        public static string xka() => ajm.djz[19526] ?? dka(19526, 0, 0);
+        public static string xkb() => ajm.djz[19527] ?? dka(19527, 0, 0);
+        public static string xkc() => ajm.djz[19528] ?? dka(19528, 0, 0);
+        public static string xke() => ajm.djz[19529] ?? dka(19529, 0, 0);
+        public static string xkf() => ajm.djz[19530] ?? dka(19530, 0, 0);
+        public static string xkg() => ajm.djz[19531] ?? dka(19531, 0, 0);
+        public static string xkh() => ajm.djz[19532] ?? dka(19532, 0, 0);
+        public static string xki() => ajm.djz[19533] ?? dka(19533, 0, 0);
+        public static string xkj() => ajm.djz[19534] ?? dka(19534, 0, 0);
+        public static string xkk() => ajm.djz[19535] ?? dka(19535, 0, 0);
+        public static string xkl() => ajm.djz[19536] ?? dka(19536, 0, 0);
+        public static string xkm() => ajm.djz[19537] ?? dka(19537, 0, 0);
+        public static string xkn() => ajm.djz[19538] ?? dka(19538, 0, 0);
+        public static string xko() => ajm.djz[19539] ?? dka(19539, 0, 0);
+        public static string xkp() => ajm.djz[19540] ?? dka(19540, 0, 0);
+        public static string xkq() => ajm.djz[19541] ?? dka(19541, 0, 0);
+        public static string xkr() => ajm.djz[19542] ?? dka(19542, 0, 0);
+        public static string xks() => ajm.djz[19543] ?? dka(19543, 0, 0);
+        public static string xkt() => ajm.djz[19544] ?? dka(19544, 0, 0);
+        public static string zqa() => ajm.djz[19545] ?? dka(19545, 0, 0);
+        public static string zqb() => ajm.djz[19546] ?? dka(19546, 0, 0);
+        public static string zqc() => ajm.djz[19547] ?? dka(19547, 0, 0);
+        public static string zqd() => ajm.djz[19548] ?? dka(19548, 0, 0);
+        public static string zqe() => ajm.djz[19549] ?? dka(19549, 0, 0);
+        public static string zqf() => ajm.djz[19550] ?? dka(19550, 0, 0);
+        public static string zqg() => ajm.djz[19551] ?? dka(19551, 0, 0);
+        public static string zqh() => ajm.djz[19552] ?? dka(19552, 0, 0);
+        public static string zqi() => ajm.djz[19553] ?? dka(19553, 0, 0);
+        public static string zqj() => ajm.djz[19554] ?? dka(19554, 0, 0);
+        public static string zqk() => ajm.djz[19555] ?? dka(19555, 0, 0);
+        public static string zql() => ajm.djz[19556] ?? dka(19556, 0, 0);
+        public static string zqm() => ajm.djz[19557] ?? dka(19557, 0, 0);
+        public static string zqn() => ajm.djz[19558] ?? dka(19558, 0, 0);
+        public static string zqo() => ajm.djz[19559] ?? dka(19559, 0, 0);
+        public static string zqp() => ajm.djz[19560] ?? dka(19560, 0, 0);
+        public static string zqq() => ajm.djz[19561] ?? dka(19561, 0, 0);
+        public static string zqr() => ajm.djz[19562] ?? dka(19562, 0, 0);
+        public static string zqs() => ajm.djz[19563] ?? dka(19563, 0, 0);
+        public static string zqt() => ajm.djz[19564] ?? dka(19564, 0, 0);
+        public static string zqu() => ajm.djz[19565] ?? dka(19565, 0, 0);
+        public static string zqv() => ajm.djz[19566] ?? dka(19566, 0, 0);
+        public static string zqw() => ajm.djz[19567] ?? dka(19567, 0, 0);
+        public static string zqx() => ajm.djz[19568] ?? dka(19568, 0, 0);
+        public static string zqy() => ajm.djz[19569] ?? dka(19569, 0, 0);
+        public static string zqz() => ajm.djz[19570] ?? dka(19570, 0, 0);
+        public static string zra() => ajm.djz[19571] ?? dka(19571, 0, 0);
+        public static string zrb() => ajm.djz[19572] ?? dka(19572, 0, 0);
+        public static string zrc() => ajm.djz[19573] ?? dka(19573, 0, 0);
+        public static string zrd() => ajm.djz[19574] ?? dka(19574, 0, 0);
+        public static string zre() => ajm.djz[19575] ?? dka(19575, 0, 0);
+        public static string zrf() => ajm.djz[19576] ?? dka(19576, 0, 0);
     }
 }

@@ -13,6 +13,9 @@ namespace DALVEREX.DORROTRA
         [DllImport("user32.dll")]
         static extern short GetAsyncKeyState(int vKey);
 
+        /// <summary>The colour (0xRRGGBB) of the rubber-band lines an input draws while it waits.</summary>
+        public static int DefaultJigRGB = 0x808080;
+
         /// <summary>
         /// Whether Escape is held now, for long loops that the user may break off. Where the
         /// system cannot tell (no user32), it is never down.

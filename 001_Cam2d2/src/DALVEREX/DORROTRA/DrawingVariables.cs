@@ -34,7 +34,7 @@ namespace DALVEREX.DORROTRA
         double curltscale = 1;
         double lwtscale = 7;
         bool machinetemplatevisible = true;
-        string cmdinsblknam = dkb.m;
+        string cmdinsblknam = ad.ajm.dkb();
         InsertFlags cmdinsflags = InsertFlags.OnScreenPosition | InsertFlags.OnScreenScale | InsertFlags.OnScreenAngle;
         Point2d cmdinspos = Point2d.Origo;
         double cmdinsang;
@@ -44,9 +44,9 @@ namespace DALVEREX.DORROTRA
         GridMode gridmode;
         double griddx = 10;
         double griddy = 10;
-        public string note = dkb.m;
+        public string note = ad.ajm.dkb();
         public bool shownoteonopen = true;
-        public string LastPreset { get; set; } = dkb.m;
+        public string LastPreset { get; set; } = ad.ajm.dkb();
 
         // DIM
         int dimLineColor = 2;
@@ -56,7 +56,7 @@ namespace DALVEREX.DORROTRA
         double dimTextGap = 0.625;
         double dimWitnessLineExtension = 1.25;
         double dimWitnessLineOffset = 0.625;
-        string dimLayer = dkb.m;
+        string dimLayer = ad.ajm.dkb();
         double dimValueScaling = 1;
         int dimDecimalPlaces = -1;
         int dimAngularDecimalPlaces = 1;
@@ -81,7 +81,7 @@ namespace DALVEREX.DORROTRA
                 // Out-of-range values throw and leave the stored value and undo history unchanged.
                 if (value < 0 || value > 15)
                     throw new Exception(LTF.NotPossible);
-                this.RecordPropertyChange(xka.m, this.auprec, value);
+                this.RecordPropertyChange(ad.ajm.xka(), this.auprec, value);
                 this.auprec = value;
             }
         }
@@ -109,7 +109,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkb.m, (object)this.autype, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkb(), (object)this.autype, (object)value);
                 this.autype = value;
             }
         }
@@ -124,7 +124,7 @@ namespace DALVEREX.DORROTRA
             {
                 if (value < 0 || value > 15)
                     throw new Exception(LTF.NotPossible);
-                this.RecordPropertyChange(xkc.m, this.luprec, value);
+                this.RecordPropertyChange(ad.ajm.xkc(), this.luprec, value);
                 this.luprec = value;
             }
         }
@@ -137,7 +137,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkd.m, (Data)this.lastpoint, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xkd(), (Data)this.lastpoint, (Data)value);
                 this.lastpoint = value;
             }
         }
@@ -150,7 +150,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xke.m, (object)this.lutype, (object)value);
+                this.RecordPropertyChange(ad.ajm.xke(), (object)this.lutype, (object)value);
                 this.lutype = value;
             }
         }
@@ -170,7 +170,7 @@ namespace DALVEREX.DORROTRA
                 // the setter throws.
                 if ((int)this.unisys != 0 && this.unisys != UnitSystem.USInch)
                     throw new Exception(LTF.NotPossible);
-                this.RecordPropertyChange(xip.m, (object)this.unisys, (object)value);
+                this.RecordPropertyChange(ad.ajm.xip(), (object)this.unisys, (object)value);
                 this.unisys = value;
                 // The event fires after the new value is stored, so handlers see the updated
                 // system.
@@ -186,7 +186,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkf.m, (object)this.currentlinetypeid, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkf(), (object)this.currentlinetypeid, (object)value);
                 this.currentlinetypeid = value;
             }
         }
@@ -199,7 +199,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkg.m, (Data)this.currentlt, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xkg(), (Data)this.currentlt, (Data)value);
                 this.currentlt = value;
             }
         }
@@ -212,7 +212,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkh.m, (Data)this.currentlayer, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xkh(), (Data)this.currentlayer, (Data)value);
                 this.currentlayer = value;
             }
         }
@@ -225,7 +225,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xki.m, (object)this.curcol, (object)value);
+                this.RecordPropertyChange(ad.ajm.xki(), (object)this.curcol, (object)value);
                 this.curcol = value;
             }
         }
@@ -238,7 +238,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkj.m, (object)this.curlwt, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkj(), (object)this.curlwt, (object)value);
                 this.curlwt = value;
             }
         }
@@ -251,7 +251,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkk.m, (object)this.globltscale, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkk(), (object)this.globltscale, (object)value);
                 this.globltscale = value;
             }
         }
@@ -264,7 +264,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkl.m, (object)this.curltscale, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkl(), (object)this.curltscale, (object)value);
                 this.curltscale = value;
             }
         }
@@ -282,7 +282,7 @@ namespace DALVEREX.DORROTRA
                     value = 0.001;
                 if (value > 1000.0)
                     value = 1000.0;
-                this.RecordPropertyChange(xkl.m, (object)this.curltscale, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkl(), (object)this.curltscale, (object)value);
                 this.lwtscale = value;
             }
         }
@@ -313,7 +313,7 @@ namespace DALVEREX.DORROTRA
                 // Null is silently ignored, so the previous block name is kept.
                 if (value == null)
                     return;
-                this.RecordPropertyChange(xkm.m, (object)this.cmdinsblknam, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkm(), (object)this.cmdinsblknam, (object)value);
                 this.cmdinsblknam = value;
             }
         }
@@ -326,7 +326,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkn.m, (object)this.cmdinsflags, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkn(), (object)this.cmdinsflags, (object)value);
                 this.cmdinsflags = value;
             }
         }
@@ -339,7 +339,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xko.m, (Data)this.cmdinspos, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xko(), (Data)this.cmdinspos, (Data)value);
                 this.cmdinspos = value;
             }
         }
@@ -352,7 +352,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkp.m, (object)this.cmdinsang, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkp(), (object)this.cmdinsang, (object)value);
                 this.cmdinsang = value;
             }
         }
@@ -365,7 +365,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkq.m, (Data)this.cmdinsscale, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xkq(), (Data)this.cmdinsscale, (Data)value);
                 this.cmdinsscale = value;
             }
         }
@@ -378,7 +378,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkr.m, (Data)this.limit1, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xkr(), (Data)this.limit1, (Data)value);
                 this.limit1 = value;
             }
         }
@@ -391,7 +391,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xks.m, (Data)this.limit2, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xks(), (Data)this.limit2, (Data)value);
                 this.limit2 = value;
             }
         }
@@ -404,7 +404,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(xkt.m, (object)this.gridmode, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkt(), (object)this.gridmode, (object)value);
                 this.gridmode = value;
             }
         }
@@ -422,7 +422,7 @@ namespace DALVEREX.DORROTRA
                 value = Math.Abs(value);
                 if (value < 1E-06)
                     value = 1E-06;
-                this.RecordPropertyChange(nqy.m, (object)this.griddx, (object)value);
+                this.RecordPropertyChange(ad.ajm.nqy(), (object)this.griddx, (object)value);
                 this.griddx = value;
             }
         }
@@ -438,7 +438,7 @@ namespace DALVEREX.DORROTRA
                 value = Math.Abs(value);
                 if (value < 1E-06)
                     value = 1E-06;
-                this.RecordPropertyChange(nqx.m, (object)this.griddy, (object)value);
+                this.RecordPropertyChange(ad.ajm.nqx(), (object)this.griddy, (object)value);
                 this.griddy = value;
             }
         }
@@ -548,7 +548,7 @@ namespace DALVEREX.DORROTRA
             set
             {
                 // Null is replaced by the default layer value, so the getter never returns null.
-                this.dimLayer = value ?? dkb.m;
+                this.dimLayer = value ?? ad.ajm.dkb();
             }
         }
 

@@ -45,10 +45,10 @@ namespace DALVEREX.DORROTRA
         /// </summary>
         private EnterPointForm(char firstchar)
         {
-            using (UserConfig config = new UserConfig(mcz.m, false, false))
+            using (UserConfig config = new UserConfig(ad.ajm.mcz(), false, false))
             {
-                relpoint = config.Bool(mda.m, true);
-                relang = config.Bool(mdb.m, false);
+                relpoint = config.Bool(ad.ajm.mda(), true);
+                relang = config.Bool(ad.ajm.mdb(), false);
             }
             InitializeComponent();
             Translator.TranslateForm(this, true);
@@ -86,7 +86,7 @@ namespace DALVEREX.DORROTRA
             {
                 // An angle field equal to this value takes the angle from the last point toward
                 // the anchor-adjusted cursor position.
-                if (AngleEdit.Text == dkb.m)
+                if (AngleEdit.Text == ad.ajm.dkb())
                 {
                     Point2d cursor = CoreAPI.CursorWorldPosition;
                     parent.ComputeAnchorPoint(ref cursor, LastPoint);
@@ -122,7 +122,7 @@ namespace DALVEREX.DORROTRA
                 // A lone distance needs an angle; without one the dialog stays open.
                 if (!angle.HasValue)
                 {
-                    MessageBox.Show(mdc.m);
+                    MessageBox.Show(ad.ajm.mdc());
                     return;
                 }
                 // we have a radius and an angle
@@ -136,7 +136,7 @@ namespace DALVEREX.DORROTRA
             }
             else
             {
-                MessageBox.Show(mdd.m);
+                MessageBox.Show(ad.ajm.mdd());
                 return;
             }
 
@@ -167,7 +167,7 @@ namespace DALVEREX.DORROTRA
             a += Math.PI / 4;
             deg315.Text = Format.AngleToString(drw, a, 2, false, false, drw.Variables.AngularUnits);
 
-            RelativePointCheck.Text = ShortKeys.EnterPointToggleRelative + dvy.m + LTF.Relative;
+            RelativePointCheck.Text = ShortKeys.EnterPointToggleRelative + ad.ajm.dvy() + LTF.Relative;
             RelativePointCheck.Checked = relpoint;
         }
 
@@ -179,10 +179,10 @@ namespace DALVEREX.DORROTRA
             if (c < ' ')
                 return true;
 
-            string allowed_keys = mde.m;
+            string allowed_keys = ad.ajm.mde();
 
             if (allow_comma)
-                allowed_keys += dty.m;
+                allowed_keys += ad.ajm.dty();
 
             return allowed_keys.IndexOf(c) >= 0;
         }
@@ -387,9 +387,9 @@ namespace DALVEREX.DORROTRA
 
         private void EnterPointForm_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)
         {
-            using (UserConfig config = new UserConfig(mcz.m, false, false))
+            using (UserConfig config = new UserConfig(ad.ajm.mcz(), false, false))
             {
-                config[mda.m] = RelativePointCheck.Checked;
+                config[ad.ajm.mda()] = RelativePointCheck.Checked;
             }
         }
 
@@ -426,135 +426,135 @@ namespace DALVEREX.DORROTRA
             // 
             // OkBtn
             // 
-            resources.ApplyResources(this.OkBtn, dkp.m);
-            this.OkBtn.Name = dkp.m;
+            resources.ApplyResources(this.OkBtn, ad.ajm.dkp());
+            this.OkBtn.Name = ad.ajm.dkp();
             this.OkBtn.UseVisualStyleBackColor = true;
             this.OkBtn.Click += new System.EventHandler(this.OkBtn_Click);
             // 
             // CancelBtn
             // 
-            resources.ApplyResources(this.CancelBtn, dkq.m);
+            resources.ApplyResources(this.CancelBtn, ad.ajm.dkq());
             this.CancelBtn.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.CancelBtn.Name = dkq.m;
+            this.CancelBtn.Name = ad.ajm.dkq();
             this.CancelBtn.UseVisualStyleBackColor = true;
             this.CancelBtn.Click += new System.EventHandler(this.CancelBtn_Click);
             // 
             // PointEdit
             // 
-            resources.ApplyResources(this.PointEdit, mdf.m);
-            this.PointEdit.Name = mdf.m;
+            resources.ApplyResources(this.PointEdit, ad.ajm.mdf());
+            this.PointEdit.Name = ad.ajm.mdf();
             this.PointEdit.TextChanged += new System.EventHandler(this.PointEdit_TextChanged);
             this.PointEdit.KeyDown += new System.Windows.Forms.KeyEventHandler(this.PointEdit_KeyDown);
             this.PointEdit.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.PointEdit_KeyPress);
             // 
             // RelativePointCheck
             // 
-            resources.ApplyResources(this.RelativePointCheck, mdg.m);
-            this.RelativePointCheck.Name = mdg.m;
+            resources.ApplyResources(this.RelativePointCheck, ad.ajm.mdg());
+            this.RelativePointCheck.Name = ad.ajm.mdg();
             this.RelativePointCheck.TabStop = false;
             this.RelativePointCheck.UseVisualStyleBackColor = true;
             // 
             // RelativeAngleCheck
             // 
-            resources.ApplyResources(this.RelativeAngleCheck, mdh.m);
-            this.RelativeAngleCheck.Name = mdh.m;
+            resources.ApplyResources(this.RelativeAngleCheck, ad.ajm.mdh());
+            this.RelativeAngleCheck.Name = ad.ajm.mdh();
             this.RelativeAngleCheck.TabStop = false;
             this.RelativeAngleCheck.UseVisualStyleBackColor = true;
             // 
             // deg135
             // 
-            resources.ApplyResources(this.deg135, mdi.m);
-            this.deg135.Name = mdi.m;
+            resources.ApplyResources(this.deg135, ad.ajm.mdi());
+            this.deg135.Name = ad.ajm.mdi();
             this.deg135.TabStop = false;
-            this.deg135.Tag = mdj.m;
+            this.deg135.Tag = ad.ajm.mdj();
             this.deg135.UseVisualStyleBackColor = true;
             this.deg135.Click += new System.EventHandler(this.deg315_Click);
             // 
             // deg90
             // 
-            resources.ApplyResources(this.deg90, mdk.m);
-            this.deg90.Name = mdk.m;
+            resources.ApplyResources(this.deg90, ad.ajm.mdk());
+            this.deg90.Name = ad.ajm.mdk();
             this.deg90.TabStop = false;
-            this.deg90.Tag = fwo.m;
+            this.deg90.Tag = ad.ajm.fwo();
             this.deg90.UseVisualStyleBackColor = true;
             this.deg90.Click += new System.EventHandler(this.deg315_Click);
             // 
             // deg45
             // 
-            resources.ApplyResources(this.deg45, mdl.m);
-            this.deg45.Name = mdl.m;
+            resources.ApplyResources(this.deg45, ad.ajm.mdl());
+            this.deg45.Name = ad.ajm.mdl();
             this.deg45.TabStop = false;
-            this.deg45.Tag = jui.m;
+            this.deg45.Tag = ad.ajm.jui();
             this.deg45.UseVisualStyleBackColor = true;
             this.deg45.Click += new System.EventHandler(this.deg315_Click);
             // 
             // deg180
             // 
-            resources.ApplyResources(this.deg180, mdm.m);
-            this.deg180.Name = mdm.m;
+            resources.ApplyResources(this.deg180, ad.ajm.mdm());
+            this.deg180.Name = ad.ajm.mdm();
             this.deg180.TabStop = false;
-            this.deg180.Tag = fwp.m;
+            this.deg180.Tag = ad.ajm.fwp();
             this.deg180.UseVisualStyleBackColor = true;
             this.deg180.Click += new System.EventHandler(this.deg315_Click);
             // 
             // deg0
             // 
-            resources.ApplyResources(this.deg0, mdn.m);
-            this.deg0.Name = mdn.m;
+            resources.ApplyResources(this.deg0, ad.ajm.mdn());
+            this.deg0.Name = ad.ajm.mdn();
             this.deg0.TabStop = false;
-            this.deg0.Tag = dmw.m;
+            this.deg0.Tag = ad.ajm.dmw();
             this.deg0.UseVisualStyleBackColor = true;
             this.deg0.Click += new System.EventHandler(this.deg315_Click);
             // 
             // deg315
             // 
-            resources.ApplyResources(this.deg315, mdo.m);
-            this.deg315.Name = mdo.m;
+            resources.ApplyResources(this.deg315, ad.ajm.mdo());
+            this.deg315.Name = ad.ajm.mdo();
             this.deg315.TabStop = false;
-            this.deg315.Tag = mdp.m;
+            this.deg315.Tag = ad.ajm.mdp();
             this.deg315.UseVisualStyleBackColor = true;
             this.deg315.Click += new System.EventHandler(this.deg315_Click);
             // 
             // deg270
             // 
-            resources.ApplyResources(this.deg270, mdq.m);
-            this.deg270.Name = mdq.m;
+            resources.ApplyResources(this.deg270, ad.ajm.mdq());
+            this.deg270.Name = ad.ajm.mdq();
             this.deg270.TabStop = false;
-            this.deg270.Tag = fwq.m;
+            this.deg270.Tag = ad.ajm.fwq();
             this.deg270.UseVisualStyleBackColor = true;
             this.deg270.Click += new System.EventHandler(this.deg315_Click);
             // 
             // deg225
             // 
-            resources.ApplyResources(this.deg225, mdr.m);
-            this.deg225.Name = mdr.m;
+            resources.ApplyResources(this.deg225, ad.ajm.mdr());
+            this.deg225.Name = ad.ajm.mdr();
             this.deg225.TabStop = false;
-            this.deg225.Tag = mds.m;
+            this.deg225.Tag = ad.ajm.mds();
             this.deg225.UseVisualStyleBackColor = true;
             this.deg225.Click += new System.EventHandler(this.deg315_Click);
             // 
             // AngleEdit
             // 
-            resources.ApplyResources(this.AngleEdit, mdt.m);
-            this.AngleEdit.Name = mdt.m;
+            resources.ApplyResources(this.AngleEdit, ad.ajm.mdt());
+            this.AngleEdit.Name = ad.ajm.mdt();
             this.AngleEdit.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.AngleEdit_KeyPress);
             // 
             // label1
             // 
-            resources.ApplyResources(this.label1, dlb.m);
-            this.label1.Name = dlb.m;
+            resources.ApplyResources(this.label1, ad.ajm.dlb());
+            this.label1.Name = ad.ajm.dlb();
             // 
             // pictureBox1
             // 
             this.pictureBox1.Image = Glyphs.compass;
-            resources.ApplyResources(this.pictureBox1, dkz.m);
-            this.pictureBox1.Name = dkz.m;
+            resources.ApplyResources(this.pictureBox1, ad.ajm.dkz());
+            this.pictureBox1.Name = ad.ajm.dkz();
             this.pictureBox1.TabStop = false;
             // 
             // EnterPointForm
             // 
             this.AcceptButton = this.OkBtn;
-            resources.ApplyResources(this, dlf.m);
+            resources.ApplyResources(this, ad.ajm.dlf());
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.CancelBtn;
             this.Controls.Add(this.pictureBox1);
@@ -576,7 +576,7 @@ namespace DALVEREX.DORROTRA
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.Name = mdu.m;
+            this.Name = ad.ajm.mdu();
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.EnterPointForm_FormClosed);

@@ -123,6 +123,26 @@ namespace DALVEREX.DORROTRA
         {
         }
 
+        /// <summary>
+        /// The cursor of an input: the hair cross (HairCrossPixels) and/or the pick box
+        /// (AperturePixels) around the cursor, in view pixels.
+        /// </summary>
+        protected void DrawHairCross(XORDrawer s, bool haircross, bool pickbox = false)
+        {
+            int x = s.CursorPosition.X, y = s.CursorPosition.Y;
+            if (haircross)
+            {
+                int h = s.TempGraphicsCursorSize;
+                s.DrawLine(x - h, y, x + h, y);
+                s.DrawLine(x, y - h, x, y + h);
+            }
+            if (pickbox)
+            {
+                int b = CoreAPI.SystemVariables.AperturePixels;
+                s.DrawRectangle(x - b, y - b, x + b, y + b);
+            }
+        }
+
         public virtual void OnRedrawWorld(Painter p)
         {
         }

@@ -713,10 +713,10 @@ namespace DALVEREX.DORROTRA
                     // Each tangent yields four guides at 0, 90, 180 and 270 degrees from it.
                     for (int i = 0; i < tan.Count; i++)
                     {
-                        AnchorAngles.Add(tan[i].NormalizeAngle());
-                        AnchorAngles.Add((tan[i] + Math.PI / 2).NormalizeAngle());
-                        AnchorAngles.Add((tan[i] + Math.PI).NormalizeAngle());
-                        AnchorAngles.Add((tan[i] + Math.PI * 1.5).NormalizeAngle());
+                        AnchorAngles.Add(Calc.NormalizeAngle(tan[i]));
+                        AnchorAngles.Add(Calc.NormalizeAngle(tan[i] + Math.PI / 2));
+                        AnchorAngles.Add(Calc.NormalizeAngle(tan[i] + Math.PI));
+                        AnchorAngles.Add(Calc.NormalizeAngle(tan[i] + Math.PI * 1.5));
                     }
 
                     // Sorting before Unique lets it merge angles within 0.0001 radian of each

@@ -13,6 +13,198 @@ namespace DALVEREX.DORROTRA
             get { return GetString(ad.ajm.zod()); }
         }
         #endregion
+        #region CharacteristicError
+        public static string CharacteristicError
+        {
+            get { return GetString(ad.ajm.zqa()); }
+        }
+        #endregion
+        #region CurrentLoaded
+        public static string CurrentLoaded
+        {
+            get { return GetString(ad.ajm.zqb()); }
+        }
+        #endregion
+        #region Current_Scale
+        public static string Current_Scale
+        {
+            get { return GetString(ad.ajm.zqc()); }
+        }
+        #endregion
+        #region DefaultLanguageCHINA
+        public static string DefaultLanguageCHINA
+        {
+            get { return GetString(ad.ajm.zqd()); }
+        }
+        #endregion
+        #region DefaultPlotStyleName
+        public static string DefaultPlotStyleName
+        {
+            get { return GetString(ad.ajm.zqe()); }
+        }
+        #endregion
+        #region EN
+        public static string EN
+        {
+            get { return GetString(ad.ajm.zqf()); }
+        }
+        #endregion
+        #region FailedSharedFolder
+        public static string FailedSharedFolder
+        {
+            get { return GetString(ad.ajm.zqg()); }
+        }
+        #endregion
+        #region Feet_to_Meters
+        public static string Feet_to_Meters
+        {
+            get { return GetString(ad.ajm.zqh()); }
+        }
+        #endregion
+        #region GDI_GRAPHICS
+        public static string GDI_GRAPHICS
+        {
+            get { return GetString(ad.ajm.zqi()); }
+        }
+        #endregion
+        #region HMIDefaultFile
+        public static string HMIDefaultFile
+        {
+            get { return GetString(ad.ajm.zqj()); }
+        }
+        #endregion
+        #region HMIExtension
+        public static string HMIExtension
+        {
+            get { return GetString(ad.ajm.zqk()); }
+        }
+        #endregion
+        #region Inches_to_Millimeters
+        public static string Inches_to_Millimeters
+        {
+            get { return GetString(ad.ajm.zql()); }
+        }
+        #endregion
+        #region Meters_to_Feet
+        public static string Meters_to_Feet
+        {
+            get { return GetString(ad.ajm.zqm()); }
+        }
+        #endregion
+        #region OPENGL
+        public static string OPENGL
+        {
+            get { return GetString(ad.ajm.zqn()); }
+        }
+        #endregion
+        #region ProxyIsSet
+        public static string ProxyIsSet
+        {
+            get { return GetString(ad.ajm.zqo()); }
+        }
+        #endregion
+        #region Scripts
+        public static string Scripts
+        {
+            get { return GetString(ad.ajm.zqp()); }
+        }
+        #endregion
+        #region ShaedPathNotCud
+        public static string ShaedPathNotCud
+        {
+            get { return GetString(ad.ajm.zqq()); }
+        }
+        #endregion
+        #region Shared2DFolder
+        public static string Shared2DFolder
+        {
+            get { return GetString(ad.ajm.zqr()); }
+        }
+        #endregion
+        #region Shared3DFolder
+        public static string Shared3DFolder
+        {
+            get { return GetString(ad.ajm.zqs()); }
+        }
+        #endregion
+        #region SharedExtensionsFolder
+        public static string SharedExtensionsFolder
+        {
+            get { return GetString(ad.ajm.zqt()); }
+        }
+        #endregion
+        #region SharedPathNotWritable
+        public static string SharedPathNotWritable
+        {
+            get { return GetString(ad.ajm.zqu()); }
+        }
+        #endregion
+        #region SharedTableFolder
+        public static string SharedTableFolder
+        {
+            get { return GetString(ad.ajm.zqv()); }
+        }
+        #endregion
+        #region SystemLanguage
+        public static string SystemLanguage
+        {
+            get { return GetString(ad.ajm.zqw()); }
+        }
+        #endregion
+        #region TrainingHasExpired
+        public static string TrainingHasExpired
+        {
+            get { return GetString(ad.ajm.zqx()); }
+        }
+        #endregion
+        #region VariablesForm
+        public static string VariablesForm
+        {
+            get { return GetString(ad.ajm.zqy()); }
+        }
+        #endregion
+        #region ViewWindow
+        public static string ViewWindow
+        {
+            get { return GetString(ad.ajm.zqz()); }
+        }
+        #endregion
+        #region csc
+        public static string csc
+        {
+            get { return GetString(ad.ajm.zra()); }
+        }
+        #endregion
+        #region ctc_language
+        public static string ctc_language
+        {
+            get { return GetString(ad.ajm.zrb()); }
+        }
+        #endregion
+        #region ctc_plotstyle
+        public static string ctc_plotstyle
+        {
+            get { return GetString(ad.ajm.zrc()); }
+        }
+        #endregion
+        #region ctc_shared
+        public static string ctc_shared
+        {
+            get { return GetString(ad.ajm.zrd()); }
+        }
+        #endregion
+        #region dorrotra_ctableconf
+        public static string dorrotra_ctableconf
+        {
+            get { return GetString(ad.ajm.zre()); }
+        }
+        #endregion
+        #region language
+        public static string language
+        {
+            get { return GetString(ad.ajm.zrf()); }
+        }
+        #endregion
         #region SheetName
         /// <summary>
         /// Each property asks ad.ajm for a key and passes it to GetString. The key is fetched anew

@@ -451,9 +451,9 @@ partial class PreferencesForm
             // 
             // GridDY
             // 
-            this.GridDY.DecimalMode = DALVEREX.DecimalMode.LinearUnits;
+            this.GridDY.DecimalMode = DALVEREX.DORROTRA.DecimalMode.LinearUnits;
             this.GridDY.DefaultColor = System.Drawing.Color.Blue;
-            this.GridDY.EditUnit = DALVEREX.UnitType.DefaultLinearUnits;
+            this.GridDY.EditUnit = DALVEREX.DORROTRA.UnitType.DefaultLinearUnits;
             this.GridDY.EditValue = 0;
             resources.ApplyResources(this.GridDY, "GridDY");
             this.GridDY.MaxValueEnabled = true;
@@ -462,13 +462,13 @@ partial class PreferencesForm
             this.GridDY.Name = "GridDY";
             this.GridDY.TextBackColor = System.Drawing.SystemColors.Window;
             this.GridDY.TextForeColor = System.Drawing.SystemColors.WindowText;
-            this.GridDY.ValueUnit = DALVEREX.UnitType.Millimeter;
+            this.GridDY.ValueUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
             // 
             // GridDX
             // 
-            this.GridDX.DecimalMode = DALVEREX.DecimalMode.LinearUnits;
+            this.GridDX.DecimalMode = DALVEREX.DORROTRA.DecimalMode.LinearUnits;
             this.GridDX.DefaultColor = System.Drawing.Color.Blue;
-            this.GridDX.EditUnit = DALVEREX.UnitType.DefaultLinearUnits;
+            this.GridDX.EditUnit = DALVEREX.DORROTRA.UnitType.DefaultLinearUnits;
             this.GridDX.EditValue = 0;
             resources.ApplyResources(this.GridDX, "GridDX");
             this.GridDX.MaxValueEnabled = true;
@@ -477,7 +477,7 @@ partial class PreferencesForm
             this.GridDX.Name = "GridDX";
             this.GridDX.TextBackColor = System.Drawing.SystemColors.Window;
             this.GridDX.TextForeColor = System.Drawing.SystemColors.WindowText;
-            this.GridDX.ValueUnit = DALVEREX.UnitType.Millimeter;
+            this.GridDX.ValueUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
             // 
             // GridColor
             // 
@@ -575,9 +575,9 @@ partial class PreferencesForm
             // 
             // OrthoStepEdit
             // 
-            this.OrthoStepEdit.DecimalMode = DALVEREX.DecimalMode.AngularUnits;
+            this.OrthoStepEdit.DecimalMode = DALVEREX.DORROTRA.DecimalMode.AngularUnits;
             this.OrthoStepEdit.DefaultColor = System.Drawing.Color.Blue;
-            this.OrthoStepEdit.EditUnit = DALVEREX.UnitType.DefaultAngularUnits;
+            this.OrthoStepEdit.EditUnit = DALVEREX.DORROTRA.UnitType.DefaultAngularUnits;
             this.OrthoStepEdit.EditValue = 0;
             resources.ApplyResources(this.OrthoStepEdit, "OrthoStepEdit");
             this.OrthoStepEdit.MaxValue = 6.29D;
@@ -585,7 +585,7 @@ partial class PreferencesForm
             this.OrthoStepEdit.Name = "OrthoStepEdit";
             this.OrthoStepEdit.TextBackColor = System.Drawing.SystemColors.Window;
             this.OrthoStepEdit.TextForeColor = System.Drawing.SystemColors.WindowText;
-            this.OrthoStepEdit.ValueUnit = DALVEREX.UnitType.RadiansCCW;
+            this.OrthoStepEdit.ValueUnit = DALVEREX.DORROTRA.UnitType.RadiansCCW;
             // 
             // SnapGroup
             // 
@@ -856,7 +856,7 @@ partial class PreferencesForm
             // 
             this.FloatingTimeout.DecimalPlaces = 0;
             this.FloatingTimeout.DefaultColor = System.Drawing.Color.Blue;
-            this.FloatingTimeout.EditUnit = DALVEREX.UnitType.Millisecond;
+            this.FloatingTimeout.EditUnit = DALVEREX.DORROTRA.UnitType.Millisecond;
             this.FloatingTimeout.EditValue = 3000;
             resources.ApplyResources(this.FloatingTimeout, "FloatingTimeout");
             this.FloatingTimeout.MaxValue = 30000;
