@@ -6605,9 +6605,9 @@ namespace DALVEREX.Genamo
 
         /// <summary>
         /// Parameters of the closest points of the two infinite lines (this at t1, l at t2); for
-        /// parallel lines t1 is 0 and t2 the projection of Start.
+        /// parallel lines t1 is 0, t2 the projection of Start, and the answer false.
         /// </summary>
-        public void ClosestParams(Line3d l, out double t1, out double t2)
+        public bool ClosestParams(Line3d l, out double t1, out double t2)
         {
             Vector3d d1 = Direction, d2 = l.Direction, r = Start - l.Start;
             double a = d1.Dot(d1), b = d1.Dot(d2), c = d1.Dot(r), e = d2.Dot(d2), f = d2.Dot(r);
@@ -6616,10 +6616,11 @@ namespace DALVEREX.Genamo
             {
                 t1 = 0;
                 t2 = e == 0 ? 0 : f / e;
-                return;
+                return false;
             }
             t1 = (b * f - c * e) / den;
             t2 = (a * f - b * c) / den;
+            return true;
         }
 
         /// <summary>Z of the line above the point (x,y), taken at the projection on the line's plan.</summary>

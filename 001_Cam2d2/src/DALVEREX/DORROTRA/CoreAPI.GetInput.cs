@@ -99,7 +99,7 @@ namespace DALVEREX.DORROTRA
         /// <summary>
         /// The opposite corner of a box from p1.
         /// </summary>
-        public static InputResult GetCorner(out Point2d pt, Point2d p1, string prompt, PaintDelegate paint)
+        public static InputResult GetCorner(out Point2d pt, Point2d p1, string prompt, PaintDelegate paint = null)
         {
             return GetPoint(out pt, null, prompt, delegate(XORDrawer s)
             {

@@ -111,7 +111,7 @@ namespace DALVEREX.DORROTRA
         /// <summary>
         /// The web proxy of the settings, or null for a direct connection.
         /// </summary>
-        public static IWebProxy Proxy;
+        public static WebProxy Proxy;
 
         public static void CreateProxy()
         {

@@ -1051,7 +1051,7 @@ namespace DALVEREX.DORROTRA
       if (value != null)
       {
         // value
-        string svalue = LispEngine.ObjectToString(value);
+        string svalue = LispEngine.ObjectToString(value, false);
         var tnode = node.OwnerDocument.CreateTextNode(svalue);
         newnode.AppendChild(tnode);
       }
@@ -1082,7 +1082,7 @@ namespace DALVEREX.DORROTRA
       L.CheckArgSentinel(args);
 
       var attr = node.OwnerDocument.CreateAttribute(name);
-      attr.Value = LispEngine.ObjectToString(value);
+      attr.Value = LispEngine.ObjectToString(value, false);
       node.Attributes.Append(attr);
       return null;
     }
@@ -2411,7 +2411,7 @@ namespace DALVEREX.DORROTRA
         // -1 when no drawing is open, 0 for millimetres, 1 for any other unit system.
         if (CoreAPI.CurrentDrawing == null)
           return -1;
-        return CoreAPI.CurrentDrawing.Variables.UnitSystem == UnitSystem.Millimeters ? 0 : 1;
+        return CoreAPI.CurrentDrawing.Variables.UnitSystem == UnitSystem.Metric ? 0 : 1;
       }
       if (varname == ajm.ktd())
       {

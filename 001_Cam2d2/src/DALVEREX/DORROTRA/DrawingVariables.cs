@@ -137,7 +137,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkd(), (Data)this.lastpoint, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xkd(), (object)this.lastpoint, (object)value);
                 this.lastpoint = value;
             }
         }
@@ -199,7 +199,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkg(), (Data)this.currentlt, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xkg(), (object)this.currentlt, (object)value);
                 this.currentlt = value;
             }
         }
@@ -212,7 +212,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkh(), (Data)this.currentlayer, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xkh(), (object)this.currentlayer, (object)value);
                 this.currentlayer = value;
             }
         }
@@ -339,7 +339,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xko(), (Data)this.cmdinspos, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xko(), (object)this.cmdinspos, (object)value);
                 this.cmdinspos = value;
             }
         }
@@ -365,7 +365,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkq(), (Data)this.cmdinsscale, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xkq(), (object)this.cmdinsscale, (object)value);
                 this.cmdinsscale = value;
             }
         }
@@ -378,7 +378,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkr(), (Data)this.limit1, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xkr(), (object)this.limit1, (object)value);
                 this.limit1 = value;
             }
         }
@@ -391,7 +391,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xks(), (Data)this.limit2, (Data)value);
+                this.RecordPropertyChange(ad.ajm.xks(), (object)this.limit2, (object)value);
                 this.limit2 = value;
             }
         }
@@ -572,7 +572,7 @@ namespace DALVEREX.DORROTRA
                 // system, otherwise 3, and kept from then on.
                 if (this.dimDecimalPlaces < 0)
                 {
-                    if (this.UnitSystem == UnitSystem.US)
+                    if (this.UnitSystem == UnitSystem.USInch)
                         this.dimDecimalPlaces = 2;
                     else
                         this.dimDecimalPlaces = 3;

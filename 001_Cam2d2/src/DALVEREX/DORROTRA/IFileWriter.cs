@@ -6,7 +6,7 @@ namespace DALVEREX.DORROTRA
 {
     public interface IFileWriter
     {
-        void WriteStream(Stream stream, Drawing source, BlockDefinition rootblock, Set<LinkListNode<Entity>> filter);
+        void WriteStream(Stream stream, Drawing source, BlockDefinition rootblock, Set<LinkListNode<Entity>> filter = null);
         /// <summary>
         /// Fills a list the caller owns instead of returning a new one.
         /// </summary>

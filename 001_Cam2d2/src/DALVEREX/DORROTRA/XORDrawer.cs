@@ -65,6 +65,11 @@ namespace DALVEREX.DORROTRA
             painter.DrawLineT(p1.x, p1.y, p2.x, p2.y);
         }
 
+        public void DrawWorldLine(double x1, double y1, double x2, double y2)
+        {
+            painter.DrawLineT(x1, y1, x2, y2);
+        }
+
         public void DrawWorldArc(double x1, double y1, double x2, double y2, double bulge)
         {
             Point2d a = WorldToScreen(new Point2d(x1, y1));

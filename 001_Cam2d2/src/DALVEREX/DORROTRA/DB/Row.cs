@@ -11,6 +11,11 @@ namespace DALVEREX.DORROTRA.DB
     [Serializable]
     public class Row : Dictionary<string, object>
     {
+        public bool HasColumn(string column)
+        {
+            return ContainsKey(column);
+        }
+
         /// <summary>
         /// A missing column or NULL reads as "".
         /// </summary>
