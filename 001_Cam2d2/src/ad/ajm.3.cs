@@ -12,7 +12,7 @@ namespace ad
         static ajm()
         {
             djy = new byte[210832];
-            djz = new string[19577];
+            djz = new string[19582];
         }
 
         public static string dyr() => ajm.djz[14808] ?? dka(14808, 0, 0);
@@ -4254,5 +4254,10 @@ namespace ad
         public static string zrd() => ajm.djz[19574] ?? dka(19574, 0, 0);
         public static string zre() => ajm.djz[19575] ?? dka(19575, 0, 0);
         public static string zrf() => ajm.djz[19576] ?? dka(19576, 0, 0);
+        public static string zrg() => ajm.djz[19577] ?? dka(19577, 0, 0);
+        public static string zrh() => ajm.djz[19578] ?? dka(19578, 0, 0);
+        public static string zri() => ajm.djz[19579] ?? dka(19579, 0, 0);
+        public static string zrj() => ajm.djz[19580] ?? dka(19580, 0, 0);
+        public static string zrk() => ajm.djz[19581] ?? dka(19581, 0, 0);
     }
 }

@@ -96,13 +96,13 @@ namespace DALVEREX.DORROTRA
             // Radius
             // 
             this.Radius.DefaultColor = Color.Blue;
-            this.Radius.EditUnit = DALVEREX.UnitType.Millimeter;
+            this.Radius.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
             this.Radius.EditValue = 3;
             this.Radius.Location = new Point(41, 27);
             this.Radius.Name = "Radius";
             this.Radius.TextBackColor = SystemColors.Window;
             this.Radius.TextForeColor = SystemColors.WindowText;
-            this.Radius.USEditUnit = DALVEREX.UnitType.Inch;
+            this.Radius.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
             this.Radius.Value = 3;
             this.Radius.Validated += new System.EventHandler(this.uniEdit1_Validated);
             // 
@@ -110,8 +110,8 @@ namespace DALVEREX.DORROTRA
             // 
             this.Feed.DecimalPlaces = 1;
             this.Feed.DefaultColor = Color.Blue;
-            this.Feed.EditUnit = DALVEREX.UnitType.Millimeter;
-            this.Feed.EditUnitPer = DALVEREX.UnitType.Minute;
+            this.Feed.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
+            this.Feed.EditUnitPer = DALVEREX.DORROTRA.UnitType.Minute;
             this.Feed.EditValue = 1800;
             this.Feed.FixedDecimals = true;
             this.Feed.Location = new Point(41, 5);
@@ -123,8 +123,8 @@ namespace DALVEREX.DORROTRA
             this.Feed.TextBackColor = SystemColors.Window;
             this.Feed.TextForeColor = SystemColors.WindowText;
             this.Feed.USDecimalPlaces = 2;
-            this.Feed.USEditUnit = DALVEREX.UnitType.Inch;
-            this.Feed.USEditUnitPer = DALVEREX.UnitType.Minute;
+            this.Feed.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
+            this.Feed.USEditUnitPer = DALVEREX.DORROTRA.UnitType.Minute;
             this.Feed.Value = 1800;
             this.Feed.Validated += new System.EventHandler(this.uniEdit1_Validated);
             // 

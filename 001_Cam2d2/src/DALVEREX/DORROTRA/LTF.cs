@@ -205,6 +205,36 @@ namespace DALVEREX.DORROTRA
             get { return GetString(ad.ajm.zrf()); }
         }
         #endregion
+        #region NA
+        public static string NA
+        {
+            get { return GetString(ad.ajm.zrg()); }
+        }
+        #endregion
+        #region InvalidLetters
+        public static string InvalidLetters
+        {
+            get { return GetString(ad.ajm.zrh()); }
+        }
+        #endregion
+        #region Zero
+        public static string Zero
+        {
+            get { return GetString(ad.ajm.zri()); }
+        }
+        #endregion
+        #region CantEliminateZ
+        public static string CantEliminateZ
+        {
+            get { return GetString(ad.ajm.zrj()); }
+        }
+        #endregion
+        #region Plotstyles
+        public static string Plotstyles
+        {
+            get { return GetString(ad.ajm.zrk()); }
+        }
+        #endregion
         #region SheetName
         /// <summary>
         /// Each property asks ad.ajm for a key and passes it to GetString. The key is fetched anew
