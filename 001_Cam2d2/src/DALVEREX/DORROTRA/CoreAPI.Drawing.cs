@@ -103,11 +103,13 @@ namespace DALVEREX.DORROTRA
             return oldent;
         }
 
-        public static void UnselectAll()
+        public static bool UnselectAll()
         {
             Drawing drw = CurrentDrawing;
-            if (drw != null && drw.UnselectAll())
-                UpdateGFX(UpdateGFXMode.SoftRedraw);
+            if (drw == null || !drw.UnselectAll())
+                return false;
+            UpdateGFX(UpdateGFXMode.SoftRedraw);
+            return true;
         }
 
         /// <summary>
