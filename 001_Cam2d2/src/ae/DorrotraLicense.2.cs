@@ -107,25 +107,6 @@ namespace ae
 		}
 	}
 
-	/// <summary>
-	/// Reminders of the licence's end: cxr is true at the first start of a day (and records the
-	/// day), so that reminders further ahead come once a day.
-	/// </summary>
-	internal static class afi
-	{
-		internal static bool cxr()
-		{
-			using (UserConfig config = new UserConfig(ad.ajm.pwu(), false, false))
-			{
-				string today = DateTime.Today.ToString("yyyyMMdd");
-				if (config.String(ad.ajm.zoi(), ad.ajm.dkb()) == today)
-					return false;
-				config[ad.ajm.zoi()] = today;
-				return true;
-			}
-		}
-	}
-
 	internal static class afd
 	{
 		/// <summary>The id of the protection key plugged in, else empty.</summary>
@@ -205,6 +186,22 @@ namespace ae
 	/// </summary>
 	public class afi
 	{
+		/// <summary>
+		/// Reminders of the licence's end: true at the first start of a day (and records the day), so
+		/// that reminders further ahead come once a day.
+		/// </summary>
+		internal static bool cxr()
+		{
+			using (UserConfig config = new UserConfig(ad.ajm.pwu(), false, false))
+			{
+				string today = DateTime.Today.ToString("yyyyMMdd");
+				if (config.String(ad.ajm.zoi(), ad.ajm.dkb()) == today)
+					return false;
+				config[ad.ajm.zoi()] = today;
+				return true;
+			}
+		}
+
 		private Dictionary<string, LicenseEntry> entries = new Dictionary<string, LicenseEntry>();
 
 		public afi(string path)

@@ -29,6 +29,8 @@ namespace DALVEREX.DORROTRA
         public static string ReadOnly
         {
             get { return GetString(ad.ajm.zog()); }
+        }
+        #endregion
         #region CharacteristicError
         public static string CharacteristicError
         {
