@@ -5,14 +5,14 @@ namespace ad
         /// <summary>
         /// The byte source and the slot cache are never filled by the sources: djy holds zero bytes as far
         /// as the accessors' ranges reach and djz a slot per accessor. The accessors that the callers name
-        /// and the other pieces of this class do not hold take the slots after 14807 (those of the host input and dialogs from 19500), each an empty range,
+        /// and the other pieces of this class do not hold take the slots after 14807 (those of the host input and dialogs from 19500, and from 19600 a hundred for each later slice of files), each an empty range,
         /// but for those that the code searches for with String.Replace, which takes no empty string:
         /// those get one byte.
         /// </summary>
         static ajm()
         {
             djy = new byte[210832];
-            djz = new string[19582];
+            djz = new string[20400];
         }
 
         public static string dyr() => ajm.djz[14808] ?? dka(14808, 0, 0);
