@@ -162,32 +162,32 @@ namespace Cam2d2 {
 			PointSort pointSort;
 			switch (arg2) {
 				case 0:
-					pointSort = new PointSortSide(upper: true, 0.1);
+					pointSort = new PointSortSide(true, 0.1);
 					break;
 				case 1:
-					pointSort = new PointSortSide(upper: false, 0.1);
+					pointSort = new PointSortSide(false, 0.1);
 					break;
 				case 2:
-					pointSort = new PointSortUpDown(left: true, 0.1);
+					pointSort = new PointSortUpDown(true, 0.1);
 					break;
 				case 3:
-					pointSort = new PointSortUpDown(left: false, 0.1);
+					pointSort = new PointSortUpDown(false, 0.1);
 					break;
 				case 4:
 					pointSort = new PointSortClosest();
 					break;
 				case 5:
-					pointSort = new PointSortZigZag(xfirst: true, left: true, SheetCorner.LowerLeft, closed: false, 3.0);
+					pointSort = new PointSortZigZag(true, true, SheetCorner.LowerLeft, false, 3.0);
 					break;
 				case 6:
-					pointSort = new PointSortZigZag(xfirst: true, left: true, SheetCorner.LowerRight, closed: false, 3.0);
+					pointSort = new PointSortZigZag(true, true, SheetCorner.LowerRight, false, 3.0);
 					break;
 				case 7:
-					pointSort = new PointSortZigZag(xfirst: true, left: true, SheetCorner.UpperLeft, closed: false, 3.0);
+					pointSort = new PointSortZigZag(true, true, SheetCorner.UpperLeft, false, 3.0);
 					break;
 				// Modes 8 and above, and negative modes, all fall back to the upper-right zig-zag.
 				default:
-					pointSort = new PointSortZigZag(xfirst: true, left: true, SheetCorner.UpperRight, closed: false, 3.0);
+					pointSort = new PointSortZigZag(true, true, SheetCorner.UpperRight, false, 3.0);
 					break;
 			}
 			// Sorting starts from the first input point.
@@ -465,7 +465,7 @@ namespace Cam2d2 {
 				}
 				PolyPoint2d start = poly2d.Start;
 				if (m.UseDORROTRA2LSP) {
-					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqn(), useStdArgs: false, new Point3d(start.x, start.y, arg3), arg7, poly2d.Length, obj, arg9, null, poly2d.Arc(0).StartAngle, 0.0, false);
+					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqn(), listofdata: false, new Point3d(start.x, start.y, arg3), arg7, poly2d.Length, obj, arg9, null, poly2d.Arc(0).StartAngle, 0.0, false);
 				} else {
 					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqn(), start.x, start.y, arg3, arg7, poly2d.Length, obj, null, null, poly2d.Arc(0).StartAngle, 0.0, false);
 				}
@@ -474,12 +474,12 @@ namespace Cam2d2 {
 					// Each arc receives the next arc so the turn angle can be computed. The last
 					// arc gets null.
 					Arc2d b = ((j < poly2d.EdgeCount - 1) ? poly2d.Arc(j + 1) : null);
-					CommandProcess2.WriteArcOrLine(stringWriter, a, arg3, 0.0, 0.0, 0, material.MarkingSpeed, material.MarkingSpeed, method, PrepCut.TurnAngle(a, b), vector3d, 0.0, jetted: false, obj, -1.0);
+					CommandProcess2.WriteArcOrLine(stringWriter, a, arg3, 0.0, 0.0, 0, material.MarkingSpeed, material.MarkingSpeed, method, PrepCut.TurnAngle(a, b), vector3d, 0.0, inkjet: false, obj, -1.0);
 				}
 				if (m.UseDORROTRA2LSP) {
-					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqq(), useStdArgs: false, 0, new Point3d(0.0, 0.0, 0.0));
+					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqq(), listofdata: false, 0, new Point3d(0.0, 0.0, 0.0));
 				} else {
-					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqq(), useStdArgs: true, 0, 0, 0, 0);
+					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqq(), listofdata: true, 0, 0, 0, 0);
 				}
 			}
 			ProcessForm2.UseDORROTRA2LSP = useDORROTRA2LSP;

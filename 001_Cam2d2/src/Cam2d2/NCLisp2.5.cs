@@ -36,7 +36,7 @@ namespace Cam2d2
                 return null;
             }
             procSet = new ProcessSettings(mac.ToolDiameter/2d, mac.ToolDiameter / 2d);
-            if (cutorder != null && cutorder.Name == CommandProcess2.NONAME)
+            if (cutorder != null && cutorder.Name == NCMessage.LOCSTR__SWATCHES_2)
             {
                 this.InitTileCut(cutorder, procSet);
             }

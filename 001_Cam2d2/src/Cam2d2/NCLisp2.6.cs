@@ -627,7 +627,7 @@ namespace Cam2d2
                                 // The attached object index is the count taken before entt is
                                 // added. It therefore points at the entity added two lines below,
                                 // and swapping those lines would break the link.
-                                var perf = new Cam2d2.PrepText(ps.Part.Part, CuttingSource.AttachedObject, ps.Part.Part.AttachedObjects.Count, Util.JustInkjetDrawing(), false);
+                                var perf = new Cam2d2.PrepText(ps.Part.Part, CuttingSource.AttachedObject, ps.Part.Part.AttachedObjects.Count, Extensions.jiv(), false);
                                 ps.Part.OperationsAdd(perf);
                                 // The label is built with the part placement and ghost transform
                                 // already applied. Only the zero point shift is left for

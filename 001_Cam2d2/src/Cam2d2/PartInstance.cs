@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
+using ml = ad.ajm;
 
 namespace Cam2d2
 {

@@ -19,6 +19,7 @@ using System.Windows.Forms;
 using Cam2d2.Bev5xV2;
 using Cam2d2.Tube;
 using GuppyGUI;
+using Format = DALVEREX.DORROTRA.Format;
 
 namespace Cam2d2;
 
@@ -674,7 +675,7 @@ public class ProcessForm2 : Form
             try
             {
                 lisp.Load(NCLisp2.CommonLSPFile);
-                prepfile = lisp.CreatePreparationFile(cutorder, tube, null, printandstop: true, GenerateCostCommands: true);
+                prepfile = lisp.CreatePreparationFile(cutorder, tube, null, callInitialize: true, editMode: true);
             }
             catch (Exception)
             {

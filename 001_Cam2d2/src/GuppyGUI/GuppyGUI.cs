@@ -96,7 +96,8 @@ namespace GuppyGUI
     public enum KeyCode
     {
         None = 0, Back = 8, Tab = 9, Enter = 13, Escape = 27, Space = 32,
-        Left = 37, Up = 38, Right = 39, Down = 40, Delete = 46
+        Left = 37, Up = 38, Right = 39, Down = 40, Delete = 46,
+        KC_Escape = Escape
     }
 
     [Flags]
@@ -112,7 +113,8 @@ namespace GuppyGUI
     [Flags]
     public enum LayoutAlign
     {
-        Left = 0, Top = 0, CenterX = 1, CenterY = 2, Right = 4, Bottom = 8
+        Left = 0, Top = 0, CenterX = 1, CenterY = 2, Right = 4, Bottom = 8,
+        West = Left, East = Right, Center = CenterX | CenterY
     }
 
     public struct Size2i
@@ -637,6 +639,8 @@ namespace GuppyGUI
             get { return image; }
             set { image = value; box.Image = value == null ? null : value.NativeImage; Relayout(); }
         }
+
+        public Toggle(CompositeWidget parent, string caption) : this(parent, caption, false) { }
     }
 
     public class RadioButton : Widget
@@ -763,6 +767,8 @@ namespace GuppyGUI
         {
             return new System.Drawing.Size(Size.Width, Size.Height);
         }
+
+        public int Height { get { return Size.Height; } set { Size = new Size2i(Size.Width, value); } }
     }
 
     /// <summary>
@@ -786,6 +792,8 @@ namespace GuppyGUI
         {
             get { return border ? new System.Drawing.Size(6, NativeObject.Font.Height + 6) : System.Drawing.Size.Empty; }
         }
+
+        public Frame(CompositeWidget parent, string caption) : this(parent, caption, true) { }
     }
 
     /// <summary>

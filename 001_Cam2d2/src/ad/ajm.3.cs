@@ -4266,5 +4266,20 @@ namespace ad
         public static string zri() => ajm.djz[19579] ?? dka(19579, 0, 0);
         public static string zrj() => ajm.djz[19580] ?? dka(19580, 0, 0);
         public static string zrk() => ajm.djz[19581] ?? dka(19581, 0, 0);
+        public static string or1() => ajm.djz[20000] ?? dka(20000, 0, 0);
+        public static string oc() => ajm.djz[20001] ?? dka(20001, 0, 0);
+        public static string cdi() => ajm.djz[20002] ?? dka(20002, 0, 0);
+        public static string cdf() => ajm.djz[20003] ?? dka(20003, 0, 0);
+        public static string cdl() => ajm.djz[20004] ?? dka(20004, 0, 0);
+        public static string cdm() => ajm.djz[20005] ?? dka(20005, 0, 0);
+        public static string cdn() => ajm.djz[20006] ?? dka(20006, 0, 0);
+        public static string cdo() => ajm.djz[20007] ?? dka(20007, 0, 0);
+        public static string cdp() => ajm.djz[20008] ?? dka(20008, 0, 0);
+        public static string cdr() => ajm.djz[20009] ?? dka(20009, 0, 0);
+        public static string cds() => ajm.djz[20010] ?? dka(20010, 0, 0);
+        public static string cdt() => ajm.djz[20011] ?? dka(20011, 0, 0);
+        public static string cdu() => ajm.djz[20012] ?? dka(20012, 0, 0);
+        public static string cdv() => ajm.djz[20013] ?? dka(20013, 0, 0);
+        public static string cdw() => ajm.djz[20014] ?? dka(20014, 0, 0);
     }
 }

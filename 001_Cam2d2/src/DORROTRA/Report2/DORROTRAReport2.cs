@@ -132,5 +132,21 @@ namespace DORROTRA.Report2
         {
             ds.Dispose();
         }
+
+        public void AddString(string name, string value)
+        {
+            AddString(name, value, null);
+        }
+
+        public void AddDouble(string name, double value, UnitType metric, UnitType imperial, int metricdecimals, int imperialdecimals, bool trimzeros, bool showunit)
+        {
+            AddDouble(name, value, metric, imperial, metricdecimals, imperialdecimals, trimzeros, showunit, null);
+        }
+
+        /// <summary>A plain number (no unit), with its decimals.</summary>
+        public void AddDouble(string name, double value, int decimals, bool trimzeros, string tag)
+        {
+            Set(name, typeof(string), Format.RealToString(value, decimals, trimzeros), tag);
+        }
     }
 }

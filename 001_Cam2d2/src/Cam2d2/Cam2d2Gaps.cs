@@ -1,0 +1,237 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using DALVEREX.Genamo;
+using DALVEREX.DORROTRA;
+
+namespace Cam2d2
+{
+	// Holder of hidden strings, of the same kind as ad.ajm and Lex; its strings are not in the
+	// sources, so each one that the callers name is empty ("dd" is searched for with
+	// String.Replace, which takes no empty string, so it gets one zero char).
+	internal static class StringsG
+	{
+		public const string Empty = "";
+		public const string dd = "\0";
+		public const string docxext = "";
+		public const string notepad = "";
+		public const string pdfext = "";
+	}
+
+	/// <summary>
+	/// The number format that the module's text exports (the STL facets of a ruled bevel) write
+	/// their coordinates with.
+	/// </summary>
+	internal static class Module
+	{
+		public const string NumberFormat = "0.000000";
+	}
+
+	/// <summary>
+	/// Degrees to radians, as the toolpath divider takes the machine's angles.
+	/// </summary>
+	internal static class Kinematics
+	{
+		public const double DEGTORAD = Math.PI / 180;
+	}
+
+	/// <summary>
+	/// The names of the variables that an ACD file attaches to its objects and inserts: the kind
+	/// of object (TYPE and its values) and the values of sheets, cut orders and parts.
+	/// </summary>
+	internal static class ACDVariables
+	{
+		public const string TYPE = "TYPE";
+		public const string TYPE_PART = "PART";
+		public const string TYPE_SHEET = "SHEET";
+		public const string TYPE_CUTORDER = "CUTORDER";
+		public const string TYPE_VIRTUALSCRAP = "VIRTUALSCRAP";
+		public const string TYPE_SHEET_SHEET = "SHEET_SHEET";
+		public const string TYPE_SHEET_HOLE = "SHEET_HOLE";
+		public const string CUTORDER_IDS = "CUTORDER_IDS";
+		public const string CUTORDER_LASTRAPID = "CUTORDER_LASTRAPID";
+		public const string CUTORDER_LASTRAPIDX = "CUTORDER_LASTRAPIDX";
+		public const string CUTORDER_LASTRAPIDY = "CUTORDER_LASTRAPIDY";
+		public const string CUTORDER_USELASTRAPID = "CUTORDER_USELASTRAPID";
+		public const string SHEET_AREA = "SHEET_AREA";
+		public const string SHEET_NAME = "SHEET_NAME";
+		public const string SHEET_QUANTITY = "SHEET_QUANTITY";
+		public const string SHEET_TEXTHEIGHT = "SHEET_TEXTHEIGHT";
+		public const string SHEET_TEXTPOSX = "SHEET_TEXTPOSX";
+		public const string SHEET_TEXTPOSY = "SHEET_TEXTPOSY";
+		public const string NPARTNO = "NPARTNO";
+		public const string UNIQUEID = "UNIQUEID";
+	}
+
+	/// <summary>
+	/// The operation codes of a part's operation blocks as NCLisp2 files them (CutPartData.NoOpt)
+	/// and passes them to WritePart: drilling 1, marking 2, pre-piercing 3, cutting 4, and 7 for
+	/// a 3D operation with a measure point, whose blocks go out first.
+	/// </summary>
+	public enum CommandOperation
+	{
+		DRILL = 0x01,
+		MARK = 0x02,
+		BLOCK = 0x03,
+		TOOLDELAY = 0x07
+	}
+
+	/// <summary>
+	/// The kind of the first value of the program-stop command.
+	/// </summary>
+	public enum CommandInstruction
+	{
+		PROGSTOP = 1
+	}
+
+	/// <summary>
+	/// The flag that a part header carries: 0 for a plain part, 8 for one written for its drilling
+	/// (as WritePart gets it for drilling by part).
+	/// </summary>
+	public enum Condition2
+	{
+		Generic = 0,
+		SpardaLightAluminum5mm = 8
+	}
+
+	/// <summary>
+	/// The indent that a part header and its tool set command are written with.
+	/// </summary>
+	public enum LispConstant
+	{
+		CONF_GENERIC_PART = 1,
+		CONF_GENERIC_TOOL = 1
+	}
+
+	/// <summary>
+	/// The colours of the information outlines that the post-processor draws.
+	/// </summary>
+	internal static class InfoLayers
+	{
+		public const int Fixture = 1;
+	}
+
+	/// <summary>
+	/// The text of a tool set that no operation has set yet.
+	/// </summary>
+	internal static class ToolStrings
+	{
+		public static string UnitialisedValue()
+		{
+			return "";
+		}
+	}
+
+	/// <summary>
+	/// Names of the attributes that the 3D and bevel parts carry, as the post-processor reads them.
+	/// </summary>
+	internal static class Vars
+	{
+		public const string ATTR_3DMAT_OFS = "ATTR_3DMAT_OFS";
+		public const string ATTR_3DMAT_TCP = "ATTR_3DMAT_TCP";
+		public const string ATTR_CAD_FREE_NAV = "ATTR_CAD_FREE_NAV";
+		public const string ATTR_FEATURES_LIST = "ATTR_FEATURES_LIST";
+		public const string ATTR_MATERIAL_ANGLE = "ATTR_MATERIAL_ANGLE";
+		public const string ATTR_MATERIAL_ANORMAL = "ATTR_MATERIAL_ANORMAL";
+		public const string ATTR_MATERIAL_WIDTH = "ATTR_MATERIAL_WIDTH";
+	}
+
+	internal static class BEVELP3ATTLIST
+	{
+		public const string AUTOTOOLCENTERX = "AUTOTOOLCENTERX";
+		public const string AUTOTOOLCENTERY = "AUTOTOOLCENTERY";
+		public const string AUTOTOOLCENTERZ = "AUTOTOOLCENTERZ";
+		public const string HEADBOXBUFFMAX = "HEADBOXBUFFMAX";
+		public const string HEADDRILLBUFFMAX = "HEADDRILLBUFFMAX";
+		public const string HEADDRILLSAFEHEIGHTMIN = "HEADDRILLSAFEHEIGHTMIN";
+		public const string HEADDRILLYPOSMAX = "HEADDRILLYPOSMAX";
+		public const string HEADDRILLYPOSMIN = "HEADDRILLYPOSMIN";
+		public const string HEADORIGINX = "HEADORIGINX";
+		public const string HEADORIGINY = "HEADORIGINY";
+		public const string HEADORIGINZ = "HEADORIGINZ";
+	}
+
+	internal static class UserPrepData
+	{
+		public const string DATAPOINTOFFSETSDEFS = "DATAPOINTOFFSETSDEFS";
+		public const string DATAPOINTOFFSETSNORMALS = "DATAPOINTOFFSETSNORMALS";
+		public const string DATAPOINTS = "DATAPOINTS";
+	}
+
+	// Holders of hidden strings, of the same kind as ad.ajm and Lex (IGLOGIC beside IGFORMAT);
+	// their strings are not in the sources, so each one that the callers name is empty.
+	internal static class IGLOGIC
+	{
+		public const string CLOSEPARENS = "";
+		public const string LISTS = "";
+		public const string OPENPARENS = "";
+	}
+
+	internal static class CoreStrings
+	{
+		public const string drqm = "";
+		public const string gcgo = "";
+	}
+
+	internal static class LicInfo
+	{
+		public const string MODULE_TOUCH_PROBE = "";
+	}
+
+	public partial class NCLisp2
+	{
+		// The post-processor's hidden strings (empty, see IGFORMAT); the names of the operation
+		// passes are those that GetOps files them under. PARTSLIST is searched for with
+		// String.Replace, which takes no empty string, so it gets one zero char.
+		const string BEGINPART = "";
+		const string CLOSEBRACKET = "";
+		const string COMMA = "";
+		const string COMMANDSDONE = "";
+		const string CUTORDERNOTINUSE = "";
+		const string DRAWFIXTURE = "";
+		const string FORMAT = "";
+		const string LISPFILEGENERATED = "";
+		const string MIDLFILE = "";
+		const string NCOMMANDLISTDONE = "";
+		const string NDFINITIONSDONE = "";
+		const string NDFINITIONSDONECD = "";
+		const string NONE = "";
+		const string OPENBRACKET = "";
+		const string PARTSLIST = "\0";
+		const string QUALITYDONE = "";
+		const string SETDATAPOINT = "";
+		const string SPACE = "";
+		const string THICKNESSDONE = "";
+		const string TXTFILE = "";
+		const string DRILLING = NCMessage.LOCSTR__DRILLPRIM;
+		const string INKJET = NCMessage.LOCSTR__ADVHMARKPRIM;
+		const string PREPIERCING = NCMessage.CAM_FORM2_NCLISP_5;
+		const string DEFAULT = NCMessage.LOCSTR__TAK;
+
+		/// <summary>
+		/// A part header without a flag (a plain part).
+		/// </summary>
+		void WritePart(StringWriter sw, int cidx, ref int partidx, EntityPart partent, double cox, double coy, int mode, Dictionary<PartID, int> pdefs, Dictionary<PartInstance, int> pinst)
+		{
+			WritePart(sw, cidx, ref partidx, partent, cox, coy, mode, pdefs, pinst, 0);
+		}
+	}
+}
+
+namespace Rapido
+{
+	// Holder of hidden strings, of the same kind as ad.ajm and Lex; its strings are not in the
+	// sources, so each one that the callers name is empty.
+	internal static class ajm
+	{
+		public const string lhz = "";
+		public const string lki = "";
+		public const string lkj = "";
+		public const string lkk = "";
+		public const string lkl = "";
+		public const string lkm = "";
+		public const string lnd = "";
+		public const string msk = "";
+		public const string msl = "";
+	}
+}
