@@ -19,7 +19,7 @@ namespace DALVEREX.DORROTRA
         /// <summary>
         /// Convert polygon to painter path
         /// </summary>
-        public static GFXPath ToPath(Poly2d poly)
+        public static GFXPath ToPath(this Poly2d poly)
         {
             int nnodes = poly.NodeCount;
             GFXPath path = new GFXPath();
@@ -45,7 +45,7 @@ namespace DALVEREX.DORROTRA
             return path;
         }
 
-        public static GFXPath ToPath(Region2d region)
+        public static GFXPath ToPath(this Region2d region)
         {
             GFXPath path = new GFXPath();
             foreach (Poly2d poly in region)
