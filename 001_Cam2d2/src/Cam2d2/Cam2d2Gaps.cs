@@ -88,10 +88,10 @@ namespace Cam2d2
 	/// The flag that a part header carries: 0 for a plain part, 8 for one written for its drilling
 	/// (as WritePart gets it for drilling by part).
 	/// </summary>
-	public enum Condition2
+	internal static class Condition2
 	{
-		Generic = 0,
-		SpardaLightAluminum5mm = 8
+		public const int Generic = 0;
+		public const int SpardaLightAluminum5mm = 8;
 	}
 
 	/// <summary>
@@ -233,5 +233,148 @@ namespace Rapido
 		public const string lnd = "";
 		public const string msk = "";
 		public const string msl = "";
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The module's resource strings that the tile forms keep their settings under: the name of
+	/// the settings file and of each value (each resource holds its own name).
+	/// </summary>
+	internal static class Resource1
+	{
+		internal static string TileFixtureSettings => "TileFixtureSettings";
+		internal static string TileFixtureRows => "TileFixtureRows";
+		internal static string TileFixtureCols => "TileFixtureCols";
+		internal static string TileFixtureDeltaX => "TileFixtureDeltaX";
+		internal static string TileFixtureDeltaY => "TileFixtureDeltaY";
+		internal static string TileFixtureStopX => "TileFixtureStopX";
+		internal static string TileFixtureStopY => "TileFixtureStopY";
+		internal static string TipupAvoidanceSettings => "TipupAvoidanceSettings";
+		internal static string TipupAvoidanceMinTipupWidth => "TipupAvoidanceMinTipupWidth";
+		internal static string TipupAvoidanceMinTipupHeight => "TipupAvoidanceMinTipupHeight";
+		internal static string TipupAvoidanceBoxDir => "TipupAvoidanceBoxDir";
+	}
+
+	/// <summary>
+	/// The names that the tile cut form keeps its settings under (the settings file and each
+	/// value), and the title of its colour choice.
+	/// </summary>
+	internal static class Labels
+	{
+		public const string IDS_IGEMSLIbrary = "IDS_IGEMSLIbrary";
+		public const string IDS_GridOffset = "IDS_GridOffset";
+		public const string IDS_NoNesting = "IDS_NoNesting";
+		public const string IDS_TextColor = "IDS_TextColor";
+		public const string IDS_MarkTextColor = "";
+		public const string LeadIn = "LeadIn";
+		public const string LeadOut = "LeadOut";
+		public const string Piercing = "Piercing";
+		public const string UseCompensation = "UseCompensation";
+	}
+}
+
+namespace Cam2d2
+{
+	// Hidden strings looked up by number (the settings keys, command keys and help topics of the
+	// sort dialogs) and the name holder Strings2, of the same kind as ad.ajm and Lex; their
+	// strings are not in the sources, so each one is empty.
+	internal static class NumberedStrings
+	{
+		public static string Key(this int id) => "";
+		public static string CommandKey(this int id) => "";
+		public static string HelpID(this int id) => "";
+	}
+
+	internal static class Strings2
+	{
+		public const string Unnamed = "";
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The machine's head types (Machine2.HeadType, the index in the machine form's list): no
+	/// tilting head, the tilting heads (1 to 4, 2 and 4 with RTCP), two heads, an electrode.
+	/// </summary>
+	internal static class HeadType
+	{
+		public const int None = 0;
+		public const int DualHeads = 3;
+		public const int Electrode = 5;
+	}
+
+	/// <summary>
+	/// The height sensor kinds (Machine2.ZSensorType, the machine form's first three choices).
+	/// </summary>
+	internal static class SensorType
+	{
+		public const int Fix = 0;
+		public const int Analog = 1;
+		public const int Digital = 2;
+	}
+
+	/// <summary>
+	/// The Z axis kinds (Machine2.ZAxisType, the machine form's three choices).
+	/// </summary>
+	internal static class ZAxisType
+	{
+		public const int Fix = 0;
+		public const int OnOff = 1;
+		public const int Proportional = 2;
+	}
+
+	// Holders of hidden strings, of the same kind as ad.ajm and Lex; their strings are not in the
+	// sources, so each one that the callers name is empty.
+	internal static class DALVEREXConsoleCommand
+	{
+		public const string axoemsreport = "";
+		public const string ReportFolder = "";
+		public const string ReportFolderCost = "";
+	}
+
+	internal static class Cam2d2Utilz
+	{
+		internal static class Loc_Resources
+		{
+			public const string BUTTON1 = "";
+			public const string LEAD = "";
+			public const string LEADCOMBO = "";
+			public const string PANEL1 = "";
+		}
+	}
+
+	public partial class NCLisp2
+	{
+		// The names of the commands that the measuring, drilling and special marking write
+		// (hidden strings, see IGFORMAT).
+		static class Transform2
+		{
+			public const string Dimension3DDrillRect = "";
+			public const string LW = "";
+			public const string LWDXYZEOABC = "";
+			public const string LWYZ = "";
+		}
+	}
+}
+
+namespace Cam2d2.PostProcess
+{
+	/// <summary>
+	/// How the drawing's axes lie on the machine table (Machine2.AxisDirection, the index in the
+	/// machine form's list): which drawing axis is machine X, which is Y, and their signs.
+	/// </summary>
+	internal static class AxisDirection
+	{
+		public const int XY = 0;
+		public const int _X_Y = 1;
+		public const int X_Y = 2;
+		public const int _X__Y = 3;
+		public const int YX = 4;
+		public const int Y_X = 5;
+		public const int _YX = 6;
+		public const int _Y_X = 7;
 	}
 }

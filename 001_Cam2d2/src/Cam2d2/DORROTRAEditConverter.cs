@@ -13,7 +13,7 @@ namespace Cam2d2
         public readonly int Decimals;
 
         public DORROTRAEditConverter(UnitType value, UnitType display, int decimals)
-            : this(value, UnitType.Unknown, display, UnitType.Unknown, decimals)
+            : this(value, UnitType.None, display, UnitType.None, decimals)
         {
         }
 

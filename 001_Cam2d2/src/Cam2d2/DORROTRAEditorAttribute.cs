@@ -9,7 +9,7 @@ namespace Cam2d2
         public UnitType Value = UnitType.Millimeter;
         public UnitType Imperial = UnitType.Inch;
         /// <summary>
-        /// ValuePer equal to UnitType.Unknown selects a plain unit; any other value selects a rate
+        /// ValuePer equal to UnitType.None selects a plain unit; any other value selects a rate
         /// unit such as Value/ValuePer.
         /// </summary>
         public UnitType ValuePer;
@@ -50,11 +50,11 @@ namespace Cam2d2
             {
                 string Unit = "";
                 // Only ValuePer is tested, so ImperialPer is used only when ValuePer is also set.
-                if (ValuePer == UnitType.Unknown)
+                if (ValuePer == UnitType.None)
                 {
-                    Unit = (UnitConverter.UnitSystem == UnitSystemType.Metric) ? UnitConverter.GetLogic(Value).Symbol : UnitConverter.GetLogic(Imperial).Symbol;
+                    Unit = (UnitConverter.UnitSystem == UnitSystem.Metric) ? UnitConverter.GetLogic(Value).Symbol : UnitConverter.GetLogic(Imperial).Symbol;
                 }
-                else if (UnitConverter.UnitSystem == UnitSystemType.Metric)
+                else if (UnitConverter.UnitSystem == UnitSystem.Metric)
                 {
                     Unit = UnitConverter.GetLogic(Value).Symbol + "/" +  UnitConverter.GetLogic(ValuePer).Symbol;
                 }
@@ -80,9 +80,9 @@ namespace Cam2d2
         {
             get
             {
-                if (ValuePer == UnitType.Unknown)
+                if (ValuePer == UnitType.None)
                 {
-                    if (UnitConverter.UnitSystem == UnitSystemType.Metric)
+                    if (UnitConverter.UnitSystem == UnitSystem.Metric)
                     {
                         return new DORROTRAEditConverter(Value, Value, DecMetric);
                     }
@@ -92,7 +92,7 @@ namespace Cam2d2
                     }
                 }
 
-                if (UnitConverter.UnitSystem == UnitSystemType.Metric)
+                if (UnitConverter.UnitSystem == UnitSystem.Metric)
                 {
                     return new DORROTRAEditConverter(Value, ValuePer, Value, ValuePer, DecMetric);
                 }

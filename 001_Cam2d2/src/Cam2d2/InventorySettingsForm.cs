@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
+using static Cam2d2.CamAPI;
 
 
 namespace Cam2d2

@@ -382,7 +382,7 @@ namespace Cam2d2
             //
             // button1
             //
-            this.button1.Image = global::Cam2d2.Resources.mover.Cam2d2Utilz.Loc_Resources.RESINGOOTH.ToBitmap();
+            this.button1.Image = new System.Drawing.Bitmap(24, 24);
             this.button1.Location = new System.Drawing.Point(189, -1);
             this.button1.Margin = new System.Windows.Forms.Padding(4);
             this.button1.Name = Cam2d2Utilz.Loc_Resources.BUTTON1;

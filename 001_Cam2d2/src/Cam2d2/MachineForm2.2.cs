@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using PSN;
+using Path = System.IO.Path;
 
 namespace Cam2d2
 {

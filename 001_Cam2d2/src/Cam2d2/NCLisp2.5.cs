@@ -16,6 +16,7 @@ using Microsoft.Win32;
 using Cam2d2.Bev5xV2;
 using System.Xml.Linq;
 using Cam2d2.Tube;
+using CommandMove = DALVEREX.DORROTRA.CAD.CommandMove;
 
 namespace Cam2d2
 {

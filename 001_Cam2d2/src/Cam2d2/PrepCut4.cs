@@ -13,6 +13,7 @@ using Point3D = devDept.Geometry.Point3D;
 using Vector3D = devDept.Geometry.Vector3D;
 using Plane = devDept.Geometry.Plane;
 using Segment3D = devDept.Geometry.Segment3D;
+using Format = DALVEREX.DORROTRA.Format;
 
 namespace Cam2d2
 {

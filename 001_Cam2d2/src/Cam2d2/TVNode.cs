@@ -1476,5 +1476,24 @@ namespace Cam2d2
             else
                 tv2 = bottom2.Tangent(0);
         }
+
+        /// <summary>
+        /// The names of the values that the plotted nodes carry as extended data.
+        /// </summary>
+        static class General
+        {
+            public const string TV_FEED = "TV_FEED";
+            public const string TV_LAG = "TV_LAG";
+            public const string TV_LAG_PAR = "TV_LAG_PAR";
+        }
+
+        /// <summary>
+        /// The number formats of those values: as an editor shows them, and exact.
+        /// </summary>
+        static class Application
+        {
+            public const string EditorFormat = "0.###";
+            public const string MathFormat = "R";
+        }
     }
 }

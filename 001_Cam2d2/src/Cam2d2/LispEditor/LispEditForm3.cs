@@ -11,6 +11,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using Path = System.IO.Path;
 
 namespace Cam2d2.LispEditor {
     /// <summary>

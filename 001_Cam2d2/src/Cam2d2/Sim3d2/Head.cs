@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.IO;
 using System.Drawing;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Sim3d2
 {

@@ -42,9 +42,9 @@ namespace Cam2d2.Sim3d2
                 // Header verification
                 byte[] sentence = new byte[9];
                 s.Read(sentence, 0, 9);
-                if (System.Text.Encoding.ASCII.GetString(sentence) != Cam2d2.ad.ajm.jez())
+                if (System.Text.Encoding.ASCII.GetString(sentence) != global::ad.ajm.jez())
                 {
-                    MessageBox.Show(Cam2d2.ad.ajm.jfa());
+                    MessageBox.Show(global::ad.ajm.jfa());
                     return meshes;
                 }
 
@@ -78,15 +78,15 @@ namespace Cam2d2.Sim3d2
             // only a newer version is refused.
             if (version > CurrentVersion)
             {
-                MessageBox.Show(Cam2d2.ad.ajm.jfb());
+                MessageBox.Show(global::ad.ajm.jfb());
                 return meshes;
             }
 
             meshes = LoadMeshes(br);
 
             string trailer = br.ReadString();
-            if (trailer != Cam2d2.ad.ajm.jfc())
-                throw new System.Exception(Cam2d2.ad.ajm.jfd());
+            if (trailer != global::ad.ajm.jfc())
+                throw new System.Exception(global::ad.ajm.jfd());
 
             return meshes;
         }

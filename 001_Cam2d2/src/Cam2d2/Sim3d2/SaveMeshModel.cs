@@ -36,7 +36,7 @@ namespace Cam2d2.Sim3d2
         private static void Save(List<Mesh> meshes, System.IO.Stream s)
         {
             // Header
-            s.Write(System.Text.Encoding.ASCII.GetBytes(Cam2d2.ad.ajm.jez()), 0, 9);
+            s.Write(System.Text.Encoding.ASCII.GetBytes(global::ad.ajm.jez()), 0, 9);
 
             // leaveOpen is true so disposing the DeflateStream flushes compressed data without
             // closing the file stream, which the caller's using block disposes.
@@ -60,7 +60,7 @@ namespace Cam2d2.Sim3d2
 
             // BinaryWriter writes the trailer length-prefixed, which is how ReadString reads it
             // back.
-            bw.Write(Cam2d2.ad.ajm.jfc()); // trailer
+            bw.Write(global::ad.ajm.jfc()); // trailer
         }
                    
         public static void Save(string fname, Model vp)
@@ -74,7 +74,7 @@ namespace Cam2d2.Sim3d2
         private static void Save(Model vp, System.IO.Stream s)
         {
             // Header
-            s.Write(System.Text.Encoding.ASCII.GetBytes(Cam2d2.ad.ajm.jez()), 0, 9);
+            s.Write(System.Text.Encoding.ASCII.GetBytes(global::ad.ajm.jez()), 0, 9);
 
             using (System.IO.Compression.DeflateStream ds = new System.IO.Compression.DeflateStream(s, System.IO.Compression.CompressionMode.Compress, true))
             {
@@ -89,7 +89,7 @@ namespace Cam2d2.Sim3d2
 
             SaveMeshes(vp, bw);
 
-            bw.Write(Cam2d2.ad.ajm.jfc()); // trailer
+            bw.Write(global::ad.ajm.jfc()); // trailer
         }
 
         private static void SaveColor(Color c, System.IO.BinaryWriter bw)

@@ -83,7 +83,7 @@ namespace Cam2d2.Tube
 				// The length is the last used value, 1000 by default, and never less than 10.
 				tube = new EntityTube(contour, Math.Max(10.0, TubeForm.GetDefValue(ad.ajm.vak(), 1000.0)), point);
 				CoreAPI.AddEntity(CoreAPI.CurrentDrawing, tube);
-				CoreAPI.UpdateGFX();
+				CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 			}
 			Apply(tube);
 			TubeForm.SetDefValue(ad.ajm.vak(), tube.Length);
@@ -124,7 +124,7 @@ namespace Cam2d2.Tube
 			Program.MainForm.Focus();
 			t.UpdateFeatureGeometries();
 			t.Uncache();
-			CoreAPI.UpdateGFX();
+			CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 		}
 
 

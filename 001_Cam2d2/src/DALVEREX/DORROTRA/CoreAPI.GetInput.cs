@@ -320,5 +320,22 @@ namespace DALVEREX.DORROTRA
             Redraw();
             Halt();
         }
+
+        /// <summary>
+        /// A box from two picked corners; it stays def unless both corners are given.
+        /// </summary>
+        public static InputResult GetRectangle(out Extents2d ext, Extents2d def, int helpid)
+        {
+            ext = def;
+            Point2d p1, p2;
+            InputResult res = GetPoint(out p1, null, "");
+            if (res != InputResult.OK)
+                return res;
+            res = GetCorner(out p2, p1, "");
+            if (res != InputResult.OK)
+                return res;
+            ext = new Extents2d(p1, p2);
+            return res;
+        }
     }
 }

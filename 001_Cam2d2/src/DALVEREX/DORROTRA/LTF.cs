@@ -6867,5 +6867,37 @@ namespace DALVEREX.DORROTRA
             return Translator.GetString(str);
         }
 
+        public static string CircularClockwise { get { return ""; } }
+        public static string CircularCounterclockwise { get { return ""; } }
+        public static string Clockwise { get { return ""; } }
+        public static string CounterClockwise { get { return ""; } }
+        public static string Counterclockwise { get { return ""; } }
+        public static string F00_25X25534550766 { get { return ""; } }
+        public static string F00_25X25536445141 { get { return ""; } }
+        public static string F00_25X25538454455 { get { return ""; } }
+        public static string F00_25X255478367777 { get { return ""; } }
+        public static string F00_25X753 { get { return ""; } }
+        public static string F00_25X8408450 { get { return ""; } }
+        public static string F00_25X849250 { get { return ""; } }
+        public static string F1 { get { return ""; } }
+        public static string Formats { get { return ""; } }
+        public static string Full { get { return ""; } }
+        public static string Half { get { return ""; } }
+        public static string LTF_H_S54C658D7D9438CF7 { get { return ""; } }
+        public static string MachineDefaults { get { return ""; } }
+        public static string Main_V { get { return ""; } }
+        public static string NextObjectClickOne2 { get { return ""; } }
+        public static string SheetValueScriptBuildInName { get { return ""; } }
+        public static string SheetValueScriptIsNone { get { return ""; } }
+        public static string Slash { get { return ""; } }
+        public static string UnitXS2 { get { return ""; } }
+        public static string Us1 { get { return ""; } }
+        public static string Us1_name { get { return ""; } }
+        public static string Us2_name { get { return ""; } }
+        public static string Us3_name { get { return ""; } }
+        public static string Us4_name { get { return ""; } }
+        public static string Us5_name { get { return ""; } }
+        public static string UserConfigName { get { return ""; } }
+        public static string UserConfigShowAll { get { return ""; } }
     }
 }

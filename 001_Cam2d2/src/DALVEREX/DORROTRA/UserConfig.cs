@@ -169,5 +169,10 @@ namespace DALVEREX.DORROTRA
 				w.Close();
 			}
 		}
+
+		// Hidden strings (the keys of the report folders), of the same kind as ad.ajm; not in the
+		// sources, so empty.
+		public const string ReportFolder = "";
+		public const string ReportFolderCost = "";
 	}
 }

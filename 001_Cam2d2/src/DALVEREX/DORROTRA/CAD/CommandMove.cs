@@ -73,5 +73,12 @@ namespace DALVEREX.DORROTRA.CAD
 
 		#endregion
 
+
+		/// <summary>
+		/// The kinds of a move to the safe height that the post-processor writes: straight to the
+		/// next XY (as a plain rapid, 0) or to a given stop position.
+		/// </summary>
+		public const int GOTOXY = 0;
+		public const int MOVETO = 1;
 	}
 }
