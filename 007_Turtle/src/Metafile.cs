@@ -54,6 +54,8 @@ namespace Turtle {
 		HalfCircleWithCorner = 1 << 23,
 		WarningMark = 1 << 24,
 		Annulus = 1 << 25,
+		Star5 = 1 << 26,
+		Star6 = 1 << 27,
 	}
 
 	public enum HitTestMode {

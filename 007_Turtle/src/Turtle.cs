@@ -1560,13 +1560,20 @@ namespace Turtle
                 DrawCircle(x, y, h);
                 DrawCircle(x, y, h / 2);
             }
+            if ((mark & MarkType.Star5) != 0)
+                DrawStar(x, y, h, 5);
+            if ((mark & MarkType.Star6) != 0)
+                DrawStar(x, y, h, 6);
         }
 
-        /// <summary>The mark at the transformed point; its size stays in pixels.</summary>
-        public virtual void DrawMarkT(double x, double y, MarkType mark, double size)
+        /// <summary>A star of n points around x, y: a line from each point to the next but one.</summary>
+        void DrawStar(double x, double y, double r, int n)
         {
-            Transform.Apply(x, y, out x, out y, true);
-            DrawMark(x, y, mark, size);
+            for (int i = 0; i < n; i++)
+            {
+                double a1 = Math.PI / 2 + 2 * Math.PI * i / n, a2 = Math.PI / 2 + 2 * Math.PI * (i + 2) / n;
+                DrawLine(x + r * Math.Cos(a1), y + r * Math.Sin(a1), x + r * Math.Cos(a2), y + r * Math.Sin(a2));
+            }
         }
 
         /// <summary>The axis-aligned box of the text: xmin, ymin, xmax, ymax.</summary>

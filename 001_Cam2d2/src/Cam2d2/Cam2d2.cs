@@ -1785,6 +1785,7 @@ namespace Cam2d2
         public static string userAREATOT { get { return ""; } }
         public static string xPN { get { return ""; } }
         public static string yx { get { return ""; } }
+        public static string @is { get { return ""; } }
     }
 }
 

@@ -378,3 +378,27 @@ namespace Cam2d2.PostProcess
 		public const int _Y_X = 7;
 	}
 }
+
+namespace Cam2d2
+{
+	// Holders of hidden strings of the machine form (the settings names), of the same kind as
+	// ad.ajm and Lex; not in the sources, so empty.
+	internal static class KU
+	{
+		public static string DORROTRAKey() => "";
+	}
+
+	internal static class KS
+	{
+		public const string LastTab = "";
+	}
+
+	/// <summary>
+	/// The responses of the machine form's script window (MachineExtraForm closes with "OK" or
+	/// "Cancel").
+	/// </summary>
+	internal static class KE
+	{
+		public const string OK = "OK";
+	}
+}

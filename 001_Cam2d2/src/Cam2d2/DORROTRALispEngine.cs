@@ -1927,7 +1927,7 @@ namespace Cam2d2
                             ppainter.DrawPathT(DirectDrawUtil.ToPath(SpecialLead(lp, Radius)));
                         }
 
-                        ppainter.LineStyle = Turtle.LineStyle.LongDashedDot;
+                        ppainter.LineStyle = Turtle.LineStyle.DashDot;
                         Poly2d tmpp = new Poly2d();
                         tmpp.Add(lp.End);
                         tmpp.Add(mpos);
@@ -3673,7 +3673,7 @@ namespace Cam2d2
             if (pos == null)
                 pos = reg.Centroid;
 
-            HatchStyle hs = crosshatch ? HatchStyle.Crosshatch : HatchStyle.Hatch;
+            HatchStyle hs = crosshatch ? HatchStyle.Cross : HatchStyle.Diagonal;
             spacing = System.Math.Abs(spacing);
             if (spacing < 0.001)
                 hs = HatchStyle.Solid;

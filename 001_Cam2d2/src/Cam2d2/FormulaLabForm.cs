@@ -647,7 +647,7 @@ namespace Cam2d2
                         double arclength;
                         double factor = 0.2;
 
-                        if (q == Quality.Soft)
+                        if (q == Quality.XRough)
                             factor = mm[0];
                         else if (q == Quality.Rough)
                             factor = mm[1];
@@ -1399,7 +1399,7 @@ namespace Cam2d2
 
             double factor = 0.2;
 
-            if (qual == Quality.Soft)
+            if (qual == Quality.XRough)
                 factor = mm[0];
             else if (qual == Quality.Rough)
                 factor = mm[1];

@@ -7,7 +7,7 @@ using System.Drawing;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
-using ShortKeys = DALVEREX.DORROTRA.ShortKeys;
+using ShortKeys = DALVEREX.DORROTRA.CAD.ShortKeys;
 
 namespace Cam2d2
 {

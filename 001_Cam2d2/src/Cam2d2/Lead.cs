@@ -32,7 +32,7 @@ namespace Cam2d2
         public double DynamicMax => Dynamic ? Math.Max(InLength, DynamicMinLength) : InLength;
         public int ID = -1;
         public bool VerticalPiercing = true;
-        public LeadType Type = LeadType.T_0;
+        public LeadType Type = LeadType.Generic;
         public Lead(string name, double inlength, double inradius, double inangle, double outlength, double outradius, double outangle, double overcut,
             PiercingType piercing)
         {

@@ -240,7 +240,7 @@ namespace Cam2d2
         {
             get
             {
-                return ColorUtil.RGBToColor(SystemVariables.RGBGradientTop);
+                return ColorUtil.RGBToColor(CoreAPI.SystemVariables.RGBGradientTop);
             }
         }
 

@@ -12,6 +12,7 @@ namespace Cam2d2
 		WATER,
 		PLASMA,
 		GAS,
-		LASER
+		LASER,
+		MiniCut
 	}
 }

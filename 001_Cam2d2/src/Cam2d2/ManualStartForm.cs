@@ -288,7 +288,7 @@ namespace Cam2d2
 				checkBox1.Checked = uc.Bool(ad.ajm.iir(), false);
 				Compensation = (Compensation)uc.Int(ad.ajm.fjo(), (int)Compensation.ToolOnRight);
 				LengthEdit.Value = uc.Real(ad.ajm.iis(), 4.0);
-				piercingCombo1.SelectedPiercingType = (PiercingType)uc.Int(ad.ajm.gom(), (int)PiercingType.NearInside);
+				piercingCombo1.SelectedPiercingType = (PiercingType)uc.Int(ad.ajm.gom(), (int)PiercingType.Direct);
 			}
 		} // End Fct ManualStartForm_Shown
 	} // End Class ManualStartForm

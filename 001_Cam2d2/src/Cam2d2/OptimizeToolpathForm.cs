@@ -479,7 +479,7 @@ namespace Cam2d2
 
             if (Math.Abs(offs) < 0.000001
                 || UseInternalCompensation(cut, mac)
-                || cut.Compensation == PrepCut.DirectionCompensation.NoCompensation)
+                || cut.Compensation == Compensation.Off)
             {
                 startt = 0;
                 endt = 1;

@@ -16,7 +16,7 @@ namespace Cam2d2
         public string Customer = KeyValues.NO_NAME;
         public Guid guid = Guid.NewGuid();
         public int Filler = 0;
-        public RotSteps Rot = RotSteps.Rot0;
+        public RotSteps Rot = RotSteps.None;
         public PriorityEnum Priority = PriorityEnum.None;
         public bool CommonCut = true;
         public bool UseHoles = true;
@@ -96,7 +96,7 @@ namespace Cam2d2
             Filler = rd.ReadInteger(where, KeyValues.PARTID_FILLER, 0);
             // The stored integer is cast back without a range check, so it must match the RotSteps
             // values written by the cast in WriteToXml.
-            Rot = (RotSteps)rd.ReadInteger(where, KeyValues.PARTID_ROT, (int)RotSteps.Rot0);
+            Rot = (RotSteps)rd.ReadInteger(where, KeyValues.PARTID_ROT, (int)RotSteps.None);
             Priority = (PriorityEnum)rd.ReadInteger(where, KeyValues.PARTID_PRIORITY, (int)PriorityEnum.None);
             CommonCut = rd.ReadBool(where, KeyValues.PARTID_COMMONCUT, true);
             UseHoles = rd.ReadBool(where, KeyValues.PARTID_USEHOLES, true);

@@ -378,7 +378,7 @@ namespace Cam2d2
 								}
 								if (temp2.IsLongerThan(0.001))
 								{
-									if (pcut.Lead.Piercing == PiercingType.Stable)
+									if (pcut.Lead.Piercing == PiercingType.Stationary)
 										cut_orth.AddRaw(temp2);
 									else
 										pp_orth.AddRaw(temp2);

@@ -106,7 +106,7 @@ namespace Cam2d2
                                 // The painter transform is saved and restored around each copy so
                                 // transforms do not accumulate between instances.
                                 var oldt = e.painter.Transform;
-                                e.painter.Transform = (add * p.Matrix * mat).MatrixToTransform() * e.painter.Transform;
+                                e.painter.Transform = DirectDrawUtil.MatrixToTransform(add * p.Matrix * mat) * e.painter.Transform;
                                 e.painter.DrawPathT(path);
                                 e.painter.Transform = oldt;
                             }
@@ -214,7 +214,7 @@ namespace Cam2d2
                 {
                     color = pdef.PartColor.Value;
                 }
-                p.Color = color.ColorToRGB();
+                p.Color = ColorUtil.ColorToRGB(color);
                 p.LineWidth = 1;
 
                 Transform2 old = p.Transform;
@@ -307,7 +307,7 @@ namespace Cam2d2
                 // The fit matrix is passed to Transform2 in its column order: the two linear
                 // columns first, then the translation.
                 p.Transform = new Transform2(matrix.m00, matrix.m10, matrix.m01, matrix.m11, matrix.m02, matrix.m12);
-                p.Color = color.ColorToRGB();
+                p.Color = ColorUtil.ColorToRGB(color);
                 p.FillPathT(path);
 
                 p.Color = pdef.GetBorderColor();

@@ -976,7 +976,7 @@ namespace Cam2d2
 			}
 			Vector2d prevdir=Vector2d.CreateFromAngle(prevarc.EndTangent);
 			Vector2d nextdir=Vector2d.CreateFromAngle(nextarc.StartTangent);
-			double angleDif=prevdir.DifferentialAngle(nextdir).ToDegrees();
+			double angleDif=prevdir.DifferentialAngle(nextdir) * Calc.RTOD;
 			if(angleDif<ang)
 			{
 				return null;

@@ -1133,7 +1133,7 @@ namespace Cam2d2
 
         private void ApplyLag(List<PrepCut3d.Point3DVec> pts)
         {
-            if (Compensation == Compensation.Inherit)
+            if (Compensation == Compensation.Unknown)
                 return;
             Material2 mat;
             Machine2 mac;
@@ -1269,7 +1269,7 @@ namespace Cam2d2
 
         private void ApplyTAC(Machine2 mac, Material2 mat, List<PrepCut3d.Point3DVec> abrpoints)
         {
-            if (Compensation == Compensation.Inherit)
+            if (Compensation == Compensation.Unknown)
                 return;
             PrepCut3d.Point3DVec p1 = null;
             List<Vector3d> ngs = new List<Vector3d>();

@@ -2516,7 +2516,7 @@ namespace Cam2d2
                             respp[i].Feed = respp[i].Feed2 = mat.SelectedThickness.OxyfuelCuttingSpeed;
                         else if (mac.Type == MachineType.LASER)
                         {
-                            if (respp[i].Q == Quality.XFast)
+                            if (respp[i].Q == Quality.XRough)
                                 respp[i].Feed = respp[i].Feed2 = mat.SelectedThickness.LaserCuttingSpeedXFast;
                             else if (respp[i].Q == Quality.Rough)
                                 respp[i].Feed = respp[i].Feed2 = mat.SelectedThickness.LaserCuttingSpeedFast;

@@ -1137,4 +1137,8 @@ public class ProcessForm2 : Form
         this.ResumeLayout(false);
 
     }
+
+    // A hidden string (the message that a 3D cut cannot be processed), of the same kind as
+    // ad.ajm; not in the sources, so empty.
+    public static string PREPCUT3DNOTALLOWED => "";
 }

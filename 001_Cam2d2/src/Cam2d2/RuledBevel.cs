@@ -695,7 +695,7 @@ namespace Cam2d2
             
             PartPoly pp1 = Offset(thickness, 0, comp, acc, angdiff, minlen);
 
-            if (comp == Compensation.Mid || tooldiameter < 0.001) return pp1;
+            if (comp == Compensation.Off || tooldiameter < 0.001) return pp1;
 
             double fac = tooldiameter * 0.5;
             

@@ -11,6 +11,7 @@ namespace Cam2d2
 		NoSpeed,
 		FixedSpeed,
 		ByCNC,
-		ByMachine
+		ByMachine,
+		BySpark
 	}
 }

@@ -516,6 +516,8 @@ namespace GuppyGUI
         {
             get { return button.Capture && (Control.MouseButtons & MouseButtons.Left) != 0; }
         }
+
+        public int Width { get { return Size.Width; } set { Size = new Size2i(value, Size.Height); } }
     }
 
     public class Label : Widget
@@ -610,6 +612,19 @@ namespace GuppyGUI
                 box.ScrollBars = value ? (box.ScrollBars | ScrollBars.Horizontal) : (box.ScrollBars & ~ScrollBars.Horizontal);
                 box.WordWrap = !value;
             }
+        }
+
+        public int Width { get { return Size.Width; } set { Size = new Size2i(value, Size.Height); } }
+        public int Height { get { return Size.Height; } set { Size = new Size2i(Size.Width, value); } }
+
+        public void SetFont(string name, float size)
+        {
+            box.Font = new Font(name, size);
+        }
+
+        public void SelectNone()
+        {
+            box.Select(0, 0);
         }
     }
 
@@ -952,6 +967,40 @@ namespace GuppyGUI
         {
             this.response = response;
             form.Close();
+        }
+
+        Dictionary<GuppyEventHandler, EventHandler> showed = new Dictionary<GuppyEventHandler, EventHandler>();
+
+        /// <summary>
+        /// Raised when the window is first shown.
+        /// </summary>
+        public event GuppyEventHandler EvShowed
+        {
+            add
+            {
+                EventHandler h = delegate { value(new GuppyEventArgs(this)); };
+                showed[value] = h;
+                form.Shown += h;
+            }
+            remove
+            {
+                EventHandler h;
+                if (showed.TryGetValue(value, out h))
+                {
+                    form.Shown -= h;
+                    showed.Remove(value);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// A row or column of widgets without a frame.
+    /// </summary>
+    public class TableLayout : Frame
+    {
+        public TableLayout(CompositeWidget parent) : base(parent, null, false)
+        {
         }
     }
 }

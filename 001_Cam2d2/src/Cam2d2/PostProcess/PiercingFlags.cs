@@ -7,6 +7,7 @@ namespace Cam2d2.PostProcess
 		/// </summary>
 		None = 0,
 		TiltedPiercing = 1,
-		TiltedCutting = 2
+		TiltedCutting = 2,
+		VerticalPiercing = 4
 	}
 }

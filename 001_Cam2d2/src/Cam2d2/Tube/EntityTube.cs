@@ -551,7 +551,7 @@ namespace Cam2d2.Tube
                     if (!selected)
                     {
                         painter.Color = ColorUtil.DORROTRAIntToRGB(159);
-                        painter.LineStyle = LineStyle.Center;
+                        painter.LineStyle = LineStyle.DashDot;
                     }
                     painter.DrawPathT(cachedaxis);
                 }
@@ -568,7 +568,7 @@ namespace Cam2d2.Tube
                     if (!selected)
                     {
                         painter.Color = ColorUtil.DORROTRAIntToRGB(159);
-                        painter.LineStyle = LineStyle.Cutout;
+                        painter.LineStyle = LineStyle.Dash;
                     }
                     painter.DrawPathT(cachedbottom);
                 }

@@ -259,6 +259,14 @@ namespace DALVEREX.DORROTRA
       return -rgb;
     }
 
+
+    /// <summary>
+    /// As ColorToDORROTRAInt(color, rgbback), against the program's background colour.
+    /// </summary>
+    public static int ColorToDORROTRAInt(System.Drawing.Color color)
+    {
+      return ColorToDORROTRAInt(color, CoreAPI.SystemVariables.RGBGradientTop);
+    }
   }//end cls
 
 }

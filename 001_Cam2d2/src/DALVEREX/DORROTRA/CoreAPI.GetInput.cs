@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA
@@ -335,6 +336,61 @@ namespace DALVEREX.DORROTRA
             if (res != InputResult.OK)
                 return res;
             ext = new Extents2d(p1, p2);
+            return res;
+        }
+
+        class InputPointPaintOptions : InputPoint
+        {
+            PaintDelegate paint;
+
+            public InputPointPaintOptions(Point2d basept, GetPointFlags flags, PaintDelegate paint, List<CmdOption> options)
+                : base(basept, flags, options)
+            {
+                this.paint = paint;
+            }
+
+            protected override void OnPaintTempGraphics(XORDrawer s)
+            {
+                base.OnPaintTempGraphics(s);
+                if (paint != null)
+                    paint(s);
+            }
+        }
+
+        /// <summary>
+        /// A point, or one of the caller's options (chosen: then OK with no point); snap tells how
+        /// the point was snapped.
+        /// </summary>
+        public static InputResult GetPoint(out Point2d pt, Point2d basept, string prompt, PaintDelegate paint, Point2d defaultpoint,
+            GetPointFlags flags, out ObjectSnapType snap, List<CmdOption> options, out CmdOption chosen)
+        {
+            pt = null;
+            chosen = null;
+            InputPointPaintOptions input = new InputPointPaintOptions(basept, flags, paint, options);
+            Echo(input.MakePrompt(prompt, defaultpoint == null ? null : Format.PointToString(CurrentDrawing, defaultpoint, false)));
+            InputResult res = input.Activate();
+            snap = input.SnappedType;
+            if (res == InputResult.OK && input.SelectedOption != null)
+            {
+                chosen = input.SelectedOption;
+                EchoLine("");
+            }
+            else if (res == InputResult.OK)
+            {
+                pt = input.SelectedPoint;
+                EchoLine(Format.PointToString(CurrentDrawing, pt, false));
+            }
+            else if (res == InputResult.Default && defaultpoint != null)
+            {
+                pt = new Point2d(defaultpoint);
+                EchoLine("");
+            }
+            else
+            {
+                EchoLine("");
+                if (res == InputResult.Default)
+                    res = InputResult.Cancel;
+            }
             return res;
         }
     }

@@ -214,5 +214,18 @@ namespace DALVEREX.DORROTRA
             IHelpHashTag tag = form.GetUserCommand(form.LastCommand) as IHelpHashTag;
             return new Pair<string, string>(tag != null ? tag.HashTag : form.LastCommand, null);
         }
+
+        /// <summary>
+        /// A name in upper or lower case, the same in every culture (LISP symbol names).
+        /// </summary>
+        public static string ToUpper(string s)
+        {
+            return s.ToUpperInvariant();
+        }
+
+        public static string ToLower(string s)
+        {
+            return s.ToLowerInvariant();
+        }
     }
 }

@@ -120,5 +120,22 @@ namespace DALVEREX.DORROTRA
         {
             return Cam2d2.Bev5xV2.Format.ParseReal(src, out remenant);
         }
+
+        /// <summary>
+        /// A distance in the drawing's units, with the decimals of the unit system in use.
+        /// </summary>
+        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int metricdecimals, int imperialdecimals)
+        {
+            int decimals = UnitConverter.UnitSystem == UnitSystem.USInch ? imperialdecimals : metricdecimals;
+            return DistToString(drw, dist, decimals, trimzeros, showunit, UnitType.None);
+        }
+
+        /// <summary>
+        /// "x, y, z" in the drawing's linear units.
+        /// </summary>
+        public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
+        {
+            return PointToString(drw, new Point2d(pt.x, pt.y), showunit) + ", " + DistToString(drw, pt.z, true, showunit);
+        }
     }
 }

@@ -286,5 +286,14 @@ namespace DALVEREX.DORROTRA
 				.Split(new char[]{'\n'},StringSplitOptions.RemoveEmptyEntries);
 			return linesFromResource;			
 		}
+
+		/// <summary>
+		/// A text by its number (a hidden string, of the same kind as ad.ajm; not in the sources,
+		/// so empty).
+		/// </summary>
+		public static string GetString(int id)
+		{
+			return "";
+		}
 	}
 }

@@ -148,5 +148,10 @@ namespace DORROTRA.Report2
         {
             Set(name, typeof(string), Format.RealToString(value, decimals, trimzeros), tag);
         }
+
+        public void AddDouble(string name, double value, UnitType metric, UnitType metricper, UnitType imperial, UnitType imperialper, int metricdecimals, int imperialdecimals, bool trimzeros, bool showunit)
+        {
+            AddDouble(name, value, metric, metricper, imperial, imperialper, metricdecimals, imperialdecimals, trimzeros, showunit, null);
+        }
     }
 }

@@ -26,5 +26,9 @@ namespace GuppyGUI.Util
         }
 
         public Frame Contents { get; private set; }
+
+        public Dialog(string caption, string[] buttons) : this(caption, DecorationFlags.None, buttons)
+        {
+        }
     }
 }

@@ -421,6 +421,19 @@ namespace DALVEREX.DORROTRA.CAD
                 ctx.Dispose();
             }
         }
+
+        /// <summary>
+        /// A line or circle in the current drawing with the drawing's current settings.
+        /// </summary>
+        public static LinkListNode<Entity> AddLine(Line2d line)
+        {
+            return CoreAPI.AddEntity(CoreAPI.CurrentDrawing, new EntityLine(line));
+        }
+
+        public static LinkListNode<Entity> AddCircle(Circle2d circle)
+        {
+            return CoreAPI.AddEntity(CoreAPI.CurrentDrawing, new EntityCircle(circle));
+        }
     }
 
     [Serializable]
