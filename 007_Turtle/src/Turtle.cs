@@ -1576,6 +1576,13 @@ namespace Turtle
             }
         }
 
+        /// <summary>The mark at the transformed point; its size stays in pixels.</summary>
+        public virtual void DrawMarkT(double x, double y, MarkType mark, double size)
+        {
+            Transform.Apply(x, y, out x, out y, true);
+            DrawMark(x, y, mark, size);
+        }
+
         /// <summary>The axis-aligned box of the text: xmin, ymin, xmax, ymax.</summary>
         public virtual double[] GetTextBox(string txt, double x, double y, double size, double angle, TextAlign align)
         {

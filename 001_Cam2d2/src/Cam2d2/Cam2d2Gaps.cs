@@ -402,3 +402,30 @@ namespace Cam2d2
 		public const string OK = "OK";
 	}
 }
+
+namespace Cam2d2
+{
+	// Holders of hidden strings (the name of the circle lead file, the names of the marking and
+	// gripping parts), of the same kind as ad.ajm and Lex; not in the sources, so empty.
+	internal static class String_Enum
+	{
+		public const string File_Circle = "";
+	}
+
+	internal static class QBTerms
+	{
+		public const string ID_Terms_Marked = "";
+		public const string ID_Terms_Griph = "";
+	}
+}
+
+namespace DALVEREX.DORROTRA
+{
+	/// <summary>
+	/// The colours that the ISO post-processor draws its output with: the cut moves.
+	/// </summary>
+	internal static class LayerType
+	{
+		public const int CutLayer = 1;
+	}
+}

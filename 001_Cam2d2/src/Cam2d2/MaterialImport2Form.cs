@@ -1105,10 +1105,10 @@ namespace Cam2d2
             string newfile = CoreAPI.PathShared + @"\mtl\"+fname+".mtl.xml";
             // Non-metric drawings keep their library in mtl.in, so both the source and the target
             // must switch folders together.
-            if (CoreAPI.CurrentDrawing.Variables.UnitSystem != UnitSystems.Metric) newfile = CoreAPI.PathShared + @"\mtl.in\" + fname + ".mtl.xml";
+            if (CoreAPI.CurrentDrawing.Variables.UnitSystem != UnitSystem.Metric) newfile = CoreAPI.PathShared + @"\mtl.in\" + fname + ".mtl.xml";
 
             string oldfile = CoreAPI.PathShared + @"\mtl\" + mr10.Name + ".mtl.xml";
-            if (CoreAPI.CurrentDrawing.Variables.UnitSystem != UnitSystems.Metric) oldfile = CoreAPI.PathShared + @"\mtl.in\" + mr10.Name + ".mtl.xml";
+            if (CoreAPI.CurrentDrawing.Variables.UnitSystem != UnitSystem.Metric) oldfile = CoreAPI.PathShared + @"\mtl.in\" + mr10.Name + ".mtl.xml";
             // Overwrites any existing file of that name. Loading by the new name depends on the
             // copy having happened first.
             File.Copy(oldfile, newfile, true);

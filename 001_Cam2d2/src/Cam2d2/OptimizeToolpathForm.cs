@@ -462,7 +462,7 @@ namespace Cam2d2
         private static bool UseInternalCompensation(PrepCut cut, Machine2 m)
         {
             return (m.InternalToolCompensationI < 2
-                    || cut.bevel != BevelRC.TopOnly);
+                    || cut.bevel != BevelMode.DeprecatedTop);
         }
 
         /// <summary>
