@@ -361,7 +361,7 @@ namespace Cam2d2
             var points_sorted = points;
             // Without DrillingSortPos, holes keep part order and then hole order.
             if (mac.DrillingSortPos)
-                points_sorted = pcs.Sort(points, new Point2d(offsetx, offsety));
+                points_sorted = PointSortClosest.Sort(points, new Point2d(offsetx, offsety));
             // Starting from the uninitialised marker makes the first real header differ, so the
             // tool set and mode are written before the first hole.
             string last_tps = ToolStrings.UnitialisedValue();

@@ -904,7 +904,7 @@ namespace Cam2d2
                 this.TubeAxis = oldAxis;
             }
             if (this.SupressTilt)
-                this.SupressTilting(abrpoints, lead);
+                SupressTilting(abrpoints, lead);
 
             Vector3d zTool = -Vector3d.ZAxis;
             // Retrieve max slope

@@ -370,7 +370,7 @@ namespace Cam2d2 {
         }
 
         private void TACVOCLAGForm_Load(object sender, EventArgs e) {
-            double t = mat.SelectedThickness;
+            double t = mat.SelectedThickness.Thickness;
             TVLData tvl = null;
             if (tvl != null) {
                 TVL = new TVLData(tvl);
@@ -418,7 +418,7 @@ namespace Cam2d2 {
         }
 
         private void button1_Click(object sender, System.EventArgs e) {
-            double t = mat.SelectedThickness;
+            double t = mat.SelectedThickness.Thickness;
             TVLData tvl = null;
             if (tvl == null) {
                 tvl = new TVLData(mac.CutPar, mat.Thickness);

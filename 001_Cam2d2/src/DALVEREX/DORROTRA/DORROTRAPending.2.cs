@@ -113,6 +113,20 @@ namespace DALVEREX.DORROTRA
                 return def;
             return new Matrix2d(v[0], v[1], v[2], v[3], v[4], v[5]);
         }
+
+        /// <summary>
+        /// The sixteen numbers of a 3D matrix, row by row; the unit matrix when missing.
+        /// </summary>
+        public Matrix3d ReadMatrix3d(XmlNode where, string name)
+        {
+            double[] v = ReadRealArray(where, name);
+            Matrix3d m = new Matrix3d();
+            if (v == null || v.Length != 16)
+                return m;
+            for (int i = 0; i < 16; i++)
+                m[i / 4, i % 4] = v[i];
+            return m;
+        }
     }
 }
 
@@ -246,6 +260,19 @@ namespace DALVEREX.DORROTRA
             double[] v = new double[6];
             for (int i = 0; i < 6; i++)
                 v[i] = m[i];
+            WriteRealArray(where, name, v);
+        }
+
+        /// <summary>
+        /// The sixteen numbers of a 3D matrix, row by row; a null matrix writes nothing.
+        /// </summary>
+        public void WriteMatrix3d(XmlNode where, string name, Matrix3d m)
+        {
+            if (m == null)
+                return;
+            double[] v = new double[16];
+            for (int i = 0; i < 16; i++)
+                v[i] = m[i / 4, i % 4];
             WriteRealArray(where, name, v);
         }
     }

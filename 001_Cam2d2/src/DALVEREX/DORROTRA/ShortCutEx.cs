@@ -162,6 +162,13 @@ namespace DALVEREX.DORROTRA
         private bool shift;
         private bool ctrl;
         private bool alt;
+
+        /// <summary>
+        /// A key with its modifiers (Keys.Z | Keys.Control).
+        /// </summary>
+        public ShortCutEx(Keys keydata) : this(new KeyEventArgs(keydata))
+        {
+        }
     }
 
 }
