@@ -429,3 +429,33 @@ namespace DALVEREX.DORROTRA
 		public const int CutLayer = 1;
 	}
 }
+
+namespace Cam2d2
+{
+	// Holders of hidden strings (the name of a cut in the process plan, the file of the IHEAD
+	// calibration map), of the same kind as ad.ajm and Lex; not in the sources, so empty (so no
+	// map file is found).
+	internal static class LanguageDictionary
+	{
+		public const string PROCESS_PLAN_CUTTING = "";
+	}
+
+	internal static class PathsDefinition
+	{
+		public const string IHEADMapFileName = "";
+	}
+}
+
+namespace DALVEREX
+{
+	/// <summary>
+	/// The text of an internal message, in the user's language where the translation table has it.
+	/// </summary>
+	internal static class RefactorThis
+	{
+		public static string LongName(string text)
+		{
+			return DALVEREX.DORROTRA.Translator.GetString(text);
+		}
+	}
+}

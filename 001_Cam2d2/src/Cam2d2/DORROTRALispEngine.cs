@@ -1054,7 +1054,7 @@ namespace Cam2d2
 
             Dictionary<string, Dictionary<string, DALVEREX.DORROTRA.Report3.MergeFieldFormat>> formats;
             DataSet ds = DALVEREX.DORROTRA.Report3.RunReport3.CreateDataset(out formats);
-            Image img = DALVEREX.DORROTRA.Report3.RunReport3.ReportImage(sel);
+            Image img = DALVEREX.DORROTRA.Report3.RunReport3.ReportImage(sel, 2000);
             DALVEREX.DORROTRA.Report3.RunReport3.RegisterReport(ds, img);
             DALVEREX.DORROTRA.Report3.RunReport3.RegisterMaterial(ds);
             DALVEREX.DORROTRA.Report3.RunReport3.RegisterMachine(ds);
@@ -1945,7 +1945,7 @@ namespace Cam2d2
             if (lp.EdgeCount <= 0)
                 return null;
 
-            PartDef p = new PartDef(new PartPoly(SpecialLead(lp, Radius), null), ad.ajm.jgc());
+            PartDef p = new PartDef(new PartPoly(SpecialLead(lp, Radius), null), ad.ajm.jgc(), 1);
             p.VoidPart= true;
             PartInstance pi = new PartInstance(p);
             Lead l = new Lead(ad.ajm.jdp(), 0, 0, 0, 0, 0, 0, 0, PiercingType.AirStart);
@@ -2049,7 +2049,7 @@ namespace Cam2d2
             }
 
 
-            PartDef geomPoly = new PartDef(new PartPoly(p, null), ad.ajm.jgc());
+            PartDef geomPoly = new PartDef(new PartPoly(p, null), ad.ajm.jgc(), 1);
             geomPoly.SetQuality(qua, qua, qua);
             geomPoly.VoidPart = true;
             PartInstance pi = new PartInstance(geomPoly);
@@ -2070,7 +2070,7 @@ namespace Cam2d2
             frm.AutoForm_Load(null, null);
             frm.SaveSettings();
             cmd.Init();
-            cmd.PerformAutoAlgorithm(frm, sel);
+            cmd.PerformAutoAlgorithm(frm, sel, null);
 
 
             return null;

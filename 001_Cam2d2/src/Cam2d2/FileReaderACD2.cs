@@ -220,7 +220,7 @@ namespace Cam2d2 {
 				lastlayercount = target.Layers.Count;
 			}
 
-			CAMVariables camvars = target.DrawingObjects[DrawingObject_Variables.Name] as CAMVariables;
+			CAMVariables camvars = target.DrawingObjects[CAMVariables.static_name] as CAMVariables;
 			if (target != CoreAPI.CurrentDrawing && camvars != null) {
 				camvars.Mac2 = mac;
 				camvars.Mat2 = mat;

@@ -204,7 +204,7 @@ namespace Cam2d2
                 {
                     PrepCut u = op as PrepCut;
                     CamPoly2d out2d, out3d;
-                    List<Point3DVec> path = u.Cutting(out out2d, out out3d).ToPoint3DVec(u.bevel, u.QualityOverride);
+                    List<Point3DVec> path = u.Cutting(out out2d, out out3d, 0, 0).ToPoint3DVec(u.bevel, u.QualityOverride);
                     paths.Add(path);
                     compensations.Add(u.Compensation);
                 }

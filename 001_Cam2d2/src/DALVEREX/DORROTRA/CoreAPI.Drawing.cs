@@ -394,13 +394,5 @@ namespace DALVEREX.DORROTRA
                 return writer != null;
             }
         }
-
-        /// <summary>
-        /// Adds an entity to a block of the current drawing.
-        /// </summary>
-        public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent)
-        {
-            return CurrentDrawing.AddEntity(block, ent);
-        }
     }
 }
