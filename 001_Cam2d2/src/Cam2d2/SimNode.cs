@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
+using CAD = DALVEREX.DORROTRA.CAD;
 
 namespace Cam2d2
 {

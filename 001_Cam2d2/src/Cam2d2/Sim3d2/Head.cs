@@ -442,7 +442,7 @@ namespace Cam2d2.Sim3d2
                     Transformation save = hu.BlockRef.Transformation;
                     hu.BlockRef.Transformation = new Transformation(1.0);
                     hu.Triangles = CollisionDetection2.ToTriangle3d((BlockReference)hu.BlockRef, (Design)vplayout);
-                    Extents3d e = new Extents3d();
+                    DALVEREX.Genamo.Extents3d e = new DALVEREX.Genamo.Extents3d();
                     foreach (Triangle3d t in hu.Triangles)
                     {
                         e.Append(t.Extents);

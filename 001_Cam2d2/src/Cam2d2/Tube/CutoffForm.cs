@@ -32,7 +32,7 @@ namespace Cam2d2.Tube
 		{
 			this.f = f;
 			InitializeComponent();
-			Translator.TranslateForm(this, translateForm: true);
+			Translator.TranslateForm(this, true);
 		}
 
 		/// <summary>

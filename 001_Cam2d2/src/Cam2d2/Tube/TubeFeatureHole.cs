@@ -178,7 +178,7 @@ namespace Cam2d2.Tube
 
                 // Each direction is turned 90 degrees about Z, then written with components
                 // reordered and negated into the machine's axis order.
-                Matrix3d m = Matrix3d.Rotate(Point3d.Origo, Vector3d.ZAxis, Utils.ToRadian(90.0));
+                Matrix3d m = Matrix3d.Rotate(Point3d.Origo, Vector3d.ZAxis, 90.0 * Calc.DTOR);
 
                 dir.Transform(m);
 
@@ -232,7 +232,7 @@ namespace Cam2d2.Tube
 
                     dir.Normalize();
 
-                    Matrix3d m = Matrix3d.Rotate(Point3d.Origo, Vector3d.ZAxis, Utils.ToRadian(90.0));
+                    Matrix3d m = Matrix3d.Rotate(Point3d.Origo, Vector3d.ZAxis, 90.0 * Calc.DTOR);
 
                     dir.Transform(m);
 
@@ -609,7 +609,7 @@ namespace Cam2d2.Tube
             }
 
             var flatBody = new Tube3d(new EntityTube(contour, 25, Point2d.Origo), false);
-            flatBody.Transform(Matrix3d.Rotate(Point3d.Origo, Vector3d.YAxis, -Utils.HalfPi));
+            flatBody.Transform(Matrix3d.Rotate(Point3d.Origo, Vector3d.YAxis, -Math.PI / 2));
 
             var ext = entity.Contour.Extents;
 
