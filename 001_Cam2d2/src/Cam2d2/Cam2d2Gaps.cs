@@ -459,3 +459,233 @@ namespace DALVEREX
 		}
 	}
 }
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// A dialog of named values, one row each (distances, angles, feeds, numbers, switches, names,
+	/// qualities), with OK and Cancel below them. The forms of the module that only edit a few
+	/// values are made of it.
+	/// </summary>
+	public class ValueForm : System.Windows.Forms.Form
+	{
+		readonly System.Windows.Forms.TableLayoutPanel table = new System.Windows.Forms.TableLayoutPanel();
+
+		public ValueForm(string caption)
+		{
+			Text = caption;
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			MinimizeBox = MaximizeBox = false;
+			ShowInTaskbar = false;
+			AutoSize = true;
+			AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+			table.ColumnCount = 2;
+			table.AutoSize = true;
+			table.Dock = System.Windows.Forms.DockStyle.Top;
+			table.Padding = new System.Windows.Forms.Padding(8);
+			System.Windows.Forms.FlowLayoutPanel buttons = new System.Windows.Forms.FlowLayoutPanel
+			{
+				FlowDirection = System.Windows.Forms.FlowDirection.RightToLeft,
+				Dock = System.Windows.Forms.DockStyle.Bottom,
+				AutoSize = true,
+				Padding = new System.Windows.Forms.Padding(8)
+			};
+			System.Windows.Forms.Button cancel = new System.Windows.Forms.Button { Text = LTF.Cancel, DialogResult = System.Windows.Forms.DialogResult.Cancel };
+			System.Windows.Forms.Button ok = new System.Windows.Forms.Button { Text = LTF.OK, DialogResult = System.Windows.Forms.DialogResult.OK };
+			buttons.Controls.Add(cancel);
+			buttons.Controls.Add(ok);
+			AcceptButton = ok;
+			CancelButton = cancel;
+			Controls.Add(table);
+			Controls.Add(buttons);
+		}
+
+		T Add<T>(string label, T control) where T : System.Windows.Forms.Control
+		{
+			table.Controls.Add(new System.Windows.Forms.Label { Text = label, AutoSize = true, Anchor = System.Windows.Forms.AnchorStyles.Left });
+			control.Width = 140;
+			table.Controls.Add(control);
+			return control;
+		}
+
+		UniEdit AddEdit(string label, double value, UnitType edit, UnitType editper, UnitType us, UnitType usper, UnitType valueunit)
+		{
+			UniEdit e = Add(label, new UniEdit());
+			e.EditUnit = edit;
+			e.EditUnitPer = editper;
+			e.USEditUnit = us;
+			e.USEditUnitPer = usper;
+			e.ValueUnit = valueunit;
+			e.Value = value;
+			return e;
+		}
+
+		/// <summary>A distance in millimetres (shown in inches in the US unit system).</summary>
+		public UniEdit AddDist(string label, double value)
+		{
+			return AddEdit(label, value, UnitType.Millimeter, UnitType.None, UnitType.Inch, UnitType.None, UnitType.Millimeter);
+		}
+
+		/// <summary>An angle in radians, shown in degrees.</summary>
+		public UniEdit AddAngle(string label, double value)
+		{
+			return AddEdit(label, value, UnitType.DegreesCCW, UnitType.None, UnitType.DegreesCCW, UnitType.None, UnitType.RadiansCCW);
+		}
+
+		/// <summary>A feed in millimetres per minute.</summary>
+		public UniEdit AddFeed(string label, double value)
+		{
+			return AddEdit(label, value, UnitType.Millimeter, UnitType.Minute, UnitType.Inch, UnitType.Minute, UnitType.Millimeter);
+		}
+
+		public System.Windows.Forms.NumericUpDown AddNumber(string label, int value, int min, int max)
+		{
+			return Add(label, new System.Windows.Forms.NumericUpDown { Minimum = min, Maximum = max, Value = Math.Max(min, Math.Min(max, value)) });
+		}
+
+		public System.Windows.Forms.CheckBox AddCheck(string label, bool value)
+		{
+			return Add(label, new System.Windows.Forms.CheckBox { Checked = value });
+		}
+
+		public System.Windows.Forms.TextBox AddText(string label, string value)
+		{
+			return Add(label, new System.Windows.Forms.TextBox { Text = value ?? "" });
+		}
+
+		public QualityCombo AddQuality(string label, Quality value)
+		{
+			QualityCombo q = Add(label, new QualityCombo());
+			q.SelectedQuality = value;
+			return q;
+		}
+	}
+
+	/// <summary>
+	/// Asks for the feeds and the longest rapid move to convert, and converts the rapid moves of
+	/// the selected parts into feed moves (DORROTRALispEngine.ConvertRapids).
+	/// </summary>
+	internal static class ConvertRapidsForm
+	{
+		static double cutfeed = 1000, rapidfeed = 1000, maxdist = 10;
+		static bool crossings;
+
+		public static void Apply()
+		{
+			List<LinkListNode<Entity>> parts = CamAPI.SelectParts();
+			if (parts == null || parts.Count == 0)
+				return;
+			using (ValueForm f = new ValueForm(LTF.Rapid))
+			{
+				UniEdit cut = f.AddFeed(LTF.Feed, cutfeed);
+				UniEdit rapid = f.AddFeed(LTF.Rapid, rapidfeed);
+				UniEdit dist = f.AddDist(LTF.Distance, maxdist);
+				System.Windows.Forms.CheckBox cross = f.AddCheck(LTF.Intersection, crossings);
+				if (f.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return;
+				cutfeed = cut.Value;
+				rapidfeed = rapid.Value;
+				maxdist = dist.Value;
+				crossings = cross.Checked;
+			}
+			foreach (LinkListNode<Entity> n in parts)
+				DORROTRALispEngine.ConvertRapids(n, cutfeed, rapidfeed, maxdist, crossings);
+			CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
+		}
+	}
+
+	/// <summary>
+	/// The settings file of a post-processor for a machine: beside the post-processor, named after
+	/// it and the machine (a missing file is simply not loaded).
+	/// </summary>
+	internal static class ProcessSettingsForm
+	{
+		public static string PostProcessorConfigFile(string file, Machine2 mac)
+		{
+			if (string.IsNullOrEmpty(file))
+				return "";
+			return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(file) ?? "",
+				System.IO.Path.GetFileNameWithoutExtension(file) + "." + mac.Name + System.IO.Path.GetExtension(file));
+		}
+	}
+}
+
+namespace Cam2d2.Tube
+{
+	/// <summary>
+	/// Edits a tube: its length. The values last used are kept in the user's settings
+	/// (GetDefValue/SetDefValue). TubeMode 0 means the editing is done.
+	/// </summary>
+	public class TubeForm : ValueForm
+	{
+		const string Settings = "TubeForm";
+		readonly EntityTube tube;
+		readonly UniEdit length;
+
+		public int TubeMode { get; private set; }
+
+		public TubeForm(EntityTube t) : base(LTF.Length)
+		{
+			tube = t;
+			length = AddDist(LTF.Length, t.Length);
+			FormClosed += delegate
+			{
+				if (DialogResult == System.Windows.Forms.DialogResult.OK)
+				{
+					tube.Length = Math.Max(10.0, length.Value);
+					CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
+				}
+				TubeMode = 0;
+			};
+		}
+
+		public static double GetDefValue(string key, double def)
+		{
+			using (UserConfig uc = new UserConfig(Settings, false, false))
+				return uc.Real(key, def);
+		}
+
+		public static void SetDefValue(string key, double value)
+		{
+			using (UserConfig uc = new UserConfig(Settings, false, false))
+				uc[key] = value;
+		}
+	}
+
+	/// <summary>
+	/// Edits the values of a hole in a tube: name, quality, position, angle, tilts, projection,
+	/// lead-in and chamfer. The values go into the feature on OK.
+	/// </summary>
+	public class HoleForm : ValueForm
+	{
+		public HoleForm(TubeFeatureHole f, EntityTube tube) : base(LTF.Hole)
+		{
+			System.Windows.Forms.TextBox name = AddText(LTF.Name, f.Username);
+			QualityCombo quality = AddQuality(LTF.Quality, f.Quality);
+			UniEdit pos = AddDist(LTF.Distance, f.Pos);
+			UniEdit angle = AddAngle(LTF.Angle, f.Angle);
+			UniEdit longitude = AddAngle(LTF.Tilt, f.LongitudeTilt);
+			UniEdit latitude = AddAngle(LTF.Tilt, f.LatitudeTilt);
+			System.Windows.Forms.CheckBox projected = AddCheck(LTF.Projection, f.Projected);
+			UniEdit lead = AddDist(LTF.Lead, f.LeadinLength);
+			UniEdit depth = AddDist(LTF.Chamfer, f.ChamferDepth);
+			UniEdit chamferangle = AddAngle(LTF.Chamfer, f.ChamferAngle);
+			FormClosed += delegate
+			{
+				if (DialogResult != System.Windows.Forms.DialogResult.OK)
+					return;
+				f.Username = name.Text;
+				f.Quality = quality.SelectedQuality;
+				f.Pos = pos.Value;
+				f.Angle = angle.Value;
+				f.LongitudeTilt = longitude.Value;
+				f.LatitudeTilt = latitude.Value;
+				f.Projected = projected.Checked;
+				f.LeadinLength = lead.Value;
+				f.ChamferDepth = depth.Value;
+				f.ChamferAngle = chamferangle.Value;
+			};
+		}
+	}
+}
