@@ -689,3 +689,95 @@ namespace Cam2d2.Tube
 		}
 	}
 }
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Edits the definition of a simulated head (its axes, tilts and units) in a property grid and
+	/// saves it back to its file on OK. A missing file starts from an empty definition.
+	/// </summary>
+	internal static class EditSim3dForm
+	{
+		public static void Apply(string file, bool noAngleInterpolation)
+		{
+			HeadDefinition h = new HeadDefinition();
+			h.Load(file);
+			using (System.Windows.Forms.Form f = new System.Windows.Forms.Form())
+			{
+				f.Text = System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(file));
+				f.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+				f.ClientSize = new System.Drawing.Size(420, 520);
+				System.Windows.Forms.PropertyGrid grid = new System.Windows.Forms.PropertyGrid { Dock = System.Windows.Forms.DockStyle.Fill, SelectedObject = h };
+				System.Windows.Forms.FlowLayoutPanel buttons = new System.Windows.Forms.FlowLayoutPanel
+				{
+					FlowDirection = System.Windows.Forms.FlowDirection.RightToLeft,
+					Dock = System.Windows.Forms.DockStyle.Bottom,
+					AutoSize = true
+				};
+				System.Windows.Forms.Button cancel = new System.Windows.Forms.Button { Text = LTF.Cancel, DialogResult = System.Windows.Forms.DialogResult.Cancel };
+				System.Windows.Forms.Button ok = new System.Windows.Forms.Button { Text = LTF.OK, DialogResult = System.Windows.Forms.DialogResult.OK };
+				buttons.Controls.Add(cancel);
+				buttons.Controls.Add(ok);
+				f.Controls.Add(grid);
+				f.Controls.Add(buttons);
+				f.AcceptButton = ok;
+				f.CancelButton = cancel;
+				if (f.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+				{
+					System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+					h.Save(file);
+				}
+			}
+		}
+	}
+}
+
+namespace DALVEREX.DORROTRA.SpecialApp.MarkingSpiral
+{
+	/// <summary>
+	/// Marks a spiral: asks for its outer radius and the distance between its turns, then for its
+	/// centre, and adds the spiral (from the outer radius inward, in half-turn arcs) to the drawing.
+	/// </summary>
+	internal static class SpiralForm
+	{
+		static double radius = 50, pitch = 5;
+
+		public static void SpiralMarking()
+		{
+			using (Cam2d2.ValueForm f = new Cam2d2.ValueForm(LTF.Marking))
+			{
+				UniEdit r = f.AddDist(LTF.Radius, radius);
+				UniEdit p = f.AddDist(LTF.Distance, pitch);
+				if (f.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return;
+				radius = r.Value;
+				pitch = p.Value;
+			}
+			if (radius <= 0 || pitch <= 0)
+				return;
+			Point2d c;
+			if (CoreAPI.GetPoint(out c, null, LTF.Center) != InputResult.OK)
+				return;
+			CadAPI.AddPoly(Spiral(c, radius, pitch), CoreAPI.CurrentDrawing.Variables.CurrentColor);
+			CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
+		}
+
+		/// <summary>
+		/// Half circles, all counterclockwise, crossing the X axis through the centre on
+		/// alternate sides, each crossing half a pitch closer to the centre, until the radius
+		/// runs out.
+		/// </summary>
+		internal static Poly2d Spiral(Point2d c, double radius, double pitch)
+		{
+			Poly2d p = new Poly2d();
+			for (int k = 0; ; k++)
+			{
+				double r = radius - k * pitch * 0.5;
+				if (r <= 0)
+					break;
+				p.Add(new Point2d(c.x + (k % 2 == 0 ? r : -r), c.y), 1.0);
+			}
+			return p;
+		}
+	}
+}

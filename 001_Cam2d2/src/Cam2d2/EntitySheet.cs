@@ -504,13 +504,13 @@ namespace Cam2d2
 						p=extents.BottomLeft;
 						p.y -= TextHeight * 1.1;
 					}
-					EntityText et = new EntityText(CoreAPI.SystemVariables.LabelFont, Name, p, 0, TextHeight);
+					EntityText et = new EntityText(CoreAPI.SystemVariables.PartTextFont, Name, p, 0, TextHeight);
 					textreg.Polys.AddRange(et.ToRegion().Polys);
 				}
 				foreach (Entity e in ExtraTexts) {
 					EntityText t=e as EntityText;
 					if (t != null) {
-						EntityText et=new EntityText(CoreAPI.SystemVariables.LabelFont, t.Text, t.Position, t.Angle, SubtextHeight, t.XJustify, t.YJustify, 0);
+						EntityText et=new EntityText(CoreAPI.SystemVariables.PartTextFont, t.Text, t.Position, t.Angle, SubtextHeight, t.XJustify, t.YJustify, 0);
 						textreg.Polys.AddRange(et.ToRegion().Polys);
 					}
 				}
@@ -768,7 +768,7 @@ namespace Cam2d2
 				}
 			} else if (grips.Count == 1 && grips[0].ID == 1) {
 				Point2d pos=Geometry.Extents.BottomLeft + RelTextPos;
-				EntityText et=new EntityText(CoreAPI.SystemVariables.LabelFont, Name, pos, 0, TextHeight);
+				EntityText et=new EntityText(CoreAPI.SystemVariables.PartTextFont, Name, pos, 0, TextHeight);
 				et.Transform(Matrix2d.CreateTranslation(stretch.x, stretch.y));
 				et.DirectDraw(s.GetPainter(), CoreAPI.CurrentDrawing.CreateRegenData(), DirectDrawMode.Normal, CoreAPI.CurrentDrawing);
 			}
@@ -819,7 +819,7 @@ namespace Cam2d2
 			foreach (LockedPartInfo pi in toadd) {
 				string which=pi.Name.Trim();
 				if (which != "") {
-					EntityText etext=new EntityText(CoreAPI.SystemVariables.LabelFont, which, Point2d.Origo, 0, Math.Max(0.001, SubtextHeight));
+					EntityText etext=new EntityText(CoreAPI.SystemVariables.PartTextFont, which, Point2d.Origo, 0, Math.Max(0.001, SubtextHeight));
 					etext.Transform(Matrix2d.CreateTranslation(pi.Pos.x, pi.Pos.y));
 					etext.Color=6;
 					ExtraTexts.Add(etext);
