@@ -714,5 +714,19 @@ namespace Cam2d2.Bev5xV2
                 }
             }
         }
+
+        /// <summary>
+        /// The toolpath dialog's cuts take their leads and kerf, and find their lower contour, the
+        /// same way as the automatic ones.
+        /// </summary>
+        internal static void LeadsAndKerf(EntityContour sub, ToolPathSettings s, GeometryGrid3d<Triangle3d> grid)
+        {
+            AutoLeadsAndKerf(sub, s, grid);
+        }
+
+        internal static EntityContour ConnectedContour(EntityContour top, List<Segment3D> cons, List<EntityContour> cntrs)
+        {
+            return FindConnectedContour(top, cons, cntrs);
+        }
     }
 }

@@ -662,9 +662,20 @@ namespace Cam2d2.Bev5xV2
 		{
 		}
 
+		EntityToolPath tp;
+
+		/// <summary>
+		/// Opens the dialog on the data points of tp.
+		/// </summary>
+		public DataPointsEvent(string Caption, EntityToolPath tp)
+			: base(Caption)
+		{
+			this.tp = tp;
+		}
+
 		protected override void Startup()
 		{
-			DataPointsForm frm = new DataPointsForm();
+			DataPointsForm frm = new DataPointsForm(tp);
 			frm.Owner = BevAPI.MainForm;
 			frm.FormClosed += Frm_FormClosed;
 			frm.Show();

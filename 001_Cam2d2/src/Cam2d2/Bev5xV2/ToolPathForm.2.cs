@@ -172,7 +172,7 @@ namespace Cam2d2.Bev5xV2
 
             // One numeric box edits three fields: Absolute uses FollowOffset, Plane and Stock
             // share PlaneOffset, and every other mode uses FixedOffset.
-            if(p.Settings.ToolPos.Position == ToolPosType.Absolute)
+            if(p.Settings.ToolPos.Position == ToolPosType.Follow)
             {
                 ToolOffset.Value = p.Settings.ToolPos.FollowOffset;
                 label15.Text = LTF.Standoff;
@@ -209,7 +209,7 @@ namespace Cam2d2.Bev5xV2
 
             // Writes back into the same field the index-changed handler loaded, so the two
             // mappings must agree.
-            if (p.Settings.ToolPos.Position == ToolPosType.Absolute)
+            if (p.Settings.ToolPos.Position == ToolPosType.Follow)
             {
                 p.Settings.ToolPos.FollowOffset = ToolOffset.Value;
             }
@@ -494,14 +494,14 @@ namespace Cam2d2.Bev5xV2
         {
             // The button only swaps the upper and lower kerf-able sides; other kerf types stay as
             // they are. Changing the index fires the kerf handler, which stores the value.
-            if (Kerf.SelectedIndex == (int)KerfType.KerfableLower)
+            if (Kerf.SelectedIndex == (int)KerfType.Left)
             {
-                Kerf.SelectedIndex = (int)KerfType.KerfableUpper;
+                Kerf.SelectedIndex = (int)KerfType.Right;
                 return;
             }
-            if (Kerf.SelectedIndex == (int)KerfType.KerfableUpper)
+            if (Kerf.SelectedIndex == (int)KerfType.Right)
             {
-                Kerf.SelectedIndex = (int)KerfType.KerfableLower;
+                Kerf.SelectedIndex = (int)KerfType.Left;
                 return;
             }
         }

@@ -183,7 +183,7 @@ namespace Cam2d2.Bev5xV2
             {
                 // Each position mode keeps its own offset field. Stock mode shares PlaneOffset
                 // with Plane mode, and the remaining mode takes the Z of a picked point.
-                if (tp.Settings.ToolPos.Position == ToolPosType.Surface)
+                if (tp.Settings.ToolPos.Position == ToolPosType.Follow)
                 {
                     tp.Settings.ToolPos.FollowOffset = BevAPI.GetDist(LTF.SpecifyDistance, null, null, null);
                     ToolOffset.Value = tp.Settings.ToolPos.FollowOffset;
@@ -370,7 +370,7 @@ namespace Cam2d2.Bev5xV2
             {
                 List<Segment3D> conset = BevAPI.CollectConnectionSegments();
                 List<Line3d> lines = new List<Line3d>();
-                Extents3d ext = new Extents3d();
+                DALVEREX.Genamo.Extents3d ext = new DALVEREX.Genamo.Extents3d();
                 foreach (Segment3D seg in conset)
                 {
                     Line3d line = new Line3d(seg.P0.X, seg.P0.Y, seg.P0.Z, seg.P1.X, seg.P1.Y, seg.P1.Z);
@@ -527,7 +527,7 @@ namespace Cam2d2.Bev5xV2
                                 // Leads are clamped before the recalculation and the kerf comes
                                 // after it, so both work on the final geometry.
                                 tp.Recalculate(false, null);
-                                if (tp.Settings.Kerf != ToolPathSettings.KerfType.none)
+                                if (tp.Settings.Kerf != KerfType.None)
                                     tp.AutoKerf();
 
 
@@ -566,7 +566,7 @@ namespace Cam2d2.Bev5xV2
         private devDept.Eyeshot.Entities.Line FindAxis(EntityContour c, GeometryGrid3d<Line3d> grid)
         {
             var cc = new CompCurve(c,0.001);
-            Extents3d ext = new Extents3d(cc.Extents.MinPoint.X, cc.Extents.MinPoint.Y, cc.Extents.MinPoint.Z,
+            DALVEREX.Genamo.Extents3d ext = new DALVEREX.Genamo.Extents3d(cc.Extents.MinPoint.X, cc.Extents.MinPoint.Y, cc.Extents.MinPoint.Z,
               cc.Extents.MaxPoint.X, cc.Extents.MaxPoint.Y, cc.Extents.MaxPoint.Z);
             ext.Offset(0.1);
             List<Line3d> l = grid.Collect(ext);
@@ -607,7 +607,7 @@ namespace Cam2d2.Bev5xV2
 
             this.Visible = false;
             EventOption event_original_state;
-            List<Entity> surfaceset = new List<Entity>();
+            List<devDept.Eyeshot.Entities.Entity> surfaceset = new List<devDept.Eyeshot.Entities.Entity>();
 
             List<Surface> surfaces = BevAPI.SelectSurfaces(LTF.SelectSurfaces, out event_original_state, null);
 
@@ -630,7 +630,7 @@ namespace Cam2d2.Bev5xV2
             else
             {
 
-                var window = BevAPI.ShowNonModalInfo(@this.processcollisions, this.pleasewait);
+                var window = BevAPI.ShowNonModalInfo(@this.processcollisions, @this.pleasewait);
                 pp.AutoNormalCut(null);
                 ToolPathBlock block = pp.GetBlock(null);
                 block.UpdateConnections();
@@ -939,7 +939,7 @@ namespace Cam2d2.Bev5xV2
             try
             {
 
-                DataPointEvent makeTabs = new DataPointEvent(@this.ascent2, tp);
+                DataPointsEvent makeTabs = new DataPointsEvent(@this.ascent2, tp);
                 makeTabs.Run();
                 if (!skiprecalc)
                     Recalculate();

@@ -533,7 +533,7 @@ namespace Cam2d2.Bev5xV2
 				et.Recalculate();
 				UpdateRapids();
 
-				et.EditLeadin();
+				et.EditLeadin(false);
 				var st2 = et.GetLeadinLine();
 				st2.LineWeightMethod = devDept.Eyeshot.Entities.colorMethodType.byLayer;
 				st2.LineWeight = 3;
@@ -543,7 +543,7 @@ namespace Cam2d2.Bev5xV2
 				// The lead-out plane starts as a copy of the edited lead-in plane. Cloning keeps
 				// later edits to one from changing the other.
 				et.Settings.Leads.LeadoutPlane = (Plane)et.Settings.Leads.LeadinPlane.Clone();
-				et.EditLeadout();
+				et.EditLeadout(false);
 
 				et.Recalculate();
 				BevAPI.Viewport.Entities.Remove(st2);

@@ -490,7 +490,7 @@ namespace Cam2d2.Bev5xV2
 
 				// Lead angles are applied only when Kerf is not Center; for Center the user is
 				// shown a message and the angles are skipped.
-				if( tp.Settings.Kerf != MachiningSide.Center )
+				if( tp.Settings.Kerf != KerfType.None )
 				{
 					tp.SetLeadInAngle( lead.selectedlead.InAngle );
 					tp.SetLeadOutAngle( lead.selectedlead.OutAngle );

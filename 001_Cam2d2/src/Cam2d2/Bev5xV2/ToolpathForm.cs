@@ -344,7 +344,7 @@ namespace Cam2d2.Bev5xV2
             }
             attrlist.Sort();
             // can't use the attrlist directly due to design bug
-            object[] list = attrlist.Unique<string>().ToArray();
+            object[] list = Calc.Unique<string>(attrlist).ToArray();
             Attributes.Items.AddRange(list);
             Attributes.SelectedIndex = Attributes.Items.IndexOf(lastAttr);
 
@@ -943,6 +943,112 @@ namespace Cam2d2.Bev5xV2
             {
                 Recalculate();
             }
+        }
+
+        // skiprecalc is set while UpdateEdits fills the controls, so their change handlers store
+        // the values without recalculating.
+        bool skiprecalc;
+        bool hascam5x;
+        EntityRapid Rapids;
+        Material2 mat;
+        Machine2 mac;
+        Extents3d ModelExtents;
+        // The quads shown while the pointer is over the engagement and tool position plane buttons.
+        devDept.Eyeshot.Entities.Entity EngagementPlane;
+        devDept.Eyeshot.Entities.Entity ToolPosPlane;
+        double BridgeWidth;
+        List<Segment3D> ConSegs;
+        GeometryGrid3d<Triangle3d> TGrid;
+
+        /// <summary>
+        /// Adds cuts from picked closed contours: each pick is paired with its lower contour through
+        /// the connection segments and gets a toolpath with the dialog's (or the selected toolpath's)
+        /// settings and automatic leads and kerf. With loop set, picking goes on until it is ended.
+        /// </summary>
+        void AddCut(bool loop)
+        {
+            EntityToolPath cur = null;
+            if (listBox1.SelectedItem != null)
+            {
+                cur = (listBox1.SelectedItem as ToolpathItem).tp;
+            }
+            var connection = BevAPI.CollectConnectionSegments();
+            var triangles = BevAPI.CollectTriangles(out var extents, null, 20);
+            try
+            {
+                Visible = false;
+                BevAPI.ShowContours(true);
+                List<ICurve> cs = new List<ICurve>();
+                foreach (var ent in BevAPI.Viewport.Entities)
+                {
+                    if (ent is EntityContour && (ent as EntityContour).IsClosed)
+                    {
+                        cs.Add(ent as ICurve);
+                    }
+                }
+                do
+                {
+                    if (!GetCurves(out Point3D r, out int seg, cs, out EntityContour top, out EntityContour bot, out EntityContour sub,
+                            connection, null, out bool isundo, null))
+                    {
+                        break;
+                    }
+                    CalcSettings(cur, sub, out ToolPathSettings s, out string name);
+                    AutoLeadsAndKerf(sub, s, triangles);
+                    EntityToolPath tp = EntityToolPath.Create(name, sub, top, bot, s);
+                    int pos = listBox1.Items.Add(new ToolpathItem(tp));
+                    tp.Position = pos;
+                    BevAPI.Viewport.Add(tp, false);
+                    if (Rapids == null)
+                    {
+                        Rapids = EntityRapid.Create();
+                        BevAPI.Viewport.Add(Rapids, false);
+                    }
+                    listBox1.ClearSelected();
+                    listBox1.SelectedIndex = pos;
+                    BevAPI.Invalidate();
+                }
+                while (loop && cs.Count > 0);
+            }
+            finally
+            {
+                BevAPI.ShowContours(true);
+                Visible = true;
+            }
+        }
+
+        /// <summary>
+        /// Settings for a new cut along contour c: those of cur, or the dialog's when cur is null,
+        /// with the lead planes on the contour's best-fit plane; the name numbers the new list entry.
+        /// </summary>
+        void CalcSettings(EntityToolPath cur, EntityContour c, out ToolPathSettings s, out string name)
+        {
+            s = new ToolPathSettings();
+            Plane p = BevAPI.FindBestPlane(new List<Point3D>(c.Vertices));
+            s.Leads.LeadinPlane = (Plane)p.Clone();
+            s.Leads.LeadoutPlane = (Plane)p.Clone();
+            GetSetting(cur, s);
+            name = "T" + listBox1.Items.Count.ToString();
+        }
+
+        void AutoLeadsAndKerf(EntityContour sub, ToolPathSettings s, GeometryGrid3d<Triangle3d> grid)
+        {
+            AutoToolpaths.LeadsAndKerf(sub, s, grid);
+        }
+
+        /// <summary>
+        /// The index in curves of the contour that top is joined to by the connection segments,
+        /// or -1.
+        /// </summary>
+        int FindConnectedContour(EntityContour top, List<Segment3D> cons, List<ICurve> curves)
+        {
+            List<EntityContour> cntrs = new List<EntityContour>();
+            foreach (ICurve c in curves)
+            {
+                cntrs.Add(c as EntityContour);
+            }
+            var bot = AutoToolpaths.ConnectedContour(top, cons, cntrs);
+            return bot == null ? -1 : curves.IndexOf(bot);
         }
     }
 }
