@@ -4266,5 +4266,6 @@ namespace ad
         public static string zri() => ajm.djz[19579] ?? dka(19579, 0, 0);
         public static string zrj() => ajm.djz[19580] ?? dka(19580, 0, 0);
         public static string zrk() => ajm.djz[19581] ?? dka(19581, 0, 0);
+        public static string zsa() => ajm.djz[19600] ?? dka(19600, 0, 0);
     }
 }

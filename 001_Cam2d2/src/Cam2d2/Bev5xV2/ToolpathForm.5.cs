@@ -458,7 +458,7 @@ namespace Cam2d2.Bev5xV2
 			if( tp == null )
 				return;
 
-			LeadForm lead = new LeadForm( LeadType.External, mac.Type, true );
+			LeadForm lead = new LeadForm( LeadType.External, mac.Type, true, 0 );
 
 			if( lead.ShowDialog() == System.Windows.Forms.DialogResult.OK )
 			{

@@ -120,5 +120,14 @@ namespace DALVEREX.DORROTRA
         {
             return Cam2d2.Bev5xV2.Format.ParseReal(src, out remenant);
         }
+
+        /// <summary>
+        /// With decimals places in metric units and usdecimals in US units, as UniEdit's
+        /// DecimalPlaces and USDecimalPlaces.
+        /// </summary>
+        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int decimals, int usdecimals)
+        {
+            return DistToString(drw, dist, UnitConverter.UnitSystem == UnitSystem.Metric ? decimals : usdecimals, trimzeros, showunit, UnitType.None);
+        }
     }
 }

@@ -6866,6 +6866,12 @@ namespace DALVEREX.DORROTRA
         {
             return Translator.GetString(str);
         }
+        #region lat
+        public static string lat
+        {
+            get { return GetString(ad.ajm.zsa()); }
+        }
+        #endregion
 
     }
 }
