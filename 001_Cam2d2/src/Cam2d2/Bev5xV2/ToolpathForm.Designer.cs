@@ -114,6 +114,7 @@ namespace Cam2d2.Bev5xV2
 			this.SixAxisMinimizeTilt = new System.Windows.Forms.CheckBox();
 			this.SixAxisToCenter = new System.Windows.Forms.CheckBox();
 			this.SixAxisAutomaticRotation = new System.Windows.Forms.CheckBox();
+			this.label115 = new System.Windows.Forms.Label();
 			this.SixAxisRotationIndex = new DALVEREX.DORROTRA.UniEdit();
 			this.MinMaxTilt = new System.Windows.Forms.Label();
 			this.MinMaxZ = new System.Windows.Forms.Label();
@@ -1090,12 +1091,21 @@ namespace Cam2d2.Bev5xV2
 			this.SixAxisAutomaticRotation.CheckedChanged += new System.EventHandler(this.SixAxisAutomaticRotation_CheckedChanged);
 			this.panel1.Controls.Add(this.SixAxisAutomaticRotation);
 			// 
+			// label115
+			// 
+			this.label115.Location = new System.Drawing.Point(140, 605);
+			this.label115.Name = "label115";
+			this.label115.Size = new System.Drawing.Size(150, 20);
+			this.label115.TabIndex = 65;
+			this.label115.Text = "Rotation index";
+			this.panel1.Controls.Add(this.label115);
+			// 
 			// SixAxisRotationIndex
 			// 
-			this.SixAxisRotationIndex.Location = new System.Drawing.Point(140, 602);
+			this.SixAxisRotationIndex.Location = new System.Drawing.Point(296, 602);
 			this.SixAxisRotationIndex.Name = "SixAxisRotationIndex";
-			this.SixAxisRotationIndex.Size = new System.Drawing.Size(150, 20);
-			this.SixAxisRotationIndex.TabIndex = 65;
+			this.SixAxisRotationIndex.Size = new System.Drawing.Size(100, 20);
+			this.SixAxisRotationIndex.TabIndex = 66;
 			this.SixAxisRotationIndex.DecimalPlaces = 0;
 			this.SixAxisRotationIndex.Validated += new System.EventHandler(this.SixAxisRotationIndex_Validated);
 			this.panel1.Controls.Add(this.SixAxisRotationIndex);
@@ -1105,7 +1115,7 @@ namespace Cam2d2.Bev5xV2
 			this.MinMaxTilt.Location = new System.Drawing.Point(4, 631);
 			this.MinMaxTilt.Name = "MinMaxTilt";
 			this.MinMaxTilt.Size = new System.Drawing.Size(460, 20);
-			this.MinMaxTilt.TabIndex = 66;
+			this.MinMaxTilt.TabIndex = 67;
 			this.MinMaxTilt.Text = "";
 			this.panel1.Controls.Add(this.MinMaxTilt);
 			// 
@@ -1114,7 +1124,7 @@ namespace Cam2d2.Bev5xV2
 			this.MinMaxZ.Location = new System.Drawing.Point(4, 657);
 			this.MinMaxZ.Name = "MinMaxZ";
 			this.MinMaxZ.Size = new System.Drawing.Size(460, 20);
-			this.MinMaxZ.TabIndex = 67;
+			this.MinMaxZ.TabIndex = 68;
 			this.MinMaxZ.Text = "";
 			this.panel1.Controls.Add(this.MinMaxZ);
 			// 
@@ -1123,7 +1133,7 @@ namespace Cam2d2.Bev5xV2
 			this.MinMaxEng.Location = new System.Drawing.Point(4, 683);
 			this.MinMaxEng.Name = "MinMaxEng";
 			this.MinMaxEng.Size = new System.Drawing.Size(460, 20);
-			this.MinMaxEng.TabIndex = 68;
+			this.MinMaxEng.TabIndex = 69;
 			this.MinMaxEng.Text = "";
 			this.panel1.Controls.Add(this.MinMaxEng);
 			// 
@@ -1285,6 +1295,7 @@ namespace Cam2d2.Bev5xV2
 		private System.Windows.Forms.CheckBox SixAxisMinimizeTilt;
 		private System.Windows.Forms.CheckBox SixAxisToCenter;
 		private System.Windows.Forms.CheckBox SixAxisAutomaticRotation;
+		private System.Windows.Forms.Label label115;
 		private DALVEREX.DORROTRA.UniEdit SixAxisRotationIndex;
 		private System.Windows.Forms.Label MinMaxTilt;
 		private System.Windows.Forms.Label MinMaxZ;
