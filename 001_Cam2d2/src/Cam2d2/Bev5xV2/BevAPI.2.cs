@@ -8,6 +8,11 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using LTF = DALVEREX.DORROTRA.LTF;
 using Point = System.Drawing.Point;
+using Triangle3d = DALVEREX.Genamo.Triangle3d;
+using Vector3d = DALVEREX.Genamo.Vector3d;
+using Region2d = DALVEREX.Genamo.Region2d;
+using Poly2d = DALVEREX.Genamo.Poly2d;
+using Extents2d = DALVEREX.Genamo.Extents2d;
 
 namespace Cam2d2.Bev5xV2
 {
@@ -561,6 +566,552 @@ namespace Cam2d2.Bev5xV2
             Transformation t = new Transformation();
             t.Translation(v);
             TransformAll(t);
+        }
+            /// <summary>
+        /// Whether the 5-axis CAM feature is licensed (the toolpath commands offer their 5-axis
+        /// options only then).
+        /// </summary>
+        public static bool HasCAM5X()
+        {
+            return DALVEREX.DORROTRA.CoreAPI.IsFeatureLicensed(DALVEREX.DORROTRA.License.CAM5X);
+        }
+
+        /// <summary>
+        /// The current machine cuts flat sheets only: it has no bevel head.
+        /// </summary>
+        public static bool IsMachineFlatMode()
+        {
+            CamAPI.GetMatMacOrDefault(out Material2 mat, out Machine2 mac);
+            return mac == null || mac.HeadType == 0;
+        }
+
+        /// <summary>
+        /// The number as text with at most decimals places; trim drops the trailing zeros.
+        /// </summary>
+        public static string RealToString(double value, int decimals, bool trim = false)
+        {
+            string s = Math.Round(value, decimals).ToString("F" + decimals, System.Globalization.CultureInfo.InvariantCulture);
+            if (trim && s.Contains("."))
+                s = s.TrimEnd('0').TrimEnd('.');
+            return s;
+        }
+
+        /// <summary>
+        /// The line stipple of the dashed overlay lines.
+        /// </summary>
+        public static short stipMask = 0x00FF;
+
+        /// <summary>
+        /// The labels of the sketch plane's axis arrows.
+        /// </summary>
+        public static class LocalizationTable
+        {
+            public static string X { get { return "X"; } }
+            public static string Y { get { return "Y"; } }
+            public static string Z { get { return "Z"; } }
+        }
+
+        /// <summary>
+        /// Makes sure the dash-dot line type that rapids are drawn with is in the viewport.
+        /// </summary>
+        public static void CheckDashDot()
+        {
+            string name = ad.ajm.jdx();
+            if (!Viewport.LineTypes.Contains(name))
+                Viewport.LineTypes.Add(new devDept.Eyeshot.LinePattern(name, new float[] { 5, -1.5f, .25f, -1.5f }));
+        }
+
+        public static void ShowGrid(bool show)
+        {
+            MainForm.VisibleGrid = show;
+            Viewport.Viewports[0].Grids[0].Visible = show;
+            Viewport.Invalidate();
+        }
+
+        /// <summary>
+        /// Shows the text in a small window that closes itself after ms milliseconds.
+        /// </summary>
+        public static void ShowTempMessage(string text, int ms)
+        {
+            GuppyGUI.Window w = ShowNonModalInfo(text);
+            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
+            t.Interval = Math.Max(1, ms);
+            t.Tick += (s, e) => { t.Stop(); t.Dispose(); w.Dispose(); };
+            t.Start();
+        }
+
+        /// <summary>
+        /// The curves of the model; includeContours takes the contour entities too, visibleOnly
+        /// skips hidden ones.
+        /// </summary>
+        public static List<ICurve> GetAllCurves(bool includeContours, bool visibleOnly)
+        {
+            List<ICurve> res = new List<ICurve>();
+            foreach (Entity e in Viewport.Entities)
+            {
+                if (!(e is ICurve) || (visibleOnly && !e.Visible)) continue;
+                if (e is EntityContour && !includeContours) continue;
+                res.Add(e as ICurve);
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// Splits the curve at parameter t: the part before and the part after.
+        /// </summary>
+        public static ICurve[] Split(ICurve c, double t)
+        {
+            if (!c.SplitAt(t, out ICurve lower, out ICurve upper))
+            {
+                if (t <= c.Domain.Min) return new ICurve[] { null, c };
+                return new ICurve[] { c, null };
+            }
+            return new ICurve[] { lower, upper };
+        }
+
+        /// <summary>
+        /// Each contour of the 2D region as a curve in the plane.
+        /// </summary>
+        public static List<ICurve> RegionToPlane(Region2d reg, Plane plane)
+        {
+            List<ICurve> res = new List<ICurve>();
+            foreach (Poly2d p in reg)
+                res.Add(Poly2dToICurve(p, plane));
+            return res;
+        }
+
+        /// <summary>
+        /// Joins the curves end to end (ends closer than tol meet) into chains.
+        /// </summary>
+        public static List<CompositeCurve> JoinCurves(List<ICurve> curves, double tol)
+        {
+            List<ICurve> left = new List<ICurve>();
+            foreach (ICurve c in curves)
+                if (c != null) left.Add((ICurve)c.Clone());
+            List<CompositeCurve> res = new List<CompositeCurve>();
+            while (left.Count > 0)
+            {
+                List<ICurve> chain = new List<ICurve> { left[0] };
+                left.RemoveAt(0);
+                bool grown = true;
+                while (grown)
+                {
+                    grown = false;
+                    for (int i = 0; i < left.Count; i++)
+                    {
+                        ICurve c = left[i];
+                        Point3D s = chain[0].StartPoint, e = chain[chain.Count - 1].EndPoint;
+                        if (e.DistanceTo(c.StartPoint) <= tol) chain.Add(c);
+                        else if (e.DistanceTo(c.EndPoint) <= tol) { c.Reverse(); chain.Add(c); }
+                        else if (s.DistanceTo(c.EndPoint) <= tol) chain.Insert(0, c);
+                        else if (s.DistanceTo(c.StartPoint) <= tol) { c.Reverse(); chain.Insert(0, c); }
+                        else continue;
+                        left.RemoveAt(i);
+                        grown = true;
+                        break;
+                    }
+                }
+                res.Add(CreateCompositeCurve(chain));
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// The curve projected along v onto the plane, as a polyline of its flattened points.
+        /// </summary>
+        public static LinearPath Project(ICurve c, Plane plane, Vector3D v)
+        {
+            List<Point3D> pts = new List<Point3D>();
+            foreach (Point3D p in FlattenICurve(c))
+                if (plane.Intersection(p, v, out Point3D q)) pts.Add(q);
+            return new LinearPath(pts);
+        }
+
+        /// <summary>
+        /// The triangles of the shaded entities (meshes, solids, surfaces, regions) in world
+        /// coordinates: of ents, or of the whole model when ents is null; visibleOnly skips hidden
+        /// ones.
+        /// </summary>
+        public static List<Triangle3d> GetTriangles(List<Entity> ents = null, bool visibleOnly = false)
+        {
+            List<Triangle3d> res = new List<Triangle3d>();
+            foreach (Entity e in ents ?? new List<Entity>(Viewport.Entities))
+            {
+                if (visibleOnly && !e.Visible) continue;
+                res.AddRange(GetTriangles(e));
+            }
+            return res;
+        }
+
+        public static List<Triangle3d> GetTriangles(Entity e)
+        {
+            List<Triangle3d> res = new List<Triangle3d>();
+            Mesh m = ToMesh(e);
+            if (m == null) return res;
+            foreach (devDept.Geometry.IndexTriangle t in m.Triangles)
+            {
+                if (t == null) continue;
+                res.Add(new Triangle3d(Point3d(m.Vertices[t.V1]), Point3d(m.Vertices[t.V2]), Point3d(m.Vertices[t.V3])));
+            }
+            return res;
+        }
+
+        private static Mesh ToMesh(Entity e)
+        {
+            if (e is Mesh) return (Mesh)e;
+            if (e is Brep) return ((Brep)e).ConvertToMesh(0.1, 0, Mesh.natureType.Plain, true);
+            if (e is Surface) return ((Surface)e).ConvertToMesh(0.1, 0, Mesh.natureType.Plain, true);
+            if (e is Solid) return ((Solid)e).ConvertToMesh(true);
+            if (e is devDept.Eyeshot.Entities.Region) return ((devDept.Eyeshot.Entities.Region)e).ConvertToMesh();
+            if (e is devDept.Eyeshot.Entities.Triangle) return ((devDept.Eyeshot.Entities.Triangle)e).ConvertToMesh(0.1, 0, Mesh.natureType.Plain, true);
+            return null;
+        }
+
+        /// <summary>
+        /// A grid of the model's triangles (or those of ents) for fast lookups near a point; ext is
+        /// the box around them.
+        /// </summary>
+        public static DALVEREX.Genamo.GeometryGrid3d<Triangle3d> CollectTriangles(out Extents3d ext, List<Entity> ents = null, int divisions = 20)
+        {
+            List<Triangle3d> tris = GetTriangles(ents, true);
+            DALVEREX.Genamo.Extents3d box = new DALVEREX.Genamo.Extents3d();
+            foreach (Triangle3d t in tris)
+                box.Append(t.Extents);
+            box.Offset(1);
+            DALVEREX.Genamo.GeometryGrid3d<Triangle3d> grid = new DALVEREX.Genamo.GeometryGrid3d<Triangle3d>();
+            if (tris.Count > 0)
+            {
+                grid.Reset(box, divisions);
+                grid.Add(tris);
+            }
+            ext = tris.Count > 0 ? new Extents3d(box.MinPoint.x, box.MinPoint.y, box.MinPoint.z, box.MaxPoint.x, box.MaxPoint.y, box.MaxPoint.z) : new Extents3d();
+            return grid;
+        }
+
+        /// <summary>
+        /// The normal of the model near pos that is closest in angle to dir, turned to dir's side;
+        /// dir itself when no triangle is near.
+        /// </summary>
+        public static Vector3D GetBestNormal(Point3D pos, DALVEREX.Genamo.GeometryGrid3d<Triangle3d> grid, Vector3D dir)
+        {
+            Vector3D d = (Vector3D)dir.Clone();
+            d.Normalize();
+            Vector3D best = null;
+            double bestang = 0;
+            foreach (Triangle3d t in grid.Collect(pos.X, pos.Y, pos.Z, 0.1))
+            {
+                Vector3d n = t.Normal;
+                Vector3D nv = new Vector3D(n.x, n.y, n.z);
+                if (Vector3D.Dot(nv, d) < 0) nv.Negate();
+                double ang = Vector3D.AngleBetween(nv, d);
+                if (best == null || ang < bestang)
+                {
+                    best = nv;
+                    bestang = ang;
+                }
+            }
+            return best ?? (Vector3D)dir.Clone();
+        }
+
+        /// <summary>
+        /// The connections of all toolpaths (top to bottom position) in world coordinates.
+        /// </summary>
+        public static List<Segment3D> CollectConnectionSegments()
+        {
+            List<Segment3D> res = new List<Segment3D>();
+            foreach (EntityToolPath tp in GetAllToolpaths())
+            {
+                ToolPathBlock b = tp.GetBlock();
+                if (b == null) continue;
+                foreach (ConnectionVector c in b.Connections)
+                {
+                    Point3D p0 = (Point3D)c.TopPos.Clone(), p1 = (Point3D)c.BotPos.Clone();
+                    p0.TransformBy(tp.Transformation);
+                    p1.TransformBy(tp.Transformation);
+                    res.Add(new Segment3D(p0, p1));
+                }
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// The axes of the model's circles and arcs: through the centre along the normal, as long
+        /// as the diameter.
+        /// </summary>
+        public static List<Segment3D> CollectAxis()
+        {
+            List<Segment3D> res = new List<Segment3D>();
+            foreach (ICurve c in GetAllCurves(false, true))
+                foreach (ICurve part in c.GetIndividualCurves())
+                {
+                    Arc a = part as Arc;
+                    if (a == null) continue;
+                    Vector3D n = (Vector3D)a.Plane.AxisZ.Clone();
+                    n.Normalize();
+                    res.Add(new Segment3D(a.Center - n * a.Radius, a.Center + n * a.Radius));
+                }
+            return res;
+        }
+
+        /// <summary>
+        /// The six faces of the box.
+        /// </summary>
+        public static List<Quad> CreateBoxQuads(Extents3d e)
+        {
+            Point3D a = e.MinPoint, b = e.MaxPoint;
+            Point3D[] p = {
+                new Point3D(a.X, a.Y, a.Z), new Point3D(b.X, a.Y, a.Z), new Point3D(b.X, b.Y, a.Z), new Point3D(a.X, b.Y, a.Z),
+                new Point3D(a.X, a.Y, b.Z), new Point3D(b.X, a.Y, b.Z), new Point3D(b.X, b.Y, b.Z), new Point3D(a.X, b.Y, b.Z) };
+            return new List<Quad> {
+                new Quad(p[0], p[3], p[2], p[1]), new Quad(p[4], p[5], p[6], p[7]),
+                new Quad(p[0], p[1], p[5], p[4]), new Quad(p[1], p[2], p[6], p[5]),
+                new Quad(p[2], p[3], p[7], p[6]), new Quad(p[3], p[0], p[4], p[7]) };
+        }
+
+        /// <summary>
+        /// The plane of the model box's face nearest to p, through p, facing out of the box.
+        /// </summary>
+        public static Plane ClosestOrtoPlane(Point3D p)
+        {
+            Extents3d e = ModelExtents;
+            Point3D a = e.MinPoint, b = e.MaxPoint;
+            double[] d = { Math.Abs(p.X - a.X), Math.Abs(p.X - b.X), Math.Abs(p.Y - a.Y), Math.Abs(p.Y - b.Y), Math.Abs(p.Z - a.Z), Math.Abs(p.Z - b.Z) };
+            Vector3D[] n = { -Vector3D.AxisX, Vector3D.AxisX, -Vector3D.AxisY, Vector3D.AxisY, -Vector3D.AxisZ, Vector3D.AxisZ };
+            int best = 0;
+            for (int i = 1; i < d.Length; i++)
+                if (d[i] < d[best]) best = i;
+            return new Plane((Point3D)p.Clone(), n[best]);
+        }
+
+        /// <summary>
+        /// The point whose screen position is nearest the mouse, within maxdist pixels; null when
+        /// none is that near.
+        /// </summary>
+        public static Point3D Snap(List<Point3D> pts, Point mouse, double maxdist)
+        {
+            Point3D res = null;
+            double best = maxdist;
+            foreach (Point3D p in pts)
+            {
+                Point3D s = Viewport.WorldToScreen(p);
+                double d = Math.Sqrt((s.X - mouse.X) * (s.X - mouse.X) + (s.Y - mouse.Y) * (s.Y - mouse.Y));
+                if (d <= best)
+                {
+                    best = d;
+                    res = p;
+                }
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// Where the line of sight under the mouse first meets the entity's surface, with the
+        /// surface normal there (turned to the viewer).
+        /// </summary>
+        public static bool PointOnSurface(Entity s, Point mouse, out Point3D point, out Vector3D normal)
+        {
+            point = null;
+            normal = null;
+            Segment3D ray = GetCamRay(mouse);
+            Vector3D dir = ray.P1 - ray.P0;
+            double best = double.MaxValue;
+            foreach (Triangle3d t in GetTriangles(s))
+            {
+                Point3D a = Point3D(t.p1), b = Point3D(t.p2), c = Point3D(t.p3);
+                Vector3D e1 = b - a, e2 = c - a;
+                Vector3D h = Vector3D.Cross(dir, e2);
+                double det = Vector3D.Dot(e1, h);
+                if (Math.Abs(det) < 1e-12) continue;
+                Vector3D sv = ray.P0 - a;
+                double u = Vector3D.Dot(sv, h) / det;
+                if (u < 0 || u > 1) continue;
+                Vector3D q = Vector3D.Cross(sv, e1);
+                double v = Vector3D.Dot(dir, q) / det;
+                if (v < 0 || u + v > 1) continue;
+                double tt = Vector3D.Dot(e2, q) / det;
+                if (tt < 0 || tt >= best) continue;
+                best = tt;
+                point = ray.P0 + dir * tt;
+                normal = Vector3D.Cross(e1, e2);
+                normal.Normalize();
+                if (Vector3D.Dot(normal, dir) > 0) normal.Negate();
+            }
+            return point != null;
+        }
+
+        /// <summary>
+        /// The edge curves of the solid.
+        /// </summary>
+        public static ICurve[] ExtractEdges(Brep b)
+        {
+            List<ICurve> res = new List<ICurve>();
+            foreach (Brep.Edge e in b.Edges)
+                if (e.Curve != null) res.Add((ICurve)e.Curve.Clone());
+            return res.ToArray();
+        }
+
+        public static bool IsFaceSelected(Brep b, Brep.Face face)
+        {
+            int idx = Array.IndexOf(b.Faces, face);
+            return idx >= 0 && Array.IndexOf(b.GetSelectedFaces(null), idx) >= 0;
+        }
+
+        /// <summary>
+        /// Lets the user pick an edge of a solid: b is the solid, i the edge index.
+        /// </summary>
+        public static void PickBrepEdge(string caption, out Brep b, out int i)
+        {
+            List<ICurve> curves = new List<ICurve>();
+            List<DALVEREX.Genamo.Pair<Brep, int>> owners = new List<DALVEREX.Genamo.Pair<Brep, int>>();
+            foreach (Brep br in GetAllSolid3D())
+                for (int k = 0; k < br.Edges.Length; k++)
+                    if (br.Edges[k].Curve != null)
+                    {
+                        curves.Add(br.Edges[k].Curve);
+                        owners.Add(new DALVEREX.Genamo.Pair<Brep, int>(br, k));
+                    }
+            ICurve c = PickICurve(caption, curves);
+            int idx = curves.IndexOf(c);
+            if (idx < 0)
+                throw new OperationCanceledException();
+            b = owners[idx].First;
+            i = owners[idx].Second;
+        }
+
+        /// <summary>
+        /// Mends the solids: rebuilds their faces with healing.
+        /// </summary>
+        public static void FixTopology()
+        {
+            foreach (Brep b in GetAllSolid3D())
+                b.Rebuild(0.01, true);
+            Viewport.Entities.Regen();
+        }
+
+        /// <summary>
+        /// Splits each mesh of the model into one mesh per face (triangles whose normals differ
+        /// by at most 30 degrees across shared edges), so faces can be picked one by one.
+        /// </summary>
+        public static void ConvertMeshEnts()
+        {
+            foreach (Entity e in new List<Entity>(Viewport.Entities))
+            {
+                Mesh m = e as Mesh;
+                if (m == null || m.Triangles.Length == 0) continue;
+                bool[] done = new bool[m.Triangles.Length];
+                List<Mesh> faces = new List<Mesh>();
+                for (int t = 0; t < m.Triangles.Length; t++)
+                {
+                    if (done[t]) continue;
+                    List<devDept.Geometry.IndexTriangle> tris = new List<devDept.Geometry.IndexTriangle>();
+                    foreach (int k in m.GetFaceTriangles(t, 30))
+                        if (!done[k]) { done[k] = true; tris.Add(m.Triangles[k]); }
+                    Mesh f = new Mesh(m.Vertices, tris);
+                    f.CopyAttributes(m);
+                    faces.Add(f);
+                }
+                if (faces.Count <= 1) continue;
+                Viewport.Remove(m);
+                foreach (Mesh f in faces)
+                    Viewport.Entities.Add(f);
+            }
+            Viewport.Invalidate();
+        }
+
+        /// <summary>
+        /// Wraps each toolpath block reference of the model (one read from a file) as a
+        /// toolpath entity.
+        /// </summary>
+        public static void ReplaceToolpaths()
+        {
+            foreach (Entity e in new List<Entity>(Viewport.Entities))
+            {
+                BlockReference br = e as BlockReference;
+                if (br == null || br is EntityToolPath || !(Viewport.Blocks[br.BlockName] is ToolPathBlock)) continue;
+                int idx = Viewport.Entities.IndexOf(e);
+                Viewport.Entities[idx] = new EntityToolPath(br, Viewport);
+            }
+        }
+
+        /// <summary>
+        /// Counts each master toolpath's slaves (the toolpaths sharing its block); a slave whose
+        /// master is gone becomes the master.
+        /// </summary>
+        public static void UpdateMasterSlaves()
+        {
+            Dictionary<string, EntityToolPath> masters = new Dictionary<string, EntityToolPath>();
+            List<EntityToolPath> all = GetAllToolpaths();
+            foreach (EntityToolPath tp in all)
+                if (!tp.Slave && !masters.ContainsKey(tp.BlockName)) masters[tp.BlockName] = tp;
+            foreach (EntityToolPath tp in all)
+                if (tp.Slave && !masters.ContainsKey(tp.BlockName))
+                {
+                    tp.Slave = false;
+                    masters[tp.BlockName] = tp;
+                }
+            foreach (EntityToolPath m in masters.Values)
+                m.Settings.Slaves = 0;
+            foreach (EntityToolPath tp in all)
+                if (tp.Slave) masters[tp.BlockName].Settings.Slaves++;
+        }
+
+        /// <summary>
+        /// The cutting tool of the simulation (the one last edited, or the default one).
+        /// </summary>
+        public static SimTool GetTool()
+        {
+            if (simTool == null) simTool = new SimTool();
+            return simTool;
+        }
+
+        private static SimTool simTool;
+
+        /// <summary>
+        /// Two corners picked by the user (from basepoint when given); null when cancelled.
+        /// </summary>
+        public static Extents2d GetBox(Point3D basepoint)
+        {
+            Point3D p1 = basepoint ?? GetPoint(LTF.SpecifyPoint);
+            if (p1 == null) return null;
+            Point3D p2 = GetPoint(LTF.SpecifyPoint, p1);
+            if (p2 == null) return null;
+            return new Extents2d(p1.X, p1.Y, p2.X, p2.Y);
+        }
+
+        /// <summary>
+        /// One of the given curves picked by the user (next, when given, is highlighted as the
+        /// proposed one); option is set instead when the user chose an option.
+        /// </summary>
+        public static ICurve GetICurve(string caption, List<ICurve> curves, ICurve next, out EventOption option,
+            Action<Entity> drawfunc, IEnumerable<EventOption> options, float lineweight)
+        {
+            float w = 0;
+            if (next != null)
+            {
+                w = next.LineWeight;
+                next.LineWeight = lineweight;
+                Invalidate();
+            }
+            try
+            {
+                return SelectICurve(caption, curves, out option, out Point3D _, drawfunc, options);
+            }
+            finally
+            {
+                if (next != null) next.LineWeight = w;
+            }
+        }
+
+        /// <summary>
+        /// One of the model's contours picked by the user (other than skip), with the picked
+        /// point; visibleOnly offers only visible ones.
+        /// </summary>
+        public static EntityContour GetContour(string caption, bool visibleOnly, EntityContour skip, out Point3D point)
+        {
+            List<ICurve> contours = new List<ICurve>();
+            foreach (Entity e in Viewport.Entities)
+                if (e is EntityContour && e != skip && (!visibleOnly || e.Visible)) contours.Add(e as ICurve);
+            return SelectICurve(caption, contours, out EventOption _, out point) as EntityContour;
         }
     }
 }

@@ -127,7 +127,7 @@ namespace Cam2d2.Bev5xV2
                     {
                         // get (moving) box and triangles
                         Extents3d bb = tg.GetBox(ix, iy, iz);
-                        List<Pair<Extents3d, Triangle3d>> trilist = tg.GetTriangles(ix, iy, iz);
+                        List<Pair<DALVEREX.Genamo.Extents3d, Triangle3d>> trilist = tg.GetTriangles(ix, iy, iz);
 
                         // Empty or undefined cells are skipped before transforming their box.
                         if ((object)bb == null || trilist == null || trilist.Count <= 0) continue;

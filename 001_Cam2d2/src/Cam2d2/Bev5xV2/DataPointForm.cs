@@ -18,7 +18,7 @@ namespace Cam2d2.Bev5xV2
 	/// </summary>
 	public class DataPointsForm : NonModalForm, DALVEREX.DORROTRA.IHelpIDOverride
 	{
-		DALVEREX.Genamo.Extents3d bb;
+		Extents3d bb;
 		GeometryGrid3d<Triangle3d> grid;
 
 		EntityToolPath tp;

@@ -311,5 +311,102 @@ namespace Cam2d2.Bev5xV2
 
       return true;
     }
+      /// <summary>
+    /// The same box as the geometry kernel's extents (the kernel's grids and triangles take
+    /// those); an invalid box stays invalid.
+    /// </summary>
+    public static implicit operator DALVEREX.Genamo.Extents3d(Extents3d e)
+    {
+      if ((object)e == null) return null;
+      DALVEREX.Genamo.Extents3d r = new DALVEREX.Genamo.Extents3d();
+      if (e.valid)
+      {
+        r.Append(e.lo.X, e.lo.Y, e.lo.Z);
+        r.Append(e.hi.X, e.hi.Y, e.hi.Z);
+      }
+      return r;
+    }
+
+    public static implicit operator Extents3d(DALVEREX.Genamo.Extents3d e)
+    {
+      if ((object)e == null) return null;
+      if (!e.Valid) return new Extents3d();
+      return new Extents3d(e.MinPoint.x, e.MinPoint.y, e.MinPoint.z, e.MaxPoint.x, e.MaxPoint.y, e.MaxPoint.z);
+    }
+
+    public Extents3d(DALVEREX.Genamo.Point3d p1, DALVEREX.Genamo.Point3d p2)
+      : this(p1.x, p1.y, p1.z, p2.x, p2.y, p2.z)
+    {
+    }
+
+    /// <summary>
+    /// The cube of half-size radius around center.
+    /// </summary>
+    public Extents3d(DALVEREX.Genamo.Point3d center, double radius)
+      : this(center.x - radius, center.y - radius, center.z - radius, center.x + radius, center.y + radius, center.z + radius)
+    {
+    }
+
+    public void Append(DALVEREX.Genamo.Point3d p)
+    {
+      Append(p.x, p.y, p.z);
+    }
+
+    public double ZMin
+    {
+      get { return lo.Z; }
+    }
+
+    public double ZMax
+    {
+      get { return hi.Z; }
+    }
+
+    /// <summary>
+    /// The box both boxes share; an invalid box when they do not overlap.
+    /// </summary>
+    public Extents3d GetOverlap(Extents3d e)
+    {
+      if (!Overlaps(e))
+        return new Extents3d();
+      return new Extents3d(Math.Max(lo.X, e.lo.X), Math.Max(lo.Y, e.lo.Y), Math.Max(lo.Z, e.lo.Z),
+        Math.Min(hi.X, e.hi.X), Math.Min(hi.Y, e.hi.Y), Math.Min(hi.Z, e.hi.Z));
+    }
+
+    /// <summary>
+    /// Becomes the box around its eight corners moved by m.
+    /// </summary>
+    public void Transform(DALVEREX.Genamo.Matrix3d m)
+    {
+      if (!valid)
+        return;
+      List<Point3D> pts = Points;
+      valid = false;
+      foreach (Point3D p in pts)
+      {
+        DALVEREX.Genamo.Point3d q = new DALVEREX.Genamo.Point3d(p.X, p.Y, p.Z);
+        q.Transform(m);
+        Append(q.x, q.y, q.z);
+      }
+    }
+
+    /// <summary>
+    /// The twelve edges: the bottom face, the top face, then the four upright ones.
+    /// </summary>
+    public List<DALVEREX.Genamo.Line3d> Edges
+    {
+      get
+      {
+        List<Point3D> p = Points;
+        List<DALVEREX.Genamo.Line3d> res = new List<DALVEREX.Genamo.Line3d>();
+        for (int i = 0; i < 4; i++)
+        {
+          res.Add(new DALVEREX.Genamo.Line3d(p[i].X, p[i].Y, p[i].Z, p[(i + 1) % 4].X, p[(i + 1) % 4].Y, p[(i + 1) % 4].Z));
+          res.Add(new DALVEREX.Genamo.Line3d(p[i + 4].X, p[i + 4].Y, p[i + 4].Z, p[(i + 1) % 4 + 4].X, p[(i + 1) % 4 + 4].Y, p[(i + 1) % 4 + 4].Z));
+          res.Add(new DALVEREX.Genamo.Line3d(p[i].X, p[i].Y, p[i].Z, p[i + 4].X, p[i + 4].Y, p[i + 4].Z));
+        }
+        return res;
+      }
+    }
   }
 }
