@@ -4501,6 +4501,9 @@ namespace DALVEREX.Genamo
 
         public double Diagonal { get { return MinPoint.Distance(MaxPoint); } }
 
+        public double ZMin { get { return MinPoint.z; } }
+        public double ZMax { get { return MaxPoint.z; } }
+
         public double Volume { get { return Valid ? DX * DY * DZ : 0; } }
 
         /// <summary>Bottom face (min Z) counter-clockwise from MinPoint, then the top face in the same order.</summary>

@@ -43,6 +43,8 @@ using System.Xml.Xsl;
 using devDept.Graphics;
 using System.Data.OleDb;
 using DALVEREXReader;
+using Entity = devDept.Eyeshot.Entities.Entity;
+using Layer = devDept.Eyeshot.Layer;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -31,7 +31,7 @@ namespace Cam2d2.Bev5xV2
 
         private Point rightMousePos = new Point();
         public Point currentMousePos = new Point();
-        public Cursor voidcursor = new Cursor();
+        public Cursor voidcursor = Cursors.Default;
         public int CursorAxis = 30;
         public bool CursorShowPickBox = true;
         public Point3D ZeroPoint = new Point3D(0, 0, 0);

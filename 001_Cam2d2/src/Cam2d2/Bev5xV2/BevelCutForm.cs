@@ -10,6 +10,7 @@ using devDept.Geometry;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using Entity = devDept.Eyeshot.Entities.Entity;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2;
 
@@ -597,7 +598,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
         BevAPI.Invalidate();
         try
         {
-            List<EventOption> options = BevAPI.ConvertToList(new EventOption(LT.vpo(), LT.vpp(), null, enabled: true, visible: true, required: false, null, hidden: true), new EventOption(LT.vpq(), LT.vpr(), null, enabled: true, visible: true, required: false, null, hidden: true), new EventOption(LT.vps(), LT.vpt(), null, enabled: true, visible: true, required: false, null, hidden: true), new EventOption(LT.vpu(), LT.vpv(), null, enabled: true, visible: true, required: false, null, hidden: true), new EventOption(LT.vpw(), LT.vpx(), null, enabled: true, visible: true, required: false, null, hidden: true), new EventOption(LT.vpy(), LT.vpz(), null, enabled: true, visible: true, required: false, null, hidden: true));
+            List<EventOption> options = BevAPI.ConvertToList(new EventOption(LT.vpo(), LT.vpp(), null, true, true, false, null, true), new EventOption(LT.vpq(), LT.vpr(), null, true, true, false, null, true), new EventOption(LT.vps(), LT.vpt(), null, true, true, false, null, true), new EventOption(LT.vpu(), LT.vpv(), null, true, true, false, null, true), new EventOption(LT.vpw(), LT.vpx(), null, true, true, false, null, true), new EventOption(LT.vpy(), LT.vpz(), null, true, true, false, null, true));
             while (true)
             {
                 SelectBevelSurfaces2 selectBevelSurfaces = new SelectBevelSurfaces2(DALVEREX.DORROTRA.LTF.Select, list, renew: true, options);

@@ -8,6 +8,7 @@ using DALVEREX.DORROTRA;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Control;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

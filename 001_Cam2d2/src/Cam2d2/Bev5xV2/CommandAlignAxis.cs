@@ -19,10 +19,10 @@ namespace Cam2d2.Bev5xV2
             try
             {
                 List<Entity> ents = BevAPI.SelectEntitites(LTF.SelectObjects);
-                Point3D pt1 = BevAPI.GetPoint(ad.ajm("2050987D:E7776A20"));
-                Vector3D vec1 = BevAPI.SelectVector(ad.ajm("598D0360:97E3E145"), Vector3D.AxisZ);
-                Point3D pt2 = BevAPI.GetPoint(ad.ajm("9EECB058:45BCF4CA"));
-                Vector3D vec2 = BevAPI.SelectVector(ad.ajm("DE527045:78821D96"), Vector3D.AxisZ);
+                Point3D pt1 = BevAPI.GetPoint(ad.ajm.wka());
+                Vector3D vec1 = BevAPI.SelectVector(ad.ajm.wkb(), Vector3D.AxisZ);
+                Point3D pt2 = BevAPI.GetPoint(ad.ajm.wkc());
+                Vector3D vec2 = BevAPI.SelectVector(ad.ajm.wkd(), Vector3D.AxisZ);
 
                 Plane pn1 = new Plane(pt1, vec1);
                 Plane pn2 = new Plane(pt2, vec2);

@@ -35,7 +35,7 @@ namespace Cam2d2.Bev5xV2
                             Circle c = new Circle(pt1, pt2, b);
                             // The preview reports the radius of the circle through the two fixed
                             // points and the cursor; collinear points throw and skip the preview.
-                            BevAPI.SetInfo(LTF.Radius + ad.ajm("9866ECD6:6CE3ACBB")+ DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, c.Radius,false,true));
+                            BevAPI.SetInfo(LTF.Radius + ad.ajm.wke()+ DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, c.Radius,false,true));
                             BevAPI.Viewport.Draw(c, 1f, Color.Red);
                             BevAPI.Viewport.Draw(new Line(c.Center, b), 1f, Color.Red);
                         }
@@ -59,7 +59,7 @@ namespace Cam2d2.Bev5xV2
                     {
                         double dst = pt1.DistanceTo(fp);
 
-                        BevAPI.SetInfo(LTF.Radius + ad.ajm("9866ECD6:6CE3ACBB")+DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, dst, false, true));
+                        BevAPI.SetInfo(LTF.Radius + ad.ajm.wke()+DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, dst, false, true));
                         // A zero distance, cursor on the center, would make a degenerate circle,
                         // so it is not previewed.
                         if (dst > 0)

@@ -7,6 +7,7 @@ using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot;
 using System.Drawing;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

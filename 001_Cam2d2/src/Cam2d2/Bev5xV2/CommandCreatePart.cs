@@ -22,6 +22,9 @@ using System.Runtime.Remoting.Contexts;
 using System.Text;
 using Cam2d2.Bev5xV2;
 using Entity = devDept.Eyeshot.Entities.Entity;
+using Vector3d = DALVEREX.Genamo.Vector3d;
+using Matrix3d = DALVEREX.Genamo.Matrix3d;
+using Matrix2d = DALVEREX.Genamo.Matrix2d;
 
 namespace Cam2d2.Bev5xV2
 {

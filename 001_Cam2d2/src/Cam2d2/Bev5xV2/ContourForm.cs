@@ -76,8 +76,8 @@ namespace Cam2d2.Bev5xV2
 
         List<ICurve> icurves = BevAPI.GetAllCurves(false, true);
         
-        EventOption backevent = new EventOption(ad.ajm.hbr(), LTF.Back, new ShortKey(Keys.Back), Dragable: true, Persistent: true, MustBeFirst: false, null, ShowOnToolbar: true);
-        EventOption nextevent = new EventOption(ad.ajm.wnh(), LTF.Next, new ShortKey(Keys.N), Dragable: true, Persistent: true, MustBeFirst: true, null, ShowOnToolbar: true);
+        EventOption backevent = new EventOption(ad.ajm.hbr(), LTF.Back, new ShortKey(Keys.Back), true, true, false, null, true);
+        EventOption nextevent = new EventOption(ad.ajm.wnh(), LTF.Next, new ShortKey(Keys.N), true, true, true, null, true);
 
         // find contour curves
         while (true)
@@ -682,14 +682,14 @@ namespace Cam2d2.Bev5xV2
           }
         };
 
-      EventOption backevent = new EventOption(ad.ajm.hbr(), LTF.Undo, new ShortKey(Keys.Back), Dragable: true, Persistent: true, MustBeFirst: false, null, ShowOnToolbar: true);
-      EventOption nextevent = new EventOption(ad.ajm.wnh(), LTF.Next, new ShortKey(Keys.N), Dragable: true, Persistent: true, MustBeFirst: false, null, ShowOnToolbar: true);
-      EventOption moveevent = new EventOption(ad.ajm.wnk(), LTF.Move, new ShortKey(Keys.M), Dragable: true, Persistent: true, MustBeFirst: false, null, ShowOnToolbar: true);
-      EventOption lineevent = new EventOption(ad.ajm.jkg(), LTF.Line, new ShortKey(Keys.L), Dragable: true, Persistent: true, MustBeFirst: false, null, ShowOnToolbar: true);
-      EventOption backwardevent = new EventOption(ad.ajm.wnl(), LTF.Backward, new ShortKey(Keys.B), Dragable: true, Persistent: true, MustBeFirst: false, null, ShowOnToolbar: true);
-      EventOption zoomevent = new EventOption(ad.ajm.wnm(), LTF.Zoom, new ShortKey(Keys.Z), Dragable: true, Persistent: true, MustBeFirst: false, null, ShowOnToolbar: true);
-      EventOption panevent = new EventOption(ad.ajm.lpm(), LTF.Pan, new ShortKey(Keys.P), Dragable: true, Persistent: true, MustBeFirst: false, null, ShowOnToolbar: true);
-      EventOption curveevent = new EventOption(ad.ajm.wnn(), LTF.Curve, new ShortKey(Keys.C), Dragable: true, Persistent: true, MustBeFirst: false, null, ShowOnToolbar: true);
+      EventOption backevent = new EventOption(ad.ajm.hbr(), LTF.Undo, new ShortKey(Keys.Back), true, true, false, null, true);
+      EventOption nextevent = new EventOption(ad.ajm.wnh(), LTF.Next, new ShortKey(Keys.N), true, true, false, null, true);
+      EventOption moveevent = new EventOption(ad.ajm.wnk(), LTF.Move, new ShortKey(Keys.M), true, true, false, null, true);
+      EventOption lineevent = new EventOption(ad.ajm.jkg(), LTF.Line, new ShortKey(Keys.L), true, true, false, null, true);
+      EventOption backwardevent = new EventOption(ad.ajm.wnl(), LTF.Backward, new ShortKey(Keys.B), true, true, false, null, true);
+      EventOption zoomevent = new EventOption(ad.ajm.wnm(), LTF.Zoom, new ShortKey(Keys.Z), true, true, false, null, true);
+      EventOption panevent = new EventOption(ad.ajm.lpm(), LTF.Pan, new ShortKey(Keys.P), true, true, false, null, true);
+      EventOption curveevent = new EventOption(ad.ajm.wnn(), LTF.Curve, new ShortKey(Keys.C), true, true, false, null, true);
 
       while (true)
       {
@@ -1020,7 +1020,7 @@ namespace Cam2d2.Bev5xV2
 
           EventOption ev;
 
-          EventOption toggleevent = new EventOption(ad.ajm.wno(), ad.ajm.wnp(), new ShortKey(Keys.L), Dragable: true, Persistent: true, MustBeFirst: false, null, ShowOnToolbar: true);
+          EventOption toggleevent = new EventOption(ad.ajm.wno(), ad.ajm.wnp(), new ShortKey(Keys.L), true, true, false, null, true);
           List<EventOption> mouseEvents = new List<EventOption>();
           if (curves.Count > 0)
           {

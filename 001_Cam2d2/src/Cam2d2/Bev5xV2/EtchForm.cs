@@ -21,7 +21,7 @@ namespace Cam2d2.Bev5xV2
     public class EtchForm : NonModalForm
     {
         List<Triangle3d> AllTriangles = new List<Triangle3d>();
-        Extents3d Box;
+        DALVEREX.Genamo.Extents3d Box;
         Region2d AreaRegion;
         GeometryGrid3d<Triangle3d> Triangles;
         private System.ComponentModel.IContainer components = null;
@@ -67,7 +67,7 @@ namespace Cam2d2.Bev5xV2
             Offset.Value = 0;
         }
 
-        public GeometryGrid3d<Triangle3d> CollectTriangles(List<Triangle3d> triangles, double rot, out Extents3d bb, int cnt = 20)
+        public GeometryGrid3d<Triangle3d> CollectTriangles(List<Triangle3d> triangles, double rot, out DALVEREX.Genamo.Extents3d bb, int cnt = 20)
         {
             var grid = new GeometryGrid3d<Triangle3d>();
             bb = new Extents3d();
@@ -715,7 +715,7 @@ namespace Cam2d2.Bev5xV2
 
         private void Angle_Validated(object sender, EventArgs e)
         {
-            Extents3d bb;
+            DALVEREX.Genamo.Extents3d bb;
             // Rebuilds the search grid in the new rotated frame. Box is not updated here and keeps
             // the extents from when the form was shown.
             Triangles = CollectTriangles(AllTriangles, -Angle.Value * Math.PI / 180.0, out bb, 20);

@@ -328,9 +328,9 @@ namespace Cam2d2.Bev5xV2
       string id,
       string caption,
       ShortKey sk,
-      bool button,
-      bool right_menu,
-      bool showshortkeyonbutton,
+      bool button = true,
+      bool right_menu = true,
+      bool showshortkeyonbutton = false,
       Image img = null,
       bool enabled = true)
     {

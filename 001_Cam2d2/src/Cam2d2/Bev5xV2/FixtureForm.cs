@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using devDept.Eyeshot.Entities;
 using DALVEREX.DORROTRA;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -79,7 +79,7 @@ namespace Cam2d2.Bev5xV2
 
         void CalcPositionsX()
         {
-            Extents3d bb = bbgrid;
+            DALVEREX.Genamo.Extents3d bb = bbgrid;
             Extents2d bb1 = new Extents2d(bb.MinPoint.x + 1, bb.MinPoint.y + 1, bb.MaxPoint.x - 1, bb.MaxPoint.y - 1);
             // HoldersX slabs split the width into HoldersX + 1 gaps. Example: width 100, HoldersX
             // 3 gives spacing 25 and positions 0, 25, 50, 75, 100 from the left.
@@ -91,7 +91,7 @@ namespace Cam2d2.Bev5xV2
 
         void CalcPositionsY()
         {
-            Extents3d bb = bbgrid;
+            DALVEREX.Genamo.Extents3d bb = bbgrid;
             Extents2d bb1 = new Extents2d(bb.MinPoint.x + 1, bb.MinPoint.y + 1, bb.MaxPoint.x - 1, bb.MaxPoint.y - 1);
             double spacing = bb1.Height / (HoldersY + 1);
             ypos = new List<double>();
@@ -125,7 +125,7 @@ namespace Cam2d2.Bev5xV2
             RemovePreview();
             RemoveCalc();
 
-            Extents3d bb = bbgrid;
+            DALVEREX.Genamo.Extents3d bb = bbgrid;
             Extents2d bb1 = new Extents2d(bb.MinPoint.x + 1, bb.MinPoint.y + 1, bb.MaxPoint.x - 1, bb.MaxPoint.y - 1);
 
             CreateRect(bb1);
@@ -807,7 +807,7 @@ namespace Cam2d2.Bev5xV2
             RemovePreview();
             RemoveCalc();
 
-            Extents3d bb = bbgrid;
+            DALVEREX.Genamo.Extents3d bb = bbgrid;
             Extents2d bb1 = new Extents2d(bb.MinPoint.x + 1, bb.MinPoint.y + 1, bb.MaxPoint.x - 1, bb.MaxPoint.y - 1);
 
             var poly1 = CreateRect(bb1);

@@ -6867,5 +6867,53 @@ namespace DALVEREX.DORROTRA
             return Translator.GetString(str);
         }
 
+            // Texts the bevel module names that no accessor held: empty (the strings are hidden).
+        public static string AngleTube { get { return string.Empty; } }
+        public static string Assuming { get { return string.Empty; } }
+        public static string Basepoint { get { return string.Empty; } }
+        public static string Bends { get { return string.Empty; } }
+        public static string Bin_TmcadLibDLL { get { return string.Empty; } }
+        public static string Content { get { return string.Empty; } }
+        public static string Dist { get { return string.Empty; } }
+        public static string Exempt { get { return string.Empty; } }
+        public static string FOL { get { return string.Empty; } }
+        public static string FixTopology { get { return string.Empty; } }
+        public static string Handle { get { return string.Empty; } }
+        public static string LastPointWasSet { get { return string.Empty; } }
+        public static string Lastpoint { get { return string.Empty; } }
+        public static string NONE { get { return string.Empty; } }
+        public static string Numpad { get { return string.Empty; } }
+        public static string Overlap { get { return string.Empty; } }
+        public static string PLUS0 { get { return string.Empty; } }
+        public static string PLUS1 { get { return string.Empty; } }
+        public static string PLUS2 { get { return string.Empty; } }
+        public static string PLUS3 { get { return string.Empty; } }
+        public static string PLUS4 { get { return string.Empty; } }
+        public static string PLUS5 { get { return string.Empty; } }
+        public static string PLUS6 { get { return string.Empty; } }
+        public static string PLUS7 { get { return string.Empty; } }
+        public static string PLUS8 { get { return string.Empty; } }
+        public static string PLUS9 { get { return string.Empty; } }
+        public static string PickCurveForBridge { get { return string.Empty; } }
+        public static string PlaneLVL { get { return string.Empty; } }
+        public static string PlaneLevel { get { return string.Empty; } }
+        public static string Press_ENTER_to_accept { get { return string.Empty; } }
+        public static string Region { get { return string.Empty; } }
+        public static string SOFTWARE_Wow6432NodeTransMagic { get { return string.Empty; } }
+        public static string SelectArc { get { return string.Empty; } }
+        public static string SelectContour { get { return string.Empty; } }
+        public static string SelectLine { get { return string.Empty; } }
+        public static string SpecifyAxis { get { return string.Empty; } }
+        public static string SurfaceLVL { get { return string.Empty; } }
+        public static string Tag { get { return string.Empty; } }
+        public static string TransMagicDll { get { return string.Empty; } }
+        public static string UnitsAre { get { return string.Empty; } }
+        public static string UnitsAreNotKnown { get { return string.Empty; } }
+        public static string Wait { get { return string.Empty; } }
+        public static string YourMachineDoesNotAppearToHaveTransMagicInstalled { get { return string.Empty; } }
+        public static string ZeroAxis { get { return string.Empty; } }
+        public static string dotbtn { get { return string.Empty; } }
+        public static string minusbtn { get { return string.Empty; } }
+        public static string preferences { get { return string.Empty; } }
     }
 }
