@@ -1362,7 +1362,7 @@ namespace Cam2d2.Bev5xV2
                 }
                 else if (mac.Type == MachineType.LASER)
                 {
-                    if (quality == Quality.XFast)
+                    if (quality == Quality.XRough)
                     {
                         p.Feed = p.Feed2 = mat.SelectedThickness.LaserCuttingSpeedXFast;
                     }

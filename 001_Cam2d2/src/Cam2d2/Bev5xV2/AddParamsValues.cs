@@ -318,7 +318,7 @@ namespace Cam2d2.Bev5xV2 {
         /// </summary>
         private int GetIndex(PiercingType pt) {
             CamAPI.GetMatMacOrDefault(out mat, out mac);
-            if (mac.Type == MachineType.WATERJET) {
+            if (mac.Type == MachineType.WATER) {
                 switch (pt) {
                     case PiercingType.OnContour: return 0;
                     case PiercingType.Direct: return 1;
@@ -377,7 +377,7 @@ namespace Cam2d2.Bev5xV2 {
         /// </summary>
         private PiercingType GetPiercing(int idx) {
             CamAPI.GetMatMacOrDefault(out mat, out mac);
-            if (mac.Type == MachineType.WATERJET) {
+            if (mac.Type == MachineType.WATER) {
                 switch (idx) {
                     case 0: return PiercingType.OnContour;
                     case 1: return PiercingType.Direct;
@@ -440,7 +440,7 @@ namespace Cam2d2.Bev5xV2 {
             ListBox listBox1 = new ListBox();
             listBox1.SelectionMode = SelectionMode.One;
             listBox1.SelectedValueChanged += Bx_SelectedValueChanged;
-            if (mac.Type == MachineType.WATERJET) {
+            if (mac.Type == MachineType.WATER) {
                 listBox1.Items.Add(LTF.BlindLead);
                 listBox1.Items.Add(LTF.Linear);
                 listBox1.Items.Add(LTF.Stationary);
@@ -500,7 +500,7 @@ namespace Cam2d2.Bev5xV2 {
   : base(type) {
             CamAPI.GetMatMacOrDefault(out mat, out mac);
             _enumType=type;
-            if(mac.Type==MachineType.WATERJET) {
+            if(mac.Type==MachineType.WATER) {
                 tostr[PiercingType.OnContour]=LTF.BlindLead;
                 tostr[PiercingType.Direct]=LTF.Linear;
                 tostr[PiercingType.Stationary]=LTF.Stationary;

@@ -733,7 +733,7 @@ namespace Cam2d2.Bev5xV2
         {
             if (LastPointLabel == null)
             {
-                LastPointLabel = new ImageOnly(Point3D.Origin, Glyphs.point_32);
+                LastPointLabel = new devDept.Eyeshot.Control.Labels.ImageOnly(Point3D.Origin, Glyphs.point_32);
                 LastPointLabel.Alignment = ContentAlignment.MiddleCenter;
                 LastPointLabel.Selectable = false;
             }

@@ -297,18 +297,18 @@ namespace Cam2d2.Bev5xV2
             var curvePlane2 = BevAPI.RegionToPlane(r2, plane);
             
             foreach(ICurve curve in curvePlane1)
-                BevAPI.Viewport.Add(curve,Color.Red);
+                BevAPI.Viewport.Add((Entity)curve,Color.Red);
             foreach (ICurve curve in curvePlane2)
-                BevAPI.Viewport.Add(curve, Color.Red);
+                BevAPI.Viewport.Add((Entity)curve, Color.Red);
 
             // Both offset sides are shown first; the side the user points toward is kept and the
             // other is removed.
             if (SelectSide(curvePlane1, curvePlane2))
                 foreach (ICurve curve in curvePlane2)
-                    BevAPI.Viewport.Remove(curve);
+                    BevAPI.Viewport.Remove((Entity)curve);
             else
                 foreach (ICurve curve in curvePlane1)
-                    BevAPI.Viewport.Remove(curve);
+                    BevAPI.Viewport.Remove((Entity)curve);
         }
         /// <summary>
         /// With an empty list this returns double.MaxValue, so an empty side never wins the

@@ -710,7 +710,7 @@ namespace Cam2d2.Bev5xV2
 
             foreach (ICurve c in res)
             {
-                BevAPI.Viewport.Add(c, Color.Red);
+                BevAPI.Viewport.Add((Entity)c, Color.Red);
             }
 
         }

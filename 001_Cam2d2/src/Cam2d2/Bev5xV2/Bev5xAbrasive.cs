@@ -57,11 +57,11 @@ namespace Cam2d2.Bev5xV2 {
                 points1.Add(new PrepCut3d.Point3DVec(p));
             }
 
-            // SpeedMode.None is promoted to FixedSpeed on the shared Machine2 object, so the
+            // SpeedMode.NoSpeed is promoted to FixedSpeed on the shared Machine2 object, so the
             // change outlives this call.
-            if((mac.SpeedMode == SpeedMode.FixedSpeed) || (mac.SpeedMode == SpeedMode.None) || (mac.Type != MachineType.AWJ)) {
+            if((mac.SpeedMode == SpeedMode.FixedSpeed) || (mac.SpeedMode == SpeedMode.NoSpeed) || (mac.Type != MachineType.AWJ)) {
                 foreach(var p in points1) {
-                    if(mac.SpeedMode == SpeedMode.None) {
+                    if(mac.SpeedMode == SpeedMode.NoSpeed) {
                         mac.SpeedMode = SpeedMode.FixedSpeed;
                     }
 

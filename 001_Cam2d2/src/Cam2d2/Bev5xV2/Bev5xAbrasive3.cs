@@ -96,7 +96,7 @@ namespace Cam2d2.Bev5xV2
 
             // Only AWJ machines in a speed-controlled mode get the bevel model; anything else
             // falls back to one table speed per point from the material.
-            if (mac.SpeedMode == SpeedMode.FixedSpeed || mac.SpeedMode == SpeedMode.DontControlSpeed || mac.Type != MachineType.AWJ)
+            if (mac.SpeedMode == SpeedMode.FixedSpeed || mac.SpeedMode == SpeedMode.NoSpeed || mac.Type != MachineType.AWJ)
             {
                 return FixedSpeed(mat, mac, quality, outpts);
             }
@@ -617,7 +617,7 @@ namespace Cam2d2.Bev5xV2
             {
                 // This changes the setting on the machine object itself, not a copy, so the caller
                 // sees FixedSpeed afterwards.
-                if (mac.SpeedMode == SpeedMode.DontControlSpeed)
+                if (mac.SpeedMode == SpeedMode.NoSpeed)
                     mac.SpeedMode = SpeedMode.FixedSpeed;
                 if (mac.Type == MachineType.AWJ)
                     pt.Feed = pt.Feed2 = mat.SelectedThickness.AWJFixedSpeed;
@@ -633,7 +633,7 @@ namespace Cam2d2.Bev5xV2
                     // qualities not listed leave the feed unchanged.
                     if (pt.Q != Quality.None)
                         quality = pt.Q;
-                    if (quality == Quality.XXFast)
+                    if (quality == Quality.XRough)
                         pt.Feed = pt.Feed2 = mat.SelectedThickness.LaserCuttingSpeedXFast;
                     else if (quality == Quality.Rough)
                         pt.Feed = pt.Feed2 = mat.SelectedThickness.LaserCuttingSpeedFast;

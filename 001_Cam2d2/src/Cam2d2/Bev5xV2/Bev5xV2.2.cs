@@ -753,6 +753,7 @@ namespace DALVEREX.DORROTRA.LanguageStrings
 		public static string SelectErased { get { return string.Empty; } }
 		public static string SelectMesh { get { return string.Empty; } }
 		public static string StlFilter { get { return string.Empty; } }
+		public static string TextHeight { get { return string.Empty; } }
 	}
 }
 
@@ -959,5 +960,120 @@ namespace ad
 		public static string Straight { get { return string.Empty; } }
 		public static string TwoPoints { get { return string.Empty; } }
 		public static string noFullstop { get { return string.Empty; } }
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// The values of Machine2.AxisDirection (the order of the machine form's axis direction
+	/// list): which machine axes run opposite to the drawing's.
+	/// </summary>
+	public static class MachineAxisDirections
+	{
+		public const int Standard = 0;
+		public const int FlippedX = 1;
+		public const int FlippedY = 2;
+		public const int FlippedZ = 3;
+		public const int FlippedXY = 4;
+		public const int FlippedYZ = 5;
+		public const int FlippedXYZ = 6;
+		public const int Rotated = 7;
+	}
+
+	/// <summary>
+	/// The values of StockForm.StockMode: None is no stock.
+	/// </summary>
+	public static class EnumStockMode
+	{
+		public const int None = 0;
+	}
+
+	/// <summary>
+	/// Keys of the bevel module's settings file.
+	/// </summary>
+	public static partial class CKeys
+	{
+		public static string CatcherRapidDefaultHeight { get { return nameof(CatcherRapidDefaultHeight); } }
+		public static string CatcherRapidOffset { get { return nameof(CatcherRapidOffset); } }
+	}
+
+	/// <summary>
+	/// The bevel module's settings file (a UserConfig id).
+	/// </summary>
+	public static class ConfigurationForm
+	{
+		public static string ConfigurationFile { get { return "Bev5xConfiguration"; } }
+	}
+
+	/// <summary>
+	/// Texts shown by the module's tools, translated to the user's language.
+	/// </summary>
+	public static class DORROTRATools
+	{
+		public static string Translate(string text)
+		{
+			return DALVEREX.DORROTRA.Translator.GetString(text);
+		}
+	}
+
+	/// <summary>
+	/// Names of the two blocks the collision test builds.
+	/// </summary>
+	public static partial class Res
+	{
+		public static string BLOCK1 { get { return nameof(BLOCK1); } }
+		public static string BLOCK2 { get { return nameof(BLOCK2); } }
+	}
+
+	/// <summary>
+	/// Resource texts of the module's forms and events; their texts are not in the sources, so
+	/// like Lex every called accessor returns an empty string.
+	/// </summary>
+	public static partial class Strings
+	{
+		public static string Bev_Types_RalleriaWarp_025 { get { return string.Empty; } }
+	}
+
+	public static partial class PartsEditor_Resources
+	{
+		public static string DistanceInput { get { return string.Empty; } }
+		public static string PointInput { get { return string.Empty; } }
+		public static string PointInput1 { get { return string.Empty; } }
+		public static string NextPreviousEvent { get { return string.Empty; } }
+		public static string NextPreviousEvent1 { get { return string.Empty; } }
+	}
+
+	public static partial class SelectFaces_Resources
+	{
+		public static string DropCurveMsg { get { return string.Empty; } }
+		public static string DropCurveMsgTitle { get { return string.Empty; } }
+	}
+
+	public static partial class SketchTool_Resources
+	{
+		public static string AlignToolText1 { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Help topic ids of the module's forms.
+	/// </summary>
+	public static partial class CamLibHelpID
+	{
+		public static string DataPointsEvent { get { return nameof(DataPointsEvent); } }
+	}
+}
+
+namespace DALVEREX.DORROTRA
+{
+	/// <summary>
+	/// Settings file names (UserConfig ids).
+	/// </summary>
+	public static class CalcPath
+	{
+		public static class FileNames
+		{
+			public static string TXTcfg { get { return nameof(TXTcfg); } }
+		}
 	}
 }

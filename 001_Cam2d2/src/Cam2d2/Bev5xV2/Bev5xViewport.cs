@@ -656,12 +656,14 @@ namespace Cam2d2.Bev5xV2
             return e;
         }
 
-        public Entity Add(Entity e, Color col, bool copy = false)
+        public Entity Add(Entity e, Color col, bool copy = false, bool regen = false)
         {
             if (copy)
             {
                 e = (Entity)e.Clone();
             }
+            if (regen)
+                e.Regen(0.1);
             e.ColorMethod = colorMethodType.byLayer;
             Entities.Add(e, 0, col);
             ents = ents.Add(e, true);

@@ -154,6 +154,18 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
+        /// As GetDist, starting from def: the distance stays def when the user gives none.
+        /// </summary>
+        public static double GetDist(string caption, Point3D basepoint, double def, Action<Point2D, Point3D> drawfunc = null,
+            IEnumerable<EventOption> options = null)
+        {
+            GetDist gd = new GetDist(caption, basepoint, drawfunc, options);
+            gd.dist = def;
+            gd.Run();
+            return gd.dist;
+        }
+
+        /// <summary>
         /// One entity picked in the viewport among those the filter accepts.
         /// </summary>
         public static Entity GetEntity(string caption, Func<Entity, bool> filter = null, IEnumerable<EventOption> options = null,

@@ -477,7 +477,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
                 }
                 // Tool side follows the pick direction, so the kerf stays on the same material
                 // side whichever way the contour was run.
-                Compensation resideRight = ((!clockwise) ? Compensation.ResideRight : Compensation.ResideLeft);
+                Compensation resideRight = ((!clockwise) ? Compensation.ToolOnRight : Compensation.ToolOnLeft);
                 PrepCut prepCut = new PrepCut(prt.Part.Part, CuttingSource.Contour, num, num2, num4, lead, resideRight, LT.rvn());
                 prepCut.SpeedByThickness = SpeedByThickness.Checked;
                 prepCut.Standoff = Standoff.Value;

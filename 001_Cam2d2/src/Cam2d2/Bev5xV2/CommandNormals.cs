@@ -49,7 +49,7 @@ namespace Cam2d2.Bev5xV2
         public FlipNormalsEvent(string Caption) : base(Caption)
         {
             // Option "flip all", short key A.
-            EventOption o2 = new EventOption(Language.G("bev5xv2.flipAll"), LTF.All, new ShortKey(System.Windows.Forms.Keys.A), true, true, true, (Icons)null, true);
+            EventOption o2 = new EventOption(Language.G("bev5xv2.flipAll"), LTF.All, new ShortKey(System.Windows.Forms.Keys.A), true, true, true, (Image)null, true);
             this.AddOption(Event3d5x.Accept);
             this.AddOption(o2);
         }

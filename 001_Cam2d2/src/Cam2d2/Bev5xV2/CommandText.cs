@@ -1,5 +1,6 @@
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
+using LanguageStrings = DALVEREX.DORROTRA.LanguageStrings;
 using devDept.Geometry;
 
 namespace Cam2d2.Bev5xV2

@@ -76,7 +76,7 @@ namespace Cam2d2.Bev5xV2
                 {
                     // The original leaves the viewport only once a piece is chosen, so cancelling
                     // changes nothing.
-                    BevAPI.Viewport.Remove(c);
+                    BevAPI.Viewport.Remove((Entity)c);
                     if (keeper == subC1)
                         AddTrimmedCurve(subC2, entCon);
                     else
@@ -105,7 +105,7 @@ namespace Cam2d2.Bev5xV2
                         var keeper = BevAPI.SelectICurve(DALVEREX.DORROTRA.LTF.Trim, keepList, out n, out var q2);
                         if (keeper != null)
                         {
-                            BevAPI.Viewport.Remove(c);
+                            BevAPI.Viewport.Remove((Entity)c);
                             if (keeper == c1)
                                 AddTrimmedCurve(c2, entCon);
                             else
@@ -141,7 +141,7 @@ namespace Cam2d2.Bev5xV2
                     var keeper = BevAPI.SelectICurve(DALVEREX.DORROTRA.LTF.Trim, keepList, out n, out var q3);
                     if (keeper != null)
                     {
-                        BevAPI.Viewport.Remove(c);
+                        BevAPI.Viewport.Remove((Entity)c);
                         if (keeper == subC1)
                         {
                             AddTrimmedCurve(subC2, entCon);
@@ -174,7 +174,7 @@ namespace Cam2d2.Bev5xV2
                 BevAPI.Viewport.Add(ec, System.Drawing.Color.Blue, false);
             }
             else
-                BevAPI.Viewport.Add(c, false);
+                BevAPI.Viewport.Add((Entity)c, false);
         }
         /// <summary>
         /// Cuts a closed curve at t1 and t2 into the two arcs between them; returns false if a

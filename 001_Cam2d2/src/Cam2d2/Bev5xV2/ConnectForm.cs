@@ -403,7 +403,7 @@ namespace Cam2d2.Bev5xV2
 			Vector3D dir = (Vector3D)c.Dir.Clone();
 			Line tool = new Line(c.TopPos, c.TopPos + dir);
 
-			if (tpb.Settings.ToolPos.Position == ToolPosType.Top) {
+			if (tpb.Settings.ToolPos.Position == ToolPosType.Follow) {
 
 				if (addstandoff) {
 					dir.Length = tpb.Settings.ToolPos.FollowOffset + c.Standoff;

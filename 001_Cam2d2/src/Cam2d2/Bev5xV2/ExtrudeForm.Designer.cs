@@ -47,7 +47,7 @@ namespace Cam2d2.Bev5xV2
 			// 
 			// Length
 			// 
-			this.Length.DecimalPlaces = ((uint)(2u));
+			this.Length.DecimalPlaces = 2;
 			this.Length.DefaultColor = System.Drawing.Color.Blue;
 			this.Length.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.Length.EditValue = 0D;
@@ -56,7 +56,7 @@ namespace Cam2d2.Bev5xV2
 			this.Length.MinValue = 0D;
 			this.Length.Name = "Length";
 			this.Length.TextBackColor = System.Drawing.SystemColors.Window;
-			this.Length.USDecimalPlaces = ((uint)(3u));
+			this.Length.USDecimalPlaces = 3;
 			this.Length.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			this.Length.ValueUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.Length.Validated += new System.EventHandler(this.Length_Validated);

@@ -221,7 +221,7 @@ namespace Cam2d2.Bev5xV2
                     }
                 }
 
-            if (Slots != SlotMode.NoSlots)
+            if (Slots != SlotMode.None)
                 holes.AddRange(CalcBaseSlotHoles(xpos, ypos, bb1));
 
             // The outer plate loop must come first; the loops after it are holes.

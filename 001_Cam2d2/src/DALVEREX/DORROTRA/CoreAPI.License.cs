@@ -99,5 +99,13 @@ namespace DALVEREX.DORROTRA
         {
             return clu(feature.ToString(), enable_trial_version, edit_mode, showmessage);
         }
+
+        /// <summary>
+        /// Whether the feature is licensed in full (a trial does not count); tells the user when not.
+        /// </summary>
+        public static bool IsUnlockedFully(object feature)
+        {
+            return clu(feature.ToString(), false, false, true);
+        }
     }
 }
