@@ -2022,6 +2022,44 @@ namespace DALVEREX.Genamo
 			return Math.Max(a, b);
 		}
 
+		public static double Min(params double[] values)
+		{
+			double m = double.MaxValue;
+			foreach (double v in values)
+				m = Math.Min(m, v);
+			return m;
+		}
+
+		/// <summary>
+		/// True when a lies on the turn from a1 to a2 in the given direction.
+		/// </summary>
+		public static bool IsAngleBetween(double a, double a1, double a2, Direction dir)
+		{
+			return dir == Direction.CW ? IsAngleBetween(a, a2, a1) : IsAngleBetween(a, a1, a2);
+		}
+
+		/// <summary>
+		/// cnt points far (100000) from p in random directions on the side the normal points to:
+		/// the ends of rays cast from p away from its surface.
+		/// </summary>
+		public static List<Point3d> PointsVector(Point3d p, Vector3d normal, int cnt, Random rnd)
+		{
+			Vector3d n = normal.GetNormalized();
+			List<Point3d> res = new List<Point3d>();
+			while (res.Count < cnt)
+			{
+				Vector3d d = new Vector3d(rnd.NextDouble() * 2 - 1, rnd.NextDouble() * 2 - 1, rnd.NextDouble() * 2 - 1);
+				double l = Math.Sqrt(d.Dot(d));
+				if (l < 1e-6 || l > 1)
+					continue;
+				d = d * (1 / l);
+				if (d.Dot(n) < 0)
+					d = d * -1;
+				res.Add(p + d * 100000);
+			}
+			return res;
+		}
+
 		/// <summary>
 		/// Signed turn from angle a1 to a2, -pi to pi.
 		/// </summary>
@@ -11528,6 +11566,40 @@ namespace DALVEREX.Genamo
         }
 
         /// <summary>Closest point of the triangle (inside or on its edges).</summary>
+        /// <summary>
+        /// The part of the segment that lands on the triangle when moved along dir onto its
+        /// plane; null when no part lands on it (or dir runs parallel to the plane).
+        /// </summary>
+        public Line3d Project(Line3d l, Vector3d dir)
+        {
+            Vector3d n = (p2 - p1).Cross(p3 - p1);
+            double dn = dir.Dot(n);
+            if (Math.Abs(dn) < 1e-12)
+                return null;
+            Point3d a = l.Start - dir * ((l.Start - p1).Dot(n) / dn);
+            Point3d b = l.End - dir * ((l.End - p1).Dot(n) / dn);
+            // Clip a-b to the three edge half planes: inside where (q - pi) x (pj - pi) points
+            // against n, as for the triangle's own corners.
+            double t0 = 0, t1 = 1;
+            Point3d[] c = { p1, p2, p3 };
+            for (int k = 0; k < 3; k++)
+            {
+                Point3d pi = c[k], pj = c[(k + 1) % 3];
+                Vector3d e = (pj - pi).Cross(n);
+                double fa = (a - pi).Dot(e), fb = (b - pi).Dot(e);
+                if (fa > 0 && fb > 0)
+                    return null;
+                if (fa > 0)
+                    t0 = Math.Max(t0, fa / (fa - fb));
+                else if (fb > 0)
+                    t1 = Math.Min(t1, fa / (fa - fb));
+            }
+            if (t0 > t1)
+                return null;
+            Vector3d ab = b - a;
+            return new Line3d(a + ab * t0, a + ab * t1);
+        }
+
         public Point3d ClosestPoint(Point3d p)
         {
             Vector3d ab = p2 - p1, ac = p3 - p1, n = ab.Cross(ac);

@@ -204,12 +204,16 @@ namespace devDept.Eyeshot.Translators
     {
         public ReadSTEP(Stream stream) : base(stream) { }
         public ReadSTEP(string fileName) : base(fileName) { }
+        /// <summary>The length units the file states (the stand-in reads none: millimetres).</summary>
+        public devDept.Geometry.linearUnitsType Units { get; set; } = devDept.Geometry.linearUnitsType.Millimeters;
     }
 
     public class ReadIGES : ReadFileAsyncWithBlocksAndLayers
     {
         public ReadIGES(Stream stream, bool fixErrors) : base(stream) { }
         public ReadIGES(string fileName, bool fixErrors) : base(fileName) { }
+        /// <summary>The length units the file states (the stand-in reads none: millimetres).</summary>
+        public devDept.Geometry.linearUnitsType Units { get; set; } = devDept.Geometry.linearUnitsType.Millimeters;
     }
 
     public class ReadOBJ : ReadFileAsyncWithBlocksAndLayers

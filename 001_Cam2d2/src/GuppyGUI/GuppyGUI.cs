@@ -883,6 +883,9 @@ namespace GuppyGUI
 
         public string Caption { get { return form.Text; } set { form.Text = value; } }
 
+        /// <summary>Repaints the window now (its caption and contents).</summary>
+        public void Refresh() { form.Refresh(); }
+
         DecorationFlags decoration;
         public DecorationFlags DecorationFlags
         {

@@ -142,7 +142,7 @@ namespace Cam2d2.Bev5xV2
             //--------------------------------------------------------------------
             // Keep track of what the scale is at each location
             //--------------------------------------------------------------------
-            List<double> scl = Cam2d2.OSnew2.SimpliPoly.Curvature4(pl, 1);
+            List<double> scl = SimpliPoly.Curvature4(pl, 1);
 
             //--------------------------------------------------------------------
             // Split the polyline at the obvious top bottom boundaries
@@ -296,7 +296,7 @@ namespace Cam2d2.Bev5xV2
             //--------------------------------------------------------------------
             // Keep track of what the scale is at each location
             //--------------------------------------------------------------------
-            List<double> scl = Cam2d2.OSnew2.SimpliPoly.Curvature4(pl, 1);
+            List<double> scl = SimpliPoly.Curvature4(pl, 1);
 
             //--------------------------------------------------------------------
             // Split the polyline at the obvious top bottom boundaries
@@ -571,7 +571,7 @@ namespace Cam2d2.Bev5xV2
             }
 
 
-            List<double> hvals = Cam2d2.OSnew2.SimpliPoly.Curvature(pts);
+            List<double> hvals = SimpliPoly.Curvature(pts);
 
             double min = double.MaxValue;
             double max = double.MinValue;
@@ -815,7 +815,7 @@ namespace Cam2d2.Bev5xV2
 			pl = Measure(arcs, 0.1, 3);
 
 
-			List<double> hvals = Cam2d2.OSnew2.SimpliPoly.Curvature4(pl, 1);
+			List<double> hvals = SimpliPoly.Curvature4(pl, 1);
 			var radvals = new List<double>();
 			foreach (var pt in points)
 			{
@@ -887,7 +887,7 @@ namespace Cam2d2.Bev5xV2
             //--------------------------------------------------------------------
             // Check for sharp cornes
             //--------------------------------------------------------------------
-            List<double> hvals = Cam2d2.OSnew2.SimpliPoly.Curvature4(pl, 1);
+            List<double> hvals = SimpliPoly.Curvature4(pl, 1);
             var feeds = new List<double>();
             foreach (var pt in pointsin)
             {

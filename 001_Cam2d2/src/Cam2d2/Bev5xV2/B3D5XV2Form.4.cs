@@ -460,7 +460,7 @@ namespace Cam2d2.Bev5xV2
             // entities exactly where they are.
             BlockReference b1 = new BlockReference(Bev5xStrings.FirstBlockName());
             BlockReference b2 = new BlockReference(Bev5xStrings.SecondBlockName());
-            CollisionDetection c = new CollisionDetection(new List<Entity>() { b1, b2 }, blocks, true);
+            devDept.Eyeshot.CollisionDetection c = new devDept.Eyeshot.CollisionDetection(new List<Entity>() { b1, b2 }, blocks, true);
             // Shapes that only touch are not counted as colliding.
             c.CoincidenceAsCollision = false;
             Stopwatch s = new Stopwatch();

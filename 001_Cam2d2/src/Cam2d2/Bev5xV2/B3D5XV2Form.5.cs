@@ -64,10 +64,10 @@ namespace Cam2d2.Bev5xV2
             {
                 Line3d l = lines[i];
 
-                Geometry2d pl_p1 = new Point2d(pl.Start.x, pl.Start.y);
-                Geometry2d pl_p2 = new Point2d(pl.End.x, pl.End.y);
-                Geometry2d l_p1 = new Point2d(l.Start.x, l.Start.y);
-                Geometry2d l_p2 = new Point2d(l.End.x, l.End.y);
+                Point2d pl_p1 = new Point2d(pl.Start.x, pl.Start.y);
+                Point2d pl_p2 = new Point2d(pl.End.x, pl.End.y);
+                Point2d l_p1 = new Point2d(l.Start.x, l.Start.y);
+                Point2d l_p2 = new Point2d(l.End.x, l.End.y);
 
 
                 double d1 = pl_p1.Distance(l_p1), d2 = pl_p1.Distance(l_p2), d3 = pl_p2.Distance(l_p1), d4 = pl_p2.Distance(l_p2);
@@ -378,7 +378,7 @@ namespace Cam2d2.Bev5xV2
 
 
             CommandProcess2 cmd2 = new CommandProcess2();
-            cmd2.Apply(cutOrder);
+            cmd2.Apply(cutOrder, null, null);
 
 
         }

@@ -319,5 +319,143 @@ namespace Cam2d2.Bev5xV2
         components.Dispose();
       base.Dispose(disposing);
     }
+
+    /// <summary>
+    /// The window's controls: the viewport filling the window, below it the command line (the
+    /// command name, its prompt, the options strip and the display menu button) and the info line.
+    /// The image list holds the toolbar's images (blank placeholders of 32 by 32).
+    /// </summary>
+    private void InitializeComponent()
+    {
+      this.components = new System.ComponentModel.Container();
+      this.viewportLayout1 = new Bev5xViewport();
+      this.panel1 = new System.Windows.Forms.Panel();
+      this.panel2 = new System.Windows.Forms.Panel();
+      this.panel5 = new System.Windows.Forms.Panel();
+      this.panel6 = new System.Windows.Forms.Panel();
+      this.imageList1 = new System.Windows.Forms.ImageList(this.components);
+      this.toolStrip1 = new System.Windows.Forms.ToolStrip();
+      this.Prompt = new System.Windows.Forms.Label();
+      this.CommandLabel = new System.Windows.Forms.Label();
+      this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
+      this.BottomRightButton = new System.Windows.Forms.Button();
+      this.label1 = new System.Windows.Forms.Label();
+      this.Info = new System.Windows.Forms.Label();
+      this.panel1.SuspendLayout();
+      this.panel2.SuspendLayout();
+      this.panel5.SuspendLayout();
+      this.SuspendLayout();
+      //
+      // imageList1
+      //
+      this.imageList1.ColorDepth = System.Windows.Forms.ColorDepth.Depth32Bit;
+      this.imageList1.ImageSize = new System.Drawing.Size(32, 32);
+      for (int i = 0; i < 69; i++)
+        this.imageList1.Images.Add(new System.Drawing.Bitmap(32, 32));
+      //
+      // viewportLayout1
+      //
+      this.viewportLayout1.Dock = System.Windows.Forms.DockStyle.Fill;
+      this.viewportLayout1.Name = "viewportLayout1";
+      this.viewportLayout1.MouseClick += new System.Windows.Forms.MouseEventHandler(this.viewportLayout1_MouseClick);
+      this.viewportLayout1.ErrorOccurred += new Workspace.ErrorEventHandler(this.viewportLayout1_ErrorOccurred);
+      //
+      // panel5
+      //
+      this.panel5.Controls.Add(this.viewportLayout1);
+      this.panel5.Dock = System.Windows.Forms.DockStyle.Fill;
+      this.panel5.Name = "panel5";
+      //
+      // CommandLabel
+      //
+      this.CommandLabel.AutoSize = true;
+      this.CommandLabel.Dock = System.Windows.Forms.DockStyle.Left;
+      this.CommandLabel.Font = new System.Drawing.Font(this.Font, System.Drawing.FontStyle.Bold);
+      this.CommandLabel.Name = "CommandLabel";
+      this.CommandLabel.Padding = new System.Windows.Forms.Padding(3, 6, 3, 0);
+      //
+      // Prompt
+      //
+      this.Prompt.AutoSize = true;
+      this.Prompt.Dock = System.Windows.Forms.DockStyle.Left;
+      this.Prompt.Name = "Prompt";
+      this.Prompt.Padding = new System.Windows.Forms.Padding(3, 6, 3, 0);
+      //
+      // toolStrip1
+      //
+      this.toolStrip1.Dock = System.Windows.Forms.DockStyle.Fill;
+      this.toolStrip1.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
+      this.toolStrip1.Name = "toolStrip1";
+      this.toolStrip1.MouseEnter += new System.EventHandler(this.toolStrip1_MouseEnter);
+      //
+      // BottomRightButton
+      //
+      this.BottomRightButton.Dock = System.Windows.Forms.DockStyle.Fill;
+      this.BottomRightButton.Name = "BottomRightButton";
+      this.BottomRightButton.Text = "...";
+      this.BottomRightButton.Click += new System.EventHandler(this.button1_Click);
+      //
+      // panel6
+      //
+      this.panel6.Controls.Add(this.BottomRightButton);
+      this.panel6.Dock = System.Windows.Forms.DockStyle.Right;
+      this.panel6.Name = "panel6";
+      this.panel6.Size = new System.Drawing.Size(32, 30);
+      //
+      // panel1
+      //
+      this.panel1.Controls.Add(this.toolStrip1);
+      this.panel1.Controls.Add(this.panel6);
+      this.panel1.Controls.Add(this.Prompt);
+      this.panel1.Controls.Add(this.CommandLabel);
+      this.panel1.Dock = System.Windows.Forms.DockStyle.Bottom;
+      this.panel1.Name = "panel1";
+      this.panel1.Size = new System.Drawing.Size(1200, 30);
+      //
+      // label1
+      //
+      this.label1.AutoSize = true;
+      this.label1.Dock = System.Windows.Forms.DockStyle.Left;
+      this.label1.Name = "label1";
+      this.label1.Padding = new System.Windows.Forms.Padding(3, 3, 3, 0);
+      //
+      // Info
+      //
+      this.Info.Dock = System.Windows.Forms.DockStyle.Fill;
+      this.Info.Name = "Info";
+      this.Info.Padding = new System.Windows.Forms.Padding(3, 3, 3, 0);
+      //
+      // panel2
+      //
+      this.panel2.Controls.Add(this.Info);
+      this.panel2.Controls.Add(this.label1);
+      this.panel2.Dock = System.Windows.Forms.DockStyle.Bottom;
+      this.panel2.Name = "panel2";
+      this.panel2.Size = new System.Drawing.Size(1200, 22);
+      //
+      // toolTip1
+      //
+      this.toolTip1.Popup += new System.Windows.Forms.PopupEventHandler(this.toolTip1_Popup);
+      //
+      // B3D5XV2Form
+      //
+      this.ClientSize = new System.Drawing.Size(1200, 800);
+      this.Controls.Add(this.panel5);
+      this.Controls.Add(this.panel1);
+      this.Controls.Add(this.panel2);
+      this.KeyPreview = true;
+      this.Name = "B3D5XV2Form";
+      this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+      this.Load += new System.EventHandler(this.B3D5XV2Form_Load);
+      this.Shown += new System.EventHandler(this.Form1_Shown);
+      this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.B3D5XV2Form_KeyUp);
+      this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.B3D5XV2Form_FormClosed);
+      this.panel1.ResumeLayout(false);
+      this.panel1.PerformLayout();
+      this.panel2.ResumeLayout(false);
+      this.panel2.PerformLayout();
+      this.panel5.ResumeLayout(false);
+      this.ResumeLayout(false);
+    }
   }
 }

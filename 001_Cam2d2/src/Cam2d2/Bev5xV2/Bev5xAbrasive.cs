@@ -3,6 +3,7 @@ using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 
 namespace Cam2d2.Bev5xV2 {
@@ -20,9 +21,9 @@ namespace Cam2d2.Bev5xV2 {
 
             EntityPart ep = select.Data as EntityPart;
             PrepCut3d cop = null;
-            for(int i = 0; i < ep.Part.Operations.Count; i++) {
-                if(ep.Part.Operations[i] is PrepCut3d) {
-                    cop = ep.Part.Operations[i] as PrepCut3d;
+            for(int i = 0; i < ep.Part.Operations.Cast<object>().Count(); i++) {
+                if(ep.Part.Operations.Cast<object>().ElementAt(i) is PrepCut3d) {
+                    cop = ep.Part.Operations.Cast<object>().ElementAt(i) as PrepCut3d;
                     break;
                 }
             }

@@ -194,6 +194,23 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
+        /// As SelectEntitites; positions gives the point where each entity was picked.
+        /// </summary>
+        public static List<Entity> SelectEntitites(string caption, Func<Entity, bool> filter, bool reselect, out Dictionary<Entity, Point3D> positions)
+        {
+            SelectEntities se = new SelectEntities(caption, reselect, filter);
+            se.Run();
+            positions = se.SelPos;
+            List<Entity> res = new List<Entity>();
+            foreach (Entity e in Viewport.Entities)
+            {
+                if (e.Selected && (filter == null || filter(e)))
+                    res.Add(e);
+            }
+            return res;
+        }
+
+        /// <summary>
         /// One of the given curves picked by the user, with the picked point on it; option is set
         /// instead when the user chose an option.
         /// </summary>
@@ -965,7 +982,7 @@ namespace Cam2d2.Bev5xV2
         public static bool IsFaceSelected(Brep b, Brep.Face face)
         {
             int idx = Array.IndexOf(b.Faces, face);
-            return idx >= 0 && Array.IndexOf(b.GetSelectedFaces(null), idx) >= 0;
+            return idx >= 0 && Array.IndexOf(b.GetSelectedFaces(null), face) >= 0;
         }
 
         /// <summary>

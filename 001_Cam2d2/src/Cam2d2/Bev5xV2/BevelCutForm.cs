@@ -148,7 +148,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
     {
         CamAPI.GetMatMacOrDefault(out mat, out mac);
         Thickness = mat.Thickness;
-        using (UserConfig userConfig = new UserConfig(LT.vpk(), createIfNotExists: false, saveOnceOnly: false))
+        using (UserConfig userConfig = new UserConfig(LT.vpk(), false, false))
         {
             NormalLead.SetLead(userConfig.String(LT.rvj(), LT.dkb()));
             CornerLead.SetLead(userConfig.String(LT.rvk(), LT.dkb()));
@@ -405,7 +405,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
                 // The picked curve's position in list2 is its geometry index, because both lists
                 // were filled in the same order.
                 int num = list2.IndexOf((ICurve)compositeCurve2);
-                PartPoly partPoly = new PartPoly(prt.Part.Part.Geometry[num], cloneloop: true);
+                PartPoly partPoly = new PartPoly(prt.Part.Part.Geometry[num], true);
                 // Geometry is moved into drawing coordinates so the picked points, which come from
                 // the transformed curve, match its params.
                 partPoly.Transform(prt.Matrix);
@@ -601,7 +601,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
             List<EventOption> options = BevAPI.ConvertToList(new EventOption(LT.vpo(), LT.vpp(), null, true, true, false, null, true), new EventOption(LT.vpq(), LT.vpr(), null, true, true, false, null, true), new EventOption(LT.vps(), LT.vpt(), null, true, true, false, null, true), new EventOption(LT.vpu(), LT.vpv(), null, true, true, false, null, true), new EventOption(LT.vpw(), LT.vpx(), null, true, true, false, null, true), new EventOption(LT.vpy(), LT.vpz(), null, true, true, false, null, true));
             while (true)
             {
-                SelectBevelSurfaces2 selectBevelSurfaces = new SelectBevelSurfaces2(DALVEREX.DORROTRA.LTF.Select, list, renew: true, options);
+                SelectBevelSurfaces2 selectBevelSurfaces = new SelectBevelSurfaces2(DALVEREX.DORROTRA.LTF.Select, list, true, options);
                 selectBevelSurfaces.Run();
                 if (selectBevelSurfaces.SelectedOption == Event3d5x.Accept)
                 {
@@ -1148,7 +1148,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
 
     private void BevelCutForm_FormClosing(object sender, FormClosingEventArgs e)
     {
-        using UserConfig userConfig = new UserConfig(LT.vpk(), createIfNotExists: false, saveOnceOnly: false);
+        using UserConfig userConfig = new UserConfig(LT.vpk(), false, false);
         userConfig[LT.rvj()] = NormalLead.SelectedLead.Name;
         userConfig[LT.rvk()] = CornerLead.SelectedLead.Name;
         userConfig[LT.swo()] = TiltedPiercing.Checked;
@@ -1239,7 +1239,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
     {
         if (first)
         {
-            BevAPI.Viewport.SetView(viewType.Axonometric, true, false);
+            BevAPI.Viewport.SetView(devDept.Eyeshot.viewType.Axonometric, true, false);
             BevAPI.Viewport.AnimateCamera = true;
         }
     }
@@ -1259,7 +1259,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
             this.label1 = new System.Windows.Forms.Label();
             this.Loops = new System.Windows.Forms.CheckBox();
             this.label3 = new System.Windows.Forms.Label();
-            this.NormalLead = new Cam2d2.Bev5xV2.LeadCombo();
+            this.NormalLead = new Cam2d2.LeadCombo();
             this.LoopMinRadius = new DALVEREX.DORROTRA.UniEdit();
             this.Standoff = new DALVEREX.DORROTRA.UniEdit();
             this.TiltedPiercing = new System.Windows.Forms.CheckBox();
@@ -1276,7 +1276,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
             this.button2 = new System.Windows.Forms.Button();
             this.SpeedByThickness = new System.Windows.Forms.RadioButton();
             this.SpeedByEdgeLength = new System.Windows.Forms.RadioButton();
-            this.CornerLead = new Cam2d2.Bev5xV2.LeadCombo();
+            this.CornerLead = new Cam2d2.LeadCombo();
             this.UndoBtn = new System.Windows.Forms.Button();
             this.button15 = new System.Windows.Forms.Button();
             this.button4 = new System.Windows.Forms.Button();

@@ -140,7 +140,7 @@ namespace Cam2d2.Bev5xV2
 
                         // A triangle spanning several cells appears in each of them; the set makes
                         // sure it is transformed and tested once.
-                        foreach (Pair<Extents3d, Triangle3d> p in trilist)
+                        foreach (Pair<DALVEREX.Genamo.Extents3d, Triangle3d> p in trilist)
                         {
                             // avoid processing same triangle in different cells
                             if (set.Contains(p.Second)) continue;

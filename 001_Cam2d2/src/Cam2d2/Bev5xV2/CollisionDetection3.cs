@@ -250,7 +250,7 @@ namespace Cam2d2.Bev5xV2
     /// </summary>
     public class CollisionDetection4
     {
-        CollisionDetection cd;
+        devDept.Eyeshot.CollisionDetection cd;
         BlockReference br2;
         public double StatZMax;
         Point3d pos = new Point3d(0, 0, 0);
@@ -275,7 +275,7 @@ namespace Cam2d2.Bev5xV2
             List<Entity> le = new List<Entity>();
             le.Add(br1);
             le.Add(br2);
-            cd = new CollisionDetection(le, bkc, true, collisionCheckType.Bidirectional, 0, 0);
+            cd = new devDept.Eyeshot.CollisionDetection(le, bkc, true, collisionCheckType.Bidirectional, 0, 0);
             cd.CoincidenceAsCollision = false;
         }
 

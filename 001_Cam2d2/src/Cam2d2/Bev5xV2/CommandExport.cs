@@ -401,7 +401,7 @@ namespace Cam2d2.Bev5xV2
         /// parallel to p keep their exact shape; everything else is sampled at acc and arc-fitted
         /// at 1.5 times acc, so 0.01 gives 0.015.
         /// </summary>
-        public static Poly2d Project(ICurve c, Plane p, Vector3D v, double acc)
+        public static Poly2d Project(ICurve c, Plane p, Vector3D v, double acc = 0.001)
         {
             Plane p3;
             Poly2d poly = new Poly2d();

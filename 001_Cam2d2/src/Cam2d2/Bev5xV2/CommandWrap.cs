@@ -78,7 +78,7 @@ namespace Cam2d2.Bev5xV2
 
             // Moving the origin to the profile centroid centres the tube section at the XY origin.
             cplane.Origin = cplane.PointAt(pos.x, pos.y);
-            var trans = new devDept.Geometry.Align3D(cplane, Plane.XY);
+            devDept.Geometry.Transformation trans = new devDept.Geometry.Align3D(cplane, Plane.XY);
 
             var stp = 0.0;
             

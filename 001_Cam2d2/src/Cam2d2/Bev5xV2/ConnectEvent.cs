@@ -209,7 +209,7 @@ namespace Cam2d2.Bev5xV2
                 block.Connections[block.Connections.Count - 1].Standoff = block.Connections[0].Standoff;
                 // For a C0 cut the closing connection also ends at bottom parameter 1 and at the
                 // first connection's bottom position, so the bottom curve closes as well.
-                if (tp.Settings.CutType == ToolPathSettings.enmCutType.C0)
+                if (tp.Settings.CutType == CuttingType.Ruled)
                 {
                     block.Connections[block.Connections.Count - 1].BotParam = 1;
                     block.Connections[block.Connections.Count - 1].BotPos = (Point3D)block.Connections[0].BotPos.Clone();

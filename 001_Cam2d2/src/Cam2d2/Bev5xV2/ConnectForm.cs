@@ -435,7 +435,7 @@ namespace Cam2d2.Bev5xV2
 
 				Vector3D rdir = (Vector3D)dir.Clone();
 				rdir.Negate();
-				rdir.Length = DALVEREX.Genamo.StockForm.VecDistToStock(tool.StartPoint, rdir, 500) + tpb.Settings.ToolPos.PlaneOffset;
+				rdir.Length = StockForm.VecDistToStock(tool.StartPoint, rdir, 500) + tpb.Settings.ToolPos.PlaneOffset;
 
 				return tool.StartPoint + rdir;
 			}

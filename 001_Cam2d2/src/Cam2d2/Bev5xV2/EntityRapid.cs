@@ -250,7 +250,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
     {
       if (!ent.Slave)
       {
-        ToolPathBlock block = ent.GetBlock((RegenOptions) null);
+        ToolPathBlock block = ent.GetBlock(null);
         dictionary[block.BlockName] = ent;
       }
     }
@@ -271,7 +271,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
         // A slave reuses its master's rotation plus the angle between their radial directions
         // around the axis, wrapped into 0..2π.
         Vector3D v = new Vector3D(axis.PointAt(axis.Project(ent.LeadinPos())), ent.LeadinPos());
-        EntityToolPath entityToolPath = dictionary[ent.GetBlock((RegenOptions) null).BlockName];
+        EntityToolPath entityToolPath = dictionary[ent.GetBlock(null).BlockName];
         Vector3D vector3D3 = new Vector3D(axis.PointAt(axis.Project(entityToolPath.LeadinPos())), entityToolPath.LeadinPos());
         v.Normalize();
         vector3D3.Normalize();
@@ -304,7 +304,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
         v2 = new Vector3D(leadinPos, leadinPos + Vector3D.AxisZ);
         Transformation transformation = new Transformation();
         double rotX = PrepCut3d.CalcTubeRot(new Line3d(axis.P0.X, axis.P0.Y, axis.P0.Z, axis.P1.X, axis.P1.Y, axis.P1.Z), new Point3d(leadinPos.X, leadinPos.Y, leadinPos.Z));
-        Line firstCut = ent.GetBlock((RegenOptions) null).mFirstCut;
+        Line firstCut = ent.GetBlock(null).mFirstCut;
         Vector3D v1 = new Vector3D((Point3D) firstCut.EndPoint, (Point3D) firstCut.StartPoint);
         v1.Normalize();
         v1.TransformBy(ent.Transformation);
@@ -348,7 +348,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
         vector3D1 = new Vector3D(pyr, pyr + Vector3D.AxisZ);
         Transformation transformation = new Transformation();
         double rotX = PrepCut3d.CalcTubeRot(new Line3d(axis.P0.X, axis.P0.Y, axis.P0.Z, axis.P1.X, axis.P1.Y, axis.P1.Z), new Point3d(pyr.X, pyr.Y, pyr.Z));
-        Line lastCut = ent.GetBlock((RegenOptions) null).mLastCut;
+        Line lastCut = ent.GetBlock(null).mLastCut;
         Vector3D v = new Vector3D((Point3D) lastCut.EndPoint, (Point3D) lastCut.StartPoint);
         v.Normalize();
         v.TransformBy(ent.Transformation);

@@ -694,7 +694,7 @@ namespace Cam2d2.Bev5xV2
             Point2D lc = new Point2D(Math.Min(pp1.X, pp2.X), Math.Min(pp1.Y, pp2.Y));
             Point2D sz = new Point2D(Math.Max(pp1.X, pp2.X), Math.Max(pp1.Y, pp2.Y));
 
-            return Region.CreateRectangle(p, lc.X, lc.Y, sz.X - lc.X, sz.Y - lc.Y, 0, false);
+            return devDept.Eyeshot.Entities.Region.CreateRectangle(p, lc.X, lc.Y, sz.X - lc.X, sz.Y - lc.Y, 0, false);
         }
 
 
@@ -907,7 +907,7 @@ namespace Cam2d2.Bev5xV2
 
         Point2d StartOfLongestSeg(Poly2d pl)
         {
-            var ret = pl.Start;
+            Point2d ret = pl.Start;
             double mx = 0;
             foreach (var p in pl)
             {

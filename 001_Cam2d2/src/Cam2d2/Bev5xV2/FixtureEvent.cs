@@ -179,7 +179,7 @@ namespace Cam2d2.Bev5xV2
         }
         Point3D CalcPos(Segment3D dragline, Point point)
         {
-            Ray3D? ray = BevAPI.GetCamRay(point);
+            Segment3D ray = BevAPI.GetCamRay(point);
             Segment3D sub = BevAPI.ClosestSegment(dragline, ray);
             return sub.P0;
         }

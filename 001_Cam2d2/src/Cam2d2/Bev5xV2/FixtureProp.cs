@@ -259,7 +259,7 @@ namespace Cam2d2.Bev5xV2
             Extents2d ext = reg.Extents;
             reg.Translate(-ext.Left, -ext.Bottom);
             // Places the plate flush against the right edge of everything already drawn.
-            ext = DirectDrawUtil.ExtentsAll(force_first_and_last: false, include_invisible: false);
+            ext = DirectDrawUtil.ExtentsAll(false, false);
             reg.Translate(ext.Right, 0);
             BevAPI.MainForm.PolysToMove.AddRange(CadAPI.AddRegion(reg, 1));
             ext = reg.Extents;

@@ -81,6 +81,14 @@ namespace DALVEREX.DORROTRA
 		{
 			return (string)Object(id,def);
 		}
+
+		/// <summary>
+		/// The text stored under id; empty when there is none.
+		/// </summary>
+		public string String(string id)
+		{
+			return String(id, string.Empty);
+		}
 		
 		public bool Bool(string id, bool def)
 		{
