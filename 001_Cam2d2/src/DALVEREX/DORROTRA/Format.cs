@@ -128,6 +128,11 @@ namespace DALVEREX.DORROTRA
         public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int decimals, int usdecimals)
         {
             return DistToString(drw, dist, UnitConverter.UnitSystem == UnitSystem.Metric ? decimals : usdecimals, trimzeros, showunit, UnitType.None);
+        /// "x, y, z" in the drawing's linear units.
+        /// </summary>
+        public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
+        {
+            return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit) + ", " + DistToString(drw, pt.z, true, showunit);
         }
     }
 }
