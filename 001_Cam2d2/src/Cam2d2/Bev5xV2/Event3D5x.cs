@@ -307,6 +307,15 @@ namespace Cam2d2.Bev5xV2
         }
       }
     }
+
+    /// <summary>
+    /// Option ids and captions of the events' key presets. Their texts are not in the sources:
+    /// like Lex, each gives an empty string.
+    /// </summary>
+    protected static string GetEventName(EventData name)
+    {
+      return string.Empty;
+    }
   }
 
   public class EventOption
@@ -342,6 +351,14 @@ namespace Cam2d2.Bev5xV2
       this.Button = button;
       this.ShowShortkeyOnButton = showshortkeyonbutton;
       this.img = img;
+    }
+
+    /// <summary>
+    /// Short form: the option stays off the button bar and the right-click menu unless asked.
+    /// </summary>
+    public EventOption(string id, string caption, ShortKey sk, bool button = false, bool right_menu = false)
+      : this(id, caption, sk, button, right_menu, false)
+    {
     }
 
     /// <summary>

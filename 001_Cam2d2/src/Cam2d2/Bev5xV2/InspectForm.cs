@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
 using DALVEREX.DORROTRA;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -56,7 +56,7 @@ namespace Cam2d2.Bev5xV2
             // layer names exactly.
             string s = checkedListBox1.Items[index] as string;
 
-            vp.Layers.TryGetValue(s, out Layer l);
+            vp.Layers.TryGetValue(s, out devDept.Eyeshot.Layer l);
             // ItemCheck fires before the check state changes, so e.NewValue is read instead of the
             // list's own state.
             l.Visible = (e.NewValue == CheckState.Checked);

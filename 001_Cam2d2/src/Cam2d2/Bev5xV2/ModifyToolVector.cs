@@ -8,6 +8,7 @@ using ScintillaNET;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -15,6 +15,7 @@ using DALVEREX.Genamo;
 using vi = ad.ajm;
 using ad;
 using Point = System.Drawing.Point;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -12,6 +12,7 @@ using DALVEREX.Genamo;
 using devDept.Serialization;
 using devDept.Eyeshot.Translators;
 using DALVEREX.DORROTRA.CAD;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 
 namespace Cam2d2.Bev5xV2 {

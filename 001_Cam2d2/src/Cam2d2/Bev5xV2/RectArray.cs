@@ -13,6 +13,7 @@ using System.Drawing;
 using Ionic.Zip;
 using System.Runtime.Serialization.Json;
 using Region = devDept.Eyeshot.Entities.Region;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

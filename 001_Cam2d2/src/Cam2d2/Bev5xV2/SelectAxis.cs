@@ -6,6 +6,7 @@ using DALVEREX.DORROTRA;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using DALVEREX.Genamo;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2 {
     /// <summary>

@@ -12,6 +12,7 @@ namespace Cam2d2.Bev5xV2 {
     using DALVEREX.DORROTRA;
     using Point2d = DALVEREX.Genamo.Point2d;
     using Point = System.Drawing.Point;
+    using Entity = devDept.Eyeshot.Entities.Entity;
 
     /// <summary>
     /// Picks an extrusion direction from a closed planar edge loop of a Brep face or surface. The

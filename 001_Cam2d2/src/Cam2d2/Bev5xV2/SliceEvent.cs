@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System;
 using System.Linq;
 using DrawSceneParams = devDept.Eyeshot.DrawSceneParams;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 
 namespace Cam2d2.Bev5xV2

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DrawSceneParams = devDept.Eyeshot.DrawSceneParams;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 #pragma warning disable CS8625
 #pragma warning disable CS8600

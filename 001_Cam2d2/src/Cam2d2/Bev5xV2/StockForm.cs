@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Genamo = DALVEREX.Genamo;
+using Point = System.Drawing.Point;
+using Region = devDept.Eyeshot.Entities.Region;
 
 namespace Cam2d2.Bev5xV2
 {

@@ -22,6 +22,7 @@ using Newtonsoft.Json;
 using Microsoft.Win32;
 using static System.Resources.ResXFileRef;
 using System.Runtime;
+using Point = System.Drawing.Point;
 
 namespace Cam2d2.Bev5xV2
 {

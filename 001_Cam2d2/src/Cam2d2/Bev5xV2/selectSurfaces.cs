@@ -10,6 +10,7 @@ using System.Drawing;
 using devDept.Eyeshot;
 using DALVEREX.DORROTRA;
 using Point = System.Drawing.Point;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace Cam2d2.Bev5xV2
 {
