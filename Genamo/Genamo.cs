@@ -2690,6 +2690,54 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// The 3-D form: the two arcs lie in the planes their tangents span; false (both null)
+		/// when there is none.
+		/// </summary>
+		public static bool Biarc(Point3d p1, Vector3d t1, Point3d p2, Vector3d t2, out Arc3d a1, out Arc3d a2)
+		{
+			a1 = a2 = null;
+			Vector3d u1 = t1.Normalized, u2 = t2.Normalized;
+			Vector3d v = new Vector3d(p1, p2);
+			Vector3d t = u1 + u2;
+			double a = 2 * (1 - u1.Dot(u2));
+			double b = 2 * v.Dot(t);
+			double c = -v.Dot(v);
+			double d;
+			if (Math.Abs(a) < 1e-12)
+			{
+				if (Math.Abs(b) < 1e-12)
+					return false;
+				d = -c / b;
+			}
+			else
+				d = (-b + Math.Sqrt(b * b - 4 * a * c)) / (2 * a);
+			if (!(d > 0) || double.IsInfinity(d))
+				return false;
+			Point3d q1 = p1 + u1 * d, q2 = p2 - u2 * d;
+			Point3d pm = new Point3d((q1.x + q2.x) / 2, (q1.y + q2.y) / 2, (q1.z + q2.z) / 2);
+			a1 = new Arc3d(p1, pm, u1);
+			a2 = new Arc3d(pm, p2, new Vector3d(q1, q2));
+			return true;
+		}
+
+		/// <summary>
+		/// count points spread evenly over the sphere (a Fibonacci spiral from pole to pole).
+		/// </summary>
+		public static List<Point3d> PointsOnSphere(Point3d center, double radius, int count)
+		{
+			List<Point3d> res = new List<Point3d>();
+			double golden = Math.PI * (3 - Math.Sqrt(5));
+			for (int i = 0; i < count; i++)
+			{
+				double z = count == 1 ? 0 : 1 - 2.0 * i / (count - 1);
+				double r = Math.Sqrt(Math.Max(0, 1 - z * z));
+				double phi = golden * i;
+				res.Add(new Point3d(center.x + radius * r * Math.Cos(phi), center.y + radius * r * Math.Sin(phi), center.z + radius * z));
+			}
+			return res;
+		}
+
+		/// <summary>
 		/// Distance from p to the segment a-b.
 		/// </summary>
 		internal static double SegmentDistance(Point2d p, Point2d a, Point2d b)

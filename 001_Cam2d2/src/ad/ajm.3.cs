@@ -4266,5 +4266,18 @@ namespace ad
         public static string zri() => ajm.djz[19579] ?? dka(19579, 0, 0);
         public static string zrj() => ajm.djz[19580] ?? dka(19580, 0, 0);
         public static string zrk() => ajm.djz[19581] ?? dka(19581, 0, 0);
+        public static string vye() => ajm.djz[19800] ?? dka(19800, 0, 0);
+        public static string vyf() => ajm.djz[19801] ?? dka(19801, 0, 0);
+        public static string vyg() => ajm.djz[19802] ?? dka(19802, 0, 0);
+        public static string vyh() => ajm.djz[19803] ?? dka(19803, 0, 0);
+        public static string vyi() => ajm.djz[19804] ?? dka(19804, 0, 0);
+        public static string vyj() => ajm.djz[19805] ?? dka(19805, 0, 0);
+        public static string vyk() => ajm.djz[19806] ?? dka(19806, 0, 0);
+        public static string qll() => ajm.djz[19807] ?? dka(19807, 0, 0);
+        public static string vyl() => ajm.djz[19808] ?? dka(19808, 0, 0);
+        public static string vsv() => ajm.djz[19809] ?? dka(19809, 0, 0);
+        public static string goo() => ajm.djz[19810] ?? dka(19810, 0, 0);
+        public static string vym() => ajm.djz[19811] ?? dka(19811, 0, 0);
+        public static string vyn() => ajm.djz[19812] ?? dka(19812, 0, 0);
     }
 }

@@ -976,3 +976,135 @@ namespace Cam2d2.Bev5xV2
 		GuppyTuner_Max_Height
 	}
 }
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// Prompts and option ids of the sketch and toolpath events. Their texts are not in the
+	/// sources: like Lex, every called accessor returns an empty string.
+	/// </summary>
+	public static class CommandMessage
+	{
+		public static string Or { get { return string.Empty; } }
+		public static string Ready { get { return string.Empty; } }
+		public static string Sketch_NewVector { get { return string.Empty; } }
+		public static string Sketch5X_AutoSelectPlane { get { return string.Empty; } }
+		public static string Sketch5X_FlipPlane { get { return string.Empty; } }
+		public static string Sketch5X_NewLeadVector { get { return string.Empty; } }
+		public static string Sketch5X_SelectNormal { get { return string.Empty; } }
+		public static string Sketch5X_SelectPlane { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Localized texts looked up by key; the texts are not in the sources: like Lex, each gives an
+	/// empty string.
+	/// </summary>
+	public static class Localization
+	{
+		public static string GetString(string key) { return string.Empty; }
+
+		public static class Text
+		{
+			public static string UNTITLED { get { return string.Empty; } }
+		}
+	}
+
+	/// <summary>
+	/// Settings names and texts of the spiral marking form; like Lex, each gives an empty string.
+	/// </summary>
+	public static class LocText
+	{
+		public static string SetGeneral { get { return string.Empty; } }
+		public static string SetGeneral2 { get { return string.Empty; } }
+		public static string SetGeneral3 { get { return string.Empty; } }
+		public static string SetGeneral4 { get { return string.Empty; } }
+		public static string SpiralMarking { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Texts of the head adjust form; like Lex, each gives an empty string.
+	/// </summary>
+	public static class CultureMatching
+	{
+		public static class FormDialogs
+		{
+			public static class HeadAdjustForm
+			{
+				public static string NoValidFound { get { return string.Empty; } }
+				public static string Normal { get { return string.Empty; } }
+				public static string Singularity { get { return string.Empty; } }
+				public static string TransformViewerType { get { return string.Empty; } }
+			}
+		}
+	}
+
+	/// <summary>
+	/// Settings names of the microjoint form; like Lex, each gives an empty string.
+	/// </summary>
+	public static class CONFIG
+	{
+		public static string EIGENSHAPES { get { return string.Empty; } }
+		public static string MICROJOINT_LEADIN { get { return string.Empty; } }
+		public static string MICROJOINT_LEADOUT { get { return string.Empty; } }
+		public static string MICROJOINT_WIDTH { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Texts of the text event; like Lex, each gives an empty string.
+	/// </summary>
+	public static class Strings
+	{
+		public static string Bev_Types_TextForm__0_010 { get { return string.Empty; } }
+		public static string Bev_Types_TextForm__0_011 { get { return string.Empty; } }
+		public static string Bev_Types_TextForm__0_012 { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Common texts; like Lex, each gives an empty string.
+	/// </summary>
+	public static class General
+	{
+		public static string EmptyString { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// The characters a typed point may hold; like Lex, each gives an empty string.
+	/// </summary>
+	public static class LTT
+	{
+		public static string Comma { get { return string.Empty; } }
+		public static string ValidPointChar { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Option ids of the next/previous event; like Lex, each gives an empty string.
+	/// </summary>
+	public static class PartsEditor_Resources
+	{
+		public static string NextPreviousEvent { get { return string.Empty; } }
+		public static string NextPreviousEvent1 { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Help topic ids of the bevel forms; like Lex, each gives an empty string.
+	/// </summary>
+	public static class Help
+	{
+		public static class HelpID
+		{
+			public static string ObjectSnap { get { return string.Empty; } }
+		}
+	}
+}
+
+namespace DALVEREX.DORROTRA
+{
+	/// <summary>
+	/// Messages by their English text: no translation table is in the sources, so the text given
+	/// is the message.
+	/// </summary>
+	public static class Globs
+	{
+		public static string GetMessage(string text) { return text; }
+	}
+}

@@ -95,7 +95,7 @@ namespace Cam2d2.Bev5xV2
 			DrawFunc?.Invoke(SelectedHeight);	
 			// The preview line is scaled to SelectedHeight along the axis, so a negative height is
 			// drawn on the opposite side of the base point.
-			Vector3D v = (Vector3D)((Vector2D)axis).Clone();
+			Vector3D v = (Vector3D)axis.Clone();
 			v.Length = SelectedHeight;
 			Line l = new Line(basepoint, basepoint + v);
 			vp.Draw(l,0,null);

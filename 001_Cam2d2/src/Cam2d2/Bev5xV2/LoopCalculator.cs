@@ -262,7 +262,7 @@ namespace Cam2d2.Bev5xV2
             // end offset.
             foreach (ICurve c in ltop.curves)
             {
-                if (c.IsLinear(0.1, ref l3d))
+                if (c.IsLinear(0.1, out l3d))
                 {
                     Genamo.Point3d tpt = BevAPI.Point3d(c.StartPoint);
                     Genamo.Point3d bpt = tpt + v1;

@@ -225,7 +225,7 @@ namespace Cam2d2.Bev5xV2
                         // The closest surface parameter to pos gives the normal. The tool is aimed
                         // against it, into the surface.
                         s.ClosestPointTo(pos, out u, out v);
-                        Vector2D n = s.Normal(u, v);
+                        Vector3D n = s.Normal(u, v);
                         Vector3D newtooldir = (Vector3D)n.Clone();
                         newtooldir.Negate();
                         PlaceTool(newtooldir);

@@ -34,7 +34,7 @@ namespace Cam2d2.Bev5xV2 {
             foreach(ICurve it in BevAPI.GetAllCurves(true, true)) {
                 if (it != null) {
                     foreach(ICurve part in it.GetIndividualCurves()) {
-                        if (part.IsLinear(0.1, ref line)) {
+                        if (part.IsLinear(0.1, out line)) {
                             var line2 = new Line(line);
                             vp.Entities.Add(line2);
                             temp.Add(line2);

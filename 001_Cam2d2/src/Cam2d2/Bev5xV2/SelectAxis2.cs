@@ -52,7 +52,7 @@ namespace Cam2d2.Bev5xV2 {
             // A straight curve gives its own segment; a planar curve gives its plane normal at the
             // plane origin. Curves that are neither are dropped and cannot be hovered.
             foreach (ICurve it in BevAPI.GetAllCurves(false, true)) {
-                if(it.IsLinear(0.1, ref seg)) {
+                if(it.IsLinear(0.1, out seg)) {
                     curveaxis.Add(seg);
                     curves.Add(it);
                 } else {

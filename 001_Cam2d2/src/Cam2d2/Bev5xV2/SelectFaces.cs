@@ -511,5 +511,9 @@ namespace Cam2d2.Bev5xV2
 			if (d <= a && d <= b && d <= e) { c.Reverse(); loop.Insert(0, c); return; }
 			loop.Insert(0, c);
 		}
+
+		// The brackets around the caption's hint; like Lex, each gives an empty string.
+		static string TMTR { get { return string.Empty; } }
+		static string MTPR { get { return string.Empty; } }
 	}
 }

@@ -234,7 +234,7 @@ namespace Cam2d2.Bev5xV2
            
 
 
-            FinalPos = (Point3D)(f.P1 as Point2D).Clone();
+            FinalPos = (Point3D)f.P1.Clone();
             CurveIndex = curveidx;
             // Holding Ctrl disables snapping.
             if (!BevAPI.IsControlDown)
@@ -245,7 +245,7 @@ namespace Cam2d2.Bev5xV2
                 // Example: a candidate 25 px from the curve point snaps, one at 35 px does not.
                 if (ScreenDist(f.P1, h.P1) < 30)
                 {
-                    FinalPos = (Point3D)(h.P1 as Point2D).Clone();
+                    FinalPos = (Point3D)h.P1.Clone();
                     CurveIndex = j;
                     snapped = true;
                 }

@@ -128,12 +128,12 @@ namespace Cam2d2.Bev5xV2 {
                     CalcPositions(li, out Point3D cp, out _);
                     var ldir = new Vector3D(li.StartPoint, li.EndPoint);
                     if (mFirstCut == null)
-                        mFirstCut = new Line((Point3D)((Point2D)cp).Clone(), cp+ldir);                    
-                    mLastCut = new Line((Point3D)((Point2D)cp).Clone(), cp+ldir);
+                        mFirstCut = new Line((Point3D)cp.Clone(), cp+ldir);                    
+                    mLastCut = new Line((Point3D)cp.Clone(), cp+ldir);
                     // Moves the cut point against the line direction by off. A positive standoff
                     // lifts the tool back along its own axis.
                     if (off != 0) {
-                        var vec = (Vector3D)(((Vector2D)ldir).Clone());
+                        var vec = (Vector3D)ldir.Clone();
                         vec.Length = off;
                         cp -= vec;
                     } 
@@ -268,7 +268,7 @@ namespace Cam2d2.Bev5xV2 {
         /// </summary>
         private double Calc6XRot(Point3D pt, Line axis) {
             Vector3D vextra = Vector3D.Cross(axis.Direction, Vector3D.AxisZ);
-            var plan = new Plane((Point3D)((Point2D)axis.StartPoint).Clone(),
+            var plan = new Plane((Point3D)axis.StartPoint.Clone(),
                 vextra, Vector3D.AxisZ);
             var pe   = plan.Project(pt);
             var test = new Point2d(pe.X, pe.Y);

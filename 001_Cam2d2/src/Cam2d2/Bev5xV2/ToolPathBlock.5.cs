@@ -821,8 +821,8 @@ namespace Cam2d2.Bev5xV2
 
                 double t1 = 0, t2 = 0;
 
-                if (cc1.GetParamFromLength(d1, ref t1) &&
-                    cc2.GetParamFromLength(d2, ref t2))
+                if (cc1.GetParamFromLength(d1, out t1) &&
+                    cc2.GetParamFromLength(d2, out t2))
                 {
                     lines.Add(new Line(cc1.PointAt(t1), cc2.PointAt(t2)));
                 }

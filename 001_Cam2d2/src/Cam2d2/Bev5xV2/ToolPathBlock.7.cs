@@ -462,7 +462,7 @@ namespace Cam2d2.Bev5xV2
             {
                 // The midpoint is added only when its length can be computed. The end point is
                 // always added.
-                if (c.GetLengthFromParam(c.Domain.Mid, ref top2))
+                if (c.GetLengthFromParam(c.Domain.Mid, out top2))
                     points.Add(new Pair<Point3D, double>(c.PointAt(c.Domain.Mid), (tot + top2) / tlen));
                 tot += c.Length();
                 double t2 = tot / tlen;
@@ -527,7 +527,7 @@ namespace Cam2d2.Bev5xV2
             double top2 = 0;
             foreach (ICurve c in TopCurve.curves)
             {
-                if (c.GetLengthFromParam(c.Domain.Mid, ref top2))
+                if (c.GetLengthFromParam(c.Domain.Mid, out top2))
                     points.Add(new Pair<Point3D, double>(c.PointAt(c.Domain.Mid), (tot + top2) / tlen));
                 tot += c.Length();
                 double t2 = tot / tlen;

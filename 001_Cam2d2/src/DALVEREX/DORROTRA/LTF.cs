@@ -6867,5 +6867,17 @@ namespace DALVEREX.DORROTRA
             return Translator.GetString(str);
         }
 
+
+        // Texts of the bevel forms that no slot holds: like Lex, each gives an empty string.
+        public static string MachineCode_MachineTab_NonModelessForms_PointInput { get { return string.Empty; } }
+        public static string MachineCode_MachineTab_NonModelessForms_PolarArrayForm { get { return string.Empty; } }
+        public static string MachineCode_MachineTab_NonModelessForms_PropertyForm { get { return string.Empty; } }
+        public static string PiercingType { get { return string.Empty; } }
+        public static string TiltedPiercing { get { return string.Empty; } }
+        public static string MouseLeftToUseCurrent { get { return string.Empty; } }
+        public static string AllFiles { get { return string.Empty; } }
+        public static string ModelExtrude { get { return string.Empty; } }
+        public static string ModelExtrudeRemove { get { return string.Empty; } }
+        public static string ModelExtrudeAdd { get { return string.Empty; } }
     }
 }
