@@ -1108,3 +1108,116 @@ namespace DALVEREX.DORROTRA
 		public static string GetMessage(string text) { return text; }
 	}
 }
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Asks for a fixed tool vector by two angles in degrees: its tilt from the Z axis and the
+	/// direction of that tilt in the XY plane, measured from the X axis.
+	/// </summary>
+	public class AngleDirVectorForm : System.Windows.Forms.Form
+	{
+		System.Windows.Forms.NumericUpDown tilt = new System.Windows.Forms.NumericUpDown { Left = 120, Top = 12, Width = 90, Minimum = -180, Maximum = 180, DecimalPlaces = 2 };
+		System.Windows.Forms.NumericUpDown direction = new System.Windows.Forms.NumericUpDown { Left = 120, Top = 42, Width = 90, Minimum = -360, Maximum = 360, DecimalPlaces = 2 };
+
+		public AngleDirVectorForm()
+		{
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			MinimizeBox = MaximizeBox = false;
+			ClientSize = new System.Drawing.Size(224, 110);
+			var ok = new System.Windows.Forms.Button { Left = 40, Top = 76, Width = 80, DialogResult = System.Windows.Forms.DialogResult.OK, Text = "OK" };
+			var cancel = new System.Windows.Forms.Button { Left = 130, Top = 76, Width = 80, DialogResult = System.Windows.Forms.DialogResult.Cancel, Text = "Cancel" };
+			Controls.Add(new System.Windows.Forms.Label { Left = 8, Top = 14, Width = 110, Text = "Tilt (°)" });
+			Controls.Add(new System.Windows.Forms.Label { Left = 8, Top = 44, Width = 110, Text = "Direction (°)" });
+			Controls.AddRange(new System.Windows.Forms.Control[] { tilt, direction, ok, cancel });
+			AcceptButton = ok;
+			CancelButton = cancel;
+		}
+
+		/// <summary>
+		/// The unit vector the dialog gives; null when it is cancelled.
+		/// </summary>
+		public static DALVEREX.Genamo.Vector3d GetFixedVector()
+		{
+			using (AngleDirVectorForm f = new AngleDirVectorForm())
+			{
+				if (f.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return null;
+				double a = (double)f.tilt.Value * Math.PI / 180.0, d = (double)f.direction.Value * Math.PI / 180.0;
+				return new DALVEREX.Genamo.Vector3d(Math.Sin(a) * Math.Cos(d), Math.Sin(a) * Math.Sin(d), Math.Cos(a));
+			}
+		}
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// Edits one stop of a rapid move: its name and whether it is conditional. cmd comes back 1
+	/// to set the stop active, 2 to clear it (offered only on a stop that is active), 0 to leave
+	/// it as it was.
+	/// </summary>
+	public class StopForm : System.Windows.Forms.Form
+	{
+		System.Windows.Forms.TextBox name = new System.Windows.Forms.TextBox { Left = 8, Top = 30, Width = 250 };
+		System.Windows.Forms.CheckBox conditional = new System.Windows.Forms.CheckBox { Left = 8, Top = 58, Width = 250, Text = "Conditional" };
+		System.Windows.Forms.Button set = new System.Windows.Forms.Button { Left = 8, Top = 90, Width = 80, Text = "OK" };
+		System.Windows.Forms.Button clear = new System.Windows.Forms.Button { Left = 93, Top = 90, Width = 80, Text = "Remove" };
+		System.Windows.Forms.Button cancel = new System.Windows.Forms.Button { Left = 178, Top = 90, Width = 80, Text = "Cancel", DialogResult = System.Windows.Forms.DialogResult.Cancel };
+		int cmd;
+
+		StopForm(string stopname, bool cond, devDept.Geometry.Point3D position, bool inactive)
+		{
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			MinimizeBox = MaximizeBox = false;
+			ClientSize = new System.Drawing.Size(266, 124);
+			Controls.Add(new System.Windows.Forms.Label { Left = 8, Top = 8, Width = 250, Text = position == null ? string.Empty : position.ToString() });
+			name.Text = stopname;
+			conditional.Checked = cond;
+			clear.Enabled = !inactive;
+			set.Click += (s, e) => { cmd = 1; DialogResult = System.Windows.Forms.DialogResult.OK; };
+			clear.Click += (s, e) => { cmd = 2; DialogResult = System.Windows.Forms.DialogResult.OK; };
+			Controls.AddRange(new System.Windows.Forms.Control[] { name, conditional, set, clear, cancel });
+			AcceptButton = set;
+			CancelButton = cancel;
+		}
+
+		public static void EditStop(ref string name, ref bool conditional, devDept.Geometry.Point3D position, bool inactive, out int cmd)
+		{
+			using (StopForm f = new StopForm(name, conditional, position, inactive))
+			{
+				cmd = 0;
+				if (f.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return;
+				cmd = f.cmd;
+				name = f.name.Text;
+				conditional = f.conditional.Checked;
+			}
+		}
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+    public static partial class BevAPI
+    {
+        /// <summary>
+        /// The short form: the plane is searched for at most 500 along dir, the default height of
+        /// the collision tests.
+        /// </summary>
+        public static double VecDistToPlane(Point3D pt, Vector3D dir, Plane plane)
+        {
+            return VecDistToPlane(pt, dir, plane, 500);
+        }
+
+        /// <summary>
+        /// The point of the polyline through pts nearest to the line through ray.
+        /// </summary>
+        public static Point3D ClosestPointOnCurve(List<Point3D> pts, Segment3D ray)
+        {
+            return ClosestPointOnCurve(new devDept.Eyeshot.Entities.LinearPath(pts), ray);
+        }
+    }
+}

@@ -14,6 +14,12 @@ namespace Cam2d2.Bev5xV2
 		[Description("Dynamic")]
 		Dynamic,
 		[Description("Normal")]
-		Normal
+		Normal,
+		/// <summary>
+		/// The tool's own engagement: ToolToBottom and TopToBottom keep the tool's distance to the
+		/// vector's end instead of measuring to the bottom curve or plane.
+		/// </summary>
+		[Description("Square")]
+		Square
 	}
 }

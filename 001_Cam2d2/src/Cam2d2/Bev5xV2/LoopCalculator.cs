@@ -539,7 +539,7 @@ namespace Cam2d2.Bev5xV2
                 Line gline = new Line(LineOff1.Start.x, LineOff1.Start.y, LineOff1.Start.z, LineOff1.End.x, LineOff1.End.y, LineOff1.End.z);
                 res.Add(gline);
             }
-            res.Add(BevAPI.Arc3dToEntity(arc));
+            res.Add((Arc)BevAPI.Arc3dToEntity(arc));
             if (LineOff2.Length > 0)
             {
                 // The second line is stored reversed, from the pushed-out point back to c2's

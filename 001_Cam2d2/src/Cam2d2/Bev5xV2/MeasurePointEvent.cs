@@ -26,7 +26,7 @@ namespace Cam2d2.Bev5xV2
         {
             // A null toolpath with newmp true starts a new measuring point; EditMeasurePoint
             // passes an existing toolpath with newmp false.
-            MeasurePointForm frm = new MeasurePointForm(tp, newmp);
+            DataPointsForm frm = new DataPointsForm(tp);
             frm.FormClosed += new FormClosedEventHandler(Frm_FormClosed);
             // Owned by the main window so the non-modal dialog stays above it.
             frm.Owner = BevAPI.MainForm;

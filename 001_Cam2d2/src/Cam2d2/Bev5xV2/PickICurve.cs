@@ -74,7 +74,7 @@ namespace Cam2d2.Bev5xV2
 					vp.RenderContext.SetColorWireframe(Color.Red);
 					vp.RenderContext.EnableThickLines();
 					vp.RenderContext.SetLineSize(4, true);
-					vp.DrawVertexList(SelectedCurve.Vertices());
+					vp.DrawVertexList(((Entity)SelectedCurve).Vertices);
 				}
 			}
 			DrawFunc?.Invoke((Entity)SelectedCurve);

@@ -55,7 +55,7 @@ namespace Cam2d2.Bev5xV2
 				// Alpha 20 leaves the quads nearly transparent, so the model stays visible
 				// underneath.
 				quad.Color = Color.FromArgb(20, Color.Red);
-				quad.ColorMethod = colorMethodType.byEntity;
+				quad.ColorMethod = devDept.Eyeshot.Entities.colorMethodType.byEntity;
 				vp.Entities.Add(quad);
 			}
 

@@ -390,7 +390,7 @@ namespace Cam2d2.Bev5xV2
         /// Assumes fidx was already created through SelectTriangle or FaceIndex, otherwise drawing
         /// would find no compiled data for it.
         /// </summary>
-        public void SelectFace(int fidx, bool status, bool highlight)
+        public void SelectFace(int fidx, bool status, bool highlight = false)
         {
             if (highlight)
                 highstatus[fidx] = status;

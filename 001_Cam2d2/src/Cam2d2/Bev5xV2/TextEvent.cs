@@ -73,7 +73,7 @@ namespace Cam2d2.Bev5xV2
                     // Count - 1 skips the trailing cursor line, so only glyph outlines go into the
                     // viewport.
                     for (int i = 0; i < Ents.Count - 1; i++)
-                        vp.Add(Ents[i], System.Drawing.Color.Red, false);
+                        vp.Add((Entity)Ents[i], System.Drawing.Color.Red, false);
                     vp.Invalidate();
                     Ents.Clear();
                     Text = Strings.Bev_Types_TextForm__0_012;
@@ -139,7 +139,7 @@ namespace Cam2d2.Bev5xV2
             // Tolerance scales with text height, e.g. h = 10 flattens curves to within 0.01.
             path.Flatten(h / 1000d, (x, y, op) =>
             {
-                if (op == Turtle.FlattenPathOp.Begin)
+                if (op == Turtle.FlattenPathOp.MoveTo)
                 {
                     cx = x;
                     cy = y;
@@ -195,7 +195,7 @@ namespace Cam2d2.Bev5xV2
             }
             // As with Enter, typed outlines are kept and only the cursor line is left out.
             for (int i = 0; i < Ents.Count - 1; i++)
-                vp.Add(Ents[i], System.Drawing.Color.Red, false);
+                vp.Add((Entity)Ents[i], System.Drawing.Color.Red, false);
             base.OnCancel();
         }
 

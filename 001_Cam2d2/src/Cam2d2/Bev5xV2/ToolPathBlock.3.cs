@@ -63,7 +63,7 @@ namespace Cam2d2.Bev5xV2 {
             }
 
             CompositeCurve comp = null;
-            if (BotCurve != null && Settings.CutType != RevolvedSettings.NONE) {
+            if (BotCurve != null && Settings.CutType != CuttingType.Square) {
                 comp = BotCurve.ToCompositeCurve();
                 comp.TransformBy(trans);
             }

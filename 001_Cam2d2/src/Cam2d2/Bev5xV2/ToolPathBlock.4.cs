@@ -373,7 +373,7 @@ namespace Cam2d2.Bev5xV2
             tool = CalcToolPos(l);
 
             if (Settings.Marking) engpos = new Point3D(tool.X, tool.Y, tool.Z);
-            else if (Settings.Engagement.Mode == EngagementType.CutterBottom) engpos = new Point3D(tool.X, tool.Y, tool.Z);
+            else if (Settings.Engagement.Mode == EngagementType.Constant) engpos = new Point3D(tool.X, tool.Y, tool.Z);
             else if (Settings.Engagement.Mode == EngagementType.ToolToBottom) engpos = new Point3D(tool.X, tool.Y, tool.Z);
             else if (Settings.Engagement.Mode == EngagementType.ToolToPlane) engpos = new Point3D(tool.X, tool.Y, tool.Z);
             else if (Settings.Engagement.Mode == EngagementType.ToolToStock) engpos = new Point3D(tool.X, tool.Y, tool.Z);
@@ -391,7 +391,7 @@ namespace Cam2d2.Bev5xV2
             colvec.Length = 500; // default max height for collission test
 
             if (Settings.Marking) engvec.Length = 1;
-            else if (Settings.Engagement.Mode == EngagementType.CutterBottom) engvec.Length = Math.Max(Settings.Engagement.Length, 0.1);
+            else if (Settings.Engagement.Mode == EngagementType.Constant) engvec.Length = Math.Max(Settings.Engagement.Length, 0.1);
             else if (Settings.Engagement.Mode == EngagementType.ToolToBottom)
             {
                 // For square cuts the engagement runs from the tool to the vector's end point;
@@ -408,7 +408,7 @@ namespace Cam2d2.Bev5xV2
                     else engvec.Length = BevAPI.VecDistToPlane(toolpos, engvec, Settings.Engagement.Plane, 500);
                 }
             }
-            else if (Settings.Engagement.Mode == EngagementType.ToolToPlane || (Settings.Engagement.Mode == EngagementType.ToolToStock && StockForm.StockMode == EngagementMode.Plane))
+            else if (Settings.Engagement.Mode == EngagementType.ToolToPlane || (Settings.Engagement.Mode == EngagementType.ToolToStock && StockForm.StockMode == 0))
             {
                 engvec.Length = BevAPI.VecDistToPlane(toolpos, engvec, Settings.Engagement.Plane, 500);
             }
@@ -457,7 +457,7 @@ namespace Cam2d2.Bev5xV2
                 toolvec.Length = Settings.ToolPos.FollowOffset;
                 return (l.StartPoint - toolvec);
             }
-            else if (Settings.ToolPos.Position == ToolPosType.Plane || (Settings.ToolPos.Position == ToolPosType.Stock && StockForm.StockMode == EngagementMode.Plane))
+            else if (Settings.ToolPos.Position == ToolPosType.Plane || (Settings.ToolPos.Position == ToolPosType.Stock && StockForm.StockMode == 0))
             {
                 Plane plane = Settings.ToolPos.OffsetPlane;
                 Vector3D zDir1 = (Vector3D)plane.AxisZ.Clone();
@@ -493,7 +493,7 @@ namespace Cam2d2.Bev5xV2
 
         public List<List<Line>> Calculate(double acc = 0.008, double maxtilt = 0.01, double maxangle = 0.01, bool fordisplay=false)
         {
-            List<CompCurve> lc = Subdivide();
+            List<KeyValuePair<CompCurve, CompCurve>> lc = Subdivide();
             List<KeyValuePair<CompCurve, CompCurve>> listpairs = ExtractSubCurve(lc);
             // These fixed 3 degree limits replace whatever values the caller passed in.
             maxangle = 3 * BevAPI.DegToRad;

@@ -715,7 +715,7 @@ namespace Cam2d2.Bev5xV2
         {
             // Any cut type other than the default takes its directions from the end offsets only,
             // and c2's shape is ignored.
-            if (Settings.CutType != default(CutType))
+            if (Settings.CutType != default(CuttingType))
             {
                 //get direction for surface 2
                 Vector3D v1 = new Vector3D(c1.StartPoint, c2.StartPoint);

@@ -208,8 +208,8 @@ namespace Cam2d2.Bev5xV2
                     // The start of a piece reads the direction going forward and the end reads it
                     // going backward. This way a parameter that sits exactly on a connection picks
                     // the vector of the piece on the correct side.
-                    Vector3D v = vecMap.Get(t, invert: false);
-                    Vector3D v2 = vecMap.Get(t2, invert: true);
+                    Vector3D v = vecMap.Get(t, false);
+                    Vector3D v2 = vecMap.Get(t2, true);
                     List<Point3D> points = new List<Point3D>();
                     IEnumerable<Line> lines = CalcLinesTop(item, acc, maxtilt, maxangle, v, v2);
                     foreach (Line line in lines)

@@ -595,7 +595,7 @@ namespace Cam2d2.Bev5xV2
 			using (DALVEREX.DORROTRA.UserConfig cfg = new DALVEREX.DORROTRA.UserConfig( Registry.ToolSettingsPath, false, false))
 			{
 				Quality = (Quality)cfg.Int(Registry.Quality, (int)Quality.Medium);
-				Piercing = (PiercingType)cfg.Int(Registry.Piercing, (int)Bev5xV2.PiercingType.Circular);
+				Piercing = (PiercingType)cfg.Int(Registry.Piercing, (int)PiercingType.Circular);
 				TiltedPiercing = cfg.Bool(Registry.TiltedPiercing, false);
 				TiltedStandoff = cfg.Bool(Registry.TiltedStandoff, false);
 				Leads.Leadin = cfg.Real(Registry.LeadIn, 5);

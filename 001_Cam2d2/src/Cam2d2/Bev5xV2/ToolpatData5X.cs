@@ -180,7 +180,7 @@ namespace Cam2d2.Bev5xV2
             if (Marking) {
                 engpos = new Point3D(tool.X, tool.Y, tool.Z);
             } else
-            if (Engagement.Mode == EngagementType.Length) {
+            if (Engagement.Mode == EngagementType.Constant) {
                 engpos = new Point3D(tool.X, tool.Y, tool.Z);
             } else if (Engagement.Mode == EngagementType.ToolToBottom) {
                 engpos = new Point3D(tool.X, tool.Y, tool.Z);
@@ -220,14 +220,14 @@ namespace Cam2d2.Bev5xV2
             rayend.Length = 500;
             if (Marking) {
                 vec.Length = 1.0;
-            } else if (Engagement.Mode == EngagementType.Length) {
+            } else if (Engagement.Mode == EngagementType.Constant) {
                 vec.Length = Math.Max(Engagement.Length, 0.1);
             } else if (Engagement.Mode == EngagementType.ToolToBottom) {
                 vec.Length = tool.DistanceTo(l.EndPoint);
                 // With the bevel tool, ToolToBottom keeps the distance from the tool to the end
                 // point. With other cutters it measures to the vertices curve, or to the
                 // engagement plane when there are no vertices.
-                if (CutType != CuttingType.BevelTool) {
+                if (CutType != CuttingType.Square) {
                     //bevel tool, default engage
                     if (vertices != null) {
                         Segment3D s = new Segment3D(l.StartPoint, l.StartPoint + rayend);
@@ -247,7 +247,7 @@ namespace Cam2d2.Bev5xV2
                     vec.Length = Math.Max(Engagement.Length, 0.1);
                 }
             } else if (Engagement.Mode == EngagementType.TopToBottom) {
-                if (CutType != CuttingType.BevelTool) {
+                if (CutType != CuttingType.Square) {
                     //bevel tool, default engage
                     if (vertices != null) {
                         Segment3D s = new Segment3D(l.StartPoint, l.StartPoint + rayend);

@@ -94,9 +94,9 @@ namespace Cam2d2.Bev5xV2
 
                     while (true)
                     {
-                        Point3D pt = BevAPI.GetPointOnCurve(LTF.SpecifyPoint, null, null, out eo, out index, BevAPI.ConvertToList(new EventOption[] { Accept }), crvList.ToArray());
+                        Point3D pt = BevAPI.GetPointOnCurve(LTF.SpecifyPoint, null, null, out eo, out index, BevAPI.ConvertToList(new EventOption[] { Event3d5x.Accept }), crvList.ToArray());
                         // A cancelled pick returns null; either that or Accept ends the loop.
-                        if (pt == null || eo == Accept)
+                        if (pt == null || eo == Event3d5x.Accept)
                             break;
                         ToolPathBlock tool = tp.GetBlock(null);
                         // Snapping to the flattened polyline keeps the point exactly on the path

@@ -394,5 +394,15 @@ namespace DALVEREX.DORROTRA
                 return writer != null;
             }
         }
+
+        /// <summary>
+        /// The image held as encoded bytes (PNG, BMP, ...); null for no bytes.
+        /// </summary>
+        public static System.Drawing.Image ByteArrayToImage(byte[] bytes)
+        {
+            if (bytes == null)
+                return null;
+            return System.Drawing.Image.FromStream(new System.IO.MemoryStream(bytes));
+        }
     }
 }

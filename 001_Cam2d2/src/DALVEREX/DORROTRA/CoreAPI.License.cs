@@ -99,5 +99,22 @@ namespace DALVEREX.DORROTRA
         {
             return clu(feature.ToString(), enable_trial_version, edit_mode, showmessage);
         }
+
+        /// <summary>
+        /// The check a command makes before it starts: whether the licence enables the module,
+        /// told in a message when not.
+        /// </summary>
+        public static bool PreLicenseCheck(string module)
+        {
+            return clu(module);
+        }
+
+        /// <summary>
+        /// Whether a valid licence is present.
+        /// </summary>
+        public static bool LIP()
+        {
+            return DALVEREXLicense != null && DALVEREXLicense.GetIsValid();
+        }
     }
 }

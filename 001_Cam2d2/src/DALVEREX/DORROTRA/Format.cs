@@ -120,5 +120,13 @@ namespace DALVEREX.DORROTRA
         {
             return Cam2d2.Bev5xV2.Format.ParseReal(src, out remenant);
         }
+
+        /// <summary>
+        /// "x, y, z" in the drawing's linear units.
+        /// </summary>
+        public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
+        {
+            return PointToString(drw, new Point2d(pt.x, pt.y), showunit) + ", " + DistToString(drw, pt.z, true, showunit);
+        }
     }
 }
