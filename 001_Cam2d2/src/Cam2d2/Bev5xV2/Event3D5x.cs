@@ -337,9 +337,9 @@ namespace Cam2d2.Bev5xV2
       string id,
       string caption,
       ShortKey sk,
-      bool button,
-      bool right_menu,
-      bool showshortkeyonbutton,
+      bool button = true,
+      bool right_menu = true,
+      bool showshortkeyonbutton = false,
       Image img = null,
       bool enabled = true)
     {
@@ -351,14 +351,6 @@ namespace Cam2d2.Bev5xV2
       this.Button = button;
       this.ShowShortkeyOnButton = showshortkeyonbutton;
       this.img = img;
-    }
-
-    /// <summary>
-    /// Short form: the option stays off the button bar and the right-click menu unless asked.
-    /// </summary>
-    public EventOption(string id, string caption, ShortKey sk, bool button = false, bool right_menu = false)
-      : this(id, caption, sk, button, right_menu, false)
-    {
     }
 
     /// <summary>

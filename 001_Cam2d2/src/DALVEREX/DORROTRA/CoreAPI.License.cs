@@ -116,5 +116,13 @@ namespace DALVEREX.DORROTRA
         {
             return DALVEREXLicense != null && DALVEREXLicense.GetIsValid();
         }
+
+        /// <summary>
+        /// Whether the feature is licensed in full (a trial does not count); tells the user when not.
+        /// </summary>
+        public static bool IsUnlockedFully(object feature)
+        {
+            return clu(feature.ToString(), false, false, true);
+        }
     }
 }

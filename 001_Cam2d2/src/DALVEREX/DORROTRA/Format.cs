@@ -126,7 +126,7 @@ namespace DALVEREX.DORROTRA
         /// </summary>
         public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
         {
-            return PointToString(drw, new Point2d(pt.x, pt.y), showunit) + ", " + DistToString(drw, pt.z, true, showunit);
+            return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit) + ", " + DistToString(drw, pt.z, true, showunit);
         }
     }
 }
