@@ -101,6 +101,23 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
+        /// The check a command makes before it starts: whether the licence enables the module,
+        /// told in a message when not.
+        /// </summary>
+        public static bool PreLicenseCheck(string module)
+        {
+            return clu(module);
+        }
+
+        /// <summary>
+        /// Whether a valid licence is present.
+        /// </summary>
+        public static bool LIP()
+        {
+            return DALVEREXLicense != null && DALVEREXLicense.GetIsValid();
+        }
+
+        /// <summary>
         /// Whether the feature is licensed in full (a trial does not count); tells the user when not.
         /// </summary>
         public static bool IsUnlockedFully(object feature)

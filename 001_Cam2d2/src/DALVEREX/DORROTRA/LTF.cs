@@ -6873,6 +6873,18 @@ namespace DALVEREX.DORROTRA
         }
         #endregion
 
+
+        // Texts of the bevel forms that no slot holds: like Lex, each gives an empty string.
+        public static string MachineCode_MachineTab_NonModelessForms_PointInput { get { return string.Empty; } }
+        public static string MachineCode_MachineTab_NonModelessForms_PolarArrayForm { get { return string.Empty; } }
+        public static string MachineCode_MachineTab_NonModelessForms_PropertyForm { get { return string.Empty; } }
+        public static string PiercingType { get { return string.Empty; } }
+        public static string TiltedPiercing { get { return string.Empty; } }
+        public static string MouseLeftToUseCurrent { get { return string.Empty; } }
+        public static string AllFiles { get { return string.Empty; } }
+        public static string ModelExtrude { get { return string.Empty; } }
+        public static string ModelExtrudeRemove { get { return string.Empty; } }
+        public static string ModelExtrudeAdd { get { return string.Empty; } }
             // Texts the bevel module names that no accessor held: empty (the strings are hidden).
         public static string AngleTube { get { return string.Empty; } }
         public static string Assuming { get { return string.Empty; } }
