@@ -1347,5 +1347,20 @@ namespace Cam2d2 {
 
         }
         #endregion
+
+        /// <summary>
+        /// The name of the CAM module's own settings (UserConfig); a hidden string.
+        /// </summary>
+        public static string AppName => ad.ajm.zca();
+
+        /// <summary>
+        /// The licence module of the NC output (CoreAPI.IsValidOrWarn); a hidden string.
+        /// </summary>
+        public static string KXNC_KEY => ad.ajm.zcb();
+
+        /// <summary>
+        /// The licence module of the part organizer (CoreAPI.clu); a hidden string.
+        /// </summary>
+        public static string cSPpfp => ad.ajm.zcc();
     }
 }

@@ -4266,5 +4266,8 @@ namespace ad
         public static string zri() => ajm.djz[19579] ?? dka(19579, 0, 0);
         public static string zrj() => ajm.djz[19580] ?? dka(19580, 0, 0);
         public static string zrk() => ajm.djz[19581] ?? dka(19581, 0, 0);
+        public static string zca() => ajm.djz[19900] ?? dka(19900, 0, 0);
+        public static string zcb() => ajm.djz[19901] ?? dka(19901, 0, 0);
+        public static string zcc() => ajm.djz[19902] ?? dka(19902, 0, 0);
     }
 }
