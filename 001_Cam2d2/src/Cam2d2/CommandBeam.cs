@@ -31,7 +31,7 @@ namespace Cam2d2
 		public void Execute()
 		{
 			LinkListNode<Entity> ent;
-			if (CoreAPI.SelectEntity(out ent, "", (PaintDelegate)null, (EntityFilterDelegate[])null) != InputResult.OK)
+			if (CoreAPI.SelectEntity(out ent, "", null, (EntityFilterDelegate)null) != InputResult.OK)
 				return;
 
 			CreateGridTestNFP(ent.Data.ToRegion());

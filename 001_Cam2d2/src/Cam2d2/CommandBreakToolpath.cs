@@ -31,7 +31,7 @@ namespace Cam2d2 {
       bool done_already=false;
       while(!done_already) {
         // select a part instance, they can only remove a rapid from a part
-        if(DORROTRA.CoreAPI.SelectEntity(out node,DORROTRA.LTF.SelectRapid,null,new DORROTRA.EntityFilterDelegate[] { new DORROTRA.EntityFilterDelegate(
+        if(DORROTRA.CoreAPI.SelectEntity(out node,DORROTRA.LTF.SelectRapid,null,new DORROTRA.EntityFilterDelegate(
                                       delegate(DORROTRA.Entity e) {
                                         // disallow other types of parts
                                         if(!(e is EntityPart))
@@ -44,7 +44,7 @@ namespace Cam2d2 {
                                         // Only void parts pass the filter, so entpart below is
                                         // never a real part.
                                         return true;
-                                      }) }) != DORROTRA.InputResult.OK)
+                                      })) != DORROTRA.InputResult.OK)
           return;
 
         // convert to a Part entity, which is what it is

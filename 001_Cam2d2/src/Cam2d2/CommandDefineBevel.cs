@@ -37,7 +37,7 @@ namespace Cam2d2
             LinkListNode<Entity> pathtoplace = null;
             LinkListNode<Entity> n;
             if (CoreAPI.SelectEntity(out n, LTF.SelectPart,
-                null, new EntityFilterDelegate[] { (o) => { return o is EntityPart; } }) != InputResult.OK)
+                null, (o) => { return o is EntityPart; }) != InputResult.OK)
                 return;
             pathtoplace = n;
 

@@ -20,5 +20,10 @@ namespace Cam2d2
 		{
 			MessageBox.Show(CommandMaterialSetup_Execute_1());
 		}
+
+		// This command's hidden strings, of the same kind as ad.ajm: their source is not part of the
+		// program's files, so each is empty.
+		static string CommandMaterialSetup_GetCommandInfo_1() => string.Empty;
+		static string CommandMaterialSetup_Execute_1() => string.Empty;
 	}
 }

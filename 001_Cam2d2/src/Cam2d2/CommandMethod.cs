@@ -46,5 +46,10 @@ namespace Cam2d2
 				ma.Save();
 			}
 		}
+
+		// This command's hidden strings, of the same kind as ad.ajm: their source is not part of the
+		// program's files, so each is empty.
+		static string CommandMethod_GetCommandInfo_1() => string.Empty;
+		static string CommandMethod_Apply_1() => string.Empty;
 	}
 }

@@ -802,5 +802,11 @@ namespace Cam2d2
 			}
 
 		}
+
+		// This command's hidden strings, of the same kind as ad.ajm: their source is not part of the
+		// program's files, so each is empty.
+		static string CommandMicrojoints_GetCommandInfo_1() => string.Empty;
+		static string CommandMicrojoints_Execute_1() => string.Empty;
+		static string CommandMicrojoints_Execute_2() => string.Empty;
 	}
 }

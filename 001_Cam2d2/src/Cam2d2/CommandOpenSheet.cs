@@ -94,5 +94,17 @@ namespace Cam2d2
 
 			return true;
 		}
+
+		// This command's hidden strings, of the same kind as ad.ajm: their source is not part of the
+		// program's files, so each is empty (but for those searched for with String.Replace, one zero char).
+		static string CommandOpenSheet_GetCommandInfo_1() => string.Empty;
+		static string CommandOpenSheet_Execute_1() => string.Empty;
+		static string CommandOpenSheet_OpenSheet_1() => string.Empty;
+		static string CommandOpenSheet_OpenSheet_2() => string.Empty;
+		static string CommandOpenSheet_OpenSheet_3() => "\0";
+		static string CommandOpenSheet_OpenSheet_4() => "\0";
+		static string CommandOpenSheet_OpenSheet_5() => string.Empty;
+		static string CommandOpenSheet_OpenSheet_6() => string.Empty;
+		static string CommandOpenSheet_OpenSheet_7() => string.Empty;
 	}
 }

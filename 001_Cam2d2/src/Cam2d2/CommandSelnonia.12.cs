@@ -532,7 +532,7 @@ namespace Cam2d2
 
 			LinkListNode<Entity> ent;
 			if (CoreAPI.SelectEntity(out ent, LTF.SelectPart, null, 
-				new EntityFilterDelegate[] { delegate(Entity et) { return et is EntityPart; } }
+				delegate(Entity et) { return et is EntityPart; }
 			) != InputResult.OK)
 				return;
 

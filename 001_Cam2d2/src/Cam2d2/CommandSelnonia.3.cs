@@ -11,7 +11,7 @@ using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using Turtle;
 using System.Diagnostics;
-using Fenlatra.Nest;
+using FenlatraRectNest = Fenlatra.Nest.FenlatraRectNest;
 using Ionic.Zip;
 
 namespace Cam2d2

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
+using Nest2 = DALVEREX.DORROTRA.Nest2;
 
 namespace Cam2d2
 {

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
+using MathConsts = DALVEREX.Genamo.Calc;
 
 namespace Cam2d2 {
 	/// <summary>

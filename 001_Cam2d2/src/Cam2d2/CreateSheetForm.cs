@@ -1391,5 +1391,84 @@ namespace Cam2d2
 		private System.Windows.Forms.LinkLabel user5Label;
 		private System.Windows.Forms.DateTimePicker dateTimePicker1;
 		private System.Windows.Forms.Label label10;
+			/// <summary>
+		/// Holder of this form's hidden strings, of the same kind as ad.ajm; its source is not part of
+		/// the program's files, so each one is empty, but for i78, the placeholder that the sheet name
+		/// is searched for and replaced (String.Replace takes no empty string): one zero char.
+		/// </summary>
+		static class data
+		{
+			public static string i8 => string.Empty;
+			public static string i9 => string.Empty;
+			public static string i25 => string.Empty;
+			public static string i26 => string.Empty;
+			public static string i27 => string.Empty;
+			public static string i28 => string.Empty;
+			public static string i29 => string.Empty;
+			public static string i30 => string.Empty;
+			public static string i31 => string.Empty;
+			public static string i32 => string.Empty;
+			public static string i33 => string.Empty;
+			public static string i34 => string.Empty;
+			public static string i35 => string.Empty;
+			public static string i36 => string.Empty;
+			public static string i37 => string.Empty;
+			public static string i38 => string.Empty;
+			public static string i39 => string.Empty;
+			public static string i40 => string.Empty;
+			public static string i41 => string.Empty;
+			public static string i42 => string.Empty;
+			public static string i43 => string.Empty;
+			public static string i44 => string.Empty;
+			public static string i45 => string.Empty;
+			public static string i46 => string.Empty;
+			public static string i47 => string.Empty;
+			public static string i48 => string.Empty;
+			public static string i49 => string.Empty;
+			public static string i50 => string.Empty;
+			public static string i51 => string.Empty;
+			public static string i52 => string.Empty;
+			public static string i53 => string.Empty;
+			public static string i54 => string.Empty;
+			public static string i55 => string.Empty;
+			public static string i56 => string.Empty;
+			public static string i57 => string.Empty;
+			public static string i67 => string.Empty;
+			public static string i68 => string.Empty;
+			public static string i69 => string.Empty;
+			public static string i70 => string.Empty;
+			public static string i71 => string.Empty;
+			public static string i72 => string.Empty;
+			public static string i73 => string.Empty;
+			public static string i74 => string.Empty;
+			public static string i75 => string.Empty;
+			public static string i76 => string.Empty;
+			public static string i77 => string.Empty;
+			public static string i78 => "\0";
+			public static string i79 => string.Empty;
+			public static string i80 => string.Empty;
+			public static string i81 => string.Empty;
+			public static string i82 => string.Empty;
+			public static string i83 => string.Empty;
+			public static string i84 => string.Empty;
+			public static string i85 => string.Empty;
+			public static string i86 => string.Empty;
+			public static string i87 => string.Empty;
+			public static string i88 => string.Empty;
+			public static string i89 => string.Empty;
+			public static string i90 => string.Empty;
+			public static string i91 => string.Empty;
+			public static string i92 => string.Empty;
+			public static string i93 => string.Empty;
+			public static string i94 => string.Empty;
+			public static string i95 => string.Empty;
+			public static string i96 => string.Empty;
+			public static string i97 => string.Empty;
+			public static string i98 => string.Empty;
+			public static string i99 => string.Empty;
+			public static string i100 => string.Empty;
+			public static string i101 => string.Empty;
+			public static string i102 => string.Empty;
+		}
 	}
 }

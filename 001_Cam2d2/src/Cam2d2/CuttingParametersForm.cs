@@ -7,6 +7,7 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using System.IO;
 using Cam2d2.Bev5xV2;
+using Format = DALVEREX.DORROTRA.Format;
 using GuppyGUI.Util;
 namespace Cam2d2
 {

@@ -649,6 +649,70 @@ namespace Cam2d2 {
 			}
 		}
 
+
+		// The names of the variables that an ACD file gives its blocks and entities, and the values
+		// of its type variable, read by ConvertParts. They are not in the program's sources, so each
+		// is empty (hidden, like the strings of ad.ajm): no block of a file matches them until they
+		// are known.
+		internal static readonly string acdtypename = string.Empty;
+		internal static readonly string adjustaccuracylayer = string.Empty;
+		internal static readonly string compensationtype = string.Empty;
+		internal static readonly string createactiontype = string.Empty;
+		internal static readonly string createblocktypecntr = string.Empty;
+		internal static readonly string createblocktypeinsert = string.Empty;
+		internal static readonly string createblocktypemisc = string.Empty;
+		internal static readonly string createblocktypeother = string.Empty;
+		internal static readonly string finaldistancetype = string.Empty;
+		internal static readonly string finishcuttingtype = string.Empty;
+		internal static readonly string fromlengthtype = string.Empty;
+		internal static readonly string fromtangentlengthtype = string.Empty;
+		internal static readonly string frontLeadIn = string.Empty;
+		internal static readonly string geomcuttingtype = string.Empty;
+		internal static readonly string geomindextype = string.Empty;
+		internal static readonly string hexcolorstring = string.Empty;
+		internal static readonly string initialdistancetype = string.Empty;
+		internal static readonly string kerfcompdiam = string.Empty;
+		internal static readonly string nestcountname = string.Empty;
+		internal static readonly string piercingtype = string.Empty;
+		internal static readonly string quality = string.Empty;
+		internal static readonly string radiusAtAnyPointString = string.Empty;
+		internal static readonly string repetitionsname = string.Empty;
+		internal static readonly string startcuttingtype = string.Empty;
+		internal static readonly string strippedgeomtype = string.Empty;
+		internal static readonly string textvalue = string.Empty;
+		internal static readonly string tolengthtype = string.Empty;
+		internal static readonly string totangentlengthtype = string.Empty;
+		internal static readonly string unmappedqualitymessage = string.Empty;
+
+		/// <summary>
+		/// The repetitions of a part whose block names none (one cut).
+		/// </summary>
+		internal static readonly string default_cut_repetitions = "1";
+
+		/// <summary>
+		/// Points closer than this (mm) are one point.
+		/// </summary>
+		internal const double MIN_SUCCESSIVE_DISTANCE = 1e-3;
+
+		/// <summary>
+		/// Curve parameters closer than this are one parameter.
+		/// </summary>
+		internal const double MIN_PARAM_EVAL_DIFFERENCE = 1e-9;
+
+		/// <summary>
+		/// How far (mm) a cut is lengthened past its end to overlap its start.
+		/// </summary>
+		internal const double OVERLAP_LENGTH = 0.1;
+
+		/// <summary>
+		/// How near (mm) the middle of a cut must be to that of a contour piece to be the same cut.
+		/// </summary>
+		internal const double CUT_TEST_TOLERANCE = 1e-3;
+
+		/// <summary>
+		/// Angles (radians) closer than this are equal.
+		/// </summary>
+		internal const double ANGLE_EVAL_TOLERANCE = 1e-3;
 	}
 
 	public class PartConvertInfo {

@@ -320,5 +320,10 @@ namespace DALVEREX.DORROTRA
             Redraw();
             Halt();
         }
+
+        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt = null)
+        {
+            return SelectEntity(out ent, prompt, null, (EntityFilterDelegate)null);
+        }
     }
 }

@@ -120,5 +120,10 @@ namespace DALVEREX.DORROTRA
         {
             return Cam2d2.Bev5xV2.Format.ParseReal(src, out remenant);
         }
+
+        // Hidden strings of the prompts (of the same kind as ad.ajm; their source is not part of the
+        // program's files): each is empty.
+        public static string CloseBrackets() => string.Empty;
+        public static string RightMouseButton() => string.Empty;
     }
 }
