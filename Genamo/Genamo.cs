@@ -703,6 +703,31 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// The pieces between the given parameters (0..1, in any order; those outside 0..1 or
+		/// repeated are left out), from the start.
+		/// </summary>
+		public List<Arc2d> Split(IEnumerable<double> ts)
+		{
+			List<Arc2d> res = new List<Arc2d>();
+			Arc2d rest = this;
+			double done = 0;
+			List<double> sorted = new List<double>(ts);
+			sorted.Sort();
+			foreach (double t in sorted)
+			{
+				if (t <= done || t >= 1)
+					continue;
+				Arc2d a, b;
+				rest.Split((t - done) / (1 - done), out a, out b);
+				res.Add(a);
+				rest = b;
+				done = t;
+			}
+			res.Add(rest);
+			return res;
+		}
+
+		/// <summary>
 		/// The rest of the circle: the same end points, turning the other way.
 		/// </summary>
 		public Arc2d Complement()

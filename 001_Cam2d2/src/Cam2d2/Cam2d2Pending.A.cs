@@ -129,7 +129,9 @@ namespace Cam2d2
 	}
 }
 
-namespace Cam2d2
+// In the kernel's namespace, which its callers import: in Cam2d2 it would hide the alias
+// Eyeshot = devDept.Eyeshot that files of Cam2d2.Bev5xV2 use.
+namespace DALVEREX.Genamo
 {
 	/// <summary>
 	/// The CAM module's use of the 3D view engine: the view's setup and the flat solids of the
@@ -196,4 +198,45 @@ namespace Cam2d2
 		}
 	}
 
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The sheet database's names (its folders, files and the custom machine entry), a
+	/// hidden-string holder like ad.ajm: their source is not part of the program's files, so each
+	/// is empty.
+	/// </summary>
+	internal class DBLocalizableLabels
+	{
+		static readonly DBLocalizableLabels labels = new DBLocalizableLabels();
+
+		public static DBLocalizableLabels Get()
+		{
+			return labels;
+		}
+
+		public string Custom { get { return string.Empty; } }
+		public string Data { get { return string.Empty; } }
+		public string DataInch { get { return string.Empty; } }
+		public string SheetDB { get { return string.Empty; } }
+		public string SheetDBName { get { return string.Empty; } }
+	}
+}
+
+namespace lls
+{
+	/// <summary>
+	/// Hidden strings of the poly lead command, the same kind of holder as ad.ajm: nothing is
+	/// decoded, every called accessor returns an empty string.
+	/// </summary>
+	internal static class nad
+	{
+		public static string lba() { return string.Empty; }
+		public static string lnk() { return string.Empty; }
+		public static string _cwk { get { return string.Empty; } }
+		public static string _pnd { get { return string.Empty; } }
+		public static string _tsa { get { return string.Empty; } }
+		public static string mje { get { return string.Empty; } }
+	}
 }

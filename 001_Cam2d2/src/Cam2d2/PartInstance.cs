@@ -18,7 +18,7 @@ namespace Cam2d2
 		public PartDef Part;
 		List<PrepBase> operations = new List<PrepBase>();
 
-		public System.Collections.IEnumerable Operations
+		public IEnumerable<PrepBase> Operations
 		{
 			get
 			{

@@ -394,5 +394,13 @@ namespace DALVEREX.DORROTRA
                 return writer != null;
             }
         }
+
+        /// <summary>
+        /// Redraws the view (UpdateGFXMode.Redraw).
+        /// </summary>
+        public static void UpdateGFX()
+        {
+            UpdateGFX(UpdateGFXMode.Redraw);
+        }
     }
 }
