@@ -1578,6 +1578,12 @@ namespace Turtle
                 r.Append(b[i], b[i + 1]);
             return new double[] { r.XMin, r.YMin, r.XMax, r.YMax };
         }
+
+        /// <summary>The colour of the given red, green and blue (0..255), as a 0xRRGGBB int.</summary>
+        public static int RGB(int r, int g, int b)
+        {
+            return GFXUtil.EncodeRGB((byte)r, (byte)g, (byte)b);
+        }
     }
 }
 

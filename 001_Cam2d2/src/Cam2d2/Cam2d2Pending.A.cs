@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using DALVEREX.DORROTRA;
 
 namespace Cam2d2
@@ -238,5 +239,254 @@ namespace lls
 		public static string _pnd { get { return string.Empty; } }
 		public static string _tsa { get { return string.Empty; } }
 		public static string mje { get { return string.Empty; } }
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// What the test commands of CommandSelnonia share.
+	/// </summary>
+	public partial class CommandSelnonia
+	{
+		/// <summary>
+		/// The tolerance of the test commands' geometry (mm).
+		/// </summary>
+		const double eps = 1e-6;
+
+		/// <summary>
+		/// The prompts of the test commands offer no default.
+		/// </summary>
+		const string DEFAULT_STRING = null;
+
+		/// <summary>
+		/// The selection prompts of the test commands offer no default either.
+		/// </summary>
+		const string CapturePointDelegate = null;
+
+		/// <summary>
+		/// The test commands' numbered texts: a hidden-string holder like ad.ajm, whose source is
+		/// not part of the program's files, so each text is empty.
+		/// </summary>
+		static readonly NumberedTexts cm = new NumberedTexts();
+
+		class NumberedTexts
+		{
+			public string cm(int index) { return string.Empty; }
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Key names of the command options' shortcuts, as ShortCutEx reads them.
+	/// </summary>
+	internal static class ShortCut
+	{
+		public const string BACKSPACE = "BACK";
+	}
+
+	/// <summary>
+	/// What the CAM commands ask of the program's services.
+	/// </summary>
+	internal static class AppServices
+	{
+		/// <summary>
+		/// Whether the program runs with a valid licence (its protection key found and in force).
+		/// </summary>
+		public static bool RunningKey
+		{
+			get { return CoreAPI.DALVEREXLicense != null && CoreAPI.DALVEREXLicense.GetIsValid(); }
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The text filter of part creation (which texts may name a part; patterns as CreatePartForm
+	/// matches them) and the map that reads a part text into its name, quantity, customer and
+	/// date: the text is cut at the separator and each piece is taken as the field the map names
+	/// at its place (name, qty, customer, date; any other word skips the piece). Both are kept in
+	/// the CAM settings ("TextFilter", "TextMap", "TextMapSeparator").
+	/// </summary>
+	public class CreatePartNameFilterMapForm : System.Windows.Forms.Form
+	{
+		System.Windows.Forms.TextBox filter, map, separator;
+
+		public CreatePartNameFilterMapForm()
+		{
+			Text = "Part text";
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(360, 150);
+			MinimizeBox = MaximizeBox = false;
+			filter = AddRow("Filter", 10);
+			map = AddRow("Map", 40);
+			separator = AddRow("Separator", 70);
+			System.Windows.Forms.Button ok = new System.Windows.Forms.Button() { Text = LTF.OK, Left = 190, Top = 110, DialogResult = System.Windows.Forms.DialogResult.OK };
+			System.Windows.Forms.Button cancel = new System.Windows.Forms.Button() { Text = LTF.Cancel, Left = 275, Top = 110, DialogResult = System.Windows.Forms.DialogResult.Cancel };
+			Controls.Add(ok);
+			Controls.Add(cancel);
+			AcceptButton = ok;
+			CancelButton = cancel;
+			using (UserConfig cfg = new UserConfig(CamAPI.AppName, false, false))
+			{
+				filter.Text = cfg.String("TextFilter", "");
+				map.Text = cfg.String("TextMap", "name");
+				separator.Text = cfg.String("TextMapSeparator", ";");
+			}
+		}
+
+		System.Windows.Forms.TextBox AddRow(string label, int top)
+		{
+			Controls.Add(new System.Windows.Forms.Label() { Text = label, Left = 10, Top = top + 3, Width = 80 });
+			System.Windows.Forms.TextBox box = new System.Windows.Forms.TextBox() { Left = 95, Top = top, Width = 255 };
+			Controls.Add(box);
+			return box;
+		}
+
+		/// <summary>
+		/// Shows the form; on OK the filter and the map are kept. True then.
+		/// </summary>
+		public static bool Apply()
+		{
+			using (CreatePartNameFilterMapForm form = new CreatePartNameFilterMapForm())
+			{
+				if (form.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return false;
+				using (UserConfig cfg = new UserConfig(CamAPI.AppName, false, false))
+				{
+					cfg["TextFilter"] = form.filter.Text;
+					cfg["TextMap"] = form.map.Text;
+					cfg["TextMapSeparator"] = form.separator.Text;
+				}
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// Reads a part text by the map kept; a field the map doesn't name, or whose piece is
+		/// missing or doesn't read as its kind, is null.
+		/// </summary>
+		public static void Parse(string text, out string name, out int? qty, out string customer, out DateTime? date)
+		{
+			name = null; qty = null; customer = null; date = null;
+			if (text == null)
+				return;
+			string maptext, sep;
+			using (UserConfig cfg = new UserConfig(CamAPI.AppName, false, false))
+			{
+				maptext = cfg.String("TextMap", "name");
+				sep = cfg.String("TextMapSeparator", ";");
+			}
+			string[] fields = maptext.Split(new[] { sep.Length > 0 ? sep : ";" }, StringSplitOptions.None);
+			string[] pieces = sep.Length > 0 ? text.Split(new[] { sep }, StringSplitOptions.None) : new[] { text };
+			for (int i = 0; i < fields.Length && i < pieces.Length; i++)
+			{
+				string piece = pieces[i].Trim();
+				switch (fields[i].Trim().ToLowerInvariant())
+				{
+					case "name":
+						name = piece;
+						break;
+					case "qty":
+						int q;
+						if (int.TryParse(piece, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out q))
+							qty = q;
+						break;
+					case "customer":
+						customer = piece;
+						break;
+					case "date":
+						DateTime d;
+						if (DateTime.TryParse(piece, out d))
+							date = d;
+						break;
+				}
+			}
+		}
+	}
+}
+
+namespace DALVEREX.DORROTRA
+{
+	/// <summary>
+	/// Edits the values kept under a settings name (a UserConfig): one row a key, its value typed
+	/// as text and read back as the kind it was (number, yes/no or text).
+	/// </summary>
+	public class UserConfigEditForm : System.Windows.Forms.Form
+	{
+		readonly System.Windows.Forms.DataGridView grid = new System.Windows.Forms.DataGridView();
+
+		UserConfigEditForm(string configid)
+		{
+			Text = configid;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(420, 360);
+			grid.Dock = System.Windows.Forms.DockStyle.Fill;
+			grid.AllowUserToAddRows = false;
+			grid.AllowUserToDeleteRows = false;
+			grid.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
+			grid.Columns.Add("key", LTF.Name);
+			grid.Columns.Add("value", LTF.Value);
+			grid.Columns[0].ReadOnly = true;
+			System.Windows.Forms.Panel buttons = new System.Windows.Forms.Panel() { Dock = System.Windows.Forms.DockStyle.Bottom, Height = 36 };
+			System.Windows.Forms.Button ok = new System.Windows.Forms.Button() { Text = LTF.OK, Left = 250, Top = 6, DialogResult = System.Windows.Forms.DialogResult.OK };
+			System.Windows.Forms.Button cancel = new System.Windows.Forms.Button() { Text = LTF.Cancel, Left = 335, Top = 6, DialogResult = System.Windows.Forms.DialogResult.Cancel };
+			buttons.Controls.Add(ok);
+			buttons.Controls.Add(cancel);
+			Controls.Add(grid);
+			Controls.Add(buttons);
+			AcceptButton = ok;
+			CancelButton = cancel;
+		}
+
+		/// <summary>
+		/// Shows the values kept under configid; on OK the changed ones are kept (a value that
+		/// doesn't read as its kind stays as it was).
+		/// </summary>
+		public static void Apply(string configid)
+		{
+			using (UserConfig cfg = new UserConfig(configid, false, false))
+			using (UserConfigEditForm form = new UserConfigEditForm(configid))
+			{
+				List<string> keys = new List<string>(cfg.data.Keys);
+				foreach (string key in keys)
+					form.grid.Rows.Add(key, Convert.ToString(cfg.data[key], System.Globalization.CultureInfo.InvariantCulture));
+				if (form.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return;
+				foreach (System.Windows.Forms.DataGridViewRow row in form.grid.Rows)
+				{
+					string key = (string)row.Cells[0].Value;
+					string text = Convert.ToString(row.Cells[1].Value);
+					try
+					{
+						cfg[key] = Convert.ChangeType(text, cfg.data[key].GetType(), System.Globalization.CultureInfo.InvariantCulture);
+					}
+					catch (Exception)
+					{
+					}
+				}
+			}
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Settings of the CAM module's drawing.
+	/// </summary>
+	internal static class CamConfig
+	{
+		/// <summary>
+		/// The font of the texts put on parts (their names), the program's part text font.
+		/// </summary>
+		public static string Font
+		{
+			get { return CoreAPI.SystemVariables.PartTextFont; }
+		}
 	}
 }

@@ -42,7 +42,7 @@ namespace Cam2d2
                     // ends on OK, on any other action, or when the dialog is not confirmed.
                     while (hfm.ShowDialog() == DialogResult.OK)
                     {
-                        if (hfm.Action == CreatePartAction.OK)
+                        if (hfm.Action == CreatePartAction.CreatePart)
                         {
                             var tmp = new Set<LinkListNode<Entity>>();
                             tmp.AddRange(ir.SelectedEntites);

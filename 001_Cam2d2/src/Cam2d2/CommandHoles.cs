@@ -190,7 +190,7 @@ namespace Cam2d2
             }
             // Sorting by nearest neighbour from the bounding box corners keeps the machining path
             // short.
-            centers = new PointSortClosest().Sort<Point2d>(centers, bbox.BottomLeft, bbox.TopRight);
+            centers = new PointSortClosest().Sort(centers, bbox.BottomLeft, bbox.TopRight);
 
             EntityPart firstpart = res[0].Part.Data as EntityPart;
             // The first time a part is touched, it is swapped in the drawing for a copy with its
@@ -262,7 +262,7 @@ namespace Cam2d2
 
             EntityPart part = new EntityPart(def, tback);
 
-            centers = new PointSortClosest().Sort<Point2d>(centers, bbox.BottomLeft, bbox.TopRight);
+            centers = new PointSortClosest().Sort(centers, bbox.BottomLeft, bbox.TopRight);
 
             for (int i = 0; i < centers.Count; i++)
             {

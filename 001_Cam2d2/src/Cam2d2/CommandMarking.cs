@@ -263,7 +263,7 @@ namespace Cam2d2
                 }
                 // Ordered by nearest start point, beginning at the part's bottom-left corner or at
                 // the origin.
-                orderedpnts = pts.Sort(orderedpnts, currpos);
+                orderedpnts = PointSortClosest.Sort(orderedpnts, currpos);
 
                 if (connecttopart && currparttoattach != null)
                 {

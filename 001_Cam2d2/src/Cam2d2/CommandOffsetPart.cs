@@ -231,7 +231,7 @@ namespace Cam2d2
                 {
                     PrepCut cb = b as PrepCut;
                     BevelEnum be = BevelEnum.None;
-                    if (cb.bevel == BevelMode.Straight)
+                    if (cb.bevel == BevelMode.NormalBevel)
                         be = BevelEnum.Straight;
                     else if (cb.bevel == BevelMode.DeprecatedTop)
                         be = BevelEnum.Top;

@@ -25,7 +25,7 @@ namespace Cam2d2 {
 					bool selectpar=!CoreAPI.clu(ad.ajm.fnv(),true,false,true);
 					CommandBump.Apply(parts, selectpar);
 				}
-				if(form.Action==PartBrowserForm.WhatToDo.Nothing) break;
+				if(form.Action==PartBrowserForm.WhatToDo.Done) break;
 			}
 		}
 		static PartBrowserForm BrowserForm(IGeometryVisualizer visualizer, bool showall) {

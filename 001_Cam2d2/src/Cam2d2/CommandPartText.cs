@@ -289,6 +289,12 @@ namespace Cam2d2
         }
 
 
+
+        /// <summary>
+        /// The CAM settings, where the height of the part names is kept.
+        /// </summary>
+        static string CamConfigFilename { get { return CamAPI.AppName; } }
+        const string ConfKeyNameTextHeight = "PartNameTextHeight";
     }
 
 }

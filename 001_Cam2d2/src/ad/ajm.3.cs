@@ -4269,5 +4269,30 @@ namespace ad
         public static string zca() => ajm.djz[19900] ?? dka(19900, 0, 0);
         public static string zcb() => ajm.djz[19901] ?? dka(19901, 0, 0);
         public static string zcc() => ajm.djz[19902] ?? dka(19902, 0, 0);
+        public static string zcd() => ajm.djz[19903] ?? dka(19903, 0, 0);
+        public static string zce() => ajm.djz[19904] ?? dka(19904, 0, 0);
+        public static string zcf() => ajm.djz[19905] ?? dka(19905, 0, 0);
+        public static string zcg() => ajm.djz[19906] ?? dka(19906, 0, 0);
+        public static string zch() => ajm.djz[19907] ?? dka(19907, 0, 0);
+        public static string zci() => ajm.djz[19908] ?? dka(19908, 0, 0);
+        public static string zcj() => ajm.djz[19909] ?? dka(19909, 0, 0);
+        public static string zck() => ajm.djz[19910] ?? dka(19910, 0, 0);
+        public static string zcl() => ajm.djz[19911] ?? dka(19911, 0, 0);
+        public static string zcm() => ajm.djz[19912] ?? dka(19912, 0, 0);
+        public static string zcn() => ajm.djz[19913] ?? dka(19913, 0, 0);
+        public static string zco() => ajm.djz[19914] ?? dka(19914, 0, 0);
+        public static string zcp() => ajm.djz[19915] ?? dka(19915, 0, 0);
+        public static string zcq() => ajm.djz[19916] ?? dka(19916, 0, 0);
+        public static string zcr() => ajm.djz[19917] ?? dka(19917, 0, 0);
+        public static string zcs() => ajm.djz[19918] ?? dka(19918, 0, 0);
+        public static string zct() => ajm.djz[19919] ?? dka(19919, 0, 0);
+        public static string zcu() => ajm.djz[19920] ?? dka(19920, 0, 0);
+        public static string zcv() => ajm.djz[19921] ?? dka(19921, 0, 0);
+        public static string zcw() => ajm.djz[19922] ?? dka(19922, 0, 0);
+        public static string zcx() => ajm.djz[19923] ?? dka(19923, 0, 0);
+        public static string zcy() => ajm.djz[19924] ?? dka(19924, 0, 0);
+        public static string zcz() => ajm.djz[19925] ?? dka(19925, 0, 0);
+        public static string zda() => ajm.djz[19926] ?? dka(19926, 0, 0);
+        public static string zdb() => ajm.djz[19927] ?? dka(19927, 0, 0);
     }
 }

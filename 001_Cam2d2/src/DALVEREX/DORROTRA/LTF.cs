@@ -6857,6 +6857,157 @@ namespace DALVEREX.DORROTRA
         }
         #endregion
 
+        #region BridgeState
+        public static string BridgeState
+        {
+            get { return GetString(ad.ajm.zcd()); }
+        }
+        #endregion
+        #region Clcrc
+        public static string Clcrc
+        {
+            get { return GetString(ad.ajm.zce()); }
+        }
+        #endregion
+        #region Cldcld
+        public static string Cldcld
+        {
+            get { return GetString(ad.ajm.zcf()); }
+        }
+        #endregion
+        #region DeselectAll
+        public static string DeselectAll
+        {
+            get { return GetString(ad.ajm.zcg()); }
+        }
+        #endregion
+        #region EditTextBox
+        public static string EditTextBox
+        {
+            get { return GetString(ad.ajm.zch()); }
+        }
+        #endregion
+        #region ErrorCreatingFolder
+        public static string ErrorCreatingFolder
+        {
+            get { return GetString(ad.ajm.zci()); }
+        }
+        #endregion
+        #region ErrorSixAxisSinglePart
+        public static string ErrorSixAxisSinglePart
+        {
+            get { return GetString(ad.ajm.zcj()); }
+        }
+        #endregion
+        #region LeadInAndLeadOut
+        public static string LeadInAndLeadOut
+        {
+            get { return GetString(ad.ajm.zck()); }
+        }
+        #endregion
+        #region LeadInLength
+        public static string LeadInLength
+        {
+            get { return GetString(ad.ajm.zcl()); }
+        }
+        #endregion
+        #region LeadOutLength
+        public static string LeadOutLength
+        {
+            get { return GetString(ad.ajm.zcm()); }
+        }
+        #endregion
+        #region NonMatchingCutDir
+        public static string NonMatchingCutDir
+        {
+            get { return GetString(ad.ajm.zcn()); }
+        }
+        #endregion
+        #region OrPressEnter
+        public static string OrPressEnter
+        {
+            get { return GetString(ad.ajm.zco()); }
+        }
+        #endregion
+        #region OverrideQuality
+        public static string OverrideQuality
+        {
+            get { return GetString(ad.ajm.zcp()); }
+        }
+        #endregion
+        #region PiercingType
+        public static string PiercingType
+        {
+            get { return GetString(ad.ajm.zcq()); }
+        }
+        #endregion
+        #region Poly
+        public static string Poly
+        {
+            get { return GetString(ad.ajm.zcr()); }
+        }
+        #endregion
+        #region ProcessErrorInvalidOutFolder
+        public static string ProcessErrorInvalidOutFolder
+        {
+            get { return GetString(ad.ajm.zcs()); }
+        }
+        #endregion
+        #region REPORT_REPORT
+        public static string REPORT_REPORT
+        {
+            get { return GetString(ad.ajm.zct()); }
+        }
+        #endregion
+        #region ScriptNotExists
+        public static string ScriptNotExists
+        {
+            get { return GetString(ad.ajm.zcu()); }
+        }
+        #endregion
+        #region SelectEntities
+        public static string SelectEntities
+        {
+            get { return GetString(ad.ajm.zcv()); }
+        }
+        #endregion
+        #region SelectPoly
+        public static string SelectPoly
+        {
+            get { return GetString(ad.ajm.zcw()); }
+        }
+        #endregion
+        #region SetSpeedByThickness
+        public static string SetSpeedByThickness
+        {
+            get { return GetString(ad.ajm.zcx()); }
+        }
+        #endregion
+        #region SetVerticalPiercing
+        public static string SetVerticalPiercing
+        {
+            get { return GetString(ad.ajm.zcy()); }
+        }
+        #endregion
+        #region SuppressAsOtherObject
+        public static string SuppressAsOtherObject
+        {
+            get { return GetString(ad.ajm.zcz()); }
+        }
+        #endregion
+        #region Tab
+        public static string Tab
+        {
+            get { return GetString(ad.ajm.zda()); }
+        }
+        #endregion
+        #region ToCloseShape
+        public static string ToCloseShape
+        {
+            get { return GetString(ad.ajm.zdb()); }
+        }
+        #endregion
+
         /// <summary>
         /// This is the single point where every property's key reaches Translator.
         /// Whatever that lookup does for an unknown key or a missing language is what every

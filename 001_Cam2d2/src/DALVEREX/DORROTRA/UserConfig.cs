@@ -169,5 +169,23 @@ namespace DALVEREX.DORROTRA
 				w.Close();
 			}
 		}
+
+		/// <summary>
+		/// The settings of the cut order (followed by the machine name) and its zone detection
+		/// key, as the cut order command reads them.
+		/// </summary>
+		public static string CUTORDER { get { return ad.ajm.hcs(); } }
+		public static string KEY_ZONE_DETECT { get { return ad.ajm.hug(); } }
+
+		// Names of the report settings and their keys, and the list separator: hidden strings of
+		// the same kind as ad.ajm, not in the sources, so each is empty, but for COMMA, which is
+		// replaced in texts (String.Replace takes no empty string): one zero char.
+		public const string COMMA = "\0";
+		public const string REPORT_MARGIN = "";
+		public const string KEY_REPORT_MARGIN = "";
+		public const string REPORT2 = "";
+		public const string KEY_REPORT2_TEMPLATE = "";
+		public const string REPORT_PATHS = "";
+		public const string KEY_REPORT_PATHS = "";
 	}
 }
