@@ -790,6 +790,12 @@ namespace Turtle
             }
             return path;
         }
+
+        /// <summary>The bulge (the tangent of a quarter of the sweep) of an arc of the given sweep (radians, positive counter clockwise).</summary>
+        public static double GetArcBulgeFromSweepAngle(double sweep)
+        {
+            return Math.Tan(sweep / 4);
+        }
     }
 }
 

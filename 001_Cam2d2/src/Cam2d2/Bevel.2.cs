@@ -58,7 +58,7 @@ namespace Cam2d2
 
             InitializeComponent();
 
-            DORROTRA.Translator.TranslateForm(this, true);
+            DALVEREX.DORROTRA.Translator.TranslateForm(this, true);
 
             // The advanced tab is taken out at start-up, so code that checks tabPage2 only acts if
             // the tab is added back.

@@ -692,7 +692,7 @@ namespace Cam2d2
                 if (Object.ReferenceEquals(q, q2)) continue;
                 // Intersections that lie along one of q's own edges are just shared borders with a
                 // neighbour, so they are not counted as cuts.
-                if (Intersect3d.QuadQuad(q, q2, ref l))
+                if (Intersect3d.QuadQuad(q, q2, out l))
                 {
                     bool found = true;
                     for (int i = 0; i < 4; i++)

@@ -490,3 +490,45 @@ namespace Cam2d2
 		}
 	}
 }
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Characters the CAM commands put around and between the texts they write.
+	/// </summary>
+	internal static class Constant
+	{
+		public const string DOUBLE_QUOTE_STRING = "\"";
+		public static readonly string Nl = Environment.NewLine;
+	}
+
+	/// <summary>
+	/// Hidden strings of the vector display (its number formats), the same kind of holder as
+	/// ad.ajm: nothing is decoded, every called accessor returns an empty string.
+	/// </summary>
+	internal static class RTF
+	{
+		public static string sCoordinateFormat { get { return string.Empty; } }
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The report script a new one starts from; its text is not in the program's sources (hidden,
+	/// like the strings of ad.ajm), so a new script starts empty.
+	/// </summary>
+	internal static class ReportFormatFile
+	{
+		public static string DefaultText { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// The lead script a new one starts from; its text is not in the program's sources (hidden,
+	/// like the strings of ad.ajm), so a new script starts empty.
+	/// </summary>
+	internal static class FrmLeadAppScript
+	{
+		public static string DefaultText { get { return string.Empty; } }
+	}
+}

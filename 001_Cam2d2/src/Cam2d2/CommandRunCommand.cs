@@ -4,6 +4,7 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using NetSpell.SpellChecker.Compound;
 using NetSpell.SpellChecker;
 

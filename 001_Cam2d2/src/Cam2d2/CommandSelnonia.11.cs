@@ -764,7 +764,7 @@ namespace Cam2d2
                 if (loops[i].Direction != Direction.CounterClockwise) // Keep Outer Loops
                 {
                     Arc2d a = loops[i].Arc(0);
-                    Point2d mp = a.MidPoint.Polar(a.StartTangent - Constants.PI_2, 0.001);
+                    Point2d mp = a.MidPoint.Polar(a.StartTangent - Calc.HALF_PI, 0.001);
                     Region2d m = new Region2d(moving);
                     m.Translate(mp.x, mp.y);
                     if (!PolysIntersect(stationary, m))

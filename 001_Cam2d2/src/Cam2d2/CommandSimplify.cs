@@ -24,13 +24,10 @@ namespace Cam2d2
         {
             LinkListNode<Entity> sel;
             if (CoreAPI.SelectEntity(out sel, Main.Language("selectpoly"), null,
-                 new EntityFilterDelegate[]
-                    {
-                        delegate(Entity e)
+                 delegate(Entity e)
                         {
                             return e is EntityPoly;
-                        }
-                    }) != InputResult.OK) return;
+                        }) != InputResult.OK) return;
             // Works on a copy, and the result is added as a new entity, so the source poly is left
             // unchanged.
             Poly2d pl = new Poly2d((sel.Data as EntityPoly).Poly);

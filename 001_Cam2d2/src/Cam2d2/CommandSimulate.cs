@@ -23,13 +23,10 @@ namespace Cam2d2
 			if (!CoreAPI.clu(Main.Language("opendrawingwarning"))) return; // No drawing opened
 			LinkListNode<Entity> sel;
 			if (CoreAPI.SelectEntity(out sel, Main.Language("selectcut"), null,
-				new EntityFilterDelegate[]
-					{
-						delegate(Entity e)
+				delegate(Entity e)
 						{
 							return e is EntityPoly;
-						}
-					}) != InputResult.OK) return;
+						}) != InputResult.OK) return;
 
 			PartPoly p = new PartPoly((sel.Data as EntityPoly).Poly, null);
 			p.Clean();

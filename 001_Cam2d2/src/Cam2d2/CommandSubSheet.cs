@@ -65,7 +65,7 @@ namespace Cam2d2
 										for (int j = 0; j < entityPart.Part.OperationsCount; j++)
 										{
 											PrepBase prepBase = entityPart.Part.OperationsGet(j);
-											if (prepBase.Index == i && prepBase is PrepCut && prepBase.Source == LeadType.Leadin)
+											if (prepBase.Index == i && prepBase is PrepCut && prepBase.Source == CuttingSource.Contour)
 											{
 												region2d.Add((prepBase as PrepCut).GetLeadCollisionGeometry(mac, mat));
 											}
@@ -190,7 +190,7 @@ namespace Cam2d2
 									for (int j = 0; j < entityPart.Part.OperationsCount; j++)
 									{
 										PrepBase prepBase = entityPart.Part.OperationsGet(j);
-										if (prepBase.Index == i && prepBase is PrepCut && prepBase.Source == LeadType.Leadin)
+										if (prepBase.Index == i && prepBase is PrepCut && prepBase.Source == CuttingSource.Contour)
 										{
 											region2d.Add((prepBase as PrepCut).GetLeadCollisionGeometry(mac, mat));
 										}

@@ -259,6 +259,11 @@ namespace DALVEREX.DORROTRA
       return -rgb;
     }
 
+
+    public static int ColorToDORROTRAInt(System.Drawing.Color color)
+    {
+      return ColorToDORROTRAInt(color, 0xffffff);
+    }
   }//end cls
 
 }

@@ -273,5 +273,13 @@ namespace DALVEREX.DORROTRA
                 * Transform2.Scale(Math.Min(sx, sy))
                 * Transform2.Translate(frame.Center.x, frame.Center.y);
         }
+
+        /// <summary>
+        /// The previews' frame: the border, in pixels, of the sheet preview.
+        /// </summary>
+        public static class mathod
+        {
+            public const int rendererdirectraytracing = 3;
+        }
     }
 }

@@ -392,5 +392,13 @@ namespace DALVEREX.DORROTRA.CAD
             CoreAPI.WriteInfoLine(LTF.WidthInPixels + ": " + picture.Width.ToString());
             CoreAPI.WriteInfoLine(LTF.HeightInPixels + ": " + picture.Height.ToString());
         }
+
+        /// <summary>
+        /// The four corners (see the overload), by the entity's own matrix only.
+        /// </summary>
+        public void GetCorners(out Point2d p1, out Point2d p2, out Point2d p3, out Point2d p4)
+        {
+            GetCorners(out p1, out p2, out p3, out p4, null);
+        }
     }
 }
