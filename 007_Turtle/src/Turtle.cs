@@ -790,6 +790,12 @@ namespace Turtle
             }
             return path;
         }
+
+        /// <summary>The bulge (the tangent of a quarter of the sweep) of an arc of the given sweep (radians, positive counter clockwise).</summary>
+        public static double GetArcBulgeFromSweepAngle(double sweep)
+        {
+            return Math.Tan(sweep / 4);
+        }
     }
 }
 
@@ -1577,6 +1583,12 @@ namespace Turtle
             for (int i = 0; i < 8; i += 2)
                 r.Append(b[i], b[i + 1]);
             return new double[] { r.XMin, r.YMin, r.XMax, r.YMax };
+        }
+
+        /// <summary>The colour of the given red, green and blue (0..255), as a 0xRRGGBB int.</summary>
+        public static int RGB(int r, int g, int b)
+        {
+            return GFXUtil.EncodeRGB((byte)r, (byte)g, (byte)b);
         }
     }
 }

@@ -403,6 +403,11 @@ namespace DALVEREX.DORROTRA
             if (bytes == null)
                 return null;
             return System.Drawing.Image.FromStream(new System.IO.MemoryStream(bytes));
+        /// Redraws the view (UpdateGFXMode.Redraw).
+        /// </summary>
+        public static void UpdateGFX()
+        {
+            UpdateGFX(UpdateGFXMode.Redraw);
         }
     }
 }

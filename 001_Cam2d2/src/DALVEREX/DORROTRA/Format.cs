@@ -134,5 +134,9 @@ namespace DALVEREX.DORROTRA
         {
             return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit) + ", " + DistToString(drw, pt.z, true, showunit);
         }
+        // Hidden strings of the prompts (of the same kind as ad.ajm; their source is not part of the
+        // program's files): each is empty.
+        public static string CloseBrackets() => string.Empty;
+        public static string RightMouseButton() => string.Empty;
     }
 }
