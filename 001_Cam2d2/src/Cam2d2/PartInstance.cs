@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
+using ml = ad.ajm;
 
 namespace Cam2d2
 {
@@ -377,7 +378,7 @@ namespace Cam2d2
 								}
 								if (temp2.IsLongerThan(0.001))
 								{
-									if (pcut.Lead.Piercing == PiercingType.Stable)
+									if (pcut.Lead.Piercing == PiercingType.Stationary)
 										cut_orth.AddRaw(temp2);
 									else
 										pp_orth.AddRaw(temp2);

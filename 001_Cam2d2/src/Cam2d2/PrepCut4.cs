@@ -13,6 +13,7 @@ using Point3D = devDept.Geometry.Point3D;
 using Vector3D = devDept.Geometry.Vector3D;
 using Plane = devDept.Geometry.Plane;
 using Segment3D = devDept.Geometry.Segment3D;
+using Format = DALVEREX.DORROTRA.Format;
 
 namespace Cam2d2
 {
@@ -903,7 +904,7 @@ namespace Cam2d2
                 this.TubeAxis = oldAxis;
             }
             if (this.SupressTilt)
-                this.SupressTilting(abrpoints, lead);
+                SupressTilting(abrpoints, lead);
 
             Vector3d zTool = -Vector3d.ZAxis;
             // Retrieve max slope
@@ -2515,7 +2516,7 @@ namespace Cam2d2
                             respp[i].Feed = respp[i].Feed2 = mat.SelectedThickness.OxyfuelCuttingSpeed;
                         else if (mac.Type == MachineType.LASER)
                         {
-                            if (respp[i].Q == Quality.XFast)
+                            if (respp[i].Q == Quality.XRough)
                                 respp[i].Feed = respp[i].Feed2 = mat.SelectedThickness.LaserCuttingSpeedXFast;
                             else if (respp[i].Q == Quality.Rough)
                                 respp[i].Feed = respp[i].Feed2 = mat.SelectedThickness.LaserCuttingSpeedFast;

@@ -19,6 +19,7 @@ using System.Windows.Forms;
 using Cam2d2.Bev5xV2;
 using Cam2d2.Tube;
 using GuppyGUI;
+using Format = DALVEREX.DORROTRA.Format;
 
 namespace Cam2d2;
 
@@ -674,7 +675,7 @@ public class ProcessForm2 : Form
             try
             {
                 lisp.Load(NCLisp2.CommonLSPFile);
-                prepfile = lisp.CreatePreparationFile(cutorder, tube, null, printandstop: true, GenerateCostCommands: true);
+                prepfile = lisp.CreatePreparationFile(cutorder, tube, null, callInitialize: true, editMode: true);
             }
             catch (Exception)
             {
@@ -1136,4 +1137,8 @@ public class ProcessForm2 : Form
         this.ResumeLayout(false);
 
     }
+
+    // A hidden string (the message that a 3D cut cannot be processed), of the same kind as
+    // ad.ajm; not in the sources, so empty.
+    public static string PREPCUT3DNOTALLOWED => "";
 }

@@ -263,6 +263,12 @@ namespace DALVEREX.DORROTRA
     public static int ColorToDORROTRAInt(System.Drawing.Color color)
     {
       return ColorToDORROTRAInt(color, 0xffffff);
+    /// <summary>
+    /// As ColorToDORROTRAInt(color, rgbback), against the program's background colour.
+    /// </summary>
+    public static int ColorToDORROTRAInt(System.Drawing.Color color)
+    {
+      return ColorToDORROTRAInt(color, CoreAPI.SystemVariables.RGBGradientTop);
     }
   }//end cls
 

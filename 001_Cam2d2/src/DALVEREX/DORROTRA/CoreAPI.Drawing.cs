@@ -408,6 +408,11 @@ namespace DALVEREX.DORROTRA
         public static void UpdateGFX()
         {
             UpdateGFX(UpdateGFXMode.Redraw);
+        /// Adds an entity to a block of the current drawing.
+        /// </summary>
+        public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent)
+        {
+            return CurrentDrawing.AddEntity(block, ent);
         }
     }
 }

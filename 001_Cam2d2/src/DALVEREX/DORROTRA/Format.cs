@@ -128,6 +128,15 @@ namespace DALVEREX.DORROTRA
         public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int decimals, int usdecimals)
         {
             return DistToString(drw, dist, UnitConverter.UnitSystem == UnitSystem.Metric ? decimals : usdecimals, trimzeros, showunit, UnitType.None);
+        /// A distance in the drawing's units, with the decimals of the unit system in use.
+        /// </summary>
+        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int metricdecimals, int imperialdecimals)
+        {
+            int decimals = UnitConverter.UnitSystem == UnitSystem.USInch ? imperialdecimals : metricdecimals;
+            return DistToString(drw, dist, decimals, trimzeros, showunit, UnitType.None);
+        }
+
+        /// <summary>
         /// "x, y, z" in the drawing's linear units.
         /// </summary>
         public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
@@ -138,5 +147,7 @@ namespace DALVEREX.DORROTRA
         // program's files): each is empty.
         public static string CloseBrackets() => string.Empty;
         public static string RightMouseButton() => string.Empty;
+            return PointToString(drw, new Point2d(pt.x, pt.y), showunit) + ", " + DistToString(drw, pt.z, true, showunit);
+        }
     }
 }

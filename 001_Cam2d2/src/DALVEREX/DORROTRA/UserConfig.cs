@@ -195,5 +195,9 @@ namespace DALVEREX.DORROTRA
 		public const string KEY_REPORT2_TEMPLATE = "";
 		public const string REPORT_PATHS = "";
 		public const string KEY_REPORT_PATHS = "";
+		// Hidden strings (the keys of the report folders), of the same kind as ad.ajm; not in the
+		// sources, so empty.
+		public const string ReportFolder = "";
+		public const string ReportFolderCost = "";
 	}
 }
