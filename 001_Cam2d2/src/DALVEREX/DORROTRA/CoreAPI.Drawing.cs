@@ -390,7 +390,7 @@ namespace DALVEREX.DORROTRA
                 filename = dlg.FileName;
                 writer = FindFileWriterForFile(filename);
                 if (writer == null && dlg.FilterIndex >= 1 && dlg.FilterIndex <= formats.Count)
-                    writer = Activator.CreateInstance(formats[dlg.FilterIndex - 1].Type) as IFileWriter;
+                    writer = System.Activator.CreateInstance(formats[dlg.FilterIndex - 1].Type) as IFileWriter;
                 return writer != null;
             }
         }

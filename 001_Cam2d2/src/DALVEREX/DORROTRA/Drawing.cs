@@ -941,5 +941,15 @@ namespace DALVEREX.DORROTRA
         internal string AutoSaveName;
 
         internal List<LinkListNode<Entity>> PreviousSelection;
+    
+        /// <summary>
+        /// The font of texts that come without one (the text style new drawings start with).
+        /// </summary>
+        public static readonly string DefaultTextStyle = "Simplex";
+
+        /// <summary>
+        /// The attribute that holds an object's file id in a written drawing.
+        /// </summary>
+        public const string XmlNodeID = "fid";
     }
 }

@@ -1440,5 +1440,10 @@ namespace DALVEREX.DORROTRA
 		}
 		#endregion
 
+	
+		public T As<T>() where T : Entity
+		{
+			return (T)this;
+		}
 	}
 }

@@ -120,5 +120,50 @@ namespace DALVEREX.DORROTRA
         {
             return Cam2d2.Bev5xV2.Format.ParseReal(src, out remenant);
         }
+    
+        /// <summary>
+        /// A duration as h:mm:ss (m:ss below an hour).
+        /// </summary>
+        public static string SecondsToString(double seconds)
+        {
+            TimeSpan t = TimeSpan.FromSeconds(Math.Max(0, Math.Round(seconds)));
+            if (t.TotalHours >= 1)
+                return ((int)t.TotalHours).ToString() + ":" + t.Minutes.ToString("00") + ":" + t.Seconds.ToString("00");
+            return t.Minutes.ToString() + ":" + t.Seconds.ToString("00");
+        }
+
+        public static string DateToString(DateTime date)
+        {
+            return date.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// A prompt's option (or default) goes between these: "prompt [option]".
+        /// </summary>
+        public static string CloseBrackets()
+        {
+            return " [";
+        }
+
+        public static string RightMouseButton()
+        {
+            return "]";
+        }
+
+        public static string Seperator
+        {
+            get { return ": "; }
+        }
+
+        /// <summary>
+        /// A small width (pen, line weight) in the small unit of the drawing's units; decimals
+        /// below 0 take the drawing's precision.
+        /// </summary>
+        public static string SmallDistToString(Drawing drw, double dist, int decimals, bool trimzeros, bool showunit)
+        {
+            if (decimals < 0)
+                decimals = LinearPrecision(drw);
+            return DistToString(drw, dist, decimals, trimzeros, showunit, CoreAPI.SmallLinearUnit(LinearUnits(drw)));
+        }
     }
 }

@@ -640,6 +640,41 @@ namespace DALVEREX.DORROTRA
         {
             MainForm.PlaceFormAtRight(form);
         }
+
+        // Texts asked for through Program; like LTF's, the ones without a key are empty.
+        public static string Txt839 { get { return ""; } }
+        public static string Txt4791 { get { return ""; } }
+        public static string Txt4792 { get { return ""; } }
+        public static string Txt4793 { get { return ""; } }
+        public static string Txt4794 { get { return ""; } }
+        public static string Txt4795 { get { return ""; } }
+        public static string Txt4796 { get { return ""; } }
+        public static string Txt4797 { get { return ""; } }
+        public static string Txt4798 { get { return ""; } }
+
+        public static class LTF
+        {
+            public static string Empty { get { return global::DALVEREX.DORROTRA.LTF.Empty; } }
+            public static string Info { get { return global::DALVEREX.DORROTRA.LTF.Info; } }
+            public static string AnErrorOccurredWhileSavingTheTemplate { get { return ""; } }
+            public static string AssignDataField { get { return ""; } }
+            public static string CanOnlyBeExecutedInRootTable { get { return ""; } }
+            public static string CanOnlyBeExecutedOutsideOfOtherFields { get { return ""; } }
+            public static string CanOnlyBeSetOutsideOfOtherFields { get { return ""; } }
+            public static string EditMergeBlocksDialog { get { return ""; } }
+            public static string EditReportCaption { get { return ""; } }
+            public static string EditTemplateCaption { get { return ""; } }
+            public static string InsertDate { get { return ""; } }
+            public static string LabelTablesCanOnlyBeCreatedFromMainTable { get { return ""; } }
+            public static string NoPrinterWasFoundForPrinting { get { return ""; } }
+            public static string OpenPrintPreview { get { return ""; } }
+            public static string RunScriptQuestion { get { return ""; } }
+            public static string SaveChangedTemplate { get { return ""; } }
+            public static string SaveReportBeforeClose { get { return ""; } }
+            public static string SaveTemplateBeforeClose { get { return ""; } }
+            public static string TableDesign { get { return ""; } }
+            public static string ThisTemplateCanNotBeLoaded { get { return ""; } }
+        }
     }
 
     /// <summary>

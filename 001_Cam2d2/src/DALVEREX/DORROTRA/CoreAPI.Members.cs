@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Xml;
+using DALVEREX.Genamo;
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// Members the callers reach under these names. The licence gates each ask the program's
+    /// licence through clu (see CoreAPI.License.cs): a call with one key is clu(key), a call
+    /// with three flags passes them on as (enable_trial_version, edit_mode, showmessage).
+    /// </summary>
+    public static partial class CoreAPI
+    {
+        static bool Gate(object feature)
+        {
+            return clu(feature == null ? "" : feature.ToString());
+        }
+
+        static bool Gate(object feature, bool enable_trial_version, bool edit_mode, bool showmessage)
+        {
+            return clu(feature == null ? "" : feature.ToString(), enable_trial_version, edit_mode, showmessage);
+        }
+
+        /// <summary>
+        /// Whether the program runs with a valid licence.
+        /// </summary>
+        static bool LicenceValid()
+        {
+            return DALVEREXLicense != null && DALVEREXLicense.GetIsValid();
+        }
+
+        public static bool CanExecuteCommand(object feature) { return Gate(feature); }
+        public static bool CheckAppFileToRun(object feature) { return Gate(feature); }
+        public static bool CheckCAMPermission(object feature) { return Gate(feature); }
+        public static bool CheckCamAllowed(object feature) { return Gate(feature); }
+        public static bool CheckDorrotraFeatures(object feature) { return Gate(feature); }
+        public static bool CheckDrawing(object feature) { return Gate(feature); }
+        public static bool CheckEvaluationMode(object feature) { return Gate(feature); }
+        public static bool CheckForLicenseError(object feature) { return Gate(feature); }
+        public static bool CheckInput(object feature) { return Gate(feature); }
+        public static bool CheckLicenseLicensedValue(object feature) { return Gate(feature, false, false, true); }
+        public static bool CheckLicenseTrialValue(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
+        public static bool CheckNamedSemaphore(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
+        public static bool CheckOption(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
+        public static bool CheckPaidUserFeature(object feature) { return Gate(feature); }
+        public static bool CheckUnits(object feature) { return Gate(feature); }
+        public static bool ConfirmOverwriteTools(object feature) { return Gate(feature); }
+        public static bool GetUserYesNoCancel(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
+        public static bool HasSubcription(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
+        public static bool IgnoreSystemLocks(object feature) { return Gate(feature); }
+        public static bool InitializeLicense(object feature) { return Gate(feature); }
+        public static bool IsCursorAllowed(object feature) { return Gate(feature); }
+        public static bool IsModuleRegistered(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
+        public static bool IsRegistered(object feature) { return Gate(feature); }
+        public static bool IsUnlockedFully(object feature) { return Gate(feature); }
+        public static bool IsValidOrWarn(object feature) { return Gate(feature); }
+        public static bool License(object feature) { return Gate(feature); }
+        public static bool LicenseManager(object feature) { return Gate(feature); }
+        public static bool LicensedTo(object feature) { return Gate(feature); }
+        public static bool licenseok(object feature) { return Gate(feature); }
+        public static bool LockUnitType(object feature) { return Gate(feature); }
+        public static bool PreLicenseCheck(object feature) { return Gate(feature); }
+        public static bool SaveToolpath(object feature) { return Gate(feature); }
+        public static bool SelectCAD(object feature) { return Gate(feature); }
+        public static bool SelectPart(object feature) { return Gate(feature); }
+        public static bool SelectPart(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
+        public static bool SetBusyCode(object feature) { return Gate(feature); }
+        public static bool UseFont(object feature) { return Gate(feature); }
+        public static bool UseFont(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
+
+        public static bool ForcePassword(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
+        public static void ForcePassword(bool load) { clu(load); }
+
+        public static bool IsReady() { return LicenceValid(); }
+        public static bool LIP() { return LicenceValid(); }
+        public static bool licenseisvalid() { return LicenceValid(); }
+
+        /// <summary>
+        /// Whether a writing (full, non-trial) licence is there; says so when it isn't and showmessage.
+        /// </summary>
+        public static bool CanWriteFile(bool showmessage)
+        {
+            bool ok = LicenceValid() && !TrialLicense;
+            if (!ok && showmessage)
+                System.Windows.Forms.MessageBox.Show(LTF.MissingLicenseFor + " " + ProductName(false), ProductName(false));
+            return ok;
+        }
+
+        /// <summary>
+        /// The id of the protection key the licence is bound to (-1 without a key).
+        /// </summary>
+        public static string LockID()
+        {
+            return ae.ProtectedKeyLicenseManager.GetFirstUSBKeyID().ToString();
+        }
+
+        /// <summary>
+        /// The key that unlocks a launching order of the nesting engine; the program holds none.
+        /// </summary>
+        public static int GetNestCode()
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Where the program keeps its user settings file.
+        /// </summary>
+        public static string DICadPath
+        {
+            get { return Path.Combine(PathData, ProductName(false) + ".cfg"); }
+        }
+
+        /// <summary>
+        /// A line break in texts shown in message boxes and the info panel.
+        /// </summary>
+        public static string BreakLine()
+        {
+            return Environment.NewLine;
+        }
+
+        public static Image ByteArrayToImage(byte[] data)
+        {
+            if (data == null || data.Length == 0)
+                return null;
+            using (MemoryStream ms = new MemoryStream(data))
+                return new Bitmap(Image.FromStream(ms));
+        }
+
+        /// <summary>
+        /// The scale that brings a file without units to millimetres, as the user set it
+        /// (FileScaleMode); asks when the mode says so.
+        /// </summary>
+        public static double CalcUnitlessFileScaleNew(string filename)
+        {
+            switch (SystemVariables.FileScaleMode)
+            {
+                case UnitlessDrawingUnits.ScaleToInch:
+                    return 25.4;
+                case UnitlessDrawingUnits.Ask:
+                    return System.Windows.Forms.MessageBox.Show(LTF.UnitsAreNotKnown + " " + Path.GetFileName(filename) + "\n" + UnitConverter.GetLogic(UnitType.Inch).Symbol + "?",
+                        ProductName(false), System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes ? 25.4 : 1.0;
+                default:
+                    return 1.0;
+            }
+        }
+
+        /// <summary>
+        /// Whether the view's background is dark (drawn colours then are light).
+        /// </summary>
+        public static bool IsDarkBackground()
+        {
+            Color top = Color.FromArgb(SystemVariables.RGBGradientTop);
+            Color bottom = Color.FromArgb(SystemVariables.RGBGradientBottom);
+            return (top.GetBrightness() + bottom.GetBrightness()) / 2 < 0.5f;
+        }
+
+        /// <summary>
+        /// A system variable read as a yes/no switch (false when not set).
+        /// </summary>
+        public static bool GetBoolean(string name)
+        {
+            object o = SystemVariables.GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase)?.GetValue(SystemVariables, null);
+            return o is bool && (bool)o;
+        }
+
+        /// <summary>
+        /// The child elements of a node by name (the first of each name).
+        /// </summary>
+        public static Dictionary<string, XmlNode> GetChildNodes(XmlNode where)
+        {
+            Dictionary<string, XmlNode> res = new Dictionary<string, XmlNode>();
+            foreach (XmlNode n in where.ChildNodes)
+                if (!res.ContainsKey(n.Name))
+                    res.Add(n.Name, n);
+            return res;
+        }
+
+        /// <summary>
+        /// Something must be selected in the current drawing; says the prompt when nothing is.
+        /// </summary>
+        public static bool SelectionRequired(string prompt)
+        {
+            Drawing drw = CurrentDrawing;
+            bool any = false;
+            if (drw != null)
+                foreach (Entity ent in drw.ModelSpace.Data.Entities)
+                    if (ent.Selected) { any = true; break; }
+            if (!any)
+                EchoLine(NotifyString(prompt));
+            return any;
+        }
+
+        /// <summary>
+        /// The unit small widths (pens, line weights) are shown in: millimetres for metric
+        /// drawings, inches for imperial ones.
+        /// </summary>
+        public static UnitType SmallLinearUnit(UnitType linear)
+        {
+            switch (linear)
+            {
+                case UnitType.Inch:
+                case UnitType.Foot:
+                case UnitType.MilliInch:
+                    return UnitType.Inch;
+                default:
+                    return UnitType.Millimeter;
+            }
+        }
+
+        public static readonly string UID_COMMAND_BIARC = "UID_COMMAND_BIARC";
+        public static readonly string UID_COMMAND_FILLET = "UID_COMMAND_FILLET";
+        public static readonly string UID_COMMAND_FILLETZERO = "UID_COMMAND_FILLETZERO";
+        public static readonly string UID_COMMAND_GROUP = "UID_COMMAND_GROUP";
+    }
+}
