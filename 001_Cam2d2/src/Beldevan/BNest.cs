@@ -36,7 +36,7 @@ namespace Beldevan
 
 		public BNest()
 		{
-			using (var userConfig = new UserConfig("Beldevan", force_exist: false, force_save: false))
+			using (var userConfig = new UserConfig("Beldevan", placeinshared: false, configidispath: false))
 			{
 				ToolDiameter = userConfig.Real("ToolDiameter", 1.0);
 				Zone1Width = userConfig.Real("Zone1Width", 600.0);
@@ -954,7 +954,7 @@ namespace Beldevan
 						for (int n = 0; n < list2.Count; n++)
 						{
 							list2[n].Clear();
-							list2[n].Plot(all: false);
+							list2[n].Plot(last: false);
 						}
 						list2.Clear();
 						for (int num9 = 0; num9 <= num; num9++)
@@ -1126,7 +1126,7 @@ namespace Beldevan
 					for (int m = 0; m < list3.Count; m++)
 					{
 						list3[m].Clear();
-						list3[m].Plot(all: false);
+						list3[m].Plot(last: false);
 					}
 					list3.Clear();
 					for (int n = lastsheet + 1; n <= num; n++)

@@ -309,7 +309,7 @@ namespace Beldevan
 				// from the bottom up to the top-left corner.
 				poly2d6.Reverse();
 				poly2d5 = new Poly2d(new Point2d(poly2d6.Start.x + LeadLength, poly2d6.Start.y), poly2d6.Start);
-				poly2d5.Add(poly2d6, add: false);
+				poly2d5.Add(poly2d6, reverse: false);
 				poly2d5.Add(extents2d.TopLeft);
 				poly2d5.Add(Arc2d.CreateSED(extents2d.TopLeft, new Point2d(extents2d.Left + LeadLength, extents2d.Top + LeadLength), System.Math.PI / 2.0));
 				poly2d5.Tag = 1;
@@ -346,7 +346,7 @@ namespace Beldevan
 				// The lead-in arc is 3π/2, entering q2pl from LeadLength to the lower right of its
 				// start.
 				poly2d8.Add(Arc2d.CreateSED(p, q2pl.Start, System.Math.PI * 3.0 / 2.0));
-				poly2d8.Add(q2pl, add: false);
+				poly2d8.Add(q2pl, reverse: false);
 				poly2d8.Tag = 1;
 				list2.Add(poly2d8);
 				nc.Add(BCutResult.Cut(poly2d8, NormalSpeed));
@@ -467,12 +467,12 @@ namespace Beldevan
 					poly2d2.Add(new Point2d(num, poly2d.Start.y));
 				}
 				poly2d2.Add(poly2d.Start);
-				nc.Add(BCutResult.Cut(poly2d2, SuperSpeed, live: false));
+				nc.Add(BCutResult.Cut(poly2d2, SuperSpeed, suction: false));
 			}
 			// lastpt must be updated before the cut is emitted, since the next section joins from
 			// this end point.
 			lastpt = poly2d.End;
-			nc.Add(BCutResult.Cut(poly2d, NormalSpeed, live: false));
+			nc.Add(BCutResult.Cut(poly2d, NormalSpeed, suction: false));
 			return poly2d;
 		}
 
@@ -488,7 +488,7 @@ namespace Beldevan
 				poly2d.Reverse();
 				AddLead2(ref poly2d, LeadLength, pl.Extents);
 				Poly2d poly2d2 = new Poly2d();
-				poly2d2.Add(poly2d, add: false);
+				poly2d2.Add(poly2d, reverse: false);
 				tocut.Add(poly2d2);
 				nc.Add(BCutResult.Cut(poly2d2, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
@@ -625,10 +625,10 @@ namespace Beldevan
 					poly2d2.Add(new Point2d(poly2d.Start.x, extents2d.Top + 5.0));
 					poly2d2.Add(poly2d.Start);
 				}
-				nc.Add(BCutResult.Cut(poly2d2, SuperSpeed, live: false));
+				nc.Add(BCutResult.Cut(poly2d2, SuperSpeed, suction: false));
 			}
 			lastpt = poly2d.End;
-			nc.Add(BCutResult.Cut(poly2d, NormalSpeed, live: false));
+			nc.Add(BCutResult.Cut(poly2d, NormalSpeed, suction: false));
 			return poly2d;
 		}
 
@@ -659,7 +659,7 @@ namespace Beldevan
 				{
 					poly2d.Add(new Point2d(q1pl.Start.x + LeadLength, q1pl.Start.y));
 				}
-				poly2d.Add(q1pl, add: false);
+				poly2d.Add(q1pl, reverse: false);
 				poly2d.Add(Arc2d.CreateSED(q1pl.End, new Point2d(q1pl.End.x + LeadLength, q1pl.End.y + LeadLength), System.Math.PI / 2.0));
 				tocut.Add(poly2d);
 				nc.Add(BCutResult.Cut(poly2d, NormalSpeed));
@@ -702,10 +702,10 @@ namespace Beldevan
 				poly2d2.Add(lastpt);
 				poly2d2.Add(new Point2d(poly2d.Start.x, extents.Top + 5.0));
 				poly2d2.Add(poly2d.Start);
-				nc.Add(BCutResult.Cut(poly2d2, SuperSpeed, live: false));
+				nc.Add(BCutResult.Cut(poly2d2, SuperSpeed, suction: false));
 			}
 			lastpt = poly2d.End;
-			nc.Add(BCutResult.Cut(poly2d, NormalSpeed, live: false));
+			nc.Add(BCutResult.Cut(poly2d, NormalSpeed, suction: false));
 			return poly2d;
 		}
 
@@ -903,7 +903,7 @@ namespace Beldevan
 						{
 							Poly2d poly2d2 = new Poly2d(new Point2d(extents2d.Left, extents2d.Bottom - LeadLength), new Point2d(extents2d.Left, extents2d.Bottom + 1.0));
 							list.Add(poly2d2);
-							nc.Add(BCutResult.Cut(poly2d2, NormalSpeed, live: false));
+							nc.Add(BCutResult.Cut(poly2d2, NormalSpeed, suction: false));
 						}
 					}
 					else
@@ -922,7 +922,7 @@ namespace Beldevan
 						double param = 1.0 - 1.0 / poly2d4.Length;
 						Poly2d poly2d5 = poly2d4.Split(param)[0];
 						poly2d5.Add(Arc2d.CreateSED(poly2d5.End, new Point2d(q3pl.Start.x, q3pl.Start.y + 1.0), poly2d5.LastEdge.EndTangent));
-						poly2d3.Add(poly2d5, add: false);
+						poly2d3.Add(poly2d5, reverse: false);
 						list.Add(poly2d3);
 						nc.Add(BCutResult.Cut(poly2d3, NormalSpeed));
 					}
@@ -933,7 +933,7 @@ namespace Beldevan
 					{
 						Poly2d poly2d6 = new Poly2d(new Point2d(extents2d.Right + LeadLength, extents2d.Bottom), q4pl.Start);
 						list.Add(poly2d6);
-						nc.Add(BCutResult.Cut(poly2d6, NormalSpeed, live: false));
+						nc.Add(BCutResult.Cut(poly2d6, NormalSpeed, suction: false));
 						nc.Add(BCutResult.CutOff());
 					}
 					RemoveQ4(pl, q4, q4pl, nc, list, sheet);
@@ -949,20 +949,20 @@ namespace Beldevan
 							Poly2d poly2d7 = new Poly2d(start, p);
 							poly2d7.Add(Arc2d.CreateSED(p, p2, System.Math.PI));
 							list.Add(poly2d7);
-							nc.Add(BCutResult.Cut(poly2d7, NormalSpeed, live: false));
+							nc.Add(BCutResult.Cut(poly2d7, NormalSpeed, suction: false));
 						}
 						else if (extents2d.Bottom < sheet.Bottom + 0.0001)
 						{
 							Poly2d poly2d8 = new Poly2d(new Point2d(extents2d.Left, extents2d.Bottom - LeadLength), new Point2d(extents2d.Left, extents2d.Bottom + 1.0));
 							list.Add(poly2d8);
-							nc.Add(BCutResult.Cut(poly2d8, NormalSpeed, live: false));
+							nc.Add(BCutResult.Cut(poly2d8, NormalSpeed, suction: false));
 						}
 						else
 						{
 							Poly2d poly2d9 = new Poly2d(q4pl.Start, new Point2d(extents2d.Left + 1.0, extents2d.Bottom));
 							poly2d9.Add(Arc2d.CreateSED(poly2d9.End, new Point2d(extents2d.Left, extents2d.Bottom + 1.0), System.Math.PI));
 							list.Add(poly2d9);
-							nc.Add(BCutResult.Cut(poly2d9, NormalSpeed, live: false));
+							nc.Add(BCutResult.Cut(poly2d9, NormalSpeed, suction: false));
 						}
 					}
 					else
@@ -974,11 +974,11 @@ namespace Beldevan
 						double param2 = 1.0 - 1.0 / poly2d11.Length;
 						Poly2d poly2d12 = poly2d11.Split(param2)[0];
 						poly2d12.Add(Arc2d.CreateSED(poly2d12.End, new Point2d(q3pl.Start.x, q3pl.Start.y + 1.0), poly2d12.LastEdge.EndTangent));
-						poly2d10.Add(poly2d12, add: false);
+						poly2d10.Add(poly2d12, reverse: false);
 						poly2d10.Points.Insert(0, new PolyPoint2d(FindLeadPos(q4pl, 3), 0.0));
 						poly2d10.Clean();
 						list.Add(poly2d10);
-						nc.Add(BCutResult.Cut(poly2d10, NormalSpeed, live: false));
+						nc.Add(BCutResult.Cut(poly2d10, NormalSpeed, suction: false));
 					}
 				}
 			}
@@ -990,7 +990,7 @@ namespace Beldevan
 					{
 						Poly2d poly2d13 = new Poly2d(new Point2d(extents2d.Right + LeadLength, extents2d.Bottom), new Point2d(extents2d.Left, extents2d.Bottom));
 						list.Add(poly2d13);
-						nc.Add(BCutResult.Cut(poly2d13, NormalSpeed, live: false));
+						nc.Add(BCutResult.Cut(poly2d13, NormalSpeed, suction: false));
 						nc.Add(BCutResult.CutOff());
 					}
 				}
@@ -1003,16 +1003,16 @@ namespace Beldevan
 					{
 						poly2d14.Add(new Point2d(extents2d.Right + LeadLength, extents2d.Bottom));
 						poly2d14.Add(q3pl.End);
-						poly2d14.Add(poly2d15, add: false);
+						poly2d14.Add(poly2d15, reverse: false);
 					}
 					else
 					{
 						poly2d14.Add(new Point2d(q3pl.End.x + LeadLength, q3pl.End.y));
 						poly2d14.Add(q3pl.End);
-						poly2d14.Add(poly2d15, add: false);
+						poly2d14.Add(poly2d15, reverse: false);
 					}
 					list.Add(poly2d14);
-					nc.Add(BCutResult.Cut(poly2d14, NormalSpeed, live: false));
+					nc.Add(BCutResult.Cut(poly2d14, NormalSpeed, suction: false));
 					nc.Add(BCutResult.CutOff());
 				}
 				if (q4 != null)
@@ -1052,7 +1052,7 @@ namespace Beldevan
 				Arc2d item = Arc2d.CreateSED(q2pl.Start.Polar(q2pl.Arc(0).StartTangent + System.Math.PI, LeadLength).Polar(q2pl.Arc(0).StartTangent - System.Math.PI / 2.0, LeadLength), q2pl.Start, System.Math.PI * 3.0 / 2.0);
 				poly2d17.Add(item);
 				BCut bCut3 = new BCut();
-				poly2d17.Add(q2pl, add: false);
+				poly2d17.Add(q2pl, reverse: false);
 				Poly2d poly2d18 = new Poly2d();
 				poly2d18.Add(q2pl.End);
 				if (q3pl != null)
@@ -1063,7 +1063,7 @@ namespace Beldevan
 				{
 					poly2d18.Add(extents2d.BottomLeft);
 				}
-				poly2d17.Add(poly2d18, add: false);
+				poly2d17.Add(poly2d18, reverse: false);
 				if (q3pl != null)
 				{
 					// The left cut is shortened by 0.2 so it stops short of the Q3 cut it would
@@ -1107,7 +1107,7 @@ namespace Beldevan
 				// merged; tagged cuts always stay separate.
 				if (poly2d19.Start.Distance(poly2d20.End) < 1E-06 && poly2d20.Tag == null)
 				{
-					list4[list4.Count - 1].Add(poly2d19, add: false);
+					list4[list4.Count - 1].Add(poly2d19, reverse: false);
 				}
 				else
 				{
@@ -1165,7 +1165,7 @@ namespace Beldevan
 		{
 			if (mirror == null)
 			{
-				nc.Add(BCutResult.Q4(on: true));
+				nc.Add(BCutResult.Q4(start: true));
 			}
 			for (int i = 0; i < sq4.Count; i++)
 			{
@@ -1190,7 +1190,7 @@ namespace Beldevan
 					// the strip edge.
 					poly2d4.Points[poly2d4.NodeCount - 1].x += Gap;
 					tocut.Add(poly2d4);
-					nc.Add(BCutResult.Cut(poly2d4, NormalSpeed, live: false));
+					nc.Add(BCutResult.Cut(poly2d4, NormalSpeed, suction: false));
 					nc.Add(BCutResult.CutOff());
 				}
 				// Mirrored cuts that start within 1.1 × LeadLength of the top use a straight lead,
@@ -1228,7 +1228,7 @@ namespace Beldevan
 			}
 			if (mirror == null)
 			{
-				nc.Add(BCutResult.Q4(on: false));
+				nc.Add(BCutResult.Q4(start: false));
 			}
 		}
 
@@ -1325,7 +1325,7 @@ namespace Beldevan
 			}
 			Poly2d streif = new Poly2d(arc2d.ToPoly());
 			Point2d start;
-			BCutResult bCutResult = new BCut().ScrapXCut(streif, xcutmodel: false, out start, 3.0, 50.0, 1.0, 30.0);
+			BCutResult bCutResult = new BCut().ScrapXCut(streif, usehighspeed: false, out start, 3.0, 50.0, 1.0, 30.0);
 			Poly2d poly2d = new Poly2d();
 			for (int i = 0; i < pl.EdgeCount - 1; i++)
 			{
@@ -1409,7 +1409,7 @@ namespace Beldevan
 			if (p.x > plbb.Right)
 			{
 				poly2d.Add(p);
-				poly2d.Add(pl, add: false);
+				poly2d.Add(pl, reverse: false);
 				pl = poly2d;
 				return;
 			}
@@ -1417,7 +1417,7 @@ namespace Beldevan
 			Arc2d arc2d = Arc2d.CreateSED(pl.Start, p, num);
 			arc2d.Reverse();
 			poly2d.Add(arc2d);
-			poly2d.Add(pl, add: false);
+			poly2d.Add(pl, reverse: false);
 			pl = poly2d;
 		}
 

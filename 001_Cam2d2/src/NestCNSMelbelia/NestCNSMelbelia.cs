@@ -94,14 +94,14 @@ namespace NestCNSMelbelia
     }
 
 
-    class Util
+    static class Util
     {
         /// <summary>
         /// Builds the engine outline as a start point with zero deflection, then one element per
         /// edge at the edge's end point carrying that arc's left deflection. A straight edge has
         /// zero deflection.
         /// </summary>
-        public static CNS.Element[] ToElements(Poly2d pl)
+        public static CNS.Element[] ToElements(this Poly2d pl)
         {
             List<CNS.Element> el = new List<CNS.Element>();
 

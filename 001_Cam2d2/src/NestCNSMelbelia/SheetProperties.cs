@@ -385,7 +385,7 @@ namespace NestCNSMelbelia
                 if (reg[i].Closed && !(reg[i].Area < 1.0e-6))
                 {
                     if (reg[i].Direction == Direction.CW)
-                        CNS.AddExternalPolygonBoundaryToSheet(sh, reg[i].ToPoints());
+                        CNS.AddExternalPolygonBoundaryToSheet(sh, Util.ToPoints(reg[i]));
                     else
                         CNS.AddDefectToSheet(sh, reg[i].ToElements());
                 }
@@ -416,7 +416,7 @@ namespace NestCNSMelbelia
                                 {
                                     // Grown inner boundaries under 0.1 in area are dropped.
                                     if (pol.Area > 0.1)
-                                        CNS.AddExternalPolygonBoundaryToSheet(sh, pol.ToPoints());
+                                        CNS.AddExternalPolygonBoundaryToSheet(sh, Util.ToPoints(pol));
                                 }
                             }
                         }
@@ -438,7 +438,7 @@ namespace NestCNSMelbelia
                                 CNS.AddDefectToSheet(sh, p.ToElements());
                             else
                             {
-                                CNS.AddExternalPolygonBoundaryToSheet(sh,p.ToPoints());
+                                CNS.AddExternalPolygonBoundaryToSheet(sh,Util.ToPoints(p));
                             }
                         }
                         else

@@ -4266,5 +4266,16 @@ namespace ad
         public static string zri() => ajm.djz[19579] ?? dka(19579, 0, 0);
         public static string zrj() => ajm.djz[19580] ?? dka(19580, 0, 0);
         public static string zrk() => ajm.djz[19581] ?? dka(19581, 0, 0);
+        public static string rsu() => ajm.djz[20100] ?? dka(20100, 0, 0);
+        public static string rsv() => ajm.djz[20101] ?? dka(20101, 0, 0);
+        public static string rsw() => ajm.djz[20102] ?? dka(20102, 0, 0);
+        public static string rsx() => ajm.djz[20103] ?? dka(20103, 0, 0);
+        public static string rsy() => ajm.djz[20104] ?? dka(20104, 0, 0);
+        public static string efs() => ajm.djz[20105] ?? dka(20105, 0, 0);
+        public static string eft() => ajm.djz[20106] ?? dka(20106, 0, 0);
+        public static string efu() => ajm.djz[20107] ?? dka(20107, 0, 0);
+        public static string efv() => ajm.djz[20108] ?? dka(20108, 0, 0);
+        public static string efw() => ajm.djz[20109] ?? dka(20109, 0, 0);
+        public static string efx() => ajm.djz[20110] ?? dka(20110, 0, 0);
     }
 }

@@ -210,6 +210,14 @@ namespace DALVEREX.DORROTRA
             }
         }
 
+        /// <summary>
+        /// Adds an entity to a block of the block's drawing (undoable).
+        /// </summary>
+        public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent)
+        {
+            return block.Data.Drawing.AddEntity(block, ent);
+        }
+
         public static readonly string UID_COMMAND_BIARC = "UID_COMMAND_BIARC";
         public static readonly string UID_COMMAND_FILLET = "UID_COMMAND_FILLET";
         public static readonly string UID_COMMAND_FILLETZERO = "UID_COMMAND_FILLETZERO";

@@ -941,7 +941,7 @@ namespace DALVEREX.DORROTRA
         internal string AutoSaveName;
 
         internal List<LinkListNode<Entity>> PreviousSelection;
-    
+
         /// <summary>
         /// The font of texts that come without one (the text style new drawings start with).
         /// </summary>

@@ -1440,7 +1440,7 @@ namespace DALVEREX.DORROTRA
 		}
 		#endregion
 
-	
+
 		public T As<T>() where T : Entity
 		{
 			return (T)this;

@@ -120,7 +120,7 @@ namespace DALVEREX.DORROTRA
         {
             return Cam2d2.Bev5xV2.Format.ParseReal(src, out remenant);
         }
-    
+
         /// <summary>
         /// A duration as h:mm:ss (m:ss below an hour).
         /// </summary>

@@ -323,6 +323,14 @@ namespace DALVEREX.DORROTRA
         {
             this.Painter = painter; this.Cursor = cursor;
         }
+
+        /// <summary>
+        /// A full redraw, queued.
+        /// </summary>
+        public void FlagRedraw()
+        {
+            FlagRedraw(false, false);
+        }
     }
 
 }

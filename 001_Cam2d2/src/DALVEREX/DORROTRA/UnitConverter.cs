@@ -175,5 +175,13 @@ namespace DALVEREX.DORROTRA
                 throw new ArgumentException("Cannot convert " + from + " to " + to);
             return Units[to].FromBase(Units[from].ToBase(value));
         }
+
+        /// <summary>
+        /// A value per unit (e.g. mm/s) in other units of the same kinds (e.g. in/min).
+        /// </summary>
+        public static double Convert(double value, UnitType from, UnitType fromper, UnitType to, UnitType toper)
+        {
+            return Convert(value, from, to) / Convert(1.0, fromper, toper);
+        }
     }
 }

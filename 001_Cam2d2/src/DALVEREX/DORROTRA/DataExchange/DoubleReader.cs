@@ -30,3 +30,61 @@ namespace DALVEREX.DORROTRA.DataExchange
         }
     }
 }
+
+namespace DALVEREX.DORROTRA.DataExchange.Util
+{
+    using System.Collections.Generic;
+    using DALVEREX.Genamo;
+
+    /// <summary>
+    /// Numbers of the text formats, '.' the decimal point whatever the culture.
+    /// </summary>
+    public static class DoubleUtil
+    {
+        public static double ParseDouble(string s)
+        {
+            return double.Parse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The numbers of a row split at the separators (empty items skipped).
+        /// </summary>
+        public static List<double> ParseLine(string line, char[] separators)
+        {
+            List<double> res = new List<double>();
+            foreach (string item in line.Split(separators, StringSplitOptions.RemoveEmptyEntries))
+                if (item.Trim().Length > 0)
+                    res.Add(ParseDouble(item));
+            return res;
+        }
+    }
+
+    /// <summary>
+    /// Adds what a reader makes to the block it reads into, in the given colour.
+    /// </summary>
+    public static class AddUtil
+    {
+        public static LinkListNode<Entity> AddEntity(Drawing target, LinkListNode<BlockDefinition> rootblock, Entity ent, int color)
+        {
+            ent.Color = color;
+            return target.AddEntity(rootblock, ent);
+        }
+    }
+}
+
+namespace DALVEREX.DORROTRA.DataExchange
+{
+    /// <summary>
+    /// The colour numbers the readers give what they read.
+    /// </summary>
+    public enum Col
+    {
+        Red = 1,
+        Yellow = 2,
+        Green = 3,
+        Cyan = 4,
+        Blue = 5,
+        Magenta = 6,
+        White = 7
+    }
+}

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
+using DALVEREX.DORROTRA.DataExchange.Util;
 
 namespace DALVEREX.DORROTRA.DataExchange {
     /// <summary>

@@ -3,6 +3,7 @@ using DALVEREX.DORROTRA.CAD;
 using System.Windows.Forms;
 using Genamo = DALVEREX.Genamo;
 using DALVEREX.Genamo;
+using DALVEREX.DORROTRA.DataExchange.Util;
 using static DALVEREX.DORROTRA.LTF;
 
 namespace DALVEREX.DORROTRA.DataExchange
@@ -124,7 +125,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 
 			// A negative direction field means clockwise; zero or positive means
 			// counter-clockwise.
-			Direction dir = (dv < 0 ? Direction.CW : Direction.CCW);
+			Direction dir = (dv < 0 ? Genamo.Direction.CW : Genamo.Direction.CCW);
 
 			Arc2d ark = Arc2d.CreateSER(new Point2d(x1v, y1v), new Point2d(x2v, y2v), w, dir, false);
 

@@ -239,9 +239,9 @@ namespace DALVEREX.DORROTRA.DataExchange
 			if (dnx == 0)
 				dir = default(Direction);
 			else if (dnx > 0)
-				dir = Direction.CW;
+				dir = DALVEREX.Genamo.Direction.CW;
 			else
-				dir = Direction.CCW;
+				dir = DALVEREX.Genamo.Direction.CCW;
 
 			if (x >= parts.Length)
 				return true;
