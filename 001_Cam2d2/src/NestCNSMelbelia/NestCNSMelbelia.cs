@@ -340,7 +340,7 @@ namespace NestCNSMelbelia
             // Area comes from the original part shape, while width and height come from the
             // extents of the collision outline, so the two can describe different shapes.
             _Area = pdef.Original.Area;
-            this.Area = Format.AreaToString(CoreAPI.CurrentDrawing, _Area, 4, false, true, inch ? UnitType.Sqin : UnitType.Sqmm);
+            this.Area = Format.AreaToString(CoreAPI.CurrentDrawing, _Area, 4, false, true, inch ? UnitType.SquareInch : UnitType.SquareMillimeter);
             this.Width = Format.DistToString(CoreAPI.CurrentDrawing, ext.Width, false, true);
             this.Height = Format.DistToString(CoreAPI.CurrentDrawing, ext.Height, false, true);
             _Width = ext.Width;

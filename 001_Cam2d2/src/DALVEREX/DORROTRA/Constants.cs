@@ -64,3 +64,40 @@ namespace DALVEREX.DORROTRA
         public const string NoName = "NoName";
     }
 }
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// The colour numbers the CAM module draws its objects in (Cam2d2.CAMColors), as the plot
+    /// styles name them.
+    /// </summary>
+    public enum ColorIndex
+    {
+        Cutting = Cam2d2.CAMColors.RGBCutting,
+        Marking = Cam2d2.CAMColors.RGBMarking,
+        Sheet = Cam2d2.CAMColors.RGBSheet,
+        Rapid = Cam2d2.CAMColors.RGBRapid,
+        Lead = Cam2d2.CAMColors.RGBLead,
+        Part = Cam2d2.CAMColors.RGBPart,
+        Inkjet = Cam2d2.CAMColors.RGBInkjetCut,
+        CutOrder = Cam2d2.CAMColors.RGBCutOrder,
+        SuppressedPart = Cam2d2.CAMColors.RGBGhostParts
+    }
+}
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// Message texts of the drawing writer and of the centripetal calculator (a number format);
+    /// like Lex, texts without a key are empty.
+    /// </summary>
+    internal static class CL
+    {
+        public static string DIG_WRITE_ERROR { get { return ""; } }
+    }
+
+    internal static class Mesg
+    {
+        public static string a3k { get { return ""; } }
+    }
+}

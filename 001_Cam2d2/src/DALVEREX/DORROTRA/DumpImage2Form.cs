@@ -545,5 +545,32 @@ namespace DALVEREX.DORROTRA
 			this.PerformLayout();
 		}
 		#endregion
+
+		/// <summary>
+		/// The dialog's settings in the user configuration.
+		/// </summary>
+		static class mc_keys
+		{
+			public const string PIC_MARGIN = "DumpImageMargin";
+			public const string PIC_TRANSP = "DumpImageTransparent";
+			public const string PIC_FORMAT = "DumpImageFormat";
+			public const string PIC_SCREENVIEW = "DumpImageScreenView";
+			public const string PIC_PENTABLE = "DumpImagePenTable";
+			public const string PIC_DIR = "DumpImageDirectory";
+		}
+
+		const string FILTER_BMP = "PNG-files (*.png)|*.png";
+		const string FILTER_EMF = "Metafiles (*.emf)|*.emf";
+		const string FILTER_BMP_EXT = ".png";
+		const string FILTER_EMF_EXT = ".emf";
+
+		/// <summary>
+		/// The dialog's messages; like Lex, texts without a key are empty.
+		/// </summary>
+		static class L
+		{
+			public static string FILE_SAVE_ERROR { get { return ""; } }
+			public static string PICTURE_SIZE_TOO_SMALL { get { return ""; } }
+		}
 	}
 }

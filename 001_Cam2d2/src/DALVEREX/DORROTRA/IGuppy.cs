@@ -1378,5 +1378,9 @@ namespace DALVEREX.DORROTRA
             return (red << 16) | (green << 8) | blue;
         }
 
+
+        // The engine variables that hold the value a widget had when it was entered, and the widget.
+        const string GP_OLDVALUE = "*GP-OLDVALUE*";
+        const string GP_WIDGET = "*GP-WIDGET*";
     }
 }

@@ -95,7 +95,7 @@ namespace DALVEREX.DORROTRA
 
                     gp.CloseSubPath();
                     paint.Color = fillcolor;
-                    paint.FillMode = FillMode.Fill;
+                    paint.FillMode = FillMode.NonZero;
                     // The area is filled at 15 percent opacity, and opacity is reset to 1 so the
                     // edge lines drawn next are opaque.
                     paint.Opacity = 0.15;

@@ -195,7 +195,7 @@ namespace DALVEREX.DORROTRA
                     double d = Tools[i + 1].Second - Tools[i].Second;
                     // Metric values show 2 decimals and imperial values show 3, so the two
                     // precisions stay comparable.
-                    String txt = Format.DistToString(null, d, metric ? 2 : 3, false, false, metric ? UnitType.Metric : UnitType.Imperial);
+                    String txt = Format.DistToString(null, d, metric ? 2 : 3, false, false, metric ? UnitType.Millimeter : UnitType.Inch);
                     e.Graphics.DrawString(txt, Font, Brushes.Green, dr, sf);
 
                     SizeF r2 = new SizeF(dr.Width, dr.Height);
@@ -223,7 +223,7 @@ namespace DALVEREX.DORROTRA
                 {
                     Rectangle lr = GetLocationRect(i);
                     {
-                        String txt = Format.DistToString(null, Tools[i].Second, metric ? 2 : 3, false, false, metric ? UnitType.Metric : UnitType.Imperial);
+                        String txt = Format.DistToString(null, Tools[i].Second, metric ? 2 : 3, false, false, metric ? UnitType.Millimeter : UnitType.Inch);
                         e.Graphics.DrawString(txt, Font, Brushes.Green, lr, sf);
 
                         SizeF r2 = new SizeF(lr.Width, lr.Height);
@@ -283,7 +283,7 @@ namespace DALVEREX.DORROTRA
                     {
                         Rectangle ar = GetActiveRect(previ, i);
                         double d = Tools[i].Second - Tools[previ].Second;
-                        String txt = Format.DistToString(null, d, metric ? 2 : 3, false, false, metric ? UnitType.Metric : UnitType.Imperial);
+                        String txt = Format.DistToString(null, d, metric ? 2 : 3, false, false, metric ? UnitType.Millimeter : UnitType.Inch);
                         e.Graphics.DrawString(txt, Font, Brushes.Green, ar, sf);
 
                         SizeF r2 = new SizeF(ar.Width, ar.Height);

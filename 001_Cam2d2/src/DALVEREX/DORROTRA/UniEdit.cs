@@ -921,6 +921,19 @@ namespace DALVEREX.DORROTRA
         #endregion
 
 
+        // The format of a value without fixed decimals: this, a '#' per decimal, and "}".
+        const string RTOFormatBase = "{0:0.";
+        // What typing may enter (',' is turned into '.' first).
+        const string NumericPermittedCharacters = "0123456789.-+eE";
+
+        /// <summary>
+        /// The symbol text marker for no label at all, and the unit/per-unit separator.
+        /// </summary>
+        static class CiHelper
+        {
+            public const string NoSymbol = "-";
+            public const string Slash = "/";
+        }
     }//!UniEdit
 
 

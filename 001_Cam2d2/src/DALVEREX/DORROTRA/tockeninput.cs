@@ -131,7 +131,7 @@ namespace DALVEREX.DORROTRA
                 this.selectcount = 0;
                 this.lastgeometry.Clear();
 
-                if (style == InputSelectStyle.SpecifyNew)
+                if (style == InputSelectStyle.Reselect)
                 {
                     this.Unselect();
                     CoreAPI.Echo(this.RealPrompt);

@@ -213,8 +213,8 @@ public class CircleNestForm : Form
 		{
 			pictureBox1.Image = r11Rect.img;
 			// One decimal place for metric units, none for inch.
-			string arg = Format.RealToString(r11Rect.bb.Width, (UnitConverter.UnitSystem != UnitType.Inch) ? 1 : 0, true);
-			string arg2 = Format.RealToString(r11Rect.bb.Height, (UnitConverter.UnitSystem != UnitType.Inch) ? 1 : 0, true);
+			string arg = Format.RealToString(r11Rect.bb.Width, (UnitConverter.UnitSystem != UnitSystem.USInch) ? 1 : 0, true);
+			string arg2 = Format.RealToString(r11Rect.bb.Height, (UnitConverter.UnitSystem != UnitSystem.USInch) ? 1 : 0, true);
 			label4.Text = arg + ad.ajm.jrs() + arg2;
 		}
 	}
