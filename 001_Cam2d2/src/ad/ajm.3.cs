@@ -4357,5 +4357,16 @@ namespace ad
         public static string cdu() => ajm.djz[20012] ?? dka(20012, 0, 0);
         public static string cdv() => ajm.djz[20013] ?? dka(20013, 0, 0);
         public static string cdw() => ajm.djz[20014] ?? dka(20014, 0, 0);
+        public static string rsu() => ajm.djz[20100] ?? dka(20100, 0, 0);
+        public static string rsv() => ajm.djz[20101] ?? dka(20101, 0, 0);
+        public static string rsw() => ajm.djz[20102] ?? dka(20102, 0, 0);
+        public static string rsx() => ajm.djz[20103] ?? dka(20103, 0, 0);
+        public static string rsy() => ajm.djz[20104] ?? dka(20104, 0, 0);
+        public static string efs() => ajm.djz[20105] ?? dka(20105, 0, 0);
+        public static string eft() => ajm.djz[20106] ?? dka(20106, 0, 0);
+        public static string efu() => ajm.djz[20107] ?? dka(20107, 0, 0);
+        public static string efv() => ajm.djz[20108] ?? dka(20108, 0, 0);
+        public static string efw() => ajm.djz[20109] ?? dka(20109, 0, 0);
+        public static string efx() => ajm.djz[20110] ?? dka(20110, 0, 0);
     }
 }
