@@ -331,5 +331,14 @@ namespace CNCLicenseModule
             }
         }
         #endregion Custom Properties
+
+        /// <summary>
+        /// The system identifier algorithms the license binds to; they come from the licensing
+        /// client, which is not here, so there are none.
+        /// </summary>
+        internal static System.Collections.Generic.IList<SystemIdentifierAlgorithm> SystemIdentifierAlgorithms
+        {
+            get { return new System.Collections.Generic.List<SystemIdentifierAlgorithm>(); }
+        }
     }
 }

@@ -4266,5 +4266,16 @@ namespace ad
         public static string zri() => ajm.djz[19579] ?? dka(19579, 0, 0);
         public static string zrj() => ajm.djz[19580] ?? dka(19580, 0, 0);
         public static string zrk() => ajm.djz[19581] ?? dka(19581, 0, 0);
+        public static string zwha() => ajm.djz[20200] ?? dka(20200, 0, 0);
+        public static string zwhb() => ajm.djz[20201] ?? dka(20201, 0, 0);
+        public static string zwhc() => ajm.djz[20202] ?? dka(20202, 0, 0);
+        public static string zwhd() => ajm.djz[20203] ?? dka(20203, 0, 0);
+        public static string zwhe() => ajm.djz[20204] ?? dka(20204, 0, 0);
+        public static string zwhf() => ajm.djz[20205] ?? dka(20205, 0, 0);
+        public static string zwhg() => ajm.djz[20206] ?? dka(20206, 0, 0);
+        public static string zwhh() => ajm.djz[20207] ?? dka(20207, 0, 0);
+        public static string zwhi() => ajm.djz[20208] ?? dka(20208, 0, 0);
+        public static string zwhj() => ajm.djz[20209] ?? dka(20209, 0, 0);
+        public static string zwhk() => ajm.djz[20210] ?? dka(20210, 0, 0);
     }
 }

@@ -88,6 +88,89 @@ namespace ae
 		{
 			return new List<SystemIdentifierAlgorithm>();
 		}
+
+		/// <summary>Offline activation is refused on a virtual machine.</summary>
+		internal bool czr()
+		{
+			return IsVirtualMachine();
+		}
+
+		/// <summary>
+		/// Deactivates the licence on the licence server. needsFile: a local licence (one activated
+		/// from a file) must also hand in the request file.
+		/// </summary>
+		internal bool czc(out string message, out bool connectionError, out bool needsFile)
+		{
+			needsFile = false;
+			MyRequest myRequest = new MyRequest(ad.ajm.zwha());
+			ResetSessionCode();
+			myRequest.LicenseID = LicenseID;
+			myRequest.ComputerID = GetComputerId();
+			myRequest.SessionID = CurrentSessionCode;
+			if (SendRequest(myRequest.Request, myRequest.ToXML(), this, out message, out connectionError) == null)
+			{
+				return false;
+			}
+			needsFile = GetLicenseType() == MyLicenseType.Local;
+			return true;
+		}
+
+		/// <summary>Refreshes the licence online; canUseFile when the server was not reached.</summary>
+		internal bool czc(out string message, out bool canUseFile)
+		{
+			return Refresh(out message, out canUseFile);
+		}
+
+		/// <summary>Writes the deactivation request to the file, for the licence server.</summary>
+		internal bool czc(string filepath)
+		{
+			try
+			{
+				MyRequest myRequest = new MyRequest(ad.ajm.zwha());
+				myRequest.ComputerID = GetComputerId();
+				myRequest.LicenseID = LicenseID;
+				File.WriteAllText(filepath, Encode(myRequest.ToXML(), ad.ajm.dkb()));
+				return true;
+			}
+			catch
+			{
+			}
+			return false;
+		}
+
+		/// <summary>The licence's details, to hand to support.</summary>
+		internal string czc()
+		{
+			return GetDebugInfo();
+		}
+
+		internal void czv()
+		{
+			DeleteLicense();
+		}
+
+		internal void czt()
+		{
+			CheckStatus();
+		}
+
+		/// <summary>The floating licences that the licence holds.</summary>
+		internal int dai()
+		{
+			return GetFloatingCount();
+		}
+
+		/// <summary>The licence's id, named in its request files.</summary>
+		internal int dac()
+		{
+			return LicenseID;
+		}
+
+		/// <summary>Refreshes the licence from a file that the licence server gave.</summary>
+		internal bool czd(string filepath, out string message)
+		{
+			return RefreshFromFile(filepath, out message);
+		}
 	}
 
 	/// <summary>
@@ -109,11 +192,79 @@ namespace ae
 
 	internal static class afd
 	{
-		/// <summary>The id of the protection key plugged in, else empty.</summary>
+		/// <summary>The licence file (the floating licence) set for this site, else empty.</summary>
 		internal static string cuz()
 		{
-			int id = Dongle.GetDongleID();
-			return id > 0 ? id.ToString() : ad.ajm.dkb();
+			return ProtectedKeyLicenseManager.LicenseKey;
+		}
+
+		/// <summary>Sets the licence file; empty clears it.</summary>
+		internal static void cuz(string licenseFile)
+		{
+			ProtectedKeyLicenseManager.LicenseKey = licenseFile;
+		}
+
+		/// <summary>Whether the old protection is kept.</summary>
+		internal static bool cva()
+		{
+			return ProtectedKeyLicenseManager.ProtectOld;
+		}
+
+		internal static void cuz(bool protectOld)
+		{
+			ProtectedKeyLicenseManager.ProtectOld = protectOld;
+		}
+
+		/// <summary>The text encrypted with the key.</summary>
+		internal static string cuz(string text, string key)
+		{
+			return ProtectedKeyLicenseManager.加_解密(text, key);
+		}
+
+		/// <summary>The text decrypted with the key; empty when it does not decrypt.</summary>
+		internal static string cva(string text, string key)
+		{
+			return ProtectedKeyLicenseManager.S加_解密(text, key);
+		}
+
+		internal static string cuz(DateTime date)
+		{
+			return ProtectedKeyLicenseManager.FormatDate(date);
+		}
+
+		internal static bool cuz(string text, out DateTime date)
+		{
+			return ProtectedKeyLicenseManager.ConvertDate(text, out date);
+		}
+
+		/// <summary>Reads the dongle licences of a file; false when there is none.</summary>
+		internal static bool cuz(string file, ref Dictionary<string, LicenseEntry> entries, bool isProtected)
+		{
+			return ProtectedKeyLicenseManager.GetKeyListFromFile(file, ref entries, isProtected);
+		}
+
+		/// <summary>Writes the licence to its protection key; false when the key is not found.</summary>
+		internal static bool cuz(LicenseInfo license)
+		{
+			return ProtectedKeyLicenseManager.TryToRenewUsbKey(license);
+		}
+
+		/// <summary>The licences that the protection keys plugged in hold.</summary>
+		internal static List<LicenseInfo> cvf()
+		{
+			return ProtectedKeyLicenseManager.GetLocalKeyList();
+		}
+
+		/// <summary>Forgets the keys read, so that cve reads them again.</summary>
+		internal static void cvb()
+		{
+			ProtectedKeyLicenseManager.ClearKeyInfo();
+		}
+
+		/// <summary>The protection keys plugged in.</summary>
+		internal static List<User> cve()
+		{
+			return ProtectedKeyLicenseManager.GetKeyToTagList();
 		}
 
 		/// <summary>The computer that holds the floating slot, else empty.</summary>
@@ -134,6 +285,72 @@ namespace ae
 		internal static string cvh()
 		{
 			return Environment.MachineName + ad.ajm.dvy() + Environment.UserName;
+		}
+	}
+
+	/// <summary>
+	/// Online activation with the licence's activation code: asks for the code and activates the
+	/// licence with this workstation's name. False when cancelled or refused (told in a message).
+	/// </summary>
+	internal static class ActivationForm
+	{
+		internal static bool ActivateLicense(DorrotraLicense license)
+		{
+			string code = ActivationFormUsername.Ask(LTF.License, null);
+			if (code == null)
+				return false;
+			return ActivationFormUsername.Done(license.Activate(Environment.MachineName, code, out string message, out bool connectionError), message);
+		}
+	}
+
+	/// <summary>
+	/// Online activation with the user's account on the licence server: asks for the user name and
+	/// password, then the user picks one of the account's licences.
+	/// </summary>
+	internal static class ActivationFormUsername
+	{
+		internal static bool ActivateLicense(DorrotraLicense license)
+		{
+			string password = null;
+			string user = Ask(LTF.User, LTF.Password);
+			if (user == null)
+				return false;
+			int split = user.IndexOf('\n');
+			password = user.Substring(split + 1);
+			user = user.Substring(0, split);
+			return Done(license.Activate(Environment.MachineName, ad.ajm.dkb(), out string message, out bool connectionError, MyLicenseModule.None, false, false, user, password), message);
+		}
+
+		internal static bool Done(bool activated, string message)
+		{
+			if (!activated)
+				MessageBox.Show(message, LTF.License);
+			return activated;
+		}
+
+		/// <summary>
+		/// The text typed (with a second caption, both texts joined by a new line); null when cancelled.
+		/// </summary>
+		internal static string Ask(string caption, string caption2)
+		{
+			using (Form form = new Form())
+			{
+				TextBox text = new TextBox { Left = 120, Top = 12, Width = 220 };
+				TextBox text2 = new TextBox { Left = 120, Top = 40, Width = 220, UseSystemPasswordChar = true, Visible = caption2 != null };
+				Button ok = new Button { Text = LTF.OK, Left = 180, Top = 72, DialogResult = DialogResult.OK };
+				Button cancel = new Button { Text = LTF.Cancel, Left = 265, Top = 72, DialogResult = DialogResult.Cancel };
+				form.Controls.AddRange(new Control[] { new Label { Text = caption, Left = 12, Top = 15, Width = 100 }, text,
+					new Label { Text = caption2, Left = 12, Top = 43, Width = 100, Visible = caption2 != null }, text2, ok, cancel });
+				form.Text = LTF.License;
+				form.ClientSize = new System.Drawing.Size(352, 106);
+				form.FormBorderStyle = FormBorderStyle.FixedDialog;
+				form.StartPosition = FormStartPosition.CenterParent;
+				form.AcceptButton = ok;
+				form.CancelButton = cancel;
+				if (form.ShowDialog() != DialogResult.OK)
+					return null;
+				return caption2 == null ? text.Text.Trim() : text.Text.Trim() + "\n" + text2.Text;
+			}
 		}
 	}
 

@@ -275,7 +275,7 @@ namespace ae
             string data = nowTxt + ad.ajm.gcn() + Licensee + ad.ajm.gcn() + validTo + ad.ajm.gcn() + startTs + ad.ajm.gcn() + endTs + ad.ajm.gcn() + myName + ad.ajm.gcn() + empty1 +
                           ad.ajm.gcn() + empty2 + ad.ajm.gcn() + ll;
 
-            string result = afd.cuz(data + ad.ajm.dkb());
+            string result = afd.cuz(data, ad.ajm.dkb());
 
             return result;
         }

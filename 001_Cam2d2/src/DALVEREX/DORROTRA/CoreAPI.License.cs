@@ -99,5 +99,22 @@ namespace DALVEREX.DORROTRA
         {
             return clu(feature.ToString(), enable_trial_version, edit_mode, showmessage);
         }
+
+        /// <summary>
+        /// Whether the licence enables the CAM module asked for; a refusal is told.
+        /// </summary>
+        public static bool CheckCamAllowed(string module)
+        {
+            return clu(module);
+        }
+
+        /// <summary>
+        /// Stops the licence's background validation (the check of a floating or rented licence).
+        /// </summary>
+        public static void StopFloatingTimer()
+        {
+            if (DALVEREXLicense != null)
+                DALVEREXLicense.CloseBackgroundValidation();
+        }
     }
 }

@@ -6857,6 +6857,67 @@ namespace DALVEREX.DORROTRA
         }
         #endregion
 
+        #region ERROR0027
+        public static string ERROR0027
+        {
+            get { return GetString(ad.ajm.zwhb()); }
+        }
+        #endregion
+        #region ERROR0028
+        public static string ERROR0028
+        {
+            get { return GetString(ad.ajm.zwhc()); }
+        }
+        #endregion
+        #region Refresh
+        public static string Refresh
+        {
+            get { return GetString(ad.ajm.zwhd()); }
+        }
+        #endregion
+        #region Data
+        public static string Data
+        {
+            get { return GetString(ad.ajm.zwhe()); }
+        }
+        #endregion
+        #region No_Candidate
+        public static string No_Candidate
+        {
+            get { return GetString(ad.ajm.zwhf()); }
+        }
+        #endregion
+        #region AddTo
+        public static string AddTo
+        {
+            get { return GetString(ad.ajm.zwhg()); }
+        }
+        #endregion
+        #region Addtoquicktoolbar
+        public static string Addtoquicktoolbar
+        {
+            get { return GetString(ad.ajm.zwhh()); }
+        }
+        #endregion
+        #region Removefromquicktoolbar
+        public static string Removefromquicktoolbar
+        {
+            get { return GetString(ad.ajm.zwhi()); }
+        }
+        #endregion
+        #region DoYouWantToChangeTheCurrentTable
+        public static string DoYouWantToChangeTheCurrentTable
+        {
+            get { return GetString(ad.ajm.zwhj()); }
+        }
+        #endregion
+        #region Field
+        public static string Field
+        {
+            get { return GetString(ad.ajm.zwhk()); }
+        }
+        #endregion
+
         /// <summary>
         /// This is the single point where every property's key reaches Translator.
         /// Whatever that lookup does for an unknown key or a missing language is what every

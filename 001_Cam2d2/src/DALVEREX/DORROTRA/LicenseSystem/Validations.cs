@@ -11,6 +11,8 @@ using com.softwarekey.Client.Licensing;
 using com.softwarekey.Client.ProductManagement;
 using System.Management;
 using Microsoft.Win32;
+using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
+using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 
 namespace DALVEREX.DORROTRA.LicenseSystem
 {
