@@ -707,5 +707,13 @@ namespace DORROTRA.ILISP
                 }
             atExitFuncs = new Dictionary<string, Action>();
         }
+
+        /// <summary>
+        /// Reads one evaluated argument, as the other Get...Arg readers do.
+        /// </summary>
+        public void GetArg(ref Cons args, ref object arg)
+        {
+            GetArg(ref args, ref arg, true);
+        }
     }
 }

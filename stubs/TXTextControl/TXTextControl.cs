@@ -67,6 +67,9 @@ namespace TXTextControl.DocumentServer.Fields
     {
         public const string TXMergeField = "MERGEFIELD";
         public const string TXDateField = "DATE";
+        public const string TXIncludeText = "INCLUDETEXT";
+        public const string TXIfField = "IF";
+        public const string TXNextIfField = "NEXTIF";
     }
 
     public enum DialogResult { OK, Cancel }
@@ -81,6 +84,29 @@ namespace TXTextControl.DocumentServer.Fields
         public DateField(ApplicationField field) { ApplicationField = field; }
         /// <summary>The field's settings dialog; this stand-in shows none.</summary>
         public DialogResult ShowDialog() => DialogResult.Cancel;
+        public DialogResult ShowDialog(System.Windows.Forms.IWin32Window owner, bool rightToLeft) => DialogResult.Cancel;
+    }
+
+    /// <summary>An INCLUDETEXT, IF or NEXTIF application field, as the designer edits it.</summary>
+    public class IncludeText
+    {
+        public ApplicationField ApplicationField { get; }
+        public IncludeText(ApplicationField field) { ApplicationField = field; }
+        /// <summary>The field's settings dialog; this stand-in shows none.</summary>
+        public DialogResult ShowDialog(System.Windows.Forms.IWin32Window owner, bool rightToLeft) => DialogResult.Cancel;
+    }
+
+    public class IfField
+    {
+        public ApplicationField ApplicationField { get; }
+        public IfField(ApplicationField field) { ApplicationField = field; }
+        public DialogResult ShowDialog(System.Windows.Forms.IWin32Window owner, bool rightToLeft) => DialogResult.Cancel;
+    }
+
+    public class NextIfField
+    {
+        public ApplicationField ApplicationField { get; }
+        public NextIfField(ApplicationField field) { ApplicationField = field; }
         public DialogResult ShowDialog(System.Windows.Forms.IWin32Window owner, bool rightToLeft) => DialogResult.Cancel;
     }
 
@@ -173,7 +199,16 @@ namespace TXTextControl.DocumentServer.DataSources
 // NestCNSMelbelia.cs, Report3Form.cs) but calls nothing from; each holds one empty type so that
 // the imports resolve.
 namespace TXTextControl.Document { public class DocumentNamespace { } }
-namespace TXTextControl.DocumentServer.Windows.Forms { public class FormsNamespace { } }
+namespace TXTextControl.DocumentServer.Windows.Forms
+{
+    public class FormsNamespace { }
+
+    /// <summary>The dialog that sets the merge blocks' filter and sort order; an empty dialog here.</summary>
+    public class EditMergeBlocksDialog : System.Windows.Forms.Form
+    {
+        public EditMergeBlocksDialog(DataSources.DataSourceManager dataSourceManager, TextControl textControl) { }
+    }
+}
 namespace TXDocumentServer { public class DocumentServerNamespace { } }
 
 // Stand-in for TX Text Control's ribbon user interface (TXTextControl.Windows.Forms.Ribbon), the
@@ -188,13 +223,30 @@ namespace TXTextControl.Windows.Forms.Ribbon
         public string KeyTip { get; set; }
     }
     public class RibbonSeperator : Control { }
-    public class RibbonTab : TabPage { }
+    public class RibbonTab : TabPage
+    {
+        /// <summary>The tab's groups of items (a stand-in tab starts with five empty ones).</summary>
+        public List<RibbonGroup> RibbonGroups { get; } = Enumerable.Range(0, 5).Select(i => new RibbonGroup()).ToList();
+    }
+    public class RibbonGroup
+    {
+        public List<Control> RibbonItems { get; } = new List<Control>();
+    }
     public class RibbonFormattingTab : RibbonTab { }
     public class RibbonInsertTab : RibbonTab { }
     public class RibbonPageLayoutTab : RibbonTab { }
     public class RibbonViewTab : RibbonTab { }
     public class RibbonReportingTab : RibbonTab
     {
+        public enum RibbonItem { BlockField, EditMergeBlocks, FormFields, BarcodeField, ExecuteScriptWhenMerging }
+        readonly Dictionary<RibbonItem, Control> items = new Dictionary<RibbonItem, Control>();
+        /// <summary>The tab's built-in item (a plain button here).</summary>
+        public Control FindItem(RibbonItem item)
+        {
+            if (!items.TryGetValue(item, out Control c))
+                items[item] = c = new RibbonButton { Text = item.ToString() };
+            return c;
+        }
         public DocumentServer.DataSources.DataSourceManager DataSourceManager { get; } = new DocumentServer.DataSources.DataSourceManager();
     }
     public class RibbonTableLayoutTab : RibbonTab
@@ -271,6 +323,11 @@ namespace TXTextControl.Barcode
         public static int GetMaximumTextLength(BarcodeType type) => type == BarcodeType.EAN13 ? 13 : 1000;
         public static bool IsTextValid(BarcodeType type, string text) =>
             text != null && text.Length >= GetMinimumTextLength(type) && text.Length <= GetMaximumTextLength(type);
+        public static bool IsTextValid(BarcodeType type, string text, out string error)
+        {
+            error = IsTextValid(type, text) ? "" : "Invalid text length";
+            return error.Length == 0;
+        }
     }
 }
 
@@ -299,7 +356,7 @@ namespace TXTextControl
     public enum MeasuringUnit { Twips, Millimeter, Inch, Point, Pixel, Centimeter }
     public enum AppendSettings { None, StartWithNewSection, StartWithNewPage }
 
-    public class UserDefinedPropertyDictionary : Dictionary<string, object> { }
+    public class UserDefinedPropertyDictionary : Hashtable { }
 
     public class LoadSettings
     {
@@ -389,11 +446,14 @@ namespace TXTextControl
         public string FileName { get; set; }
         public int ExportFilterIndex { get; set; }
         public ImageSaveMode SaveMode { get; set; }
-        public int HorizontalScaling { get; set; } = 100;
-        public int VerticalScaling { get; set; } = 100;
+        public double HorizontalScaling { get; set; } = 100;
+        public double VerticalScaling { get; set; } = 100;
     }
 
-    public class ImageCollection : ItemCollection<Image> { }
+    public class ImageCollection : ItemCollection<Image>
+    {
+        public bool Add(Image image, int textPosition) { Add(image); return true; }
+    }
     public class FrameCollection : ItemCollection<FrameBase> { }
 
     public class TableCellFormat
@@ -431,6 +491,9 @@ namespace TXTextControl
         public bool AllowPageBreak { get; set; } = true;
         public bool IsHeader { get; set; }
         public TableCellFormat CellFormat { get; set; } = new TableCellFormat();
+        internal TableRowCollection owner;
+        /// <summary>Makes the row the current one of its table.</summary>
+        public void Select() { if (owner != null) owner.current = this; }
     }
 
     public class TableColumn
@@ -442,6 +505,9 @@ namespace TXTextControl
     {
         internal readonly List<TableCell> cells = new List<TableCell>();
         public TableCell GetItem(int row, int column) => cells.FirstOrDefault(c => c.Row == row && c.Column == column);
+        /// <summary>The cell at the input position: here the first cell of the current row.</summary>
+        public TableCell GetItem() => rows?.current == null ? cells.FirstOrDefault() : cells.FirstOrDefault(c => c.Row == rows.current.Row);
+        internal TableRowCollection rows;
         public int Count => cells.Count;
         public IEnumerator<TableCell> GetEnumerator() => cells.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => cells.GetEnumerator();
@@ -454,6 +520,11 @@ namespace TXTextControl
         internal TableRowCollection(Table t) { table = t; }
         public int Count => rows.Count;
         public TableRow GetItem(int row) => rows.FirstOrDefault(r => r.Row == row);
+        internal TableRow current;
+        /// <summary>The current row (the one last selected).</summary>
+        public TableRow GetItem() => current;
+        /// <summary>Removes the current row.</summary>
+        public bool Remove() => current != null && Remove(current.Row);
         public bool Add(TableAddPosition position, int count)
         {
             for (int i = 0; i < count; i++) table.AddRow();
@@ -461,6 +532,7 @@ namespace TXTextControl
         }
         public bool Remove(int row)
         {
+            if (current != null && current.Row == row) current = null;
             rows.RemoveAll(r => r.Row == row);
             table.Cells.cells.RemoveAll(c => c.Row == row);
             return true;
@@ -487,13 +559,14 @@ namespace TXTextControl
         {
             ID = id;
             Rows = new TableRowCollection(this);
+            Cells.rows = Rows;
             for (int c = 1; c <= columns; c++) Columns.columns.Add(new TableColumn { Column = c });
             for (int r = 0; r < rows; r++) AddRow();
         }
         internal void AddRow()
         {
             int r = Rows.Count + 1;
-            Rows.rows.Add(new TableRow { Row = r });
+            Rows.rows.Add(new TableRow { Row = r, owner = Rows });
             for (int c = 1; c <= Columns.Count; c++) Cells.cells.Add(new TableCell { Row = r, Column = c });
         }
     }
@@ -507,16 +580,16 @@ namespace TXTextControl
 
     public class PageSize
     {
-        public float Width { get; set; } = 11906;
-        public float Height { get; set; } = 16838;
+        public double Width { get; set; } = 11906;
+        public double Height { get; set; } = 16838;
     }
 
     public class PageMargins
     {
-        public float Left { get; set; } = 1134;
-        public float Right { get; set; } = 1134;
-        public float Top { get; set; } = 1134;
-        public float Bottom { get; set; } = 1134;
+        public double Left { get; set; } = 1134;
+        public double Right { get; set; } = 1134;
+        public double Top { get; set; } = 1134;
+        public double Bottom { get; set; } = 1134;
     }
 
     public class SectionFormat
@@ -568,7 +641,10 @@ namespace TXTextControl
         public int Start { get; set; }
         public int Length { get; set; }
     }
-    public class SubTextPartCollection : ItemCollection<SubTextPart> { }
+    public class SubTextPartCollection : ItemCollection<SubTextPart>
+    {
+        public bool Remove(SubTextPart part, bool keepText, bool keepNested) => Remove(part);
+    }
 
     public class FrameEventArgs : EventArgs
     {
@@ -587,9 +663,18 @@ namespace TXTextControl
     public class TextContextMenuEventArgs : EventArgs
     {
         public ContextMenuStrip TextContextMenu { get; set; }
-        public int ContextMenuLocation { get; set; }
+        public TextContextMenuLocation ContextMenuLocation { get; set; }
     }
     public delegate void TextContextMenuEventHandler(object sender, TextContextMenuEventArgs e);
+
+    [Flags]
+    public enum TextContextMenuLocation { Text = 1, Field = 2, Frame = 4, Table = 8 }
+
+    /// <summary>The colours the control marks its fields and frames with.</summary>
+    public class DisplayColors
+    {
+        public Color FormFieldColor { get; set; } = Color.Gray;
+    }
 
     public class TableEventArgs : EventArgs
     {
@@ -633,7 +718,7 @@ namespace TXTextControl
         public Point ScrollLocation { get; set; }
         public bool CanPrint => true;
         public bool CanEdit { get; set; } = true;
-        public bool DisplayColors { get; set; }
+        public DisplayColors DisplayColors { get; } = new DisplayColors();
         public string FormattingPrinter { get; set; }
         public bool HideSelection { get; set; }
         public Windows.Forms.Ribbon.Ribbon Ribbon { get; set; }
@@ -663,6 +748,7 @@ namespace TXTextControl
         public void BeginUndoAction(string name) { }
         public void EndUndoAction() { }
         public void SelectAll() { Selection.Start = 0; Selection.Length = text.Length; }
+        public void Select(int start, int length) { Selection.Start = start; Selection.Length = length; }
         public void Find() { }
         public void Print(string docName) { }
         public void Print(PrintDocument doc) { }

@@ -4277,5 +4277,23 @@ namespace ad
         public static string zwhi() => ajm.djz[20208] ?? dka(20208, 0, 0);
         public static string zwhj() => ajm.djz[20209] ?? dka(20209, 0, 0);
         public static string zwhk() => ajm.djz[20210] ?? dka(20210, 0, 0);
+        public static string zwhl() => ajm.djz[20211] ?? dka(20211, 0, 0);
+        public static string zwhm() => ajm.djz[20212] ?? dka(20212, 0, 0);
+        public static string zwhn() => ajm.djz[20213] ?? dka(20213, 0, 0);
+        public static string zwho() => ajm.djz[20214] ?? dka(20214, 0, 0);
+        public static string zwhp() => ajm.djz[20215] ?? dka(20215, 0, 0);
+        public static string zwhq() => ajm.djz[20216] ?? dka(20216, 0, 0);
+        public static string zwhr() => ajm.djz[20217] ?? dka(20217, 0, 0);
+        public static string zwhs() => ajm.djz[20218] ?? dka(20218, 0, 0);
+        public static string zwht() => ajm.djz[20219] ?? dka(20219, 0, 0);
+        public static string zwhu() => ajm.djz[20220] ?? dka(20220, 0, 0);
+        public static string zwhv() => ajm.djz[20221] ?? dka(20221, 0, 0);
+        public static string zwhw() => ajm.djz[20222] ?? dka(20222, 0, 0);
+        public static string zwhx() => ajm.djz[20223] ?? dka(20223, 0, 0);
+        public static string zwhy() => ajm.djz[20224] ?? dka(20224, 0, 0);
+        public static string zwhz() => ajm.djz[20225] ?? dka(20225, 0, 0);
+        public static string zwia() => ajm.djz[20226] ?? dka(20226, 0, 0);
+        public static string zwib() => ajm.djz[20227] ?? dka(20227, 0, 0);
+        public static string zwic() => ajm.djz[20228] ?? dka(20228, 0, 0);
     }
 }

@@ -179,5 +179,13 @@ namespace ae
 
          return(a);
       }
+
+      /// <summary>
+      /// The key as the bug report lists it (its description).
+      /// </summary>
+      public string cul()
+      {
+         return ToString();
+      }
    }
 }

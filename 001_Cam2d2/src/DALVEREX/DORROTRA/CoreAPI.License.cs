@@ -116,5 +116,21 @@ namespace DALVEREX.DORROTRA
             if (DALVEREXLicense != null)
                 DALVEREXLicense.CloseBackgroundValidation();
         }
+
+        /// <summary>
+        /// Whether the program's licence is valid.
+        /// </summary>
+        public static bool licenseisvalid()
+        {
+            return DALVEREXLicense != null && DALVEREXLicense.GetIsValid();
+        }
+
+        /// <summary>
+        /// Whether the licence enables the feature, without a message.
+        /// </summary>
+        public static bool licenseok(string feature)
+        {
+            return clu(feature, true, false, false);
+        }
     }
 }

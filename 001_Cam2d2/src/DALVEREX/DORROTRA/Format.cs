@@ -120,5 +120,22 @@ namespace DALVEREX.DORROTRA
         {
             return Cam2d2.Bev5xV2.Format.ParseReal(src, out remenant);
         }
+
+        /// <summary>
+        /// The distance in the drawing's linear units with maxdecimals decimals; trimzeros drops
+        /// the trailing zeros down to mindecimals decimals.
+        /// </summary>
+        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int mindecimals, int maxdecimals)
+        {
+            UnitType unit = LinearUnits(drw);
+            string s = RealToString(UnitConverter.Convert(dist, BaseUnit(unit), unit), maxdecimals);
+            int point = s.IndexOf('.');
+            while (trimzeros && point >= 0 && s.Length - point - 1 > mindecimals && s.EndsWith("0"))
+                s = s.Substring(0, s.Length - 1);
+            s = s.TrimEnd('.');
+            if (showunit && unit != UnitType.None)
+                s += " " + UnitConverter.GetLogic(unit).Symbol;
+            return s;
+        }
     }
 }

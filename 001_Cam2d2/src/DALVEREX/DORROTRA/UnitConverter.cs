@@ -175,5 +175,14 @@ namespace DALVEREX.DORROTRA
                 throw new ArgumentException("Cannot convert " + from + " to " + to);
             return Units[to].FromBase(Units[from].ToBase(value));
         }
+
+        /// <summary>
+        /// A value of a compound unit (per unit, as kg/m3 or mm/min) in another: from per
+        /// fromper to to per toper.
+        /// </summary>
+        public static double Convert(double value, UnitType from, UnitType fromper, UnitType to, UnitType toper)
+        {
+            return Convert(value, from, to) / Convert(1.0, fromper, toper);
+        }
     }
 }

@@ -65,7 +65,7 @@ namespace DALVEREX.DORROTRA.Nest2
 				besth = Extents.Height;
 				this.name = name;
 				this.obstacles.AddRange(obstacles);
-				grid = SpanGrid2.Create(sheet, gridsize, fill_spans: true);
+				grid = SpanGrid2.Create(sheet, gridsize, issheet: true);
 				foreach (Region2d obstacle in obstacles)
 				{
 					grid.Insert(new Region2d(obstacle));
@@ -75,7 +75,7 @@ namespace DALVEREX.DORROTRA.Nest2
 
 			public void Regrid(double gridsize)
 			{
-				grid = SpanGrid2.Create(sheet, gridsize, fill_spans: true);
+				grid = SpanGrid2.Create(sheet, gridsize, issheet: true);
 				foreach (Region2d obstacle in obstacles)
 				{
 					grid.Insert(new Region2d(obstacle));
@@ -723,7 +723,7 @@ namespace DALVEREX.DORROTRA.Nest2
 				for (int j = 0; j < nE2Variant.Parts.Count; j++)
 				{
 					nE2Variant.Parts[j].NestedQty += nE2Variant.Tools;
-					res.Add(nE2Variant.Parts[j], nE2Variant.Trans[j] * trans * sheet.mat, manual: false, nE2Variant.Tools, nE2Variant.ToolDist, Tools.Direction, flag);
+					res.Add(nE2Variant.Parts[j], nE2Variant.Trans[j] * trans * sheet.mat, filler: false, nE2Variant.Tools, nE2Variant.ToolDist, Tools.Direction, flag);
 				}
 				return true;
 			}

@@ -576,7 +576,7 @@ namespace DALVEREX.DORROTRA.Organizer
             // 
             this.button9.FlatAppearance.BorderSize = 0;
             this.button9.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.button9.Image = global::DALVEREX.DORROTRA_Program_Images.StdBtnIcons.Refresh;
+            this.button9.Image = global::DALVEREX.DORROTRA.StdBtnIcons.Refresh;
             this.button9.ImeMode = System.Windows.Forms.ImeMode.NoControl;
             this.button9.Location = new System.Drawing.Point(228, 185);
             this.button9.Name = "button9";

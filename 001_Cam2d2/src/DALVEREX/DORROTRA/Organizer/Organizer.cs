@@ -76,7 +76,7 @@ namespace DALVEREX.DORROTRA.Organizer
 			Cam2d2.Material2 m = Cam2d2.CamAPI.Variables.Mat2;
 			Cam2d2.Machine2 k = Cam2d2.CamAPI.Variables.Mac2;
 
-			int unit_system = CoreAPI.CurrentDrawing.Variables.UnitSystem;
+			int unit_system = (int)CoreAPI.CurrentDrawing.Variables.UnitSystem;
 
 			string sandor = ad.ajm.dkb();
 			if (andor && and) sandor = ad.ajm.qqq();
@@ -118,7 +118,7 @@ namespace DALVEREX.DORROTRA.Organizer
 			}
 			else if ((value == ad.ajm.qre()) || (value == ad.ajm.qrf()))
 			{
-				svalue = OrganizerForm.ToBorlandDate(DateTime.Now);
+				svalue = OrganizerForm.ToBorlandDate(DateTime.Now).ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else if ((value == ad.ajm.qrg()) || (value == ad.ajm.qrh()))
 			{
@@ -126,22 +126,22 @@ namespace DALVEREX.DORROTRA.Organizer
 				// Relative dates are computed at query time. For example, if today is the 10th,
 				// the "-7 days" placeholder yields the 3rd, and the "+30 days" one yields a date
 				// 30 days ahead.
-				svalue = OrganizerForm.ToBorlandDate(DateTime.Now - ts);
+				svalue = OrganizerForm.ToBorlandDate(DateTime.Now - ts).ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else if ((value == ad.ajm.qri()) || (value == ad.ajm.qrj()))
 			{
 				TimeSpan ts = TimeSpan.FromDays(7);
-				svalue = OrganizerForm.ToBorlandDate(DateTime.Now + ts);
+				svalue = OrganizerForm.ToBorlandDate(DateTime.Now + ts).ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else if ((value == ad.ajm.qrk()) || (value == ad.ajm.qrl()))
 			{
 				TimeSpan ts = TimeSpan.FromDays(30);
-				svalue = OrganizerForm.ToBorlandDate(DateTime.Now - ts);
+				svalue = OrganizerForm.ToBorlandDate(DateTime.Now - ts).ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else if ((value == ad.ajm.qrm()) || (value == ad.ajm.qrn()))
 			{
 				TimeSpan ts = TimeSpan.FromDays(30);
-				svalue = OrganizerForm.ToBorlandDate(DateTime.Now + ts);
+				svalue = OrganizerForm.ToBorlandDate(DateTime.Now + ts).ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			//Info: escape quotes of the compared value:

@@ -355,7 +355,7 @@ namespace DALVEREX.DORROTRA.Organizer
                 insRow["RegisterID"] = regid;
                 insRow["Width"] = Format.DistToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Extents.Width, usinch ? 3 : 2, true, false, usinch ? UnitType.Inch : UnitType.Millimeter);
                 insRow["Height"] = Format.DistToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Extents.Height, usinch ? 3 : 2, true, false, usinch ? UnitType.Inch : UnitType.Millimeter);
-                insRow["Area"] = Format.AreaToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Area, 3, true, false, usinch ? UnitType.SquareFeet : UnitType.Meter);
+                insRow["Area"] = Format.AreaToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Area, 3, true, false, usinch ? UnitType.SquareFoot : UnitType.Meter);
                 insRow["Weight"] = Math.Round(usinch ? usweight : weight, 2);
                 insRow["Length"] = Format.DistToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Length, usinch ? 4 : 3, true, false, usinch ? UnitType.Inch : UnitType.Millimeter);
                 insRow["NumIcons"] = ep.Part.Part.Original.Count;
@@ -435,7 +435,7 @@ namespace DALVEREX.DORROTRA.Organizer
                 insRow["RegisterID"] = regid;
                 insRow["Width"] = Format.DistToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Extents.Width, usinch ? 3 : 2, true, false, usinch ? UnitType.Inch : UnitType.Millimeter);
                 insRow["Height"] = Format.DistToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Extents.Height, usinch ? 3 : 2, true, false, usinch ? UnitType.Inch : UnitType.Millimeter);
-                insRow["Area"] = Format.AreaToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Area, 3, true, false, usinch ? UnitType.SquareFeet : UnitType.Meter);
+                insRow["Area"] = Format.AreaToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Area, 3, true, false, usinch ? UnitType.SquareFoot : UnitType.Meter);
                 insRow["Weight"] = Math.Round(usinch ? usweight : weight, 2);
                 insRow["Length"] = Format.DistToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Length, usinch ? 4 : 3, true, false, usinch ? UnitType.Inch : UnitType.Millimeter);
                 insRow["NumIcons"] = ep.Part.Part.Original.Count;
@@ -468,7 +468,7 @@ namespace DALVEREX.DORROTRA.Organizer
                 insRow["RegisterID"] = regid;
                 insRow["Width"] = Format.DistToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Extents.Width, usinch ? 3 : 2, true, false, usinch ? UnitType.Inch : UnitType.Millimeter);
                 insRow["Height"] = Format.DistToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Extents.Height, usinch ? 3 : 2, true, false, usinch ? UnitType.Inch : UnitType.Millimeter);
-                insRow["Area"] = Format.AreaToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Area, 3, true, false, usinch ? UnitType.SquareFeet : UnitType.Meter);
+                insRow["Area"] = Format.AreaToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Area, 3, true, false, usinch ? UnitType.SquareFoot : UnitType.Meter);
                 insRow["Weight"] = Math.Round(usinch ? usweight : weight, 2);
                 insRow["Length"] = Format.DistToString(CoreAPI.CurrentDrawing, ep.Part.Part.Original.Length, usinch ? 4 : 3, true, false, usinch ? UnitType.Inch : UnitType.Millimeter);
                 insRow["NumIcons"] = ep.Part.Part.Original.Count;

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Windows.Forms;
 using DALVEREX.DORROTRA.Properties;
 using TXTextControl.DocumentServer.Fields;
+using DialogResult = System.Windows.Forms.DialogResult;
 namespace DALVEREX.DORROTRA.Report3
 {
     #region --- Field Format

@@ -43,12 +43,12 @@ namespace DALVEREX.DORROTRA.Report3
 			this.groupBox2 = new System.Windows.Forms.GroupBox();
 			this.button1 = new System.Windows.Forms.Button();
 			this.button2 = new System.Windows.Forms.Button();
-			this.Height = new DALVEREX.DORROTRA.Report3.UniEdit();
-			this.Width = new DALVEREX.DORROTRA.Report3.UniEdit();
-			this.Right = new DALVEREX.DORROTRA.Report3.UniEdit();
-			this.Left = new DALVEREX.DORROTRA.Report3.UniEdit();
-			this.Bottom = new DALVEREX.DORROTRA.Report3.UniEdit();
-			this.Top = new DALVEREX.DORROTRA.Report3.UniEdit();
+			this.Height = new DALVEREX.DORROTRA.UniEdit();
+			this.Width = new DALVEREX.DORROTRA.UniEdit();
+			this.Right = new DALVEREX.DORROTRA.UniEdit();
+			this.Left = new DALVEREX.DORROTRA.UniEdit();
+			this.Bottom = new DALVEREX.DORROTRA.UniEdit();
+			this.Top = new DALVEREX.DORROTRA.UniEdit();
 			this.groupBox1.SuspendLayout();
 			this.groupBox2.SuspendLayout();
 			this.SuspendLayout();
@@ -102,7 +102,7 @@ namespace DALVEREX.DORROTRA.Report3
 			// 
 			this.Height.DecimalPlaces = 1;
 			this.Height.DefaultColor = System.Drawing.Color.Blue;
-			this.Height.EditUnit = DALVEREX.DORROTRA.Report3.UnitType.Millimeter;
+			this.Height.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.Height.EditValue = 0;
 			this.Height.Location = new System.Drawing.Point(116, 19);
 			this.Height.Name = "Height";
@@ -112,14 +112,14 @@ namespace DALVEREX.DORROTRA.Report3
 			this.Height.TextBackColor = System.Drawing.SystemColors.Window;
 			this.Height.TextForeColor = System.Drawing.SystemColors.WindowText;
 			this.Height.USDecimalPlaces = 2;
-			this.Height.USEditUnit = DALVEREX.DORROTRA.Report3.UnitType.Inch;
+			this.Height.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			this.Height.Validated += new System.EventHandler(this.Height_Validated);
 			// 
 			// Width
 			// 
 			this.Width.DecimalPlaces = 1;
 			this.Width.DefaultColor = System.Drawing.Color.Blue;
-			this.Width.EditUnit = DALVEREX.DORROTRA.Report3.UnitType.Millimeter;
+			this.Width.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.Width.EditValue = 0;
 			this.Width.Location = new System.Drawing.Point(6, 19);
 			this.Width.Name = "Width";
@@ -129,14 +129,14 @@ namespace DALVEREX.DORROTRA.Report3
 			this.Width.TextBackColor = System.Drawing.SystemColors.Window;
 			this.Width.TextForeColor = System.Drawing.SystemColors.WindowText;
 			this.Width.USDecimalPlaces = 2;
-			this.Width.USEditUnit = DALVEREX.DORROTRA.Report3.UnitType.Inch;
+			this.Width.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			this.Width.Validated += new System.EventHandler(this.Width_Validated);
 			// 
 			// Right
 			// 
 			this.Right.DecimalPlaces = 1;
 			this.Right.DefaultColor = System.Drawing.Color.Blue;
-			this.Right.EditUnit = DALVEREX.DORROTRA.Report3.UnitType.Millimeter;
+			this.Right.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.Right.EditValue = 0;
 			this.Right.Location = new System.Drawing.Point(116, 61);
 			this.Right.Name = "Right";
@@ -146,13 +146,13 @@ namespace DALVEREX.DORROTRA.Report3
 			this.Right.TextBackColor = System.Drawing.SystemColors.Window;
 			this.Right.TextForeColor = System.Drawing.SystemColors.WindowText;
 			this.Right.USDecimalPlaces = 2;
-			this.Right.USEditUnit = DALVEREX.DORROTRA.Report3.UnitType.Inch;
+			this.Right.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			// 
 			// Left
 			// 
 			this.Left.DecimalPlaces = 1;
 			this.Left.DefaultColor = System.Drawing.Color.Blue;
-			this.Left.EditUnit = DALVEREX.DORROTRA.Report3.UnitType.Millimeter;
+			this.Left.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.Left.EditValue = 0;
 			this.Left.Location = new System.Drawing.Point(6, 61);
 			this.Left.Name = "Left";
@@ -162,13 +162,13 @@ namespace DALVEREX.DORROTRA.Report3
 			this.Left.TextBackColor = System.Drawing.SystemColors.Window;
 			this.Left.TextForeColor = System.Drawing.SystemColors.WindowText;
 			this.Left.USDecimalPlaces = 2;
-			this.Left.USEditUnit = DALVEREX.DORROTRA.Report3.UnitType.Inch;
+			this.Left.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			// 
 			// Bottom
 			// 
 			this.Bottom.DecimalPlaces = 1;
 			this.Bottom.DefaultColor = System.Drawing.Color.Blue;
-			this.Bottom.EditUnit = DALVEREX.DORROTRA.Report3.UnitType.Millimeter;
+			this.Bottom.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.Bottom.EditValue = 0;
 			this.Bottom.Location = new System.Drawing.Point(116, 19);
 			this.Bottom.Name = "Bottom";
@@ -178,13 +178,13 @@ namespace DALVEREX.DORROTRA.Report3
 			this.Bottom.TextBackColor = System.Drawing.SystemColors.Window;
 			this.Bottom.TextForeColor = System.Drawing.SystemColors.WindowText;
 			this.Bottom.USDecimalPlaces = 2;
-			this.Bottom.USEditUnit = DALVEREX.DORROTRA.Report3.UnitType.Inch;
+			this.Bottom.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			// 
 			// Top
 			// 
 			this.Top.DecimalPlaces = 1;
 			this.Top.DefaultColor = System.Drawing.Color.Blue;
-			this.Top.EditUnit = DALVEREX.DORROTRA.Report3.UnitType.Millimeter;
+			this.Top.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.Top.EditValue = 0;
 			this.Top.Location = new System.Drawing.Point(6, 19);
 			this.Top.Name = "Top";
@@ -194,7 +194,7 @@ namespace DALVEREX.DORROTRA.Report3
 			this.Top.TextBackColor = System.Drawing.SystemColors.Window;
 			this.Top.TextForeColor = System.Drawing.SystemColors.WindowText;
 			this.Top.USDecimalPlaces = 2;
-			this.Top.USEditUnit = DALVEREX.DORROTRA.Report3.UnitType.Inch;
+			this.Top.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			// 
 			// PageSetupForm
 			// 

@@ -82,12 +82,12 @@ namespace DALVEREX.DORROTRA.SignMaker.TileMaker.Internal
         private void InitializeComponent()
         {
             ComponentResourceManager resources = new ComponentResourceManager(typeof(TileMakerForm));
-            this.edHeight = new DALVEREX.DORROTRA.SignMaker.UniEdit();
+            this.edHeight = new DALVEREX.DORROTRA.UniEdit();
             this.groupBox1 = new System.Windows.Forms.GroupBox();
-            this.edWidth = new DALVEREX.DORROTRA.SignMaker.UniEdit();
+            this.edWidth = new DALVEREX.DORROTRA.UniEdit();
             this.cbPattern = new System.Windows.Forms.ComboBox();
             this.label1 = new System.Windows.Forms.Label();
-            this.edJoint = new DALVEREX.DORROTRA.SignMaker.UniEdit();
+            this.edJoint = new DALVEREX.DORROTRA.UniEdit();
             this.btnOK = new System.Windows.Forms.Button();
             this.btnCancel = new System.Windows.Forms.Button();
             this.groupBox1.SuspendLayout();
