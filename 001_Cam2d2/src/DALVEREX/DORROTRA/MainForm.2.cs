@@ -640,6 +640,17 @@ namespace DALVEREX.DORROTRA
         {
             MainForm.PlaceFormAtRight(form);
         }
+
+        // Hidden strings (of the ad.ajm kind) that the sort-polylines form shows: empty here.
+        public static string Txt839 { get { return ""; } }
+        public static string Txt4791 { get { return ""; } }
+        public static string Txt4792 { get { return ""; } }
+        public static string Txt4793 { get { return ""; } }
+        public static string Txt4794 { get { return ""; } }
+        public static string Txt4795 { get { return ""; } }
+        public static string Txt4796 { get { return ""; } }
+        public static string Txt4797 { get { return ""; } }
+        public static string Txt4798 { get { return ""; } }
     }
 
     /// <summary>

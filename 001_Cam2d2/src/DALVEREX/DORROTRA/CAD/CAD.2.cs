@@ -112,3 +112,188 @@ namespace DALVEREX.DORROTRA.ServiceReference1
     [System.ServiceModel.MessageContract] public class LastIDRequest { }
     [System.ServiceModel.MessageContract] public class LastIDResponse { }
 }
+
+namespace DALVEREX.DORROTRA.CAD
+{
+    // More hidden-string holders of the same kind as ad.ajm and NY, named by the CAD files: their
+    // strings are not in the sources, so each member the callers name holds an empty string.
+    public static class Encryption
+    {
+        public static readonly string AllSpacing = "";
+        public static readonly string AutoName = "";
+        public static readonly string Colon = "";
+        public static readonly string DoText = "";
+        public static readonly string EmpryString = "";
+        public static readonly string EntityTag = "";
+        public static readonly string HatchUnique = "";
+        public static readonly string Image = "";
+        public static readonly string ImageCursor = "";
+        public static readonly string Import = "";
+        public static readonly string InitialDirectory = "";
+        public static readonly string Join = "";
+        public static readonly string Lengthen = "";
+        public static readonly string Line = "";
+        public static readonly string PatternSolid = "";
+        public static readonly string RealTTF = "";
+        public static readonly string RescaleImage = "";
+        public static readonly string SideBySide = "";
+        public static readonly string Star = "";
+        public static readonly string StarDotStar = "";
+        public static readonly string TextHeight = "";
+        public static readonly string UCPath = "";
+        public static readonly string UserPath_Img = "";
+    }
+    public static class G
+    {
+        public static readonly string AA = "";
+        public static readonly string AC = "";
+        public static readonly string AL = "";
+        public static readonly string AP = "";
+        public static readonly string CC = "";
+        public static readonly string CL = "";
+        public static readonly string CP = "";
+        public static readonly string DefaultText = "";
+        public static readonly string LL = "";
+        public static readonly string LP = "";
+        public static readonly string PP = "";
+        public static readonly string SmartDimension = "";
+        public static readonly string aligned = "";
+        public static readonly string auto_alignment = "";
+        public static readonly string undo = "";
+        public static readonly string vertical_alignment = "";
+    }
+    public static class XmlNames
+    {
+        public static readonly string BINARIES = "";
+        public static readonly string ID = "";
+        public static readonly string IMG_MATRIX = "";
+        public static readonly string PICTURE = "";
+        public static readonly string X = "";
+        public static readonly string X1 = "";
+        public static readonly string X2 = "";
+        public static readonly string Y = "";
+        public static readonly string Y1 = "";
+        public static readonly string Y2 = "";
+    }
+    public static class LFS
+    {
+        public static readonly string ENTITY_HEIGHTFIELD_COLOSTOP_COUNT = "";
+        public static readonly string ENTITY_HEIGHTFIELD_COLOSTOP_KEY = "";
+        public static readonly string ENTITY_HEIGHTFIELD_COLOSTOP_VALUE = "";
+        public static readonly string ENTITY_HEIGHTFIELD_DATA = "";
+        public static readonly string ENTITY_HEIGHTFIELD_HEIGHT = "";
+        public static readonly string ENTITY_HEIGHTFIELD_NUM_POINTS_X = "";
+        public static readonly string ENTITY_HEIGHTFIELD_NUM_POINTS_Y = "";
+        public static readonly string ENTITY_HEIGHTFIELD_WIDTH = "";
+        public static readonly string ENTITY_HEIGHTFIELD_X = "";
+        public static readonly string ENTITY_HEIGHTFIELD_Y = "";
+    }
+    public static class AttribNames
+    {
+        public static readonly string Area = "";
+        public static readonly string BadReferenceToArray = "";
+        public static readonly string Bulges = "";
+        public static readonly string Clockwise = "";
+        public static readonly string Close = "";
+        public static readonly string Closed = "";
+        public static readonly string EdgeCount = "";
+        public static readonly string End = "";
+        public static readonly string Points = "";
+        public static readonly string Reverse = "";
+        public static readonly string Start = "";
+    }
+    public static class LTA
+    {
+        public static readonly string End = "";
+        public static readonly string Length = "";
+        public static readonly string Start = "";
+    }
+    public static class CmdOptionsID
+    {
+        public static readonly string IDC_CLOSE = "";
+        public static readonly string IDC_UNDO = "";
+    }
+    public static class ExtendedCommandsHandler
+    {
+        public static readonly string CuttingEdges = "";
+        public static readonly string Fence = "";
+        public static readonly string Undo = "";
+    }
+    public static class Translation
+    {
+        public static readonly string CmdOptionBegin = "";
+        public static readonly string CmdOptionChanged = "";
+        public static readonly string CurveInputMode = "";
+        public static readonly string NumberInputMode = "";
+    }
+    public static class _Tr
+    {
+        public static string _(string key) { return ""; }
+    }
+    public static class cadtext
+    {
+        public static string iym() { return ""; }
+        public static string ykv() { return ""; }
+        public static string ykw() { return ""; }
+        public static string ykx() { return ""; }
+        public static string yky() { return ""; }
+        public static string ykz() { return ""; }
+        public static string yla() { return ""; }
+        public static string zln() { return ""; }
+        public static string zlo() { return ""; }
+        public static string zlp() { return ""; }
+        public static string zlq() { return ""; }
+        public static string zlr() { return ""; }
+        public static string zls() { return ""; }
+        public static string zlt() { return ""; }
+    }
+    public static class zFaUM
+    {
+        public static class SGs
+        {
+            public static string CompileLiteralString(string s) { return ""; }
+        }
+    }
+    public class StandardStrings
+    {
+        public static readonly StandardStrings CurrentResource = new StandardStrings();
+        public string BMP { get { return ""; } }
+        public string HFFilter { get { return ""; } }
+        public string IGES { get { return ""; } }
+        public string JPG { get { return ""; } }
+        public string PNG { get { return ""; } }
+        public string STEP3D { get { return ""; } }
+        public string STEPS { get { return ""; } }
+        public string XXFileNotSupported { get { return ""; } }
+    }
+    public enum ProjDataKey { EC_Center, EC_Center_x, EC_Center_y, EC_Radius, EE_End, EE_MajorRadius, EE_MinorRadius, EE_Rotation, EE_Start }
+
+    public static class ProjData
+    {
+        public static string GetString(this ProjDataKey key) { return ""; }
+    }
+
+    // Whole numbers as text, as the messages show them.
+    public static class String1
+    {
+        public static string FromInt(int n) { return n.ToString(); }
+    }
+}
+
+namespace DALVEREX.DORROTRA.CAD.Wyk
+{
+    public static class Wyk
+    {
+        public static readonly string tqdDoleTsfMsj = "";
+        public static readonly string tqdDoleTsfMsk = "";
+        public static readonly string wqtCuogw = "";
+        public static readonly string xvkFzju = "";
+        public static readonly string xvkFzjv = "";
+        public static readonly string xvkFzkh = "";
+        public static readonly string xvkFzki = "";
+        public static readonly string xvkFzkj = "";
+        public static readonly string xvkFzkk = "";
+        public static readonly string xvkFzkl = "";
+        public static readonly string xvkFzkm = "";
+    }
+}

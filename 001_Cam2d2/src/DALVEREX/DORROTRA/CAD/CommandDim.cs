@@ -16,7 +16,7 @@ namespace DALVEREX.DORROTRA.CAD
 		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
 		{
 			name = LTF.LinearDimension;
-			unique_id = unique_id = DALVEREX.Enum.CommandIDS.CommandDimLinear;
+			unique_id = unique_id = CommandIDS.CommandDimLinear;
 		}
 
 		public void Execute()
@@ -73,15 +73,15 @@ namespace DALVEREX.DORROTRA.CAD
 							  }
 							  dimEnt.DirectDraw(p, rd, DirectDrawMode.Normal, dimset);
 						  },
-						  new Tuple<string, string, ShortCutEx>(DALVEREX.Enum.SysIDS.opt_opt_horz, LTF.Horizontal, new ShortCutEx(ShortKeys.CommandDimHorizontal)),
-						  new Tuple<string, string, ShortCutEx>(DALVEREX.Enum.SysIDS.opt_opt_vert, LTF.Vertical, new ShortCutEx(ShortKeys.CommandDimVertical)),
-						  new Tuple<string, string, ShortCutEx>(DALVEREX.Enum.SysIDS.opt_opt_algn, LTF.Aligned, new ShortCutEx(ShortKeys.CommandDimAligned))))
+						  new Tuple<string, string, ShortCutEx>(SysIDS.opt_opt_horz, LTF.Horizontal, new ShortCutEx(ShortKeys.CommandDimHorizontal)),
+						  new Tuple<string, string, ShortCutEx>(SysIDS.opt_opt_vert, LTF.Vertical, new ShortCutEx(ShortKeys.CommandDimVertical)),
+						  new Tuple<string, string, ShortCutEx>(SysIDS.opt_opt_algn, LTF.Aligned, new ShortCutEx(ShortKeys.CommandDimAligned))))
 			{
-				if (command == DALVEREX.Enum.SysIDS.opt_opt_horz)
+				if (command == SysIDS.opt_opt_horz)
 					angmod = DimAngleMode.Horizontal;
-				else if (command == DALVEREX.Enum.SysIDS.opt_opt_vert)
+				else if (command == SysIDS.opt_opt_vert)
 					angmod = DimAngleMode.Vertical;
-				else if (command == DALVEREX.Enum.SysIDS.opt_opt_algn)
+				else if (command == SysIDS.opt_opt_algn)
 					angmod = DimAngleMode.Aligned;
 				else if (workpt != null)
 				{
@@ -211,7 +211,7 @@ namespace DALVEREX.DORROTRA.CAD
 		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
 		{
 			name = LTF.LinearDimension;
-			unique_id = DALVEREX.Enum.CommandIDS.CommandDimDiameter;
+			unique_id = CommandIDS.CommandDimDiameter;
 		}
 
 		public void Execute()
@@ -258,7 +258,7 @@ namespace DALVEREX.DORROTRA.CAD
 		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
 		{
 			name = LTF.LinearDimension;
-			unique_id = DALVEREX.Enum.CommandIDS.CommandDimRadius;
+			unique_id = CommandIDS.CommandDimRadius;
 		}
 
 		public void Execute()
@@ -282,7 +282,7 @@ namespace DALVEREX.DORROTRA.CAD
 		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
 		{
 			name = LTF.LinearDimension;
-			unique_id = DALVEREX.Enum.CommandIDS.CommandDimLeader;
+			unique_id = CommandIDS.CommandDimLeader;
 		}
 
 		public void Execute()
@@ -294,7 +294,7 @@ namespace DALVEREX.DORROTRA.CAD
 
 			//First get the text...
 			if (InputStringForm.Show(LTF.SpecifyText, LTF.Empty_string, ref leadertext, true, false, false) == false) return;
-			EntityText texte = new EntityText(DALVEREX.Enum.DatabaseIDS.default_, leadertext, Point2d.Origo,
+			EntityText texte = new EntityText(DatabaseIDS.default_, leadertext, Point2d.Origo,
 							  0.0, dset.TextHeight, TextJustify.Left, TextJustify.Left, 0);
 			texte.Color = dset.TextColor;
 			Extents2d textext = texte.Extents;
@@ -409,7 +409,7 @@ namespace DALVEREX.DORROTRA.CAD
 		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
 		{
 			name = LTF.PositionDimension;
-			unique_id = DALVEREX.Enum.CommandIDS.CommandDimPosition;
+			unique_id = CommandIDS.CommandDimPosition;
 			CommandCustom.Add(unique_id, false);
 		}
 
@@ -489,7 +489,7 @@ namespace DALVEREX.DORROTRA.CAD
 		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
 		{
 			name = LTF.DimensionStyle;
-			unique_id = DALVEREX.Enum.CommandIDS.CommandDimSettings;
+			unique_id = CommandIDS.CommandDimSettings;
 		}
 
 		public void Execute()
@@ -533,7 +533,7 @@ namespace DALVEREX.DORROTRA.CAD
 		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
 		{
 			name = LTF.LinearDimension;
-			unique_id = DALVEREX.Enum.CommandIDS.CommandDimAngular;
+			unique_id = CommandIDS.CommandDimAngular;
 		}
 
 		public void Execute()
@@ -581,7 +581,7 @@ namespace DALVEREX.DORROTRA.CAD
 		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
 		{
 			name = LTF.Sketch;
-			unique_id = DALVEREX.Enum.CommandIDS.CommandSketch;
+			unique_id = CommandIDS.CommandSketch;
 		}
 
 		public void Execute()
@@ -668,21 +668,21 @@ namespace DALVEREX.DORROTRA.CAD
 		{
 			using (UserConfig uc = new UserConfig(cfg, false, false))
 			{
-				uc[DALVEREX.Enum.SettingsIDS.dim_line_color] = LineColor;
-				uc[DALVEREX.Enum.SettingsIDS.dim_text_color] = TextColor;
-				uc[DALVEREX.Enum.SettingsIDS.dim_suppress_zeroes] = SuppressZeroes;
-				uc[DALVEREX.Enum.SettingsIDS.dim_txt_height] = TextHeight;
-				uc[DALVEREX.Enum.SettingsIDS.dim_text_gap] = TextGap;
-				uc[DALVEREX.Enum.SettingsIDS.dim_wit_ext] = WitnessLineExtension;
-				uc[DALVEREX.Enum.SettingsIDS.dim_wit_off] = WitnessLineOffset;
-				uc[DALVEREX.Enum.SettingsIDS.dim_layer] = Layer;
-				uc[DALVEREX.Enum.SettingsIDS.dim_val_scale] = ValueScaling;
-				uc[DALVEREX.Enum.SettingsIDS.dim_dec_pla] = DecimalPlaces;
-				uc[DALVEREX.Enum.SettingsIDS.dim_ang_dec_pla] = AngularDecimalPlaces;
-				uc[DALVEREX.Enum.SettingsIDS.dim_arrow_len] = ArrowLength;
-				uc[DALVEREX.Enum.SettingsIDS.dim_first_snap] = FirstDimensionSnap;
-				uc[DALVEREX.Enum.SettingsIDS.dim_next_snap] = AdjacentDimensionSnap;
-				uc[DALVEREX.Enum.SettingsIDS.dim_scale] = DimensionScaling;
+				uc[SettingsIDS.dim_line_color] = LineColor;
+				uc[SettingsIDS.dim_text_color] = TextColor;
+				uc[SettingsIDS.dim_suppress_zeroes] = SuppressZeroes;
+				uc[SettingsIDS.dim_txt_height] = TextHeight;
+				uc[SettingsIDS.dim_text_gap] = TextGap;
+				uc[SettingsIDS.dim_wit_ext] = WitnessLineExtension;
+				uc[SettingsIDS.dim_wit_off] = WitnessLineOffset;
+				uc[SettingsIDS.dim_layer] = Layer;
+				uc[SettingsIDS.dim_val_scale] = ValueScaling;
+				uc[SettingsIDS.dim_dec_pla] = DecimalPlaces;
+				uc[SettingsIDS.dim_ang_dec_pla] = AngularDecimalPlaces;
+				uc[SettingsIDS.dim_arrow_len] = ArrowLength;
+				uc[SettingsIDS.dim_first_snap] = FirstDimensionSnap;
+				uc[SettingsIDS.dim_next_snap] = AdjacentDimensionSnap;
+				uc[SettingsIDS.dim_scale] = DimensionScaling;
 			}
 		}
 
@@ -690,23 +690,23 @@ namespace DALVEREX.DORROTRA.CAD
 		{
 			using (UserConfig uc = new UserConfig(cfg, false, false))
 			{
-				LineColor = uc.Int(DALVEREX.Enum.SettingsIDS.dim_line_color, 2);
-				TextColor = uc.Int(DALVEREX.Enum.SettingsIDS.dim_text_color, 3);
-				SuppressZeroes = uc.Bool(DALVEREX.Enum.SettingsIDS.dim_suppress_zeroes, false);
-				TextHeight = uc.Real(DALVEREX.Enum.SettingsIDS.dim_txt_height, 3.5);
-				TextGap = uc.Real(DALVEREX.Enum.SettingsIDS.dim_text_gap, 0.625);
-				WitnessLineExtension = uc.Real(DALVEREX.Enum.SettingsIDS.dim_wit_ext, 1.25);
-				WitnessLineOffset = uc.Real(DALVEREX.Enum.SettingsIDS.dim_wit_off, 0.625);
-				Layer = uc.String(DALVEREX.Enum.SettingsIDS.dim_layer, LTF.Empty_string);
-				ValueScaling = uc.Real(DALVEREX.Enum.SettingsIDS.dim_val_scale, 1.0);
+				LineColor = uc.Int(SettingsIDS.dim_line_color, 2);
+				TextColor = uc.Int(SettingsIDS.dim_text_color, 3);
+				SuppressZeroes = uc.Bool(SettingsIDS.dim_suppress_zeroes, false);
+				TextHeight = uc.Real(SettingsIDS.dim_txt_height, 3.5);
+				TextGap = uc.Real(SettingsIDS.dim_text_gap, 0.625);
+				WitnessLineExtension = uc.Real(SettingsIDS.dim_wit_ext, 1.25);
+				WitnessLineOffset = uc.Real(SettingsIDS.dim_wit_off, 0.625);
+				Layer = uc.String(SettingsIDS.dim_layer, LTF.Empty_string);
+				ValueScaling = uc.Real(SettingsIDS.dim_val_scale, 1.0);
 				// These fallbacks (3, 2, 2.5) differ from the field initializers (2, 1, 3.5). A
 				// missing key gives different values than a fresh object.
-				DecimalPlaces = uc.Int(DALVEREX.Enum.SettingsIDS.dim_dec_pla, 3);
-				AngularDecimalPlaces = uc.Int(DALVEREX.Enum.SettingsIDS.dim_ang_dec_pla, 2);
-				ArrowLength = uc.Real(DALVEREX.Enum.SettingsIDS.dim_arrow_len, 2.5);
-				FirstDimensionSnap = uc.Real(DALVEREX.Enum.SettingsIDS.dim_first_snap, 12);
-				AdjacentDimensionSnap = uc.Real(DALVEREX.Enum.SettingsIDS.dim_next_snap, 10);
-				DimensionScaling = uc.Real(DALVEREX.Enum.SettingsIDS.dim_scale, 1.0);
+				DecimalPlaces = uc.Int(SettingsIDS.dim_dec_pla, 3);
+				AngularDecimalPlaces = uc.Int(SettingsIDS.dim_ang_dec_pla, 2);
+				ArrowLength = uc.Real(SettingsIDS.dim_arrow_len, 2.5);
+				FirstDimensionSnap = uc.Real(SettingsIDS.dim_first_snap, 12);
+				AdjacentDimensionSnap = uc.Real(SettingsIDS.dim_next_snap, 10);
+				DimensionScaling = uc.Real(SettingsIDS.dim_scale, 1.0);
 			}
 		}
 

@@ -67,14 +67,14 @@ namespace DALVEREX.DORROTRA.CAD
 			this.button1 = new System.Windows.Forms.Button();
 			this.pictureBox1 = new System.Windows.Forms.PictureBox();
 			this.SortMethod = new System.Windows.Forms.ComboBox();
-			this.TiltAngle = new DALVEREX.Gui.UniEdit();
+			this.TiltAngle = new DALVEREX.DORROTRA.UniEdit();
 			this.groupBox4 = new System.Windows.Forms.GroupBox();
 			this.button10 = new System.Windows.Forms.Button();
-			this.CY = new DALVEREX.Gui.UniEdit();
-			this.CX = new DALVEREX.Gui.UniEdit();
-			this.Distance = new DALVEREX.Gui.UniEdit();
-			this.RowTolerance = new DALVEREX.Gui.UniEdit();
-			this.FOV = new DALVEREX.Gui.UniEdit();
+			this.CY = new DALVEREX.DORROTRA.UniEdit();
+			this.CX = new DALVEREX.DORROTRA.UniEdit();
+			this.Distance = new DALVEREX.DORROTRA.UniEdit();
+			this.RowTolerance = new DALVEREX.DORROTRA.UniEdit();
+			this.FOV = new DALVEREX.DORROTRA.UniEdit();
 			this.button4 = new System.Windows.Forms.Button();
 			this.button5 = new System.Windows.Forms.Button();
 			this.button6 = new System.Windows.Forms.Button();
@@ -152,7 +152,7 @@ namespace DALVEREX.DORROTRA.CAD
 			// 
 			this.TiltAngle.DecimalPlaces = 1;
 			this.TiltAngle.DefaultColor = System.Drawing.Color.Blue;
-			this.TiltAngle.EditUnit = DALVEREX.Gui.UnitType.DegreesCCW;
+			this.TiltAngle.EditUnit = DALVEREX.DORROTRA.UnitType.DegreesCCW;
 			this.TiltAngle.EditValue = 90D;
 			this.TiltAngle.FixedDecimals = true;
 			this.TiltAngle.Location = new System.Drawing.Point(12, 359);
@@ -197,7 +197,7 @@ namespace DALVEREX.DORROTRA.CAD
 			// CY
 			// 
 			this.CY.DefaultColor = System.Drawing.Color.Blue;
-			this.CY.EditUnit = DALVEREX.Gui.UnitType.Millimeter;
+			this.CY.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.CY.EditValue = 0D;
 			this.CY.FixedDecimals = true;
 			this.CY.Location = new System.Drawing.Point(98, 19);
@@ -208,13 +208,13 @@ namespace DALVEREX.DORROTRA.CAD
 			this.CY.SymbolText = "cy";
 			this.CY.TabIndex = 1;
 			this.CY.TextBackColor = System.Drawing.SystemColors.Window;
-			this.CY.USEditUnit = DALVEREX.Gui.UnitType.Inch;
+			this.CY.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			this.CY.Validated += new System.EventHandler(this.CY_Validated);
 			// 
 			// CX
 			// 
 			this.CX.DefaultColor = System.Drawing.Color.Blue;
-			this.CX.EditUnit = DALVEREX.Gui.UnitType.Millimeter;
+			this.CX.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.CX.EditValue = 0D;
 			this.CX.FixedDecimals = true;
 			this.CX.Location = new System.Drawing.Point(6, 19);
@@ -225,13 +225,13 @@ namespace DALVEREX.DORROTRA.CAD
 			this.CX.SymbolText = "cx";
 			this.CX.TabIndex = 0;
 			this.CX.TextBackColor = System.Drawing.SystemColors.Window;
-			this.CX.USEditUnit = DALVEREX.Gui.UnitType.Inch;
+			this.CX.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			this.CX.Validated += new System.EventHandler(this.CX_Validated);
 			// 
 			// Distance
 			// 
 			this.Distance.DefaultColor = System.Drawing.Color.Blue;
-			this.Distance.EditUnit = DALVEREX.Gui.UnitType.Millimeter;
+			this.Distance.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.Distance.EditValue = 10D;
 			this.Distance.FixedDecimals = true;
 			this.Distance.Location = new System.Drawing.Point(110, 405);
@@ -243,14 +243,14 @@ namespace DALVEREX.DORROTRA.CAD
 			this.Distance.SymbolText = "Distance";
 			this.Distance.TabIndex = 183;
 			this.Distance.TextBackColor = System.Drawing.SystemColors.Window;
-			this.Distance.USEditUnit = DALVEREX.Gui.UnitType.Inch;
+			this.Distance.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			this.Distance.Value = 10D;
 			this.Distance.Validated += new System.EventHandler(this.Distance_Validated);
 			// 
 			// RowTolerance
 			// 
 			this.RowTolerance.DefaultColor = System.Drawing.Color.Blue;
-			this.RowTolerance.EditUnit = DALVEREX.Gui.UnitType.Millimeter;
+			this.RowTolerance.EditUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
 			this.RowTolerance.EditValue = 0.1D;
 			this.RowTolerance.FixedDecimals = true;
 			this.RowTolerance.Location = new System.Drawing.Point(12, 313);
@@ -262,7 +262,7 @@ namespace DALVEREX.DORROTRA.CAD
 			this.RowTolerance.SymbolText = "tolerance";
 			this.RowTolerance.TabIndex = 182;
 			this.RowTolerance.TextBackColor = System.Drawing.SystemColors.Window;
-			this.RowTolerance.USEditUnit = DALVEREX.Gui.UnitType.Inch;
+			this.RowTolerance.USEditUnit = DALVEREX.DORROTRA.UnitType.Inch;
 			this.RowTolerance.Value = 0.1D;
 			this.RowTolerance.Validated += new System.EventHandler(this.RowTolerance_Validated);
 			// 
@@ -270,7 +270,7 @@ namespace DALVEREX.DORROTRA.CAD
 			// 
 			this.FOV.DecimalPlaces = 1;
 			this.FOV.DefaultColor = System.Drawing.Color.Blue;
-			this.FOV.EditUnit = DALVEREX.Gui.UnitType.DegreesCCW;
+			this.FOV.EditUnit = DALVEREX.DORROTRA.UnitType.DegreesCCW;
 			this.FOV.EditValue = 14.999999999999998D;
 			this.FOV.FixedDecimals = true;
 			this.FOV.Location = new System.Drawing.Point(12, 405);
