@@ -8103,6 +8103,11 @@ namespace DALVEREX.Genamo
 			return Math.Abs(p.x - x) <= tol && Math.Abs(p.y - y) <= tol;
 		}
 
+		public bool Equals(Point2d p, double tol)
+		{
+			return IsEqualTo(p, tol);
+		}
+
 		public Point2d Midpoint(Point2d p)
 		{
 			return new Point2d((x + p.x) * 0.5, (y + p.y) * 0.5);

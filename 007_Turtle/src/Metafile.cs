@@ -54,6 +54,12 @@ namespace Turtle {
 		HalfCircleWithCorner = 1 << 23,
 		WarningMark = 1 << 24,
 		Annulus = 1 << 25,
+		// The names the CAD files use for the plain marks.
+		Nothing = None,
+		Dot = Pixel,
+		Plus = Cross,
+		x = DiagonalCross,
+		Square = Rectangle,
 	}
 
 	public enum HitTestMode {

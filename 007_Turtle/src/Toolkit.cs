@@ -23,6 +23,9 @@ namespace Turtle
 		Solid = Continuous,
 		Dashed = Dash,
 		None = Continuous,
+		// Dashed lines under other names (the CAD move preview, hidden lines of the sort form).
+		Dash2 = Dash,
+		HiddenLine = Dash,
 	};
 	public enum Hatch
 	{

@@ -117,7 +117,14 @@ namespace DALVEREX.DORROTRA
         public virtual void TriggerTempGraphics(XORDrawer s)
         {
             OnPaintTempGraphics(s);
+            if (PaintTempGraphicsDelegate != null)
+                PaintTempGraphicsDelegate(s);
         }
+
+        /// <summary>
+        /// The caller's own rubber band, drawn after the input's.
+        /// </summary>
+        public PaintDelegate PaintTempGraphicsDelegate;
 
         protected virtual void OnPaintTempGraphics(XORDrawer s)
         {

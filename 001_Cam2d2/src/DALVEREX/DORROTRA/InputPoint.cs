@@ -18,6 +18,10 @@ namespace DALVEREX.DORROTRA
             this.extraoptions = extraoptions;
         }
 
+        public InputPoint(Point2d basept) : this(basept, GetPointFlags.None)
+        {
+        }
+
         public override void OnActivate(bool active)
         {
             if (active)

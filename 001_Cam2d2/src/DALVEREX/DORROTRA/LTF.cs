@@ -6867,5 +6867,36 @@ namespace DALVEREX.DORROTRA
             return Translator.GetString(str);
         }
 
+        // Called by the CAD files (hostC); hidden strings whose keys are not in the sources: empty.
+        public static string ArrowLength { get { return ""; } }
+        public static string ArrowWidth { get { return ""; } }
+        public static string Busy_General { get { return ""; } }
+        public static string CommandTextAngle { get { return ""; } }
+        public static string CommandTextCharMap { get { return ""; } }
+        public static string CommandTextFont { get { return ""; } }
+        public static string CommandTextHeight { get { return ""; } }
+        public static string CommandTextXToggle { get { return ""; } }
+        public static string CommandTextYToggle { get { return ""; } }
+        public static string DecimalSeparator { get { return ""; } }
+        public static string DefaultSpecialStyle { get { return ""; } }
+        public static string Dim_TextPlaceholder { get { return ""; } }
+        public static string Empty_string { get { return ""; } }
+        public static string FORMAT_DOUBLEDIST { get { return ""; } }
+        public static string HoldShift { get { return ""; } }
+        public static string NotImplemented { get { return ""; } }
+        public static string ObjectsErr { get { return ""; } }
+        public static string PressEnter { get { return ""; } }
+        public static string SelectSetOne { get { return ""; } }
+        public static string SelectSetTwo { get { return ""; } }
+        public static string TextGapEngLow { get { return ""; } }
+        public static string TextSizeEngLow { get { return ""; } }
+        public static string ToleranceType { get { return ""; } }
+        public static string WitnessLineOffsetEngLow { get { return ""; } }
+        public static string X { get { return ""; } }
+        public static string Y { get { return ""; } }
+        public static string ZeroSymbol { get { return ""; } }
+        public static string _Text { get { return ""; } }
+        public static string fik { get { return ""; } }
+        public static string rAJ { get { return ""; } }
     }
 }

@@ -267,10 +267,62 @@ namespace DALVEREX.DORROTRA.CAD
         public string XXFileNotSupported { get { return ""; } }
     }
     public enum ProjDataKey { EC_Center, EC_Center_x, EC_Center_y, EC_Radius, EE_End, EE_MajorRadius, EE_MinorRadius, EE_Rotation, EE_Start }
+    // The dimension commands' ids and setting names (CommandDim.cs), hidden strings too.
+    public static class CommandIDS
+    {
+        public static readonly string CommandDimAngular = "";
+        public static readonly string CommandDimDiameter = "";
+        public static readonly string CommandDimLeader = "";
+        public static readonly string CommandDimLinear = "";
+        public static readonly string CommandDimPosition = "";
+        public static readonly string CommandDimRadius = "";
+        public static readonly string CommandDimSettings = "";
+        public static readonly string CommandSketch = "";
+    }
+    public static class SysIDS
+    {
+        public static readonly string opt_opt_algn = "";
+        public static readonly string opt_opt_horz = "";
+        public static readonly string opt_opt_vert = "";
+    }
+    public static class SettingsIDS
+    {
+        public static readonly string dim_ang_dec_pla = "";
+        public static readonly string dim_arrow_len = "";
+        public static readonly string dim_dec_pla = "";
+        public static readonly string dim_first_snap = "";
+        public static readonly string dim_layer = "";
+        public static readonly string dim_line_color = "";
+        public static readonly string dim_next_snap = "";
+        public static readonly string dim_scale = "";
+        public static readonly string dim_suppress_zeroes = "";
+        public static readonly string dim_text_color = "";
+        public static readonly string dim_text_gap = "";
+        public static readonly string dim_txt_height = "";
+        public static readonly string dim_val_scale = "";
+        public static readonly string dim_wit_ext = "";
+        public static readonly string dim_wit_off = "";
+    }
+    public static class DatabaseIDS
+    {
+        public static readonly string default_ = "";
+    }
 
     public static class ProjData
     {
         public static string GetString(this ProjDataKey key) { return ""; }
+    }
+
+    // The colour a CAD command gives what it adds: 258 (not set) takes the drawing's current colour.
+    public static class ColorMethodType
+    {
+        public const int byEntity = 258;
+    }
+
+    // The skew command's caption, a hidden string too.
+    public static class Res
+    {
+        public static readonly string COMMAND_CAPTION_BLKSKEW = "";
     }
 
     // Whole numbers as text, as the messages show them.

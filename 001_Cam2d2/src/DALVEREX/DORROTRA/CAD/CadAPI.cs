@@ -393,7 +393,7 @@ namespace DALVEREX.DORROTRA.CAD
                 Drawing drw = CoreAPI.CurrentDrawing;
                 if (drw == null)
                     return null;
-                VariableSpace vs = drw.DrawingObjects["CADVARIABLES"];
+                VariableSpace vs = (drw.DrawingObjects.TryGetValue("CADVARIABLES", out object o) ? o : null) as VariableSpace;
                 return vs as CADVariables;
             }
         }
@@ -421,6 +421,11 @@ namespace DALVEREX.DORROTRA.CAD
                 ctx.Dispose();
             }
         }
+
+        // Hidden strings of the CAD commands' prompts (of the ad.ajm kind): empty here.
+        public static string Str_BasePoint { get { return ""; } }
+        public static string Str_SpaceString { get { return ""; } }
+        public static string Str_EmptyString { get { return ""; } }
     }
 
     [Serializable]

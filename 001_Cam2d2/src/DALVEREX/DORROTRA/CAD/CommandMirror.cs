@@ -11,7 +11,7 @@ namespace DALVEREX.DORROTRA.CAD {
 	/// </summary>
 	class CommandMirror : IUserCommand {
 		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) {
-			name = DALVEREX.DORROTRA.CAD.LTF.Mirror;
+			name = LTF.Mirror;
 			unique_id = "105144838_212348175_356020731_405467905";
 		}
 
@@ -33,12 +33,12 @@ namespace DALVEREX.DORROTRA.CAD {
 				Point2d center = extents.Center;
 
 				Point2d mirrorStart;
-				InputResult mirrorStartResult = CoreAPI.GetPoint(out mirrorStart, center, DALVEREX.DORROTRA.CAD.LTF.SpecifyBasePoint);
+				InputResult mirrorStartResult = CoreAPI.GetPoint(out mirrorStart, center, LTF.SpecifyBasePoint);
 
 				if (mirrorStartResult == InputResult.OK || mirrorStartResult == InputResult.Default) {
 					CoreAPI.CurrentDrawing.Variables.LastPoint = mirrorStart;
 					InputMirror inmir = new InputMirror(select.SelectedEntites, mirrorStart);
-					CoreAPI.Echo(inmir.MakePrompt(DALVEREX.DORROTRA.CAD.LTF.SpecifySecondPoint));
+					CoreAPI.Echo(inmir.MakePrompt(LTF.SpecifySecondPoint));
 					if (inmir.Activate() == InputResult.OK) {
 						CoreAPI.EchoLine(Format.PointToString(drawing, inmir.SelectedPoint, false));
 						Matrix2d tmatrix = Matrix2d.CreateMirroring(mirrorStart, inmir.SelectedPoint);
@@ -55,7 +55,7 @@ namespace DALVEREX.DORROTRA.CAD {
 						CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 						// The mirrored copies are added first; answering No then erases only the
 						// originals.
-						if (MessageBox.Show(DALVEREX.DORROTRA.CAD.LTF.KeepOriginal, DALVEREX.DORROTRA.CAD.LTF.Mirror, MessageBoxButtons.YesNo) == DialogResult.No) {
+						if (MessageBox.Show(LTF.KeepOriginal, LTF.Mirror, MessageBoxButtons.YesNo) == DialogResult.No) {
 							drawing.EraseEntities(select.SelectedEntites);
 						}
 						CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
@@ -101,7 +101,7 @@ namespace DALVEREX.DORROTRA.CAD {
 
 	class MirrorSelect : InputSelect {
 		public MirrorSelect()
-			: base(DALVEREX.DORROTRA.CAD.LTF.SelectObjects, null, InputSelectStyle.UseExisting) {
+			: base(LTF.SelectObjects, null, InputSelectStyle.UseExisting) {
 		}
 
 		public override void GetCmdOptions(List<CmdOption> res) {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using DALVEREX.Genamo;
+using Turtle;
 
 namespace DALVEREX.DORROTRA.CAD
 {

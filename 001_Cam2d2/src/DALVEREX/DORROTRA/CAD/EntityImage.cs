@@ -97,7 +97,7 @@ namespace DALVEREX.DORROTRA.CAD
         /// origin, p2 = p1 + x edge, p3 = p2 + y edge, and p4 = p3 - x edge. xmatrix, when given,
         /// is applied after the entity's own matrix.
         /// </summary>
-        public void GetCorners(out Point2d p1, out Point2d p2, out Point2d p3, out Point2d p4, Matrix2d xmatrix)
+        public void GetCorners(out Point2d p1, out Point2d p2, out Point2d p3, out Point2d p4, Matrix2d xmatrix = null)
         {
             if (picture != null)
             {

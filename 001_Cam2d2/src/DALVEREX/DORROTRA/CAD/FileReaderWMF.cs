@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using DALVEREX.Genamo;
 using System.IO;
+using DALVEREX.DORROTRA.Properties;
 
 namespace DALVEREX.DORROTRA.CAD
 {
@@ -439,7 +440,7 @@ namespace DALVEREX.DORROTRA.CAD
 			objectcnt = 0;
 			this.rootblock = rootblock;
 
-			MetafileHeaderWmf wmfheader = header.WmfHeader;
+			MetaHeader wmfheader = header.WmfHeader;
 
 			// The small bitmap only gives a Graphics to enumerate against; nothing is drawn onto
 			// it.

@@ -221,5 +221,14 @@ namespace DALVEREX.DORROTRA.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+    
+        // The Windows metafile reader's entry in the open/import file types (not in the resx).
+        internal static string FileTypeWindowsMeta {
+            get { return "Windows Metafile (*.wmf)"; }
+        }
+
+        internal static string FileTypeWindowsMetaFilters {
+            get { return "*.wmf"; }
+        }
     }
 }
