@@ -2393,6 +2393,11 @@ namespace DALVEREX.Genamo
 			return v < min ? min : v > max ? max : v;
 		}
 
+		public static int Clamp(int v, int min, int max)
+		{
+			return v < min ? min : v > max ? max : v;
+		}
+
 		public static double Interpolate(double a, double b, double t)
 		{
 			return a + (b - a) * t;

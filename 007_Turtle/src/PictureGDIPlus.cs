@@ -8,6 +8,9 @@ namespace Turtle
     {
         public Image Image;
 
+        /// <summary>The file extensions GDI+ reads pictures from.</summary>
+        public static readonly string[] InputFileExtensions = { ".bmp", ".gif", ".jpg", ".jpeg", ".png", ".tif", ".tiff" };
+
         public PictureGDIPlus(int width, int height)
         {
             Image = new Bitmap(width, height, PixelFormat.Format32bppArgb);

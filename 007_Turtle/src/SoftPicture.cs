@@ -35,6 +35,28 @@ namespace Turtle
             return Pixels[y * width + x];
         }
 
+        /// <summary>GetPixel by its other name (no check of x and y either way).</summary>
+        public int UnsafeGetPixel(int x, int y)
+        {
+            return Pixels[y * width + x];
+        }
+
+        /// <summary>The mean of the pixels' red, green and blue, as an RGB; black when empty.</summary>
+        public int AverageColor()
+        {
+            if (Pixels.Length == 0)
+                return 0;
+            long r = 0, g = 0, b = 0;
+            foreach (int c in Pixels)
+            {
+                r += (c >> 16) & 0xff;
+                g += (c >> 8) & 0xff;
+                b += c & 0xff;
+            }
+            int n = Pixels.Length;
+            return (int)(r / n) << 16 | (int)(g / n) << 8 | (int)(b / n);
+        }
+
         /// <summary>A negative x or y sets the background: every pixel takes the colour.</summary>
         public void SetPixel(int x, int y, int rgb)
         {

@@ -56,6 +56,8 @@ namespace Turtle
 		Solid,
 		Hatch,
 		Pattern,
+		// The outline drawn after a picture fill: plain colour again.
+		Border = Solid,
 	};
 	/// <summary>
 	/// Numbering starts at 1, so R2_WHITE is 16; the order fixes every value.

@@ -2328,6 +2328,11 @@ namespace Turtle
             return t != null ? tran * t : tran;
         }
 
+        public GFXPath GetTextPath(string txt, double x, double y, double size, double angle, TextAlign align)
+        {
+            return GetTextPath(txt, x, y, size, angle, align, null);
+        }
+
         public virtual GFXPath GetTextPath(string txt, double x, double y, double size, double angle, TextAlign align, Transform2 t)
         {
             CachedFont cf = TrueTypeFont();
@@ -2920,6 +2925,25 @@ namespace Turtle
             return new SoftPicture(Width, Height, (int[])Soft.Pixels.Clone());
         }
 
+        /// <summary>A picture holding a copy of the pixels of sp.</summary>
+        public static PictureWinRGB FromSoftPicture(SoftPicture sp)
+        {
+            PictureWinRGB p = new PictureWinRGB(sp.Width, sp.Height);
+            System.Array.Copy(sp.Pixels, p.Soft.Pixels, sp.Pixels.Length);
+            return p;
+        }
+
+        /// <summary>GetPixel and SetPixel without the background case: x and y must be inside.</summary>
+        public int UnsafeGetPixel(int x, int y)
+        {
+            return Soft.Pixels[y * Soft.Width + x];
+        }
+
+        public void UnsafeSetPixel(int x, int y, int rgb)
+        {
+            Soft.Pixels[y * Soft.Width + x] = rgb;
+        }
+
         public override void Dispose()
         {
         }
@@ -3025,6 +3049,17 @@ namespace Turtle
         public override string ToString()
         {
             return "[" + XMin + "," + YMin + " - " + XMax + "," + YMax + "]";
+        }
+
+        /// <summary>The lower left and the upper right corner.</summary>
+        public Point2 CornerMin
+        {
+            get { return new Point2(XMin, YMin); }
+        }
+
+        public Point2 CornerMax
+        {
+            get { return new Point2(XMax, YMax); }
         }
     }
 }

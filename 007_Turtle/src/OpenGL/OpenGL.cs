@@ -199,6 +199,9 @@ namespace Turtle.OpenGL
         [DllImport("user32.dll")]
         public static extern int ReleaseDC(IntPtr hwnd, IntPtr hdc);
 
+        [DllImport("gdi32.dll")]
+        public static extern IntPtr SelectObject(IntPtr hdc, IntPtr obj);
+
         [DllImport("user32.dll")]
         public static extern bool GetClientRect(IntPtr hwnd, out RECT rect);
 

@@ -189,7 +189,7 @@ namespace DALVEREX.DORROTRA
       // entries.
       return CurrentPalette[index];
     }
-    public static int DORROTRAIntToRGB(int index)
+    public static int DORROTRAIntToRGB(this int index)
     {
       return DORROTRAIntToRGB(index,(int)0xffffff);
     }
@@ -257,6 +257,14 @@ namespace DALVEREX.DORROTRA
       }
 
       return -rgb;
+    }
+
+    /// <summary>
+    /// As above, against the palette of the view's background (the global palette).
+    /// </summary>
+    public static int ColorToDORROTRAInt(System.Drawing.Color color)
+    {
+      return ColorToDORROTRAInt(color, CoreAPI.SystemVariables.RGBGradientTop);
     }
 
   }//end cls

@@ -235,6 +235,11 @@ namespace DALVEREX.DORROTRA
             return drw.AddEntity(ent);
         }
 
+        public static InputResult SelectEntity(out LinkListNode<Entity> ent, out Point2d pickpoint, string prompt)
+        {
+            return SelectEntity(out ent, out pickpoint, prompt, null);
+        }
+
         public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt)
         {
             return SelectEntity(out ent, prompt, null);

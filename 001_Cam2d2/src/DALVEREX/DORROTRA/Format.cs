@@ -73,6 +73,26 @@ namespace DALVEREX.DORROTRA
             return DistToString(drw, dist, LinearPrecision(drw), trimzeros, showunit, UnitType.None);
         }
 
+        /// <summary>
+        /// With the dimension's own decimals: maxdecimals places, trimmed of zeros (when asked)
+        /// down to no fewer than mindecimals.
+        /// </summary>
+        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int mindecimals, int maxdecimals)
+        {
+            int decimals = maxdecimals;
+            if (trimzeros)
+            {
+                // Drops the places that are zero at maxdecimals, keeping mindecimals.
+                double scaled = Math.Round(Math.Abs(dist) * Math.Pow(10, maxdecimals));
+                while (decimals > mindecimals && scaled % 10 == 0)
+                {
+                    scaled /= 10;
+                    decimals--;
+                }
+            }
+            return DistToString(drw, dist, decimals, false, showunit, UnitType.None);
+        }
+
         public static string AngleToString(Drawing drw, double angle, int decimals, bool trimzeros, bool showunit, UnitType unit)
         {
             if (unit == UnitType.None || unit == UnitType.DefaultAngularUnits)

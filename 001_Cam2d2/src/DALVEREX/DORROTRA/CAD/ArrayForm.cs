@@ -280,6 +280,11 @@ namespace DALVEREX.DORROTRA.CAD
         }
 
         /// <summary>
+        /// The default the command shows when it asks for the gaps; none set: the value itself.
+        /// </summary>
+        public string SpacingBetweenX;
+
+        /// <summary>
         /// The path tab button reports Base, the same result as BaseButton.
         /// </summary>
         private void button1_Click_1(object sender, EventArgs e)

@@ -17,7 +17,7 @@ namespace DALVEREX.DORROTRA.CAD
         {
             InitializeComponent();
 
-            DORROTRAInternal.Interfaces.Translator.TranslateForm(this, true);
+            Translator.TranslateForm(this, true);
         }
 
         public bool ShowAttDefForm(LinkListNode<Entity> ent)

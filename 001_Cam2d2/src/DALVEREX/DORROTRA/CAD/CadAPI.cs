@@ -437,5 +437,10 @@ namespace DALVEREX.DORROTRA.CAD
         /// deserialization also goes through this setter, so clamping applies to loaded files too.
         /// </summary>
         public int MaxHatch { get { return maxhatch; } set { if (value < 100) maxhatch = 100; else if (value > 100000) maxhatch = 100000; else maxhatch = value; } }
+
+        /// <summary>
+        /// The pattern a hatch falls back to: the built-in one HatchPattern's thumbnails fall back to.
+        /// </summary>
+        public static string DefaultPatternName { get { return ad.ajm.rgy(); } }
     }
 }

@@ -265,5 +265,8 @@ namespace DALVEREX.DORROTRA.CAD
         
         public CommandHatch()
         { }
+
+        // The colour option's key in the hatch and solid prompts.
+        public static readonly ShortCutEx HotKey_Color = new ShortCutEx("C");
     }
 }

@@ -17,7 +17,7 @@ namespace DALVEREX.DORROTRA.CAD
         {
             name = "RPTest";
             unique_id = "COMMAND_RPTEST";
-            shortkey = new ShortCutEx(null);
+            shortkey = new ShortCutEx((string)null);
         }
         /// <summary>
         /// Swells the sausage segment by rad into a closed outline and returns the lowest and

@@ -22,6 +22,11 @@ namespace DALVEREX.DORROTRA.CAD
         /// </summary>
         protected static readonly string diameterSymbol = 'Ø'.ToString();
 
+        /// <summary>
+        /// The font of dimension texts (the one the text of a dimension is made with).
+        /// </summary>
+        public static string DefaultFont { get { return LTF.fik; } }
+
         #endregion
 
         #region Instance

@@ -511,7 +511,7 @@ namespace DALVEREX.DORROTRA.CAD
 			double x = stx + xs*h.PatternLength; int i;
 			do
 			{
-				for(i=0; i<h.Pattern.Length; i++)
+				for(i=0; i<h.Pattern.Count; i++)
 				{
 					x1 = x;
 					x2 = x + Math.Abs(h.Pattern[i]);

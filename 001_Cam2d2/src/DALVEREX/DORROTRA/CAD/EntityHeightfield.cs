@@ -31,9 +31,9 @@ namespace DALVEREX.DORROTRA.CAD
     public EntityHeightfield()
     {
       colmap = new ColorMap();
-      colmap.Add(0.0, Color.Red);
-      colmap.Add(0.5, Color.Blue);
-      colmap.Add(1.0, Color.Green);
+      colmap.Add(0.0, System.Drawing.Color.Red);
+      colmap.Add(0.5, System.Drawing.Color.Blue);
+      colmap.Add(1.0, System.Drawing.Color.Green);
       Z = -10;
     }
 

@@ -368,7 +368,7 @@ namespace DALVEREX.DORROTRA.CAD
                 chamfer = System.Math.Abs(dist);
                 gt = OffsetGapType.Chamfer;
             }
-            else if (mode == OffsetGapMode.RoundCorner)
+            else if (mode == OffsetGapMode.Round)
             {
                 // Round-corner mode still uses the chamfer gap type, but with a chamfer a thousand
                 // times the distance. A dist of 2 gives 2000.
@@ -507,7 +507,7 @@ namespace DALVEREX.DORROTRA.CAD
                 // yields two values.
                 if (a.Distance(pt) < 1e-4)
                 {
-                    a.Param(pt, ref t);
+                    t = a.Param(pt);
                     result.Add(t);
                 }
             }

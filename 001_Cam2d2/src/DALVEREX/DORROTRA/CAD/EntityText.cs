@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Turtle;
 using System.Runtime.InteropServices;
+using GDI = Turtle.OpenGL.GDI;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA.CAD
@@ -66,7 +67,7 @@ namespace DALVEREX.DORROTRA.CAD
 		/// <param name="height">Height of the capital letters in modeling units.</param>
 		/// <param name="xjustify">X-Axis justification</param>
 		/// <param name="yjustify">Y-Axis justification</param>
-		public EntityText(string fontname, string text, Point2d pos, double angle, double height, TextJustify xjustify, TextJustify yjustify, double slantangle)
+		public EntityText(string fontname, string text, Point2d pos, double angle, double height, TextJustify xjustify, TextJustify yjustify, double slantangle = 0)
 		{
 			this.fontname = fontname;
 			this.text = text;

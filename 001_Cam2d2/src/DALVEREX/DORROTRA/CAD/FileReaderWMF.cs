@@ -140,13 +140,13 @@ namespace DALVEREX.DORROTRA.CAD
 				// before the outline.
 				if (recordType==EmfPlusRecordType.WmfPolygon && !brush_transparent)
 				{
-					EntityHatch hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start)) as EntityHatch;
+					LinkListNode<Entity> hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start));
 					hatch.Data.Color = -brushcolor;
 				}
 
 				if (!pen_transparent)
 				{
-					EntityPoly entpoly = drawing.AddEntity(rootblock, new EntityPoly(poly)) as EntityPoly;
+					LinkListNode<Entity> entpoly = drawing.AddEntity(rootblock, new EntityPoly(poly));
 					entpoly.Data.Color = -pencolor;
 				}
 			}
@@ -274,7 +274,7 @@ namespace DALVEREX.DORROTRA.CAD
 				penx = *pdata++;
 				Point2d newp = TransformPoint(penx, peny);
 
-				EntityLine line = drawing.AddEntity(rootblock, new EntityLine(new Line2d(oldp,newp))) as EntityLine;
+				LinkListNode<Entity> line = drawing.AddEntity(rootblock, new EntityLine(new Line2d(oldp,newp)));
 				line.Data.Color = -brushcolor;
 			}
 			else if (recordType==EmfPlusRecordType.WmfSetWindowOrg || recordType == EmfPlusRecordType.WmfSetWindowExt ||
@@ -303,13 +303,13 @@ namespace DALVEREX.DORROTRA.CAD
 
 				if (!brush_transparent)
 				{
-					EntityHatch hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start)) as EntityHatch;
+					LinkListNode<Entity> hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start));
 					hatch.Data.Color = -brushcolor;
 				}
 
 				if (!pen_transparent)
 				{
-					EntityPoly entpoly = drawing.AddEntity(rootblock, new EntityPoly(poly)) as EntityPoly;
+					LinkListNode<Entity> entpoly = drawing.AddEntity(rootblock, new EntityPoly(poly));
 					entpoly.Data.Color = -pencolor;
 				}
 			}

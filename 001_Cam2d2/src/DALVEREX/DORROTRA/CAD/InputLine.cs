@@ -226,8 +226,8 @@ namespace DALVEREX.DORROTRA.CAD
 
 				// The touch points for a given direction lie a radius from the centre at right
 				// angles to it, one on each side.
-				Point2d pt1 = circular.Center.Polar(angle_rel - Constants.HalfPI, circular.Radius);
-				Point2d pt2 = circular.Center.Polar(angle_rel + Constants.HalfPI, circular.Radius);
+				Point2d pt1 = circular.Center.Polar(angle_rel - Calc.HalfPi, circular.Radius);
+				Point2d pt2 = circular.Center.Polar(angle_rel + Calc.HalfPi, circular.Radius);
 				if (pt1.Distance(pickpt) < pt2.Distance(pickpt))
 				{
 					res_line = new Line2d(pt1, pt1 + rel);

@@ -30,9 +30,9 @@ namespace DALVEREX.DORROTRA.CAD
         {
             // The option shows the mode the toggle would switch to, not the current one.
             if (inscribed)
-                res.Add(new CmdOption(35894UL, LTF.Circumscribed, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandNGonToggle)));
+                res.Add(new CmdOption("35894", LTF.Circumscribed, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandNGonToggle)));
             else
-                res.Add(new CmdOption(35894UL, LTF.Inscribed, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandNGonToggle)));
+                res.Add(new CmdOption("35894", LTF.Inscribed, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandNGonToggle)));
             res.Add((CmdOption) null);
             base.GetCmdOptions(res);
         }
@@ -40,7 +40,7 @@ namespace DALVEREX.DORROTRA.CAD
         public override void OnCmdOption(CmdOption opt)
         {
             // Option 35894 must match the ID added in GetCmdOptions.
-            if ((long) opt.ID == 35894L)
+            if (opt.ID == "35894")
             {
                 this.inscribed = !this.inscribed;
                 CoreAPI.EchoLine(Translation.CmdOptionChanged);

@@ -52,7 +52,7 @@ namespace DALVEREX.DORROTRA.CAD
         {
             // With no variables object or no Cad_Variables element, the variables are left as they
             // are.
-            CADVariables cv = e.Drawing.DrawingObjects[Translator.Get("Global", "Variablen", "Variables")] as CADVariables;
+            CADVariables cv = e.Drawing.DrawingObjects["CADVARIABLES"] as CADVariables;
             if (cv != null)
             {
                 XmlNode node = e.ReaderData.Document.DocumentElement["Cad_Variables"];
@@ -63,7 +63,7 @@ namespace DALVEREX.DORROTRA.CAD
 
         static void SystemEvents_OnWriteDIGVariables(object sender, WriteDIGVariablesEventArgs e)
         {
-            CADVariables cv = e.Drawing.DrawingObjects[Translator.Get("Global", "Variablen", "Variables")] as CADVariables;
+            CADVariables cv = e.Drawing.DrawingObjects["CADVARIABLES"] as CADVariables;
             if (cv != null)
             {
                 XmlNode node;
@@ -75,7 +75,7 @@ namespace DALVEREX.DORROTRA.CAD
         static void SystemEvents_OnNewDrawing(object sender, NewDrawingEventArgs e)
         {
             CADVariables cv = new CADVariables(e.Drawing);
-            e.Drawing.AddDrawingObject(Translator.Get("Global", "Variablen", "Variables"), cv);
+            e.Drawing.AddDrawingObject("CADVARIABLES", cv);
         }
 
         static void SystemEvents_OnPaste(object sender, PasteEventArgs e)

@@ -20,8 +20,8 @@ namespace DALVEREX.DORROTRA.CAD
             // The corner options are listed only until one has been chosen.
             if (this.first)
             {
-                res.Add(new CmdOption(35896UL, LTF.Chamfer, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandOffsetChamfer)));
-                res.Add(new CmdOption(35897UL, LTF.Arc, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandOffsetArc)));
+                res.Add(new CmdOption("35896", LTF.Chamfer, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandOffsetChamfer)));
+                res.Add(new CmdOption("35897", LTF.Arc, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandOffsetArc)));
                 res.Add((CmdOption) null);
             }
             base.GetCmdOptions(res);
@@ -29,7 +29,7 @@ namespace DALVEREX.DORROTRA.CAD
 
         public override void OnCmdOption(CmdOption opt)
         {
-            if ((long) opt.ID == 35896L)
+            if (opt.ID == "35896")
             {
                 this.first = false;
                 // Sets the corner mode on both commands, because this prompt does not know which
@@ -40,7 +40,7 @@ namespace DALVEREX.DORROTRA.CAD
                 // Repeats the prompt with the default distance after the option echo.
                 CoreAPI.Echo(this.MakePrompt(this.prompt, Format.DistToString((Drawing) CoreAPI.CurrentDrawing, this.defdist.Value, false, false)));
             }
-            else if ((long) opt.ID == 35897L)
+            else if (opt.ID == "35897")
             {
                 this.first = false;
                 CommandOffset.gapmode = OffsetGapMode.Round;

@@ -68,7 +68,7 @@ namespace DALVEREX.DORROTRA.CAD
 
             string name = NY.CH9();
             bool bold = false, italic = false;
-            if (Turtle.FontUtils.ParsePangoString(prefferedPangoName, ref name, ref bold, ref italic))
+            if (Turtle.FontUtils.ParsePangoString(prefferedPangoName, out name, out bold, out italic))
             {
                 for (int k = 0; k < comboBox1.Items.Count; k++)
                 {

@@ -444,5 +444,23 @@ namespace DALVEREX.DORROTRA.CAD {
                 return ResourceManager.GetString(NY.CH157(), resourceCulture);
             }
         }
+        
+        internal static string CommandAttDef {
+            get {
+                return ResourceManager.GetString(NY.CH222(), resourceCulture);
+            }
+        }
+        
+        internal static string CommandSpline {
+            get {
+                return ResourceManager.GetString(NY.CH223(), resourceCulture);
+            }
+        }
+        
+        internal static string CmdBooleanUnion {
+            get {
+                return ResourceManager.GetString(NY.CH224(), resourceCulture);
+            }
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace DALVEREX.DORROTRA.CAD
     public enum DimAngleMode { Auto, Horizontal, Vertical, Aligned, Rotated }
 
 
-    public enum EnumeratedFontType { Truetype, GFN, SHX }
+    public enum EnumeratedFontType { Truetype, GFN, SHX, TTF = Truetype }
     public enum HatchStyle { Solid, Diagonal, Cross, Texture, Contour, Pattern }
 
     public interface IOffsettable
