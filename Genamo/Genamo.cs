@@ -703,6 +703,44 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// The pieces between the given parameters (sorted; those outside 0..1 are ignored).
+		/// </summary>
+		public List<Arc2d> Split(List<double> parameters)
+		{
+			List<double> ts = new List<double>(parameters);
+			ts.Sort();
+			List<Arc2d> res = new List<Arc2d>();
+			Arc2d rest = this;
+			double done = 0;
+			foreach (double t in ts)
+			{
+				if (t <= done || t >= 1)
+					continue;
+				Arc2d a, b;
+				rest.Split((t - done) / (1 - done), out a, out b);
+				res.Add(a);
+				rest = b;
+				done = t;
+			}
+			res.Add(rest);
+			return res;
+		}
+
+		/// <summary>
+		/// Whether p lies in the circular segment between the chord and the arc (on the piece
+		/// itself for a straight edge), within 1e-6.
+		/// </summary>
+		public bool SegmentContains(Point2d p)
+		{
+			if (Linear)
+				return new Line2d(Start, End).Distance(p) <= 1e-6;
+			if (Center.Distance(p) > Radius + 1e-6)
+				return false;
+			Side s = p.Side(Start, End, 1e-6);
+			return s == Genamo.Side.On || s == MidPoint.Side(Start, End);
+		}
+
+		/// <summary>
 		/// The rest of the circle: the same end points, turning the other way.
 		/// </summary>
 		public Arc2d Complement()
@@ -2396,6 +2434,16 @@ namespace DALVEREX.Genamo
 		public static int Clamp(int v, int min, int max)
 		{
 			return v < min ? min : v > max ? max : v;
+		}
+
+		/// <summary>
+		/// The convex hull of the points as a closed poly (counter clockwise).
+		/// </summary>
+		public static Poly2d RotatingCalipers(List<Point2d> pts)
+		{
+			Poly2d res = new Poly2d(ConvexHull(pts));
+			res.Closed = true;
+			return res;
 		}
 
 		public static double Interpolate(double a, double b, double t)
@@ -8412,6 +8460,20 @@ namespace DALVEREX.Genamo
 			Points.Clear();
 		}
 
+		/// <summary>
+		/// A copy with each edge cut where it turns back in y (Arc2d.MakeYMonotone).
+		/// </summary>
+		public Poly2d MakeYMonotone()
+		{
+			Poly2d res = new Poly2d();
+			foreach (Arc2d a in this)
+				foreach (Arc2d piece in a.MakeYMonotone())
+					res.Add(piece);
+			if (Closed)
+				res.TryClose();
+			return res;
+		}
+
 		public bool Open
 		{
 			get { return !Closed; }
@@ -12106,6 +12168,62 @@ namespace DALVEREX.Genamo
         public override string ToString()
         {
             return x + "," + y + "," + z;
+        }
+    }
+
+    /// <summary>
+    /// The smallest circle around points (Welzl's incremental form).
+    /// </summary>
+    public static class BoundingCircle
+    {
+        /// <summary>
+        /// The smallest circle enclosing the points; null for none.
+        /// </summary>
+        public static Circle2d Calculate(List<Point2d> pts)
+        {
+            if (pts.Count == 0)
+                return null;
+            Circle2d c = new Circle2d(new Point2d(pts[0]), 0);
+            for (int i = 1; i < pts.Count; i++)
+            {
+                if (Inside(c, pts[i]))
+                    continue;
+                c = new Circle2d(new Point2d(pts[i]), 0);
+                for (int j = 0; j < i; j++)
+                {
+                    if (Inside(c, pts[j]))
+                        continue;
+                    c = Circle2d.CreateFrom2Points(pts[i], pts[j]);
+                    for (int k = 0; k < j; k++)
+                    {
+                        if (!Inside(c, pts[k]))
+                            c = Circle2d.CreateFrom3Points(pts[i], pts[j], pts[k]) ?? Widest(pts[i], pts[j], pts[k]);
+                    }
+                }
+            }
+            return c;
+        }
+
+        /// <summary>
+        /// The smallest circle around a poly, its arcs flattened.
+        /// </summary>
+        public static Circle2d Calculate(Poly2d poly)
+        {
+            return Calculate(new List<Point2d>(poly.Flatten(1e-4, FlattenMode.Absolute).Points));
+        }
+
+        // Three points in line: the circle over the two farthest apart.
+        static Circle2d Widest(Point2d a, Point2d b, Point2d c)
+        {
+            double ab = a.Distance(b), ac = a.Distance(c), bc = b.Distance(c);
+            if (ab >= ac && ab >= bc)
+                return Circle2d.CreateFrom2Points(a, b);
+            return ac >= bc ? Circle2d.CreateFrom2Points(a, c) : Circle2d.CreateFrom2Points(b, c);
+        }
+
+        static bool Inside(Circle2d c, Point2d p)
+        {
+            return c.Center.Distance(p) <= c.Radius + 1e-9;
         }
     }
 }

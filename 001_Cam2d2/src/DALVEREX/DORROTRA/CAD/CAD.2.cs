@@ -595,7 +595,7 @@ namespace DALVEREX.DORROTRA.CAD
             p.Closed = closed.Checked;
             EntityPoly ep = (EntityPoly)node.Data.Copy();
             ep.Poly.Points.Clear();
-            ep.Poly.Add(p);
+            ep.Poly.Points.AddRange(p.Points);
             ep.Poly.Closed = p.Closed;
             ep.Uncache();
             node = CoreAPI.ReplaceEntity(CoreAPI.GetDrawingOrExcept(), node, ep);

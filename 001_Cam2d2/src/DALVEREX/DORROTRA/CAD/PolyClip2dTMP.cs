@@ -215,7 +215,8 @@ namespace DALVEREX.DORROTRA.CAD {
                     if (nextdist>=0.001) {
                         break;
                     }
-                    cur.Add(polys[best], tryclose: true);
+                    cur.Add(polys[best]);
+                    cur.TryClose();
                     polys.RemoveAt(best);
                 }
 
