@@ -56,6 +56,12 @@ namespace Turtle {
 		Annulus = 1 << 25,
 		Star5 = 1 << 26,
 		Star6 = 1 << 27,
+		// The names the CAD files use for the plain marks.
+		Nothing = None,
+		Dot = Pixel,
+		Plus = Cross,
+		x = DiagonalCross,
+		Square = Rectangle,
 	}
 
 	public enum HitTestMode {

@@ -23,6 +23,9 @@ namespace Turtle
 		Solid = Continuous,
 		Dashed = Dash,
 		None = Continuous,
+		// Dashed lines under other names (the CAD move preview, hidden lines of the sort form).
+		Dash2 = Dash,
+		HiddenLine = Dash,
 	};
 	public enum Hatch
 	{
@@ -53,6 +56,8 @@ namespace Turtle
 		Solid,
 		Hatch,
 		Pattern,
+		// The outline drawn after a picture fill: plain colour again.
+		Border = Solid,
 	};
 	/// <summary>
 	/// Numbering starts at 1, so R2_WHITE is 16; the order fixes every value.

@@ -7173,6 +7173,10 @@ namespace DALVEREX.DORROTRA
         public static string Clcrc { get { return ""; } }
         public static string Cldcld { get { return ""; } }
         public static string Clockwise { get { return ""; } }
+        // Called by the CAD files (hostC); hidden strings whose keys are not in the sources: empty.
+        public static string ArrowLength { get { return ""; } }
+        public static string ArrowWidth { get { return ""; } }
+        public static string Busy_General { get { return ""; } }
         public static string CommandTextAngle { get { return ""; } }
         public static string CommandTextCharMap { get { return ""; } }
         public static string CommandTextFont { get { return ""; } }
@@ -7326,6 +7330,26 @@ namespace DALVEREX.DORROTRA
         public static string lat { get { return ""; } }
         public static string minusbtn { get { return ""; } }
         public static string preferences { get { return ""; } }
+        public static string DecimalSeparator { get { return ""; } }
+        public static string DefaultSpecialStyle { get { return ""; } }
+        public static string Dim_TextPlaceholder { get { return ""; } }
+        public static string Empty_string { get { return ""; } }
+        public static string FORMAT_DOUBLEDIST { get { return ""; } }
+        public static string HoldShift { get { return ""; } }
+        public static string NotImplemented { get { return ""; } }
+        public static string ObjectsErr { get { return ""; } }
+        public static string PressEnter { get { return ""; } }
+        public static string SelectSetOne { get { return ""; } }
+        public static string SelectSetTwo { get { return ""; } }
+        public static string TextGapEngLow { get { return ""; } }
+        public static string TextSizeEngLow { get { return ""; } }
+        public static string ToleranceType { get { return ""; } }
+        public static string WitnessLineOffsetEngLow { get { return ""; } }
+        public static string X { get { return ""; } }
+        public static string Y { get { return ""; } }
+        public static string ZeroSymbol { get { return ""; } }
+        public static string _Text { get { return ""; } }
+        public static string fik { get { return ""; } }
         public static string rAJ { get { return ""; } }
     }
 }

@@ -642,6 +642,7 @@ namespace DALVEREX.DORROTRA
         }
 
         // Texts asked for through Program; like LTF's, the ones without a key are empty.
+        // Hidden strings (of the ad.ajm kind) that the sort-polylines form shows: empty here.
         public static string Txt839 { get { return ""; } }
         public static string Txt4791 { get { return ""; } }
         public static string Txt4792 { get { return ""; } }
