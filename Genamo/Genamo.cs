@@ -703,17 +703,6 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The pieces between the given parameters (0..1, in any order; those outside 0..1 or
-		/// repeated are left out), from the start.
-		/// </summary>
-		public List<Arc2d> Split(IEnumerable<double> ts)
-		{
-			List<Arc2d> res = new List<Arc2d>();
-			Arc2d rest = this;
-			double done = 0;
-			List<double> sorted = new List<double>(ts);
-			sorted.Sort();
-			foreach (double t in sorted)
 		/// The pieces between the given parameters (sorted; those outside 0..1 are ignored).
 		/// </summary>
 		public List<Arc2d> Split(List<double> parameters)
