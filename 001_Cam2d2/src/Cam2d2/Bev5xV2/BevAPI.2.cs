@@ -596,49 +596,6 @@ namespace Cam2d2.Bev5xV2
             t.Translation(v);
             TransformAll(t);
         }
-
-        /// <summary>
-        /// Whether the licence holds the 5-axis CAM module (asked without a message).
-        /// </summary>
-        public static bool HasCAM5X()
-        {
-            return DALVEREX.DORROTRA.CoreAPI.GetLicInfo(DALVEREX.DORROTRA.License.CAM5X);
-        }
-
-        /// <summary>
-        /// The straight edges of the visible model (solid and surface edges, and lines) that join
-        /// one contour to another, each from its upper end (P0) to its lower end (P1).
-        /// </summary>
-        public static List<Segment3D> CollectConnectionSegments()
-        {
-            List<ICurve> edges = new List<ICurve>();
-            foreach (Entity e in Viewport.Entities)
-            {
-                if (!e.Visible)
-                    continue;
-                if (e is Brep)
-                {
-                    foreach (Brep.Edge edge in (e as Brep).Edges)
-                        edges.Add(edge.Curve);
-                }
-                else if (e is Surface)
-                {
-                    edges.AddRange((e as Surface).ExtractEdges());
-                }
-                else if (e is Line)
-                {
-                    edges.Add(e as Line);
-                }
-            }
-            List<Segment3D> res = new List<Segment3D>();
-            foreach (ICurve c in edges)
-            {
-                if (!(c is Line) || c.StartPoint.DistanceTo(c.EndPoint) <= 1e-6)
-                    continue;
-                if (c.StartPoint.Z >= c.EndPoint.Z)
-                    res.Add(new Segment3D((Point3D)c.StartPoint.Clone(), (Point3D)c.EndPoint.Clone()));
-                else
-                    res.Add(new Segment3D((Point3D)c.EndPoint.Clone(), (Point3D)c.StartPoint.Clone()));
             /// <summary>
         /// Whether the 5-axis CAM feature is licensed (the toolpath commands offer their 5-axis
         /// options only then).
@@ -729,42 +686,6 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// The triangles of the given entities (all visible ones when null): meshes, solids and
-        /// surfaces, in a grid of cnt cells a side over their box (grown by 1), which bb returns.
-        /// </summary>
-        public static DALVEREX.Genamo.GeometryGrid3d<DALVEREX.Genamo.Triangle3d> CollectTriangles(out DALVEREX.Genamo.Extents3d bb, List<Entity> ents = null, int cnt = 20)
-        {
-            List<DALVEREX.Genamo.Triangle3d> tris = new List<DALVEREX.Genamo.Triangle3d>();
-            bb = new DALVEREX.Genamo.Extents3d();
-            foreach (Entity e in ents ?? new List<Entity>(Viewport.Entities))
-            {
-                if (ents == null && !e.Visible)
-                    continue;
-                Mesh m = null;
-                if (e is Mesh)
-                    m = e as Mesh;
-                else if (e is Solid)
-                    m = (e as Solid).ConvertToMesh();
-                else if (e is Surface)
-                    m = (e as Surface).ConvertToMesh(0.1, 0.0, Mesh.natureType.Smooth, false);
-                if (m == null)
-                    continue;
-                foreach (IndexTriangle t in m.Triangles)
-                {
-                    Point3D p1 = m.Vertices[t.V1], p2 = m.Vertices[t.V2], p3 = m.Vertices[t.V3];
-                    var tri = new DALVEREX.Genamo.Triangle3d(new DALVEREX.Genamo.Point3d(p1.X, p1.Y, p1.Z),
-                        new DALVEREX.Genamo.Point3d(p2.X, p2.Y, p2.Z), new DALVEREX.Genamo.Point3d(p3.X, p3.Y, p3.Z));
-                    bb.Append(tri.Extents);
-                    tris.Add(tri);
-                }
-            }
-            var grid = new DALVEREX.Genamo.GeometryGrid3d<DALVEREX.Genamo.Triangle3d>();
-            if (tris.Count == 0)
-                return grid;
-            bb.Offset(1);
-            grid.Reset(bb, cnt);
-            foreach (var tri in tris)
-                grid.Add(tri);
         /// Splits the curve at parameter t: the part before and the part after.
         /// </summary>
         public static ICurve[] Split(ICurve c, double t)
@@ -897,43 +818,6 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// After toolpaths were removed: a block left with slaves only gets its first one as
-        /// master again, and each master counts its slaves.
-        /// </summary>
-        public static void UpdateMasterSlaves()
-        {
-            Dictionary<string, List<EntityToolPath>> byblock = new Dictionary<string, List<EntityToolPath>>();
-            foreach (EntityToolPath tp in GetAllToolpaths())
-            {
-                if (!byblock.ContainsKey(tp.BlockName))
-                    byblock[tp.BlockName] = new List<EntityToolPath>();
-                byblock[tp.BlockName].Add(tp);
-            }
-            foreach (List<EntityToolPath> tps in byblock.Values)
-            {
-                tps.Sort((a, b) => a.Position.CompareTo(b.Position));
-                if (tps.TrueForAll(tp => tp.Slave))
-                    tps[0].Slave = false;
-                tps[0].Settings.Slaves = tps.Count - 1;
-            }
-        }
-
-        /// <summary>
-        /// A contour picked by the user among the visible ones not in exclude (closed ones only
-        /// when closedonly is set), with the picked point; ending the pick breaks the command.
-        /// </summary>
-        public static EntityContour GetContour(string caption, bool closedonly, List<EntityContour> exclude, out Point3D point)
-        {
-            List<ICurve> curves = new List<ICurve>();
-            foreach (Entity e in Viewport.Entities)
-            {
-                EntityContour c = e as EntityContour;
-                if (c != null && c.Visible && (exclude == null || !exclude.Contains(c)) && (!closedonly || c.IsClosed))
-                    curves.Add(c);
-            }
-            EntityContour res = SelectICurve(caption, curves, out EventOption option, out point) as EntityContour;
-            if (res == null)
-                throw new BreakCommandException(AD.kvm._);
         /// The normal of the model near pos that is closest in angle to dir, turned to dir's side;
         /// dir itself when no triangle is near.
         /// </summary>
@@ -980,17 +864,6 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// Of the points, the one whose screen position lies nearest to the mouse, within radius
-        /// pixels; null when none does.
-        /// </summary>
-        public static Point3D Snap(List<Point3D> points, Point mouse, double radius)
-        {
-            Point3D res = null;
-            double best = radius;
-            foreach (Point3D p in points)
-            {
-                Point3D sp = Viewport.WorldToScreen(p);
-                double d = Math.Sqrt((sp.X - mouse.X) * (sp.X - mouse.X) + (sp.Y - (Viewport.Height - mouse.Y)) * (sp.Y - (Viewport.Height - mouse.Y)));
         /// The axes of the model's circles and arcs: through the centre along the normal, as long
         /// as the diameter.
         /// </summary>
@@ -1061,20 +934,6 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// As SelectEntitites, with the point where each entity was picked.
-        /// </summary>
-        public static List<Entity> SelectEntitites(string caption, Func<Entity, bool> filter, bool reselect, out Dictionary<Entity, Point3D> pickpos)
-        {
-            SelectEntities se = new SelectEntities(caption, reselect, filter);
-            se.Run();
-            pickpos = se.SelPos;
-            List<Entity> res = new List<Entity>();
-            foreach (Entity e in Viewport.Entities)
-            {
-                if (e.Selected && (filter == null || filter(e)))
-                    res.Add(e);
-            }
-            return res;
         /// Where the line of sight under the mouse first meets the entity's surface, with the
         /// surface normal there (turned to the viewer).
         /// </summary>
@@ -1282,6 +1141,65 @@ namespace Cam2d2.Bev5xV2
             foreach (Entity e in Viewport.Entities)
                 if (e is EntityContour && e != skip && (!visibleOnly || e.Visible)) contours.Add(e as ICurve);
             return SelectICurve(caption, contours, out EventOption _, out point) as EntityContour;
+        }
+
+        /// <summary>
+        /// The triangles of the given entities (all visible ones when null): meshes, solids and
+        /// surfaces, in a grid of cnt cells a side over their box (grown by 1), which bb returns.
+        /// </summary>
+        public static DALVEREX.Genamo.GeometryGrid3d<DALVEREX.Genamo.Triangle3d> CollectTriangles(out DALVEREX.Genamo.Extents3d bb, List<Entity> ents = null, int cnt = 20)
+        {
+            List<DALVEREX.Genamo.Triangle3d> tris = new List<DALVEREX.Genamo.Triangle3d>();
+            bb = new DALVEREX.Genamo.Extents3d();
+            foreach (Entity e in ents ?? new List<Entity>(Viewport.Entities))
+            {
+                if (ents == null && !e.Visible)
+                    continue;
+                Mesh m = null;
+                if (e is Mesh)
+                    m = e as Mesh;
+                else if (e is Solid)
+                    m = (e as Solid).ConvertToMesh();
+                else if (e is Surface)
+                    m = (e as Surface).ConvertToMesh(0.1, 0.0, Mesh.natureType.Smooth, false);
+                if (m == null)
+                    continue;
+                foreach (IndexTriangle t in m.Triangles)
+                {
+                    Point3D p1 = m.Vertices[t.V1], p2 = m.Vertices[t.V2], p3 = m.Vertices[t.V3];
+                    var tri = new DALVEREX.Genamo.Triangle3d(new DALVEREX.Genamo.Point3d(p1.X, p1.Y, p1.Z),
+                        new DALVEREX.Genamo.Point3d(p2.X, p2.Y, p2.Z), new DALVEREX.Genamo.Point3d(p3.X, p3.Y, p3.Z));
+                    bb.Append(tri.Extents);
+                    tris.Add(tri);
+                }
+            }
+            var grid = new DALVEREX.Genamo.GeometryGrid3d<DALVEREX.Genamo.Triangle3d>();
+            if (tris.Count == 0)
+                return grid;
+            bb.Offset(1);
+            grid.Reset(bb, cnt);
+            foreach (var tri in tris)
+                grid.Add(tri);
+            return grid;
+        }
+
+        /// <summary>
+        /// A contour picked by the user among the visible ones not in exclude (closed ones only
+        /// when closedonly is set), with the picked point; ending the pick breaks the command.
+        /// </summary>
+        public static EntityContour GetContour(string caption, bool closedonly, List<EntityContour> exclude, out Point3D point)
+        {
+            List<ICurve> curves = new List<ICurve>();
+            foreach (Entity e in Viewport.Entities)
+            {
+                EntityContour c = e as EntityContour;
+                if (c != null && c.Visible && (exclude == null || !exclude.Contains(c)) && (!closedonly || c.IsClosed))
+                    curves.Add(c);
+            }
+            EntityContour res = SelectICurve(caption, curves, out EventOption option, out point) as EntityContour;
+            if (res == null)
+                throw new BreakCommandException(AD.kvm._);
+            return res;
         }
     }
 }

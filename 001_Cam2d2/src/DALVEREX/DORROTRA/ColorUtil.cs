@@ -189,7 +189,7 @@ namespace DALVEREX.DORROTRA
       // entries.
       return CurrentPalette[index];
     }
-    public static int DORROTRAIntToRGB(this int index)
+    public static int DORROTRAIntToRGB(int index)
     {
       return DORROTRAIntToRGB(index,(int)0xffffff);
     }
@@ -263,16 +263,11 @@ namespace DALVEREX.DORROTRA
     public static int ColorToDORROTRAInt(System.Drawing.Color color)
     {
       return ColorToDORROTRAInt(color, 0xffffff);
-    /// <summary>
-    /// As ColorToDORROTRAInt(color, rgbback), against the program's background colour.
-    /// <summary>
-    /// As above, against the palette of the view's background (the global palette).
-    /// </summary>
-    public static int ColorToDORROTRAInt(System.Drawing.Color color)
-    {
-      return ColorToDORROTRAInt(color, CoreAPI.SystemVariables.RGBGradientTop);
     }
-
+    public static int DORROTRAIntToRGB(this int index)
+    {
+      return DORROTRAIntToRGB(index,(int)0xffffff);
+    }
   }//end cls
 
 }

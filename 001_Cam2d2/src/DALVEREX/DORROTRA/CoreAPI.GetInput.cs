@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA
@@ -325,6 +324,8 @@ namespace DALVEREX.DORROTRA
         public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt = null)
         {
             return SelectEntity(out ent, prompt, null, (EntityFilterDelegate)null);
+        }
+
         /// <summary>
         /// A box from two picked corners; it stays def unless both corners are given.
         /// </summary>
@@ -398,3 +399,4 @@ namespace DALVEREX.DORROTRA
         }
     }
 }
+using System.Collections.Generic;

@@ -101,13 +101,18 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
+        /// Whether the feature is licensed in full (a trial does not count); tells the user when not.
+        /// </summary>
+        public static bool IsUnlockedFully(object feature)
+        {
+            return clu(feature.ToString(), false, false, true);
+        }
+
+        /// <summary>
         /// The check a command makes before it starts: whether the licence enables the module,
         /// told in a message when not.
         /// </summary>
         public static bool PreLicenseCheck(string module)
-        /// Whether the licence enables the CAM module asked for; a refusal is told.
-        /// </summary>
-        public static bool CheckCamAllowed(string module)
         {
             return clu(module);
         }
@@ -116,6 +121,19 @@ namespace DALVEREX.DORROTRA
         /// Whether a valid licence is present.
         /// </summary>
         public static bool LIP()
+        {
+            return DALVEREXLicense != null && DALVEREXLicense.GetIsValid();
+        }
+
+        /// <summary>
+        /// Whether the licence enables the CAM module asked for; a refusal is told.
+        /// </summary>
+        public static bool CheckCamAllowed(string module)
+        {
+            return clu(module);
+        }
+
+        /// <summary>
         /// Stops the licence's background validation (the check of a floating or rented licence).
         /// </summary>
         public static void StopFloatingTimer()
@@ -133,11 +151,6 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// Whether the feature is licensed in full (a trial does not count); tells the user when not.
-        /// </summary>
-        public static bool IsUnlockedFully(object feature)
-        {
-            return clu(feature.ToString(), false, false, true);
         /// Whether the licence enables the feature, without a message.
         /// </summary>
         public static bool licenseok(string feature)

@@ -73,26 +73,6 @@ namespace DALVEREX.DORROTRA
             return DistToString(drw, dist, LinearPrecision(drw), trimzeros, showunit, UnitType.None);
         }
 
-        /// <summary>
-        /// With the dimension's own decimals: maxdecimals places, trimmed of zeros (when asked)
-        /// down to no fewer than mindecimals.
-        /// </summary>
-        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int mindecimals, int maxdecimals)
-        {
-            int decimals = maxdecimals;
-            if (trimzeros)
-            {
-                // Drops the places that are zero at maxdecimals, keeping mindecimals.
-                double scaled = Math.Round(Math.Abs(dist) * Math.Pow(10, maxdecimals));
-                while (decimals > mindecimals && scaled % 10 == 0)
-                {
-                    scaled /= 10;
-                    decimals--;
-                }
-            }
-            return DistToString(drw, dist, decimals, false, showunit, UnitType.None);
-        }
-
         public static string AngleToString(Drawing drw, double angle, int decimals, bool trimzeros, bool showunit, UnitType unit)
         {
             if (unit == UnitType.None || unit == UnitType.DefaultAngularUnits)
@@ -142,32 +122,6 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// With decimals places in metric units and usdecimals in US units, as UniEdit's
-        /// DecimalPlaces and USDecimalPlaces.
-        /// </summary>
-        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int decimals, int usdecimals)
-        {
-            return DistToString(drw, dist, UnitConverter.UnitSystem == UnitSystem.Metric ? decimals : usdecimals, trimzeros, showunit, UnitType.None);
-        /// A distance in the drawing's units, with the decimals of the unit system in use.
-        /// </summary>
-        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int metricdecimals, int imperialdecimals)
-        {
-            int decimals = UnitConverter.UnitSystem == UnitSystem.USInch ? imperialdecimals : metricdecimals;
-            return DistToString(drw, dist, decimals, trimzeros, showunit, UnitType.None);
-        }
-
-        /// <summary>
-        /// "x, y, z" in the drawing's linear units.
-        /// </summary>
-        public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
-        {
-            return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit) + ", " + DistToString(drw, pt.z, true, showunit);
-        }
-        // Hidden strings of the prompts (of the same kind as ad.ajm; their source is not part of the
-        // program's files): each is empty.
-        public static string CloseBrackets() => string.Empty;
-        public static string RightMouseButton() => string.Empty;
-            return PointToString(drw, new Point2d(pt.x, pt.y), showunit) + ", " + DistToString(drw, pt.z, true, showunit);
         /// A duration as h:mm:ss (m:ss below an hour).
         /// </summary>
         public static string SecondsToString(double seconds)
@@ -210,20 +164,23 @@ namespace DALVEREX.DORROTRA
             if (decimals < 0)
                 decimals = LinearPrecision(drw);
             return DistToString(drw, dist, decimals, trimzeros, showunit, CoreAPI.SmallLinearUnit(LinearUnits(drw)));
-        /// The distance in the drawing's linear units with maxdecimals decimals; trimzeros drops
-        /// the trailing zeros down to mindecimals decimals.
+        }
+
+        /// <summary>
+        /// With decimals places in metric units and usdecimals in US units, as UniEdit's
+        /// DecimalPlaces and USDecimalPlaces.
         /// </summary>
-        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int mindecimals, int maxdecimals)
+        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int decimals, int usdecimals)
         {
-            UnitType unit = LinearUnits(drw);
-            string s = RealToString(UnitConverter.Convert(dist, BaseUnit(unit), unit), maxdecimals);
-            int point = s.IndexOf('.');
-            while (trimzeros && point >= 0 && s.Length - point - 1 > mindecimals && s.EndsWith("0"))
-                s = s.Substring(0, s.Length - 1);
-            s = s.TrimEnd('.');
-            if (showunit && unit != UnitType.None)
-                s += " " + UnitConverter.GetLogic(unit).Symbol;
-            return s;
+            return DistToString(drw, dist, UnitConverter.UnitSystem == UnitSystem.Metric ? decimals : usdecimals, trimzeros, showunit, UnitType.None);
+        }
+
+        /// <summary>
+        /// "x, y, z" in the drawing's linear units.
+        /// </summary>
+        public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
+        {
+            return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit) + ", " + DistToString(drw, pt.z, true, showunit);
         }
     }
 }

@@ -6857,215 +6857,6 @@ namespace DALVEREX.DORROTRA
         }
         #endregion
 
-        #region BridgeState
-        public static string BridgeState
-        {
-            get { return GetString(ad.ajm.zcd()); }
-        }
-        #endregion
-        #region Clcrc
-        public static string Clcrc
-        {
-            get { return GetString(ad.ajm.zce()); }
-        }
-        #endregion
-        #region Cldcld
-        public static string Cldcld
-        {
-            get { return GetString(ad.ajm.zcf()); }
-        }
-        #endregion
-        #region DeselectAll
-        public static string DeselectAll
-        {
-            get { return GetString(ad.ajm.zcg()); }
-        }
-        #endregion
-        #region EditTextBox
-        public static string EditTextBox
-        {
-            get { return GetString(ad.ajm.zch()); }
-        }
-        #endregion
-        #region ErrorCreatingFolder
-        public static string ErrorCreatingFolder
-        {
-            get { return GetString(ad.ajm.zci()); }
-        }
-        #endregion
-        #region ErrorSixAxisSinglePart
-        public static string ErrorSixAxisSinglePart
-        {
-            get { return GetString(ad.ajm.zcj()); }
-        }
-        #endregion
-        #region LeadInAndLeadOut
-        public static string LeadInAndLeadOut
-        {
-            get { return GetString(ad.ajm.zck()); }
-        }
-        #endregion
-        #region LeadInLength
-        public static string LeadInLength
-        {
-            get { return GetString(ad.ajm.zcl()); }
-        }
-        #endregion
-        #region LeadOutLength
-        public static string LeadOutLength
-        {
-            get { return GetString(ad.ajm.zcm()); }
-        }
-        #endregion
-        #region NonMatchingCutDir
-        public static string NonMatchingCutDir
-        {
-            get { return GetString(ad.ajm.zcn()); }
-        }
-        #endregion
-        #region OrPressEnter
-        public static string OrPressEnter
-        {
-            get { return GetString(ad.ajm.zco()); }
-        }
-        #endregion
-        #region OverrideQuality
-        public static string OverrideQuality
-        {
-            get { return GetString(ad.ajm.zcp()); }
-        }
-        #endregion
-        #region PiercingType
-        public static string PiercingType
-        {
-            get { return GetString(ad.ajm.zcq()); }
-        }
-        #endregion
-        #region Poly
-        public static string Poly
-        {
-            get { return GetString(ad.ajm.zcr()); }
-        }
-        #endregion
-        #region ProcessErrorInvalidOutFolder
-        public static string ProcessErrorInvalidOutFolder
-        {
-            get { return GetString(ad.ajm.zcs()); }
-        }
-        #endregion
-        #region REPORT_REPORT
-        public static string REPORT_REPORT
-        {
-            get { return GetString(ad.ajm.zct()); }
-        }
-        #endregion
-        #region ScriptNotExists
-        public static string ScriptNotExists
-        {
-            get { return GetString(ad.ajm.zcu()); }
-        }
-        #endregion
-        #region SelectEntities
-        public static string SelectEntities
-        {
-            get { return GetString(ad.ajm.zcv()); }
-        }
-        #endregion
-        #region SelectPoly
-        public static string SelectPoly
-        {
-            get { return GetString(ad.ajm.zcw()); }
-        }
-        #endregion
-        #region SetSpeedByThickness
-        public static string SetSpeedByThickness
-        {
-            get { return GetString(ad.ajm.zcx()); }
-        }
-        #endregion
-        #region SetVerticalPiercing
-        public static string SetVerticalPiercing
-        {
-            get { return GetString(ad.ajm.zcy()); }
-        }
-        #endregion
-        #region SuppressAsOtherObject
-        public static string SuppressAsOtherObject
-        {
-            get { return GetString(ad.ajm.zcz()); }
-        }
-        #endregion
-        #region Tab
-        public static string Tab
-        {
-            get { return GetString(ad.ajm.zda()); }
-        }
-        #endregion
-        #region ToCloseShape
-        public static string ToCloseShape
-        {
-            get { return GetString(ad.ajm.zdb()); }
-        #region ERROR0027
-        public static string ERROR0027
-        {
-            get { return GetString(ad.ajm.zwhb()); }
-        }
-        #endregion
-        #region ERROR0028
-        public static string ERROR0028
-        {
-            get { return GetString(ad.ajm.zwhc()); }
-        }
-        #endregion
-        #region Refresh
-        public static string Refresh
-        {
-            get { return GetString(ad.ajm.zwhd()); }
-        }
-        #endregion
-        #region Data
-        public static string Data
-        {
-            get { return GetString(ad.ajm.zwhe()); }
-        }
-        #endregion
-        #region No_Candidate
-        public static string No_Candidate
-        {
-            get { return GetString(ad.ajm.zwhf()); }
-        }
-        #endregion
-        #region AddTo
-        public static string AddTo
-        {
-            get { return GetString(ad.ajm.zwhg()); }
-        }
-        #endregion
-        #region Addtoquicktoolbar
-        public static string Addtoquicktoolbar
-        {
-            get { return GetString(ad.ajm.zwhh()); }
-        }
-        #endregion
-        #region Removefromquicktoolbar
-        public static string Removefromquicktoolbar
-        {
-            get { return GetString(ad.ajm.zwhi()); }
-        }
-        #endregion
-        #region DoYouWantToChangeTheCurrentTable
-        public static string DoYouWantToChangeTheCurrentTable
-        {
-            get { return GetString(ad.ajm.zwhj()); }
-        }
-        #endregion
-        #region Field
-        public static string Field
-        {
-            get { return GetString(ad.ajm.zwhk()); }
-        }
-        #endregion
-
         /// <summary>
         /// This is the single point where every property's key reaches Translator.
         /// Whatever that lookup does for an unknown key or a missing language is what every
@@ -7075,78 +6866,7 @@ namespace DALVEREX.DORROTRA
         {
             return Translator.GetString(str);
         }
-        #region lat
-        public static string lat
-        {
-            get { return GetString(ad.ajm.zsa()); }
-        }
-        #endregion
 
-
-        // Texts of the bevel forms that no slot holds: like Lex, each gives an empty string.
-        public static string MachineCode_MachineTab_NonModelessForms_PointInput { get { return string.Empty; } }
-        public static string MachineCode_MachineTab_NonModelessForms_PolarArrayForm { get { return string.Empty; } }
-        public static string MachineCode_MachineTab_NonModelessForms_PropertyForm { get { return string.Empty; } }
-        public static string PiercingType { get { return string.Empty; } }
-        public static string TiltedPiercing { get { return string.Empty; } }
-        public static string MouseLeftToUseCurrent { get { return string.Empty; } }
-        public static string AllFiles { get { return string.Empty; } }
-        public static string ModelExtrude { get { return string.Empty; } }
-        public static string ModelExtrudeRemove { get { return string.Empty; } }
-        public static string ModelExtrudeAdd { get { return string.Empty; } }
-            // Texts the bevel module names that no accessor held: empty (the strings are hidden).
-        public static string AngleTube { get { return string.Empty; } }
-        public static string Assuming { get { return string.Empty; } }
-        public static string Basepoint { get { return string.Empty; } }
-        public static string Bends { get { return string.Empty; } }
-        public static string Bin_TmcadLibDLL { get { return string.Empty; } }
-        public static string Content { get { return string.Empty; } }
-        public static string Dist { get { return string.Empty; } }
-        public static string Exempt { get { return string.Empty; } }
-        public static string FOL { get { return string.Empty; } }
-        public static string FixTopology { get { return string.Empty; } }
-        public static string Handle { get { return string.Empty; } }
-        public static string LastPointWasSet { get { return string.Empty; } }
-        public static string Lastpoint { get { return string.Empty; } }
-        public static string NONE { get { return string.Empty; } }
-        public static string Numpad { get { return string.Empty; } }
-        public static string Overlap { get { return string.Empty; } }
-        public static string PLUS0 { get { return string.Empty; } }
-        public static string PLUS1 { get { return string.Empty; } }
-        public static string PLUS2 { get { return string.Empty; } }
-        public static string PLUS3 { get { return string.Empty; } }
-        public static string PLUS4 { get { return string.Empty; } }
-        public static string PLUS5 { get { return string.Empty; } }
-        public static string PLUS6 { get { return string.Empty; } }
-        public static string PLUS7 { get { return string.Empty; } }
-        public static string PLUS8 { get { return string.Empty; } }
-        public static string PLUS9 { get { return string.Empty; } }
-        public static string PickCurveForBridge { get { return string.Empty; } }
-        public static string PlaneLVL { get { return string.Empty; } }
-        public static string PlaneLevel { get { return string.Empty; } }
-        public static string Press_ENTER_to_accept { get { return string.Empty; } }
-        public static string Region { get { return string.Empty; } }
-        public static string SOFTWARE_Wow6432NodeTransMagic { get { return string.Empty; } }
-        public static string SelectArc { get { return string.Empty; } }
-        public static string SelectContour { get { return string.Empty; } }
-        public static string SelectLine { get { return string.Empty; } }
-        public static string SpecifyAxis { get { return string.Empty; } }
-        public static string SurfaceLVL { get { return string.Empty; } }
-        public static string Tag { get { return string.Empty; } }
-        public static string TransMagicDll { get { return string.Empty; } }
-        public static string UnitsAre { get { return string.Empty; } }
-        public static string UnitsAreNotKnown { get { return string.Empty; } }
-        public static string Wait { get { return string.Empty; } }
-        public static string YourMachineDoesNotAppearToHaveTransMagicInstalled { get { return string.Empty; } }
-        public static string ZeroAxis { get { return string.Empty; } }
-        public static string dotbtn { get { return string.Empty; } }
-        public static string minusbtn { get { return string.Empty; } }
-        public static string preferences { get { return string.Empty; } }
-        public static string CircularClockwise { get { return ""; } }
-        public static string CircularCounterclockwise { get { return ""; } }
-        public static string Clockwise { get { return ""; } }
-        public static string CounterClockwise { get { return ""; } }
-        public static string Counterclockwise { get { return ""; } }
         // Texts the callers ask for that have no key here: each is empty (see PLAN.md, hidden strings).
         public static string AddPartButton { get { return ""; } }
         public static string AddSheetsButton { get { return ""; } }
@@ -7173,10 +6893,6 @@ namespace DALVEREX.DORROTRA
         public static string Clcrc { get { return ""; } }
         public static string Cldcld { get { return ""; } }
         public static string Clockwise { get { return ""; } }
-        // Called by the CAD files (hostC); hidden strings whose keys are not in the sources: empty.
-        public static string ArrowLength { get { return ""; } }
-        public static string ArrowWidth { get { return ""; } }
-        public static string Busy_General { get { return ""; } }
         public static string CommandTextAngle { get { return ""; } }
         public static string CommandTextCharMap { get { return ""; } }
         public static string CommandTextFont { get { return ""; } }
@@ -7210,17 +6926,6 @@ namespace DALVEREX.DORROTRA
         public static string F00_25X8408450 { get { return ""; } }
         public static string F00_25X849250 { get { return ""; } }
         public static string F1 { get { return ""; } }
-        public static string Formats { get { return ""; } }
-        public static string Full { get { return ""; } }
-        public static string Half { get { return ""; } }
-        public static string LTF_H_S54C658D7D9438CF7 { get { return ""; } }
-        public static string MachineDefaults { get { return ""; } }
-        public static string Main_V { get { return ""; } }
-        public static string NextObjectClickOne2 { get { return ""; } }
-        public static string SheetValueScriptBuildInName { get { return ""; } }
-        public static string SheetValueScriptIsNone { get { return ""; } }
-        public static string Slash { get { return ""; } }
-        public static string UnitXS2 { get { return ""; } }
         public static string FOL { get { return ""; } }
         public static string FORMAT_DOUBLEDIST { get { return ""; } }
         public static string Field { get { return ""; } }
@@ -7330,26 +7035,12 @@ namespace DALVEREX.DORROTRA
         public static string lat { get { return ""; } }
         public static string minusbtn { get { return ""; } }
         public static string preferences { get { return ""; } }
-        public static string DecimalSeparator { get { return ""; } }
-        public static string DefaultSpecialStyle { get { return ""; } }
-        public static string Dim_TextPlaceholder { get { return ""; } }
-        public static string Empty_string { get { return ""; } }
-        public static string FORMAT_DOUBLEDIST { get { return ""; } }
-        public static string HoldShift { get { return ""; } }
-        public static string NotImplemented { get { return ""; } }
-        public static string ObjectsErr { get { return ""; } }
-        public static string PressEnter { get { return ""; } }
-        public static string SelectSetOne { get { return ""; } }
-        public static string SelectSetTwo { get { return ""; } }
-        public static string TextGapEngLow { get { return ""; } }
-        public static string TextSizeEngLow { get { return ""; } }
-        public static string ToleranceType { get { return ""; } }
-        public static string WitnessLineOffsetEngLow { get { return ""; } }
-        public static string X { get { return ""; } }
-        public static string Y { get { return ""; } }
-        public static string ZeroSymbol { get { return ""; } }
-        public static string _Text { get { return ""; } }
-        public static string fik { get { return ""; } }
         public static string rAJ { get { return ""; } }
+        #endregion
+        #region Refresh
+        public static string Refresh
+        {
+            get { return GetString(ad.ajm.zwhd()); }
+        }
     }
 }

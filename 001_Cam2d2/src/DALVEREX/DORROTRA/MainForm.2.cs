@@ -642,7 +642,6 @@ namespace DALVEREX.DORROTRA
         }
 
         // Texts asked for through Program; like LTF's, the ones without a key are empty.
-        // Hidden strings (of the ad.ajm kind) that the sort-polylines form shows: empty here.
         public static string Txt839 { get { return ""; } }
         public static string Txt4791 { get { return ""; } }
         public static string Txt4792 { get { return ""; } }
@@ -675,31 +674,6 @@ namespace DALVEREX.DORROTRA
             public static string SaveTemplateBeforeClose { get { return ""; } }
             public static string TableDesign { get { return ""; } }
             public static string ThisTemplateCanNotBeLoaded { get { return ""; } }
-        /// <summary>
-        /// The report designer's strings (Program.LTF), read through the translator as LTF's are.
-        /// </summary>
-        public static class LTF
-        {
-            public static string Empty => DALVEREX.DORROTRA.LTF.Empty;
-            public static string Info => DALVEREX.DORROTRA.LTF.Info;
-            public static string AnErrorOccurredWhileSavingTheTemplate => Translator.GetString(ad.ajm.zwhl());
-            public static string AssignDataField => Translator.GetString(ad.ajm.zwhm());
-            public static string CanOnlyBeExecutedInRootTable => Translator.GetString(ad.ajm.zwhn());
-            public static string CanOnlyBeExecutedOutsideOfOtherFields => Translator.GetString(ad.ajm.zwho());
-            public static string CanOnlyBeSetOutsideOfOtherFields => Translator.GetString(ad.ajm.zwhp());
-            public static string EditMergeBlocksDialog => Translator.GetString(ad.ajm.zwhq());
-            public static string EditReportCaption => Translator.GetString(ad.ajm.zwhr());
-            public static string EditTemplateCaption => Translator.GetString(ad.ajm.zwhs());
-            public static string InsertDate => Translator.GetString(ad.ajm.zwht());
-            public static string LabelTablesCanOnlyBeCreatedFromMainTable => Translator.GetString(ad.ajm.zwhu());
-            public static string NoPrinterWasFoundForPrinting => Translator.GetString(ad.ajm.zwhv());
-            public static string OpenPrintPreview => Translator.GetString(ad.ajm.zwhw());
-            public static string RunScriptQuestion => Translator.GetString(ad.ajm.zwhx());
-            public static string SaveChangedTemplate => Translator.GetString(ad.ajm.zwhy());
-            public static string SaveReportBeforeClose => Translator.GetString(ad.ajm.zwhz());
-            public static string SaveTemplateBeforeClose => Translator.GetString(ad.ajm.zwia());
-            public static string TableDesign => Translator.GetString(ad.ajm.zwib());
-            public static string ThisTemplateCanNotBeLoaded => Translator.GetString(ad.ajm.zwic());
         }
     }
 
