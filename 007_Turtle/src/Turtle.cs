@@ -790,6 +790,12 @@ namespace Turtle
             }
             return path;
         }
+
+        /// <summary>The bulge (the tangent of a quarter of the sweep) of an arc of the given sweep (radians, positive counter clockwise).</summary>
+        public static double GetArcBulgeFromSweepAngle(double sweep)
+        {
+            return Math.Tan(sweep / 4);
+        }
     }
 }
 
@@ -1592,6 +1598,12 @@ namespace Turtle
                 r.Append(b[i], b[i + 1]);
             return new double[] { r.XMin, r.YMin, r.XMax, r.YMax };
         }
+
+        /// <summary>The colour of the given red, green and blue (0..255), as a 0xRRGGBB int.</summary>
+        public static int RGB(int r, int g, int b)
+        {
+            return GFXUtil.EncodeRGB((byte)r, (byte)g, (byte)b);
+        }
     }
 }
 
@@ -2342,6 +2354,11 @@ namespace Turtle
             return t != null ? tran * t : tran;
         }
 
+        public GFXPath GetTextPath(string txt, double x, double y, double size, double angle, TextAlign align)
+        {
+            return GetTextPath(txt, x, y, size, angle, align, null);
+        }
+
         public virtual GFXPath GetTextPath(string txt, double x, double y, double size, double angle, TextAlign align, Transform2 t)
         {
             CachedFont cf = TrueTypeFont();
@@ -2934,6 +2951,25 @@ namespace Turtle
             return new SoftPicture(Width, Height, (int[])Soft.Pixels.Clone());
         }
 
+        /// <summary>A picture holding a copy of the pixels of sp.</summary>
+        public static PictureWinRGB FromSoftPicture(SoftPicture sp)
+        {
+            PictureWinRGB p = new PictureWinRGB(sp.Width, sp.Height);
+            System.Array.Copy(sp.Pixels, p.Soft.Pixels, sp.Pixels.Length);
+            return p;
+        }
+
+        /// <summary>GetPixel and SetPixel without the background case: x and y must be inside.</summary>
+        public int UnsafeGetPixel(int x, int y)
+        {
+            return Soft.Pixels[y * Soft.Width + x];
+        }
+
+        public void UnsafeSetPixel(int x, int y, int rgb)
+        {
+            Soft.Pixels[y * Soft.Width + x] = rgb;
+        }
+
         public override void Dispose()
         {
         }
@@ -3039,6 +3075,17 @@ namespace Turtle
         public override string ToString()
         {
             return "[" + XMin + "," + YMin + " - " + XMax + "," + YMax + "]";
+        }
+
+        /// <summary>The lower left and the upper right corner.</summary>
+        public Point2 CornerMin
+        {
+            get { return new Point2(XMin, YMin); }
+        }
+
+        public Point2 CornerMax
+        {
+            get { return new Point2(XMax, YMax); }
         }
     }
 }

@@ -260,12 +260,13 @@ namespace DALVEREX.DORROTRA
     }
 
 
-    /// <summary>
-    /// As ColorToDORROTRAInt(color, rgbback), against the program's background colour.
-    /// </summary>
     public static int ColorToDORROTRAInt(System.Drawing.Color color)
     {
-      return ColorToDORROTRAInt(color, CoreAPI.SystemVariables.RGBGradientTop);
+      return ColorToDORROTRAInt(color, 0xffffff);
+    }
+    public static int DORROTRAIntToRGB(this int index)
+    {
+      return DORROTRAIntToRGB(index,(int)0xffffff);
     }
   }//end cls
 

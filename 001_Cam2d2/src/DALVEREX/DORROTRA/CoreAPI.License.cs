@@ -99,5 +99,63 @@ namespace DALVEREX.DORROTRA
         {
             return clu(feature.ToString(), enable_trial_version, edit_mode, showmessage);
         }
+
+        /// <summary>
+        /// Whether the feature is licensed in full (a trial does not count); tells the user when not.
+        /// </summary>
+        public static bool IsUnlockedFully(object feature)
+        {
+            return clu(feature.ToString(), false, false, true);
+        }
+
+        /// <summary>
+        /// The check a command makes before it starts: whether the licence enables the module,
+        /// told in a message when not.
+        /// </summary>
+        public static bool PreLicenseCheck(string module)
+        {
+            return clu(module);
+        }
+
+        /// <summary>
+        /// Whether a valid licence is present.
+        /// </summary>
+        public static bool LIP()
+        {
+            return DALVEREXLicense != null && DALVEREXLicense.GetIsValid();
+        }
+
+        /// <summary>
+        /// Whether the licence enables the CAM module asked for; a refusal is told.
+        /// </summary>
+        public static bool CheckCamAllowed(string module)
+        {
+            return clu(module);
+        }
+
+        /// <summary>
+        /// Stops the licence's background validation (the check of a floating or rented licence).
+        /// </summary>
+        public static void StopFloatingTimer()
+        {
+            if (DALVEREXLicense != null)
+                DALVEREXLicense.CloseBackgroundValidation();
+        }
+
+        /// <summary>
+        /// Whether the program's licence is valid.
+        /// </summary>
+        public static bool licenseisvalid()
+        {
+            return DALVEREXLicense != null && DALVEREXLicense.GetIsValid();
+        }
+
+        /// <summary>
+        /// Whether the licence enables the feature, without a message.
+        /// </summary>
+        public static bool licenseok(string feature)
+        {
+            return clu(feature, true, false, false);
+        }
     }
 }

@@ -122,12 +122,57 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// A distance in the drawing's units, with the decimals of the unit system in use.
+        /// A duration as h:mm:ss (m:ss below an hour).
         /// </summary>
-        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int metricdecimals, int imperialdecimals)
+        public static string SecondsToString(double seconds)
         {
-            int decimals = UnitConverter.UnitSystem == UnitSystem.USInch ? imperialdecimals : metricdecimals;
-            return DistToString(drw, dist, decimals, trimzeros, showunit, UnitType.None);
+            TimeSpan t = TimeSpan.FromSeconds(Math.Max(0, Math.Round(seconds)));
+            if (t.TotalHours >= 1)
+                return ((int)t.TotalHours).ToString() + ":" + t.Minutes.ToString("00") + ":" + t.Seconds.ToString("00");
+            return t.Minutes.ToString() + ":" + t.Seconds.ToString("00");
+        }
+
+        public static string DateToString(DateTime date)
+        {
+            return date.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// A prompt's option (or default) goes between these: "prompt [option]".
+        /// </summary>
+        public static string CloseBrackets()
+        {
+            return " [";
+        }
+
+        public static string RightMouseButton()
+        {
+            return "]";
+        }
+
+        public static string Seperator
+        {
+            get { return ": "; }
+        }
+
+        /// <summary>
+        /// A small width (pen, line weight) in the small unit of the drawing's units; decimals
+        /// below 0 take the drawing's precision.
+        /// </summary>
+        public static string SmallDistToString(Drawing drw, double dist, int decimals, bool trimzeros, bool showunit)
+        {
+            if (decimals < 0)
+                decimals = LinearPrecision(drw);
+            return DistToString(drw, dist, decimals, trimzeros, showunit, CoreAPI.SmallLinearUnit(LinearUnits(drw)));
+        }
+
+        /// <summary>
+        /// With decimals places in metric units and usdecimals in US units, as UniEdit's
+        /// DecimalPlaces and USDecimalPlaces.
+        /// </summary>
+        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int decimals, int usdecimals)
+        {
+            return DistToString(drw, dist, UnitConverter.UnitSystem == UnitSystem.Metric ? decimals : usdecimals, trimzeros, showunit, UnitType.None);
         }
 
         /// <summary>
@@ -135,7 +180,7 @@ namespace DALVEREX.DORROTRA
         /// </summary>
         public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
         {
-            return PointToString(drw, new Point2d(pt.x, pt.y), showunit) + ", " + DistToString(drw, pt.z, true, showunit);
+            return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit) + ", " + DistToString(drw, pt.z, true, showunit);
         }
     }
 }
