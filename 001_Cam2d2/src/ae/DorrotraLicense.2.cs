@@ -287,23 +287,7 @@ namespace ae
 			return Environment.MachineName + ad.ajm.dvy() + Environment.UserName;
 		}
 
-		/// <summary>
-		/// The text of a file enciphered with the key. The cipher of these files is not in the
-		/// sources, so the text stays as it is (the readers take it as plain text).
-		/// </summary>
-		internal static string cuz(string text, string key)
-		{
-			return text;
-		}
 
-		/// <summary>
-		/// The plain text of an enciphered file; empty when the text is not enciphered, which
-		/// the readers take as plain text (no cipher is known here, so always empty).
-		/// </summary>
-		internal static string cva(string text, string key)
-		{
-			return ad.ajm.dkb();
-		}
 	}
 
 	/// <summary>

@@ -264,10 +264,6 @@ namespace DALVEREX.DORROTRA
     {
       return ColorToDORROTRAInt(color, 0xffffff);
     }
-    public static int DORROTRAIntToRGB(this int index)
-    {
-      return DORROTRAIntToRGB(index,(int)0xffffff);
-    }
   }//end cls
 
 }

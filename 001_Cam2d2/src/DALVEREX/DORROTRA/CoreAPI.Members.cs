@@ -55,7 +55,6 @@ namespace DALVEREX.DORROTRA
         public static bool IsCursorAllowed(object feature) { return Gate(feature); }
         public static bool IsModuleRegistered(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
         public static bool IsRegistered(object feature) { return Gate(feature); }
-        public static bool IsUnlockedFully(object feature) { return Gate(feature); }
         public static bool IsValidOrWarn(object feature) { return Gate(feature); }
         public static bool License(object feature) { return Gate(feature); }
         public static bool LicenseManager(object feature) { return Gate(feature); }
@@ -75,8 +74,6 @@ namespace DALVEREX.DORROTRA
         public static void ForcePassword(bool load) { clu(load); }
 
         public static bool IsReady() { return LicenceValid(); }
-        public static bool LIP() { return LicenceValid(); }
-        public static bool licenseisvalid() { return LicenceValid(); }
 
         /// <summary>
         /// Whether a writing (full, non-trial) licence is there; says so when it isn't and showmessage.
@@ -121,13 +118,6 @@ namespace DALVEREX.DORROTRA
             return Environment.NewLine;
         }
 
-        public static Image ByteArrayToImage(byte[] data)
-        {
-            if (data == null || data.Length == 0)
-                return null;
-            using (MemoryStream ms = new MemoryStream(data))
-                return new Bitmap(Image.FromStream(ms));
-        }
 
         /// <summary>
         /// The scale that brings a file without units to millimetres, as the user set it
@@ -210,13 +200,6 @@ namespace DALVEREX.DORROTRA
             }
         }
 
-        /// <summary>
-        /// Adds an entity to a block of the block's drawing (undoable).
-        /// </summary>
-        public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent)
-        {
-            return block.Data.Drawing.AddEntity(block, ent);
-        }
 
         public static readonly string UID_COMMAND_BIARC = "UID_COMMAND_BIARC";
         public static readonly string UID_COMMAND_FILLET = "UID_COMMAND_FILLET";

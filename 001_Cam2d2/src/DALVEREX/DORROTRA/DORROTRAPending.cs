@@ -217,10 +217,6 @@ namespace DALVEREX.DORROTRA
     public static partial class CoreAPI
     {
         // Command ids of the kind ad.ajm hides: empty here.
-        public static readonly string UID_COMMAND_BIARC = "";
-        public static readonly string UID_COMMAND_FILLET = "";
-        public static readonly string UID_COMMAND_FILLETZERO = "";
-        public static readonly string UID_COMMAND_GROUP = "";
 
         /// <summary>
         /// Adds ent with the given colour, layer, line type and line weight; 258, null and
@@ -240,48 +236,8 @@ namespace DALVEREX.DORROTRA
             return SelectEntity(out ent, out pickpoint, prompt, null);
         }
 
-        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt)
-        {
-            return SelectEntity(out ent, prompt, null);
-        }
 
-        /// <summary>
-        /// A point, or one of the extra options (then OK with selectedoption set and pt null).
-        /// pressedsnapkey is the snap the point was taken with.
-        /// </summary>
-        public static InputResult GetPoint(out Point2d pt, Point2d basept, string prompt, PaintDelegate paint, Point2d defaultpoint,
-            GetPointFlags flags, out ObjectSnapType pressedsnapkey, List<CmdOption> options, out CmdOption selectedoption)
-        {
-            pt = null;
-            InputPoint input = new InputPoint(basept, flags, options);
-            input.PaintTempGraphicsDelegate = paint;
-            Echo(input.MakePrompt(prompt, defaultpoint == null ? null : Format.PointToString(CurrentDrawing, defaultpoint, false)));
-            InputResult res = input.Activate();
-            selectedoption = input.SelectedOption;
-            pressedsnapkey = input.SnappedType;
-            if (res == InputResult.OK && selectedoption == null)
-            {
-                pt = input.SelectedPoint;
-                EchoLine(Format.PointToString(CurrentDrawing, pt, false));
-            }
-            else if (res == InputResult.Default && defaultpoint != null)
-            {
-                pt = new Point2d(defaultpoint);
-                res = InputResult.OK;
-                EchoLine("");
-            }
-            else
-                EchoLine("");
-            return res;
-        }
 
-        /// <summary>
-        /// The line break of multi-line info and command-line text.
-        /// </summary>
-        public static string BreakLine()
-        {
-            return Environment.NewLine;
-        }
 
         /// <summary>
         /// What the program is busy with (a hidden-string code); a caller sets it before a
@@ -295,16 +251,6 @@ namespace DALVEREX.DORROTRA
             return true;
         }
 
-        /// <summary>
-        /// A boolean system variable by name; false when there is no such variable.
-        /// </summary>
-        public static bool GetBoolean(string name)
-        {
-            System.Reflection.PropertyInfo pi = typeof(SystemVariables).GetProperty(name);
-            if (pi == null || pi.PropertyType != typeof(bool))
-                return false;
-            return (bool)pi.GetValue(SystemVariables, null);
-        }
 
         /// <summary>
         /// Whether the licence allows the feature behind a cursor (a command's tool), without a
