@@ -174,6 +174,35 @@ namespace DALVEREX.Genamo
 				return null;
 			}
 		}
+
+		/// <summary>
+		/// The solid of the region (as CreateSolidNull), moved by the transformation when one is
+		/// given.
+		/// </summary>
+		public static devDept.Eyeshot.Entities.Solid CreateSolid(DALVEREX.Genamo.Region2d region, devDept.Geometry.Transformation transformation)
+		{
+			devDept.Eyeshot.Entities.Solid solid = CreateSolidNull(region);
+			if (solid != null && transformation != null)
+				solid.TransformBy(transformation);
+			return solid;
+		}
+
+		/// <summary>
+		/// The poly as a line path at height z (its arcs flattened), drawn in the colour.
+		/// </summary>
+		public static devDept.Eyeshot.Entities.Entity ToCurve(DALVEREX.Genamo.Poly2d p, double z, System.Drawing.Color color)
+		{
+			System.Collections.Generic.List<devDept.Geometry.Point3D> pts = new System.Collections.Generic.List<devDept.Geometry.Point3D>();
+			foreach (DALVEREX.Genamo.Point2d pt in p.Flatten(0.01).ToPoints())
+				pts.Add(new devDept.Geometry.Point3D(pt.X, pt.Y, z));
+			if (p.Closed && pts.Count > 0)
+				pts.Add(pts[0]);
+			return new devDept.Eyeshot.Entities.LinearPath(pts)
+			{
+				Color = color,
+				ColorMethod = devDept.Eyeshot.Entities.colorMethodType.byEntity
+			};
+		}
 	}
 }
 

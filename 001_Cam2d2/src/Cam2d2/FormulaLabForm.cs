@@ -196,9 +196,9 @@ namespace Cam2d2
             paths = new List<List<Point3DVec>>();
             compensations = new List<Compensation>();
 
-            for (int i = 0; i < prt.Part.Operations.Count; i++)
+            for (int i = 0; i < prt.Part.OperationsCount; i++)
             {
-                PrepBase op = prt.Part.Operations[i];
+                PrepBase op = prt.Part.OperationsGet(i);
 
                 if (op is PrepCut)
                 {

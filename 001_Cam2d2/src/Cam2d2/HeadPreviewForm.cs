@@ -21,6 +21,7 @@ using System.Net;
 using Color = System.Drawing.Color;
 using Point = devDept.Eyeshot.Entities.Point;
 using ad;
+using Strings = DALVEREX.DORROTRA.Strings;
 
 namespace Cam2d2
 {

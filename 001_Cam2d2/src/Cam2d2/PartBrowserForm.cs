@@ -115,7 +115,7 @@ namespace Cam2d2
             {
                 if (drw != CoreAPI.CurrentDrawing)
                 {
-                    if (drw.DrawingObjects.TryGetValue(DORROTRAConstants.CAMVariables, out object o))
+                    if (drw.DrawingObjects.TryGetValue(CAMVariables.static_name, out object o))
                     {
                         CAMVariables camvar = o as CAMVariables;
                         if (camvar != null)
