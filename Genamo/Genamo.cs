@@ -2839,6 +2839,39 @@ namespace DALVEREX.Genamo
 			t = Math.Max(0, Math.Min(1, t));
 			return p.Distance(new Point2d(a.x + dx * t, a.y + dy * t));
 		}
+
+		/// <summary>
+		/// AlignHull of the poly's nodes.
+		/// </summary>
+		public static double AlignHull(Poly2d p)
+		{
+			List<Point2d> pts = new List<Point2d>();
+			for (int i = 0; i < p.NodeCount; i++)
+				pts.Add(new Point2d(p[i].x, p[i].y));
+			return AlignHull(pts);
+		}
+
+		/// <summary>
+		/// The matrix that fits ext into target, scaled the same both ways, placed at the corner
+		/// that align names.
+		/// </summary>
+		public static Matrix2d CalcFit(Extents2d target, Alignment2d align, Extents2d ext)
+		{
+			double w = Math.Max(ext.Width, 1e-12), h = Math.Max(ext.Height, 1e-12);
+			double s = Math.Min(target.Width / w, target.Height / h);
+			return Matrix2d.CreateTranslation(-ext.Left, -ext.Bottom) * Matrix2d.CreateScaling(s) * Matrix2d.CreateTranslation(target.Left, target.Bottom);
+		}
+
+		/// <summary>
+		/// One line of a segment dump: the start, middle and end points of the segment, then its
+		/// colour and width, as numbers separated by spaces (invariant culture).
+		/// </summary>
+		public static string BosseSeg(Arc3d seg, int color, double width)
+		{
+			Point3d a = seg.StartPoint, m = seg.MidPoint, b = seg.EndPoint;
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5} {6} {7} {8} {9} {10}",
+				a.x, a.y, a.z, m.x, m.y, m.z, b.x, b.y, b.z, color, width);
+		}
 	}
 }
 
@@ -6286,6 +6319,14 @@ namespace DALVEREX.Genamo
 			}
 			return res;
 		}
+
+		/// <summary>
+		/// As Compute(tol) with the joining tolerance of 0.0001.
+		/// </summary>
+		public Region2d Compute()
+		{
+			return Compute(0.0001);
+		}
 	}
 }
 
@@ -9726,6 +9767,56 @@ namespace DALVEREX.Genamo
 						e.Append(a.Extents);
 				return e;
 			}
+		}
+
+		/// <summary>
+		/// As IsOuterCorner(idx, angle) for any turn toward the outside (angle 0).
+		/// </summary>
+		public bool IsOuterCorner(int idx)
+		{
+			return IsOuterCorner(idx, 0);
+		}
+
+		/// <summary>
+		/// As IsCircular(out circle, ratio) for a true circle (ratio 1 - 1e-6).
+		/// </summary>
+		public bool IsCircular(out Circle2d circle)
+		{
+			return IsCircular(out circle, 1 - 1.0e-6);
+		}
+
+		/// <summary>
+		/// Index of the edge nearest p, and the parameter (0 to 1) of the point of that edge
+		/// nearest p.
+		/// </summary>
+		public int ClosestSegment(Point2d p, out double param)
+		{
+			int i = ClosestSegment(p);
+			param = i < 0 ? 0 : Arc(i).Param(Arc(i).ClosestPoint(p));
+			return i;
+		}
+
+		/// <summary>
+		/// The area the closed outline covers when each edge is pushed out by its own distance
+		/// (dists[i] for edge i; edges past the list take the last one): the outline's area united
+		/// with a band of that width around each edge, with round ends (square when not round).
+		/// </summary>
+		public Region2d Offset(List<double> dists, double tol, bool round)
+		{
+			Region2d res = Union();
+			for (int i = 0; i < EdgeCount && dists.Count > 0; i++)
+			{
+				double d = dists[Math.Min(i, dists.Count - 1)];
+				if (d <= 0)
+					continue;
+				Poly2d e = new Poly2d();
+				e.Add(Arc(i));
+				PathsD paths = new PathsD();
+				paths.Add(e.ToPath(tol));
+				PathsD band = Clipper2Lib.Clipper.InflatePaths(paths, d, round ? JoinType.Round : JoinType.Miter, round ? EndType.Round : EndType.Square, 2.0, Region2d.Precision, tol);
+				res = res.Union(Region2d.FromPaths(band, true));
+			}
+			return res;
 		}
 	}
 }

@@ -285,7 +285,7 @@ namespace Cam2d2
         private static List<Point2d> PolyToPoints(Poly2d a)
         {
             List<Point2d> res = new List<Point2d>();
-            DALVEREX.Genamo.PolylineSegment2d ppol = a.Flatten(0.01, DALVEREX.Genamo.FlattenMode.AlwaysSpline);
+            DALVEREX.Genamo.Poly2d ppol = a.Flatten(0.01, DALVEREX.Genamo.FlattenMode.AlwaysSpline);
 
             foreach (PolyPoint2d pp in ppol.Points)
             {

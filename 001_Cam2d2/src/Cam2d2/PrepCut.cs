@@ -1252,7 +1252,7 @@ namespace Cam2d2
 					if(ap.Linear)
 					{
 						Line2d each=new Line2d(ap.Start,ap.Start.Polar(ap.StartTangent+Math.PI,Math.Abs(off)+1));
-						pnt=Intersect2d.SegmentSegment(ray,each);
+						pnt=Intersect2d.SegmentSegment(ray,each,out Point2d sp) ? new List<Point2d> { sp } : new List<Point2d>();
 					}
 					else
 					{

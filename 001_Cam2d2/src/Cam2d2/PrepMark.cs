@@ -189,7 +189,7 @@ namespace Cam2d2
                             poss.Add(chance);
                             chance += r;
                         }
-                        foreach (Arc2d arc3 in arc.Split(poss.ToArray()))
+                        foreach (Arc2d arc3 in arc.Split(poss))
                             ply2.Add(arc3);
                     }
                 }

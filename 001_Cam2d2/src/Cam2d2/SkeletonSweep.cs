@@ -403,7 +403,7 @@ namespace Cam2d2
                     Point2d p = new(i.pt.x, i.pt.y);
 
                     // Only meeting points not strictly inside the region are queued.
-                    if (inside.Contains(p) != Contain.Inside)
+                    if (!inside.Contains(p))
                     {
                         if (col >= 0)
                             CadAPI.AddPoint(p, col);
