@@ -4397,5 +4397,7 @@ namespace ad
         public static string zwia() => ajm.djz[20226] ?? dka(20226, 0, 0);
         public static string zwib() => ajm.djz[20227] ?? dka(20227, 0, 0);
         public static string zwic() => ajm.djz[20228] ?? dka(20228, 0, 0);
+        public static string cbt() => ajm.djz[20015] ?? dka(20015, 0, 0);
+        public static string cbw() => ajm.djz[20016] ?? dka(20016, 0, 0);
     }
 }
