@@ -17,6 +17,14 @@ namespace DALVEREX.DORROTRA
 		public static string PartCutMod { get { return string.Empty; } }
 		public static string PartLayerMenu { get { return string.Empty; } }
 	}
+	/// <summary>
+	/// Messages by their English text: no translation table is in the sources, so the text given
+	/// is the message.
+	/// </summary>
+	public static class Globs
+	{
+		public static string GetMessage(string text) { return text; }
+	}
 }
 
 namespace Cam2d2.Bev5xV2
@@ -29,6 +37,180 @@ namespace Cam2d2.Bev5xV2
 	public static class Bev5xAPI
 	{
 		public static string BevForm { get { return string.Empty; } }
+	}
+	/// <summary>
+	/// Captions of the toolpath dialog's events and its wait window, the same kind of holder as
+	/// Lex: nothing is decoded, every called accessor returns an empty string.
+	/// </summary>
+	public static class @this
+	{
+		public static string ascent2 { get { return string.Empty; } }
+		public static string pleasewait { get { return string.Empty; } }
+		public static string processcollisions { get { return string.Empty; } }
+	}
+	/// <summary>
+	/// Where the dialogs keep their control states in the user configuration. The toolpath
+	/// dialog's Show all box is read from the section and key its change handler writes.
+	/// </summary>
+	public static class UserParam
+	{
+		public static class Data
+		{
+			public static string Param_ToolpathForm_panel1_ShowAll_Checked { get { return ad.ajm.jfm(); } }
+			public static string Param_ToolpathForm_panel1_ShowAll_Title { get { return ad.ajm.wrr(); } }
+		}
+	}
+	/// <summary>
+	/// Names of the events' option texts (Event3d5x.GetEventName); the texts themselves are not in
+	/// the sources.
+	/// </summary>
+	public enum EventData
+	{
+		GuppyTuner_Adjust_Height_, GuppyTuner_750mm__30_, GuppyTuner_1000mm__40_, GuppyTuner_1250mm__50_,
+		GuppyTuner_1500mm__60_, GuppyTuner_1750mm__70_, GuppyTuner_2000mm__80_, GuppyTuner_2250mm__90_,
+		GuppyTuner_2500mm__100_, GuppyTuner_2750mm__110_, GuppyTuner_3000mm__120_, GuppyTuner_Exact_Height_,
+		GuppyTuner_Max_Height
+	}
+	/// <summary>
+	/// Prompts and option ids of the sketch and toolpath events. Their texts are not in the
+	/// sources: like Lex, every called accessor returns an empty string.
+	/// </summary>
+	public static class CommandMessage
+	{
+		public static string Or { get { return string.Empty; } }
+		public static string Ready { get { return string.Empty; } }
+		public static string Sketch_NewVector { get { return string.Empty; } }
+		public static string Sketch5X_AutoSelectPlane { get { return string.Empty; } }
+		public static string Sketch5X_FlipPlane { get { return string.Empty; } }
+		public static string Sketch5X_NewLeadVector { get { return string.Empty; } }
+		public static string Sketch5X_SelectNormal { get { return string.Empty; } }
+		public static string Sketch5X_SelectPlane { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Localized texts looked up by key; the texts are not in the sources: like Lex, each gives an
+	/// empty string.
+	/// </summary>
+	public static class Localization
+	{
+		public static string GetString(string key) { return string.Empty; }
+
+		public static class Text
+		{
+			public static string UNTITLED { get { return string.Empty; } }
+		}
+	}
+
+	/// <summary>
+	/// Settings names and texts of the spiral marking form; like Lex, each gives an empty string.
+	/// </summary>
+	public static class LocText
+	{
+		public static string SetGeneral { get { return string.Empty; } }
+		public static string SetGeneral2 { get { return string.Empty; } }
+		public static string SetGeneral3 { get { return string.Empty; } }
+		public static string SetGeneral4 { get { return string.Empty; } }
+		public static string SpiralMarking { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Texts of the head adjust form; like Lex, each gives an empty string.
+	/// </summary>
+	public static class CultureMatching
+	{
+		public static class FormDialogs
+		{
+			public static class HeadAdjustForm
+			{
+				public static string NoValidFound { get { return string.Empty; } }
+				public static string Normal { get { return string.Empty; } }
+				public static string Singularity { get { return string.Empty; } }
+				public static string TransformViewerType { get { return string.Empty; } }
+			}
+		}
+	}
+
+	/// <summary>
+	/// Settings names of the microjoint form; like Lex, each gives an empty string.
+	/// </summary>
+	public static class CONFIG
+	{
+		public static string EIGENSHAPES { get { return string.Empty; } }
+		public static string MICROJOINT_LEADIN { get { return string.Empty; } }
+		public static string MICROJOINT_LEADOUT { get { return string.Empty; } }
+		public static string MICROJOINT_WIDTH { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Common texts; like Lex, each gives an empty string.
+	/// </summary>
+	public static class General
+	{
+		public static string EmptyString { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// The characters a typed point may hold; like Lex, each gives an empty string.
+	/// </summary>
+	public static class LTT
+	{
+		public static string Comma { get { return string.Empty; } }
+		public static string ValidPointChar { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Help topic ids of the bevel forms; like Lex, each gives an empty string.
+	/// </summary>
+	public static class Help
+	{
+		public static class HelpID
+		{
+			public static string ObjectSnap { get { return string.Empty; } }
+		}
+	}
+	/// <summary>
+	/// Edits one stop of a rapid move: its name and whether it is conditional. cmd comes back 1
+	/// to set the stop active, 2 to clear it (offered only on a stop that is active), 0 to leave
+	/// it as it was.
+	/// </summary>
+	public class StopForm : System.Windows.Forms.Form
+	{
+		System.Windows.Forms.TextBox name = new System.Windows.Forms.TextBox { Left = 8, Top = 30, Width = 250 };
+		System.Windows.Forms.CheckBox conditional = new System.Windows.Forms.CheckBox { Left = 8, Top = 58, Width = 250, Text = "Conditional" };
+		System.Windows.Forms.Button set = new System.Windows.Forms.Button { Left = 8, Top = 90, Width = 80, Text = "OK" };
+		System.Windows.Forms.Button clear = new System.Windows.Forms.Button { Left = 93, Top = 90, Width = 80, Text = "Remove" };
+		System.Windows.Forms.Button cancel = new System.Windows.Forms.Button { Left = 178, Top = 90, Width = 80, Text = "Cancel", DialogResult = System.Windows.Forms.DialogResult.Cancel };
+		int cmd;
+
+		StopForm(string stopname, bool cond, devDept.Geometry.Point3D position, bool inactive)
+		{
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			MinimizeBox = MaximizeBox = false;
+			ClientSize = new System.Drawing.Size(266, 124);
+			Controls.Add(new System.Windows.Forms.Label { Left = 8, Top = 8, Width = 250, Text = position == null ? string.Empty : position.ToString() });
+			name.Text = stopname;
+			conditional.Checked = cond;
+			clear.Enabled = !inactive;
+			set.Click += (s, e) => { cmd = 1; DialogResult = System.Windows.Forms.DialogResult.OK; };
+			clear.Click += (s, e) => { cmd = 2; DialogResult = System.Windows.Forms.DialogResult.OK; };
+			Controls.AddRange(new System.Windows.Forms.Control[] { name, conditional, set, clear, cancel });
+			AcceptButton = set;
+			CancelButton = cancel;
+		}
+
+		public static void EditStop(ref string name, ref bool conditional, devDept.Geometry.Point3D position, bool inactive, out int cmd)
+		{
+			using (StopForm f = new StopForm(name, conditional, position, inactive))
+			{
+				cmd = 0;
+				if (f.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return;
+				cmd = f.cmd;
+				name = f.name.Text;
+				conditional = f.conditional.Checked;
+			}
+		}
 	}
 }
 
@@ -99,18 +281,6 @@ namespace Cam2d2.Bev5xV2
             System.Windows.Forms.Application.DoEvents();
             return w;
         }
-    }
-}
-
-namespace Cam2d2.Bev5xV2
-{
-    /// <summary>
-    /// The bevel editor's helpers that its commands, events and toolpath blocks call: numbers,
-    /// conversions between the Genamo and the devDept geometry, and small vector calculations.
-    /// The viewport and user input part is in BevAPI.2.cs.
-    /// </summary>
-    public static partial class BevAPI
-    {
         public const double DegToRad = Math.PI / 180.0;
         public const double RadToDeg = 180.0 / Math.PI;
 
@@ -216,7 +386,7 @@ namespace Cam2d2.Bev5xV2
         /// How far from pt along dir the plane lies (negative when it lies behind), at most
         /// maxval; maxval when dir runs parallel to the plane.
         /// </summary>
-        public static double VecDistToPlane(Point3D pt, Vector3D dir, Plane plane, double maxval = 500)
+        public static double VecDistToPlane(Point3D pt, Vector3D dir, Plane plane, double maxval)
         {
             Vector3D d = new Vector3D(dir);
             d.Normalize();
@@ -584,6 +754,74 @@ namespace Cam2d2.Bev5xV2
         {
             return Matrix3dToTransformation(new Matrix3d(m));
         }
+        /// <summary>
+        /// The short form: the plane is searched for at most 500 along dir, the default height of
+        /// the collision tests.
+        /// </summary>
+        public static double VecDistToPlane(Point3D pt, Vector3D dir, Plane plane)
+        {
+            return VecDistToPlane(pt, dir, plane, 500);
+        }
+
+        /// <summary>
+        /// The point of the polyline through pts nearest to the line through ray.
+        /// </summary>
+        public static Point3D ClosestPointOnCurve(List<Point3D> pts, Segment3D ray)
+        {
+            return ClosestPointOnCurve(new devDept.Eyeshot.Entities.LinearPath(pts), ray);
+        }
+    }
+}
+
+namespace Cam2d2.Bev5xV2
+{
+    /// <summary>
+    /// The bevel editor's helpers that its commands, events and toolpath blocks call: numbers,
+    /// conversions between the Genamo and the devDept geometry, and small vector calculations.
+    /// The viewport and user input part is in BevAPI.2.cs.
+    /// </summary>
+    public static partial class BevAPI
+    {
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
     }
 }
 
@@ -795,6 +1033,44 @@ namespace Cam2d2
 		public static string s_Bump_CutOut_Internal { get { return string.Empty; } }
 		public static string s_Bump_CutOut_Internal_Left { get { return string.Empty; } }
 		public static string space { get { return string.Empty; } }
+	}
+	/// <summary>
+	/// Asks for a fixed tool vector by two angles in degrees: its tilt from the Z axis and the
+	/// direction of that tilt in the XY plane, measured from the X axis.
+	/// </summary>
+	public class AngleDirVectorForm : System.Windows.Forms.Form
+	{
+		System.Windows.Forms.NumericUpDown tilt = new System.Windows.Forms.NumericUpDown { Left = 120, Top = 12, Width = 90, Minimum = -180, Maximum = 180, DecimalPlaces = 2 };
+		System.Windows.Forms.NumericUpDown direction = new System.Windows.Forms.NumericUpDown { Left = 120, Top = 42, Width = 90, Minimum = -360, Maximum = 360, DecimalPlaces = 2 };
+
+		public AngleDirVectorForm()
+		{
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			MinimizeBox = MaximizeBox = false;
+			ClientSize = new System.Drawing.Size(224, 110);
+			var ok = new System.Windows.Forms.Button { Left = 40, Top = 76, Width = 80, DialogResult = System.Windows.Forms.DialogResult.OK, Text = "OK" };
+			var cancel = new System.Windows.Forms.Button { Left = 130, Top = 76, Width = 80, DialogResult = System.Windows.Forms.DialogResult.Cancel, Text = "Cancel" };
+			Controls.Add(new System.Windows.Forms.Label { Left = 8, Top = 14, Width = 110, Text = "Tilt (°)" });
+			Controls.Add(new System.Windows.Forms.Label { Left = 8, Top = 44, Width = 110, Text = "Direction (°)" });
+			Controls.AddRange(new System.Windows.Forms.Control[] { tilt, direction, ok, cancel });
+			AcceptButton = ok;
+			CancelButton = cancel;
+		}
+
+		/// <summary>
+		/// The unit vector the dialog gives; null when it is cancelled.
+		/// </summary>
+		public static DALVEREX.Genamo.Vector3d GetFixedVector()
+		{
+			using (AngleDirVectorForm f = new AngleDirVectorForm())
+			{
+				if (f.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return null;
+				double a = (double)f.tilt.Value * Math.PI / 180.0, d = (double)f.direction.Value * Math.PI / 180.0;
+				return new DALVEREX.Genamo.Vector3d(Math.Sin(a) * Math.Cos(d), Math.Sin(a) * Math.Sin(d), Math.Cos(a));
+			}
+		}
 	}
 }
 
@@ -1033,6 +1309,9 @@ namespace Cam2d2.Bev5xV2
 	public static partial class Strings
 	{
 		public static string Bev_Types_RalleriaWarp_025 { get { return string.Empty; } }
+		public static string Bev_Types_TextForm__0_010 { get { return string.Empty; } }
+		public static string Bev_Types_TextForm__0_011 { get { return string.Empty; } }
+		public static string Bev_Types_TextForm__0_012 { get { return string.Empty; } }
 	}
 
 	public static partial class PartsEditor_Resources
@@ -1142,75 +1421,6 @@ namespace Cam2d2.Bev5xV2
 		{
 			CommandTrim.Trim();
 			End();
-		}
-	}
-
-	/// <summary>
-	/// Simulates a toolpath: the tool line moves along the toolpath's cut positions one after the
-	/// other; a click ends it early.
-	/// </summary>
-	public class SimEvent : Event3d5x
-	{
-		EntityToolPath tp;
-		List<devDept.Eyeshot.Entities.Line> positions = new List<devDept.Eyeshot.Entities.Line>();
-		devDept.Eyeshot.Entities.Line shown;
-		System.Windows.Forms.Timer timer;
-		int index;
-
-		public SimEvent(string Caption, EntityToolPath tp)
-			: base(Caption)
-		{
-			this.tp = tp;
-		}
-
-		protected override void Startup()
-		{
-			foreach (List<devDept.Eyeshot.Entities.Line> part in tp.Recalculate(true))
-				positions.AddRange(part);
-			if (positions.Count == 0)
-			{
-				End();
-				return;
-			}
-			timer = new System.Windows.Forms.Timer();
-			timer.Interval = 40;
-			timer.Tick += delegate { Step(); };
-			timer.Start();
-		}
-
-		void Step()
-		{
-			if (shown != null)
-				vp.TempEntities.Remove(shown);
-			if (index >= positions.Count)
-			{
-				End();
-				return;
-			}
-			shown = new devDept.Eyeshot.Entities.Line(positions[index++]);
-			shown.LineWeight = 3;
-			shown.LineWeightMethod = devDept.Eyeshot.Entities.colorMethodType.byEntity;
-			vp.TempEntities.Add(shown, System.Drawing.Color.Red);
-			vp.Invalidate();
-		}
-
-		public override void OnMouseDown(System.Drawing.Point point, System.Windows.Forms.MouseEventArgs e)
-		{
-			End();
-		}
-
-		public override void Cleanup()
-		{
-			if (timer != null)
-			{
-				timer.Stop();
-				timer.Dispose();
-				timer = null;
-			}
-			if (shown != null)
-				vp.TempEntities.Remove(shown);
-			vp.Invalidate();
-			base.Cleanup();
 		}
 	}
 

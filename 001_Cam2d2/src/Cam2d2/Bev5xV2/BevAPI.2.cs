@@ -843,22 +843,39 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// The connections of all toolpaths (top to bottom position) in world coordinates.
+        /// The straight edges of the visible model (solid and surface edges, and lines) that join
+        /// one contour to another, each from its upper end (P0) to its lower end (P1).
         /// </summary>
         public static List<Segment3D> CollectConnectionSegments()
         {
-            List<Segment3D> res = new List<Segment3D>();
-            foreach (EntityToolPath tp in GetAllToolpaths())
+            List<ICurve> edges = new List<ICurve>();
+            foreach (Entity e in Viewport.Entities)
             {
-                ToolPathBlock b = tp.GetBlock();
-                if (b == null) continue;
-                foreach (ConnectionVector c in b.Connections)
+                if (!e.Visible)
+                    continue;
+                if (e is Brep)
                 {
-                    Point3D p0 = (Point3D)c.TopPos.Clone(), p1 = (Point3D)c.BotPos.Clone();
-                    p0.TransformBy(tp.Transformation);
-                    p1.TransformBy(tp.Transformation);
-                    res.Add(new Segment3D(p0, p1));
+                    foreach (Brep.Edge edge in (e as Brep).Edges)
+                        edges.Add(edge.Curve);
                 }
+                else if (e is Surface)
+                {
+                    edges.AddRange((e as Surface).ExtractEdges());
+                }
+                else if (e is Line)
+                {
+                    edges.Add(e as Line);
+                }
+            }
+            List<Segment3D> res = new List<Segment3D>();
+            foreach (ICurve c in edges)
+            {
+                if (!(c is Line) || c.StartPoint.DistanceTo(c.EndPoint) <= 1e-6)
+                    continue;
+                if (c.StartPoint.Z >= c.EndPoint.Z)
+                    res.Add(new Segment3D((Point3D)c.StartPoint.Clone(), (Point3D)c.EndPoint.Clone()));
+                else
+                    res.Add(new Segment3D((Point3D)c.EndPoint.Clone(), (Point3D)c.StartPoint.Clone()));
             }
             return res;
         }
@@ -913,17 +930,17 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// The point whose screen position is nearest the mouse, within maxdist pixels; null when
-        /// none is that near.
+        /// Of the points, the one whose screen position lies nearest to the mouse, within radius
+        /// pixels; null when none does.
         /// </summary>
-        public static Point3D Snap(List<Point3D> pts, Point mouse, double maxdist)
+        public static Point3D Snap(List<Point3D> points, Point mouse, double radius)
         {
             Point3D res = null;
-            double best = maxdist;
-            foreach (Point3D p in pts)
+            double best = radius;
+            foreach (Point3D p in points)
             {
-                Point3D s = Viewport.WorldToScreen(p);
-                double d = Math.Sqrt((s.X - mouse.X) * (s.X - mouse.X) + (s.Y - mouse.Y) * (s.Y - mouse.Y));
+                Point3D sp = Viewport.WorldToScreen(p);
+                double d = Math.Sqrt((sp.X - mouse.X) * (sp.X - mouse.X) + (sp.Y - (Viewport.Height - mouse.Y)) * (sp.Y - (Viewport.Height - mouse.Y)));
                 if (d <= best)
                 {
                     best = d;
@@ -1063,25 +1080,25 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// Counts each master toolpath's slaves (the toolpaths sharing its block); a slave whose
-        /// master is gone becomes the master.
+        /// After toolpaths were removed: a block left with slaves only gets its first one as
+        /// master again, and each master counts its slaves.
         /// </summary>
         public static void UpdateMasterSlaves()
         {
-            Dictionary<string, EntityToolPath> masters = new Dictionary<string, EntityToolPath>();
-            List<EntityToolPath> all = GetAllToolpaths();
-            foreach (EntityToolPath tp in all)
-                if (!tp.Slave && !masters.ContainsKey(tp.BlockName)) masters[tp.BlockName] = tp;
-            foreach (EntityToolPath tp in all)
-                if (tp.Slave && !masters.ContainsKey(tp.BlockName))
-                {
-                    tp.Slave = false;
-                    masters[tp.BlockName] = tp;
-                }
-            foreach (EntityToolPath m in masters.Values)
-                m.Settings.Slaves = 0;
-            foreach (EntityToolPath tp in all)
-                if (tp.Slave) masters[tp.BlockName].Settings.Slaves++;
+            Dictionary<string, List<EntityToolPath>> byblock = new Dictionary<string, List<EntityToolPath>>();
+            foreach (EntityToolPath tp in GetAllToolpaths())
+            {
+                if (!byblock.ContainsKey(tp.BlockName))
+                    byblock[tp.BlockName] = new List<EntityToolPath>();
+                byblock[tp.BlockName].Add(tp);
+            }
+            foreach (List<EntityToolPath> tps in byblock.Values)
+            {
+                tps.Sort((a, b) => a.Position.CompareTo(b.Position));
+                if (tps.TrueForAll(tp => tp.Slave))
+                    tps[0].Slave = false;
+                tps[0].Settings.Slaves = tps.Count - 1;
+            }
         }
 
         /// <summary>
@@ -1132,15 +1149,22 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// One of the model's contours picked by the user (other than skip), with the picked
-        /// point; visibleOnly offers only visible ones.
+        /// A contour picked by the user among the visible ones not in exclude (closed ones only
+        /// when closedonly is set), with the picked point; ending the pick breaks the command.
         /// </summary>
-        public static EntityContour GetContour(string caption, bool visibleOnly, EntityContour skip, out Point3D point)
+        public static EntityContour GetContour(string caption, bool closedonly, List<EntityContour> exclude, out Point3D point)
         {
-            List<ICurve> contours = new List<ICurve>();
+            List<ICurve> curves = new List<ICurve>();
             foreach (Entity e in Viewport.Entities)
-                if (e is EntityContour && e != skip && (!visibleOnly || e.Visible)) contours.Add(e as ICurve);
-            return SelectICurve(caption, contours, out EventOption _, out point) as EntityContour;
+            {
+                EntityContour c = e as EntityContour;
+                if (c != null && c.Visible && (exclude == null || !exclude.Contains(c)) && (!closedonly || c.IsClosed))
+                    curves.Add(c);
+            }
+            EntityContour res = SelectICurve(caption, curves, out EventOption option, out point) as EntityContour;
+            if (res == null)
+                throw new BreakCommandException(AD.kvm._);
+            return res;
         }
     }
 }

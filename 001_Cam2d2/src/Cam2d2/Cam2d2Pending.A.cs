@@ -1,0 +1,534 @@
+using System;
+using System.Collections.Generic;
+using DALVEREX.DORROTRA;
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The CAM module's text lookup: a key is given in the program's language by its translation
+	/// table (Translator), or as it is when the table holds none.
+	/// </summary>
+	internal static class Main
+	{
+		public static string Language(string key)
+		{
+			return Translator.GetString(key);
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Text lookup by page and key (the key being the default text): given in the program's
+	/// language by its translation table (Translator), or as it is when the table holds none.
+	/// </summary>
+	internal static class LanguageMngr
+	{
+		public static string GetTranslation(string page, string key)
+		{
+			return Translator.GetString(key);
+		}
+	}
+}
+
+namespace AD
+{
+	/// <summary>
+	/// Hidden strings of the bevel cutting form (keys of its settings, image keys and messages),
+	/// the same kind of holder as ad.ajm and Lex: nothing is decoded, every called accessor returns
+	/// an empty string.
+	/// </summary>
+	public static class AdParams
+	{
+		public static string TolTipCC() { return string.Empty; }
+		public static string bitds() { return string.Empty; }
+		public static string bitem() { return string.Empty; }
+		public static string bitkk() { return string.Empty; }
+		public static string bitsn() { return string.Empty; }
+		public static string bitva() { return string.Empty; }
+		public static string bitvd() { return string.Empty; }
+		public static string bitxx() { return string.Empty; }
+		public static string bitya() { return string.Empty; }
+		public static string bityd() { return string.Empty; }
+		public static string costan() { return string.Empty; }
+		public static string cuUseQuality() { return string.Empty; }
+		public static string cuforover() { return string.Empty; }
+		public static string cuover() { return string.Empty; }
+		public static string cupiense() { return string.Empty; }
+		public static string cuspeed() { return string.Empty; }
+		public static string cutoolup() { return string.Empty; }
+		public static string cutuser() { return string.Empty; }
+		public static string cutype() { return string.Empty; }
+		public static string dlab() { return string.Empty; }
+		public static string fozlo() { return string.Empty; }
+		public static string kyw() { return string.Empty; }
+		public static string lealen() { return string.Empty; }
+		public static string lealen2() { return string.Empty; }
+		public static string qqp() { return string.Empty; }
+		public static string qual() { return string.Empty; }
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Shows the program's folders, each with whether it exists and can be written to; GetRow
+	/// gives one such line (the bug report lists its folders with it).
+	/// </summary>
+	public class CheckFoldersForm : System.Windows.Forms.Form
+	{
+		public CheckFoldersForm()
+		{
+			Text = "Folders";
+			ClientSize = new System.Drawing.Size(700, 300);
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			System.Text.StringBuilder rows = new System.Text.StringBuilder();
+			rows.AppendLine(GetRow("Shared", CoreAPI.PathShared));
+			rows.AppendLine(GetRow("Data", CoreAPI.PathData));
+			rows.AppendLine(GetRow("Bin", CoreAPI.PathBin));
+			rows.AppendLine(GetRow("LSP", CoreAPI.PathLSP));
+			rows.AppendLine(GetRow("Resources", CoreAPI.PathRes));
+			rows.AppendLine(GetRow("Root", CoreAPI.PathRoot));
+			rows.AppendLine(GetRow("Templates", CoreAPI.PathTemplates));
+			System.Windows.Forms.TextBox box = new System.Windows.Forms.TextBox()
+			{
+				Multiline = true, ReadOnly = true, ScrollBars = System.Windows.Forms.ScrollBars.Both, WordWrap = false,
+				Dock = System.Windows.Forms.DockStyle.Fill, Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 9),
+				Text = rows.ToString()
+			};
+			Controls.Add(box);
+		}
+
+		/// <summary>
+		/// The name, the folder, and whether the folder exists and can be written to (a file is
+		/// made and deleted there to find out).
+		/// </summary>
+		public static string GetRow(string name, string folder)
+		{
+			string state;
+			if (string.IsNullOrEmpty(folder))
+				state = "not set";
+			else if (!System.IO.Directory.Exists(folder))
+				state = "missing";
+			else
+			{
+				try
+				{
+					string probe = System.IO.Path.Combine(folder, System.Guid.NewGuid().ToString("N") + ".tmp");
+					System.IO.File.WriteAllText(probe, "");
+					System.IO.File.Delete(probe);
+					state = "ok";
+				}
+				catch (System.Exception)
+				{
+					state = "read only";
+				}
+			}
+			return name + ": " + folder + " (" + state + ")";
+		}
+	}
+}
+
+// In the kernel's namespace, which its callers import: in Cam2d2 it would hide the alias
+// Eyeshot = devDept.Eyeshot that files of Cam2d2.Bev5xV2 use.
+namespace DALVEREX.Genamo
+{
+	/// <summary>
+	/// The CAM module's use of the 3D view engine: the view's setup and the flat solids of the
+	/// bevel views.
+	/// </summary>
+	internal static class Eyeshot
+	{
+		/// <summary>
+		/// Sets up a 3D view for the CAM forms: shaded, with the engine's defaults otherwise.
+		/// </summary>
+		public static void InitEyeshot(devDept.Eyeshot.Control.Workspace workspace)
+		{
+			workspace.Visible = true;
+		}
+
+		/// <summary>
+		/// A solid of the region, in the plane z 0 (its polys flattened to lines; the first is the
+		/// outline, the others its holes); null when the engine can't make one.
+		/// </summary>
+		public static devDept.Eyeshot.Entities.Solid CreateSolidNull(DALVEREX.Genamo.Region2d region)
+		{
+			if (region == null || region.Polys.Count == 0)
+				return null;
+			try
+			{
+				System.Collections.Generic.List<devDept.Eyeshot.Entities.ICurve> contours = new System.Collections.Generic.List<devDept.Eyeshot.Entities.ICurve>();
+				foreach (DALVEREX.Genamo.Poly2d p in region.Polys)
+				{
+					System.Collections.Generic.List<devDept.Geometry.Point3D> pts = new System.Collections.Generic.List<devDept.Geometry.Point3D>();
+					foreach (DALVEREX.Genamo.Point2d pt in p.Flatten(0.01).ToPoints())
+						pts.Add(new devDept.Geometry.Point3D(pt.X, pt.Y, 0));
+					contours.Add(new devDept.Eyeshot.Entities.LinearPath(pts));
+				}
+				devDept.Eyeshot.Entities.Region r = new devDept.Eyeshot.Entities.Region(contours, devDept.Geometry.Plane.XY, true);
+				return r.ExtrudeAsSolid(0.0, 0.01);
+			}
+			catch (System.Exception)
+			{
+				return null;
+			}
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// A solid of the bevel views, a copy of the solid given.
+	/// </summary>
+	public class MySolid : devDept.Eyeshot.Entities.Solid
+	{
+		public MySolid(devDept.Eyeshot.Entities.Solid another) : base(another)
+		{
+		}
+	}
+
+	/// <summary>
+	/// A face of the bevel views, a copy of the quad given.
+	/// </summary>
+	public class MyQuad : devDept.Eyeshot.Entities.Quad
+	{
+		public MyQuad(devDept.Eyeshot.Entities.Quad another) : base(another)
+		{
+		}
+	}
+
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The sheet database's names (its folders, files and the custom machine entry), a
+	/// hidden-string holder like ad.ajm: their source is not part of the program's files, so each
+	/// is empty.
+	/// </summary>
+	internal class DBLocalizableLabels
+	{
+		static readonly DBLocalizableLabels labels = new DBLocalizableLabels();
+
+		public static DBLocalizableLabels Get()
+		{
+			return labels;
+		}
+
+		public string Custom { get { return string.Empty; } }
+		public string Data { get { return string.Empty; } }
+		public string DataInch { get { return string.Empty; } }
+		public string SheetDB { get { return string.Empty; } }
+		public string SheetDBName { get { return string.Empty; } }
+	}
+}
+
+namespace lls
+{
+	/// <summary>
+	/// Hidden strings of the poly lead command, the same kind of holder as ad.ajm: nothing is
+	/// decoded, every called accessor returns an empty string.
+	/// </summary>
+	internal static class nad
+	{
+		public static string lba() { return string.Empty; }
+		public static string lnk() { return string.Empty; }
+		public static string _cwk { get { return string.Empty; } }
+		public static string _pnd { get { return string.Empty; } }
+		public static string _tsa { get { return string.Empty; } }
+		public static string mje { get { return string.Empty; } }
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// What the test commands of CommandSelnonia share.
+	/// </summary>
+	public partial class CommandSelnonia
+	{
+		/// <summary>
+		/// The tolerance of the test commands' geometry (mm).
+		/// </summary>
+		const double eps = 1e-6;
+
+		/// <summary>
+		/// The prompts of the test commands offer no default.
+		/// </summary>
+		const string DEFAULT_STRING = null;
+
+		/// <summary>
+		/// The selection prompts of the test commands offer no default either.
+		/// </summary>
+		const string CapturePointDelegate = null;
+
+		/// <summary>
+		/// The test commands' numbered texts: a hidden-string holder like ad.ajm, whose source is
+		/// not part of the program's files, so each text is empty.
+		/// </summary>
+		static readonly NumberedTexts cm = new NumberedTexts();
+
+		class NumberedTexts
+		{
+			public string cm(int index) { return string.Empty; }
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Key names of the command options' shortcuts, as ShortCutEx reads them.
+	/// </summary>
+	internal static class ShortCut
+	{
+		public const string BACKSPACE = "BACK";
+	}
+
+	/// <summary>
+	/// What the CAM commands ask of the program's services.
+	/// </summary>
+	internal static class AppServices
+	{
+		/// <summary>
+		/// Whether the program runs with a valid licence (its protection key found and in force).
+		/// </summary>
+		public static bool RunningKey
+		{
+			get { return CoreAPI.DALVEREXLicense != null && CoreAPI.DALVEREXLicense.GetIsValid(); }
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The text filter of part creation (which texts may name a part; patterns as CreatePartForm
+	/// matches them) and the map that reads a part text into its name, quantity, customer and
+	/// date: the text is cut at the separator and each piece is taken as the field the map names
+	/// at its place (name, qty, customer, date; any other word skips the piece). Both are kept in
+	/// the CAM settings ("TextFilter", "TextMap", "TextMapSeparator").
+	/// </summary>
+	public class CreatePartNameFilterMapForm : System.Windows.Forms.Form
+	{
+		System.Windows.Forms.TextBox filter, map, separator;
+
+		public CreatePartNameFilterMapForm()
+		{
+			Text = "Part text";
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(360, 150);
+			MinimizeBox = MaximizeBox = false;
+			filter = AddRow("Filter", 10);
+			map = AddRow("Map", 40);
+			separator = AddRow("Separator", 70);
+			System.Windows.Forms.Button ok = new System.Windows.Forms.Button() { Text = LTF.OK, Left = 190, Top = 110, DialogResult = System.Windows.Forms.DialogResult.OK };
+			System.Windows.Forms.Button cancel = new System.Windows.Forms.Button() { Text = LTF.Cancel, Left = 275, Top = 110, DialogResult = System.Windows.Forms.DialogResult.Cancel };
+			Controls.Add(ok);
+			Controls.Add(cancel);
+			AcceptButton = ok;
+			CancelButton = cancel;
+			using (UserConfig cfg = new UserConfig(CamAPI.AppName, false, false))
+			{
+				filter.Text = cfg.String("TextFilter", "");
+				map.Text = cfg.String("TextMap", "name");
+				separator.Text = cfg.String("TextMapSeparator", ";");
+			}
+		}
+
+		System.Windows.Forms.TextBox AddRow(string label, int top)
+		{
+			Controls.Add(new System.Windows.Forms.Label() { Text = label, Left = 10, Top = top + 3, Width = 80 });
+			System.Windows.Forms.TextBox box = new System.Windows.Forms.TextBox() { Left = 95, Top = top, Width = 255 };
+			Controls.Add(box);
+			return box;
+		}
+
+		/// <summary>
+		/// Shows the form; on OK the filter and the map are kept. True then.
+		/// </summary>
+		public static bool Apply()
+		{
+			using (CreatePartNameFilterMapForm form = new CreatePartNameFilterMapForm())
+			{
+				if (form.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return false;
+				using (UserConfig cfg = new UserConfig(CamAPI.AppName, false, false))
+				{
+					cfg["TextFilter"] = form.filter.Text;
+					cfg["TextMap"] = form.map.Text;
+					cfg["TextMapSeparator"] = form.separator.Text;
+				}
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// Reads a part text by the map kept; a field the map doesn't name, or whose piece is
+		/// missing or doesn't read as its kind, is null.
+		/// </summary>
+		public static void Parse(string text, out string name, out int? qty, out string customer, out DateTime? date)
+		{
+			name = null; qty = null; customer = null; date = null;
+			if (text == null)
+				return;
+			string maptext, sep;
+			using (UserConfig cfg = new UserConfig(CamAPI.AppName, false, false))
+			{
+				maptext = cfg.String("TextMap", "name");
+				sep = cfg.String("TextMapSeparator", ";");
+			}
+			string[] fields = maptext.Split(new[] { sep.Length > 0 ? sep : ";" }, StringSplitOptions.None);
+			string[] pieces = sep.Length > 0 ? text.Split(new[] { sep }, StringSplitOptions.None) : new[] { text };
+			for (int i = 0; i < fields.Length && i < pieces.Length; i++)
+			{
+				string piece = pieces[i].Trim();
+				switch (fields[i].Trim().ToLowerInvariant())
+				{
+					case "name":
+						name = piece;
+						break;
+					case "qty":
+						int q;
+						if (int.TryParse(piece, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out q))
+							qty = q;
+						break;
+					case "customer":
+						customer = piece;
+						break;
+					case "date":
+						DateTime d;
+						if (DateTime.TryParse(piece, out d))
+							date = d;
+						break;
+				}
+			}
+		}
+	}
+}
+
+namespace DALVEREX.DORROTRA
+{
+	/// <summary>
+	/// Edits the values kept under a settings name (a UserConfig): one row a key, its value typed
+	/// as text and read back as the kind it was (number, yes/no or text).
+	/// </summary>
+	public class UserConfigEditForm : System.Windows.Forms.Form
+	{
+		readonly System.Windows.Forms.DataGridView grid = new System.Windows.Forms.DataGridView();
+
+		UserConfigEditForm(string configid)
+		{
+			Text = configid;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(420, 360);
+			grid.Dock = System.Windows.Forms.DockStyle.Fill;
+			grid.AllowUserToAddRows = false;
+			grid.AllowUserToDeleteRows = false;
+			grid.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
+			grid.Columns.Add("key", LTF.Name);
+			grid.Columns.Add("value", LTF.Value);
+			grid.Columns[0].ReadOnly = true;
+			System.Windows.Forms.Panel buttons = new System.Windows.Forms.Panel() { Dock = System.Windows.Forms.DockStyle.Bottom, Height = 36 };
+			System.Windows.Forms.Button ok = new System.Windows.Forms.Button() { Text = LTF.OK, Left = 250, Top = 6, DialogResult = System.Windows.Forms.DialogResult.OK };
+			System.Windows.Forms.Button cancel = new System.Windows.Forms.Button() { Text = LTF.Cancel, Left = 335, Top = 6, DialogResult = System.Windows.Forms.DialogResult.Cancel };
+			buttons.Controls.Add(ok);
+			buttons.Controls.Add(cancel);
+			Controls.Add(grid);
+			Controls.Add(buttons);
+			AcceptButton = ok;
+			CancelButton = cancel;
+		}
+
+		/// <summary>
+		/// Shows the values kept under configid; on OK the changed ones are kept (a value that
+		/// doesn't read as its kind stays as it was).
+		/// </summary>
+		public static void Apply(string configid)
+		{
+			using (UserConfig cfg = new UserConfig(configid, false, false))
+			using (UserConfigEditForm form = new UserConfigEditForm(configid))
+			{
+				List<string> keys = new List<string>(cfg.data.Keys);
+				foreach (string key in keys)
+					form.grid.Rows.Add(key, Convert.ToString(cfg.data[key], System.Globalization.CultureInfo.InvariantCulture));
+				if (form.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return;
+				foreach (System.Windows.Forms.DataGridViewRow row in form.grid.Rows)
+				{
+					string key = (string)row.Cells[0].Value;
+					string text = Convert.ToString(row.Cells[1].Value);
+					try
+					{
+						cfg[key] = Convert.ChangeType(text, cfg.data[key].GetType(), System.Globalization.CultureInfo.InvariantCulture);
+					}
+					catch (Exception)
+					{
+					}
+				}
+			}
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Settings of the CAM module's drawing.
+	/// </summary>
+	internal static class CamConfig
+	{
+		/// <summary>
+		/// The font of the texts put on parts (their names), the program's part text font.
+		/// </summary>
+		public static string Font
+		{
+			get { return CoreAPI.SystemVariables.PartTextFont; }
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Characters the CAM commands put around and between the texts they write.
+	/// </summary>
+	internal static class Constant
+	{
+		public const string DOUBLE_QUOTE_STRING = "\"";
+		public static readonly string Nl = Environment.NewLine;
+	}
+
+	/// <summary>
+	/// Hidden strings of the vector display (its number formats), the same kind of holder as
+	/// ad.ajm: nothing is decoded, every called accessor returns an empty string.
+	/// </summary>
+	internal static class RTF
+	{
+		public static string sCoordinateFormat { get { return string.Empty; } }
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The report script a new one starts from; its text is not in the program's sources (hidden,
+	/// like the strings of ad.ajm), so a new script starts empty.
+	/// </summary>
+	internal static class ReportFormatFile
+	{
+		public static string DefaultText { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// The lead script a new one starts from; its text is not in the program's sources (hidden,
+	/// like the strings of ad.ajm), so a new script starts empty.
+	/// </summary>
+	internal static class FrmLeadAppScript
+	{
+		public static string DefaultText { get { return string.Empty; } }
+	}
+}
