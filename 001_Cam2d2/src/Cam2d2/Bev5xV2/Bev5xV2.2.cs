@@ -1378,53 +1378,6 @@ namespace Cam2d2.Bev5xV2
 namespace Cam2d2.Bev5xV2
 {
 	/// <summary>
-	/// The Adjust3P command's event: shows the three point adjustment window over the editor and
-	/// ends when the window closes.
-	/// </summary>
-	public class Adjust3PEvent : Event3d5x
-	{
-		Adjust3PForm frm;
-		devDept.Geometry.Point3D p1, p2, p3;
-
-		public Adjust3PEvent(string Caption, devDept.Geometry.Point3D p1, devDept.Geometry.Point3D p2, devDept.Geometry.Point3D p3)
-			: base(Caption)
-		{
-			this.p1 = p1;
-			this.p2 = p2;
-			this.p3 = p3;
-		}
-
-		protected override void Startup()
-		{
-			frm = new Adjust3PForm(p1, p2, p3);
-			frm.Owner = BevAPI.MainForm;
-			frm.FormClosed += delegate { End(); };
-			frm.Show();
-		}
-	}
-}
-
-namespace Cam2d2.Bev5xV2
-{
-	/// <summary>
-	/// Trims a path: runs the Trim command (pick a curve, one or two points, the piece to drop)
-	/// as an event.
-	/// </summary>
-	public class TrimPathEvent : Event3d5x
-	{
-		public TrimPathEvent(string Caption)
-			: base(Caption)
-		{
-		}
-
-		protected override void Startup()
-		{
-			CommandTrim.Trim();
-			End();
-		}
-	}
-
-	/// <summary>
 	/// Asks how leaving the editor treats the edited part: QuitMode 0 replaces the existing
 	/// parts, 1 adds a new part, 2 only closes the editor.
 	/// </summary>
