@@ -12390,7 +12390,7 @@ namespace DALVEREX.Genamo
     public class Skyline
     {
         readonly double angle;
-        // Pieces of the envelope in the turned frame: x0 < x1, sorted by x, not overlapping.
+        // Pieces of the envelope in the turned frame as {x0, x1, y0, y1}: x0 < x1, sorted by x, not overlapping.
         readonly List<double[]> pieces = new List<double[]>();
 
         public Skyline(double angle)
@@ -12442,9 +12442,9 @@ namespace DALVEREX.Genamo
                 }
                 // The parts of the piece outside [a, b] stay as they are.
                 if (pc[0] < a)
-                    res.Add(new double[] { pc[0], pc[2], a, At(pc, a) });
+                    res.Add(new double[] { pc[0], a, pc[2], At(pc, a) });
                 if (pc[1] > b)
-                    res.Add(new double[] { b, At(pc, b), pc[1], pc[3] });
+                    res.Add(new double[] { b, pc[1], At(pc, b), pc[3] });
                 if (pc[0] > a) cuts.Add(pc[0]);
                 if (pc[1] < b) cuts.Add(pc[1]);
             }
@@ -12458,22 +12458,22 @@ namespace DALVEREX.Genamo
                 double su = seg(u), sw = seg(w);
                 if (old == null)
                 {
-                    res.Add(new double[] { u, su, w, sw });
+                    res.Add(new double[] { u, w, su, sw });
                     continue;
                 }
                 double ou = At(old, u), ow = At(old, w);
                 double du = su - ou, dw = sw - ow;
                 if (du >= 0 && dw >= 0)
-                    res.Add(new double[] { u, su, w, sw });
+                    res.Add(new double[] { u, w, su, sw });
                 else if (du <= 0 && dw <= 0)
-                    res.Add(new double[] { u, ou, w, ow });
+                    res.Add(new double[] { u, w, ou, ow });
                 else
                 {
                     // The two cross inside: each is the higher on its own side.
                     double xm = u + (w - u) * du / (du - dw);
                     double ym = seg(xm);
-                    res.Add(du > 0 ? new double[] { u, su, xm, ym } : new double[] { u, ou, xm, ym });
-                    res.Add(dw > 0 ? new double[] { xm, ym, w, sw } : new double[] { xm, ym, w, ow });
+                    res.Add(du > 0 ? new double[] { u, xm, su, ym } : new double[] { u, xm, ou, ym });
+                    res.Add(dw > 0 ? new double[] { xm, w, ym, sw } : new double[] { xm, w, ym, ow });
                 }
             }
             res.Sort((p1, p2) => p1[0].CompareTo(p2[0]));
