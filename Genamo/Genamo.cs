@@ -4552,6 +4552,23 @@ namespace DALVEREX.Genamo
         public double ZMin { get { return MinPoint.z; } }
         public double ZMax { get { return MaxPoint.z; } }
 
+        /// <summary>The twelve edges of the box.</summary>
+        public List<Line3d> Edges
+        {
+            get
+            {
+                List<Point3d> p = Points;
+                List<Line3d> res = new List<Line3d>();
+                for (int i = 0; i < 4; i++)
+                {
+                    res.Add(new Line3d(p[i], p[(i + 1) % 4]));
+                    res.Add(new Line3d(p[4 + i], p[4 + (i + 1) % 4]));
+                    res.Add(new Line3d(p[i], p[4 + i]));
+                }
+                return res;
+            }
+        }
+
         public double Volume { get { return Valid ? DX * DY * DZ : 0; } }
 
         /// <summary>Bottom face (min Z) counter-clockwise from MinPoint, then the top face in the same order.</summary>

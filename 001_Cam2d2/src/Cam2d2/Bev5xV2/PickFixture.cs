@@ -121,8 +121,8 @@ namespace Cam2d2.Bev5xV2
             BevAPI.Viewport.Fingers.GetIndex(fpt.X, fpt.Y, out var index, out var ii);
             // The query box is ±1 around the pick in XY. The vertical segment runs 1 below to 1
             // above the part box, so it crosses every triangle at this XY.
-            Extents3d extents = new Extents3d(fpt.X - 1, fpt.Y - 1, bb.MinPoint.z - 1, fpt.X + 1, fpt.Y + 1, bb.MaxPoint.z + 1);
-            var line = new Line3d(fpt.X, fpt.Y, bb.MinPoint.z - 1, fpt.X, fpt.Y, bb.MaxPoint.z + 1);
+            Extents3d extents = new Extents3d(fpt.X - 1, fpt.Y - 1, bb.MinPoint.Z - 1, fpt.X + 1, fpt.Y + 1, bb.MaxPoint.Z + 1);
+            var line = new Line3d(fpt.X, fpt.Y, bb.MinPoint.Z - 1, fpt.X, fpt.Y, bb.MaxPoint.Z + 1);
             
             // This is a preview only. Passing null skips the collision search, so the red line
             // starts at the lowest hit, not at the final contact height.
@@ -152,8 +152,8 @@ namespace Cam2d2.Bev5xV2
           }
           else
           {
-            var line = new Line3d(pt.X, pt.Y, bb.MinPoint.z - 1, pt.X, pt.Y, bb.MaxPoint.z + 1);
-            Extents3d extents = new Extents3d(pt.X - 1, pt.Y - 1, bb.MinPoint.z - 1, pt.X + 1, pt.Y + 1, bb.MaxPoint.z + 1);
+            var line = new Line3d(pt.X, pt.Y, bb.MinPoint.Z - 1, pt.X, pt.Y, bb.MaxPoint.Z + 1);
+            Extents3d extents = new Extents3d(pt.X - 1, pt.Y - 1, bb.MinPoint.Z - 1, pt.X + 1, pt.Y + 1, bb.MaxPoint.Z + 1);
             var res = FindBest(col, line, extents, BevAPI.Viewport.Fingers.suction, gridcol, out var best, out var bestv);
             // A spot is rejected when the segment misses the part or when no collision-free height
             // was found.
@@ -260,8 +260,8 @@ namespace Cam2d2.Bev5xV2
           double yy = fingers.YPos[j];
           var p = new Point3D(xx, yy, 0);
           var cir = new Circle(p, fingers.r);
-          Extents3d extents = new Extents3d(p.X - 1, p.Y - 1, bb.MinPoint.z - 1, p.X + 1, p.Y + 1, bb.MaxPoint.z + 1);
-          var line = new Line3d(p.X, p.Y, bb.MinPoint.z - 1, p.X, p.Y, bb.MaxPoint.z + 1);
+          Extents3d extents = new Extents3d(p.X - 1, p.Y - 1, bb.MinPoint.Z - 1, p.X + 1, p.Y + 1, bb.MaxPoint.Z + 1);
+          var line = new Line3d(p.X, p.Y, bb.MinPoint.Z - 1, p.X, p.Y, bb.MaxPoint.Z + 1);
           // Passing -1 and null skips the height search. Only the hit test matters here.
           FindBest(grid, line, extents, -1, null, out var best, out var bestv);
           if (best != null)
