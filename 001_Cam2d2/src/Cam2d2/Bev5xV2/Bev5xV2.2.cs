@@ -1081,6 +1081,53 @@ namespace DALVEREX.DORROTRA
 namespace Cam2d2.Bev5xV2
 {
 	/// <summary>
+	/// An image as the bytes of a PNG file (the form materials and pictures take textures in).
+	/// </summary>
+	public static class ImageBytes
+	{
+		public static byte[] ToByteArray(this System.Drawing.Image img)
+		{
+			using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
+			{
+				img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+				return ms.ToArray();
+			}
+		}
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// The Adjust3P command's event: shows the three point adjustment window over the editor and
+	/// ends when the window closes.
+	/// </summary>
+	public class Adjust3PEvent : Event3d5x
+	{
+		Adjust3PForm frm;
+		devDept.Geometry.Point3D p1, p2, p3;
+
+		public Adjust3PEvent(string Caption, devDept.Geometry.Point3D p1, devDept.Geometry.Point3D p2, devDept.Geometry.Point3D p3)
+			: base(Caption)
+		{
+			this.p1 = p1;
+			this.p2 = p2;
+			this.p3 = p3;
+		}
+
+		protected override void Startup()
+		{
+			frm = new Adjust3PForm(p1, p2, p3);
+			frm.Owner = BevAPI.MainForm;
+			frm.FormClosed += delegate { End(); };
+			frm.Show();
+		}
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
 	/// Names of the events' option texts (Event3d5x.GetEventName); the texts themselves are not in
 	/// the sources.
 	/// </summary>
@@ -1253,16 +1300,6 @@ namespace Cam2d2
 					return null;
 				double a = (double)f.tilt.Value * Math.PI / 180.0, d = (double)f.direction.Value * Math.PI / 180.0;
 				return new DALVEREX.Genamo.Vector3d(Math.Sin(a) * Math.Cos(d), Math.Sin(a) * Math.Sin(d), Math.Cos(a));
-	/// An image as the bytes of a PNG file (the form materials and pictures take textures in).
-	/// </summary>
-	public static class ImageBytes
-	{
-		public static byte[] ToByteArray(this System.Drawing.Image img)
-		{
-			using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
-			{
-				img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-				return ms.ToArray();
 			}
 		}
 	}
@@ -1337,29 +1374,4 @@ namespace Cam2d2.Bev5xV2
             return ClosestPointOnCurve(new devDept.Eyeshot.Entities.LinearPath(pts), ray);
         }
     }
-}
-	/// The Adjust3P command's event: shows the three point adjustment window over the editor and
-	/// ends when the window closes.
-	/// </summary>
-	public class Adjust3PEvent : Event3d5x
-	{
-		Adjust3PForm frm;
-		devDept.Geometry.Point3D p1, p2, p3;
-
-		public Adjust3PEvent(string Caption, devDept.Geometry.Point3D p1, devDept.Geometry.Point3D p2, devDept.Geometry.Point3D p3)
-			: base(Caption)
-		{
-			this.p1 = p1;
-			this.p2 = p2;
-			this.p3 = p3;
-		}
-
-		protected override void Startup()
-		{
-			frm = new Adjust3PForm(p1, p2, p3);
-			frm.Owner = BevAPI.MainForm;
-			frm.FormClosed += delegate { End(); };
-			frm.Show();
-		}
-	}
 }
