@@ -966,6 +966,29 @@ namespace ad
 namespace Cam2d2.Bev5xV2
 {
 	/// <summary>
+	/// Captions of the toolpath dialog's events and its wait window, the same kind of holder as
+	/// Lex: nothing is decoded, every called accessor returns an empty string.
+	/// </summary>
+	public static class @this
+	{
+		public static string ascent2 { get { return string.Empty; } }
+		public static string pleasewait { get { return string.Empty; } }
+		public static string processcollisions { get { return string.Empty; } }
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// Where the dialogs keep their control states in the user configuration. The toolpath
+	/// dialog's Show all box is read from the section and key its change handler writes.
+	/// </summary>
+	public static class UserParam
+	{
+		public static class Data
+		{
+			public static string Param_ToolpathForm_panel1_ShowAll_Checked { get { return ad.ajm.jfm(); } }
+			public static string Param_ToolpathForm_panel1_ShowAll_Title { get { return ad.ajm.wrr(); } }
 	/// The values of Machine2.AxisDirection (the order of the machine form's axis direction
 	/// list): which machine axes run opposite to the drawing's.
 	/// </summary>
@@ -1308,6 +1331,31 @@ namespace Cam2d2
 namespace Cam2d2.Bev5xV2
 {
 	/// <summary>
+	/// The Adjust3P command's event: shows the three point adjustment window over the editor and
+	/// ends when the window closes.
+	/// </summary>
+	public class Adjust3PEvent : Event3d5x
+	{
+		Adjust3PForm frm;
+		devDept.Geometry.Point3D p1, p2, p3;
+
+		public Adjust3PEvent(string Caption, devDept.Geometry.Point3D p1, devDept.Geometry.Point3D p2, devDept.Geometry.Point3D p3)
+			: base(Caption)
+		{
+			this.p1 = p1;
+			this.p2 = p2;
+			this.p3 = p3;
+		}
+
+		protected override void Startup()
+		{
+			frm = new Adjust3PForm(p1, p2, p3);
+			frm.Owner = BevAPI.MainForm;
+			frm.FormClosed += delegate { End(); };
+			frm.Show();
+		}
+	}
+}
 	/// Edits one stop of a rapid move: its name and whether it is conditional. cmd comes back 1
 	/// to set the stop active, 2 to clear it (offered only on a stop that is active), 0 to leave
 	/// it as it was.

@@ -105,6 +105,9 @@ namespace DALVEREX.DORROTRA
         /// told in a message when not.
         /// </summary>
         public static bool PreLicenseCheck(string module)
+        /// Whether the licence enables the CAM module asked for; a refusal is told.
+        /// </summary>
+        public static bool CheckCamAllowed(string module)
         {
             return clu(module);
         }
@@ -113,6 +116,18 @@ namespace DALVEREX.DORROTRA
         /// Whether a valid licence is present.
         /// </summary>
         public static bool LIP()
+        /// Stops the licence's background validation (the check of a floating or rented licence).
+        /// </summary>
+        public static void StopFloatingTimer()
+        {
+            if (DALVEREXLicense != null)
+                DALVEREXLicense.CloseBackgroundValidation();
+        }
+
+        /// <summary>
+        /// Whether the program's licence is valid.
+        /// </summary>
+        public static bool licenseisvalid()
         {
             return DALVEREXLicense != null && DALVEREXLicense.GetIsValid();
         }
@@ -123,6 +138,11 @@ namespace DALVEREX.DORROTRA
         public static bool IsUnlockedFully(object feature)
         {
             return clu(feature.ToString(), false, false, true);
+        /// Whether the licence enables the feature, without a message.
+        /// </summary>
+        public static bool licenseok(string feature)
+        {
+            return clu(feature, true, false, false);
         }
     }
 }

@@ -640,6 +640,67 @@ namespace DALVEREX.DORROTRA
         {
             MainForm.PlaceFormAtRight(form);
         }
+
+        // Texts asked for through Program; like LTF's, the ones without a key are empty.
+        // Hidden strings (of the ad.ajm kind) that the sort-polylines form shows: empty here.
+        public static string Txt839 { get { return ""; } }
+        public static string Txt4791 { get { return ""; } }
+        public static string Txt4792 { get { return ""; } }
+        public static string Txt4793 { get { return ""; } }
+        public static string Txt4794 { get { return ""; } }
+        public static string Txt4795 { get { return ""; } }
+        public static string Txt4796 { get { return ""; } }
+        public static string Txt4797 { get { return ""; } }
+        public static string Txt4798 { get { return ""; } }
+
+        public static class LTF
+        {
+            public static string Empty { get { return global::DALVEREX.DORROTRA.LTF.Empty; } }
+            public static string Info { get { return global::DALVEREX.DORROTRA.LTF.Info; } }
+            public static string AnErrorOccurredWhileSavingTheTemplate { get { return ""; } }
+            public static string AssignDataField { get { return ""; } }
+            public static string CanOnlyBeExecutedInRootTable { get { return ""; } }
+            public static string CanOnlyBeExecutedOutsideOfOtherFields { get { return ""; } }
+            public static string CanOnlyBeSetOutsideOfOtherFields { get { return ""; } }
+            public static string EditMergeBlocksDialog { get { return ""; } }
+            public static string EditReportCaption { get { return ""; } }
+            public static string EditTemplateCaption { get { return ""; } }
+            public static string InsertDate { get { return ""; } }
+            public static string LabelTablesCanOnlyBeCreatedFromMainTable { get { return ""; } }
+            public static string NoPrinterWasFoundForPrinting { get { return ""; } }
+            public static string OpenPrintPreview { get { return ""; } }
+            public static string RunScriptQuestion { get { return ""; } }
+            public static string SaveChangedTemplate { get { return ""; } }
+            public static string SaveReportBeforeClose { get { return ""; } }
+            public static string SaveTemplateBeforeClose { get { return ""; } }
+            public static string TableDesign { get { return ""; } }
+            public static string ThisTemplateCanNotBeLoaded { get { return ""; } }
+        /// <summary>
+        /// The report designer's strings (Program.LTF), read through the translator as LTF's are.
+        /// </summary>
+        public static class LTF
+        {
+            public static string Empty => DALVEREX.DORROTRA.LTF.Empty;
+            public static string Info => DALVEREX.DORROTRA.LTF.Info;
+            public static string AnErrorOccurredWhileSavingTheTemplate => Translator.GetString(ad.ajm.zwhl());
+            public static string AssignDataField => Translator.GetString(ad.ajm.zwhm());
+            public static string CanOnlyBeExecutedInRootTable => Translator.GetString(ad.ajm.zwhn());
+            public static string CanOnlyBeExecutedOutsideOfOtherFields => Translator.GetString(ad.ajm.zwho());
+            public static string CanOnlyBeSetOutsideOfOtherFields => Translator.GetString(ad.ajm.zwhp());
+            public static string EditMergeBlocksDialog => Translator.GetString(ad.ajm.zwhq());
+            public static string EditReportCaption => Translator.GetString(ad.ajm.zwhr());
+            public static string EditTemplateCaption => Translator.GetString(ad.ajm.zwhs());
+            public static string InsertDate => Translator.GetString(ad.ajm.zwht());
+            public static string LabelTablesCanOnlyBeCreatedFromMainTable => Translator.GetString(ad.ajm.zwhu());
+            public static string NoPrinterWasFoundForPrinting => Translator.GetString(ad.ajm.zwhv());
+            public static string OpenPrintPreview => Translator.GetString(ad.ajm.zwhw());
+            public static string RunScriptQuestion => Translator.GetString(ad.ajm.zwhx());
+            public static string SaveChangedTemplate => Translator.GetString(ad.ajm.zwhy());
+            public static string SaveReportBeforeClose => Translator.GetString(ad.ajm.zwhz());
+            public static string SaveTemplateBeforeClose => Translator.GetString(ad.ajm.zwia());
+            public static string TableDesign => Translator.GetString(ad.ajm.zwib());
+            public static string ThisTemplateCanNotBeLoaded => Translator.GetString(ad.ajm.zwic());
+        }
     }
 
     /// <summary>

@@ -393,7 +393,7 @@ namespace DALVEREX.DORROTRA.CAD
                 Drawing drw = CoreAPI.CurrentDrawing;
                 if (drw == null)
                     return null;
-                VariableSpace vs = drw.DrawingObjects["CADVARIABLES"];
+                VariableSpace vs = (drw.DrawingObjects.TryGetValue("CADVARIABLES", out object o) ? o : null) as VariableSpace;
                 return vs as CADVariables;
             }
         }
@@ -421,6 +421,23 @@ namespace DALVEREX.DORROTRA.CAD
                 ctx.Dispose();
             }
         }
+
+        /// <summary>
+        /// A line or circle in the current drawing with the drawing's current settings.
+        /// </summary>
+        public static LinkListNode<Entity> AddLine(Line2d line)
+        {
+            return CoreAPI.AddEntity(CoreAPI.CurrentDrawing, new EntityLine(line));
+        }
+
+        public static LinkListNode<Entity> AddCircle(Circle2d circle)
+        {
+            return CoreAPI.AddEntity(CoreAPI.CurrentDrawing, new EntityCircle(circle));
+        }
+        // Hidden strings of the CAD commands' prompts (of the ad.ajm kind): empty here.
+        public static string Str_BasePoint { get { return ""; } }
+        public static string Str_SpaceString { get { return ""; } }
+        public static string Str_EmptyString { get { return ""; } }
     }
 
     [Serializable]
@@ -432,5 +449,10 @@ namespace DALVEREX.DORROTRA.CAD
         /// deserialization also goes through this setter, so clamping applies to loaded files too.
         /// </summary>
         public int MaxHatch { get { return maxhatch; } set { if (value < 100) maxhatch = 100; else if (value > 100000) maxhatch = 100000; else maxhatch = value; } }
+
+        /// <summary>
+        /// The pattern a hatch falls back to: the built-in one HatchPattern's thumbnails fall back to.
+        /// </summary>
+        public static string DefaultPatternName { get { return ad.ajm.rgy(); } }
     }
 }
