@@ -1,5 +1,5 @@
-using System;
 using System.Collections.Generic;
+using System;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA
@@ -325,6 +325,8 @@ namespace DALVEREX.DORROTRA
         public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt = null)
         {
             return SelectEntity(out ent, prompt, null, (EntityFilterDelegate)null);
+        }
+
         /// <summary>
         /// A box from two picked corners; it stays def unless both corners are given.
         /// </summary>
