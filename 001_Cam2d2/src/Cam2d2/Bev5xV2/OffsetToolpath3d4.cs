@@ -568,7 +568,7 @@ namespace Cam2d2.Bev5xV2
    
         private static List<Vector3d> TestFindNormals(List<CutNode> pts)
         {
-            var grid = BevAPI.CollectTriangles(out _, null, 20);
+            var grid = BevAPI.CollectTriangles(out Extents3d _, null, 20);
             List<Vector3d> normals = new List<Vector3d>();
             for (int i = 0; i < pts.Count; i++)
             {

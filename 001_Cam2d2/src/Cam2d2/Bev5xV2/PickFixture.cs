@@ -90,7 +90,7 @@ namespace Cam2d2.Bev5xV2
         // and cylinder entities in `created` instead.
         BevAPI.Viewport.Fingers.Display = false;
         BevAPI.Invalidate();
-        var col = BevAPI.CollectTriangles(out var bb);
+        var col = BevAPI.CollectTriangles(out Extents3d bb);
         // The probe triangles are checked against the part triangles. The probe is moved by the
         // translation passed to Collision in IntervalHalf.
         var gridcol = new CollisionDetection(col.ToList(), stri);
