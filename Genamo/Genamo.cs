@@ -4655,7 +4655,7 @@ namespace DALVEREX.Genamo
         public double ZMin { get { return MinPoint.z; } }
         public double ZMax { get { return MaxPoint.z; } }
 
-        /// <summary>The twelve edges: the bottom face, the top face, then the four upright ones (corners as in Points).</summary>
+        /// <summary>The twelve edges of the box.</summary>
         public List<Line3d> Edges
         {
             get
@@ -4665,8 +4665,8 @@ namespace DALVEREX.Genamo
                 for (int i = 0; i < 4; i++)
                 {
                     res.Add(new Line3d(p[i], p[(i + 1) % 4]));
-                    res.Add(new Line3d(p[i + 4], p[(i + 1) % 4 + 4]));
-                    res.Add(new Line3d(p[i], p[i + 4]));
+                    res.Add(new Line3d(p[4 + i], p[4 + (i + 1) % 4]));
+                    res.Add(new Line3d(p[i], p[4 + i]));
                 }
                 return res;
             }

@@ -1302,18 +1302,6 @@ namespace Cam2d2.Bev5xV2
 		public static string BLOCK2 { get { return nameof(BLOCK2); } }
 	}
 
-	/// <summary>
-	/// Resource texts of the module's forms and events; their texts are not in the sources, so
-	/// like Lex every called accessor returns an empty string.
-	/// </summary>
-	public static partial class Strings
-	{
-		public static string Bev_Types_RalleriaWarp_025 { get { return string.Empty; } }
-		public static string Bev_Types_TextForm__0_010 { get { return string.Empty; } }
-		public static string Bev_Types_TextForm__0_011 { get { return string.Empty; } }
-		public static string Bev_Types_TextForm__0_012 { get { return string.Empty; } }
-	}
-
 	public static partial class PartsEditor_Resources
 	{
 		public static string DistanceInput { get { return string.Empty; } }
