@@ -275,6 +275,11 @@ namespace DALVEREX.Genamo
 			return new Arc2d(l.Start, l.End, 0);
 		}
 
+		public static Arc2d CreateFromLine(Point2d start, Point2d end)
+		{
+			return new Arc2d(start, end, 0);
+		}
+
 		/// <summary>
 		/// Arc from p1 through p2 to p3; straight when the points are in line.
 		/// </summary>

@@ -174,11 +174,6 @@ namespace ae
 	}
 
 	/// <summary>
-	/// The licence's machine side: the floating licence slots of this site (which computer holds
-	/// each), kept in the shared user configuration; the protection key's id; and this
-	/// computer's description sent to the licence server.
-	/// </summary>
-	/// <summary>
 	/// The protection key: the features it holds (cxw) enable what they name. The key's client
 	/// (a stand-in) finds no key, so it holds none.
 	/// </summary>
@@ -190,6 +185,11 @@ namespace ae
 		}
 	}
 
+	/// <summary>
+	/// The licence's machine side: the floating licence slots of this site (which computer holds
+	/// each), kept in the shared user configuration; the licence file and the protection keys
+	/// (ProtectedKeyLicenseManager's); and this computer's description sent to the licence server.
+	/// </summary>
 	internal static class afd
 	{
 		/// <summary>The licence file (the floating licence) set for this site, else empty.</summary>
@@ -311,12 +311,11 @@ namespace ae
 	{
 		internal static bool ActivateLicense(DorrotraLicense license)
 		{
-			string password = null;
 			string user = Ask(LTF.User, LTF.Password);
 			if (user == null)
 				return false;
 			int split = user.IndexOf('\n');
-			password = user.Substring(split + 1);
+			string password = user.Substring(split + 1);
 			user = user.Substring(0, split);
 			return Done(license.Activate(Environment.MachineName, ad.ajm.dkb(), out string message, out bool connectionError, MyLicenseModule.None, false, false, user, password), message);
 		}
