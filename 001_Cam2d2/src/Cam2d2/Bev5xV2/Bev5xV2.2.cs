@@ -753,6 +753,7 @@ namespace DALVEREX.DORROTRA.LanguageStrings
 		public static string SelectErased { get { return string.Empty; } }
 		public static string SelectMesh { get { return string.Empty; } }
 		public static string StlFilter { get { return string.Empty; } }
+		public static string TextHeight { get { return string.Empty; } }
 	}
 }
 
@@ -960,4 +961,428 @@ namespace ad
 		public static string TwoPoints { get { return string.Empty; } }
 		public static string noFullstop { get { return string.Empty; } }
 	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// Captions of the toolpath dialog's events and its wait window, the same kind of holder as
+	/// Lex: nothing is decoded, every called accessor returns an empty string.
+	/// </summary>
+	public static class @this
+	{
+		public static string ascent2 { get { return string.Empty; } }
+		public static string pleasewait { get { return string.Empty; } }
+		public static string processcollisions { get { return string.Empty; } }
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// Where the dialogs keep their control states in the user configuration. The toolpath
+	/// dialog's Show all box is read from the section and key its change handler writes.
+	/// </summary>
+	public static class UserParam
+	{
+		public static class Data
+		{
+			public static string Param_ToolpathForm_panel1_ShowAll_Checked { get { return ad.ajm.jfm(); } }
+			public static string Param_ToolpathForm_panel1_ShowAll_Title { get { return ad.ajm.wrr(); } }
+	/// The values of Machine2.AxisDirection (the order of the machine form's axis direction
+	/// list): which machine axes run opposite to the drawing's.
+	/// </summary>
+	public static class MachineAxisDirections
+	{
+		public const int Standard = 0;
+		public const int FlippedX = 1;
+		public const int FlippedY = 2;
+		public const int FlippedZ = 3;
+		public const int FlippedXY = 4;
+		public const int FlippedYZ = 5;
+		public const int FlippedXYZ = 6;
+		public const int Rotated = 7;
+	}
+
+	/// <summary>
+	/// The values of StockForm.StockMode: None is no stock.
+	/// </summary>
+	public static class EnumStockMode
+	{
+		public const int None = 0;
+	}
+
+	/// <summary>
+	/// Keys of the bevel module's settings file.
+	/// </summary>
+	public static partial class CKeys
+	{
+		public static string CatcherRapidDefaultHeight { get { return nameof(CatcherRapidDefaultHeight); } }
+		public static string CatcherRapidOffset { get { return nameof(CatcherRapidOffset); } }
+	}
+
+	/// <summary>
+	/// The bevel module's settings file (a UserConfig id).
+	/// </summary>
+	public static class ConfigurationForm
+	{
+		public static string ConfigurationFile { get { return "Bev5xConfiguration"; } }
+	}
+
+	/// <summary>
+	/// Texts shown by the module's tools, translated to the user's language.
+	/// </summary>
+	public static class DORROTRATools
+	{
+		public static string Translate(string text)
+		{
+			return DALVEREX.DORROTRA.Translator.GetString(text);
+		}
+	}
+
+	/// <summary>
+	/// Names of the two blocks the collision test builds.
+	/// </summary>
+	public static partial class Res
+	{
+		public static string BLOCK1 { get { return nameof(BLOCK1); } }
+		public static string BLOCK2 { get { return nameof(BLOCK2); } }
+	}
+
+	/// <summary>
+	/// Resource texts of the module's forms and events; their texts are not in the sources, so
+	/// like Lex every called accessor returns an empty string.
+	/// </summary>
+	public static partial class Strings
+	{
+		public static string Bev_Types_RalleriaWarp_025 { get { return string.Empty; } }
+	}
+
+	public static partial class PartsEditor_Resources
+	{
+		public static string DistanceInput { get { return string.Empty; } }
+		public static string PointInput { get { return string.Empty; } }
+		public static string PointInput1 { get { return string.Empty; } }
+		public static string NextPreviousEvent { get { return string.Empty; } }
+		public static string NextPreviousEvent1 { get { return string.Empty; } }
+	}
+
+	public static partial class SelectFaces_Resources
+	{
+		public static string DropCurveMsg { get { return string.Empty; } }
+		public static string DropCurveMsgTitle { get { return string.Empty; } }
+	}
+
+	public static partial class SketchTool_Resources
+	{
+		public static string AlignToolText1 { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Help topic ids of the module's forms.
+	/// </summary>
+	public static partial class CamLibHelpID
+	{
+		public static string DataPointsEvent { get { return nameof(DataPointsEvent); } }
+	}
+}
+
+namespace DALVEREX.DORROTRA
+{
+	/// <summary>
+	/// Settings file names (UserConfig ids).
+	/// </summary>
+	public static class CalcPath
+	{
+		public static class FileNames
+		{
+			public static string TXTcfg { get { return nameof(TXTcfg); } }
+		}
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// An image as the bytes of a PNG file (the form materials and pictures take textures in).
+	/// </summary>
+	public static class ImageBytes
+	{
+		public static byte[] ToByteArray(this System.Drawing.Image img)
+		{
+			using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
+			{
+				img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+				return ms.ToArray();
+	/// Names of the events' option texts (Event3d5x.GetEventName); the texts themselves are not in
+	/// the sources.
+	/// </summary>
+	public enum EventData
+	{
+		GuppyTuner_Adjust_Height_, GuppyTuner_750mm__30_, GuppyTuner_1000mm__40_, GuppyTuner_1250mm__50_,
+		GuppyTuner_1500mm__60_, GuppyTuner_1750mm__70_, GuppyTuner_2000mm__80_, GuppyTuner_2250mm__90_,
+		GuppyTuner_2500mm__100_, GuppyTuner_2750mm__110_, GuppyTuner_3000mm__120_, GuppyTuner_Exact_Height_,
+		GuppyTuner_Max_Height
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// Prompts and option ids of the sketch and toolpath events. Their texts are not in the
+	/// sources: like Lex, every called accessor returns an empty string.
+	/// </summary>
+	public static class CommandMessage
+	{
+		public static string Or { get { return string.Empty; } }
+		public static string Ready { get { return string.Empty; } }
+		public static string Sketch_NewVector { get { return string.Empty; } }
+		public static string Sketch5X_AutoSelectPlane { get { return string.Empty; } }
+		public static string Sketch5X_FlipPlane { get { return string.Empty; } }
+		public static string Sketch5X_NewLeadVector { get { return string.Empty; } }
+		public static string Sketch5X_SelectNormal { get { return string.Empty; } }
+		public static string Sketch5X_SelectPlane { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Localized texts looked up by key; the texts are not in the sources: like Lex, each gives an
+	/// empty string.
+	/// </summary>
+	public static class Localization
+	{
+		public static string GetString(string key) { return string.Empty; }
+
+		public static class Text
+		{
+			public static string UNTITLED { get { return string.Empty; } }
+		}
+	}
+
+	/// <summary>
+	/// Settings names and texts of the spiral marking form; like Lex, each gives an empty string.
+	/// </summary>
+	public static class LocText
+	{
+		public static string SetGeneral { get { return string.Empty; } }
+		public static string SetGeneral2 { get { return string.Empty; } }
+		public static string SetGeneral3 { get { return string.Empty; } }
+		public static string SetGeneral4 { get { return string.Empty; } }
+		public static string SpiralMarking { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Texts of the head adjust form; like Lex, each gives an empty string.
+	/// </summary>
+	public static class CultureMatching
+	{
+		public static class FormDialogs
+		{
+			public static class HeadAdjustForm
+			{
+				public static string NoValidFound { get { return string.Empty; } }
+				public static string Normal { get { return string.Empty; } }
+				public static string Singularity { get { return string.Empty; } }
+				public static string TransformViewerType { get { return string.Empty; } }
+			}
+		}
+	}
+
+	/// <summary>
+	/// Settings names of the microjoint form; like Lex, each gives an empty string.
+	/// </summary>
+	public static class CONFIG
+	{
+		public static string EIGENSHAPES { get { return string.Empty; } }
+		public static string MICROJOINT_LEADIN { get { return string.Empty; } }
+		public static string MICROJOINT_LEADOUT { get { return string.Empty; } }
+		public static string MICROJOINT_WIDTH { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Texts of the text event; like Lex, each gives an empty string.
+	/// </summary>
+	public static partial class Strings
+	{
+		public static string Bev_Types_TextForm__0_010 { get { return string.Empty; } }
+		public static string Bev_Types_TextForm__0_011 { get { return string.Empty; } }
+		public static string Bev_Types_TextForm__0_012 { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Common texts; like Lex, each gives an empty string.
+	/// </summary>
+	public static class General
+	{
+		public static string EmptyString { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// The characters a typed point may hold; like Lex, each gives an empty string.
+	/// </summary>
+	public static class LTT
+	{
+		public static string Comma { get { return string.Empty; } }
+		public static string ValidPointChar { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Help topic ids of the bevel forms; like Lex, each gives an empty string.
+	/// </summary>
+	public static class Help
+	{
+		public static class HelpID
+		{
+			public static string ObjectSnap { get { return string.Empty; } }
+		}
+	}
+}
+
+namespace DALVEREX.DORROTRA
+{
+	/// <summary>
+	/// Messages by their English text: no translation table is in the sources, so the text given
+	/// is the message.
+	/// </summary>
+	public static class Globs
+	{
+		public static string GetMessage(string text) { return text; }
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Asks for a fixed tool vector by two angles in degrees: its tilt from the Z axis and the
+	/// direction of that tilt in the XY plane, measured from the X axis.
+	/// </summary>
+	public class AngleDirVectorForm : System.Windows.Forms.Form
+	{
+		System.Windows.Forms.NumericUpDown tilt = new System.Windows.Forms.NumericUpDown { Left = 120, Top = 12, Width = 90, Minimum = -180, Maximum = 180, DecimalPlaces = 2 };
+		System.Windows.Forms.NumericUpDown direction = new System.Windows.Forms.NumericUpDown { Left = 120, Top = 42, Width = 90, Minimum = -360, Maximum = 360, DecimalPlaces = 2 };
+
+		public AngleDirVectorForm()
+		{
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			MinimizeBox = MaximizeBox = false;
+			ClientSize = new System.Drawing.Size(224, 110);
+			var ok = new System.Windows.Forms.Button { Left = 40, Top = 76, Width = 80, DialogResult = System.Windows.Forms.DialogResult.OK, Text = "OK" };
+			var cancel = new System.Windows.Forms.Button { Left = 130, Top = 76, Width = 80, DialogResult = System.Windows.Forms.DialogResult.Cancel, Text = "Cancel" };
+			Controls.Add(new System.Windows.Forms.Label { Left = 8, Top = 14, Width = 110, Text = "Tilt (°)" });
+			Controls.Add(new System.Windows.Forms.Label { Left = 8, Top = 44, Width = 110, Text = "Direction (°)" });
+			Controls.AddRange(new System.Windows.Forms.Control[] { tilt, direction, ok, cancel });
+			AcceptButton = ok;
+			CancelButton = cancel;
+		}
+
+		/// <summary>
+		/// The unit vector the dialog gives; null when it is cancelled.
+		/// </summary>
+		public static DALVEREX.Genamo.Vector3d GetFixedVector()
+		{
+			using (AngleDirVectorForm f = new AngleDirVectorForm())
+			{
+				if (f.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return null;
+				double a = (double)f.tilt.Value * Math.PI / 180.0, d = (double)f.direction.Value * Math.PI / 180.0;
+				return new DALVEREX.Genamo.Vector3d(Math.Sin(a) * Math.Cos(d), Math.Sin(a) * Math.Sin(d), Math.Cos(a));
+			}
+		}
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// The Adjust3P command's event: shows the three point adjustment window over the editor and
+	/// ends when the window closes.
+	/// </summary>
+	public class Adjust3PEvent : Event3d5x
+	{
+		Adjust3PForm frm;
+		devDept.Geometry.Point3D p1, p2, p3;
+
+		public Adjust3PEvent(string Caption, devDept.Geometry.Point3D p1, devDept.Geometry.Point3D p2, devDept.Geometry.Point3D p3)
+			: base(Caption)
+		{
+			this.p1 = p1;
+			this.p2 = p2;
+			this.p3 = p3;
+		}
+
+		protected override void Startup()
+		{
+			frm = new Adjust3PForm(p1, p2, p3);
+			frm.Owner = BevAPI.MainForm;
+			frm.FormClosed += delegate { End(); };
+			frm.Show();
+		}
+	}
+}
+	/// Edits one stop of a rapid move: its name and whether it is conditional. cmd comes back 1
+	/// to set the stop active, 2 to clear it (offered only on a stop that is active), 0 to leave
+	/// it as it was.
+	/// </summary>
+	public class StopForm : System.Windows.Forms.Form
+	{
+		System.Windows.Forms.TextBox name = new System.Windows.Forms.TextBox { Left = 8, Top = 30, Width = 250 };
+		System.Windows.Forms.CheckBox conditional = new System.Windows.Forms.CheckBox { Left = 8, Top = 58, Width = 250, Text = "Conditional" };
+		System.Windows.Forms.Button set = new System.Windows.Forms.Button { Left = 8, Top = 90, Width = 80, Text = "OK" };
+		System.Windows.Forms.Button clear = new System.Windows.Forms.Button { Left = 93, Top = 90, Width = 80, Text = "Remove" };
+		System.Windows.Forms.Button cancel = new System.Windows.Forms.Button { Left = 178, Top = 90, Width = 80, Text = "Cancel", DialogResult = System.Windows.Forms.DialogResult.Cancel };
+		int cmd;
+
+		StopForm(string stopname, bool cond, devDept.Geometry.Point3D position, bool inactive)
+		{
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			MinimizeBox = MaximizeBox = false;
+			ClientSize = new System.Drawing.Size(266, 124);
+			Controls.Add(new System.Windows.Forms.Label { Left = 8, Top = 8, Width = 250, Text = position == null ? string.Empty : position.ToString() });
+			name.Text = stopname;
+			conditional.Checked = cond;
+			clear.Enabled = !inactive;
+			set.Click += (s, e) => { cmd = 1; DialogResult = System.Windows.Forms.DialogResult.OK; };
+			clear.Click += (s, e) => { cmd = 2; DialogResult = System.Windows.Forms.DialogResult.OK; };
+			Controls.AddRange(new System.Windows.Forms.Control[] { name, conditional, set, clear, cancel });
+			AcceptButton = set;
+			CancelButton = cancel;
+		}
+
+		public static void EditStop(ref string name, ref bool conditional, devDept.Geometry.Point3D position, bool inactive, out int cmd)
+		{
+			using (StopForm f = new StopForm(name, conditional, position, inactive))
+			{
+				cmd = 0;
+				if (f.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return;
+				cmd = f.cmd;
+				name = f.name.Text;
+				conditional = f.conditional.Checked;
+			}
+		}
+	}
+}
+
+namespace Cam2d2.Bev5xV2
+{
+    public static partial class BevAPI
+    {
+        /// <summary>
+        /// The short form: the plane is searched for at most 500 along dir, the default height of
+        /// the collision tests.
+        /// </summary>
+        public static double VecDistToPlane(Point3D pt, Vector3D dir, Plane plane)
+        {
+            return VecDistToPlane(pt, dir, plane, 500);
+        }
+
+        /// <summary>
+        /// The point of the polyline through pts nearest to the line through ray.
+        /// </summary>
+        public static Point3D ClosestPointOnCurve(List<Point3D> pts, Segment3D ray)
+        {
+            return ClosestPointOnCurve(new devDept.Eyeshot.Entities.LinearPath(pts), ray);
+        }
+    }
 }

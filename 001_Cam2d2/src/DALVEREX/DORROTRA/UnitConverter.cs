@@ -177,6 +177,7 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
+        /// A value per unit (e.g. mm/s) in other units of the same kinds (e.g. in/min).
         /// A value of a compound unit (per unit, as kg/m3 or mm/min) in another: from per
         /// fromper to to per toper.
         /// </summary>
