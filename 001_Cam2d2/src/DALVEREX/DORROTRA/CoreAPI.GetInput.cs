@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using DALVEREX.Genamo;
 
@@ -399,4 +400,3 @@ namespace DALVEREX.DORROTRA
         }
     }
 }
-using System.Collections.Generic;

@@ -7036,11 +7036,11 @@ namespace DALVEREX.DORROTRA
         public static string minusbtn { get { return ""; } }
         public static string preferences { get { return ""; } }
         public static string rAJ { get { return ""; } }
-        #endregion
         #region Refresh
         public static string Refresh
         {
             get { return GetString(ad.ajm.zwhd()); }
         }
+        #endregion
     }
 }

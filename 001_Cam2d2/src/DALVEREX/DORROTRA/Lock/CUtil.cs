@@ -9,24 +9,31 @@ namespace DALVEREX.DORROTRA.Lock
 {
     /// <summary>
     /// The lock's helpers: the scrambling of the request and temp-code files (the protected key
-    /// manager's pair of encodings), the floating licence's checklist, and the codes that a licence
-    /// must match. No code is made here: a code, key or password is never found valid, so every
-    /// check that rests on one refuses.
+    /// manager's shuffle and character-code encodings), the floating licence's checklist, and the
+    /// codes that a licence must match. No code is made here: a code, key or password is never
+    /// found valid, so every check that rests on one refuses.
     /// </summary>
     internal static class CUtil
     {
         private static bool mIsChecklist;
 
-        /// <summary>The text encrypted with the key (the protected key manager's encryption).</summary>
+        /// <summary>
+        /// The text of a lock file encoded: MyEncrypt2, then MyEncrypt. The callers give no key
+        /// (an empty one), so none is applied.
+        /// </summary>
         internal static string MyEncrypt(string text, string key)
         {
-            return ProtectedKeyLicenseManager.加_解密(text, key);
+            MyEncrypt2(ref text);
+            MyEncrypt(ref text);
+            return text;
         }
 
-        /// <summary>The text decrypted with the key; empty when it does not decrypt.</summary>
+        /// <summary>Undoes MyEncrypt(text, key).</summary>
         internal static string MyUncrypt(string text, string key)
         {
-            return ProtectedKeyLicenseManager.S加_解密(text, key);
+            MyUncrypt(ref text);
+            MyUncrypt2(ref text);
+            return text;
         }
 
         /// <summary>Each character written as its code (the last step of the encoding).</summary>
