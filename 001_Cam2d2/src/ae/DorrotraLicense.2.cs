@@ -215,6 +215,18 @@ namespace ae
 			ProtectedKeyLicenseManager.ProtectOld = protectOld;
 		}
 
+		/// <summary>The text encrypted with the key.</summary>
+		internal static string cuz(string text, string key)
+		{
+			return ProtectedKeyLicenseManager.加_解密(text, key);
+		}
+
+		/// <summary>The text decrypted with the key; empty when it does not decrypt.</summary>
+		internal static string cva(string text, string key)
+		{
+			return ProtectedKeyLicenseManager.S加_解密(text, key);
+		}
+
 		internal static string cuz(DateTime date)
 		{
 			return ProtectedKeyLicenseManager.FormatDate(date);

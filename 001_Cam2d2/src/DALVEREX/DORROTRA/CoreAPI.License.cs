@@ -126,12 +126,36 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
+        /// Whether the licence enables the CAM module asked for; a refusal is told.
+        /// </summary>
+        public static bool CheckCamAllowed(string module)
+        {
+            return clu(module);
+        }
+
+        /// <summary>
         /// Stops the licence's background validation (the check of a floating or rented licence).
         /// </summary>
         public static void StopFloatingTimer()
         {
             if (DALVEREXLicense != null)
                 DALVEREXLicense.CloseBackgroundValidation();
+        }
+
+        /// <summary>
+        /// Whether the program's licence is valid.
+        /// </summary>
+        public static bool licenseisvalid()
+        {
+            return DALVEREXLicense != null && DALVEREXLicense.GetIsValid();
+        }
+
+        /// <summary>
+        /// Whether the licence enables the feature, without a message.
+        /// </summary>
+        public static bool licenseok(string feature)
+        {
+            return clu(feature, true, false, false);
         }
     }
 }
