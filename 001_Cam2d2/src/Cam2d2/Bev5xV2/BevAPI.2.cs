@@ -797,12 +797,12 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// A grid of the model's triangles (or those of ents) for fast lookups near a point; ext is
-        /// the box around them.
+        /// A grid of the visible model's triangles (or those of ents) for fast lookups near a point;
+        /// ext is the box around them.
         /// </summary>
         public static DALVEREX.Genamo.GeometryGrid3d<Triangle3d> CollectTriangles(out Extents3d ext, List<Entity> ents = null, int divisions = 20)
         {
-            List<Triangle3d> tris = GetTriangles(ents, true);
+            List<Triangle3d> tris = GetTriangles(ents, ents == null);
             DALVEREX.Genamo.Extents3d box = new DALVEREX.Genamo.Extents3d();
             foreach (Triangle3d t in tris)
                 box.Append(t.Extents);
