@@ -13,8 +13,8 @@ namespace DALVEREX.DORROTRA.CAD
 
         public static void Load()
         {
-            // Each new drawing gets its CADVariables under the translated name; the read and write
-            // handlers find it only through the same Translator.Get call.
+            // Each new drawing gets its CADVariables under the name CadAPI.Variables reads
+            // ("CADVARIABLES"); the read and write handlers find it under the same name.
             SystemEvents.OnNewDrawing              += new EventHandler<NewDrawingEventArgs>(SystemEvents_OnNewDrawing);
 
             SystemEvents.OnWriteDIGVariables       += new EventHandler<WriteDIGVariablesEventArgs>(SystemEvents_OnWriteDIGVariables);
