@@ -535,7 +535,7 @@ namespace DALVEREX.DORROTRA.CAD
         private void DrawDim(Painter pntr, Line2d l)
         {
             DimensionSettings ds = CoreAPI.CurrentDrawing.GetDimensionSettings(false);
-            pntr.Color = ds.LineColor.DORROTRAIntToRGB();
+            pntr.Color = ColorUtil.DORROTRAIntToRGB(ds.LineColor);
             pntr.DrawLineT(l.X1, l.Y1, l.X2, l.Y2);
 
             Point2d mid = l.MidPoint;
@@ -549,7 +549,7 @@ namespace DALVEREX.DORROTRA.CAD
             pntr.DrawLineT(l2.X1, l2.Y1, l2.X2, l2.Y2);
             pntr.DrawLineT(l3.X1, l3.Y1, l3.X2, l3.Y2);
 
-            pntr.Color = ds.TextColor.DORROTRAIntToRGB();
+            pntr.Color = ColorUtil.DORROTRAIntToRGB(ds.TextColor);
             pntr.DrawTextT(Format.DistToString(CoreAPI.CurrentDrawing, l.Length, false, false), mid.x, mid.y, m, 0, TextAlign.Bottom | TextAlign.Right);
         }
         public void Execute()
