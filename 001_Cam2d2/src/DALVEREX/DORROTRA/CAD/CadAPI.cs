@@ -84,6 +84,11 @@ namespace DALVEREX.DORROTRA.CAD
             et.Color = color;
             return CoreAPI.CurrentDrawing.AddEntity(et);
         }
+        public static LinkListNode<Entity> AddText(string txt, Point2d pt, double h)
+        {
+            // Colour 258 (not set) takes the drawing's current colour.
+            return AddText(txt, pt, h, 258);
+        }
         #endregion
 
         #region Smart Poly and SmartAddPoly Commands
