@@ -254,8 +254,10 @@ namespace DALVEREX.DORROTRA.CAD
 
     /// <summary>
     /// The CAD part of copy and paste (ModuleBoot hooks it to the host's copy and paste events):
-    /// a copy also carries the texts as plain text and, when asked, a picture of the entities;
-    /// a paste of a picture or of plain text from elsewhere places an image or a text entity.
+    /// a copy also carries the texts as plain text and, when asked, a picture of the entities.
+    /// A paste places the program's own copy (the drawing file CommandCopy wrote, named under
+    /// its format) at a picked point; else a picture or plain text from elsewhere becomes an
+    /// image or a text entity.
     /// </summary>
     public static class CutCopyPaste
     {
@@ -288,6 +290,16 @@ namespace DALVEREX.DORROTRA.CAD
 
         public static bool Paste(IDataObject dobj)
         {
+            foreach (string format in dobj.GetFormats())
+            {
+                string fn = format.StartsWith(ad.ajm.xgk()) ? dobj.GetData(format) as string : null;
+                if (fn == null || !System.IO.File.Exists(fn))
+                    continue;
+                CoreAPI.Echo(LTF.SpecifyPoint + " <Return> = 0,0, <Backspace> = Exit : ");
+                CoreAPI.InsertFile(fn, System.IO.Path.GetFileNameWithoutExtension(fn), null, true, true);
+                CoreAPI.EchoLine("");
+                return true;
+            }
             Image img = dobj.GetDataPresent(DataFormats.Bitmap) ? dobj.GetData(DataFormats.Bitmap) as Image : null;
             string text = img == null && dobj.GetDataPresent(DataFormats.UnicodeText) ? dobj.GetData(DataFormats.UnicodeText) as string : null;
             if (img == null && string.IsNullOrEmpty(text))
