@@ -216,8 +216,6 @@ namespace DALVEREX.DORROTRA
     // Members the CAD commands and entities call (hostC).
     public static partial class CoreAPI
     {
-        // Command ids of the kind ad.ajm hides: empty here.
-
         /// <summary>
         /// Adds ent with the given colour, layer, line type and line weight; 258, null and
         /// Undefined take the drawing's current ones.
@@ -234,40 +232,6 @@ namespace DALVEREX.DORROTRA
         public static InputResult SelectEntity(out LinkListNode<Entity> ent, out Point2d pickpoint, string prompt)
         {
             return SelectEntity(out ent, out pickpoint, prompt, null);
-        }
-
-
-
-
-        /// <summary>
-        /// What the program is busy with (a hidden-string code); a caller sets it before a
-        /// dialog and goes on when that was accepted.
-        /// </summary>
-        public static string BusyCode;
-
-        public static bool SetBusyCode(string code)
-        {
-            BusyCode = code;
-            return true;
-        }
-
-
-        /// <summary>
-        /// Whether the licence allows the feature behind a cursor (a command's tool), without a
-        /// message.
-        /// </summary>
-        public static bool IsCursorAllowed(string feature)
-        {
-            return GetLicInfo(feature);
-        }
-
-        /// <summary>
-        /// A command that the evaluation (trial) version may run: the licence check with the
-        /// trial allowed, with its message.
-        /// </summary>
-        public static bool CheckEvaluationMode(string caption)
-        {
-            return CheckLicense(caption, true, false, true);
         }
     }
 }
