@@ -58,13 +58,13 @@ namespace Cam2d2.Bev5xV2
                 }
                 catch
                 {
-                    System.Windows.Forms.MessageBox.Show(Strings.Bev_Types_RalleriaWarp_025);
+                    System.Windows.Forms.MessageBox.Show(DALVEREX.DORROTRA.Strings.Bev_Types_RalleriaWarp_025);
                     return;
                 }
             }
             else if (!compCurve.IsPlanar(0.1, out plane))
             {
-                System.Windows.Forms.MessageBox.Show(Strings.Bev_Types_RalleriaWarp_025);
+                System.Windows.Forms.MessageBox.Show(DALVEREX.DORROTRA.Strings.Bev_Types_RalleriaWarp_025);
                 return;
             }
             // The curves' plane must be perpendicular to the profile plane, within 0.01 radians.
