@@ -2878,17 +2878,6 @@ namespace DALVEREX.Genamo
 			double s = Math.Min(target.Width / w, target.Height / h);
 			return Matrix2d.CreateTranslation(-ext.Left, -ext.Bottom) * Matrix2d.CreateScaling(s) * Matrix2d.CreateTranslation(target.Left, target.Bottom);
 		}
-
-		/// <summary>
-		/// One line of a segment dump: the start, middle and end points of the segment, then its
-		/// colour and width, as numbers separated by spaces (invariant culture).
-		/// </summary>
-		public static string BosseSeg(Arc3d seg, int color, double width)
-		{
-			Point3d a = seg.StartPoint, m = seg.MidPoint, b = seg.EndPoint;
-			return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5} {6} {7} {8} {9} {10}",
-				a.x, a.y, a.z, m.x, m.y, m.z, b.x, b.y, b.z, color, width);
-		}
 	}
 }
 
