@@ -45,9 +45,6 @@ namespace DALVEREX.DORROTRA
         // Report template fields.
         public const string TXMergeField = TXTextControl.DocumentServer.Fields.Constants.TXMergeField;
         public const string TXDateField = TXTextControl.DocumentServer.Fields.Constants.TXDateField;
-        public const string TXIfField = "IF";
-        public const string TXIncludeText = "INCLUDETEXT";
-        public const string TXNextIfField = "NEXTIF";
     }
 }
 
@@ -99,5 +96,16 @@ namespace DALVEREX.DORROTRA
     internal static class Mesg
     {
         public static string a3k { get { return ""; } }
+    }
+}
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// The kinds of source files the translation texts are collected from.
+    /// </summary>
+    public enum LTFFileType
+    {
+        Lisp
     }
 }

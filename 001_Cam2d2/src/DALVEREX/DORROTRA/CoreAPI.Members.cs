@@ -218,9 +218,120 @@ namespace DALVEREX.DORROTRA
             return block.Data.Drawing.AddEntity(block, ent);
         }
 
+        /// <summary>
+        /// The parametric shapes of the program's modules (found at start up by
+        /// DORROTRA.ParamShape.ModuleBoot), each with its current and default parameters.
+        /// </summary>
+        public static void LoadParamParts()
+        {
+            foreach (KeyValuePair<string, List<Type>> kv in global::DORROTRA.ParamShape.ModuleBoot.AvailableShapes)
+                foreach (Type t in kv.Value)
+                    ParametricShapes.Add(NewParamShape(kv.Key, t, ""));
+        }
+
+        /// <summary>
+        /// The parametric shapes of a library file; each remembers the file it came from.
+        /// </summary>
+        public static void LoadDLLParamParts(string path)
+        {
+            foreach (Type t in System.Reflection.Assembly.LoadFrom(path).GetTypes())
+            {
+                if (!t.IsSubclassOf(typeof(global::DORROTRA.ParamShape.ParametricShape)) || t.IsAbstract)
+                    continue;
+                foreach (object o in t.GetCustomAttributes(typeof(global::DORROTRA.ParamShape.ParametricIDAttribute), false))
+                    ParametricShapes.Add(NewParamShape(((global::DORROTRA.ParamShape.ParametricIDAttribute)o).Category, t, path));
+            }
+        }
+
+        static ParamShape NewParamShape(string group, Type t, string dllfile)
+        {
+            var id = (global::DORROTRA.ParamShape.ParametricIDAttribute)t.GetCustomAttributes(typeof(global::DORROTRA.ParamShape.ParametricIDAttribute), false)[0];
+            var shape = (global::DORROTRA.ParamShape.ParametricShape)System.Activator.CreateInstance(t);
+            ParamShape ps = new ParamShape();
+            ps.dllfile = dllfile;
+            ps.Group = group;
+            ps.Name = id.Name;
+            ps.Shape = shape;
+            ps.Params = new Dictionary<string, double>();
+            ps.Types = new Dictionary<string, string>();
+            foreach (System.Reflection.PropertyInfo pi in t.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+            {
+                if (!pi.CanWrite || (pi.PropertyType != typeof(double) && pi.PropertyType != typeof(int)))
+                    continue;
+                double v = Convert.ToDouble(pi.GetValue(shape, null));
+                ps.Params[pi.Name] = v;
+                ps.DefaultParams[pi.Name] = v;
+                ps.Types[pi.Name] = pi.PropertyType.Name;
+            }
+            return ps;
+        }
+
+        /// <summary>
+        /// The drawing is worked on in its model space (the only space it has); false without a drawing.
+        /// </summary>
+        public static bool ActivateModelSpace()
+        {
+            return CurrentDrawing != null;
+        }
+
+        /// <summary>
+        /// Whether the licence runs to the given version (year and quarter).
+        /// </summary>
+        public static bool HasRead(LIC_VER version)
+        {
+            return clu((int)version / 100, (int)version % 100);
+        }
+
+        /// <summary>
+        /// Stops the licence's background (floating) validation.
+        /// </summary>
+        public static void StopFloatingTimer()
+        {
+            if (DALVEREXLicense != null)
+                DALVEREXLicense.CloseBackgroundValidation();
+        }
+
+        public enum NodeProgressEnum { NodeProgress2Done }
+
+        public static bool ValidateCommandProgress(NodeProgressEnum feature) { return Gate(feature); }
+
+        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt)
+        {
+            return SelectEntity(out ent, prompt, (string)null);
+        }
+
+        /// <summary>
+        /// An entity that passes every filter given.
+        /// </summary>
+        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt, string def, EntityFilterDelegate[] filter)
+        {
+            return SelectEntity(out ent, prompt, def, AllOf(filter));
+        }
+
+        static EntityFilterDelegate AllOf(EntityFilterDelegate[] filters)
+        {
+            if (filters == null)
+                return null;
+            return delegate(Entity e)
+            {
+                foreach (EntityFilterDelegate f in filters)
+                    if (f != null && !f(e))
+                        return false;
+                return true;
+            };
+        }
+
         public static readonly string UID_COMMAND_BIARC = "UID_COMMAND_BIARC";
         public static readonly string UID_COMMAND_FILLET = "UID_COMMAND_FILLET";
         public static readonly string UID_COMMAND_FILLETZERO = "UID_COMMAND_FILLETZERO";
         public static readonly string UID_COMMAND_GROUP = "UID_COMMAND_GROUP";
+    }
+
+    /// <summary>
+    /// Program versions a licence may run to: year (since 2000) times 100 plus the quarter.
+    /// </summary>
+    public enum LIC_VER
+    {
+        R24_1 = 2401
     }
 }

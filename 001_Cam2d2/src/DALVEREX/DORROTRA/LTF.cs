@@ -7036,5 +7036,13 @@ namespace DALVEREX.DORROTRA
         public static string minusbtn { get { return ""; } }
         public static string preferences { get { return ""; } }
         public static string rAJ { get { return ""; } }
+
+        /// <summary>
+        /// The folder the program keeps the files of a kind in (the LISP sources: PathLSP).
+        /// </summary>
+        public static string GetSpecialRelativePath(LTFFileType type)
+        {
+            return CoreAPI.PathLSP;
+        }
     }
 }

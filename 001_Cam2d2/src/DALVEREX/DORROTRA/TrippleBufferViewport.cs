@@ -300,6 +300,14 @@ namespace DALVEREX.DORROTRA
             return new Point2d(wcsx, wcsy);
         }
 
+
+        /// <summary>
+        /// A full redraw, queued.
+        /// </summary>
+        public void FlagRedraw()
+        {
+            FlagRedraw(false, false);
+        }
     }
 
     public class PointEventArgs : EventArgs
@@ -322,14 +330,6 @@ namespace DALVEREX.DORROTRA
         public RedrawEventArgsUC(Painter painter, Point2d cursor)
         {
             this.Painter = painter; this.Cursor = cursor;
-        }
-
-        /// <summary>
-        /// A full redraw, queued.
-        /// </summary>
-        public void FlagRedraw()
-        {
-            FlagRedraw(false, false);
         }
     }
 

@@ -142,7 +142,7 @@ namespace DALVEREX.Nest
                             else
                             {
                                 LinkListNode<Entity> sele;
-                                if (CoreAPI.SelectEntity(out sele, LTF.SelectSheet, filter: new EntityFilterDelegate[] { se => { return se is EntitySheet; } }) != InputResult.OK) { continue; }
+                                if (CoreAPI.SelectEntity(out sele, LTF.SelectSheet, null, new EntityFilterDelegate[] { se => { return se is EntitySheet; } }) != InputResult.OK) { continue; }
                                 Extents2d clampedExt = (sele.Data as EntitySheet).GetClampedExtents();
                                 clampedExt.Offset(-(sele.Data as EntitySheet).CollarWidth);
                                 sh.Add(new SWRectSheet(clampedExt.BottomLeft, clampedExt.TopRight, dlg.partdist + 1e-06, dlg.corner, dlg.direction));
