@@ -96,7 +96,8 @@ namespace GuppyGUI
     public enum KeyCode
     {
         None = 0, Back = 8, Tab = 9, Enter = 13, Escape = 27, Space = 32,
-        Left = 37, Up = 38, Right = 39, Down = 40, Delete = 46
+        Left = 37, Up = 38, Right = 39, Down = 40, Delete = 46,
+        KC_Escape = Escape
     }
 
     [Flags]
@@ -112,7 +113,8 @@ namespace GuppyGUI
     [Flags]
     public enum LayoutAlign
     {
-        Left = 0, Top = 0, CenterX = 1, CenterY = 2, Right = 4, Bottom = 8
+        Left = 0, Top = 0, CenterX = 1, CenterY = 2, Right = 4, Bottom = 8,
+        West = Left, East = Right, Center = CenterX | CenterY
     }
 
     public struct Size2i
@@ -514,6 +516,8 @@ namespace GuppyGUI
         {
             get { return button.Capture && (Control.MouseButtons & MouseButtons.Left) != 0; }
         }
+
+        public int Width { get { return Size.Width; } set { Size = new Size2i(value, Size.Height); } }
     }
 
     public class Label : Widget
@@ -609,6 +613,19 @@ namespace GuppyGUI
                 box.WordWrap = !value;
             }
         }
+
+        public int Width { get { return Size.Width; } set { Size = new Size2i(value, Size.Height); } }
+        public int Height { get { return Size.Height; } set { Size = new Size2i(Size.Width, value); } }
+
+        public void SetFont(string name, float size)
+        {
+            box.Font = new Font(name, size);
+        }
+
+        public void SelectNone()
+        {
+            box.Select(0, 0);
+        }
     }
 
     /// <summary>
@@ -637,6 +654,8 @@ namespace GuppyGUI
             get { return image; }
             set { image = value; box.Image = value == null ? null : value.NativeImage; Relayout(); }
         }
+
+        public Toggle(CompositeWidget parent, string caption) : this(parent, caption, false) { }
     }
 
     public class RadioButton : Widget
@@ -763,6 +782,8 @@ namespace GuppyGUI
         {
             return new System.Drawing.Size(Size.Width, Size.Height);
         }
+
+        public int Height { get { return Size.Height; } set { Size = new Size2i(Size.Width, value); } }
     }
 
     /// <summary>
@@ -786,6 +807,8 @@ namespace GuppyGUI
         {
             get { return border ? new System.Drawing.Size(6, NativeObject.Font.Height + 6) : System.Drawing.Size.Empty; }
         }
+
+        public Frame(CompositeWidget parent, string caption) : this(parent, caption, true) { }
     }
 
     /// <summary>
@@ -883,6 +906,9 @@ namespace GuppyGUI
 
         public string Caption { get { return form.Text; } set { form.Text = value; } }
 
+        /// <summary>Repaints the window now (its caption and contents).</summary>
+        public void Refresh() { form.Refresh(); }
+
         DecorationFlags decoration;
         public DecorationFlags DecorationFlags
         {
@@ -944,6 +970,40 @@ namespace GuppyGUI
         {
             this.response = response;
             form.Close();
+        }
+
+        Dictionary<GuppyEventHandler, EventHandler> showed = new Dictionary<GuppyEventHandler, EventHandler>();
+
+        /// <summary>
+        /// Raised when the window is first shown.
+        /// </summary>
+        public event GuppyEventHandler EvShowed
+        {
+            add
+            {
+                EventHandler h = delegate { value(new GuppyEventArgs(this)); };
+                showed[value] = h;
+                form.Shown += h;
+            }
+            remove
+            {
+                EventHandler h;
+                if (showed.TryGetValue(value, out h))
+                {
+                    form.Shown -= h;
+                    showed.Remove(value);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// A row or column of widgets without a frame.
+    /// </summary>
+    public class TableLayout : Frame
+    {
+        public TableLayout(CompositeWidget parent) : base(parent, null, false)
+        {
         }
     }
 }

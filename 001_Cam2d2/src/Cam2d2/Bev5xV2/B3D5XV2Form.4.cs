@@ -297,18 +297,18 @@ namespace Cam2d2.Bev5xV2
             var curvePlane2 = BevAPI.RegionToPlane(r2, plane);
             
             foreach(ICurve curve in curvePlane1)
-                BevAPI.Viewport.Add(curve,Color.Red);
+                BevAPI.Viewport.Add((Entity)curve,Color.Red);
             foreach (ICurve curve in curvePlane2)
-                BevAPI.Viewport.Add(curve, Color.Red);
+                BevAPI.Viewport.Add((Entity)curve, Color.Red);
 
             // Both offset sides are shown first; the side the user points toward is kept and the
             // other is removed.
             if (SelectSide(curvePlane1, curvePlane2))
                 foreach (ICurve curve in curvePlane2)
-                    BevAPI.Viewport.Remove(curve);
+                    BevAPI.Viewport.Remove((Entity)curve);
             else
                 foreach (ICurve curve in curvePlane1)
-                    BevAPI.Viewport.Remove(curve);
+                    BevAPI.Viewport.Remove((Entity)curve);
         }
         /// <summary>
         /// With an empty list this returns double.MaxValue, so an empty side never wins the
@@ -460,7 +460,7 @@ namespace Cam2d2.Bev5xV2
             // entities exactly where they are.
             BlockReference b1 = new BlockReference(Bev5xStrings.FirstBlockName());
             BlockReference b2 = new BlockReference(Bev5xStrings.SecondBlockName());
-            CollisionDetection c = new CollisionDetection(new List<Entity>() { b1, b2 }, blocks, true);
+            devDept.Eyeshot.CollisionDetection c = new devDept.Eyeshot.CollisionDetection(new List<Entity>() { b1, b2 }, blocks, true);
             // Shapes that only touch are not counted as colliding.
             c.CoincidenceAsCollision = false;
             Stopwatch s = new Stopwatch();

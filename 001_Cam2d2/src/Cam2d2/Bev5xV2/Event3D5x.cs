@@ -307,6 +307,15 @@ namespace Cam2d2.Bev5xV2
         }
       }
     }
+
+    /// <summary>
+    /// Option ids and captions of the events' key presets. Their texts are not in the sources:
+    /// like Lex, each gives an empty string.
+    /// </summary>
+    protected static string GetEventName(EventData name)
+    {
+      return string.Empty;
+    }
   }
 
   public class EventOption
@@ -328,9 +337,9 @@ namespace Cam2d2.Bev5xV2
       string id,
       string caption,
       ShortKey sk,
-      bool button,
-      bool right_menu,
-      bool showshortkeyonbutton,
+      bool button = true,
+      bool right_menu = true,
+      bool showshortkeyonbutton = false,
       Image img = null,
       bool enabled = true)
     {

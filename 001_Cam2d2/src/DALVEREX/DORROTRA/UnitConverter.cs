@@ -178,6 +178,8 @@ namespace DALVEREX.DORROTRA
 
         /// <summary>
         /// A value per unit (e.g. mm/s) in other units of the same kinds (e.g. in/min).
+        /// A value of a compound unit (per unit, as kg/m3 or mm/min) in another: from per
+        /// fromper to to per toper.
         /// </summary>
         public static double Convert(double value, UnitType from, UnitType fromper, UnitType to, UnitType toper)
         {
