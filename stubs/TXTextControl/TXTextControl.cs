@@ -67,8 +67,6 @@ namespace TXTextControl.DocumentServer.Fields
     {
         public const string TXMergeField = "MERGEFIELD";
         public const string TXDateField = "DATE";
-        public const string TXIfField = "IF";
-        public const string TXIncludeText = "INCLUDETEXT";
         public const string TXIncludeText = "INCLUDETEXT";
         public const string TXIfField = "IF";
         public const string TXNextIfField = "NEXTIF";

@@ -261,7 +261,7 @@ namespace DALVEREX.Nest
                 }
                 totalpartlength += pl;
                 totaltoollengh += tl;
-                System.Drawing.Bitmap bmp = RunReport3.ReportImage(ents, 1000);
+                System.Drawing.Bitmap bmp = (System.Drawing.Bitmap)RunReport3.ReportImage(ents, 1000);
                 dr["Image"] = bmp;
                 dr[T.Id.Title_or_Caption] = s.partcount;
                 dr[T.Id.SubCaption] = UnitConverter.Convert(s.area_parts, UnitType.SquareMillimeter, metric ? UnitType.SquareMillimeter : UnitType.SquareInch);

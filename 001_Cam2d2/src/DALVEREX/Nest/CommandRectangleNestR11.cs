@@ -9,6 +9,7 @@ namespace DALVEREX.Nest
     using System.Linq;
     using System.Windows.Forms;
     using Turtle;
+    using CAD = DALVEREX.DORROTRA.CAD;
 
     /// <summary>
     /// This class is the command that uses rectangle approxmation nesting to nest parts.

@@ -450,6 +450,17 @@ namespace DALVEREX.Nest
             return d2.CompareTo(d1);
         }
 
+
+        /// <summary>
+        /// One copy of the part.
+        /// </summary>
+        public NestPart(NestEngine n, Poly2d poly) : this(n, poly, 1)
+        {
+        }
+
+        public NestPart(NestEngine n, List<Poly2d> polys) : this(n, polys, 1)
+        {
+        }
     }
 
 }

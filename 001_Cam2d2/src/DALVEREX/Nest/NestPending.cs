@@ -32,3 +32,49 @@ namespace DALVEREX.Nest
         }
     }
 }
+
+namespace DALVEREX.Nest
+{
+    /// <summary>
+    /// The angles the strip nest turns its parts by.
+    /// </summary>
+    internal static class Constant
+    {
+        public const double PI = System.Math.PI;
+        public const double PIby2 = System.Math.PI / 2;
+        public const double TwoPI = System.Math.PI * 2;
+    }
+
+    /// <summary>
+    /// How a nest result takes its colour: from its layer, its block, or the current colour
+    /// (the logical colour numbers of DALVEREX.DORROTRA.LogicalColor).
+    /// </summary>
+    internal enum ColorMethod
+    {
+        byLayer = DALVEREX.DORROTRA.LogicalColor.ByLayer,
+        byBlock = DALVEREX.DORROTRA.LogicalColor.ByBlock,
+        byEntity = DALVEREX.DORROTRA.LogicalColor.Undefined
+    }
+
+    /// <summary>
+    /// The licence features of the nest commands.
+    /// </summary>
+    internal enum DD_MODE
+    {
+        FIGURE_NEST
+    }
+}
+
+namespace DALVEREX.Nest
+{
+    /// <summary>
+    /// The 1D nest's texts by key; like Lex, each is empty (see PLAN.md, hidden strings).
+    /// </summary>
+    internal static class Resources
+    {
+        public static string Get(params long[] key)
+        {
+            return "";
+        }
+    }
+}
