@@ -55,12 +55,12 @@ namespace DALVEREX.DORROTRA
         public static bool IsCursorAllowed(object feature) { return Gate(feature); }
         public static bool IsModuleRegistered(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
         public static bool IsRegistered(object feature) { return Gate(feature); }
-        public static bool IsUnlockedFully(object feature) { return Gate(feature); }
+        public static bool IsUnlockedFully(object feature) { return Gate(feature, false, false, true); }
         public static bool IsValidOrWarn(object feature) { return Gate(feature); }
         public static bool License(object feature) { return Gate(feature); }
         public static bool LicenseManager(object feature) { return Gate(feature); }
         public static bool LicensedTo(object feature) { return Gate(feature); }
-        public static bool licenseok(object feature) { return Gate(feature); }
+        public static bool licenseok(object feature) { return Gate(feature, true, false, false); }
         public static bool LockUnitType(object feature) { return Gate(feature); }
         public static bool PreLicenseCheck(object feature) { return Gate(feature); }
         public static bool SaveToolpath(object feature) { return Gate(feature); }
@@ -119,14 +119,6 @@ namespace DALVEREX.DORROTRA
         public static string BreakLine()
         {
             return Environment.NewLine;
-        }
-
-        public static Image ByteArrayToImage(byte[] data)
-        {
-            if (data == null || data.Length == 0)
-                return null;
-            using (MemoryStream ms = new MemoryStream(data))
-                return new Bitmap(Image.FromStream(ms));
         }
 
         /// <summary>
@@ -294,11 +286,6 @@ namespace DALVEREX.DORROTRA
         public enum NodeProgressEnum { NodeProgress2Done }
 
         public static bool ValidateCommandProgress(NodeProgressEnum feature) { return Gate(feature); }
-
-        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt)
-        {
-            return SelectEntity(out ent, prompt, (string)null);
-        }
 
         /// <summary>
         /// An entity that passes every filter given.
