@@ -414,11 +414,11 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// Adds an entity to a block of the current drawing.
+        /// Adds an entity to a block of the block's drawing (a reader's target need not be the current one).
         /// </summary>
         public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent)
         {
-            return CurrentDrawing.AddEntity(block, ent);
+            return block.Data.Drawing.AddEntity(block, ent);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using DALVEREX.Genamo;
 
@@ -321,11 +322,6 @@ namespace DALVEREX.DORROTRA
             Halt();
         }
 
-        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt = null)
-        {
-            return SelectEntity(out ent, prompt, null, (EntityFilterDelegate)null);
-        }
-
         /// <summary>
         /// A box from two picked corners; it stays def unless both corners are given.
         /// </summary>
@@ -399,4 +395,3 @@ namespace DALVEREX.DORROTRA
         }
     }
 }
-using System.Collections.Generic;

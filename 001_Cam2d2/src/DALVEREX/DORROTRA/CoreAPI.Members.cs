@@ -35,10 +35,8 @@ namespace DALVEREX.DORROTRA
         public static bool CanExecuteCommand(object feature) { return Gate(feature); }
         public static bool CheckAppFileToRun(object feature) { return Gate(feature); }
         public static bool CheckCAMPermission(object feature) { return Gate(feature); }
-        public static bool CheckCamAllowed(object feature) { return Gate(feature); }
         public static bool CheckDorrotraFeatures(object feature) { return Gate(feature); }
         public static bool CheckDrawing(object feature) { return Gate(feature); }
-        public static bool CheckEvaluationMode(object feature) { return Gate(feature); }
         public static bool CheckForLicenseError(object feature) { return Gate(feature); }
         public static bool CheckInput(object feature) { return Gate(feature); }
         public static bool CheckLicenseLicensedValue(object feature) { return Gate(feature, false, false, true); }
@@ -52,22 +50,17 @@ namespace DALVEREX.DORROTRA
         public static bool HasSubcription(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
         public static bool IgnoreSystemLocks(object feature) { return Gate(feature); }
         public static bool InitializeLicense(object feature) { return Gate(feature); }
-        public static bool IsCursorAllowed(object feature) { return Gate(feature); }
         public static bool IsModuleRegistered(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
         public static bool IsRegistered(object feature) { return Gate(feature); }
-        public static bool IsUnlockedFully(object feature) { return Gate(feature, false, false, true); }
         public static bool IsValidOrWarn(object feature) { return Gate(feature); }
         public static bool License(object feature) { return Gate(feature); }
         public static bool LicenseManager(object feature) { return Gate(feature); }
         public static bool LicensedTo(object feature) { return Gate(feature); }
-        public static bool licenseok(object feature) { return Gate(feature, true, false, false); }
         public static bool LockUnitType(object feature) { return Gate(feature); }
-        public static bool PreLicenseCheck(object feature) { return Gate(feature); }
         public static bool SaveToolpath(object feature) { return Gate(feature); }
         public static bool SelectCAD(object feature) { return Gate(feature); }
         public static bool SelectPart(object feature) { return Gate(feature); }
         public static bool SelectPart(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
-        public static bool SetBusyCode(object feature) { return Gate(feature); }
         public static bool UseFont(object feature) { return Gate(feature); }
         public static bool UseFont(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
 
@@ -75,8 +68,6 @@ namespace DALVEREX.DORROTRA
         public static void ForcePassword(bool load) { clu(load); }
 
         public static bool IsReady() { return LicenceValid(); }
-        public static bool LIP() { return LicenceValid(); }
-        public static bool licenseisvalid() { return LicenceValid(); }
 
         /// <summary>
         /// Whether a writing (full, non-trial) licence is there; says so when it isn't and showmessage.
@@ -113,13 +104,6 @@ namespace DALVEREX.DORROTRA
             get { return Path.Combine(PathData, ProductName(false) + ".cfg"); }
         }
 
-        /// <summary>
-        /// A line break in texts shown in message boxes and the info panel.
-        /// </summary>
-        public static string BreakLine()
-        {
-            return Environment.NewLine;
-        }
 
         /// <summary>
         /// The scale that brings a file without units to millimetres, as the user set it
@@ -149,14 +133,6 @@ namespace DALVEREX.DORROTRA
             return (top.GetBrightness() + bottom.GetBrightness()) / 2 < 0.5f;
         }
 
-        /// <summary>
-        /// A system variable read as a yes/no switch (false when not set).
-        /// </summary>
-        public static bool GetBoolean(string name)
-        {
-            object o = SystemVariables.GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase)?.GetValue(SystemVariables, null);
-            return o is bool && (bool)o;
-        }
 
         /// <summary>
         /// The child elements of a node by name (the first of each name).
@@ -202,13 +178,6 @@ namespace DALVEREX.DORROTRA
             }
         }
 
-        /// <summary>
-        /// Adds an entity to a block of the block's drawing (undoable).
-        /// </summary>
-        public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent)
-        {
-            return block.Data.Drawing.AddEntity(block, ent);
-        }
 
         /// <summary>
         /// The parametric shapes of the program's modules (found at start up by
@@ -274,14 +243,6 @@ namespace DALVEREX.DORROTRA
             return clu((int)version / 100, (int)version % 100);
         }
 
-        /// <summary>
-        /// Stops the licence's background (floating) validation.
-        /// </summary>
-        public static void StopFloatingTimer()
-        {
-            if (DALVEREXLicense != null)
-                DALVEREXLicense.CloseBackgroundValidation();
-        }
 
         public enum NodeProgressEnum { NodeProgress2Done }
 
@@ -308,10 +269,6 @@ namespace DALVEREX.DORROTRA
             };
         }
 
-        public static readonly string UID_COMMAND_BIARC = "UID_COMMAND_BIARC";
-        public static readonly string UID_COMMAND_FILLET = "UID_COMMAND_FILLET";
-        public static readonly string UID_COMMAND_FILLETZERO = "UID_COMMAND_FILLETZERO";
-        public static readonly string UID_COMMAND_GROUP = "UID_COMMAND_GROUP";
     }
 
     /// <summary>

@@ -246,36 +246,6 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// A point, or one of the extra options (then OK with selectedoption set and pt null).
-        /// pressedsnapkey is the snap the point was taken with.
-        /// </summary>
-        public static InputResult GetPoint(out Point2d pt, Point2d basept, string prompt, PaintDelegate paint, Point2d defaultpoint,
-            GetPointFlags flags, out ObjectSnapType pressedsnapkey, List<CmdOption> options, out CmdOption selectedoption)
-        {
-            pt = null;
-            InputPoint input = new InputPoint(basept, flags, options);
-            input.PaintTempGraphicsDelegate = paint;
-            Echo(input.MakePrompt(prompt, defaultpoint == null ? null : Format.PointToString(CurrentDrawing, defaultpoint, false)));
-            InputResult res = input.Activate();
-            selectedoption = input.SelectedOption;
-            pressedsnapkey = input.SnappedType;
-            if (res == InputResult.OK && selectedoption == null)
-            {
-                pt = input.SelectedPoint;
-                EchoLine(Format.PointToString(CurrentDrawing, pt, false));
-            }
-            else if (res == InputResult.Default && defaultpoint != null)
-            {
-                pt = new Point2d(defaultpoint);
-                res = InputResult.OK;
-                EchoLine("");
-            }
-            else
-                EchoLine("");
-            return res;
-        }
-
-        /// <summary>
         /// The line break of multi-line info and command-line text.
         /// </summary>
         public static string BreakLine()

@@ -7043,11 +7043,12 @@ namespace DALVEREX.DORROTRA
         public static string GetSpecialRelativePath(LTFFileType type)
         {
             return CoreAPI.PathLSP;
-        #endregion
+        }
         #region Refresh
         public static string Refresh
         {
             get { return GetString(ad.ajm.zwhd()); }
         }
+        #endregion
     }
 }
