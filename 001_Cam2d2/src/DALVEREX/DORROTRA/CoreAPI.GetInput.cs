@@ -144,14 +144,16 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// An entity picked in the view that passes the filter (and is not on a locked layer).
+        /// An entity picked in the view that passes every filter given (and is not on a locked layer).
         /// </summary>
         public static InputResult SelectEntity(out LinkListNode<Entity> ent, out Point2d pickpoint, string prompt, string def,
-            EntityFilterDelegate filter = null)
+            params EntityFilterDelegate[] filter)
         {
             InputEntity input = new InputEntity();
             if (filter != null)
-                input.Filter += filter;
+                foreach (EntityFilterDelegate f in filter)
+                    if (f != null)
+                        input.Filter += f;
             Echo(input.MakePrompt(prompt, def));
             InputResult res = input.Activate();
             ent = input.SelectedEntity;
@@ -160,7 +162,7 @@ namespace DALVEREX.DORROTRA
             return res;
         }
 
-        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt, string def, EntityFilterDelegate filter = null)
+        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt, string def, params EntityFilterDelegate[] filter)
         {
             Point2d pickpoint;
             return SelectEntity(out ent, out pickpoint, prompt, def, filter);

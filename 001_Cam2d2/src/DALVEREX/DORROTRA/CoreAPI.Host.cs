@@ -30,19 +30,23 @@ namespace DALVEREX.DORROTRA
 
         /// <summary>
         /// Tells the user when the Visual C++ runtime of the given year (the native libraries need
-        /// it) is not installed. Only Windows has it.
+        /// it) is not installed, and whether it is. Only Windows has it (elsewhere: true).
         /// </summary>
-        public static void CheckVSRedistributable(int year)
+        public static bool CheckVSRedistributable(int year)
         {
             if (Environment.OSVersion.Platform != PlatformID.Win32NT)
-                return;
+                return true;
             string ver = year == 2013 ? "12.0" : year == 2015 ? "14.0" : "11.0";
             string key = @"SOFTWARE\Microsoft\VisualStudio\" + ver + @"\VC\Runtimes\" + (Environment.Is64BitProcess ? "x64" : "x86");
             object inst = null;
             using (var k = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key))
                 if (k != null) inst = k.GetValue("Installed");
             if (inst == null || Convert.ToInt32(inst) != 1)
+            {
                 EchoLine("The Visual C++ " + year + " runtime (" + (Environment.Is64BitProcess ? "x64" : "x86") + ") is not installed.");
+                return false;
+            }
+            return true;
         }
 
         /// <summary>

@@ -248,27 +248,6 @@ namespace DALVEREX.DORROTRA
 
         public static bool ValidateCommandProgress(NodeProgressEnum feature) { return Gate(feature); }
 
-        /// <summary>
-        /// An entity that passes every filter given.
-        /// </summary>
-        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt, string def, EntityFilterDelegate[] filter)
-        {
-            return SelectEntity(out ent, prompt, def, AllOf(filter));
-        }
-
-        static EntityFilterDelegate AllOf(EntityFilterDelegate[] filters)
-        {
-            if (filters == null)
-                return null;
-            return delegate(Entity e)
-            {
-                foreach (EntityFilterDelegate f in filters)
-                    if (f != null && !f(e))
-                        return false;
-                return true;
-            };
-        }
-
     }
 
     /// <summary>

@@ -7050,5 +7050,13 @@ namespace DALVEREX.DORROTRA
             get { return GetString(ad.ajm.zwhd()); }
         }
         #endregion
+
+        /// <summary>
+        /// A text given in English, in the current language (as it is when the table has none).
+        /// </summary>
+        public static string _(string text)
+        {
+            return GetString(text);
+        }
     }
 }

@@ -75,7 +75,7 @@ namespace DALVEREX.Nest {
             while (lastOverlap>0) {
                 if (CoreAPI.IsControlDown()) {
                     Plot(3);
-                    CoreAPI.TemporaryInfoText = Languages._("Costmin: ") + lastOverlap + Languages._(" Iteration: ") + Overlap() + Languages._(" Cycles: ") + cycles + Languages._(" timeout: ") + minCostCycles + Languages._(" random: ") + randomCycles;
+                    CoreAPI.TemporaryInfoText = LTF._("Costmin: ") + lastOverlap + LTF._(" Iteration: ") + Overlap() + LTF._(" Cycles: ") + cycles + LTF._(" timeout: ") + minCostCycles + LTF._(" random: ") + randomCycles;
                 }
                 // Pumps messages so the CAD view stays live and the key state stays current while
                 // the loop is busy.

@@ -1288,5 +1288,13 @@ namespace DALVEREX.DORROTRA.DataExchange
             }
             target.AddEntity(rootblock, igemsent);
         }
+
+        /// <summary>
+        /// The objects at their own size (scale 1).
+        /// </summary>
+        public void InsertEyeshotObjects(Drawing target, LinkListNode<BlockDefinition> rootblock, IEnumerable<devDept.Eyeshot.Entities.Entity> entities, LayerKeyedCollection layers, BlockKeyedCollection blocks)
+        {
+            InsertEyeshotObjects(target, rootblock, entities, layers, blocks, 1.0);
+        }
     }
 }

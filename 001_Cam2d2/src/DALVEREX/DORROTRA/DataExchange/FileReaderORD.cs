@@ -34,7 +34,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 
 			(stream as FileStream).Close();
 
-			var lines = File.ReadAllLines(n);
+			var lines = System.IO.File.ReadAllLines(n);
 
 			double xv = 0;
 			double yv = 0;

@@ -76,8 +76,8 @@ namespace DALVEREX.DORROTRA.DataExchange
 			double r0 = Math.Abs(args[3]);
 			Genamo.Direction dir = args[3] >= 0 ? Genamo.Direction.CCW : Genamo.Direction.CW;
 			Genamo.Point2d cc = new Genamo.Point2d(args[1], args[2]);
-			double a = args[4] * CAD.Calc._360_TO_RAD;
-			double b = args[5] * CAD.Calc._360_TO_RAD;
+			double a = args[4] * Genamo.Calc.DEG2RAD;
+			double b = args[5] * Genamo.Calc.DEG2RAD;
 
 			// For clockwise arcs start and end angles are swapped before building.
 			if (dir == Genamo.Direction.CW)

@@ -24,6 +24,14 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
         public readonly bool FlipY;
         public readonly SvgTarget Target;
 
+        /// <summary>
+        /// A context for drawing the document into the drawing: y flipped to point up.
+        /// </summary>
+        public SvgContext(SvgDocument doc, SvgTarget target, double pixelsPerInch, SvgTextData textData)
+            : this(doc, target, true, pixelsPerInch, textData)
+        {
+        }
+
         public SvgContext(SvgDocument doc, SvgTarget target, bool flipy, double dpi, SvgTextData textData)
         {
             this.Document = doc;
