@@ -324,6 +324,11 @@ namespace DALVEREX.DORROTRA
             Halt();
         }
 
+        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt = null)
+        {
+            return SelectEntity(out ent, prompt, null);
+        }
+
         /// <summary>
         /// A box from two picked corners; it stays def unless both corners are given.
         /// </summary>

@@ -106,6 +106,30 @@ namespace DALVEREX.DORROTRA
 
 
         /// <summary>
+        /// A line break in texts shown in message boxes and the info panel.
+        /// </summary>
+        public static string BreakLine()
+        {
+            return Environment.NewLine;
+        }
+
+        /// <summary>
+        /// A boolean system variable by name; false when there is no such variable.
+        /// </summary>
+        public static bool GetBoolean(string name)
+        {
+            System.Reflection.PropertyInfo pi = typeof(SystemVariables).GetProperty(name);
+            if (pi == null || pi.PropertyType != typeof(bool))
+                return false;
+            return (bool)pi.GetValue(SystemVariables, null);
+        }
+
+        public static readonly string UID_COMMAND_BIARC = "UID_COMMAND_BIARC";
+        public static readonly string UID_COMMAND_FILLET = "UID_COMMAND_FILLET";
+        public static readonly string UID_COMMAND_FILLETZERO = "UID_COMMAND_FILLETZERO";
+        public static readonly string UID_COMMAND_GROUP = "UID_COMMAND_GROUP";
+
+        /// <summary>
         /// The scale that brings a file without units to millimetres, as the user set it
         /// (FileScaleMode); asks when the mode says so.
         /// </summary>

@@ -217,10 +217,6 @@ namespace DALVEREX.DORROTRA
     public static partial class CoreAPI
     {
         // Command ids of the kind ad.ajm hides: empty here.
-        public static readonly string UID_COMMAND_BIARC = "";
-        public static readonly string UID_COMMAND_FILLET = "";
-        public static readonly string UID_COMMAND_FILLETZERO = "";
-        public static readonly string UID_COMMAND_GROUP = "";
 
         /// <summary>
         /// Adds ent with the given colour, layer, line type and line weight; 258, null and
@@ -240,18 +236,8 @@ namespace DALVEREX.DORROTRA
             return SelectEntity(out ent, out pickpoint, prompt, null);
         }
 
-        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt)
-        {
-            return SelectEntity(out ent, prompt, null);
-        }
 
-        /// <summary>
-        /// The line break of multi-line info and command-line text.
-        /// </summary>
-        public static string BreakLine()
-        {
-            return Environment.NewLine;
-        }
+
 
         /// <summary>
         /// What the program is busy with (a hidden-string code); a caller sets it before a
@@ -265,16 +251,6 @@ namespace DALVEREX.DORROTRA
             return true;
         }
 
-        /// <summary>
-        /// A boolean system variable by name; false when there is no such variable.
-        /// </summary>
-        public static bool GetBoolean(string name)
-        {
-            System.Reflection.PropertyInfo pi = typeof(SystemVariables).GetProperty(name);
-            if (pi == null || pi.PropertyType != typeof(bool))
-                return false;
-            return (bool)pi.GetValue(SystemVariables, null);
-        }
 
         /// <summary>
         /// Whether the licence allows the feature behind a cursor (a command's tool), without a
