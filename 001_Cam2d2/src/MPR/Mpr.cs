@@ -201,13 +201,13 @@ namespace MPR
             if (pnt != null)
             {
                 // NearPoint is set only inside the painting branch, so marks are drawn only then.
-                pnt.DrawMarkT(NearPoint.x, NearPoint.y, Turtle.MarkType.miX, 3);
+                pnt.DrawMarkT(NearPoint.x, NearPoint.y, Turtle.MarkType.DiagonalCross, 3);
 
                 NearPoint = allpts[bestEdgeIdx1].l.Eval(bestEdgePar1);
-                pnt.DrawMarkT(NearPoint.x, NearPoint.y, Turtle.MarkType.miX, 3);
+                pnt.DrawMarkT(NearPoint.x, NearPoint.y, Turtle.MarkType.DiagonalCross, 3);
 
                 NearPoint = allpts[bestEdgeIdx2].l.Eval(bestEdgePar2);
-                pnt.DrawMarkT(NearPoint.x, NearPoint.y, Turtle.MarkType.miX, 3);
+                pnt.DrawMarkT(NearPoint.x, NearPoint.y, Turtle.MarkType.DiagonalCross, 3);
             }
 
         }

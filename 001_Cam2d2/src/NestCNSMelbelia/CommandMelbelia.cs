@@ -365,7 +365,7 @@ namespace NestCNSMelbelia
                     frm.order,
                     0, 0,
                     partDist * 0.5,
-                    (frm.Settings.NestDirection == ObjectiveEnum.Den) && !frm.Settings.Torch.Use
+                    (frm.Settings.NestDirection == ObjectiveEnum.Automatic) && !frm.Settings.Torch.Use
                 );
 
                 frm.dictsheets[cnssheet] = sheetProp;
@@ -407,7 +407,7 @@ namespace NestCNSMelbelia
                 frm.order,
                 0, 0,
                 partdist * 0.5,
-                (frm.Settings.NestDirection == ObjectiveEnum.Den) && !frm.Settings.Torch.Use);
+                (frm.Settings.NestDirection == ObjectiveEnum.Automatic) && !frm.Settings.Torch.Use);
 
             frm.dictsheets[cnssheet] = sheetprop;
         }

@@ -143,7 +143,7 @@ namespace NestCNSMelbelia
                 else if (mirror == MirrorPartEnum.Yes)
                     m = true;
 
-                if (ttt.RotationStep == RotSteps.Default)
+                if (ttt.RotationStep == RotSteps.Auto)
                     CNS.SetPartAuthorizations(p, m, true, 0);
                 else if (ttt.RotationStep == RotSteps.None)
                     CNS.SetPartAuthorizations(p, m, false, 0);

@@ -138,9 +138,9 @@ namespace NestCNSMelbelia
         // Bottom-to-top or top-to-bottom tool travel means the torches are laid out horizontally.
         bool isHor = mac.ToolDirection == Cam2d2.ToolDirection.BottomToTop || mac.ToolDirection == Cam2d2.ToolDirection.TopToBottom;
 
-        // StdTC passes the fixed distance as both min and max, so the torch spacing cannot vary;
+        // Constant passes the fixed distance as both min and max, so the torch spacing cannot vary;
         // the other mode allows the machine's min to max range.
-        if (Settings.Torch.Mode == MultiTorchMode.StdTC)
+        if (Settings.Torch.Mode == MultiTorchMode.Constant)
         {
           CNS.SetMultiTorchMode(this.order, true, Settings.Torch.Quantity, Settings.Torch.FixedDist, Settings.Torch.FixedDist, isHor);
           CNS.SetMultiTorchCuttingPreference(this.order, CNS.MultiTorchCuttingPreference.TorchStrongCuttingPreference, true);
@@ -159,7 +159,7 @@ namespace NestCNSMelbelia
       {
         // Each sheet gets half the part gap, so a part near a sheet edge keeps the same clearance
         // as it does from another part.
-        dictsheets[s.AddSheetToOrder(this.order, nsht++, sorder, distparts * 0.5)] = s;
+        dictsheets[s.AddSheetToOrder(this.order, nsht++, sorder, distparts * 0.5, (Settings.NestDirection == ObjectiveEnum.Automatic) && !Settings.Torch.Use)] = s;
       }
       foreach (PartProperties p in this.Parts)
       {

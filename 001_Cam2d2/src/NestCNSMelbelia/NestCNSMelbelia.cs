@@ -581,7 +581,7 @@ namespace NestCNSMelbelia
                 ForceFlip = false;
             }
 
-            if(RotationStep == RotSteps.Angle)
+            if(RotationStep == RotSteps.RUser)
             {
                 // With ForceFlip set, each allowed rotation is added as a specific authorization
                 // with the mirror flag fixed to true. Without it, the general authorization uses
@@ -657,7 +657,7 @@ namespace NestCNSMelbelia
                 }
 
                 if (malformed)
-                    MessageBox.Show("Malformed rotations");
+                    System.Windows.Forms.MessageBox.Show("Malformed rotations");
             }
 
 
@@ -694,7 +694,7 @@ namespace NestCNSMelbelia
 
 
 
-        RotSteps rotationstep = RotSteps.Angle;
+        RotSteps rotationstep = RotSteps.RUser;
         [RefreshProperties(RefreshProperties.All)]
         [Browsable(true)]
         [ReadOnly(false)]

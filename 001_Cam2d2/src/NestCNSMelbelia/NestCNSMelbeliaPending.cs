@@ -235,7 +235,7 @@ namespace NestCNSMelbelia
             foreach (SheetProperties sp in Sheets)
             {
                 if (dictsheets.ContainsValue(sp)) continue;
-                dictsheets[sp.AddSheetToOrder(order, 0, 0, dist * 0.5, (Settings.NestDirection == ObjectiveEnum.Den) && !Settings.Torch.Use)] = sp;
+                dictsheets[sp.AddSheetToOrder(order, 0, 0, dist * 0.5, (Settings.NestDirection == ObjectiveEnum.Automatic) && !Settings.Torch.Use)] = sp;
             }
         }
 

@@ -420,5 +420,17 @@ namespace DALVEREX.DORROTRA
         {
             return block.Data.Drawing.AddEntity(block, ent);
         }
+
+        /// <summary>
+        /// As AddEntity(block, ent), the view redrawn after when redraw is set (callers adding
+        /// many entities leave it off).
+        /// </summary>
+        public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent, bool redraw)
+        {
+            LinkListNode<Entity> n = AddEntity(block, ent);
+            if (redraw)
+                UpdateGFX(UpdateGFXMode.Redraw);
+            return n;
+        }
     }
 }

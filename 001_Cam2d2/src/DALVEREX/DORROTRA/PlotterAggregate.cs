@@ -108,7 +108,7 @@ namespace DALVEREX.DORROTRA
             {
                 // no need to do anything
             }
-            else if (PlotStyle.ColorMode == PlotColorMode.Gray)
+            else if (PlotStyle.ColorMode == PlotColorMode.GrayScale)
             {
                 // Gray mode is two-tone: everything except the background-like colour becomes the
                 // contrasting colour, black on light backgrounds and white on dark ones.

@@ -197,8 +197,8 @@ namespace DALVEREX.Nest
 			else
 			{
 				pictureBox1.Image = r.img;
-				string s1 = RealToString(r.bb.Width, UnitConverter.UnitSystem == UnitSystem.uSystem_Metric ? UnitType.Millimeter : UnitType.Inch, true);
-				string s2 = RealToString(r.bb.Height, UnitConverter.UnitSystem == UnitSystem.uSystem_Metric ? UnitType.Millimeter : UnitType.Inch, true);
+				string s1 = RealToString(r.bb.Width, UnitConverter.UnitSystem == UnitSystem.Metric ? UnitType.Millimeter : UnitType.Inch, true);
+				string s2 = RealToString(r.bb.Height, UnitConverter.UnitSystem == UnitSystem.Metric ? UnitType.Millimeter : UnitType.Inch, true);
 
 				label4.Text = s1 + LTF.X + s2;
 			}

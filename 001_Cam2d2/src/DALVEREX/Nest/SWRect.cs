@@ -171,7 +171,7 @@ namespace DALVEREX.Nest
 			// p2 - p1
 			double w = sheet.Width, h = sheet.Height;
 			StartCorner sc;
-			NestDirection nd = h >= w ? NestDirection.Swings : NestDirection.Vertical;
+			NestDirection nd = h >= w ? NestDirection.Horizontal : NestDirection.Vertical;
 
 			if (p2.x >= p1.x && p2.y >= p1.y) // first quad.
 			{
@@ -213,7 +213,7 @@ namespace DALVEREX.Nest
 			{
 				xfm = Matrix2d.CreateRotation(Calc.PiOver2) * Matrix2d.CreateScaling(-1, 1);
 			}
-			else if (Corner == StartCorner.BottomRight && Dir == NestDirection.Swings)
+			else if (Corner == StartCorner.BottomRight && Dir == NestDirection.Horizontal)
 			{
 				xfm = Matrix2d.CreateScaling(-1, 1);
 			}
@@ -221,7 +221,7 @@ namespace DALVEREX.Nest
 			{
 				xfm = Matrix2d.CreateRotation(-Calc.PiOver2);
 			}
-			else if (Corner == StartCorner.TopRight && Dir == NestDirection.Swings)
+			else if (Corner == StartCorner.TopRight && Dir == NestDirection.Horizontal)
 			{
 				xfm = Matrix2d.CreateRotation(Calc.Pi);
 			}
@@ -229,7 +229,7 @@ namespace DALVEREX.Nest
 			{
 				xfm = Matrix2d.CreateRotation(-Calc.PiOver2) * Matrix2d.CreateScaling(-1, 1);
 			}
-			else if (Corner == StartCorner.TopLeft && Dir == NestDirection.Swings)
+			else if (Corner == StartCorner.TopLeft && Dir == NestDirection.Horizontal)
 			{
 				xfm = Matrix2d.CreateScaling(1, -1);
 			}
@@ -429,7 +429,7 @@ namespace DALVEREX.Nest
             // p2 - p1
             double w = Width, h = Height;
             StartCorner sc;
-            NestDirection nd = h >= w ? NestDirection.Swings : NestDirection.Vertical;
+            NestDirection nd = h >= w ? NestDirection.Horizontal : NestDirection.Vertical;
 
             if (p2.x >= p1.x && p2.y >= p1.y) // first quad.
             {
@@ -465,7 +465,7 @@ namespace DALVEREX.Nest
             {
                 xfm = Matrix2d.CreateRotation(Calc.PiOver2) * Matrix2d.CreateScaling(-1, 1);
             }
-            else if (Corner == StartCorner.BottomRight && Dir == NestDirection.Swings)
+            else if (Corner == StartCorner.BottomRight && Dir == NestDirection.Horizontal)
             {
                 xfm = Matrix2d.CreateScaling(-1, 1);
             }
@@ -473,7 +473,7 @@ namespace DALVEREX.Nest
             {
                 xfm = Matrix2d.CreateRotation(-Calc.PiOver2);
             }
-            else if (Corner == StartCorner.TopRight && Dir == NestDirection.Swings)
+            else if (Corner == StartCorner.TopRight && Dir == NestDirection.Horizontal)
             {
                 xfm = Matrix2d.CreateRotation(Calc.Pi);
             }
@@ -481,7 +481,7 @@ namespace DALVEREX.Nest
             {
                 xfm = Matrix2d.CreateRotation(-Calc.PiOver2) * Matrix2d.CreateScaling(-1, 1);
             }
-            else if (Corner == StartCorner.TopLeft && Dir == NestDirection.Swings)
+            else if (Corner == StartCorner.TopLeft && Dir == NestDirection.Horizontal)
             {
                 xfm = Matrix2d.CreateScaling(1, -1);
             }
