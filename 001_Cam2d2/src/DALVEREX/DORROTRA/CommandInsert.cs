@@ -93,7 +93,7 @@ public class CommandInsert : System.Windows.Forms.Form, IUserCommand
 				}
 				if(att_gather.Count > 0) {
 					CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
-					if(EditAttributesForm.Show(att_gather) == false) {
+					if(EditAttributesForm.Show((List<IAttribute>)att_gather) == false) {
 						cancel = true;
 						continue;
 					}
@@ -327,7 +327,7 @@ public class CommandInsert : System.Windows.Forms.Form, IUserCommand
                 foreach(Entity e2 in blockdef.Data.Entities.ToList()) {
                     blockextents.Append(e2.Extents);
                 }
-                dumper.CreateImage(drw, p, blockdef.Data.Entities.ToList(), blockextents, 3, System.Drawing.Color.Black, writeDefaults: true, fillObjects: true, createTransparent: true);
+                dumper.CreateImage(drw, p, blockdef.Data.Entities.ToList(), blockextents, 3, System.Drawing.Color.Black, true, true, true);
             }
             pictureBox1.Image = pic.Image;
             return;

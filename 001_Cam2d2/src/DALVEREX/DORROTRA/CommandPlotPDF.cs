@@ -280,7 +280,7 @@ namespace DALVEREX.DORROTRA
     /// </summary>
     private bool IsPlottable(Entity ent)
     {
-      DALVEREX.Genamo.LinkListNode<DALVEREX.Genamo.Layer> layer = ent.Layer;
+      DALVEREX.Genamo.LinkListNode<Layer> layer = ent.Layer;
       if (layer == null || layer.Data == null) return true;
       if (layer.Data.Plot && layer.Data.Visible) return true;
       return false;

@@ -281,5 +281,16 @@ namespace DALVEREX.DORROTRA
         {
             public const int rendererdirectraytracing = 3;
         }
+
+        /// <summary>
+        /// The entities filling a transparent picture of the given size (a thumbnail).
+        /// </summary>
+        public Bitmap CreateImage(List<Entity> entities, int width, int height)
+        {
+            Extents2d ext = new Extents2d();
+            foreach (Entity e in entities)
+                ext.Append(e.Extents);
+            return CreateImage(CoreAPI.CurrentDrawing, entities, width, height, ext, 1, Color.Transparent, true);
+        }
     }
 }

@@ -535,7 +535,7 @@ namespace DALVEREX.DORROTRA
 		private void EliminateLayerDependencies(LinkListNode<Layer> layiter)
 		{
 			Drawing drw = CoreAPI.CurrentDrawing;
-			BlockDefinition model = drw.ModelSpace;
+			BlockDefinition model = drw.ModelSpace.Data;
 
 			// Layer0 is the target for entities moved off a deleted layer, so it must never be
 			// removed itself.

@@ -253,7 +253,7 @@ namespace DALVEREX.DORROTRA
                     others.Add(p);
                 }
             }
-            List<Poly2d> collar = tab.sheet.CollarGeometry();
+            List<Poly2d> collar = tab.sheet.CollarGeometry().Polys;
             foreach (Poly2d poly in collar) foreach (PolyPoint2d p in poly.Points) others.Add(p);
             foreach (PolyPoint2d pp in s.offset[0].Points)
             {

@@ -295,5 +295,19 @@ namespace DALVEREX.DORROTRA
 		{
 			return "";
 		}
+
+		/// <summary>
+		/// As TranslateForm(frm, showhelp); with translateStatusStrip the items of the form's
+		/// status strips are translated too (TranslateControl leaves tool strip items alone).
+		/// </summary>
+		public static void TranslateForm(Form frm, bool translateStatusStrip, bool showhelp = true)
+		{
+			TranslateForm(frm, showhelp);
+			if (!translateStatusStrip) return;
+			foreach (Control c in frm.Controls)
+				if (c is StatusStrip)
+					foreach (ToolStripItem item in ((StatusStrip)c).Items)
+						item.Text = GetString(item.Text);
+		}
 	}
 }
