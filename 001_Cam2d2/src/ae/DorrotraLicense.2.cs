@@ -171,6 +171,36 @@ namespace ae
 		{
 			return RefreshFromFile(filepath, out message);
 		}
+
+		/// <summary>Whether the licence is activated.</summary>
+		internal bool dab()
+		{
+			return IsActivated();
+		}
+
+		/// <summary>The kind of licence held.</summary>
+		internal MyLicenseType czy()
+		{
+			return GetLicenseType();
+		}
+
+		/// <summary>Whether there is a licence to configure (any kind but none).</summary>
+		internal bool CanConfigure()
+		{
+			return GetLicenseType() != MyLicenseType.None;
+		}
+
+		/// <summary>Lets the licence go: its background validation stops.</summary>
+		internal void Release()
+		{
+			CloseBackgroundValidation();
+		}
+
+		/// <summary>Whether the licence is a trial (training) licence.</summary>
+		internal bool IsTrainingLicense()
+		{
+			return GetLicenseType() == MyLicenseType.Trial;
+		}
 	}
 
 	/// <summary>

@@ -264,6 +264,16 @@ namespace DALVEREX.DORROTRA
     {
       return ColorToDORROTRAInt(color, 0xffffff);
     }
+
+    // Colours as 0xRRGGBB, for painting.
+    public const int White = 0xFFFFFF;
+    public const int Yellow = 0xFFFF00;
+    public const int Red = 0xFF0000;
+
+    public static int RGB(int r, int g, int b)
+    {
+      return (r << 16) | (g << 8) | b;
+    }
   }//end cls
 
 }
