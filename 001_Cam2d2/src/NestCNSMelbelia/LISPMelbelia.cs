@@ -257,7 +257,7 @@ namespace NestCNSMelbelia
       CNS.Solution cnssol = CNS.GetSolution(comp);
 
       // A solution with no nestings or no placed requested parts becomes null.
-      Solution s = RegisterSolution(cnssol);
+      Solution s = RegisterSolution(cnssol, this.dictsheets, this.dictparts, TotPartCount);
       if (s == null)
         return null;
 
@@ -266,7 +266,7 @@ namespace NestCNSMelbelia
 
       return es;
     }
-    private Solution RegisterSolution(CNS.Solution solution)
+    internal static Solution RegisterSolution(CNS.Solution solution, Dictionary<CNS.Sheet, SheetProperties> dictsheets, Dictionary<CNS.Part, PartProperties> dictparts, int TotPartCount)
     {
       // Stock & Machine
       Cam2d2.Material2 mat; Cam2d2.Machine2 mac; Cam2d2.CamAPI.GetMatMacOrDefault(out mat, out mac);
@@ -309,12 +309,12 @@ namespace NestCNSMelbelia
         for (int nnest = 0; nnest < nMult; nnest++) //Ogni layout può essere ripetuto più volte, non bisogna mettere nulla davanti al primo ciclo
         {
           Extents2d bb = new Extents2d();
-          bb.Append(this.dictsheets[sheet].bb);
+          bb.Append(dictsheets[sheet].bb);
 
           // aggiungiamo il foglio/ostacolo
           SolutionSheet sol = new SolutionSheet(ni);
-          sol.AddSheet(this.dictsheets[sheet], 1);
-          sol.AddSheetPath(M2D.ToPath(this.dictsheets[sheet].geometry));
+          sol.AddSheet(dictsheets[sheet], 1);
+          sol.AddSheetPath(M2D.ToPath(dictsheets[sheet].geometry));
 
           List<Region2d> ccparts = new List<Region2d>();
 
@@ -326,7 +326,7 @@ namespace NestCNSMelbelia
           {
             // clip di ogni parte posizionata
             CNS.GetNestedPart(nesting, i, ref cnspart, ref x, ref y, ref flip, ref alpha);
-            PartProperties partOp = this.dictparts[cnspart];
+            PartProperties partOp = dictparts[cnspart];
 
             // Copies of a part beyond its requested quantity are counted as fillers, e.g. quantity
             // 4 with 6 placed gives 4 used and 2 fillers; the count runs across all sheets.

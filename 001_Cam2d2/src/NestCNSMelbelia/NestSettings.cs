@@ -15,7 +15,7 @@ namespace NestCNSMelbelia
     public class NestSettings
     {
         [Browsable(false)]
-        public string Name { get; set; } = LTF.CNSSettingsTitle;
+        public string Name { get; set; } = DALVEREX.DORROTRA.LTF.CNSSettingsTitle;
 
         [Browsable(false)]
         public bool AutoSave { get; set; }

@@ -7058,5 +7058,6 @@ namespace DALVEREX.DORROTRA
         {
             return GetString(text);
         }
+        public static string CNSSettingsTitle { get { return ""; } }
     }
 }
