@@ -443,14 +443,6 @@ namespace DALVEREX.DORROTRA.CAD
         public static string Str_BasePoint { get { return ""; } }
         public static string Str_SpaceString { get { return ""; } }
         public static string Str_EmptyString { get { return ""; } }
-
-        /// <summary>
-        /// A text in the layer's colour.
-        /// </summary>
-        public static LinkListNode<Entity> AddText(string txt, Point2d pt, double h)
-        {
-            return AddText(txt, pt, h, (int)LogicalColor.ByLayer);
-        }
     }
 
     [Serializable]
