@@ -96,5 +96,31 @@ namespace DALVEREX.DORROTRA
                 f.Activate();
             }
         }
+
+        /// <summary>
+        /// A sample of a line weight: a line from x1 to x2 at y, as wide as widthmm at the
+        /// screen's resolution (at least one pixel).
+        /// </summary>
+        public static void DrawLWTScaleImage(System.Drawing.Graphics g, System.Drawing.Color color, double widthmm, int x1, int x2, int y)
+        {
+            float w = (float)Math.Max(1.0, widthmm * g.DpiX / 25.4);
+            using (System.Drawing.Pen pen = new System.Drawing.Pen(color, w))
+                g.DrawLine(pen, x1, y, x2, y);
+        }
+
+        /// <summary>
+        /// Copies of the entities, moved by m, each in the block of its original.
+        /// </summary>
+        public static List<LinkListNode<Entity>> CopyTransform(List<LinkListNode<Entity>> ents, Matrix2d m)
+        {
+            List<LinkListNode<Entity>> res = new List<LinkListNode<Entity>>();
+            foreach (LinkListNode<Entity> n in ents)
+            {
+                Entity e = n.Data.Copy();
+                e.Transform(m);
+                res.Add(CoreAPI.AddEntity(n.Data.Block, e));
+            }
+            return res;
+        }
     }
 }

@@ -182,5 +182,14 @@ namespace DALVEREX.DORROTRA
         {
             return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit) + ", " + DistToString(drw, pt.z, true, showunit);
         }
+
+        /// <summary>
+        /// A length (millimetres) in the given unit with that unit's decimals, trimmed of zeros;
+        /// showunit appends the unit's symbol.
+        /// </summary>
+        public static string RealToString(double value, UnitType unit, bool showunit)
+        {
+            return DistToString(null, value, UnitConverter.GetLinearDecimalPlaces(), true, showunit, unit);
+        }
     }
 }

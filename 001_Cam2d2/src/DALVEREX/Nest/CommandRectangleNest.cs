@@ -78,7 +78,7 @@ namespace DALVEREX.Nest
                             quantity -= available[ep.Part.Part.guid];
 
                         for (int i = 0; i < quantity; i++)
-                            parts.Add(new RectPart(region.Extents, selectedEntite, 1U, ad.ajm.dkb()));
+                            parts.Add(new RectPart(region.Extents, selectedEntite, 1, ad.ajm.dkb()));
                     }
                 }
                 // Nothing left to place, so the dialog is not shown.

@@ -732,7 +732,7 @@ namespace DALVEREX.Nest
             {
                 if (nestdata.Parts[p].Quantity > 0)
                 {
-                    Region2d geo = nestdata.Parts[p].Prt.GetGeometry();
+                    Region2d geo = new Region2d(nestdata.Parts[p].Prt.GetGeometry());
 
                     foreach (Poly2d poly in geo)
                     {

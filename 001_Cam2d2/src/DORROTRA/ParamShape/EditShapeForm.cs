@@ -187,7 +187,7 @@ namespace DORROTRA.ParamShape
             if (this.Shape != null)
             {
                 Type t = this.Shape.GetType();
-                ParametricShape obj = Activator.CreateInstance(t) as ParametricShape;
+                ParametricShape obj = System.Activator.CreateInstance(t) as ParametricShape;
                 XmlSerializer xs = new XmlSerializer(t);
 
                 StreamWriter wr = File.CreateText(ParameterFile);
