@@ -143,7 +143,7 @@ public class CircleNestForm : Form
 		{
 			if (dataGridView1.Rows[i].Selected)
 			{
-				BBox bBox = (dataGridView1.Rows[i].Cells[0].Value as R11Rect).bb;
+				Extents2d bBox = (dataGridView1.Rows[i].Cells[0].Value as R11Rect).bb;
 				e.Drawer.DrawWorldRectangle(bBox.Left, bBox.Bottom, bBox.Right, bBox.Top);
 			}
 		}

@@ -187,7 +187,7 @@ namespace DALVEREX.Nest {
                     }
                 }
                 pl2.Closed = true;
-                r[i] = pl2;
+                r.Polys[i] = pl2;
             }
         }
 
