@@ -758,7 +758,7 @@ namespace DALVEREX.Nest
                 sp.Color = 5005209;
                 sp.FillRectangle(ext.XMin, ext.YMin, ext.XMax, ext.YMax);
                 sp.Color = 11393254;
-                sp.DrawRectangle(ext.XMin, ext.YMin, ext.XMax, ext.YMax);
+                sp.DrawRectangleT(ext.XMin, ext.YMin, ext.XMax, ext.YMax);
             }
         }
 
