@@ -452,6 +452,12 @@ namespace Turtle
         {
             return string.Join(" ", nodes.ConvertAll(n => n.ToString()).ToArray());
         }
+
+        /// <summary>The path's nodes in order (move-to, line-to, arc-to, bezier-to).</summary>
+        public IList<GFXPathMoveTo> PathPoints
+        {
+            get { return nodes.AsReadOnly(); }
+        }
     }
 }
 

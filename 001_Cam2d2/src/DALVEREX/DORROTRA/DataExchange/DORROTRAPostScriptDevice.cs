@@ -71,7 +71,7 @@ namespace DALVEREX.DORROTRA.DataExchange
                 {
                     var iqvec = (GFXPathBezierTo)vec;
                     Bezier2d iqbez = new Bezier2d(c_x, c_y, 
-                        iqvec.XC1, iqvec.YC1, iqvec.XC2, iqvec.YC2, iqvec.X, iqvec.Y);
+                        iqvec.X1, iqvec.Y1, iqvec.X2, iqvec.Y2, iqvec.X, iqvec.Y);
                     // Beziers are approximated by arcs to a tolerance of 0.05 device units.
                     cpoly.Add(iqbez.ArcFitNew(0.05, null),false);
                 }
