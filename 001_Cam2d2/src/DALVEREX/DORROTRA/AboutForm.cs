@@ -151,7 +151,7 @@ public class AboutForm : System.Windows.Forms.Form
         // pictureBox3
         // 
         this.pictureBox3.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-        this.pictureBox3.Image = global::Glyphs.about_igemslogo;
+        this.pictureBox3.Image = global::DALVEREX.DORROTRA.Glyphs.about_igemslogo;
         resources.ApplyResources(this.pictureBox3, "pictureBox3");
         this.pictureBox3.Name = "pictureBox3";
         this.pictureBox3.TabStop = false;
