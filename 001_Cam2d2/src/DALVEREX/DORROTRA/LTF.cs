@@ -7059,5 +7059,6 @@ namespace DALVEREX.DORROTRA
             return GetString(text);
         }
         public static string CNSSettingsTitle { get { return ""; } }
+        public static string Insert { get { return ""; } }
     }
 }
