@@ -191,6 +191,7 @@ namespace devDept.Eyeshot.Translators
         public ReadDWF(Stream stream) : base(stream) { }
         public ReadDWF(string fileName) : base(fileName) { }
         public bool ExplodeDimensions { get; set; }
+        public SheetKeyedCollection DrawingSheets { get; } = new SheetKeyedCollection();
     }
 
     public class ReadPDF : ReadFileAsyncWithBlocksAndLayers
