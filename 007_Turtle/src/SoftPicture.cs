@@ -102,5 +102,18 @@ namespace Turtle
                     bmp.SetPixel(x, height - 1 - y, System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | (GetPixel(x, y) & 0xFFFFFF)));
             return bmp;
         }
+
+        /// <summary>A copy in grey: each pixel's luminance (0.299 R + 0.587 G + 0.114 B), alpha kept.</summary>
+        public SoftPicture ToGrayScale()
+        {
+            int[] px = new int[Pixels.Length];
+            for (int i = 0; i < px.Length; i++)
+            {
+                int c = Pixels[i];
+                int l = (int)(0.299 * ((c >> 16) & 0xFF) + 0.587 * ((c >> 8) & 0xFF) + 0.114 * (c & 0xFF) + 0.5);
+                px[i] = (int)(c & 0xFF000000) | (l << 16) | (l << 8) | l;
+            }
+            return new SoftPicture(width, height, px);
+        }
     }
 }
