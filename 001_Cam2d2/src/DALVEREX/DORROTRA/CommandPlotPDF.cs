@@ -322,7 +322,7 @@ namespace DALVEREX.DORROTRA
           if (CoreAPI.GetPoint(out pt1, point1, LTF.SpecifyPoint, null, null, GetPointFlags.SetLastPoint)
             == InputResult.Cancel)
             return null;
-          if (CoreAPI.GetCorner(out pt2, pt1, LTF.SpecifyOppositeCorner, point2) == InputResult.Cancel)
+          if (CoreAPI.GetPoint(out pt2, null, LTF.SpecifyOppositeCorner, s => s.DrawWorldRectangle(pt1.x, pt1.y, s.TrackingPoint.x, s.TrackingPoint.y), point2) == InputResult.Cancel)
             return null;
           ext = new DALVEREX.Genamo.Extents2d(pt1, pt2);
           using (rc = new UserConfig(AppSettings.SettingsFile, false, false))

@@ -55,7 +55,7 @@ namespace DALVEREX.DORROTRA {
                 Driver = GFXDriver.OpenTK;
 
                 OpenTK.Toolkit.Init(new ToolkitOptions {
-                    Backend = PlatformBackend.Embedded
+                    Backend = PlatformBackend.Default
                 });
 
                 var info = OpenTK.Platform.Utilities.CreateWindowsWindowInfo(control.Handle);
