@@ -703,6 +703,18 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// The three pieces before t1, between t1 and t2 and after t2 (0 &lt;= t1 &lt; t2 &lt;= 1); a
+		/// piece may be of no length.
+		/// </summary>
+		public List<Arc2d> Split(double t1, double t2)
+		{
+			Arc2d a, rest, b, c;
+			Split(t1, out a, out rest);
+			rest.Split((t2 - t1) / (1 - t1), out b, out c);
+			return new List<Arc2d> { a, b, c };
+		}
+
+		/// <summary>
 		/// The pieces between the given parameters (0..1, in any order; those outside 0..1 or
 		/// repeated are left out), from the start.
 		/// </summary>
@@ -2496,6 +2508,14 @@ namespace DALVEREX.Genamo
 		public static bool IsAngleBetween(double a, double a1, double a2)
 		{
 			return NormalizeAngle(a - a1) <= NormalizeAngle(a2 - a1);
+		}
+
+		/// <summary>
+		/// True when a lies on the turn from a1 to a2 in the given direction.
+		/// </summary>
+		public static bool IsAngleBetween(double a, double a1, double a2, Direction dir)
+		{
+			return dir == Direction.CW ? IsAngleBetween(a, a2, a1) : IsAngleBetween(a, a1, a2);
 		}
 
 		/// <summary>

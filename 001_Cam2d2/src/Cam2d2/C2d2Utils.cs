@@ -142,9 +142,9 @@ namespace Cam2d2
 
     public void Init(SimSetup n)
     {
-      Cam2d.Material2 material;
-      Cam2d.Machine2 machine;
-      Cam2d.CamAPI.GetMatMacOrDefault(out material, out machine);
+      Cam2d2.Material2 material;
+      Cam2d2.Machine2 machine;
+      Cam2d2.CamAPI.GetMatMacOrDefault(out material, out machine);
       // ToolRadius comes from the machine's outside diameter. Its default of 100 is used only
       // before Init runs.
       ToolRadius = machine.ToolOutsideDiameter * 0.5;

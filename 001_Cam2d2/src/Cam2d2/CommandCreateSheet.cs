@@ -1,6 +1,7 @@
 using DORROTRA.ILISP;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
 using System;
 using System.Collections.Generic;
 

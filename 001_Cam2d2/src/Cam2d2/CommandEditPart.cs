@@ -795,7 +795,7 @@ namespace Cam2d2
 					Point2d tpos = xs.TrackingPoint;
 					Point2d cp = pp.ClosestPoint(tpos);
 					
-					p.LineStyle = LineStyle.DOT;
+					p.LineStyle = LineStyle.Dot;
 					p.Color = 0xff0000;
 					p.DrawLineT(cp.x,cp.y, tpos.x,tpos.y);
 				}, null, GetPointFlags.SetLastPoint);

@@ -167,7 +167,7 @@ namespace Cam2d2
 					{
 						// Other objects are sampled at a quarter scale and counted only if closed,
 						// forced clockwise so they union as solids.
-						foreach (Poly2d ply in ent.Data.ToRegion(scale: 0.25).Polys) // Gör dessa om till Poly2d
+						foreach (Poly2d ply in ent.Data.ToRegion(0.25).Polys) // Gör dessa om till Poly2d
 						{
 							if (ply.Closed && ply.Extents.Overlaps(outerext))
 							{
@@ -180,7 +180,7 @@ namespace Cam2d2
 
 				// The union runs on line-flattened polys with a tolerance of 0.1, then arcs are
 				// refitted to a tolerance tied to the height. For example, 1500 high gives 0.5.
-				unionpolys = ClipperBoolean.Union(unionpolys.Flatten(0.1, flattenmode: FlattenMode.LinesMode));
+				unionpolys = ClipperBoolean.Union(unionpolys.Flatten(0.1, FlattenMode.LinesMode));
 				unionpolys = unionpolys.ArcFit(unionpolys.Extents.Height / 3000);
 				foreach (Poly2d ply in unionpolys)
 				{
@@ -347,7 +347,7 @@ namespace Cam2d2
 				}
 				else
 				{
-					foreach (Poly2d ply in ent.Data.ToRegion(scale: 0.25).Polys) // Gör dessa om till Poly2d
+					foreach (Poly2d ply in ent.Data.ToRegion(0.25).Polys) // Gör dessa om till Poly2d
 					{
 						if (ply.Closed && ply.Extents.Overlaps(outerext))
 						{
@@ -358,7 +358,7 @@ namespace Cam2d2
 				}
 			});
 
-			unionpolys = ClipperBoolean.Union(unionpolys.Flatten(0.1, flattenmode: FlattenMode.LinesMode));
+			unionpolys = ClipperBoolean.Union(unionpolys.Flatten(0.1, FlattenMode.LinesMode));
 			unionpolys = unionpolys.ArcFit(unionpolys.Extents.Height / 3000);
 			foreach (Poly2d ply in unionpolys)
 			{

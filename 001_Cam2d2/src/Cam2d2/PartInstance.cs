@@ -63,6 +63,10 @@ namespace Cam2d2
 			pb.InvalidateCache();
 			Uncache();
 		}
+		public void OperationsAdd(params PrepBase[] pbs)
+		{
+			OperationsAddRange(new List<PrepBase>(pbs));
+		}
 		public void OperationsAddRange(List<PrepBase> pb)
 		{
 			operations.AddRange(pb);

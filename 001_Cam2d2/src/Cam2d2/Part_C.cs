@@ -213,6 +213,10 @@ namespace Cam2d2
             ToolDir = -Vector3d.ZAxis;
         }
 
+        public PartPoint(double x, double y) : this(x, y, 0.0)
+        {
+        }
+
         public PartPoint(Point2d pt) : base(pt.X, pt.Y, 0.0)
         {
             ToolDir = -Vector3d.ZAxis;

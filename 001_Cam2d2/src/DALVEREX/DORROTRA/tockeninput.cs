@@ -381,6 +381,11 @@ namespace DALVEREX.DORROTRA
                 CoreAPI.Echo(CoreAPI.NotifyString(prompt));
         }
 
+        public void SetMode(InputSelectMode newmode)
+        {
+            SetMode(newmode, null);
+        }
+
         private void MakePrevSelection()
         {
             var cd = CoreAPI.CurrentDrawing;
