@@ -726,6 +726,16 @@ namespace DALVEREX.Genamo
 			List<double> sorted = new List<double>(ts);
 			sorted.Sort();
 			foreach (double t in sorted)
+		/// The pieces between the given parameters (sorted; those outside 0..1 are ignored).
+		/// </summary>
+		public List<Arc2d> Split(List<double> parameters)
+		{
+			List<double> ts = new List<double>(parameters);
+			ts.Sort();
+			List<Arc2d> res = new List<Arc2d>();
+			Arc2d rest = this;
+			double done = 0;
+			foreach (double t in ts)
 			{
 				if (t <= done || t >= 1)
 					continue;
@@ -737,6 +747,20 @@ namespace DALVEREX.Genamo
 			}
 			res.Add(rest);
 			return res;
+		}
+
+		/// <summary>
+		/// Whether p lies in the circular segment between the chord and the arc (on the piece
+		/// itself for a straight edge), within 1e-6.
+		/// </summary>
+		public bool SegmentContains(Point2d p)
+		{
+			if (Linear)
+				return new Line2d(Start, End).Distance(p) <= 1e-6;
+			if (Center.Distance(p) > Radius + 1e-6)
+				return false;
+			Side s = p.Side(Start, End, 1e-6);
+			return s == Genamo.Side.On || s == MidPoint.Side(Start, End);
 		}
 
 		/// <summary>
@@ -2059,6 +2083,44 @@ namespace DALVEREX.Genamo
 			return Math.Max(a, b);
 		}
 
+		public static double Min(params double[] values)
+		{
+			double m = double.MaxValue;
+			foreach (double v in values)
+				m = Math.Min(m, v);
+			return m;
+		}
+
+		/// <summary>
+		/// True when a lies on the turn from a1 to a2 in the given direction.
+		/// </summary>
+		public static bool IsAngleBetween(double a, double a1, double a2, Direction dir)
+		{
+			return dir == Direction.CW ? IsAngleBetween(a, a2, a1) : IsAngleBetween(a, a1, a2);
+		}
+
+		/// <summary>
+		/// cnt points far (100000) from p in random directions on the side the normal points to:
+		/// the ends of rays cast from p away from its surface.
+		/// </summary>
+		public static List<Point3d> PointsVector(Point3d p, Vector3d normal, int cnt, Random rnd)
+		{
+			Vector3d n = normal.GetNormalized();
+			List<Point3d> res = new List<Point3d>();
+			while (res.Count < cnt)
+			{
+				Vector3d d = new Vector3d(rnd.NextDouble() * 2 - 1, rnd.NextDouble() * 2 - 1, rnd.NextDouble() * 2 - 1);
+				double l = Math.Sqrt(d.Dot(d));
+				if (l < 1e-6 || l > 1)
+					continue;
+				d = d * (1 / l);
+				if (d.Dot(n) < 0)
+					d = d * -1;
+				res.Add(p + d * 100000);
+			}
+			return res;
+		}
+
 		/// <summary>
 		/// Signed turn from angle a1 to a2, -pi to pi.
 		/// </summary>
@@ -2430,6 +2492,21 @@ namespace DALVEREX.Genamo
 			return v < min ? min : v > max ? max : v;
 		}
 
+		public static int Clamp(int v, int min, int max)
+		{
+			return v < min ? min : v > max ? max : v;
+		}
+
+		/// <summary>
+		/// The convex hull of the points as a closed poly (counter clockwise).
+		/// </summary>
+		public static Poly2d RotatingCalipers(List<Point2d> pts)
+		{
+			Poly2d res = new Poly2d(ConvexHull(pts));
+			res.Closed = true;
+			return res;
+		}
+
 		public static double Interpolate(double a, double b, double t)
 		{
 			return a + (b - a) * t;
@@ -2732,6 +2809,54 @@ namespace DALVEREX.Genamo
 			a1 = Arc2d.CreateSED(p1, pm, u1.Angle);
 			a2 = Arc2d.CreateSED(pm, p2, (q2 - q1).Angle);
 			return true;
+		}
+
+		/// <summary>
+		/// The 3-D form: the two arcs lie in the planes their tangents span; false (both null)
+		/// when there is none.
+		/// </summary>
+		public static bool Biarc(Point3d p1, Vector3d t1, Point3d p2, Vector3d t2, out Arc3d a1, out Arc3d a2)
+		{
+			a1 = a2 = null;
+			Vector3d u1 = t1.Normalized, u2 = t2.Normalized;
+			Vector3d v = new Vector3d(p1, p2);
+			Vector3d t = u1 + u2;
+			double a = 2 * (1 - u1.Dot(u2));
+			double b = 2 * v.Dot(t);
+			double c = -v.Dot(v);
+			double d;
+			if (Math.Abs(a) < 1e-12)
+			{
+				if (Math.Abs(b) < 1e-12)
+					return false;
+				d = -c / b;
+			}
+			else
+				d = (-b + Math.Sqrt(b * b - 4 * a * c)) / (2 * a);
+			if (!(d > 0) || double.IsInfinity(d))
+				return false;
+			Point3d q1 = p1 + u1 * d, q2 = p2 - u2 * d;
+			Point3d pm = new Point3d((q1.x + q2.x) / 2, (q1.y + q2.y) / 2, (q1.z + q2.z) / 2);
+			a1 = new Arc3d(p1, pm, u1);
+			a2 = new Arc3d(pm, p2, new Vector3d(q1, q2));
+			return true;
+		}
+
+		/// <summary>
+		/// count points spread evenly over the sphere (a Fibonacci spiral from pole to pole).
+		/// </summary>
+		public static List<Point3d> PointsOnSphere(Point3d center, double radius, int count)
+		{
+			List<Point3d> res = new List<Point3d>();
+			double golden = Math.PI * (3 - Math.Sqrt(5));
+			for (int i = 0; i < count; i++)
+			{
+				double z = count == 1 ? 0 : 1 - 2.0 * i / (count - 1);
+				double r = Math.Sqrt(Math.Max(0, 1 - z * z));
+				double phi = golden * i;
+				res.Add(new Point3d(center.x + radius * r * Math.Cos(phi), center.y + radius * r * Math.Sin(phi), center.z + radius * z));
+			}
+			return res;
 		}
 
 		/// <summary>
@@ -4545,6 +4670,9 @@ namespace DALVEREX.Genamo
         public double DZ { get { return MaxPoint.z - MinPoint.z; } }
 
         public double Diagonal { get { return MinPoint.Distance(MaxPoint); } }
+
+        public double ZMin { get { return MinPoint.z; } }
+        public double ZMax { get { return MaxPoint.z; } }
 
         public double Volume { get { return Valid ? DX * DY * DZ : 0; } }
 
@@ -8148,6 +8276,11 @@ namespace DALVEREX.Genamo
 			return Math.Abs(p.x - x) <= tol && Math.Abs(p.y - y) <= tol;
 		}
 
+		public bool Equals(Point2d p, double tol)
+		{
+			return IsEqualTo(p, tol);
+		}
+
 		public Point2d Midpoint(Point2d p)
 		{
 			return new Point2d((x + p.x) * 0.5, (y + p.y) * 0.5);
@@ -8445,6 +8578,20 @@ namespace DALVEREX.Genamo
 		public void Clear()
 		{
 			Points.Clear();
+		}
+
+		/// <summary>
+		/// A copy with each edge cut where it turns back in y (Arc2d.MakeYMonotone).
+		/// </summary>
+		public Poly2d MakeYMonotone()
+		{
+			Poly2d res = new Poly2d();
+			foreach (Arc2d a in this)
+				foreach (Arc2d piece in a.MakeYMonotone())
+					res.Add(piece);
+			if (Closed)
+				res.TryClose();
+			return res;
 		}
 
 		public bool Open
@@ -11570,6 +11717,40 @@ namespace DALVEREX.Genamo
         }
 
         /// <summary>Closest point of the triangle (inside or on its edges).</summary>
+        /// <summary>
+        /// The part of the segment that lands on the triangle when moved along dir onto its
+        /// plane; null when no part lands on it (or dir runs parallel to the plane).
+        /// </summary>
+        public Line3d Project(Line3d l, Vector3d dir)
+        {
+            Vector3d n = (p2 - p1).Cross(p3 - p1);
+            double dn = dir.Dot(n);
+            if (Math.Abs(dn) < 1e-12)
+                return null;
+            Point3d a = l.Start - dir * ((l.Start - p1).Dot(n) / dn);
+            Point3d b = l.End - dir * ((l.End - p1).Dot(n) / dn);
+            // Clip a-b to the three edge half planes: inside where (q - pi) x (pj - pi) points
+            // against n, as for the triangle's own corners.
+            double t0 = 0, t1 = 1;
+            Point3d[] c = { p1, p2, p3 };
+            for (int k = 0; k < 3; k++)
+            {
+                Point3d pi = c[k], pj = c[(k + 1) % 3];
+                Vector3d e = (pj - pi).Cross(n);
+                double fa = (a - pi).Dot(e), fb = (b - pi).Dot(e);
+                if (fa > 0 && fb > 0)
+                    return null;
+                if (fa > 0)
+                    t0 = Math.Max(t0, fa / (fa - fb));
+                else if (fb > 0)
+                    t1 = Math.Min(t1, fa / (fa - fb));
+            }
+            if (t0 > t1)
+                return null;
+            Vector3d ab = b - a;
+            return new Line3d(a + ab * t0, a + ab * t1);
+        }
+
         public Point3d ClosestPoint(Point3d p)
         {
             Vector3d ab = p2 - p1, ac = p3 - p1, n = ab.Cross(ac);
@@ -12141,6 +12322,62 @@ namespace DALVEREX.Genamo
         public override string ToString()
         {
             return x + "," + y + "," + z;
+        }
+    }
+
+    /// <summary>
+    /// The smallest circle around points (Welzl's incremental form).
+    /// </summary>
+    public static class BoundingCircle
+    {
+        /// <summary>
+        /// The smallest circle enclosing the points; null for none.
+        /// </summary>
+        public static Circle2d Calculate(List<Point2d> pts)
+        {
+            if (pts.Count == 0)
+                return null;
+            Circle2d c = new Circle2d(new Point2d(pts[0]), 0);
+            for (int i = 1; i < pts.Count; i++)
+            {
+                if (Inside(c, pts[i]))
+                    continue;
+                c = new Circle2d(new Point2d(pts[i]), 0);
+                for (int j = 0; j < i; j++)
+                {
+                    if (Inside(c, pts[j]))
+                        continue;
+                    c = Circle2d.CreateFrom2Points(pts[i], pts[j]);
+                    for (int k = 0; k < j; k++)
+                    {
+                        if (!Inside(c, pts[k]))
+                            c = Circle2d.CreateFrom3Points(pts[i], pts[j], pts[k]) ?? Widest(pts[i], pts[j], pts[k]);
+                    }
+                }
+            }
+            return c;
+        }
+
+        /// <summary>
+        /// The smallest circle around a poly, its arcs flattened.
+        /// </summary>
+        public static Circle2d Calculate(Poly2d poly)
+        {
+            return Calculate(new List<Point2d>(poly.Flatten(1e-4, FlattenMode.Absolute).Points));
+        }
+
+        // Three points in line: the circle over the two farthest apart.
+        static Circle2d Widest(Point2d a, Point2d b, Point2d c)
+        {
+            double ab = a.Distance(b), ac = a.Distance(c), bc = b.Distance(c);
+            if (ab >= ac && ab >= bc)
+                return Circle2d.CreateFrom2Points(a, b);
+            return ac >= bc ? Circle2d.CreateFrom2Points(a, c) : Circle2d.CreateFrom2Points(b, c);
+        }
+
+        static bool Inside(Circle2d c, Point2d p)
+        {
+            return c.Center.Distance(p) <= c.Radius + 1e-9;
         }
     }
 }

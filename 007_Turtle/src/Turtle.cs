@@ -1566,6 +1566,20 @@ namespace Turtle
                 DrawCircle(x, y, h);
                 DrawCircle(x, y, h / 2);
             }
+            if ((mark & MarkType.Star5) != 0)
+                DrawStar(x, y, h, 5);
+            if ((mark & MarkType.Star6) != 0)
+                DrawStar(x, y, h, 6);
+        }
+
+        /// <summary>A star of n points around x, y: a line from each point to the next but one.</summary>
+        void DrawStar(double x, double y, double r, int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                double a1 = Math.PI / 2 + 2 * Math.PI * i / n, a2 = Math.PI / 2 + 2 * Math.PI * (i + 2) / n;
+                DrawLine(x + r * Math.Cos(a1), y + r * Math.Sin(a1), x + r * Math.Cos(a2), y + r * Math.Sin(a2));
+            }
         }
 
         /// <summary>The mark at the transformed point; its size stays in pixels.</summary>
@@ -2340,6 +2354,11 @@ namespace Turtle
             return t != null ? tran * t : tran;
         }
 
+        public GFXPath GetTextPath(string txt, double x, double y, double size, double angle, TextAlign align)
+        {
+            return GetTextPath(txt, x, y, size, angle, align, null);
+        }
+
         public virtual GFXPath GetTextPath(string txt, double x, double y, double size, double angle, TextAlign align, Transform2 t)
         {
             CachedFont cf = TrueTypeFont();
@@ -2932,6 +2951,25 @@ namespace Turtle
             return new SoftPicture(Width, Height, (int[])Soft.Pixels.Clone());
         }
 
+        /// <summary>A picture holding a copy of the pixels of sp.</summary>
+        public static PictureWinRGB FromSoftPicture(SoftPicture sp)
+        {
+            PictureWinRGB p = new PictureWinRGB(sp.Width, sp.Height);
+            System.Array.Copy(sp.Pixels, p.Soft.Pixels, sp.Pixels.Length);
+            return p;
+        }
+
+        /// <summary>GetPixel and SetPixel without the background case: x and y must be inside.</summary>
+        public int UnsafeGetPixel(int x, int y)
+        {
+            return Soft.Pixels[y * Soft.Width + x];
+        }
+
+        public void UnsafeSetPixel(int x, int y, int rgb)
+        {
+            Soft.Pixels[y * Soft.Width + x] = rgb;
+        }
+
         public override void Dispose()
         {
         }
@@ -3037,6 +3075,17 @@ namespace Turtle
         public override string ToString()
         {
             return "[" + XMin + "," + YMin + " - " + XMax + "," + YMax + "]";
+        }
+
+        /// <summary>The lower left and the upper right corner.</summary>
+        public Point2 CornerMin
+        {
+            get { return new Point2(XMin, YMin); }
+        }
+
+        public Point2 CornerMax
+        {
+            get { return new Point2(XMax, YMax); }
         }
     }
 }

@@ -16,6 +16,7 @@ using Microsoft.Win32;
 using Cam2d2.Bev5xV2;
 using System.Xml.Linq;
 using Cam2d2.Tube;
+using CommandMove = DALVEREX.DORROTRA.CAD.CommandMove;
 
 namespace Cam2d2
 {
@@ -36,7 +37,7 @@ namespace Cam2d2
                 return null;
             }
             procSet = new ProcessSettings(mac.ToolDiameter/2d, mac.ToolDiameter / 2d);
-            if (cutorder != null && cutorder.Name == CommandProcess2.NONAME)
+            if (cutorder != null && cutorder.Name == NCMessage.LOCSTR__SWATCHES_2)
             {
                 this.InitTileCut(cutorder, procSet);
             }

@@ -31,7 +31,7 @@ namespace Cam2d2.Bev5xV2
 
         private Point rightMousePos = new Point();
         public Point currentMousePos = new Point();
-        public Cursor voidcursor = new Cursor();
+        public Cursor voidcursor = Cursors.Default;
         public int CursorAxis = 30;
         public bool CursorShowPickBox = true;
         public Point3D ZeroPoint = new Point3D(0, 0, 0);
@@ -656,12 +656,14 @@ namespace Cam2d2.Bev5xV2
             return e;
         }
 
-        public Entity Add(Entity e, Color col, bool copy = false)
+        public Entity Add(Entity e, Color col, bool copy = false, bool regen = false)
         {
             if (copy)
             {
                 e = (Entity)e.Clone();
             }
+            if (regen)
+                e.Regen(0.1);
             e.ColorMethod = colorMethodType.byLayer;
             Entities.Add(e, 0, col);
             ents = ents.Add(e, true);

@@ -390,17 +390,29 @@ namespace DALVEREX.DORROTRA
                 filename = dlg.FileName;
                 writer = FindFileWriterForFile(filename);
                 if (writer == null && dlg.FilterIndex >= 1 && dlg.FilterIndex <= formats.Count)
-                    writer = Activator.CreateInstance(formats[dlg.FilterIndex - 1].Type) as IFileWriter;
+                    writer = System.Activator.CreateInstance(formats[dlg.FilterIndex - 1].Type) as IFileWriter;
                 return writer != null;
             }
         }
 
         /// <summary>
+        /// The image held as encoded bytes (PNG, BMP, ...); null for no bytes.
+        /// </summary>
+        public static System.Drawing.Image ByteArrayToImage(byte[] bytes)
+        {
+            if (bytes == null)
+                return null;
+            return System.Drawing.Image.FromStream(new System.IO.MemoryStream(bytes));
         /// Redraws the view (UpdateGFXMode.Redraw).
         /// </summary>
         public static void UpdateGFX()
         {
             UpdateGFX(UpdateGFXMode.Redraw);
+        /// Adds an entity to a block of the current drawing.
+        /// </summary>
+        public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent)
+        {
+            return CurrentDrawing.AddEntity(block, ent);
         }
     }
 }

@@ -81,6 +81,14 @@ namespace DALVEREX.DORROTRA
 		{
 			return (string)Object(id,def);
 		}
+
+		/// <summary>
+		/// The text stored under id; empty when there is none.
+		/// </summary>
+		public string String(string id)
+		{
+			return String(id, string.Empty);
+		}
 		
 		public bool Bool(string id, bool def)
 		{
@@ -187,5 +195,9 @@ namespace DALVEREX.DORROTRA
 		public const string KEY_REPORT2_TEMPLATE = "";
 		public const string REPORT_PATHS = "";
 		public const string KEY_REPORT_PATHS = "";
+		// Hidden strings (the keys of the report folders), of the same kind as ad.ajm; not in the
+		// sources, so empty.
+		public const string ReportFolder = "";
+		public const string ReportFolderCost = "";
 	}
 }

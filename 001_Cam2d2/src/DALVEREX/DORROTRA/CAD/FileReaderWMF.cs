@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using DALVEREX.Genamo;
 using System.IO;
+using DALVEREX.DORROTRA.Properties;
 
 namespace DALVEREX.DORROTRA.CAD
 {
@@ -139,13 +140,13 @@ namespace DALVEREX.DORROTRA.CAD
 				// before the outline.
 				if (recordType==EmfPlusRecordType.WmfPolygon && !brush_transparent)
 				{
-					EntityHatch hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start)) as EntityHatch;
+					LinkListNode<Entity> hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start));
 					hatch.Data.Color = -brushcolor;
 				}
 
 				if (!pen_transparent)
 				{
-					EntityPoly entpoly = drawing.AddEntity(rootblock, new EntityPoly(poly)) as EntityPoly;
+					LinkListNode<Entity> entpoly = drawing.AddEntity(rootblock, new EntityPoly(poly));
 					entpoly.Data.Color = -pencolor;
 				}
 			}
@@ -273,7 +274,7 @@ namespace DALVEREX.DORROTRA.CAD
 				penx = *pdata++;
 				Point2d newp = TransformPoint(penx, peny);
 
-				EntityLine line = drawing.AddEntity(rootblock, new EntityLine(new Line2d(oldp,newp))) as EntityLine;
+				LinkListNode<Entity> line = drawing.AddEntity(rootblock, new EntityLine(new Line2d(oldp,newp)));
 				line.Data.Color = -brushcolor;
 			}
 			else if (recordType==EmfPlusRecordType.WmfSetWindowOrg || recordType == EmfPlusRecordType.WmfSetWindowExt ||
@@ -302,13 +303,13 @@ namespace DALVEREX.DORROTRA.CAD
 
 				if (!brush_transparent)
 				{
-					EntityHatch hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start)) as EntityHatch;
+					LinkListNode<Entity> hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start));
 					hatch.Data.Color = -brushcolor;
 				}
 
 				if (!pen_transparent)
 				{
-					EntityPoly entpoly = drawing.AddEntity(rootblock, new EntityPoly(poly)) as EntityPoly;
+					LinkListNode<Entity> entpoly = drawing.AddEntity(rootblock, new EntityPoly(poly));
 					entpoly.Data.Color = -pencolor;
 				}
 			}
@@ -439,7 +440,7 @@ namespace DALVEREX.DORROTRA.CAD
 			objectcnt = 0;
 			this.rootblock = rootblock;
 
-			MetafileHeaderWmf wmfheader = header.WmfHeader;
+			MetaHeader wmfheader = header.WmfHeader;
 
 			// The small bitmap only gives a Graphics to enumerate against; nothing is drawn onto
 			// it.
