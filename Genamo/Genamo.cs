@@ -715,17 +715,14 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The pieces between the given parameters (0..1, in any order; those outside 0..1 or
-		/// repeated are left out), from the start.
+		/// The pieces between the given parameters (see Split(List&lt;double&gt;)).
 		/// </summary>
 		public List<Arc2d> Split(IEnumerable<double> ts)
 		{
-			List<Arc2d> res = new List<Arc2d>();
-			Arc2d rest = this;
-			double done = 0;
-			List<double> sorted = new List<double>(ts);
-			sorted.Sort();
-			foreach (double t in sorted)
+			return Split(new List<double>(ts));
+		}
+
+		/// <summary>
 		/// The pieces between the given parameters (sorted; those outside 0..1 are ignored).
 		/// </summary>
 		public List<Arc2d> Split(List<double> parameters)
@@ -2585,14 +2582,6 @@ namespace DALVEREX.Genamo
 		public static bool IsAngleBetween(double a, double a1, double a2)
 		{
 			return NormalizeAngle(a - a1) <= NormalizeAngle(a2 - a1);
-		}
-
-		/// <summary>
-		/// True when a lies on the turn from a1 to a2 in the given direction.
-		/// </summary>
-		public static bool IsAngleBetween(double a, double a1, double a2, Direction dir)
-		{
-			return dir == Direction.CW ? IsAngleBetween(a, a2, a1) : IsAngleBetween(a, a1, a2);
 		}
 
 		/// <summary>

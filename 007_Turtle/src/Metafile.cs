@@ -62,6 +62,12 @@ namespace Turtle {
 		Plus = Cross,
 		x = DiagonalCross,
 		Square = Rectangle,
+		// The names the CAM module uses.
+		Box = Rectangle,
+		Star = Star5,
+		Circle2 = Annulus,
+		Asterisk = Cross | DiagonalCross,
+		BallCross = Circle | Cross,
 	}
 
 	public enum HitTestMode {

@@ -201,12 +201,12 @@ namespace Cam2d2 {
                // The moving region's arcs are rotated in place, so the region passed in is changed
                // by this call.
                double tmpx = a.X1 * mx - a.Y1 * my;
-               a.Y1 = a.Y1 * mx + a.X1 * my;
-               a.X1 = tmpx;
+               a.Start.y = a.Y1 * mx + a.X1 * my;
+               a.Start.x = tmpx;
 
                tmpx = a.X2 * mx - a.Y2 * my;
-               a.Y2 = a.Y2 * mx + a.X2 * my;
-               a.X2 = tmpx;
+               a.End.y = a.Y2 * mx + a.X2 * my;
+               a.End.x = tmpx;
 
 
 
@@ -229,12 +229,12 @@ namespace Cam2d2 {
             // Arcs from the grid are copied before rotating so stored geometry is unchanged.
             Arc2d ac = new Arc2d(a);
             double tmpx = ac.X1 * mx - ac.Y1 * my;
-            ac.Y1 = ac.Y1 * mx + ac.X1 * my;
-            ac.X1 = tmpx;
+            ac.Start.y = ac.Y1 * mx + ac.X1 * my;
+            ac.Start.x = tmpx;
 
             tmpx = ac.X2 * mx - ac.Y2 * my;
-            ac.Y2 = ac.Y2 * mx + ac.X2 * my;
-            ac.X2 = tmpx;
+            ac.End.y = ac.Y2 * mx + ac.X2 * my;
+            ac.End.x = tmpx;
 
             foreach (var xmon in ac.MakeXMonotone()) {
                if (xmon.X2 < xmon.X1) {

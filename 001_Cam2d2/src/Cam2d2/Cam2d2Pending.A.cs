@@ -688,3 +688,39 @@ namespace Cam2d2
 		}
 	}
 }
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Hidden strings of the tool setup commands (their ids), the same kind of holder as ad.ajm:
+	/// nothing is decoded, every called accessor returns an empty string.
+	/// </summary>
+	internal static class Key
+	{
+		public static string PartToolSetup { get { return string.Empty; } }
+		public static string PartToolSetupExplode { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Hidden strings of the cutoff command (the names it gives its part, lead and cut), the same
+	/// kind of holder as ad.ajm: nothing is decoded, every called accessor returns an empty string.
+	/// </summary>
+	internal static class VES
+	{
+		public static string uid() { return string.Empty; }
+	}
+
+	/// <summary>
+	/// Settings the CAM drawing shares.
+	/// </summary>
+	internal static class Globals
+	{
+		/// <summary>
+		/// The font of the numbers drawn on parts: the program's part text font.
+		/// </summary>
+		public static string NumberFont
+		{
+			get { return CoreAPI.SystemVariables.PartTextFont; }
+		}
+	}
+}

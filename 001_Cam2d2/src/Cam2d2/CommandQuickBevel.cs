@@ -307,11 +307,11 @@ namespace Cam2d2
             BevelEnum be;
             if (tiltangle > 0)
             {
-                be = BevelEnum.Up;
+                be = BevelEnum.Top;
             }
             else
             {
-                be = BevelEnum.Down;
+                be = BevelEnum.Bottom;
             }
             pc.bevel = BevelMode.NormalBevel;
 

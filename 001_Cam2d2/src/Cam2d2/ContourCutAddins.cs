@@ -185,9 +185,9 @@ namespace Cam2d2
 					// are not stored in prepCut.
 					leadinPoly.Transform(entityPart.Matrix);
 					leadoutPoly.Transform(entityPart.Matrix);
-					s.SetPen(false, 4.0, 65535L);
+					s.SetPen(false, 4.0, 65535);
 					s.DrawWorldPoly(leadinPoly);
-					s.SetPen(false, 4.0, 16711680L);
+					s.SetPen(false, 4.0, 16711680);
 					s.DrawWorldPoly(leadoutPoly);
 				}
 			}
