@@ -679,7 +679,7 @@ namespace Cam2d2 {
 
 			string name;
 			if (!pinfo.Vars.TryGetValue(FileReaderACD2.textvalue, out name)) name = FileReaderACD2.frontLeadIn;
-			PartDef pdef = new PartDef(new Region2d(), name, rep, 0.0, FileReaderACD2.mac.DefaultTAC ? ContourFlags.Tac : ContourFlags.None);
+			PartDef pdef = new PartDef(new Region2d(), name, rep, 0.0, FileReaderACD2.mac.DefaultTAC ? ContourFlags.TaperOn : ContourFlags.None);
 			PartDefMap[pinfo.MotherID] = pdef;
 			return pdef;
 		}

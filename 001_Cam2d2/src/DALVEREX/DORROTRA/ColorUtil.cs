@@ -260,11 +260,6 @@ namespace DALVEREX.DORROTRA
     }
 
 
-    public static int ColorToDORROTRAInt(System.Drawing.Color color)
-    {
-      return ColorToDORROTRAInt(color, 0xffffff);
-    /// <summary>
-    /// As ColorToDORROTRAInt(color, rgbback), against the program's background colour.
     /// <summary>
     /// As above, against the palette of the view's background (the global palette).
     /// </summary>

@@ -403,11 +403,17 @@ namespace DALVEREX.DORROTRA
             if (bytes == null)
                 return null;
             return System.Drawing.Image.FromStream(new System.IO.MemoryStream(bytes));
+        }
+
+        /// <summary>
         /// Redraws the view (UpdateGFXMode.Redraw).
         /// </summary>
         public static void UpdateGFX()
         {
             UpdateGFX(UpdateGFXMode.Redraw);
+        }
+
+        /// <summary>
         /// Adds an entity to a block of the current drawing.
         /// </summary>
         public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent)

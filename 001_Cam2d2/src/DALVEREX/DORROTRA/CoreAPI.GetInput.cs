@@ -322,9 +322,6 @@ namespace DALVEREX.DORROTRA
             Halt();
         }
 
-        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt = null)
-        {
-            return SelectEntity(out ent, prompt, null, (EntityFilterDelegate)null);
         /// <summary>
         /// A box from two picked corners; it stays def unless both corners are given.
         /// </summary>

@@ -142,32 +142,14 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// With decimals places in metric units and usdecimals in US units, as UniEdit's
-        /// DecimalPlaces and USDecimalPlaces.
-        /// </summary>
-        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int decimals, int usdecimals)
-        {
-            return DistToString(drw, dist, UnitConverter.UnitSystem == UnitSystem.Metric ? decimals : usdecimals, trimzeros, showunit, UnitType.None);
-        /// A distance in the drawing's units, with the decimals of the unit system in use.
-        /// </summary>
-        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int metricdecimals, int imperialdecimals)
-        {
-            int decimals = UnitConverter.UnitSystem == UnitSystem.USInch ? imperialdecimals : metricdecimals;
-            return DistToString(drw, dist, decimals, trimzeros, showunit, UnitType.None);
-        }
-
-        /// <summary>
         /// "x, y, z" in the drawing's linear units.
         /// </summary>
         public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
         {
             return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit) + ", " + DistToString(drw, pt.z, true, showunit);
         }
-        // Hidden strings of the prompts (of the same kind as ad.ajm; their source is not part of the
-        // program's files): each is empty.
-        public static string CloseBrackets() => string.Empty;
-        public static string RightMouseButton() => string.Empty;
-            return PointToString(drw, new Point2d(pt.x, pt.y), showunit) + ", " + DistToString(drw, pt.z, true, showunit);
+
+        /// <summary>
         /// A duration as h:mm:ss (m:ss below an hour).
         /// </summary>
         public static string SecondsToString(double seconds)
@@ -210,20 +192,6 @@ namespace DALVEREX.DORROTRA
             if (decimals < 0)
                 decimals = LinearPrecision(drw);
             return DistToString(drw, dist, decimals, trimzeros, showunit, CoreAPI.SmallLinearUnit(LinearUnits(drw)));
-        /// The distance in the drawing's linear units with maxdecimals decimals; trimzeros drops
-        /// the trailing zeros down to mindecimals decimals.
-        /// </summary>
-        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int mindecimals, int maxdecimals)
-        {
-            UnitType unit = LinearUnits(drw);
-            string s = RealToString(UnitConverter.Convert(dist, BaseUnit(unit), unit), maxdecimals);
-            int point = s.IndexOf('.');
-            while (trimzeros && point >= 0 && s.Length - point - 1 > mindecimals && s.EndsWith("0"))
-                s = s.Substring(0, s.Length - 1);
-            s = s.TrimEnd('.');
-            if (showunit && unit != UnitType.None)
-                s += " " + UnitConverter.GetLogic(unit).Symbol;
-            return s;
         }
     }
 }

@@ -7005,6 +7005,8 @@ namespace DALVEREX.DORROTRA
         public static string ToCloseShape
         {
             get { return GetString(ad.ajm.zdb()); }
+        }
+        #endregion
         #region ERROR0027
         public static string ERROR0027
         {
@@ -7087,7 +7089,6 @@ namespace DALVEREX.DORROTRA
         public static string MachineCode_MachineTab_NonModelessForms_PointInput { get { return string.Empty; } }
         public static string MachineCode_MachineTab_NonModelessForms_PolarArrayForm { get { return string.Empty; } }
         public static string MachineCode_MachineTab_NonModelessForms_PropertyForm { get { return string.Empty; } }
-        public static string PiercingType { get { return string.Empty; } }
         public static string TiltedPiercing { get { return string.Empty; } }
         public static string MouseLeftToUseCurrent { get { return string.Empty; } }
         public static string AllFiles { get { return string.Empty; } }
@@ -7150,58 +7151,28 @@ namespace DALVEREX.DORROTRA
         // Texts the callers ask for that have no key here: each is empty (see PLAN.md, hidden strings).
         public static string AddPartButton { get { return ""; } }
         public static string AddSheetsButton { get { return ""; } }
-        public static string AddTo { get { return ""; } }
-        public static string Addtoquicktoolbar { get { return ""; } }
-        public static string AllFiles { get { return ""; } }
-        public static string AngleTube { get { return ""; } }
         public static string ArrowLength { get { return ""; } }
         public static string ArrowWidth { get { return ""; } }
-        public static string Assuming { get { return ""; } }
         public static string AttachNestParts { get { return ""; } }
-        public static string Basepoint { get { return ""; } }
-        public static string Bends { get { return ""; } }
-        public static string Bin_TmcadLibDLL { get { return ""; } }
-        public static string BridgeState { get { return ""; } }
         public static string Busy_General { get { return ""; } }
         public static string CNSNest { get { return ""; } }
         public static string CNSNestAll { get { return ""; } }
         public static string CNSNestAllShortcut { get { return ""; } }
         public static string CNSNestAll_Desc { get { return ""; } }
         public static string CNS_NestPart { get { return ""; } }
-        public static string CircularClockwise { get { return ""; } }
-        public static string CircularCounterclockwise { get { return ""; } }
-        public static string Clcrc { get { return ""; } }
-        public static string Cldcld { get { return ""; } }
-        public static string Clockwise { get { return ""; } }
         // Called by the CAD files (hostC); hidden strings whose keys are not in the sources: empty.
-        public static string ArrowLength { get { return ""; } }
-        public static string ArrowWidth { get { return ""; } }
-        public static string Busy_General { get { return ""; } }
         public static string CommandTextAngle { get { return ""; } }
         public static string CommandTextCharMap { get { return ""; } }
         public static string CommandTextFont { get { return ""; } }
         public static string CommandTextHeight { get { return ""; } }
         public static string CommandTextXToggle { get { return ""; } }
         public static string CommandTextYToggle { get { return ""; } }
-        public static string Content { get { return ""; } }
-        public static string CounterClockwise { get { return ""; } }
-        public static string Counterclockwise { get { return ""; } }
-        public static string Data { get { return ""; } }
         public static string DecimalSeparator { get { return ""; } }
         public static string DefaultScale { get { return ""; } }
         public static string DefaultSpecialStyle { get { return ""; } }
-        public static string DeselectAll { get { return ""; } }
         public static string Dim_TextPlaceholder { get { return ""; } }
-        public static string Dist { get { return ""; } }
-        public static string DoYouWantToChangeTheCurrentTable { get { return ""; } }
-        public static string ERROR0027 { get { return ""; } }
-        public static string ERROR0028 { get { return ""; } }
-        public static string EditTextBox { get { return ""; } }
         public static string EmptyString { get { return ""; } }
         public static string Empty_string { get { return ""; } }
-        public static string ErrorCreatingFolder { get { return ""; } }
-        public static string ErrorSixAxisSinglePart { get { return ""; } }
-        public static string Exempt { get { return ""; } }
         public static string F00_25X25534550766 { get { return ""; } }
         public static string F00_25X25536445141 { get { return ""; } }
         public static string F00_25X25538454455 { get { return ""; } }
@@ -7221,93 +7192,20 @@ namespace DALVEREX.DORROTRA
         public static string SheetValueScriptIsNone { get { return ""; } }
         public static string Slash { get { return ""; } }
         public static string UnitXS2 { get { return ""; } }
-        public static string FOL { get { return ""; } }
         public static string FORMAT_DOUBLEDIST { get { return ""; } }
-        public static string Field { get { return ""; } }
-        public static string FixTopology { get { return ""; } }
-        public static string Formats { get { return ""; } }
-        public static string Full { get { return ""; } }
-        public static string Half { get { return ""; } }
-        public static string Handle { get { return ""; } }
         public static string HoldShift { get { return ""; } }
-        public static string LTF_H_S54C658D7D9438CF7 { get { return ""; } }
-        public static string LastPointWasSet { get { return ""; } }
-        public static string Lastpoint { get { return ""; } }
-        public static string LeadInAndLeadOut { get { return ""; } }
-        public static string LeadInLength { get { return ""; } }
-        public static string LeadOutLength { get { return ""; } }
-        public static string MachineCode_MachineTab_NonModelessForms_PointInput { get { return ""; } }
-        public static string MachineCode_MachineTab_NonModelessForms_PolarArrayForm { get { return ""; } }
-        public static string MachineCode_MachineTab_NonModelessForms_PropertyForm { get { return ""; } }
-        public static string MachineDefaults { get { return ""; } }
-        public static string Main_V { get { return ""; } }
         public static string MissingPartsForRenest { get { return ""; } }
-        public static string ModelExtrude { get { return ""; } }
-        public static string ModelExtrudeAdd { get { return ""; } }
-        public static string ModelExtrudeRemove { get { return ""; } }
-        public static string MouseLeftToUseCurrent { get { return ""; } }
-        public static string NONE { get { return ""; } }
-        public static string NextObjectClickOne2 { get { return ""; } }
-        public static string No_Candidate { get { return ""; } }
-        public static string NonMatchingCutDir { get { return ""; } }
         public static string NotImplemented { get { return ""; } }
-        public static string Numpad { get { return ""; } }
         public static string ObjectsErr { get { return ""; } }
-        public static string OrPressEnter { get { return ""; } }
-        public static string Overlap { get { return ""; } }
-        public static string OverrideQuality { get { return ""; } }
-        public static string PLUS0 { get { return ""; } }
-        public static string PLUS1 { get { return ""; } }
-        public static string PLUS2 { get { return ""; } }
-        public static string PLUS3 { get { return ""; } }
-        public static string PLUS4 { get { return ""; } }
-        public static string PLUS5 { get { return ""; } }
-        public static string PLUS6 { get { return ""; } }
-        public static string PLUS7 { get { return ""; } }
-        public static string PLUS8 { get { return ""; } }
-        public static string PLUS9 { get { return ""; } }
         public static string PerformNest { get { return ""; } }
-        public static string PickCurveForBridge { get { return ""; } }
-        public static string PiercingType { get { return ""; } }
-        public static string PlaneLVL { get { return ""; } }
-        public static string PlaneLevel { get { return ""; } }
-        public static string Poly { get { return ""; } }
         public static string PressEnter { get { return ""; } }
-        public static string Press_ENTER_to_accept { get { return ""; } }
-        public static string ProcessErrorInvalidOutFolder { get { return ""; } }
-        public static string REPORT_REPORT { get { return ""; } }
-        public static string Region { get { return ""; } }
-        public static string Removefromquicktoolbar { get { return ""; } }
-        public static string SOFTWARE_Wow6432NodeTransMagic { get { return ""; } }
-        public static string ScriptNotExists { get { return ""; } }
-        public static string SelectArc { get { return ""; } }
-        public static string SelectContour { get { return ""; } }
-        public static string SelectEntities { get { return ""; } }
-        public static string SelectLine { get { return ""; } }
         public static string SelectNonEmpty { get { return ""; } }
-        public static string SelectPoly { get { return ""; } }
         public static string SelectSetOne { get { return ""; } }
         public static string SelectSetTwo { get { return ""; } }
         public static string SelectSheetsOnDrawing { get { return ""; } }
-        public static string SetSpeedByThickness { get { return ""; } }
-        public static string SetVerticalPiercing { get { return ""; } }
-        public static string SheetValueScriptBuildInName { get { return ""; } }
-        public static string SheetValueScriptIsNone { get { return ""; } }
-        public static string Slash { get { return ""; } }
-        public static string SpecifyAxis { get { return ""; } }
-        public static string SuppressAsOtherObject { get { return ""; } }
-        public static string SurfaceLVL { get { return ""; } }
-        public static string Tab { get { return ""; } }
-        public static string Tag { get { return ""; } }
         public static string TextGapEngLow { get { return ""; } }
         public static string TextSizeEngLow { get { return ""; } }
-        public static string TiltedPiercing { get { return ""; } }
-        public static string ToCloseShape { get { return ""; } }
         public static string ToleranceType { get { return ""; } }
-        public static string TransMagicDll { get { return ""; } }
-        public static string UnitXS2 { get { return ""; } }
-        public static string UnitsAre { get { return ""; } }
-        public static string UnitsAreNotKnown { get { return ""; } }
         public static string Us1 { get { return ""; } }
         public static string Us1_name { get { return ""; } }
         public static string Us2_name { get { return ""; } }
@@ -7316,34 +7214,7 @@ namespace DALVEREX.DORROTRA
         public static string Us5_name { get { return ""; } }
         public static string UserConfigName { get { return ""; } }
         public static string UserConfigShowAll { get { return ""; } }
-        public static string Wait { get { return ""; } }
         public static string WidthxLength { get { return ""; } }
-        public static string WitnessLineOffsetEngLow { get { return ""; } }
-        public static string X { get { return ""; } }
-        public static string Y { get { return ""; } }
-        public static string YourMachineDoesNotAppearToHaveTransMagicInstalled { get { return ""; } }
-        public static string ZeroAxis { get { return ""; } }
-        public static string ZeroSymbol { get { return ""; } }
-        public static string _Text { get { return ""; } }
-        public static string dotbtn { get { return ""; } }
-        public static string fik { get { return ""; } }
-        public static string lat { get { return ""; } }
-        public static string minusbtn { get { return ""; } }
-        public static string preferences { get { return ""; } }
-        public static string DecimalSeparator { get { return ""; } }
-        public static string DefaultSpecialStyle { get { return ""; } }
-        public static string Dim_TextPlaceholder { get { return ""; } }
-        public static string Empty_string { get { return ""; } }
-        public static string FORMAT_DOUBLEDIST { get { return ""; } }
-        public static string HoldShift { get { return ""; } }
-        public static string NotImplemented { get { return ""; } }
-        public static string ObjectsErr { get { return ""; } }
-        public static string PressEnter { get { return ""; } }
-        public static string SelectSetOne { get { return ""; } }
-        public static string SelectSetTwo { get { return ""; } }
-        public static string TextGapEngLow { get { return ""; } }
-        public static string TextSizeEngLow { get { return ""; } }
-        public static string ToleranceType { get { return ""; } }
         public static string WitnessLineOffsetEngLow { get { return ""; } }
         public static string X { get { return ""; } }
         public static string Y { get { return ""; } }
