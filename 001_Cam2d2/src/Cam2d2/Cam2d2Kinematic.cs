@@ -365,8 +365,7 @@ namespace Cam2d2
                 toolDir.Length *= 20;
                 Line2d l = new Line2d(p, p + new Vector2d(toolDir.x, toolDir.y));
                 DALVEREX.DORROTRA.CAD.CadAPI.AddLine(l, 1);
-                Vector2d tang = arc.Tangent(p);
-                tang = Vector2d.CreateFromAngleAndLength(tang, 10);
+                Vector2d tang = Vector2d.CreateFromAngleAndLength(arc.Tangent(p), 10);
                 Line2d tl = new Line2d(p, p + tang);
                 DALVEREX.DORROTRA.CAD.CadAPI.AddLine(tl, 3);
                 Point2d pp = new Line2d(l.MidPoint, tl.MidPoint).MidPoint;

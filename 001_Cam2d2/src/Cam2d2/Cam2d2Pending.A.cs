@@ -755,3 +755,24 @@ namespace Cam2d2.Sim3d2
 		}
 	}
 }
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Hidden strings of the camera snapshot command (the name of its settings), the same kind of
+	/// holder as ad.ajm: nothing is decoded, every called accessor returns an empty string.
+	/// </summary>
+	internal static class CmdGroupID
+	{
+		public static string Biskob { get { return string.Empty; } }
+	}
+
+	/// <summary>
+	/// Hidden strings of the ruled bevel command (its id), the same kind of holder as ad.ajm:
+	/// nothing is decoded, every called accessor returns an empty string.
+	/// </summary>
+	internal static class guid
+	{
+		public static string CommandRuledBevel { get { return string.Empty; } }
+	}
+}

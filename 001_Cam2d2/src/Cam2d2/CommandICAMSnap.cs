@@ -194,7 +194,7 @@ namespace Cam2d2
                 pic = Camera.TakeSnapshot(cam,
                     new System.Drawing.PointF((float)inspos.X, (float)inspos.Y),
                     sheetThickness,
-                    do_calibrate, ref scale_u, ref scale_v);
+                    do_calibrate, out scale_u, out scale_v);
                 
                 if (pic == null)
                     return null;

@@ -1474,7 +1474,7 @@ namespace Cam2d2
             Arc2d a = (Arc2d)_a;
             Arc2d b = (Arc2d)_b;
 
-            PointIntersectionType ty = Intersect2d.ArcArc(a, b, out pt1, out pt2);
+            int ty = Intersect2d.ArcArc(a, b, out pt1, out pt2);
 
             if (pt1 != null)
             {
@@ -1499,7 +1499,7 @@ namespace Cam2d2
 
             // Touch points added above are kept only when ArcArc also found an intersection.
             // Otherwise the callback returns Ignore.
-            if (ty != PointIntersectionType.None) return PlaneSweepResult.Result;
+            if (ty != 0) return PlaneSweepResult.Result;
 
             return PlaneSweepResult.Ignore;
         }

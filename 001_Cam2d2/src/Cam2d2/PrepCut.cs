@@ -498,6 +498,14 @@ namespace Cam2d2
 		/// bevelOffset the bevel radius. With recalc=false a cached result may be reused when
 		/// thickness and offsets match.
 		/// </summary>
+		/// <summary>
+		/// The cut path itself (no offset), with its lead in and lead out.
+		/// </summary>
+		public PartPoly Cutting(out Poly2d lin,out Poly2d lout)
+		{
+			return Cutting(out lin, out lout, 0.0, 0.0);
+		}
+
 		public PartPoly Cutting(out Poly2d lin,out Poly2d lout,double off,double bevelOffset,bool recalc=true)
 		{
 			Machine2 mac;
