@@ -1,5 +1,5 @@
-using System;
 using System.Collections.Generic;
+using System;
 using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA
@@ -320,6 +320,11 @@ namespace DALVEREX.DORROTRA
         {
             Redraw();
             Halt();
+        }
+
+        public static InputResult SelectEntity(out LinkListNode<Entity> ent, string prompt = null)
+        {
+            return SelectEntity(out ent, prompt, null, (EntityFilterDelegate)null);
         }
 
         /// <summary>

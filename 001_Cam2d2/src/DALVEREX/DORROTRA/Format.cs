@@ -73,26 +73,6 @@ namespace DALVEREX.DORROTRA
             return DistToString(drw, dist, LinearPrecision(drw), trimzeros, showunit, UnitType.None);
         }
 
-        /// <summary>
-        /// With the dimension's own decimals: maxdecimals places, trimmed of zeros (when asked)
-        /// down to no fewer than mindecimals.
-        /// </summary>
-        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int mindecimals, int maxdecimals)
-        {
-            int decimals = maxdecimals;
-            if (trimzeros)
-            {
-                // Drops the places that are zero at maxdecimals, keeping mindecimals.
-                double scaled = Math.Round(Math.Abs(dist) * Math.Pow(10, maxdecimals));
-                while (decimals > mindecimals && scaled % 10 == 0)
-                {
-                    scaled /= 10;
-                    decimals--;
-                }
-            }
-            return DistToString(drw, dist, decimals, false, showunit, UnitType.None);
-        }
-
         public static string AngleToString(Drawing drw, double angle, int decimals, bool trimzeros, bool showunit, UnitType unit)
         {
             if (unit == UnitType.None || unit == UnitType.DefaultAngularUnits)
@@ -142,14 +122,6 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// "x, y, z" in the drawing's linear units.
-        /// </summary>
-        public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
-        {
-            return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit) + ", " + DistToString(drw, pt.z, true, showunit);
-        }
-
-        /// <summary>
         /// A duration as h:mm:ss (m:ss below an hour).
         /// </summary>
         public static string SecondsToString(double seconds)
@@ -192,6 +164,23 @@ namespace DALVEREX.DORROTRA
             if (decimals < 0)
                 decimals = LinearPrecision(drw);
             return DistToString(drw, dist, decimals, trimzeros, showunit, CoreAPI.SmallLinearUnit(LinearUnits(drw)));
+        }
+
+        /// <summary>
+        /// With decimals places in metric units and usdecimals in US units, as UniEdit's
+        /// DecimalPlaces and USDecimalPlaces.
+        /// </summary>
+        public static string DistToString(Drawing drw, double dist, bool trimzeros, bool showunit, int decimals, int usdecimals)
+        {
+            return DistToString(drw, dist, UnitConverter.UnitSystem == UnitSystem.Metric ? decimals : usdecimals, trimzeros, showunit, UnitType.None);
+        }
+
+        /// <summary>
+        /// "x, y, z" in the drawing's linear units.
+        /// </summary>
+        public static string PointToString(Drawing drw, Point3d pt, bool showunit = false)
+        {
+            return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit) + ", " + DistToString(drw, pt.z, true, showunit);
         }
     }
 }
