@@ -315,7 +315,7 @@ namespace Cam2d2
 			double length = 20.0;
 			
 			p.AntiGrain = true;
-			p.Font = new System.Drawing.Font("Arial", 10);
+			p.Font = "Arial";
 
 			int number = 1;
 			foreach (Pair<Vector2d, Point2d> pair in shared.arrows)
