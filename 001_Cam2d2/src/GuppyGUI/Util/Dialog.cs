@@ -6,7 +6,7 @@ namespace GuppyGUI.Util
     /// </summary>
     public class Dialog : Window
     {
-        public Dialog(string caption, DecorationFlags decoration, string[] buttons) : base(caption)
+        public Dialog(string caption, DecorationFlags decoration, params string[] buttons) : base(caption)
         {
             DecorationFlags = decoration | DecorationFlags.TitleBar;
             Contents = new Frame(this, "", false);
