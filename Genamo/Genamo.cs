@@ -9427,6 +9427,21 @@ namespace DALVEREX.Genamo
 			return best;
 		}
 
+		/// <summary>
+		/// Where two offset edges that no longer meet are extended to: the point where their
+		/// carriers meet nearest the corner, if within maxdist of it (pt1, the new end of prev,
+		/// and pt2, the new start of next, are both set to it); false, leaving them, if none is.
+		/// </summary>
+		public static bool CalcOffsetExtendPoint(Arc2d prev, Arc2d next, ref Point2d pt1, ref Point2d pt2, double maxdist, Point2d corner, bool square, double tol)
+		{
+			Point2d p = CalcOffsetExtendPointSimple(prev, next, maxdist + tol, corner);
+			if (p == null)
+				return false;
+			pt1 = new Point2d(p);
+			pt2 = new Point2d(p);
+			return true;
+		}
+
 		static Point2d LineIntersect(Point2d p1, double a1, Point2d p2, double a2)
 		{
 			double dx1 = Math.Cos(a1), dy1 = Math.Sin(a1), dx2 = Math.Cos(a2), dy2 = Math.Sin(a2);
