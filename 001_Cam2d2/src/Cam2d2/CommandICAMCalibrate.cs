@@ -254,7 +254,7 @@ namespace Cam2d2
             public InputCameraCalibrationPoints(string prompt)
               : base(null, GetPointFlags.None, null)
             {
-                this.prompt = InputPoint.MakePrompt(prompt, null);
+                this.prompt = MakePrompt(prompt, null);
             }
 
             public override void GetCmdOptions(List<CmdOption> res)

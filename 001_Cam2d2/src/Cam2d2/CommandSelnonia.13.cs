@@ -454,7 +454,7 @@ namespace Cam2d2
 
                 Line3d l = new Line3d();
 
-                if (!Intersect3d.QuadQuad(q, t, ref l))
+                if (!Intersect3d.QuadQuad(q, t, out l))
                 {
                     continue;
                 }
@@ -598,7 +598,7 @@ namespace Cam2d2
 
             try
             {
-                List<Poly2d> triangles = decompose.Triangulate(new Region2d(poly));
+                List<Poly2d> triangles = decompose.Triangulate(new Region2d(poly)).Polys;
                 foreach (Poly2d tri in triangles)
                 {
                     Poly3d tripoly = new Poly3d();
