@@ -343,6 +343,11 @@ namespace DALVEREX.Genamo
 			return new Arc2d(start, end, Math.Tan(sweep / 4));
 		}
 
+		public static Arc2d CreateCSL(Point2d center, Point2d start, double length)
+		{
+			return CreateCSL(center, start, length, Direction.CCW);
+		}
+
 		/// <summary>
 		/// Arc around center from start with the given length, turning in dir.
 		/// </summary>
@@ -3538,6 +3543,18 @@ namespace DALVEREX.Genamo
             public int Edge(int i)
             {
                 return i == 0 ? ab : i == 1 ? bc : ac;
+            }
+
+            /// <summary>Corner i (0 a, 1 b, 2 c).</summary>
+            public int Vertex(int i)
+            {
+                return i == 0 ? a : i == 1 ? b : c;
+            }
+
+            /// <summary>Which corner (0, 1, 2) the point index v is; -1 when none.</summary>
+            public int IndexOfVertex(int v)
+            {
+                return v == a ? 0 : v == b ? 1 : v == c ? 2 : -1;
             }
         }
 

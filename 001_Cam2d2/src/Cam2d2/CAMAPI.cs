@@ -1362,5 +1362,23 @@ namespace Cam2d2 {
         /// The licence module of the part organizer (CoreAPI.clu); a hidden string.
         /// </summary>
         public static string cSPpfp => ad.ajm.zcc();
+
+        /// <summary>
+        /// A sheet of the polygon (see CreateSheet), drawn in the given colour.
+        /// </summary>
+        public static LinkListNode<Entity> CreateSheet(Poly2d pl, double collar, System.Drawing.Color color) {
+            LinkListNode<Entity> n = CreateSheet(pl, collar);
+            n.Data.Color = ColorUtil.ColorToDORROTRAInt(color);
+            return n;
+        }
+
+        /// <summary>
+        /// A part of the polygon (see CreatePart), drawn in the given colour.
+        /// </summary>
+        public static LinkListNode<Entity> CreatePart(Poly2d pl, int qty, System.Drawing.Color color) {
+            LinkListNode<Entity> n = CreatePart(pl, qty);
+            n.Data.Color = ColorUtil.ColorToDORROTRAInt(color);
+            return n;
+        }
     }
 }

@@ -514,7 +514,7 @@ namespace Cam2d2
                 if (par == null)
                     continue;
                 PartInstance inst = par.Part;
-                Matrix2d[] gtr = par.Tools.ComputeGhostTransforms();
+                Matrix2d[] gtr = par.Tools.ComputeGhostTransforms().ToArray();
                 foreach (Matrix2d m in gtr)
                 {
                     List<Point2d> lst = new List<Point2d>();

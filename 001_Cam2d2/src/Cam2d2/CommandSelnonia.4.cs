@@ -19,6 +19,7 @@ using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA.Report3;
 using Point3d = DALVEREX.Genamo.Point3d;
+using Vector3d = DALVEREX.Genamo.Vector3d;
 using Newtonsoft.Json;
 using TXTextControl;
 using System.Windows.Input;

@@ -121,7 +121,7 @@ namespace Cam2d2
 					polys.Add(pp);
 				}
 			}
-			Region2d regions = PolyClip2d.Union(polys, true, false);
+			Region2d regions = PolyClip2d.Union(new Region2d(polys), true, false);
 			foreach (Poly2d p in regions)
 			{
 				if (p.Closed)
@@ -268,7 +268,7 @@ namespace Cam2d2
 			// zero-length arc at its centre, or null if none fits.
 			if (Re + dist <= 0)
 			{
-				Circle2d[] sol = Apollonius2d.ComputeTanTanRadius(a.Start, a.End, Math.Abs( dist) );
+				Circle2d[] sol = Apollonius2d.ComputeTanTanRadius(a.Start, a.End, Math.Abs( dist) ).ToArray();
 				Point2d cml = null;
 				foreach (Circle2d cm in sol)
 				{

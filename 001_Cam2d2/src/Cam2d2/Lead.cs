@@ -313,6 +313,22 @@ namespace Cam2d2
             p.Reverse();
             return p;
         }
+        /// <summary>
+        /// The lead in at the start of the poly (parameter 0), not reversed.
+        /// </summary>
+        public Poly2d GetLeadin(Poly2d srcpoly)
+        {
+            return GetLeadin(srcpoly, 0, false);
+        }
+
+        /// <summary>
+        /// The lead out at the parameter, not reversed.
+        /// </summary>
+        public Poly2d GetLeadout(Poly2d contour, double par)
+        {
+            return GetLeadout(contour, par, false);
+        }
+
         public Poly2d GetLeadin(Poly2d srcpoly, double par, bool reversed)
         {
             if (srcpoly.Open)

@@ -454,5 +454,19 @@ namespace DALVEREX.DORROTRA.CAD
         /// The pattern a hatch falls back to: the built-in one HatchPattern's thumbnails fall back to.
         /// </summary>
         public static string DefaultPatternName { get { return ad.ajm.rgy(); } }
+
+        // The forms with no colour: the entity takes its layer's (LogicalColor.ByLayer).
+        public static LinkListNode<Entity> AddLine(Point2d p1, Point2d p2)
+        {
+            return AddLine(p1, p2, (int)LogicalColor.ByLayer);
+        }
+        public static LinkListNode<Entity> AddPoly(Poly2d poly)
+        {
+            return AddPoly(poly, (int)LogicalColor.ByLayer);
+        }
+        public static LinkListNode<Entity> AddPoint(Point2d pt)
+        {
+            return AddPoint(pt, (int)LogicalColor.ByLayer);
+        }
     }
 }
