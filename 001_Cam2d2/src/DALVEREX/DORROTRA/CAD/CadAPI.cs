@@ -438,6 +438,24 @@ namespace DALVEREX.DORROTRA.CAD
         public static string Str_BasePoint { get { return ""; } }
         public static string Str_SpaceString { get { return ""; } }
         public static string Str_EmptyString { get { return ""; } }
+
+        /// <summary>
+        /// A line, poly or point in the current drawing with the drawing's current settings.
+        /// </summary>
+        public static LinkListNode<Entity> AddLine(Point2d p1, Point2d p2)
+        {
+            return AddLine(new Line2d(p1, p2));
+        }
+
+        public static LinkListNode<Entity> AddPoly(Poly2d poly)
+        {
+            return CoreAPI.AddEntity(CoreAPI.CurrentDrawing, new EntityPoly(poly));
+        }
+
+        public static LinkListNode<Entity> AddPoint(Point2d pt)
+        {
+            return CoreAPI.AddEntity(CoreAPI.CurrentDrawing, new EntityPoint(pt.x, pt.y));
+        }
     }
 
     [Serializable]
@@ -454,19 +472,5 @@ namespace DALVEREX.DORROTRA.CAD
         /// The pattern a hatch falls back to: the built-in one HatchPattern's thumbnails fall back to.
         /// </summary>
         public static string DefaultPatternName { get { return ad.ajm.rgy(); } }
-
-        // The forms with no colour: the entity takes its layer's (LogicalColor.ByLayer).
-        public static LinkListNode<Entity> AddLine(Point2d p1, Point2d p2)
-        {
-            return AddLine(p1, p2, (int)LogicalColor.ByLayer);
-        }
-        public static LinkListNode<Entity> AddPoly(Poly2d poly)
-        {
-            return AddPoly(poly, (int)LogicalColor.ByLayer);
-        }
-        public static LinkListNode<Entity> AddPoint(Point2d pt)
-        {
-            return AddPoint(pt, (int)LogicalColor.ByLayer);
-        }
     }
 }
