@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using Strings = DALVEREX.DORROTRA.Strings;
 
 namespace Cam2d2.Bev5xV2
 {
