@@ -1,0 +1,375 @@
+using System;
+using System.Collections.Generic;
+using DALVEREX.DORROTRA;
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Shows the program's folders, each with whether it exists and can be written to; GetRow
+	/// gives one such line (the bug report lists its folders with it).
+	/// </summary>
+	public class CheckFoldersForm : System.Windows.Forms.Form
+	{
+		public CheckFoldersForm()
+		{
+			Text = "Folders";
+			ClientSize = new System.Drawing.Size(700, 300);
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			System.Text.StringBuilder rows = new System.Text.StringBuilder();
+			rows.AppendLine(GetRow("Shared", CoreAPI.PathShared));
+			rows.AppendLine(GetRow("Data", CoreAPI.PathData));
+			rows.AppendLine(GetRow("Bin", CoreAPI.PathBin));
+			rows.AppendLine(GetRow("LSP", CoreAPI.PathLSP));
+			rows.AppendLine(GetRow("Resources", CoreAPI.PathRes));
+			rows.AppendLine(GetRow("Root", CoreAPI.PathRoot));
+			rows.AppendLine(GetRow("Templates", CoreAPI.PathTemplates));
+			System.Windows.Forms.TextBox box = new System.Windows.Forms.TextBox()
+			{
+				Multiline = true, ReadOnly = true, ScrollBars = System.Windows.Forms.ScrollBars.Both, WordWrap = false,
+				Dock = System.Windows.Forms.DockStyle.Fill, Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 9),
+				Text = rows.ToString()
+			};
+			Controls.Add(box);
+		}
+
+		/// <summary>
+		/// The name, the folder, and whether the folder exists and can be written to (a file is
+		/// made and deleted there to find out).
+		/// </summary>
+		public static string GetRow(string name, string folder)
+		{
+			string state;
+			if (string.IsNullOrEmpty(folder))
+				state = "not set";
+			else if (!System.IO.Directory.Exists(folder))
+				state = "missing";
+			else
+			{
+				try
+				{
+					string probe = System.IO.Path.Combine(folder, System.Guid.NewGuid().ToString("N") + ".tmp");
+					System.IO.File.WriteAllText(probe, "");
+					System.IO.File.Delete(probe);
+					state = "ok";
+				}
+				catch (System.Exception)
+				{
+					state = "read only";
+				}
+			}
+			return name + ": " + folder + " (" + state + ")";
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The text filter of part creation (which texts may name a part; patterns as CreatePartForm
+	/// matches them) and the map that reads a part text into its name, quantity, customer and
+	/// date: the text is cut at the separator and each piece is taken as the field the map names
+	/// at its place (name, qty, customer, date; any other word skips the piece). Both are kept in
+	/// the CAM settings ("TextFilter", "TextMap", "TextMapSeparator").
+	/// </summary>
+	public class CreatePartNameFilterMapForm : System.Windows.Forms.Form
+	{
+		System.Windows.Forms.TextBox filter, map, separator;
+
+		public CreatePartNameFilterMapForm()
+		{
+			Text = "Part text";
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(360, 150);
+			MinimizeBox = MaximizeBox = false;
+			filter = AddRow("Filter", 10);
+			map = AddRow("Map", 40);
+			separator = AddRow("Separator", 70);
+			System.Windows.Forms.Button ok = new System.Windows.Forms.Button() { Text = LTF.OK, Left = 190, Top = 110, DialogResult = System.Windows.Forms.DialogResult.OK };
+			System.Windows.Forms.Button cancel = new System.Windows.Forms.Button() { Text = LTF.Cancel, Left = 275, Top = 110, DialogResult = System.Windows.Forms.DialogResult.Cancel };
+			Controls.Add(ok);
+			Controls.Add(cancel);
+			AcceptButton = ok;
+			CancelButton = cancel;
+			using (UserConfig cfg = new UserConfig(CamAPI.AppName, false, false))
+			{
+				filter.Text = cfg.String("TextFilter", "");
+				map.Text = cfg.String("TextMap", "name");
+				separator.Text = cfg.String("TextMapSeparator", ";");
+			}
+		}
+
+		System.Windows.Forms.TextBox AddRow(string label, int top)
+		{
+			Controls.Add(new System.Windows.Forms.Label() { Text = label, Left = 10, Top = top + 3, Width = 80 });
+			System.Windows.Forms.TextBox box = new System.Windows.Forms.TextBox() { Left = 95, Top = top, Width = 255 };
+			Controls.Add(box);
+			return box;
+		}
+
+		/// <summary>
+		/// Shows the form; on OK the filter and the map are kept. True then.
+		/// </summary>
+		public static bool Apply()
+		{
+			using (CreatePartNameFilterMapForm form = new CreatePartNameFilterMapForm())
+			{
+				if (form.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return false;
+				using (UserConfig cfg = new UserConfig(CamAPI.AppName, false, false))
+				{
+					cfg["TextFilter"] = form.filter.Text;
+					cfg["TextMap"] = form.map.Text;
+					cfg["TextMapSeparator"] = form.separator.Text;
+				}
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// Reads a part text by the map kept; a field the map doesn't name, or whose piece is
+		/// missing or doesn't read as its kind, is null.
+		/// </summary>
+		public static void Parse(string text, out string name, out int? qty, out string customer, out DateTime? date)
+		{
+			name = null; qty = null; customer = null; date = null;
+			if (text == null)
+				return;
+			string maptext, sep;
+			using (UserConfig cfg = new UserConfig(CamAPI.AppName, false, false))
+			{
+				maptext = cfg.String("TextMap", "name");
+				sep = cfg.String("TextMapSeparator", ";");
+			}
+			string[] fields = maptext.Split(new[] { sep.Length > 0 ? sep : ";" }, StringSplitOptions.None);
+			string[] pieces = sep.Length > 0 ? text.Split(new[] { sep }, StringSplitOptions.None) : new[] { text };
+			for (int i = 0; i < fields.Length && i < pieces.Length; i++)
+			{
+				string piece = pieces[i].Trim();
+				switch (fields[i].Trim().ToLowerInvariant())
+				{
+					case "name":
+						name = piece;
+						break;
+					case "qty":
+						int q;
+						if (int.TryParse(piece, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out q))
+							qty = q;
+						break;
+					case "customer":
+						customer = piece;
+						break;
+					case "date":
+						DateTime d;
+						if (DateTime.TryParse(piece, out d))
+							date = d;
+						break;
+				}
+			}
+		}
+	}
+}
+
+namespace DALVEREX.DORROTRA
+{
+	/// <summary>
+	/// Edits the values kept under a settings name (a UserConfig): one row a key, its value typed
+	/// as text and read back as the kind it was (number, yes/no or text).
+	/// </summary>
+	public class UserConfigEditForm : System.Windows.Forms.Form
+	{
+		readonly System.Windows.Forms.DataGridView grid = new System.Windows.Forms.DataGridView();
+
+		UserConfigEditForm(string configid)
+		{
+			Text = configid;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(420, 360);
+			grid.Dock = System.Windows.Forms.DockStyle.Fill;
+			grid.AllowUserToAddRows = false;
+			grid.AllowUserToDeleteRows = false;
+			grid.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
+			grid.Columns.Add("key", LTF.Name);
+			grid.Columns.Add("value", LTF.Value);
+			grid.Columns[0].ReadOnly = true;
+			System.Windows.Forms.Panel buttons = new System.Windows.Forms.Panel() { Dock = System.Windows.Forms.DockStyle.Bottom, Height = 36 };
+			System.Windows.Forms.Button ok = new System.Windows.Forms.Button() { Text = LTF.OK, Left = 250, Top = 6, DialogResult = System.Windows.Forms.DialogResult.OK };
+			System.Windows.Forms.Button cancel = new System.Windows.Forms.Button() { Text = LTF.Cancel, Left = 335, Top = 6, DialogResult = System.Windows.Forms.DialogResult.Cancel };
+			buttons.Controls.Add(ok);
+			buttons.Controls.Add(cancel);
+			Controls.Add(grid);
+			Controls.Add(buttons);
+			AcceptButton = ok;
+			CancelButton = cancel;
+		}
+
+		/// <summary>
+		/// Shows the values kept under configid; on OK the changed ones are kept (a value that
+		/// doesn't read as its kind stays as it was).
+		/// </summary>
+		public static void Apply(string configid)
+		{
+			using (UserConfig cfg = new UserConfig(configid, false, false))
+			using (UserConfigEditForm form = new UserConfigEditForm(configid))
+			{
+				List<string> keys = new List<string>(cfg.data.Keys);
+				foreach (string key in keys)
+					form.grid.Rows.Add(key, Convert.ToString(cfg.data[key], System.Globalization.CultureInfo.InvariantCulture));
+				if (form.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return;
+				foreach (System.Windows.Forms.DataGridViewRow row in form.grid.Rows)
+				{
+					string key = (string)row.Cells[0].Value;
+					string text = Convert.ToString(row.Cells[1].Value);
+					try
+					{
+						cfg[key] = Convert.ChangeType(text, cfg.data[key].GetType(), System.Globalization.CultureInfo.InvariantCulture);
+					}
+					catch (Exception)
+					{
+					}
+				}
+			}
+		}
+	}
+}
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Plays the processed cut order in the drawing: the moves of the simulation (rapids dashed
+	/// grey, cuts in the cut colour), placed at the zero point plus the offset chosen, drawn up to
+	/// the move that the slider is at.
+	/// </summary>
+	public class SimulateForm : System.Windows.Forms.Form
+	{
+		readonly List<DALVEREX.Genamo.Arc2d> moves = new List<DALVEREX.Genamo.Arc2d>();
+		readonly List<bool> rapids = new List<bool>();
+		readonly System.Windows.Forms.TrackBar bar;
+		readonly System.Windows.Forms.Label info;
+
+		public SimulateForm(List<SimNode> nodes, DALVEREX.Genamo.Point2d origo, DALVEREX.Genamo.Point2d offset)
+		{
+			DALVEREX.Genamo.Point2d zero = new DALVEREX.Genamo.Point2d(origo.x + offset.x, origo.y + offset.y);
+			DALVEREX.Genamo.Point2d cur = new DALVEREX.Genamo.Point2d(zero);
+			foreach (SimNode n in nodes)
+			{
+				DALVEREX.Genamo.Arc2d move = null;
+				bool rapid = false;
+				if (n is SimRapid)
+				{
+					SimRapid r = (SimRapid)n;
+					move = new DALVEREX.Genamo.Arc2d(cur, new DALVEREX.Genamo.Point2d(zero.x + r.X, zero.y + r.Y), 0);
+					rapid = true;
+				}
+				else if (n is SimLine)
+				{
+					SimLine l = (SimLine)n;
+					move = new DALVEREX.Genamo.Arc2d(cur, new DALVEREX.Genamo.Point2d(zero.x + l.X, zero.y + l.Y), 0);
+				}
+				else if (n is SimArc)
+				{
+					SimArc a = (SimArc)n;
+					move = DALVEREX.Genamo.Arc2d.CreateCSE(new DALVEREX.Genamo.Point2d(zero.x + a.I, zero.y + a.J), cur,
+						new DALVEREX.Genamo.Point2d(zero.x + a.X, zero.y + a.Y), a.Dir);
+				}
+				if (move == null)
+					continue;
+				moves.Add(move);
+				rapids.Add(rapid);
+				cur = move.End;
+			}
+
+			Text = LTF.Simulate;
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
+			StartPosition = System.Windows.Forms.FormStartPosition.Manual;
+			ClientSize = new System.Drawing.Size(320, 70);
+			bar = new System.Windows.Forms.TrackBar() { Left = 5, Top = 5, Width = 310, Minimum = 0, Maximum = moves.Count, Value = moves.Count, TickStyle = System.Windows.Forms.TickStyle.None };
+			info = new System.Windows.Forms.Label() { Left = 10, Top = 45, Width = 300 };
+			bar.Scroll += (s, e) => { ShowInfo(); CoreAPI.UpdateGFX(UpdateGFXMode.SoftOverlay); };
+			Controls.Add(bar);
+			Controls.Add(info);
+			ShowInfo();
+		}
+
+		void ShowInfo()
+		{
+			info.Text = bar.Value + " / " + moves.Count;
+		}
+
+		/// <summary>
+		/// Draws the moves up to the slider.
+		/// </summary>
+		public void PaintTempGFX(XORDrawer s)
+		{
+			Turtle.Painter p = s.GetPainter();
+			int color = p.Color;
+			for (int i = 0; i < bar.Value && i < moves.Count; i++)
+			{
+				DALVEREX.Genamo.Arc2d a = moves[i];
+				p.Color = rapids[i] ? Turtle.Painter.RGB(128, 128, 128) : color;
+				p.DrawArcT(a.Start.x, a.Start.y, a.End.x, a.End.y, a.Bulge);
+			}
+			p.Color = color;
+		}
+	}
+
+	/// <summary>
+	/// The estimate of a processed cut order, as its simulation gives it: the time, the piercings
+	/// and the costs that the machine and material define.
+	/// </summary>
+	public class CostEstimateForm : System.Windows.Forms.Form
+	{
+		public CostEstimateForm(List<SimNode> nodes, List<Entity> parts, EntityCutOrder cutorder)
+		{
+			SimNodeInfo sim = new SimNodeInfo(nodes, 0);
+			Text = "Cost estimate";
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(360, 260);
+			System.Windows.Forms.ListView list = new System.Windows.Forms.ListView()
+			{
+				Dock = System.Windows.Forms.DockStyle.Fill, View = System.Windows.Forms.View.Details, FullRowSelect = true
+			};
+			list.Columns.Add(LTF.Name, 180);
+			list.Columns.Add(LTF.Value, 160);
+			Add(list, LTF.Time, TimeSpan.FromSeconds(Math.Round(sim.TotalTime)).ToString());
+			Add(list, LTF.Parts, (parts == null ? 0 : parts.Count).ToString());
+			Add(list, "Piercings", sim.PierceCount.ToString());
+			Add(list, "Machine", Cost(sim.CostMac));
+			Add(list, "Material", Cost(sim.CostMat));
+			Add(list, "Tool", Cost(sim.CostTool));
+			Add(list, "Abrasive", Cost(sim.CostAbrasive));
+			Add(list, "Distance", Cost(sim.CostDist));
+			Add(list, "Piercing", Cost(sim.CostPiercing));
+			Controls.Add(list);
+		}
+
+		static string Cost(double? value)
+		{
+			return value.HasValue ? Format.RealToString(value.Value, 2, false) : "-";
+		}
+
+		static void Add(System.Windows.Forms.ListView list, string name, string value)
+		{
+			list.Items.Add(new System.Windows.Forms.ListViewItem(new[] { name, value }));
+		}
+	}
+
+	/// <summary>
+	/// The test file a post-processor run is compared with.
+	/// </summary>
+	internal static class ChooseTstFileForm
+	{
+		/// <summary>
+		/// The file chosen, or null when none is.
+		/// </summary>
+		public static string ChooseTstFile()
+		{
+			using (System.Windows.Forms.OpenFileDialog dlg = new System.Windows.Forms.OpenFileDialog())
+			{
+				dlg.Filter = "*.tst|*.tst|*.*|*.*";
+				return dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK ? dlg.FileName : null;
+			}
+		}
+	}
+}
