@@ -1495,11 +1495,11 @@ namespace Cam2d2
             if (contour.Direction != dir)
                 side = -1;
 
-            // Compensation side follows the cut side: same direction as the contour means CCW, the
-            // reverse means CW.
+            // Compensation side follows the cut side: same direction as the contour puts the tool
+            // on the right (outside), the reverse on the left.
             Compensation comper = Compensation.Off;
             if (comp)
-                comper = side > 0 ? Compensation.CCW : Compensation.CW;
+                comper = side > 0 ? Compensation.ToolOnRight : Compensation.ToolOnLeft;
 
             string tag = ad.ajm.snk();
             if (contour.Direction == Direction.Clockwise)

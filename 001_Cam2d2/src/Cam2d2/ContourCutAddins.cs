@@ -244,7 +244,7 @@ namespace Cam2d2
 			this.comp = (flag3 ? flag : flag2);
 			double num2 = 1.0;
 			// The sign is -1 when the contour has to be cut against its own direction. The sign
-			// then chooses Outside or Inside compensation.
+			// then chooses the tool outside (on the right) or inside (on the left).
 			if (poly2d.Direction != this.dir)
 			{
 				num2 = -1.0;
@@ -252,7 +252,7 @@ namespace Cam2d2
 			Compensation compensation = Compensation.Off;
 			if (this.comp)
 			{
-				compensation = ((num2 > 0.0) ? Compensation.Outside : Compensation.Inside);
+				compensation = ((num2 > 0.0) ? Compensation.ToolOnRight : Compensation.ToolOnLeft);
 			}
 			// A corner lead comes first; after that the lead follows the contour type. If the
 			// matching lead is disabled, the result is null. LeadAlternative is never chosen here.
@@ -491,7 +491,7 @@ namespace Cam2d2
 			Compensation compensation = Compensation.Off;
 			if (this.comp)
 			{
-				compensation = ((num2 > 0.0) ? Compensation.Outside : Compensation.Inside);
+				compensation = ((num2 > 0.0) ? Compensation.ToolOnRight : Compensation.ToolOnLeft);
 			}
 			// Returns null when the lead for the chosen category is disabled, and then the
 			// caller's cutresult stays null.
