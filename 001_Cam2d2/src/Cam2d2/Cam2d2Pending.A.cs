@@ -302,3 +302,15 @@ namespace Cam2d2
 		public static string CommandRuledBevel { get { return string.Empty; } }
 	}
 }
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// Colours by their index in the program's palette (ColorUtil: 1 red, 2 yellow).
+	/// </summary>
+	internal enum ColorData
+	{
+		Red = 1,
+		Yellow = 2
+	}
+}

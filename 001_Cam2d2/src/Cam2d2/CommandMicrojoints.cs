@@ -529,7 +529,7 @@ namespace Cam2d2
 
 			// For interior cuts on void parts, each lead is mirrored when that puts its free end
 			// further from the cursor.
-			if (old.Compensation == Compensation.Interior && ep.Part.Part.VoidPart)
+			if (old.Compensation == Compensation.ToolOnLeft && ep.Part.Part.VoidPart)
 			{
 				Geometry2d cursorPos = (Geometry2d)CoreAPI.CursorWorldPosition;
 				double dist1 = cursorPos.Distance(pnew.LeadoutPoly.End);
