@@ -373,3 +373,126 @@ namespace Cam2d2
 		}
 	}
 }
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The bridges command's panel: the lead, compensation, bridge width and options, and what to
+	/// do next (Command: bridge one pair, bridge the selected automatically, or end, as the
+	/// command compares it).
+	/// </summary>
+	public class Bridges2Form : System.Windows.Forms.Form
+	{
+		public LeadCombo leadCombo1 = new LeadCombo();
+		public string Command;
+		readonly System.Windows.Forms.ComboBox compensation = new System.Windows.Forms.ComboBox();
+		readonly System.Windows.Forms.CheckBox singles = new System.Windows.Forms.CheckBox();
+		readonly System.Windows.Forms.CheckBox optimization = new System.Windows.Forms.CheckBox();
+		readonly UniEdit width = new UniEdit();
+
+		public Bridges2Form()
+		{
+			Text = LTF.Bridge;
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(300, 230);
+			leadCombo1.SetBounds(10, 10, 280, 40);
+			compensation.SetBounds(10, 60, 280, 24);
+			compensation.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			compensation.Items.AddRange(new object[] { Cam2d2.Compensation.Off, Cam2d2.Compensation.ToolOnLeft, Cam2d2.Compensation.ToolOnRight });
+			compensation.SelectedIndex = 0;
+			width.SetBounds(10, 90, 280, 24);
+			singles.SetBounds(10, 120, 280, 24);
+			singles.Text = "Cut single contours";
+			optimization.SetBounds(10, 145, 280, 24);
+			optimization.Text = "Tool optimization";
+			System.Windows.Forms.Button single = new System.Windows.Forms.Button() { Text = "Single", Left = 10, Top = 190, Width = 85 };
+			System.Windows.Forms.Button auto = new System.Windows.Forms.Button() { Text = "Automatic", Left = 105, Top = 190, Width = 85 };
+			System.Windows.Forms.Button close = new System.Windows.Forms.Button() { Text = LTF.Close, Left = 200, Top = 190, Width = 85 };
+			single.Click += (s, e) => Choose(ad.ajm.fjk());
+			auto.Click += (s, e) => Choose(ad.ajm.fjl());
+			close.Click += (s, e) => Choose(ad.ajm.dkb());
+			Controls.AddRange(new System.Windows.Forms.Control[] { leadCombo1, compensation, width, singles, optimization, single, auto, close });
+			// Closing the panel any other way ends the command.
+			Shown += (s, e) => Command = ad.ajm.dkb();
+		}
+
+		void Choose(string command)
+		{
+			Command = command;
+			DialogResult = System.Windows.Forms.DialogResult.OK;
+		}
+
+		public Compensation Compensation
+		{
+			get { return (Compensation)compensation.SelectedItem; }
+		}
+
+		public bool CutSingleContours
+		{
+			get { return singles.Checked; }
+		}
+
+		public bool GeometryOptimization
+		{
+			get { return optimization.Checked; }
+		}
+
+		public double BridgeWidth
+		{
+			get { return width.Value; }
+		}
+	}
+
+	/// <summary>
+	/// The holes command's settings: the attribute of the points, whether they join the part,
+	/// their kind and the cut quality; kept in the command's settings on OK.
+	/// </summary>
+	public class HolesForm : System.Windows.Forms.Form
+	{
+		readonly System.Windows.Forms.TextBox attrib = new System.Windows.Forms.TextBox();
+		readonly System.Windows.Forms.CheckBox connect = new System.Windows.Forms.CheckBox();
+		readonly System.Windows.Forms.ComboBox pttype = new System.Windows.Forms.ComboBox();
+		readonly QualityCombo quality = new QualityCombo();
+
+		public HolesForm()
+		{
+			Text = LTF.Holes;
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			ClientSize = new System.Drawing.Size(300, 180);
+			attrib.SetBounds(10, 10, 280, 24);
+			connect.SetBounds(10, 40, 280, 24);
+			connect.Text = "Connect to part";
+			pttype.SetBounds(10, 70, 280, 24);
+			pttype.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			foreach (PointType t in Enum.GetValues(typeof(PointType)))
+				pttype.Items.Add(t);
+			quality.SetBounds(10, 100, 280, 30);
+			System.Windows.Forms.Button ok = new System.Windows.Forms.Button() { Text = LTF.OK, Left = 125, Top = 145, DialogResult = System.Windows.Forms.DialogResult.OK };
+			System.Windows.Forms.Button cancel = new System.Windows.Forms.Button() { Text = LTF.Cancel, Left = 210, Top = 145, DialogResult = System.Windows.Forms.DialogResult.Cancel };
+			Controls.AddRange(new System.Windows.Forms.Control[] { attrib, connect, pttype, quality, ok, cancel });
+			AcceptButton = ok;
+			CancelButton = cancel;
+			using (UserConfig config = new UserConfig(ReverseString.jVnX7iJ0vD3Pwxj69lgP, false, false))
+			{
+				attrib.Text = config.String(ReverseString.xbQ5wbawKbU0A4nxqJy3, ReverseString.YvSPXEoYRdgL1rfQo0ls);
+				connect.Checked = config.Bool(ReverseString._65mrYx1jLxj1JvcAOcIG, true);
+				pttype.SelectedItem = (PointType)config.Int(ReverseString.Xwvoqlhv41bBEklju1Ep, (int)PointType.Cutting);
+				quality.SelectedQuality = (Quality)config.Int(ReverseString.Rvbe04cvO0DhQSoyqa32, (int)Quality.Medium);
+			}
+			FormClosing += (s, e) =>
+			{
+				if (DialogResult != System.Windows.Forms.DialogResult.OK)
+					return;
+				using (UserConfig config = new UserConfig(ReverseString.jVnX7iJ0vD3Pwxj69lgP, false, false))
+				{
+					config[ReverseString.xbQ5wbawKbU0A4nxqJy3] = attrib.Text;
+					config[ReverseString._65mrYx1jLxj1JvcAOcIG] = connect.Checked;
+					config[ReverseString.Xwvoqlhv41bBEklju1Ep] = (int)(PointType)pttype.SelectedItem;
+					config[ReverseString.Rvbe04cvO0DhQSoyqa32] = (int)quality.SelectedQuality;
+				}
+			};
+		}
+	}
+}
