@@ -13,6 +13,7 @@ namespace Cam2d2
 		PLASMA,
 		GAS,
 		LASER,
-		MiniCut
+		MiniCut,
+		MECHANICAL
 	}
 }
