@@ -121,7 +121,7 @@ namespace Cam2d2
 
             int debugcol = 0;
 
-            ISecDrawing d = CoreAPI.CurrentDrawing;
+            Drawing d = CoreAPI.CurrentDrawing;
 
             if (a.Nodes.Count > 0)
             {

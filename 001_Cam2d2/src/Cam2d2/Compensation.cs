@@ -8,6 +8,10 @@ namespace Cam2d2
 		Unknown = -1,
 		Off,
 		ToolOnLeft,
-		ToolOnRight
+		ToolOnRight,
+		/// <summary>
+		/// The controller compensates on the path by itself (no offset is computed here).
+		/// </summary>
+		AutoOnPath
 	}
 }

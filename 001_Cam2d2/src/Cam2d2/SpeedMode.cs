@@ -12,6 +12,8 @@ namespace Cam2d2
 		FixedSpeed,
 		ByCNC,
 		ByMachine,
-		BySpark
+		BySpark,
+		Dynamic,
+		Undefined
 	}
 }
