@@ -12,6 +12,10 @@ namespace Cam2d2
 		/// <summary>
 		/// The controller compensates on the path by itself (no offset is computed here).
 		/// </summary>
-		AutoOnPath
+		AutoOnPath,
+		/// <summary>
+		/// An engraving (of the ACD files): above every cutting compensation.
+		/// </summary>
+		GuppyEngraving
 	}
 }

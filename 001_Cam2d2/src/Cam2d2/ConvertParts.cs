@@ -101,7 +101,7 @@ namespace Cam2d2 {
 			// the part map, so the cut order skips them.
 			if (epart.Layer.Data.Name == FileReaderACD2.adjustaccuracylayer) return;
 
-			LinkListNode<Entity> n = CoreAPI.AddEntity(Parent, epart, false);
+			LinkListNode<Entity> n = CoreAPI.AddEntity(Parent, epart);
 			EntityPartMap[pinfo.UniqueID] = n;
 		}
 
@@ -724,7 +724,7 @@ namespace Cam2d2 {
 			// The cut order is added only when at least one node refers to a placed part; a final
 			// rapid alone is not enough.
 			if (cutordervalid)
-				CoreAPI.AddEntity(rootblock, cutorder, false);
+				CoreAPI.AddEntity(rootblock, cutorder);
 		}
 	}
 
