@@ -9,6 +9,60 @@ namespace TriangleNet.Meshing
 {
     public class GenericMesher
     {
+        /// <summary>
+        /// The Delaunay triangulation of the points (Bowyer-Watson): triangles covering their
+        /// convex hull, no point inside any triangle's circumcircle.
+        /// </summary>
+        public IMesh Triangulate(IList<Vertex> points)
+        {
+            Mesh mesh = new Mesh();
+            if (points.Count < 3)
+                return mesh;
+            double minx = double.MaxValue, miny = double.MaxValue, maxx = double.MinValue, maxy = double.MinValue;
+            foreach (Vertex v in points)
+            {
+                minx = Math.Min(minx, v.X); miny = Math.Min(miny, v.Y);
+                maxx = Math.Max(maxx, v.X); maxy = Math.Max(maxy, v.Y);
+            }
+            double d = Math.Max(maxx - minx, maxy - miny) * 20 + 1, cx = (minx + maxx) / 2, cy = (miny + maxy) / 2;
+            Vertex s1 = new Vertex(cx - d, cy - d), s2 = new Vertex(cx + d, cy - d), s3 = new Vertex(cx, cy + d);
+            List<Vertex[]> tris = new List<Vertex[]> { new[] { s1, s2, s3 } };
+            foreach (Vertex p in points)
+            {
+                List<Vertex[]> bad = tris.FindAll(t => InCircle(t, p));
+                List<Vertex[]> edges = new List<Vertex[]>();
+                foreach (Vertex[] t in bad)
+                    for (int i = 0; i < 3; i++)
+                    {
+                        Vertex a = t[i], b = t[(i + 1) % 3];
+                        int shared = bad.FindAll(u => u != t && Contains(u, a) && Contains(u, b)).Count;
+                        if (shared == 0)
+                            edges.Add(new[] { a, b });
+                    }
+                tris.RemoveAll(t => bad.Contains(t));
+                foreach (Vertex[] e in edges)
+                    tris.Add(new[] { e[0], e[1], p });
+            }
+            foreach (Vertex[] t in tris)
+                if (!Contains(t, s1) && !Contains(t, s2) && !Contains(t, s3))
+                    mesh.Triangles.Add(new Topology.Triangle(t[0], t[1], t[2]));
+            return mesh;
+        }
+
+        static bool Contains(Vertex[] t, Vertex v)
+        {
+            return t[0] == v || t[1] == v || t[2] == v;
+        }
+
+        static bool InCircle(Vertex[] t, Vertex p)
+        {
+            Vertex a = t[0], b = t[1], c = t[2];
+            double ax = a.X - p.X, ay = a.Y - p.Y, bx = b.X - p.X, by = b.Y - p.Y, cx = c.X - p.X, cy = c.Y - p.Y;
+            double det = (ax * ax + ay * ay) * (bx * cy - cx * by) - (bx * bx + by * by) * (ax * cy - cx * ay) + (cx * cx + cy * cy) * (ax * by - bx * ay);
+            double orient = (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
+            return orient > 0 ? det > 0 : det < 0;
+        }
+
         public IMesh Triangulate(IPolygon input)
         {
             Polygon poly = (Polygon)input;
