@@ -348,6 +348,11 @@ namespace DALVEREX.Genamo
 			return new Arc2d(start, end, Math.Tan(sweep / 4));
 		}
 
+		public static Arc2d CreateCSL(Point2d center, Point2d start, double length)
+		{
+			return CreateCSL(center, start, length, Direction.CCW);
+		}
+
 		/// <summary>
 		/// Arc around center from start with the given length, turning in dir.
 		/// </summary>
@@ -705,6 +710,26 @@ namespace DALVEREX.Genamo
 			Arc2d a, b;
 			Split(t, out a, out b);
 			return new List<Arc2d> { a, b };
+		}
+
+		/// <summary>
+		/// The three pieces before t1, between t1 and t2 and after t2 (0 &lt;= t1 &lt; t2 &lt;= 1); a
+		/// piece may be of no length.
+		/// </summary>
+		public List<Arc2d> Split(double t1, double t2)
+		{
+			Arc2d a, rest, b, c;
+			Split(t1, out a, out rest);
+			rest.Split((t2 - t1) / (1 - t1), out b, out c);
+			return new List<Arc2d> { a, b, c };
+		}
+
+		/// <summary>
+		/// The pieces between the given parameters (see Split(List&lt;double&gt;)).
+		/// </summary>
+		public List<Arc2d> Split(IEnumerable<double> ts)
+		{
+			return Split(new List<double>(ts));
 		}
 
 		/// <summary>
@@ -3535,6 +3560,18 @@ namespace DALVEREX.Genamo
             public int Edge(int i)
             {
                 return i == 0 ? ab : i == 1 ? bc : ac;
+            }
+
+            /// <summary>Corner i (0 a, 1 b, 2 c).</summary>
+            public int Vertex(int i)
+            {
+                return i == 0 ? a : i == 1 ? b : c;
+            }
+
+            /// <summary>Which corner (0, 1, 2) the point index v is; -1 when none.</summary>
+            public int IndexOfVertex(int v)
+            {
+                return v == a ? 0 : v == b ? 1 : v == c ? 2 : -1;
             }
         }
 
@@ -9439,6 +9476,21 @@ namespace DALVEREX.Genamo
 				if (p.Distance(near) <= maxdist && (best == null || p.Distance(near) < best.Distance(near)))
 					best = p;
 			return best;
+		}
+
+		/// <summary>
+		/// Where two offset edges that no longer meet are extended to: the point where their
+		/// carriers meet nearest the corner, if within maxdist of it (pt1, the new end of prev,
+		/// and pt2, the new start of next, are both set to it); false, leaving them, if none is.
+		/// </summary>
+		public static bool CalcOffsetExtendPoint(Arc2d prev, Arc2d next, ref Point2d pt1, ref Point2d pt2, double maxdist, Point2d corner, bool square, double tol)
+		{
+			Point2d p = CalcOffsetExtendPointSimple(prev, next, maxdist + tol, corner);
+			if (p == null)
+				return false;
+			pt1 = new Point2d(p);
+			pt2 = new Point2d(p);
+			return true;
 		}
 
 		static Point2d LineIntersect(Point2d p1, double a1, Point2d p2, double a2)

@@ -315,7 +315,7 @@ namespace Cam2d2
 			double length = 20.0;
 			
 			p.AntiGrain = true;
-			p.Font = new System.Drawing.Font("Arial", 10);
+			p.Font = "Arial";
 
 			int number = 1;
 			foreach (Pair<Vector2d, Point2d> pair in shared.arrows)
@@ -795,7 +795,7 @@ namespace Cam2d2
 					Point2d tpos = xs.TrackingPoint;
 					Point2d cp = pp.ClosestPoint(tpos);
 					
-					p.LineStyle = LineStyle.DOT;
+					p.LineStyle = LineStyle.Dot;
 					p.Color = 0xff0000;
 					p.DrawLineT(cp.x,cp.y, tpos.x,tpos.y);
 				}, null, GetPointFlags.SetLastPoint);

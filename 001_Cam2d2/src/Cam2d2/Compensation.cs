@@ -8,6 +8,14 @@ namespace Cam2d2
 		Unknown = -1,
 		Off,
 		ToolOnLeft,
-		ToolOnRight
+		ToolOnRight,
+		/// <summary>
+		/// The controller compensates on the path by itself (no offset is computed here).
+		/// </summary>
+		AutoOnPath,
+		/// <summary>
+		/// An engraving (of the ACD files): above every cutting compensation.
+		/// </summary>
+		GuppyEngraving
 	}
 }

@@ -101,7 +101,7 @@ namespace Cam2d2 {
 			// the part map, so the cut order skips them.
 			if (epart.Layer.Data.Name == FileReaderACD2.adjustaccuracylayer) return;
 
-			LinkListNode<Entity> n = CoreAPI.AddEntity(Parent, epart, false);
+			LinkListNode<Entity> n = CoreAPI.AddEntity(Parent, epart);
 			EntityPartMap[pinfo.UniqueID] = n;
 		}
 
@@ -679,7 +679,7 @@ namespace Cam2d2 {
 
 			string name;
 			if (!pinfo.Vars.TryGetValue(FileReaderACD2.textvalue, out name)) name = FileReaderACD2.frontLeadIn;
-			PartDef pdef = new PartDef(new Region2d(), name, rep, 0.0, FileReaderACD2.mac.DefaultTAC ? ContourFlags.Tac : ContourFlags.None);
+			PartDef pdef = new PartDef(new Region2d(), name, rep, 0.0, FileReaderACD2.mac.DefaultTAC ? ContourFlags.TaperOn : ContourFlags.None);
 			PartDefMap[pinfo.MotherID] = pdef;
 			return pdef;
 		}
@@ -724,7 +724,7 @@ namespace Cam2d2 {
 			// The cut order is added only when at least one node refers to a placed part; a final
 			// rapid alone is not enough.
 			if (cutordervalid)
-				CoreAPI.AddEntity(rootblock, cutorder, false);
+				CoreAPI.AddEntity(rootblock, cutorder);
 		}
 	}
 
