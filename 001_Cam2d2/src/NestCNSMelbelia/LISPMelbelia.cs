@@ -138,9 +138,9 @@ namespace NestCNSMelbelia
         // Bottom-to-top or top-to-bottom tool travel means the torches are laid out horizontally.
         bool isHor = mac.ToolDirection == Cam2d2.ToolDirection.BottomToTop || mac.ToolDirection == Cam2d2.ToolDirection.TopToBottom;
 
-        // StdTC passes the fixed distance as both min and max, so the torch spacing cannot vary;
+        // Constant passes the fixed distance as both min and max, so the torch spacing cannot vary;
         // the other mode allows the machine's min to max range.
-        if (Settings.Torch.Mode == MultiTorchMode.StdTC)
+        if (Settings.Torch.Mode == MultiTorchMode.Constant)
         {
           CNS.SetMultiTorchMode(this.order, true, Settings.Torch.Quantity, Settings.Torch.FixedDist, Settings.Torch.FixedDist, isHor);
           CNS.SetMultiTorchCuttingPreference(this.order, CNS.MultiTorchCuttingPreference.TorchStrongCuttingPreference, true);
@@ -159,7 +159,7 @@ namespace NestCNSMelbelia
       {
         // Each sheet gets half the part gap, so a part near a sheet edge keeps the same clearance
         // as it does from another part.
-        dictsheets[s.AddSheetToOrder(this.order, nsht++, sorder, distparts * 0.5)] = s;
+        dictsheets[s.AddSheetToOrder(this.order, nsht++, sorder, distparts * 0.5, (Settings.NestDirection == ObjectiveEnum.Automatic) && !Settings.Torch.Use)] = s;
       }
       foreach (PartProperties p in this.Parts)
       {
@@ -257,7 +257,7 @@ namespace NestCNSMelbelia
       CNS.Solution cnssol = CNS.GetSolution(comp);
 
       // A solution with no nestings or no placed requested parts becomes null.
-      Solution s = RegisterSolution(cnssol);
+      Solution s = RegisterSolution(cnssol, this.dictsheets, this.dictparts, TotPartCount);
       if (s == null)
         return null;
 
@@ -266,7 +266,7 @@ namespace NestCNSMelbelia
 
       return es;
     }
-    private Solution RegisterSolution(CNS.Solution solution)
+    internal static Solution RegisterSolution(CNS.Solution solution, Dictionary<CNS.Sheet, SheetProperties> dictsheets, Dictionary<CNS.Part, PartProperties> dictparts, int TotPartCount)
     {
       // Stock & Machine
       Cam2d2.Material2 mat; Cam2d2.Machine2 mac; Cam2d2.CamAPI.GetMatMacOrDefault(out mat, out mac);
@@ -309,12 +309,12 @@ namespace NestCNSMelbelia
         for (int nnest = 0; nnest < nMult; nnest++) //Ogni layout può essere ripetuto più volte, non bisogna mettere nulla davanti al primo ciclo
         {
           Extents2d bb = new Extents2d();
-          bb.Append(this.dictsheets[sheet].bb);
+          bb.Append(dictsheets[sheet].bb);
 
           // aggiungiamo il foglio/ostacolo
           SolutionSheet sol = new SolutionSheet(ni);
-          sol.AddSheet(this.dictsheets[sheet], 1);
-          sol.AddSheetPath(M2D.ToPath(this.dictsheets[sheet].geometry));
+          sol.AddSheet(dictsheets[sheet], 1);
+          sol.AddSheetPath(M2D.ToPath(dictsheets[sheet].geometry));
 
           List<Region2d> ccparts = new List<Region2d>();
 
@@ -326,7 +326,7 @@ namespace NestCNSMelbelia
           {
             // clip di ogni parte posizionata
             CNS.GetNestedPart(nesting, i, ref cnspart, ref x, ref y, ref flip, ref alpha);
-            PartProperties partOp = this.dictparts[cnspart];
+            PartProperties partOp = dictparts[cnspart];
 
             // Copies of a part beyond its requested quantity are counted as fillers, e.g. quantity
             // 4 with 6 placed gives 4 used and 2 fillers; the count runs across all sheets.

@@ -45,9 +45,6 @@ namespace DALVEREX.DORROTRA
         // Report template fields.
         public const string TXMergeField = TXTextControl.DocumentServer.Fields.Constants.TXMergeField;
         public const string TXDateField = TXTextControl.DocumentServer.Fields.Constants.TXDateField;
-        public const string TXIfField = "IF";
-        public const string TXIncludeText = "INCLUDETEXT";
-        public const string TXNextIfField = "NEXTIF";
     }
 }
 
@@ -99,5 +96,52 @@ namespace DALVEREX.DORROTRA
     internal static class Mesg
     {
         public static string a3k { get { return ""; } }
+    }
+}
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// The kinds of source files the translation texts are collected from.
+    /// </summary>
+    public enum LTFFileType
+    {
+        Lisp
+    }
+}
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// The layer command's id; like Lex, a text without a key here is empty.
+    /// </summary>
+    internal static class nze
+    {
+        public static string m { get { return ""; } }
+    }
+}
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// Message texts by number; like Lex, texts without a key here are empty.
+    /// </summary>
+    internal static class DORROTRAResources
+    {
+        public static string ResString(int id)
+        {
+            return "";
+        }
+    }
+}
+
+namespace DALVEREX.DORROTRA
+{
+    /// <summary>
+    /// Names of undo steps; like Lex, texts without a key here are empty.
+    /// </summary>
+    internal static class CaptionLib
+    {
+        public static string UndoMove { get { return ""; } }
     }
 }

@@ -414,11 +414,23 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// Adds an entity to a block of the current drawing.
+        /// Adds an entity to a block of the block's drawing (a reader's target need not be the current one).
         /// </summary>
         public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent)
         {
-            return CurrentDrawing.AddEntity(block, ent);
+            return block.Data.Drawing.AddEntity(block, ent);
+        }
+
+        /// <summary>
+        /// As AddEntity(block, ent), the view redrawn after when redraw is set (callers adding
+        /// many entities leave it off).
+        /// </summary>
+        public static LinkListNode<Entity> AddEntity(LinkListNode<BlockDefinition> block, Entity ent, bool redraw)
+        {
+            LinkListNode<Entity> n = AddEntity(block, ent);
+            if (redraw)
+                UpdateGFX(UpdateGFXMode.Redraw);
+            return n;
         }
     }
 }

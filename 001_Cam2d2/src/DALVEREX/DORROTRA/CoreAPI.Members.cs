@@ -35,10 +35,8 @@ namespace DALVEREX.DORROTRA
         public static bool CanExecuteCommand(object feature) { return Gate(feature); }
         public static bool CheckAppFileToRun(object feature) { return Gate(feature); }
         public static bool CheckCAMPermission(object feature) { return Gate(feature); }
-        public static bool CheckCamAllowed(object feature) { return Gate(feature); }
         public static bool CheckDorrotraFeatures(object feature) { return Gate(feature); }
         public static bool CheckDrawing(object feature) { return Gate(feature); }
-        public static bool CheckEvaluationMode(object feature) { return Gate(feature); }
         public static bool CheckForLicenseError(object feature) { return Gate(feature); }
         public static bool CheckInput(object feature) { return Gate(feature); }
         public static bool CheckLicenseLicensedValue(object feature) { return Gate(feature, false, false, true); }
@@ -52,21 +50,17 @@ namespace DALVEREX.DORROTRA
         public static bool HasSubcription(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
         public static bool IgnoreSystemLocks(object feature) { return Gate(feature); }
         public static bool InitializeLicense(object feature) { return Gate(feature); }
-        public static bool IsCursorAllowed(object feature) { return Gate(feature); }
         public static bool IsModuleRegistered(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
         public static bool IsRegistered(object feature) { return Gate(feature); }
         public static bool IsValidOrWarn(object feature) { return Gate(feature); }
         public static bool License(object feature) { return Gate(feature); }
         public static bool LicenseManager(object feature) { return Gate(feature); }
         public static bool LicensedTo(object feature) { return Gate(feature); }
-        public static bool licenseok(object feature) { return Gate(feature); }
         public static bool LockUnitType(object feature) { return Gate(feature); }
-        public static bool PreLicenseCheck(object feature) { return Gate(feature); }
         public static bool SaveToolpath(object feature) { return Gate(feature); }
         public static bool SelectCAD(object feature) { return Gate(feature); }
         public static bool SelectPart(object feature) { return Gate(feature); }
         public static bool SelectPart(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
-        public static bool SetBusyCode(object feature) { return Gate(feature); }
         public static bool UseFont(object feature) { return Gate(feature); }
         public static bool UseFont(object feature, bool enable_trial_version, bool edit_mode, bool showmessage) { return Gate(feature, enable_trial_version, edit_mode, showmessage); }
 
@@ -110,6 +104,7 @@ namespace DALVEREX.DORROTRA
             get { return Path.Combine(PathData, ProductName(false) + ".cfg"); }
         }
 
+
         /// <summary>
         /// A line break in texts shown in message boxes and the info panel.
         /// </summary>
@@ -118,6 +113,21 @@ namespace DALVEREX.DORROTRA
             return Environment.NewLine;
         }
 
+        /// <summary>
+        /// A boolean system variable by name; false when there is no such variable.
+        /// </summary>
+        public static bool GetBoolean(string name)
+        {
+            System.Reflection.PropertyInfo pi = typeof(SystemVariables).GetProperty(name);
+            if (pi == null || pi.PropertyType != typeof(bool))
+                return false;
+            return (bool)pi.GetValue(SystemVariables, null);
+        }
+
+        public static readonly string UID_COMMAND_BIARC = "UID_COMMAND_BIARC";
+        public static readonly string UID_COMMAND_FILLET = "UID_COMMAND_FILLET";
+        public static readonly string UID_COMMAND_FILLETZERO = "UID_COMMAND_FILLETZERO";
+        public static readonly string UID_COMMAND_GROUP = "UID_COMMAND_GROUP";
 
         /// <summary>
         /// The scale that brings a file without units to millimetres, as the user set it
@@ -147,14 +157,6 @@ namespace DALVEREX.DORROTRA
             return (top.GetBrightness() + bottom.GetBrightness()) / 2 < 0.5f;
         }
 
-        /// <summary>
-        /// A system variable read as a yes/no switch (false when not set).
-        /// </summary>
-        public static bool GetBoolean(string name)
-        {
-            object o = SystemVariables.GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase)?.GetValue(SystemVariables, null);
-            return o is bool && (bool)o;
-        }
 
         /// <summary>
         /// The child elements of a node by name (the first of each name).
@@ -201,9 +203,82 @@ namespace DALVEREX.DORROTRA
         }
 
 
-        public static readonly string UID_COMMAND_BIARC = "UID_COMMAND_BIARC";
-        public static readonly string UID_COMMAND_FILLET = "UID_COMMAND_FILLET";
-        public static readonly string UID_COMMAND_FILLETZERO = "UID_COMMAND_FILLETZERO";
-        public static readonly string UID_COMMAND_GROUP = "UID_COMMAND_GROUP";
+        /// <summary>
+        /// The parametric shapes of the program's modules (found at start up by
+        /// DORROTRA.ParamShape.ModuleBoot), each with its current and default parameters.
+        /// </summary>
+        public static void LoadParamParts()
+        {
+            foreach (KeyValuePair<string, List<Type>> kv in global::DORROTRA.ParamShape.ModuleBoot.AvailableShapes)
+                foreach (Type t in kv.Value)
+                    ParametricShapes.Add(NewParamShape(kv.Key, t, ""));
+        }
+
+        /// <summary>
+        /// The parametric shapes of a library file; each remembers the file it came from.
+        /// </summary>
+        public static void LoadDLLParamParts(string path)
+        {
+            foreach (Type t in System.Reflection.Assembly.LoadFrom(path).GetTypes())
+            {
+                if (!t.IsSubclassOf(typeof(global::DORROTRA.ParamShape.ParametricShape)) || t.IsAbstract)
+                    continue;
+                foreach (object o in t.GetCustomAttributes(typeof(global::DORROTRA.ParamShape.ParametricIDAttribute), false))
+                    ParametricShapes.Add(NewParamShape(((global::DORROTRA.ParamShape.ParametricIDAttribute)o).Category, t, path));
+            }
+        }
+
+        static ParamShape NewParamShape(string group, Type t, string dllfile)
+        {
+            var id = (global::DORROTRA.ParamShape.ParametricIDAttribute)t.GetCustomAttributes(typeof(global::DORROTRA.ParamShape.ParametricIDAttribute), false)[0];
+            var shape = (global::DORROTRA.ParamShape.ParametricShape)System.Activator.CreateInstance(t);
+            ParamShape ps = new ParamShape();
+            ps.dllfile = dllfile;
+            ps.Group = group;
+            ps.Name = id.Name;
+            ps.Shape = shape;
+            ps.Params = new Dictionary<string, double>();
+            ps.Types = new Dictionary<string, string>();
+            foreach (System.Reflection.PropertyInfo pi in t.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+            {
+                if (!pi.CanWrite || (pi.PropertyType != typeof(double) && pi.PropertyType != typeof(int)))
+                    continue;
+                double v = Convert.ToDouble(pi.GetValue(shape, null));
+                ps.Params[pi.Name] = v;
+                ps.DefaultParams[pi.Name] = v;
+                ps.Types[pi.Name] = pi.PropertyType.Name;
+            }
+            return ps;
+        }
+
+        /// <summary>
+        /// The drawing is worked on in its model space (the only space it has); false without a drawing.
+        /// </summary>
+        public static bool ActivateModelSpace()
+        {
+            return CurrentDrawing != null;
+        }
+
+        /// <summary>
+        /// Whether the licence runs to the given version (year and quarter).
+        /// </summary>
+        public static bool HasRead(LIC_VER version)
+        {
+            return clu((int)version / 100, (int)version % 100);
+        }
+
+
+        public enum NodeProgressEnum { NodeProgress2Done }
+
+        public static bool ValidateCommandProgress(NodeProgressEnum feature) { return Gate(feature); }
+
+    }
+
+    /// <summary>
+    /// Program versions a licence may run to: year (since 2000) times 100 plus the quarter.
+    /// </summary>
+    public enum LIC_VER
+    {
+        R24_1 = 2401
     }
 }

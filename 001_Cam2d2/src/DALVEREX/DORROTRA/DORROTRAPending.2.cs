@@ -277,3 +277,244 @@ namespace DALVEREX.DORROTRA
         }
     }
 }
+
+namespace DALVEREX.DORROTRA
+{
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// The block dialog: the block's name, its objects and base point (each picked in the view:
+    /// the button closes the dialog with that Action and CommandBlock shows it again), and how
+    /// the objects are kept: retained, converted to an insert of the block, or deleted.
+    /// </summary>
+    public class CreateBlockForm : Form
+    {
+        public CreateBlockFormAction Action;
+        public Point2d Basepoint = new Point2d(0, 0);
+        public List<LinkListNode<Entity>> Entities = new List<LinkListNode<Entity>>();
+        public bool CreateImage;
+
+        readonly TextBox name = new TextBox();
+        readonly Label count = new Label();
+        readonly Label basept = new Label();
+        readonly RadioButton retain = new RadioButton();
+        readonly RadioButton convert = new RadioButton();
+        readonly RadioButton delete = new RadioButton();
+
+        public string BlockName
+        {
+            get { return name.Text.Trim(); }
+            set { name.Text = value; }
+        }
+
+        public CreateBlockForm()
+        {
+            Text = LTF.CreateBlock;
+            ClientSize = new System.Drawing.Size(320, 200);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = MinimizeBox = false;
+            Controls.Add(new Label { Text = LTF.Name, Left = 10, Top = 12, Width = 80 });
+            name.SetBounds(95, 10, 215, 20);
+            Controls.Add(name);
+            AddButton(LTF.SelectObjects, 10, 40, CreateBlockFormAction.PickObjects);
+            count.SetBounds(140, 44, 170, 20);
+            Controls.Add(count);
+            AddButton(LTF.SpecifyBasePoint, 10, 70, CreateBlockFormAction.SelectBasePoint);
+            basept.SetBounds(140, 74, 170, 20);
+            Controls.Add(basept);
+            retain.SetBounds(10, 100, 100, 20);
+            convert.SetBounds(110, 100, 100, 20);
+            delete.SetBounds(210, 100, 100, 20);
+            retain.Text = "Retain";
+            convert.Text = "Convert";
+            delete.Text = LTF.Delete;
+            convert.Checked = true;
+            Controls.Add(retain);
+            Controls.Add(convert);
+            Controls.Add(delete);
+            Button ok = new Button { Text = LTF.OK, Left = 150, Top = 165, Width = 75 };
+            ok.Click += (s, e) =>
+            {
+                if (BlockName.Length == 0 || Entities.Count == 0)
+                    return;
+                Close(retain.Checked ? CreateBlockFormAction.CreateBlockRetain : delete.Checked ? CreateBlockFormAction.CreateBlockDelete : CreateBlockFormAction.CreateBlockConvert);
+            };
+            Controls.Add(ok);
+            Button cancel = new Button { Text = LTF.Cancel, Left = 235, Top = 165, Width = 75, DialogResult = DialogResult.Cancel };
+            Controls.Add(cancel);
+            AcceptButton = ok;
+            CancelButton = cancel;
+            Shown += (s, e) =>
+            {
+                count.Text = Entities.Count.ToString();
+                basept.Text = Format.PointToString(CoreAPI.CurrentDrawing, Basepoint);
+            };
+        }
+
+        void AddButton(string text, int x, int y, CreateBlockFormAction action)
+        {
+            Button b = new Button { Text = text, Left = x, Top = y, Width = 120 };
+            b.Click += (s, e) => Close(action);
+            Controls.Add(b);
+        }
+
+        void Close(CreateBlockFormAction action)
+        {
+            Action = action;
+            DialogResult = DialogResult.OK;
+        }
+    }
+}
+
+namespace DALVEREX.DORROTRA
+{
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// The parameters of a parametric shape, edited in a grid with the shape's picture beside it.
+    /// Insert and Create image close the dialog with that Action (CommandParametricShapes acts and,
+    /// for a picture or with ReturnWhenDone, shows it again); Close leaves DropDead.
+    /// </summary>
+    public class EditParametricPartForm : Form
+    {
+        public static bool SpecifyAngle;
+        public static bool ReturnWhenDone;
+
+        public EditShapeAction Action;
+        public bool MultiInsert;
+        public PictureBox pictureBox1 = new PictureBox();
+
+        readonly ParamShape shape;
+        readonly DataGridView grid = new DataGridView();
+        readonly CheckBox multi = new CheckBox();
+        readonly CheckBox angle = new CheckBox();
+        readonly CheckBox again = new CheckBox();
+
+        public EditParametricPartForm(ParamShape shape)
+        {
+            this.shape = shape;
+            Text = shape.Group + " " + shape.Name;
+            ClientSize = new System.Drawing.Size(520, 330);
+            grid.SetBounds(10, 10, 250, 250);
+            grid.AllowUserToAddRows = false;
+            grid.AllowUserToDeleteRows = false;
+            grid.RowHeadersVisible = false;
+            grid.Columns.Add("Name", LTF.Name);
+            grid.Columns.Add("Value", LTF.Value);
+            grid.Columns[0].ReadOnly = true;
+            foreach (KeyValuePair<string, double> kv in shape.Params)
+                grid.Rows.Add(kv.Key, Format.RealToStringExact(kv.Value));
+            grid.CellValueChanged += (s, e) => { ReadParams(); ShowImage(); };
+            Controls.Add(grid);
+            pictureBox1.SetBounds(270, 10, 240, 250);
+            pictureBox1.SizeMode = PictureBoxSizeMode.Zoom;
+            Controls.Add(pictureBox1);
+            multi.SetBounds(10, 268, 120, 20);
+            multi.Text = "Multi";
+            angle.SetBounds(140, 268, 120, 20);
+            angle.Text = LTF.Angle;
+            angle.Checked = SpecifyAngle;
+            again.SetBounds(270, 268, 240, 20);
+            again.Checked = ReturnWhenDone;
+            Controls.Add(multi);
+            Controls.Add(angle);
+            Controls.Add(again);
+            AddButton(LTF.Insert, 10, EditShapeAction.Insert);
+            AddButton(LTF.Image, 120, EditShapeAction.CreateImage);
+            Button close = new Button { Text = LTF.Close, Left = 435, Top = 298, Width = 75, DialogResult = DialogResult.Cancel };
+            close.Click += (s, e) => Action = EditShapeAction.DropDead;
+            Controls.Add(close);
+            CancelButton = close;
+            Shown += (s, e) => ShowImage();
+        }
+
+        void AddButton(string text, int x, EditShapeAction action)
+        {
+            Button b = new Button { Text = text, Left = x, Top = 298, Width = 100 };
+            b.Click += (s, e) =>
+            {
+                ReadParams();
+                Action = action;
+                MultiInsert = multi.Checked;
+                SpecifyAngle = angle.Checked;
+                ReturnWhenDone = again.Checked;
+                DialogResult = DialogResult.OK;
+            };
+            Controls.Add(b);
+        }
+
+        /// <summary>
+        /// The values typed in the grid become the shape's parameters (a value that does not read
+        /// keeps the old one).
+        /// </summary>
+        void ReadParams()
+        {
+            foreach (DataGridViewRow row in grid.Rows)
+            {
+                string key = row.Cells[0].Value as string;
+                if (key != null && shape.Params.ContainsKey(key))
+                    shape.Params[key] = Format.ParseReal(Convert.ToString(row.Cells[1].Value), shape.Params[key]);
+            }
+        }
+
+        void ShowImage()
+        {
+            System.Drawing.Image old = pictureBox1.Image;
+            pictureBox1.Image = shape.GetThumbnail(pictureBox1.ClientSize.Width, pictureBox1.ClientSize.Height);
+            if (old != null)
+                old.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The libraries parametric shapes are read from: the list kept in the data folder, edited
+    /// (add, remove). Apply says whether the list changed; it is written back then.
+    /// </summary>
+    public class ParametricDllsForm : Form
+    {
+        readonly ListBox list = new ListBox();
+
+        ParametricDllsForm(List<string> files)
+        {
+            Text = LTF.ParametricShapes;
+            ClientSize = new System.Drawing.Size(480, 260);
+            list.SetBounds(10, 10, 460, 200);
+            foreach (string f in files)
+                list.Items.Add(f);
+            Controls.Add(list);
+            Button add = new Button { Text = LTF.Add, Left = 10, Top = 225, Width = 80 };
+            add.Click += (s, e) =>
+            {
+                using (OpenFileDialog dlg = new OpenFileDialog { Filter = "*.dll|*.dll" })
+                    if (dlg.ShowDialog(this) == DialogResult.OK && !list.Items.Contains(dlg.FileName))
+                        list.Items.Add(dlg.FileName);
+            };
+            Controls.Add(add);
+            Button remove = new Button { Text = LTF.Delete, Left = 100, Top = 225, Width = 80 };
+            remove.Click += (s, e) => { if (list.SelectedIndex >= 0) list.Items.RemoveAt(list.SelectedIndex); };
+            Controls.Add(remove);
+            Button ok = new Button { Text = LTF.OK, Left = 310, Top = 225, Width = 75, DialogResult = DialogResult.OK };
+            Controls.Add(ok);
+            Button cancel = new Button { Text = LTF.Cancel, Left = 395, Top = 225, Width = 75, DialogResult = DialogResult.Cancel };
+            Controls.Add(cancel);
+            AcceptButton = ok;
+            CancelButton = cancel;
+        }
+
+        public static bool Apply(List<string> files)
+        {
+            using (ParametricDllsForm f = new ParametricDllsForm(files))
+            {
+                if (f.ShowDialog() != DialogResult.OK)
+                    return false;
+                List<string> now = new List<string>();
+                foreach (object o in f.list.Items)
+                    now.Add((string)o);
+                if (now.Count == files.Count && now.TrueForAll(files.Contains))
+                    return false;
+                System.IO.File.WriteAllLines(CoreAPI.PathData + ad.ajm.knb(), now.ToArray());
+                return true;
+            }
+        }
+    }
+}

@@ -7036,11 +7036,29 @@ namespace DALVEREX.DORROTRA
         public static string minusbtn { get { return ""; } }
         public static string preferences { get { return ""; } }
         public static string rAJ { get { return ""; } }
+
+        /// <summary>
+        /// The folder the program keeps the files of a kind in (the LISP sources: PathLSP).
+        /// </summary>
+        public static string GetSpecialRelativePath(LTFFileType type)
+        {
+            return CoreAPI.PathLSP;
+        }
         #region Refresh
         public static string Refresh
         {
             get { return GetString(ad.ajm.zwhd()); }
         }
         #endregion
+
+        /// <summary>
+        /// A text given in English, in the current language (as it is when the table has none).
+        /// </summary>
+        public static string _(string text)
+        {
+            return GetString(text);
+        }
+        public static string CNSSettingsTitle { get { return ""; } }
+        public static string Insert { get { return ""; } }
     }
 }

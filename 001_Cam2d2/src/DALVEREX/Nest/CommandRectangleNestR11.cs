@@ -9,6 +9,7 @@ namespace DALVEREX.Nest
     using System.Linq;
     using System.Windows.Forms;
     using Turtle;
+    using CAD = DALVEREX.DORROTRA.CAD;
 
     /// <summary>
     /// This class is the command that uses rectangle approxmation nesting to nest parts.
@@ -142,7 +143,7 @@ namespace DALVEREX.Nest
                             else
                             {
                                 LinkListNode<Entity> sele;
-                                if (CoreAPI.SelectEntity(out sele, LTF.SelectSheet, filter: new EntityFilterDelegate[] { se => { return se is EntitySheet; } }) != InputResult.OK) { continue; }
+                                if (CoreAPI.SelectEntity(out sele, LTF.SelectSheet, null, new EntityFilterDelegate[] { se => { return se is EntitySheet; } }) != InputResult.OK) { continue; }
                                 Extents2d clampedExt = (sele.Data as EntitySheet).GetClampedExtents();
                                 clampedExt.Offset(-(sele.Data as EntitySheet).CollarWidth);
                                 sh.Add(new SWRectSheet(clampedExt.BottomLeft, clampedExt.TopRight, dlg.partdist + 1e-06, dlg.corner, dlg.direction));
@@ -757,7 +758,7 @@ namespace DALVEREX.Nest
                 sp.Color = 5005209;
                 sp.FillRectangle(ext.XMin, ext.YMin, ext.XMax, ext.YMax);
                 sp.Color = 11393254;
-                sp.DrawRectangle(ext.XMin, ext.YMin, ext.XMax, ext.YMax);
+                sp.DrawRectangleT(ext.XMin, ext.YMin, ext.XMax, ext.YMax);
             }
         }
 
