@@ -353,6 +353,48 @@ namespace Cam2d2
 		{
 			list.Items.Add(new System.Windows.Forms.ListViewItem(new[] { name, value }));
 		}
+
+		/// <summary>
+		/// The cost report of a processed cut order, made without asking: into the machine's cost
+		/// template (in the shared report folder), saved as reportfile, printed when print is set.
+		/// </summary>
+		public static void RunAutoReport(List<SimNode> nodes, EntityCutOrder co, string reportfile, string ncfile, bool print)
+		{
+			RunReport(nodes, co, reportfile, null, ncfile, print);
+		}
+
+		/// <summary>
+		/// The cost report of a processed cut order: the job, its parts and tools merged into
+		/// template (the machine's cost template when empty), saved as reportfile (or beside the NC
+		/// file).
+		/// </summary>
+		public static void RunReport(List<SimNode> nodes, EntityCutOrder co, string reportfile, string template, string ncfile, bool print)
+		{
+			Material2 mat;
+			Machine2 mac;
+			CamAPI.GetMatMacOrDefault(out mat, out mac);
+			if (string.IsNullOrEmpty(template))
+				template = CoreAPI.PathShared + Param.REPORT_FOLDER + mac.ReportCostTemplate;
+			if (!CoreAPI.FileExists(template, 3000))
+			{
+				System.Windows.Forms.MessageBox.Show(Param.CANNOT_FIND_REPORT_ + template);
+				return;
+			}
+			SimNodeInfo info = new SimNodeInfo(nodes, 0);
+			Dictionary<string, Dictionary<string, DALVEREX.DORROTRA.Report3.MergeFieldFormat>> formats;
+			System.Data.DataSet ds = DALVEREX.DORROTRA.Report3.RunReport3.CreateDataset(out formats);
+			DALVEREX.DORROTRA.Report3.RunReport3.RegisterReport(ds, null);
+			DALVEREX.DORROTRA.Report3.RunReport3.RegisterMaterial(ds);
+			DALVEREX.DORROTRA.Report3.RunReport3.RegisterMachine(ds);
+			DALVEREX.DORROTRA.Report3.RunReport3.AddJob(ds, info, co);
+			DALVEREX.DORROTRA.Report3.RunReport3.AddParts(ds, new List<SimNodePartInfo>(info.Parts.Values));
+			DALVEREX.DORROTRA.Report3.RunReport3.AddTools(ds, info);
+			// Without a report file the report goes beside the NC file when the machine says so.
+			if (reportfile == null && mac.ReportSameAsNCCost && CoreAPI.FileExists(ncfile, 1000))
+				reportfile = System.IO.Path.ChangeExtension(ncfile, Param.EXT_PDF_DOT);
+			bool save = reportfile != null;
+			DALVEREX.DORROTRA.Report3.RunReport3.RunReport(UserConfig.KEY_REPORT_PATHS, template, reportfile, ds, formats, save, print, save);
+		}
 	}
 
 	/// <summary>
