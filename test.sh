@@ -5,6 +5,7 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 # The native nesting engine stand-in (stubs/liblcns -> stubs/liblcns/bin/liblcns.so, copied next to the program).
 cmake -S stubs/liblcns -B stubs/liblcns/build -DCMAKE_BUILD_TYPE=Release >/dev/null && cmake --build stubs/liblcns/build >/dev/null || exit 1
+cmake -S stubs/win32 -B stubs/win32/build -DCMAKE_BUILD_TYPE=Release >/dev/null && cmake --build stubs/win32/build >/dev/null || exit 1
 dotnet build CAM.slnx -nologo -v:q -clp:NoSummary || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 out=$(mktemp)
