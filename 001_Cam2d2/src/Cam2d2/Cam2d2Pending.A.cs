@@ -326,3 +326,14 @@ namespace Cam2d2
 		Preview = 104
 	}
 }
+
+namespace Cam2d2
+{
+	/// <summary>
+	/// The licence features the CAM commands ask CoreAPI about (by name).
+	/// </summary>
+	internal enum licenseFeature
+	{
+		CamModule
+	}
+}
