@@ -113,7 +113,7 @@ namespace Cam2d2
             {
                 // New sheets start with no locked parts and no extra texts, because each copy
                 // inherited the full lists of its source sheet.
-                sh.LockedParts = new List<LockedPartInfo>();
+                sh.LockedParts = "";
                 sh.ExtraTexts.Clear();
             }
 
