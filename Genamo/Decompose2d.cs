@@ -70,6 +70,70 @@ namespace DALVEREX.Genamo
 			return res;
 		}
 
+		/// <summary>
+		/// The region's area as convex (so y-monotone) counter clockwise pieces: the triangles of
+		/// Triangulate joined across shared edges while the joined piece stays convex.
+		/// </summary>
+		public Region2d YMonotonePieces(Region2d r)
+		{
+			List<List<Point2d>> pieces = new List<List<Point2d>>();
+			foreach (Poly2d t in Triangulate(r).Polys)
+				pieces.Add(new List<Point2d>(t.ToPoints()));
+			bool merged = true;
+			while (merged)
+			{
+				merged = false;
+				for (int a = 0; a < pieces.Count && !merged; a++)
+					for (int b = a + 1; b < pieces.Count && !merged; b++)
+					{
+						List<Point2d> m = Join(pieces[a], pieces[b]);
+						if (m == null)
+							continue;
+						pieces[a] = m;
+						pieces.RemoveAt(b);
+						merged = true;
+					}
+			}
+			Region2d res = new Region2d();
+			foreach (List<Point2d> pc in pieces)
+			{
+				Poly2d p = new Poly2d();
+				foreach (Point2d q in pc)
+					p.Add(q.x, q.y);
+				p.Closed = true;
+				res.Polys.Add(p);
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// The two counter clockwise pieces joined across an edge they share (walked one way in
+		/// each), or null when they share none or the joined piece is not convex.
+		/// </summary>
+		static List<Point2d> Join(List<Point2d> pa, List<Point2d> pb)
+		{
+			int na = pa.Count, nb = pb.Count;
+			for (int i = 0; i < na; i++)
+			{
+				Point2d u = pa[i], v = pa[(i + 1) % na];
+				for (int j = 0; j < nb; j++)
+				{
+					if (pb[j].Distance(v) > 1e-12 || pb[(j + 1) % nb].Distance(u) > 1e-12)
+						continue;
+					List<Point2d> m = new List<Point2d>();
+					for (int k = 1; k <= na; k++)
+						m.Add(pa[(i + k) % na]);
+					for (int k = 2; k < nb; k++)
+						m.Add(pb[(j + k) % nb]);
+					for (int k = 0; k < m.Count; k++)
+						if (Cross(m[(k + m.Count - 1) % m.Count], m[k], m[(k + 1) % m.Count]) < -1e-12)
+							return null;
+					return m;
+				}
+			}
+			return null;
+		}
+
 		List<Point2d> Ring(Poly2d p)
 		{
 			List<Point2d> pts = new List<Point2d>();

@@ -196,3 +196,30 @@ namespace com.softwarekey.Client { public class ClientNamespace { } }
 namespace com.softwarekey.Client.SystemValidations { public class SystemValidationsNamespace { } }
 namespace com.softwarekey.Client.ProductManagement { public class ProductManagementNamespace { } }
 namespace com.softwarekey.Client.Utils { public class UtilsNamespace { } }
+
+// Stand-in for the licensing client's activation dialogs (ILS), opened by the licence
+// configuration command (DALVEREX/DORROTRA/CommandInsert.cs): the client is not available, so
+// nothing is activated and no password is taken; each says so and refuses.
+namespace ILS
+{
+    public static class frmConfig
+    {
+        /// <summary>Would configure (activate) the licence online; the licence stays as it is.</summary>
+        public static void OpenForLicence(object licence)
+        {
+            System.Windows.Forms.MessageBox.Show(new com.softwarekey.Client.Licensing.LicenseError(com.softwarekey.Client.Licensing.LicenseError.NotAvailable).ErrorString);
+        }
+    }
+
+    public class PasswordDialog : System.IDisposable
+    {
+        /// <summary>Would take a trial or activation password; refuses (Cancel).</summary>
+        public System.Windows.Forms.DialogResult ShowDialog()
+        {
+            System.Windows.Forms.MessageBox.Show(new com.softwarekey.Client.Licensing.LicenseError(com.softwarekey.Client.Licensing.LicenseError.NotAvailable).ErrorString);
+            return System.Windows.Forms.DialogResult.Cancel;
+        }
+
+        public void Dispose() { }
+    }
+}

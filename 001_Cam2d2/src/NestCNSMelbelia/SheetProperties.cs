@@ -172,7 +172,7 @@ namespace NestCNSMelbelia
                 if (p.Direction == Direction.CCW)
                 {
                     foreach (Poly2d pp in 
-                        ClipperBoolean.Union(p.Offset(-defWidth, ogt, 3.0 * Math.Abs(defWidth), true).Flatten(0.1,FlattenMode.ENDPOINT)))
+                        ClipperBoolean.Union(new Region2d(p.Offset(-defWidth, ogt, 3.0 * Math.Abs(defWidth), true).Flatten(0.1,FlattenMode.ENDPOINT))))
                     {
                         // Only closed CW pieces from a grown hole are kept, reversed to CCW so the
                         // result stores them as holes.

@@ -1,4 +1,5 @@
 using System;
+using Bev5xV2 = Cam2d2.Bev5xV2;
 
 namespace DALVEREX.DORROTRA
 {

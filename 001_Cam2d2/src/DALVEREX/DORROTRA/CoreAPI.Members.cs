@@ -272,6 +272,49 @@ namespace DALVEREX.DORROTRA
 
         public static bool ValidateCommandProgress(NodeProgressEnum feature) { return Gate(feature); }
 
+        public static bool SetBusyCode(object feature) { return Gate(feature); }
+        public static bool IsCursorAllowed(object feature) { return Gate(feature); }
+        public static bool CheckEvaluationMode(object feature) { return Gate(feature); }
+
+        /// <summary>
+        /// Loads an add-on library (.API): its classes' public static Init() run, and register
+        /// their commands through SELRATEC.API.RegisterCommand (DllCallbacks). False when the file
+        /// cannot be loaded as a library.
+        /// </summary>
+        public static bool LoadAPILibrary(string path)
+        {
+            System.Reflection.Assembly asm;
+            try
+            {
+                asm = System.Reflection.Assembly.LoadFrom(path);
+                foreach (Type t in asm.GetExportedTypes())
+                {
+                    System.Reflection.MethodInfo init = t.GetMethod("Init", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, null, Type.EmptyTypes, null);
+                    if (init != null)
+                        init.Invoke(null, null);
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// A command an add-on library offers (SELRATEC.API.RegisterCommand), kept with its file.
+        /// </summary>
+        public static void RegisterDllCommand(string uniqueid, string name, Image img, Action callback, System.Reflection.Assembly caller)
+        {
+            DllAPIInfo info = new DllAPIInfo();
+            info.File = caller.Location;
+            info.Name = name;
+            info.UniqueId = uniqueid;
+            info.Img = img;
+            info.Callback = callback;
+            DllCallbacks.Add(info);
+        }
+
     }
 
     /// <summary>

@@ -513,7 +513,7 @@ namespace DALVEREX.DORROTRA
                     {
                         dsize = pol.Arc(0).Radius;
                     }
-                    else if (pol.EdgeCount == 2 && pol.IsCircular())
+                    else if (pol.EdgeCount == 2 && pol.IsCircular(1 - 1.0e-6))
                     {
                         dsize = pol.Arc(0).Radius;
                     }

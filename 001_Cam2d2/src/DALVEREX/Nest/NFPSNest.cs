@@ -492,7 +492,7 @@ namespace DALVEREX.Nest
         private void PlacePart(NFPSGroup g, int idx, Point2d pos, NFPSSheetResult res)
         {
             // The grid position is converted into a placement offset when the variant is stamped.
-            var offset = Sheets[sheetidx].grid.Stamp(g.grids[idx], pos);
+            var offset = Sheets[sheetidx].grid.Stamp(g.grids[idx], pos, false);
             var rots = g.GetVariants(idx);
             for (int yy = 0; yy < rots.Count; ++yy)
             {

@@ -416,7 +416,7 @@ namespace DALVEREX.Nest
             }
             Region2d res2 = Join(polys);
             if (res2 == null || res2.Count <= 0)
-               return PolyClip2d.Union(new Region2d() { reg1, reg2 }, false);
+               return PolyClip2d.Union(new Region2d() { reg1, reg2 }, false, false);
             return res2;
          }
    

@@ -1,0 +1,158 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace Turtle
+{
+    /// <summary>
+    /// A picture recorded as an enhanced metafile (EMF+ with an EMF copy). Where GDI+ cannot
+    /// record metafiles (libgdiplus), it is a plain stand-in: the picture is painted on a bitmap,
+    /// saved as PNG.
+    /// </summary>
+    public class PictureEMF : Picture
+    {
+        public Metafile Metafile;
+        public Bitmap Bitmap;
+        MemoryStream stream;
+        readonly int width, height;
+
+        public PictureEMF(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            try
+            {
+                stream = new MemoryStream();
+                using (Bitmap b = new Bitmap(1, 1))
+                using (Graphics g = Graphics.FromImage(b))
+                {
+                    IntPtr hdc = g.GetHdc();
+                    try
+                    {
+                        Metafile = new Metafile(stream, hdc, new Rectangle(0, 0, width, height), MetafileFrameUnit.Pixel, EmfType.EmfPlusDual);
+                    }
+                    finally
+                    {
+                        g.ReleaseHdc(hdc);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                Metafile = null;
+                stream = null;
+                Bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+            }
+        }
+
+        public override int Width { get { return width; } }
+        public override int Height { get { return height; } }
+
+        /// <summary>A Graphics that paints on the picture; the caller disposes it.</summary>
+        public Graphics CreateGraphics()
+        {
+            return Graphics.FromImage(Metafile != null ? (Image)Metafile : Bitmap);
+        }
+
+        /// <summary>
+        /// Writes the picture (the metafile once its painter is disposed; the stand-in's bitmap as PNG).
+        /// </summary>
+        public void Save(string filename)
+        {
+            if (Metafile != null)
+            {
+                Metafile.Dispose();
+                Metafile = null;
+                File.WriteAllBytes(filename, stream.ToArray());
+                stream.Position = 0;
+                Metafile = new Metafile(stream);
+            }
+            else
+                Bitmap.Save(filename, ImageFormat.Png);
+        }
+
+        public override SoftPicture ToSoftPicture()
+        {
+            return SoftPicture.FromBitmap(Bitmap ?? new Bitmap(Metafile, width, height));
+        }
+
+        public override void Dispose()
+        {
+            if (Metafile != null)
+                Metafile.Dispose();
+            if (Bitmap != null)
+                Bitmap.Dispose();
+            Metafile = null;
+            Bitmap = null;
+        }
+    }
+
+    /// <summary>Paints on a PictureEMF through GDI+ (as PainterGDIPlus, y up).</summary>
+    public class PainterEMF : PainterGDIPlus
+    {
+        readonly Graphics gfx;
+
+        public PainterEMF(PictureEMF pic)
+            : this(pic.CreateGraphics())
+        {
+        }
+
+        PainterEMF(Graphics g)
+            : base(g)
+        {
+            gfx = g;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            gfx.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Puts an enhanced metafile on the Windows clipboard (CF_ENHMETAFILE); where there is no
+    /// Windows clipboard, the picture goes there as a bitmap.
+    /// </summary>
+    public static class ClipboardMetafileHelper
+    {
+        const uint CF_ENHMETAFILE = 14;
+
+        [DllImport("user32.dll")]
+        static extern bool OpenClipboard(IntPtr hWndNewOwner);
+        [DllImport("user32.dll")]
+        static extern bool EmptyClipboard();
+        [DllImport("user32.dll")]
+        static extern IntPtr SetClipboardData(uint uFormat, IntPtr hMem);
+        [DllImport("user32.dll")]
+        static extern bool CloseClipboard();
+        [DllImport("gdi32.dll")]
+        static extern IntPtr CopyEnhMetaFile(IntPtr hemfSrc, IntPtr hNULL);
+        [DllImport("gdi32.dll")]
+        static extern bool DeleteEnhMetaFile(IntPtr hemf);
+
+        public static bool PutEnhMetafileOnClipboard(IntPtr hWnd, Metafile mf)
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                System.Windows.Forms.Clipboard.SetImage(new Bitmap(mf));
+                return true;
+            }
+            bool res = false;
+            IntPtr hemf = mf.GetHenhmetafile();
+            if (hemf == IntPtr.Zero)
+                return false;
+            IntPtr copy = CopyEnhMetaFile(hemf, IntPtr.Zero);
+            if (copy != IntPtr.Zero && OpenClipboard(hWnd))
+            {
+                if (EmptyClipboard())
+                    res = SetClipboardData(CF_ENHMETAFILE, copy) == copy;
+                CloseClipboard();
+            }
+            DeleteEnhMetaFile(hemf);
+            return res;
+        }
+    }
+}
