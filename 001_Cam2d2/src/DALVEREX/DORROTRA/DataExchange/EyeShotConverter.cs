@@ -956,7 +956,7 @@ namespace DALVEREX.DORROTRA.DataExchange
                 else
                 {
                     Circle2d cir;
-                    if (poly.Closed && poly.IsCircular(out cir))
+                    if (poly.Closed && poly.IsCircular(out cir, 1 - 1.0e-6))
                     {
                         igEnt = new EntityCircle(cir);
                     }
