@@ -24,6 +24,9 @@ namespace Turtle
             this.height = height;
             try
             {
+                // libgdiplus takes the recording but writes no EMF
+                if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                    throw new PlatformNotSupportedException();
                 stream = new MemoryStream();
                 using (Bitmap b = new Bitmap(1, 1))
                 using (Graphics g = Graphics.FromImage(b))
@@ -57,7 +60,8 @@ namespace Turtle
         }
 
         /// <summary>
-        /// Writes the picture (the metafile once its painter is disposed; the stand-in's bitmap as PNG).
+        /// Writes the picture (the metafile once its painter is disposed, after which it is closed;
+        /// the stand-in's bitmap as PNG).
         /// </summary>
         public void Save(string filename)
         {
@@ -66,8 +70,6 @@ namespace Turtle
                 Metafile.Dispose();
                 Metafile = null;
                 File.WriteAllBytes(filename, stream.ToArray());
-                stream.Position = 0;
-                Metafile = new Metafile(stream);
             }
             else
                 Bitmap.Save(filename, ImageFormat.Png);
