@@ -339,7 +339,9 @@ namespace DALVEREX.Nest
             {
                 if (p.qty <= 0 || p.region.Count == 0)
                     continue;
-                NFPSPart np = new NFPSPart(p.region, p.node, Math.Abs(p.region.Area), rots, nest.SheetTransform, false, 0);
+                // each part grown by half the distance keeps the distance to the next
+                Region2d reg = partdist > 0 ? p.region.Offset(partdist * 0.5) : p.region;
+                NFPSPart np = new NFPSPart(reg, p.node, Math.Abs(reg.Area), rots, nest.SheetTransform, false, 0);
                 nest.Add(new NFPSGroup(np), p.qty);
             }
             for (int i = 0; i < sheets.Count; i++)
