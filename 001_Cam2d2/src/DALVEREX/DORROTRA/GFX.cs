@@ -128,12 +128,13 @@ namespace DALVEREX.DORROTRA {
         }
 
         /// <summary>
-        /// DIB32 and None have no case here and reach the exception.
+        /// None has no case here and reaches the exception.
         /// </summary>
         public Turtle.Painter CreateDisplayPainter() {
             switch (Driver) {
                 case GFXDriver.GDIPlus: return new Turtle.PainterGDIPlus(gdipic);
                 case GFXDriver.RGB: return new Turtle.PainterWinRGB(rgbpic);
+                case GFXDriver.DIB32: return new Turtle.PainterWinRGB(dib32);
                 case GFXDriver.OpenGL:
                     glcontext.MakeCurrent();
                     return new Turtle.PainterOpenGL(glcontext);
@@ -243,7 +244,7 @@ namespace DALVEREX.DORROTRA {
         }
 
         /// <summary>
-        /// Creates and disposes a painter just to read Info, so it throws for DIB32 just as
+        /// Creates and disposes a painter just to read Info, so it throws for None just as
         /// CreateDisplayPainter does.
         /// </summary>
         public string GetInfo() {
