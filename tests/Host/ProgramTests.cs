@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The program as Program.Main starts it (system, language, main window), with its plug-ins
+    /// loaded as the main window does once shown; the licence check shown before that stays in
+    /// force and is not run here.
+    /// </summary>
+    public class ProgramFixture
+    {
+        public ProgramFixture()
+        {
+            MainForm.InitSystem();
+            Translator.InitLanguage("en-US");
+            Program.MainForm = new MainForm();
+            typeof(MainForm).GetMethod("LoadPlugins", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainForm, null);
+        }
+    }
+
+    [CollectionDefinition("Program")]
+    public class ProgramCollection : ICollectionFixture<ProgramFixture> { }
+
+    [Collection("Program")]
+    public class ProgramTests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+        const string OpenId = "989d3e52-16fb-42ae-a987-28d18c4ee149";
+        const string UndoId = "<undo-command-id>";
+        const string RedoId = "75BC0241-9244-11db-AA73-935956D89593";
+
+        static Drawing NewDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        [Fact]
+        public void StartRegistersTheCommandsAndTheDrawingFormat()
+        {
+            foreach (string id in new[] { NewId, OpenId, UndoId, RedoId })
+                Assert.NotNull(Program.MainForm.GetUserCommand(id));
+            Assert.Contains(Program.MainForm.FileReaderFormats, f => f.Type == typeof(FileReaderDIG));
+            Assert.Contains(Program.MainForm.FileWriterFormats, f => f.Type == typeof(FileWriterDIG));
+        }
+
+        [Fact]
+        public void NewMakesAnEmptyCurrentDrawing()
+        {
+            Drawing first = NewDrawing();
+            Drawing second = NewDrawing();
+            Assert.NotSame(first, second);
+            Assert.Same(second, CoreAPI.CurrentDrawing);
+            Assert.Equal(0, second.ModelSpace.Data.Entities.Count);
+        }
+
+        [Fact]
+        public void SavedDigOpensWithTheSameLine()
+        {
+            Drawing drw = NewDrawing();
+            drw.AddEntity(new EntityLine(new Line2d(new Point2d(1, 2), new Point2d(30, 40))));
+            string file = Path.Combine(Path.GetTempPath(), "saved-" + Guid.NewGuid().ToString("N") + ".dig");
+            // As CommandSave writes it, behind its licence check.
+            var writer = (FileWriterDIG)CoreAPI.FindFileWriterForFile(file);
+            using (var stream = new FileStream(file, FileMode.Create))
+                writer.WriteStream(stream, drw, drw.ModelSpace.Data);
+
+            CommandOpen.Apply(file, false, false, false);
+            Drawing opened = CoreAPI.CurrentDrawing;
+            Assert.NotSame(drw, opened);
+            EntityLine line = opened.ModelSpace.Data.Entities.Select(n => n.Data).OfType<EntityLine>().Single();
+            Assert.Equal(1, line.Line.Start.x, 9);
+            Assert.Equal(40, line.Line.End.y, 9);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void UndoTakesTheLineAwayAndRedoBringsItBack()
+        {
+            Drawing drw = NewDrawing();
+            drw.AddEntity(new EntityLine(new Line2d(new Point2d(0, 0), new Point2d(5, 0))));
+            drw.UndoStep("line");
+            Program.MainForm.GetUserCommand(UndoId).Execute();
+            Assert.Equal(0, drw.ModelSpace.Data.Entities.Count);
+            Assert.True(drw.CanRedo);
+            Program.MainForm.GetUserCommand(RedoId).Execute();
+            Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
+        }
+
+        [Fact]
+        public void ExitClosesTheDrawingsAndTheMainWindow()
+        {
+            MainForm running = Program.MainForm;
+            var form = new MainForm();
+            Program.MainForm = form;
+            try
+            {
+                CommandNew.Apply();
+                Type exit = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CommandExit");
+                ((IUserCommand)System.Activator.CreateInstance(exit, true)).Execute();
+                Assert.True(Program.Terminated);
+                Assert.Null(CoreAPI.CurrentDrawing);
+            }
+            finally
+            {
+                Program.MainForm = running;
+                Program.Terminated = false;
+            }
+        }
+    }
+}
