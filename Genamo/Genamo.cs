@@ -2649,6 +2649,31 @@ namespace DALVEREX.Genamo
 			}
 		}
 
+		static readonly Random randomPoly = new Random();
+
+		/// <summary>
+		/// A random simple closed polygon inside ext, with minNodes to maxNodes corners: corners
+		/// at sorted random angles around the centre, each at a random part (0.2 to 1) of the
+		/// half size of ext, so the outline never crosses itself.
+		/// </summary>
+		public static Poly2d RandomPoly(int minNodes, int maxNodes, Extents2d ext)
+		{
+			int n = randomPoly.Next(minNodes, maxNodes + 1);
+			List<double> angles = new List<double>();
+			for (int i = 0; i < n; i++)
+				angles.Add(randomPoly.NextDouble() * PIx2);
+			angles.Sort();
+			Point2d c = ext.Center;
+			Poly2d res = new Poly2d();
+			foreach (double a in angles)
+			{
+				double r = 0.2 + 0.8 * randomPoly.NextDouble();
+				res.Add(c.x + Math.Cos(a) * r * ext.Width / 2, c.y + Math.Sin(a) * r * ext.Height / 2);
+			}
+			res.Closed = true;
+			return res;
+		}
+
 		/// <summary>
 		/// x where the infinite line through p1 and p2 reaches height y.
 		/// </summary>
@@ -8316,6 +8341,12 @@ namespace DALVEREX.Genamo
 			}
 			return best;
 		}
+
+		/// <summary>
+		/// The order of CompareTo: y, then x.
+		/// </summary>
+		public static bool operator <(Point2d a, Point2d b) { return a.CompareTo(b) < 0; }
+		public static bool operator >(Point2d a, Point2d b) { return a.CompareTo(b) > 0; }
 
 		/// <summary>
 		/// Orders by x, then y.

@@ -198,7 +198,7 @@ namespace Cam2d2
                 Data.AppendLine(ad.ajm.gum() + ae.afd.cuz());
                 var Elementos = FolderInfo.cxw();
                 foreach (var Entry in Elementos)
-                    Data.AppendLine(Entry.Key + ad.ajm.efy() + Entry.Value.cxl.ToString() + ad.ajm.dtz() + Entry.Value.cxm.ToString() + ad.ajm.dne() + Entry.Value.cxk);
+                    Data.AppendLine(Entry.Key + ad.ajm.efy() + Entry.Value.Number.ToString() + ad.ajm.dtz() + Entry.Value.Count.ToString() + ad.ajm.dne() + Entry.Value.Name);
             }
 
             Data.AppendLine(ad.ajm.dkb());
@@ -214,7 +214,7 @@ namespace Cam2d2
             {
                 // With no active license object, a temporary one is created and read so the report
                 // still has license lines.
-                var Temp = new ae.afl();
+                var Temp = new ae.DorrotraLicense();
                 Temp.dam();
                 Data.Append(Temp.czc());
                 Data.Append(Temp.czp());
@@ -233,7 +233,7 @@ namespace Cam2d2
                 // Thickness uses 3 decimals in metric and 4 in imperial, in the units the drawing
                 // uses.
                 sMat += DALVEREX.DORROTRA.Format.DistToString(DALVEREX.DORROTRA.CoreAPI.CurrentDrawing, matThickness.Thickness, Metric ? 3 : 4, true, false, Metric ? 
-                    DALVEREX.DORROTRA.UnitType.MetricPressBrake : DALVEREX.DORROTRA.UnitType.ImperialPressBrake);
+                    DALVEREX.DORROTRA.UnitType.Millimeter : DALVEREX.DORROTRA.UnitType.Inch);
                 Data.AppendLine(ad.ajm.guq() + sMat);
             }
             else

@@ -758,7 +758,7 @@ namespace DALVEREX.DORROTRA.SpecialApp.MarkingSpiral
 			Point2d c;
 			if (CoreAPI.GetPoint(out c, null, LTF.Center) != InputResult.OK)
 				return;
-			CadAPI.AddPoly(Spiral(c, radius, pitch), CoreAPI.CurrentDrawing.Variables.CurrentColor);
+			DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(Spiral(c, radius, pitch), CoreAPI.CurrentDrawing.Variables.CurrentColor);
 			CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 		}
 

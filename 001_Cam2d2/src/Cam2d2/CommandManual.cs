@@ -492,7 +492,7 @@ namespace Cam2d2
       double ofs = DirectDrawUtil.WorldScale * tv;
       if (leadcompensation == Compensation.ToolOnLeft) l = l.Offset(-ofs);
       else if (leadcompensation == Compensation.ToolOnRight) l = l.Offset(ofs);
-      s.GetPainter().DrawMarkT(l.End.X, l.End.Y, MarkType.bbx, 10);
+      s.GetPainter().DrawMarkT(l.End.X, l.End.Y, MarkType.Circle, 10);
       
     }
     

@@ -546,7 +546,7 @@ namespace Cam2d2
                 if (prep is PrepCut) {
                     PrepCut cut = prep as PrepCut;
                     BevelEnum bev = BevelEnum.None;
-                    if (cut.bevel == BevelMode.Manual) {
+                    if (cut.bevel == BevelMode.NormalBevel) {
                         bev = BevelEnum.Straight;
                     }
                     else if (cut.bevel == BevelMode.DeprecatedTop) {

@@ -72,7 +72,7 @@ namespace Cam2d2
 			//Extract the poly from the part
 			for (int j = 0; j < prt.Part.Part.Geometry.Count; j++)
 			{
-				Geometry2d g = prt.Part.Part.Geometry[j];
+				PartPoly g = prt.Part.Part.Geometry[j];
 				Poly2d pl = g.ToPoly();
 				pl.Transform(prt.Matrix);//Put in machine space
 				EntityPoly pol = new EntityPoly(pl);//Make a poly object
@@ -367,9 +367,9 @@ namespace Cam2d2
 		{
 			WebClient client = new WebClient();
 			string msg = "test message";
-			string response = client.DownloadString("https://service.example/query?data=" + CryptoUtil.EncryptMessage(msg, ""));
+			string response = client.DownloadString("https://service.example/query?data=" + EncryptMessage(msg, ""));
 			MessageBox.Show(response);
-			MessageBox.Show(CryptoUtil.DecryptMessage(response, ""));
+			MessageBox.Show(DecryptMessage(response, ""));
 		}
 		public string EncryptMessage(string msg, string key)
 		{
@@ -441,7 +441,7 @@ namespace Cam2d2
 			double length = 30;
 			double t = cc.Init(10, 30, 10, 0, 30, 30, length);
 
-			CoreAPI.EchoLine(t.ToString(UI.NumberFormat));
+			CoreAPI.EchoLine(t.ToString(Module.NumberFormat));
 			double step = 0.01;
 			double lastpar = 0;
 			double i = 0;
@@ -510,7 +510,7 @@ namespace Cam2d2
 			CoreAPI.GetPoint(out tst, null, "", (dwg) =>
 			{
 				Point2d p = dwg.TrackingPoint;
-				Pick pi = DirectDrawUtil.GetWorldPickBox(CoreAPI.CurrentDrawing, p);
+				Extents2d pi = DirectDrawUtil.GetWorldPickBox(CoreAPI.CurrentDrawing, p);
 				Region2d regto = FindClosestRegion(p, regs);
 				if (regto != null)
 				{
@@ -604,7 +604,7 @@ namespace Cam2d2
 				}
 			}
 
-			CadAPI.AddPoly(pot.Offset(rads2, 0.01), 2);
+			CadAPI.AddRegion(pot.Offset(rads2, 0.01, true), 2);
 		}
 		/// <summary>
 		/// What is the distance between two arcs?

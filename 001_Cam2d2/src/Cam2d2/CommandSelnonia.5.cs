@@ -96,7 +96,7 @@ namespace Cam2d2
 		
 		private void PlotCollisionGeometry()
 		{
-			PartPoly poly = (CamAPI.SelectPart().Data as EntityPart).CollisionGeometry(false, true, true, false);
+			var poly = (CamAPI.SelectPart().Data as EntityPart).CollisionGeometry(false, true, true, false);
 			foreach (Poly2d p in poly)
 				CadAPI.AddPoly(p, 1);
 		}		
@@ -294,7 +294,7 @@ namespace Cam2d2
 		{
 			foreach (LinkListNode<Entity> l in CamAPI.SelectParts())
 			{
-				PartPoly poly = (l.Data as EntityPart).CollisionGeometry(true, true, true, false);
+				var poly = (l.Data as EntityPart).CollisionGeometry(true, true, true, false);
 				CadAPI.AddRegion(new Region2d(poly), 1);
 			}
 		}

@@ -264,7 +264,7 @@ namespace Cam2d2
             Machine2 machine;
             CamAPI.GetMatMacOrDefault(out stock, out machine);
 
-            LeadForm lf = new LeadForm(LeadType.External, machine.Type);
+            LeadForm lf = new LeadForm(LeadType.External, machine.Type, true, 0);
 
             if (lf.ShowDialog() != DialogResult.OK)
                 return;

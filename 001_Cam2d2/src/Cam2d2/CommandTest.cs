@@ -261,7 +261,7 @@ namespace Cam2d2 {
                     if ((c > '~' && c < (char)(161)) || c == (char)(173)) //SoftHyphen
                         continue;
                     string str = new string(c, 1);
-                    GFXPath gfxp = gdi.GetTextPath(str, 0, 0, size);
+                    GFXPath gfxp = gdi.GetTextPath(str, 0, 0, size, 0, TextAlign.BaseLeft);
 
                     List<string> outs = new List<string>();
                     // The space glyph gets the SP tag. Every other glyph is tagged with its
@@ -288,10 +288,10 @@ namespace Cam2d2 {
                         } else if (element is GFXPathBezierTo) {
                             hadArc = false;
                             GFXPathBezierTo arc = element as GFXPathBezierTo;
-                            outs.Add(RTOS(arc.XC1));
-                            outs.Add(RTOS(arc.YC1));
-                            outs.Add(RTOS(arc.XC2));
-                            outs.Add(RTOS(arc.YC2));
+                            outs.Add(RTOS(arc.X1));
+                            outs.Add(RTOS(arc.Y1));
+                            outs.Add(RTOS(arc.X2));
+                            outs.Add(RTOS(arc.Y2));
 
                             outs.Add(RTOS(arc.X));
                             outs.Add(RTOS(arc.Y));
@@ -331,7 +331,7 @@ namespace Cam2d2 {
 
 
         private void MakeInvolventPlate() {
-            EntityCircle ec = CadAPI.AddCircle(new Circle2d(0, 0, 2.5), 7);
+            EntityCircle ec = CadAPI.AddCircle(new Circle2d(0, 0, 2.5), 7).Data as EntityCircle;
 
             Poly2d pl = new Poly2d();
 
@@ -345,7 +345,7 @@ namespace Cam2d2 {
                 pl.Add(Math.Cos(u) * r, Math.Sin(u) * r);
             }
 
-            EntityPoly ep = CadAPI.AddPoly(pl, 7);
+            EntityPoly ep = CadAPI.AddPoly(pl, 7).Data as EntityPoly;
         }
 
         public void Execute() {
@@ -521,8 +521,8 @@ namespace Cam2d2 {
                     return null;
 
                 Line2d l = new Line2d(c1.Center, c2.Center);
-                double prior = l.Side(lastinp.SelectedPoint);
-                double sel = l.Side(ip.SelectedPoint);
+                var prior = l.Side(lastinp.SelectedPoint);
+                var sel = l.Side(ip.SelectedPoint);
 
                 int i_tj = -1;
                 double mind = double.MaxValue;

@@ -201,6 +201,26 @@ namespace ae
 		{
 			return GetLicenseType() == MyLicenseType.Trial;
 		}
+
+		/// <summary>The licences that the protection keys plugged in hold, one line each (none without a key).</summary>
+		internal string czp()
+		{
+			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
+			foreach (LicenseInfo info in afd.cvf())
+			{
+				stringBuilder.AppendLine(info.Licensee + ad.ajm.dvy() + info.ValidTo.ToShortDateString());
+			}
+			return stringBuilder.ToString();
+		}
+
+		/// <summary>
+		/// Reads the licence file and nothing else (a licence only read to report it, as the bug
+		/// report does when the program holds none): no trial is made and nothing is saved.
+		/// </summary>
+		internal void dam()
+		{
+			LoadFile(GetLicenseFilePath());
+		}
 	}
 
 	/// <summary>
@@ -315,6 +335,23 @@ namespace ae
 		internal static string cvh()
 		{
 			return Environment.MachineName + ad.ajm.dvy() + Environment.UserName;
+		}
+
+		/// <summary>The Windows user of this computer, for the bug report.</summary>
+		internal static string cvi()
+		{
+			return Environment.UserName;
+		}
+
+		/// <summary>
+		/// Tells whether a protection key on this machine holds the feature's licence (the test
+		/// command CheckLock); it only reads the keys.
+		/// </summary>
+		internal static void cvg(string feature)
+		{
+			string message = ad.ajm.dkb();
+			bool found = new afi(CoreAPI.PathData).cxr(feature, 0, 0, ref message, out User dongle);
+			MessageBox.Show(feature + ad.ajm.dvy() + found.ToString() + Environment.NewLine + message);
 		}
 
 

@@ -432,5 +432,21 @@ namespace DALVEREX.DORROTRA
                 UpdateGFX(UpdateGFXMode.Redraw);
             return n;
         }
+
+        /// <summary>
+        /// Readies the drawing for a command that works in the space given; a drawing has only
+        /// its model space, which is always the one edited, so there is nothing to switch and the
+        /// command may go on (false only when no drawing is open).
+        /// </summary>
+        public static bool ToggleSketchToolIfNecessary(DrawingSpace space)
+        {
+            return CurrentDrawing != null;
+        }
+    }
+
+    /// <summary>The space of a drawing that a command works in.</summary>
+    public enum DrawingSpace
+    {
+        Model,
     }
 }
