@@ -202,13 +202,22 @@ namespace ae
 			return GetLicenseType() == MyLicenseType.Trial;
 		}
 
-		/// <summary>The licences that the protection keys plugged in hold, one line each (none without a key).</summary>
+		/// <summary>
+		/// The licences that the protection keys plugged in hold, one line each; none without a
+		/// key (or without the key's driver).
+		/// </summary>
 		internal string czp()
 		{
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-			foreach (LicenseInfo info in afd.cvf())
+			try
 			{
-				stringBuilder.AppendLine(info.Licensee + ad.ajm.dvy() + info.ValidTo.ToShortDateString());
+				foreach (LicenseInfo info in afd.cvf())
+				{
+					stringBuilder.AppendLine(info.Licensee + ad.ajm.dvy() + info.ValidTo.ToShortDateString());
+				}
+			}
+			catch (DllNotFoundException)
+			{
 			}
 			return stringBuilder.ToString();
 		}
