@@ -218,9 +218,10 @@ namespace Cam2d2
 	{
 		public static void Apply()
 		{
-			TVLMat m = new TVLMat(ConfigXML.DefaultTVL, false, CoreAPI.ApplicationData);
+			TVLMat m = new TVLMat(ConfigXML.DefaultTVL);
 			TVLForm.Apply(ref m, LTF.Tilt, 1);
-			m.Save(ConfigXML.DefaultTVL);
+			if (m.tvls.Count > 0)
+				m.Save(ConfigXML.DefaultTVL);
 		}
 	}
 
