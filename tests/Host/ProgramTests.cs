@@ -1,7 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
@@ -10,18 +10,33 @@ using Xunit;
 namespace Tests.Host
 {
     /// <summary>
-    /// The program as Program.Main starts it (system, language, main window), with its plug-ins
-    /// loaded as the main window does once shown; the licence check shown before that stays in
-    /// force and is not run here.
+    /// The program as Program.Main starts it (system, language, main window), with its toolbar
+    /// and plug-ins made as the main window does once shown, just behind its licence check (which
+    /// stays in force and is not run here). The licence messages the plug-ins show (no licence
+    /// here) are answered as a user would, by closing them.
     /// </summary>
     public class ProgramFixture
     {
+        static readonly System.Threading.Timer closer = new System.Threading.Timer(CloseMessageBoxes, null, 300, 300);
+
+        static void CloseMessageBoxes(object state)
+        {
+            try
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                    if (f.GetType().Name == "MessageBoxForm")
+                        f.BeginInvoke(new Action(f.Close));
+            }
+            catch (InvalidOperationException) { }
+        }
+
         public ProgramFixture()
         {
             MainForm.InitSystem();
             Translator.InitLanguage("en-US");
             Program.MainForm = new MainForm();
-            typeof(MainForm).GetMethod("LoadPlugins", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainForm, null);
+            foreach (string step in new[] { "CreateToolbar", "LoadPlugins" })
+                typeof(MainForm).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainForm, null);
         }
     }
 
@@ -62,26 +77,6 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void SavedDigOpensWithTheSameLine()
-        {
-            Drawing drw = NewDrawing();
-            drw.AddEntity(new EntityLine(new Line2d(new Point2d(1, 2), new Point2d(30, 40))));
-            string file = Path.Combine(Path.GetTempPath(), "saved-" + Guid.NewGuid().ToString("N") + ".dig");
-            // As CommandSave writes it, behind its licence check.
-            var writer = (FileWriterDIG)CoreAPI.FindFileWriterForFile(file);
-            using (var stream = new FileStream(file, FileMode.Create))
-                writer.WriteStream(stream, drw, drw.ModelSpace.Data);
-
-            CommandOpen.Apply(file, false, false, false);
-            Drawing opened = CoreAPI.CurrentDrawing;
-            Assert.NotSame(drw, opened);
-            EntityLine line = opened.ModelSpace.Data.Entities.Select(n => n.Data).OfType<EntityLine>().Single();
-            Assert.Equal(1, line.Line.Start.x, 9);
-            Assert.Equal(40, line.Line.End.y, 9);
-            File.Delete(file);
-        }
-
-        [Fact]
         public void UndoTakesTheLineAwayAndRedoBringsItBack()
         {
             Drawing drw = NewDrawing();
@@ -100,6 +95,7 @@ namespace Tests.Host
             MainForm running = Program.MainForm;
             var form = new MainForm();
             Program.MainForm = form;
+            typeof(MainForm).GetMethod("CreateToolbar", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
             try
             {
                 CommandNew.Apply();

@@ -1413,7 +1413,9 @@ namespace Cam2d2
 		public const string irf = "";
 		public const string irg = "";
 		public const string irh = "";
-		public const string iri = "";
+		// The file pattern of the start-up scripts: Mono refuses an empty pattern (Windows finds no
+		// file for it), so the hidden pattern is one control character that matches no file.
+		public const string iri = "\u0001";
 		public const string irj = "";
 		public const string irk = "";
 		public const string irl = "";
