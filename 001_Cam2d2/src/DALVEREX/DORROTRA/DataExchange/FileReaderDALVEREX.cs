@@ -211,7 +211,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 			// returned negated to tell it apart from an index, e.g. RGB 0x00FF00 becomes -65280.
 			if (ic < 0)
 			{
-				DALVEREXReader.IE314Color igc = GetEntityFromPtr(igdrw, ic) as DALVEREXReader.IE314Color;
+				DALVEREXReader.IE314Color igc = GetEntityFromPtr(igdrw, -ic) as DALVEREXReader.IE314Color;
 				if (igc == null)
 					return 7;
 

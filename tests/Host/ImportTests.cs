@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.DORROTRA.DataExchange;
+using DALVEREX.Genamo;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// PostScript and IGES files opened and imported through the readers the running program
+    /// registers (006_PSN behind FileReaderEPS, 004_DALVEREXReader behind FileReaderDALVEREX).
+    /// </summary>
+    [Collection("Program")]
+    public class ImportTests
+    {
+        static string Write(string ext, string text)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ext);
+            File.WriteAllText(file, text);
+            return file;
+        }
+
+        static List<Entity> Open(string file)
+        {
+            Extents2d ext = new Extents2d();
+            try { return CoreAPI.LoadDrawingFile(file, ref ext).ModelSpace.Data.Entities.ToList(); }
+            finally { File.Delete(file); }
+        }
+
+        /// <summary>An IGES file in fixed columns; each entity is (type, parameters, form, colour, status).</summary>
+        static string Iges(params (int type, string pars, int form, int color, string status)[] ents)
+        {
+            var d = new List<string>();
+            var p = new List<string>();
+            Func<int, string> f = v => v.ToString().PadLeft(8);
+            foreach (var e in ents)
+            {
+                int de = d.Count + 1;
+                p.Add(e.pars.PadRight(64) + f(de) + "P" + (p.Count + 1).ToString().PadLeft(7));
+                d.Add(f(e.type) + f(p.Count) + f(0) + f(0) + f(0) + f(0) + f(0) + f(0) + e.status + "D" + de.ToString().PadLeft(7));
+                d.Add(f(e.type) + f(0) + f(e.color) + f(1) + f(e.form) + f(0) + f(0) + "".PadLeft(8) + f(0) + "D" + (de + 1).ToString().PadLeft(7));
+            }
+            return "Test".PadRight(72) + "S      1\n" + ",,4HTEST;".PadRight(72) + "G      1\n" +
+                string.Join("\n", d.Concat(p)) + "\n" + "S      1G      1D      " + d.Count + "P      " + p.Count + "".PadRight(40) + "T      1\n";
+        }
+
+        [Fact]
+        public void EpsStrokeAndArcFillBecomeAPolyAndAHatchInMillimetres()
+        {
+            Assert.Contains(Program.MainForm.FileReaderFormats, f => f.Type.Name == "FileReaderEPS");
+            var ents = Open(Write(".eps", "%!PS-Adobe-3.0 EPSF-3.0\n%%BoundingBox: 0 0 200 200\n" +
+                "newpath 0 0 moveto 72 0 lineto 72 72 lineto stroke\n" +
+                "1 0 0 setrgbcolor 144 144 36 0 360 arc fill\nshowpage\n"));
+
+            Assert.Equal(2, ents.Count);
+            Poly2d stroke = ((EntityPoly)ents[0]).Poly;
+            Assert.Equal(new[] { 0.0, 25.4, 25.4 }, stroke.Points.Select(n => Math.Round(n.x, 4)).ToArray());
+            Assert.Equal(new[] { 0.0, 0.0, 25.4 }, stroke.Points.Select(n => Math.Round(n.y, 4)).ToArray());
+            var fill = (EntityHatch)ents[1];
+            Assert.Equal(-0xFF0000, fill.Color);
+            Assert.Equal(50.8 - 12.7, fill.Extents.Left, 3);
+            Assert.Equal(50.8 + 12.7, fill.Extents.Top, 3);
+        }
+
+        [Fact]
+        public void IgesLineArcAndPolylineBecomePolysWithTheirColours()
+        {
+            Assert.Contains(Program.MainForm.FileReaderFormats, f => f.Type == typeof(FileReaderDALVEREX));
+            var ents = Open(Write(".iges", Iges(
+                (314, "314,100.,0.,50.;", 0, 0, "00000200"),
+                (110, "110,0.,0.,0.,10.,0.,0.;", 0, -1, "00000000"),
+                (104, "104,1.,0.,1.,0.,0.,-25.,0.,5.,0.,0.,5.;", 1, 2, "00000000"),
+                (106, "106,1,3,0.,20.,0.,30.,0.,30.,10.;", 11, 0, "00000000"))));
+
+            Assert.Equal(3, ents.Count);
+            Poly2d line = ((EntityPoly)ents[0]).Poly, arc = ((EntityPoly)ents[1]).Poly, path = ((EntityPoly)ents[2]).Poly;
+            Assert.Equal(new[] { 0.0, 10.0 }, line.Points.Select(n => n.x).ToArray());
+            Assert.Equal(-0xFF007F, ents[0].Color); // colour -1 points at the colour definition in DE 1 (100%, 0%, 50%)
+            Assert.All(arc.Points, n => Assert.Equal(5.0, Math.Sqrt(n.x * n.x + n.y * n.y), 2));
+            Assert.Equal(new[] { 5.0, 0.0, 0.0, 5.0 }, new[] { arc[0].x, arc[0].y, arc[arc.NodeCount - 1].x, arc[arc.NodeCount - 1].y }.Select(v => Math.Round(v, 6)));
+            Assert.Equal(1, ents[1].Color); // IGES red
+            Assert.Equal(new[] { 20.0, 30.0, 30.0 }, path.Points.Select(n => n.x).ToArray());
+            Assert.Equal(7, ents[2].Color);
+        }
+
+        [Fact]
+        public void MalformedFilesAreRefusedAndTheImportLeavesNothingBehind()
+        {
+            IFileReader eps = CoreAPI.FindFileReaderForFile("x.eps", true);
+            Extents2d ext = new Extents2d();
+            Point2d inspt;
+            var e = Assert.Throws<Exception>(() => eps.ReadStream(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("0 0 moveto <zz> show\n")),
+                new Drawing(), new Drawing().ModelSpace, ref ext, out inspt, true));
+            Assert.Contains("invalid hex string", e.Message);
+
+            Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
+            Drawing drw = CoreAPI.CurrentDrawing;
+            int blocks = drw.Blocks.Count;
+            foreach (string file in new[] { Write(".eps", "0 0 moveto <zz> show\n"), Write(".iges", Iges((110, "110,0.,0.,0.,10.,0.,0.;", 0, 0, "00000000")).Replace(",,4HTEST;", "4HTEST,,;")) })
+            {
+                Assert.False(CoreAPI.InsertFile(file, "x", Point2d.Origo, false, false));
+                File.Delete(file);
+            }
+            Assert.Equal(blocks, drw.Blocks.Count);
+            Assert.Equal(0, drw.ModelSpace.Data.Entities.Count);
+        }
+    }
+}
