@@ -6,7 +6,6 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.DORROTRA.DB;
-using Genamo;
 using System.Windows.Forms;
 using System.Drawing;
 using DALVEREX;

@@ -140,7 +140,7 @@ namespace SELRATEC
 		{
 			// Everything is internally stored in mm, but the command script is written in
 			// inches for inch based drawings.
-			if (CoreAPI.CurrentDrawing.Variables.UnitSystem != UnitSystem.metric)
+			if (CoreAPI.CurrentDrawing.Variables.UnitSystem != UnitSystem.Metric)
 			{
 				// 25.4 mm per inch, so a thickness of 0.25 in an inch drawing becomes 6.35 mm.
 				thickness *= 25.4;
@@ -293,7 +293,7 @@ namespace SELRATEC
 			Point2d pt;
 			// Returns null on cancel or any non-Ok input result, so callers must null-check.
 			if (CoreAPI.GetPoint(out pt, null, prompt, null,
-				null, GetPointFlags.Absolute) == InputResult.Ok) return pt;
+				null, GetPointFlags.None) == InputResult.OK) return pt;
 			return null;
 		}
 
@@ -305,7 +305,7 @@ namespace SELRATEC
 		{
 			Point2d pt;
 			if (CoreAPI.GetPoint(out pt, null, prompt, null,
-				new Point2d(x, y), GetPointFlags.Absolute) == InputResult.Ok) return pt;
+				new Point2d(x, y), GetPointFlags.None) == InputResult.OK) return pt;
 			return null;
 		}
 
@@ -315,7 +315,7 @@ namespace SELRATEC
 		public static Point2d GetCorner(string prompt, double x, double y)
 		{
 			Point2d pt;
-			if (CoreAPI.GetCorner(out pt, new Point2d(x, y), prompt, null) == InputResult.Ok) return pt;
+			if (CoreAPI.GetCorner(out pt, new Point2d(x, y), prompt, null) == InputResult.OK) return pt;
 			return null;
 		}
 
@@ -330,7 +330,7 @@ namespace SELRATEC
 		public static object PickEntity(string prompt)
 		{
 			LinkListNode<Entity> node;
-			if (CoreAPI.SelectEntity(out node, prompt, null) == InputResult.Ok)
+			if (CoreAPI.SelectEntity(out node, prompt, null) == InputResult.OK)
 			{
 				return node;
 			}
@@ -342,12 +342,12 @@ namespace SELRATEC
 		/// </summary>
 		public static List<object> SelectParts(string prompt)
 		{
-			InputSelect inputselect = new InputSelect(prompt);
+			InputSelect inputselect = new InputSelect(prompt, null, InputSelectStyle.UseExisting);
 			inputselect.Filter += delegate(Entity ent)
 			{
 				return ent is EntityPart;
 			};
-			if (inputselect.Activate() != InputResult.Ok)
+			if (inputselect.Activate() != InputResult.OK)
 			{
 				return null;
 			}
@@ -372,12 +372,12 @@ namespace SELRATEC
 		/// </summary>
 		public static List<object> SelectSheets(string prompt)
 		{
-			InputSelect inputselect = new InputSelect(prompt);
+			InputSelect inputselect = new InputSelect(prompt, null, InputSelectStyle.UseExisting);
 			inputselect.Filter += delegate (Entity ent)
 			{
 				return ent is EntitySheet;
 			};
-			if (inputselect.Activate() != InputResult.Ok)
+			if (inputselect.Activate() != InputResult.OK)
 			{
 				return null;
 			}
@@ -399,7 +399,7 @@ namespace SELRATEC
 
 		public static List<object> Select(string prompt, Func<object, bool> filter = null)
 		{
-			InputSelect inputselect = new InputSelect(prompt);
+			InputSelect inputselect = new InputSelect(prompt, null, InputSelectStyle.UseExisting);
 			if (filter != null)
 			{
 				inputselect.Filter += delegate (Entity ent)
@@ -412,7 +412,7 @@ namespace SELRATEC
 					return filter(node);
 				};
 			}
-			if (inputselect.Activate() != InputResult.Ok)
+			if (inputselect.Activate() != InputResult.OK)
 			{
 				return null;
 			}
@@ -631,7 +631,7 @@ namespace SELRATEC
 			Point2d startpt = new Point2d(x, y);
 			InputMovePoint inputmp = new InputMovePoint(startpt, es);
 			CoreAPI.Echo(LTF.SpecifyPoint + ":");
-			if (inputmp.Activate() == InputResult.Ok)
+			if (inputmp.Activate() == InputResult.OK)
 			{
 				CoreAPI.EchoLine(Format.PointToString(CoreAPI.CurrentDrawing, inputmp.SelectedPoint, false));
 				foreach (LinkListNode<Entity> e in es)
@@ -642,7 +642,7 @@ namespace SELRATEC
 					copy.Transform(Matrix2d.CreateTranslation(inputmp.SelectedPoint.x - startpt.x, inputmp.SelectedPoint.y - startpt.y));
 					e.Data.Drawing.ModelSpace.Data.ReplaceEntity(e, copy);
 					// Regenerates once per moved entity.
-					CoreAPI.UpdateGFX(UpdateGFXMode.Regen);
+					CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 				}
 			}
 		}
@@ -927,7 +927,7 @@ namespace SELRATEC
 			if (!CamAPI.GetMatMac(out mat, out mac)) return null;
 
 			// Returns null if the user cancels the material or machine selection.
-			List<LinkListNode<Entity>> list = CreatePartForm.Apply(name, region, false, mac, quantity, true, customer, date, false, null, Quality.Great, Quality.Great, Quality.Great, false, false, false);
+			List<LinkListNode<Entity>> list = CreatePartForm.Apply(name, region, false, mac, quantity, true, customer, date, false, null, Quality.Medium, Quality.Medium, Quality.Medium, false, false, false);
 			List<object> retval = new List<object>();
 			foreach (LinkListNode<Entity> e in list)
 			{

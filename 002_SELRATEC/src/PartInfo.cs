@@ -1,4 +1,3 @@
-using Genamo;
 using DALVEREX;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;

@@ -1,4 +1,3 @@
-using Genamo;
 using DALVEREX;
 using DALVEREX.Genamo;
 using DALVEREX.DORROTRA;
@@ -25,7 +24,7 @@ namespace SELRATEC
         {
             if (!CoreAPI.CheckLicenseWithErrorMessage("CAM2D"))
                 return null;
-            List<Row> result = DBSQLite3.CreateSheet(Cam2d2.SheetDBForm.SheetDBName).Select("select * from sheet where id=" + id);
+            List<Row> result = DBSQLite3.CreateSheet(Cam2d2.SheetDBForm.SheetDBName).Select("select * from sheets where id=" + id);
             if (result.Count <= 0)
                 return null;
 
@@ -43,7 +42,7 @@ namespace SELRATEC
             DBSQLite3 db = DBSQLite3.CreateSheet(Cam2d2.SheetDBForm.SheetDBName);
             Row sheet = new Row();
             sheet[column] = val;
-            db.Update("sheet", "id=" + id, sheet);
+            db.Update("sheets", "id=" + id, sheet);
         }
 
         /// <summary>

@@ -261,7 +261,7 @@ namespace Cam2d2
 	/// preview of the one selected; a sheet may be deleted. apply is set when the user goes on to
 	/// nest.
 	/// </summary>
-	internal static class SheetDBForm
+	public static class SheetDBForm
 	{
 		public static void Apply(out bool apply)
 		{
@@ -305,6 +305,21 @@ namespace Cam2d2
 				f.StartPosition = FormStartPosition.CenterParent;
 				apply = f.ShowDialog() == DialogResult.OK;
 			}
+		}
+
+		public static string SheetDBName { get { return SheetDB.SheetDBName; } }
+
+		/// <summary>
+		/// Puts a loaded database sheet into the current drawing, with the entities stored on it;
+		/// the sheet's node, or null when nothing is loaded.
+		/// </summary>
+		public static LinkListNode<Entity> InsertToDrawing(SheetDB sdb)
+		{
+			if (sdb.sht == null)
+				return null;
+			foreach (LinkListNode<Entity> e in sdb.ents)
+				CoreAPI.AddEntity(CoreAPI.CurrentDrawing, e.Data.Copy());
+			return CoreAPI.AddEntity(CoreAPI.CurrentDrawing, sdb.sht);
 		}
 	}
 

@@ -315,6 +315,29 @@ namespace DALVEREX.DORROTRA
             DllCallbacks.Add(info);
         }
 
+        /// <summary>
+        /// Whether the licence enables the feature; a refusal is told in a message.
+        /// </summary>
+        public static bool CheckLicenseWithErrorMessage(object feature) { return Gate(feature); }
+
+        /// <summary>
+        /// A parametric part an add-on library offers (SELRATEC.PAR.RegisterParametricPart): its
+        /// entities come from the callback, given the parameters; kept with its file.
+        /// </summary>
+        public static void RegisterParametricPart(string group, string name, Image img, Func<Dictionary<string, double>, List<object>> callback, Dictionary<string, double> parameters, Dictionary<string, string> types, System.Reflection.Assembly caller)
+        {
+            ParamShape ps = new ParamShape();
+            ps.dllfile = caller.Location;
+            ps.Group = group;
+            ps.Name = name;
+            ps.DefaultImage = img;
+            ps.Callback = callback;
+            ps.Params = new Dictionary<string, double>(parameters);
+            ps.DefaultParams = new Dictionary<string, double>(parameters);
+            ps.Types = types;
+            ParametricShapes.Add(ps);
+        }
+
     }
 
     /// <summary>
