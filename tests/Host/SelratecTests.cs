@@ -1,0 +1,138 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using SELRATEC;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The add-in library (SELRATEC) as add-ins call it inside the running program.
+    /// </summary>
+    [Collection("Program")]
+    public class SelratecTests
+    {
+        const string AddIn = @"
+using System.Collections.Generic;
+public static class TestAddIn
+{
+    public static void Init()
+    {
+        SELRATEC.API.RegisterCommand(""selratec-test.line"", ""Line"", null, delegate { SELRATEC.API.DrawLine(0, 0, 10, 0); });
+        SELRATEC.PAR.RegisterParametricPart(""selratec-test"", ""Plate"", null,
+            delegate (Dictionary<string, double> p) { return new List<object> { SELRATEC.PAR.Rectangle(0, 0, p[""width""], p[""height""]) }; },
+            SELRATEC.PARVal.ParDist(""width"", 100), SELRATEC.PARVal.ParDist(""height"", 50), SELRATEC.PARVal.ParDist(""width"", 40));
+    }
+}";
+
+        static Drawing NewDrawing()
+        {
+            API.NewDrawing();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static string BuildAddIn()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "selratec-test-" + Guid.NewGuid().ToString("N") + ".API");
+            var options = new CompilerParameters(new[] { "System.dll", "System.Core.dll", "System.Drawing.dll", typeof(API).Assembly.Location }, path);
+            CompilerResults res = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, AddIn);
+            Assert.False(res.Errors.HasErrors, string.Join("\n", res.Errors.Cast<CompilerError>()));
+            return path;
+        }
+
+        [Fact]
+        public void AnAddInLoadedAsTheProgramLoadsAppsRegistersItsCommandAndParametricPart()
+        {
+            string path = BuildAddIn();
+            Assert.True(CoreAPI.LoadAPILibrary(path));
+
+            DllAPIInfo cmd = CoreAPI.DllCallbacks.Last(d => d.UniqueId == "selratec-test.line");
+            Assert.Equal(path, cmd.File);
+            // Run as CommandRunApp runs a loaded app, behind its licence check.
+            var app = new LoadedApp(cmd.File, cmd.Name, "", cmd.Img, true, true, cmd.Callback, cmd.UniqueId);
+            Drawing drw = NewDrawing();
+            app.Callback();
+            Assert.IsType<EntityLine>(drw.ModelSpace.Data.Entities.Single());
+
+            ParamShape part = CoreAPI.ParametricShapes.Last(s => s.Name == "Plate");
+            Assert.Equal(path, part.dllfile);
+            // A repeated parameter name: the last definition wins.
+            Assert.Equal(40, part.Params["width"]);
+            Assert.Equal("D", part.Types["height"]);
+            Extents2d ext = part.Generate().Single().Extents;
+            Assert.Equal(40, ext.Width, 6);
+            Assert.Equal(50, ext.Height, 6);
+        }
+
+        [Fact]
+        public void DrawCallsAddEntitiesThatTheEditAndQueryCallsWorkOn()
+        {
+            Drawing drw = NewDrawing();
+            object line = API.DrawLine(0, 0, 10, 0, 1);
+            object circle = API.DrawCircle(0, 0, 5);
+            Assert.Equal(2, drw.ModelSpace.Data.Entities.Count);
+            Assert.Equal(1, API.GetColor(line));
+            Assert.False(API.IsPart(line));
+            Assert.False(API.IsSheet(circle));
+
+            Assert.True(API.Translate(line, 5, 2));
+            Extents2d ext = API.Extents(line);
+            Assert.Equal(5, ext.Left, 6);
+            Assert.Equal(2, ext.Bottom, 6);
+            Assert.Equal(15, API.Extents(new List<object> { line, circle }).Right, 6);
+
+            API.SetXData(circle, "k", "v");
+            Assert.Equal("v", API.GetXData(circle, "k"));
+            Assert.Equal("d", API.GetXData(line, "k", "d"));
+
+            Assert.True(API.Delete(line));
+            Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
+            // Handles that are not drawing nodes are refused.
+            Assert.False(API.Translate("not an entity", 1, 1));
+            Assert.Null(API.GetPartInfo(circle));
+        }
+
+        [Fact]
+        public void SheetInfoReadsAndWritesASheetInTheDrawing()
+        {
+            Drawing drw = NewDrawing();
+            var sheet = new EntitySheet("S1", new Region2d(new Poly2d[] { new Extents2d(0, 0, 1000, 500).ToPoly() }), 10);
+            object node = CoreAPI.AddEntity(drw, sheet);
+            object part = API.DrawRectangle(2000, 0, 2100, 100);
+
+            Assert.True(API.IsSheet(node));
+            SheetInfo info = API.GetSheetInfo(node);
+            Assert.Equal("S1", info.Name);
+            Assert.Equal(0.5, info.Area, 6);
+            Assert.Equal(10, info.CollarWidth);
+            Assert.Null(API.GetSheetInfo(part));
+
+            info.Name = "S2";
+            info.UseClampZones = true;
+            Assert.True(API.SetSheetInfo(info));
+            info.UseClampZones = false;
+            Assert.True(API.SetSheetInfo(info));
+            Assert.Equal("S2", sheet.Name);
+            // Clamp zones can be switched on through the API but not off.
+            Assert.True(sheet.UseClampZones);
+            Assert.Empty(API.GetPartsInsideSheet(node));
+        }
+
+        [Fact]
+        public void SheetDatabaseAndNestCallsRefuseWithoutALicence()
+        {
+            Drawing drw = NewDrawing();
+            object node = CoreAPI.AddEntity(drw, new EntitySheet("S1", new Region2d(new Poly2d[] { new Extents2d(0, 0, 100, 50).ToPoly() }), 0));
+            // A registered sheet leaves the drawing; a refused one stays.
+            Assert.Equal(-1, SELRATEC.SheetDB.RegisterSheet(node));
+            Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
+            Assert.Null(API.NestCreate());
+        }
+    }
+}
