@@ -1,0 +1,271 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The CAD commands' work after their input (picks and selections): what each applies to the
+    /// entities of a new drawing.
+    /// </summary>
+    [Collection("Program")]
+    public class CadJobsTests
+    {
+        static Drawing NewDrawing()
+        {
+            CommandNew.Apply();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        /// <summary>Calls the static Apply of a command class the program keeps internal.</summary>
+        static object Apply(string command, params object[] args)
+        {
+            return typeof(MainForm).Assembly.GetType(command).GetMethod("Apply").Invoke(null, args);
+        }
+
+        /// <summary>
+        /// Runs the private step a command applies after its input, on the drawing given; the
+        /// command's dialogs are not made (their field initialisers are not run).
+        /// </summary>
+        static object Run<T>(Drawing drw, string step, params object[] args)
+        {
+            object cmd = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(T));
+            FieldInfo field = typeof(T).GetField("drw", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (field != null) field.SetValue(cmd, drw);
+            return typeof(T).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, args);
+        }
+
+        static LinkListNode<Entity> AddLine(Drawing drw, double x1, double y1, double x2, double y2)
+        {
+            return CoreAPI.AddEntity(drw, new EntityLine(x1, y1, x2, y2));
+        }
+
+        static void AssertLine(Entity e, double x1, double y1, double x2, double y2)
+        {
+            Line2d l = ((EntityLine)e).Line;
+            Assert.Equal(x1, l.Start.x, 6);
+            Assert.Equal(y1, l.Start.y, 6);
+            Assert.Equal(x2, l.End.x, 6);
+            Assert.Equal(y2, l.End.y, 6);
+        }
+
+        [Fact]
+        public void ExplodeReplacesAClosedPolylineByItsFourLines()
+        {
+            Drawing drw = NewDrawing();
+            var rect = new Poly2d(new Point2d(0, 0), new Point2d(4, 0), new Point2d(4, 2), new Point2d(0, 2)) { Closed = true };
+            LinkListNode<Entity> poly = CoreAPI.AddEntity(drw, new EntityPoly(rect));
+            LinkListNode<Entity> circle = CoreAPI.AddEntity(drw, new EntityCircle(0, 0, 1));
+
+            object notExploded = Apply("DALVEREX.DORROTRA.CAD.CommandExplode", drw, 0, new List<LinkListNode<Entity>> { poly, circle });
+
+            Assert.Equal(1, notExploded);
+            List<Entity> ents = drw.ModelSpace.Data.Entities.ToList();
+            Assert.Equal(4, ents.OfType<EntityLine>().Count());
+            Assert.DoesNotContain(ents, e => e is EntityPoly);
+            Assert.Equal(12, ents.OfType<EntityLine>().Sum(l => l.Line.Length), 6);
+        }
+
+        [Fact]
+        public void MoveTranslatesTheLine()
+        {
+            Drawing drw = NewDrawing();
+            Entity line = AddLine(drw, 0, 0, 5, 0).Data;
+            line.Transform(Matrix2d.CreateTranslation(2, 3));
+            AssertLine(line, 2, 3, 7, 3);
+        }
+
+        [Fact]
+        public void MirrorRotateAndScaleGiveTransformedCopies()
+        {
+            Drawing drw = NewDrawing();
+            Entity line = AddLine(drw, 1, 0, 3, 0).Data;
+            var res = new List<Entity>();
+            line.TransformConvert(Matrix2d.CreateMirroring(new Point2d(0, 0), new Point2d(0, 1)), res);
+            line.TransformConvert(Matrix2d.CreateRotation(System.Math.PI / 2, new Point2d(0, 0)), res);
+            new EntityCircle(1, 1, 2).TransformConvert(Matrix2d.CreateScaling(3, new Point2d(0, 0)), res);
+
+            AssertLine(res[0], -1, 0, -3, 0);
+            AssertLine(res[1], 0, 1, 0, 3);
+            Circle2d c = ((EntityCircle)res[2]).Circle;
+            Assert.Equal(6, c.Radius, 6);
+            Assert.Equal(3, c.Center.x, 6);
+            AssertLine(line, 1, 0, 3, 0);
+        }
+
+        [Fact]
+        public void ScaleByUnequalFactorsTurnsACircleIntoAnEllipse()
+        {
+            var res = new List<Entity>();
+            new EntityCircle(0, 0, 1).TransformConvert(Matrix2d.CreateScaling(2, 1), res);
+            Assert.Single(res);
+            Assert.IsNotType<EntityCircle>(res[0]);
+        }
+
+        [Fact]
+        public void OffsetPutsTheCopyOnTheSideOfThePickedPoint()
+        {
+            Drawing drw = NewDrawing();
+            var line = (IOffsettable)AddLine(drw, 0, 0, 10, 0).Data;
+            var res = new List<Entity>();
+            Assert.True(line.Offset(res, 2, OffsetGapMode.Extend, new Point2d(5, 0), new Point2d(5, 5)));
+            Assert.True(line.Offset(res, 2, OffsetGapMode.Extend, new Point2d(5, 0), new Point2d(5, -5)));
+            AssertLine(res[0], 0, 2, 10, 2);
+            AssertLine(res[1], 0, -2, 10, -2);
+        }
+
+        [Fact]
+        public void BringToFrontAndSendToBackSetZBeyondTheOthers()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> a = AddLine(drw, 0, 0, 1, 0);
+            AddLine(drw, 0, 1, 1, 1).Data.Z = 4;
+            CommandBringToFront.Apply(new List<LinkListNode<Entity>> { a });
+            Assert.Equal(5, drw.ModelSpace.Data.Entities.Max(e => e.Z));
+
+            LinkListNode<Entity> top = drw.ModelSpace.Data.Entities.First;
+            while (top.Data.Z != 5) top = top.Next;
+            CommandSendToBack.Apply(new List<LinkListNode<Entity>> { top });
+            Assert.Equal(3, drw.ModelSpace.Data.Entities.Min(e => e.Z));
+        }
+
+        [Fact]
+        public void SelectAllSelectsTheEntitiesOfVisibleLayers()
+        {
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 1, 0);
+            AddLine(drw, 0, 1, 1, 1);
+            Apply("DALVEREX.DORROTRA.CommandSelectAll", drw);
+            Assert.All(drw.ModelSpace.Data.Entities, e => Assert.True(e.Selected));
+        }
+
+        [Fact]
+        public void EraseRemovesTheLineAndUndoRestoresIt()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> line = AddLine(drw, 0, 0, 1, 0);
+            drw.UndoStep("line");
+            drw.EraseEntity(line);
+            drw.UndoStep("erase");
+            Assert.Equal(0, drw.ModelSpace.Data.Entities.Count);
+            drw.Undo();
+            Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
+        }
+
+        [Fact]
+        public void BreakSplitsTheLineAtThePoints()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> line = AddLine(drw, 0, 0, 10, 0);
+            Run<CommandBreak>(drw, "BreakLine", line, new List<Point2d> { new Point2d(3, 0), new Point2d(6, 0) });
+            List<double> lengths = drw.ModelSpace.Data.Entities.Cast<EntityLine>().Select(l => l.Line.Length).OrderBy(l => l).ToList();
+            Assert.Equal(new[] { 3.0, 3.0, 4.0 }, lengths.Select(l => System.Math.Round(l, 6)));
+        }
+
+        [Fact]
+        public void LengthenMovesTheNearEndToThePoint()
+        {
+            var line = new EntityLine(0, 0, 10, 0);
+            var atEnd = (EntityLine)Run<CommandLengthen>(null, "LengthenLine", line, 0.9, new Point2d(15, 3));
+            var atStart = (EntityLine)Run<CommandLengthen>(null, "LengthenLine", line, 0.1, new Point2d(-5, 1));
+            Assert.Equal(15, atEnd.Line.Length, 6);
+            Assert.Equal(15, atStart.Line.Length, 6);
+        }
+
+        [Fact]
+        public void ArrayRectangularAndPolarAddTheCopies()
+        {
+            Drawing drw = NewDrawing();
+            var sel = new List<LinkListNode<Entity>> { CoreAPI.AddEntity(drw, new EntityCircle(1, 0, 0.5)) };
+            Run<CommandArray>(drw, "ArrayRect", sel, 2, 3, 10.0, 5.0);
+            Assert.Equal(6, drw.ModelSpace.Data.Entities.Count);
+            Assert.Contains(drw.ModelSpace.Data.Entities, e => ((EntityCircle)e).Circle.Center.Distance(new Point2d(21, 5)) < 1e-6);
+
+            drw = NewDrawing();
+            sel = new List<LinkListNode<Entity>> { CoreAPI.AddEntity(drw, new EntityCircle(1, 0, 0.5)) };
+            Run<CommandArray>(drw, "ArrayPolar", sel, 0.0, 0.0, 4, 2 * System.Math.PI, System.Math.PI / 2, true, 1.0, 0.0);
+            Assert.Equal(4, drw.ModelSpace.Data.Entities.Count);
+            Assert.Contains(drw.ModelSpace.Data.Entities, e => ((EntityCircle)e).Circle.Center.Distance(new Point2d(-1, 0)) < 1e-6);
+        }
+
+        [Fact]
+        public void JoinMakesOneClosedOutlineOfThreeTouchingLines()
+        {
+            Drawing drw = NewDrawing();
+            var lines = new[] { AddLine(drw, 0, 0, 4, 0), AddLine(drw, 4, 0, 0, 3), AddLine(drw, 0, 3, 0, 0) };
+            var join = new Join2d();
+            foreach (LinkListNode<Entity> l in lines)
+                join.Add(l.Data.ToRegion(CoreAPI.SystemVariables.FlattenAccuracy));
+            Region2d r = join.Compute(1e-6);
+            Assert.Single(r.Polys);
+            Assert.True(r.Polys[0].Closed);
+            Assert.Equal(12, r.Polys[0].Length, 6);
+        }
+
+        [Fact]
+        public void ExplodeOfABlockInsertPutsItsPartsWhereTheInsertShowsThem()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<BlockDefinition> block = drw.AddBlock(new BlockDefinition("b"));
+            drw.AddEntity(block, new EntityLine(0, 0, 2, 0));
+            LinkListNode<Entity> insert = drw.AddEntity(new EntityInsert(block, Matrix2d.CreateTranslation(5, 1)));
+
+            object notExploded = Apply("DALVEREX.DORROTRA.CAD.CommandExplode", drw, 0, new List<LinkListNode<Entity>> { insert });
+
+            Assert.Equal(0, notExploded);
+            AssertLine(drw.ModelSpace.Data.Entities.Single(), 5, 1, 7, 1);
+        }
+
+        [Fact]
+        public void DimensionsShowTheLengthAndDiameterTheyMeasure()
+        {
+            Drawing drw = NewDrawing();
+            var linear = new EntityDimLinear(new Point2d(0, 0), new Point2d(30, 40), new Point2d(0, 10), null, true);
+            var diameter = new EntityDimCircular(new Point2d(0, 0), 6, new Point2d(10, 10), true);
+            CoreAPI.AddEntity(drw, linear);
+            CoreAPI.AddEntity(drw, diameter);
+            DimensionSettings dset = EntityDim.GetScaledDimSettings(drw);
+            Assert.Contains("50", linear.ComputeFinalText(dset));
+            Assert.Contains("12", diameter.ComputeFinalText(dset));
+        }
+
+        [Fact]
+        public void ChamferCutsTheCornerOfTwoLines()
+        {
+            Drawing drw = NewDrawing();
+            CadAPI.Variables.ChamferDist1 = 2;
+            CadAPI.Variables.ChamferDist2 = 2;
+            LinkListNode<Entity> a = AddLine(drw, 0, 0, 10, 0), b = AddLine(drw, 0, 0, 0, 10);
+            Run<CommandChamfer>(drw, "LineChamfer", a, new Point2d(5, 0), b, new Point2d(0, 5));
+            List<double> lengths = drw.ModelSpace.Data.Entities.Cast<EntityLine>().Select(l => System.Math.Round(l.Line.Length, 6)).OrderBy(l => l).ToList();
+            Assert.Equal(new[] { System.Math.Round(2 * System.Math.Sqrt(2), 6), 8, 8 }, lengths);
+        }
+
+        [Fact]
+        public void SkewTurnsTheXAxisToTheGivenAngleAboutTheBasePoint()
+        {
+            var m = (Matrix2d)Run<CommandSkew>(null, "SkewMatrix", new Point2d(1, 1), System.Math.PI / 4, System.Math.PI / 2);
+            var line = new EntityLine(1, 1, 3, 1);
+            line.Transform(m);
+            AssertLine(line, 1, 1, 3, 3);
+        }
+
+        [Fact]
+        public void PurgeErasesOnlyTheBlocksNothingInserts()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<BlockDefinition> used = drw.AddBlock(new BlockDefinition("used"));
+            LinkListNode<BlockDefinition> unused = drw.AddBlock(new BlockDefinition("unused"));
+            drw.AddEntity(new EntityInsert(used, new Matrix2d()));
+
+            CommandPurge.Apply(drw, PurgeFlags.Blocks, true);
+
+            Assert.Contains(used.Data, drw.Blocks);
+            Assert.DoesNotContain(unused.Data, drw.Blocks);
+        }
+    }
+}
