@@ -267,5 +267,24 @@ namespace Tests.Host
             Assert.Contains(used.Data, drw.Blocks);
             Assert.DoesNotContain(unused.Data, drw.Blocks);
         }
+
+        [Fact]
+        public void TrimCutsAwayThePickedSideAtTheCuttingEdge()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> line = AddLine(drw, 0, 0, 10, 0), edge = AddLine(drw, 5, -5, 5, 5);
+            var cutting = new List<Pair<LinkListNode<Entity>, Extents2d>> { new Pair<LinkListNode<Entity>, Extents2d>(edge, edge.Data.Extents) };
+            System.Type undoType = typeof(CommandTrim).GetNestedType("TrimUndo", BindingFlags.NonPublic);
+            var undo = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(undoType));
+            MethodInfo trim = typeof(CommandTrim).GetMethod("Trim", BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new[] { typeof(Drawing), typeof(LinkListNode<Entity>), typeof(Point2d), typeof(bool), cutting.GetType(), undo.GetType() }, null);
+
+            trim.Invoke(new CommandTrim(), new object[] { drw, line, new Point2d(8, 0), false, cutting, undo });
+
+            Assert.Equal(1, undo.Count);
+            Entity rest = drw.ModelSpace.Data.Entities.Single(e => e != edge.Data);
+            Assert.Equal(5, rest.Extents.Right, 6);
+            Assert.Equal(0, rest.Extents.Left, 6);
+        }
     }
 }
