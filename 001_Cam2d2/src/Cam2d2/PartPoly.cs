@@ -238,7 +238,7 @@ namespace Cam2d2 {
 		public Poly2d ToPoly() {
 			var result = new Poly2d();
 			foreach (var item in Geometry.Points) {
-				result.Add(item);
+				result.Add(new PolyPoint2d(item));
 			}
 			result.Closed = Geometry.Closed;
 			return result;

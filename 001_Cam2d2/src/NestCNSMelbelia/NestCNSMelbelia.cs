@@ -711,9 +711,10 @@ namespace NestCNSMelbelia
                 // Changes the private field of the UserRotation Browsable attribute so the field
                 // is shown only for RUser. That attribute instance comes from the type, so the
                 // change applies to every PartProperties. RefreshProperties.All makes the grid
-                // read it again.
+                // read it again. The field is "browsable" in .NET Framework and the property's
+                // backing field in Mono.
                 BrowsableAttribute attribute = (BrowsableAttribute)TypeDescriptor.GetProperties(GetType())[nameof(UserRotation)].Attributes[typeof(BrowsableAttribute)];
-                FieldInfo fieldToChange = attribute.GetType().GetField(nameof(attribute.Browsable), BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo fieldToChange = attribute.GetType().GetField("browsable", BindingFlags.NonPublic | BindingFlags.Instance) ?? attribute.GetType().GetField("<Browsable>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
                 fieldToChange.SetValue(attribute, rotationstep == RotSteps.RUser);
             }
         }

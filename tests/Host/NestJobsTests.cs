@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using DALVEREX.Nest;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The nesting commands' jobs in a new drawing of the running program: parts and a sheet are
+    /// made, the nest the command runs after its dialog's OK is run, and the parts it places must
+    /// lie on the sheet without overlapping.
+    /// </summary>
+    [Collection("Program")]
+    public class NestJobsTests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        static Drawing NewDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static LinkListNode<Entity> AddPart(Drawing drw, double w, double h, int qty)
+        {
+            var def = new PartDef(new Extents2d(0, 0, w, h).ToRegion(0), "P", qty, 0, ContourFlags.None);
+            return drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(-500, -500)));
+        }
+
+        static LinkListNode<Entity> AddSheet(Drawing drw, double w, double h)
+        {
+            return drw.AddEntity(new EntitySheet("S", new Extents2d(0, 0, w, h).ToRegion(0), 0));
+        }
+
+        // The parts the nest added: every part entity but the originals, as boxes.
+        static List<Extents2d> Placed(Drawing drw, ICollection<Entity> originals)
+        {
+            return drw.ModelSpace.Data.Entities.Where(e => e is EntityPart && !originals.Contains(e)).Select(e => e.Extents).ToList();
+        }
+
+        static void AssertOnSheetWithoutOverlap(List<Extents2d> boxes, Extents2d sheet)
+        {
+            const double tol = 1e-6;
+            for (int i = 0; i < boxes.Count; i++)
+            {
+                Extents2d b = boxes[i];
+                Assert.True(b.Left >= sheet.Left - tol && b.Bottom >= sheet.Bottom - tol && b.Right <= sheet.Right + tol && b.Top <= sheet.Top + tol,
+                    $"({b.Left}, {b.Bottom}, {b.Right}, {b.Top}) off the sheet ({sheet.Left}, {sheet.Bottom}, {sheet.Right}, {sheet.Top})");
+                for (int j = 0; j < i; j++)
+                {
+                    Extents2d o = boxes[j];
+                    Assert.False(b.Left < o.Right - tol && o.Left < b.Right - tol && b.Bottom < o.Top - tol && o.Bottom < b.Top - tol);
+                }
+            }
+        }
+
+        // Rectangle nest (CommandRectangleNest, sheet mode): one pass of its search on the picked
+        // sheet, then the sheet plotted into the drawing.
+        [Fact]
+        public void RectangleNestPlacesThePartsOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> part = AddPart(drw, 30, 20, 6);
+            var sheet = AddSheet(drw, 100, 50).Data as EntitySheet;
+            var parts = new List<RectPart>();
+            Region2d region = new Region2d((part.Data as EntityPart).CollisionGeometry(true, true, true, false));
+            for (int i = 0; i < 6; i++)
+                parts.Add(new RectPart(region.Extents, part, 1, "P"));
+            Extents2d ext = sheet.GetClampedExtents();
+            ext.Offset(-sheet.CollarWidth);
+            var rs = new RectSheet(ext);
+            rs.parts = new RectangleTestNest(true).Calculate(rs, parts, 0);
+            rs.Update();
+            rs.PlotSheet(1);
+
+            List<Extents2d> placed = Placed(drw, new[] { part.Data });
+            Assert.Equal(6, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, sheet.Extents);
+        }
+
+        // Beldevan nest (BeldevanNest after its dialog's OK): BNest.MultiNest on the selected
+        // outlines and the dialog's sheet; the placed outlines carry the nest item mark.
+        [Fact]
+        public void BeldevanNestPlacesThePartsOnANewSheet()
+        {
+            Drawing drw = NewDrawing();
+            Type swrect = typeof(Beldevan.SwRect);
+            var rects = new List<Beldevan.SwRect>();
+            for (int i = 0; i < 3; i++)
+            {
+                Poly2d pl = new Extents2d(0, 0, 400, 300).ToPoly();
+                rects.Add(new Beldevan.SwRect("", "P" + i, "", pl, pl.Extents, true, pl.Area, i, 1, 0));
+            }
+            Type bnest = swrect.Assembly.GetType("Beldevan.BNest");
+            object nester = System.Activator.CreateInstance(bnest, true);
+            bnest.GetField("Timeout", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(nester, 1);
+            object[] args = { rects, new List<Extents2d> { new Extents2d(0, 0, 2000, 1000) }, "", new List<double> { 10 }, new List<string> { "S" }, new List<bool> { false } };
+            bnest.GetMethod("MultiNest", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(nester, args);
+
+            var items = drw.ModelSpace.Data.Entities.Where(e => e is EntityPoly && e.GetXDATA("RectNestItem", null) != null).Select(e => e.Extents).ToList();
+            var sheets = drw.ModelSpace.Data.Entities.Where(e => e is EntityPoly && e.GetXDATA("RectNestNAME", null) != null).ToList();
+            Assert.Equal(3, items.Count);
+            Assert.Single(sheets);
+            // The parts' outlines are the cut centre lines: they reach half the tool diameter
+            // over the sheet's edge.
+            Extents2d sheet = sheets[0].Extents;
+            sheet.Offset((double)bnest.GetField("ToolDiameter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(nester) * 0.5);
+            AssertOnSheetWithoutOverlap(items, sheet);
+        }
+    }
+}
