@@ -357,6 +357,8 @@ namespace Cam2d2.Bev5xV2
       //
       this.viewportLayout1.Dock = System.Windows.Forms.DockStyle.Fill;
       this.viewportLayout1.Name = "viewportLayout1";
+      // One viewport with four grids: 0 the plain grid, 3 the table (the indices the form uses).
+      this.viewportLayout1.Viewports.Add(new Viewport { Grids = new List<Grid> { new Grid(), new Grid(), new Grid(), new Grid() } });
       this.viewportLayout1.MouseClick += new System.Windows.Forms.MouseEventHandler(this.viewportLayout1_MouseClick);
       this.viewportLayout1.ErrorOccurred += new Workspace.ErrorEventHandler(this.viewportLayout1_ErrorOccurred);
       //
