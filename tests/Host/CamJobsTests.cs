@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Cam2d2;
+using Cam2d2.PostProcess;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The CAM chain on a part made in a new drawing: machine and material, part and sheet, cut
+    /// order with the contour-cut toolpath (leads), and the NC text the LISP post-processor writes.
+    /// Each step starts just behind the command's licence check and dialog, at what its OK path calls.
+    /// </summary>
+    [Collection("Program")]
+    public class CamJobsTests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        static Poly2d Rect(double x, double y, double w, double h)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x, y));
+            pl.Add(new Point2d(x + w, y));
+            pl.Add(new Point2d(x + w, y + h));
+            pl.Add(new Point2d(x, y + h));
+            pl.Closed = true;
+            return pl;
+        }
+
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        [Fact]
+        public void MachineAndMaterialSetOnTheDrawingAreTheValidPair()
+        {
+            NewCamDrawing();
+            Material2 mat;
+            Machine2 mac;
+            Assert.True(CamAPI.GetMatMac(out mat, out mac));
+            Assert.Same(CamAPI.Variables.Mac2, mac);
+            Assert.Same(CamAPI.Variables.Mat2, mat);
+        }
+
+        [Fact]
+        public void CreatePartAndSheetAddThemToTheDrawing()
+        {
+            NewCamDrawing();
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> part = CamAPI.CreatePart(Rect(10, 10, 100, 50), 3, "P1");
+            Assert.Contains(sheet.Data, CamAPI.FindAllSheets());
+            Assert.Equal(3, ((EntityPart)part.Data).Part.Part.Quantity);
+            Assert.True(CamAPI.IsPartInsideSheet((EntityPart)part.Data, new Pair<EntitySheet, Extents2d>((EntitySheet)sheet.Data, sheet.Data.Extents)));
+        }
+
+        [Fact]
+        public void CutOrderTakesThePartsAndItsZeroPointFromTheSheet()
+        {
+            NewCamDrawing();
+            CamAPI.Variables.Mac2.DefaultZeroCorner = SheetCorner.LowerRight;
+            CamAPI.CreateSheet(Rect(-200, -100, 1000, 500), 0, "S1");
+            LinkListNode<Entity> part = CamAPI.CreatePart(Rect(10, 10, 100, 50));
+            LinkListNode<Entity> order = CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part });
+            var cutorder = (EntityCutOrder)order.Data;
+            Assert.Same(part.Data, cutorder.Nodes[0].Part);
+            Assert.Equal(800, cutorder.ZeroPoint.x, 6);
+            Assert.Equal(-100, cutorder.ZeroPoint.y, 6);
+        }
+
+        [Fact]
+        public void LispPostProcessorWritesTheNcText()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1") });
+            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+                "(defun on-header () (write \"%\"))\n" +
+                "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \")\")))\n" +
+                "(defun on-rapid () (write (strcat \"G0 X\" (rts pd-X) \" Y\" (rts pd-Y))))\n" +
+                "(defun program-tail-end () (write \"M30\"))\n");
+            Material2 mat;
+            Machine2 mac;
+            Assert.True(CamAPI.GetMatMac(out mat, out mac));
+            EntityCutOrder order;
+            Assert.True(Utils.GetCutOrder(out order, mac));
+            var options = new ProcessUserOptions();
+            var post = new PostProcessorLISP(drw, mac, mat, options);
+            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            string nc = string.Join("\n", post.Result);
+            File.WriteAllText("/tmp/cj/nc.txt", nc);
+            Assert.StartsWith("%", nc);
+            Assert.EndsWith("M30", nc);
+            Assert.Contains("(PART P1)", nc);
+        }
+    }
+}
