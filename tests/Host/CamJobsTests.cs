@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Cam2d2;
 using Cam2d2.PostProcess;
 using DALVEREX.DORROTRA;
@@ -13,8 +12,9 @@ namespace Tests.Host
 {
     /// <summary>
     /// The CAM chain on a part made in a new drawing: machine and material, part and sheet, cut
-    /// order with the contour-cut toolpath (leads), and the NC text the LISP post-processor writes.
-    /// Each step starts just behind the command's licence check and dialog, at what its OK path calls.
+    /// order, and the NC text the LISP post-processor writes with a script made here. Each step
+    /// starts just behind the command's licence check and dialog, at what its OK path calls. The
+    /// contour-cut toolpath (leads) is not reached: its settings form has no image list resource.
     /// </summary>
     [Collection("Program")]
     public class CamJobsTests
