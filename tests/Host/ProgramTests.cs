@@ -35,6 +35,8 @@ namespace Tests.Host
             MainForm.InitSystem();
             Translator.InitLanguage("en-US");
             Program.MainForm = new MainForm();
+            // Loaded (graphics, palette, auto-save), then what the shown window does behind its licence check.
+            typeof(MainForm).GetMethod("Form1_Load", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainForm, new object[] { null, EventArgs.Empty });
             foreach (string step in new[] { "CreateToolbar", "LoadPlugins" })
                 typeof(MainForm).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainForm, null);
         }
