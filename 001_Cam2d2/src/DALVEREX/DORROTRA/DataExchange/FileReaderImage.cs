@@ -28,8 +28,8 @@ namespace DALVEREX.DORROTRA.DataExchange
 				}
 				else
 				{
-					// Width and height are passed swapped here, so a 200x400 image yields 170x85.
-					return image.GetThumbnailImage(170, 170 * image.Width / image.Height, null, IntPtr.Zero);
+					// A 200x400 image yields 85x170.
+					return image.GetThumbnailImage(170 * image.Width / image.Height, 170, null, IntPtr.Zero);
 				}
 			}
 			catch

@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.DORROTRA.DataExchange;
+using DALVEREX.DORROTRA.DataExchange.SVG;
+using DALVEREX.Genamo;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The host's file formats (other than DIG, EPS/PS and IGES) as Open and Import use them:
+    /// the reader or writer registered for the file's extension.
+    /// </summary>
+    [Collection("Program")]
+    public class FormatTests
+    {
+        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "formattests")).FullName;
+
+        static Drawing Open(string name, string text)
+        {
+            string file = Path.Combine(dir, name);
+            File.WriteAllText(file, text);
+            Extents2d ext = new Extents2d();
+            return CoreAPI.LoadDrawingFile(file, ref ext);
+        }
+
+        static List<Entity> Entities(Drawing drw)
+        {
+            return drw.ModelSpace.Data.Entities.ToList();
+        }
+
+        static object Hidden(string type)
+        {
+            return System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.DataExchange." + type), true);
+        }
+
+        static bool loaded;
+
+        // What the main window does when it is loaded: the graphics driver and the colour palette.
+        static void Loaded()
+        {
+            if (!loaded)
+                typeof(MainForm).GetMethod("Form1_Load", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Program.MainForm, new object[] { null, EventArgs.Empty });
+            loaded = true;
+        }
+
+        [Fact]
+        public void TheReadersAndWritersAreRegisteredByTheirExtensions()
+        {
+            foreach (string ext in new[] { "hpgl", "plt", "geo", "dat", "svg", "svgz", "wmf", "ncp", "skm", "icdf", "isf", "mec", "ord", "tag", "pdf", "dwf", "dxf", "dwg", "acd" })
+                Assert.NotNull(CoreAPI.FindFileReaderForFile("a." + ext, true));
+            foreach (string ext in new[] { "svg", "svgz" })
+                Assert.NotNull(CoreAPI.FindFileWriterForFile("a." + ext));
+            Assert.Null(CoreAPI.FindFileReaderForFile("a.xyz", true));
+        }
+
+        [Fact]
+        public void HpglPenDownGivesALineAndAnArc()
+        {
+            Drawing drw = Open("a.plt", "IN;SP1;PU0,0;PD4000,0;AA0,0,90;PU;");
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(2, ents.Count);
+            Line2d line = ((EntityLine)ents[0]).Line;
+            Assert.Equal(100.0, line.End.X, 6);
+            Arc2d arc = ((EntityArc)ents[1]).Arc;
+            Assert.Equal(0.0, arc.End.X, 6);
+            Assert.Equal(100.0, arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void HpglErrorPaths()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => Open("odd.plt", "PU0,0;PD40;"));
+            Assert.Throws<FormatException>(() => Open("nan.plt", "PU0,0;PD4x,0;"));
+            Assert.Empty(Entities(Open("up.plt", "PU0,0;PU4000,0;AA0,0,90;")));
+        }
+
+        [Fact]
+        public void GeoPointsLinesAndArcs()
+        {
+            Drawing drw = Open("a.geo", "P\n1\n0 0\nP\n2\n10 0\nP\n3\n0 10\nLIN\n3\n1 2\nARC\n1\n1 2 3\n1\n");
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(2, ents.Count);
+            Assert.Equal(5, ents[0].Color);
+            Assert.Equal(7, ents[1].Color);
+            Arc2d arc = ((EntityArc)ents[1]).Arc;
+            Assert.Equal(10.0, arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void GeoEntityBeforeItsPointsThrows()
+        {
+            Assert.Throws<KeyNotFoundException>(() => Open("b.geo", "LIN\n1\n1 2\nP\n1\n0 0\nP\n2\n10 0\n"));
+        }
+
+        [Fact]
+        public void SvgStrokedPathBehindTheTagNamesBecomesPolylines()
+        {
+            CommandNew.Apply();
+            Drawing drw = CoreAPI.CurrentDrawing;
+            Loaded();
+            new SvgCadRenderTarget(drw).StrokePath(SvgPathGeometry.FromSVGString("M 10 10 L 90 10 A 40 40 0 0 1 10 90"), SvgColor.Black);
+            EntityPoly ply = (EntityPoly)Assert.Single(Entities(drw));
+            Assert.True(ply.Extents.TopRight.X > 89);
+        }
+
+        [Fact]
+        public void SvgWithoutAnSvgElementThrows()
+        {
+            Assert.ThrowsAny<Exception>(() => Open("none.svg", "<html/>"));
+        }
+
+        [Fact]
+        public void SvgWriterBehindTheLicenceWritesTheLineAndTheArc()
+        {
+            CommandNew.Apply();
+            Drawing drw = CoreAPI.CurrentDrawing;
+            Loaded();
+            var line = drw.AddEntity(new EntityLine(new Line2d(new Point2d(0, 0), new Point2d(100, 0))));
+            var arc = drw.AddEntity(new EntityArc(Arc2d.CreateCSE(Point2d.Origo, new Point2d(50, 0), new Point2d(0, 50), Direction.CCW)));
+            string svg = new StreamReader(new MemoryStream(FileWriterSVG.CreateSVG(new List<LinkListNode<Entity>> { line, arc }).ToArray())).ReadToEnd();
+            File.WriteAllText(Path.Combine(dir, "behind.svg"), svg);
+            Assert.Contains("<line x1=", svg);
+            Assert.Contains(" A 50 50 0 0 1 ", svg);
+            Assert.Contains("</svg>", svg);
+        }
+
+        [Fact]
+        public void SvgWriterWritesNothingWithoutTheLicence()
+        {
+            CommandNew.Apply();
+            CoreAPI.CurrentDrawing.AddEntity(new EntityLine(new Line2d(new Point2d(0, 0), new Point2d(100, 0))));
+            string file = Path.Combine(dir, "out.svg");
+            CoreAPI.SaveCurrentDrawing(file);
+            Assert.Equal(0, new FileInfo(file).Length);
+        }
+
+        [Fact]
+        public void ImageBehindTheSubscriptionBecomesAnImageEntityAndAPreview()
+        {
+            string file = Path.Combine(dir, "a.png");
+            using (Bitmap bmp = new Bitmap(200, 400))
+                bmp.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+            Loaded();
+            IFileReader reader = (IFileReader)Hidden("FileReaderImage");
+            Drawing drw = new Drawing();
+            Extents2d ext = new Extents2d();
+            Point2d inspt;
+            using (FileStream fs = File.OpenRead(file))
+                reader.ReadStream(fs, drw, drw.ModelSpace, ref ext, out inspt, true);
+            Assert.IsType<EntityImage>(Assert.Single(Entities(drw)));
+            string info = null;
+            Image preview = reader.GetPreviewImage(file, ref info);
+            Assert.Equal(85, preview.Width);
+            Assert.Equal(170, preview.Height);
+            Assert.Null(reader.GetPreviewImage(Path.Combine(dir, "missing.png"), ref info));
+        }
+    }
+}
