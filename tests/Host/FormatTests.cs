@@ -160,5 +160,105 @@ namespace Tests.Host
             Assert.Equal(170, preview.Height);
             Assert.Null(reader.GetPreviewImage(Path.Combine(dir, "missing.png"), ref info));
         }
+
+        [Fact]
+        public void NcpPlacesThePartOfTheNest()
+        {
+            Drawing drw = Open("a.ncp", "NEST\nX100Y0A0P1\nENDNEST\nPROFILE\nPART\nG0X0Y0\nG1X10Y0\nG3X0Y10R0S0\nG1X0Y0\nENDPART\nENDPROFILE\n");
+            EntityPoly ply = (EntityPoly)Assert.Single(Entities(drw));
+            Assert.Equal(3, ply.Poly.EdgeCount);
+            Assert.Equal(100.0, ply.Extents.BottomLeft.X, 6);
+            Assert.Equal(110.0, ply.Extents.TopRight.X, 6);
+        }
+
+        [Fact]
+        public void NcpWithoutTheEndOfTheNestIsRejected()
+        {
+            Assert.Throws<Exception>(() => Open("b.ncp", "NEST\nX0Y0A0P1\n"));
+        }
+
+        [Fact]
+        public void SkyMakerLinesJoinTheirNodes()
+        {
+            Drawing drw = Open("a.skm", "{nodes:[{x:0,y:0},{x:10,y:5}],elements:{lines:[{a:0,b:1}],curves:[]}}");
+            Assert.Equal(10.0, ((EntityLine)Assert.Single(Entities(drw))).Line.End.X, 6);
+            Assert.Throws<IndexOutOfRangeException>(() => Open("b.skm", "{nodes:[{x:0,y:0}],elements:{lines:[{a:0,b:1}],curves:[]}}"));
+        }
+
+        [Fact]
+        public void IcdfImageRecordBecomesAnImageAndItsPreviewIsRead()
+        {
+            Loaded();
+            string file = Path.Combine(dir, "a.icdf");
+            byte[] png;
+            using (Bitmap bmp = new Bitmap(20, 10))
+            using (MemoryStream ms = new MemoryStream())
+            {
+                bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                png = ms.ToArray();
+            }
+            using (BinaryWriter bw = new BinaryWriter(File.Create(file)))
+            {
+                bw.Write("ICDF");
+                bw.Write((byte)1);
+                bw.Write(0);
+                bw.Write((byte)0);
+                bw.Write(png.Length);
+                bw.Write(png);
+                bw.Write(1);
+                bw.Write((byte)0);
+                foreach (double d in new[] { 5.0, 6.0, 1.0, 1.0 })
+                    bw.Write(d);
+                bw.Write(png.Length);
+                bw.Write(png);
+                bw.Write(999);
+            }
+            Extents2d ext = new Extents2d();
+            Assert.IsType<EntityImage>(Assert.Single(Entities(CoreAPI.LoadDrawingFile(file, ref ext))));
+            string info = null;
+            Assert.Equal(20, new FileReaderICDF().GetPreviewImage(file, ref info).Width);
+        }
+
+        [Fact]
+        public void IcdfWithAnotherSignatureIsRejected()
+        {
+            string file = Path.Combine(dir, "b.icdf");
+            using (BinaryWriter bw = new BinaryWriter(File.Create(file)))
+                bw.Write("ABCD");
+            Extents2d ext = new Extents2d();
+            Assert.Equal("Not an ICDF File", Assert.Throws<Exception>(() => CoreAPI.LoadDrawingFile(file, ref ext)).Message);
+            string info = null;
+            Assert.Null(new FileReaderICDF().GetPreviewImage(file, ref info));
+        }
+
+        [Fact]
+        public void MecRowsGiveALineAndAnArcAndBadRowsAreSkipped()
+        {
+            Drawing drw = Open("a.mec", "CODE GESTIONE: 2\n1 0 0 0 0 0 10 0\n2 0 0 0 0 0 10 0 1 10 0 0 10\n1 0 0\nx\n");
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(2, ents.Count);
+            Assert.Equal(10.0, ((EntityLine)ents[0]).Line.End.X, 6);
+            Arc2d arc = ((EntityArc)ents[1]).Arc;
+            Assert.Equal(10.0, arc.Radius, 6);
+            Assert.Equal(10.0, arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void TagRowsUpToTheEndMarker()
+        {
+            Drawing drw = Open("a.tag", "HEADER\n2,0,0,10,0,0\n3,0,0,10,0,90,0\n2,0,0,10,0,4\nEND,0,0,0,0,0,0\n2,0,0,20,0,0\n");
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(2, ents.Count);
+            Assert.IsType<EntityLine>(ents[0]);
+            Assert.Equal(10.0, ((EntityArc)ents[1]).Arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void OmaxRowsUpToQualityZeroMakeAPolyline()
+        {
+            Drawing drw = Open("a.ord", "0,0,0,1\n10,0,0,1\n10,10,0,1\n0,0,0,0\n20,0,0,1\n");
+            EntityPoly ply = (EntityPoly)Assert.Single(Entities(drw));
+            Assert.Equal(2, ply.Poly.EdgeCount);
+        }
     }
 }
