@@ -260,5 +260,41 @@ namespace Tests.Host
             EntityPoly ply = (EntityPoly)Assert.Single(Entities(drw));
             Assert.Equal(2, ply.Poly.EdgeCount);
         }
+
+        [Fact]
+        public void DxfLineAndArcComeInThroughTheAutodeskReader()
+        {
+            string dxf = string.Join("\n", "0", "SECTION", "2", "ENTITIES", "0", "LINE", "8", "0", "10", "0", "20", "0", "11", "10", "21", "0",
+                "0", "ARC", "8", "0", "10", "0", "20", "0", "40", "10", "50", "0", "51", "90", "0", "ENDSEC", "0", "EOF") + "\n";
+            List<Entity> ents = Entities(Open("a.dxf", dxf));
+            Assert.Equal(2, ents.Count);
+            Assert.Equal(10.0, ((EntityLine)ents[0]).Line.End.X, 6);
+            Assert.Equal(10.0, ((EntityArc)ents[1]).Arc.End.Y, 6);
+        }
+
+        // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
+        // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
+        [Fact]
+        public void WmfMoveToAndLineToGiveALineBehindTheEnumeration()
+        {
+            const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            byte[] wmf = Convert.FromBase64String("183GmgAAAAAAAOgD6APoAwAAAAD5VAEACQAAAxYAAAAAAAUAAAAAAAUAAAAUAgAAAAAFAAAAEwIAAGQAAwAAAAAA");
+            Drawing drw = new Drawing();
+            Type wmfreader = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD.FileReaderWMF");
+            object reader = System.Activator.CreateInstance(wmfreader, true);
+            wmfreader.GetField("header", all).SetValue(reader, new System.Drawing.Imaging.Metafile(new MemoryStream(wmf)).GetMetafileHeader());
+            wmfreader.GetField("drawing", all).SetValue(reader, drw);
+            wmfreader.GetField("rootblock", all).SetValue(reader, drw.ModelSpace);
+            var callback = wmfreader.GetMethod("EnumMetaRecordCallback", all);
+            foreach (var rec in new[] { Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfMoveTo, new short[] { 0, 0 }), Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfLineTo, new short[] { 0, 96 }) })
+            {
+                var h = System.Runtime.InteropServices.GCHandle.Alloc(rec.Item2, System.Runtime.InteropServices.GCHandleType.Pinned);
+                try { callback.Invoke(reader, new object[] { rec.Item1, 0, 4, h.AddrOfPinnedObject(), null }); }
+                finally { h.Free(); }
+            }
+            Line2d line = ((EntityLine)Assert.Single(Entities(drw))).Line;
+            Assert.True(line.End.X > 0);
+            Assert.Equal(line.Start.Y, line.End.Y, 6);
+        }
     }
 }
