@@ -296,5 +296,58 @@ namespace Tests.Host
             Assert.True(line.End.X > 0);
             Assert.Equal(line.Start.Y, line.End.Y, 6);
         }
+
+        static string Acd(string name, Action<BinaryWriter> entities)
+        {
+            string file = Path.Combine(dir, name);
+            using (BinaryWriter bw = new BinaryWriter(File.Create(file)))
+            {
+                bw.Write("ACD:2DFILE ".ToCharArray());
+                for (int i = 0; i < 5; i++)
+                    bw.Write(0);
+                foreach (double d in new[] { 0.0, 0.0, 100.0, 100.0 })
+                    bw.Write(d);
+                bw.Write(0); bw.Write(0); bw.Write(1.0); bw.Write(1.0);
+                bw.Write(1); bw.Write(1); bw.Write((byte)'0'); bw.Write(7); bw.Write(true);
+                bw.Write(0);
+                bw.Write(0);
+                entities(bw);
+            }
+            return file;
+        }
+
+        [Fact]
+        public void AcdLineAndArcAreRead()
+        {
+            string file = Acd("a.acd", bw =>
+            {
+                bw.Write(2);
+                bw.Write(3);
+                foreach (double d in new[] { 0.0, 0.0, 10.0, 0.0 })
+                    bw.Write(d);
+                bw.Write(0); bw.Write(1); bw.Write(0);
+                bw.Write(5);
+                foreach (double d in new[] { 0.0, 0.0, Math.PI / 2, 10.0, 0.0 })
+                    bw.Write(d);
+                bw.Write(0); bw.Write(1); bw.Write(0);
+            });
+            Extents2d ext = new Extents2d();
+            List<Entity> ents = Entities(CoreAPI.LoadDrawingFile(file, ref ext));
+            Assert.Equal(2, ents.Count);
+            Assert.Equal(10.0, ((EntityLine)ents[0]).Line.End.X, 6);
+            Arc2d arc = ((EntityArc)ents[1]).Arc;
+            Assert.Equal(10.0, arc.Radius, 6);
+            Assert.Equal(10.0, arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void AcdErrorPaths()
+        {
+            Extents2d ext = new Extents2d();
+            string unknown = Acd("b.acd", bw => { bw.Write(1); bw.Write(1); });
+            Assert.StartsWith("Ogiltigt objekt!", Assert.Throws<Exception>(() => CoreAPI.LoadDrawingFile(unknown, ref ext)).Message);
+            string badtext = Acd("c.acd", bw => { bw.Write(1); bw.Write(7); bw.Write(-1); });
+            Assert.Throws<InvalidDataException>(() => CoreAPI.LoadDrawingFile(badtext, ref ext));
+        }
     }
 }

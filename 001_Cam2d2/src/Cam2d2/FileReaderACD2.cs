@@ -262,7 +262,7 @@ namespace Cam2d2 {
 						double swang = br.ReadDouble();
 						double radius = br.ReadDouble();
 						double startang = br.ReadDouble();
-						ent = new CAD.EntityArc(new Arc2d(xc, yc, radius, startang, swang)) { Layer = layers[br.ReadInt32()], Color = ReadColor(br) };
+						ent = new CAD.EntityArc(Arc2d.CreateCRAA(new Point2d(xc, yc), radius, startang, startang + swang, swang < 0 ? Direction.CW : Direction.CCW)) { Layer = layers[br.ReadInt32()], Color = ReadColor(br) };
 						break;
 					}
 					case ACDObjectType.Line: {
