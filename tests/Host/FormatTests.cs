@@ -57,6 +57,8 @@ namespace Tests.Host
             foreach (string ext in new[] { "svg", "svgz" })
                 Assert.NotNull(CoreAPI.FindFileWriterForFile("a." + ext));
             Assert.Null(CoreAPI.FindFileReaderForFile("a.xyz", true));
+            // Raster images are offered only with the image subscription, which is not held here.
+            Assert.Null(CoreAPI.FindFileReaderForFile("a.png", true));
         }
 
         [Fact]
