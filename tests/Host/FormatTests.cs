@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.DORROTRA.DataExchange;
+using DALVEREX.DORROTRA.DataExchange.SVG;
+using DALVEREX.Genamo;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The host's file formats (other than DIG, EPS/PS and IGES) as Open and Import use them:
+    /// the reader or writer registered for the file's extension.
+    /// </summary>
+    [Collection("Program")]
+    public class FormatTests
+    {
+        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "formattests")).FullName;
+
+        static Drawing Open(string name, string text)
+        {
+            string file = Path.Combine(dir, name);
+            File.WriteAllText(file, text);
+            Extents2d ext = new Extents2d();
+            return CoreAPI.LoadDrawingFile(file, ref ext);
+        }
+
+        static List<Entity> Entities(Drawing drw)
+        {
+            return drw.ModelSpace.Data.Entities.ToList();
+        }
+
+        static object Hidden(string type)
+        {
+            return System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.DataExchange." + type), true);
+        }
+
+        static bool loaded;
+
+        // What the main window does when it is loaded: the graphics driver and the colour palette.
+        static void Loaded()
+        {
+            if (!loaded)
+                typeof(MainForm).GetMethod("Form1_Load", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Program.MainForm, new object[] { null, EventArgs.Empty });
+            loaded = true;
+        }
+
+        [Fact]
+        public void TheReadersAndWritersAreRegisteredByTheirExtensions()
+        {
+            foreach (string ext in new[] { "hpgl", "plt", "geo", "dat", "svg", "svgz", "wmf", "ncp", "skm", "icdf", "isf", "mec", "ord", "tag", "pdf", "dwf", "dxf", "dwg", "acd" })
+                Assert.NotNull(CoreAPI.FindFileReaderForFile("a." + ext, true));
+            foreach (string ext in new[] { "svg", "svgz" })
+                Assert.NotNull(CoreAPI.FindFileWriterForFile("a." + ext));
+            Assert.Null(CoreAPI.FindFileReaderForFile("a.xyz", true));
+            // Raster images are offered only with the image subscription, which is not held here.
+            Assert.Null(CoreAPI.FindFileReaderForFile("a.png", true));
+        }
+
+        [Fact]
+        public void HpglPenDownGivesALineAndAnArc()
+        {
+            Drawing drw = Open("a.plt", "IN;SP1;PU0,0;PD4000,0;AA0,0,90;PU;");
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(2, ents.Count);
+            Line2d line = ((EntityLine)ents[0]).Line;
+            Assert.Equal(100.0, line.End.X, 6);
+            Arc2d arc = ((EntityArc)ents[1]).Arc;
+            Assert.Equal(0.0, arc.End.X, 6);
+            Assert.Equal(100.0, arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void HpglErrorPaths()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => Open("odd.plt", "PU0,0;PD40;"));
+            Assert.Throws<FormatException>(() => Open("nan.plt", "PU0,0;PD4x,0;"));
+            Assert.Empty(Entities(Open("up.plt", "PU0,0;PU4000,0;AA0,0,90;")));
+        }
+
+        [Fact]
+        public void GeoPointsLinesAndArcs()
+        {
+            Drawing drw = Open("a.geo", "P\n1\n0 0\nP\n2\n10 0\nP\n3\n0 10\nLIN\n3\n1 2\nARC\n1\n1 2 3\n1\n");
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(2, ents.Count);
+            Assert.Equal(5, ents[0].Color);
+            Assert.Equal(7, ents[1].Color);
+            Arc2d arc = ((EntityArc)ents[1]).Arc;
+            Assert.Equal(10.0, arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void GeoEntityBeforeItsPointsThrows()
+        {
+            Assert.Throws<KeyNotFoundException>(() => Open("b.geo", "LIN\n1\n1 2\nP\n1\n0 0\nP\n2\n10 0\n"));
+        }
+
+        [Fact]
+        public void SvgStrokedPathBehindTheTagNamesBecomesPolylines()
+        {
+            CommandNew.Apply();
+            Drawing drw = CoreAPI.CurrentDrawing;
+            Loaded();
+            new SvgCadRenderTarget(drw).StrokePath(SvgPathGeometry.FromSVGString("M 10 10 L 90 10 A 40 40 0 0 1 10 90"), SvgColor.Black);
+            EntityPoly ply = (EntityPoly)Assert.Single(Entities(drw));
+            Assert.True(ply.Extents.TopRight.X > 89);
+        }
+
+        [Fact]
+        public void SvgWithoutAnSvgElementThrows()
+        {
+            Assert.ThrowsAny<Exception>(() => Open("none.svg", "<html/>"));
+        }
+
+        [Fact]
+        public void SvgWriterBehindTheLicenceWritesTheLineAndTheArc()
+        {
+            CommandNew.Apply();
+            Drawing drw = CoreAPI.CurrentDrawing;
+            Loaded();
+            var line = drw.AddEntity(new EntityLine(new Line2d(new Point2d(0, 0), new Point2d(100, 0))));
+            var arc = drw.AddEntity(new EntityArc(Arc2d.CreateCSE(Point2d.Origo, new Point2d(50, 0), new Point2d(0, 50), Direction.CCW)));
+            string svg = new StreamReader(new MemoryStream(FileWriterSVG.CreateSVG(new List<LinkListNode<Entity>> { line, arc }).ToArray())).ReadToEnd();
+            File.WriteAllText(Path.Combine(dir, "behind.svg"), svg);
+            Assert.Contains("<line x1=", svg);
+            Assert.Contains(" A 50 50 0 0 1 ", svg);
+            Assert.Contains("</svg>", svg);
+        }
+
+        [Fact]
+        public void SvgWriterWritesNothingWithoutTheLicence()
+        {
+            CommandNew.Apply();
+            CoreAPI.CurrentDrawing.AddEntity(new EntityLine(new Line2d(new Point2d(0, 0), new Point2d(100, 0))));
+            string file = Path.Combine(dir, "out.svg");
+            CoreAPI.SaveCurrentDrawing(file);
+            Assert.Equal(0, new FileInfo(file).Length);
+        }
+
+        [Fact]
+        public void ImageBehindTheSubscriptionBecomesAnImageEntityAndAPreview()
+        {
+            string file = Path.Combine(dir, "a.png");
+            using (Bitmap bmp = new Bitmap(200, 400))
+                bmp.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+            Loaded();
+            IFileReader reader = (IFileReader)Hidden("FileReaderImage");
+            Drawing drw = new Drawing();
+            Extents2d ext = new Extents2d();
+            Point2d inspt;
+            using (FileStream fs = File.OpenRead(file))
+                reader.ReadStream(fs, drw, drw.ModelSpace, ref ext, out inspt, true);
+            Assert.IsType<EntityImage>(Assert.Single(Entities(drw)));
+            string info = null;
+            Image preview = reader.GetPreviewImage(file, ref info);
+            Assert.Equal(85, preview.Width);
+            Assert.Equal(170, preview.Height);
+            Assert.Null(reader.GetPreviewImage(Path.Combine(dir, "missing.png"), ref info));
+        }
+
+        [Fact]
+        public void NcpPlacesThePartOfTheNest()
+        {
+            Drawing drw = Open("a.ncp", "NEST\nX100Y0A0P1\nENDNEST\nPROFILE\nPART\nG0X0Y0\nG1X10Y0\nG3X0Y10R0S0\nG1X0Y0\nENDPART\nENDPROFILE\n");
+            EntityPoly ply = (EntityPoly)Assert.Single(Entities(drw));
+            Assert.Equal(3, ply.Poly.EdgeCount);
+            Assert.Equal(100.0, ply.Extents.BottomLeft.X, 6);
+            Assert.Equal(110.0, ply.Extents.TopRight.X, 6);
+        }
+
+        [Fact]
+        public void NcpWithoutTheEndOfTheNestIsRejected()
+        {
+            Assert.Throws<Exception>(() => Open("b.ncp", "NEST\nX0Y0A0P1\n"));
+        }
+
+        [Fact]
+        public void SkyMakerLinesJoinTheirNodes()
+        {
+            Drawing drw = Open("a.skm", "{nodes:[{x:0,y:0},{x:10,y:5}],elements:{lines:[{a:0,b:1}],curves:[]}}");
+            Assert.Equal(10.0, ((EntityLine)Assert.Single(Entities(drw))).Line.End.X, 6);
+            Assert.Throws<IndexOutOfRangeException>(() => Open("b.skm", "{nodes:[{x:0,y:0}],elements:{lines:[{a:0,b:1}],curves:[]}}"));
+        }
+
+        [Fact]
+        public void IcdfImageRecordBecomesAnImageAndItsPreviewIsRead()
+        {
+            Loaded();
+            string file = Path.Combine(dir, "a.icdf");
+            byte[] png;
+            using (Bitmap bmp = new Bitmap(20, 10))
+            using (MemoryStream ms = new MemoryStream())
+            {
+                bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                png = ms.ToArray();
+            }
+            using (BinaryWriter bw = new BinaryWriter(File.Create(file)))
+            {
+                bw.Write("ICDF");
+                bw.Write((byte)1);
+                bw.Write(0);
+                bw.Write((byte)0);
+                bw.Write(png.Length);
+                bw.Write(png);
+                bw.Write(1);
+                bw.Write((byte)0);
+                foreach (double d in new[] { 5.0, 6.0, 1.0, 1.0 })
+                    bw.Write(d);
+                bw.Write(png.Length);
+                bw.Write(png);
+                bw.Write(999);
+            }
+            Extents2d ext = new Extents2d();
+            Assert.IsType<EntityImage>(Assert.Single(Entities(CoreAPI.LoadDrawingFile(file, ref ext))));
+            string info = null;
+            Assert.Equal(20, new FileReaderICDF().GetPreviewImage(file, ref info).Width);
+        }
+
+        [Fact]
+        public void IcdfWithAnotherSignatureIsRejected()
+        {
+            string file = Path.Combine(dir, "b.icdf");
+            using (BinaryWriter bw = new BinaryWriter(File.Create(file)))
+                bw.Write("ABCD");
+            Extents2d ext = new Extents2d();
+            Assert.Equal("Not an ICDF File", Assert.Throws<Exception>(() => CoreAPI.LoadDrawingFile(file, ref ext)).Message);
+            string info = null;
+            Assert.Null(new FileReaderICDF().GetPreviewImage(file, ref info));
+        }
+
+        [Fact]
+        public void MecRowsGiveALineAndAnArcAndBadRowsAreSkipped()
+        {
+            Drawing drw = Open("a.mec", "CODE GESTIONE: 2\n1 0 0 0 0 0 10 0\n2 0 0 0 0 0 10 0 1 10 0 0 10\n1 0 0\nx\n");
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(2, ents.Count);
+            Assert.Equal(10.0, ((EntityLine)ents[0]).Line.End.X, 6);
+            Arc2d arc = ((EntityArc)ents[1]).Arc;
+            Assert.Equal(10.0, arc.Radius, 6);
+            Assert.Equal(10.0, arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void TagRowsUpToTheEndMarker()
+        {
+            Drawing drw = Open("a.tag", "HEADER\n2,0,0,10,0,0\n3,0,0,10,0,90,0\n2,0,0,10,0,4\nEND,0,0,0,0,0,0\n2,0,0,20,0,0\n");
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(2, ents.Count);
+            Assert.IsType<EntityLine>(ents[0]);
+            Assert.Equal(10.0, ((EntityArc)ents[1]).Arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void OmaxRowsUpToQualityZeroMakeAPolyline()
+        {
+            Drawing drw = Open("a.ord", "0,0,0,1\n10,0,0,1\n10,10,0,1\n0,0,0,0\n20,0,0,1\n");
+            EntityPoly ply = (EntityPoly)Assert.Single(Entities(drw));
+            Assert.Equal(2, ply.Poly.EdgeCount);
+        }
+
+        [Fact]
+        public void DxfLineAndArcComeInThroughTheAutodeskReader()
+        {
+            string dxf = string.Join("\n", "0", "SECTION", "2", "ENTITIES", "0", "LINE", "8", "0", "10", "0", "20", "0", "11", "10", "21", "0",
+                "0", "ARC", "8", "0", "10", "0", "20", "0", "40", "10", "50", "0", "51", "90", "0", "ENDSEC", "0", "EOF") + "\n";
+            List<Entity> ents = Entities(Open("a.dxf", dxf));
+            Assert.Equal(2, ents.Count);
+            Assert.Equal(10.0, ((EntityLine)ents[0]).Line.End.X, 6);
+            Assert.Equal(10.0, ((EntityArc)ents[1]).Arc.End.Y, 6);
+        }
+
+        // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
+        // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
+        [Fact]
+        public void WmfMoveToAndLineToGiveALineBehindTheEnumeration()
+        {
+            const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            byte[] wmf = Convert.FromBase64String("183GmgAAAAAAAOgD6APoAwAAAAD5VAEACQAAAxYAAAAAAAUAAAAAAAUAAAAUAgAAAAAFAAAAEwIAAGQAAwAAAAAA");
+            Drawing drw = new Drawing();
+            Type wmfreader = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD.FileReaderWMF");
+            object reader = System.Activator.CreateInstance(wmfreader, true);
+            wmfreader.GetField("header", all).SetValue(reader, new System.Drawing.Imaging.Metafile(new MemoryStream(wmf)).GetMetafileHeader());
+            wmfreader.GetField("drawing", all).SetValue(reader, drw);
+            wmfreader.GetField("rootblock", all).SetValue(reader, drw.ModelSpace);
+            var callback = wmfreader.GetMethod("EnumMetaRecordCallback", all);
+            foreach (var rec in new[] { Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfMoveTo, new short[] { 0, 0 }), Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfLineTo, new short[] { 0, 96 }) })
+            {
+                var h = System.Runtime.InteropServices.GCHandle.Alloc(rec.Item2, System.Runtime.InteropServices.GCHandleType.Pinned);
+                try { callback.Invoke(reader, new object[] { rec.Item1, 0, 4, h.AddrOfPinnedObject(), null }); }
+                finally { h.Free(); }
+            }
+            Line2d line = ((EntityLine)Assert.Single(Entities(drw))).Line;
+            Assert.True(line.End.X > 0);
+            Assert.Equal(line.Start.Y, line.End.Y, 6);
+        }
+
+        static string Acd(string name, Action<BinaryWriter> entities)
+        {
+            string file = Path.Combine(dir, name);
+            using (BinaryWriter bw = new BinaryWriter(File.Create(file)))
+            {
+                bw.Write("ACD:2DFILE ".ToCharArray());
+                for (int i = 0; i < 5; i++)
+                    bw.Write(0);
+                foreach (double d in new[] { 0.0, 0.0, 100.0, 100.0 })
+                    bw.Write(d);
+                bw.Write(0); bw.Write(0); bw.Write(1.0); bw.Write(1.0);
+                bw.Write(1); bw.Write(1); bw.Write((byte)'0'); bw.Write(7); bw.Write(true);
+                bw.Write(0);
+                bw.Write(0);
+                entities(bw);
+            }
+            return file;
+        }
+
+        [Fact]
+        public void AcdLineAndArcAreRead()
+        {
+            string file = Acd("a.acd", bw =>
+            {
+                bw.Write(2);
+                bw.Write(3);
+                foreach (double d in new[] { 0.0, 0.0, 10.0, 0.0 })
+                    bw.Write(d);
+                bw.Write(0); bw.Write(1); bw.Write(0);
+                bw.Write(5);
+                foreach (double d in new[] { 0.0, 0.0, Math.PI / 2, 10.0, 0.0 })
+                    bw.Write(d);
+                bw.Write(0); bw.Write(1); bw.Write(0);
+            });
+            Extents2d ext = new Extents2d();
+            List<Entity> ents = Entities(CoreAPI.LoadDrawingFile(file, ref ext));
+            Assert.Equal(2, ents.Count);
+            Assert.Equal(10.0, ((EntityLine)ents[0]).Line.End.X, 6);
+            Arc2d arc = ((EntityArc)ents[1]).Arc;
+            Assert.Equal(10.0, arc.Radius, 6);
+            Assert.Equal(10.0, arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void AcdErrorPaths()
+        {
+            Extents2d ext = new Extents2d();
+            string unknown = Acd("b.acd", bw => { bw.Write(1); bw.Write(1); });
+            Assert.StartsWith("Ogiltigt objekt!", Assert.Throws<Exception>(() => CoreAPI.LoadDrawingFile(unknown, ref ext)).Message);
+            string badtext = Acd("c.acd", bw => { bw.Write(1); bw.Write(7); bw.Write(-1); });
+            Assert.Throws<InvalidDataException>(() => CoreAPI.LoadDrawingFile(badtext, ref ext));
+        }
+    }
+}
