@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.DORROTRA.SignMaker.CurvedText;
+using DALVEREX.DORROTRA.SignMaker.TileMaker.Internal;
+using DALVEREX.Genamo;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The tool jobs in the running program, each through the code its command runs, just behind
+    /// its licence check and its modal dialog: parametric shapes and pipe parts (the parametric
+    /// shapes command's list and insert), the CAM tools on a contour, the tile maker, curved text.
+    /// </summary>
+    [Collection("Program")]
+    public class ToolJobsTests
+    {
+        static readonly Assembly Program_ = typeof(MainForm).Assembly;
+
+        static Drawing NewDrawing()
+        {
+            CommandNew.Apply();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static List<Entity> Entities(Drawing drw)
+        {
+            var res = new List<Entity>();
+            for (var n = drw.ModelSpace.Data.Entities.First; n != null; n = n.Next)
+                res.Add(n.Data);
+            return res;
+        }
+
+        static LinkListNode<Entity> AddSquare(Drawing drw, double size)
+        {
+            var poly = new Poly2d();
+            poly.Add(new Point2d(0, 0));
+            poly.Add(new Point2d(size, 0));
+            poly.Add(new Point2d(size, size));
+            poly.Add(new Point2d(0, size));
+            poly.Closed = true;
+            return drw.AddEntity(new EntityPoly(poly));
+        }
+
+        static object Command(string name)
+        {
+            return System.Activator.CreateInstance(Program_.GetType(name), true);
+        }
+
+        static ParamShape LoadedShape(string group, string name)
+        {
+            if (CoreAPI.ParametricShapes.Count == 0)
+                CoreAPI.LoadParamParts();
+            return CoreAPI.ParametricShapes.First(p => p.Group == group && p.Name == name);
+        }
+
+        /// <summary>What InsertShape adds once its position input gives the point.</summary>
+        static void Insert(ParamShape shape, Point2d pos)
+        {
+            foreach (var e in shape.Generate())
+            {
+                e.Transform(Matrix2d.CreateTranslation(pos.x, pos.y));
+                CoreAPI.AddEntity(CoreAPI.CurrentDrawing, e);
+            }
+        }
+
+        [Fact]
+        public void ParametricRectangleIsMadeIntoTheDrawingWithItsParameters()
+        {
+            Drawing drw = NewDrawing();
+            ParamShape shape = LoadedShape("STANDARD", "001");
+            shape.Params["A"] = 40;
+            shape.Params["B"] = 10;
+            Insert(shape, new Point2d(100, 50));
+            Region2d reg = Entities(drw).Single().ToRegion();
+            Assert.Equal(400, Math.Abs(reg.Polys[0].SignedArea), 6);
+            Assert.Equal("80,45", reg.Polys[0].Extents.Left + "," + reg.Polys[0].Extents.Bottom);
+        }
+
+        [Fact]
+        public void PipeReducerUnfoldsIntoItsFlatPattern()
+        {
+            Drawing drw = NewDrawing();
+            // D2 100 at the foot, D1 50 at height 100: the unfolded edges are the two rims.
+            Insert(LoadedShape("PIPING", "001"), new Point2d(0, 0));
+            Poly2d flat = Entities(drw).Select(e => e.ToPoly()).Single();
+            Assert.True(flat.Closed);
+            double slant = Math.Sqrt(100 * 100 + 25 * 25);
+            Assert.Equal(Math.PI * 100 + Math.PI * 50 + 2 * slant, flat.Length, 0);
+        }
+
+        [Fact]
+        public void ConvexHullOfTheSelectionIsAddedAsAClosedOutline()
+        {
+            Drawing drw = NewDrawing();
+            AddSquare(drw, 10).Data.Selected = true;
+            drw.AddEntity(new EntityLine(new Line2d(new Point2d(5, 5), new Point2d(5, 20)))).Data.Selected = true;
+            ((IUserCommand)Command("DORROTRA.CAMTools.CommandConvexHull")).Execute();
+            Poly2d hull = Entities(drw).Last().ToPoly();
+            Assert.True(hull.Closed);
+            // The square and the triangle up to the line's far end.
+            Assert.Equal(100 + 0.5 * 10 * 10, Math.Abs(hull.SignedArea), 6);
+        }
+
+        [Fact]
+        public void CleanUpJoinsOverlappingSegmentsIntoOne()
+        {
+            Drawing drw = NewDrawing();
+            var ents = new List<LinkListNode<Entity>>
+            {
+                drw.AddEntity(new EntityLine(new Line2d(new Point2d(0, 0), new Point2d(10, 0)))),
+                drw.AddEntity(new EntityLine(new Line2d(new Point2d(5, 0), new Point2d(20, 0)))),
+            };
+            Program_.GetType("DORROTRA.CAMTools.CommandCleanUp").GetMethod("Apply").Invoke(null, new object[] { drw, 0.01, ents, true });
+            Poly2d joined = Entities(drw).Single().ToPoly();
+            Assert.Equal(20, joined.Length, 6);
+        }
+
+        [Fact]
+        public void DivideCutsTheContourIntoPiecesOfTheDistance()
+        {
+            Drawing drw = NewDrawing();
+            var ents = new List<LinkListNode<Entity>> { AddSquare(drw, 10) };
+            Program_.GetType("DORROTRA.CAMTools.CommandDivide").GetMethod("Apply").Invoke(null, new object[] { drw, ents, 15.0 });
+            List<double> lengths = Entities(drw).Select(e => Math.Round(e.ToPoly().Length, 6)).OrderBy(l => l).ToList();
+            Assert.Equal(new[] { 10.0, 15.0, 15.0 }, lengths);
+        }
+
+        [Fact]
+        public void TileMakerAddsOneTileAtEachInsertionPoint()
+        {
+            Drawing drw = NewDrawing();
+            var engine = new TileMakerEngine(new TileMakerInput { TileWidth = 300, TileHeight = 300, JointSize = 5 });
+            var command = Command("DALVEREX.DORROTRA.SignMaker.TileMaker.CommandTileMaker");
+            command.GetType().GetMethod("AddEntities", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(command, new object[] { engine, new Point2d(100, 50), new Point2d(710, 660) });
+            List<Poly2d> tiles = Entities(drw).Select(e => e.ToPoly()).ToList();
+            Assert.Equal(4, tiles.Count);
+            Assert.All(tiles, t => Assert.Equal(300 * 300, Math.Abs(t.SignedArea), 6));
+            Extents2d last = tiles.Select(t => t.Extents).OrderBy(x => x.Left + x.Bottom).Last();
+            Assert.Equal("405,355", last.Left + "," + last.Bottom);
+        }
+
+        [Fact]
+        public void CurvedTextPutsEachTypedCharacterOnThePath()
+        {
+            Drawing drw = NewDrawing();
+            var path = new Poly2d();
+            path.Add(new Point2d(0, 0));
+            path.Add(new Point2d(100, 0));
+            var typing = new CurvedTextInteraction(drw, path, new Point2d(10, 0), 5);
+            foreach (char c in "A B")
+                typing.OnKeyPress(c);
+            List<EntityText> chars = Entities(drw).Cast<EntityText>().ToList();
+            Assert.Equal(new[] { "A", "B" }, chars.Select(t => t.Text));
+            Assert.True(chars[1].Position.x > chars[0].Position.x);
+            Assert.All(chars, t => Assert.Equal(0, t.Position.y, 6));
+        }
+    }
+}
