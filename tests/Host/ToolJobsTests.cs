@@ -53,7 +53,8 @@ namespace Tests.Host
 
         static ParamShape LoadedShape(string group, string name)
         {
-            if (CoreAPI.ParametricShapes.Count == 0)
+            // The command loads the module shapes into an empty list (other tests may add parts).
+            if (!CoreAPI.ParametricShapes.Any(p => p.Group == group && p.Name == name))
                 CoreAPI.LoadParamParts();
             return CoreAPI.ParametricShapes.First(p => p.Group == group && p.Name == name);
         }
@@ -159,6 +160,22 @@ namespace Tests.Host
             Assert.Equal(new[] { "A", "B" }, chars.Select(t => t.Text));
             Assert.True(chars[1].Position.x > chars[0].Position.x);
             Assert.All(chars, t => Assert.Equal(0, t.Position.y, 6));
+        }
+
+        [Fact]
+        public void VectorizeTurnsACircleIntoChordsAndCurveFitBringsBackArcs()
+        {
+            Drawing drw = NewDrawing();
+            var ents = new List<LinkListNode<Entity>> { drw.AddEntity(new EntityCircle(new Circle2d(new Point2d(0, 0), 10))) };
+            new global::DORROTRA.CAMTools.CommandVectorize().Apply(drw, ents, 0.01);
+            Poly2d chords = Entities(drw).Single().ToPoly();
+            Assert.True(chords.NodeCount > 20);
+            Assert.All(Enumerable.Range(0, chords.NodeCount), i => Assert.Equal(10, chords[i].Distance(new Point2d(0, 0)), 6));
+            ents = new List<LinkListNode<Entity>> { drw.ModelSpace.Data.Entities.First };
+            new global::DORROTRA.CAMTools.CommandCurveFit().Apply(drw, ents, 0.01);
+            Poly2d fitted = Entities(drw).Single().ToPoly();
+            Assert.True(fitted.NodeCount < chords.NodeCount / 4);
+            Assert.Equal(2 * Math.PI * 10, fitted.Length, 1);
         }
     }
 }
