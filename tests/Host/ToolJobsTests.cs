@@ -14,7 +14,8 @@ namespace Tests.Host
     /// <summary>
     /// The tool jobs in the running program, each through the code its command runs, just behind
     /// its licence check and its modal dialog: parametric shapes and pipe parts (the parametric
-    /// shapes command's list and insert), the CAM tools on a contour, the tile maker, curved text.
+    /// shapes command's list and insert), the CAM tools on a contour (convex hull, clean-up, divide,
+    /// vectorize, curve fit), the tile maker, curved text.
     /// </summary>
     [Collection("Program")]
     public class ToolJobsTests
