@@ -113,5 +113,29 @@ namespace Tests.Host
             sheet.Offset((double)bnest.GetField("ToolDiameter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(nester) * 0.5);
             AssertOnSheetWithoutOverlap(items, sheet);
         }
+
+        // CNS nest (CommandMelbelia after the dialog's Perform nest and the result's OK): the
+        // dialog's order goes to the engine (stubs/liblcns), the result form's OK puts the placed
+        // parts on the sheet.
+        [Fact]
+        public void CnsNestPlacesThePartsOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> part = AddPart(drw, 30, 20, 6);
+            LinkListNode<Entity> sheet = AddSheet(drw, 100, 50);
+            Assembly asm = typeof(NestCNSMelbelia.LISPMelbelia).Assembly;
+            Type form1 = asm.GetType("NestCNSMelbelia.Form1"), result = asm.GetType("NestCNSMelbelia.ResultForm");
+            var none = new List<LinkListNode<Entity>>();
+            object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { sheet }, none, false, false, false);
+            form1.GetMethod("Respond", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { LTF.PerformNest });
+            object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm),
+                form1.GetField("dictsheets").GetValue(frm), form1.GetField("Settings").GetValue(frm), false);
+            result.GetMethod("Compute", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(res, null);
+            result.GetMethod("Accept", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(res, null);
+
+            List<Extents2d> placed = Placed(drw, new[] { part.Data });
+            Assert.Equal(6, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, sheet.Data.Extents);
+        }
     }
 }

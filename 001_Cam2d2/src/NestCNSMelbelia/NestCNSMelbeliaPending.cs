@@ -219,8 +219,8 @@ namespace NestCNSMelbelia
         {
             if (r == LTF.PerformNest)
             {
-                RegisterSheets();
                 CalcPartdDict();
+                RegisterSheets();
             }
             Response = r;
             Hide();
@@ -307,10 +307,14 @@ namespace NestCNSMelbelia
         }
 
         /// <summary>
-        /// Parts still to be nested go into the order; dictparts maps the engine parts back.
+        /// Parts still to be nested go into a fresh order (the engine cannot take parts out of
+        /// one); dictparts maps the engine parts back, the sheets are registered again.
         /// </summary>
         public void CalcPartdDict()
         {
+            CNS.DeleteLaunchingOrder(order);
+            order = CNS.NewLaunchingOrder();
+            dictsheets.Clear();
             dictparts.Clear();
             foreach (PartProperties p in Parts)
             {

@@ -132,8 +132,9 @@ namespace NestCNSMelbelia
         }
 
         /// <summary>
-        /// Shrinks the sheet by its collar: CW outer outlines are offset inward and unioned, CCW
-        /// holes grow by the same width, and the holes are added back as CCW polygons.
+        /// Shrinks the sheet by its collar: the normalized sheet's CCW outer outlines are offset
+        /// inward and unioned, its CW holes grow by the same width, and the holes are added back
+        /// as CCW polygons.
         /// </summary>
         Region2d CalcSheetGeometry(EntitySheet sh)
         {
@@ -145,7 +146,7 @@ namespace NestCNSMelbelia
             Region2d reg = new Region2d();
             foreach (Poly2d p in geom.Polys)
             {
-                if (p.Direction == Direction.CW)
+                if (p.Direction == Direction.CCW)
                 {
                     Region2d reg1 = new Region2d();   
                     reg1.Add(p.Offset(-defWidth, ogt, 3.0 * Math.Abs(defWidth), true));
@@ -169,7 +170,7 @@ namespace NestCNSMelbelia
 
             foreach(Poly2d p in geom.Polys)
             {
-                if (p.Direction == Direction.CCW)
+                if (p.Direction == Direction.CW)
                 {
                     foreach (Poly2d pp in 
                         ClipperBoolean.Union(new Region2d(p.Offset(-defWidth, ogt, 3.0 * Math.Abs(defWidth), true).Flatten(0.1,FlattenMode.ENDPOINT))))
