@@ -137,5 +137,50 @@ namespace Tests.Host
             Assert.Equal(6, placed.Count);
             AssertOnSheetWithoutOverlap(placed, sheet.Data.Extents);
         }
+
+        static object Invoke(object target, string name, params object[] args)
+        {
+            return target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+        }
+
+        // Circle nest (CommandCircleNestR11 after its dialog's OK): the first nests of the
+        // parts' circles on the picked sheet, plotted into the drawing (the search after them runs
+        // until Escape).
+        [Fact]
+        public void CircleNestPlacesThePartsOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> part = AddPart(drw, 20, 20, 5);
+            var cmd = System.Activator.CreateInstance(typeof(MyCircle).Assembly.GetType("DALVEREX.Nest.CommandCircleNestR11"), true);
+            var sheet = new SWCircleSheet(new Point2d(0, 0), new Point2d(100, 60), 0, StartCorner.BottomLeft, NestDirection.Horizontal);
+            var circles = new List<MyCircle>();
+            for (int i = 0; i < 5; i++)
+                circles.Add(new MyCircle(-490, -490, Math.Sqrt(200), 0, 400, part));
+            ((SWCircleSheet)Invoke(cmd, "InitialNests", sheet, circles)).Plot(1);
+
+            // The squares lie inside their circles, so apart circles keep the squares apart.
+            List<Extents2d> placed = Placed(drw, new[] { part.Data });
+            Assert.Equal(5, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 60));
+        }
+
+        // R11 rectangle nest (CommandRectangleNestR11 after its dialog's OK): one pass of the
+        // sheet search (the full search runs until Escape), plotted into the drawing.
+        [Fact]
+        public void R11RectangleNestPlacesThePartsOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> part = AddPart(drw, 30, 20, 6);
+            var cmd = System.Activator.CreateInstance(typeof(MyCircle).Assembly.GetType("DALVEREX.Nest.CommandRectangleNestR11"), true);
+            var sheet = new SWRectSheet(new Point2d(0, 0), new Point2d(100, 50), 1e-06, StartCorner.BottomLeft, NestDirection.Horizontal);
+            var rects = new List<SWRect>();
+            for (int i = 0; i < 6; i++)
+                rects.Add(new SWRect(part.Data.Extents, true, part));
+            Invoke(cmd, "NestSheet", sheet, rects, 0.0, false, false, false, true);
+
+            List<Extents2d> placed = Placed(drw, new[] { part.Data });
+            Assert.Equal(6, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 50));
+        }
     }
 }
