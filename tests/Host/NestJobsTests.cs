@@ -182,5 +182,27 @@ namespace Tests.Host
             Assert.Equal(6, placed.Count);
             AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 50));
         }
+
+        // Nest report (CommandNestReport after the sheet pick): each part is matched to the sheet
+        // it lies on, the sheet's count and utilisation come from the parts on it.
+        [Fact]
+        public void NestReportCountsThePartsOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> sheet = AddSheet(drw, 100, 50);
+            var def = new PartDef(new Extents2d(0, 0, 30, 20).ToRegion(0), "P", 3, 0, ContourFlags.None);
+            foreach (Vector2d at in new[] { new Vector2d(10, 10), new Vector2d(50, 10), new Vector2d(200, 10) })
+                drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(at.x, at.y)));
+            Type report = typeof(MyCircle).Assembly.GetType("DALVEREX.Nest.CommandNestReport");
+            object cmd = System.Activator.CreateInstance(report, true), inv = System.Activator.CreateInstance(report.GetNestedType("SheetInv", BindingFlags.NonPublic), sheet);
+            var sheets = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(inv.GetType()));
+            sheets.Add(inv);
+            for (var n = drw.ModelSpace.Data.Entities.First; n != null; n = n.Next)
+                if (n.Data is EntityPart && Invoke(cmd, "FindSheet", n.Data, sheets) == inv)
+                    inv.GetType().GetMethod("AddPart").Invoke(inv, new object[] { n });
+
+            Assert.Equal(2, (int)inv.GetType().GetField("partcount").GetValue(inv));
+            Assert.Equal(0.24, (double)inv.GetType().GetField("util").GetValue(inv), 6);
+        }
     }
 }
