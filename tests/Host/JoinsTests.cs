@@ -19,7 +19,7 @@ namespace Tests.Host
 {
     /// <summary>
     /// The parts the program joins in: its LISP engine (on the LISP library), its camera request
-    /// code, the image tracer and the trajectory calculator's G-code parser.
+    /// code, the image tracer, the trajectory calculator's G-code parser and the acceleration profile.
     /// </summary>
     [Collection("Program")]
     public class JoinsTests
@@ -106,6 +106,23 @@ namespace Tests.Host
             Assert.Equal(10, data[3].AbsPosition.X);
             Assert.NotNull(data[3].ArcCenter);
             Assert.False(data[3].CCW);
+        }
+
+        [Fact]
+        public void TheCameraSnapshotStaysBehindItsLicence()
+        {
+            Assert.Null(CommandICAMSnap.TakeSnapshot("", new Point2d(0, 0), 0, false, false));
+        }
+
+        [Fact]
+        public void TheAccelerationProfileAcceleratesCruisesAndStops()
+        {
+            var cc = new GalilHMI.AccelerationCalculator();
+            // Feed 10 over 100 from and to standstill, acceleration 10: 1 s up, 9 s at feed, 1 s down.
+            Assert.Equal(11, cc.Init(10, 10, 0, 0, 10, 10, 100), 6);
+            Assert.Equal(5, cc.GetFeed(0.5), 6);
+            Assert.Equal(10, cc.GetFeed(5.5), 6);
+            Assert.Equal(1, cc.GetPar(11), 3);
         }
     }
 }
