@@ -286,5 +286,110 @@ namespace Tests.Host
             Assert.Equal(5, rest.Extents.Right, 6);
             Assert.Equal(0, rest.Extents.Left, 6);
         }
+
+        [Fact]
+        public void TheCommandsWithFormsAreRegistered()
+        {
+            var commands = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.MainForm);
+            var registered = commands.Values.Select(c => c.GetType().Name).ToList();
+            // CommandHatch and CommandInsert are made too, but their ids are hidden strings (empty), so the
+            // last command made with an empty id holds that slot.
+            foreach (string name in new[] { "CommandArray", "CommandAppLoad", "CommandPlotPDF2" })
+                Assert.Contains(name, registered);
+        }
+
+        [Fact]
+        public void FilletJoinsTwoLinesWithAnArcOfTheRadiusAndTrimsThem()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> a = AddLine(drw, 0, 0, 10, 0), b = AddLine(drw, 0, 0, 0, 10);
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            System.Type fillet = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD.CommandFillet");
+            // The picks the command keeps in its static fields: the fillet goes on their side.
+            fillet.GetField("ent1", flags).SetValue(null, a);
+            fillet.GetField("ent2", flags).SetValue(null, b);
+            fillet.GetField("pick1", flags).SetValue(null, new Point2d(5, 0));
+            fillet.GetField("pick2", flags).SetValue(null, new Point2d(0, 5));
+            var args = new object[] { Arc2d.CreateFromLine(((EntityLine)a.Data).Line), Arc2d.CreateFromLine(((EntityLine)b.Data).Line), 2.0, null };
+
+            Assert.True((bool)fillet.GetMethod("ComputeFilletArc", flags).Invoke(null, args));
+            var arc = (Arc2d)args[3];
+            var trim = new object[] { arc, true, true, 2.0, args[0], args[1] };
+            Assert.True((bool)fillet.GetMethod("TrimFilletLegArcs").Invoke(null, trim));
+
+            Assert.Equal(2, arc.Radius, 6);
+            Assert.Equal(0, arc.Center.Distance(new Point2d(2, 2)), 6);
+            Assert.Equal(8, ((Arc2d)trim[4]).Length, 6);
+            Assert.Equal(8, ((Arc2d)trim[5]).Length, 6);
+        }
+
+        [Fact]
+        public void ExtendFindsTheCuttingEdgeAheadOfTheLineEnd()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> line = AddLine(drw, 0, 0, 5, 0), edge = AddLine(drw, 8, -5, 8, 5);
+            var cutting = new List<Pair<LinkListNode<Entity>, Extents2d>> { new Pair<LinkListNode<Entity>, Extents2d>(edge, edge.Data.Extents) };
+            MethodInfo find = typeof(CommandExtend).GetMethod("FindClosestInt", BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new[] { typeof(Arc2d), cutting.GetType(), typeof(Point2d).MakeByRefType() }, null);
+            var args = new object[] { line.Data.ToRegion(0.0)[0].LastEdge, cutting, null };
+
+            Assert.True((bool)find.Invoke(new CommandExtend(), args));
+            Assert.Equal(0, ((Point2d)args[2]).Distance(new Point2d(8, 0)), 6);
+        }
+
+        [Fact]
+        public void HatchFillsTheSquareWithLinesAtTheSpacing()
+        {
+            var square = new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true };
+            var hatch = new EntityHatch(square, HatchStyle.Pattern, 0, 1, new Point2d(5, 5));
+            var lines = new List<Line2d>();
+            hatch.GenerateHatch(0, 1, lines);
+
+            Assert.All(lines, l => Assert.InRange(l.Start.y, 0, 10));
+            Assert.Equal(90, lines.Sum(l => l.Length), 6);
+            Assert.False(hatch.TooManyLines(100));
+            Assert.True(hatch.TooManyLines(5));
+        }
+
+        [Fact]
+        public void TextTypesTheKeysIntoTheTextEntity()
+        {
+            Drawing drw = NewDrawing();
+            var et = new EntityText(CadAPI.Variables.CurrentFontText, "", new Point2d(0, 0), 0, 2.5);
+            drw.AddEntity(et);
+            var input = (InputPoint)System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD.InputText"), drw, et);
+            input.OnKeyPress('A');
+            input.OnKeyPress('B');
+            input.OnKeyPress('\t');
+            input.OnKeyDown(new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Back));
+            Assert.Equal("A", et.Text);
+            Assert.True(et.Extents.Right > 0);
+        }
+
+        [Fact]
+        public void PolylineEditorClosesThePolylineInTheDrawing()
+        {
+            Drawing drw = NewDrawing();
+            var open = new Poly2d(new Point2d(0, 0), new Point2d(4, 0), new Point2d(4, 2));
+            LinkListNode<Entity> node = CoreAPI.AddEntity(drw, new EntityPoly(open));
+            using (var form = new PolylineEditorForm(node))
+                ((System.Windows.Forms.CheckBox)typeof(PolylineEditorForm).GetField("closed", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Checked = true;
+            var poly = ((EntityPoly)drw.ModelSpace.Data.Entities.Single()).Poly;
+            Assert.True(poly.Closed);
+            Assert.Equal(3, poly.Points.Count);
+        }
+
+        [Fact]
+        public void GroupPutsTheSelectionIntoABlockInsertedWhereItWas()
+        {
+            Drawing drw = NewDrawing();
+            AddLine(drw, 2, 3, 6, 3).Data.Selected = true;
+            AddLine(drw, 2, 3, 2, 7).Data.Selected = true;
+            new CommandGroup().Execute();
+            var insert = (EntityInsert)drw.ModelSpace.Data.Entities.Single();
+            Assert.Equal(2, insert.ReferencedBlock.Data.Entities.Count);
+            Assert.Equal(2, insert.Extents.Left, 6);
+            Assert.Equal(7, insert.Extents.Top, 6);
+        }
     }
 }
