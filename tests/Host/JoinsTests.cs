@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Cam2d2;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
@@ -18,7 +19,7 @@ using Xunit;
 namespace Tests.Host
 {
     /// <summary>
-    /// The parts the program joins in: its LISP engine (on the LISP library), its camera request
+    /// The parts the program joins in: its LISP engine (on the LISP library) and LISP editor console, its camera request
     /// code, the image tracer, the trajectory calculator's G-code parser and the acceleration profile.
     /// </summary>
     [Collection("Program")]
@@ -123,6 +124,22 @@ namespace Tests.Host
             Assert.Equal(5, cc.GetFeed(0.5), 6);
             Assert.Equal(10, cc.GetFeed(5.5), 6);
             Assert.Equal(1, cc.GetPar(11), 3);
+        }
+
+        [Fact]
+        public void TheLispEditorConsoleEvaluatesWhatIsTypedAfterThePrompt()
+        {
+            Type formType = typeof(MainForm).Assembly.GetTypes().First(t => t.Name == "LispEditForm3");
+            using (var form = (Form)System.Activator.CreateInstance(formType, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new DORROTRALispEngine() }, null))
+            {
+                var console = (Control)formType.GetField("console", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                console.Text += "(+ 1 (* 2 3))";
+                console.GetType().GetProperty("CurrentPos").SetValue(console, console.Text.Length);
+                var key = new KeyEventArgs(Keys.Return);
+                formType.GetMethod("syntaxEdit1_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { console, key });
+                Assert.True(key.Handled);
+                Assert.EndsWith("(+ 1 (* 2 3))" + Environment.NewLine + "7" + Environment.NewLine + "> ", console.Text);
+            }
         }
     }
 }
