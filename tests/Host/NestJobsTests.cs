@@ -204,5 +204,32 @@ namespace Tests.Host
             Assert.Equal(2, (int)inv.GetType().GetField("partcount").GetValue(inv));
             Assert.Equal(0.24, (double)inv.GetType().GetField("util").GetValue(inv), 6);
         }
+
+        // Auto nest (CommandAutoNest after its dialog's OK and the sheet pick): the nest window's
+        // engine set up from the nest data, one pass of its search (the next passes run until
+        // the window stops them), the best result plotted into the drawing.
+        [Fact]
+        public void AutoNestPlacesThePartsOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> part = AddPart(drw, 30, 20, 2), part2 = AddPart(drw, 20, 20, 2);
+            var sheet = AddSheet(drw, 200, 100).Data as EntitySheet;
+            var nr = new NestResult();
+            nr.nestdata.PartDistance = 0;
+            nr.nestdata.AddPart(part.Data as EntityPart);
+            nr.nestdata.AddPart(part2.Data as EntityPart);
+            nr.nestdata.AddSheet(sheet);
+            // As NormalNest starts it (two parts: the many-part search).
+            typeof(NestResult).GetField("running", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(nr, true);
+            typeof(NestResult).GetField("tid", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(nr, System.Diagnostics.Stopwatch.StartNew());
+            object[] prep = { null, null, 0, false };
+            Invoke(nr, "PrepareNesting", prep);
+            object[] pass = { prep[1], new List<NestPart>(), 0, double.MaxValue, 0, prep[0] };
+            Assert.True((bool)Invoke(nr, "CGNest", pass));
+
+            List<Extents2d> placed = Placed(drw, new[] { part.Data, part2.Data });
+            Assert.Equal(4, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, sheet.Extents);
+        }
     }
 }
