@@ -39,16 +39,6 @@ namespace Tests.Host
             return System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.DataExchange." + type), true);
         }
 
-        static bool loaded;
-
-        // What the main window does when it is loaded: the graphics driver and the colour palette.
-        static void Loaded()
-        {
-            if (!loaded)
-                typeof(MainForm).GetMethod("Form1_Load", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Program.MainForm, new object[] { null, EventArgs.Empty });
-            loaded = true;
-        }
-
         [Fact]
         public void TheReadersAndWritersAreRegisteredByTheirExtensions()
         {
@@ -105,7 +95,6 @@ namespace Tests.Host
         {
             CommandNew.Apply();
             Drawing drw = CoreAPI.CurrentDrawing;
-            Loaded();
             new SvgCadRenderTarget(drw).StrokePath(SvgPathGeometry.FromSVGString("M 10 10 L 90 10 A 40 40 0 0 1 10 90"), SvgColor.Black);
             EntityPoly ply = (EntityPoly)Assert.Single(Entities(drw));
             Assert.True(ply.Extents.TopRight.X > 89);
@@ -122,7 +111,6 @@ namespace Tests.Host
         {
             CommandNew.Apply();
             Drawing drw = CoreAPI.CurrentDrawing;
-            Loaded();
             var line = drw.AddEntity(new EntityLine(new Line2d(new Point2d(0, 0), new Point2d(100, 0))));
             var arc = drw.AddEntity(new EntityArc(Arc2d.CreateCSE(Point2d.Origo, new Point2d(50, 0), new Point2d(0, 50), Direction.CCW)));
             string svg = new StreamReader(new MemoryStream(FileWriterSVG.CreateSVG(new List<LinkListNode<Entity>> { line, arc }).ToArray())).ReadToEnd();
@@ -148,7 +136,6 @@ namespace Tests.Host
             string file = Path.Combine(dir, "a.png");
             using (Bitmap bmp = new Bitmap(200, 400))
                 bmp.Save(file, System.Drawing.Imaging.ImageFormat.Png);
-            Loaded();
             IFileReader reader = (IFileReader)Hidden("FileReaderImage");
             Drawing drw = new Drawing();
             Extents2d ext = new Extents2d();
@@ -190,7 +177,6 @@ namespace Tests.Host
         [Fact]
         public void IcdfImageRecordBecomesAnImageAndItsPreviewIsRead()
         {
-            Loaded();
             string file = Path.Combine(dir, "a.icdf");
             byte[] png;
             using (Bitmap bmp = new Bitmap(20, 10))
