@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
@@ -8,25 +9,47 @@ namespace Tests.Host
 {
     /// <summary>
     /// Gives an interactive command its input as a user would: the command is run, and each step
-    /// is applied in turn to the input it waits for (a pick, a key, an option), from the window's
-    /// message loop that the input pumps. Once the steps are given, Escape ends what still waits.
+    /// is given in turn, from the window's message loop that the command's input or dialog pumps,
+    /// once what it answers waits (a pick, a key or an option for the active input; a dialog for
+    /// Dialog). Once the steps are given, Escape ends what still waits.
     /// </summary>
     static class InputDriver
     {
-        public static Action<EventSink> Pick(double x, double y) => s => s.TriggerMouseDown(new Point2d(x, y));
-
-        public static Action<EventSink> Key(Keys key) => s => s.OnKeyDown(new KeyEventArgs(key));
-
-        public static void Run(IUserCommand command, params Action<EventSink>[] steps)
+        static EventSink Waiting()
         {
-            var queue = new Queue<Action<EventSink>>(steps);
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            return sink == null || sink.GetType().Name == "InputRoot" ? null : sink;
+        }
+
+        static Func<bool> ToInput(Action<EventSink> step) => () =>
+        {
+            EventSink sink = Waiting();
+            if (sink != null) step(sink);
+            return sink != null;
+        };
+
+        public static Func<bool> Pick(double x, double y) => ToInput(s => s.TriggerMouseDown(new Point2d(x, y)));
+
+        public static Func<bool> Key(Keys key) => ToInput(s => s.OnKeyDown(new KeyEventArgs(key)));
+
+        /// <summary>Once a dialog of type T is open: fills it and ends it with its result.</summary>
+        public static Func<bool> Dialog<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+            if (form == null) return false;
+            fill(form);
+            form.DialogResult = result;
+            return true;
+        };
+
+        public static void Run(IUserCommand command, params Func<bool>[] steps)
+        {
+            var queue = new Queue<Func<bool>>(steps);
             var timer = new Timer { Interval = 20 };
             timer.Tick += delegate
             {
-                EventSink sink = Program.MainForm.ActiveEventSink;
-                if (sink == null || sink.GetType().Name == "InputRoot")
-                    return;
-                (queue.Count > 0 ? queue.Dequeue() : Key(Keys.Escape))(sink);
+                if (queue.Count > 0) { if (queue.Peek()()) queue.Dequeue(); }
+                else Key(Keys.Escape)();
             };
             timer.Start();
             try { command.Execute(); }
