@@ -3055,7 +3055,7 @@ namespace DALVEREX.DORROTRA
 
         internal void AddToMRU(string fname)
         {
-            mrulist.AddToMRU(fname);
+            mrulist?.AddToMRU(fname);
         }
 
         private void AutoSaveTimer_Tick(object sender, EventArgs e)

@@ -1,0 +1,303 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.DORROTRA.DataExchange;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The file commands (open, import, export, save, templates, write block, dump image) as the
+    /// program runs them, and the file readers/writers the format tests leave out.
+    /// </summary>
+    [Collection("Program")]
+    public class FileCommandTests
+    {
+        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "filecommandtests")).FullName;
+
+        static IUserCommand Command(string type)
+        {
+            return (IUserCommand)System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType(type), true);
+        }
+
+        /// <summary>Once a file dialog is open: types the name and presses its Open/Save button.</summary>
+        static Func<bool> FileName(string path) => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm");
+            if (form == null) return false;
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+            object dlg = form.GetType().GetField("owner", all).GetValue(form);
+            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
+            ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
+            return true;
+        };
+
+        static Drawing DrawingWithALine()
+        {
+            CommandNew.Apply();
+            Drawing drw = CoreAPI.CurrentDrawing;
+            CoreAPI.AddEntity(drw, new EntityLine(0, 0, 10, 0));
+            return drw;
+        }
+
+        static T Internal<T>(string type, string method, params object[] args)
+        {
+            return (T)typeof(MainForm).Assembly.GetType(type).GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, args);
+        }
+
+        static string Plt(string name)
+        {
+            string file = Path.Combine(dir, name);
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0;PU;");
+            return file;
+        }
+
+        [Fact]
+        public void OpenReadsTheChosenFileIntoANewCurrentDrawing()
+        {
+            string file = Plt("open.plt");
+            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), FileName(file));
+            Drawing drw = CoreAPI.CurrentDrawing;
+            Assert.Equal(file, drw.FileName);
+            Assert.False(drw.Modified);
+            Assert.Equal(100.0, ((EntityLine)Assert.Single(drw.ModelSpace.Data.Entities)).Line.Length, 6);
+        }
+
+        [Fact]
+        public void RecoverOpensAFileOfTheAutoSaveFolder()
+        {
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(CoreAPI.PathData, "AutoSave")).FullName, "recover.plt");
+            File.Copy(Plt("recover.plt"), file, true);
+            Run(Command("DALVEREX.DORROTRA.CommandRecover"), FileName(file));
+            Assert.Equal(file, CoreAPI.CurrentDrawing.FileName);
+            Assert.Single(CoreAPI.CurrentDrawing.ModelSpace.Data.Entities);
+        }
+
+        [Fact]
+        public void OpenSamplesOpensTheChosenSample()
+        {
+            string file = Plt("sample.plt");
+            Run(Command("DALVEREX.DORROTRA.Commands.CommandOpenSamples"), FileName(file));
+            Assert.Equal(file, CoreAPI.CurrentDrawing.FileName);
+        }
+
+        [Fact]
+        public void ImportSideBySidePlacesTheFileRightOfTheDrawingWithTheSpacing()
+        {
+            Drawing drw = DrawingWithALine();
+            string file = Plt("import.plt");
+            // Its settings' names are hidden (all the same), so a second run reads one as another:
+            // the run starts from no settings.
+            using (UserConfig cfg = new UserConfig(Encryption.UCPath, false, false))
+                cfg.Clear();
+            // The files as the command's file dialog gives them (a file dialog followed by this one
+            // leaves the test run hanging at its end under Mono).
+            InputDriver.Run(new Step(() => CommandImport.Apply(new[] { file })), Dialog<CadInputForm>(f =>
+            {
+                List<Control> fields = f.Controls.OfType<TableLayoutPanel>().Single().Controls.Cast<Control>().ToList();
+                ((CheckBox)fields[1]).Checked = true;
+                ((CheckBox)fields[3]).Checked = false;
+                fields[5].Text = "5";
+            }));
+            EntityInsert ins = drw.ModelSpace.Data.Entities.OfType<EntityInsert>().Single();
+            Assert.Equal(15.0, ins.Extents.Left, 6);
+            Assert.Equal(115.0, ins.Extents.Right, 6);
+        }
+
+        [Fact]
+        public void SaveOfADrawingNotNamedAsDigAsksForANameAndWritesThere()
+        {
+            Drawing drw = DrawingWithALine();
+            drw.FileName = Plt("save.plt");
+            string file = Path.Combine(dir, "save.svg");
+            File.Delete(file);
+            InputDriver.Run(new Step(() => Internal<object>("DALVEREX.DORROTRA.CommandSave", "Apply")), FileName(file));
+            Assert.True(File.Exists(file));
+            Assert.Equal(file, drw.FileName);
+            Assert.False(drw.Modified);
+        }
+
+        [Fact]
+        public void SaveAsWritesWithTheWriterOfTheExtensionAndTakesTheName()
+        {
+            Drawing drw = DrawingWithALine();
+            string file = Path.Combine(dir, "saveas.svgz");
+            Internal<object>("DALVEREX.DORROTRA.CommandSaveAs", "Apply", file);
+            Assert.Equal(file, drw.FileName);
+            using (var gz = new System.IO.Compression.GZipStream(File.OpenRead(file), System.IO.Compression.CompressionMode.Decompress))
+                Assert.Equal(-1, gz.ReadByte()); // the SVG writer writes nothing without its licence
+            var e = Assert.Throws<TargetInvocationException>(() => Internal<object>("DALVEREX.DORROTRA.CommandSaveAs", "Apply", Path.Combine(dir, "a.xyz")));
+            Assert.EndsWith("a.xyz", e.InnerException.Message);
+        }
+
+        [Fact]
+        public void CommandsBehindTheLicenceAskNothingAndWriteNothingWithoutIt()
+        {
+            DrawingWithALine();
+            string file = Path.Combine(dir, "refused.svg");
+            File.Delete(file);
+            foreach (string cmd in new[] { "CommandSave", "CommandSaveAs", "CommandExport", "CommandWriteBlock", "DataExchange.CommandNCReader" })
+                Run(Command("DALVEREX.DORROTRA." + cmd), FileName(file));
+            Assert.False(File.Exists(file));
+        }
+
+        [Fact]
+        public void WriteBlockBehindTheLicenceStopsAtTheHiddenDigTagNames()
+        {
+            Drawing drw = DrawingWithALine();
+            var ents = new List<LinkListNode<Entity>> { drw.ModelSpace.Data.Entities.First };
+            Assert.Throws<ArgumentException>(() => CoreAPI.WriteBlock(Path.Combine(dir, "block.dig"), ents, true, Point2d.Origo));
+        }
+
+        [Fact]
+        public void SaveTemplateStopsQuietlyAtItsHiddenTemplateName()
+        {
+            DrawingWithALine();
+            Directory.CreateDirectory(CoreAPI.PathTemplates);
+            int before = Directory.GetFiles(CoreAPI.PathTemplates).Length;
+            Run(Command("DALVEREX.DORROTRA.CommandSaveTemplate"), Dialog<InputStringForm>(f => { }, DialogResult.Cancel));
+            Assert.Equal(before, Directory.GetFiles(CoreAPI.PathTemplates).Length);
+        }
+
+        [Fact]
+        public void TemplatesListsTheEmptyTemplateAndTheTemplateFiles()
+        {
+            Directory.CreateDirectory(CoreAPI.PathTemplates);
+            File.WriteAllText(Path.Combine(CoreAPI.PathTemplates, "mytemplate.tpl"), "");
+            List<string> items = null;
+            Run(Command("DALVEREX.DORROTRA.CommandTemplates"), Dialog<TemplateForm>(f =>
+                items = f.Controls.OfType<ListBox>().Single().Items.Cast<object>().Select(i => i.ToString()).ToList(), DialogResult.Cancel));
+            Assert.True(items.Count >= 2);
+            Assert.Contains(items, i => i.Contains("mytemplate"));
+        }
+
+        // The command's form cannot be made here (its designer resources, the format list's
+        // items, are not in the sources), so its screen-style save of the picked area is run.
+        [Fact]
+        public void DumpImage2SavesThePickedAreaAtItsScreenSize()
+        {
+            Drawing drw = DrawingWithALine();
+            string file = Path.Combine(dir, "dump2.png");
+            File.Delete(file);
+            Extents2d area = new Extents2d(-1, -5, 11, 5);
+            Assert.True(DumpImage2Form.SaveToFile(area, file));
+            var screen = DirectDrawUtil.ToScreen(drw, area);
+            using (var img = System.Drawing.Image.FromFile(file))
+                Assert.Equal(new System.Drawing.Size(Math.Min(Math.Max(screen.Width, 16), 2000), Math.Min(Math.Max(screen.Height, 16), 2000)), img.Size);
+        }
+
+        [Fact]
+        public void DumpImageSavesTheSelectionInTheSizeAsked()
+        {
+            DrawingWithALine();
+            string file = Path.Combine(dir, "dump.emf");
+            File.Delete(file);
+            Run(Command("DALVEREX.DORROTRA.CommandDumpImage"), Pick(5, 0), Key(Keys.Enter),
+                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "50"),
+                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "40"), FileName(file));
+            Assert.True(File.Exists(file));
+        }
+
+        [Fact]
+        public void NcReaderBehindTheLicenceMovesTheIsoProgramToThePickedZero()
+        {
+            CommandNew.Apply();
+            Type form = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.DataExchange.NCReaderForm");
+            string[] lines = { "G0 X0 Y0", "G1 X10 Y0" };
+            object parser = typeof(CommandNCReader).GetMethod("DetectParser", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new CommandNCReader(), new object[] { lines });
+            using ((Form)System.Activator.CreateInstance(form, lines, parser, new Point2d(5, 5), 20, "a.nc"))
+            {
+                var program = (List<NCLine>)form.GetField("Program").GetValue(null);
+                Arc2d cut = program.Last().Arc;
+                Assert.Equal(new[] { 5.0, 5.0, 15.0, 5.0 }, new[] { cut.X1, cut.Y1, cut.X2, cut.Y2 });
+            }
+        }
+
+        [Fact]
+        public void DwfAndPdfComeInEmptyFromTheStandInTranslators()
+        {
+            foreach (string name in new[] { "a.dwf", "a.pdf" })
+            {
+                string file = Path.Combine(dir, name);
+                File.WriteAllText(file, "x");
+                Extents2d ext = new Extents2d();
+                Assert.Equal(0, CoreAPI.LoadDrawingFile(file, ref ext).ModelSpace.Data.Entities.Count);
+            }
+        }
+
+        [Fact]
+        public void OrdFlowRowsGiveALineAndAnArc()
+        {
+            string file = Path.Combine(dir, "flow.ord");
+            // x, y, tangent (-1 counter-clockwise), quality (0 ends the path), thickness, arc centre
+            File.WriteAllText(file, "VER 5.0\n0,0,0,1,0\n10,0,-1,1,0,10,10\n20,10,0,0,0\n");
+            Extents2d ext = new Extents2d();
+            EntityPoly ply = (EntityPoly)Assert.Single(CoreAPI.LoadDrawingFile(file, ref ext).ModelSpace.Data.Entities);
+            Assert.Equal(2, ply.Poly.EdgeCount);
+            Assert.Equal(new[] { 0.0, 0.0, 20.0, 10.0 }, new[] { ply.Extents.Left, ply.Extents.Bottom, ply.Extents.Right, ply.Extents.Top }.Select(v => Math.Round(v, 6)));
+        }
+
+        [Fact]
+        public void IsfExtractsTheReportAndTakesItsVersion()
+        {
+            string file = Path.Combine(dir, "a.isf");
+            File.Delete(file);
+            using (var zip = new Ionic.Zip.ZipFile(file))
+            {
+                zip.AddEntry("dorrotra/settings/dims/d.txt", "d");
+                zip.AddDirectoryByName("dorrotra/drawings");
+                zip.AddEntry("dorrotra/REPORT.TXT", "Version: 21.0.0.1234\n");
+                zip.Save();
+            }
+            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), FileName(file), Guppy());
+            Assert.Equal(": 21.0.0.12", CoreAPI.BugReportDORROTRAVersion);
+            Assert.True(File.Exists(Path.Combine(CoreAPI.PathData, "dorrotra", "settings", "dims", "d.txt")));
+        }
+
+        [Fact]
+        public void GenV2ReachesOnlyItsBevelLegendBehindTheHiddenTagNames()
+        {
+            Drawing drw = new Drawing();
+            Extents2d ext = new Extents2d();
+            Point2d ins;
+            new FileReaderGenV2().ReadStream(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("\n\n\n\nA\n")), drw, drw.ModelSpace, ref ext, out ins);
+            EntityText legend = (EntityText)Assert.Single(drw.ModelSpace.Data.Entities);
+            Assert.Equal(16, legend.Color); // the first colour of the bevel cycle
+            Assert.StartsWith("A", legend.Text);
+            // A segment count line needs the hidden separator, so the contours themselves are not reached.
+            Assert.ThrowsAny<Exception>(() => new FileReaderGenV2().ReadStream(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("\n\n5\n")), drw, drw.ModelSpace, ref ext, out ins));
+        }
+
+        [Fact]
+        public void DxfWriterStopsAtItsHiddenEncodingName()
+        {
+            Drawing drw = DrawingWithALine();
+            Assert.Throws<ArgumentException>(() => new FileWriterDXF().WriteStream(new MemoryStream(), drw, drw.ModelSpace.Data, null));
+        }
+
+        /// <summary>Once a modal GuppyGUI window (a plain form) is open: closes it.</summary>
+        static Func<bool> Guppy() => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType() == typeof(Form) && f.Modal);
+            if (form == null) return false;
+            form.DialogResult = DialogResult.OK;
+            return true;
+        };
+
+        /// <summary>A command that runs the given step (a command's work after its licence check).</summary>
+        class Step : IUserCommand
+        {
+            readonly Action action;
+            public Step(Action action) { this.action = action; }
+            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
+            public void Execute() { action(); }
+        }
+    }
+}
