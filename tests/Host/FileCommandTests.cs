@@ -196,13 +196,13 @@ namespace Tests.Host
         [Fact]
         public void DumpImageSavesTheSelectionInTheSizeAsked()
         {
-            DrawingWithALine();
-            string file = Path.Combine(dir, "dump.emf");
+            DrawingWithALine().ModelSpace.Data.Entities.First.Data.Selected = true;
+            string file = Path.Combine(dir, "dump.png");
             File.Delete(file);
-            Run(Command("DALVEREX.DORROTRA.CommandDumpImage"), Pick(5, 0), Key(Keys.Enter),
+            Run(Command("DALVEREX.DORROTRA.CommandDumpImage"),
                 Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "50"),
                 Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "40"), FileName(file));
-            Assert.True(File.Exists(file));
+            Assert.True(new FileInfo(file).Length > 0);
         }
 
         [Fact]
