@@ -63,15 +63,41 @@ namespace Tests.Host
             Assert.True(shown);
         }
 
+        /// <summary>Answers each save-changes question with No (before the program's closer cancels it).</summary>
+        static Func<bool> AnswerNo() => () =>
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().Where(x => x.GetType().Name == "MessageBoxForm" && x.Visible).ToArray())
+                f.DialogResult = DialogResult.No;
+            return false;
+        };
+
+        /// <summary>Runs with the program fixture's message box closer held, so the test answers them.</summary>
+        static void Asking(Action run)
+        {
+            var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("closer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            closer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+            try { run(); }
+            finally { closer.Change(300, 300); }
+        }
+
         [Fact]
-        public void CloseClosesTheUnmodifiedDrawingAndCloseAllClosesEveryDrawing()
+        public void CloseClosesTheDrawingAndAsksForAModifiedOne()
         {
             Drawing first = NewDrawing();
             Drawing second = NewDrawing();
             Run(Cmd("CommandClose"));
-            Assert.NotSame(second, CoreAPI.CurrentDrawing);
+            Assert.Same(first, CoreAPI.CurrentDrawing);
+            first.Modified = true;
+            Asking(() => Run(Cmd("CommandClose"), AnswerNo()));
+            Assert.NotSame(first, CoreAPI.CurrentDrawing);
+        }
+
+        [Fact]
+        public void CloseAllClosesEveryDrawing()
+        {
+            NewDrawing().Modified = true;
             NewDrawing();
-            Run(Cmd("CommandCloseAll"));
+            Asking(() => Run(Cmd("CommandCloseAll"), AnswerNo()));
             Assert.Null(CoreAPI.CurrentDrawing);
         }
 
@@ -186,6 +212,135 @@ namespace Tests.Host
             Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
             Run(Cmd("CommandRedo"));
             Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
+        }
+
+        [Fact]
+        public void InfoShowsTheCountAndLengthOfTheSelection()
+        {
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 10, 0).Data.Selected = true;
+            AddLine(drw, 0, 5, 4, 5).Data.Selected = true;
+            string[] lines = null;
+            Run(Cmd("CommandInfo"), OnForm(f => f is DALVEREX.DORROTRA.Forms.InfoForm, f => { lines = f.Controls.OfType<TextBox>().Single().Lines; f.Close(); }));
+            Assert.Equal("2", lines[0]);
+            Assert.Equal("EntityLine: 2", lines[1]);
+            Assert.Contains("14", lines[2]);
+        }
+
+        [Fact]
+        public void DoubleClickShowsTheInfoOfTheEntity()
+        {
+            Drawing drw = NewDrawing();
+            var cmd = Cmd("CommandDoubleClick");
+            typeof(CommandDoubleClick).GetField("doubleclicked_entity", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, AddLine(drw, 0, 0, 3, 4));
+            string[] lines = null;
+            Run(cmd, OnForm(f => f is DALVEREX.DORROTRA.Forms.InfoForm, f => { lines = f.Controls.OfType<TextBox>().Single().Lines; f.Close(); }));
+            Assert.Equal("1", lines[0]);
+            Assert.Contains("5", lines[2]);
+        }
+
+        [Fact]
+        public void StatusShowsTheDrawingFile()
+        {
+            Drawing drw = NewDrawing();
+            string text = null;
+            Run(Cmd("CommandStatus"), Dialog<DALVEREX.DORROTRA.Forms.StatusForm>(f => text = f.Controls.OfType<Label>().Single().Text));
+            Assert.StartsWith(drw.FileName + "\n", text);
+        }
+
+        [Fact]
+        public void LayerNewCopiesTheSelectedLayer()
+        {
+            Drawing drw = NewDrawing();
+            int before = drw.Layers.Count;
+            Run(Cmd("CommandLayer"),
+                OnForm(f => f is LayerForm, f => f.BeginInvoke(new Action(() =>
+                {
+                    var grid = Field<DataGridView>(f, "Grid");
+                    grid.ClearSelection();
+                    grid.Rows[0].Selected = true;
+                    Field<Button>(f, "button3").PerformClick();
+                }))),
+                Dialog<InputStringForm>(f => { }),
+                Press<LayerForm>(f => { }, "btnOK"));
+            Assert.Equal(before + 1, drw.Layers.Count);
+            Assert.Equal(drw.Layers.First.Data.ColorIndex, drw.Layers.Last.Data.ColorIndex);
+        }
+
+        [Fact]
+        public void LinetypeSetsTheSelectedEntitiesOrElseTheCurrentType()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> line = AddLine(drw, 0, 0, 1, 0);
+            line.Data.Selected = true;
+            Run(Cmd("CommandLinetypeNew"), Dialog<LineTypeNewForm>(f => Field<ListBox>(f, "listBox1").SelectedItem = LineTypeID.Dashed));
+            Assert.Equal(LineTypeID.Dashed, drw.ModelSpace.Data.Entities.First.Data.LineTypeID);
+            foreach (Entity e in drw.ModelSpace.Data.Entities) e.Selected = false;
+            Run(Cmd("CommandLinetypeNew"), Dialog<LineTypeNewForm>(f => Field<ListBox>(f, "listBox1").SelectedItem = LineTypeID.Dotted));
+            Assert.Equal(LineTypeID.Dotted, drw.Variables.CurrentLineTypeID);
+        }
+
+        [Fact]
+        public void LineWeightSetsTheSelectedEntities()
+        {
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 1, 0).Data.Selected = true;
+            Run(Cmd("CommandLineWeight"), Press<LineWeightForm>(f => Field<ListBox>(f, "listBox1").SelectedItem = LineWeightID.LW0_50, "button1"));
+            Assert.Equal(LineWeightID.LW0_50, drw.ModelSpace.Data.Entities.First.Data.LineWeightID);
+        }
+
+        [Fact]
+        public void PreferencesAndSystemSettingsStoreTheSettingsOnOk()
+        {
+            bool filled = CoreAPI.SystemVariables.FilledGrips;
+            try
+            {
+                Run(Cmd("CommandPreferences"), Press<PreferencesForm>(f => Field<CheckBox>(f, "FilledGrips").Checked = !filled, "OKBtn"));
+                Assert.Equal(!filled, CoreAPI.SystemVariables.FilledGrips);
+                Run(Cmd("CommandSystemSettings"), Press<PreferencesForm>(f => Field<CheckBox>(f, "FilledGrips").Checked = filled, "OKBtn"));
+                Assert.Equal(filled, CoreAPI.SystemVariables.FilledGrips);
+            }
+            finally { CoreAPI.SystemVariables.FilledGrips = filled; }
+        }
+
+        [Fact]
+        public void BlockMakesABlockOfThePickedEntitiesAndPutsAnInsertInTheirPlace()
+        {
+            Drawing drw = NewDrawing();
+            AddLine(drw, 10, 10, 20, 10);
+            Run(Cmd("CommandBlock"),
+                Dialog<CreateBlockForm>(f => f.Action = CreateBlockFormAction.PickObjects),
+                Pick(15, 10), Key(Keys.Enter),
+                Dialog<CreateBlockForm>(f => f.Action = CreateBlockFormAction.SelectBasePoint),
+                Pick(10, 10),
+                Dialog<CreateBlockForm>(f => { f.BlockName = "B1"; f.Action = CreateBlockFormAction.CreateBlockConvert; }));
+            LinkListNode<BlockDefinition> block = drw.BlockByName("B1");
+            Assert.NotNull(block);
+            Assert.Equal(10, ((EntityLine)block.Data.Entities.First.Data).Line.End.x, 6);
+            Assert.IsType<EntityInsert>(drw.ModelSpace.Data.Entities.Single());
+        }
+
+        [Fact]
+        public void CustomRunsTheChosenCustomCommand()
+        {
+            int runs = 0;
+            CommandCustom.Add("zz test command", () => runs++);
+            // The last used command is kept under a hidden (here empty) setting id that other settings share.
+            using (var config = new UserConfig(string.Empty)) config[string.Empty] = null;
+            Run(Cmd("CommandCustom"), Dialog<DALVEREX.DORROTRA.Forms.CustomCommandForm>(f => f.TrySelect("zz test command")));
+            Assert.Equal(1, runs);
+        }
+
+        [Fact]
+        public void DrawingNoteKeepsTheNoteOnOk()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandDrawingNote"), OnForm(f => f.Controls.Count > 0, f =>
+            {
+                f.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<TextBox>().First().Text = "note 1";
+                f.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<Button>().First().PerformClick();
+            }));
+            Assert.Equal("note 1", drw.Variables.Note);
         }
     }
 }

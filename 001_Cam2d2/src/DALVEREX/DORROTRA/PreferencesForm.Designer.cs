@@ -760,9 +760,9 @@ partial class PreferencesForm
             this.spacePriority.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.spacePriority.FormattingEnabled = true;
             this.spacePriority.Items.AddRange(new object[] {
-            resources.GetString(LTF.Pan),
-            resources.GetString(LTF.ViewWindow),
-            resources.GetString(LTF.CurrentLoaded)});
+            LTF.Pan,
+            LTF.ViewWindow,
+            LTF.CurrentLoaded});
             resources.ApplyResources(this.spacePriority, "spacePriority");
             this.spacePriority.Name = "spacePriority";
             // 
@@ -815,10 +815,10 @@ partial class PreferencesForm
             this.UnitlessCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.UnitlessCombo.FormattingEnabled = true;
             this.UnitlessCombo.Items.AddRange(new object[] {
-            resources.GetString(LTF.Current_Scale),
-            resources.GetString(LTF.Inches_to_Millimeters),
-            resources.GetString(LTF.Feet_to_Meters),
-            resources.GetString(LTF.Meters_to_Feet)});
+            LTF.Current_Scale,
+            LTF.Inches_to_Millimeters,
+            LTF.Feet_to_Meters,
+            LTF.Meters_to_Feet});
             resources.ApplyResources(this.UnitlessCombo, "UnitlessCombo");
             this.UnitlessCombo.Name = "UnitlessCombo";
             // 
