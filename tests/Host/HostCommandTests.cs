@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Cam2d2;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
@@ -341,6 +342,112 @@ namespace Tests.Host
                 f.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<Button>().First().PerformClick();
             }));
             Assert.Equal("note 1", drw.Variables.Note);
+        }
+
+        [Fact]
+        public void CopyAndCutNeedASelection()
+        {
+            // With a selection both write it as a block file, whose XML tags are hidden (empty) here.
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 1, 0);
+            Clipboard.SetDataObject(new DataObject(DataFormats.UnicodeText, "kept"), false);
+            Run(Cmd("CommandCopy"));
+            Run(Cmd("CommandCut"));
+            Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
+            Assert.Equal("kept", Clipboard.GetText());
+        }
+
+        [Fact]
+        public void PastePutsTheClipboardTextAtThePickedPoint()
+        {
+            Drawing drw = NewDrawing();
+            Clipboard.SetDataObject(new DataObject(DataFormats.UnicodeText, "pasted"), false);
+            Run(Cmd("CommandPaste"), Pick(100, 50));
+            var text = Assert.IsType<DALVEREX.DORROTRA.CAD.EntityText>(drw.ModelSpace.Data.Entities.Single());
+            Assert.Equal("pasted", text.Text);
+            Assert.Equal(new Point2d(100, 50), text.Pos);
+        }
+
+        [Fact]
+        public void CuttingLabCopiesSevenTestCutsPerEdgeOfThePickedPolyline()
+        {
+            Drawing drw = NewDrawing();
+            var square = new Poly2d(new Point2d(0, 0), new Point2d(40, 0), new Point2d(40, 40), new Point2d(0, 40)) { Closed = true };
+            CoreAPI.AddEntity(drw, new EntityPoly(square));
+            Clipboard.SetDataObject(new DataObject(DataFormats.UnicodeText, "old"), false);
+            Run(Cmd("CommandCuttingLAB"), Pick(20, 0));
+            // The program's texts are hidden (empty) here, so each of its lines is empty: 23 fixed lines, 10 closing ones.
+            Assert.Equal(23 + 4 * 7 + 10, Clipboard.GetText().Split('\n').Length - 1);
+        }
+
+        /// <summary>A step of a command, run as the command would after its dialogs.</summary>
+        class Step : IUserCommand
+        {
+            readonly Action step;
+            public Step(Action step) { this.step = step; }
+            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
+            public void Execute() { step(); }
+        }
+
+        [Fact]
+        public void ParametricShapesInsertsTheChosenShapeAtThePick()
+        {
+            // The command keeps its list of shape libraries in a file of the user data folder whose
+            // name is hidden (empty) here, so its dialogs are not reached; the insert after them is run.
+            Drawing drw = NewDrawing();
+            if (CoreAPI.ParametricShapes.Count == 0) CoreAPI.LoadParamParts();
+            ParamShape shape = CoreAPI.ParametricShapes[0];
+            IUserCommand cmd = Cmd("CommandParametricShapes");
+            Run(new Step(() => cmd.GetType().GetMethod("InsertShape").Invoke(cmd, new object[] { shape, false, false })), Pick(500, 500));
+            List<Entity> added = drw.ModelSpace.Data.Entities.ToList();
+            Assert.Equal(shape.Generate().Count, added.Count);
+            Extents2d ext = new Extents2d();
+            foreach (Entity e in shape.Generate()) ext.Append(e.Extents);
+            ext.Translate(new Vector2d(500, 500));
+            Assert.Equal(ext.Left, added.Min(e => e.Extents.Left), 6);
+            Assert.Equal(ext.Bottom, added.Min(e => e.Extents.Bottom), 6);
+        }
+
+        [Fact]
+        public void PasswordLeavesTheLicenceRefused()
+        {
+            Run(Cmd("CommandPassword"));
+            Assert.False(CoreAPI.CanWriteFile(false));
+        }
+
+        [Fact]
+        public void StoneIsRefusedWithoutItsLicence()
+        {
+            Run(Cmd("CommandStone"), Dialog<StoneForm>(f => { }));
+            Assert.Empty(Application.OpenForms.OfType<StoneForm>());
+        }
+
+        [Fact]
+        public void StonePlacesThePartsOnTheChosenSlab()
+        {
+            // Just behind the licence check: the parts and the slab the command selects.
+            Drawing drw = NewDrawing();
+            var def = new PartDef(new Extents2d(0, 0, 50, 20).ToRegion(0), "P", 1, 0, ContourFlags.None);
+            var part = (EntityPart)drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(-500, -500))).Data;
+            var sheet = (EntitySheet)drw.AddEntity(new EntitySheet("S", new Extents2d(0, 0, 300, 200).ToRegion(0), 0)).Data;
+            Run(new Step(() => StoneForm.Apply(new List<EntityPart> { part }, new List<EntitySheet> { sheet })),
+                OnForm(f => f is StoneForm, f => f.BeginInvoke(new Action(() =>
+                {
+                    Field<Button>(f, "button1").PerformClick();
+                    Field<Button>(f, "button3").PerformClick();
+                    f.Close();
+                }))));
+            EntityPart placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Single(p => p != part);
+            Assert.Equal(0, placed.Extents.Left, 6);
+            Assert.Equal(200, placed.Extents.Top, 6);
+        }
+
+        [Fact]
+        public void UserDataAndSharedFolderSwallowAFailureToOpenTheFolder()
+        {
+            // No file manager here, so opening the folder fails.
+            Run(Cmd("CommandUserDataFolder"));
+            Run(Cmd("CommandSharedFolder"));
         }
     }
 }
