@@ -294,6 +294,7 @@ namespace Tests.Host
         public void PreferencesAndSystemSettingsStoreTheSettingsOnOk()
         {
             bool filled = CoreAPI.SystemVariables.FilledGrips;
+            ClearHiddenSetting();
             try
             {
                 Run(Cmd("CommandPreferences"), Press<PreferencesForm>(f => Field<CheckBox>(f, "FilledGrips").Checked = !filled, "OKBtn"));
@@ -321,13 +322,21 @@ namespace Tests.Host
             Assert.IsType<EntityInsert>(drw.ModelSpace.Data.Entities.Single());
         }
 
+        /// <summary>
+        /// Settings kept under hidden (here empty) ids all share one slot, which another setting may
+        /// have filled with a value of another type; the commands read it as text.
+        /// </summary>
+        static void ClearHiddenSetting()
+        {
+            using (var config = new UserConfig(string.Empty)) config[string.Empty] = null;
+        }
+
         [Fact]
         public void CustomRunsTheChosenCustomCommand()
         {
             int runs = 0;
             CommandCustom.Add("zz test command", () => runs++);
-            // The last used command is kept under a hidden (here empty) setting id that other settings share.
-            using (var config = new UserConfig(string.Empty)) config[string.Empty] = null;
+            ClearHiddenSetting();
             Run(Cmd("CommandCustom"), Dialog<DALVEREX.DORROTRA.Forms.CustomCommandForm>(f => f.TrySelect("zz test command")));
             Assert.Equal(1, runs);
         }
