@@ -147,6 +147,24 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ZoomExtentsLeavesOutHiddenLayersAndShowsTheLimitsWhenNothingIsVisible()
+        {
+            Drawing drw = NewDrawing();
+            drw.Variables.Limit1 = new Point2d(-50, -50);
+            drw.Variables.Limit2 = new Point2d(50, 50);
+            AddLine(drw, 1000, 1000, 1100, 1050).Data.Layer.Data.Visible = false;
+            try
+            {
+                Run(Cmd("CommandZoomExtents"));
+                Extents2d view = DirectDrawUtil.VisibleWorldRect(drw);
+                Assert.Equal(0, view.Center.x, 3);
+                Assert.Equal(0, view.Center.y, 3);
+                Assert.True(Math.Min(view.Width, view.Height) >= 100 - 1e-6 && Math.Min(view.Width, view.Height) < 101);
+            }
+            finally { drw.Layer0.Data.Visible = true; }
+        }
+
+        [Fact]
         public void ZoomWindowShowsThePickedWindow()
         {
             Drawing drw = NewDrawing();
@@ -155,6 +173,15 @@ namespace Tests.Host
             Assert.Equal(15, view.Center.x, 3);
             Assert.Equal(20, view.Center.y, 3);
             Assert.True(Math.Abs(view.Width - 10) < 1e-3 || Math.Abs(view.Height - 20) < 1e-3);
+        }
+
+        [Fact]
+        public void GridSettingsCancelKeepsTheSettings()
+        {
+            Drawing drw = NewDrawing();
+            double dx = drw.Variables.GridDX;
+            Run(Cmd("CommandGridSettings"), Press<GridForm>(f => Field<UniEdit>(f, "DX").Value = dx + 5, "CancelBtn"));
+            Assert.Equal(dx, drw.Variables.GridDX);
         }
 
         [Fact]
@@ -329,6 +356,26 @@ namespace Tests.Host
         static void ClearHiddenSetting()
         {
             using (var config = new UserConfig(string.Empty)) config[string.Empty] = null;
+        }
+
+        [Fact]
+        public void BlockOfAnExistingNameReplacesItsContentForTheInserts()
+        {
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 10, 0);
+            AddLine(drw, 0, 50, 0, 80);
+            Func<bool>[] Make(double x, double y) => new[]
+            {
+                Dialog<CreateBlockForm>(f => f.Action = CreateBlockFormAction.PickObjects),
+                Pick(x, y), Key(Keys.Enter),
+                Dialog<CreateBlockForm>(f => { f.BlockName = "B2"; f.Action = CreateBlockFormAction.CreateBlockConvert; }),
+            };
+            Run(Cmd("CommandBlock"), Make(5, 0));
+            LinkListNode<BlockDefinition> block = drw.BlockByName("B2");
+            Run(Cmd("CommandBlock"), Make(0, 65));
+            Assert.Same(block, drw.BlockByName("B2"));
+            Assert.Equal(30, ((EntityLine)block.Data.Entities.Single()).Line.Length, 6);
+            Assert.All(drw.ModelSpace.Data.Entities, e => Assert.Same(block, ((EntityInsert)e).ReferencedBlock));
         }
 
         [Fact]
