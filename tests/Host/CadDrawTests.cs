@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
@@ -13,16 +16,158 @@ namespace Tests.Host
     [Collection("Program")]
     public class CadDrawTests
     {
+        /// <summary>The command as the program registered it, else made as the program would.</summary>
+        static IUserCommand Cmd(string name)
+        {
+            Type type = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD." + name);
+            var registered = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Program.MainForm);
+            return registered.Values.FirstOrDefault(c => c.GetType() == type) ?? (IUserCommand)System.Activator.CreateInstance(type, true);
+        }
+
+        /// <summary>
+        /// Gives the step from a timer of its own rather than from the driver's timer tick, so an
+        /// input the step starts (a pick that asks for the radius, ...) can get the next steps
+        /// (the timer does not tick again while its own tick runs).
+        /// </summary>
+        static Func<bool> Later(Func<bool> step)
+        {
+            bool posted = false, started = false;
+            return () =>
+            {
+                if (!posted)
+                {
+                    posted = true;
+                    var once = new Timer { Interval = 1 };
+                    once.Tick += delegate { once.Dispose(); started = true; if (!step()) posted = started = false; };
+                    once.Start();
+                }
+                return started && posted;
+            };
+        }
+
+        static Func<bool> P(double x, double y) => Later(Pick(x, y));
+
+        static Func<bool> K(Keys key) => Later(Key(key));
+
+        static Drawing NewDrawing()
+        {
+            CommandNew.Apply();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
+
+        static T Add<T>(Drawing drw, T e, bool selected = false) where T : Entity
+        {
+            CoreAPI.AddEntity(drw, e);
+            e.Selected = selected;
+            return e;
+        }
+
         [Fact]
         public void LineAddsALineFromEachPickToTheNext()
         {
-            CommandNew.Apply();
-            Drawing drw = CoreAPI.CurrentDrawing;
-            var cmd = (IUserCommand)System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD.CommandLine"), true);
-            Run(cmd, Pick(0, 0), Pick(10, 0), Pick(10, 5));
-            var lines = drw.ModelSpace.Data.Entities.OfType<EntityLine>().ToList();
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandLine"), P(0, 0), P(10, 0), P(10, 5));
+            var lines = All<EntityLine>(drw);
             Assert.Equal(2, lines.Count);
             Assert.Equal(10, lines[0].Line.Length, 6);
+        }
+
+        [Fact]
+        public void CircleByCenterAndRadiusP()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandCircle"), P(1, 1), P(4, 5));
+            Circle2d c = All<EntityCircle>(drw).Single().Circle;
+            Assert.Equal(1, c.Center.x, 6);
+            Assert.Equal(5, c.Radius, 6);
+        }
+
+        [Fact]
+        public void ArcThroughThreePicks()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArc"), P(10, 0), P(0, 10), P(-10, 0));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(10, a.Radius, 6);
+            Assert.Equal(0, a.Center.y, 6);
+        }
+
+        [Fact]
+        public void ArcCenterStartEndPutsTheEndOnTheCircle()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcCSE"), P(0, 0), P(5, 0), P(0, 20));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(5, a.Radius, 6);
+            Assert.Equal(5, a.End.y, 6);
+        }
+
+        [Fact]
+        public void ArcStartCenterAngleSweepsFromTheStart()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSCA"), P(5, 0), P(0, 0), P(0, 3));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(0, a.End.x, 6);
+            Assert.Equal(5, a.End.y, 6);
+        }
+
+        [Fact]
+        public void ArcStartCenterLengthTurnsCounterClockwiseFromTheStart()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSCL"), P(5, 0), P(0, 0), P(5, 5));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(5, a.Radius, 6);
+            Assert.Equal(5, a.Start.x, 6);
+            Assert.True(a.End.y > 0);
+        }
+
+        [Fact]
+        public void ArcStartEndAngleGivesTheIncludedAngle()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSEA"), P(0, 0), P(10, 0), P(0, 10));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(5 / Math.Sin(Math.PI / 4), a.Radius, 6);
+        }
+
+        [Fact]
+        public void ArcStartEndDirectionIsTangentAtTheStart()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSED"), P(0, 0), P(10, 0), P(0, 10));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(5, a.Radius, 6);
+        }
+
+        [Fact]
+        public void ArcStartEndRadiusRaisesASmallRadiusToHalfTheChord()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSER"), P(0, 0), P(10, 0), P(1, 0));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(5, a.Radius, 6);
+        }
+
+        [Fact]
+        public void DistanceShowsTheMeasuredLength()
+        {
+            NewDrawing();
+            Run(Cmd("CommandDistance"), P(0, 0), P(3, 4));
+            Assert.Contains("5", CoreAPI.TemporaryInfoText);
+        }
+
+        [Fact]
+        public void EnclosingCircleSurroundsTheSelection()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(-5, 0, 5, 0), true);
+            Run(Cmd("CommandEnclosingCircle"));
+            Circle2d c = All<EntityCircle>(drw).Single().Circle;
+            Assert.Equal(5, c.Radius, 6);
         }
     }
 }

@@ -102,8 +102,13 @@ namespace DALVEREX.DORROTRA
             OnMouseDown(pos);
         }
 
+        /// <summary>
+        /// A pick ends the input (InputPoint keeps the point first); inputs that take more than
+        /// one pick override it.
+        /// </summary>
         protected virtual void OnMouseDown(Point2d pos)
         {
+            InputResult = InputResult.OK;
         }
 
         public virtual void OnMouseUp()
