@@ -49,6 +49,18 @@ namespace Tests.Host
 
         static Func<bool> K(Keys key) => Later(Key(key));
 
+        /// <summary>A character typed to the active input (it opens the numeric entry).</summary>
+        static Func<bool> Type(char c) => Later(() =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            sink.OnKeyPress(c);
+            return true;
+        });
+
+        /// <summary>The numeric entry a typed character opened, ended with OK as typed.</summary>
+        static Func<bool> Typed() => Dialog<InputStringForm>(f => { });
+
         static Drawing NewDrawing()
         {
             CommandNew.Apply();
@@ -168,6 +180,83 @@ namespace Tests.Host
             Run(Cmd("CommandEnclosingCircle"));
             Circle2d c = All<EntityCircle>(drw).Single().Circle;
             Assert.Equal(5, c.Radius, 6);
+        }
+    
+        [Fact]
+        public void RectangleByTwoCorners()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandRectangle"), P(1, 1), P(5, 3));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.True(p.Closed);
+            Assert.Equal(8, p.Area, 6);
+        }
+
+        [Fact]
+        public void RectangleBoundingBoxOfTheSelection()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 2), true);
+            Run(Cmd("CommandRectangleBB"));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(16, p.Area, 6);
+        }
+
+        [Fact]
+        public void RectangleBySidesCenterAndAngle()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandRectangleXYC"), P(0, 0), P(4, 0), P(0, 0), P(0, 2), P(10, 5), P(10, 8));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(8, p.Area, 6);
+            Assert.Equal(10, p.Extents.Center.x, 6);
+            Assert.Equal(4, p.Extents.Height, 6);
+        }
+
+        [Fact]
+        public void EllipseByAxisEndsAndOtherRadius()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandEllipse"), P(-4, 0), P(4, 0), P(0, 2));
+            Ellipse2d e = All<EntityEllipse>(drw).Single().Ellipse;
+            Assert.Equal(4, e.MajorRadius, 6);
+            Assert.Equal(2, e.MinorRadius, 6);
+        }
+
+        [Fact]
+        public void PolygonWithTypedEdgeCount()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandNGon"), Type('6'), Typed(), P(0, 0), P(5, 0));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(6, p.NodeCount);
+        }
+
+        [Fact]
+        public void ObroundSwellsTheLineByTheRadius()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandObround"), P(0, 0), P(0, 1), P(10, 0));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(12, p.Extents.Width, 6);
+            Assert.Equal(2, p.Extents.Height, 6);
+        }
+
+        [Fact]
+        public void PointAddsAPointAtEachPick()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandPoint"), P(1, 2), P(3, 4));
+            Assert.Equal(2, All<EntityPoint>(drw).Count);
+        }
+
+        [Fact]
+        public void PolylineAddsAnEdgePerPick()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandPolyline"), P(0, 0), P(10, 0), P(10, 10), K(Keys.Enter));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(3, p.NodeCount);
         }
     }
 }
