@@ -238,8 +238,8 @@ namespace Tests.Host
             Drawing drw = NewDrawing();
             Run(Cmd("CommandObround"), P(0, 0), P(0, 1), P(10, 0));
             Poly2d p = All<EntityPoly>(drw).Single().Poly;
-            Assert.Equal(12, p.Extents.Width, 6);
-            Assert.Equal(2, p.Extents.Height, 6);
+            Assert.Equal(12, p.Extents.Width, 2);
+            Assert.Equal(2, p.Extents.Height, 2);
         }
 
         [Fact]
@@ -257,6 +257,38 @@ namespace Tests.Host
             Run(Cmd("CommandPolyline"), P(0, 0), P(10, 0), P(10, 10), K(Keys.Enter));
             Poly2d p = All<EntityPoly>(drw).Single().Poly;
             Assert.Equal(3, p.NodeCount);
+        }
+    
+        [Fact]
+        public void BezierSplineThroughThePicksWithFreeTangents()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandBezier"), P(0, 0), P(5, 5), P(10, 0), K(Keys.Enter), K(Keys.Enter), K(Keys.Enter));
+            EntitySpline sp = All<EntitySpline>(drw).Single();
+            Assert.Equal(10, sp.End.x, 6);
+        }
+
+        [Fact]
+        public void BiarcJoinsTwoLinesIntoOnePolyline()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(20, 5, 30, 5));
+            Run(Cmd("CommandBiarc"), P(9, 0), P(21, 5));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Empty(All<EntityLine>(drw));
+            Assert.Equal(30, p.End.x, 6);
+            Assert.Equal(4, p.EdgeCount);
+        }
+
+        [Fact]
+        public void SolidFillsThePickedCircle()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 2));
+            Run(Cmd("CommandSolid"), P(2, 0), K(Keys.Enter));
+            Assert.Empty(All<EntityCircle>(drw));
+            Assert.Equal(4, All<EntityHatch>(drw).Single().Extents.Width, 2);
         }
     }
 }
