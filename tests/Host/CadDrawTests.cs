@@ -290,5 +290,72 @@ namespace Tests.Host
             Assert.Empty(All<EntityCircle>(drw));
             Assert.Equal(4, All<EntityHatch>(drw).Single().Extents.Width, 2);
         }
+    
+        [Fact]
+        public void DimLinearMeasuresThePickedPoints()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandDimLinear"), P(0, 0), P(10, 0), P(5, 3));
+            Assert.Single(All<EntityDimLinear>(drw));
+        }
+
+        [Fact]
+        public void DimDiameterAndRadiusOfThePickedCircle()
+        {
+            foreach (string cmd in new[] { "CommandDimDiameter", "CommandDimRadius" })
+            {
+                Drawing drw = NewDrawing();
+                Add(drw, new EntityCircle(0, 0, 5));
+                Run(Cmd(cmd), P(5, 0), P(8, 8));
+                Assert.Single(All<EntityDimCircular>(drw));
+            }
+        }
+
+        [Fact]
+        public void DimLeaderWithTypedText()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandDimLeader"), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "A1"), P(0, 0), P(10, 10));
+            Assert.Single(All<EntityDimLeader>(drw));
+            Assert.Equal("A1", All<EntityText>(drw).Single().Text);
+        }
+
+        [Fact]
+        public void DimPositionOfTheSelectedCircleAndThePickedPoint()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(10, 10, 2));
+            Run(Cmd("CommandDimPosition"), P(0, 0), P(12, 10), K(Keys.Enter), P(20, 5));
+            Assert.Equal(2, All<EntityDimPosition>(drw).Count);
+            Assert.Single(All<EntityInsert>(drw));
+        }
+
+        [Fact]
+        public void DimSettingsTakesTheDialogsSettings()
+        {
+            Drawing drw = NewDrawing();
+            drw.Modified = false;
+            Run(Cmd("CommandDimSettings"), Dialog<DimSettingsForm>(f => { }));
+            Assert.True(drw.Modified);
+        }
+
+        [Fact]
+        public void DimAngularBetweenTwoPickedLines()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(10, 0, 20, 0));
+            Add(drw, new EntityLine(0, 10, 0, 20));
+            Run(Cmd("CommandDimAngular"), P(15, 0), P(0, 15), P(8, 8));
+            Assert.Single(All<EntityDimAngular>(drw));
+        }
+
+        [Fact]
+        public void SketchAddsThePickedStroke()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandSketch"), P(0, 0), P(5, 0), P(5, 5), K(Keys.Enter));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(5, p.End.y, 6);
+        }
     }
 }
