@@ -357,5 +357,25 @@ namespace Tests.Host
             Poly2d p = All<EntityPoly>(drw).Single().Poly;
             Assert.Equal(5, p.End.y, 6);
         }
+    
+        [Fact]
+        public void TextTakesTheTypedLine()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandText"), P(0, 0), P(0, 3), Type('H'), Type('i'), K(Keys.Enter));
+            EntityText t = All<EntityText>(drw).Single();
+            Assert.Equal("Hi", t.Text);
+            Assert.Equal(3, t.Height, 6);
+        }
+
+        [Fact]
+        public void AttDefReplacesThePickedText()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandText"), P(0, 0), P(0, 3), Type('H'), Type('i'), K(Keys.Enter));
+            Run(Cmd("CommandAttDef"), P(0.5, 1), Dialog<AttDefForm>(f => { }));
+            Assert.Equal("Hi", All<EntityText>(drw).OfType<EntityAttDef>().Single().Text);
+            Assert.Single(All<EntityText>(drw));
+        }
     }
 }
