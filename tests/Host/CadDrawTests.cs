@@ -377,5 +377,63 @@ namespace Tests.Host
             Assert.Equal("Hi", All<EntityText>(drw).OfType<EntityAttDef>().Single().Text);
             Assert.Single(All<EntityText>(drw));
         }
+    
+        static void AssertLine(Drawing drw, double x1, double y1, double x2, double y2)
+        {
+            Assert.Contains(All<EntityLine>(drw), e => e.Line.Start.Distance(new Point2d(x1, y1)) < 1e-6 && e.Line.End.Distance(new Point2d(x2, y2)) < 1e-6);
+        }
+
+        [Fact]
+        public void MoveTranslatesTheSelectionFromTheBasePoint()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0), true);
+            Run(Cmd("CommandMove"), P(0, 0), P(2, 3));
+            AssertLine(drw, 2, 3, 7, 3);
+            Assert.Single(All<EntityLine>(drw));
+        }
+
+        [Fact]
+        public void MirrorAddsTheMirroredCopyAndKeepsTheOriginal()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(1, 0, 5, 0), true);
+            Run(Cmd("CommandMirror"), P(0, 0), P(0, 10));
+            AssertLine(drw, -1, 0, -5, 0);
+            AssertLine(drw, 1, 0, 5, 0);
+        }
+
+        [Fact]
+        public void RotateAddsTheTurnedCopy()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0), true);
+            Run(Cmd("CommandRotate"), P(0, 0), P(0, 10));
+            AssertLine(drw, 0, 0, 0, 5);
+        }
+
+        [Fact]
+        public void ScaleByThePickedDistance()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0), true);
+            Run(Cmd("CommandScale"), P(0, 0), P(0, 2));
+            AssertLine(drw, 0, 0, 10, 0);
+            Assert.Single(All<EntityLine>(drw));
+        }
+
+        [Fact]
+        public void EraseRemovesTheSelection()
+        {
+            foreach (string cmd in new[] { "CommandErase", "CommandErase2" })
+            {
+                Drawing drw = NewDrawing();
+                Add(drw, new EntityLine(0, 0, 5, 0), true);
+                Add(drw, new EntityCircle(0, 0, 1));
+                Run(Cmd(cmd));
+                Assert.Empty(All<EntityLine>(drw));
+                Assert.Single(All<EntityCircle>(drw));
+            }
+        }
     }
 }
