@@ -435,5 +435,74 @@ namespace Tests.Host
                 Assert.Single(All<EntityCircle>(drw));
             }
         }
+    
+        [Fact]
+        public void StretchMovesTheGripsInTheCrossingWindow()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandStretch"), P(14, 30), P(8, -30), K(Keys.Enter), P(10, 0), P(15, 0));
+            AssertLine(drw, 0, 0, 15, 0);
+        }
+
+        [Fact]
+        public void SuperMoveMovesThePickedEntity()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandSuperMove"), P(5, 0), P(5, 3));
+            AssertLine(drw, 0, 3, 10, 3);
+        }
+
+        [Fact]
+        public void OffsetAddsTheParallelOnThePickedSide()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandOffset"), P(0, 0), P(0, 2), P(5, 0), P(5, 5));
+            AssertLine(drw, 0, 2, 10, 2);
+        }
+
+        [Fact]
+        public void MultiOffsetAddsTheOffsetOutlineAndKeepsTheOriginal()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 5), true);
+            Run(Cmd("CommandMultiOffset"), P(0, 0), P(0, 1));
+            Assert.Equal(2, drw.ModelSpace.Data.Entities.Count);
+            Assert.Contains(drw.ModelSpace.Data.Entities, e => Math.Abs(e.Extents.Width - 10) > 1);
+        }
+
+        [Fact]
+        public void MultiCopyCopiesTheSelectionToEachPick()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0), true);
+            Run(Cmd("CommandMultiCopy"), P(0, 0), P(0, 5), P(0, 10));
+            AssertLine(drw, 0, 0, 5, 0);
+            AssertLine(drw, 0, 5, 5, 5);
+            AssertLine(drw, 0, 10, 5, 10);
+        }
+
+        [Fact]
+        public void JoinMakesOnePolylineOfTheTouchingLines()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0), true);
+            Add(drw, new EntityLine(5, 0, 5, 5), true);
+            Run(Cmd("CommandJoin"), P(0, 0), P(0, 0.1));
+            Assert.Empty(All<EntityLine>(drw));
+            Assert.Equal(3, All<EntityPoly>(drw).Single().Poly.NodeCount);
+        }
+
+        [Fact]
+        public void FilletZeroExtendsTheTwoLinesToTheirCorner()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(12, 2, 12, 10));
+            Run(Cmd("CommandFilletZero"), P(5, 0), P(12, 6));
+            AssertLine(drw, 0, 0, 12, 0);
+        }
     }
 }
