@@ -504,5 +504,46 @@ namespace Tests.Host
             Run(Cmd("CommandFilletZero"), P(5, 0), P(12, 6));
             AssertLine(drw, 0, 0, 12, 0);
         }
+    
+        [Fact]
+        public void SwellAddsTheOutlineAroundTheSelection()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandSwell"), P(5, 0), K(Keys.Enter), P(0, 0), P(0, 1));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(12, p.Extents.Width, 2);
+        }
+
+        [Fact]
+        public void BPolyAddsTheBoundaryAroundThePick()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(10, 0, 10, 10));
+            Add(drw, new EntityLine(10, 10, 0, 10));
+            Add(drw, new EntityLine(0, 10, 0, 0));
+            Run(Cmd("CommandBPoly"), P(5, 5));
+            Assert.Equal(100, Math.Abs(All<EntityPoly>(drw).Single().Poly.Area), 6);
+        }
+
+        [Fact]
+        public void ProjectionStretchesAcrossTheTilt()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandProjection"), P(5, 0), P(0, 0), P(10, 0), P(1, Math.Sqrt(3)));
+            AssertLine(drw, 0, 0, 20, 0);
+            Assert.Single(All<EntityLine>(drw));
+        }
+
+        [Fact]
+        public void QuickScaleFromTheMeasuredToTheTypedDistance()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0), true);
+            Run(Cmd("CommandQuickScale"), P(0, 0), P(0, 5), Type('1'), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "10"));
+            AssertLine(drw, -5, 0, 15, 0);
+        }
     }
 }
