@@ -19,7 +19,7 @@ namespace Tests.Host
         /// <summary>The command as the program registered it, else made as the program would.</summary>
         static IUserCommand Cmd(string name)
         {
-            Type type = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD." + name);
+            Type type = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD." + name, true);
             var registered = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Program.MainForm);
             return registered.Values.FirstOrDefault(c => c.GetType() == type) ?? (IUserCommand)System.Activator.CreateInstance(type, true);
         }
@@ -544,6 +544,36 @@ namespace Tests.Host
             Add(drw, new EntityLine(0, 0, 10, 0), true);
             Run(Cmd("CommandQuickScale"), P(0, 0), P(0, 5), Type('1'), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "10"));
             AssertLine(drw, -5, 0, 15, 0);
+        }
+    
+        [Fact]
+        public void BooleanUnitesThePickedCircles()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 5));
+            Add(drw, new EntityCircle(6, 0, 5));
+            Run(Cmd("CommandBoolean"), P(-5, 0), P(11, 0), K(Keys.Enter));
+            Assert.Empty(All<EntityCircle>(drw));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(16, p.Extents.Width, 2);
+        }
+
+        [Fact]
+        public void UnswellGivesTheCenterLineOfTheObround()
+        {
+            Drawing drw = NewDrawing();
+            var obround = new Poly2d();
+            obround.Add(new Arc2d(new Point2d(0, -1), new Point2d(10, -1), 0));
+            obround.Add(new Arc2d(new Point2d(10, -1), new Point2d(10, 1), 1));
+            obround.Add(new Arc2d(new Point2d(10, 1), new Point2d(0, 1), 0));
+            obround.Add(new Arc2d(new Point2d(0, 1), new Point2d(0, -1), 1));
+            obround.Closed = true;
+            Add(drw, new EntityPoly(obround), true);
+            Run(Cmd("Commands.CommandUnswell"), P(0, 0), P(0, 2));
+            Assert.Equal(2, All<EntityPoly>(drw).Count);
+            Poly2d p = All<EntityPoly>(drw).Last().Poly;
+            Assert.Equal(10, p.Extents.Width, 2);
+            Assert.Equal(0, p.Extents.Height, 2);
         }
     }
 }
