@@ -575,5 +575,34 @@ namespace Tests.Host
             Assert.Equal(10, p.Extents.Width, 2);
             Assert.Equal(0, p.Extents.Height, 2);
         }
+    
+        [Fact]
+        public void PocketingFillsTheSelectedOutlineWithPaths()
+        {
+            Drawing drw = NewDrawing();
+            var square = new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true };
+            Add(drw, new EntityPoly(square), true);
+            Run(Cmd("Pocketing.CommandPocketing"), P(0, 0), P(10, 0), P(0, 0), P(0, 1));
+            Assert.True(All<EntityPoly>(drw).Count > 1);
+            Assert.All(All<EntityPoly>(drw), e => Assert.True(e.Poly.Extents.Width <= 10 + 1e-6));
+        }
+
+        [Fact]
+        public void PuzzleCutsTheBoxIntoTheDialogsRowsAndColumns()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("Puzzle.CommandPuzzle"), Dialog<DALVEREX.DORROTRA.CAD.Puzzle.PuzzleForm>(f => { }), P(0, 0), P(30, 20));
+            Assert.True(All<EntityPoly>(drw).Count > 1);
+            Assert.Contains(All<EntityPoly>(drw), e => e.Poly.Closed && Math.Abs(e.Poly.Area) > 599);
+        }
+
+        [Fact]
+        public void ImageStopsAtItsLicenceCheck()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandImage"));
+            // Its file dialog is not reached (the licence stand-in refuses), so nothing is added.
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+        }
     }
 }
