@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
@@ -13,16 +16,593 @@ namespace Tests.Host
     [Collection("Program")]
     public class CadDrawTests
     {
+        /// <summary>The command as the program registered it, else made as the program would.</summary>
+        static IUserCommand Cmd(string name)
+        {
+            Type type = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD." + name, true);
+            var registered = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Program.MainForm);
+            return registered.Values.FirstOrDefault(c => c.GetType() == type) ?? (IUserCommand)System.Activator.CreateInstance(type, true);
+        }
+
+        /// <summary>
+        /// Gives the step from a timer of its own rather than from the driver's timer tick, so an
+        /// input the step starts (a pick that asks for the radius, ...) can get the next steps
+        /// (the timer does not tick again while its own tick runs).
+        /// </summary>
+        static Func<bool> Later(Func<bool> step)
+        {
+            bool posted = false, started = false;
+            return () =>
+            {
+                if (!posted)
+                {
+                    posted = true;
+                    var once = new Timer { Interval = 1 };
+                    once.Tick += delegate { once.Dispose(); started = true; if (!step()) posted = started = false; };
+                    once.Start();
+                }
+                return started && posted;
+            };
+        }
+
+        static Func<bool> P(double x, double y) => Later(Pick(x, y));
+
+        static Func<bool> K(Keys key) => Later(Key(key));
+
+        /// <summary>A character typed to the active input (it opens the numeric entry).</summary>
+        static Func<bool> Type(char c) => Later(() =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            sink.OnKeyPress(c);
+            return true;
+        });
+
+        /// <summary>The numeric entry a typed character opened, ended with OK as typed.</summary>
+        static Func<bool> Typed() => Dialog<InputStringForm>(f => { });
+
+        static Drawing NewDrawing()
+        {
+            CommandNew.Apply();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
+
+        static T Add<T>(Drawing drw, T e, bool selected = false) where T : Entity
+        {
+            CoreAPI.AddEntity(drw, e);
+            e.Selected = selected;
+            return e;
+        }
+
         [Fact]
         public void LineAddsALineFromEachPickToTheNext()
         {
-            CommandNew.Apply();
-            Drawing drw = CoreAPI.CurrentDrawing;
-            var cmd = (IUserCommand)System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD.CommandLine"), true);
-            Run(cmd, Pick(0, 0), Pick(10, 0), Pick(10, 5));
-            var lines = drw.ModelSpace.Data.Entities.OfType<EntityLine>().ToList();
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandLine"), P(0, 0), P(10, 0), P(10, 5));
+            var lines = All<EntityLine>(drw);
             Assert.Equal(2, lines.Count);
             Assert.Equal(10, lines[0].Line.Length, 6);
+        }
+
+        [Fact]
+        public void CircleByCenterAndRadiusP()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandCircle"), P(1, 1), P(4, 5));
+            Circle2d c = All<EntityCircle>(drw).Single().Circle;
+            Assert.Equal(1, c.Center.x, 6);
+            Assert.Equal(5, c.Radius, 6);
+        }
+
+        [Fact]
+        public void ArcThroughThreePicks()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArc"), P(10, 0), P(0, 10), P(-10, 0));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(10, a.Radius, 6);
+            Assert.Equal(0, a.Center.y, 6);
+        }
+
+        [Fact]
+        public void ArcCenterStartEndPutsTheEndOnTheCircle()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcCSE"), P(0, 0), P(5, 0), P(0, 20));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(5, a.Radius, 6);
+            Assert.Equal(5, a.End.y, 6);
+        }
+
+        [Fact]
+        public void ArcStartCenterAngleSweepsFromTheStart()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSCA"), P(5, 0), P(0, 0), P(0, 3));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(0, a.End.x, 6);
+            Assert.Equal(5, a.End.y, 6);
+        }
+
+        [Fact]
+        public void ArcStartCenterLengthTurnsCounterClockwiseFromTheStart()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSCL"), P(5, 0), P(0, 0), P(5, 5));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(5, a.Radius, 6);
+            Assert.Equal(5, a.Start.x, 6);
+            Assert.True(a.End.y > 0);
+        }
+
+        [Fact]
+        public void ArcStartEndAngleGivesTheIncludedAngle()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSEA"), P(0, 0), P(10, 0), P(0, 10));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(5 / Math.Sin(Math.PI / 4), a.Radius, 6);
+        }
+
+        [Fact]
+        public void ArcStartEndDirectionIsTangentAtTheStart()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSED"), P(0, 0), P(10, 0), P(0, 10));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(5, a.Radius, 6);
+        }
+
+        [Fact]
+        public void ArcStartEndRadiusRaisesASmallRadiusToHalfTheChord()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSER"), P(0, 0), P(10, 0), P(1, 0));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(5, a.Radius, 6);
+        }
+
+        [Fact]
+        public void DistanceShowsTheMeasuredLength()
+        {
+            NewDrawing();
+            Run(Cmd("CommandDistance"), P(0, 0), P(3, 4));
+            Assert.Contains("5", CoreAPI.TemporaryInfoText);
+        }
+
+        [Fact]
+        public void EnclosingCircleSurroundsTheSelection()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(-5, 0, 5, 0), true);
+            Run(Cmd("CommandEnclosingCircle"));
+            Circle2d c = All<EntityCircle>(drw).Single().Circle;
+            Assert.Equal(5, c.Radius, 6);
+        }
+    
+        [Fact]
+        public void RectangleByTwoCorners()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandRectangle"), P(1, 1), P(5, 3));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.True(p.Closed);
+            Assert.Equal(8, p.Area, 6);
+        }
+
+        [Fact]
+        public void RectangleBoundingBoxOfTheSelection()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 2), true);
+            Run(Cmd("CommandRectangleBB"));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(16, p.Area, 6);
+        }
+
+        [Fact]
+        public void RectangleBySidesCenterAndAngle()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandRectangleXYC"), P(0, 0), P(4, 0), P(0, 0), P(0, 2), P(10, 5), P(10, 8));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(8, p.Area, 6);
+            Assert.Equal(10, p.Extents.Center.x, 6);
+            Assert.Equal(4, p.Extents.Height, 6);
+        }
+
+        [Fact]
+        public void EllipseByAxisEndsAndOtherRadius()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandEllipse"), P(-4, 0), P(4, 0), P(0, 2));
+            Ellipse2d e = All<EntityEllipse>(drw).Single().Ellipse;
+            Assert.Equal(4, e.MajorRadius, 6);
+            Assert.Equal(2, e.MinorRadius, 6);
+        }
+
+        [Fact]
+        public void PolygonWithTypedEdgeCount()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandNGon"), Type('6'), Typed(), P(0, 0), P(5, 0));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(6, p.NodeCount);
+        }
+
+        [Fact]
+        public void ObroundSwellsTheLineByTheRadius()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandObround"), P(0, 0), P(0, 1), P(10, 0));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(12, p.Extents.Width, 2);
+            Assert.Equal(2, p.Extents.Height, 2);
+        }
+
+        [Fact]
+        public void PointAddsAPointAtEachPick()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandPoint"), P(1, 2), P(3, 4));
+            Assert.Equal(2, All<EntityPoint>(drw).Count);
+        }
+
+        [Fact]
+        public void PolylineAddsAnEdgePerPick()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandPolyline"), P(0, 0), P(10, 0), P(10, 10), K(Keys.Enter));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(3, p.NodeCount);
+        }
+    
+        [Fact]
+        public void BezierSplineThroughThePicksWithFreeTangents()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandBezier"), P(0, 0), P(5, 5), P(10, 0), K(Keys.Enter), K(Keys.Enter), K(Keys.Enter));
+            EntitySpline sp = All<EntitySpline>(drw).Single();
+            Assert.Equal(10, sp.End.x, 6);
+        }
+
+        [Fact]
+        public void BiarcJoinsTwoLinesIntoOnePolyline()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(20, 5, 30, 5));
+            Run(Cmd("CommandBiarc"), P(9, 0), P(21, 5));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Empty(All<EntityLine>(drw));
+            Assert.Equal(30, p.End.x, 6);
+            Assert.Equal(4, p.EdgeCount);
+        }
+
+        [Fact]
+        public void SolidFillsThePickedCircle()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 2));
+            Run(Cmd("CommandSolid"), P(2, 0), K(Keys.Enter));
+            Assert.Empty(All<EntityCircle>(drw));
+            Assert.Equal(4, All<EntityHatch>(drw).Single().Extents.Width, 2);
+        }
+    
+        [Fact]
+        public void DimLinearMeasuresThePickedPoints()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandDimLinear"), P(0, 0), P(10, 0), P(5, 3));
+            Assert.Single(All<EntityDimLinear>(drw));
+        }
+
+        [Fact]
+        public void DimDiameterAndRadiusOfThePickedCircle()
+        {
+            foreach (string cmd in new[] { "CommandDimDiameter", "CommandDimRadius" })
+            {
+                Drawing drw = NewDrawing();
+                Add(drw, new EntityCircle(0, 0, 5));
+                Run(Cmd(cmd), P(5, 0), P(8, 8));
+                Assert.Single(All<EntityDimCircular>(drw));
+            }
+        }
+
+        [Fact]
+        public void DimLeaderWithTypedText()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandDimLeader"), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "A1"), P(0, 0), P(10, 10));
+            Assert.Single(All<EntityDimLeader>(drw));
+            Assert.Equal("A1", All<EntityText>(drw).Single().Text);
+        }
+
+        [Fact]
+        public void DimPositionOfTheSelectedCircleAndThePickedPoint()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(10, 10, 2));
+            Run(Cmd("CommandDimPosition"), P(0, 0), P(12, 10), K(Keys.Enter), P(20, 5));
+            Assert.Equal(2, All<EntityDimPosition>(drw).Count);
+            Assert.Single(All<EntityInsert>(drw));
+        }
+
+        [Fact]
+        public void DimSettingsTakesTheDialogsSettings()
+        {
+            Drawing drw = NewDrawing();
+            drw.Modified = false;
+            Run(Cmd("CommandDimSettings"), Dialog<DimSettingsForm>(f => { }));
+            Assert.True(drw.Modified);
+        }
+
+        [Fact]
+        public void DimAngularBetweenTwoPickedLines()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(10, 0, 20, 0));
+            Add(drw, new EntityLine(0, 10, 0, 20));
+            Run(Cmd("CommandDimAngular"), P(15, 0), P(0, 15), P(8, 8));
+            Assert.Single(All<EntityDimAngular>(drw));
+        }
+
+        [Fact]
+        public void SketchAddsThePickedStroke()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandSketch"), P(0, 0), P(5, 0), P(5, 5), K(Keys.Enter));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(5, p.End.y, 6);
+        }
+    
+        [Fact]
+        public void TextTakesTheTypedLine()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandText"), P(0, 0), P(0, 3), Type('H'), Type('i'), K(Keys.Enter));
+            EntityText t = All<EntityText>(drw).Single();
+            Assert.Equal("Hi", t.Text);
+            Assert.Equal(3, t.Height, 6);
+        }
+
+        [Fact]
+        public void AttDefReplacesThePickedText()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandText"), P(0, 0), P(0, 3), Type('H'), Type('i'), K(Keys.Enter));
+            Run(Cmd("CommandAttDef"), P(0.5, 1), Dialog<AttDefForm>(f => { }));
+            Assert.Equal("Hi", All<EntityText>(drw).OfType<EntityAttDef>().Single().Text);
+            Assert.Single(All<EntityText>(drw));
+        }
+    
+        static void AssertLine(Drawing drw, double x1, double y1, double x2, double y2)
+        {
+            Assert.Contains(All<EntityLine>(drw), e => e.Line.Start.Distance(new Point2d(x1, y1)) < 1e-6 && e.Line.End.Distance(new Point2d(x2, y2)) < 1e-6);
+        }
+
+        [Fact]
+        public void MoveTranslatesTheSelectionFromTheBasePoint()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0), true);
+            Run(Cmd("CommandMove"), P(0, 0), P(2, 3));
+            AssertLine(drw, 2, 3, 7, 3);
+            Assert.Single(All<EntityLine>(drw));
+        }
+
+        [Fact]
+        public void MirrorAddsTheMirroredCopyAndKeepsTheOriginal()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(1, 0, 5, 0), true);
+            Run(Cmd("CommandMirror"), P(0, 0), P(0, 10));
+            AssertLine(drw, -1, 0, -5, 0);
+            AssertLine(drw, 1, 0, 5, 0);
+        }
+
+        [Fact]
+        public void RotateAddsTheTurnedCopy()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0), true);
+            Run(Cmd("CommandRotate"), P(0, 0), P(0, 10));
+            AssertLine(drw, 0, 0, 0, 5);
+        }
+
+        [Fact]
+        public void ScaleByThePickedDistance()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0), true);
+            Run(Cmd("CommandScale"), P(0, 0), P(0, 2));
+            AssertLine(drw, 0, 0, 10, 0);
+            Assert.Single(All<EntityLine>(drw));
+        }
+
+        [Fact]
+        public void EraseRemovesTheSelection()
+        {
+            foreach (string cmd in new[] { "CommandErase", "CommandErase2" })
+            {
+                Drawing drw = NewDrawing();
+                Add(drw, new EntityLine(0, 0, 5, 0), true);
+                Add(drw, new EntityCircle(0, 0, 1));
+                Run(Cmd(cmd));
+                Assert.Empty(All<EntityLine>(drw));
+                Assert.Single(All<EntityCircle>(drw));
+            }
+        }
+    
+        [Fact]
+        public void StretchMovesTheGripsInTheCrossingWindow()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandStretch"), P(14, 30), P(8, -30), K(Keys.Enter), P(10, 0), P(15, 0));
+            AssertLine(drw, 0, 0, 15, 0);
+        }
+
+        [Fact]
+        public void SuperMoveMovesThePickedEntity()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandSuperMove"), P(5, 0), P(5, 3));
+            AssertLine(drw, 0, 3, 10, 3);
+        }
+
+        [Fact]
+        public void OffsetAddsTheParallelOnThePickedSide()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandOffset"), P(0, 0), P(0, 2), P(5, 0), P(5, 5));
+            AssertLine(drw, 0, 2, 10, 2);
+        }
+
+        [Fact]
+        public void MultiOffsetAddsTheOffsetOutlineAndKeepsTheOriginal()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 5), true);
+            Run(Cmd("CommandMultiOffset"), P(0, 0), P(0, 1));
+            Assert.Equal(2, drw.ModelSpace.Data.Entities.Count);
+            Assert.Contains(drw.ModelSpace.Data.Entities, e => Math.Abs(e.Extents.Width - 10) > 1);
+        }
+
+        [Fact]
+        public void MultiCopyCopiesTheSelectionToEachPick()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0), true);
+            Run(Cmd("CommandMultiCopy"), P(0, 0), P(0, 5), P(0, 10));
+            AssertLine(drw, 0, 0, 5, 0);
+            AssertLine(drw, 0, 5, 5, 5);
+            AssertLine(drw, 0, 10, 5, 10);
+        }
+
+        [Fact]
+        public void JoinMakesOnePolylineOfTheTouchingLines()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0), true);
+            Add(drw, new EntityLine(5, 0, 5, 5), true);
+            Run(Cmd("CommandJoin"), P(0, 0), P(0, 0.1));
+            Assert.Empty(All<EntityLine>(drw));
+            Assert.Equal(3, All<EntityPoly>(drw).Single().Poly.NodeCount);
+        }
+
+        [Fact]
+        public void FilletZeroExtendsTheTwoLinesToTheirCorner()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(12, 2, 12, 10));
+            Run(Cmd("CommandFilletZero"), P(5, 0), P(12, 6));
+            AssertLine(drw, 0, 0, 12, 0);
+        }
+    
+        [Fact]
+        public void SwellAddsTheOutlineAroundTheSelection()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandSwell"), P(5, 0), K(Keys.Enter), P(0, 0), P(0, 1));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(12, p.Extents.Width, 2);
+        }
+
+        [Fact]
+        public void BPolyAddsTheBoundaryAroundThePick()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(10, 0, 10, 10));
+            Add(drw, new EntityLine(10, 10, 0, 10));
+            Add(drw, new EntityLine(0, 10, 0, 0));
+            Run(Cmd("CommandBPoly"), P(5, 5));
+            Assert.Equal(100, Math.Abs(All<EntityPoly>(drw).Single().Poly.Area), 6);
+        }
+
+        [Fact]
+        public void ProjectionStretchesAcrossTheTilt()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandProjection"), P(5, 0), P(0, 0), P(10, 0), P(1, Math.Sqrt(3)));
+            AssertLine(drw, 0, 0, 20, 0);
+            Assert.Single(All<EntityLine>(drw));
+        }
+
+        [Fact]
+        public void QuickScaleFromTheMeasuredToTheTypedDistance()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0), true);
+            Run(Cmd("CommandQuickScale"), P(0, 0), P(0, 5), Type('1'), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "10"));
+            AssertLine(drw, -5, 0, 15, 0);
+        }
+    
+        [Fact]
+        public void BooleanUnitesThePickedCircles()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 5));
+            Add(drw, new EntityCircle(6, 0, 5));
+            Run(Cmd("CommandBoolean"), P(-5, 0), P(11, 0), K(Keys.Enter));
+            Assert.Empty(All<EntityCircle>(drw));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(16, p.Extents.Width, 2);
+        }
+
+        [Fact]
+        public void UnswellGivesTheCenterLineOfTheObround()
+        {
+            Drawing drw = NewDrawing();
+            var obround = new Poly2d();
+            obround.Add(new Arc2d(new Point2d(0, -1), new Point2d(10, -1), 0));
+            obround.Add(new Arc2d(new Point2d(10, -1), new Point2d(10, 1), 1));
+            obround.Add(new Arc2d(new Point2d(10, 1), new Point2d(0, 1), 0));
+            obround.Add(new Arc2d(new Point2d(0, 1), new Point2d(0, -1), 1));
+            obround.Closed = true;
+            Add(drw, new EntityPoly(obround), true);
+            Run(Cmd("Commands.CommandUnswell"), P(0, 0), P(0, 2));
+            Assert.Equal(2, All<EntityPoly>(drw).Count);
+            Poly2d p = All<EntityPoly>(drw).Last().Poly;
+            Assert.Equal(10, p.Extents.Width, 2);
+            Assert.Equal(0, p.Extents.Height, 2);
+        }
+    
+        [Fact]
+        public void PocketingFillsTheSelectedOutlineWithPaths()
+        {
+            Drawing drw = NewDrawing();
+            var square = new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true };
+            Add(drw, new EntityPoly(square), true);
+            Run(Cmd("Pocketing.CommandPocketing"), P(0, 0), P(10, 0), P(0, 0), P(0, 1));
+            Assert.True(All<EntityPoly>(drw).Count > 1);
+            Assert.All(All<EntityPoly>(drw), e => Assert.True(e.Poly.Extents.Width <= 10 + 1e-6));
+        }
+
+        [Fact]
+        public void PuzzleCutsTheBoxIntoTheDialogsRowsAndColumns()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("Puzzle.CommandPuzzle"), Dialog<DALVEREX.DORROTRA.CAD.Puzzle.PuzzleForm>(f => { }), P(0, 0), P(30, 20));
+            Assert.True(All<EntityPoly>(drw).Count > 1);
+            Assert.Contains(All<EntityPoly>(drw), e => e.Poly.Closed && Math.Abs(e.Poly.Area) > 599);
+        }
+
+        [Fact]
+        public void ImageStopsAtItsLicenceCheck()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandImage"));
+            // Its file dialog is not reached (the licence stand-in refuses), so nothing is added.
+            Assert.Empty(drw.ModelSpace.Data.Entities);
         }
     }
 }
