@@ -8754,7 +8754,7 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// On a closed poly the index wraps round: -1 is the last node, NodeCount the first.
+		/// The index wraps round: -1 is the last node, NodeCount the first.
 		/// </summary>
 		public PolyPoint2d this[int idx]
 		{
@@ -8765,7 +8765,7 @@ namespace DALVEREX.Genamo
 		private int Wrap(int idx)
 		{
 			int n = Points.Count;
-			return Closed && n > 0 ? ((idx % n) + n) % n : idx;
+			return n > 0 ? ((idx % n) + n) % n : idx;
 		}
 
 		public PolyPoint2d First
@@ -8959,7 +8959,8 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The open polygon from parameter t0 to t1 (0 to 1 along the length, t0 &lt; t1).
+		/// The open polygon from parameter t0 to t1 (0 to 1 along the length, t0 &lt; t1); each node
+		/// keeps the Tag of the node that starts its edge here (the end node, of the node it is).
 		/// </summary>
 		Poly2d Piece(double t0, double t1)
 		{
@@ -8976,6 +8977,8 @@ namespace DALVEREX.Genamo
 					continue;
 				Arc2d piece = new Arc2d(a.PointAt(s), a.PointAt(t), a.Linear ? 0 : Math.Tan(a.Sweep * (t - s) / 4));
 				res.Add(piece);
+				res[-2].Tag = this[i].Tag;
+				res[-1].Tag = t >= 1 ? this[i + 1].Tag : this[i].Tag;
 			}
 			return res;
 		}
@@ -9568,12 +9571,13 @@ namespace DALVEREX.Genamo
 		/// The offset outline in lines and arcs, dist to the right of the direction of travel,
 		/// corners filled as gap says (limit caps an extended corner as a multiple of dist): an
 		/// open polygon's moved edges joined, a closed one's trimmed of its loops (Offset2d);
-		/// where a closed outline falls apart, the longest piece.
+		/// where a closed outline falls apart, the longest piece. With keep, each node carries the
+		/// Tag of the node that starts the nearest edge of this polygon (see KeepTags).
 		/// </summary>
 		public Poly2d Offset(double dist, OffsetGapType gap, double limit = 0, bool keep = false)
 		{
 			if (!Closed)
-				return RawOffset(dist, gap, limit);
+				return KeepTags(RawOffset(dist, gap, limit), keep);
 			double reach = gap == OffsetGapType.Square ? Math.Abs(dist) : (limit > 0 ? limit : 2.0) * Math.Abs(dist);
 			Region2d r = Offset2d.GetTrimmed(this, dist, reach, gap);
 			Poly2d best = null;
@@ -9585,7 +9589,28 @@ namespace DALVEREX.Genamo
 			best.Closed = Closed;
 			if (Closed && best.Direction != Direction)
 				best.Reverse();
-			return best;
+			return KeepTags(best, keep);
+		}
+
+		/// <summary>
+		/// Each node of the offset res gets the Tag of the node of this polygon that starts the edge
+		/// nearest to the middle of the offset edge the node starts (a rounded corner takes the
+		/// earlier of its two edges).
+		/// </summary>
+		Poly2d KeepTags(Poly2d res, bool keep)
+		{
+			if (!keep || EdgeCount == 0)
+				return res;
+			for (int k = 0; k < res.NodeCount; k++)
+			{
+				Point2d m = k < res.EdgeCount ? res.Arc(k).MidPoint : res[k];
+				int near = 0;
+				for (int j = 1; j < EdgeCount; j++)
+					if (Arc(j).Distance(m) < Arc(near).Distance(m))
+						near = j;
+				res[k].Tag = this[near].Tag;
+			}
+			return res;
 		}
 
 		public Poly2d OffsetRound(double dist)
