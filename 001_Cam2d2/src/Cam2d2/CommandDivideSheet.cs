@@ -157,7 +157,8 @@ namespace Cam2d2
 
             Region2d diffreg = new Region2d(sheet.Geometry);
             diffreg.Polys.AddRange(subtr);
-            Region2d union = diffreg.Union();
+            // The clockwise strips take away where they are added: the union by positive winding.
+            Region2d union = PolyClip2d.Union(diffreg, false, false);
             List<Region2d> split = union.NormalizeSplit();
             foreach (var reg in split)
             {
