@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The CAM commands N..Z as the program runs them: each command's Execute given its picks,
+    /// keys and dialogs; where a licence check stands first, its step just behind the check is
+    /// run the same way.
+    /// </summary>
+    [Collection("Program")]
+    public class CamCommands2Tests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        /// <summary>Runs a step of a command (the one behind its licence check) as its Execute.</summary>
+        class Behind : IUserCommand
+        {
+            readonly Action step;
+            public Behind(object cmd, string method) { step = () => cmd.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Invoke(cmd, null); }
+            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
+            public void Execute() { step(); }
+        }
+
+        /// <summary>
+        /// Types a number as a user would at the active input: its first key opens the number
+        /// box, which then gets the whole text and OK.
+        /// </summary>
+        static IEnumerable<Func<bool>> Number(string text)
+        {
+            yield return () =>
+            {
+                EventSink sink = Program.MainForm.ActiveEventSink;
+                if (sink == null || sink.GetType().Name == "InputRoot") return false;
+                var later = new Timer { Interval = 1 };
+                later.Tick += delegate { later.Dispose(); sink.OnKeyPress(text[0]); };
+                later.Start();
+                return true;
+            };
+            yield return Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = text);
+        }
+
+        static T Command<T>() where T : IUserCommand
+        {
+            return (T)System.Activator.CreateInstance(typeof(T), true);
+        }
+
+        static Poly2d Rect(double x, double y, double w, double h)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x, y));
+            pl.Add(new Point2d(x + w, y));
+            pl.Add(new Point2d(x + w, y + h));
+            pl.Add(new Point2d(x, y + h));
+            pl.Closed = true;
+            return pl;
+        }
+
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        /// <summary>A command class the program keeps internal, by name.</summary>
+        static IUserCommand Command(string name)
+        {
+            return (IUserCommand)System.Activator.CreateInstance(typeof(CamAPI).Assembly.GetType(name), true);
+        }
+
+        static List<Entity> Entities(Drawing drw) => drw.ModelSpace.Data.Entities.ToList();
+
+        static LinkListNode<Entity> Add(Drawing drw, Entity e) => CoreAPI.AddEntity(drw, e);
+
+        [Fact]
+        public void NfpPlacesTheSecondShapeOnTheNoFitBoundaryOfTheFirst()
+        {
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityPoly(Rect(0, 0, 10, 10)));
+            Add(drw, new EntityPoly(Rect(50, 0, 4, 4)));
+            Run(Command<CommandNFP>(), Pick(5, 0), Key(Keys.Enter), Pick(52, 0), Key(Keys.Enter), Pick(5, -20));
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(4, ents.Count);
+            Extents2d placed = ents[3].Extents;
+            Assert.Equal(0, placed.TopLeft.y, 3);
+            Assert.Equal(-4, placed.BottomLeft.y, 3);
+        }
+
+        [Fact]
+        public void HoleDetectorMakesARingPartAtEachSelectedCircle()
+        {
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityCircle(0, 0, 5.004)).Data.Selected = true;
+            Add(drw, new EntityCircle(30, 0, 4.996)).Data.Selected = true;
+            Run(Command<HoleDetector>());
+            List<EntityPart> parts = Entities(drw).OfType<EntityPart>().ToList();
+            Assert.Equal(2, parts.Count);
+            Assert.Same(parts[0].Part.Part, parts[1].Part.Part);
+            Assert.Equal(12, parts[1].Extents.Width, 3);
+        }
+
+        [Fact]
+        public void PriritiaCirclesSnapsEachHoleToTheNearestStandardRing()
+        {
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityCircle(0, 0, 8)).Data.Selected = true;
+            Run(Command<PRIRITIACircles>());
+            EntityPart part = Entities(drw).OfType<EntityPart>().Single();
+            Assert.Equal(20, part.Extents.Width, 3);
+        }
+        static LinkListNode<Entity> Part(Poly2d outline, string name = "P1") => CamAPI.CreatePart(outline, 1, name);
+
+        [Fact]
+        public void PartTextPlacesTheNameInsideThePartAtTheGivenHeight()
+        {
+            NewCamDrawing();
+            EntityPart part = (EntityPart)Part(Rect(0, 0, 200, 100)).Data;
+            part.Selected = true;
+            Run(Command("Cam2d2.CommandPartText"), Key(Keys.Enter), Key(Keys.Enter), Key(Keys.Enter));
+            PartDef def = part.Part.Part;
+            Assert.True(def.NameVisible);
+            Assert.Equal(3.5, def.NameHeight, 6);
+            Assert.True(Rect(0, 0, 200, 100).Contains(def.NamePos));
+        }
+
+        [Fact]
+        public void SimplifyAddsTheOutlineWithTheAskedNumberOfPoints()
+        {
+            Drawing drw = NewCamDrawing();
+            var pl = new Poly2d();
+            for (int i = 0; i < 24; i++)
+                pl.Add(new Point2d(Math.Cos(i * Math.PI / 12) * (i % 2 == 0 ? 50 : 45), Math.Sin(i * Math.PI / 12) * (i % 2 == 0 ? 50 : 45)));
+            pl.Closed = true;
+            Add(drw, new EntityPoly(pl));
+            Run(Command("Cam2d2.CommandSimplify"), new[] { Pick(50, 0) }.Concat(Number("20")).Concat(Number("0")).ToArray());
+            List<EntityPoly> polys = Entities(drw).OfType<EntityPoly>().ToList();
+            Assert.Equal(2, polys.Count);
+            Assert.Equal(20, polys[1].Poly.EdgeCount);
+        }
+
+        [Fact]
+        public void OtherObjectsMovesTheSelectedLineIntoThePart()
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 100));
+            Add(drw, new EntityLine(10, 50, 90, 50));
+            Run(Command("Cam2d2.CommandOtherObjects"), Pick(50, 50), Key(Keys.Enter), Pick(100, 50));
+            List<Entity> ents = Entities(drw);
+            Assert.DoesNotContain(ents, e => e is EntityLine);
+            PartDef def = ents.OfType<EntityPart>().Single().Part.Part;
+            Assert.Equal(1, def.OtherObjects.Count + def.AttachedObjects.Count);
+        }
+
+        [Fact]
+        public void ShowCollisionGeometryDrawsThePartsCollisionLoops()
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 50));
+            Run(Command("Cam2d2.ShowCollisionGeometry"), Pick(0, 25));
+            Assert.NotEmpty(Entities(drw).OfType<EntityPoly>());
+        }
+
+        [Fact]
+        public void SimulateRefusesWithoutTheLicenceBeforeAskingForInput()
+        {
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityPoly(Rect(0, 0, 10, 10)));
+            Run(Command<CommandSimulate>(), Pick(0, 5));
+            Assert.Single(Entities(drw));
+        }
+    }
+}
