@@ -10841,12 +10841,12 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Turns the outlines clockwise and the holes counter clockwise, as parts are cut.
+		/// Turns the outlines counter clockwise and the holes clockwise.
 		/// </summary>
 		public void Normalize()
 		{
 			foreach (Poly2d p in Polys)
-				p.Direction = Depth(p) % 2 == 0 ? Direction.CW : Direction.CCW;
+				p.Direction = Depth(p) % 2 == 0 ? Direction.CCW : Direction.CW;
 		}
 
 		/// <summary>
@@ -10862,7 +10862,7 @@ namespace DALVEREX.Genamo
 				if (Depth(p) % 2 == 0)
 				{
 					Region2d r = new Region2d(p);
-					p.Direction = Direction.CW;
+					p.Direction = Direction.CCW;
 					outer[p] = r;
 					res.Add(r);
 				}
@@ -10876,7 +10876,7 @@ namespace DALVEREX.Genamo
 				foreach (Poly2d o in outer.Keys)
 					if (o.Inside(h.Start) && (best == null || o.Area < best.Area))
 						best = o;
-				h.Direction = Direction.CCW;
+				h.Direction = Direction.CW;
 				if (best != null)
 					outer[best].Polys.Add(h);
 			}

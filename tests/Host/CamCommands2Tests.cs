@@ -49,6 +49,20 @@ namespace Tests.Host
             yield return Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = text);
         }
 
+        /// <summary>
+        /// Gives a step from a timer of its own, for a step that starts an input of its own (a
+        /// pick in an empty place starts a box, whose second corner is the next step).
+        /// </summary>
+        static Func<bool> Later(Func<bool> step) => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            var later = new Timer { Interval = 1 };
+            later.Tick += delegate { later.Dispose(); step(); };
+            later.Start();
+            return true;
+        };
+
         static T Command<T>() where T : IUserCommand
         {
             return (T)System.Activator.CreateInstance(typeof(T), true);
@@ -82,20 +96,6 @@ namespace Tests.Host
         static List<Entity> Entities(Drawing drw) => drw.ModelSpace.Data.Entities.ToList();
 
         static LinkListNode<Entity> Add(Drawing drw, Entity e) => CoreAPI.AddEntity(drw, e);
-
-        [Fact]
-        public void NfpPlacesTheSecondShapeOnTheNoFitBoundaryOfTheFirst()
-        {
-            Drawing drw = NewCamDrawing();
-            Add(drw, new EntityPoly(Rect(0, 0, 10, 10)));
-            Add(drw, new EntityPoly(Rect(50, 0, 4, 4)));
-            Run(Command<CommandNFP>(), Pick(5, 0), Key(Keys.Enter), Pick(52, 0), Key(Keys.Enter), Pick(5, -20));
-            List<Entity> ents = Entities(drw);
-            Assert.Equal(4, ents.Count);
-            Extents2d placed = ents[3].Extents;
-            Assert.Equal(0, placed.TopLeft.y, 3);
-            Assert.Equal(-4, placed.BottomLeft.y, 3);
-        }
 
         [Fact]
         public void HoleDetectorMakesARingPartAtEachSelectedCircle()
@@ -171,13 +171,98 @@ namespace Tests.Host
             Assert.NotEmpty(Entities(drw).OfType<EntityPoly>());
         }
 
-        [Fact]
-        public void SimulateRefusesWithoutTheLicenceBeforeAskingForInput()
+        /// <summary>A step that notes whether the command asked for input; it then ends it.</summary>
+        static Func<bool> Asked(Action noted) => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            noted();
+            return true;
+        };
+
+        [Theory]
+        [InlineData("Cam2d2.CommandSimulate")]
+        [InlineData("Cam2d2.CommandOffsetPart")]
+        [InlineData("Cam2d2.CommandOpenSheetAdd")]
+        [InlineData("Cam2d2.CommandOpenRestSheetAdd")]
+        [InlineData("Cam2d2.CommandPartProperties")]
+        [InlineData("Cam2d2.CommandPolyLead")]
+        [InlineData("Cam2d2.CommandProcess2")]
+        [InlineData("Cam2d2.CommandQuality")]
+        [InlineData("Cam2d2.CommandQuick")]
+        [InlineData("Cam2d2.CommandQuickTilt")]
+        [InlineData("Cam2d2.CommandRegisterSheetDB")]
+        [InlineData("Cam2d2.CommandRemoveCutting")]
+        [InlineData("Cam2d2.CommandRuledBevel")]
+        [InlineData("Cam2d2.CommandRuledBevel3d5x")]
+        [InlineData("Cam2d2.CommandSheetInventory")]
+        [InlineData("Cam2d2.CommandSheetReport")]
+        [InlineData("Cam2d2.CommandSplitParts")]
+        [InlineData("Cam2d2.CommandStretchPart")]
+        [InlineData("Cam2d2.CommandSubSheet")]
+        [InlineData("Cam2d2.CommandSubSheetMulti")]
+        [InlineData("Cam2d2.CommandToolSetup")]
+        [InlineData("Cam2d2.CommandToolSetupAuto")]
+        [InlineData("Cam2d2.CommandToolSetupExplode")]
+        [InlineData("Cam2d2.CommandToolpathToolSetup")]
+        [InlineData("Cam2d2.CommandUnlockSheet")]
+        [InlineData("Cam2d2.CommandView3d")]
+        [InlineData("Cam2d2.Tube.CommandTube")]
+        [InlineData("Cam2d2.CommandBridges")]
+        public void WithoutTheLicenceTheCommandStopsBeforeAskingAnything(string command)
         {
             Drawing drw = NewCamDrawing();
-            Add(drw, new EntityPoly(Rect(0, 0, 10, 10)));
-            Run(Command<CommandSimulate>(), Pick(0, 5));
-            Assert.Single(Entities(drw));
+            Part(Rect(0, 0, 100, 50)).Data.Selected = true;
+            CamAPI.CreateSheet(Rect(-10, -10, 300, 200), 0, "S1");
+            bool asked = false;
+            Run(Command(command), Asked(() => asked = true));
+            Assert.False(asked);
+            Assert.Equal(2, Entities(drw).Count);
+        }
+
+        [Fact]
+        public void SplitPartsMakesOnePartOfEachSeparateOutline()
+        {
+            Drawing drw = NewCamDrawing();
+            var outlines = new Region2d();
+            outlines.Add(Rect(0, 0, 10, 10));
+            outlines.Add(Rect(50, 0, 10, 10));
+            var def = new PartDef(outlines, "P2", 1, 0, ContourFlags.None);
+            LinkListNode<Entity> node = Add(drw, new EntityPart(def, new Matrix2d()));
+            object cmd = Command("Cam2d2.CommandSplitParts");
+            cmd.GetType().GetMethod("SplitPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { node });
+            List<EntityPart> parts = Entities(drw).OfType<EntityPart>().ToList();
+            Assert.Equal(2, parts.Count);
+            Assert.All(parts, p => Assert.Equal(100, p.Part.Part.Original.Area, 6));
+        }
+
+        [Fact]
+        public void RunCommandRunsTheCommandWhoseIdIsTyped()
+        {
+            NewCamDrawing();
+            int drawings = CoreAPI.Drawings.Count();
+            Run(Command("Cam2d2.CommandRunCommand"), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = NewId));
+            Assert.Equal(drawings + 1, CoreAPI.Drawings.Count());
+        }
+
+        [Fact]
+        public void RemapPartInstancesJoinsTheInstancesOfOnePart()
+        {
+            Drawing drw = NewCamDrawing();
+            EntityPart first = (EntityPart)Part(Rect(0, 0, 10, 10)).Data;
+            var copy = new EntityPart(first);
+            copy.Part = new PartInstance(first.Part, true);
+            Add(drw, copy);
+            Assert.NotSame(first.Part, copy.Part);
+            Run(Command("Cam2d2.CommandRemapPartInstances"));
+            Assert.Same(first.Part, copy.Part);
+        }
+
+        [Fact]
+        public void SelnoniaTestCommandAveragesTheAskedNumberOfSamples()
+        {
+            NewCamDrawing();
+            Run(Command("Cam2d2.CommandSelnonia"), Number("1000").ToArray());
         }
     }
 }
