@@ -26,7 +26,7 @@ namespace Tests.Host
         class Behind : IUserCommand
         {
             readonly Action step;
-            public Behind(object cmd, string method) { step = () => cmd.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Invoke(cmd, null); }
+            public Behind(Action step) { this.step = step; }
             public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
             public void Execute() { step(); }
         }
@@ -263,6 +263,64 @@ namespace Tests.Host
         {
             NewCamDrawing();
             Run(Command("Cam2d2.CommandSelnonia"), Number("1000").ToArray());
+        }
+
+        /// <summary>A step that notes, once a form of type T is open, that it was opened.</summary>
+        static Func<bool> Opened<T>(Action<T> noted) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (form != null) noted(form);
+            return form != null;
+        };
+
+        static object CallLisp(string function, params object[] args)
+        {
+            var engine = new DORROTRALispEngine();
+            DORROTRA.ILISP.Cons list = null;
+            for (int i = args.Length - 1; i >= 0; i--)
+                list = new DORROTRA.ILISP.Cons(args[i], list);
+            return typeof(DORROTRALispEngine).GetMethod(function, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(engine, new object[] { engine, list });
+        }
+
+        [Fact]
+        public void LispMachineVariablesAreReadAndSetByTheirLispNameInAnyCase()
+        {
+            NewCamDrawing();
+            CamAPI.Variables.Mac2.Name = "M7";
+            Assert.Equal("M7", CallLisp("LISPGetMacVar", "*machinename*"));
+            CallLisp("LISPSetMacVar", "*MachineName*", "M8");
+            Assert.Equal("M8", CamAPI.Variables.Mac2.Name);
+            Assert.Null(CallLisp("LISPGetMacVar", "*NoSuchName*"));
+        }
+
+        [Fact]
+        public void LispMaterialBoolVariableIsSetByAnyNonNilValueAndReadAsT()
+        {
+            NewCamDrawing();
+            CallLisp("LISPSetMatVar", "*Brittle*", 1.0);
+            Assert.Same(DORROTRA.ILISP.TypeT.T, CallLisp("LISPGetMatVar", "*BRITTLE*"));
+            CallLisp("LISPSetMatVar", "*Brittle*", null);
+            Assert.Null(CallLisp("LISPGetMatVar", "*Brittle*"));
+        }
+
+        [Fact]
+        public void LispEditorOpensAndEndsWhenClosedWithoutRun()
+        {
+            NewCamDrawing();
+            bool opened = false;
+            Run(Command("Cam2d2.ILISPEditor.CommandILISPEditor"), Dialog<Cam2d2.LispEditor.LispEditForm3>(f => opened = true, DialogResult.Cancel));
+            Assert.True(opened);
+        }
+
+        [Fact]
+        public void View3dShowsThePartInTheViewerBehindTheLicence()
+        {
+            NewCamDrawing();
+            EntityPart part = (EntityPart)Part(Rect(0, 0, 100, 50)).Data;
+            MethodInfo view = typeof(CamAPI).Assembly.GetType("Cam2d2.CommandView3d").GetMethod("ViewPart", BindingFlags.NonPublic | BindingFlags.Static);
+            bool opened = false;
+            Run(new Behind(() => view.Invoke(null, new object[] { CamAPI.Variables.Mat2, part })), Dialog<ViewerTest>(f => opened = true));
+            Assert.True(opened);
         }
     }
 }
