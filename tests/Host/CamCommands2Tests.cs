@@ -1,0 +1,326 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The CAM commands N..Z as the program runs them: each command's Execute given its picks,
+    /// keys and dialogs; where a licence check stands first, its step just behind the check is
+    /// run the same way.
+    /// </summary>
+    [Collection("Program")]
+    public class CamCommands2Tests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        /// <summary>Runs a step of a command (the one behind its licence check) as its Execute.</summary>
+        class Behind : IUserCommand
+        {
+            readonly Action step;
+            public Behind(Action step) { this.step = step; }
+            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
+            public void Execute() { step(); }
+        }
+
+        /// <summary>
+        /// Types a number as a user would at the active input: its first key opens the number
+        /// box, which then gets the whole text and OK.
+        /// </summary>
+        static IEnumerable<Func<bool>> Number(string text)
+        {
+            yield return () =>
+            {
+                EventSink sink = Program.MainForm.ActiveEventSink;
+                if (sink == null || sink.GetType().Name == "InputRoot") return false;
+                var later = new Timer { Interval = 1 };
+                later.Tick += delegate { later.Dispose(); sink.OnKeyPress(text[0]); };
+                later.Start();
+                return true;
+            };
+            yield return Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = text);
+        }
+
+        /// <summary>
+        /// Gives a step from a timer of its own, for a step that starts an input of its own (a
+        /// pick in an empty place starts a box, whose second corner is the next step).
+        /// </summary>
+        static Func<bool> Later(Func<bool> step) => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            var later = new Timer { Interval = 1 };
+            later.Tick += delegate { later.Dispose(); step(); };
+            later.Start();
+            return true;
+        };
+
+        static T Command<T>() where T : IUserCommand
+        {
+            return (T)System.Activator.CreateInstance(typeof(T), true);
+        }
+
+        static Poly2d Rect(double x, double y, double w, double h)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x, y));
+            pl.Add(new Point2d(x + w, y));
+            pl.Add(new Point2d(x + w, y + h));
+            pl.Add(new Point2d(x, y + h));
+            pl.Closed = true;
+            return pl;
+        }
+
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        /// <summary>A command class the program keeps internal, by name.</summary>
+        static IUserCommand Command(string name)
+        {
+            return (IUserCommand)System.Activator.CreateInstance(typeof(CamAPI).Assembly.GetType(name), true);
+        }
+
+        static List<Entity> Entities(Drawing drw) => drw.ModelSpace.Data.Entities.ToList();
+
+        static LinkListNode<Entity> Add(Drawing drw, Entity e) => CoreAPI.AddEntity(drw, e);
+
+        [Fact]
+        public void HoleDetectorMakesARingPartAtEachSelectedCircle()
+        {
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityCircle(0, 0, 5.004)).Data.Selected = true;
+            Add(drw, new EntityCircle(30, 0, 4.996)).Data.Selected = true;
+            Run(Command<HoleDetector>());
+            List<EntityPart> parts = Entities(drw).OfType<EntityPart>().ToList();
+            Assert.Equal(2, parts.Count);
+            Assert.Same(parts[0].Part.Part, parts[1].Part.Part);
+            Assert.Equal(12, parts[1].Extents.Width, 3);
+        }
+
+        [Fact]
+        public void PriritiaCirclesSnapsEachHoleToTheNearestStandardRing()
+        {
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityCircle(0, 0, 8)).Data.Selected = true;
+            Run(Command<PRIRITIACircles>());
+            EntityPart part = Entities(drw).OfType<EntityPart>().Single();
+            Assert.Equal(20, part.Extents.Width, 3);
+        }
+        static LinkListNode<Entity> Part(Poly2d outline, string name = "P1") => CamAPI.CreatePart(outline, 1, name);
+
+        [Fact]
+        public void PartTextPlacesTheNameInsideThePartAtTheGivenHeight()
+        {
+            NewCamDrawing();
+            EntityPart part = (EntityPart)Part(Rect(0, 0, 200, 100)).Data;
+            part.Selected = true;
+            Run(Command("Cam2d2.CommandPartText"), Key(Keys.Enter), Key(Keys.Enter), Key(Keys.Enter));
+            PartDef def = part.Part.Part;
+            Assert.True(def.NameVisible);
+            Assert.Equal(3.5, def.NameHeight, 6);
+            Assert.True(Rect(0, 0, 200, 100).Contains(def.NamePos));
+        }
+
+        [Fact]
+        public void SimplifyAddsTheOutlineWithTheAskedNumberOfPoints()
+        {
+            Drawing drw = NewCamDrawing();
+            var pl = new Poly2d();
+            for (int i = 0; i < 24; i++)
+                pl.Add(new Point2d(Math.Cos(i * Math.PI / 12) * (i % 2 == 0 ? 50 : 45), Math.Sin(i * Math.PI / 12) * (i % 2 == 0 ? 50 : 45)));
+            pl.Closed = true;
+            Add(drw, new EntityPoly(pl));
+            Run(Command("Cam2d2.CommandSimplify"), new[] { Pick(50, 0) }.Concat(Number("20")).Concat(Number("0")).ToArray());
+            List<EntityPoly> polys = Entities(drw).OfType<EntityPoly>().ToList();
+            Assert.Equal(2, polys.Count);
+            Assert.Equal(20, polys[1].Poly.EdgeCount);
+        }
+
+        [Fact]
+        public void OtherObjectsMovesTheSelectedLineIntoThePart()
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 100));
+            Add(drw, new EntityLine(10, 50, 90, 50));
+            Run(Command("Cam2d2.CommandOtherObjects"), Pick(50, 50), Key(Keys.Enter), Pick(100, 50));
+            List<Entity> ents = Entities(drw);
+            Assert.DoesNotContain(ents, e => e is EntityLine);
+            PartDef def = ents.OfType<EntityPart>().Single().Part.Part;
+            Assert.Equal(1, def.OtherObjects.Count + def.AttachedObjects.Count);
+        }
+
+        [Fact]
+        public void ShowCollisionGeometryDrawsThePartsCollisionLoops()
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 50));
+            Run(Command("Cam2d2.ShowCollisionGeometry"), Pick(0, 25));
+            Assert.NotEmpty(Entities(drw).OfType<EntityPoly>());
+        }
+
+        /// <summary>A step that notes whether the command asked for input; it then ends it.</summary>
+        static Func<bool> Asked(Action noted) => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            noted();
+            return true;
+        };
+
+        [Theory]
+        [InlineData("Cam2d2.CommandSimulate")]
+        [InlineData("Cam2d2.CommandOffsetPart")]
+        [InlineData("Cam2d2.CommandOpenSheetAdd")]
+        [InlineData("Cam2d2.CommandOpenRestSheetAdd")]
+        [InlineData("Cam2d2.CommandPartProperties")]
+        [InlineData("Cam2d2.CommandPolyLead")]
+        [InlineData("Cam2d2.CommandProcess2")]
+        [InlineData("Cam2d2.CommandQuality")]
+        [InlineData("Cam2d2.CommandQuick")]
+        [InlineData("Cam2d2.CommandQuickTilt")]
+        [InlineData("Cam2d2.CommandRegisterSheetDB")]
+        [InlineData("Cam2d2.CommandRemoveCutting")]
+        [InlineData("Cam2d2.CommandRuledBevel")]
+        [InlineData("Cam2d2.CommandRuledBevel3d5x")]
+        [InlineData("Cam2d2.CommandSheetInventory")]
+        [InlineData("Cam2d2.CommandSheetReport")]
+        [InlineData("Cam2d2.CommandSplitParts")]
+        [InlineData("Cam2d2.CommandStretchPart")]
+        [InlineData("Cam2d2.CommandSubSheet")]
+        [InlineData("Cam2d2.CommandSubSheetMulti")]
+        [InlineData("Cam2d2.CommandToolSetup")]
+        [InlineData("Cam2d2.CommandToolSetupAuto")]
+        [InlineData("Cam2d2.CommandToolSetupExplode")]
+        [InlineData("Cam2d2.CommandToolpathToolSetup")]
+        [InlineData("Cam2d2.CommandUnlockSheet")]
+        [InlineData("Cam2d2.CommandView3d")]
+        [InlineData("Cam2d2.Tube.CommandTube")]
+        [InlineData("Cam2d2.CommandBridges")]
+        public void WithoutTheLicenceTheCommandStopsBeforeAskingAnything(string command)
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 50)).Data.Selected = true;
+            CamAPI.CreateSheet(Rect(-10, -10, 300, 200), 0, "S1");
+            bool asked = false;
+            Run(Command(command), Asked(() => asked = true));
+            Assert.False(asked);
+            Assert.Equal(2, Entities(drw).Count);
+        }
+
+        [Fact]
+        public void SplitPartsMakesOnePartOfEachSeparateOutline()
+        {
+            Drawing drw = NewCamDrawing();
+            var outlines = new Region2d();
+            outlines.Add(Rect(0, 0, 10, 10));
+            outlines.Add(Rect(50, 0, 10, 10));
+            var def = new PartDef(outlines, "P2", 1, 0, ContourFlags.None);
+            LinkListNode<Entity> node = Add(drw, new EntityPart(def, new Matrix2d()));
+            object cmd = Command("Cam2d2.CommandSplitParts");
+            cmd.GetType().GetMethod("SplitPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { node });
+            List<EntityPart> parts = Entities(drw).OfType<EntityPart>().ToList();
+            Assert.Equal(2, parts.Count);
+            Assert.All(parts, p => Assert.Equal(100, p.Part.Part.Original.Area, 6));
+        }
+
+        [Fact]
+        public void RunCommandRunsTheCommandWhoseIdIsTyped()
+        {
+            NewCamDrawing();
+            int drawings = CoreAPI.Drawings.Count();
+            Run(Command("Cam2d2.CommandRunCommand"), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = NewId));
+            Assert.Equal(drawings + 1, CoreAPI.Drawings.Count());
+        }
+
+        [Fact]
+        public void RemapPartInstancesJoinsTheInstancesOfOnePart()
+        {
+            Drawing drw = NewCamDrawing();
+            EntityPart first = (EntityPart)Part(Rect(0, 0, 10, 10)).Data;
+            var copy = new EntityPart(first);
+            copy.Part = new PartInstance(first.Part, true);
+            Add(drw, copy);
+            Assert.NotSame(first.Part, copy.Part);
+            Run(Command("Cam2d2.CommandRemapPartInstances"));
+            Assert.Same(first.Part, copy.Part);
+        }
+
+        [Fact]
+        public void SelnoniaTestCommandAveragesTheAskedNumberOfSamples()
+        {
+            NewCamDrawing();
+            Run(Command("Cam2d2.CommandSelnonia"), Number("1000").ToArray());
+        }
+
+        /// <summary>A step that notes, once a form of type T is open, that it was opened.</summary>
+        static Func<bool> Opened<T>(Action<T> noted) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (form != null) noted(form);
+            return form != null;
+        };
+
+        static object CallLisp(string function, params object[] args)
+        {
+            var engine = new DORROTRALispEngine();
+            DORROTRA.ILISP.Cons list = null;
+            for (int i = args.Length - 1; i >= 0; i--)
+                list = new DORROTRA.ILISP.Cons(args[i], list);
+            return typeof(DORROTRALispEngine).GetMethod(function, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(engine, new object[] { engine, list });
+        }
+
+        [Fact]
+        public void LispMachineVariablesAreReadAndSetByTheirLispNameInAnyCase()
+        {
+            NewCamDrawing();
+            CamAPI.Variables.Mac2.Name = "M7";
+            Assert.Equal("M7", CallLisp("LISPGetMacVar", "*machinename*"));
+            CallLisp("LISPSetMacVar", "*MachineName*", "M8");
+            Assert.Equal("M8", CamAPI.Variables.Mac2.Name);
+            Assert.Null(CallLisp("LISPGetMacVar", "*NoSuchName*"));
+        }
+
+        [Fact]
+        public void LispMaterialBoolVariableIsSetByAnyNonNilValueAndReadAsT()
+        {
+            NewCamDrawing();
+            CallLisp("LISPSetMatVar", "*Brittle*", 1.0);
+            Assert.Same(DORROTRA.ILISP.TypeT.T, CallLisp("LISPGetMatVar", "*BRITTLE*"));
+            CallLisp("LISPSetMatVar", "*Brittle*", null);
+            Assert.Null(CallLisp("LISPGetMatVar", "*Brittle*"));
+        }
+
+        [Fact]
+        public void LispEditorOpensAndEndsWhenClosedWithoutRun()
+        {
+            NewCamDrawing();
+            bool opened = false;
+            Run(Command("Cam2d2.ILISPEditor.CommandILISPEditor"), Dialog<Cam2d2.LispEditor.LispEditForm3>(f => opened = true, DialogResult.Cancel));
+            Assert.True(opened);
+        }
+
+        [Fact]
+        public void View3dShowsThePartInTheViewerBehindTheLicence()
+        {
+            NewCamDrawing();
+            EntityPart part = (EntityPart)Part(Rect(0, 0, 100, 50)).Data;
+            MethodInfo view = typeof(CamAPI).Assembly.GetType("Cam2d2.CommandView3d").GetMethod("ViewPart", BindingFlags.NonPublic | BindingFlags.Static);
+            bool opened = false;
+            Run(new Behind(() => view.Invoke(null, new object[] { CamAPI.Variables.Mat2, part })), Dialog<ViewerTest>(f => opened = true));
+            Assert.True(opened);
+        }
+    }
+}
