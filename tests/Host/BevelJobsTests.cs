@@ -1,35 +1,110 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Cam2d2.Bev5xV2;
 using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 using Xunit;
 
 namespace Tests.Host
 {
     /// <summary>
     /// The 5-axis bevel editor as Command3D5XV2.Apply opens it (just behind its licence check and
-    /// without its modal ShowDialog loop: the form is made, not shown), its jobs run by name from the
-    /// table RegisterCommands fills (the delegate RunCommand invokes; RunCommand itself crashes the
-    /// Mono runtime here, see the report).
+    /// without its modal ShowDialog loop: the form is made, not shown), its jobs run by name through
+    /// RunCommand as its toolbar runs them. The editor reads its own input (the viewport's mouse, the
+    /// window's keys, the active Event3d5x), so the steps here go to that input, not InputDriver's.
     /// </summary>
     [Collection("Program")]
     public class BevelJobsTests
     {
+        const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+
+        static string Hidden(string name) => (string)typeof(B3D5XV2Form).Assembly.GetType("ad.ajm").GetMethod(name).Invoke(null, null);
+
         static B3D5XV2Form OpenEditor()
         {
-            return new B3D5XV2Form("", null, null);
+            // The recent-files list is kept under a hidden (here empty) key that other settings
+            // share, so it is stored empty first, as a first start leaves it.
+            using (var cfg = new DALVEREX.DORROTRA.UserConfig(Hidden("jfm"))) cfg.Set(Hidden("wes"), null);
+            // A drawing with a machine and material, as Command3D5XV2.Apply requires before it opens
+            // the editor.
+            DALVEREX.DORROTRA.Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
+            Cam2d2.CamAPI.Variables.Mac2 = new Cam2d2.Machine2();
+            Cam2d2.CamAPI.Variables.Mat2 = new Cam2d2.Material2();
+            var frm = new B3D5XV2Form("", null, null);
+            frm.Show();
+            Application.DoEvents();
+            // The perspective view (a user setting): the stand-in's orthographic camera casts every
+            // pick ray from one eye point, so only this view puts a pick under the mouse.
+            frm.viewportLayout1.ActiveViewport.Camera.ProjectionMode = devDept.Eyeshot.projectionType.Perspective;
+            return frm;
         }
 
         static System.Collections.IDictionary Commands(B3D5XV2Form frm) => (System.Collections.IDictionary)typeof(B3D5XV2Form)
             .GetField("Commands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frm);
 
-        static void Run(B3D5XV2Form frm, string name) => ((Delegate)Commands(frm)[name]).DynamicInvoke();
+        /// <summary>Runs the command from the table as RunCommand does, with no step around it.</summary>
+        static void Invoke(B3D5XV2Form frm, string name) => ((Delegate)Commands(frm)[name]).DynamicInvoke();
 
-        static int Count(Bev5xViewport vp) => vp.Entities.Count;
-
-        static void AddLine(Bev5xViewport vp)
+        /// <summary>
+        /// Runs the command by name as the toolbar does, giving each step from the message loop the
+        /// command's input pumps once it waits; then Escape ends what still waits.
+        /// </summary>
+        static void Run(B3D5XV2Form frm, string name, params Func<bool>[] steps)
         {
-            vp.Add(new Line(0, 0, 0, 10, 0, 0), System.Drawing.Color.Red);
+            var queue = new Queue<Func<bool>>(steps);
+            var timer = new Timer { Interval = 20 };
+            timer.Tick += delegate
+            {
+                if (queue.Count > 0) { if (queue.Peek()()) queue.Dequeue(); }
+                else if (Bev5xViewport.ActiveEvent != null) Key(Keys.Escape)();
+            };
+            timer.Start();
+            try { frm.RunCommand(name); }
+            finally { timer.Dispose(); }
+            Assert.Empty(queue);
+        }
+
+        static bool Waiting => Bev5xViewport.ActiveEvent != null;
+
+        /// <summary>A left click on the viewport where the world point shows.</summary>
+        static Func<bool> Pick(double x, double y, double z = 0) => () =>
+        {
+            if (!Waiting) return false;
+            Bev5xViewport vp = BevAPI.Viewport;
+            Point3D s = vp.WorldToScreen(new Point3D(x, y, z));
+            var e = new MouseEventArgs(MouseButtons.Left, 1, (int)Math.Round(s.X), (int)Math.Round(vp.Height - s.Y), 0);
+            typeof(Control).GetMethod("OnMouseDown", Any).Invoke(vp, new object[] { e });
+            return true;
+        };
+
+        /// <summary>A key pressed in the editor window.</summary>
+        static Func<bool> Key(Keys key) => () =>
+        {
+            if (!Waiting) return false;
+            typeof(B3D5XV2Form).GetMethod("Form1_KeyDown", Any).Invoke(BevAPI.MainForm, new object[] { BevAPI.MainForm, new KeyEventArgs(key) });
+            return true;
+        };
+
+        /// <summary>Once a dialog of type T is open: fills it and ends it with its result.</summary>
+        static Func<bool> Dialog<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+            if (form == null) return false;
+            fill(form);
+            form.DialogResult = result;
+            return true;
+        };
+
+        static List<T> All<T>() where T : Entity => BevAPI.Viewport.Entities.OfType<T>().ToList();
+
+        static Line AddLine(double x1, double y1, double x2, double y2)
+        {
+            var l = new Line(x1, y1, 0, x2, y2, 0);
+            BevAPI.Viewport.Add(l, System.Drawing.Color.Red);
+            return l;
         }
 
         [Fact]
@@ -49,11 +124,42 @@ namespace Tests.Host
         {
             using (var frm = OpenEditor())
             {
-                AddLine(frm.viewportLayout1);
+                AddLine(0, 0, 10, 0);
                 frm.viewportLayout1.FlagSaved();
                 Run(frm, "New");
-                Assert.Equal(0, Count(frm.viewportLayout1));
+                Assert.Empty(frm.viewportLayout1.Entities);
                 Assert.Equal("", BevAPI.FileName);
+            }
+        }
+
+        [Fact]
+        public void LineJoinsThePickedPoints()
+        {
+            using (var frm = OpenEditor())
+            {
+                Run(frm, "Line", Pick(0, 0), Pick(40, 0), Pick(40, 30));
+                var lines = All<Line>();
+                Assert.Equal(2, lines.Count);
+                Assert.Equal(40, lines[0].EndPoint.X, 1);
+                Assert.Equal(30, lines[1].EndPoint.Y, 1);
+            }
+        }
+
+        [Fact]
+        public void UndoTakesBackTheLastCommandAndRedoBringsItBack()
+        {
+            using (var frm = OpenEditor())
+            {
+                Run(frm, "Line", Pick(0, 0), Pick(40, 0));
+                Run(frm, "Undo");
+                Assert.Empty(All<Line>());
+                // RunCommand leaves Undo/Redo out of the history by their hidden (here empty)
+                // names, so it records the undone state as a new step; Redo is run from the table.
+                Run(frm, "Line", Pick(0, 0), Pick(40, 0));
+                Invoke(frm, "Undo");
+                Assert.Empty(All<Line>());
+                Invoke(frm, "Redo");
+                Assert.Single(All<Line>());
             }
         }
     }

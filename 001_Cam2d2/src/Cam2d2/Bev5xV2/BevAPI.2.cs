@@ -32,6 +32,9 @@ namespace Cam2d2.Bev5xV2
 
         public static Bev5xViewport Viewport
         {
+            // Not inlined: Mono 6.8's ARM64 JIT crashes (SIGSEGV) compiling a caller such as
+            // RunCommand when it inlines this read of a form's field and then drops the inline.
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get { return MainForm.viewportLayout1; }
         }
 
@@ -670,8 +673,9 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// The curves of the model; includeContours takes the contour entities too, visibleOnly
-        /// skips hidden ones.
+        /// Copies of the curves of the model; includeContours takes the contour entities too,
+        /// visibleOnly skips hidden ones. Copies, since the callers add them to the viewport for
+        /// the time of a pick (and restyle them) and then remove them again.
         /// </summary>
         public static List<ICurve> GetAllCurves(bool includeContours, bool visibleOnly)
         {
@@ -680,7 +684,7 @@ namespace Cam2d2.Bev5xV2
             {
                 if (!(e is ICurve) || (visibleOnly && !e.Visible)) continue;
                 if (e is EntityContour && !includeContours) continue;
-                res.Add(e as ICurve);
+                res.Add((ICurve)e.Clone());
             }
             return res;
         }
