@@ -38,7 +38,12 @@ namespace Tests.Host
             Application.DoEvents();
             // The perspective view (a user setting): the stand-in's orthographic camera casts every
             // pick ray from one eye point, so only this view puts a pick under the mouse.
-            frm.viewportLayout1.ActiveViewport.Camera.ProjectionMode = devDept.Eyeshot.projectionType.Perspective;
+            var cam = frm.viewportLayout1.ActiveViewport.Camera;
+            cam.ProjectionMode = devDept.Eyeshot.projectionType.Perspective;
+            // The view turned as a user turns it (30 degrees about Z, tilted 60 degrees), so picks
+            // both on the XY plane and along Z reach distinct points.
+            cam.Rotation = new Quaternion(Vector3D.AxisZ, 30) * new Quaternion(Vector3D.AxisX, 60);
+            cam.ZoomFactor = 20;
             return frm;
         }
 
@@ -59,15 +64,16 @@ namespace Tests.Host
             timer.Tick += delegate
             {
                 if (queue.Count > 0) { if (queue.Peek()()) queue.Dequeue(); }
-                else if (Bev5xViewport.ActiveEvent != null) Key(Keys.Escape)();
+                else Key(Keys.Escape)();
             };
             timer.Start();
-            try { frm.RunCommand(name); }
+            try { if (Environment.GetEnvironmentVariable("BEVDBG") != null) Invoke(frm, name); else frm.RunCommand(name); }
             finally { timer.Dispose(); }
             Assert.Empty(queue);
         }
 
-        static bool Waiting => Bev5xViewport.ActiveEvent != null;
+        /// <summary>An input waits (one DoEvents may run several ticks, so an ended one is skipped).</summary>
+        static bool Waiting => Bev5xViewport.ActiveEvent != null && !(bool)typeof(Event3d5x).GetField("done", Any).GetValue(Bev5xViewport.ActiveEvent);
 
         /// <summary>A left click on the viewport where the world point shows.</summary>
         static Func<bool> Pick(double x, double y, double z = 0) => () =>
@@ -132,11 +138,27 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>The XY plane made the sketch plane by the Sketch job (its plane options all mean XY here).</summary>
+        static void SketchXY(B3D5XV2Form frm) => Run(frm, "Sketch", Key(Keys.X));
+
+        [Fact]
+        public void SketchSetsThePlaneAndEndsIt()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Assert.Equal(1, Math.Abs(frm.viewportLayout1.SketchPlane.AxisZ.Z), 1);
+                Run(frm, "Sketch");
+                Assert.Null(frm.viewportLayout1.SketchPlane);
+            }
+        }
+
         [Fact]
         public void LineJoinsThePickedPoints()
         {
             using (var frm = OpenEditor())
             {
+                SketchXY(frm);
                 Run(frm, "Line", Pick(0, 0), Pick(40, 0), Pick(40, 30));
                 var lines = All<Line>();
                 Assert.Equal(2, lines.Count);
@@ -160,6 +182,128 @@ namespace Tests.Host
                 Assert.Empty(All<Line>());
                 Invoke(frm, "Redo");
                 Assert.Single(All<Line>());
+            }
+        }
+    
+        [Fact]
+        public void ArcPassesThroughThreePicks()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "Arc", Pick(10, 0), Pick(0, 10), Pick(-10, 0));
+                Arc a = Assert.Single(All<Arc>());
+                Assert.Equal(10, a.Radius, 1);
+            }
+        }
+
+        [Fact]
+        public void CircleOnTheSketchPlaneTakesCenterAndRadius()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "CircleCR", Pick(5, 5), Pick(5, 12));
+                Circle c = Assert.Single(All<Circle>());
+                Assert.Equal(7, c.Radius, 1);
+                Assert.Equal(5, c.Center.X, 1);
+            }
+        }
+
+        [Fact]
+        public void RectangleSpansTheTwoCorners()
+        {
+            using (var frm = OpenEditor())
+            {
+                Run(frm, "Rectangle", Key(Keys.X), Pick(0, 0), Pick(30, 20));
+                LinearPath r = Assert.Single(All<LinearPath>());
+                Assert.Equal(100, r.Length(), 1);
+                Assert.Null(frm.viewportLayout1.SketchPlane);
+            }
+        }
+
+        [Fact]
+        public void PolylineJoinsThePicksInOneEntity()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "Polyline", Pick(0, 0), Pick(10, 0), Pick(10, 10), Key(Keys.Return));
+                var e = Assert.Single(frm.viewportLayout1.Entities);
+                Assert.Equal(20, ((ICurve)e).Length(), 1);
+            }
+        }
+
+        [Fact]
+        public void SplineRunsThroughThePicks()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "Spline", Pick(0, 0), Pick(10, 5), Pick(20, 0), Key(Keys.Return));
+                Curve c = Assert.Single(All<Curve>());
+                Assert.Equal(20, c.EndPoint.X, 1);
+            }
+        }
+
+        [Fact]
+        public void IdShowsThePickedPoint()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "Id", Pick(12, 7));
+                var info = (Control)typeof(B3D5XV2Form).GetField("Info", Any).GetValue(frm);
+                Assert.Equal(12, double.Parse(info.Text.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture), 1);
+            }
+        }
+
+        [Fact]
+        public void ZeroPointAndProbePointTakeThePick()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "ZeroPoint", Pick(3, 4));
+                Assert.Equal(3, frm.viewportLayout1.ZeroPoint.X, 1);
+                Run(frm, "ProbePoint", Pick(6, 8));
+                Assert.Equal(8, frm.viewportLayout1.ProbePoint.Y, 1);
+            }
+        }
+
+        [Fact]
+        public void BoxExtrudesTheRectangleToThePickedHeight()
+        {
+            using (var frm = OpenEditor())
+            {
+                Run(frm, "PrimBox", Pick(0, 0), Pick(10, 20), Pick(0, 0, 5));
+                Brep b = Assert.Single(All<Brep>());
+                Assert.Equal(5, Math.Abs(b.BoxMax.Z - b.BoxMin.Z), 1);
+                Assert.Equal(20, b.BoxMax.Y - b.BoxMin.Y, 1);
+            }
+        }
+
+        [Fact]
+        public void SphereTakesCenterAndRadius()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "PrimSphere", Pick(0, 0), Pick(8, 0));
+                Brep b = Assert.Single(All<Brep>());
+                Assert.Equal(16, b.BoxMax.X - b.BoxMin.X, 1);
+            }
+        }
+
+        [Fact]
+        public void CylinderTakesCenterRadiusAndHeight()
+        {
+            using (var frm = OpenEditor())
+            {
+                Run(frm, "PrimCylinder", Pick(0, 0), Pick(5, 0), Pick(0, 0, 12));
+                Brep b = Assert.Single(All<Brep>());
+                Assert.Equal(12, Math.Abs(b.BoxMax.Z - b.BoxMin.Z), 1);
+                Assert.Equal(10, b.BoxMax.X - b.BoxMin.X, 1);
             }
         }
     }
