@@ -104,11 +104,29 @@ namespace Tests.Host
             return true;
         };
 
+        /// <summary>Once a window of type T is open (a modeless one the command waits on): does the user's part in it.</summary>
+        static Func<bool> Window<T>(Action<T> act) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+            if (form == null) return false;
+            act(form);
+            return true;
+        };
+
+        static object Field(object o, string name) => o.GetType().GetField(name, Any).GetValue(o);
+
+        static void Click(Form f, string button) => ((Button)Field(f, button)).PerformClick();
+
+        /// <summary>Selection by the select-all key, then accepted.</summary>
+        static readonly Func<bool>[] SelectAll = { Key(Keys.A | Keys.Control), Key(Keys.Return) };
+
+        static Func<bool>[] Steps(params object[] steps) => steps.SelectMany(o => o as Func<bool>[] ?? new[] { (Func<bool>)o }).ToArray();
+
         static List<T> All<T>() where T : Entity => BevAPI.Viewport.Entities.OfType<T>().ToList();
 
-        static Line AddLine(double x1, double y1, double x2, double y2)
+        static Line AddLine(double x1, double y1, double x2, double y2, double z = 0)
         {
-            var l = new Line(x1, y1, 0, x2, y2, 0);
+            var l = new Line(x1, y1, z, x2, y2, z);
             BevAPI.Viewport.Add(l, System.Drawing.Color.Red);
             return l;
         }
@@ -304,6 +322,70 @@ namespace Tests.Host
                 Brep b = Assert.Single(All<Brep>());
                 Assert.Equal(12, Math.Abs(b.BoxMax.Z - b.BoxMin.Z), 1);
                 Assert.Equal(10, b.BoxMax.X - b.BoxMin.X, 1);
+            }
+        }
+    
+        [Fact]
+        public void MoveShiftsTheSelectionByTheTwoPicks()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Line l = AddLine(0, 0, 10, 0);
+                Run(frm, "Move", Steps(SelectAll, Pick(0, 0), Pick(5, 5)));
+                Assert.Equal(5, Assert.Single(All<Line>()).StartPoint.Y, 1);
+            }
+        }
+
+        [Fact]
+        public void CopyPlacesACopyAtEachPick()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                Run(frm, "Copy", Steps(SelectAll, Pick(0, 0), Pick(0, 5), Pick(0, 10)));
+                Assert.Equal(new[] { 0.0, 5, 10 }, All<Line>().Select(l => Math.Round(l.StartPoint.Y)).OrderBy(y => y));
+            }
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelection()
+        {
+            using (var frm = OpenEditor())
+            {
+                AddLine(0, 0, 10, 0);
+                AddLine(0, 5, 10, 5);
+                Run(frm, "Delete", SelectAll);
+                Assert.Empty(frm.viewportLayout1.Entities);
+            }
+        }
+
+        [Fact]
+        public void RotateTurnsTheSelectionAboutTheSketchNormal()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                Run(frm, "Rotate", Steps(SelectAll, Pick(0, 0), Window<RotateForm>(f =>
+                {
+                    ((DALVEREX.DORROTRA.UniEdit)Field(f, "uniEdit1")).Value = 90;
+                    Click(f, "OkBtn");
+                })));
+                Line l = Assert.Single(All<Line>());
+                Assert.Equal(10, Math.Abs(l.EndPoint.Y), 1);
+            }
+        }
+
+        [Fact]
+        public void MirrorAddsTheReflectedCopy()
+        {
+            using (var frm = OpenEditor())
+            {
+                AddLine(0, 0, 10, 0, 5);
+                Run(frm, "Mirror", Steps(SelectAll, Key(Keys.X)));
+                Assert.Equal(new[] { -5.0, 5 }, All<Line>().Select(l => Math.Round(l.StartPoint.Z)).OrderBy(z => z));
             }
         }
     }
