@@ -75,14 +75,15 @@ namespace Tests.Host
         /// <summary>An input waits (one DoEvents may run several ticks, so an ended one is skipped).</summary>
         static bool Waiting => Bev5xViewport.ActiveEvent != null && !(bool)typeof(Event3d5x).GetField("done", Any).GetValue(Bev5xViewport.ActiveEvent);
 
-        /// <summary>A left click on the viewport where the world point shows.</summary>
+        /// <summary>The mouse moved onto the viewport where the world point shows, and clicked there.</summary>
         static Func<bool> Pick(double x, double y, double z = 0) => () =>
         {
             if (!Waiting) return false;
             Bev5xViewport vp = BevAPI.Viewport;
             Point3D s = vp.WorldToScreen(new Point3D(x, y, z));
-            var e = new MouseEventArgs(MouseButtons.Left, 1, (int)Math.Round(s.X), (int)Math.Round(vp.Height - s.Y), 0);
-            typeof(Control).GetMethod("OnMouseDown", Any).Invoke(vp, new object[] { e });
+            int sx = (int)Math.Round(s.X), sy = (int)Math.Round(vp.Height - s.Y);
+            typeof(Control).GetMethod("OnMouseMove", Any).Invoke(vp, new object[] { new MouseEventArgs(MouseButtons.None, 0, sx, sy, 0) });
+            typeof(Control).GetMethod("OnMouseDown", Any).Invoke(vp, new object[] { new MouseEventArgs(MouseButtons.Left, 1, sx, sy, 0) });
             return true;
         };
 
@@ -383,9 +384,51 @@ namespace Tests.Host
         {
             using (var frm = OpenEditor())
             {
-                AddLine(0, 0, 10, 0, 5);
-                Run(frm, "Mirror", Steps(SelectAll, Key(Keys.X)));
-                Assert.Equal(new[] { -5.0, 5 }, All<Line>().Select(l => Math.Round(l.StartPoint.Z)).OrderBy(z => z));
+                SketchXY(frm);
+                BevAPI.Viewport.Add(new Line(0, 0, 5, 10, 10, 15), System.Drawing.Color.Red);
+                // A point picked beside the model gives the plane of its nearest box face: x = 12.
+                Run(frm, "Mirror", Steps(SelectAll, Pick(12, 5)));
+                Assert.Equal(new[] { 0.0, 24 }, All<Line>().Select(l => Math.Round(l.StartPoint.X)).OrderBy(x => x));
+            }
+        }
+    
+        [Fact]
+        public void OffsetKeepsThePickedSide()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                Run(frm, "Offset", Pick(5, 0), Pick(0, 0), Pick(0, 2), Pick(5, 3));
+                Assert.Equal(2, frm.viewportLayout1.Entities.Count);
+                Assert.Contains(frm.viewportLayout1.Entities, e => e.BoxMin.Y > 1.5);
+            }
+        }
+
+        [Fact]
+        public void TrimCutsOutThePartBetweenThePoints()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                Run(frm, "Trim", Pick(5, 0), Pick(3, 0), Pick(7, 0));
+                Assert.Equal(6, frm.viewportLayout1.Entities.OfType<ICurve>().Sum(c => c.Length()), 1);
+            }
+        }
+
+        [Fact]
+        public void ZeroFilletExtendsTwoCurvesToTheirCorner()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                AddLine(15, 5, 15, 20);
+                Run(frm, "ZeroFillet", Pick(8, 0), Pick(15, 7));
+                var added = All<Line>().Skip(2).ToList();
+                Assert.Equal(2, added.Count);
+                Assert.All(added, l => Assert.Equal(15, l.EndPoint.X, 1));
             }
         }
     }
