@@ -412,7 +412,7 @@ namespace Tests.Host
             {
                 SketchXY(frm);
                 AddLine(0, 0, 10, 0);
-                Run(frm, "Trim", Pick(5, 0), Pick(3, 0), Pick(7, 0));
+                Run(frm, "Trim", Pick(5, 0), Pick(3, 0), Pick(7, 0), Pick(5, 0));
                 Assert.Equal(6, frm.viewportLayout1.Entities.OfType<ICurve>().Sum(c => c.Length()), 1);
             }
         }
@@ -429,6 +429,71 @@ namespace Tests.Host
                 var added = All<Line>().Skip(2).ToList();
                 Assert.Equal(2, added.Count);
                 Assert.All(added, l => Assert.Equal(15, l.EndPoint.X, 1));
+            }
+        }
+    
+        [Fact]
+        public void Join3DJoinsTouchingCurvesIntoOne()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                AddLine(10, 0, 10, 10);
+                Run(frm, "Join3D", Steps(Pick(0, 0), Pick(0, 0.5), SelectAll));
+                var c = Assert.Single(frm.viewportLayout1.Entities);
+                Assert.Equal(20, ((ICurve)c).Length(), 1);
+            }
+        }
+
+        [Theory]
+        [InlineData("Layer", typeof(LayerForm))]
+        [InlineData("Preferences", typeof(SettingsForm))]
+        [InlineData("MacMat", typeof(Cam2d2.MacMatForm2))]
+        [InlineData("Samples", typeof(SamplesForm))]
+        public void WindowCommandsOpenTheirDialog(string name, Type dialog)
+        {
+            using (var frm = OpenEditor())
+            {
+                bool seen = false;
+                Run(frm, name, () =>
+                {
+                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.GetType() == dialog);
+                    if (f == null) return false;
+                    seen = true;
+                    f.DialogResult = DialogResult.Cancel;
+                    return true;
+                });
+                Assert.True(seen);
+            }
+        }
+
+        [Theory]
+        [InlineData("Properties", "EventProperties")]
+        [InlineData("Inspect", "InspectEvent")]
+        [InlineData("Stock", "EventStock")]
+        [InlineData("ToolPath", "EventToolpath")]
+        [InlineData("Fixture", "FixtureEvent")]
+        [InlineData("Curves", "EventContour")]
+        [InlineData("DataPoints", "MeasurePointEvent")]
+        [InlineData("zposition", "ZPositionEvent")]
+        [InlineData("Measure", "GetPoint")]
+        [InlineData("Revolve", "SelectEntities")]
+        [InlineData("Section", "SliceEvent")]
+        [InlineData("Adjust3P", "Adjust3PEvent")]
+        [InlineData("QuickBevel", "EventQuickBevel")]
+        public void InteractiveToolsWaitForInputUntilEscape(string name, string input)
+        {
+            using (var frm = OpenEditor())
+            {
+                var seen = new List<string>();
+                Run(frm, name, () =>
+                {
+                    if (Waiting) seen.Add(Bev5xViewport.ActiveEvent.GetType().Name);
+                    return Waiting;
+                });
+                Assert.Contains(input, seen);
+                Assert.Null(Bev5xViewport.ActiveEvent);
             }
         }
     }
