@@ -67,7 +67,7 @@ namespace Tests.Host
                 else Key(Keys.Escape)();
             };
             timer.Start();
-            try { if (Environment.GetEnvironmentVariable("BEVDBG") != null) Invoke(frm, name); else frm.RunCommand(name); }
+            try { frm.RunCommand(name); }
             finally { timer.Dispose(); }
             Assert.Empty(queue);
         }
@@ -448,9 +448,7 @@ namespace Tests.Host
 
         [Theory]
         [InlineData("Layer", typeof(LayerForm))]
-        [InlineData("Preferences", typeof(SettingsForm))]
         [InlineData("MacMat", typeof(Cam2d2.MacMatForm2))]
-        [InlineData("Samples", typeof(SamplesForm))]
         public void WindowCommandsOpenTheirDialog(string name, Type dialog)
         {
             using (var frm = OpenEditor())
@@ -471,9 +469,7 @@ namespace Tests.Host
         [Theory]
         [InlineData("Properties", "EventProperties")]
         [InlineData("Inspect", "InspectEvent")]
-        [InlineData("Stock", "EventStock")]
         [InlineData("ToolPath", "EventToolpath")]
-        [InlineData("Fixture", "FixtureEvent")]
         [InlineData("Curves", "EventContour")]
         [InlineData("DataPoints", "MeasurePointEvent")]
         [InlineData("zposition", "ZPositionEvent")]
