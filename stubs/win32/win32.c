@@ -1,10 +1,13 @@
 /* Stand-in for the Windows system libraries (user32, kernel32, gdi32, shell32, winspool, msvcrt)
  * that the program calls through P/Invoke. This machine has no Windows desktop: each function
- * answers as a desktop with no other windows, no keys held, no printers and no shell would.
+ * answers as a desktop with no other windows, no printers and no shell would (the keys held are
+ * those held on the X display).
  * Built by test.sh (CMake) into bin/libwin32.so; the program's App.config maps the DLL names here. */
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
+#include <X11/Xlib.h>
+#include <X11/keysym.h>
 
 typedef void *HANDLE;
 
@@ -27,7 +30,18 @@ intptr_t SendMessage(HANDLE hwnd, int msg, intptr_t wp, intptr_t lp) { return 0;
 intptr_t SendMessageA(HANDLE hwnd, int msg, intptr_t wp, intptr_t lp) { return 0; }
 int MoveWindow(HANDLE hwnd, int x, int y, int w, int h, int redraw) { return 0; }
 int SetProcessDPIAware(void) { return 1; }
-short GetAsyncKeyState(int vkey) { return 0; }
+/* A key is held when it is down on the X display the program shows on ($DISPLAY); only Escape
+ * (VK_ESCAPE) is asked for. Without a display no key is held. */
+short GetAsyncKeyState(int vkey)
+{
+    static Display *dpy;
+    char keys[32];
+    KeyCode code;
+    if (vkey != 0x1B || (!dpy && !(dpy = XOpenDisplay(NULL)))) return 0;
+    code = XKeysymToKeycode(dpy, XK_Escape);
+    XQueryKeymap(dpy, keys);
+    return (keys[code / 8] >> (code % 8)) & 1 ? (short)0x8000 : 0;
+}
 unsigned GetDoubleClickTime(void) { return 500; }
 /* No native cursor can be made here: a null handle, which leaves the default cursor. */
 HANDLE CreateCursor(HANDLE inst, int hx, int hy, int w, int h, const void *andplane, const void *xorplane) { return 0; }
