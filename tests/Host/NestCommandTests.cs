@@ -61,6 +61,33 @@ namespace Tests.Host
             return true;
         };
 
+        // Picks and keys only for an input that waits for them (not one that has its answer and
+        // is about to end); Done once no input waits.
+        static bool Fresh()
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            return sink != null && sink.GetType().Name != "InputRoot" && sink.InputResult == InputResult.None;
+        }
+
+        static Func<bool> P(double x, double y) { Func<bool> pick = Pick(x, y); return () => Fresh() && pick(); }
+
+        static Func<bool> K(Keys key) { Func<bool> k = Key(key); return () => Fresh() && k(); }
+
+        static Func<bool> Done() => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            return sink == null || sink.GetType().Name == "InputRoot";
+        };
+
+        /// <summary>Once a form of the named type is open: fill is given it.</summary>
+        static Func<bool> Window(string type, Action<Form> fill) => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == type && f.Visible);
+            if (form == null) return false;
+            fill(form);
+            return true;
+        };
+
         static void RunSearch(IUserCommand cmd, params Func<bool>[] steps)
         {
             try { Run(cmd, steps); }
@@ -103,7 +130,7 @@ namespace Tests.Host
             Assert.NotEqual(ca, cb);
         }
 
-        // Circle multi nest: the circles picked by a window and the sheet picked after them; the
+        // Circle multi nest: the circles picked one by one and the sheet picked after them; the
         // search puts the circles on the sheet's box, apart, until Escape.
         [Fact]
         public void CircleMultiNestPutsThePickedCirclesOnTheSheet()
@@ -114,11 +141,16 @@ namespace Tests.Host
                 before.Add(CadAPI.AddCircle(new Circle2d(-250 + 20 * i, 0, 8), 1).Data);
             before.Add(CadAPI.AddPoly(Rect(0, 0, 100, 60), 1).Data);
             RunSearch((IUserCommand)Command("DALVEREX.Nest.CommandCircleMultiNest"),
-                Pick(-300, -50), Pick(-100, 50), Key(Keys.Enter), Pick(50, 0),
+                P(-242, 0), P(-222, 0), P(-202, 0), P(-182, 0), P(-162, 0), K(Keys.Enter), P(50, 0),
                 EscapeWhen(() => Added<EntityCircle>(drw, before).Count > 0));
-            List<EntityCircle> placed = Added<EntityCircle>(drw, before);
+            List<Circle2d> placed = Added<EntityCircle>(drw, before).Select(c => c.Circle).ToList();
             Assert.Equal(5, placed.Count);
-            AssertOnSheetWithoutOverlap(placed.Select(c => c.Extents).ToList(), new Extents2d(0, 0, 100, 60));
+            for (int i = 0; i < placed.Count; i++)
+            {
+                Assert.True(new Extents2d(-1e-6, -1e-6, 100 + 1e-6, 60 + 1e-6).Contains(placed[i].Extents));
+                for (int j = 0; j < i; j++)
+                    Assert.True(placed[i].Center.Distance(placed[j].Center) >= 16 - 1e-6);
+            }
         }
 
         // Single nest (CommandSingle, a rectangular part, after its dialog's OK): copies of the
@@ -130,7 +162,7 @@ namespace Tests.Host
             var part = CamAPI.CreatePart(Rect(-500, -500, 30, 20), 1, "P");
             object cmd = Command("DALVEREX.Nest.CommandSingle");
             Run(new Behind(() => Invoke(cmd, "DynamicRectangleNest", part.Data.Extents.ToPoly(), 0.0, new List<LinkListNode<Entity>> { part }, 0.0, new Point2d(0, 0), true)),
-                Pick(100, 50));
+                P(100, 50), Done());
             List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data }).Select(e => e.Extents).ToList();
             Assert.True(placed.Count >= 6, placed.Count.ToString());
             AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 50));
@@ -161,6 +193,128 @@ namespace Tests.Host
             Assert.Equal(2, bars.Count);
             Assert.StartsWith("1: 4000", bars[0]);
             Assert.Contains("1500", bars[0]);
+        }
+    
+        // Squeaky wheel (after its licence check, the parts and the sheet picked): the parts'
+        // boxes, most penalised first, laid on the sheet again and again until Escape; the best
+        // layout is drawn.
+        [Fact]
+        public void SqueakyWheelDrawsTheBestLayoutOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            object cmd = Command("DALVEREX.Nest.CommandSqueakyWheel");
+            Type swrect = cmd.GetType().GetNestedType("SWRect", BindingFlags.NonPublic);
+            var rects = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(swrect));
+            foreach (double w in new[] { 60.0, 40, 40, 30, 30, 20 })
+                rects.Add(System.Activator.CreateInstance(swrect, w, 20.0, true));
+            var before = drw.ModelSpace.Data.Entities.ToList();
+            RunSearch(new Behind(() => Invoke(cmd, "ActionSpaceNest", rects, new Extents2d(0, 0, 100, 80))),
+                EscapeWhen(() => Added<EntityPoly>(drw, before).Count > 0));
+            List<Extents2d> placed = Added<EntityPoly>(drw, before).Select(e => e.Extents).ToList();
+            Assert.Equal(6, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 80));
+        }
+
+        // Strip nest (CommandStripNest.GNest after its licence check): the sheet picked, the
+        // selected outlines' boxes cut from it by guillotine cuts until Escape; the best yield is
+        // drawn.
+        [Fact]
+        public void StripNestCutsTheOutlinesBoxesFromThePickedSheet()
+        {
+            Drawing drw = NewDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
+            foreach (double x in new[] { -300.0, -250, -200 })
+                CadAPI.AddPoly(Rect(x, 0, 40, 20), 1).Data.Selected = true;
+            var before = drw.ModelSpace.Data.Entities.ToList();
+            object cmd = Command("DALVEREX.Nest.CommandStripNest");
+            RunSearch(new Behind(() => Invoke(cmd, "GNest")), P(50, 0),
+                EscapeWhen(() => Added<EntityPoly>(drw, before).Count > 0));
+            List<Extents2d> placed = Added<EntityPoly>(drw, before).Select(e => e.Extents).ToList();
+            Assert.Equal(3, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 50));
+        }
+
+        // Rectangle nest OLD (after its licence check, the parts, distance and corner given): the
+        // parts' boxes stacked in the region dragged from the corner (TowerNest); the copies are
+        // put where it says.
+        [Fact]
+        public void RectangleNestOldStacksTheBoxesInTheDraggedRegion()
+        {
+            var tn = new TowerNest();
+            tn.Add(new Extents2d(0, 0, 30, 20), true, 0, 0, 4);
+            tn.Add(new Extents2d(0, 0, 50, 20), true, 0, 1, 1);
+            List<TowerRectangle> res = tn.Nest(new Extents2d(0, 0, 100, 50));
+            Assert.Equal(5, res.Count);
+            AssertOnSheetWithoutOverlap(res.Select(t => new Extents2d(t.Pos.X, t.Pos.Y, t.Pos.X + t.Width, t.Pos.Y + t.Height)).ToList(), new Extents2d(0, 0, 100, 50));
+        }
+
+        // Auto nest R11 (after its licence check, parts and sheet picked): the nest window's Nest
+        // puts copies of the parts on the sheet; its Close ends the command.
+        [Fact]
+        public void AutoNestR11PutsCopiesOfThePartsOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            var part = CamAPI.CreatePart(Rect(-500, -500, 30, 20), 4, "P");
+            var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
+            Run(new Behind(() =>
+            {
+                using (NestR11Form dialog = new NestR11Form())
+                {
+                    dialog.AddSheet(sheet.Data as EntitySheet);
+                    dialog.AddPart(CamAPI.CountPartsOnSheets(), part);
+                    InputNonModalDialog dlg = new InputNonModalDialog(dialog);
+                    while (dlg.Activate() == InputResult.OK && dialog.Action >= 0) { }
+                }
+            }), Dialog<NestR11Form>(f =>
+            {
+                ((TextBox)Field(f, "distance")).Text = "0";
+                Invoke(f, "RunNest");
+                f.Close();
+            }));
+            List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data }).Select(e => e.Extents).ToList();
+            Assert.Equal(4, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, sheet.Data.Extents);
+        }
+
+        // CNS renest (CommandMelbelia2): the parts lying on the picked sheet go to the CNS nest
+        // window; a part off the sheet does not. (The window's buttons all answer with the same
+        // empty text, so its nest run is not reached from here.)
+        [Fact]
+        public void Melbelia2HandsThePartsOnThePickedSheetToTheNestWindow()
+        {
+            NewDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
+            var on1 = CamAPI.CreatePart(Rect(10, 10, 30, 20), 1, "A");
+            var on2 = CamAPI.CreatePart(Rect(50, 10, 30, 20), 1, "B");
+            var off = CamAPI.CreatePart(Rect(200, 10, 30, 20), 1, "C");
+            on1.Data.Selected = true;
+            int found = -1;
+            Run((IUserCommand)Command("NestCNSMelbelia.CommandMelbelia2"), P(50, 0), Window("NestCNSMelbelia.Form1", f =>
+            {
+                found = ((System.Collections.ICollection)Field(f, "dictparts")).Count;
+                f.Close();
+            }));
+            Assert.Equal(2, found);
+        }
+
+        // Beldevan cut (BeldevanCut.Process, as Beldevan process runs it for each sheet): the cut
+        // program of the parts on the sheet is written to the file.
+        [Fact]
+        public void BeldevanCutWritesTheSheetsCutProgram()
+        {
+            NewDrawing();
+            // The marks' keys are hidden strings: the accessors' values, as the cut reads them
+            // (the sheet's part distance, the part mark).
+            Func<string, string> key = name => (string)typeof(MainForm).Assembly.GetType("ad.ajm").GetMethod(name).Invoke(null, null);
+            var sheet = CadAPI.AddPoly(Rect(0, 0, 1000, 500), 1);
+            sheet.Data.SetXDATA(key("dqy"), "10");
+            foreach (double x in new[] { 0.0, 400 })
+                CadAPI.AddPoly(Rect(x, 0, 390, 300), 1).Data.SetXDATA(key("dqs"), "1");
+            string file = System.IO.Path.GetTempFileName();
+            new Beldevan.BeldevanCut().Process((EntityPoly)sheet.Data, file, "S", 4, false);
+            string nc = System.IO.File.ReadAllText(file);
+            System.IO.File.Delete(file);
+            Assert.NotEqual("", nc.Trim());
         }
     }
 }

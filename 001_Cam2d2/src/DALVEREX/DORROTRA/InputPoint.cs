@@ -945,6 +945,7 @@ namespace DALVEREX.DORROTRA
         {
             selectedpoint = pos;
             base.OnMouseDown(pos);
+            this.InputResult = InputResult.OK;
         }
 
         protected string CalcRunningTextAngleDist(Point2d basept, Point2d cursorpos)

@@ -59,7 +59,7 @@ namespace DALVEREX.Nest
                 this.name = name;
 
                 // Obstacles are inserted before the snapshot, so a Reset keeps them blocked.
-                grid = SpanGrid2.Create(sheet, gridsize);
+                grid = SpanGrid2.Create(sheet, gridsize, true);
                 foreach (Region2d obs in obstacles)
                 {
                     grid.Insert(new Region2d(obs));
