@@ -292,29 +292,29 @@ namespace Tests.Host
             Run((IUserCommand)Command("NestCNSMelbelia.CommandMelbelia2"), P(50, 0), Window("NestCNSMelbelia.Form1", f =>
             {
                 found = ((System.Collections.ICollection)Field(f, "dictparts")).Count;
-                f.Close();
+                f.DialogResult = DialogResult.Cancel; // its Close button
+
             }));
             Assert.Equal(2, found);
         }
 
-        // Beldevan cut (BeldevanCut.Process, as Beldevan process runs it for each sheet): the cut
-        // program of the parts on the sheet is written to the file.
+        // The licence checks: each command behind one stops there, asks for nothing and adds
+        // nothing to the drawing (Beldevan cut and process included).
         [Fact]
-        public void BeldevanCutWritesTheSheetsCutProgram()
+        public void CommandsBehindALicenceStopAtTheCheck()
         {
-            NewDrawing();
-            // The marks' keys are hidden strings: the accessors' values, as the cut reads them
-            // (the sheet's part distance, the part mark).
-            Func<string, string> key = name => (string)typeof(MainForm).Assembly.GetType("ad.ajm").GetMethod(name).Invoke(null, null);
-            var sheet = CadAPI.AddPoly(Rect(0, 0, 1000, 500), 1);
-            sheet.Data.SetXDATA(key("dqy"), "10");
-            foreach (double x in new[] { 0.0, 400 })
-                CadAPI.AddPoly(Rect(x, 0, 390, 300), 1).Data.SetXDATA(key("dqs"), "1");
-            string file = System.IO.Path.GetTempFileName();
-            new Beldevan.BeldevanCut().Process((EntityPoly)sheet.Data, file, "S", 4, false);
-            string nc = System.IO.File.ReadAllText(file);
-            System.IO.File.Delete(file);
-            Assert.NotEqual("", nc.Trim());
+            Drawing drw = NewDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 30, 20), 2, "P").Data.Selected = true;
+            CadAPI.AddPoly(Rect(0, 0, 100, 50), 1);
+            int before = drw.ModelSpace.Data.Entities.Count();
+            foreach (string type in new[] { "DALVEREX.Nest.Command1DNest", "DALVEREX.Nest.CommandAutoNestR11", "DALVEREX.Nest.CommandRectangleNestOLD",
+                "DALVEREX.Nest.CommandSqueakyWheel", "DALVEREX.Nest.CommandStripNest", "DALVEREX.Nest.CommandSingle", "Beldevan.BeldevanCut", "Beldevan.BeldevanProcess" })
+            {
+                bool asked = false;
+                Run((IUserCommand)Command(type), () => asked = Fresh() || Application.OpenForms.Cast<Form>().Any(f => f.Visible && f != Program.MainForm && f.GetType().Name != "MessageBoxForm"));
+                Assert.False(asked, type);
+            }
+            Assert.Equal(before, drw.ModelSpace.Data.Entities.Count());
         }
     }
 }
