@@ -946,7 +946,6 @@ namespace DALVEREX.DORROTRA
             selectedpoint = pos;
             InputResult = InputResult.OK;
             base.OnMouseDown(pos);
-            this.InputResult = InputResult.OK;
         }
 
         protected string CalcRunningTextAngleDist(Point2d basept, Point2d cursorpos)
