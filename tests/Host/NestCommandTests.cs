@@ -316,5 +316,60 @@ namespace Tests.Host
             }
             Assert.Equal(before, drw.ModelSpace.Data.Entities.Count());
         }
+
+        // 1D nest: a piece longer than the bar is listed apart, not cut; the kerf between two
+        // pieces counts, so two that fill a bar exactly go to two bars.
+        [Fact]
+        public void OneDNestListsTooLongPiecesApartAndCountsTheKerf()
+        {
+            NewDrawing();
+            var bars = new List<string>();
+            Run(new Behind(() => new InputNonModalDialog(new Nest1DForm()).Activate()), Dialog<Nest1DForm>(f =>
+            {
+                var pieces = (DataGridView)Field(f, "pieces");
+                pieces.Rows.Add("7000", "1");
+                pieces.Rows.Add("3000", "2");
+                ((NumericUpDown)Field(f, "kerf")).Value = 10;
+                Invoke(f, "Nest");
+                bars.AddRange(((ListBox)Field(f, "result")).Items.Cast<string>());
+                f.Close();
+            }));
+            Assert.Equal(3, bars.Count);
+            Assert.StartsWith("1: 3000", bars[0]);
+            Assert.StartsWith("2: 3000", bars[1]);
+            Assert.StartsWith("> 7000", bars[2]);
+        }
+
+        // Auto nest R11: what does not fit on the sheet stays in the part's quantity to nest.
+        [Fact]
+        public void AutoNestR11KeepsWhatDoesNotFitToNest()
+        {
+            Drawing drw = NewDrawing();
+            var part = CamAPI.CreatePart(Rect(-500, -500, 30, 20), 20, "P");
+            var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
+            var form = new NestR11Form();
+            form.AddSheet(sheet.Data as EntitySheet);
+            form.AddPart(CamAPI.CountPartsOnSheets(), part);
+            ((TextBox)Field(form, "distance")).Text = "0";
+            Invoke(form, "RunNest");
+            int placed = Added<EntityPart>(drw, new[] { part.Data }).Count;
+            object item = ((System.Collections.IList)Field(form, "parts"))[0];
+            form.Dispose();
+            Assert.InRange(placed, 1, 8);
+            Assert.Equal(20 - placed, (int)Field(item, "qty"));
+        }
+
+        // Squeaky wheel's choice of the best layout: one that places every part is never given up
+        // for one that leaves parts out, and a tie keeps the layout held.
+        [Fact]
+        public void SqueakyWheelKeepsAFullLayoutAndTies()
+        {
+            object cmd = Command("DALVEREX.Nest.CommandSqueakyWheel");
+            Func<int, double, int, double, double, bool> better = (count, util, cnt, u, u2) => (bool)Invoke(cmd, "CompareNest", 5, count, util, cnt, u, u2);
+            Assert.False(better(5, 0.5, 4, 0.9, 0.9));
+            Assert.True(better(4, 0.5, 4, 0.5, 0.6));
+            Assert.False(better(4, 0.5, 4, 0.9, 0.5));
+            Assert.True(better(5, 0.5, 5, 0.6, 0.1));
+        }
     }
 }
