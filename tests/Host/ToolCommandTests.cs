@@ -64,5 +64,59 @@ namespace Tests.Host
             Assert.Equal(0, relief.Center.Distance(new Point2d(0, 0)), 6);
             Assert.Equal(1.5 * Math.PI * 0.55, relief.Length, 6);
         }
+
+        [Fact]
+        public void PipingTestCommandIsRegisteredAndDoesNothing()
+        {
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 10, 0);
+            IUserCommand cmd = Program.MainForm.GetUserCommand("DORROTRA.Piping.CommandPipingTest");
+            Run(cmd);
+            Assert.Single(drw.ModelSpace.Data.Entities.ToList());
+            // Its up vector for a run along X lies in the XY plane at right angles: +Y.
+            var up = (Vector3d)cmd.GetType().GetMethod("MakeUpVector", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[]
+                { new global::DORROTRA.Piping.Knot(0, 0, 0, 10, 10, 1, 1, false), new global::DORROTRA.Piping.Knot(5, 0, 0, 10, 10, 1, 1, false) });
+            Assert.Equal("0 1 0", Math.Round(up.x, 9) + " " + Math.Round(up.y, 9) + " " + Math.Round(up.z, 9));
+        }
+
+        [Fact]
+        public void LicenceCommandLeavesTheModulesLockedWithoutAValidLicence()
+        {
+            try
+            {
+                // The licence dialog is closed as the user would; the licence made is no valid one here.
+                Run(Command("DALVEREX.DORROTRA.LicenseSystem.CommandLicense"), Close("afk", DialogResult.Cancel));
+                Assert.NotNull(CoreAPI.DALVEREXLicense);
+                Assert.False(CoreAPI.licenseisvalid());
+                Assert.True(CoreAPI.TrialLicense);
+                Assert.False(CoreAPI.clu("PARTS_ORGANIZER", true, false, false));
+            }
+            finally
+            {
+                CoreAPI.DALVEREXLicense = null;
+                CoreAPI.TrialLicense = false;
+            }
+        }
+
+        [Fact]
+        public void ToolCommandsBehindALicenceCheckRefuseAndLeaveTheDrawing()
+        {
+            foreach (string type in new[]
+            {
+                "DORROTRA.CAMTools.CommandBoundaryScan", "DORROTRA.CAMTools.CommandContourAnalyzer", "DORROTRA.CAMTools.CommandEdgeFix",
+                "DORROTRA.CAMTools.CommandPolyJoint", "DORROTRA.CAMTools.CommandReplace",
+                "DALVEREX.DORROTRA.SignMaker.CurvedText.CommandCurvedText", "DALVEREX.DORROTRA.SignMaker.FontTracer.CommandFontTracer",
+                "DALVEREX.DORROTRA.Organizer.CommandOrganizer", "DALVEREX.DORROTRA.Organizer.CommandRegister",
+            })
+            {
+                Drawing drw = NewDrawing();
+                CoreAPI.AddEntity(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10)) { Closed = true })).Data.Selected = true;
+                bool asked = false;
+                // A command past its check would wait for input here.
+                Run(Command(type), () => asked = Program.MainForm.ActiveEventSink != null && Program.MainForm.ActiveEventSink.GetType().Name != "InputRoot");
+                Assert.False(asked, type);
+                Assert.Single(drw.ModelSpace.Data.Entities.ToList());
+            }
+        }
     }
 }
