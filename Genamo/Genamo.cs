@@ -1918,10 +1918,6 @@ namespace DALVEREX.Genamo
 						res.Add(h);
 				}
 			}
-			if (DrawArc != null)
-				foreach (Poly2d p in res)
-					foreach (Arc2d a in p)
-						DrawArc(a, 1);
 			return res;
 		}
 	}
@@ -9022,8 +9018,18 @@ namespace DALVEREX.Genamo
 			return Split(ts);
 		}
 
+		/// <summary>
+		/// The pieces before and after t; a closed polygon is opened at t instead: first runs from
+		/// t round to t, second is empty.
+		/// </summary>
 		public void Split(double t, out Poly2d first, out Poly2d second)
 		{
+			if (Closed)
+			{
+				first = SubPoly(t, 1);
+				second = new Poly2d();
+				return;
+			}
 			first = Piece(0, t);
 			second = Piece(t, 1);
 		}

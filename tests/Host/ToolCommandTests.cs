@@ -118,5 +118,58 @@ namespace Tests.Host
                 Assert.Single(drw.ModelSpace.Data.Entities.ToList());
             }
         }
+
+        static Poly2d Square(double size)
+        {
+            return new Poly2d(new Point2d(0, 0), new Point2d(size, 0), new Point2d(size, size), new Point2d(0, size)) { Closed = true };
+        }
+
+        [Fact]
+        public void EdgeFixReplacesTheStretchBetweenTheTwoPointsByTheArc()
+        {
+            // Behind its licence check, once its two points and the third are picked.
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> node = CoreAPI.AddEntity(drw, new EntityPoly(Square(10)));
+            MethodInfo replace = Program_.GetType("DORROTRA.CAMTools.CommandEdgeFix").GetMethod("ReplacePolyArc", BindingFlags.NonPublic | BindingFlags.Static);
+            replace.Invoke(null, new object[] { node, new Arc2d(new Point2d(5, 0), new Point2d(10, 5), 0) });
+            Poly2d chamfered = ((EntityPoly)drw.ModelSpace.Data.Entities.Single()).Poly;
+            Assert.True(chamfered.Closed);
+            Assert.Equal(100 - 12.5, Math.Abs(chamfered.SignedArea), 6);
+        }
+
+        [Fact]
+        public void PolyJointBridgeIsCentredOnThePickedLineOrBesideIt()
+        {
+            // Behind its licence check: the outline merged with the shapes it crosses.
+            Type joint = Program_.GetType("DORROTRA.CAMTools.CommandPolyJoint");
+            FieldInfo mode = joint.GetField("jointmode");
+            Func<Extents2d> bridge = () => ((Poly2d)joint.GetMethod("ComputeJointPoly", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { new Point2d(0, 0), new Point2d(10, 0), 2.0 })).Extents;
+            try
+            {
+                mode.SetValue(null, 1);
+                Assert.Equal("-1 1", bridge().Bottom + " " + bridge().Top);
+                mode.SetValue(null, 0);
+                Assert.Equal(2, bridge().Height, 6);
+                Assert.NotEqual(0, bridge().Center.y, 6);
+            }
+            finally { mode.SetValue(null, 1); }
+        }
+
+        [Fact]
+        public void BoundaryScanFindsTheOutlineRoundThePickedPoint()
+        {
+            // Behind its licence check: the boundary built from the selection's edges, as its pick loop does.
+            Drawing drw = NewDrawing();
+            var cmd = (global::DORROTRA.CAMTools.CommandBoundaryScan)Command("DORROTRA.CAMTools.CommandBoundaryScan");
+            var boundary = new BoundaryPoly2d { DrawArc = cmd.DrawArc, DrawPoint = cmd.DrawPoint };
+            foreach (Poly2d poly in new[] { Square(10), new Poly2d(new Point2d(5, -5), new Point2d(5, 15)) })
+                for (int edge = 0; edge < poly.EdgeCount; edge++)
+                    boundary.Add(poly.Arc(edge));
+            Region2d found = boundary.Compute(new Point2d(2, 2), c => true, false);
+            Assert.Equal(50, Math.Abs(found[0].SignedArea), 6);
+            // Its debug drawing of the edges (an arc added, then a halt for a key) is not run.
+            Assert.Empty(drw.ModelSpace.Data.Entities.ToList());
+        }
     }
 }
