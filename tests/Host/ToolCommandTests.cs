@@ -43,6 +43,16 @@ namespace Tests.Host
             return form != null;
         };
 
+        /// <summary>
+        /// Once the command's input waits: one tick for the drawing to be shown again after a
+        /// dialog, before a pick is hit-tested against its view.
+        /// </summary>
+        static bool Shown()
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            return sink != null && sink.GetType().Name != "InputRoot";
+        }
+
         static LinkListNode<Entity> AddLine(Drawing drw, double x1, double y1, double x2, double y2)
         {
             return CoreAPI.AddEntity(drw, new EntityLine(x1, y1, x2, y2));
@@ -55,7 +65,7 @@ namespace Tests.Host
             AddLine(drw, 0, 0, 10, 0);
             AddLine(drw, 0, 0, 0, 10);
             // First shape (a circle round the corner), radius 0.55; the dialog again at the end is cancelled.
-            Run(Command("DORROTRA.CAMTools.CommandCornerCutout"), Close("CornerCutoutForm", DialogResult.OK),
+            Run(Command("DORROTRA.CAMTools.CommandCornerCutout"), Close("CornerCutoutForm", DialogResult.OK), Shown,
                 Pick(5, 0), Pick(0, 5), Key(Keys.Escape), Close("CornerCutoutForm", DialogResult.Cancel));
             List<Entity> ents = drw.ModelSpace.Data.Entities.ToList();
             Assert.Equal(new[] { 9.45, 9.45 }, ents.OfType<EntityLine>().Select(l => Math.Round(l.Line.Length, 6)));
@@ -170,6 +180,88 @@ namespace Tests.Host
             Assert.Equal(50, Math.Abs(found[0].SignedArea), 6);
             // Its debug drawing of the edges (an arc added, then a halt for a key) is not run.
             Assert.Empty(drw.ModelSpace.Data.Entities.ToList());
+        }
+
+        /// <summary>A step run as a command: what a command runs just behind its licence check.</summary>
+        sealed class Behind : IUserCommand
+        {
+            readonly Action run;
+            public Behind(Action run) { this.run = run; }
+            public void Execute() { run(); }
+            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
+        }
+
+        /// <summary>
+        /// Runs with the organizer on this machine's MariaDB (.ci/mariadb.sh), made current as the
+        /// register and organizer commands make it, on a new CAM drawing.
+        /// </summary>
+        static void OnOrganizerServer(Action<DALVEREX.DORROTRA.DB.DBSQLite3> run)
+        {
+            SystemVariables sv = CoreAPI.SystemVariables;
+            var before = new object[] { sv.OrganizerUseMySQL, sv.OrganizerServer, sv.OrganizerPort, sv.OrganizerDB, sv.OrganizerUser, sv.OrganizerPassword };
+            try
+            {
+                sv.OrganizerUseMySQL = true;
+                sv.OrganizerServer = "127.0.0.1";
+                sv.OrganizerPort = "3306";
+                sv.OrganizerDB = "organizer";
+                sv.OrganizerUser = sv.OrganizerPassword = "dorrotra";
+                NewDrawing();
+                Cam2d2.CamAPI.Variables.Mac2 = new Cam2d2.Machine2();
+                Cam2d2.CamAPI.Variables.Mat2 = new Cam2d2.Material2();
+                DALVEREX.DORROTRA.Organizer.OrganizerForm.UpdateDatabase();
+                run(DALVEREX.DORROTRA.DB.DBSQLite3.Create(null));
+            }
+            finally
+            {
+                sv.OrganizerUseMySQL = (bool)before[0];
+                sv.OrganizerServer = (string)before[1];
+                sv.OrganizerPort = (string)before[2];
+                sv.OrganizerDB = (string)before[3];
+                sv.OrganizerUser = (string)before[4];
+                sv.OrganizerPassword = (string)before[5];
+            }
+        }
+
+        [Fact]
+        public void RegisterSavesThePartsOrderOnTheOrganizerServer()
+        {
+            // Behind the register command's licence check, as its dialog's OK registers the selection.
+            OnOrganizerServer(db =>
+            {
+                // The ordered parts' table as the organizer installation has it (the columns the register writes).
+                db.SQL("DROP TABLE IF EXISTS SQLiteTable_TaldavikOrderedParts");
+                db.SQL("CREATE TABLE SQLiteTable_TaldavikOrderedParts (OrderedID INT AUTO_INCREMENT PRIMARY KEY, ProdID INT, Qty INT, Prod INT, InProd INT, Released INT, " +
+                    "Partname TEXT, Cust TEXT, Scheddate DOUBLE, Regdate DOUBLE, RegisterID INT, Width TEXT, Height TEXT, Area TEXT, Weight DOUBLE, Length TEXT, " +
+                    "NumIcons INT, MaterialName TEXT, QualityName TEXT, Thickness TEXT, MachineName TEXT, MachineType INT)");
+                LinkListNode<Entity> part = Cam2d2.CamAPI.CreatePart(Square(40), 3, "Flange 'A'");
+                // The part's geometry goes on as a DIG drawing, whose XML names are hidden strings (empty) here: that step throws.
+                Assert.ThrowsAny<ArgumentException>(() => DALVEREX.DORROTRA.Organizer.RegisterForm.RegisterParts(new List<LinkListNode<Entity>> { part }, true));
+                int id = ((Cam2d2.EntityPart)part.Data).Part.Part.DBID;
+                DALVEREX.DORROTRA.DB.Row row = db.Select("SELECT * FROM SQLiteTable_TaldavikOrderedParts WHERE OrderedID = " + id).Single();
+                Assert.Equal("Flange 'A' 3 3 1 40 Edelstahl", string.Join(" ", new[] { "Partname", "Qty", "InProd", "Released", "Width", "MaterialName" }.Select(row.AsString)));
+            });
+        }
+
+        [Fact]
+        public void OrganizerListsTheSavedRecordAndGivesBackTheOneChecked()
+        {
+            // Behind the organizer command's licence check: its dialog over the organizer database.
+            OnOrganizerServer(db =>
+            {
+                var record = new DALVEREX.DORROTRA.DB.Row { ["PartName"] = "Bracket", ["Quantity"] = 12, ["Thickness"] = 2.5, ["Date"] = 46000.5 };
+                int id = db.Insert("Drawings", record);
+                var form = new DALVEREX.DORROTRA.Organizer.OrganizerForm();
+                string listed = null;
+                Run(new Behind(() => form.ShowDialog()), Dialog<DALVEREX.DORROTRA.Organizer.OrganizerForm>(f =>
+                {
+                    ListViewItem item = f.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Single(i => (int)i.Tag == id);
+                    listed = string.Join("|", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(4).Select(c => c.Text));
+                    item.Checked = true;
+                }));
+                Assert.Equal(id + "|Bracket||12", listed);
+                Assert.Equal(new[] { id }, form.SelectedParts);
+            });
         }
     }
 }

@@ -6,11 +6,14 @@ namespace DALVEREX.DORROTRA.DB
 {
     /// <summary>
     /// One database record: column name to value. Rows read back (Result.ToRows) hold every value
-    /// as text; rows built for Insert/Update hold the caller's values.
+    /// as text; rows built for Insert/Update hold the caller's values. Column names are matched
+    /// without regard to case, as the databases match them.
     /// </summary>
     [Serializable]
     public class Row : Dictionary<string, object>
     {
+        public Row() : base(StringComparer.OrdinalIgnoreCase) { }
+
         public bool HasColumn(string column)
         {
             return ContainsKey(column);
