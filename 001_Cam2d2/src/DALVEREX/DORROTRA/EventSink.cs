@@ -102,8 +102,13 @@ namespace DALVEREX.DORROTRA
             OnMouseDown(pos);
         }
 
+        /// <summary>
+        /// A click ends the input with OK (InputPoint and the inputs built on it pass their
+        /// accepted click here; inputs that wait for more clicks do not).
+        /// </summary>
         protected virtual void OnMouseDown(Point2d pos)
         {
+            InputResult = InputResult.OK;
         }
 
         public virtual void OnMouseUp()
