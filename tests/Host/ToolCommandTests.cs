@@ -263,5 +263,47 @@ namespace Tests.Host
                 Assert.Equal(new[] { id }, form.SelectedParts);
             });
         }
+
+        [Fact]
+        public void CurvedTextTakesItsPathCursorHeightAndSideFromThePicks()
+        {
+            // Behind its licence check: the object and cursor picked, then height and side; the
+            // typing on the path is CurvedTextInteraction (ToolJobsTests).
+            Drawing drw = NewDrawing();
+            CoreAPI.AddEntity(drw, new EntityCircle(0, 0, 100));
+            var picker = new DALVEREX.DORROTRA.SignMaker.FontTracer.ObjectCursorPicker();
+            InputResult picked = InputResult.Cancel;
+            // The cursor placed well off the circle (no snap to it), so it goes to the nearest point on it.
+            Run(new Behind(() => picked = picker.Activate()), Shown, Pick(100, 0), Pick(200, 0));
+            Assert.Equal(InputResult.OK, picked);
+            Assert.Equal(2 * Math.PI * 100, picker.GetPoly().Length, 0);
+            Assert.Equal(0, picker.GetCursorPoint().Distance(new Point2d(100, 0)), 6);
+
+            object heightSide = System.Activator.CreateInstance(Program_.GetType("DALVEREX.DORROTRA.SignMaker.CurvedText.TextHeightAndSide"), picker.GetCursorPoint(), picker.GetPoly());
+            Run(new Behind(() => picked = ((EventSink)heightSide).Activate()), Shown, Pick(130, 0));
+            Assert.Equal(InputResult.OK, picked);
+            Assert.Equal(30, (double)heightSide.GetType().GetProperty("TextHeight").GetValue(heightSide), 6);
+            Assert.Equal(Side.Outside, heightSide.GetType().GetProperty("TextSide").GetValue(heightSide));
+        }
+
+        [Fact]
+        public void FontTracerWritesTheTypedCharactersOnItsBaselineAndBackspaceTakesOneBack()
+        {
+            // Behind its licence check, the writer its window types with (the window itself does
+            // not open here: its font icon list resource is not in the sources), on the baseline
+            // its horizontal pick gives, in the first font it lists.
+            Drawing drw = NewDrawing();
+            var writer = new DALVEREX.DORROTRA.SignMaker.FontTracer.CurvedTextWriter(drw, new Poly2d(new Point2d(10, 20), new Point2d(1e6, 20)), new Point2d(10, 20));
+            writer.SetHeight(10);
+            writer.SetFont(EntityText.EnumerateFonts().First().FontID);
+            foreach (char c in "AB\bC")
+                writer.GetType().GetMethod(c == '\b' ? "DelChar" : "AddChar", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(writer, c == '\b' ? new object[0] : new object[] { c });
+            List<EntityText> chars = drw.ModelSpace.Data.Entities.OfType<EntityText>().ToList();
+            Assert.Equal(new[] { "A", "C" }, chars.Select(t => t.Text));
+            Assert.Equal(chars, writer.CreatedEntities.Select(n => n.Data));
+            Assert.True(chars[1].Position.x > chars[0].Position.x);
+            Assert.All(chars, t => Assert.Equal(20, t.Position.y, 6));
+        }
     }
 }
