@@ -322,5 +322,60 @@ namespace Tests.Host
             Run(new Behind(() => view.Invoke(null, new object[] { CamAPI.Variables.Mat2, part })), Dialog<ViewerTest>(f => opened = true));
             Assert.True(opened);
         }
+
+        [Fact]
+        public void Acd2ReaderReadsTheLineAndCircleOfTheFile()
+        {
+            Drawing drw = NewCamDrawing();
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "camb-test.acd");
+            using (var w = new System.IO.BinaryWriter(System.IO.File.Create(file)))
+            {
+                w.Write("ACD:2Dfil2 ".ToCharArray());
+                for (int i = 0; i < 5; i++) w.Write(0);
+                for (int i = 0; i < 4; i++) w.Write(0.0);
+                w.Write(0); w.Write(0); w.Write(1.0); w.Write(1.0);
+                w.Write(1); w.Write(1); w.Write((byte)'0'); w.Write(7); w.Write(true); // one layer
+                w.Write(0); // drawing variables
+                w.Write(0); // blocks
+                w.Write(2); // entities
+                w.Write(3); w.Write(0.0); w.Write(0.0); w.Write(40.0); w.Write(30.0); w.Write(0); w.Write(1); w.Write(0); // line
+                w.Write(4); w.Write(5.0); w.Write(5.0); w.Write(2.5); w.Write(0); w.Write(0); w.Write(0); // circle
+            }
+            IFileReader reader = CoreAPI.FindFileReaderForFile(file, true);
+            Assert.Equal("FileReaderACD2", reader.GetType().Name);
+            Extents2d ext = new Extents2d();
+            Point2d inspt;
+            using (var fs = System.IO.File.OpenRead(file))
+                reader.ReadStream(fs, drw, drw.ModelSpace, ref ext, out inspt, true);
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(50, ents.OfType<EntityLine>().Single().Line.Length, 6);
+            Assert.Equal(2.5, ents.OfType<EntityCircle>().Single().Circle.Radius, 6);
+            Assert.Equal(256, ents.OfType<EntityCircle>().Single().Color);
+        }
+
+        [Fact]
+        public void TestCommandDrawsTheMiterDirectionAtEachCornerOfThePickedPoly()
+        {
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityPoly(Rect(0, 0, 100, 100)));
+            Run(Command("Cam2d2.CommandTest"), Pick(50, 0));
+            List<EntityLine> lines = Entities(drw).OfType<EntityLine>().ToList();
+            Assert.Equal(5, lines.Count);
+            Assert.All(lines, l => Assert.Equal(10 * Math.Sqrt(2), l.Line.Length, 6));
+        }
+
+        static LinkListNode<Entity> CutOrderOfTwoParts(double gap)
+        {
+            NewCamDrawing();
+            CamAPI.CreateSheet(Rect(-10, -10, 1000, 500), 0, "S1");
+            return CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { Part(Rect(0, 0, 100, 50)), Part(Rect(100 + gap, 0, 100, 50), "P2") });
+        }
+
+        [Fact]
+        public void PartDistanceWithoutTheLicenceReportsNoPartsTooClose()
+        {
+            var order = (EntityCutOrder)CutOrderOfTwoParts(0.1).Data;
+            Assert.True(CommandPartDistance.Apply(order));
+        }
     }
 }
