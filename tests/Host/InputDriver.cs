@@ -11,14 +11,14 @@ namespace Tests.Host
     /// Gives an interactive command its input as a user would: the command is run, and each step
     /// is given in turn, from the window's message loop that the command's input or dialog pumps,
     /// once what it answers waits (a pick, a key or an option for the active input; a dialog for
-    /// Dialog). Once the steps are given, Escape ends what still waits.
+    /// Dialog; an input that has its answer already gets no more). Once the steps are given, Escape ends what still waits.
     /// </summary>
     static class InputDriver
     {
         static EventSink Waiting()
         {
             EventSink sink = Program.MainForm.ActiveEventSink;
-            return sink == null || sink.GetType().Name == "InputRoot" ? null : sink;
+            return sink == null || sink.GetType().Name == "InputRoot" || sink.InputResult != InputResult.None ? null : sink;
         }
 
         static Func<bool> ToInput(Action<EventSink> step) => () =>

@@ -944,7 +944,6 @@ namespace DALVEREX.DORROTRA
         protected override void OnMouseDown(Point2d pos)
         {
             selectedpoint = pos;
-            InputResult = InputResult.OK;
             base.OnMouseDown(pos);
         }
 
