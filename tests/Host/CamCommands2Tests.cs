@@ -377,5 +377,35 @@ namespace Tests.Host
             var order = (EntityCutOrder)CutOrderOfTwoParts(0.1).Data;
             Assert.True(CommandPartDistance.Apply(order));
         }
+
+        [Fact]
+        public void QuickBevelCancelledLeavesThePartAsItWas()
+        {
+            Drawing drw = NewCamDrawing();
+            EntityPart part = (EntityPart)Part(Rect(0, 0, 100, 50)).Data;
+            int operations = part.Part.OperationsCount;
+            bool opened = false;
+            Func<bool> bevelDialog = () =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "CommandQuickBevel");
+                if (form == null) return false;
+                opened = true;
+                form.DialogResult = DialogResult.Cancel;
+                return true;
+            };
+            Run(Command("Cam2d2.CommandQuickBevel"), bevelDialog);
+            Assert.True(opened);
+            Assert.Same(part, Entities(drw).Single());
+            Assert.Equal(operations, part.Part.OperationsCount);
+        }
+
+        [Fact]
+        public void EtsningStopsWhenThePickedEntityIsNoHeightField()
+        {
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityLine(0, 0, 100, 0));
+            Run(Command("Cam2d2.Etsning"), Number("50").Concat(Number("200")).Concat(Number("48")).Concat(new[] { Pick(50, 0) }).ToArray());
+            Assert.Single(Entities(drw));
+        }
     }
 }
