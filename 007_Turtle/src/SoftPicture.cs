@@ -97,6 +97,8 @@ namespace Turtle
         public Bitmap ToBitmap()
         {
             Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppRgb);
+            // The screen resolution a new GDI+ bitmap has on Windows (libgdiplus leaves it 0).
+            bmp.SetResolution(96, 96);
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
                     bmp.SetPixel(x, height - 1 - y, System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | (GetPixel(x, y) & 0xFFFFFF)));

@@ -604,5 +604,46 @@ namespace Tests.Host
             // Its file dialog is not reached (the licence stand-in refuses), so nothing is added.
             Assert.Empty(drw.ModelSpace.Data.Entities);
         }
+    
+        [Fact]
+        public void RescaleImageReplacesTheImageByOneAtScreenResolution()
+        {
+            Drawing drw = NewDrawing();
+            EntityImage image = Add(drw, new EntityImage(new System.Drawing.Bitmap(100, 50), 0, 0, 0, 1, 1), true);
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-10, -10), new Point2d(110, 60)));
+            Run(Cmd("CommandRescaleImage"));
+            EntityImage rescaled = All<EntityImage>(drw).Single();
+            Assert.NotSame(image, rescaled);
+            Assert.Equal(0, rescaled.Extents.Left, 6);
+        }
+
+        [Fact]
+        public void PolylineEditorOpensItsWindowForThePickedPolyline()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10))));
+            bool shown = false;
+            Run(Cmd("CommandPolylineEditor"), P(5, 0), () => shown = Application.OpenForms.OfType<PolylineEditorForm>().Any(f => f.Visible));
+            Assert.True(shown);
+            Assert.Empty(Application.OpenForms.OfType<PolylineEditorForm>());
+        }
+
+        [Fact]
+        public void HeightFieldStopsAtItsLicenceCheck()
+        {
+            Drawing drw = NewDrawing();
+            // Its window is not reached (the licence stand-in refuses); an unanswered window would block here.
+            Run(Cmd("Commands.CommandHeightField"));
+            Assert.Empty(Application.OpenForms.OfType<HeightFieldForm>());
+        }
+
+        [Fact]
+        public void SmartDimensionOfThePickedLine()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandSmartDimension"), P(5, 0), P(5, 3));
+            Assert.Single(All<EntityDim>(drw));
+        }
     }
 }
