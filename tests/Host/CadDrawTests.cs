@@ -642,8 +642,10 @@ namespace Tests.Host
         {
             Drawing drw = NewDrawing();
             Add(drw, new EntityLine(0, 0, 10, 0));
+            // Zoomed in, so the pick at the middle snaps to the line rather than to an end point.
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-1, -5), new Point2d(11, 5)));
             Run(Cmd("CommandSmartDimension"), P(5, 0), P(5, 3));
-            Assert.Single(All<EntityDim>(drw));
+            Assert.Single(All<EntityDimLinear>(drw));
         }
     }
 }
