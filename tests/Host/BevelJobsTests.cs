@@ -1,35 +1,135 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Cam2d2.Bev5xV2;
 using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 using Xunit;
 
 namespace Tests.Host
 {
     /// <summary>
     /// The 5-axis bevel editor as Command3D5XV2.Apply opens it (just behind its licence check and
-    /// without its modal ShowDialog loop: the form is made, not shown), its jobs run by name from the
-    /// table RegisterCommands fills (the delegate RunCommand invokes; RunCommand itself crashes the
-    /// Mono runtime here, see the report).
+    /// without its modal ShowDialog loop: the form is made, not shown), its jobs run by name through
+    /// RunCommand as its toolbar runs them. The editor reads its own input (the viewport's mouse, the
+    /// window's keys, the active Event3d5x), so the steps here go to that input, not InputDriver's.
     /// </summary>
     [Collection("Program")]
     public class BevelJobsTests
     {
+        const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+
+        static string Hidden(string name) => (string)typeof(B3D5XV2Form).Assembly.GetType("ad.ajm").GetMethod(name).Invoke(null, null);
+
         static B3D5XV2Form OpenEditor()
         {
-            return new B3D5XV2Form("", null, null);
+            // The recent-files list is kept under a hidden (here empty) key that other settings
+            // share, so it is stored empty first, as a first start leaves it.
+            using (var cfg = new DALVEREX.DORROTRA.UserConfig(Hidden("jfm"))) cfg.Set(Hidden("wes"), null);
+            // A drawing with a machine and material, as Command3D5XV2.Apply requires before it opens
+            // the editor.
+            DALVEREX.DORROTRA.Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
+            Cam2d2.CamAPI.Variables.Mac2 = new Cam2d2.Machine2();
+            Cam2d2.CamAPI.Variables.Mat2 = new Cam2d2.Material2();
+            var frm = new B3D5XV2Form("", null, null);
+            frm.Show();
+            Application.DoEvents();
+            // The perspective view (a user setting): the stand-in's orthographic camera casts every
+            // pick ray from one eye point, so only this view puts a pick under the mouse.
+            var cam = frm.viewportLayout1.ActiveViewport.Camera;
+            cam.ProjectionMode = devDept.Eyeshot.projectionType.Perspective;
+            // The view turned as a user turns it (30 degrees about Z, tilted 60 degrees), so picks
+            // both on the XY plane and along Z reach distinct points.
+            cam.Rotation = new Quaternion(Vector3D.AxisZ, 30) * new Quaternion(Vector3D.AxisX, 60);
+            cam.ZoomFactor = 20;
+            return frm;
         }
 
         static System.Collections.IDictionary Commands(B3D5XV2Form frm) => (System.Collections.IDictionary)typeof(B3D5XV2Form)
             .GetField("Commands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frm);
 
-        static void Run(B3D5XV2Form frm, string name) => ((Delegate)Commands(frm)[name]).DynamicInvoke();
+        /// <summary>Runs the command from the table as RunCommand does, with no step around it.</summary>
+        static void Invoke(B3D5XV2Form frm, string name) => ((Delegate)Commands(frm)[name]).DynamicInvoke();
 
-        static int Count(Bev5xViewport vp) => vp.Entities.Count;
-
-        static void AddLine(Bev5xViewport vp)
+        /// <summary>
+        /// Runs the command by name as the toolbar does, giving each step from the message loop the
+        /// command's input pumps once it waits; then Escape ends what still waits.
+        /// </summary>
+        static void Run(B3D5XV2Form frm, string name, params Func<bool>[] steps)
         {
-            vp.Add(new Line(0, 0, 0, 10, 0, 0), System.Drawing.Color.Red);
+            var queue = new Queue<Func<bool>>(steps);
+            var timer = new Timer { Interval = 20 };
+            timer.Tick += delegate
+            {
+                if (queue.Count > 0) { if (queue.Peek()()) queue.Dequeue(); }
+                else Key(Keys.Escape)();
+            };
+            timer.Start();
+            try { frm.RunCommand(name); }
+            finally { timer.Dispose(); }
+            Assert.Empty(queue);
+        }
+
+        /// <summary>An input waits (one DoEvents may run several ticks, so an ended one is skipped).</summary>
+        static bool Waiting => Bev5xViewport.ActiveEvent != null && !(bool)typeof(Event3d5x).GetField("done", Any).GetValue(Bev5xViewport.ActiveEvent);
+
+        /// <summary>The mouse moved onto the viewport where the world point shows, and clicked there.</summary>
+        static Func<bool> Pick(double x, double y, double z = 0) => () =>
+        {
+            if (!Waiting) return false;
+            Bev5xViewport vp = BevAPI.Viewport;
+            Point3D s = vp.WorldToScreen(new Point3D(x, y, z));
+            int sx = (int)Math.Round(s.X), sy = (int)Math.Round(vp.Height - s.Y);
+            typeof(Control).GetMethod("OnMouseMove", Any).Invoke(vp, new object[] { new MouseEventArgs(MouseButtons.None, 0, sx, sy, 0) });
+            typeof(Control).GetMethod("OnMouseDown", Any).Invoke(vp, new object[] { new MouseEventArgs(MouseButtons.Left, 1, sx, sy, 0) });
+            return true;
+        };
+
+        /// <summary>A key pressed in the editor window.</summary>
+        static Func<bool> Key(Keys key) => () =>
+        {
+            if (!Waiting) return false;
+            typeof(B3D5XV2Form).GetMethod("Form1_KeyDown", Any).Invoke(BevAPI.MainForm, new object[] { BevAPI.MainForm, new KeyEventArgs(key) });
+            return true;
+        };
+
+        /// <summary>Once a dialog of type T is open: fills it and ends it with its result.</summary>
+        static Func<bool> Dialog<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+            if (form == null) return false;
+            fill(form);
+            form.DialogResult = result;
+            return true;
+        };
+
+        /// <summary>Once a window of type T is open (a modeless one the command waits on): does the user's part in it.</summary>
+        static Func<bool> Window<T>(Action<T> act) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+            if (form == null) return false;
+            act(form);
+            return true;
+        };
+
+        static object Field(object o, string name) => o.GetType().GetField(name, Any).GetValue(o);
+
+        static void Click(Form f, string button) => ((Button)Field(f, button)).PerformClick();
+
+        /// <summary>Selection by the select-all key, then accepted.</summary>
+        static readonly Func<bool>[] SelectAll = { Key(Keys.A | Keys.Control), Key(Keys.Return) };
+
+        static Func<bool>[] Steps(params object[] steps) => steps.SelectMany(o => o as Func<bool>[] ?? new[] { (Func<bool>)o }).ToArray();
+
+        static List<T> All<T>() where T : Entity => BevAPI.Viewport.Entities.OfType<T>().ToList();
+
+        static Line AddLine(double x1, double y1, double x2, double y2, double z = 0)
+        {
+            var l = new Line(x1, y1, z, x2, y2, z);
+            BevAPI.Viewport.Add(l, System.Drawing.Color.Red);
+            return l;
         }
 
         [Fact]
@@ -49,11 +149,347 @@ namespace Tests.Host
         {
             using (var frm = OpenEditor())
             {
-                AddLine(frm.viewportLayout1);
+                AddLine(0, 0, 10, 0);
                 frm.viewportLayout1.FlagSaved();
                 Run(frm, "New");
-                Assert.Equal(0, Count(frm.viewportLayout1));
+                Assert.Empty(frm.viewportLayout1.Entities);
                 Assert.Equal("", BevAPI.FileName);
+            }
+        }
+
+        /// <summary>The XY plane made the sketch plane by the Sketch job (its plane options all mean XY here).</summary>
+        static void SketchXY(B3D5XV2Form frm) => Run(frm, "Sketch", Key(Keys.X));
+
+        [Fact]
+        public void SketchSetsThePlaneAndEndsIt()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Assert.Equal(1, Math.Abs(frm.viewportLayout1.SketchPlane.AxisZ.Z), 1);
+                Run(frm, "Sketch");
+                Assert.Null(frm.viewportLayout1.SketchPlane);
+            }
+        }
+
+        [Fact]
+        public void LineJoinsThePickedPoints()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "Line", Pick(0, 0), Pick(40, 0), Pick(40, 30));
+                var lines = All<Line>();
+                Assert.Equal(2, lines.Count);
+                Assert.Equal(40, lines[0].EndPoint.X, 1);
+                Assert.Equal(30, lines[1].EndPoint.Y, 1);
+            }
+        }
+
+        [Fact]
+        public void UndoTakesBackTheLastCommandAndRedoBringsItBack()
+        {
+            using (var frm = OpenEditor())
+            {
+                Run(frm, "Line", Pick(0, 0), Pick(40, 0));
+                Run(frm, "Undo");
+                Assert.Empty(All<Line>());
+                // RunCommand leaves Undo/Redo out of the history by their hidden (here empty)
+                // names, so it records the undone state as a new step; Redo is run from the table.
+                Run(frm, "Line", Pick(0, 0), Pick(40, 0));
+                Invoke(frm, "Undo");
+                Assert.Empty(All<Line>());
+                Invoke(frm, "Redo");
+                Assert.Single(All<Line>());
+            }
+        }
+    
+        [Fact]
+        public void ArcPassesThroughThreePicks()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "Arc", Pick(10, 0), Pick(0, 10), Pick(-10, 0));
+                Arc a = Assert.Single(All<Arc>());
+                Assert.Equal(10, a.Radius, 1);
+            }
+        }
+
+        [Fact]
+        public void CircleOnTheSketchPlaneTakesCenterAndRadius()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "CircleCR", Pick(5, 5), Pick(5, 12));
+                Circle c = Assert.Single(All<Circle>());
+                Assert.Equal(7, c.Radius, 1);
+                Assert.Equal(5, c.Center.X, 1);
+            }
+        }
+
+        [Fact]
+        public void RectangleSpansTheTwoCorners()
+        {
+            using (var frm = OpenEditor())
+            {
+                Run(frm, "Rectangle", Key(Keys.X), Pick(0, 0), Pick(30, 20));
+                LinearPath r = Assert.Single(All<LinearPath>());
+                Assert.Equal(100, r.Length(), 1);
+                Assert.Null(frm.viewportLayout1.SketchPlane);
+            }
+        }
+
+        [Fact]
+        public void PolylineJoinsThePicksInOneEntity()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "Polyline", Pick(0, 0), Pick(10, 0), Pick(10, 10), Key(Keys.Return));
+                var e = Assert.Single(frm.viewportLayout1.Entities);
+                Assert.Equal(20, ((ICurve)e).Length(), 1);
+            }
+        }
+
+        [Fact]
+        public void SplineRunsThroughThePicks()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "Spline", Pick(0, 0), Pick(10, 5), Pick(20, 0), Key(Keys.Return));
+                Curve c = Assert.Single(All<Curve>());
+                Assert.Equal(20, c.EndPoint.X, 1);
+            }
+        }
+
+        [Fact]
+        public void IdShowsThePickedPoint()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "Id", Pick(12, 7));
+                var info = (Control)typeof(B3D5XV2Form).GetField("Info", Any).GetValue(frm);
+                Assert.Equal(12, double.Parse(info.Text.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture), 1);
+            }
+        }
+
+        [Fact]
+        public void ZeroPointAndProbePointTakeThePick()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "ZeroPoint", Pick(3, 4));
+                Assert.Equal(3, frm.viewportLayout1.ZeroPoint.X, 1);
+                Run(frm, "ProbePoint", Pick(6, 8));
+                Assert.Equal(8, frm.viewportLayout1.ProbePoint.Y, 1);
+            }
+        }
+
+        [Fact]
+        public void BoxExtrudesTheRectangleToThePickedHeight()
+        {
+            using (var frm = OpenEditor())
+            {
+                Run(frm, "PrimBox", Pick(0, 0), Pick(10, 20), Pick(0, 0, 5));
+                Brep b = Assert.Single(All<Brep>());
+                Assert.Equal(5, Math.Abs(b.BoxMax.Z - b.BoxMin.Z), 1);
+                Assert.Equal(20, b.BoxMax.Y - b.BoxMin.Y, 1);
+            }
+        }
+
+        [Fact]
+        public void SphereTakesCenterAndRadius()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Run(frm, "PrimSphere", Pick(0, 0), Pick(8, 0));
+                Brep b = Assert.Single(All<Brep>());
+                Assert.Equal(16, b.BoxMax.X - b.BoxMin.X, 1);
+            }
+        }
+
+        [Fact]
+        public void CylinderTakesCenterRadiusAndHeight()
+        {
+            using (var frm = OpenEditor())
+            {
+                Run(frm, "PrimCylinder", Pick(0, 0), Pick(5, 0), Pick(0, 0, 12));
+                Brep b = Assert.Single(All<Brep>());
+                Assert.Equal(12, Math.Abs(b.BoxMax.Z - b.BoxMin.Z), 1);
+                Assert.Equal(10, b.BoxMax.X - b.BoxMin.X, 1);
+            }
+        }
+    
+        [Fact]
+        public void MoveShiftsTheSelectionByTheTwoPicks()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                Line l = AddLine(0, 0, 10, 0);
+                Run(frm, "Move", Steps(SelectAll, Pick(0, 0), Pick(5, 5)));
+                Assert.Equal(5, Assert.Single(All<Line>()).StartPoint.Y, 1);
+            }
+        }
+
+        [Fact]
+        public void CopyPlacesACopyAtEachPick()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                Run(frm, "Copy", Steps(SelectAll, Pick(0, 0), Pick(0, 5), Pick(0, 10)));
+                Assert.Equal(new[] { 0.0, 5, 10 }, All<Line>().Select(l => Math.Round(l.StartPoint.Y)).OrderBy(y => y));
+            }
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelection()
+        {
+            using (var frm = OpenEditor())
+            {
+                AddLine(0, 0, 10, 0);
+                AddLine(0, 5, 10, 5);
+                Run(frm, "Delete", SelectAll);
+                Assert.Empty(frm.viewportLayout1.Entities);
+            }
+        }
+
+        [Fact]
+        public void RotateTurnsTheSelectionAboutTheSketchNormal()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                Run(frm, "Rotate", Steps(SelectAll, Pick(0, 0), Window<RotateForm>(f =>
+                {
+                    ((DALVEREX.DORROTRA.UniEdit)Field(f, "uniEdit1")).Value = 90;
+                    Click(f, "OkBtn");
+                })));
+                Line l = Assert.Single(All<Line>());
+                Assert.Equal(10, Math.Abs(l.EndPoint.Y), 1);
+            }
+        }
+
+        [Fact]
+        public void MirrorAddsTheReflectedCopy()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                BevAPI.Viewport.Add(new Line(0, 0, 5, 10, 10, 15), System.Drawing.Color.Red);
+                // A point picked beside the model gives the plane of its nearest box face: x = 12.
+                Run(frm, "Mirror", Steps(SelectAll, Pick(12, 5)));
+                Assert.Equal(new[] { 0.0, 24 }, All<Line>().Select(l => Math.Round(l.StartPoint.X)).OrderBy(x => x));
+            }
+        }
+    
+        [Fact]
+        public void OffsetKeepsThePickedSide()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                Run(frm, "Offset", Pick(5, 0), Pick(0, 0), Pick(0, 2), Pick(5, 3));
+                Assert.Equal(2, frm.viewportLayout1.Entities.Count);
+                Assert.Contains(frm.viewportLayout1.Entities, e => e.BoxMin.Y > 1.5);
+            }
+        }
+
+        [Fact]
+        public void TrimCutsOutThePartBetweenThePoints()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                Run(frm, "Trim", Pick(5, 0), Pick(3, 0), Pick(7, 0), Pick(5, 0));
+                Assert.Equal(6, frm.viewportLayout1.Entities.OfType<ICurve>().Sum(c => c.Length()), 1);
+            }
+        }
+
+        [Fact]
+        public void ZeroFilletExtendsTwoCurvesToTheirCorner()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                AddLine(15, 5, 15, 20);
+                Run(frm, "ZeroFillet", Pick(8, 0), Pick(15, 7));
+                var added = All<Line>().Skip(2).ToList();
+                Assert.Equal(2, added.Count);
+                Assert.All(added, l => Assert.Equal(15, l.EndPoint.X, 1));
+            }
+        }
+    
+        [Fact]
+        public void Join3DJoinsTouchingCurvesIntoOne()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                AddLine(10, 0, 10, 10);
+                Run(frm, "Join3D", Steps(Pick(0, 0), Pick(0, 0.5), SelectAll));
+                var c = Assert.Single(frm.viewportLayout1.Entities);
+                Assert.Equal(20, ((ICurve)c).Length(), 1);
+            }
+        }
+
+        [Theory]
+        [InlineData("Layer", typeof(LayerForm))]
+        [InlineData("MacMat", typeof(Cam2d2.MacMatForm2))]
+        public void WindowCommandsOpenTheirDialog(string name, Type dialog)
+        {
+            using (var frm = OpenEditor())
+            {
+                bool seen = false;
+                Run(frm, name, () =>
+                {
+                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.GetType() == dialog);
+                    if (f == null) return false;
+                    seen = true;
+                    f.DialogResult = DialogResult.Cancel;
+                    return true;
+                });
+                Assert.True(seen);
+            }
+        }
+
+        [Theory]
+        [InlineData("Properties", "EventProperties")]
+        [InlineData("Inspect", "InspectEvent")]
+        [InlineData("ToolPath", "EventToolpath")]
+        [InlineData("Curves", "EventContour")]
+        [InlineData("DataPoints", "MeasurePointEvent")]
+        [InlineData("zposition", "ZPositionEvent")]
+        [InlineData("Measure", "GetPoint")]
+        [InlineData("Revolve", "SelectEntities")]
+        [InlineData("Section", "SliceEvent")]
+        [InlineData("Adjust3P", "Adjust3PEvent")]
+        [InlineData("QuickBevel", "EventQuickBevel")]
+        public void InteractiveToolsWaitForInputUntilEscape(string name, string input)
+        {
+            using (var frm = OpenEditor())
+            {
+                var seen = new List<string>();
+                Run(frm, name, () =>
+                {
+                    if (Waiting) seen.Add(Bev5xViewport.ActiveEvent.GetType().Name);
+                    return Waiting;
+                });
+                Assert.Contains(input, seen);
+                Assert.Null(Bev5xViewport.ActiveEvent);
             }
         }
     }

@@ -1,0 +1,375 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using DALVEREX.Nest;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The nesting commands as the program runs them, their input given by InputDriver. A command
+    /// behind a licence check is run from just behind it (Behind: what its Execute does after a
+    /// passed check). A search that runs until Escape is ended by holding Escape on the X display
+    /// (CoreAPI.IsEscapeDown asks it) once the search has put a result in the drawing.
+    /// </summary>
+    [Collection("Program")]
+    public class NestCommandTests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        class Behind : IUserCommand
+        {
+            readonly Action run;
+            public Behind(Action run) { this.run = run; }
+            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
+            public void Execute() { run(); }
+        }
+
+        static Drawing NewDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static object Command(string type) => System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType(type), true);
+
+        static object Invoke(object target, string name, params object[] args) =>
+            target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Invoke(target, args);
+
+        static object Field(object target, string name) =>
+            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+
+        static void Xdo(string args) => Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }).WaitForExit();
+
+        /// <summary>Once no input waits and done() holds: Escape held down (let go after Run).</summary>
+        static Func<bool> EscapeWhen(Func<bool> done) => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink != null && sink.GetType().Name != "InputRoot" || !done()) return false;
+            Xdo("keydown Escape");
+            return true;
+        };
+
+        // Picks and keys only for an input that waits for them (not one that has its answer and
+        // is about to end); Done once no input waits.
+        static bool Fresh()
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            return sink != null && sink.GetType().Name != "InputRoot" && sink.InputResult == InputResult.None;
+        }
+
+        static Func<bool> P(double x, double y) { Func<bool> pick = Pick(x, y); return () => Fresh() && pick(); }
+
+        static Func<bool> K(Keys key) { Func<bool> k = Key(key); return () => Fresh() && k(); }
+
+        static Func<bool> Done() => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            return sink == null || sink.GetType().Name == "InputRoot";
+        };
+
+        /// <summary>Once a form of the named type is open: fill is given it.</summary>
+        static Func<bool> Window(string type, Action<Form> fill) => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == type && f.Visible);
+            if (form == null) return false;
+            fill(form);
+            return true;
+        };
+
+        static void RunSearch(IUserCommand cmd, params Func<bool>[] steps)
+        {
+            try { Run(cmd, steps); }
+            finally { Xdo("keyup Escape"); }
+        }
+
+        static List<T> Added<T>(Drawing drw, ICollection<Entity> before) where T : Entity =>
+            drw.ModelSpace.Data.Entities.OfType<T>().Where(e => !before.Contains(e)).ToList();
+
+        static void AssertOnSheetWithoutOverlap(List<Extents2d> boxes, Extents2d sheet)
+        {
+            const double tol = 1e-6;
+            for (int i = 0; i < boxes.Count; i++)
+            {
+                Extents2d b = boxes[i];
+                Assert.True(b.Left >= sheet.Left - tol && b.Bottom >= sheet.Bottom - tol && b.Right <= sheet.Right + tol && b.Top <= sheet.Top + tol,
+                    $"({b.Left}, {b.Bottom}, {b.Right}, {b.Top}) off the sheet");
+                for (int j = 0; j < i; j++)
+                {
+                    Extents2d o = boxes[j];
+                    Assert.False(b.Left < o.Right - tol && o.Left < b.Right - tol && b.Bottom < o.Top - tol && o.Bottom < b.Top - tol);
+                }
+            }
+        }
+
+        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
+
+        // Auto colour parts: the selected parts' definitions each get their own colour.
+        [Fact]
+        public void AutoColorPartsGivesEachPartDefinitionItsColour()
+        {
+            NewDrawing();
+            var a = CamAPI.CreatePart(Rect(0, 0, 30, 20), 1, "A");
+            var b = CamAPI.CreatePart(Rect(50, 0, 30, 20), 1, "B");
+            a.Data.Selected = b.Data.Selected = true;
+            Run((IUserCommand)Command("NestCNSMelbelia.CommandAutoColorParts"));
+            Color? ca = ((EntityPart)a.Data).Part.Part.PartColor, cb = ((EntityPart)b.Data).Part.Part.PartColor;
+            Assert.True(CoreAPI.SystemVariables.ColoredParts);
+            Assert.NotNull(ca);
+            Assert.NotEqual(ca, cb);
+        }
+
+        // Circle multi nest: the circles picked one by one and the sheet picked after them; the
+        // search puts the circles on the sheet's box, apart, until Escape.
+        [Fact]
+        public void CircleMultiNestPutsThePickedCirclesOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            var before = new List<Entity>();
+            for (int i = 0; i < 5; i++)
+                before.Add(CadAPI.AddCircle(new Circle2d(-250 + 20 * i, 0, 8), 1).Data);
+            before.Add(CadAPI.AddPoly(Rect(0, 0, 100, 60), 1).Data);
+            RunSearch((IUserCommand)Command("DALVEREX.Nest.CommandCircleMultiNest"),
+                P(-242, 0), P(-222, 0), P(-202, 0), P(-182, 0), P(-162, 0), K(Keys.Enter), P(50, 0),
+                EscapeWhen(() => Added<EntityCircle>(drw, before).Count > 0));
+            List<Circle2d> placed = Added<EntityCircle>(drw, before).Select(c => c.Circle).ToList();
+            Assert.Equal(5, placed.Count);
+            for (int i = 0; i < placed.Count; i++)
+            {
+                Assert.True(new Extents2d(-1e-6, -1e-6, 100 + 1e-6, 60 + 1e-6).Contains(placed[i].Extents));
+                for (int j = 0; j < i; j++)
+                    Assert.True(placed[i].Center.Distance(placed[j].Center) >= 16 - 1e-6);
+            }
+        }
+
+        // Single nest (CommandSingle, a rectangular part, after its dialog's OK): copies of the
+        // part fill the box dragged from the corner to the pick.
+        [Fact]
+        public void SingleNestFillsThePickedBoxWithCopies()
+        {
+            Drawing drw = NewDrawing();
+            var part = CamAPI.CreatePart(Rect(-500, -500, 30, 20), 1, "P");
+            object cmd = Command("DALVEREX.Nest.CommandSingle");
+            Run(new Behind(() => Invoke(cmd, "DynamicRectangleNest", part.Data.Extents.ToPoly(), 0.0, new List<LinkListNode<Entity>> { part }, 0.0, new Point2d(0, 0), true)),
+                P(100, 50), Done());
+            List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data }).Select(e => e.Extents).ToList();
+            Assert.True(placed.Count >= 6, placed.Count.ToString());
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 50));
+        }
+
+        // 1D nest (Command1DNest after its licence check): the nest window lists the bars the
+        // pieces are cut from, longest piece first into the first bar it fits.
+        [Fact]
+        public void OneDNestListsTheBarsThePiecesAreCutFrom()
+        {
+            NewDrawing();
+            var bars = new List<string>();
+            Run(new Behind(() =>
+            {
+                Nest1DForm nest = new Nest1DForm();
+                SystemEvents.OnRedrawWorld += nest.Redraw;
+                new InputNonModalDialog(nest).Activate();
+            }), Dialog<Nest1DForm>(f =>
+            {
+                var pieces = (DataGridView)Field(f, "pieces");
+                pieces.Rows.Add("4000", "1");
+                pieces.Rows.Add("2500", "2");
+                pieces.Rows.Add("1500", "1");
+                Invoke(f, "Nest");
+                bars.AddRange(((ListBox)Field(f, "result")).Items.Cast<string>());
+                f.Close();
+            }));
+            Assert.Equal(2, bars.Count);
+            Assert.StartsWith("1: 4000", bars[0]);
+            Assert.Contains("1500", bars[0]);
+        }
+    
+        // Squeaky wheel (after its licence check, the parts and the sheet picked): the parts'
+        // boxes, most penalised first, laid on the sheet again and again until Escape; the best
+        // layout is drawn.
+        [Fact]
+        public void SqueakyWheelDrawsTheBestLayoutOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            object cmd = Command("DALVEREX.Nest.CommandSqueakyWheel");
+            Type swrect = cmd.GetType().GetNestedType("SWRect", BindingFlags.NonPublic);
+            var rects = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(swrect));
+            foreach (double w in new[] { 60.0, 40, 40, 30, 30, 20 })
+                rects.Add(System.Activator.CreateInstance(swrect, w, 20.0, true));
+            var before = drw.ModelSpace.Data.Entities.ToList();
+            RunSearch(new Behind(() => Invoke(cmd, "ActionSpaceNest", rects, new Extents2d(0, 0, 100, 80))),
+                EscapeWhen(() => Added<EntityPoly>(drw, before).Count > 0));
+            List<Extents2d> placed = Added<EntityPoly>(drw, before).Select(e => e.Extents).ToList();
+            Assert.Equal(6, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 80));
+        }
+
+        // Strip nest (CommandStripNest.GNest after its licence check): the sheet picked, the
+        // selected outlines' boxes cut from it by guillotine cuts until Escape; the best yield is
+        // drawn.
+        [Fact]
+        public void StripNestCutsTheOutlinesBoxesFromThePickedSheet()
+        {
+            Drawing drw = NewDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
+            foreach (double x in new[] { -300.0, -250, -200 })
+                CadAPI.AddPoly(Rect(x, 0, 40, 20), 1).Data.Selected = true;
+            var before = drw.ModelSpace.Data.Entities.ToList();
+            object cmd = Command("DALVEREX.Nest.CommandStripNest");
+            RunSearch(new Behind(() => Invoke(cmd, "GNest")), P(50, 0),
+                EscapeWhen(() => Added<EntityPoly>(drw, before).Count > 0));
+            List<Extents2d> placed = Added<EntityPoly>(drw, before).Select(e => e.Extents).ToList();
+            Assert.Equal(3, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 50));
+        }
+
+        // Rectangle nest OLD (after its licence check, the parts, distance and corner given): the
+        // parts' boxes stacked in the region dragged from the corner (TowerNest); the copies are
+        // put where it says.
+        [Fact]
+        public void RectangleNestOldStacksTheBoxesInTheDraggedRegion()
+        {
+            var tn = new TowerNest();
+            tn.Add(new Extents2d(0, 0, 30, 20), true, 0, 0, 4);
+            tn.Add(new Extents2d(0, 0, 50, 20), true, 0, 1, 1);
+            List<TowerRectangle> res = tn.Nest(new Extents2d(0, 0, 100, 50));
+            Assert.Equal(5, res.Count);
+            AssertOnSheetWithoutOverlap(res.Select(t => new Extents2d(t.Pos.X, t.Pos.Y, t.Pos.X + t.Width, t.Pos.Y + t.Height)).ToList(), new Extents2d(0, 0, 100, 50));
+        }
+
+        // Auto nest R11 (after its licence check, parts and sheet picked): the nest window's Nest
+        // puts copies of the parts on the sheet; its Close ends the command.
+        [Fact]
+        public void AutoNestR11PutsCopiesOfThePartsOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            var part = CamAPI.CreatePart(Rect(-500, -500, 30, 20), 4, "P");
+            var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
+            Run(new Behind(() =>
+            {
+                using (NestR11Form dialog = new NestR11Form())
+                {
+                    dialog.AddSheet(sheet.Data as EntitySheet);
+                    dialog.AddPart(CamAPI.CountPartsOnSheets(), part);
+                    InputNonModalDialog dlg = new InputNonModalDialog(dialog);
+                    while (dlg.Activate() == InputResult.OK && dialog.Action >= 0) { }
+                }
+            }), Dialog<NestR11Form>(f =>
+            {
+                ((TextBox)Field(f, "distance")).Text = "0";
+                Invoke(f, "RunNest");
+                f.Close();
+            }));
+            List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data }).Select(e => e.Extents).ToList();
+            Assert.Equal(4, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, sheet.Data.Extents);
+        }
+
+        // CNS renest (CommandMelbelia2): the parts lying on the picked sheet go to the CNS nest
+        // window; a part off the sheet does not. (The window's buttons all answer with the same
+        // empty text, so its nest run is not reached from here.)
+        [Fact]
+        public void Melbelia2HandsThePartsOnThePickedSheetToTheNestWindow()
+        {
+            NewDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
+            var on1 = CamAPI.CreatePart(Rect(10, 10, 30, 20), 1, "A");
+            var on2 = CamAPI.CreatePart(Rect(50, 10, 30, 20), 1, "B");
+            var off = CamAPI.CreatePart(Rect(200, 10, 30, 20), 1, "C");
+            on1.Data.Selected = true;
+            int found = -1;
+            Run((IUserCommand)Command("NestCNSMelbelia.CommandMelbelia2"), P(50, 0), Window("NestCNSMelbelia.Form1", f =>
+            {
+                found = ((System.Collections.ICollection)Field(f, "dictparts")).Count;
+                f.DialogResult = DialogResult.Cancel; // its Close button
+
+            }));
+            Assert.Equal(2, found);
+        }
+
+        // The licence checks: each command behind one stops there, asks for nothing and adds
+        // nothing to the drawing (Beldevan cut and process included).
+        [Fact]
+        public void CommandsBehindALicenceStopAtTheCheck()
+        {
+            Drawing drw = NewDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 30, 20), 2, "P").Data.Selected = true;
+            CadAPI.AddPoly(Rect(0, 0, 100, 50), 1);
+            int before = drw.ModelSpace.Data.Entities.Count();
+            foreach (string type in new[] { "DALVEREX.Nest.Command1DNest", "DALVEREX.Nest.CommandAutoNestR11", "DALVEREX.Nest.CommandRectangleNestOLD",
+                "DALVEREX.Nest.CommandSqueakyWheel", "DALVEREX.Nest.CommandStripNest", "DALVEREX.Nest.CommandSingle", "Beldevan.BeldevanCut", "Beldevan.BeldevanProcess" })
+            {
+                bool asked = false;
+                Run((IUserCommand)Command(type), () => asked = Fresh() || Application.OpenForms.Cast<Form>().Any(f => f.Visible && f != Program.MainForm && f.GetType().Name != "MessageBoxForm"));
+                Assert.False(asked, type);
+            }
+            Assert.Equal(before, drw.ModelSpace.Data.Entities.Count());
+        }
+
+        // 1D nest: a piece longer than the bar is listed apart, not cut; the kerf between two
+        // pieces counts, so two that fill a bar exactly go to two bars.
+        [Fact]
+        public void OneDNestListsTooLongPiecesApartAndCountsTheKerf()
+        {
+            NewDrawing();
+            var bars = new List<string>();
+            Run(new Behind(() => new InputNonModalDialog(new Nest1DForm()).Activate()), Dialog<Nest1DForm>(f =>
+            {
+                var pieces = (DataGridView)Field(f, "pieces");
+                pieces.Rows.Add("7000", "1");
+                pieces.Rows.Add("3000", "2");
+                ((NumericUpDown)Field(f, "kerf")).Value = 10;
+                Invoke(f, "Nest");
+                bars.AddRange(((ListBox)Field(f, "result")).Items.Cast<string>());
+                f.Close();
+            }));
+            Assert.Equal(3, bars.Count);
+            Assert.StartsWith("1: 3000", bars[0]);
+            Assert.StartsWith("2: 3000", bars[1]);
+            Assert.StartsWith("> 7000", bars[2]);
+        }
+
+        // Auto nest R11: what does not fit on the sheet stays in the part's quantity to nest.
+        [Fact]
+        public void AutoNestR11KeepsWhatDoesNotFitToNest()
+        {
+            Drawing drw = NewDrawing();
+            var part = CamAPI.CreatePart(Rect(-500, -500, 30, 20), 20, "P");
+            var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
+            var form = new NestR11Form();
+            form.AddSheet(sheet.Data as EntitySheet);
+            form.AddPart(CamAPI.CountPartsOnSheets(), part);
+            ((TextBox)Field(form, "distance")).Text = "0";
+            Invoke(form, "RunNest");
+            int placed = Added<EntityPart>(drw, new[] { part.Data }).Count;
+            object item = ((System.Collections.IList)Field(form, "parts"))[0];
+            form.Dispose();
+            Assert.InRange(placed, 1, 8);
+            Assert.Equal(20 - placed, (int)Field(item, "qty"));
+        }
+
+        // Squeaky wheel's choice of the best layout: one that places every part is never given up
+        // for one that leaves parts out, and a tie keeps the layout held.
+        [Fact]
+        public void SqueakyWheelKeepsAFullLayoutAndTies()
+        {
+            object cmd = Command("DALVEREX.Nest.CommandSqueakyWheel");
+            Func<int, double, int, double, double, bool> better = (count, util, cnt, u, u2) => (bool)Invoke(cmd, "CompareNest", 5, count, util, cnt, u, u2);
+            Assert.False(better(5, 0.5, 4, 0.9, 0.9));
+            Assert.True(better(4, 0.5, 4, 0.5, 0.6));
+            Assert.False(better(4, 0.5, 4, 0.9, 0.5));
+            Assert.True(better(5, 0.5, 5, 0.6, 0.1));
+        }
+    }
+}
