@@ -569,6 +569,12 @@ namespace Tests.Host
             obround.Add(new Arc2d(new Point2d(0, 1), new Point2d(0, -1), 1));
             obround.Closed = true;
             Add(drw, new EntityPoly(obround), true);
+            // Its setting's names are hidden (empty), so other commands' settings share its slot:
+            // it gets the distance an earlier run leaves there.
+            Type ajm = typeof(MainForm).Assembly.GetType("ad.ajm");
+            Func<string, string> hidden = m => (string)ajm.GetMethod(m, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
+            using (var cfg = new UserConfig(hidden("nlm"), false, false))
+                cfg[hidden("ymg")] = 0.5;
             Run(Cmd("Commands.CommandUnswell"), P(0, 0), P(0, 2));
             Assert.Equal(2, All<EntityPoly>(drw).Count);
             Poly2d p = All<EntityPoly>(drw).Last().Poly;
