@@ -58,6 +58,17 @@ namespace Tests.Host
             return true;
         });
 
+        /// <summary>The active input's option at the index in the list it offers (its menu), chosen.</summary>
+        static Func<bool> Option(int index) => Later(() =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            var options = new List<CmdOption>();
+            sink.GetCmdOptions(options);
+            sink.OnCmdOption(options[index]);
+            return true;
+        });
+
         /// <summary>The numeric entry a typed character opened, ended with OK as typed.</summary>
         static Func<bool> Typed() => Dialog<InputStringForm>(f => { });
 
@@ -652,6 +663,39 @@ namespace Tests.Host
             DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-1, -5), new Point2d(11, 5)));
             Run(Cmd("CommandSmartDimension"), P(5, 0), P(5, 3));
             Assert.Single(All<EntityDimLinear>(drw));
+        }
+    
+        [Fact]
+        public void CircleByTwoPointsFromItsFirstOption()
+        {
+            // The variant commands pass option names that are hidden (empty), so they run the
+            // default input; its first option is the two-point circle.
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandCircle"), Option(0), P(0, 0), P(10, 0));
+            Circle2d c = All<EntityCircle>(drw).Single().Circle;
+            Assert.Equal(5, c.Radius, 6);
+            Assert.Equal(5, c.Center.x, 6);
+        }
+
+        [Fact]
+        public void CancelledOrEmptyInputLeavesNothing()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandPolyline"), P(0, 0));
+            Run(Cmd("CommandCircle"), P(0, 0));
+            Run(Cmd("CommandText"), P(0, 0), P(0, 3), K(Keys.Enter));
+            Run(Cmd("CommandRectangle"), P(0, 0));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+        }
+
+        [Fact]
+        public void RectangleDefaultKeyTakesTheOriginAsFirstCorner()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandRectangle"), K(Keys.Enter), P(4, 3));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(0, p.Extents.Left, 6);
+            Assert.Equal(12, Math.Abs(p.Area), 6);
         }
     }
 }
