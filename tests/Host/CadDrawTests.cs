@@ -98,7 +98,7 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void CircleByCenterAndRadiusP()
+        public void CircleByCenterAndRadiusPicks()
         {
             Drawing drw = NewDrawing();
             Run(Cmd("CommandCircle"), P(1, 1), P(4, 5));
