@@ -58,6 +58,17 @@ namespace Tests.Host
             return true;
         });
 
+        /// <summary>The active input's option at the index in the list it offers (its menu), chosen.</summary>
+        static Func<bool> Option(int index) => Later(() =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            var options = new List<CmdOption>();
+            sink.GetCmdOptions(options);
+            sink.OnCmdOption(options[index]);
+            return true;
+        });
+
         /// <summary>The numeric entry a typed character opened, ended with OK as typed.</summary>
         static Func<bool> Typed() => Dialog<InputStringForm>(f => { });
 
@@ -87,7 +98,7 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void CircleByCenterAndRadiusP()
+        public void CircleByCenterAndRadiusPicks()
         {
             Drawing drw = NewDrawing();
             Run(Cmd("CommandCircle"), P(1, 1), P(4, 5));
@@ -569,6 +580,12 @@ namespace Tests.Host
             obround.Add(new Arc2d(new Point2d(0, 1), new Point2d(0, -1), 1));
             obround.Closed = true;
             Add(drw, new EntityPoly(obround), true);
+            // Its setting's names are hidden (empty), so other commands' settings share its slot:
+            // it gets the distance an earlier run leaves there.
+            Type ajm = typeof(MainForm).Assembly.GetType("ad.ajm");
+            Func<string, string> hidden = m => (string)ajm.GetMethod(m, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
+            using (var cfg = new UserConfig(hidden("nlm"), false, false))
+                cfg[hidden("ymg")] = 0.5;
             Run(Cmd("Commands.CommandUnswell"), P(0, 0), P(0, 2));
             Assert.Equal(2, All<EntityPoly>(drw).Count);
             Poly2d p = All<EntityPoly>(drw).Last().Poly;
@@ -603,6 +620,82 @@ namespace Tests.Host
             Run(Cmd("CommandImage"));
             // Its file dialog is not reached (the licence stand-in refuses), so nothing is added.
             Assert.Empty(drw.ModelSpace.Data.Entities);
+        }
+    
+        [Fact]
+        public void RescaleImageReplacesTheImageByOneAtScreenResolution()
+        {
+            Drawing drw = NewDrawing();
+            EntityImage image = Add(drw, new EntityImage(new System.Drawing.Bitmap(100, 50), 0, 0, 0, 1, 1), true);
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-10, -10), new Point2d(110, 60)));
+            Run(Cmd("CommandRescaleImage"));
+            EntityImage rescaled = All<EntityImage>(drw).Single();
+            Assert.NotSame(image, rescaled);
+            Assert.Equal(0, rescaled.Extents.Left, 6);
+        }
+
+        [Fact]
+        public void PolylineEditorOpensItsWindowForThePickedPolyline()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10))));
+            bool shown = false;
+            Run(Cmd("CommandPolylineEditor"), P(5, 0), () => shown = Application.OpenForms.OfType<PolylineEditorForm>().Any(f => f.Visible));
+            Assert.True(shown);
+            Assert.Empty(Application.OpenForms.OfType<PolylineEditorForm>());
+        }
+
+        [Fact]
+        public void HeightFieldStopsAtItsLicenceCheck()
+        {
+            Drawing drw = NewDrawing();
+            // Its window is not reached (the licence stand-in refuses); an unanswered window would block here.
+            Run(Cmd("Commands.CommandHeightField"));
+            Assert.Empty(Application.OpenForms.OfType<HeightFieldForm>());
+        }
+
+        [Fact]
+        public void SmartDimensionOfThePickedLine()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            // Zoomed in, so the pick at the middle snaps to the line rather than to an end point.
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-1, -5), new Point2d(11, 5)));
+            Run(Cmd("CommandSmartDimension"), P(5, 0), P(5, 3));
+            Assert.Single(All<EntityDimLinear>(drw));
+        }
+    
+        [Fact]
+        public void CircleByTwoPointsFromItsFirstOption()
+        {
+            // The variant commands pass option names that are hidden (empty), so they run the
+            // default input; its first option is the two-point circle.
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandCircle"), Option(0), P(0, 0), P(10, 0));
+            Circle2d c = All<EntityCircle>(drw).Single().Circle;
+            Assert.Equal(5, c.Radius, 6);
+            Assert.Equal(5, c.Center.x, 6);
+        }
+
+        [Fact]
+        public void CancelledOrEmptyInputLeavesNothing()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandPolyline"), P(0, 0));
+            Run(Cmd("CommandCircle"), P(0, 0));
+            Run(Cmd("CommandText"), P(0, 0), P(0, 3), K(Keys.Enter));
+            Run(Cmd("CommandRectangle"), P(0, 0));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+        }
+
+        [Fact]
+        public void RectangleDefaultKeyTakesTheOriginAsFirstCorner()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandRectangle"), K(Keys.Enter), P(4, 3));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(0, p.Extents.Left, 6);
+            Assert.Equal(12, Math.Abs(p.Area), 6);
         }
     }
 }
