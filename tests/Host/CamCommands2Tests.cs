@@ -49,20 +49,6 @@ namespace Tests.Host
             yield return Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = text);
         }
 
-        /// <summary>
-        /// Gives a step from a timer of its own, for a step that starts an input of its own (a
-        /// pick in an empty place starts a box, whose second corner is the next step).
-        /// </summary>
-        static Func<bool> Later(Func<bool> step) => () =>
-        {
-            EventSink sink = Program.MainForm.ActiveEventSink;
-            if (sink == null || sink.GetType().Name == "InputRoot") return false;
-            var later = new Timer { Interval = 1 };
-            later.Tick += delegate { later.Dispose(); step(); };
-            later.Start();
-            return true;
-        };
-
         static T Command<T>() where T : IUserCommand
         {
             return (T)System.Activator.CreateInstance(typeof(T), true);
@@ -264,14 +250,6 @@ namespace Tests.Host
             NewCamDrawing();
             Run(Command("Cam2d2.CommandSelnonia"), Number("1000").ToArray());
         }
-
-        /// <summary>A step that notes, once a form of type T is open, that it was opened.</summary>
-        static Func<bool> Opened<T>(Action<T> noted) where T : Form => () =>
-        {
-            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-            if (form != null) noted(form);
-            return form != null;
-        };
 
         static object CallLisp(string function, params object[] args)
         {
