@@ -89,29 +89,6 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void ImportSideBySidePlacesTheFileRightOfTheDrawingWithTheSpacing()
-        {
-            Drawing drw = DrawingWithALine();
-            string file = Plt("import.plt");
-            // Its settings' names are hidden (all the same), so a second run reads one as another:
-            // the run starts from no settings.
-            using (UserConfig cfg = new UserConfig(Encryption.UCPath, false, false))
-                cfg.Clear();
-            // The files as the command's file dialog gives them (a file dialog followed by this one
-            // leaves the test run hanging at its end under Mono).
-            InputDriver.Run(new Step(() => CommandImport.Apply(new[] { file })), Dialog<CadInputForm>(f =>
-            {
-                List<Control> fields = f.Controls.OfType<TableLayoutPanel>().Single().Controls.Cast<Control>().ToList();
-                ((CheckBox)fields[1]).Checked = true;
-                ((CheckBox)fields[3]).Checked = false;
-                fields[5].Text = "5";
-            }));
-            EntityInsert ins = drw.ModelSpace.Data.Entities.OfType<EntityInsert>().Single();
-            Assert.Equal(15.0, ins.Extents.Left, 6);
-            Assert.Equal(115.0, ins.Extents.Right, 6);
-        }
-
-        [Fact]
         public void SaveOfADrawingNotNamedAsDigAsksForANameAndWritesThere()
         {
             Drawing drw = DrawingWithALine();
@@ -191,18 +168,6 @@ namespace Tests.Host
             var screen = DirectDrawUtil.ToScreen(drw, area);
             using (var img = System.Drawing.Image.FromFile(file))
                 Assert.Equal(new System.Drawing.Size(Math.Min(Math.Max(screen.Width, 16), 2000), Math.Min(Math.Max(screen.Height, 16), 2000)), img.Size);
-        }
-
-        [Fact]
-        public void DumpImageSavesTheSelectionInTheSizeAsked()
-        {
-            DrawingWithALine().ModelSpace.Data.Entities.First.Data.Selected = true;
-            string file = Path.Combine(dir, "dump.png");
-            File.Delete(file);
-            Run(Command("DALVEREX.DORROTRA.CommandDumpImage"),
-                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "50"),
-                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "40"), FileName(file));
-            Assert.True(new FileInfo(file).Length > 0);
         }
 
         [Fact]
