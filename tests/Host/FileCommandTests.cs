@@ -206,6 +206,8 @@ namespace Tests.Host
             Extents2d ext = new Extents2d();
             EntityPoly ply = (EntityPoly)Assert.Single(CoreAPI.LoadDrawingFile(file, ref ext).ModelSpace.Data.Entities);
             Assert.Equal(2, ply.Poly.EdgeCount);
+            Assert.Equal(0.0, ply.Poly[0].Bulge);
+            Assert.Equal(Math.Tan(Math.PI / 8), ply.Poly[1].Bulge, 6); // a quarter circle, counter-clockwise
             Assert.Equal(new[] { 0.0, 0.0, 20.0, 10.0 }, new[] { ply.Extents.Left, ply.Extents.Bottom, ply.Extents.Right, ply.Extents.Top }.Select(v => Math.Round(v, 6)));
         }
 
