@@ -13,8 +13,10 @@ namespace Tests.Host
 {
     /// <summary>
     /// The tool commands as the program registers and runs them (their Execute, given picks, keys
-    /// and dialogs): corner cutout, the piping test command, the licence command; the commands
-    /// behind a licence check refuse, and their own steps behind it are run as the command would.
+    /// and dialogs): corner cutout, the piping test command, the licence command (the modules stay
+    /// locked). The others refuse behind their licence check; what each runs behind it is run as
+    /// the command would: edge fix, poly joint, boundary scan, curved text's picks, the font
+    /// tracer's writer, the register's order and the organizer's list on this machine's MariaDB.
     /// </summary>
     [Collection("Program")]
     public class ToolCommandTests
@@ -289,9 +291,8 @@ namespace Tests.Host
         [Fact]
         public void FontTracerWritesTheTypedCharactersOnItsBaselineAndBackspaceTakesOneBack()
         {
-            // Behind its licence check, the writer its window types with (the window itself does
-            // not open here: its font icon list resource is not in the sources), on the baseline
-            // its horizontal pick gives, in the first font it lists.
+            // Behind its licence check, the writer its window types with, on the baseline its
+            // horizontal pick gives, in the first font it lists.
             Drawing drw = NewDrawing();
             var writer = new DALVEREX.DORROTRA.SignMaker.FontTracer.CurvedTextWriter(drw, new Poly2d(new Point2d(10, 20), new Point2d(1e6, 20)), new Point2d(10, 20));
             writer.SetHeight(10);
