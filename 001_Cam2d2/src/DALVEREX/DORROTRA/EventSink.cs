@@ -103,8 +103,8 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// A click ends the input with OK (InputPoint and the inputs built on it pass their
-        /// accepted click here; inputs that wait for more clicks do not).
+        /// A pick ends the input (InputPoint keeps the point first); inputs that take more than
+        /// one pick override it.
         /// </summary>
         protected virtual void OnMouseDown(Point2d pos)
         {
