@@ -17,33 +17,7 @@ namespace Tests.Host
     public class CadDrawTests
     {
         /// <summary>The command as the program registered it, else made as the program would.</summary>
-        static IUserCommand Cmd(string name)
-        {
-            Type type = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD." + name, true);
-            var registered = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Program.MainForm);
-            return registered.Values.FirstOrDefault(c => c.GetType() == type) ?? (IUserCommand)System.Activator.CreateInstance(type, true);
-        }
-
-        /// <summary>
-        /// Gives the step from a timer of its own rather than from the driver's timer tick, so an
-        /// input the step starts (a pick that asks for the radius, ...) can get the next steps
-        /// (the timer does not tick again while its own tick runs).
-        /// </summary>
-        static Func<bool> Later(Func<bool> step)
-        {
-            bool posted = false, started = false;
-            return () =>
-            {
-                if (!posted)
-                {
-                    posted = true;
-                    var once = new Timer { Interval = 1 };
-                    once.Tick += delegate { once.Dispose(); started = true; if (!step()) posted = started = false; };
-                    once.Start();
-                }
-                return started && posted;
-            };
-        }
+        static IUserCommand Cmd(string name) => Registered("DALVEREX.DORROTRA.CAD." + name);
 
         static Func<bool> P(double x, double y) => Later(Pick(x, y));
 

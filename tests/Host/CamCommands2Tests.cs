@@ -22,15 +22,6 @@ namespace Tests.Host
     {
         const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
 
-        /// <summary>Runs a step of a command (the one behind its licence check) as its Execute.</summary>
-        class Behind : IUserCommand
-        {
-            readonly Action step;
-            public Behind(Action step) { this.step = step; }
-            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
-            public void Execute() { step(); }
-        }
-
         /// <summary>
         /// Types a number as a user would at the active input: its first key opens the number
         /// box, which then gets the whole text and OK.

@@ -25,13 +25,7 @@ namespace Tests.Host
             return CoreAPI.CurrentDrawing;
         }
 
-        /// <summary>The command of that class as the program registered it, else a new one.</summary>
-        static IUserCommand Cmd(string name)
-        {
-            Type t = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA." + name);
-            var commands = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.MainForm);
-            return commands.Values.FirstOrDefault(c => c.GetType() == t) ?? (IUserCommand)System.Activator.CreateInstance(t, true);
-        }
+        static IUserCommand Cmd(string name) => Registered("DALVEREX.DORROTRA." + name);
 
         static T Field<T>(object o, string name)
         {

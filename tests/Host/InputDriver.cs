@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
@@ -41,6 +42,44 @@ namespace Tests.Host
             form.DialogResult = result;
             return true;
         };
+
+        /// <summary>The command of that class as the program registered it, else made as the program makes it.</summary>
+        public static IUserCommand Registered(string type)
+        {
+            Type t = typeof(MainForm).Assembly.GetType(type, true);
+            var commands = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.MainForm);
+            return commands.Values.FirstOrDefault(c => c.GetType() == t) ?? (IUserCommand)System.Activator.CreateInstance(t, true);
+        }
+
+        /// <summary>A step run as a command: what a command runs just behind its licence check.</summary>
+        public sealed class Behind : IUserCommand
+        {
+            readonly Action run;
+            public Behind(Action run) { this.run = run; }
+            public void Execute() { run(); }
+            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
+        }
+
+        /// <summary>
+        /// Gives the step from a timer of its own rather than from the driver's timer tick, so an
+        /// input the step starts (a pick that asks for the radius, ...) can get the next steps
+        /// (the timer does not tick again while its own tick runs).
+        /// </summary>
+        public static Func<bool> Later(Func<bool> step)
+        {
+            bool posted = false, started = false;
+            return () =>
+            {
+                if (!posted)
+                {
+                    posted = true;
+                    var once = new Timer { Interval = 1 };
+                    once.Tick += delegate { once.Dispose(); started = true; if (!step()) posted = started = false; };
+                    once.Start();
+                }
+                return started && posted;
+            };
+        }
 
         public static void Run(IUserCommand command, params Func<bool>[] steps)
         {

@@ -26,14 +26,6 @@ namespace Tests.Host
     {
         const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
 
-        class Behind : IUserCommand
-        {
-            readonly Action run;
-            public Behind(Action run) { this.run = run; }
-            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
-            public void Execute() { run(); }
-        }
-
         static Drawing NewDrawing()
         {
             Program.MainForm.GetUserCommand(NewId).Execute();

@@ -29,13 +29,7 @@ namespace Tests.Host
             return CoreAPI.CurrentDrawing;
         }
 
-        /// <summary>The command as the program registered it, else made as it makes it.</summary>
-        static IUserCommand Command(string type)
-        {
-            Type t = Program_.GetType(type);
-            var commands = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.MainForm);
-            return commands.Values.FirstOrDefault(c => c.GetType() == t) ?? (IUserCommand)System.Activator.CreateInstance(t, true);
-        }
+        static IUserCommand Command(string type) => Registered(type);
 
         /// <summary>Once a form of the named (internal) type is open: ends it with the result.</summary>
         static Func<bool> Close(string formType, DialogResult result) => () =>
@@ -182,15 +176,6 @@ namespace Tests.Host
             Assert.Equal(50, Math.Abs(found[0].SignedArea), 6);
             // Its debug drawing of the edges (an arc added, then a halt for a key) is not run.
             Assert.Empty(drw.ModelSpace.Data.Entities.ToList());
-        }
-
-        /// <summary>A step run as a command: what a command runs just behind its licence check.</summary>
-        sealed class Behind : IUserCommand
-        {
-            readonly Action run;
-            public Behind(Action run) { this.run = run; }
-            public void Execute() { run(); }
-            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
         }
 
         /// <summary>
