@@ -13,8 +13,10 @@ namespace Tests.Host
 {
     /// <summary>
     /// The tool commands as the program registers and runs them (their Execute, given picks, keys
-    /// and dialogs): corner cutout, the piping test command, the licence command; the commands
-    /// behind a licence check refuse, and their own steps behind it are run as the command would.
+    /// and dialogs): corner cutout, the piping test command, the licence command (the modules stay
+    /// locked). The others refuse behind their licence check; what each runs behind it is run as
+    /// the command would: edge fix, poly joint, boundary scan, curved text's picks, the font
+    /// tracer's writer, the register's order and the organizer's list on this machine's MariaDB.
     /// </summary>
     [Collection("Program")]
     public class ToolCommandTests
@@ -27,13 +29,7 @@ namespace Tests.Host
             return CoreAPI.CurrentDrawing;
         }
 
-        /// <summary>The command as the program registered it, else made as it makes it.</summary>
-        static IUserCommand Command(string type)
-        {
-            Type t = Program_.GetType(type);
-            var commands = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.MainForm);
-            return commands.Values.FirstOrDefault(c => c.GetType() == t) ?? (IUserCommand)System.Activator.CreateInstance(t, true);
-        }
+        static IUserCommand Command(string type) => Registered(type);
 
         /// <summary>Once a form of the named (internal) type is open: ends it with the result.</summary>
         static Func<bool> Close(string formType, DialogResult result) => () =>
@@ -182,15 +178,6 @@ namespace Tests.Host
             Assert.Empty(drw.ModelSpace.Data.Entities.ToList());
         }
 
-        /// <summary>A step run as a command: what a command runs just behind its licence check.</summary>
-        sealed class Behind : IUserCommand
-        {
-            readonly Action run;
-            public Behind(Action run) { this.run = run; }
-            public void Execute() { run(); }
-            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
-        }
-
         /// <summary>
         /// Runs with the organizer on this machine's MariaDB (.ci/mariadb.sh), made current as the
         /// register and organizer commands make it, on a new CAM drawing.
@@ -289,9 +276,8 @@ namespace Tests.Host
         [Fact]
         public void FontTracerWritesTheTypedCharactersOnItsBaselineAndBackspaceTakesOneBack()
         {
-            // Behind its licence check, the writer its window types with (the window itself does
-            // not open here: its font icon list resource is not in the sources), on the baseline
-            // its horizontal pick gives, in the first font it lists.
+            // Behind its licence check, the writer its window types with, on the baseline its
+            // horizontal pick gives, in the first font it lists.
             Drawing drw = NewDrawing();
             var writer = new DALVEREX.DORROTRA.SignMaker.FontTracer.CurvedTextWriter(drw, new Poly2d(new Point2d(10, 20), new Point2d(1e6, 20)), new Point2d(10, 20));
             writer.SetHeight(10);
