@@ -54,6 +54,15 @@ namespace Tests.Host
             return pl;
         }
 
+        static Poly2d Circle(double x, double y, double r)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x + r, y), 1);
+            pl.Add(new Point2d(x - r, y), 1);
+            pl.Closed = true;
+            return pl;
+        }
+
         static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
 
         /// <summary>
@@ -214,6 +223,68 @@ namespace Tests.Host
             BugReportForm shown = null;
             Run(Command("CommandBugReport"), Dialog<BugReportForm>(f => shown = f, DialogResult.Cancel));
             Assert.NotNull(shown);
+        }
+
+        [Fact]
+        public void GridCutCutsThePickedLineAsAVoidPart()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            drw.AddEntity(new EntityLine(new Line2d(new Point2d(0, 250), new Point2d(1000, 250))));
+            Run(Command("CommandGridCut"), Dialog<GridCutForm>(f => { }), Pick(500, 250), Key(Keys.Enter));
+            EntityPart cut = All<EntityPart>(drw).Single();
+            Assert.True(cut.Part.Part.VoidPart);
+            Assert.True(cut.Part.OperationsCount > 0);
+        }
+
+        [Fact]
+        public void CenterHolesMovesTheRoundPartToTheMiddleOfItsHole()
+        {
+            Drawing drw = NewCamDrawing();
+            var outer = new Region2d();
+            outer.Add(Rect(0, 0, 100, 100));
+            outer.Add(Circle(50, 50, 30));
+            drw.AddEntity(new EntityPart(new PartDef(outer.NormalizeSplit()[0], "P1", 1, 0, 0), new Matrix2d())).Data.Selected = true;
+            LinkListNode<Entity> inner = CamAPI.CreatePart(Circle(40, 45, 10), 1, "P2");
+            inner.Data.Selected = true;
+            Run(Command("CommandCenterHoles"));
+            Assert.Equal(50, inner.Data.Extents.Center.x, 3);
+            Assert.Equal(50, inner.Data.Extents.Center.y, 3);
+        }
+
+        [Fact]
+        public void JoinPartsMakesOnePartOfBoth()
+        {
+            // What the command does past its licence check and the two part picks.
+            NewCamDrawing();
+            var first = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            var second = (EntityPart)CamAPI.CreatePart(Rect(200, 0, 100, 50), 1, "P2").Data;
+            EntityPart joined = CamAPI.JoinParts(first, new List<EntityPart> { second });
+            Assert.Equal(2, joined.Part.Part.Geometry.Count);
+            Assert.Equal(300, joined.Extents.Width, 6);
+        }
+
+        [Fact]
+        public void MaterialSetupAndImportSheetOnlyShowTheirMessage()
+        {
+            Drawing drw = NewCamDrawing();
+            foreach (string name in new[] { "CommandMaterialSetup", "CommandImportSheet" })
+                Run(Command(name));
+            Assert.Equal(0, drw.ModelSpace.Data.Entities.Count);
+        }
+
+        [Fact]
+        public void TheCamLicenceChecksRefuseWithoutALicence()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data.Selected = true;
+            foreach (string name in new[] { "CommandBump", "CommandChainCutting", "CommandCloneCutting", "CommandClonePart", "CommandContourCut",
+                "CommandCuttingParameters", "CommandDefineBevel", "CommandDisconnectToolpath", "CommandDivideSheet", "CommandFastForward",
+                "CommandHistory", "CommandHoles", "CommandICAMCalibrate", "CommandInlay", "CommandJoinParts", "CommandLockSheet",
+                "CommandMachineSetup", "CommandManual", "CommandMarking", "CommandMethod", "CommandMicrojoints" })
+                Run(Command(name));
+            Assert.Equal(0, All<EntityPart>(drw).Single().Part.OperationsCount);
+            Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
         }
     }
 }
