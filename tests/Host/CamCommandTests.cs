@@ -30,13 +30,7 @@ namespace Tests.Host
             return CoreAPI.CurrentDrawing;
         }
 
-        /// <summary>The command of that Cam2d2 class as the program registered it, else a new one.</summary>
-        static IUserCommand Command(string name)
-        {
-            Type type = typeof(CamAPI).Assembly.GetType("Cam2d2." + name);
-            var commands = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.MainForm);
-            return commands.Values.FirstOrDefault(c => c.GetType() == type) ?? (IUserCommand)System.Activator.CreateInstance(type, true);
-        }
+        static IUserCommand Command(string name) => Registered("Cam2d2." + name);
 
         static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 
