@@ -9814,7 +9814,8 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// Runs the same edges backwards: the nodes in reverse order, each bulge moved to the node
-		/// that now starts its edge and negated.
+		/// that now starts its edge and negated. A closed polygon keeps its start node, so the point
+		/// at length parameter t is the one at 1 - t of the reversed polygon.
 		/// </summary>
 		public void Reverse()
 		{
@@ -9829,6 +9830,12 @@ namespace DALVEREX.Genamo
 				Points[j].Bulge = -bulges[((n - 2 - j) % n + n) % n];
 			if (!Closed)
 				Points[n - 1].Bulge = 0;
+			else
+			{
+				PolyPoint2d start = Points[n - 1];
+				Points.RemoveAt(n - 1);
+				Points.Insert(0, start);
+			}
 		}
 
 		/// <summary>

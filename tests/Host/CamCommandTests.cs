@@ -127,6 +127,15 @@ namespace Tests.Host
             AutoContourCut(node);
             EntityPart part = All<EntityPart>(drw).Single();
             Assert.Equal(2, part.Part.Operations.OfType<PrepCut>().Count());
+            foreach (PrepCut cut in part.Part.Operations.OfType<PrepCut>())
+            {
+                // Each cut goes once round its contour, led in and out where it starts and ends.
+                Poly2d leadin, leadout;
+                Poly2d path = cut.Cutting(out leadin, out leadout).ToPoly();
+                Assert.Equal(part.Part.Part.Geometry[cut.Index].ToPoly().Length, path.Length, 6);
+                Assert.True(leadin.End.Distance(path.Start) < 1e-6);
+                Assert.True(leadout.Start.Distance(path.End) < 1e-6);
+            }
         }
 
         [Fact]
