@@ -30,13 +30,7 @@ namespace Tests.Host
             return CoreAPI.CurrentDrawing;
         }
 
-        /// <summary>The command of that Cam2d2 class as the program registered it, else a new one.</summary>
-        static IUserCommand Command(string name)
-        {
-            Type type = typeof(CamAPI).Assembly.GetType("Cam2d2." + name);
-            var commands = (Dictionary<string, IUserCommand>)typeof(MainForm).GetField("usercommands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.MainForm);
-            return commands.Values.FirstOrDefault(c => c.GetType() == type) ?? (IUserCommand)System.Activator.CreateInstance(type, true);
-        }
+        static IUserCommand Command(string name) => Registered("Cam2d2." + name);
 
         static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 
@@ -50,6 +44,15 @@ namespace Tests.Host
             pl.Add(new Point2d(x + w, y));
             pl.Add(new Point2d(x + w, y + h));
             pl.Add(new Point2d(x, y + h));
+            pl.Closed = true;
+            return pl;
+        }
+
+        static Poly2d Circle(double x, double y, double r)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x + r, y), 1);
+            pl.Add(new Point2d(x - r, y), 1);
             pl.Closed = true;
             return pl;
         }
@@ -124,6 +127,15 @@ namespace Tests.Host
             AutoContourCut(node);
             EntityPart part = All<EntityPart>(drw).Single();
             Assert.Equal(2, part.Part.Operations.OfType<PrepCut>().Count());
+            foreach (PrepCut cut in part.Part.Operations.OfType<PrepCut>())
+            {
+                // Each cut goes once round its contour, led in and out where it starts and ends.
+                Poly2d leadin, leadout;
+                Poly2d path = cut.Cutting(out leadin, out leadout).ToPoly();
+                Assert.Equal(part.Part.Part.Geometry[cut.Index].ToPoly().Length, path.Length, 6);
+                Assert.True(leadin.End.Distance(path.Start) < 1e-6);
+                Assert.True(leadout.Start.Distance(path.End) < 1e-6);
+            }
         }
 
         [Fact]
@@ -214,6 +226,68 @@ namespace Tests.Host
             BugReportForm shown = null;
             Run(Command("CommandBugReport"), Dialog<BugReportForm>(f => shown = f, DialogResult.Cancel));
             Assert.NotNull(shown);
+        }
+
+        [Fact]
+        public void GridCutCutsThePickedLineAsAVoidPart()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            drw.AddEntity(new EntityLine(new Line2d(new Point2d(0, 250), new Point2d(1000, 250))));
+            Run(Command("CommandGridCut"), Dialog<GridCutForm>(f => { }), Pick(500, 250), Key(Keys.Enter));
+            EntityPart cut = All<EntityPart>(drw).Single();
+            Assert.True(cut.Part.Part.VoidPart);
+            Assert.True(cut.Part.OperationsCount > 0);
+        }
+
+        [Fact]
+        public void CenterHolesMovesTheRoundPartToTheMiddleOfItsHole()
+        {
+            Drawing drw = NewCamDrawing();
+            var outer = new Region2d();
+            outer.Add(Rect(0, 0, 100, 100));
+            outer.Add(Circle(50, 50, 30));
+            drw.AddEntity(new EntityPart(new PartDef(outer.NormalizeSplit()[0], "P1", 1, 0, 0), new Matrix2d())).Data.Selected = true;
+            LinkListNode<Entity> inner = CamAPI.CreatePart(Circle(40, 45, 10), 1, "P2");
+            inner.Data.Selected = true;
+            Run(Command("CommandCenterHoles"));
+            Assert.Equal(50, inner.Data.Extents.Center.x, 3);
+            Assert.Equal(50, inner.Data.Extents.Center.y, 3);
+        }
+
+        [Fact]
+        public void JoinPartsMakesOnePartOfBoth()
+        {
+            // What the command does past its licence check and the two part picks.
+            NewCamDrawing();
+            var first = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            var second = (EntityPart)CamAPI.CreatePart(Rect(200, 0, 100, 50), 1, "P2").Data;
+            EntityPart joined = CamAPI.JoinParts(first, new List<EntityPart> { second });
+            Assert.Equal(2, joined.Part.Part.Geometry.Count);
+            Assert.Equal(300, joined.Extents.Width, 6);
+        }
+
+        [Fact]
+        public void MaterialSetupAndImportSheetOnlyShowTheirMessage()
+        {
+            Drawing drw = NewCamDrawing();
+            foreach (string name in new[] { "CommandMaterialSetup", "CommandImportSheet" })
+                Run(Command(name));
+            Assert.Equal(0, drw.ModelSpace.Data.Entities.Count);
+        }
+
+        [Fact]
+        public void TheCamLicenceChecksRefuseWithoutALicence()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data.Selected = true;
+            foreach (string name in new[] { "CommandBump", "CommandChainCutting", "CommandCloneCutting", "CommandClonePart", "CommandContourCut",
+                "CommandCuttingParameters", "CommandDefineBevel", "CommandDisconnectToolpath", "CommandDivideSheet", "CommandFastForward",
+                "CommandHistory", "CommandHoles", "CommandICAMCalibrate", "CommandInlay", "CommandJoinParts", "CommandLockSheet",
+                "CommandMachineSetup", "CommandManual", "CommandMarking", "CommandMethod", "CommandMicrojoints" })
+                Run(Command(name));
+            Assert.Equal(0, All<EntityPart>(drw).Single().Part.OperationsCount);
+            Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
         }
     }
 }
