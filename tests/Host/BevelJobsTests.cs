@@ -64,7 +64,7 @@ namespace Tests.Host
             timer.Tick += delegate
             {
                 if (queue.Count > 0) { if (queue.Peek()()) queue.Dequeue(); }
-                else Key(Keys.Escape)();
+                else if (!Key(Keys.Escape)()) InputDriver.Key(Keys.Escape)();
             };
             timer.Start();
             try { frm.RunCommand(name); }
@@ -92,6 +92,16 @@ namespace Tests.Host
         {
             if (!Waiting) return false;
             typeof(B3D5XV2Form).GetMethod("Form1_KeyDown", Any).Invoke(BevAPI.MainForm, new object[] { BevAPI.MainForm, new KeyEventArgs(key) });
+            return true;
+        };
+
+        /// <summary>A character typed to the host's active input (the program's command line).</summary>
+        static Func<bool> Typed(char c) => () =>
+        {
+            var sink = DALVEREX.DORROTRA.Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            // Posted, so the numeric entry window it opens runs from the input's loop, not inside this tick.
+            BevAPI.MainForm.BeginInvoke(new Action(() => sink.OnKeyPress(c)));
             return true;
         };
 
@@ -490,6 +500,79 @@ namespace Tests.Host
                 });
                 Assert.Contains(input, seen);
                 Assert.Null(Bev5xViewport.ActiveEvent);
+            }
+        }
+    
+        [Fact]
+        public void ConeTakesCenterRadiusAndHeight()
+        {
+            using (var frm = OpenEditor())
+            {
+                Run(frm, "PrimCone", Pick(0, 0), Pick(4, 0), Pick(0, 0, 9));
+                Brep b = Assert.Single(All<Brep>());
+                Assert.Equal(9, b.BoxMax.Z - b.BoxMin.Z, 1);
+                Assert.Equal(8, b.BoxMax.X - b.BoxMin.X, 1);
+            }
+        }
+
+        [Fact]
+        public void ModelExtrudeMakesASolidOfTheSelectedOutline()
+        {
+            using (var frm = OpenEditor())
+            {
+                BevAPI.Viewport.Add(new LinearPath(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(0, 0, 0)), System.Drawing.Color.Red);
+                Run(frm, "ModelExtrude", SelectAll);
+                Brep b = Assert.Single(All<Brep>());
+                Assert.Equal(20, b.BoxMax.Z - b.BoxMin.Z, 1);
+            }
+        }
+
+        [Fact]
+        public void ScaleTakesTheFactorFromTheHostsNumberInput()
+        {
+            using (var frm = OpenEditor())
+            {
+                AddLine(0, 0, 10, 0);
+                Run(frm, "Scale", Typed('2'), InputDriver.Dialog<DALVEREX.DORROTRA.InputStringForm>(f => { }));
+                Assert.Equal(20, Assert.Single(All<Line>()).Length(), 1);
+            }
+        }
+
+        [Theory]
+        [InlineData("Import")]
+        [InlineData("ImportPartPolys")]
+        public void ImportsHandTheirStepToTheDrawingAndCloseTheEditor(string name)
+        {
+            using (var frm = OpenEditor())
+            {
+                frm.Response = null;
+                Run(frm, name);
+                Assert.NotNull(frm.Response);
+                Assert.False(frm.Visible);
+            }
+        }
+
+        [Theory]
+        [InlineData("Open")]
+        [InlineData("ImportFile")]
+        [InlineData("SaveAs")]
+        [InlineData("Save")]
+        public void FileCommandsAskForTheFile(string name)
+        {
+            using (var frm = OpenEditor())
+            {
+                AddLine(0, 0, 10, 0);
+                bool asked = false;
+                Run(frm, name, () =>
+                {
+                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.GetType().DeclaringType == typeof(CommonDialog));
+                    if (f == null) return false;
+                    asked = true;
+                    f.DialogResult = DialogResult.Cancel;
+                    return true;
+                });
+                Assert.True(asked);
+                Assert.Single(All<Line>());
             }
         }
     }
