@@ -21,19 +21,23 @@ namespace Tests.Host
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
 
-        static string Hidden(string name) => (string)typeof(B3D5XV2Form).Assembly.GetType("ad.ajm").GetMethod(name).Invoke(null, null);
-
         static B3D5XV2Form OpenEditor()
         {
-            // The recent-files list is kept under a hidden (here empty) key that other settings
-            // share, so it is stored empty first, as a first start leaves it.
-            using (var cfg = new DALVEREX.DORROTRA.UserConfig(Hidden("jfm"))) cfg.Set(Hidden("wes"), null);
+            // The editor's settings sit under hidden (here empty) keys that all share one entry of
+            // the user's settings file, which other runs of the program on this machine rewrite
+            // with values of other types; the editor starts from settings of its own, as on a
+            // first start, and the user's folder is back once it closes.
+            string home = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            string own = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bevel-jobs-config-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+            if (System.IO.Directory.Exists(own)) System.IO.Directory.Delete(own, true);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", own);
             // A drawing with a machine and material, as Command3D5XV2.Apply requires before it opens
             // the editor.
             DALVEREX.DORROTRA.Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
             Cam2d2.CamAPI.Variables.Mac2 = new Cam2d2.Machine2();
             Cam2d2.CamAPI.Variables.Mat2 = new Cam2d2.Material2();
             var frm = new B3D5XV2Form("", null, null);
+            frm.Disposed += delegate { Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home); };
             frm.Show();
             Application.DoEvents();
             // The perspective view (a user setting): the stand-in's orthographic camera casts every
@@ -95,11 +99,11 @@ namespace Tests.Host
             return true;
         };
 
-        /// <summary>A character typed to the host's active input (the program's command line).</summary>
+        /// <summary>A character typed to the host's number input (the program's command line).</summary>
         static Func<bool> Typed(char c) => () =>
         {
             var sink = DALVEREX.DORROTRA.Program.MainForm.ActiveEventSink;
-            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            if (sink == null || sink.GetType().Name != "InputNumber") return false;
             // Posted, so the numeric entry window it opens runs from the input's loop, not inside this tick.
             BevAPI.MainForm.BeginInvoke(new Action(() => sink.OnKeyPress(c)));
             return true;
@@ -488,6 +492,30 @@ namespace Tests.Host
         [InlineData("Section", "SliceEvent")]
         [InlineData("Adjust3P", "Adjust3PEvent")]
         [InlineData("QuickBevel", "EventQuickBevel")]
+        [InlineData("Etch", "EtchEvent")]
+        [InlineData("Wrap", "SelectExtrude")]
+        [InlineData("Test", "PickEntity")]
+        [InlineData("DeleteFixture", "SelectEntities")]
+        [InlineData("UserFixture", "SelectEntities")]
+        [InlineData("Extend", "PickICurve")]
+        [InlineData("PolarArray", "SelectEntities")]
+        [InlineData("RectangularArray", "SelectEntities")]
+        [InlineData("DropCurve", "SelectEntities")]
+        [InlineData("Align", "SelectFace")]
+        [InlineData("DefineTubeOLD", "PickEntity")]
+        [InlineData("NCReader3D", "GetPoint")]
+        [InlineData("CatcherPosition", "GetPoint")]
+        [InlineData("BooleanUnion", "PickEntity")]
+        [InlineData("BooleanIntersection", "PickEntity")]
+        [InlineData("BooleanSubtract", "PickEntity")]
+        [InlineData("ChamferBrep", "GetDist")]
+        [InlineData("FilletBrep", "GetDist")]
+        [InlineData("Loft", "SelectEntities")]
+        [InlineData("Explode", "SelectEntities")]
+        [InlineData("STEPEXPORT", "SelectEntities")]
+        [InlineData("Export", "SelectEntities")]
+        [InlineData("ModelExtrudeAdd", "SelectEntities")]
+        [InlineData("ModelExtrudeRemove", "SelectEntities")]
         public void InteractiveToolsWaitForInputUntilEscape(string name, string input)
         {
             using (var frm = OpenEditor())
