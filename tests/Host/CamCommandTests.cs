@@ -289,5 +289,32 @@ namespace Tests.Host
             Assert.Equal(0, All<EntityPart>(drw).Single().Part.OperationsCount);
             Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
         }
+
+        [Fact]
+        public void LispPostProcessorWritesTheCutOfTheToolpath()
+        {
+            // The NC text of a part whose toolpath the contour cut made (a script made here).
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(-20, -20, 300, 150), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
+            AutoContourCut(node);
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
+            string dir = System.IO.Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            System.IO.Directory.CreateDirectory(dir);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "PostProcessorFile.lsp"),
+                "(defun on-rapid () (write (strcat \"G0 X\" (rts pd-X) \" Y\" (rts pd-Y))))\n" +
+                "(defun on-line () (write (strcat \"G1 X\" (rts pd-X) \" Y\" (rts pd-Y))))\n");
+            Material2 mat;
+            Machine2 mac;
+            Assert.True(CamAPI.GetMatMac(out mat, out mac));
+            EntityCutOrder order;
+            Assert.True(Cam2d2.PostProcess.Utils.GetCutOrder(out order, mac));
+            var options = new Cam2d2.PostProcess.ProcessUserOptions();
+            var post = new Cam2d2.PostProcess.PostProcessorLISP(drw, mac, mat, options);
+            var pre = new Cam2d2.PostProcess.PreProcessor(new Cam2d2.PostProcess.PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            Assert.True(post.Result.Count(l => l.StartsWith("G1")) >= 4);
+        }
     }
 }
