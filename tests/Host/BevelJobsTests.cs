@@ -64,11 +64,16 @@ namespace Tests.Host
         static void Run(B3D5XV2Form frm, string name, params Func<bool>[] steps)
         {
             var queue = new Queue<Func<bool>>(steps);
+            var before = Application.OpenForms.Cast<Form>().ToList();
             var timer = new Timer { Interval = 20 };
             timer.Tick += delegate
             {
                 if (queue.Count > 0) { if (queue.Peek()()) queue.Dequeue(); }
                 else if (!Key(Keys.Escape)()) InputDriver.Key(Keys.Escape)();
+                // Once the steps are given, a dialog the command still shows is cancelled.
+                if (queue.Count == 0)
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Except(before).Where(f => f.Modal).ToList())
+                        f.DialogResult = DialogResult.Cancel;
             };
             timer.Start();
             try { frm.RunCommand(name); }
