@@ -3728,9 +3728,9 @@ namespace DALVEREX.Genamo
 	/// </summary>
 	public enum Direction
 	{
+		None,
 		CCW,
 		CW,
-		None,
 		CounterClockwise = CCW,
 		CounterClockWise = CCW,
 		Counterclockwise = CCW,

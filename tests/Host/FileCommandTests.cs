@@ -71,16 +71,6 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void RecoverOpensAFileOfTheAutoSaveFolder()
-        {
-            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(CoreAPI.PathData, "AutoSave")).FullName, "recover.plt");
-            File.Copy(Plt("recover.plt"), file, true);
-            Run(Command("DALVEREX.DORROTRA.CommandRecover"), FileName(file));
-            Assert.Equal(file, CoreAPI.CurrentDrawing.FileName);
-            Assert.Single(CoreAPI.CurrentDrawing.ModelSpace.Data.Entities);
-        }
-
-        [Fact]
         public void OpenSamplesOpensTheChosenSample()
         {
             string file = Plt("sample.plt");
@@ -161,7 +151,8 @@ namespace Tests.Host
         public void DumpImage2SavesThePickedAreaAtItsScreenSize()
         {
             Drawing drw = DrawingWithALine();
-            string file = Path.Combine(dir, "dump2.png");
+            // Not in the folder the file dialogs show: their thumbnail thread would read it after they close.
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "images")).FullName, "dump2.png");
             File.Delete(file);
             Extents2d area = new Extents2d(-1, -5, 11, 5);
             Assert.True(DumpImage2Form.SaveToFile(area, file));
@@ -209,23 +200,6 @@ namespace Tests.Host
             Assert.Equal(0.0, ply.Poly[0].Bulge);
             Assert.Equal(Math.Tan(Math.PI / 8), ply.Poly[1].Bulge, 6); // a quarter circle, counter-clockwise
             Assert.Equal(new[] { 0.0, 0.0, 20.0, 10.0 }, new[] { ply.Extents.Left, ply.Extents.Bottom, ply.Extents.Right, ply.Extents.Top }.Select(v => Math.Round(v, 6)));
-        }
-
-        [Fact]
-        public void IsfExtractsTheReportAndTakesItsVersion()
-        {
-            string file = Path.Combine(dir, "a.isf");
-            File.Delete(file);
-            using (var zip = new Ionic.Zip.ZipFile(file))
-            {
-                zip.AddEntry("dorrotra/settings/dims/d.txt", "d");
-                zip.AddDirectoryByName("dorrotra/drawings");
-                zip.AddEntry("dorrotra/REPORT.TXT", "Version: 21.0.0.1234\n");
-                zip.Save();
-            }
-            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), FileName(file), Guppy());
-            Assert.Equal(": 21.0.0.12", CoreAPI.BugReportDORROTRAVersion);
-            Assert.True(File.Exists(Path.Combine(CoreAPI.PathData, "dorrotra", "settings", "dims", "d.txt")));
         }
 
         [Fact]

@@ -386,7 +386,7 @@ namespace Tests.Host
         public void DrawingNoteKeepsTheNoteOnOk()
         {
             Drawing drw = NewDrawing();
-            Run(Cmd("CommandDrawingNote"), OnForm(f => f.Controls.Count > 0, f =>
+            Run(Cmd("CommandDrawingNote"), OnForm(f => f.GetType() == typeof(Form) && f.Controls.Count > 0, f =>
             {
                 f.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<TextBox>().First().Text = "note 1";
                 f.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<Button>().First().PerformClick();

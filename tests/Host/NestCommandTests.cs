@@ -299,11 +299,12 @@ namespace Tests.Host
             CamAPI.CreatePart(Rect(0, 0, 30, 20), 2, "P").Data.Selected = true;
             CadAPI.AddPoly(Rect(0, 0, 100, 50), 1);
             int before = drw.ModelSpace.Data.Entities.Count();
+            var open = Application.OpenForms.Cast<Form>().ToList();
             foreach (string type in new[] { "DALVEREX.Nest.Command1DNest", "DALVEREX.Nest.CommandAutoNestR11", "DALVEREX.Nest.CommandRectangleNestOLD",
                 "DALVEREX.Nest.CommandSqueakyWheel", "DALVEREX.Nest.CommandStripNest", "DALVEREX.Nest.CommandSingle", "Beldevan.BeldevanCut", "Beldevan.BeldevanProcess" })
             {
                 bool asked = false;
-                Run((IUserCommand)Command(type), () => asked = Fresh() || Application.OpenForms.Cast<Form>().Any(f => f.Visible && f != Program.MainForm && f.GetType().Name != "MessageBoxForm"));
+                Run((IUserCommand)Command(type), () => asked = Fresh() || Application.OpenForms.Cast<Form>().Any(f => f.Visible && !open.Contains(f) && f.GetType().Name != "MessageBoxForm"));
                 Assert.False(asked, type);
             }
             Assert.Equal(before, drw.ModelSpace.Data.Entities.Count());

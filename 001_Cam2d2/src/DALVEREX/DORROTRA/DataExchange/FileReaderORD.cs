@@ -45,8 +45,8 @@ namespace DALVEREX.DORROTRA.DataExchange
 
 			bool fso = true;
 
-			Direction tdir = DALVEREX.Genamo.Direction.None;
-			Direction qdir = DALVEREX.Genamo.Direction.None;
+			Direction tdir = default(Direction);
+			Direction qdir = default(Direction);
 
 			Point2d tar = new Point2d(0, 0);
 			Point2d tcr = new Point2d(0, 0);
@@ -77,7 +77,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 						// is used for the arc.
 						if (!fso)
 						{
-							if (qdir == DALVEREX.Genamo.Direction.None)
+							if (qdir == default(Direction))
 								wpol.Add(new Line2d(tcr, rc));
 							else
 							{
@@ -207,7 +207,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 			center = null;
 			start = null;
 			qual = 0;
-			dir = DALVEREX.Genamo.Direction.None;
+			dir = default(Direction);
 
 			if (parts == null)
 				return false;
@@ -237,7 +237,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 			// Positive tangent means clockwise, negative counter-clockwise, zero a straight
 			// segment.
 			if (dnx == 0)
-				dir = DALVEREX.Genamo.Direction.None;
+				dir = default(Direction);
 			else if (dnx > 0)
 				dir = DALVEREX.Genamo.Direction.CW;
 			else
@@ -262,7 +262,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 				return true;
 
 			// The centre is read only for arc rows; line rows keep centre (0,0).
-			if (dir == DALVEREX.Genamo.Direction.None)
+			if (dir == default(Direction))
 				return true;
 
 			center.x = parts[x++];
