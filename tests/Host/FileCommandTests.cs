@@ -145,12 +145,15 @@ namespace Tests.Host
             Assert.Contains(items, i => i.Contains("mytemplate"));
         }
 
-        // The command's form cannot be made here (its designer resources, the format list's
-        // items, are not in the sources), so its screen-style save of the picked area is run.
+        // The command takes the area's two corners and opens its window on them; the window's
+        // screen-style save of that area is then run without its file dialog.
         [Fact]
         public void DumpImage2SavesThePickedAreaAtItsScreenSize()
         {
             Drawing drw = DrawingWithALine();
+            bool opened = false;
+            Run(Command("DALVEREX.DORROTRA.Commands.CommandDumpImage2"), Pick(-1, -5), Pick(11, 5), Dialog<DumpImage2Form>(f => opened = true, DialogResult.Cancel));
+            Assert.True(opened);
             // Not in the folder the file dialogs show: their thumbnail thread would read it after they close.
             string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "images")).FullName, "dump2.png");
             File.Delete(file);
