@@ -189,6 +189,17 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CommonCutlineOpensItsWindowAndCancelLeavesTheDrawing()
+        {
+            Drawing drw = NewCamDrawing();
+            FreshSettings();
+            bool opened = false;
+            Run(Command("CommandCommonCutline"), Dialog<CommonCutlineForm>(f => opened = true, DialogResult.Cancel));
+            Assert.True(opened);
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+        }
+
+        [Fact]
         public void FixNanErasesTheEntitiesWithoutExtents()
         {
             Drawing drw = NewCamDrawing();
