@@ -9611,9 +9611,16 @@ namespace DALVEREX.Genamo
 			{
 				Point2d m = k < res.EdgeCount ? res.Arc(k).MidPoint : res[k];
 				int near = 0;
+				double best = Arc(0).Distance(m);
 				for (int j = 1; j < EdgeCount; j++)
-					if (Arc(j).Distance(m) < Arc(near).Distance(m))
+				{
+					double d = Arc(j).Distance(m);
+					if (d < best)
+					{
+						best = d;
 						near = j;
+					}
+				}
 				res[k].Tag = this[near].Tag;
 			}
 			return res;

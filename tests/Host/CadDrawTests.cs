@@ -23,14 +23,7 @@ namespace Tests.Host
 
         static Func<bool> K(Keys key) => Later(Key(key));
 
-        /// <summary>A character typed to the active input (it opens the numeric entry).</summary>
-        static Func<bool> Type(char c) => Later(() =>
-        {
-            EventSink sink = Program.MainForm.ActiveEventSink;
-            if (sink == null || sink.GetType().Name == "InputRoot") return false;
-            sink.OnKeyPress(c);
-            return true;
-        });
+        static Func<bool> Type(char c) => Later(KeyPress(c));
 
         /// <summary>The active input's option at the index in the list it offers (its menu), chosen.</summary>
         static Func<bool> Option(int index) => Later(() =>

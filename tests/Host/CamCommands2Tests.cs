@@ -28,15 +28,7 @@ namespace Tests.Host
         /// </summary>
         static IEnumerable<Func<bool>> Number(string text)
         {
-            yield return () =>
-            {
-                EventSink sink = Program.MainForm.ActiveEventSink;
-                if (sink == null || sink.GetType().Name == "InputRoot") return false;
-                var later = new Timer { Interval = 1 };
-                later.Tick += delegate { later.Dispose(); sink.OnKeyPress(text[0]); };
-                later.Start();
-                return true;
-            };
+            yield return Later(KeyPress(text[0]));
             yield return Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = text);
         }
 

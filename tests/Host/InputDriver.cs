@@ -33,6 +33,9 @@ namespace Tests.Host
 
         public static Func<bool> Key(Keys key) => ToInput(s => s.OnKeyDown(new KeyEventArgs(key)));
 
+        /// <summary>A character typed to the active input (a digit opens its numeric entry).</summary>
+        public static Func<bool> KeyPress(char c) => ToInput(s => s.OnKeyPress(c));
+
         /// <summary>Once a dialog of type T is open: fills it and ends it with its result.</summary>
         public static Func<bool> Dialog<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
         {
