@@ -231,7 +231,7 @@ namespace DALVEREX.DORROTRA.CAD
     }
     public static class _Tr
     {
-        public static string _(string key) { return ""; }
+        public static string _(string key) { return Translator.GetString(key); }
     }
     public static class cadtext
     {
