@@ -34,6 +34,9 @@ namespace Tests.Host
             if (form == null) return false;
             const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
             object dlg = form.GetType().GetField("owner", all).GetValue(form);
+            // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
+            object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
+            if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
             ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
             ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
             return true;
