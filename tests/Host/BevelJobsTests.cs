@@ -21,7 +21,7 @@ namespace Tests.Host
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
 
-        static B3D5XV2Form OpenEditor()
+        internal static B3D5XV2Form OpenEditor()
         {
             // The editor's settings sit under hidden (here empty) keys that all share one entry of
             // the user's settings file, which other runs of the program on this machine rewrite
@@ -51,17 +51,17 @@ namespace Tests.Host
             return frm;
         }
 
-        static System.Collections.IDictionary Commands(B3D5XV2Form frm) => (System.Collections.IDictionary)typeof(B3D5XV2Form)
+        internal static System.Collections.IDictionary Commands(B3D5XV2Form frm) => (System.Collections.IDictionary)typeof(B3D5XV2Form)
             .GetField("Commands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frm);
 
         /// <summary>Runs the command from the table as RunCommand does, with no step around it.</summary>
-        static void Invoke(B3D5XV2Form frm, string name) => ((Delegate)Commands(frm)[name]).DynamicInvoke();
+        internal static void Invoke(B3D5XV2Form frm, string name) => ((Delegate)Commands(frm)[name]).DynamicInvoke();
 
         /// <summary>
         /// Runs the command by name as the toolbar does, giving each step from the message loop the
         /// command's input pumps once it waits; then Escape ends what still waits.
         /// </summary>
-        static void Run(B3D5XV2Form frm, string name, params Func<bool>[] steps)
+        internal static void Run(B3D5XV2Form frm, string name, params Func<bool>[] steps)
         {
             var queue = new Queue<Func<bool>>(steps);
             var before = Application.OpenForms.Cast<Form>().ToList();
@@ -82,10 +82,10 @@ namespace Tests.Host
         }
 
         /// <summary>An input waits (one DoEvents may run several ticks, so an ended one is skipped).</summary>
-        static bool Waiting => Bev5xViewport.ActiveEvent != null && !(bool)typeof(Event3d5x).GetField("done", Any).GetValue(Bev5xViewport.ActiveEvent);
+        internal static bool Waiting => Bev5xViewport.ActiveEvent != null && !(bool)typeof(Event3d5x).GetField("done", Any).GetValue(Bev5xViewport.ActiveEvent);
 
         /// <summary>The mouse moved onto the viewport where the world point shows, and clicked there.</summary>
-        static Func<bool> Pick(double x, double y, double z = 0) => () =>
+        internal static Func<bool> Pick(double x, double y, double z = 0) => () =>
         {
             if (!Waiting) return false;
             Bev5xViewport vp = BevAPI.Viewport;
@@ -97,7 +97,7 @@ namespace Tests.Host
         };
 
         /// <summary>A key pressed in the editor window.</summary>
-        static Func<bool> Key(Keys key) => () =>
+        internal static Func<bool> Key(Keys key) => () =>
         {
             if (!Waiting) return false;
             typeof(B3D5XV2Form).GetMethod("Form1_KeyDown", Any).Invoke(BevAPI.MainForm, new object[] { BevAPI.MainForm, new KeyEventArgs(key) });
@@ -105,7 +105,7 @@ namespace Tests.Host
         };
 
         /// <summary>A character typed to the host's number input (the program's command line).</summary>
-        static Func<bool> Typed(char c) => () =>
+        internal static Func<bool> Typed(char c) => () =>
         {
             var sink = DALVEREX.DORROTRA.Program.MainForm.ActiveEventSink;
             if (sink == null || sink.GetType().Name != "InputNumber") return false;
@@ -115,7 +115,7 @@ namespace Tests.Host
         };
 
         /// <summary>Once a dialog of type T is open: fills it and ends it with its result.</summary>
-        static Func<bool> Dialog<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
+        internal static Func<bool> Dialog<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
         {
             T form = Application.OpenForms.OfType<T>().FirstOrDefault();
             if (form == null) return false;
@@ -125,7 +125,7 @@ namespace Tests.Host
         };
 
         /// <summary>Once a window of type T is open (a modeless one the command waits on): does the user's part in it.</summary>
-        static Func<bool> Window<T>(Action<T> act) where T : Form => () =>
+        internal static Func<bool> Window<T>(Action<T> act) where T : Form => () =>
         {
             T form = Application.OpenForms.OfType<T>().FirstOrDefault();
             if (form == null) return false;
@@ -133,18 +133,18 @@ namespace Tests.Host
             return true;
         };
 
-        static object Field(object o, string name) => o.GetType().GetField(name, Any).GetValue(o);
+        internal static object Field(object o, string name) => o.GetType().GetField(name, Any).GetValue(o);
 
-        static void Click(Form f, string button) => ((Button)Field(f, button)).PerformClick();
+        internal static void Click(Form f, string button) => ((Button)Field(f, button)).PerformClick();
 
         /// <summary>Selection by the select-all key, then accepted.</summary>
-        static readonly Func<bool>[] SelectAll = { Key(Keys.A | Keys.Control), Key(Keys.Return) };
+        internal static readonly Func<bool>[] SelectAll = { Key(Keys.A | Keys.Control), Key(Keys.Return) };
 
-        static Func<bool>[] Steps(params object[] steps) => steps.SelectMany(o => o as Func<bool>[] ?? new[] { (Func<bool>)o }).ToArray();
+        internal static Func<bool>[] Steps(params object[] steps) => steps.SelectMany(o => o as Func<bool>[] ?? new[] { (Func<bool>)o }).ToArray();
 
-        static List<T> All<T>() where T : Entity => BevAPI.Viewport.Entities.OfType<T>().ToList();
+        internal static List<T> All<T>() where T : Entity => BevAPI.Viewport.Entities.OfType<T>().ToList();
 
-        static Line AddLine(double x1, double y1, double x2, double y2, double z = 0)
+        internal static Line AddLine(double x1, double y1, double x2, double y2, double z = 0)
         {
             var l = new Line(x1, y1, z, x2, y2, z);
             BevAPI.Viewport.Add(l, System.Drawing.Color.Red);
@@ -177,7 +177,7 @@ namespace Tests.Host
         }
 
         /// <summary>The XY plane made the sketch plane by the Sketch job (its plane options all mean XY here).</summary>
-        static void SketchXY(B3D5XV2Form frm) => Run(frm, "Sketch", Key(Keys.X));
+        internal static void SketchXY(B3D5XV2Form frm) => Run(frm, "Sketch", Key(Keys.X));
 
         [Fact]
         public void SketchSetsThePlaneAndEndsIt()
@@ -468,6 +468,8 @@ namespace Tests.Host
         [Theory]
         [InlineData("Layer", typeof(LayerForm))]
         [InlineData("MacMat", typeof(Cam2d2.MacMatForm2))]
+        [InlineData("Preferences", typeof(SettingsForm))]
+        [InlineData("Samples", typeof(SamplesForm))]
         public void WindowCommandsOpenTheirDialog(string name, Type dialog)
         {
             using (var frm = OpenEditor())
