@@ -75,5 +75,38 @@ namespace Tests.Host
             Run(Registered(type), Pick(50, 0));
             Assert.True(All<EntityPoly>(drw).Count >= before + 2);
         }
+
+        /// <summary>Once the window of that class is open (a modeless one the command waits on): does the user's part in it.</summary>
+        static Func<bool> Window(string type, Action<Form> act) => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == type);
+            if (form == null) return false;
+            act(form);
+            return true;
+        };
+
+        static void Click(Form f, string handler) => f.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+
+        /// <summary>
+        /// The fixture window opens over the model (its preview grid); closed before any
+        /// calculation, it leaves no fixture behind.
+        /// </summary>
+        [Fact]
+        public void FixtureOpensItsWindowAndClosingItUncalculatedAddsNothing()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevelJobsTests.Run(frm, "PrimBox", BevelJobsTests.Pick(0, 0), BevelJobsTests.Pick(100, 50), BevelJobsTests.Pick(0, 0, 10));
+                bool opened = false;
+                BevelJobsTests.Run(frm, "Fixture", Window("Cam2d2.Bev5xV2.FixtureForm", f =>
+                {
+                    opened = f.Visible;
+                    Click(f, "button3_Click");
+                }));
+                Assert.True(opened);
+                Assert.DoesNotContain(BevelJobsTests.All<devDept.Eyeshot.Entities.Entity>(), e => e.GetType().Name == "EntityFixture");
+                Assert.Null(Bev5xViewport.ActiveEvent);
+            }
+        }
     }
 }
