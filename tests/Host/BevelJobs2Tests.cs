@@ -108,5 +108,59 @@ namespace Tests.Host
                 Assert.Null(Bev5xViewport.ActiveEvent);
             }
         }
+
+        /// <summary>The editor as Command3D5XV2.Apply makes it for a part (its outline bevelled down to the material's thickness).</summary>
+        static B3D5XV2Form PartEditor(bool bevelDefine, out EntityPart part)
+        {
+            EntityPart p = null;
+            var frm = BevelJobsTests.OpenEditor(() =>
+            {
+                p = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+                return new B3D5XV2Form("", p.Part.Part, BevAPI.Matrix2dToTransform(p.Matrix), null, null, null, true, bevelDefine, false, bevelDefine ? p : null);
+            });
+            part = p;
+            return frm;
+        }
+
+        /// <summary>The bevel window: a top bevel of 30 degrees on the surface's edges, then OK.</summary>
+        static readonly Func<bool> Bevel30 = BevelJobsTests.Window<BevelForm>(f =>
+        {
+            f.Controls.OfType<ComboBox>().First().SelectedItem = BevelEnum.Top;
+            f.Controls.OfType<UniEdit>().First().Value = 30;
+            f.AcceptButton.PerformClick();
+        });
+
+        [Fact]
+        public void BevelSetsTheAnglesOfThePartsBevelSurface()
+        {
+            using (var frm = PartEditor(false, out EntityPart part))
+            {
+                Assert.NotEmpty(BevelJobsTests.All<BevelSurface>());
+                BevelJobsTests.Run(frm, "Bevel", Bevel30);
+                // The part's top face (the one that holds its outline) is the one edited.
+                Assert.Equal(BevelEnum.Top, BevelJobsTests.All<BevelSurface>().Single(b => b.Polys != null).Bev);
+            }
+        }
+
+        /// <summary>
+        /// Command3D5XBevel, just behind its licence check, for the picked part: the editor opens
+        /// in bevel-define mode (as Command3D5XV2.Apply opens it, without Apply's loop: see
+        /// the report), the bevel window is given a 30 degree top bevel, and the part takes the
+        /// bevelled outline; the editor then closes itself.
+        /// </summary>
+        [Fact]
+        public void Bevel3D5XDefinesTheBevelOfThePartAndCloses()
+        {
+            B3D5XV2Form frm = null;
+            EntityPart part = null;
+            Run(new Behind(() => frm = PartEditor(true, out part)), Bevel30);
+            using (frm)
+            {
+                PartPoint edge = part.Part.Part.Geometry[0][0];
+                Assert.Equal(BevelEnum.Top, edge.BevelEnum);
+                Assert.Equal(30, edge.Chamfer.AngleTop * 180 / Math.PI, 6);
+                Assert.False(frm.Visible);
+            }
+        }
     }
 }

@@ -21,7 +21,8 @@ namespace Tests.Host
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
 
-        internal static B3D5XV2Form OpenEditor()
+        /// <param name="make">The editor made as its command makes it (default: empty, as Command3D5XV2 opens it with nothing selected).</param>
+        internal static B3D5XV2Form OpenEditor(Func<B3D5XV2Form> make = null)
         {
             // The editor's settings sit under hidden (here empty) keys that all share one entry of
             // the user's settings file, which other runs of the program on this machine rewrite
@@ -36,7 +37,7 @@ namespace Tests.Host
             DALVEREX.DORROTRA.Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
             Cam2d2.CamAPI.Variables.Mac2 = new Cam2d2.Machine2();
             Cam2d2.CamAPI.Variables.Mat2 = new Cam2d2.Material2();
-            var frm = new B3D5XV2Form("", null, null);
+            var frm = make?.Invoke() ?? new B3D5XV2Form("", null, null);
             frm.Disposed += delegate { Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home); };
             frm.Show();
             Application.DoEvents();
