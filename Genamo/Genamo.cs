@@ -950,9 +950,27 @@ namespace DALVEREX.Genamo
 				return false;
 			if (Center.Distance(p) >= Radius)
 				return false;
-			double cross = (End.x - Start.x) * (p.y - Start.y) - (End.y - Start.y) * (p.x - Start.x);
+			// The side is found as Poly2d.Inside's crossing test finds it (LeftOf, the chord
+			// taken upward; a point on a level chord counts as above it), so two arcs on one chord
+			// (a circle of two arcs) and the chord polygon agree on a point on the chord.
+			bool right = Start.y == End.y ? (Start.x < End.x) != (p.y >= Start.y) : (Start.y < End.y) != LeftOf(Start, End, p);
 			// a counter clockwise arc lies right of its chord
-			return Bulge > 0 ? cross < 0 : cross > 0;
+			return Bulge > 0 ? right : !right;
+		}
+
+		/// <summary>
+		/// True when p is left of the line through a and b at p's height, worked out from the lower
+		/// end so that either order of a and b gives the same answer.
+		/// </summary>
+		internal static bool LeftOf(Point2d a, Point2d b, Point2d p)
+		{
+			if (a.y > b.y)
+			{
+				Point2d t = a;
+				a = b;
+				b = t;
+			}
+			return p.x < (b.x - a.x) * (p.y - a.y) / (b.y - a.y) + a.x;
 		}
 
 		public void Reverse()
@@ -9858,7 +9876,7 @@ namespace DALVEREX.Genamo
 			for (int i = 0, j = n - 1; i < n; j = i++)
 			{
 				PolyPoint2d a = Points[i], b = Points[j];
-				if ((a.y > p.y) != (b.y > p.y) && p.x < (b.x - a.x) * (p.y - a.y) / (b.y - a.y) + a.x)
+				if ((a.y > p.y) != (b.y > p.y) && Arc2d.LeftOf(a, b, p))
 					inside = !inside;
 			}
 			for (int i = 0; i < n; i++)

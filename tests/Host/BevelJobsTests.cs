@@ -23,21 +23,15 @@ namespace Tests.Host
 
         static B3D5XV2Form OpenEditor()
         {
-            // The editor's settings sit under hidden (here empty) keys that all share one entry of
-            // the user's settings file, which other runs of the program on this machine rewrite
-            // with values of other types; the editor starts from settings of its own, as on a
-            // first start, and the user's folder is back once it closes.
-            string home = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            string own = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bevel-jobs-config-" + System.Diagnostics.Process.GetCurrentProcess().Id);
-            if (System.IO.Directory.Exists(own)) System.IO.Directory.Delete(own, true);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", own);
+            // The editor's settings sit under hidden (here empty) keys: it starts from a fresh
+            // user's settings, as on a first start.
+            ProgramFixture.FreshSettings();
             // A drawing with a machine and material, as Command3D5XV2.Apply requires before it opens
             // the editor.
             DALVEREX.DORROTRA.Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
             Cam2d2.CamAPI.Variables.Mac2 = new Cam2d2.Machine2();
             Cam2d2.CamAPI.Variables.Mat2 = new Cam2d2.Material2();
             var frm = new B3D5XV2Form("", null, null);
-            frm.Disposed += delegate { Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home); };
             frm.Show();
             Application.DoEvents();
             // The perspective view (a user setting): the stand-in's orthographic camera casts every

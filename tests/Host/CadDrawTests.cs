@@ -113,6 +113,8 @@ namespace Tests.Host
             Assert.Equal(5, a.Radius, 6);
             Assert.Equal(5, a.Start.x, 6);
             Assert.True(a.End.y > 0);
+            // The length is the chord, as the preview draws it: a chord of 5 on a radius of 5.
+            Assert.Equal(5, a.Start.Distance(a.End), 6);
         }
 
         [Fact]

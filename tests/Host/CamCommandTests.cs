@@ -60,16 +60,13 @@ namespace Tests.Host
         static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
 
         /// <summary>
-        /// Many setting names (and the program's settings group) are hidden strings (empty), so those
-        /// settings share one slot that any of them may have filled with a value of another type: a
-        /// run that reads them starts from a fresh user's settings (the contour cut form's settings
-        /// go under the machine's name).
+        /// A run that reads the settings starts from a fresh user's (ProgramFixture.FreshSettings);
+        /// the contour cut form's settings go under the machine's name.
         /// </summary>
         static void FreshSettings()
         {
             CamAPI.Variables.Mac2.Name = "M";
-            foreach (string name in new[] { "", "M" })
-                using (var config = new UserConfig(name)) config.Clear();
+            ProgramFixture.FreshSettings("M");
         }
 
         /// <summary>

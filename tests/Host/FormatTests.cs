@@ -285,12 +285,12 @@ namespace Tests.Host
             Assert.Equal(line.Start.Y, line.End.Y, 6);
         }
 
-        static string Acd(string name, Action<BinaryWriter> entities)
+        static string Acd(string name, Action<BinaryWriter> entities, string header = "ACD:2DFILE ")
         {
             string file = Path.Combine(dir, name);
             using (BinaryWriter bw = new BinaryWriter(File.Create(file)))
             {
-                bw.Write("ACD:2DFILE ".ToCharArray());
+                bw.Write(header.ToCharArray());
                 for (int i = 0; i < 5; i++)
                     bw.Write(0);
                 foreach (double d in new[] { 0.0, 0.0, 100.0, 100.0 })
@@ -326,6 +326,29 @@ namespace Tests.Host
             Arc2d arc = ((EntityArc)ents[1]).Arc;
             Assert.Equal(10.0, arc.Radius, 6);
             Assert.Equal(10.0, arc.End.Y, 6);
+        }
+
+        [Fact]
+        public void AcdOfTheSecondVersionReadsItsLongerInserts()
+        {
+            // A second-version file: an insert (of a block the file lacks) carries two counts and two
+            // values more than the first version's, and a line follows it.
+            string file = Acd("v2.acd", bw =>
+            {
+                bw.Write(2);
+                bw.Write(9);
+                bw.Write("B\0".ToCharArray());
+                foreach (double d in new[] { 0.0, 0.0, 1.0, 1.0, 0.0 })
+                    bw.Write(d);
+                bw.Write(0); bw.Write(0); bw.Write(0.0); bw.Write(0.0);
+                bw.Write(0); bw.Write(1); bw.Write(0);
+                bw.Write(3);
+                foreach (double d in new[] { 0.0, 0.0, 10.0, 0.0 })
+                    bw.Write(d);
+                bw.Write(0); bw.Write(1); bw.Write(0);
+            }, "ACD:2DFIL2 ");
+            Extents2d ext = new Extents2d();
+            Assert.Equal(10.0, ((EntityLine)Entities(CoreAPI.LoadDrawingFile(file, ref ext)).Single()).Line.End.X, 6);
         }
 
         [Fact]

@@ -315,7 +315,7 @@ namespace Tests.Host
         public void PreferencesAndSystemSettingsStoreTheSettingsOnOk()
         {
             bool filled = CoreAPI.SystemVariables.FilledGrips;
-            ClearHiddenSetting();
+            ProgramFixture.FreshSettings();
             try
             {
                 Run(Cmd("CommandPreferences"), Press<PreferencesForm>(f => Field<CheckBox>(f, "FilledGrips").Checked = !filled, "OKBtn"));
@@ -343,15 +343,6 @@ namespace Tests.Host
             Assert.IsType<EntityInsert>(drw.ModelSpace.Data.Entities.Single());
         }
 
-        /// <summary>
-        /// Settings kept under hidden (here empty) ids all share one slot, which another setting may
-        /// have filled with a value of another type; the commands read it as text.
-        /// </summary>
-        static void ClearHiddenSetting()
-        {
-            using (var config = new UserConfig(string.Empty)) config[string.Empty] = null;
-        }
-
         [Fact]
         public void BlockOfAnExistingNameReplacesItsContentForTheInserts()
         {
@@ -377,7 +368,7 @@ namespace Tests.Host
         {
             int runs = 0;
             CommandCustom.Add("zz test command", () => runs++);
-            ClearHiddenSetting();
+            ProgramFixture.FreshSettings();
             Run(Cmd("CommandCustom"), Dialog<DALVEREX.DORROTRA.Forms.CustomCommandForm>(f => f.TrySelect("zz test command")));
             Assert.Equal(1, runs);
         }

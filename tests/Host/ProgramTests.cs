@@ -40,6 +40,18 @@ namespace Tests.Host
             foreach (string step in new[] { "CreateToolbar", "LoadPlugins" })
                 typeof(MainForm).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainForm, null);
         }
+
+        /// <summary>
+        /// Settings kept under hidden (here empty) ids or groups share one slot (the empty group's
+        /// file), which any of them, here or in another run of the program on this machine, may have
+        /// filled with a value of another type that a later read throws on: what runs next starts
+        /// from a fresh user's settings in that group and in the groups named.
+        /// </summary>
+        public static void FreshSettings(params string[] groups)
+        {
+            foreach (string name in groups.Concat(new[] { string.Empty }))
+                using (var config = new UserConfig(name)) config.Clear();
+        }
     }
 
     [CollectionDefinition("Program")]

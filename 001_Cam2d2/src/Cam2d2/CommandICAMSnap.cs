@@ -189,7 +189,7 @@ namespace Cam2d2
                 CameraCalibration cam = CameraCalibration.Load(CommandICAMCalibrate.SuggestedCalibrationFileName(uuid));
                 CameraPicture pic = null;
 
-                // The scale values are passed by ref and filled in by the camera call; they become
+                // The scale values are passed as out and filled in by the camera call; they become
                 // the image scale below.
                 pic = Camera.TakeSnapshot(cam,
                     new System.Drawing.PointF((float)inspos.X, (float)inspos.Y),

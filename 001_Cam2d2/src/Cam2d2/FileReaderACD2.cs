@@ -60,9 +60,9 @@ namespace Cam2d2 {
 
 			//ACD
 			string header = new string(br.ReadChars(11)).ToUpper();
-			if (header == "ACD:2Dfile") {
+			if (header.StartsWith("ACD:2DFILE")) {
 				fileversion = 0;
-			} else if (header == "ACD:2Dfil2") {
+			} else if (header.StartsWith("ACD:2DFIL2")) {
 				fileversion = 1;
 			}
 			//DORROTRA version

@@ -172,20 +172,18 @@ namespace DALVEREX.DORROTRA
 			}
 			foreach(LoadedApp l in CoreAPI.LoadedApps)
 			{
-				// Each entry becomes one Lisp form of the shape (push (list "name@group" "path"
-				// image-or-nil "id" T/NIL) files). Name and group are joined with '@' so
-				// SplitAppNameGroup can separate them again on load.
-				sb.Append("(push (list " + LispEngine.Prin1String(l.Name + "@" + l.Group) + " " + LispEngine.Prin1String(l.Path) + " ");
+				// Each entry becomes one Lisp form of the shape (app-load "name@group" "path"
+				// "image"-or-nil "id" 1/0), as ReloadCustomApps reads it back. Name and group are
+				// joined with '@' so SplitAppNameGroup can separate them again on load.
+				sb.Append("(app-load " + LispEngine.Prin1String(l.Name + "@" + l.Group) + " " + LispEngine.Prin1String(l.Path) + " ");
 				string imageb64 = ImageToBase64(l.Image);
 				if (imageb64 == null)
 					sb.Append("'() ");
 				else
 				{
-					sb.Append("'image64:{");
-					sb.Append(imageb64);
-					sb.Append("} ");
+					sb.Append(LispEngine.Prin1String(imageb64) + " ");
 				}
-				sb.Append(LispEngine.Prin1String(l.UniqueID) + " " + (l.Used?"T":"NIL") + ") files)\n");
+				sb.Append(LispEngine.Prin1String(l.UniqueID) + " " + (l.Used?"1":"0") + ")\n");
 			}
 			File.WriteAllText(AppConfigFile, sb.ToString());
 			return;

@@ -754,6 +754,7 @@ namespace DALVEREX.DORROTRA
 			else
 			{
 				painter.LineStyleDashes = DirectDrawUtil.MMPatternToPixelsPattern(painter, ltdef);
+				painter.LineStyle = LineStyle.Custom;
 			}
 			if (CoreAPI.SystemVariables.LineWeightOn)
 			{

@@ -12,7 +12,7 @@ namespace DALVEREX.DORROTRA.CAD
             unique_id = "COMMAND_Skew";
         }
         /// <summary>
-        /// Shear matrix about basept: x gains tan(xaxis) times y, and y gains a term set by how far
+        /// Shear matrix about basept: y gains tan(xaxis) times x, and x gains a term set by how far
         /// the Y axis turns from vertical. Both factors are capped at plus or minus 10 so that
         /// angles near 90 degrees do not blow up.
         /// </summary>

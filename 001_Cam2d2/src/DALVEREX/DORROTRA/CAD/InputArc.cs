@@ -294,9 +294,9 @@ namespace DALVEREX.DORROTRA.CAD
                     }) == InputResult.OK)
                     {
                         // The same clamp as the preview keeps the committed chord no longer than
-                        // the diameter before it reaches CreateCSL.
+                        // the diameter; CreateCSL takes the arc's length, which that chord subtends.
                         if (length > total) length = total;
-                        arc=Arc2d.CreateCSL(cp, sp, length, Direction.CounterClockWise);
+                        arc=Arc2d.CreateCSL(cp, sp, Math.Asin(length / total) * total, Direction.CounterClockWise);
                         return InputResult.OK;
                     }
                 }

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Turtle;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// Faults the jobs showed, each where the job meets it: a dashed line type drawn, the app list
+    /// saved and read back, a point inside a circle made of two arcs.
+    /// </summary>
+    [Collection("Program")]
+    public class FaultTests
+    {
+        [Fact]
+        public void ADashedLineTypeIsDrawnWithGapsAfterAContinuousEntity()
+        {
+            var drw = new Drawing();
+            var solid = new EntityLine(0, 10, 190, 10) { LineTypeID = LineTypeID.Continuous };
+            var dashed = new EntityLine(0, 30, 190, 30) { LineTypeID = LineTypeID.Dashed };
+            var pic = new PictureWinRGB(200, 40);
+            using (var p = new PainterWinRGB(pic))
+            {
+                p.Clear(0);
+                foreach (Entity e in new Entity[] { solid, dashed })
+                    e.DirectDraw(p, drw.CreateRegenData(), DirectDrawMode.Normal, drw);
+            }
+            Func<int, int> gaps = y => Enumerable.Range(0, 190).Count(x => pic.GetPixel(x, y) == 0);
+            Assert.Equal(0, gaps(10));
+            Assert.True(gaps(30) > 20);
+        }
+
+        [Fact]
+        public void TheAppListSavedIsTheOneLoadedBack()
+        {
+            string file = CoreAPI.PathData + "/CustomApps.cfg";
+            string before = File.Exists(file) ? File.ReadAllText(file) : null;
+            var apps = CoreAPI.LoadedApps.ToList();
+            try
+            {
+                CoreAPI.LoadedApps.Clear();
+                CoreAPI.LoadedApps.Add(new LoadedApp("/tmp/fault-a.lsp", "A", "G", new System.Drawing.Bitmap(16, 16), true, false, null, "1"));
+                CoreAPI.LoadedApps.Add(new LoadedApp("/tmp/fault-b.lsp", "B", "G", null, false, false, null, "2"));
+                Exception error = null;
+                // The dialog's OK as a user presses it: the list is saved, then the toolbar is made from the file.
+                Run(Registered("DALVEREX.DORROTRA.CommandAppLoad"), Dialog<CommandAppLoad>(f =>
+                {
+                    try { typeof(CommandAppLoad).GetMethod("button2_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty }); }
+                    catch (Exception e) { error = e; }
+                }));
+                Assert.Null(error);
+                Assert.Equal("A G /tmp/fault-a.lsp True True 1, B G /tmp/fault-b.lsp False False 2",
+                    string.Join(", ", CoreAPI.LoadedApps.Select(l => string.Join(" ", l.Name, l.Group, l.Path, l.Used, l.Image != null, l.UniqueID))));
+            }
+            finally
+            {
+                if (before == null) File.Delete(file); else File.WriteAllText(file, before);
+                CoreAPI.LoadedApps.Clear();
+                CoreAPI.LoadedApps.AddRange(apps);
+            }
+        }
+
+        [Fact]
+        public void ACircleOfTwoArcsContainsThePointsOnTheirChord()
+        {
+            // Half circles on the diagonal (their chord), either way round, and a quarter with its three quarters.
+            double r = 10, q = Math.PI / 4;
+            foreach (var c in new[] { new[] { q, Math.PI, 1 }, new[] { q, -Math.PI, -1 }, new[] { 0, Math.PI / 2, 1 } })
+            {
+                Point2d a = new Point2d(r * Math.Cos(c[0]), r * Math.Sin(c[0])), b = new Point2d(r * Math.Cos(c[0] + c[1]), r * Math.Sin(c[0] + c[1]));
+                var circle = new Poly2d();
+                circle.Add(new PolyPoint2d(a.x, a.y, Math.Tan(c[1] / 4)));
+                circle.Add(new PolyPoint2d(b.x, b.y, c[2] * Math.Tan((2 * Math.PI - Math.Abs(c[1])) / 4)));
+                circle.Closed = true;
+                for (double t = 0.05; t < 1; t += 0.05)
+                    Assert.True(circle.Contains(new Point2d(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t)), c[0] + " " + t);
+                Assert.False(circle.Contains(new Point2d(a.x + (a.x - b.x) * 0.05, a.y + (a.y - b.y) * 0.05)));
+            }
+        }
+    }
+}
