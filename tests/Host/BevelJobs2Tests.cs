@@ -4,6 +4,8 @@ using System.Linq;
 using System.Windows.Forms;
 using Cam2d2;
 using Cam2d2.Bev5xV2;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
@@ -160,6 +162,59 @@ namespace Tests.Host
                 Assert.Equal(BevelEnum.Top, edge.BevelEnum);
                 Assert.Equal(30, edge.Chamfer.AngleTop * 180 / Math.PI, 6);
                 Assert.False(frm.Visible);
+            }
+        }
+
+        [Fact]
+        public void PrimSurfaceFillsTheSelectedOutline()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new LinearPath(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(0, 10, 0), new Point3D(0, 0, 0)), System.Drawing.Color.Red);
+                BevelJobsTests.Run(frm, "PrimSurface", BevelJobsTests.SelectAll);
+                Surface srf = Assert.IsType<Surface>(Assert.Single(frm.viewportLayout1.Entities));
+                Assert.Equal(10, srf.PointAt(1, 1).X, 6);
+            }
+        }
+
+        [Fact]
+        public void ModifySketchMovesThePlaneToThePickedHeight()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevelJobsTests.SketchXY(frm);
+                BevelJobsTests.Run(frm, "ModifySketch", BevelJobsTests.Pick(0, 0, 5));
+                Assert.Equal(5, frm.viewportLayout1.SketchPlane.Origin.Z, 1);
+            }
+        }
+
+        /// <summary>
+        /// Axis offers the axis of each arc to pick and takes the offered lines away again after
+        /// the pick (its red marker of the picked axis is not reached with the stand-in's points:
+        /// see the report).
+        /// </summary>
+        [Fact]
+        public void AxisOffersTheAxesOfTheArcsToPick()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new Arc(new Point3D(0, 0, 0), 10, 0, Math.PI), System.Drawing.Color.Red);
+                Line offered = null;
+                BevelJobsTests.Run(frm, "Axis", () => (offered = BevelJobsTests.All<Line>().SingleOrDefault()) != null, BevelJobsTests.Pick(0, 0, 0));
+                Assert.Equal(-10, offered.StartPoint.Z, 6);
+                Assert.Equal(10, offered.EndPoint.Z, 6);
+                Assert.DoesNotContain(offered, frm.viewportLayout1.Entities);
+            }
+        }
+
+        [Fact]
+        public void FixTopologyKeepsTheSolids()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevelJobsTests.Run(frm, "PrimBox", BevelJobsTests.Pick(0, 0), BevelJobsTests.Pick(10, 20), BevelJobsTests.Pick(0, 0, 5));
+                BevelJobsTests.Run(frm, "FixTopology");
+                Assert.Single(BevelJobsTests.All<Brep>());
             }
         }
     }
