@@ -32,12 +32,7 @@ namespace Tests.Host
             DALVEREX.DORROTRA.Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
             Cam2d2.CamAPI.Variables.Mac2 = new Cam2d2.Machine2();
             Cam2d2.CamAPI.Variables.Mat2 = new Cam2d2.Material2();
-<<<<<<< HEAD
             var frm = make?.Invoke() ?? new B3D5XV2Form("", null, null);
-            frm.Disposed += delegate { Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home); };
-=======
-            var frm = new B3D5XV2Form("", null, null);
->>>>>>> main
             frm.Show();
             Application.DoEvents();
             // The perspective view (a user setting): the stand-in's orthographic camera casts every
