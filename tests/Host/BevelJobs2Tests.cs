@@ -217,5 +217,28 @@ namespace Tests.Host
                 Assert.Single(BevelJobsTests.All<Brep>());
             }
         }
+
+        /// <summary>The edges of a 40 x 20 x 10 block: its top and bottom outlines and the four upright edges.</summary>
+        static void AddBlockEdges()
+        {
+            var corners = new[] { new Point3D(0, 0, 0), new Point3D(40, 0, 0), new Point3D(40, 20, 0), new Point3D(0, 20, 0), new Point3D(0, 0, 0) };
+            foreach (double z in new[] { 10.0, 0 })
+                BevAPI.Viewport.Add(new LinearPath(corners.Select(c => new Point3D(c.X, c.Y, z)).ToArray()), System.Drawing.Color.Red);
+            foreach (Point3D c in corners.Skip(1))
+                BevAPI.Viewport.Add(new Line(c.X, c.Y, 0, c.X, c.Y, 10), System.Drawing.Color.Red);
+        }
+
+        [Fact]
+        public void AutoToolPathCutsTheTopOutlineDownToTheBottomOne()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges();
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+                EntityToolPath tp = Assert.Single(BevelJobsTests.All<EntityToolPath>());
+                Assert.Equal(10, tp.TopICurve().StartPoint.Z, 3);
+                Assert.Equal(120, tp.TopICurve().Length(), 0);
+            }
+        }
     }
 }

@@ -690,14 +690,16 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// Splits the curve at parameter t: the part before and the part after.
+        /// Splits the curve at parameter t: the part before and the part after; at an end of the
+        /// curve the empty part is a zero-length line there (as CompCurve.Split gives), since the
+        /// callers measure and join both parts.
         /// </summary>
         public static ICurve[] Split(ICurve c, double t)
         {
             if (!c.SplitAt(t, out ICurve lower, out ICurve upper))
             {
-                if (t <= c.Domain.Min) return new ICurve[] { null, c };
-                return new ICurve[] { c, null };
+                if (t <= c.Domain.Min) return new ICurve[] { new Line(c.StartPoint, c.StartPoint), c };
+                return new ICurve[] { c, new Line(c.EndPoint, c.EndPoint) };
             }
             return new ICurve[] { lower, upper };
         }
