@@ -9595,6 +9595,22 @@ namespace DALVEREX.Genamo
 			best.Closed = Closed;
 			if (Closed && best.Direction != Direction)
 				best.Reverse();
+			// node i as the moved node i of this polygon (CommandOffsetPart copies node by node):
+			// no node in the middle of a straight run, the start the node nearest this start
+			Extents2d be = best.Extents;
+			double tol = 10 * (Math.Min(Math.Max(be.Width, be.Height) * 1e-5, 1e-4) + 1e-9);
+			for (int i = best.NodeCount - 1; i >= 0 && best.NodeCount > 3; i--)
+			{
+				PolyPoint2d a = best[i - 1], b = best[i], c = best[i + 1];
+				if (a.Bulge == 0 && b.Bulge == 0 && new Line2d(a, c).Distance(b) <= tol && (b - a).Dot(c - b) > 0)
+					best.Points.RemoveAt(i);
+			}
+			int s = 0;
+			for (int i = 1; i < best.NodeCount; i++)
+				if (best[i].Distance(Start) < best[s].Distance(Start))
+					s = i;
+			best.Points.AddRange(best.Points.GetRange(0, s));
+			best.Points.RemoveRange(0, s);
 			return KeepTags(best, keep);
 		}
 

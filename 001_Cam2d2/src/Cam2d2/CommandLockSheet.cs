@@ -67,15 +67,15 @@ namespace Cam2d2
 				Region2d reg = new Region2d(); // Det låsta arket.
 				foreach (Poly2d ply in sheet.Geometry.Polys)
 				{
-					// Clockwise polys are kept as the sheet outline. The others are turned
-					// clockwise and joined with the cut-outs, so existing holes merge with the new
+					// Counter-clockwise polys are kept as the sheet outline. The others are turned
+					// counter-clockwise and joined with the cut-outs, so existing holes merge with the new
 					// ones.
-					if (ply.Direction == Direction.CW)
+					if (ply.Direction == Direction.CCW)
 						reg.Add(new Poly2d(ply));
 					else
 					{
 						Poly2d tmpPoly = new Poly2d(ply);
-						tmpPoly.Direction = Direction.CW;
+						tmpPoly.Direction = Direction.CCW;
 						unionpolys.Polys.Add(tmpPoly);
 					}
 				}
@@ -97,7 +97,7 @@ namespace Cam2d2
 					{
 						foreach (Poly2d ply in new Region2d(ep.CollisionGeometry(true, true, true, false)))
 						{
-							if (ply.Closed && ply.Direction == Direction.CW && ply.Extents.Overlaps(outerext))
+							if (ply.Closed && ply.Direction == Direction.CCW && ply.Extents.Overlaps(outerext))
 							{
 								// The part outline is grown by the tool diameter so the hole also
 								// covers the cutting width.
@@ -125,7 +125,7 @@ namespace Cam2d2
 
 						foreach (Poly2d ply in ep.ToRegion())
 						{
-							if (ply.Closed && ply.Direction == Direction.CW && ply.Extents.Overlaps(outerext))
+							if (ply.Closed && ply.Direction == Direction.CCW && ply.Extents.Overlaps(outerext))
 							{
 								string pname = ep.Part.Part.Name.Trim();
 								if (pname != M.dkb())
@@ -166,12 +166,12 @@ namespace Cam2d2
 					else
 					{
 						// Other objects are sampled at a quarter scale and counted only if closed,
-						// forced clockwise so they union as solids.
+						// forced counter-clockwise so they union as solids.
 						foreach (Poly2d ply in ent.Data.ToRegion(0.25).Polys) // Gör dessa om till Poly2d
 						{
 							if (ply.Closed && ply.Extents.Overlaps(outerext))
 							{
-								ply.Direction = Direction.CW;
+								ply.Direction = Direction.CCW;
 								unionpolys.Add(ply);
 							}
 						}
@@ -189,11 +189,11 @@ namespace Cam2d2
 						ply.Closed = true;
 						reg.Add(ply);
 					}
-					else if (ply.Direction == Direction.CW)
+					else if (ply.Direction == Direction.CCW)
 					{
-						// Solid union results are turned counter-clockwise so they act as holes in
-						// the locked sheet. Counter-clockwise results are dropped.
-						ply.Direction = Direction.CCW;
+						// Solid union results are turned clockwise so they act as holes in the
+						// locked sheet. Clockwise results are dropped.
+						ply.Direction = Direction.CW;
 						reg.Add(ply);
 					}
 				}
@@ -253,12 +253,12 @@ namespace Cam2d2
 			Region2d reg = new Region2d(); // Det låsta arket.
 			foreach (Poly2d ply in sheet.Geometry.Polys)
 			{
-				if (ply.Direction == Direction.CW)
+				if (ply.Direction == Direction.CCW)
 					reg.Add(new Poly2d(ply));
 				else
 				{
 					Poly2d tmpPoly = new Poly2d(ply);
-					tmpPoly.Direction = Direction.CW;
+					tmpPoly.Direction = Direction.CCW;
 					unionpolys.Polys.Add(tmpPoly);
 				}
 			}
@@ -289,7 +289,7 @@ namespace Cam2d2
 				{
 					foreach (Poly2d ply in new Region2d(ep.CollisionGeometry(true, true, true, false)))
 					{
-						if (ply.Closed && ply.Direction == Direction.CW && ply.Extents.Overlaps(outerext))
+						if (ply.Closed && ply.Direction == Direction.CCW && ply.Extents.Overlaps(outerext))
 						{
 							Poly2d p = ply.Offset(mac.ToolDiameter, OffsetGapType.Square);
 							unionpolys.Add(p);
@@ -312,7 +312,7 @@ namespace Cam2d2
 
 					foreach (Poly2d ply in ep.ToRegion())
 					{
-						if (ply.Closed && ply.Direction == Direction.CW && ply.Extents.Overlaps(outerext))
+						if (ply.Closed && ply.Direction == Direction.CCW && ply.Extents.Overlaps(outerext))
 						{
 							string pname = ep.Part.Part.Name.Trim();
 							if (pname != M.dkb())
@@ -351,7 +351,7 @@ namespace Cam2d2
 					{
 						if (ply.Closed && ply.Extents.Overlaps(outerext))
 						{
-							ply.Direction = Direction.CW;
+							ply.Direction = Direction.CCW;
 							unionpolys.Add(ply);
 						}
 					}
@@ -367,9 +367,9 @@ namespace Cam2d2
 					ply.Closed = true;
 					reg.Add(ply);
 				}
-				else if (ply.Direction == Direction.CW)
+				else if (ply.Direction == Direction.CCW)
 				{
-					ply.Direction = Direction.CCW;
+					ply.Direction = Direction.CW;
 					reg.Add(ply);
 				}
 			}

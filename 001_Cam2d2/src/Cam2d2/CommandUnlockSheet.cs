@@ -5,7 +5,7 @@ using DALVEREX.Genamo;
 namespace Cam2d2
 {
 	/// <summary>
-	/// Replaces each selected sheet with a plain sheet holding only its clockwise outlines. All
+	/// Replaces each selected sheet with a plain sheet holding only its outer (counter-clockwise) outlines. All
 	/// other outlines become ordinary polylines, and the sheet's extra texts become separate text
 	/// entities.
 	/// </summary>
@@ -38,7 +38,7 @@ namespace Cam2d2
 
 				foreach (Poly2d poly in sheet.Geometry)
 				{
-					if (poly.Direction == Direction.Clockwise)
+					if (poly.Direction == Direction.CounterClockwise)
 						reg.Add(poly);
 					else
 						CadAPI.AddPoly(poly, 258);

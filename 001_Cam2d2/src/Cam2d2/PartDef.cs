@@ -874,12 +874,12 @@ namespace Cam2d2
             foreach (Poly2d p in orig)
             {
                 var dir = p.Direction;
-                if (dir == Direction.Clockwise)
+                if (dir == Direction.CounterClockwise)
                     region.Add(new Poly2d(p));
                 else
                 {
                     const double extracorr = 0.000001;
-                    // A counter-clockwise contour with area no larger than a circle of the tool
+                    // A hole (clockwise) with area no larger than a circle of the tool
                     // radius (plus a tiny margin) is dropped entirely. Example: offradius 5 gives
                     // about 78.54 as the limit, so a hole with area 70 disappears.
                     double circularMinArea = offradius * offradius * Math.PI + extracorr;
@@ -910,10 +910,9 @@ namespace Cam2d2
                 }
 
                 p.Clean(1e-3);
-                // Counter-clockwise contours are reversed around each union so PolyClip2d.Union
-                // sees the orientation it expects, then reversed back so the hole keeps its
-                // direction.
-                bool flag = p.Direction == Direction.CounterClockwise;
+                // Holes (clockwise) are reversed around each union so PolyClip2d.Union sees the
+                // orientation it expects, then reversed back so the hole keeps its direction.
+                bool flag = p.Direction == Direction.Clockwise;
                 // Offsetting out by the tool radius and then back in removes features narrower
                 // than the tool diameter and rounds convex corners to that radius; this is a
                 // morphological closing of the contour.

@@ -101,7 +101,7 @@ namespace DALVEREX.Nest {
         }
 
         /// <summary>
-        /// Cleans both regions and drops some non-CW polygons. It rotates r1 by PI, which maps
+        /// Cleans both regions and drops some holes (the normalized regions' CW polygons). It rotates r1 by PI, which maps
         /// every point to its negation as the Minkowski difference needs. It then picks one
         /// rotation for both regions.
         /// </summary>
@@ -112,12 +112,12 @@ namespace DALVEREX.Nest {
 
 
 
-            // If a region has no CW polygon, its minimum stays double.MaxValue. The other region
-            // then keeps only its CW polygons.
+            // If a region has no outline (CCW once normalized), its minimum stays double.MaxValue.
+            // The other region then keeps only its outlines.
             double min1 = double.MaxValue;
             double min2 = double.MaxValue;
             foreach (Poly2d pl in r1) {
-                if (pl.Direction == Direction.CW) {
+                if (pl.Direction == Direction.CCW) {
                     double a = pl.Area;
                     if (a < min1) min1 = a;
                 }
@@ -125,7 +125,7 @@ namespace DALVEREX.Nest {
             }
 
             foreach (Poly2d pl in r2) {
-                if (pl.Direction == Direction.CW) {
+                if (pl.Direction == Direction.CCW) {
                     double a = pl.Area;
                     if (a < min2) min2 = a;
                 }
@@ -135,15 +135,15 @@ namespace DALVEREX.Nest {
             rr1 = new Region2d();
             rr2 = new Region2d();
 
-            // CW polygons are always kept. Non-CW polygons are kept only when their area is at
-            // least that of the other region's smallest CW polygon.
+            // Outlines are always kept. Holes are kept only when their area is at least that of the
+            // other region's smallest outline.
             foreach (Poly2d pl in r1) {
-                if (pl.Direction == Direction.CW || pl.Area >= min2) {
+                if (pl.Direction == Direction.CCW || pl.Area >= min2) {
                     rr1.Add(pl);
                 }
             }
             foreach (Poly2d pl in r2) {
-                if (pl.Direction == Direction.CW || pl.Area >= min1) {
+                if (pl.Direction == Direction.CCW || pl.Area >= min1) {
                     rr2.Add(pl);
                 }
 

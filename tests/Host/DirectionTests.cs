@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The jobs that read which way an outline runs (the kernel's: outer outlines counter
+    /// clockwise, holes clockwise, as Region2d.Normalize leaves them): no-fit polygon, lock sheet,
+    /// the part's geometry optimization and the part offset, run as the program runs them.
+    /// </summary>
+    [Collection("Program")]
+    public class DirectionTests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
+
+        static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+
+        static Poly2d Rect(double x, double y, double w, double h)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x, y));
+            pl.Add(new Point2d(x + w, y));
+            pl.Add(new Point2d(x + w, y + h));
+            pl.Add(new Point2d(x, y + h));
+            pl.Closed = true;
+            return pl;
+        }
+
+        [Fact]
+        public void NfpOfTwoRectanglesIsTheRectangleOfTheirSummedSides()
+        {
+            Drawing drw = NewCamDrawing();
+            drw.AddEntity(new EntityPoly(Rect(0, 0, 40, 20)));
+            drw.AddEntity(new EntityPoly(Rect(100, 0, 10, 30)));
+            // The first shape, the second, then where the second goes (snapped to the no-fit outline).
+            Run(Registered("Cam2d2.CommandNFP"), Pick(20, 0), Key(Keys.Enter), Pick(105, 0), Key(Keys.Enter), Pick(60, 10));
+            List<Poly2d> added = All<EntityPoly>(drw).Skip(2).Select(e => e.Poly).ToList();
+            Poly2d nfp = added.First();
+            Assert.Equal(50 * 50, nfp.Area, 3);
+            Assert.Equal(-5, nfp.Extents.Left, 3);
+            Assert.Equal(35, nfp.Extents.Top, 3);
+            // The second shape is put at the no-fit outline's point nearest the pick: beside the first.
+            Assert.Equal(45, added.Last().Extents.Center.x, 3);
+        }
+
+        [Fact]
+        public void LockSheetCutsThePartOutOfTheSheet()
+        {
+            // What the command does past its licence check for each picked sheet (Lock: the same
+            // work for one sheet, with the parts that lie on it).
+            NewCamDrawing();
+            CamAPI.Variables.Mac2.ToolDiameter = 2;
+            var sheet = (EntitySheet)CamAPI.CreateSheet(Rect(0, 0, 300, 200), 0, "S1").Data;
+            CamAPI.CreatePart(Rect(50, 50, 100, 50), 1, "P1");
+            EntitySheet locked = CommandLockSheet.Lock(sheet, true);
+            Assert.Equal(2, locked.Geometry.Count);
+            Poly2d outline = locked.Geometry.Polys.Single(p => p.Direction == Direction.CCW);
+            Poly2d hole = locked.Geometry.Polys.Single(p => p.Direction == Direction.CW);
+            Assert.Equal(300 * 200, outline.Area, 3);
+            // The part grown by the tool diameter on each side.
+            Assert.Equal(104, hole.Extents.Width, 1);
+            Assert.Equal(54, hole.Extents.Height, 1);
+        }
+
+        [Fact]
+        public void CreatePartWithGeometryOptimizationClosesASlotNarrowerThanTheDiameter()
+        {
+            Drawing drw = NewCamDrawing();
+            using (var config = new UserConfig(string.Empty)) config[string.Empty] = null;
+            var slotted = new Poly2d();
+            foreach (double[] xy in new[] { new[] { 0.0, 0 }, new[] { 100.0, 0 }, new[] { 100.0, 50 }, new[] { 51.0, 50 }, new[] { 51.0, 30 }, new[] { 49.0, 30 }, new[] { 49.0, 50 }, new[] { 0.0, 50 } })
+                slotted.Add(new Point2d(xy[0], xy[1]));
+            slotted.Closed = true;
+            drw.AddEntity(new EntityPoly(slotted)).Data.Selected = true;
+            Run(Registered("Cam2d2.CommandCreatePart"), Dialog<CreatePartForm>(f =>
+            {
+                Get<CheckBox>(f, "GeometryOptimization").Checked = true;
+                Get<UniEdit>(f, "OptDiam").Value = 5;
+                f.GetType().GetMethod("button1_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+            }));
+            PartPoly outline = All<EntityPart>(drw).Single().Part.Part.Geometry.Single();
+            Assert.Equal(100 * 50, outline.ToPoly().Area, 1);
+        }
+
+
+        [Fact]
+        public void OffsetPartMovesThePickedOutlineOutByHalfTheDiameter()
+        {
+            // What the command does past its licence check: the outline picked, the diameter typed.
+            Drawing drw = NewCamDrawing();
+            using (var config = new UserConfig(string.Empty)) config[string.Empty] = null;
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            object cmd = System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Cam2d2.CommandOffsetPart"), true);
+            Run(new Behind(() => cmd.GetType().GetMethod("OffsetPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)),
+                Pick(50, 0), Key(Keys.Enter), Later(KeyPress('1')), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "10"));
+            Extents2d box = All<EntityPart>(drw).Single().Part.Part.Geometry.Single().ToPoly().Extents;
+            Assert.Equal(110, box.Width, 6);
+            Assert.Equal(60, box.Height, 6);
+        }
+    }
+}
