@@ -93,6 +93,7 @@ namespace Tests.Host
             drw.AddEntity(new EntityPoly(slotted)).Data.Selected = true;
             Run(Registered("Cam2d2.CommandCreatePart"), Dialog<CreatePartForm>(f =>
             {
+                Get<CheckBox>(f, "CreateToolpath").Checked = false;
                 Get<CheckBox>(f, "GeometryOptimization").Checked = true;
                 Get<UniEdit>(f, "OptDiam").Value = 5;
                 f.GetType().GetMethod("button1_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
@@ -115,6 +116,21 @@ namespace Tests.Host
             Extents2d box = All<EntityPart>(drw).Single().Part.Part.Geometry.Single().ToPoly().Extents;
             Assert.Equal(110, box.Width, 6);
             Assert.Equal(60, box.Height, 6);
+        }
+
+        [Fact]
+        public void CnsSheetGeometryLosesTheCollarAtTheOutlineAndAroundTheHole()
+        {
+            NewCamDrawing();
+            var geometry = new Region2d();
+            geometry.Add(Rect(0, 0, 300, 200));
+            geometry.Add(Rect(100, 50, 50, 50));
+            geometry.Normalize();
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(geometry, 5, "S1");
+            Region2d usable = new NestCNSMelbelia.SheetProperties(sheet, new List<Pair<Region2d, bool>>()).geometry;
+            Assert.Equal(2, usable.Count);
+            Assert.Equal(290, usable.Polys.Single(p => p.Direction == Direction.CCW).Extents.Width, 3);
+            Assert.Equal(60, usable.Polys.Single(p => p.Direction == Direction.CW).Extents.Width, 1);
         }
     }
 }

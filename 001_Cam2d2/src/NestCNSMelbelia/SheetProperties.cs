@@ -134,7 +134,7 @@ namespace NestCNSMelbelia
         /// <summary>
         /// Shrinks the sheet by its collar: the normalized sheet's CCW outer outlines are offset
         /// inward and unioned, its CW holes grow by the same width, and the holes are added back
-        /// as CCW polygons.
+        /// as CW polygons.
         /// </summary>
         Region2d CalcSheetGeometry(EntitySheet sh)
         {
@@ -175,9 +175,9 @@ namespace NestCNSMelbelia
                     foreach (Poly2d pp in 
                         ClipperBoolean.Union(new Region2d(p.Offset(-defWidth, ogt, 3.0 * Math.Abs(defWidth), true).Flatten(0.1,FlattenMode.ENDPOINT))))
                     {
-                        // Only closed CW pieces from a grown hole are kept, reversed to CCW so the
+                        // Only closed CCW pieces from a grown hole are kept, reversed to CW so the
                         // result stores them as holes.
-                        if (pp.Closed && pp.Direction == Direction.CW)
+                        if (pp.Closed && pp.Direction == Direction.CCW)
                         {
                             pp.Reverse();
                             reg.Add(pp);
