@@ -85,7 +85,7 @@ namespace Tests.Host
         public void CreatePartWithGeometryOptimizationClosesASlotNarrowerThanTheDiameter()
         {
             Drawing drw = NewCamDrawing();
-            using (var config = new UserConfig(string.Empty)) config[string.Empty] = null;
+            ProgramFixture.FreshSettings();
             var slotted = new Poly2d();
             foreach (double[] xy in new[] { new[] { 0.0, 0 }, new[] { 100.0, 0 }, new[] { 100.0, 50 }, new[] { 51.0, 50 }, new[] { 51.0, 30 }, new[] { 49.0, 30 }, new[] { 49.0, 50 }, new[] { 0.0, 50 } })
                 slotted.Add(new Point2d(xy[0], xy[1]));
@@ -107,12 +107,18 @@ namespace Tests.Host
         public void OffsetPartMovesThePickedOutlineOutByHalfTheDiameter()
         {
             // What the command does past its licence check: the outline picked, the diameter typed.
+            // The diameter is kept under a hidden (empty) id, the slot other settings share: it
+            // starts and leaves that slot empty.
             Drawing drw = NewCamDrawing();
-            using (var config = new UserConfig(string.Empty)) config[string.Empty] = null;
+            ProgramFixture.FreshSettings();
             CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
             object cmd = System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Cam2d2.CommandOffsetPart"), true);
-            Run(new Behind(() => cmd.GetType().GetMethod("OffsetPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)),
-                Pick(50, 0), Key(Keys.Enter), Later(KeyPress('1')), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "10"));
+            try
+            {
+                Run(new Behind(() => cmd.GetType().GetMethod("OffsetPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)),
+                    Pick(50, 0), Key(Keys.Enter), Later(KeyPress('1')), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "10"));
+            }
+            finally { ProgramFixture.FreshSettings(); }
             Extents2d box = All<EntityPart>(drw).Single().Part.Part.Geometry.Single().ToPoly().Extents;
             Assert.Equal(110, box.Width, 6);
             Assert.Equal(60, box.Height, 6);
@@ -131,6 +137,21 @@ namespace Tests.Host
             Assert.Equal(2, usable.Count);
             Assert.Equal(290, usable.Polys.Single(p => p.Direction == Direction.CCW).Extents.Width, 3);
             Assert.Equal(60, usable.Polys.Single(p => p.Direction == Direction.CW).Extents.Width, 1);
+        }
+
+        [Fact]
+        public void CutOrderSortedByLevelKeepsEveryPartAndCutsThePartInTheHoleFirst()
+        {
+            NewCamDrawing();
+            var framed = new Region2d();
+            framed.Add(Rect(0, 0, 200, 200));
+            framed.Add(Rect(50, 50, 100, 100));
+            framed.Normalize();
+            LinkListNode<Entity> frame = CamAPI.CreatePart(framed, 1, "F")[0];
+            LinkListNode<Entity> inner = CamAPI.CreatePart(Rect(75, 75, 50, 50), 1, "I");
+            var order = (EntityCutOrder)CommandCutorder.CreateCutorder(new List<LinkListNode<Entity>> { frame, inner }).Data;
+            List<EntityPart> parts = order.Nodes.Where(n => n.Part != null).Select(n => n.Part).ToList();
+            Assert.Equal(new[] { "I", "F" }, parts.Select(p => p.Part.Part.Name));
         }
     }
 }

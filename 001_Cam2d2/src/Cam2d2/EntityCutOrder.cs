@@ -555,7 +555,7 @@ namespace Cam2d2
           List<Matrix2d> ghosts = Nodes[i].Part.Tools.ComputeGhostTransforms();
           Region2d goodreg=new Region2d();
 
-          // Normal parts use only their clockwise loops after normalizing. A void part holding a
+          // Normal parts use only their outer (counter-clockwise) loops after normalizing. A void part holding a
           // single PrepCut uses just the cut span of that operation. Anything else uses the full
           // region in sheet coordinates.
           if (Nodes[i].Part.Part.Part.Geometry.Count > 0 && !Nodes[i].Part.Part.Part.VoidPart)
@@ -563,7 +563,7 @@ namespace Cam2d2
             Region2d reg = Nodes[i].Part.ToRegionNoGhosts();
             reg.Normalize();
             foreach (Poly2d p in reg)
-              if (p.Direction == Direction.Clockwise)
+              if (p.Direction == Direction.CounterClockwise)
                 goodreg.Add(p);
           }
           else if (Nodes[i].Part.Part.Part.VoidPart && Nodes[i].Part.Part.OperationsCount == 1 &&
