@@ -104,7 +104,6 @@ namespace Tests.Host
             Run(Command("CommandCreatePart"), Dialog<CreatePartForm>(f =>
             {
                 Get<CheckBox>(f, "CreateToolpath").Checked = true;
-                // Geometry optimization is left off: with the kernel's offset and union it leaves no outline.
                 Get<CheckBox>(f, "GeometryOptimization").Checked = false;
                 Click(f, "button1_Click");
             }));
