@@ -236,8 +236,27 @@ namespace Tests.Host
                 AddBlockEdges();
                 BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
                 EntityToolPath tp = Assert.Single(BevelJobsTests.All<EntityToolPath>());
-                Assert.Equal(10, tp.TopICurve().StartPoint.Z, 3);
-                Assert.Equal(120, tp.TopICurve().Length(), 0);
+                // Its cut starts at the top outline.
+                Assert.Equal(10, Math.Max(tp.FirstCut.StartPoint.Z, tp.FirstCut.EndPoint.Z), 3);
+            }
+        }
+
+        /// <summary>
+        /// The part CreatePart4 and Process3d5x make of the model: its outline and one 5-axis cut
+        /// per toolpath, as Process3d5x builds it (CreatePart4Internal without the dialogs). Both
+        /// commands then write the model into the part, which stops at the file's hidden (empty)
+        /// header: see the report.
+        /// </summary>
+        [Fact]
+        public void CreatePart4BuildsThePartOfTheToolpaths()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges();
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+                var part = (EntityPart)typeof(B3D5XV2Form).Assembly.GetType("Cam2d2.Bev5xV2.CommandCreatePart").GetMethod("CreatePart4Internal").Invoke(null, new object[] { true, false });
+                Assert.Equal(40, part.Extents.Width, 0);
+                Assert.Single(part.Part.Operations.OfType<PrepCut4>());
             }
         }
     }

@@ -419,6 +419,8 @@ namespace Cam2d2.Bev5xV2
             Extents3d e = new Extents3d();
             foreach (Entity ent in ents)
             {
+                // An entity with nothing to draw yet (a toolpath's block reference, the rapids) has no box.
+                if (ent.BoxMin == null) continue;
                 e.Append(ent.BoxMin);
                 e.Append(ent.BoxMax);
             }
