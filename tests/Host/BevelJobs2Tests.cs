@@ -259,5 +259,32 @@ namespace Tests.Host
                 Assert.Single(part.Part.Operations.OfType<PrepCut4>());
             }
         }
+
+        /// <summary>HandleNormals' flip-all option turns every surface's normal over.</summary>
+        [Fact]
+        public void HandleNormalsFlipsAllSurfaces()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                Surface srf = Region.CreateRectangle(Plane.XY, 0, 0, 10, 10).ConvertToSurface();
+                BevAPI.Viewport.Add(srf, System.Drawing.Color.Gray);
+                double before = srf.Normal(0.5, 0.5).Z;
+                BevelJobsTests.Run(frm, "HandleNormals", BevelJobsTests.Key(Keys.A));
+                Assert.Equal(-before, srf.Normal(0.5, 0.5).Z, 6);
+            }
+        }
+
+        /// <summary>DesignTube, just behind its licence check, opens the tube design window.</summary>
+        [Fact]
+        public void DesignTubeOpensItsWindow()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                bool opened = false;
+                Run(new Behind(() => { B3D5XV2Form.tfrm = new TubeDesign(); B3D5XV2Form.tfrm.ShowDialog(); }),
+                    Dialog<TubeDesign>(f => opened = f.Visible, DialogResult.Cancel));
+                Assert.True(opened);
+            }
+        }
     }
 }
