@@ -286,5 +286,19 @@ namespace Tests.Host
                 Assert.True(opened);
             }
         }
+
+        /// <summary>Project lays the picked curve onto the chosen plane (XY) along its normal.</summary>
+        [Fact]
+        public void ProjectLaysThePickedCurveOntoThePlane()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new Line(0, 0, 5, 10, 0, 8), System.Drawing.Color.Red);
+                BevelJobsTests.Run(frm, "Project", BevelJobsTests.Pick(5, 0, 6.5), BevelJobsTests.Key(Keys.Return), BevelJobsTests.Key(Keys.X), BevelJobsTests.Key(Keys.Return));
+                LinearPath lp = Assert.Single(BevelJobsTests.All<LinearPath>());
+                Assert.All(lp.Vertices, v => Assert.Equal(0, v.Z, 6));
+                Assert.Equal(10, lp.Length(), 6);
+            }
+        }
     }
 }
