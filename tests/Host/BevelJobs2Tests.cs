@@ -219,9 +219,9 @@ namespace Tests.Host
         }
 
         /// <summary>The edges of a 40 x 20 x 10 block: its top and bottom outlines and the four upright edges.</summary>
-        static void AddBlockEdges()
+        static void AddBlockEdges(double x = 0)
         {
-            var corners = new[] { new Point3D(0, 0, 0), new Point3D(40, 0, 0), new Point3D(40, 20, 0), new Point3D(0, 20, 0), new Point3D(0, 0, 0) };
+            var corners = new[] { new Point3D(x, 0, 0), new Point3D(x + 40, 0, 0), new Point3D(x + 40, 20, 0), new Point3D(x, 20, 0), new Point3D(x, 0, 0) };
             foreach (double z in new[] { 10.0, 0 })
                 BevAPI.Viewport.Add(new LinearPath(corners.Select(c => new Point3D(c.X, c.Y, z)).ToArray()), System.Drawing.Color.Red);
             foreach (Point3D c in corners.Skip(1))
@@ -298,6 +298,28 @@ namespace Tests.Host
                 LinearPath lp = Assert.Single(BevelJobsTests.All<LinearPath>());
                 Assert.All(lp.Vertices, v => Assert.Equal(0, v.Z, 6));
                 Assert.Equal(10, lp.Length(), 6);
+            }
+        }
+
+        /// <summary>
+        /// Bridge joins the toolpath picked to its nearest neighbour: two lines 4 apart at the top
+        /// and at the bottom, and the uprights at their ends.
+        /// </summary>
+        [Fact]
+        public void BridgeJoinsThePickedToolpathToTheNearestOne()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges();
+                AddBlockEdges(50);
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+                int lines = BevelJobsTests.All<Line>().Count;
+                BevelJobsTests.Run(frm, "Bridge", BevelJobsTests.Pick(40, 10, 10));
+                List<Line> bridge = BevelJobsTests.All<Line>().Skip(lines).ToList();
+                Assert.Equal(8, bridge.Count);
+                // The first two span the 10 wide gap at the top, 2 either side of the pick.
+                Assert.Equal(new[] { 8.0, 12 }, bridge.Take(2).Select(l => Math.Round(l.StartPoint.Y, 6)));
+                Assert.All(bridge.Take(2), l => Assert.Equal(10, l.Length(), 6));
             }
         }
     }
