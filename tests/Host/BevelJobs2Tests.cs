@@ -322,5 +322,29 @@ namespace Tests.Host
                 Assert.All(bridge.Take(2), l => Assert.Equal(10, l.Length(), 6));
             }
         }
+
+        /// <summary>A mesh of the two triangles of a 10 x 10 square on the XY plane.</summary>
+        static Mesh Square() => new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(0, 10, 0) },
+            new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) });
+
+        /// <summary>ExportMesh asks for the file of the picked mesh.</summary>
+        [Fact]
+        public void ExportMeshAsksForTheFileOfThePickedMesh()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(Square(), System.Drawing.Color.Gray);
+                bool asked = false;
+                BevelJobsTests.Run(frm, "ExportMesh", BevelJobsTests.Pick(1, 1), () =>
+                {
+                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.GetType().DeclaringType == typeof(CommonDialog));
+                    if (f == null) return false;
+                    asked = true;
+                    f.DialogResult = DialogResult.Cancel;
+                    return true;
+                });
+                Assert.True(asked);
+            }
+        }
     }
 }
