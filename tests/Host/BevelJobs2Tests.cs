@@ -346,5 +346,27 @@ namespace Tests.Host
                 Assert.True(asked);
             }
         }
+
+        /// <summary>
+        /// OptimizeSTL drops the triangles nothing can see (here one inside a closed cube) from
+        /// the picked mesh, once the user has chosen none of them to keep: the new mesh is added
+        /// last (the pick of the triangles to keep splits the meshes shown into their faces).
+        /// </summary>
+        [Fact]
+        public void OptimizeSTLDropsTheHiddenTriangles()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                var corners = new[] { 0, 1, 2, 3 }.Select(i => new Point3D(i == 1 || i == 2 ? 10 : 0, i >= 2 ? 10 : 0, 0)).ToList();
+                var pts = corners.Concat(corners.Select(c => new Point3D(c.X, c.Y, 10))).Concat(new[] { new Point3D(4, 4, 5), new Point3D(6, 4, 5), new Point3D(5, 6, 5) }).ToList();
+                int[] tris = { 0, 2, 1, 0, 3, 2, 4, 5, 6, 4, 6, 7, 0, 1, 5, 0, 5, 4, 3, 7, 6, 3, 6, 2, 0, 4, 7, 0, 7, 3, 1, 2, 6, 1, 6, 5, 8, 9, 10 };
+                var mesh = new Mesh(pts, Enumerable.Range(0, 13).Select(i => new IndexTriangle(tris[3 * i], tris[3 * i + 1], tris[3 * i + 2])).ToList());
+                BevAPI.Viewport.Add(mesh, System.Drawing.Color.Gray);
+                BevelJobsTests.Run(frm, "OptimizeSTL", BevelJobsTests.Pick(1, 1), BevelJobsTests.Key(Keys.Return));
+                Mesh result = BevelJobsTests.All<Mesh>().Last();
+                Assert.Equal(12, result.Triangles.Length);
+                Assert.DoesNotContain(result.Triangles, t => result.Vertices[t.V1].Z == 5);
+            }
+        }
     }
 }
