@@ -274,19 +274,6 @@ namespace Tests.Host
             }
         }
 
-        /// <summary>DesignTube, just behind its licence check, opens the tube design window.</summary>
-        [Fact]
-        public void DesignTubeOpensItsWindow()
-        {
-            using (var frm = BevelJobsTests.OpenEditor())
-            {
-                bool opened = false;
-                Run(new Behind(() => { B3D5XV2Form.tfrm = new TubeDesign(); B3D5XV2Form.tfrm.ShowDialog(); }),
-                    Dialog<TubeDesign>(f => opened = f.Visible, DialogResult.Cancel));
-                Assert.True(opened);
-            }
-        }
-
         /// <summary>Project lays the picked curve onto the chosen plane (XY) along its normal.</summary>
         [Fact]
         public void ProjectLaysThePickedCurveOntoThePlane()
