@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The CAM commands B..G as the program runs them: each command's Execute given its picks,
+    /// keys and dialogs; where a licence check stands first, its step just behind the check is
+    /// run the same way.
+    /// </summary>
+    [Collection("Program")]
+    public class CamCommands3Tests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands3tests")).FullName;
+
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static IUserCommand Command(string name) => Registered("Cam2d2." + name);
+
+        static Poly2d Rect(double x, double y, double w, double h)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x, y));
+            pl.Add(new Point2d(x + w, y));
+            pl.Add(new Point2d(x + w, y + h));
+            pl.Add(new Point2d(x, y + h));
+            pl.Closed = true;
+            return pl;
+        }
+
+        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
+
+        static LinkListNode<Entity> Part(Poly2d outline, string name = "P1") => CamAPI.CreatePart(outline, 1, name);
+
+        /// <summary>
+        /// Types a number as a user would at the active input: its first key opens the number
+        /// box, which then gets the whole text and OK.
+        /// </summary>
+        static IEnumerable<Func<bool>> Number(string text)
+        {
+            yield return Later(KeyPress(text[0]));
+            yield return Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = text);
+        }
+
+        [Fact]
+        public void CyvariaTestMarksTheCentreOfTheSelectedPolysWithARedCircle()
+        {
+            Drawing drw = NewCamDrawing();
+            CoreAPI.AddEntity(drw, new EntityPoly(Rect(0, 0, 20, 10)));
+            Run(Command("CommandCyvariaTest"), Pick(0, 5), Key(Keys.Enter));
+            EntityCircle mark = All<EntityCircle>(drw).Single();
+            Assert.Equal(10, mark.Circle.Center.x, 6);
+            Assert.Equal(5, mark.Circle.Center.y, 6);
+            Assert.Equal(2, mark.Circle.Radius, 6);
+        }
+
+        [Fact]
+        public void DockedBrowserPutsABrowserOfTheDrawingInTheDockPanel()
+        {
+            NewCamDrawing();
+            Run(Command("CommandDockedBrowser"));
+            DockedBrowser browser = CommandDockedBrowser.dockbrowser;
+            try
+            {
+                Assert.Contains(browser, CoreAPI.DockPanel().Controls.Cast<Control>());
+            }
+            finally
+            {
+                // The window is not shown here, so the panel never reads as visible and a second run
+                // would not close it: it is closed as that run would.
+                CoreAPI.DockPanel().Controls.Remove(browser);
+                browser.End();
+                browser.Dispose();
+                CommandDockedBrowser.dockbrowser = null;
+            }
+        }
+
+        [Fact]
+        public void BugReportRestoreClearsTheSupportPath()
+        {
+            NewCamDrawing();
+            CoreAPI.BugReportPath = dir;
+            Run(Command("CommandBugReportRestore"));
+            Assert.Equal("", CoreAPI.BugReportPath);
+        }
+
+        static int EditorRuns(string command, string file, params bool[] run)
+        {
+            MainForm.SetAppToRun(file, "app");
+            int opened = 0;
+            string cwd = Directory.GetCurrentDirectory();
+            try
+            {
+                Run(Command(command), run.Select(r => Dialog<Cam2d2.LispEditor.LispEditForm3>(f => { opened++; f.Run = r; }, DialogResult.Cancel)).ToArray());
+            }
+            finally { Directory.SetCurrentDirectory(cwd); }
+            return opened;
+        }
+
+        [Fact]
+        public void EditAppScriptReopensTheEditorAfterEachRunUntilClosedWithoutRun()
+        {
+            NewCamDrawing();
+            string file = Path.Combine(dir, "app.lsp");
+            File.WriteAllText(file, "(");
+            Assert.Equal(2, EditorRuns("CommandEditAppScript", file, true, false));
+        }
+
+        [Theory]
+        [InlineData("CommandEditReportScript")]
+        [InlineData("CommandEditLeadScript")]
+        public void EditScriptCreatesTheMissingScriptAndOpensItInTheEditor(string command)
+        {
+            NewCamDrawing();
+            string file = Path.Combine(dir, command + ".lsp");
+            File.Delete(file);
+            Assert.Equal(1, EditorRuns(command, file, false));
+            Assert.True(File.Exists(file));
+        }
+
+        [Fact]
+        public void EtchMakesAZigZagVoidPartOverThePickedImage()
+        {
+            Drawing drw = NewCamDrawing();
+            var bmp = new System.Drawing.Bitmap(10, 10);
+            EntityImage image = new EntityImage(bmp, 0, 0, 0, 1, 1);
+            CoreAPI.AddEntity(drw, image);
+            Run(Command("CommandEtch"), new[] { Pick(5, 5) }.Concat(Number("50")).Concat(Number("200")).Concat(Number("48")).ToArray());
+            EntityPart part = All<EntityPart>(drw).Single();
+            Assert.True(part.Part.Part.VoidPart);
+            Assert.Equal(1, part.Part.OperationsCount);
+            Assert.True(image.Z < part.Z);
+        }
+
+        [Fact]
+        public void FormulaLabOpensItsDialogForAPartWithOperations()
+        {
+            Drawing drw = NewCamDrawing();
+            EntityPart part = (EntityPart)Part(Rect(0, 0, 100, 50)).Data;
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
+            bool opened = false;
+            Run(Command("CommandFormulaLab"), Pick(0, 25), Dialog<FormulaLabForm>(f => opened = true));
+            Assert.True(opened);
+        }
+
+        [Fact]
+        public void BridgesEndsAtItsPanelAsTheActionIdsAreHidden()
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 50));
+            int shown = 0;
+            Run(Command("CommandBridges2"), Dialog<Bridges2Form>(f => { shown++; f.Command = ""; }));
+            Assert.Equal(1, shown);
+            Assert.Single(drw.ModelSpace.Data.Entities);
+        }
+
+        [Fact]
+        public void CamChecksRefuseWithoutALicence()
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 50)).Data.Selected = true;
+            bool asked = false;
+            Func<bool> noted = () =>
+            {
+                EventSink sink = Program.MainForm.ActiveEventSink;
+                if (sink == null || sink.GetType().Name == "InputRoot") return false;
+                asked = true;
+                return true;
+            };
+            foreach (string name in new[] { "CommandCutBevel2", "CommandCutBevel2OLD", "CommandGlideBump" })
+                Run(Command(name), noted);
+            Assert.False(asked);
+            Assert.Equal(0, All<EntityPart>(drw).Single().Part.OperationsCount);
+        }
+
+        [Fact]
+        public void BreakToolpathSplitsTheVoidPartAtThePickedRapid()
+        {
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef();
+            def.VoidPart = true;
+            def.Geometry.Add(new PartPoly(Rect(0, 0, 10, 10)));
+            def.Geometry.Add(new PartPoly(Rect(20, 0, 10, 10)));
+            var inst = new PartInstance(def);
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
+            var rapid = new PrepRapid(def);
+            rapid.Points.Add(new Point2d(10, 0));
+            inst.OperationsAdd(rapid);
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 1, 0, 1, new Lead(), Compensation.Off, ""));
+            CoreAPI.AddEntity(drw, new EntityPart(inst, new Matrix2d()));
+            Run(Command("CommandBreakToolpath"), Pick(5, 0));
+            List<EntityPart> parts = All<EntityPart>(drw);
+            Assert.Equal(2, parts.Count);
+            Assert.All(parts, p => Assert.Equal(1, p.Part.OperationsCount));
+            Assert.Equal(100, parts[0].Part.Part.Geometry[0].ToPoly().Area, 6);
+        }
+
+        [Fact]
+        public void EditPartStopsAtItsLicenceCheckAfterThePick()
+        {
+            Drawing drw = NewCamDrawing();
+            EntityPart part = (EntityPart)Part(Rect(0, 0, 100, 50)).Data;
+            Run(Command("CommandEditPart"), Pick(0, 25));
+            Assert.Empty(Application.OpenForms.OfType<EditPartForm>());
+            Assert.Same(part, All<EntityPart>(drw).Single());
+        }
+    }
+}
