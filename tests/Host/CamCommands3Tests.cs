@@ -222,5 +222,23 @@ namespace Tests.Host
             Assert.Empty(Application.OpenForms.OfType<EditPartForm>());
             Assert.Same(part, All<EntityPart>(drw).Single());
         }
+
+        /// <summary>
+        /// The cost needs the post-processor's run, which stops at its hidden (empty) strings (a text
+        /// replace of an empty string): the run gets as far as the post-processor's questions.
+        /// </summary>
+        [Fact]
+        public void CostEstimateRunsThePostProcessorOnACutOrderOfTheSelectedParts()
+        {
+            NewCamDrawing();
+            CamAPI.Variables.Mac2.Name = "M";
+            foreach (string name in new[] { "", "M" })
+                using (var config = new UserConfig(name)) config.Clear();
+            Part(Rect(0, 0, 100, 50));
+            bool asked = false, shown = false;
+            Run(Command("CommandCostEstimate"), Pick(0, 25), Key(Keys.Enter), Dialog<TileFixtureForm>(f => asked = true, DialogResult.Cancel), Dialog<CostEstimateForm>(f => shown = true));
+            Assert.True(asked);
+            Assert.False(shown);
+        }
     }
 }
