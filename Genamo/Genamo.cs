@@ -9009,7 +9009,7 @@ namespace DALVEREX.Genamo
 		{
 			List<double> ts = new List<double>();
 			foreach (double t in parameters)
-				if (t > 0 && t < 1)
+				if (t > 0 && t < 1 && !ts.Contains(t))
 					ts.Add(t);
 			ts.Sort();
 			List<Poly2d> res = new List<Poly2d>();
@@ -9024,7 +9024,8 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The pieces between the points of the polygon nearest the given points.
+		/// The pieces between the points of the polygon nearest the given points; on a closed
+		/// polygon the last piece runs on round to the first point (unless one is at the start).
 		/// </summary>
 		public List<Poly2d> Split(List<Point2d> pts)
 		{
@@ -9036,7 +9037,13 @@ namespace DALVEREX.Genamo
 			List<double> ts = new List<double>();
 			foreach (Point2d p in pts)
 				ts.Add(Param(p));
-			return Split(ts);
+			List<Poly2d> res = Split(ts);
+			if (Closed && res.Count > 1 && !ts.Exists(t => t <= 0 || t >= 1))
+			{
+				res[res.Count - 1].Add(res[0], false);
+				res.RemoveAt(0);
+			}
+			return res;
 		}
 
 		/// <summary>

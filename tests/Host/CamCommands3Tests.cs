@@ -172,6 +172,34 @@ namespace Tests.Host
             Assert.Single(drw.ModelSpace.Data.Entities);
         }
 
+        /// <summary>
+        /// What the panel's automatic action runs (its id is hidden, so the panel never gives it):
+        /// the parts' outlines are picked and each cluster of them is bridged into one cut part.
+        /// </summary>
+        [Fact]
+        public void BridgesAutomaticJoinsThePickedOutlinesIntoOneCutPart()
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 50));
+            Part(Rect(104, 0, 100, 50), "P2");
+            var cmd = (CommandBridges2)Command("CommandBridges2");
+            Func<string, object[], object> call = (name, args) => typeof(CommandBridges2).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, args);
+            typeof(CommandBridges2).GetField("mac", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, CamAPI.Variables.Mac2);
+            Run(new Behind(() =>
+            {
+                var geoms = call("ComputeGeometries", new object[] { Compensation.Off });
+                call("SplitToClusters", new[] { geoms, false });
+                var clusters = (System.Collections.IDictionary)call("SplitGeometriesToClusters", new[] { call("SelectGeometries", new[] { geoms }), true });
+                foreach (System.Collections.DictionaryEntry c in clusters)
+                    call("AppendMulti", new[] { c.Key, c.Value, null, 5.0, Compensation.Off, new Lead(), false, 0, 0 });
+            }), Pick(50, 0), Pick(150, 0), Key(Keys.Enter));
+            List<EntityPart> parts = All<EntityPart>(drw);
+            Assert.Equal(3, parts.Count);
+            Assert.True(parts[2].Part.OperationsCount > 0);
+            Assert.Equal(204, parts[2].Part.Part.Geometry[0].Extents.Width, 6);
+            Assert.Equal(10020, Math.Abs(parts[2].Part.Part.Geometry[0].ToPoly().Area), 3);
+        }
+
         [Fact]
         public void CamChecksRefuseWithoutALicence()
         {
