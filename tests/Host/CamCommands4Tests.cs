@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The CAM commands no other class names (taper and ramping marks, sheets, scripts, labels,
+    /// reports) as the program runs them, and the machine and material settings the LISP
+    /// post-processor reads.
+    /// </summary>
+    [Collection("Program")]
+    public class CamCommands4Tests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands4tests")).FullName;
+
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static IUserCommand Command(string name) => Registered("Cam2d2." + name);
+
+        static Poly2d Rect(double x, double y, double w, double h)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x, y));
+            pl.Add(new Point2d(x + w, y));
+            pl.Add(new Point2d(x + w, y + h));
+            pl.Add(new Point2d(x, y + h));
+            pl.Closed = true;
+            return pl;
+        }
+
+        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
+
+        /// <summary>What the form's button with that click handler does.</summary>
+        static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+
+        /// <summary>Once a window of type T is shown (not the command's own unshown instance): fills it and ends it with its result.</summary>
+        static Func<bool> Shown<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (form == null) return false;
+            fill(form);
+            form.DialogResult = result;
+            return true;
+        };
+
+        /// <summary>
+        /// Ends what the command still waits for: Escape to an active input, then its window,
+        /// once shown again, closed with Cancel.
+        /// </summary>
+        static Func<bool> CancelShown<T>() where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (form == null) { Key(Keys.Escape)(); return false; }
+            form.DialogResult = DialogResult.Cancel;
+            return true;
+        };
+
+        /// <summary>Once a file dialog is open: types the name and presses its Open/Save button.</summary>
+        static Func<bool> FileName(string path) => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
+            if (form == null) return false;
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+            object dlg = form.GetType().GetField("owner", all).GetValue(form);
+            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
+            ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
+            return true;
+        };
+
+        /// <summary>An empty folder of its own for a test's files (the file dialogs browse it).</summary>
+        static string Folder(string name)
+        {
+            string path = Path.Combine(dir, name);
+            if (Directory.Exists(path)) Directory.Delete(path, true);
+            return Directory.CreateDirectory(path).FullName;
+        }
+
+        [Fact]
+        public void TaperControlTurnsTheTaperOfThePickedContourOffAndItsWindowEnds()
+        {
+            NewCamDrawing();
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            Run(Command("CommandTaperControl"), Shown<CommandTaperControl>(f => Click(f, "button2_Click")), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
+            // Contours start on for both; "select off" turns off the taper of the contour picked.
+            Assert.False(part.Part.Part.Geometry[0].TaperMod);
+            Assert.True(part.Part.Part.Geometry[0].RampingOn);
+        }
+
+        [Fact]
+        public void SpeedRampingTurnsTheRampingOfThePickedContourOff()
+        {
+            NewCamDrawing();
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            Run(Command("CommandSpeedRamping"), Shown<CommandTaperControl>(f => Click(f, "button2_Click")), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
+            Assert.False(part.Part.Part.Geometry[0].RampingOn);
+            Assert.True(part.Part.Part.Geometry[0].TaperMod);
+        }
+
+        [Fact]
+        public void LispPostProcessorReadsTheMachineAndMaterialSettingsInItsHeader()
+        {
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Name = "M7";
+            mac.ZStandOff = 2.5;
+            mat.SelectedThickness.Thickness = 8;
+            mat.SelectedThickness.AWJFixedSpeed = 321;
+            CamAPI.CreateSheet(Rect(-20, -20, 300, 150), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
+            string folder = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "PostProcessorFile.lsp"),
+                "(defun on-header () (write (strcat pd-header-machine \" \" (rtos pd-header-standoff 2 1) \" \" (rtos pd-header-materialthickness 2 0) \" \" (rtos pd-feed 2 0))))\n");
+            EntityCutOrder order;
+            Assert.True(Cam2d2.PostProcess.Utils.GetCutOrder(out order, mac));
+            var options = new Cam2d2.PostProcess.ProcessUserOptions();
+            var post = new Cam2d2.PostProcess.PostProcessorLISP(drw, mac, mat, options);
+            var pre = new Cam2d2.PostProcess.PreProcessor(new Cam2d2.PostProcess.PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            pre.RunPostprocessor(order, out error);
+            Assert.Contains("M7 2.50 8.00 321.00", post.Result);
+        }
+    }
+}
