@@ -140,5 +140,64 @@ namespace Tests.Host
             pre.RunPostprocessor(order, out error);
             Assert.Contains("M7 2.50 8.00 321.00", post.Result);
         }
+        /// <summary>
+        /// The sheet drawing of the current material, as OpenSheet or OpenRestSheet opens it (just
+        /// behind their licence checks): a new drawing named after the material, quality and
+        /// thickness, with the machine and material. The file's extension is a hidden string (empty),
+        /// so no file writer saves it.
+        /// </summary>
+        static void OpensTheMaterialsSheetDrawing(Func<bool> open)
+        {
+            Drawing before = NewCamDrawing();
+            Material2 mat = CamAPI.Variables.Mat2;
+            mat.Name = "camB" + Guid.NewGuid().ToString("N");
+            Assert.Contains("No file writer", Record.Exception(() => open()).Message);
+            Assert.NotSame(before, CoreAPI.CurrentDrawing);
+            Assert.StartsWith(CoreAPI.PathShared + mat.Name + mat.SelectedQuality.Name, CoreAPI.CurrentDrawing.FileName);
+            Assert.Same(mat, CamAPI.Variables.Mat2);
+            // Asked again while that drawing is current, nothing changes.
+            Assert.False(open());
+        }
+
+        [Fact]
+        public void OpenSheetMakesTheSheetDrawingOfTheMaterial() => OpensTheMaterialsSheetDrawing(CommandOpenSheet.OpenSheet);
+
+        [Fact]
+        public void OpenRestSheetMakesTheScrapDrawingOfTheMaterial() => OpensTheMaterialsSheetDrawing(CommandOpenRestSheet.OpenSheet);
+
+        [Fact]
+        public void RunScriptRunsTheChosenLispFile()
+        {
+            string folder = Folder("script");
+            string script = Path.Combine(folder, "s.lsp"), output = Path.Combine(dir, "script.txt");
+            File.Delete(output);
+            File.WriteAllText(script, "(setq f (open \"" + output + "\" \"w\")) (write-line \"ran\" f) (close f)\n");
+            Run(Command("CommandRunScript"), FileName(script));
+            Assert.Equal("ran", File.ReadAllText(output).Trim());
+        }
+
+        [Fact]
+        public void PartBrowserOpensItsWindowBesideTheDrawing()
+        {
+            NewCamDrawing();
+            bool shown = false;
+            Run(Command("CommandPartBrowser"), Shown<PartBrowserForm>(f => shown = true, DialogResult.Cancel));
+            Assert.True(shown);
+        }
+
+        [Fact]
+        public void LaserWritesEachOutlineAsHpglMovesWithThePenOfItsLayer()
+        {
+            IUserCommand laser = Command("CommandLaser");
+            Poly2d pl = Rect(0, 0, 10, 5);
+            pl.Tag = new Layer("PEN7 cut", 7);
+            string hpgl = (string)laser.GetType().GetMethod("CreateHPGL", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(laser, new object[] { new List<Poly2d> { pl } });
+            string[] lines = hpgl.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            Assert.Equal("%-12345X@PJL JOB", lines[0]);
+            Assert.Equal("IN", lines[2]);
+            Assert.Equal("7", lines[3]);
+            // The start, a move to each corner, the end.
+            Assert.Equal(4 + 1 + 4 + 1 + 1, lines.Length);
+        }
     }
 }
