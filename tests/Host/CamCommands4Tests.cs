@@ -80,6 +80,9 @@ namespace Tests.Host
             if (form == null) return false;
             const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
             object dlg = form.GetType().GetField("owner", all).GetValue(form);
+            // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
+            object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
+            if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
             ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
             ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
             return true;
@@ -114,32 +117,76 @@ namespace Tests.Host
             Assert.True(part.Part.Part.Geometry[0].TaperMod);
         }
 
+        /// <summary>
+        /// A drawing with a sheet, a part and its cut order, and the post-processor script (a
+        /// script made here, in the file the LISP post-processor loads).
+        /// </summary>
+        static LinkListNode<Entity> CutOrderAndScript(string script)
+        {
+            NewCamDrawing();
+            CamAPI.CreateSheet(Rect(-20, -20, 300, 150), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
+            string folder = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "PostProcessorFile.lsp"), script);
+            return CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
+        }
+
         [Fact]
         public void LispPostProcessorReadsTheMachineAndMaterialSettingsInItsHeader()
         {
-            Drawing drw = NewCamDrawing();
+            CutOrderAndScript("(defun on-header () (write (strcat pd-header-machine \" \" (rtos pd-header-standoff 2 1) \" \" (rtos pd-header-materialthickness 2 0) \" \" (rtos pd-feed 2 0))))\n");
             Machine2 mac = CamAPI.Variables.Mac2;
             Material2 mat = CamAPI.Variables.Mat2;
             mac.Name = "M7";
             mac.ZStandOff = 2.5;
             mat.SelectedThickness.Thickness = 8;
             mat.SelectedThickness.AWJFixedSpeed = 321;
-            CamAPI.CreateSheet(Rect(-20, -20, 300, 150), 5, "S1");
-            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
-            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
-            string folder = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "PostProcessorFile.lsp"),
-                "(defun on-header () (write (strcat pd-header-machine \" \" (rtos pd-header-standoff 2 1) \" \" (rtos pd-header-materialthickness 2 0) \" \" (rtos pd-feed 2 0))))\n");
             EntityCutOrder order;
             Assert.True(Cam2d2.PostProcess.Utils.GetCutOrder(out order, mac));
             var options = new Cam2d2.PostProcess.ProcessUserOptions();
-            var post = new Cam2d2.PostProcess.PostProcessorLISP(drw, mac, mat, options);
+            var post = new Cam2d2.PostProcess.PostProcessorLISP(CoreAPI.CurrentDrawing, mac, mat, options);
             var pre = new Cam2d2.PostProcess.PreProcessor(new Cam2d2.PostProcess.PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
             string error;
             pre.RunPostprocessor(order, out error);
             Assert.Contains("M7 2.50 8.00 321.00", post.Result);
         }
+
+        [Fact]
+        public void Process3WritesTheProgramOfTheCutOrderAndHandsItToTheShell()
+        {
+            CutOrderAndScript("(defun on-header () (write (strcat \"N \" pd-header-machine)))\n");
+            CamAPI.Variables.Mac2.Name = "M8";
+            string result = Path.Combine(Path.GetTempPath(), "controller.tmp");
+            File.Delete(result);
+            // The options window: its OK button.
+            Func<bool> ok = () =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "M8");
+                if (form == null) return false;
+                Func<Control, IEnumerable<Control>> all = null;
+                all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+                all(form).OfType<Button>().First(b => b.Text == LTF.OK).PerformClick();
+                return true;
+            };
+            Exception e = Record.Exception(() => Run(Registered("Cam2d2.PostProcess.CommandProcess3"), ok));
+            // No program here opens a .tmp file, so the shell start fails once the program is written.
+            Assert.IsType<System.ComponentModel.Win32Exception>(e);
+            Assert.Contains("N M8", File.ReadAllLines(result));
+        }
+
+        [Fact]
+        public void MultiProcessPostProcessesEachSelectedCutOrder()
+        {
+            LinkListNode<Entity> order = CutOrderAndScript("(defun on-header () (write \"H\"))\n");
+            order.Data.Selected = true;
+            ProgramFixture.FreshSettings(CamAPI.Variables.Mac2.Name);
+            // The cut order's name (empty) is the hidden name of the tile cut order, so the tile window asks first.
+            Run(Command("CommandMultiProcess"), Shown<TileFixtureForm>(f => { }, DialogResult.Cancel));
+            // Run and stored on the cut order; the NC file's name and the common script's are hidden strings (empty).
+            Assert.NotNull(((EntityCutOrder)order.Data).NCFile);
+        }
+
         /// <summary>
         /// The sheet drawing of the current material, as OpenSheet or OpenRestSheet opens it (just
         /// behind their licence checks): a new drawing named after the material, quality and
@@ -180,6 +227,7 @@ namespace Tests.Host
         public void PartBrowserOpensItsWindowBesideTheDrawing()
         {
             NewCamDrawing();
+            ProgramFixture.FreshSettings();
             bool shown = false;
             Run(Command("CommandPartBrowser"), Shown<PartBrowserForm>(f => shown = true, DialogResult.Cancel));
             Assert.True(shown);
@@ -198,6 +246,37 @@ namespace Tests.Host
             Assert.Equal("7", lines[3]);
             // The start, a move to each corner, the end.
             Assert.Equal(4 + 1 + 4 + 1 + 1, lines.Length);
+        }
+        [Fact]
+        public void SheetcelSkipsAnUnreadableDrawingAndSavesTheTableHeader()
+        {
+            // The folder is the "sheetcelpath" text (the key itself: no language table here), under
+            // the current folder. A drawing with sheets can't be made here (the drawing file's XML
+            // tag names are hidden strings), so the folder holds one file no reader takes.
+            string root = Folder("sheetcel"), cwd = Environment.CurrentDirectory;
+            Directory.CreateDirectory(Path.Combine(root, "sheetcelpath", "sub"));
+            File.WriteAllText(Path.Combine(root, "sheetcelpath", "sub", "s.dig"), "no drawing");
+            string table = Path.Combine(Folder("sheetcelout"), "t.txt");
+            NewCamDrawing();
+            Environment.CurrentDirectory = root;
+            try { Run(Command("CommandSheetcel"), FileName(table)); }
+            finally { Environment.CurrentDirectory = cwd; }
+            Assert.StartsWith("sheetcelpart1sheetcelpart1sep", File.ReadAllLines(table).Single());
+        }
+
+        static string Plt(string folder)
+        {
+            string file = Path.Combine(Folder(folder), "p1.plt");
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0,4000,2000,0,2000,0,0;PU;");
+            return file;
+        }
+
+        [Fact]
+        public void ImportAsPartAsksForTheFilesThenItsLicenceCheckRefuses()
+        {
+            Drawing drw = NewCamDrawing();
+            Run(Command("CommandImportAsPart"), FileName(Plt("importaspart")));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
         }
     }
 }
