@@ -21,7 +21,8 @@ namespace Tests.Host
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
 
-        static B3D5XV2Form OpenEditor()
+        /// <param name="make">The editor made as its command makes it (default: empty, as Command3D5XV2 opens it with nothing selected).</param>
+        internal static B3D5XV2Form OpenEditor(Func<B3D5XV2Form> make = null)
         {
             // The editor's settings sit under hidden (here empty) keys: it starts from a fresh
             // user's settings, as on a first start.
@@ -31,7 +32,7 @@ namespace Tests.Host
             DALVEREX.DORROTRA.Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
             Cam2d2.CamAPI.Variables.Mac2 = new Cam2d2.Machine2();
             Cam2d2.CamAPI.Variables.Mat2 = new Cam2d2.Material2();
-            var frm = new B3D5XV2Form("", null, null);
+            var frm = make?.Invoke() ?? new B3D5XV2Form("", null, null);
             frm.Show();
             Application.DoEvents();
             // The perspective view (a user setting): the stand-in's orthographic camera casts every
@@ -45,17 +46,17 @@ namespace Tests.Host
             return frm;
         }
 
-        static System.Collections.IDictionary Commands(B3D5XV2Form frm) => (System.Collections.IDictionary)typeof(B3D5XV2Form)
+        internal static System.Collections.IDictionary Commands(B3D5XV2Form frm) => (System.Collections.IDictionary)typeof(B3D5XV2Form)
             .GetField("Commands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frm);
 
         /// <summary>Runs the command from the table as RunCommand does, with no step around it.</summary>
-        static void Invoke(B3D5XV2Form frm, string name) => ((Delegate)Commands(frm)[name]).DynamicInvoke();
+        internal static void Invoke(B3D5XV2Form frm, string name) => ((Delegate)Commands(frm)[name]).DynamicInvoke();
 
         /// <summary>
         /// Runs the command by name as the toolbar does, giving each step from the message loop the
         /// command's input pumps once it waits; then Escape ends what still waits.
         /// </summary>
-        static void Run(B3D5XV2Form frm, string name, params Func<bool>[] steps)
+        internal static void Run(B3D5XV2Form frm, string name, params Func<bool>[] steps)
         {
             var queue = new Queue<Func<bool>>(steps);
             var before = Application.OpenForms.Cast<Form>().ToList();
@@ -76,10 +77,10 @@ namespace Tests.Host
         }
 
         /// <summary>An input waits (one DoEvents may run several ticks, so an ended one is skipped).</summary>
-        static bool Waiting => Bev5xViewport.ActiveEvent != null && !(bool)typeof(Event3d5x).GetField("done", Any).GetValue(Bev5xViewport.ActiveEvent);
+        internal static bool Waiting => Bev5xViewport.ActiveEvent != null && !(bool)typeof(Event3d5x).GetField("done", Any).GetValue(Bev5xViewport.ActiveEvent);
 
         /// <summary>The mouse moved onto the viewport where the world point shows, and clicked there.</summary>
-        static Func<bool> Pick(double x, double y, double z = 0) => () =>
+        internal static Func<bool> Pick(double x, double y, double z = 0) => () =>
         {
             if (!Waiting) return false;
             Bev5xViewport vp = BevAPI.Viewport;
@@ -91,7 +92,7 @@ namespace Tests.Host
         };
 
         /// <summary>A key pressed in the editor window.</summary>
-        static Func<bool> Key(Keys key) => () =>
+        internal static Func<bool> Key(Keys key) => () =>
         {
             if (!Waiting) return false;
             typeof(B3D5XV2Form).GetMethod("Form1_KeyDown", Any).Invoke(BevAPI.MainForm, new object[] { BevAPI.MainForm, new KeyEventArgs(key) });
@@ -99,7 +100,7 @@ namespace Tests.Host
         };
 
         /// <summary>A character typed to the host's number input (the program's command line).</summary>
-        static Func<bool> Typed(char c) => () =>
+        internal static Func<bool> Typed(char c) => () =>
         {
             var sink = DALVEREX.DORROTRA.Program.MainForm.ActiveEventSink;
             if (sink == null || sink.GetType().Name != "InputNumber") return false;
@@ -109,7 +110,7 @@ namespace Tests.Host
         };
 
         /// <summary>Once a dialog of type T is open: fills it and ends it with its result.</summary>
-        static Func<bool> Dialog<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
+        internal static Func<bool> Dialog<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
         {
             T form = Application.OpenForms.OfType<T>().FirstOrDefault();
             if (form == null) return false;
@@ -119,7 +120,7 @@ namespace Tests.Host
         };
 
         /// <summary>Once a window of type T is open (a modeless one the command waits on): does the user's part in it.</summary>
-        static Func<bool> Window<T>(Action<T> act) where T : Form => () =>
+        internal static Func<bool> Window<T>(Action<T> act) where T : Form => () =>
         {
             T form = Application.OpenForms.OfType<T>().FirstOrDefault();
             if (form == null) return false;
@@ -127,18 +128,18 @@ namespace Tests.Host
             return true;
         };
 
-        static object Field(object o, string name) => o.GetType().GetField(name, Any).GetValue(o);
+        internal static object Field(object o, string name) => o.GetType().GetField(name, Any).GetValue(o);
 
-        static void Click(Form f, string button) => ((Button)Field(f, button)).PerformClick();
+        internal static void Click(Form f, string button) => ((Button)Field(f, button)).PerformClick();
 
         /// <summary>Selection by the select-all key, then accepted.</summary>
-        static readonly Func<bool>[] SelectAll = { Key(Keys.A | Keys.Control), Key(Keys.Return) };
+        internal static readonly Func<bool>[] SelectAll = { Key(Keys.A | Keys.Control), Key(Keys.Return) };
 
-        static Func<bool>[] Steps(params object[] steps) => steps.SelectMany(o => o as Func<bool>[] ?? new[] { (Func<bool>)o }).ToArray();
+        internal static Func<bool>[] Steps(params object[] steps) => steps.SelectMany(o => o as Func<bool>[] ?? new[] { (Func<bool>)o }).ToArray();
 
-        static List<T> All<T>() where T : Entity => BevAPI.Viewport.Entities.OfType<T>().ToList();
+        internal static List<T> All<T>() where T : Entity => BevAPI.Viewport.Entities.OfType<T>().ToList();
 
-        static Line AddLine(double x1, double y1, double x2, double y2, double z = 0)
+        internal static Line AddLine(double x1, double y1, double x2, double y2, double z = 0)
         {
             var l = new Line(x1, y1, z, x2, y2, z);
             BevAPI.Viewport.Add(l, System.Drawing.Color.Red);
@@ -171,7 +172,7 @@ namespace Tests.Host
         }
 
         /// <summary>The XY plane made the sketch plane by the Sketch job (its plane options all mean XY here).</summary>
-        static void SketchXY(B3D5XV2Form frm) => Run(frm, "Sketch", Key(Keys.X));
+        internal static void SketchXY(B3D5XV2Form frm) => Run(frm, "Sketch", Key(Keys.X));
 
         [Fact]
         public void SketchSetsThePlaneAndEndsIt()
@@ -462,6 +463,8 @@ namespace Tests.Host
         [Theory]
         [InlineData("Layer", typeof(LayerForm))]
         [InlineData("MacMat", typeof(Cam2d2.MacMatForm2))]
+        [InlineData("Preferences", typeof(SettingsForm))]
+        [InlineData("Samples", typeof(SamplesForm))]
         public void WindowCommandsOpenTheirDialog(string name, Type dialog)
         {
             using (var frm = OpenEditor())

@@ -419,6 +419,8 @@ namespace Cam2d2.Bev5xV2
             Extents3d e = new Extents3d();
             foreach (Entity ent in ents)
             {
+                // An entity with nothing to draw yet (a toolpath's block reference, the rapids) has no box.
+                if (ent.BoxMin == null) continue;
                 e.Append(ent.BoxMin);
                 e.Append(ent.BoxMax);
             }
@@ -690,14 +692,16 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// Splits the curve at parameter t: the part before and the part after.
+        /// Splits the curve at parameter t: the part before and the part after; at an end of the
+        /// curve the empty part is a zero-length line there (as CompCurve.Split gives), since the
+        /// callers measure and join both parts.
         /// </summary>
         public static ICurve[] Split(ICurve c, double t)
         {
             if (!c.SplitAt(t, out ICurve lower, out ICurve upper))
             {
-                if (t <= c.Domain.Min) return new ICurve[] { null, c };
-                return new ICurve[] { c, null };
+                if (t <= c.Domain.Min) return new ICurve[] { new Line(c.StartPoint, c.StartPoint), c };
+                return new ICurve[] { c, new Line(c.EndPoint, c.EndPoint) };
             }
             return new ICurve[] { lower, upper };
         }

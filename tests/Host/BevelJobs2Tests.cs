@@ -1,0 +1,372 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Cam2d2;
+using Cam2d2.Bev5xV2;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The bevel commands of the program (the registered IUserCommands), run as the program runs
+    /// them on a drawing with a machine and material.
+    /// </summary>
+    [Collection("Program")]
+    public class BevelJobs2Tests
+    {
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static Poly2d Rect(double x, double y, double w, double h)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x, y));
+            pl.Add(new Point2d(x + w, y));
+            pl.Add(new Point2d(x + w, y + h));
+            pl.Add(new Point2d(x, y + h));
+            pl.Closed = true;
+            return pl;
+        }
+
+        /// <summary>A part whose 5-axis cut runs a half circle of radius 50 with its cut direction tilted outwards.</summary>
+        static EntityPart PartWith3dCut()
+        {
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            var cut = new PrepCut3d(part.Part.Part);
+            for (int i = 0; i <= 30; ++i)
+            {
+                double a = Math.PI * i / 30;
+                cut.Add(new Point3d(50 + 50 * Math.Cos(a), 50 * Math.Sin(a), 0), new Vector3d(3 * Math.Cos(a), 3 * Math.Sin(a), -10));
+            }
+            cut.Leadin = new PrepCut3d.Point3DVec(cut.points[0]);
+            cut.Leadout = new PrepCut3d.Point3DVec(cut.points[30]);
+            part.Part.OperationsAdd(cut);
+            return part;
+        }
+
+        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
+
+        /// <summary>
+        /// The abrasive waterjet speed studies plot their curves of the picked part's 5-axis cut
+        /// (speeds, curvature, cut depth along the path) into the drawing, on an AWJ machine whose
+        /// speed the program sets.
+        /// </summary>
+        [Theory]
+        [InlineData("Cam2d2.Bev5xV2.Abrasive5X")]
+        [InlineData("Cam2d2.Bev5xV2.Bev5xAbrasive")]
+        [InlineData("Cam2d2.Bev5xV2.Bev5xAbrasive3")]
+        public void AbrasiveStudiesPlotTheSpeedsOfThePickedPartsCut(string type)
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mac2.Type = MachineType.AWJ;
+            CamAPI.Variables.Mac2.SpeedMode = SpeedMode.ByMachine;
+            PartWith3dCut();
+            int before = All<EntityPoly>(drw).Count;
+            Run(Registered(type), Pick(50, 0));
+            Assert.True(All<EntityPoly>(drw).Count >= before + 2);
+        }
+
+        /// <summary>Once the window of that class is open (a modeless one the command waits on): does the user's part in it.</summary>
+        static Func<bool> Window(string type, Action<Form> act) => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == type);
+            if (form == null) return false;
+            act(form);
+            return true;
+        };
+
+        static void Click(Form f, string handler) => f.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+
+        /// <summary>
+        /// The fixture window opens over the model (its preview grid); closed before any
+        /// calculation, it leaves no fixture behind.
+        /// </summary>
+        [Fact]
+        public void FixtureOpensItsWindowAndClosingItUncalculatedAddsNothing()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevelJobsTests.Run(frm, "PrimBox", BevelJobsTests.Pick(0, 0), BevelJobsTests.Pick(100, 50), BevelJobsTests.Pick(0, 0, 10));
+                bool opened = false;
+                BevelJobsTests.Run(frm, "Fixture", Window("Cam2d2.Bev5xV2.FixtureForm", f =>
+                {
+                    opened = f.Visible;
+                    Click(f, "button3_Click");
+                }));
+                Assert.True(opened);
+                Assert.DoesNotContain(BevelJobsTests.All<devDept.Eyeshot.Entities.Entity>(), e => e.GetType().Name == "EntityFixture");
+                Assert.Null(Bev5xViewport.ActiveEvent);
+            }
+        }
+
+        /// <summary>The editor as Command3D5XV2.Apply makes it for a part (its outline bevelled down to the material's thickness).</summary>
+        static B3D5XV2Form PartEditor(bool bevelDefine, out EntityPart part)
+        {
+            EntityPart p = null;
+            var frm = BevelJobsTests.OpenEditor(() =>
+            {
+                p = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+                return new B3D5XV2Form("", p.Part.Part, BevAPI.Matrix2dToTransform(p.Matrix), null, null, null, true, bevelDefine, false, bevelDefine ? p : null);
+            });
+            part = p;
+            return frm;
+        }
+
+        /// <summary>The bevel window: a top bevel of 30 degrees on the surface's edges, then OK.</summary>
+        static readonly Func<bool> Bevel30 = BevelJobsTests.Window<BevelForm>(f =>
+        {
+            f.Controls.OfType<ComboBox>().First().SelectedItem = BevelEnum.Top;
+            f.Controls.OfType<UniEdit>().First().Value = 30;
+            f.AcceptButton.PerformClick();
+        });
+
+        [Fact]
+        public void BevelSetsTheAnglesOfThePartsBevelSurface()
+        {
+            using (var frm = PartEditor(false, out EntityPart part))
+            {
+                Assert.NotEmpty(BevelJobsTests.All<BevelSurface>());
+                BevelJobsTests.Run(frm, "Bevel", Bevel30);
+                // The part's top face (the one that holds its outline) is the one edited.
+                Assert.Equal(BevelEnum.Top, BevelJobsTests.All<BevelSurface>().Single(b => b.Polys != null).Bev);
+            }
+        }
+
+        /// <summary>
+        /// Command3D5XBevel, just behind its licence check, for the picked part: the editor opens
+        /// in bevel-define mode (as Command3D5XV2.Apply opens it, without Apply's loop: see
+        /// the report), the bevel window is given a 30 degree top bevel, and the part takes the
+        /// bevelled outline; the editor then closes itself.
+        /// </summary>
+        [Fact]
+        public void Bevel3D5XDefinesTheBevelOfThePartAndCloses()
+        {
+            B3D5XV2Form frm = null;
+            EntityPart part = null;
+            Run(new Behind(() => frm = PartEditor(true, out part)), Bevel30);
+            using (frm)
+            {
+                PartPoint edge = part.Part.Part.Geometry[0][0];
+                Assert.Equal(BevelEnum.Top, edge.BevelEnum);
+                Assert.Equal(30, edge.Chamfer.AngleTop * 180 / Math.PI, 6);
+                Assert.False(frm.Visible);
+            }
+        }
+
+        [Fact]
+        public void PrimSurfaceFillsTheSelectedOutline()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new LinearPath(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(0, 10, 0), new Point3D(0, 0, 0)), System.Drawing.Color.Red);
+                BevelJobsTests.Run(frm, "PrimSurface", BevelJobsTests.SelectAll);
+                Surface srf = Assert.IsType<Surface>(Assert.Single(frm.viewportLayout1.Entities));
+                Assert.Equal(10, srf.PointAt(1, 1).X, 6);
+            }
+        }
+
+        [Fact]
+        public void ModifySketchMovesThePlaneToThePickedHeight()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevelJobsTests.SketchXY(frm);
+                BevelJobsTests.Run(frm, "ModifySketch", BevelJobsTests.Pick(0, 0, 5));
+                Assert.Equal(5, frm.viewportLayout1.SketchPlane.Origin.Z, 1);
+            }
+        }
+
+        /// <summary>
+        /// Axis offers the axis of each arc to pick and takes the offered lines away again after
+        /// the pick (its red marker of the picked axis is not reached with the stand-in's points:
+        /// see the report).
+        /// </summary>
+        [Fact]
+        public void AxisOffersTheAxesOfTheArcsToPick()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new Arc(new Point3D(0, 0, 0), 10, 0, Math.PI), System.Drawing.Color.Red);
+                Line offered = null;
+                BevelJobsTests.Run(frm, "Axis", () => (offered = BevelJobsTests.All<Line>().SingleOrDefault()) != null, BevelJobsTests.Pick(0, 0, 0));
+                Assert.Equal(-10, offered.StartPoint.Z, 6);
+                Assert.Equal(10, offered.EndPoint.Z, 6);
+                Assert.DoesNotContain(offered, frm.viewportLayout1.Entities);
+            }
+        }
+
+        [Fact]
+        public void FixTopologyKeepsTheSolids()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevelJobsTests.Run(frm, "PrimBox", BevelJobsTests.Pick(0, 0), BevelJobsTests.Pick(10, 20), BevelJobsTests.Pick(0, 0, 5));
+                BevelJobsTests.Run(frm, "FixTopology");
+                Assert.Single(BevelJobsTests.All<Brep>());
+            }
+        }
+
+        /// <summary>The edges of a 40 x 20 x 10 block: its top and bottom outlines and the four upright edges.</summary>
+        static void AddBlockEdges(double x = 0)
+        {
+            var corners = new[] { new Point3D(x, 0, 0), new Point3D(x + 40, 0, 0), new Point3D(x + 40, 20, 0), new Point3D(x, 20, 0), new Point3D(x, 0, 0) };
+            foreach (double z in new[] { 10.0, 0 })
+                BevAPI.Viewport.Add(new LinearPath(corners.Select(c => new Point3D(c.X, c.Y, z)).ToArray()), System.Drawing.Color.Red);
+            foreach (Point3D c in corners.Skip(1))
+                BevAPI.Viewport.Add(new Line(c.X, c.Y, 0, c.X, c.Y, 10), System.Drawing.Color.Red);
+        }
+
+        [Fact]
+        public void AutoToolPathCutsTheTopOutlineDownToTheBottomOne()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges();
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+                EntityToolPath tp = Assert.Single(BevelJobsTests.All<EntityToolPath>());
+                // Its cut starts at the top outline.
+                Assert.Equal(10, Math.Max(tp.FirstCut.StartPoint.Z, tp.FirstCut.EndPoint.Z), 3);
+            }
+        }
+
+        /// <summary>
+        /// The part CreatePart4 and Process3d5x make of the model: its outline and one 5-axis cut
+        /// per toolpath, as Process3d5x builds it (CreatePart4Internal without the dialogs). Both
+        /// commands then write the model into the part, which stops at the file's hidden (empty)
+        /// header: see the report.
+        /// </summary>
+        [Fact]
+        public void CreatePart4BuildsThePartOfTheToolpaths()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges();
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+                var part = (EntityPart)typeof(B3D5XV2Form).Assembly.GetType("Cam2d2.Bev5xV2.CommandCreatePart").GetMethod("CreatePart4Internal").Invoke(null, new object[] { true, false });
+                Assert.Equal(40, part.Extents.Width, 0);
+                Assert.Single(part.Part.Operations.OfType<PrepCut4>());
+            }
+        }
+
+        /// <summary>HandleNormals' flip-all option turns every surface's normal over.</summary>
+        [Fact]
+        public void HandleNormalsFlipsAllSurfaces()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                Surface srf = Region.CreateRectangle(Plane.XY, 0, 0, 10, 10).ConvertToSurface();
+                BevAPI.Viewport.Add(srf, System.Drawing.Color.Gray);
+                double before = srf.Normal(0.5, 0.5).Z;
+                BevelJobsTests.Run(frm, "HandleNormals", BevelJobsTests.Key(Keys.A));
+                Assert.Equal(-before, srf.Normal(0.5, 0.5).Z, 6);
+            }
+        }
+
+        /// <summary>DesignTube, just behind its licence check, opens the tube design window.</summary>
+        [Fact]
+        public void DesignTubeOpensItsWindow()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                bool opened = false;
+                Run(new Behind(() => { B3D5XV2Form.tfrm = new TubeDesign(); B3D5XV2Form.tfrm.ShowDialog(); }),
+                    Dialog<TubeDesign>(f => opened = f.Visible, DialogResult.Cancel));
+                Assert.True(opened);
+            }
+        }
+
+        /// <summary>Project lays the picked curve onto the chosen plane (XY) along its normal.</summary>
+        [Fact]
+        public void ProjectLaysThePickedCurveOntoThePlane()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new Line(0, 0, 5, 10, 0, 8), System.Drawing.Color.Red);
+                BevelJobsTests.Run(frm, "Project", BevelJobsTests.Pick(5, 0, 6.5), BevelJobsTests.Key(Keys.Return), BevelJobsTests.Key(Keys.X), BevelJobsTests.Key(Keys.Return));
+                LinearPath lp = Assert.Single(BevelJobsTests.All<LinearPath>());
+                Assert.All(lp.Vertices, v => Assert.Equal(0, v.Z, 6));
+                Assert.Equal(10, lp.Length(), 6);
+            }
+        }
+
+        /// <summary>
+        /// Bridge joins the toolpath picked to its nearest neighbour: two lines 4 apart at the top
+        /// and at the bottom, and the uprights at their ends.
+        /// </summary>
+        [Fact]
+        public void BridgeJoinsThePickedToolpathToTheNearestOne()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges();
+                AddBlockEdges(50);
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+                int lines = BevelJobsTests.All<Line>().Count;
+                BevelJobsTests.Run(frm, "Bridge", BevelJobsTests.Pick(40, 10, 10));
+                List<Line> bridge = BevelJobsTests.All<Line>().Skip(lines).ToList();
+                Assert.Equal(8, bridge.Count);
+                // The first two span the 10 wide gap at the top, 2 either side of the pick.
+                Assert.Equal(new[] { 8.0, 12 }, bridge.Take(2).Select(l => Math.Round(l.StartPoint.Y, 6)));
+                Assert.All(bridge.Take(2), l => Assert.Equal(10, l.Length(), 6));
+            }
+        }
+
+        /// <summary>A mesh of the two triangles of a 10 x 10 square on the XY plane.</summary>
+        static Mesh Square() => new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(0, 10, 0) },
+            new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) });
+
+        /// <summary>ExportMesh asks for the file of the picked mesh.</summary>
+        [Fact]
+        public void ExportMeshAsksForTheFileOfThePickedMesh()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(Square(), System.Drawing.Color.Gray);
+                bool asked = false;
+                BevelJobsTests.Run(frm, "ExportMesh", BevelJobsTests.Pick(1, 1), () =>
+                {
+                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.GetType().DeclaringType == typeof(CommonDialog));
+                    if (f == null) return false;
+                    asked = true;
+                    f.DialogResult = DialogResult.Cancel;
+                    return true;
+                });
+                Assert.True(asked);
+            }
+        }
+
+        /// <summary>
+        /// OptimizeSTL drops the triangles nothing can see (here one inside a closed cube) from
+        /// the picked mesh, once the user has chosen none of them to keep: the new mesh is added
+        /// last (the pick of the triangles to keep splits the meshes shown into their faces).
+        /// </summary>
+        [Fact]
+        public void OptimizeSTLDropsTheHiddenTriangles()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                var corners = new[] { 0, 1, 2, 3 }.Select(i => new Point3D(i == 1 || i == 2 ? 10 : 0, i >= 2 ? 10 : 0, 0)).ToList();
+                var pts = corners.Concat(corners.Select(c => new Point3D(c.X, c.Y, 10))).Concat(new[] { new Point3D(4, 4, 5), new Point3D(6, 4, 5), new Point3D(5, 6, 5) }).ToList();
+                int[] tris = { 0, 2, 1, 0, 3, 2, 4, 5, 6, 4, 6, 7, 0, 1, 5, 0, 5, 4, 3, 7, 6, 3, 6, 2, 0, 4, 7, 0, 7, 3, 1, 2, 6, 1, 6, 5, 8, 9, 10 };
+                var mesh = new Mesh(pts, Enumerable.Range(0, 13).Select(i => new IndexTriangle(tris[3 * i], tris[3 * i + 1], tris[3 * i + 2])).ToList());
+                BevAPI.Viewport.Add(mesh, System.Drawing.Color.Gray);
+                BevelJobsTests.Run(frm, "OptimizeSTL", BevelJobsTests.Pick(1, 1), BevelJobsTests.Key(Keys.Return));
+                Mesh result = BevelJobsTests.All<Mesh>().Last();
+                Assert.Equal(12, result.Triangles.Length);
+                Assert.DoesNotContain(result.Triangles, t => result.Vertices[t.V1].Z == 5);
+            }
+        }
+    }
+}
