@@ -35,17 +35,17 @@ namespace DALVEREX.DORROTRA.CAD
 
 			// Input method
 			InputCircle input = new InputCircle(drw);
-			// "2P", "2PR" and "3P" choose a fixed input method; any other value, including null
-			// from Execute, lets InputCircle offer its own choice.
-			if (opt == "2P")
+			// The option ids of InputCircle (as the 2P, 2PR and 3P commands pass them) choose a fixed
+			// input method; any other value, including null from Execute, lets InputCircle offer its own choice.
+			if (opt == _Tr._("Circle2PR"))
 			{
 				if (input.Circle2P() != InputResult.OK) { return; }
 			}
-			else if (opt == "2PR")
+			else if (opt == _Tr._("Circle2PR2"))
 			{
 				if (input.Circle2PR() != InputResult.OK) {return;}			
 			}
-			else if (opt == "3P")
+			else if (opt == _Tr._("Circle3PR"))
 			{
 				if (input.Circle3P() != InputResult.OK) { return; }
 			}
