@@ -72,5 +72,83 @@ namespace Tests.Host
             Assert.Equal(0, c.Distance(new Point2d(0, 0)), 6);
             Assert.Equal(0, c.Distance(new Point2d(6, 0)), 6);
         }
+
+        [Fact]
+        public void RPTestAddsThePolylinesOfTheChosenFile()
+        {
+            Drawing drw = NewDrawing();
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "rpg")).FullName, "a.rpg");
+            using (var w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write(new[] { (byte)'r', (byte)'p', (byte)'g', (byte)'1' });
+                w.Write(1);                      // polylines
+                w.Write(3); w.Write(0x00FF00); w.Write((byte)1); // points, colour, closed
+                foreach (double v in new double[] { 0, 0, 0, 10, 0, 1, 10, 5, 2 }) w.Write(v);
+            }
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandRPTest"), FileName(file));
+            EntityPoly ply = drw.ModelSpace.Data.Entities.OfType<EntityPoly>().Single();
+            Assert.True(ply.Poly.Closed);
+            Assert.Equal(3, ply.Poly.NodeCount);
+            Assert.Equal(-0x00FF00, ply.Color);
+        }
+
+        [Fact]
+        public void RecoverOpensAFileOfTheAutoSaveFolder()
+        {
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(CoreAPI.PathData, "AutoSave")).FullName, "recover2.plt");
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0;PU;");
+            Run(Registered("DALVEREX.DORROTRA.CommandRecover"), FileName(file));
+            Assert.Equal(file, CoreAPI.CurrentDrawing.FileName);
+            Assert.Single(CoreAPI.CurrentDrawing.ModelSpace.Data.Entities);
+        }
+
+        /// <summary>Once a modal GuppyGUI window (a plain form) is open: closes it.</summary>
+        static Func<bool> Guppy() => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType() == typeof(Form) && f.Modal);
+            if (form == null) return false;
+            form.DialogResult = DialogResult.OK;
+            return true;
+        };
+
+        [Fact]
+        public void OpenOfAnIsfExtractsTheReportAndTakesItsVersion()
+        {
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "isf")).FullName, "a.isf");
+            File.Delete(file);
+            using (var zip = new Ionic.Zip.ZipFile(file))
+            {
+                zip.AddEntry("dorrotra/settings/dims/d.txt", "d");
+                zip.AddDirectoryByName("dorrotra/drawings");
+                zip.AddEntry("dorrotra/REPORT.TXT", "Version: 21.0.0.1234\n");
+                zip.Save();
+            }
+            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), FileName(file), Guppy());
+            Assert.Equal(": 21.0.0.12", CoreAPI.BugReportDORROTRAVersion);
+            Assert.True(File.Exists(Path.Combine(CoreAPI.PathData, "dorrotra", "settings", "dims", "d.txt")));
+        }
+
+        [Fact]
+        public void ImportSideBySidePlacesTheFileRightOfTheDrawingWithTheSpacing()
+        {
+            Drawing drw = NewDrawing();
+            CoreAPI.AddEntity(drw, new EntityLine(0, 0, 10, 0));
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "import")).FullName, "import.plt");
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0;PU;");
+            // Its settings' names are hidden (all one), so a value another run left there is read
+            // as another type: the run starts from no settings.
+            using (var cfg = new UserConfig(Encryption.UCPath, false, false))
+                cfg.Clear();
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandImport"), FileName(file), Dialog<CadInputForm>(f =>
+            {
+                List<Control> fields = f.Controls.OfType<TableLayoutPanel>().Single().Controls.Cast<Control>().ToList();
+                ((CheckBox)fields[1]).Checked = true;
+                ((CheckBox)fields[3]).Checked = false;
+                fields[5].Text = "5";
+            }));
+            EntityInsert ins = drw.ModelSpace.Data.Entities.OfType<EntityInsert>().Single();
+            Assert.Equal(15.0, ins.Extents.Left, 6);
+            Assert.Equal(115.0, ins.Extents.Right, 6);
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace Tests.Host
     /// stays in force and is not run here). The licence messages the plug-ins show (no licence
     /// here) are answered as a user would, by closing them.
     /// </summary>
-    public class ProgramFixture
+    public class ProgramFixture : IDisposable
     {
         static readonly System.Threading.Timer closer = new System.Threading.Timer(CloseMessageBoxes, null, 300, 300);
 
@@ -39,6 +39,17 @@ namespace Tests.Host
             typeof(MainForm).GetMethod("Form1_Load", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainForm, new object[] { null, EventArgs.Empty });
             foreach (string step in new[] { "CreateToolbar", "LoadPlugins" })
                 typeof(MainForm).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainForm, null);
+        }
+
+        /// <summary>
+        /// The main window goes as the program's end takes it: once a dialog it owns has made its
+        /// handle, an entity finalized later hands its uncaching to the window's thread unless the
+        /// window is disposed, and at the end nothing runs that thread's messages any more.
+        /// </summary>
+        public void Dispose()
+        {
+            Program.MainForm.Dispose();
+            Application.DoEvents(); // the uncaching handed over before
         }
     }
 
