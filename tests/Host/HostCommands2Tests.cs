@@ -36,6 +36,9 @@ namespace Tests.Host
             if (form == null) return false;
             const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
             object dlg = form.GetType().GetField("owner", all).GetValue(form);
+            // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
+            object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
+            if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
             ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
             ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
             return true;
@@ -135,10 +138,7 @@ namespace Tests.Host
             CoreAPI.AddEntity(drw, new EntityLine(0, 0, 10, 0));
             string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "import")).FullName, "import.plt");
             File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0;PU;");
-            // Its settings' names are hidden (all one), so a value another run left there is read
-            // as another type: the run starts from no settings.
-            using (var cfg = new UserConfig(Encryption.UCPath, false, false))
-                cfg.Clear();
+            ProgramFixture.FreshSettings(); // its settings' names are hidden (all one slot)
             Run(Registered("DALVEREX.DORROTRA.CAD.CommandImport"), FileName(file), Dialog<CadInputForm>(f =>
             {
                 List<Control> fields = f.Controls.OfType<TableLayoutPanel>().Single().Controls.Cast<Control>().ToList();
