@@ -150,5 +150,56 @@ namespace Tests.Host
             Assert.Equal(15.0, ins.Extents.Left, 6);
             Assert.Equal(115.0, ins.Extents.Right, 6);
         }
+
+        [Fact]
+        public void DumpImageWritesTheSelectionInTheSizeAsked()
+        {
+            // Its file type tests are hidden (empty), so every name ends as the first tested: the
+            // metafile, which libgdiplus makes but records nothing into.
+            Drawing drw = NewDrawing();
+            CoreAPI.AddEntity(drw, new EntityLine(0, 0, 10, 0)).Data.Selected = true;
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "dump")).FullName, "dump.emf");
+            File.Delete(file);
+            Run(Registered("DALVEREX.DORROTRA.CommandDumpImage"),
+                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "50"),
+                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "40"), FileName(file));
+            Assert.True(File.Exists(file));
+        }
+
+        [Fact]
+        public void GenerateTranslationWritesTheProgramsTextsSorted()
+        {
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "translation")).FullName, "textpair.txt");
+            File.Delete(file);
+            Run(Registered("DALVEREX.DORROTRA.CommandGenerateTranslation"), FileName(file));
+            string[] lines = File.ReadAllLines(file);
+            Assert.NotEmpty(lines);
+            Assert.Equal(lines.OrderBy(l => l, StringComparer.CurrentCulture), lines);
+        }
+
+        [Fact]
+        public void DevTestStopsAtItsHiddenLogFileBeforeAskingForThePolyline()
+        {
+            Drawing drw = NewDrawing();
+            Assert.Throws<ArgumentException>(() => Run(Registered("DALVEREX.DORROTRA.CAD.Commands.CommandDevTest")));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+        }
+
+        [Fact]
+        public void BugpadSifterAndServiceCenterStartTheirHiddenTargets()
+        {
+            // Bugpad's and Sifter's targets are hidden (empty): there is nothing to start.
+            foreach (string name in new[] { "CommandBugpad", "CommandSifter" })
+                Assert.Throws<InvalidOperationException>(() => Registered("DALVEREX.DORROTRA." + name).Execute());
+            // Without a local licence (the licence as the shown main window makes it, refusing here) the
+            // service center's target gets the lock id (no key here): nothing of that name.
+            ae.DorrotraLicense before = CoreAPI.DALVEREXLicense;
+            CoreAPI.clu(true);
+            try
+            {
+                Assert.Throws<System.ComponentModel.Win32Exception>(() => Registered("DALVEREX.DORROTRA.CommandServiceCenter").Execute());
+            }
+            finally { CoreAPI.DALVEREXLicense = before; }
+        }
     }
 }

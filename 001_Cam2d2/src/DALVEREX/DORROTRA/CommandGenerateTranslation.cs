@@ -262,7 +262,8 @@ namespace DALVEREX.DORROTRA
                     continue;
                 }
 
-                ResourceSet res_set = new ResourceSet(asm.GetManifestResourceStream(rname));
+                // The build writes resources that hold objects for the deserializing reader, which also reads the plain ones.
+                ResourceSet res_set = new ResourceSet(new System.Resources.Extensions.DeserializingResourceReader(asm.GetManifestResourceStream(rname)));
                 // Strips the 10-character ".resources" suffix, so "App.Strings.ja-JP.resources"
                 // leaves "App.Strings.ja-JP" for the culture check below.
                 string culture = rname.Substring(0, rname.Length - 10);
