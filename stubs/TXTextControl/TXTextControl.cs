@@ -218,11 +218,16 @@ namespace TXTextControl.Windows.Forms.Ribbon
 {
     public class RibbonButton : Button
     {
+        /// <summary>Ribbon items take the ribbon's colour (a transparent back colour).</summary>
+        public RibbonButton() { SetStyle(ControlStyles.SupportsTransparentBackColor, true); }
         public System.Drawing.Image LargeIcon { get; set; }
         public System.Drawing.Image SmallIcon { get; set; }
         public string KeyTip { get; set; }
     }
-    public class RibbonSeperator : Control { }
+    public class RibbonSeperator : Control
+    {
+        public RibbonSeperator() { SetStyle(ControlStyles.SupportsTransparentBackColor, true); }
+    }
     public class RibbonTab : TabPage
     {
         /// <summary>The tab's groups of items (a stand-in tab starts with five empty ones).</summary>
@@ -780,12 +785,13 @@ namespace TXTextControl
         }
 
         public void Load(string fileName, StreamType type) => Load(fileName, type, new LoadSettings());
+        /// <summary>A loaded document is not a change (Changed tells of edits and merges).</summary>
         public void Load(string fileName, StreamType type, LoadSettings settings)
         {
             ResetContents();
-            Text = File.ReadAllText(fileName);
+            text = File.ReadAllText(fileName);
         }
-        public void Load(byte[] data, BinaryStreamType type) { ResetContents(); Text = Encoding.UTF8.GetString(data); }
+        public void Load(byte[] data, BinaryStreamType type) { ResetContents(); text = Encoding.UTF8.GetString(data); }
         /// <summary>Asks for a file to open; cancelled in this stand-in.</summary>
         public DialogResult Load(StreamType types, LoadSettings settings) => DialogResult.Cancel;
 

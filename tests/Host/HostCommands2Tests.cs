@@ -201,5 +201,34 @@ namespace Tests.Host
             }
             finally { CoreAPI.DALVEREXLicense = before; }
         }
+
+        [Fact]
+        public void ReportIsWrittenFromTheTemplateAsThePdfAsked()
+        {
+            // As the cost report after a run: saved to the report file (.tt3 is PDF) and closed, without asking.
+            NewDrawing();
+            string folder = Directory.CreateDirectory(Path.Combine(dir, "report")).FullName;
+            string template = Path.Combine(folder, "t.igtxd"), result = Path.Combine(folder, "r.tt3");
+            File.WriteAllText(template, "Cost report");
+            File.Delete(result);
+            Dictionary<string, Dictionary<string, DALVEREX.DORROTRA.Report3.MergeFieldFormat>> formats;
+            System.Data.DataSet ds = DALVEREX.DORROTRA.Report3.RunReport3.CreateDataset(out formats);
+            DALVEREX.DORROTRA.Report3.RunReport3.RegisterReport(ds, null);
+            int ticks = 0;
+            bool stayed = false;
+            Run(new Behind(() => DALVEREX.DORROTRA.Report3.RunReport3.RunReport("r", template, result, ds, formats, true, false, true)), () =>
+            {
+                // Should the window stay open (it asks nothing, so it closes at once), it is taken away.
+                Form f = Application.OpenForms.OfType<DALVEREX.DORROTRA.Report3.Report3Form>().FirstOrDefault();
+                if (f == null || ++ticks < 250) return false;
+                stayed = true;
+                f.Dispose();
+                return true;
+            });
+            Assert.False(stayed);
+            string pdf = File.ReadAllText(result);
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("(Cost report)", pdf);
+        }
     }
 }
