@@ -637,8 +637,7 @@ namespace Tests.Host
         [Fact]
         public void CircleByTwoPointsFromItsFirstOption()
         {
-            // The variant commands pass option names that are hidden (empty), so they run the
-            // default input; its first option is the two-point circle.
+            // The input's first option is the two-point circle.
             Drawing drw = NewDrawing();
             Run(Cmd("CommandCircle"), Option(0), P(0, 0), P(10, 0));
             Circle2d c = All<EntityCircle>(drw).Single().Circle;
