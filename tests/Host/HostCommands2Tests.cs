@@ -230,5 +230,32 @@ namespace Tests.Host
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("(Cost report)", pdf);
         }
+
+        [Fact]
+        public void CircleVariantsAddNothingWhereNoCircleFits()
+        {
+            // A radius shorter than half the chord, three points in a row.
+            Drawing drw = NewDrawing();
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandCircle2PR"), P(0, 0), P(10, 0), P(12, 0));
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandCircle3P"), P(0, 0), P(5, 0), P(10, 0));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+        }
+
+        [Fact]
+        public void RPTestRefusesAFileOfAnotherKindAndImportCancelledAddsNothing()
+        {
+            Drawing drw = NewDrawing();
+            string folder = Directory.CreateDirectory(Path.Combine(dir, "refused")).FullName;
+            string rpg = Path.Combine(folder, "b.rpg"), plt = Path.Combine(folder, "b.plt");
+            File.WriteAllText(rpg, "rpg2xxxxxxxx");
+            File.WriteAllText(plt, "IN;SP1;PU0,0;PD4000,0;PU;");
+            var e = Assert.Throws<Exception>(() => Run(Registered("DALVEREX.DORROTRA.CAD.CommandRPTest"), FileName(rpg)));
+            Assert.Equal("Not a RPG file", e.Message);
+            ProgramFixture.FreshSettings();
+            int blocks = drw.Blocks.Count;
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandImport"), FileName(plt), Dialog<CadInputForm>(f => { }, DialogResult.Cancel));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+            Assert.Equal(blocks, drw.Blocks.Count);
+        }
     }
 }
