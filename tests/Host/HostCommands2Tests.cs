@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The host's remaining commands (circle variants, import, recover, the debug and test
+    /// commands, the ones whose target is hidden) run as the program registered them.
+    /// </summary>
+    [Collection("Program")]
+    public class HostCommands2Tests
+    {
+        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hostcommands2tests")).FullName;
+
+        static Drawing NewDrawing()
+        {
+            CommandNew.Apply();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static Func<bool> P(double x, double y) => Later(Pick(x, y));
+
+        /// <summary>Once a file dialog is open: types the name and presses its Open/Save button.</summary>
+        static Func<bool> FileName(string path) => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
+            if (form == null) return false;
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+            object dlg = form.GetType().GetField("owner", all).GetValue(form);
+            // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
+            object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
+            if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
+            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
+            ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
+            return true;
+        };
+
+        [Fact]
+        public void Circle2PGoesThroughTheTwoPicks()
+        {
+            Drawing drw = NewDrawing();
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandCircle2P"), P(0, 0), P(10, 0));
+            Circle2d c = drw.ModelSpace.Data.Entities.OfType<EntityCircle>().Single().Circle;
+            Assert.Equal(5, c.Radius, 6);
+            Assert.Equal(5, c.Center.x, 6);
+        }
+
+        [Fact]
+        public void Circle3PGoesThroughTheThreePicks()
+        {
+            Drawing drw = NewDrawing();
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandCircle3P"), P(0, 0), P(10, 0), P(5, 5));
+            Circle2d c = drw.ModelSpace.Data.Entities.OfType<EntityCircle>().Single().Circle;
+            Assert.Equal(5, c.Radius, 6);
+            Assert.Equal(5, c.Center.x, 6);
+            Assert.Equal(0, c.Center.y, 6);
+        }
+
+        [Fact]
+        public void Circle2PRGoesThroughTheTwoPicksWithThePickedRadius()
+        {
+            Drawing drw = NewDrawing();
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandCircle2PR"), P(0, 0), P(6, 0), P(6, 5));
+            Circle2d c = drw.ModelSpace.Data.Entities.OfType<EntityCircle>().Single().Circle;
+            Assert.Equal(5, c.Radius, 6);
+            Assert.Equal(0, c.Distance(new Point2d(0, 0)), 6);
+            Assert.Equal(0, c.Distance(new Point2d(6, 0)), 6);
+        }
+
+        [Fact]
+        public void RPTestAddsThePolylinesOfTheChosenFile()
+        {
+            Drawing drw = NewDrawing();
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "rpg")).FullName, "a.rpg");
+            using (var w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write(new[] { (byte)'r', (byte)'p', (byte)'g', (byte)'1' });
+                w.Write(1);                      // polylines
+                w.Write(3); w.Write(0x00FF00); w.Write((byte)1); // points, colour, closed
+                foreach (double v in new double[] { 0, 0, 0, 10, 0, 1, 10, 5, 2 }) w.Write(v);
+            }
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandRPTest"), FileName(file));
+            EntityPoly ply = drw.ModelSpace.Data.Entities.OfType<EntityPoly>().Single();
+            Assert.True(ply.Poly.Closed);
+            Assert.Equal(3, ply.Poly.NodeCount);
+            Assert.Equal(-0x00FF00, ply.Color);
+        }
+
+        [Fact]
+        public void RecoverOpensAFileOfTheAutoSaveFolder()
+        {
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(CoreAPI.PathData, "AutoSave")).FullName, "recover2.plt");
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0;PU;");
+            Run(Registered("DALVEREX.DORROTRA.CommandRecover"), FileName(file));
+            Assert.Equal(file, CoreAPI.CurrentDrawing.FileName);
+            Assert.Single(CoreAPI.CurrentDrawing.ModelSpace.Data.Entities);
+        }
+
+        /// <summary>Once a modal GuppyGUI window (a plain form) is open: closes it.</summary>
+        static Func<bool> Guppy() => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType() == typeof(Form) && f.Modal);
+            if (form == null) return false;
+            form.DialogResult = DialogResult.OK;
+            return true;
+        };
+
+        [Fact]
+        public void OpenOfAnIsfExtractsTheReportAndTakesItsVersion()
+        {
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "isf")).FullName, "a.isf");
+            File.Delete(file);
+            using (var zip = new Ionic.Zip.ZipFile(file))
+            {
+                zip.AddEntry("dorrotra/settings/dims/d.txt", "d");
+                zip.AddDirectoryByName("dorrotra/drawings");
+                zip.AddEntry("dorrotra/REPORT.TXT", "Version: 21.0.0.1234\n");
+                zip.Save();
+            }
+            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), FileName(file), Guppy());
+            Assert.Equal(": 21.0.0.12", CoreAPI.BugReportDORROTRAVersion);
+            Assert.True(File.Exists(Path.Combine(CoreAPI.PathData, "dorrotra", "settings", "dims", "d.txt")));
+        }
+
+        [Fact]
+        public void ImportSideBySidePlacesTheFileRightOfTheDrawingWithTheSpacing()
+        {
+            Drawing drw = NewDrawing();
+            CoreAPI.AddEntity(drw, new EntityLine(0, 0, 10, 0));
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "import")).FullName, "import.plt");
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0;PU;");
+            ProgramFixture.FreshSettings(); // its settings' names are hidden (all one slot)
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandImport"), FileName(file), Dialog<CadInputForm>(f =>
+            {
+                List<Control> fields = f.Controls.OfType<TableLayoutPanel>().Single().Controls.Cast<Control>().ToList();
+                ((CheckBox)fields[1]).Checked = true;
+                ((CheckBox)fields[3]).Checked = false;
+                fields[5].Text = "5";
+            }));
+            EntityInsert ins = drw.ModelSpace.Data.Entities.OfType<EntityInsert>().Single();
+            Assert.Equal(15.0, ins.Extents.Left, 6);
+            Assert.Equal(115.0, ins.Extents.Right, 6);
+        }
+
+        [Fact]
+        public void DumpImageWritesTheSelectionInTheSizeAsked()
+        {
+            // Its file type tests are hidden (empty), so every name ends as the first tested: the
+            // metafile, which libgdiplus makes but records nothing into.
+            Drawing drw = NewDrawing();
+            CoreAPI.AddEntity(drw, new EntityLine(0, 0, 10, 0)).Data.Selected = true;
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "dump")).FullName, "dump.emf");
+            File.Delete(file);
+            Run(Registered("DALVEREX.DORROTRA.CommandDumpImage"),
+                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "50"),
+                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "40"), FileName(file));
+            Assert.True(File.Exists(file));
+        }
+
+        [Fact]
+        public void GenerateTranslationWritesTheProgramsTextsSorted()
+        {
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "translation")).FullName, "textpair.txt");
+            File.Delete(file);
+            Run(Registered("DALVEREX.DORROTRA.CommandGenerateTranslation"), FileName(file));
+            string[] lines = File.ReadAllLines(file);
+            Assert.NotEmpty(lines);
+            Assert.Equal(lines.OrderBy(l => l, StringComparer.CurrentCulture), lines);
+        }
+
+        [Fact]
+        public void DevTestStopsAtItsHiddenLogFileBeforeAskingForThePolyline()
+        {
+            Drawing drw = NewDrawing();
+            Assert.Throws<ArgumentException>(() => Run(Registered("DALVEREX.DORROTRA.CAD.Commands.CommandDevTest")));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+        }
+
+        [Fact]
+        public void BugpadSifterAndServiceCenterStartTheirHiddenTargets()
+        {
+            // Bugpad's and Sifter's targets are hidden (empty): there is nothing to start.
+            foreach (string name in new[] { "CommandBugpad", "CommandSifter" })
+                Assert.Throws<InvalidOperationException>(() => Registered("DALVEREX.DORROTRA." + name).Execute());
+            // Without a local licence (the licence as the shown main window makes it, refusing here) the
+            // service center's target gets the lock id (no key here): nothing of that name.
+            ae.DorrotraLicense before = CoreAPI.DALVEREXLicense;
+            CoreAPI.clu(true);
+            try
+            {
+                Assert.Throws<System.ComponentModel.Win32Exception>(() => Registered("DALVEREX.DORROTRA.CommandServiceCenter").Execute());
+            }
+            finally { CoreAPI.DALVEREXLicense = before; }
+        }
+
+        [Fact]
+        public void ReportIsWrittenFromTheTemplateAsThePdfAsked()
+        {
+            // As the cost report after a run: saved to the report file (.tt3 is PDF) and closed, without asking.
+            NewDrawing();
+            string folder = Directory.CreateDirectory(Path.Combine(dir, "report")).FullName;
+            string template = Path.Combine(folder, "t.igtxd"), result = Path.Combine(folder, "r.tt3");
+            File.WriteAllText(template, "Cost report");
+            File.Delete(result);
+            Dictionary<string, Dictionary<string, DALVEREX.DORROTRA.Report3.MergeFieldFormat>> formats;
+            System.Data.DataSet ds = DALVEREX.DORROTRA.Report3.RunReport3.CreateDataset(out formats);
+            DALVEREX.DORROTRA.Report3.RunReport3.RegisterReport(ds, null);
+            int ticks = 0;
+            bool stayed = false;
+            Run(new Behind(() => DALVEREX.DORROTRA.Report3.RunReport3.RunReport("r", template, result, ds, formats, true, false, true)), () =>
+            {
+                // Should the window stay open (it asks nothing, so it closes at once), it is taken away.
+                Form f = Application.OpenForms.OfType<DALVEREX.DORROTRA.Report3.Report3Form>().FirstOrDefault();
+                if (f == null || ++ticks < 250) return false;
+                stayed = true;
+                f.Dispose();
+                return true;
+            });
+            Assert.False(stayed);
+            string pdf = File.ReadAllText(result);
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("(Cost report)", pdf);
+        }
+
+        [Fact]
+        public void CircleVariantsAddNothingWhereNoCircleFits()
+        {
+            // A radius shorter than half the chord, three points in a row.
+            Drawing drw = NewDrawing();
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandCircle2PR"), P(0, 0), P(10, 0), P(12, 0));
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandCircle3P"), P(0, 0), P(5, 0), P(10, 0));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+        }
+
+        [Fact]
+        public void RPTestRefusesAFileOfAnotherKindAndImportCancelledAddsNothing()
+        {
+            Drawing drw = NewDrawing();
+            string folder = Directory.CreateDirectory(Path.Combine(dir, "refused")).FullName;
+            string rpg = Path.Combine(folder, "b.rpg"), plt = Path.Combine(folder, "b.plt");
+            File.WriteAllText(rpg, "rpg2xxxxxxxx");
+            File.WriteAllText(plt, "IN;SP1;PU0,0;PD4000,0;PU;");
+            var e = Assert.Throws<Exception>(() => Run(Registered("DALVEREX.DORROTRA.CAD.CommandRPTest"), FileName(rpg)));
+            Assert.Equal("Not a RPG file", e.Message);
+            ProgramFixture.FreshSettings();
+            int blocks = drw.Blocks.Count;
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandImport"), FileName(plt), Dialog<CadInputForm>(f => { }, DialogResult.Cancel));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+            Assert.Equal(blocks, drw.Blocks.Count);
+        }
+    }
+}
