@@ -1270,10 +1270,12 @@ namespace Turtle
         public PainterAggregate(Painter a, Painter b)
         {
             this.a = a;
-            this.b = b;
-            Color = a.Color;
-            LineWidth = a.LineWidth;
-            Transform = a.Transform;
+            // A plotter aggregate hands on to one painter: the second then only records extents.
+            this.b = b ?? new PainterExtentsRecorder();
+            // b takes a's state; a derived painter's overrides are not called before it is made.
+            base.Color = this.b.Color = a.Color;
+            base.LineWidth = this.b.LineWidth = a.LineWidth;
+            base.Transform = this.b.Transform = a.Transform;
         }
 
         public override string Info { get { return a.Info; } }
@@ -1320,6 +1322,7 @@ namespace Turtle
         public override Picture CreatePictureFromSoftPicture(SoftPicture img) { return a.CreatePictureFromSoftPicture(img); }
         public override Picture MakeCompatiblePicture(Picture p) { return a.MakeCompatiblePicture(p); }
         public override void CopyPicture(ref Picture pic, int x1, int y1, int x2, int y2) { a.CopyPicture(ref pic, x1, y1, x2, y2); }
+        public override void MillimetersToPixels(double mmx, double mmy, out double pixx, out double pixy) { a.MillimetersToPixels(mmx, mmy, out pixx, out pixy); }
         public override void Flush() { a.Flush(); b.Flush(); }
         public override void Dispose() { }
     }

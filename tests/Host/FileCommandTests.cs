@@ -88,7 +88,7 @@ namespace Tests.Host
             drw.FileName = Plt("save.plt");
             string file = Path.Combine(dir, "save.svg");
             File.Delete(file);
-            InputDriver.Run(new Step(() => Internal<object>("DALVEREX.DORROTRA.CommandSave", "Apply")), FileName(file));
+            InputDriver.Run(new Behind(() => Internal<object>("DALVEREX.DORROTRA.CommandSave", "Apply")), FileName(file));
             Assert.True(File.Exists(file));
             Assert.Equal(file, drw.FileName);
             Assert.False(drw.Modified);
@@ -238,13 +238,14 @@ namespace Tests.Host
             return true;
         };
 
-        /// <summary>A command that runs the given step (a command's work after its licence check).</summary>
-        class Step : IUserCommand
+        [Fact]
+        public void PlotPdfDrawsTheDrawingOnItsPage()
         {
-            readonly Action action;
-            public Step(Action action) { this.action = action; }
-            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
-            public void Execute() { action(); }
+            DrawingWithALine();
+            string file = CoreAPI.PathData + @"\plot.pdf";
+            Run(Registered("DALVEREX.DORROTRA.CommandPlotPDF2"), Dialog<CommandPlotPDF2>(f => { }));
+            // The line across the drawing's extents runs across the A4 page (595 points wide).
+            Assert.Contains(" m 595.2756 ", File.ReadAllText(file));
         }
     }
 }

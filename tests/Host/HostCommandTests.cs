@@ -421,14 +421,6 @@ namespace Tests.Host
             Assert.Equal(23 + 4 * 7 + 10, Clipboard.GetText().Split('\n').Length - 1);
         }
 
-        /// <summary>A step of a command, run as the command would after its dialogs.</summary>
-        class Step : IUserCommand
-        {
-            readonly Action step;
-            public Step(Action step) { this.step = step; }
-            public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
-            public void Execute() { step(); }
-        }
 
         [Fact]
         public void ParametricShapesInsertsTheChosenShapeAtThePick()
@@ -439,7 +431,7 @@ namespace Tests.Host
             if (CoreAPI.ParametricShapes.Count == 0) CoreAPI.LoadParamParts();
             ParamShape shape = CoreAPI.ParametricShapes[0];
             IUserCommand cmd = Cmd("CommandParametricShapes");
-            Run(new Step(() => cmd.GetType().GetMethod("InsertShape").Invoke(cmd, new object[] { shape, false, false })), Pick(500, 500));
+            Run(new Behind(() => cmd.GetType().GetMethod("InsertShape").Invoke(cmd, new object[] { shape, false, false })), Pick(500, 500));
             List<Entity> added = drw.ModelSpace.Data.Entities.ToList();
             Assert.Equal(shape.Generate().Count, added.Count);
             Extents2d ext = new Extents2d();
@@ -471,7 +463,7 @@ namespace Tests.Host
             var def = new PartDef(new Extents2d(0, 0, 50, 20).ToRegion(0), "P", 1, 0, ContourFlags.None);
             var part = (EntityPart)drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(-500, -500))).Data;
             var sheet = (EntitySheet)drw.AddEntity(new EntitySheet("S", new Extents2d(0, 0, 300, 200).ToRegion(0), 0)).Data;
-            Run(new Step(() => StoneForm.Apply(new List<EntityPart> { part }, new List<EntitySheet> { sheet })),
+            Run(new Behind(() => StoneForm.Apply(new List<EntityPart> { part }, new List<EntitySheet> { sheet })),
                 OnForm(f => f is StoneForm, f => f.BeginInvoke(new Action(() =>
                 {
                     Field<Button>(f, "button1").PerformClick();
