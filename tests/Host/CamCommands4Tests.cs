@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The CAM commands no other class names (taper and ramping marks, sheets, scripts, labels,
+    /// reports) as the program runs them, and the machine and material settings the LISP
+    /// post-processor reads.
+    /// </summary>
+    [Collection("Program")]
+    public class CamCommands4Tests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands4tests")).FullName;
+
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static IUserCommand Command(string name) => Registered("Cam2d2." + name);
+
+        static Poly2d Rect(double x, double y, double w, double h)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x, y));
+            pl.Add(new Point2d(x + w, y));
+            pl.Add(new Point2d(x + w, y + h));
+            pl.Add(new Point2d(x, y + h));
+            pl.Closed = true;
+            return pl;
+        }
+
+        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
+
+        /// <summary>What the form's button with that click handler does.</summary>
+        static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+
+        /// <summary>Once a window of type T is shown (not the command's own unshown instance): fills it and ends it with its result.</summary>
+        static Func<bool> Shown<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (form == null) return false;
+            fill(form);
+            form.DialogResult = result;
+            return true;
+        };
+
+        /// <summary>
+        /// Ends what the command still waits for: Escape to an active input, then its window,
+        /// once shown again, closed with Cancel.
+        /// </summary>
+        static Func<bool> CancelShown<T>() where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (form == null) { Key(Keys.Escape)(); return false; }
+            form.DialogResult = DialogResult.Cancel;
+            return true;
+        };
+
+        /// <summary>Once a file dialog is open: types the name and presses its Open/Save button.</summary>
+        static Func<bool> FileName(string path) => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
+            if (form == null) return false;
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+            object dlg = form.GetType().GetField("owner", all).GetValue(form);
+            // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
+            object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
+            if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
+            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
+            ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
+            return true;
+        };
+
+        /// <summary>An empty folder of its own for a test's files (the file dialogs browse it).</summary>
+        static string Folder(string name)
+        {
+            string path = Path.Combine(dir, name);
+            if (Directory.Exists(path)) Directory.Delete(path, true);
+            return Directory.CreateDirectory(path).FullName;
+        }
+
+        [Fact]
+        public void TaperControlTurnsTheTaperOfThePickedContourOffAndItsWindowEnds()
+        {
+            NewCamDrawing();
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            Run(Command("CommandTaperControl"), Shown<CommandTaperControl>(f => Click(f, "button2_Click")), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
+            // Contours start on for both; "select off" turns off the taper of the contour picked.
+            Assert.False(part.Part.Part.Geometry[0].TaperMod);
+            Assert.True(part.Part.Part.Geometry[0].RampingOn);
+        }
+
+        [Fact]
+        public void SpeedRampingTurnsTheRampingOfThePickedContourOff()
+        {
+            NewCamDrawing();
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            Run(Command("CommandSpeedRamping"), Shown<CommandTaperControl>(f => Click(f, "button2_Click")), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
+            Assert.False(part.Part.Part.Geometry[0].RampingOn);
+            Assert.True(part.Part.Part.Geometry[0].TaperMod);
+        }
+
+        /// <summary>
+        /// A drawing with a sheet, a part and its cut order, and the post-processor script (a
+        /// script made here, in the file the LISP post-processor loads).
+        /// </summary>
+        static LinkListNode<Entity> CutOrderAndScript(string script)
+        {
+            NewCamDrawing();
+            CamAPI.CreateSheet(Rect(-20, -20, 300, 150), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
+            string folder = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "PostProcessorFile.lsp"), script);
+            return CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
+        }
+
+        [Fact]
+        public void LispPostProcessorReadsTheMachineAndMaterialSettingsInItsHeader()
+        {
+            CutOrderAndScript("(defun on-header () (write (strcat pd-header-machine \" \" (rtos pd-header-standoff 2 1) \" \" (rtos pd-header-materialthickness 2 0) \" \" (rtos pd-feed 2 0))))\n");
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Name = "M7";
+            mac.ZStandOff = 2.5;
+            mat.SelectedThickness.Thickness = 8;
+            mat.SelectedThickness.AWJFixedSpeed = 321;
+            EntityCutOrder order;
+            Assert.True(Cam2d2.PostProcess.Utils.GetCutOrder(out order, mac));
+            var options = new Cam2d2.PostProcess.ProcessUserOptions();
+            var post = new Cam2d2.PostProcess.PostProcessorLISP(CoreAPI.CurrentDrawing, mac, mat, options);
+            var pre = new Cam2d2.PostProcess.PreProcessor(new Cam2d2.PostProcess.PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            pre.RunPostprocessor(order, out error);
+            Assert.Contains("M7 2.50 8.00 321.00", post.Result);
+        }
+
+        [Fact]
+        public void Process3WritesTheProgramOfTheCutOrderAndHandsItToTheShell()
+        {
+            CutOrderAndScript("(defun on-header () (write (strcat \"N \" pd-header-machine)))\n");
+            CamAPI.Variables.Mac2.Name = "M8";
+            string result = Path.Combine(Path.GetTempPath(), "controller.tmp");
+            File.Delete(result);
+            // The options window: its OK button.
+            Func<bool> ok = () =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "M8");
+                if (form == null) return false;
+                Func<Control, IEnumerable<Control>> all = null;
+                all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+                all(form).OfType<Button>().First(b => b.Text == LTF.OK).PerformClick();
+                return true;
+            };
+            Exception e = Record.Exception(() => Run(Registered("Cam2d2.PostProcess.CommandProcess3"), ok));
+            // No program here opens a .tmp file, so the shell start fails once the program is written.
+            Assert.IsType<System.ComponentModel.Win32Exception>(e);
+            Assert.Contains("N M8", File.ReadAllLines(result));
+        }
+
+        [Fact]
+        public void MultiProcessPostProcessesEachSelectedCutOrder()
+        {
+            LinkListNode<Entity> order = CutOrderAndScript("(defun on-header () (write \"H\"))\n");
+            order.Data.Selected = true;
+            ProgramFixture.FreshSettings(CamAPI.Variables.Mac2.Name);
+            // The cut order's name (empty) is the hidden name of the tile cut order, so the tile window asks first.
+            Run(Command("CommandMultiProcess"), Shown<TileFixtureForm>(f => { }, DialogResult.Cancel));
+            // Run and stored on the cut order; the NC file's name and the common script's are hidden strings (empty).
+            Assert.NotNull(((EntityCutOrder)order.Data).NCFile);
+        }
+
+        /// <summary>
+        /// The sheet drawing of the current material, as OpenSheet or OpenRestSheet opens it (just
+        /// behind their licence checks): a new drawing named after the material, quality and
+        /// thickness, with the machine and material. The file's extension is a hidden string (empty),
+        /// so no file writer saves it.
+        /// </summary>
+        static void OpensTheMaterialsSheetDrawing(Func<bool> open)
+        {
+            Drawing before = NewCamDrawing();
+            Material2 mat = CamAPI.Variables.Mat2;
+            mat.Name = "camB" + Guid.NewGuid().ToString("N");
+            Assert.Contains("No file writer", Record.Exception(() => open()).Message);
+            Assert.NotSame(before, CoreAPI.CurrentDrawing);
+            Assert.StartsWith(CoreAPI.PathShared + mat.Name + mat.SelectedQuality.Name, CoreAPI.CurrentDrawing.FileName);
+            Assert.Same(mat, CamAPI.Variables.Mat2);
+            // Asked again while that drawing is current, nothing changes.
+            Assert.False(open());
+        }
+
+        [Fact]
+        public void OpenSheetMakesTheSheetDrawingOfTheMaterial() => OpensTheMaterialsSheetDrawing(CommandOpenSheet.OpenSheet);
+
+        [Fact]
+        public void OpenRestSheetMakesTheScrapDrawingOfTheMaterial() => OpensTheMaterialsSheetDrawing(CommandOpenRestSheet.OpenSheet);
+
+        [Fact]
+        public void RunScriptRunsTheChosenLispFile()
+        {
+            string folder = Folder("script");
+            string script = Path.Combine(folder, "s.lsp"), output = Path.Combine(dir, "script.txt");
+            File.Delete(output);
+            File.WriteAllText(script, "(setq f (open \"" + output + "\" \"w\")) (write-line \"ran\" f) (close f)\n");
+            Run(Command("CommandRunScript"), FileName(script));
+            Assert.Equal("ran", File.ReadAllText(output).Trim());
+        }
+
+        [Fact]
+        public void PartBrowserOpensItsWindowBesideTheDrawing()
+        {
+            NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            bool shown = false;
+            Run(Command("CommandPartBrowser"), Shown<PartBrowserForm>(f => shown = true, DialogResult.Cancel));
+            Assert.True(shown);
+        }
+
+        [Fact]
+        public void LaserWritesEachOutlineAsHpglMovesWithThePenOfItsLayer()
+        {
+            IUserCommand laser = Command("CommandLaser");
+            Poly2d pl = Rect(0, 0, 10, 5);
+            pl.Tag = new Layer("PEN7 cut", 7);
+            string hpgl = (string)laser.GetType().GetMethod("CreateHPGL", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(laser, new object[] { new List<Poly2d> { pl } });
+            string[] lines = hpgl.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            Assert.Equal("%-12345X@PJL JOB", lines[0]);
+            Assert.Equal("IN", lines[2]);
+            Assert.Equal("7", lines[3]);
+            // The start, a move to each corner, the end.
+            Assert.Equal(4 + 1 + 4 + 1 + 1, lines.Length);
+        }
+        [Fact]
+        public void SheetcelSkipsAnUnreadableDrawingAndSavesTheTableHeader()
+        {
+            // The folder is the "sheetcelpath" text (the key itself: no language table here), under
+            // the current folder. A drawing with sheets can't be made here (the drawing file's XML
+            // tag names are hidden strings), so the folder holds one file no reader takes.
+            string root = Folder("sheetcel"), cwd = Environment.CurrentDirectory;
+            Directory.CreateDirectory(Path.Combine(root, "sheetcelpath", "sub"));
+            File.WriteAllText(Path.Combine(root, "sheetcelpath", "sub", "s.dig"), "no drawing");
+            string table = Path.Combine(Folder("sheetcelout"), "t.txt");
+            NewCamDrawing();
+            Environment.CurrentDirectory = root;
+            try { Run(Command("CommandSheetcel"), FileName(table)); }
+            finally { Environment.CurrentDirectory = cwd; }
+            Assert.StartsWith("sheetcelpart1sheetcelpart1sep", File.ReadAllLines(table).Single());
+        }
+
+        static string Plt(string folder)
+        {
+            string file = Path.Combine(Folder(folder), "p1.plt");
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0,4000,2000,0,2000,0,0;PU;");
+            return file;
+        }
+
+        [Fact]
+        public void ImportAsPartAsksForTheFilesThenItsLicenceCheckRefuses()
+        {
+            Drawing drw = NewCamDrawing();
+            Run(Command("CommandImportAsPart"), FileName(Plt("importaspart")));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
+        }
+    }
+}
