@@ -153,5 +153,38 @@ namespace Tests.Host
             List<EntityPart> parts = order.Nodes.Where(n => n.Part != null).Select(n => n.Part).ToList();
             Assert.Equal(new[] { "I", "F" }, parts.Select(p => p.Part.Part.Name));
         }
+    
+
+        [Fact]
+        public void BumpKeepsThePartDistanceFromTheOtherPart()
+        {
+            // The bump input as CommandBump runs it past its licence check (less its key hint
+            // tooltip): the part dragged half onto the other part is put the material's part
+            // distance beside it.
+            Drawing drw = NewCamDrawing();
+            double gap = CamAPI.Variables.Mat2.PartDistance;
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            LinkListNode<Entity> b = CamAPI.CreatePart(Rect(-300, 0, 100, 50), 1, "B");
+            var bump = (InputPoint)System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Cam2d2.InputBump"), drw, new List<LinkListNode<Entity>> { b }, false, 0, 0.0);
+            Run(new Behind(() => { while (bump.Activate() == InputResult.OK) ; }), Pick(130, 25));
+            Extents2d placed = All<EntityPart>(drw).Last().Extents;
+            Assert.True(gap > 0);
+            Assert.InRange(placed.Left, 100 + gap - 0.5, 100 + gap + 0.5);
+        }
+
+        [Fact]
+        public void GlideSeesTheMovingPartOverTheOtherPart()
+        {
+            // What CommandGlideBump runs past its licence check: the moving part put onto the
+            // other part overlaps it (the glide then drops no copy there), beside it not.
+            NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            LinkListNode<Entity> b = CamAPI.CreatePart(Rect(-300, 0, 100, 50), 1, "B");
+            var glide = new InputBump2(new List<LinkListNode<Entity>> { b }, new List<LinkListNode<Entity>> { a }, new List<EntitySheet>(), 5);
+            Func<double, bool> overlapsAt = x => (bool)typeof(InputBump2).GetMethod("CheckOverlap", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(glide,
+                new[] { Get<object>(glide, "rm"), Get<object>(glide, "grid"), Get<object>(glide, "mov"), Get<Point2d>(glide, "cg"), new Point2d(x, 25), Get<object>(glide, "bbs") });
+            Assert.True(overlapsAt(120));
+            Assert.False(overlapsAt(200));
+        }
     }
 }

@@ -174,15 +174,15 @@ namespace Cam2d2 {
 						reg.ReversePolys();
 					}
 				}
-				if(reg.Count == 1 && reg[0].Closed && reg[0].Direction == Direction.Left)
+				if(reg.Count == 1 && reg[0].Closed && reg[0].Direction == Direction.Right)
 					reg[0].Reverse();
 				foreach(Poly2d p in reg) {
 					if(p.NodeCount < 2)
 						continue;
 					Poly2d off = new Poly2d(p);
-					// Only outer contours winding right are offset by the gap. Closed contours
-					// winding left are not added, so they never collide.
-					if(p.Closed && p.Direction == Direction.Right) {
+					// Only outer contours winding left are offset by the gap. Closed contours
+					// winding right are not added, so they never collide.
+					if(p.Closed && p.Direction == Direction.Left) {
 						off = off.OffsetRound(dist);
 						off = off.Flatten(acc * 0.2,FlattenMode.Unsafe);
 						polys.Add(off);

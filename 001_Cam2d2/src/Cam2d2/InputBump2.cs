@@ -113,13 +113,13 @@ namespace Cam2d2
                 mov.AddRange(CreateBody(r));
                 rm.Add(r);
             }
-            // The smallest CW polygon among the moving parts. Static polygons that are not CW are
-            // kept only when their area exceeds this, so openings too small to take the moving
+            // The smallest CCW polygon among the moving parts. Static polygons that are not CCW
+            // are kept only when their area exceeds this, so openings too small to take the moving
             // parts never become bodies.
             double minarea = double.MaxValue;
             foreach (Poly2d p in rm)
             {
-                if (p.Direction == Direction.CW)
+                if (p.Direction == Direction.CCW)
                 {
                     double a = p.Area;
                     if (a < minarea)
@@ -135,7 +135,7 @@ namespace Cam2d2
                 Region2d rtmp = new Region2d();
                 foreach (Poly2d p in r)
                 {
-                    if (p.Direction == Direction.CW || p.Area > minarea)
+                    if (p.Direction == Direction.CCW || p.Area > minarea)
                         rtmp.Add(p);
                 }
                 stat.AddRange(CreateBody(rtmp));
