@@ -14,16 +14,24 @@ using static Tests.Host.InputDriver;
 namespace Tests.Host
 {
     /// <summary>
-    /// The CAM commands no other class names (taper and ramping marks, sheets, scripts, labels,
-    /// reports) as the program runs them, and the machine and material settings the LISP
-    /// post-processor reads.
+    /// The CAM commands no other class names (taper and ramping marks, sheet drawings, the part
+    /// browser, the laser's HPGL, the post-processing commands) as the program runs them, and the
+    /// machine and material settings the LISP post-processor reads.
     /// </summary>
     [Collection("Program")]
-    public class CamCommands4Tests
+    public class CamCommands4Tests : IDisposable
     {
         const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
 
-        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands4tests")).FullName;
+        /// <summary>
+        /// The tests that follow start from a new drawing and fresh settings: what these commands,
+        /// or the drawing they leave, put in the settings slot of the hidden ids is cleared.
+        /// </summary>
+        public void Dispose()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            ProgramFixture.FreshSettings();
+        }
 
         static Drawing NewCamDrawing()
         {
@@ -45,8 +53,6 @@ namespace Tests.Host
             pl.Closed = true;
             return pl;
         }
-
-        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
 
         /// <summary>What the form's button with that click handler does.</summary>
         static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
@@ -73,42 +79,19 @@ namespace Tests.Host
             return true;
         };
 
-        /// <summary>Once a file dialog is open: types the name and presses its Open/Save button.</summary>
-        static Func<bool> FileName(string path) => () =>
-        {
-            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
-            if (form == null) return false;
-            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
-            object dlg = form.GetType().GetField("owner", all).GetValue(form);
-            // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
-            object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
-            if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
-            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
-            ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
-            return true;
-        };
-
-        /// <summary>An empty folder of its own for a test's files (the file dialogs browse it).</summary>
-        static string Folder(string name)
-        {
-            string path = Path.Combine(dir, name);
-            if (Directory.Exists(path)) Directory.Delete(path, true);
-            return Directory.CreateDirectory(path).FullName;
-        }
-
         [Fact]
-        public void TaperControlTurnsTheTaperOfThePickedContourOffAndItsWindowEnds()
+        public void TaperControlTurnsTheTaperOfTheChosenContourOffAndItsWindowEnds()
         {
             NewCamDrawing();
             var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
             Run(Command("CommandTaperControl"), Shown<CommandTaperControl>(f => Click(f, "button2_Click")), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
-            // Contours start on for both; "select off" turns off the taper of the contour picked.
+            // Contours start on for both; "select off" turns off the taper of the contour chosen (in a box).
             Assert.False(part.Part.Part.Geometry[0].TaperMod);
             Assert.True(part.Part.Part.Geometry[0].RampingOn);
         }
 
         [Fact]
-        public void SpeedRampingTurnsTheRampingOfThePickedContourOff()
+        public void SpeedRampingTurnsTheRampingOfTheChosenContourOff()
         {
             NewCamDrawing();
             var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
@@ -213,17 +196,6 @@ namespace Tests.Host
         public void OpenRestSheetMakesTheScrapDrawingOfTheMaterial() => OpensTheMaterialsSheetDrawing(CommandOpenRestSheet.OpenSheet);
 
         [Fact]
-        public void RunScriptRunsTheChosenLispFile()
-        {
-            string folder = Folder("script");
-            string script = Path.Combine(folder, "s.lsp"), output = Path.Combine(dir, "script.txt");
-            File.Delete(output);
-            File.WriteAllText(script, "(setq f (open \"" + output + "\" \"w\")) (write-line \"ran\" f) (close f)\n");
-            Run(Command("CommandRunScript"), FileName(script));
-            Assert.Equal("ran", File.ReadAllText(output).Trim());
-        }
-
-        [Fact]
         public void PartBrowserOpensItsWindowBesideTheDrawing()
         {
             NewCamDrawing();
@@ -246,37 +218,6 @@ namespace Tests.Host
             Assert.Equal("7", lines[3]);
             // The start, a move to each corner, the end.
             Assert.Equal(4 + 1 + 4 + 1 + 1, lines.Length);
-        }
-        [Fact]
-        public void SheetcelSkipsAnUnreadableDrawingAndSavesTheTableHeader()
-        {
-            // The folder is the "sheetcelpath" text (the key itself: no language table here), under
-            // the current folder. A drawing with sheets can't be made here (the drawing file's XML
-            // tag names are hidden strings), so the folder holds one file no reader takes.
-            string root = Folder("sheetcel"), cwd = Environment.CurrentDirectory;
-            Directory.CreateDirectory(Path.Combine(root, "sheetcelpath", "sub"));
-            File.WriteAllText(Path.Combine(root, "sheetcelpath", "sub", "s.dig"), "no drawing");
-            string table = Path.Combine(Folder("sheetcelout"), "t.txt");
-            NewCamDrawing();
-            Environment.CurrentDirectory = root;
-            try { Run(Command("CommandSheetcel"), FileName(table)); }
-            finally { Environment.CurrentDirectory = cwd; }
-            Assert.StartsWith("sheetcelpart1sheetcelpart1sep", File.ReadAllLines(table).Single());
-        }
-
-        static string Plt(string folder)
-        {
-            string file = Path.Combine(Folder(folder), "p1.plt");
-            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0,4000,2000,0,2000,0,0;PU;");
-            return file;
-        }
-
-        [Fact]
-        public void ImportAsPartAsksForTheFilesThenItsLicenceCheckRefuses()
-        {
-            Drawing drw = NewCamDrawing();
-            Run(Command("CommandImportAsPart"), FileName(Plt("importaspart")));
-            Assert.Empty(drw.ModelSpace.Data.Entities);
         }
     }
 }
