@@ -15,7 +15,7 @@ namespace Tests.Host
 {
     /// <summary>
     /// The CAM commands no other class names (taper and ramping marks, sheet drawings, the part
-    /// browser, the laser's HPGL, the post-processing commands) as the program runs them, and the
+    /// browser, the laser's HPGL, scripts, imports, the post-processing commands) as the program runs them, and the
     /// machine and material settings the LISP post-processor reads.
     /// </summary>
     [Collection("Program")]
@@ -42,6 +42,8 @@ namespace Tests.Host
         }
 
         static IUserCommand Command(string name) => Registered("Cam2d2." + name);
+
+        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands4tests")).FullName;
 
         static Poly2d Rect(double x, double y, double w, double h)
         {
@@ -78,6 +80,29 @@ namespace Tests.Host
             form.DialogResult = DialogResult.Cancel;
             return true;
         };
+
+        /// <summary>Once a file dialog is open: types the name and presses its Open/Save button.</summary>
+        static Func<bool> FileName(string path) => () =>
+        {
+            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
+            if (form == null) return false;
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+            object dlg = form.GetType().GetField("owner", all).GetValue(form);
+            // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
+            object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
+            if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
+            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
+            ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
+            return true;
+        };
+
+        /// <summary>An empty folder of its own for a test's files (the file dialogs browse it).</summary>
+        static string Folder(string name)
+        {
+            string path = Path.Combine(dir, name);
+            if (Directory.Exists(path)) Directory.Delete(path, true);
+            return Directory.CreateDirectory(path).FullName;
+        }
 
         [Fact]
         public void TaperControlTurnsTheTaperOfTheChosenContourOffAndItsWindowEnds()
@@ -196,6 +221,17 @@ namespace Tests.Host
         public void OpenRestSheetMakesTheScrapDrawingOfTheMaterial() => OpensTheMaterialsSheetDrawing(CommandOpenRestSheet.OpenSheet);
 
         [Fact]
+        public void RunScriptRunsTheChosenLispFile()
+        {
+            string folder = Folder("script");
+            string script = Path.Combine(folder, "s.lsp"), output = Path.Combine(dir, "script.txt");
+            File.Delete(output);
+            File.WriteAllText(script, "(setq f (open \"" + output + "\" \"w\")) (write-line \"ran\" f) (close f)\n");
+            Run(Command("CommandRunScript"), FileName(script));
+            Assert.Equal("ran", File.ReadAllText(output).Trim());
+        }
+
+        [Fact]
         public void PartBrowserOpensItsWindowBesideTheDrawing()
         {
             NewCamDrawing();
@@ -218,6 +254,21 @@ namespace Tests.Host
             Assert.Equal("7", lines[3]);
             // The start, a move to each corner, the end.
             Assert.Equal(4 + 1 + 4 + 1 + 1, lines.Length);
+        }
+
+        static string Plt(string folder)
+        {
+            string file = Path.Combine(Folder(folder), "p1.plt");
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0,4000,2000,0,2000,0,0;PU;");
+            return file;
+        }
+
+        [Fact]
+        public void ImportAsPartAsksForTheFilesThenItsLicenceCheckRefuses()
+        {
+            Drawing drw = NewCamDrawing();
+            Run(Command("CommandImportAsPart"), FileName(Plt("importaspart")));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
         }
     }
 }
