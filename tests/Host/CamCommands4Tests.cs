@@ -15,8 +15,9 @@ namespace Tests.Host
 {
     /// <summary>
     /// The CAM commands no other class names (taper and ramping marks, sheet drawings, the part
-    /// browser, the laser's HPGL, scripts, imports, the post-processing commands) as the program runs them, and the
-    /// machine and material settings the LISP post-processor reads.
+    /// browser, the laser's HPGL, scripts, imports, the sheet table, the post-processing
+    /// commands) as the program runs them, and the machine and material settings the LISP
+    /// post-processor reads.
     /// </summary>
     [Collection("Program")]
     public class CamCommands4Tests : IDisposable
@@ -254,6 +255,23 @@ namespace Tests.Host
             Assert.Equal("7", lines[3]);
             // The start, a move to each corner, the end.
             Assert.Equal(4 + 1 + 4 + 1 + 1, lines.Length);
+        }
+
+        [Fact]
+        public void SheetcelSkipsAnUnreadableDrawingAndSavesTheTableHeader()
+        {
+            // The folder is the "sheetcelpath" text (the key itself: no language table here), under
+            // the current folder. A drawing with sheets can't be made here (the drawing file's XML
+            // tag names are hidden strings), so the folder holds one file no reader takes.
+            string root = Folder("sheetcel"), cwd = Environment.CurrentDirectory;
+            Directory.CreateDirectory(Path.Combine(root, "sheetcelpath", "sub"));
+            File.WriteAllText(Path.Combine(root, "sheetcelpath", "sub", "s.dig"), "no drawing");
+            string table = Path.Combine(Folder("sheetcelout"), "t.txt");
+            NewCamDrawing();
+            Environment.CurrentDirectory = root;
+            try { Run(Command("CommandSheetcel"), FileName(table)); }
+            finally { Environment.CurrentDirectory = cwd; }
+            Assert.StartsWith("sheetcelpart1sheetcelpart1sep", File.ReadAllLines(table).Single());
         }
 
         static string Plt(string folder)
