@@ -71,6 +71,18 @@ namespace Tests.Host
         };
 
         /// <summary>
+        /// Once a window of type T is shown: presses its button with that click handler, as a user
+        /// does. A window hidden between two showings is not taken: its answer would be reset when
+        /// it is shown again.
+        /// </summary>
+        static Func<bool> Pressed<T>(string handler) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (form != null) Click(form, handler);
+            return form != null;
+        };
+
+        /// <summary>
         /// Ends what the command still waits for: Escape to an active input, then its window,
         /// once shown again, closed with Cancel.
         /// </summary>
@@ -110,7 +122,7 @@ namespace Tests.Host
         {
             NewCamDrawing();
             var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
-            Run(Command("CommandTaperControl"), Shown<CommandTaperControl>(f => Click(f, "button2_Click")), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
+            Run(Command("CommandTaperControl"), Pressed<CommandTaperControl>("button2_Click"), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
             // Contours start on for both; "select off" turns off the taper of the contour chosen (in a box).
             Assert.False(part.Part.Part.Geometry[0].TaperMod);
             Assert.True(part.Part.Part.Geometry[0].RampingOn);
@@ -121,7 +133,7 @@ namespace Tests.Host
         {
             NewCamDrawing();
             var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
-            Run(Command("CommandSpeedRamping"), Shown<CommandTaperControl>(f => Click(f, "button2_Click")), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
+            Run(Command("CommandSpeedRamping"), Pressed<CommandTaperControl>("button2_Click"), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
             Assert.False(part.Part.Part.Geometry[0].RampingOn);
             Assert.True(part.Part.Part.Geometry[0].TaperMod);
         }

@@ -164,8 +164,8 @@ namespace Cam2d2
                         ctc.mode = Mode.Done;
                         ctc.ShowDialog();
 
-                        // A select button ends the dialog with OK, so the loop shows it again
-                        // after each selection.
+                        // Hiding a dialog shown with ShowDialog ends it, so the loop shows it
+                        // again after each selection.
                         ctc.StartPosition = FormStartPosition.Manual; // Keep position from second time the dialog is shown
                         defaultFormX = ctc.Left;
                         defaultFormY = ctc.Top;
@@ -343,13 +343,13 @@ namespace Cam2d2
         private void button1_Click(object sender, EventArgs e)
         {
             mode = Mode.SelectOn;
-            this.DialogResult = DialogResult.OK;
+            this.Hide();
         }
 
         private void button2_Click(object sender, EventArgs e)
         {
             mode = Mode.SelectOff;
-            this.DialogResult = DialogResult.OK;
+            this.Hide();
         }
 
         protected override void Dispose(bool disposing)
