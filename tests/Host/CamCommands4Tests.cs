@@ -14,16 +14,25 @@ using static Tests.Host.InputDriver;
 namespace Tests.Host
 {
     /// <summary>
-    /// The CAM commands no other class names (taper and ramping marks, sheets, scripts, labels,
-    /// reports) as the program runs them, and the machine and material settings the LISP
+    /// The CAM commands no other class names (taper and ramping marks, sheet drawings, the part
+    /// browser, the laser's HPGL, scripts, imports, the sheet table, the post-processing
+    /// commands) as the program runs them, and the machine and material settings the LISP
     /// post-processor reads.
     /// </summary>
     [Collection("Program")]
-    public class CamCommands4Tests
+    public class CamCommands4Tests : IDisposable
     {
         const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
 
-        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands4tests")).FullName;
+        /// <summary>
+        /// The tests that follow start from a new drawing and fresh settings: what these commands,
+        /// or the drawing they leave, put in the settings slot of the hidden ids is cleared.
+        /// </summary>
+        public void Dispose()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            ProgramFixture.FreshSettings();
+        }
 
         static Drawing NewCamDrawing()
         {
@@ -34,6 +43,8 @@ namespace Tests.Host
         }
 
         static IUserCommand Command(string name) => Registered("Cam2d2." + name);
+
+        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands4tests")).FullName;
 
         static Poly2d Rect(double x, double y, double w, double h)
         {
@@ -46,8 +57,6 @@ namespace Tests.Host
             return pl;
         }
 
-        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
-
         /// <summary>What the form's button with that click handler does.</summary>
         static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
 
@@ -59,6 +68,18 @@ namespace Tests.Host
             fill(form);
             form.DialogResult = result;
             return true;
+        };
+
+        /// <summary>
+        /// Once a window of type T is shown: presses its button with that click handler, as a user
+        /// does. A window hidden between two showings is not taken: its answer would be reset when
+        /// it is shown again.
+        /// </summary>
+        static Func<bool> Pressed<T>(string handler) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (form != null) Click(form, handler);
+            return form != null;
         };
 
         /// <summary>
@@ -97,22 +118,22 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void TaperControlTurnsTheTaperOfThePickedContourOffAndItsWindowEnds()
+        public void TaperControlTurnsTheTaperOfTheChosenContourOffAndItsWindowEnds()
         {
             NewCamDrawing();
             var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
-            Run(Command("CommandTaperControl"), Shown<CommandTaperControl>(f => Click(f, "button2_Click")), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
-            // Contours start on for both; "select off" turns off the taper of the contour picked.
+            Run(Command("CommandTaperControl"), Pressed<CommandTaperControl>("button2_Click"), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
+            // Contours start on for both; "select off" turns off the taper of the contour chosen (in a box).
             Assert.False(part.Part.Part.Geometry[0].TaperMod);
             Assert.True(part.Part.Part.Geometry[0].RampingOn);
         }
 
         [Fact]
-        public void SpeedRampingTurnsTheRampingOfThePickedContourOff()
+        public void SpeedRampingTurnsTheRampingOfTheChosenContourOff()
         {
             NewCamDrawing();
             var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
-            Run(Command("CommandSpeedRamping"), Shown<CommandTaperControl>(f => Click(f, "button2_Click")), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
+            Run(Command("CommandSpeedRamping"), Pressed<CommandTaperControl>("button2_Click"), Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter), CancelShown<CommandTaperControl>());
             Assert.False(part.Part.Part.Geometry[0].RampingOn);
             Assert.True(part.Part.Part.Geometry[0].TaperMod);
         }
@@ -247,6 +268,7 @@ namespace Tests.Host
             // The start, a move to each corner, the end.
             Assert.Equal(4 + 1 + 4 + 1 + 1, lines.Length);
         }
+
         [Fact]
         public void SheetcelSkipsAnUnreadableDrawingAndSavesTheTableHeader()
         {
