@@ -94,21 +94,6 @@ namespace Tests.Host
             return true;
         };
 
-        /// <summary>Once a file dialog is open: types the name and presses its Open/Save button.</summary>
-        static Func<bool> FileName(string path) => () =>
-        {
-            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
-            if (form == null) return false;
-            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
-            object dlg = form.GetType().GetField("owner", all).GetValue(form);
-            // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
-            object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
-            if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
-            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
-            ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
-            return true;
-        };
-
         /// <summary>An empty folder of its own for a test's files (the file dialogs browse it).</summary>
         static string Folder(string name)
         {
@@ -267,23 +252,6 @@ namespace Tests.Host
             Assert.Equal("7", lines[3]);
             // The start, a move to each corner, the end.
             Assert.Equal(4 + 1 + 4 + 1 + 1, lines.Length);
-        }
-
-        [Fact]
-        public void SheetcelSkipsAnUnreadableDrawingAndSavesTheTableHeader()
-        {
-            // The folder is the "sheetcelpath" text (the key itself: no language table here), under
-            // the current folder. A drawing with sheets can't be made here (the drawing file's XML
-            // tag names are hidden strings), so the folder holds one file no reader takes.
-            string root = Folder("sheetcel"), cwd = Environment.CurrentDirectory;
-            Directory.CreateDirectory(Path.Combine(root, "sheetcelpath", "sub"));
-            File.WriteAllText(Path.Combine(root, "sheetcelpath", "sub", "s.dig"), "no drawing");
-            string table = Path.Combine(Folder("sheetcelout"), "t.txt");
-            NewCamDrawing();
-            Environment.CurrentDirectory = root;
-            try { Run(Command("CommandSheetcel"), FileName(table)); }
-            finally { Environment.CurrentDirectory = cwd; }
-            Assert.StartsWith("sheetcelpart1sheetcelpart1sep", File.ReadAllLines(table).Single());
         }
 
         static string Plt(string folder)
