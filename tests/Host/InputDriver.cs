@@ -49,7 +49,7 @@ namespace Tests.Host
         /// <summary>Once a file dialog is open: types the name and presses its Open/Save button.</summary>
         public static Func<bool> FileName(string path) => () =>
         {
-            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
+            Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
             if (form == null) return false;
             const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
             object dlg = form.GetType().GetField("owner", all).GetValue(form);
