@@ -29,16 +29,7 @@ namespace Tests.Host
             return CoreAPI.CurrentDrawing;
         }
 
-        static Poly2d Rect(double x, double y, double w, double h)
-        {
-            var pl = new Poly2d();
-            pl.Add(new Point2d(x, y));
-            pl.Add(new Point2d(x + w, y));
-            pl.Add(new Point2d(x + w, y + h));
-            pl.Add(new Point2d(x, y + h));
-            pl.Closed = true;
-            return pl;
-        }
+        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
         /// <summary>A part whose 5-axis cut runs a half circle of radius 50 with its cut direction tilted outwards.</summary>
         static EntityPart PartWith3dCut()

@@ -35,16 +35,7 @@ namespace Tests.Host
 
         static IUserCommand Command(string name) => Registered("Cam2d2." + name);
 
-        static Poly2d Rect(double x, double y, double w, double h)
-        {
-            var pl = new Poly2d();
-            pl.Add(new Point2d(x, y));
-            pl.Add(new Point2d(x + w, y));
-            pl.Add(new Point2d(x + w, y + h));
-            pl.Add(new Point2d(x, y + h));
-            pl.Closed = true;
-            return pl;
-        }
+        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
         static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
 

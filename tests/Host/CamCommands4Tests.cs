@@ -46,16 +46,7 @@ namespace Tests.Host
 
         static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands4tests")).FullName;
 
-        static Poly2d Rect(double x, double y, double w, double h)
-        {
-            var pl = new Poly2d();
-            pl.Add(new Point2d(x, y));
-            pl.Add(new Point2d(x + w, y));
-            pl.Add(new Point2d(x + w, y + h));
-            pl.Add(new Point2d(x, y + h));
-            pl.Closed = true;
-            return pl;
-        }
+        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
         /// <summary>What the form's button with that click handler does.</summary>
         static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });

@@ -21,16 +21,7 @@ namespace Tests.Host
     {
         const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
 
-        static Poly2d Rect(double x, double y, double w, double h)
-        {
-            var pl = new Poly2d();
-            pl.Add(new Point2d(x, y));
-            pl.Add(new Point2d(x + w, y));
-            pl.Add(new Point2d(x + w, y + h));
-            pl.Add(new Point2d(x, y + h));
-            pl.Closed = true;
-            return pl;
-        }
+        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
         static Drawing NewCamDrawing()
         {

@@ -34,16 +34,7 @@ namespace Tests.Host
 
         static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 
-        static Poly2d Rect(double x, double y, double w, double h)
-        {
-            var pl = new Poly2d();
-            pl.Add(new Point2d(x, y));
-            pl.Add(new Point2d(x + w, y));
-            pl.Add(new Point2d(x + w, y + h));
-            pl.Add(new Point2d(x, y + h));
-            pl.Closed = true;
-            return pl;
-        }
+        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
         [Fact]
         public void NfpOfTwoRectanglesIsTheRectangleOfTheirSummedSides()
