@@ -275,6 +275,18 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheMachineTemplateStaysOneInsertOnItsLockedLayer()
+        {
+            Drawing drw = NewCamDrawing();
+            string file = System.IO.Path.Combine(CoreAPI.PathData, "template.plt");
+            System.IO.File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0;PU;");
+            Machine2.LoadMachineTemplate(file);
+            EntityInsert ins = (EntityInsert)drw.ModelSpace.Data.Entities.Single();
+            Assert.True(ins.Layer.Data.Locked);
+            Assert.Equal(100, ins.Extents.Width, 6);
+        }
+
+        [Fact]
         public void TheCamLicenceChecksRefuseWithoutALicence()
         {
             Drawing drw = NewCamDrawing();

@@ -131,9 +131,10 @@ namespace Tests.Host
                 ((CheckBox)fields[3]).Checked = false;
                 fields[5].Text = "5";
             }));
-            EntityInsert ins = drw.ModelSpace.Data.Entities.OfType<EntityInsert>().Single();
-            Assert.Equal(15.0, ins.Extents.Left, 6);
-            Assert.Equal(115.0, ins.Extents.Right, 6);
+            // The file's line comes in loose, as the importers read it.
+            EntityLine line = drw.ModelSpace.Data.Entities.OfType<EntityLine>().Last();
+            Assert.Equal(15.0, line.Extents.Left, 6);
+            Assert.Equal(115.0, line.Extents.Right, 6);
         }
 
         [Fact]

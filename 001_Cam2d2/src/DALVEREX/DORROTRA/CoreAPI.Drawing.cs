@@ -224,12 +224,15 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// Reads a drawing file into a new block named blockname (made unique) and inserts it:
+        /// Reads a drawing file into a new block named blockname (made unique) and places it:
         /// at insertpoint, or, when that is null, at a point picked in the view (with autoscale;
         /// the default key takes the origin) or at the origin. With ignorecolors the entities
-        /// take the colour of their layer; unless ignoreextents, the view zooms to the file's
-        /// stored view. With setlastfile the file goes into the recent files. False when the
-        /// file could not be read or the placing was cancelled.
+        /// take the colour of their layer and come into model space as loose entities (the
+        /// importers look for the file's lines, parts and sheets there); without, the file stays
+        /// one insert of the block with its own colours (a machine's template). Unless
+        /// ignoreextents, the view zooms to the file's stored view. With setlastfile the file
+        /// goes into the recent files. False when the file could not be read or the placing was
+        /// cancelled.
         /// </summary>
         public static bool InsertFile(string filename, string blockname, Point2d insertpoint, bool autoscale,
             bool ignorecolors, bool ignoreextents = true, bool setlastfile = false)
@@ -279,7 +282,16 @@ namespace DALVEREX.DORROTRA
             }
             if (pos != null)
                 insert.Transform(Matrix2d.CreateTranslation(pos.x, pos.y));
-            AddEntity(drw, insert);
+            if (ignorecolors)
+            {
+                List<Entity> loose = new List<Entity>();
+                insert.Explode(loose, new Matrix2d(), false);
+                foreach (Entity ent in loose)
+                    AddEntity(drw, ent);
+                drw.EraseBlock(block);
+            }
+            else
+                AddEntity(drw, insert);
             if (setlastfile)
                 Program.MainForm.AddToMRU(filename);
             if (!ignoreextents && ext.Valid)
