@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Cam2d2;
 using DALVEREX.DORROTRA;
@@ -12,6 +13,10 @@ using static Tests.Host.InputDriver;
 
 namespace Tests.Host
 {
+    /// <summary>
+    /// Nest jobs that read which way an outline runs (the kernel's: outer outlines counter
+    /// clockwise, holes clockwise), and the Beam search, run as the program runs them.
+    /// </summary>
     [Collection("Program")]
     public class NestDirectionTests
     {
@@ -64,6 +69,43 @@ namespace Tests.Host
             Assert.Equal(60, all.Extents.Height, 3);
             Assert.Equal(0, all.Extents.Left, 3);
             Assert.Equal(0, all.Extents.Bottom, 3);
+        }
+
+        // Single nest past its licence check, its dialog answered with no gap and 90 degree
+        // steps: the part with a hole, as its outer outline (what Execute keeps of the part's
+        // collision outlines), nested on a 100 x 100 sheet: eight whole copies, none over another.
+        [Fact]
+        public void SingleNestingPutsWholeCopiesOfThePartWithAHoleOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            var holed = new Region2d();
+            holed.Add(new Extents2d(-300, 0, -260, 30).ToPoly());
+            holed.Add(new Extents2d(-290, 10, -270, 20).ToPoly());
+            holed.Normalize();
+            LinkListNode<Entity> part = CamAPI.CreatePart(holed, 1, "H")[0];
+            part.Data.Selected = true;
+            var outline = ((EntityPart)part.Data).CollisionGeometry(true, true, true, false).Where(p => p.Direction == Direction.CCW).ToList();
+            object cmd = System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("DALVEREX.Nest.CommandSingle"), true);
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+            Run(new Behind(() =>
+            {
+                var ss = new InputSelect(LTF.SelectObjects, null, InputSelectStyle.UseExisting);
+                ss.Activate();
+                cmd.GetType().GetField("ss", all).SetValue(cmd, ss);
+                cmd.GetType().GetField("acc", all).SetValue(cmd, 0.04);
+                cmd.GetType().GetMethod("SingleNesting", all).Invoke(cmd, new object[] { outline, new Extents2d(0, 0, 100, 100), 40, 0.0, 0, 0.0, 5 });
+            }));
+            List<EntityPart> copies = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != part.Data).ToList();
+            var covered = new Region2d();
+            foreach (EntityPart c in copies)
+            {
+                Region2d r = new Region2d(c.CollisionGeometry(true, true, true, false));
+                Assert.Equal(1200 - 200, Math.Abs(r.Area), 3);
+                covered = covered.Union(new Region2d(r.Polys.Where(p => p.Direction == Direction.CCW).ToArray()));
+            }
+            Assert.Equal(8, copies.Count);
+            Assert.Equal(8 * 1200, covered.Area, 1);
+            Assert.True(covered.Extents.Left > -1e-6 && covered.Extents.Bottom > -1e-6 && covered.Extents.Right < 100 + 1e-6 && covered.Extents.Top < 100 + 1e-6);
         }
     }
 }

@@ -121,19 +121,19 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                         region2d.Add(poly2d);
                     }
                 }
-                // A single closed counter-clockwise contour is turned clockwise so the filter
+                // A single closed clockwise contour is turned counter-clockwise so the filter
                 // below keeps it as an outer boundary instead of discarding it.
-                if (region2d.Count == 1 && region2d[0].Closed && region2d[0].Direction == Direction.CounterClockwise)
+                if (region2d.Count == 1 && region2d[0].Closed && region2d[0].Direction == Direction.Clockwise)
                 {
                     region2d[0].Reverse();
                 }
                 foreach (Poly2d item in region2d)
                 {
-                    // Empty and near-zero-length contours are skipped. Closed counter-clockwise
+                    // Empty and near-zero-length contours are skipped. Closed clockwise
                     // contours (holes) are dropped, so only outer shapes decide spacing.
                     if (item.EdgeCount > 0 && !(item.Length < 1E-06))
                     {
-                        if (item.Closed && item.Direction == Direction.Clockwise)
+                        if (item.Closed && item.Direction == Direction.CounterClockwise)
                         {
                             extents2d.Append(item.Extents);
                             list.Add(new Poly2d(item));
@@ -145,7 +145,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                             // union and the collision tests. Its area is not added to the part
                             // area.
                             Poly2d poly2d2 = item.Swell(0.001);
-                            poly2d2.Direction = Direction.Clockwise;
+                            poly2d2.Direction = Direction.CounterClockwise;
                             extents2d.Append(poly2d2.Extents);
                             list.Add(poly2d2);
                         }
