@@ -379,13 +379,13 @@ namespace NestCNSMelbelia
                     Math.Max(0.0,diffBottom), Math.Max(0.0,diffTop));
             }
             
-            // Starts at 1 because index 0 is the outline; CW polygons are extra outlines, CCW ones
+            // Starts at 1 because index 0 is the outline; CCW polygons are extra outlines, CW ones
             // are holes passed as defects.
             for (int i = 1; i < reg.Count; i++)
             {
                 if (reg[i].Closed && !(reg[i].Area < 1.0e-6))
                 {
-                    if (reg[i].Direction == Direction.CW)
+                    if (reg[i].Direction == Direction.CCW)
                         CNS.AddExternalPolygonBoundaryToSheet(sh, Util.ToPoints(reg[i]));
                     else
                         CNS.AddDefectToSheet(sh, reg[i].ToElements());
@@ -404,7 +404,7 @@ namespace NestCNSMelbelia
                             continue;
                         if (p.Closed)
                         {
-                            if (p.Direction == Direction.CW)
+                            if (p.Direction == Direction.CCW)
                             {
                                 foreach (Poly2d po in p.OffsetUnion(off,OffsetGapType.CORNER_RADIUS,0.0))
                                 {
@@ -435,7 +435,7 @@ namespace NestCNSMelbelia
                         if (par.First[i].Closed)
                         {
                             Poly2d p = new Poly2d(par.First[i]);
-                            if (p.Direction == Direction.CW)
+                            if (p.Direction == Direction.CCW)
                                 CNS.AddDefectToSheet(sh, p.ToElements());
                             else
                             {
