@@ -45,7 +45,7 @@ namespace DORROTRA.ParamShape
             res.Add(new EntityCircle(c3));
 
             // Find a line tangential to the flush circle
-            var tp = new Circle2d(0, 0, d - e).TangentPoint(new Point2d(a / 2, 0), Side.Left);
+            var tp = new Circle2d(0, 0, d - e).TangentPoint(new Point2d(a / 2, 0), Side.Right);
             // Returns null, not an empty list, when the hole centre lies inside that circle and no
             // tangent exists, for example when A/2 is at most D minus E.
             if (tp == null) return null;

@@ -80,15 +80,15 @@ namespace DORROTRA.ParamShape
         }
 
         /// <summary>
-        /// The polygon p0, p1, p2 with its corner at p2 (between the sides from p1 and to p0)
-        /// rounded with radius r. The caller closes it.
+        /// The polygon p0, p2, p1 with its corner at p2 (between the sides from p0 and to p1)
+        /// rounded with radius r, ending at p1. The caller closes it or goes on from p1.
         /// </summary>
         public static Poly2d FilletPoly(Point2d p0, Point2d p1, Point2d p2, double r)
         {
             Poly2d poly = new Poly2d();
             poly.Add(p0);
+            AddFillet(poly, p0, p2, p1, r);
             poly.Add(p1);
-            AddFillet(poly, p1, p2, p0, r);
             return poly;
         }
 

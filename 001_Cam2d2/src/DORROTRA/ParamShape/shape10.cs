@@ -1280,9 +1280,9 @@ namespace DORROTRA.ParamShape
                 // at y = a, so Start lies on the lower circle and End on the upper one.
                 if (tan1.Start.y > tan1.End.y) tan1.Reverse();
                 if (tan2.Start.y > tan2.End.y) tan2.Reverse();
-                // After the swap tan1 is the tangent whose start has the smaller x, so the outline
+                // After the swap tan1 is the tangent whose start has the larger x, so the outline
                 // always walks up one side and down the other in the same turning sense.
-                if (tan1.Start.x > tan2.Start.x)
+                if (tan1.Start.x < tan2.Start.x)
                     Calc.Swap(ref tan1, ref tan2);
                 // tan2 is reversed to run downward, so the four pieces chain end to start: tan1
                 // up, the arc round the top, tan2 down, the arc round the bottom.
@@ -1291,7 +1291,7 @@ namespace DORROTRA.ParamShape
                 Poly2d poly = new Poly2d();
                 poly.Add(tan1);
                 // The top arc runs counter-clockwise from the end of tan1 to the start of tan2
-                // around (0, a); with tan1 on the left this sweeps over the top, away from the
+                // around (0, a); with tan1 on the right this sweeps over the top, away from the
                 // lower circle.
                 poly.Add(Arc2d.CreateCSE(new Point2d(0, a), tan1.End, tan2.Start, Direction.CounterClockwise));
                 poly.Add(tan2);

@@ -74,11 +74,11 @@ namespace DALVEREX.DORROTRA.SignMaker.TileMaker.Internal
 					{
 						if (count % 3 == 1)
 						{
-							current.x += step.x / 3;
+							current.x -= step.x / 3;
 						}
 						else if (count % 3 == 2)
 						{
-							current.x += 2 * (step.x / 3);
+							current.x -= 2 * (step.x / 3);
 						}
 					}
 					current.y += step.y;

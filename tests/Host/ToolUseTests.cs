@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The tool modules used as a user would, on input made here, each result looked at: the
+    /// faults found so are kept from coming back (parametric shapes, tile rows, ...).
+    /// </summary>
+    [Collection("Program")]
+    public class ToolUseTests
+    {
+        static readonly Assembly Program_ = typeof(MainForm).Assembly;
+
+        static List<Entity> Entities(Drawing drw) => drw.ModelSpace.Data.Entities.ToList();
+
+        static List<Entity> Shape(string group, string name)
+        {
+            // As the parametric shapes command loads them into an empty list.
+            if (!CoreAPI.ParametricShapes.Any(p => p.Group == group && p.Name == name))
+                CoreAPI.LoadParamParts();
+            return CoreAPI.ParametricShapes.First(p => p.Group == group && p.Name == name).Generate();
+        }
+
+        [Fact]
+        public void ParametricOutlinesGoRoundTheirHolesAndBase()
+        {
+            // The link (054): the outline round both holes, 15 below the small one and 25 above the big one.
+            Extents2d link = Shape("STANDARD", "054").OfType<EntityPoly>().Single().Poly.Extents;
+            Assert.Equal("-15 110", Math.Round(link.Bottom, 6) + " " + Math.Round(link.Top, 6));
+            // The flange (special 005): round the 55 radius middle and the two end lobes.
+            Extents2d flange = Shape("SPECIAL", "005").OfType<EntityPoly>().Single().Poly.Extents;
+            Assert.Equal("-85 -55 85 55", string.Join(" ", new[] { flange.Left, flange.Bottom, flange.Right, flange.Top }.Select(v => Math.Round(v, 6))));
+            // The rounded triangle (041) on its 200 x 50 base strip: the triangle 200 wide and 110
+            // high less what the tip's radius 60 rounds off.
+            double tip = 2 * Math.Atan(100.0 / 110);
+            Poly2d outline = Shape("STANDARD", "041").OfType<EntityPoly>().Single().Poly;
+            Assert.Equal(200 * 50 + 200 * 110 / 2 - (3600 / Math.Tan(tip / 2) - 3600 * (Math.PI - tip) / 2), Math.Abs(outline.SignedArea), 6);
+        }
+
+        [Fact]
+        public void TileRowsShiftedByThirdsStillCoverTheAreaFromItsLeftEdge()
+        {
+            CommandNew.Apply();
+            var input = new DALVEREX.DORROTRA.SignMaker.TileMaker.Internal.TileMakerInput { TileWidth = 300, TileHeight = 200, JointSize = 10 };
+            input.TilePattern = DALVEREX.DORROTRA.SignMaker.TileMaker.Internal.TileMakerInput.Pattern.JaggedTileGridThird;
+            // What the tile maker command adds behind its licence check and dialog, over the area picked.
+            object command = System.Activator.CreateInstance(Program_.GetType("DALVEREX.DORROTRA.SignMaker.TileMaker.CommandTileMaker"), true);
+            command.GetType().GetMethod("AddEntities", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(command, new object[] { new DALVEREX.DORROTRA.SignMaker.TileMaker.Internal.TileMakerEngine(input), new Point2d(0, 0), new Point2d(1000, 700) });
+            var rows = Entities(CoreAPI.CurrentDrawing).Select(e => e.ToPoly().Extents).GroupBy(x => Math.Round(x.Bottom)).OrderBy(r => r.Key).ToList();
+            Assert.Equal(new double[] { 0, 210, 420, 630 }, rows.Select(r => r.Key));
+            // Row by row the shift is 0, a third and two thirds of the step.
+            Assert.Equal(new[] { 0, -103.333, -206.667, 0 }, rows.Select(r => Math.Round(r.Min(x => x.Left), 3)));
+            Assert.All(rows, r => Assert.True(r.Max(x => x.Right) >= 1000));
+        }
+    }
+}
