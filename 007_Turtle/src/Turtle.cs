@@ -1217,11 +1217,13 @@ namespace Turtle
         #region Pictures
         public abstract void DrawPicture(Picture p, double x, double y);
 
-        /// <summary>Draws the picture at the transformed position, unscaled.</summary>
+        /// <summary>Draws the picture into the box its corners are transformed to (scaled with the view).</summary>
         public virtual void DrawPictureT(Picture p, double x, double y)
         {
+            double x2, y2;
+            Transform.Apply(x + p.Width, y + p.Height, out x2, out y2, true);
             Transform.Apply(x, y, out x, out y, true);
-            DrawPicture(p, x, y);
+            Blit(p, (int)Math.Round(Math.Min(x, x2)), (int)Math.Round(Math.Min(y, y2)), (int)Math.Round(Math.Abs(x2 - x)), (int)Math.Round(Math.Abs(y2 - y)), 0, 0, p.Width, p.Height);
         }
 
         public abstract void Blit(Picture p, int dst_x, int dst_y, int dst_w, int dst_h, int src_x, int src_y, int src_w, int src_h);

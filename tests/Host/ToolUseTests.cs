@@ -62,5 +62,32 @@ namespace Tests.Host
             Assert.Equal(new[] { 0, -103.333, -206.667, 0 }, rows.Select(r => Math.Round(r.Min(x => x.Left), 3)));
             Assert.All(rows, r => Assert.True(r.Max(x => x.Right) >= 1000));
         }
+
+        /// <summary>Once the command's input waits (the drawing shown again before a pick is hit-tested).</summary>
+        static bool Shown()
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            return sink != null && sink.GetType().Name != "InputRoot";
+        }
+
+        [Fact]
+        public void ImageTracerTracesThePictureWhoseEdgeIsPickedInItsPlace()
+        {
+            CommandNew.Apply();
+            Drawing drw = CoreAPI.CurrentDrawing;
+            // A 200 x 120 picture, one unit a pixel, as the image reader places it (behind its subscription check):
+            // a dark 60 x 50 block whose top is 60 pixels down.
+            var bmp = new System.Drawing.Bitmap(200, 120);
+            using (var g = System.Drawing.Graphics.FromImage(bmp))
+            {
+                g.Clear(System.Drawing.Color.White);
+                g.FillRectangle(System.Drawing.Brushes.Black, 120, 60, 60, 50);
+            }
+            CoreAPI.AddEntity(drw, new EntityImage(bmp, 0, 0, 0, 1, 1));
+            Run(Registered("DALVEREX.DORROTRA.CommandZoomExtents"));
+            Run(Registered("DALVEREX.DORROTRA.CAD.ImageTracer.CommandImageTracer"), Shown, Pick(0, 60));
+            Extents2d traced = Entities(drw).OfType<EntityPoly>().Single().Poly.Extents;
+            Assert.Equal("120 10 180 60", string.Join(" ", new[] { traced.Left, traced.Bottom, traced.Right, traced.Top }.Select(v => Math.Round(v, 6))));
+        }
     }
 }
