@@ -89,5 +89,48 @@ namespace Tests.Host
             Extents2d traced = Entities(drw).OfType<EntityPoly>().Single().Poly.Extents;
             Assert.Equal("120 10 180 60", string.Join(" ", new[] { traced.Left, traced.Bottom, traced.Right, traced.Top }.Select(v => Math.Round(v, 6))));
         }
+
+        [Fact]
+        public void OrganizerInsertsTheRecordsFileLooseAtThePickedPoint()
+        {
+            // The organizer on its SQLite file: a record for the current drawing's machine and
+            // material, its geometry an ActiveCad file (a line and a quarter arc) in the organizer folder.
+            SystemVariables sv = CoreAPI.SystemVariables;
+            bool before = sv.OrganizerUseMySQL;
+            try
+            {
+                sv.OrganizerUseMySQL = false;
+                CommandNew.Apply();
+                var mac2 = Cam2d2.CamAPI.Variables.Mac2 = new Cam2d2.Machine2();
+                var mat2 = Cam2d2.CamAPI.Variables.Mat2 = new Cam2d2.Material2();
+                DALVEREX.DORROTRA.Organizer.OrganizerForm.UpdateDatabase();
+                int id = DALVEREX.DORROTRA.DB.DBSQLite3.Create(CoreAPI.PathShared + @"\organizer.mdb").Insert("Drawings", new DALVEREX.DORROTRA.DB.Row
+                {
+                    ["PartName"] = "Plate", ["Quantity"] = 4, ["Material"] = mat2.Name, ["Quality"] = mat2.SelectedQuality.Name,
+                    ["Thickness"] = mat2.Thickness, ["Machine"] = mac2.Name, ["Type"] = (int)mac2.Type,
+                });
+                System.IO.Directory.CreateDirectory(CoreAPI.PathShared + "Organizer");
+                using (var bw = new System.IO.BinaryWriter(System.IO.File.Create(CoreAPI.PathShared + "Organizer/" + id + ".acd")))
+                {
+                    bw.Write("ACD:2DFILE ".ToCharArray());
+                    foreach (int v in new[] { 0, 0, 0, 0, 0 }) bw.Write(v);
+                    foreach (double v in new[] { 0.0, 0.0, 100.0, 100.0 }) bw.Write(v);
+                    bw.Write(0); bw.Write(0); bw.Write(1.0); bw.Write(1.0);
+                    bw.Write(1); bw.Write(1); bw.Write((byte)'0'); bw.Write(7); bw.Write(true); bw.Write(0); bw.Write(0);
+                    bw.Write(2);
+                    bw.Write(3); foreach (double v in new[] { 0.0, 0.0, 10.0, 0.0 }) bw.Write(v); bw.Write(0); bw.Write(1); bw.Write(0);
+                    bw.Write(5); foreach (double v in new[] { 0.0, 0.0, Math.PI / 2, 10.0, 0.0 }) bw.Write(v); bw.Write(0); bw.Write(1); bw.Write(0);
+                }
+                // Behind the organizer command's licence check, once its dialog gives back the record checked.
+                object cmd = Registered("DALVEREX.DORROTRA.Organizer.CommandOrganizer");
+                MethodInfo insert = cmd.GetType().GetMethod("InsertParts", BindingFlags.NonPublic | BindingFlags.Instance);
+                Drawing drw = CoreAPI.CurrentDrawing;
+                Run(new Behind(() => insert.Invoke(cmd, new object[] { new List<int> { id } })), Shown, Pick(500, 300));
+                Assert.Same(drw, CoreAPI.CurrentDrawing);
+                Assert.Equal(new[] { "EntityLine 500 300 510 300", "EntityArc 500 300 510 310" },
+                    Entities(drw).Select(e => e.GetType().Name + " " + string.Join(" ", new[] { e.Extents.Left, e.Extents.Bottom, e.Extents.Right, e.Extents.Top }.Select(v => Math.Round(v, 6)))));
+            }
+            finally { sv.OrganizerUseMySQL = before; }
+        }
     }
 }
