@@ -69,10 +69,10 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// A point; with the default key, the default point (when given).
+        /// A point; with the default key, the default point (when given); basept draws a rubber band.
         /// </summary>
-        public static InputResult GetPoint(out Point2d pt, Point2d basept, string prompt, PaintDelegate paint = null,
-            Point2d defaultpoint = null, GetPointFlags flags = GetPointFlags.None)
+        public static InputResult GetPoint(out Point2d pt, Point2d defaultpoint, string prompt, PaintDelegate paint = null,
+            Point2d basept = null, GetPointFlags flags = GetPointFlags.None)
         {
             pt = null;
             InputPointPaint input = new InputPointPaint(basept, flags, paint);
@@ -368,7 +368,7 @@ namespace DALVEREX.DORROTRA
         /// A point, or one of the caller's options (chosen: then OK with no point); snap tells how
         /// the point was snapped.
         /// </summary>
-        public static InputResult GetPoint(out Point2d pt, Point2d basept, string prompt, PaintDelegate paint, Point2d defaultpoint,
+        public static InputResult GetPoint(out Point2d pt, Point2d defaultpoint, string prompt, PaintDelegate paint, Point2d basept,
             GetPointFlags flags, out ObjectSnapType snap, List<CmdOption> options, out CmdOption chosen)
         {
             pt = null;

@@ -1,0 +1,41 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// Faults seen using the CAD host's commands in the running program, each where the use met it.
+    /// </summary>
+    [Collection("Program")]
+    public class HostUseTests
+    {
+        static Drawing NewDrawing()
+        {
+            CommandNew.Apply();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        static Func<bool> P(double x, double y) => Later(Pick(x, y));
+
+        static Func<bool> K(Keys key) => Later(Key(key));
+
+        [Fact]
+        public void ScaleTakesTheSelectionsCentreAsBasePointOnTheDefaultKey()
+        {
+            Drawing drw = NewDrawing();
+            var line = new EntityLine(0, 0, 4, 0) { Selected = true };
+            CoreAPI.AddEntity(drw, line);
+            // Return at the base point takes the offered centre (2,0); the pick 3 away scales by 3.
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandScale"), K(Keys.Enter), P(2, 3));
+            Line2d l = drw.ModelSpace.Data.Entities.OfType<EntityLine>().Single().Line;
+            Assert.Equal(-4, l.Start.x, 6);
+            Assert.Equal(8, l.End.x, 6);
+        }
+    }
+}
