@@ -37,5 +37,14 @@ namespace Tests.Host
             Assert.Equal(-4, l.Start.x, 6);
             Assert.Equal(8, l.End.x, 6);
         }
+
+        [Fact]
+        public void PolygonTakesTheOfferedEdgeCountOnTheDefaultKey()
+        {
+            Drawing drw = NewDrawing();
+            int edges = CadAPI.Variables.NGonEdges;
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandNGon"), K(Keys.Enter), P(0, 0), P(5, 0));
+            Assert.Equal(edges, drw.ModelSpace.Data.Entities.OfType<EntityPoly>().Single().Poly.NodeCount);
+        }
     }
 }

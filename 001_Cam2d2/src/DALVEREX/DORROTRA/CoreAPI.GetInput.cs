@@ -205,7 +205,7 @@ namespace DALVEREX.DORROTRA
                 if (IsDefaultKey(ke))
                 {
                     EchoLine(ValueString(Value));
-                    this.InputResult = InputResult.Default;
+                    this.InputResult = InputResult.OK;
                 }
                 else if (ke.KeyCode == System.Windows.Forms.Keys.Escape)
                 {
@@ -273,7 +273,8 @@ namespace DALVEREX.DORROTRA
 
         /// <summary>
         /// A number between min and max (either may be null); the default key keeps value and
-        /// returns Default. def is the default shown in the prompt (the value when null).
+        /// returns OK as a typed value does (callers go on only on OK). def is the default shown
+        /// in the prompt (the value when null).
         /// </summary>
         public static InputResult GetDouble(ref double value, string prompt, double? min = null, double? max = null, string def = null)
         {
