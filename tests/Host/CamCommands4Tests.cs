@@ -210,6 +210,17 @@ namespace Tests.Host
         public void OpenRestSheetMakesTheScrapDrawingOfTheMaterial() => OpensTheMaterialsSheetDrawing(CommandOpenRestSheet.OpenSheet);
 
         [Fact]
+        public void RunScriptRunsTheChosenLispFile()
+        {
+            string folder = Folder("script");
+            string script = Path.Combine(folder, "s.lsp"), output = Path.Combine(dir, "script.txt");
+            File.Delete(output);
+            File.WriteAllText(script, "(setq f (open \"" + output + "\" \"w\")) (write-line \"ran\" f) (close f)\n");
+            Run(Command("CommandRunScript"), FileName(script));
+            Assert.Equal("ran", File.ReadAllText(output).Trim());
+        }
+
+        [Fact]
         public void PartBrowserOpensItsWindowBesideTheDrawing()
         {
             NewCamDrawing();
@@ -232,6 +243,38 @@ namespace Tests.Host
             Assert.Equal("7", lines[3]);
             // The start, a move to each corner, the end.
             Assert.Equal(4 + 1 + 4 + 1 + 1, lines.Length);
+        }
+
+        [Fact]
+        public void SheetcelSkipsAnUnreadableDrawingAndSavesTheTableHeader()
+        {
+            // The folder is the "sheetcelpath" text (the key itself: no language table here), under
+            // the current folder. A drawing with sheets can't be made here (the drawing file's XML
+            // tag names are hidden strings), so the folder holds one file no reader takes.
+            string root = Folder("sheetcel"), cwd = Environment.CurrentDirectory;
+            Directory.CreateDirectory(Path.Combine(root, "sheetcelpath", "sub"));
+            File.WriteAllText(Path.Combine(root, "sheetcelpath", "sub", "s.dig"), "no drawing");
+            string table = Path.Combine(Folder("sheetcelout"), "t.txt");
+            NewCamDrawing();
+            Environment.CurrentDirectory = root;
+            try { Run(Command("CommandSheetcel"), FileName(table)); }
+            finally { Environment.CurrentDirectory = cwd; }
+            Assert.StartsWith("sheetcelpart1sheetcelpart1sep", File.ReadAllLines(table).Single());
+        }
+
+        static string Plt(string folder)
+        {
+            string file = Path.Combine(Folder(folder), "p1.plt");
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,0,4000,2000,0,2000,0,0;PU;");
+            return file;
+        }
+
+        [Fact]
+        public void ImportAsPartAsksForTheFilesThenItsLicenceCheckRefuses()
+        {
+            Drawing drw = NewCamDrawing();
+            Run(Command("CommandImportAsPart"), FileName(Plt("importaspart")));
+            Assert.Empty(drw.ModelSpace.Data.Entities);
         }
     }
 }

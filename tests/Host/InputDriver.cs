@@ -46,20 +46,36 @@ namespace Tests.Host
             return true;
         };
 
-        /// <summary>Once a file dialog is open: types the name and presses its Open/Save button.</summary>
-        public static Func<bool> FileName(string path) => () =>
+        /// <summary>
+        /// Once a file dialog is open: goes to the file's folder, then types the name and presses its
+        /// Open/Save button. The dialog opens on the folder that the last one on this machine showed
+        /// (~/.mono/mwf_config, shared by every run): once that folder is gone it opens on the desktop
+        /// (none here), and while it shows a folder that does not exist it refuses every name.
+        /// </summary>
+        public static Func<bool> FileName(string path)
         {
-            Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
-            if (form == null) return false;
-            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
-            object dlg = form.GetType().GetField("owner", all).GetValue(form);
-            // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
-            object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
-            if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
-            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
-            ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
-            return true;
-        };
+            bool there = false;
+            return () =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
+                if (form == null) return false;
+                const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+                object dlg = form.GetType().GetField("owner", all).GetValue(form);
+                // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
+                object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
+                if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
+                if (!there)
+                {
+                    object view = typeof(FileDialog).GetField("mwfFileView", all).GetValue(dlg);
+                    view.GetType().GetMethod("ChangeDirectory", new[] { typeof(object), typeof(string) }).Invoke(view, new object[] { null, System.IO.Path.GetDirectoryName(path) });
+                    there = true;
+                    return false;
+                }
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dlg)).Text = path;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dlg)).PerformClick();
+                return true;
+            };
+        }
 
         /// <summary>The command of that class as the program registered it, else made as the program makes it.</summary>
         public static IUserCommand Registered(string type)
