@@ -270,11 +270,21 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void ImportAsPartAsksForTheFilesThenItsLicenceCheckRefuses()
+        public void ImportAsPartAsksForTheFilesAndJustBehindItsLicenceCheckMakesThePartOfTheOutline()
         {
             Drawing drw = NewCamDrawing();
-            Run(Command("CommandImportAsPart"), FileName(Plt("importaspart")));
+            string plt = Plt("importaspart");
+            Run(Command("CommandImportAsPart"), FileName(plt));
             Assert.Empty(drw.ModelSpace.Data.Entities);
+            // Behind the check, what Apply does with the file: placed (the default key: at the origin)
+            // as loose entities, which are joined and made a part named after the file.
+            Run(new Behind(() =>
+            {
+                Assert.True(CoreAPI.InsertFile(plt, Guid.NewGuid().ToString(), null, true, true, true, true));
+                CamAPI.CreatePartAuto(new CommandCreatePart.JoinEntities().Compute(drw.ModelSpace.Data.Entities.ToList(), new Set<Entity>()), "p1");
+            }), Key(Keys.Enter));
+            Extents2d outline = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Single().Extents;
+            Assert.Equal("100 50", Math.Round(outline.Width, 6) + " " + Math.Round(outline.Height, 6));
         }
     }
 }
