@@ -316,7 +316,7 @@ namespace Tests.Host
                 BevelJobsTests.Run(frm, "ExportMesh", BevelJobsTests.Pick(1, 1), () =>
                 {
                     Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.GetType().DeclaringType == typeof(CommonDialog));
-                    if (f == null) return false;
+                    if (f == null || InputDriver.Listing(f)) return false;
                     asked = true;
                     f.DialogResult = DialogResult.Cancel;
                     return true;

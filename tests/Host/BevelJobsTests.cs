@@ -596,7 +596,7 @@ namespace Tests.Host
                 Run(frm, name, () =>
                 {
                     Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.GetType().DeclaringType == typeof(CommonDialog));
-                    if (f == null) return false;
+                    if (f == null || InputDriver.Listing(f)) return false;
                     asked = true;
                     f.DialogResult = DialogResult.Cancel;
                     return true;

@@ -47,6 +47,17 @@ namespace Tests.Host
         };
 
         /// <summary>
+        /// Whether the folder listing thread of a file dialog's window still runs: it posts to the
+        /// window, and throws (ending the runner) once that is closed, so no step ends it before.
+        /// </summary>
+        public static bool Listing(Form dialog)
+        {
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+            object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dialog.GetType().GetField("owner", all).GetValue(dialog));
+            return (vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true;
+        }
+
+        /// <summary>
         /// Once a file dialog is open: goes to the file's folder, then types the name and presses its
         /// Open/Save button. The dialog opens on the folder that the last one on this machine showed
         /// (~/.mono/mwf_config, shared by every run): once that folder is gone it opens on the desktop
@@ -58,12 +69,9 @@ namespace Tests.Host
             return () =>
             {
                 Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
-                if (form == null) return false;
+                if (form == null || Listing(form)) return false;
                 const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
                 object dlg = form.GetType().GetField("owner", all).GetValue(form);
-                // Not before the dialog's folder listing thread is done: it posts to the dialog, and throws once that is closed.
-                object vfs = typeof(FileDialog).GetField("vfs", all).GetValue(dlg);
-                if ((vfs.GetType().GetField("worker", all).GetValue(vfs) as System.Threading.Thread)?.IsAlive == true) return false;
                 if (!there)
                 {
                     object view = typeof(FileDialog).GetField("mwfFileView", all).GetValue(dlg);
