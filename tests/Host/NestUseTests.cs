@@ -27,16 +27,17 @@ namespace Tests.Host
             return CoreAPI.CurrentDrawing;
         }
 
-        static void Shot(string name)
+        // The CNS nest as the dialog's Perform nest and the result form's OK run it.
+        static void CnsNest(LinkListNode<Entity> part, LinkListNode<Entity> sheet, params LinkListNode<Entity>[] obstacles)
         {
-            string dir = Environment.GetEnvironmentVariable("NESTUSE_SHOTS");
-            if (dir == null) return;
-            if (!Program.MainForm.Visible) { Program.MainForm.Show(); Program.MainForm.WindowState = System.Windows.Forms.FormWindowState.Maximized; }
-            for (int i = 0; i < 20; i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(50); }
-            DirectDrawUtil.ZoomExtents(CoreAPI.CurrentDrawing);
-            Program.MainForm.Refresh();
-            for (int i = 0; i < 20; i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(50); }
-            System.Diagnostics.Process.Start("mono", "/work/tools/shot.exe " + dir + "/" + name + ".png 1280 1024").WaitForExit();
+            Assembly asm = typeof(NestCNSMelbelia.LISPMelbelia).Assembly;
+            Type form1 = asm.GetType("NestCNSMelbelia.Form1"), result = asm.GetType("NestCNSMelbelia.ResultForm");
+            object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { sheet }, obstacles.ToList(), false, false, false);
+            form1.GetMethod("Respond", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { LTF.PerformNest });
+            object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm),
+                form1.GetField("dictsheets").GetValue(frm), form1.GetField("Settings").GetValue(frm), false);
+            result.GetMethod("Compute", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(res, null);
+            result.GetMethod("Accept", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(res, null);
         }
 
         // CNS nest (the dialog's Perform nest, the result's OK) on a sheet with a hole: the
@@ -48,16 +49,7 @@ namespace Tests.Host
             LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 4, "P");
             var holed = new Region2d { new Extents2d(0, 0, 100, 50).ToPoly(), new Extents2d(35, 5, 65, 45).ToPoly() };
             LinkListNode<Entity> sheet = CamAPI.CreateSheet(holed, 0, "S");
-            Assembly asm = typeof(NestCNSMelbelia.LISPMelbelia).Assembly;
-            Type form1 = asm.GetType("NestCNSMelbelia.Form1"), result = asm.GetType("NestCNSMelbelia.ResultForm");
-            var none = new List<LinkListNode<Entity>>();
-            object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { sheet }, none, false, false, false);
-            form1.GetMethod("Respond", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { LTF.PerformNest });
-            object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm),
-                form1.GetField("dictsheets").GetValue(frm), form1.GetField("Settings").GetValue(frm), false);
-            result.GetMethod("Compute", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(res, null);
-            result.GetMethod("Accept", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(res, null);
-            Shot("cns-holed-sheet");
+            CnsNest(part, sheet);
 
             List<Extents2d> placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != part.Data).Select(e => e.Extents).ToList();
             Assert.Equal(4, placed.Count);
@@ -76,16 +68,7 @@ namespace Tests.Host
             LinkListNode<Entity> onsheet = CamAPI.CreatePart(new Extents2d(0, 0, 30, 20).ToPoly(), 1, "Q");
             LinkListNode<Entity> outline = CadAPI.AddPoly(new Extents2d(70, 0, 100, 50).ToPoly(), 1);
             var before = drw.ModelSpace.Data.Entities.ToList();
-            Assembly asm = typeof(NestCNSMelbelia.LISPMelbelia).Assembly;
-            Type form1 = asm.GetType("NestCNSMelbelia.Form1"), result = asm.GetType("NestCNSMelbelia.ResultForm");
-            object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { sheet },
-                new List<LinkListNode<Entity>> { onsheet, outline }, false, false, false);
-            form1.GetMethod("Respond", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { LTF.PerformNest });
-            object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm),
-                form1.GetField("dictsheets").GetValue(frm), form1.GetField("Settings").GetValue(frm), false);
-            result.GetMethod("Compute", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(res, null);
-            result.GetMethod("Accept", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(res, null);
-            Shot("cns-obstacles");
+            CnsNest(part, sheet, onsheet, outline);
 
             List<Extents2d> placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => !before.Contains(e)).Select(e => e.Extents).ToList();
             Assert.NotEmpty(placed);
@@ -94,6 +77,54 @@ namespace Tests.Host
                 Assert.True(b.Right <= 70 + 1e-6, $"({b.Left}, {b.Bottom}, {b.Right}, {b.Top}) over the outline");
                 Assert.True(b.Left >= 30 - 1e-6 || b.Bottom >= 20 - 1e-6, $"({b.Left}, {b.Bottom}, {b.Right}, {b.Top}) over the part");
             }
+        }
+
+        // Fenlatra rectangle nest (the LISP nest of rectangles, from just behind its licence
+        // check): each sheet lists its parts' name, origin and angle; the parts laid out so lie
+        // on the sheet within its border, apart.
+        [Fact]
+        public void FenlatraNestListsPartsThatLieOnTheSheet()
+        {
+            var parts = new List<List<object>> { new List<object> { "A", 30.0, 20.0, 4, true }, new List<object> { "B", 45.0, 10.0, 2, true } };
+            List<List<List<object>>> sheets = new Fenlatra.Nest.FenlatraRectNest().NestLisp(100, 50, 2, 0, parts);
+            var boxes = new List<Extents2d>();
+            foreach (List<object> r in sheets[0])
+            {
+                Extents2d e = (string)r[0] == "A" ? new Extents2d(0, 0, 30, 20) : new Extents2d(0, 0, 45, 10);
+                e.Transform(Matrix2d.CreateRotation((double)r[3]) * Matrix2d.CreateTranslation((double)r[1], (double)r[2]));
+                boxes.Add(e);
+            }
+            Assert.Equal(new[] { 6 }, sheets.Select(s => s.Count).ToArray());
+            for (int i = 0; i < boxes.Count; i++)
+            {
+                Assert.True(new Extents2d(2 - 1e-6, 2 - 1e-6, 98 + 1e-6, 48 + 1e-6).Contains(boxes[i]), $"({boxes[i].Left}, {boxes[i].Bottom}, {boxes[i].Right}, {boxes[i].Top})");
+                for (int j = 0; j < i; j++)
+                    Assert.False(boxes[i].Left < boxes[j].Right - 1e-6 && boxes[j].Left < boxes[i].Right - 1e-6 && boxes[i].Bottom < boxes[j].Top - 1e-6 && boxes[j].Bottom < boxes[i].Top - 1e-6);
+            }
+        }
+
+        // CNS nest of an L-shaped part, its rotation automatic, on a sheet that takes all copies only
+        // with one turned: the copies put in the drawing lie on the sheet and apart (their outlines).
+        [Fact]
+        public void CnsNestPutsTurnedLShapedPartsOnTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            var l = new Poly2d();
+            foreach (var p in new[] { new Point2d(-500, -500), new Point2d(-470, -500), new Point2d(-470, -490), new Point2d(-490, -490), new Point2d(-490, -480), new Point2d(-500, -480) })
+                l.Add(p);
+            l.Closed = true;
+            LinkListNode<Entity> part = CamAPI.CreatePart(l, 4, "L");
+            ((EntityPart)part.Data).Part.Part.Rot = NestCNSMelbelia.RotSteps.Auto;
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 50, 65).ToPoly(), 0, "S");
+            CnsNest(part, sheet);
+
+            var placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != part.Data).Select(e => new Region2d(e.CollisionGeometry(true, true, true, false))).ToList();
+            var all = new Region2d();
+            foreach (Region2d r in placed)
+                all = all.Union(r);
+            Assert.Equal(4, placed.Count);
+            Assert.Equal(4 * 400, all.Area, 3);
+            Assert.True(new Extents2d(-1e-6, -1e-6, 50 + 1e-6, 65 + 1e-6).Contains(all.Extents), $"({all.Extents.Left}, {all.Extents.Bottom}, {all.Extents.Right}, {all.Extents.Top})");
         }
     }
 }

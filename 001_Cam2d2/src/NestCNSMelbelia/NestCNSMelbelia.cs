@@ -581,7 +581,7 @@ namespace NestCNSMelbelia
                 ForceFlip = false;
             }
 
-            if(RotationStep == RotSteps.RUser)
+            if(RotationStep == RotSteps.Auto)
             {
                 // With ForceFlip set, each allowed rotation is added as a specific authorization
                 // with the mirror flag fixed to true. Without it, the general authorization uses
@@ -694,7 +694,7 @@ namespace NestCNSMelbelia
 
 
 
-        RotSteps rotationstep = RotSteps.RUser;
+        RotSteps rotationstep = RotSteps.Auto;
         [RefreshProperties(RefreshProperties.All)]
         [Browsable(true)]
         [ReadOnly(false)]
