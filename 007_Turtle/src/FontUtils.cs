@@ -66,7 +66,7 @@ namespace Turtle
                 FontStyle fontstyle = FindAFontStyle(fontfamily, bold, italic);
 
                 // Measure the height using GraphicsPath
-                float drawingsize;
+                float drawingsize, baseline;
                 using (System.Drawing.Drawing2D.GraphicsPath gpath = new System.Drawing.Drawing2D.GraphicsPath())
                 {
                     string testchar = "H";
@@ -77,13 +77,18 @@ namespace Turtle
                     // high at size 1, the size becomes about 1.43.
                     drawingsize = drawingsize / bounds.Height * drawingsize; // Norm to 1 unit high letter H
                     gfxfont = new Font(fontname, drawingsize, fontstyle, GraphicsUnit.Pixel);
+                    // Where the layout puts the baseline (the foot of the H): the cell ascent on GDI+,
+                    // rounded up to a whole pixel by Mono's libgdiplus.
+                    gpath.Reset();
+                    gpath.AddString(testchar, fontfamily, (int)fontstyle, drawingsize, Point.Empty, StringFormat.GenericTypographic);
+                    baseline = gpath.GetBounds().Bottom;
                 }
 
                 // Design units per em, divided by the pixel size, convert family metrics into the
                 // same H-normalised unit as the font.
                 double ems_per_meter = (double)fontfamily.GetEmHeight(fontstyle) / gfxfont.Size;
                 double linespace = fontfamily.GetLineSpacing(fontstyle) / ems_per_meter;
-                double ascent = fontfamily.GetCellAscent(fontstyle) / ems_per_meter;
+                double ascent = baseline;
                 double descent = fontfamily.GetCellDescent(fontstyle) / ems_per_meter;
 
                 f = new CachedFont(gfxfont, linespace, ascent, descent);
@@ -209,11 +214,11 @@ namespace Turtle
             dx = dy = 0;
             // First handle vertical alignment
             if ((align & TextAlign.Baseline) != 0)
-                dy = 0; // Have already the fonts baseline in origo
+                dy = -cf.AscentPixels * size; // The glyphs are laid out from the top of the line, the baseline an ascent below
             else if ((align & TextAlign.Middle) != 0)
                 dy = -cf.LineSpacingPixels / 2 * size;
             else if ((align & TextAlign.Top) != 0)
-                dy = -cf.AscentPixels * size;
+                dy = 0;
             else
                 dy = -cf.LineSpacingPixels * size;
 
