@@ -208,9 +208,9 @@ namespace Cam2d2.Bev5xV2
                     s.ToolPos.FixedOffset = pierceHeight;
                     
                     s.Piercing = Piercing;
-                    // Quality is for contours running Right, and QualityInternal is for the other
-                    // direction.
-                    s.Quality = p2d.Direction == DALVEREX.Genamo.Direction.Right ? Quality : QualityInternal;
+                    // Quality is for outer contours (counter clockwise), and QualityInternal is for
+                    // holes.
+                    s.Quality = p2d.Direction == DALVEREX.Genamo.Direction.Left ? Quality : QualityInternal;
                     s.TiltedPiercing = TiltedPiercing;
 
                     s.Overcut = Overcut;

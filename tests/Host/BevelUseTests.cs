@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Cam2d2;
+using Cam2d2.Bev5xV2;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The 5-axis bevel editor used as a user uses it on a model made in it (see BevelJobsTests for
+    /// how the editor is opened just behind its licence check and driven).
+    /// </summary>
+    [Collection("Program")]
+    public class BevelUseTests
+    {
+        /// <summary>The edges of a block: its top and bottom outlines and the upright edges.</summary>
+        static void AddBlockEdges(double x, double y, double w, double h, double z)
+        {
+            var corners = new[] { new Point3D(x, y, 0), new Point3D(x + w, y, 0), new Point3D(x + w, y + h, 0), new Point3D(x, y + h, 0), new Point3D(x, y, 0) };
+            foreach (double zz in new[] { z, 0 })
+                BevAPI.Viewport.Add(new LinearPath(corners.Select(c => new Point3D(c.X, c.Y, zz)).ToArray()), System.Drawing.Color.Red);
+            foreach (Point3D c in corners.Skip(1))
+                BevAPI.Viewport.Add(new Line(c.X, c.Y, 0, c.X, c.Y, z), System.Drawing.Color.Red);
+        }
+
+        /// <summary>
+        /// The automatic toolpaths of a plate with a hole: the outline is cut at the quality chosen
+        /// for external contours, the hole at the one for internal contours.
+        /// </summary>
+        [Fact]
+        public void AutoToolPathCutsTheOutlineAtTheExternalQualityAndTheHoleAtTheInternal()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges(0, 0, 60, 40, 10);
+                AddBlockEdges(20, 10, 20, 20, 10);
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f =>
+                {
+                    ((ComboBox)BevelJobsTests.Field(f, "cQuality")).SelectedItem = Quality.Fine;
+                    ((ComboBox)BevelJobsTests.Field(f, "cQualityInternal")).SelectedItem = Quality.Rough;
+                }));
+                List<EntityToolPath> tps = BevelJobsTests.All<EntityToolPath>();
+                Assert.Equal(2, tps.Count);
+                // The outline's top contour is the longer one.
+                EntityToolPath outer = tps.OrderBy(t => t.GetBlock().TopCurve.Length).Last(), hole = tps.First(t => t != outer);
+                Assert.Equal(Quality.Fine, outer.Settings.Quality);
+                Assert.Equal(Quality.Rough, hole.Settings.Quality);
+            }
+        }
+    }
+}
