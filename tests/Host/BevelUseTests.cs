@@ -51,5 +51,48 @@ namespace Tests.Host
                 Assert.Equal(Quality.Rough, hole.Settings.Quality);
             }
         }
+
+        /// <summary>
+        /// The face picked on a model's surface (its outline filled by PrimSurface) gives the contour
+        /// round the face, as the contour window's face selection makes it.
+        /// </summary>
+        [Fact]
+        public void CurvesOfThePickedFaceFollowItsOutline()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new LinearPath(new Point3D(-3, -2, 0), new Point3D(3, -2, 0), new Point3D(3, 2, 0), new Point3D(-3, 2, 0), new Point3D(-3, -2, 0)), System.Drawing.Color.Red);
+                BevelJobsTests.Run(frm, "PrimSurface", BevelJobsTests.SelectAll);
+                // The face selection runs inside the button's click: given from its own timer (see InputDriver.Later).
+                BevelJobsTests.Run(frm, "Curves", InputDriver.Later(BevelJobsTests.Window<ContourForm>(f => BevelJobsTests.Click(f, "button3"))),
+                    BevelJobsTests.Pick(0, 0), BevelJobsTests.Key(Keys.Return), BevelJobsTests.Window<ContourForm>(f => BevelJobsTests.Click(f, "button7")));
+                Assert.Equal(20, Assert.Single(BevelJobsTests.All<EntityContour>()).Length(), 3);
+            }
+        }
+
+        /// <summary>
+        /// A toolpath renamed in the toolpath window takes the name, and the list is repainted
+        /// without an error (the window's name box does this when it is left or the window closes).
+        /// </summary>
+        [Fact]
+        public void RenamingTheToolpathInItsWindowTakesTheName()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges(0, 0, 60, 40, 10);
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+                Exception thrown = null;
+                BevelJobsTests.Run(frm, "ToolPath", BevelJobsTests.Window<ToolpathForm>(f =>
+                {
+                    ((ListBox)BevelJobsTests.Field(f, "listBox1")).SelectedIndex = 0;
+                    ((TextBox)BevelJobsTests.Field(f, "TName")).Text = "Bevel";
+                    try { f.GetType().GetMethod("textBox1_Validated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty }); }
+                    catch (System.Reflection.TargetInvocationException e) { thrown = e.InnerException; }
+                    BevelJobsTests.Click(f, "CloseBtn");
+                }));
+                Assert.Null(thrown);
+                Assert.Equal("Bevel", Assert.Single(BevelJobsTests.All<EntityToolPath>()).Settings.Name);
+            }
+        }
     }
 }

@@ -102,9 +102,9 @@ namespace Cam2d2.Bev5xV2
             // picking a plane or splitting a path.
             if (!skiprecalc)
                 p.Recalculate();
-            // ListBox.Invalidate is not public, so it is called through reflection to force an
+            // ListBox.Invalidate is called through reflection (public or not) to force an
             // owner-draw repaint of every row after settings change.
-            typeof(ListBox).InvokeMember("Invalidate", System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, listBox1, new object[0]);
+            typeof(ListBox).InvokeMember("Invalidate", System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, listBox1, new object[0]);
         }
         void CutType_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -244,7 +244,7 @@ namespace Cam2d2.Bev5xV2
 
             p.Settings.Name = TName.Text;
 
-            typeof(ListBox).InvokeMember("Invalidate", System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, listBox1, new object[0]);
+            typeof(ListBox).InvokeMember("Invalidate", System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, listBox1, new object[0]);
         }
 
         private void EditLeadin_Click(object sender, EventArgs e)
