@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// CAM commands whose licence check refuses (TheCamLicenceChecksRefuseWithoutALicence), run
+    /// from just behind the check: the command's own step that its Execute calls next, given the
+    /// picks, keys and dialog answers a user would, on a drawing with a part or sheet made here.
+    /// </summary>
+    [Collection("Program")]
+    public class CamBehindTests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+
+        /// <summary>The command made as the program makes it.</summary>
+        static object Command(string name) => System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Cam2d2." + name), true);
+
+        static object Call(object o, string method, params object[] args) => o.GetType().GetMethod(method, Any).Invoke(o, args);
+
+        static void Set(object o, string field, object value) => o.GetType().GetField(field, Any).SetValue(o, value);
+
+        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
+
+        static Poly2d Circle(double x, double y, double r)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x + r, y), 1);
+            pl.Add(new Point2d(x - r, y), 1);
+            pl.Closed = true;
+            return pl;
+        }
+
+        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
+
+        /// <summary>A pick with the cursor there (commands that read the cursor's place for the pick box).</summary>
+        static Func<bool> PickAt(double x, double y)
+        {
+            Func<bool> pick = Pick(x, y);
+            return () =>
+            {
+                Program.MainForm.MouseWorldPos = new Point2d(x, y);
+                return pick();
+            };
+        }
+
+        [Fact]
+        public void HolesPutsAPointOperationAtTheCentreOfThePartsRoundHole()
+        {
+            // The hole picked (as the selection hands it over) goes to the point operations of its part.
+            Drawing drw = NewCamDrawing();
+            var outline = new Region2d();
+            outline.Add(Rect(0, 0, 100, 100));
+            outline.Add(Circle(50, 50, 10));
+            var def = new PartDef(outline.NormalizeSplit()[0], "P1", 1, 0, 0);
+            int hole = def.Geometry.FindIndex(p => p.ToPoly().Area < 1000);
+            LinkListNode<Entity> node = drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(200, 0)));
+            Call(Command("CommandHoles"), "PointConnected", new List<MultiObject> { new MultiObject(node, CuttingSource.Contour, hole) }, Quality.Medium);
+            PrepPoint point = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepPoint>().Single();
+            Assert.Equal(50, point.Pos.x, 6);
+            Assert.Equal(50, point.Pos.y, 6);
+            Assert.Equal(10, point.Radius, 6);
+            Assert.Equal(hole, point.Index);
+        }
+
+        [Fact]
+        public void MarkingMarksThePickedContourOfThePart()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            object cmd = Command("CommandMarking");
+            Run(new Behind(() => Call(cmd, "CutSingle", new Set<EntityPart>(), true, true, "", false)), PickAt(50, 0));
+            PrepMark mark = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepMark>().Single();
+            Assert.Equal(CuttingSource.Contour, mark.Source);
+            Assert.Equal(0, mark.Index);
+        }
+
+        [Fact]
+        public void MicrojointsSplitsTheCutAtThePickLeavingTheJointUncut()
+        {
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef(new Region2d(Rect(0, 0, 100, 50)), "P1", 1, 0, 0);
+            var inst = new PartInstance(def);
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
+            CoreAPI.AddEntity(drw, new EntityPart(inst, new Matrix2d()));
+            object cmd = Command("CommandMicrojoints");
+            Set(cmd, "mac", CamAPI.Variables.Mac2);
+            Set(cmd, "mat", CamAPI.Variables.Mat2);
+            var joint = new Lead { Overcut = -2, Type = LeadType.Microjoint };
+            Run(new Behind(() => Call(cmd, "PerformBridge", joint, false)), Pick(50, 0));
+            List<PrepCut> cuts = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepCut>().ToList();
+            Assert.Equal(2, cuts.Count);
+            Poly2d i, o;
+            Assert.Equal(298, cuts.Sum(c => c.Cutting(out i, out o).ToPoly().Length), 6);
+        }
+    }
+}
