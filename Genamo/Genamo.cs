@@ -8658,6 +8658,7 @@ namespace DALVEREX.Genamo
 				Points.Add(new PolyPoint2d(a.Start, a.Bulge));
 			else
 				End.Bulge = a.Bulge;
+			End.Tag = a.Tag;
 			Points.Add(new PolyPoint2d(a.End, 0));
 		}
 
@@ -10284,6 +10285,13 @@ namespace DALVEREX.Genamo
 		public static Region2d Union(Region2d r, bool unused1, bool unused2)
 		{
 			Region2d res = Region2d.FromPaths(Clipper2Lib.Clipper.BooleanOp(ClipType.Union, r.ToPaths(), null, FillRule.Positive, Region2d.Precision));
+			// a node where the input has a node keeps that node's Tag
+			foreach (Poly2d p in res)
+				foreach (PolyPoint2d n in p.Points)
+					foreach (Poly2d q in r)
+						foreach (PolyPoint2d m in q.Points)
+							if (m.Tag != null && n.Tag == null && n.Distance(m) < 1e-6)
+								n.Tag = m.Tag;
 			Show(res);
 			return res;
 		}

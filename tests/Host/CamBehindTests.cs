@@ -113,5 +113,99 @@ namespace Tests.Host
             Poly2d i, o;
             Assert.Equal(298, cuts.Sum(c => c.Cutting(out i, out o).ToPoly().Length), 6);
         }
+            [Fact]
+        public void ManualRapidMovesThroughThePicksOnTheCopyOfThePickedVoidPart()
+        {
+            // The void part picked (the command's copy of it takes its place), then Rapid.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(200, 200, 10, 10), 1, "V");
+            ((EntityPart)node.Data).Part.Part.VoidPart = true;
+            Entity picked = node.Data;
+            object cmd = Command("CommandManual");
+            Set(cmd, "CurrentPart", Call(cmd, "FullCopyPart", node));
+            Set(cmd, "OldPartEnt", node);
+            Run(new Behind(() => Call(cmd, "DoRapid")), Pick(10, 0), Pick(20, 5));
+            EntityPart part = All<EntityPart>(drw).Single();
+            PrepRapid rapid = part.Part.Operations.OfType<PrepRapid>().Single();
+            Assert.Equal(2, rapid.Points.NodeCount);
+            var end = new Point2d(rapid.Points.End);
+            end.Transform(part.Matrix);
+            Assert.Equal(20, end.x, 6);
+            Assert.Equal(5, end.y, 6);
+            Assert.NotSame(picked, part);
+        }
+
+        [Fact]
+        public void IcamCalibrateKeepsThePickedPointOfEachGridPoint()
+        {
+            NewCamDrawing();
+            object cmd = Command("CommandICAMCalibrate");
+            using (var icf = new ICAMCalibrateForm())
+            {
+                // The fields filled as a user would, then what its Pick points button does.
+                ((TextBox)icf.GetType().GetField("tbID", Any).GetValue(icf)).Text = "cambehindtests";
+                ((NumericUpDown)icf.GetType().GetField("nuX", Any).GetValue(icf)).Value = 2;
+                ((NumericUpDown)icf.GetType().GetField("nuY", Any).GetValue(icf)).Value = 2;
+                Call(icf, "Apply");
+                Run(new Behind(() => Call(cmd, "PickPoints", icf)), Pick(1, 2), Pick(101, 3), Pick(2, 98), Pick(100, 100));
+                global::CaldeRo.CameraCalibration c = icf.CurrentCalibration;
+                string file = CommandICAMCalibrate.SuggestedCalibrationFileName(c);
+                try
+                {
+                    Assert.True(c.HaveValidPoints);
+                    Assert.Equal(new System.Drawing.PointF(400, 0), c.WorldPoints[1, 0]);
+                    Assert.Equal(new System.Drawing.PointF(101, 3), c.MappedPoints[1, 0]);
+                    Assert.Equal(new System.Drawing.PointF(100, 100), c.MappedPoints[1, 1]);
+                    Assert.True(global::CaldeRo.CameraCalibration.Load(file).HaveValidPoints);
+                }
+                finally { File.Delete(file); }
+            }
+        }
+
+        [Fact]
+        public void HistoryListsThePartLockedOnTheSheet()
+        {
+            NewCamDrawing();
+            var sheet = (EntitySheet)CamAPI.CreateSheet(Rect(0, 0, 300, 200), 0, "S1").Data;
+            CamAPI.CreatePart(Rect(50, 50, 100, 50), 1, "P1");
+            EntitySheet locked = CommandLockSheet.Lock(sheet, true);
+            ListView list = null;
+            Run(new Behind(() => ((CommandHistory)Command("CommandHistory")).Apply(new List<EntitySheet> { locked })),
+                Dialog<HistoryForm>(f => list = f.Controls.OfType<ListView>().Single()));
+            Assert.Equal("P1", list.Items.Cast<ListViewItem>().Single().SubItems[3].Text);
+        }
+
+        [Fact]
+        public void DefineBevelUniformKeepsTheOutlineOnTopAndGrowsTheBottomByTheBevel()
+        {
+            NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            // The outline picked, then its start point; 30 degrees (45 the machine's most).
+            Run(new Behind(() => Call(Command("CommandDefineBevel"), "AddUniformBevel", node, 30.0, 45.0)), Pick(50, 0), Key(Keys.Enter), Pick(0, 0));
+            PartDef def = ((EntityPart)node.Data).Part.Part;
+            Assert.Single(def.Advanced);
+            Extents2d top = def.Geometry[0].ToPoly().Extents, bottom = def.OtherObjects.Single().ToPoly().Extents;
+            Assert.Equal(100, top.Width, 6);
+            Assert.Equal(50, top.Height, 6);
+            // Each side 10 * tan(30 degrees) out.
+            Assert.Equal(100 + 20 * Math.Tan(Math.PI / 6), bottom.Width, 4);
+            Assert.Equal(50 + 20 * Math.Tan(Math.PI / 6), bottom.Height, 4);
+        }
+
+        [Fact]
+        public void InlayFindsTheTwoEqualPiecesTheLineCutsTheSquareInto()
+        {
+            object cmd = Command("CommandInlay");
+            var segs = new List<Arc2d>();
+            foreach (Arc2d a in Rect(0, 0, 100, 100)) segs.Add(a);
+            segs.Add(new Arc2d(new Point2d(50, 0), new Point2d(50, 100), 0));
+            var faces = (List<Poly2d>)Call(cmd, "FindFaces", segs);
+            var parts = (List<Region2d>)Call(cmd, "ExtractParts", faces);
+            var similar = (System.Collections.IList)Call(cmd, "FindSimilarParts", parts);
+            Assert.Equal(2, parts.Count);
+            Assert.All(parts, p => Assert.Equal(5000, p.Area, 6));
+            Assert.Equal(2, ((InlayPart)similar.Cast<object>().Single()).ids.Count);
+        }
     }
 }

@@ -153,10 +153,10 @@ namespace Cam2d2
       double maxoffset = Math.Abs(thick * Math.Tan(maxang));
 
       newpoly.Clean(0.001);
-      var hole = newpoly.Direction == Direction.CCW;
-      // Holes offset the other way, so the sign is flipped before the polyline is forced to CW.
+      var hole = newpoly.Direction == Direction.CW;
+      // Holes offset the other way, so the sign is flipped before the polyline is forced to CCW.
       if (hole) offdist = -offdist;
-      newpoly.Direction = Direction.CW;
+      newpoly.Direction = Direction.CCW;
       var pl2 = OffsetRuled(newpoly, offdist, maxoffset, true);
 
       // The first offset node is kept so the later splits can restart both contours near the same
