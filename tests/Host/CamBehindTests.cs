@@ -89,7 +89,9 @@ namespace Tests.Host
             Drawing drw = NewCamDrawing();
             CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
             object cmd = Command("CommandMarking");
-            Run(new Behind(() => Call(cmd, "CutSingle", new Set<EntityPart>(), true, true, "", false)), PickAt(50, 0));
+            Point2d cursor = Program.MainForm.MouseWorldPos;
+            try { Run(new Behind(() => Call(cmd, "CutSingle", new Set<EntityPart>(), true, true, "", false)), PickAt(50, 0)); }
+            finally { Program.MainForm.MouseWorldPos = cursor; }
             PrepMark mark = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepMark>().Single();
             Assert.Equal(CuttingSource.Contour, mark.Source);
             Assert.Equal(0, mark.Index);
@@ -206,6 +208,53 @@ namespace Tests.Host
             Assert.Equal(2, parts.Count);
             Assert.All(parts, p => Assert.Equal(5000, p.Area, 6));
             Assert.Equal(2, ((InlayPart)similar.Cast<object>().Single()).ids.Count);
+        }
+            /// <summary>Once the form of type T is open and has run its Shown handler (ready says so): filled, then closed with OK.</summary>
+        static Func<bool> Shown<T>(Func<T, bool> ready, Action<T> fill) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+            if (form == null || !ready(form)) return false;
+            fill(form);
+            form.DialogResult = DialogResult.OK;
+            return true;
+        };
+
+        static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
+
+        [Fact]
+        public void CuttingParametersOkPutsTheEditedSetOnTheMachine()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Run(new Behind(() => { using (var f = new CuttingParametersForm(mac, CamAPI.Variables.Mat2)) f.ShowDialog(); }),
+                Shown<CuttingParametersForm>(f => Get<object>(f, "cutpars") != null, f =>
+                {
+                    Get<UniEdit>(f, "WaterPressure").Value = 3000;
+                    Call(f, "WaterPressure_Validated", null, EventArgs.Empty);
+                    Call(f, "button1_Click", null, EventArgs.Empty);
+                }));
+            Assert.Equal(3000, mac.CutPars.Single().WaterPressure, 6);
+        }
+
+        [Fact]
+        public void MethodOkPutsTheEditedStandOffOnTheMachine()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            // Its page is kept under a hidden (empty) id, the slot other settings share: it
+            // starts and leaves that slot empty.
+            ProgramFixture.FreshSettings();
+            try
+            {
+                Run(new Behind(() => { using (var f = new MethodForm(mac)) f.ShowDialog(); }),
+                    Shown<MethodForm>(f => Get<object>(f, "pages") != null, f =>
+                    {
+                        Get<UniEdit>(f, "ZAxisStandOff").Value = 7;
+                        Call(f, "button1_Click", null, EventArgs.Empty);
+                    }));
+            }
+            finally { ProgramFixture.FreshSettings(); }
+            Assert.Equal(7, mac.ZStandOff, 6);
         }
     }
 }
