@@ -115,7 +115,8 @@ namespace Tests.Host
             Poly2d i, o;
             Assert.Equal(298, cuts.Sum(c => c.Cutting(out i, out o).ToPoly().Length), 6);
         }
-            [Fact]
+
+        [Fact]
         public void ManualRapidMovesThroughThePicksOnTheCopyOfThePickedVoidPart()
         {
             // The void part picked (the command's copy of it takes its place), then Rapid.
