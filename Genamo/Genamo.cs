@@ -10285,13 +10285,15 @@ namespace DALVEREX.Genamo
 		public static Region2d Union(Region2d r, bool unused1, bool unused2)
 		{
 			Region2d res = Region2d.FromPaths(Clipper2Lib.Clipper.BooleanOp(ClipType.Union, r.ToPaths(), null, FillRule.Positive, Region2d.Precision));
-			// a node where the input has a node keeps that node's Tag
+			// a node where the input has a tagged node keeps that node's Tag
+			List<PolyPoint2d> tagged = new List<PolyPoint2d>();
+			foreach (Poly2d q in r)
+				tagged.AddRange(q.Points.FindAll(m => m.Tag != null));
 			foreach (Poly2d p in res)
 				foreach (PolyPoint2d n in p.Points)
-					foreach (Poly2d q in r)
-						foreach (PolyPoint2d m in q.Points)
-							if (m.Tag != null && n.Tag == null && n.Distance(m) < 1e-6)
-								n.Tag = m.Tag;
+					foreach (PolyPoint2d m in tagged)
+						if (n.Tag == null && n.Distance(m) < 1e-6)
+							n.Tag = m.Tag;
 			Show(res);
 			return res;
 		}
