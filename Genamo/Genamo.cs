@@ -2697,15 +2697,15 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// A point on the bisector of the corner a-p-b, at unit distance from p.
+		/// Where the bisector of the corner a-p-b meets the segment a-b (it divides it as |pa| to
+		/// |pb|); across a straight corner, the point at unit distance at right angles.
 		/// </summary>
 		public static Point2d Bisect(Point2d p, Point2d a, Point2d b)
 		{
 			Vector2d v = (a - p).Normalized + (b - p).Normalized;
 			if (v.Length < 1e-12)
-				v = (a - p).Normalized.Perpendicular;
-			v.Normalize();
-			return p + v;
+				return p + (a - p).Normalized.Perpendicular;
+			return a + (b - a) * (p.Distance(a) / (p.Distance(a) + p.Distance(b)));
 		}
 
 		/// <summary>

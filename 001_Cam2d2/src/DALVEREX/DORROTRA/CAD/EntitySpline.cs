@@ -313,7 +313,7 @@ namespace DALVEREX.DORROTRA.CAD
             double angtheta;
             // Which handle points forward depends on which way the corner turns. Swapping the two
             // angles at a reflex turn keeps c0 on the previous side and c1 on the next side.
-            if ( Calc.AngularDifferance(n.pos.Angle(prev), n.pos.Angle(next), Direction.Clockwise) > Math.PI) 
+            if ( Calc.AngularDifferance(n.pos.Angle(prev), n.pos.Angle(next), Direction.CounterClockwise) > Math.PI) 
             {
                 angphi = -Math.PI/2;
                 angtheta = Math.PI/2;

@@ -1,0 +1,35 @@
+using System.Linq;
+using System.Windows.Forms;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// Drawing commands checked again by use, each through the command as the program registered it.
+    /// </summary>
+    [Collection("Program")]
+    public class CadFixTests
+    {
+        /// <summary>
+        /// Escape at both tangent prompts leaves every node Auto: at the middle pick of a peak the
+        /// handles lie level, the one toward the previous pick on its side, a quarter of the
+        /// shorter span long (the bisector meets the chord 100 away, past the cap).
+        /// </summary>
+        [Fact]
+        public void BezierWithSkippedTangentsRunsSmoothlyOverTheMiddlePick()
+        {
+            CommandNew.Apply();
+            Drawing drw = CoreAPI.CurrentDrawing;
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandBezier"), Later(Pick(0, 0)), Later(Pick(100, 100)), Later(Pick(200, 0)),
+                Later(Key(Keys.Enter)), Later(Key(Keys.Escape)), Later(Key(Keys.Escape)));
+            EntitySpline.BezierNode top = drw.ModelSpace.Data.Entities.OfType<EntitySpline>().Single().nodes[1];
+            double quarter = System.Math.Sqrt(2) * 100 / 4;
+            Assert.Equal(100 - quarter, top.c0.x, 6);
+            Assert.Equal(100 + quarter, top.c1.x, 6);
+            Assert.Equal(100, top.c0.y, 6);
+        }
+    }
+}
