@@ -208,12 +208,11 @@ namespace DALVEREX.DORROTRA.CAD
 			}
 			else
 			{ //convert into ellipse
-				//use clockwise
 				DALVEREX.Genamo.Ellipse2d ell;
-				// The ellipse is given its angles in the order that suits a clockwise sweep. A
-				// counterclockwise arc therefore has its start and end angles swapped so the same
-				// piece of curve is kept.
-				if (arc.Direction == Direction.Clockwise)
+				// The ellipse sweeps counter clockwise from its start angle to its end angle. A
+				// clockwise arc therefore has its start and end angles swapped so the same piece
+				// of curve is kept.
+				if (arc.Direction == Direction.CounterClockwise)
 				{
 					ell = new Ellipse2d(arc.Center, radius, radius, 0.0,
 					  arc.StartAngle, arc.EndAngle);
