@@ -21,14 +21,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class BevelJobs2Tests
     {
-        static Drawing NewCamDrawing()
-        {
-            Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
         /// <summary>A part whose 5-axis cut runs a half circle of radius 50 with its cut direction tilted outwards.</summary>

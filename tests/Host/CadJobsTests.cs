@@ -5,6 +5,7 @@ using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
 using Xunit;
+using static Tests.Host.InputDriver;
 
 namespace Tests.Host
 {
@@ -15,12 +16,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class CadJobsTests
     {
-        static Drawing NewDrawing()
-        {
-            CommandNew.Apply();
-            return CoreAPI.CurrentDrawing;
-        }
-
         /// <summary>Calls the static Apply of a command class the program keeps internal.</summary>
         static object Apply(string command, params object[] args)
         {

@@ -21,16 +21,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class CamBehindTests
     {
-        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
-
-        static Drawing NewCamDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
-
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
 
         /// <summary>The command made as the program makes it.</summary>

@@ -20,16 +20,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class CamCommandTests
     {
-        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
-
-        static Drawing NewCamDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static IUserCommand Command(string name) => Registered("Cam2d2." + name);
 
         static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);

@@ -39,14 +39,6 @@ namespace Tests.Host
 
         static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
-        static Drawing NewCamDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
-
         /// <summary>A command class the program keeps internal, by name.</summary>
         static IUserCommand Command(string name)
         {

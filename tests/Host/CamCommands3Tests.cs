@@ -21,17 +21,7 @@ namespace Tests.Host
     [Collection("Program")]
     public class CamCommands3Tests
     {
-        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
-
         static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands3tests")).FullName;
-
-        static Drawing NewCamDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
 
         static IUserCommand Command(string name) => Registered("Cam2d2." + name);
 

@@ -34,14 +34,6 @@ namespace Tests.Host
             ProgramFixture.FreshSettings();
         }
 
-        static Drawing NewCamDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static IUserCommand Command(string name) => Registered("Cam2d2." + name);
 
         static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands4tests")).FullName;

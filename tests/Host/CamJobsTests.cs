@@ -7,6 +7,7 @@ using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
 using Xunit;
+using static Tests.Host.InputDriver;
 
 namespace Tests.Host
 {
@@ -19,17 +20,7 @@ namespace Tests.Host
     [Collection("Program")]
     public class CamJobsTests
     {
-        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
-
         static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
-
-        static Drawing NewCamDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
 
         [Fact]
         public void MachineAndMaterialSetOnTheDrawingAreTheValidPair()

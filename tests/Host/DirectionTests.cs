@@ -20,16 +20,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class DirectionTests
     {
-        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
-
-        static Drawing NewCamDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
 
         static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
@@ -92,7 +82,6 @@ namespace Tests.Host
             PartPoly outline = All<EntityPart>(drw).Single().Part.Part.Geometry.Single();
             Assert.Equal(100 * 50, outline.ToPoly().Area, 1);
         }
-
 
         [Fact]
         public void OffsetPartMovesThePickedOutlineOutByHalfTheDiameter()

@@ -19,12 +19,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class HostCommandTests
     {
-        static Drawing NewDrawing()
-        {
-            CommandNew.Apply();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static IUserCommand Cmd(string name) => Registered("DALVEREX.DORROTRA." + name);
 
         static T Field<T>(object o, string name)
@@ -420,7 +414,6 @@ namespace Tests.Host
             // The program's texts are hidden (empty) here, so each of its lines is empty: 23 fixed lines, 10 closing ones.
             Assert.Equal(23 + 4 * 7 + 10, Clipboard.GetText().Split('\n').Length - 1);
         }
-
 
         [Fact]
         public void ParametricShapesInsertsTheChosenShapeAtThePick()

@@ -21,12 +21,6 @@ namespace Tests.Host
     {
         static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hostcommands2tests")).FullName;
 
-        static Drawing NewDrawing()
-        {
-            CommandNew.Apply();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static Func<bool> P(double x, double y) => Later(Pick(x, y));
 
         [Fact]

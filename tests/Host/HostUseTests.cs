@@ -15,12 +15,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class HostUseTests
     {
-        static Drawing NewDrawing()
-        {
-            CommandNew.Apply();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static Func<bool> P(double x, double y) => Later(Pick(x, y));
 
         static Func<bool> K(Keys key) => Later(Key(key));

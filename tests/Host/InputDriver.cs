@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Cam2d2;
 using DALVEREX.DORROTRA;
 using DALVEREX.Genamo;
 
@@ -16,6 +17,22 @@ namespace Tests.Host
     /// </summary>
     static class InputDriver
     {
+        /// <summary>A new drawing, made by the program's New command.</summary>
+        public static Drawing NewDrawing()
+        {
+            Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        /// <summary>A new drawing with a machine and material of their defaults.</summary>
+        public static Drawing NewCamDrawing()
+        {
+            Drawing drw = NewDrawing();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return drw;
+        }
+
         static EventSink Waiting()
         {
             EventSink sink = Program.MainForm.ActiveEventSink;

@@ -24,16 +24,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class NestCommandTests
     {
-        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
-
-        static Drawing NewDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static object Command(string type) => System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType(type), true);
 
         static object Invoke(object target, string name, params object[] args) =>
@@ -111,7 +101,7 @@ namespace Tests.Host
         [Fact]
         public void AutoColorPartsGivesEachPartDefinitionItsColour()
         {
-            NewDrawing();
+            NewCamDrawing();
             var a = CamAPI.CreatePart(Rect(0, 0, 30, 20), 1, "A");
             var b = CamAPI.CreatePart(Rect(50, 0, 30, 20), 1, "B");
             a.Data.Selected = b.Data.Selected = true;
@@ -127,7 +117,7 @@ namespace Tests.Host
         [Fact]
         public void CircleMultiNestPutsThePickedCirclesOnTheSheet()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             var before = new List<Entity>();
             for (int i = 0; i < 5; i++)
                 before.Add(CadAPI.AddCircle(new Circle2d(-250 + 20 * i, 0, 8), 1).Data);
@@ -150,7 +140,7 @@ namespace Tests.Host
         [Fact]
         public void SingleNestFillsThePickedBoxWithCopies()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             var part = CamAPI.CreatePart(Rect(-500, -500, 30, 20), 1, "P");
             object cmd = Command("DALVEREX.Nest.CommandSingle");
             Run(new Behind(() => Invoke(cmd, "DynamicRectangleNest", part.Data.Extents.ToPoly(), 0.0, new List<LinkListNode<Entity>> { part }, 0.0, new Point2d(0, 0), true)),
@@ -165,7 +155,7 @@ namespace Tests.Host
         [Fact]
         public void OneDNestListsTheBarsThePiecesAreCutFrom()
         {
-            NewDrawing();
+            NewCamDrawing();
             var bars = new List<string>();
             Run(new Behind(() =>
             {
@@ -193,7 +183,7 @@ namespace Tests.Host
         [Fact]
         public void SqueakyWheelDrawsTheBestLayoutOnTheSheet()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             object cmd = Command("DALVEREX.Nest.CommandSqueakyWheel");
             Type swrect = cmd.GetType().GetNestedType("SWRect", BindingFlags.NonPublic);
             var rects = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(swrect));
@@ -213,7 +203,7 @@ namespace Tests.Host
         [Fact]
         public void StripNestCutsTheOutlinesBoxesFromThePickedSheet()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
             foreach (double x in new[] { -300.0, -250, -200 })
                 CadAPI.AddPoly(Rect(x, 0, 40, 20), 1).Data.Selected = true;
@@ -245,7 +235,7 @@ namespace Tests.Host
         [Fact]
         public void AutoNestR11PutsCopiesOfThePartsOnTheSheet()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             var part = CamAPI.CreatePart(Rect(-500, -500, 30, 20), 4, "P");
             var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
             Run(new Behind(() =>
@@ -274,7 +264,7 @@ namespace Tests.Host
         [Fact]
         public void Melbelia2HandsThePartsOnThePickedSheetToTheNestWindow()
         {
-            NewDrawing();
+            NewCamDrawing();
             CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
             var on1 = CamAPI.CreatePart(Rect(10, 10, 30, 20), 1, "A");
             var on2 = CamAPI.CreatePart(Rect(50, 10, 30, 20), 1, "B");
@@ -295,7 +285,7 @@ namespace Tests.Host
         [Fact]
         public void CommandsBehindALicenceStopAtTheCheck()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             CamAPI.CreatePart(Rect(0, 0, 30, 20), 2, "P").Data.Selected = true;
             CadAPI.AddPoly(Rect(0, 0, 100, 50), 1);
             int before = drw.ModelSpace.Data.Entities.Count();
@@ -315,7 +305,7 @@ namespace Tests.Host
         [Fact]
         public void OneDNestListsTooLongPiecesApartAndCountsTheKerf()
         {
-            NewDrawing();
+            NewCamDrawing();
             var bars = new List<string>();
             Run(new Behind(() => new InputNonModalDialog(new Nest1DForm()).Activate()), Dialog<Nest1DForm>(f =>
             {
@@ -337,7 +327,7 @@ namespace Tests.Host
         [Fact]
         public void AutoNestR11KeepsWhatDoesNotFitToNest()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             var part = CamAPI.CreatePart(Rect(-500, -500, 30, 20), 20, "P");
             var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
             var form = new NestR11Form();

@@ -20,16 +20,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class NestDirectionTests
     {
-        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
-
-        static Drawing NewDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static void Xdo(string args) => Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }).WaitForExit();
 
         static Poly2d Outline(params double[] xy)
@@ -46,7 +36,7 @@ namespace Tests.Host
         [Fact]
         public void BeamFillsThePickedSheetWithTheLShapedOutline()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             CadAPI.AddPoly(Outline(-200, 0, -180, 0, -180, 10, -190, 10, -190, 20, -200, 20), 1);
             Func<List<EntityHatch>> placed = () => drw.ModelSpace.Data.Entities.OfType<EntityHatch>().ToList();
             var sw = Stopwatch.StartNew();
@@ -77,7 +67,7 @@ namespace Tests.Host
         [Fact]
         public void SingleNestingPutsWholeCopiesOfThePartWithAHoleOnTheSheet()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             var holed = new Region2d();
             holed.Add(new Extents2d(-300, 0, -260, 30).ToPoly());
             holed.Add(new Extents2d(-290, 10, -270, 20).ToPoly());

@@ -8,6 +8,7 @@ using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
 using DALVEREX.Nest;
 using Xunit;
+using static Tests.Host.InputDriver;
 
 namespace Tests.Host
 {
@@ -19,14 +20,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class NestJobsTests
     {
-        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
-
-        static Drawing NewDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static LinkListNode<Entity> AddPart(Drawing drw, double w, double h, int qty)
         {
             var def = new PartDef(new Extents2d(0, 0, w, h).ToRegion(0), "P", qty, 0, ContourFlags.None);

@@ -7,6 +7,7 @@ using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
 using Xunit;
+using static Tests.Host.InputDriver;
 
 namespace Tests.Host
 {
@@ -17,16 +18,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class NestUseTests
     {
-        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
-
-        static Drawing NewDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2();
-            CamAPI.Variables.Mat2 = new Material2();
-            return CoreAPI.CurrentDrawing;
-        }
-
         // The CNS nest as the dialog's Perform nest and the result form's OK run it.
         static void CnsNest(LinkListNode<Entity> part, LinkListNode<Entity> sheet, params LinkListNode<Entity>[] obstacles)
         {
@@ -45,7 +36,7 @@ namespace Tests.Host
         [Fact]
         public void CnsNestKeepsThePartsOutOfTheSheetsHole()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 4, "P");
             var holed = new Region2d { new Extents2d(0, 0, 100, 50).ToPoly(), new Extents2d(35, 5, 65, 45).ToPoly() };
             LinkListNode<Entity> sheet = CamAPI.CreateSheet(holed, 0, "S");
@@ -62,7 +53,7 @@ namespace Tests.Host
         [Fact]
         public void CnsNestKeepsThePartsOffTheObstacles()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 3, "P");
             LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
             LinkListNode<Entity> onsheet = CamAPI.CreatePart(new Extents2d(0, 0, 30, 20).ToPoly(), 1, "Q");
@@ -108,7 +99,7 @@ namespace Tests.Host
         [Fact]
         public void CnsNestPutsTurnedLShapedPartsOnTheSheet()
         {
-            Drawing drw = NewDrawing();
+            Drawing drw = NewCamDrawing();
             var l = new Poly2d();
             foreach (var p in new[] { new Point2d(-500, -500), new Point2d(-470, -500), new Point2d(-470, -490), new Point2d(-490, -490), new Point2d(-490, -480), new Point2d(-500, -480) })
                 l.Add(p);

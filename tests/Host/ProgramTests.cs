@@ -6,6 +6,7 @@ using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
 using Xunit;
+using static Tests.Host.InputDriver;
 
 namespace Tests.Host
 {
@@ -75,12 +76,6 @@ namespace Tests.Host
         const string OpenId = "989d3e52-16fb-42ae-a987-28d18c4ee149";
         const string UndoId = "<undo-command-id>";
         const string RedoId = "75BC0241-9244-11db-AA73-935956D89593";
-
-        static Drawing NewDrawing()
-        {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            return CoreAPI.CurrentDrawing;
-        }
 
         [Fact]
         public void StartRegistersTheCommandsAndTheDrawingFormat()

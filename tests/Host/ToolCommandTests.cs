@@ -23,12 +23,6 @@ namespace Tests.Host
     {
         static readonly Assembly Program_ = typeof(MainForm).Assembly;
 
-        static Drawing NewDrawing()
-        {
-            CommandNew.Apply();
-            return CoreAPI.CurrentDrawing;
-        }
-
         static IUserCommand Command(string type) => Registered(type);
 
         /// <summary>Once a form of the named (internal) type is open: ends it with the result.</summary>

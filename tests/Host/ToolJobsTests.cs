@@ -8,6 +8,7 @@ using DALVEREX.DORROTRA.SignMaker.CurvedText;
 using DALVEREX.DORROTRA.SignMaker.TileMaker.Internal;
 using DALVEREX.Genamo;
 using Xunit;
+using static Tests.Host.InputDriver;
 
 namespace Tests.Host
 {
@@ -21,12 +22,6 @@ namespace Tests.Host
     public class ToolJobsTests
     {
         static readonly Assembly Program_ = typeof(MainForm).Assembly;
-
-        static Drawing NewDrawing()
-        {
-            CommandNew.Apply();
-            return CoreAPI.CurrentDrawing;
-        }
 
         static List<Entity> Entities(Drawing drw)
         {
