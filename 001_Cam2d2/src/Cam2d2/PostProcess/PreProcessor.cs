@@ -828,7 +828,7 @@ namespace Cam2d2.PostProcess
             }
             Vector3d irtool = cuttingData.cutpol[0].ToolDir;
             Quality curq = cuttingData.cutpol[0].Quality;
-            this.toolpos = cuttingData.lin.Start;
+            this.toolpos = new Point2d(cuttingData.lin.Start);
             this.toolpos.Transform(matrix);
             // The lead's piercing value is read as a PiercingMode, and CheckPiercingExecution may
             // rewrite it.

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The CAM path as a user runs it: a part with a hole made by the part command (toolpath,
+    /// leads), microjoints, a sheet, the cut order and the NC text the LISP post-processor writes
+    /// with the script below. Steps behind a CAM licence check are run from just behind it.
+    /// </summary>
+    [Collection("Program")]
+    public class CamUseTests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+
+        static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+
+        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
+
+        static Poly2d Circle(double x, double y, double r)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x + r, y), 1);
+            pl.Add(new Point2d(x - r, y), 1);
+            pl.Closed = true;
+            return pl;
+        }
+
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2 { Name = "camuse" };
+            CamAPI.Variables.Mat2 = new Material2();
+            ProgramFixture.FreshSettings("camuse");
+            return CoreAPI.CurrentDrawing;
+        }
+
+        /// <summary>A 200 x 100 part with a round hole (r 20) in its middle, its toolpath made as the part dialog makes it.</summary>
+        static LinkListNode<Entity> PartWithHole(Drawing drw)
+        {
+            drw.AddEntity(new EntityPoly(Rect(0, 0, 200, 100))).Data.Selected = true;
+            drw.AddEntity(new EntityPoly(Circle(100, 50, 20))).Data.Selected = true;
+            Run(Registered("Cam2d2.CommandCreatePart"), Dialog<CreatePartForm>(f =>
+            {
+                Get<CheckBox>(f, "CreateToolpath").Checked = true;
+                Get<CheckBox>(f, "GeometryOptimization").Checked = false;
+                Click(f, "button1_Click");
+            }));
+            LinkListNode<Entity> node = null;
+            CoreAPI.TraverseEntities(e => { if (e.Data is EntityPart) node = e; });
+            return node;
+        }
+
+        /// <summary>The cuts' paths, as the post-processor gets them (part coordinates), by contour index.</summary>
+        static Dictionary<int, Poly2d> Paths(EntityPart part)
+        {
+            Poly2d li, lo;
+            return part.Part.Operations.OfType<PrepCut>().ToDictionary(c => c.Index, c => c.Cutting(out li, out lo).ToPoly());
+        }
+
+        [Fact]
+        public void ContourCutRunsTheOutlineClockwiseAndTheHoleCounterClockwiseWithTheToolOnTheLeft()
+        {
+            // The contour cut's defaults (first entries of its lists): outside "tool on left, CW",
+            // holes "tool on left, CCW".
+            var part = (EntityPart)PartWithHole(NewCamDrawing()).Data;
+            Dictionary<int, Poly2d> paths = Paths(part);
+            Assert.Equal(Direction.Clockwise, paths[0].Direction);
+            Assert.Equal(Direction.CounterClockwise, paths[1].Direction);
+            Assert.All(part.Part.Operations.OfType<PrepCut>(), c => Assert.Equal(Compensation.ToolOnLeft, c.Compensation));
+        }
+
+        /// <summary>
+        /// The NC text of the part on a sheet (zero point at its lower left corner, -50, -50), as
+        /// the post-processor writes it with the script.
+        /// </summary>
+        static List<string> Nc(LinkListNode<Entity> part)
+        {
+            CamAPI.CreateSheet(Rect(-50, -50, 500, 300), 0, "S1");
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part });
+            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"), Script);
+            Material2 mat;
+            Machine2 mac;
+            Assert.True(CamAPI.GetMatMac(out mat, out mac));
+            EntityCutOrder order;
+            Assert.True(Cam2d2.PostProcess.Utils.GetCutOrder(out order, mac));
+            var options = new Cam2d2.PostProcess.ProcessUserOptions();
+            var post = new Cam2d2.PostProcess.PostProcessorLISP(CoreAPI.CurrentDrawing, mac, mat, options);
+            var pre = new Cam2d2.PostProcess.PreProcessor(new Cam2d2.PostProcess.PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            return post.Result.ToList();
+        }
+
+        [Fact]
+        public void AfterAMicrojointTheCutGoesOnFromWhereTheToolWasPutDown()
+        {
+            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            // The microjoint command's spread over the outline (one joint, 2 wide: a lead with a
+            // negative overcut and no length), just behind its licence check and dialog.
+            IUserCommand cmd = Registered("Cam2d2.CommandMicrojoints");
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+            cmd.GetType().GetField("mac", all).SetValue(cmd, CamAPI.Variables.Mac2);
+            cmd.GetType().GetField("mat", all).SetValue(cmd, CamAPI.Variables.Mat2);
+            cmd.GetType().GetField("replaced", all).SetValue(cmd, new Set<LinkListNode<Entity>>());
+            var joint = new Lead("", 0, 0, 0, 0, 0, 0, -2, PiercingType.OnContour) { Type = LeadType.Microjoint };
+            node.Data.Selected = true;
+            Run(new Behind(() => cmd.GetType().GetMethod("MultiBridge", all).Invoke(cmd, new object[] { joint, false, 600.0, 1 })));
+            CoreAPI.TraverseEntities(e => { if (e.Data is EntityPart) node = e; });
+            Assert.Equal(3, ((EntityPart)node.Data).Part.Operations.OfType<PrepCut>().Count());
+            List<string> nc = Nc(node);
+            // Past the joint the tool is put down at the rapid's point and the cut starts there.
+            // Past the joint (the last rapid) the tool is put down at the rapid's point and the cut starts there.
+            int at = nc.FindLastIndex(l => l.StartsWith("G0"));
+            Assert.Equal("M3", nc[at + 1]);
+            Assert.Equal(nc[at].Replace("G0", "G1"), nc[at + 2]);
+        }
+
+        internal const string Script =
+            "(defun on-header () (write \"%\"))\n" +
+            "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \")\")))\n" +
+            "(defun on-rapid () (write (strcat \"G0 X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3))))\n" +
+            "(defun do-tool-down () (write \"M3\"))\n" +
+            "(defun do-tool-up () (write \"M5\"))\n" +
+            "(defun on-line () (write (strcat \"G1 X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3))))\n" +
+            "(defun on-arc () (setq sx (- pd-Iabs pd-I)) (setq sy (- pd-Jabs pd-J))\n" +
+            " (write (strcat (if (> (- (* (- pd-Xmid sx) (- pd-Y pd-Ymid)) (* (- pd-Ymid sy) (- pd-X pd-Xmid))) 0) \"G3\" \"G2\")\n" +
+            "  \" X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3) \" I\" (rtos pd-I 2 3) \" J\" (rtos pd-J 2 3) \" ;C \" (rtos pd-Iabs 2 3) \",\" (rtos pd-Jabs 2 3))))\n" +
+            "(defun program-tail-end () (write \"M30\"))\n";
+    }
+}
