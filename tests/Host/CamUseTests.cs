@@ -130,6 +130,18 @@ namespace Tests.Host
             Assert.Equal(nc[at].Replace("G0", "G1"), nc[at + 2]);
         }
 
+        [Fact]
+        public void OnATableWithMirroredXTheArcCentresAreMirroredWithTheArcs()
+        {
+            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            CamAPI.Variables.Mac2.AxisDirection = 1; // -X, Y: the machine form's second entry
+            List<string> nc = Nc(node);
+            // The hole (centre 100, 50; 150, 100 from the zero point) is cut round -150, 100.
+            Assert.Contains(nc, l => l.StartsWith("G1 X-1"));
+            Assert.Contains(nc, l => l.EndsWith(";C -150.00,100.00"));
+            Assert.DoesNotContain(nc, l => l.EndsWith(";C 150.00,100.00"));
+        }
+
         internal const string Script =
             "(defun on-header () (write \"%\"))\n" +
             "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \")\")))\n" +

@@ -85,6 +85,11 @@ namespace Cam2d2.PostProcess
             Arc2d arc = new Arc2d(d.Arc);
             arc.Transform(tableTransform);
             d.Arc = arc;
+            // The centre (absolute, relative and the one chosen as I/J) turns with the arc; the
+            // matrix has no translation, so each is transformed as a point.
+            Point2d abs = new Point2d(d.IAbs, d.JAbs), rel = new Point2d(d.IRel, d.JRel), ij = new Point2d(d.I, d.J);
+            abs.Transform(tableTransform); rel.Transform(tableTransform); ij.Transform(tableTransform);
+            d.IAbs = abs.x; d.JAbs = abs.y; d.IRel = rel.x; d.JRel = rel.y; d.I = ij.x; d.J = ij.y;
 
             if (subPost != null)
                 subPost.OnArc(d);
