@@ -21,8 +21,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class CamUseTests
     {
-        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
-
         static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 
         static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
@@ -40,11 +38,10 @@ namespace Tests.Host
 
         static Drawing NewCamDrawing()
         {
-            Program.MainForm.GetUserCommand(NewId).Execute();
-            CamAPI.Variables.Mac2 = new Machine2 { Name = "camuse" };
-            CamAPI.Variables.Mat2 = new Material2();
+            Drawing drw = InputDriver.NewCamDrawing();
+            CamAPI.Variables.Mac2.Name = "camuse";
             ProgramFixture.FreshSettings("camuse");
-            return CoreAPI.CurrentDrawing;
+            return drw;
         }
 
         /// <summary>A 200 x 100 part with a round hole (r 20) in its middle, its toolpath made as the part dialog makes it.</summary>
