@@ -23,6 +23,7 @@ namespace Tests.Host
             Func<Form>[] makes =
             {
                 () => new EditPartForm(new CommandEditPart.SharedVariables(), new Drawing()),
+                () => new BridgesForm(CamAPI.Variables.Mac2, CamAPI.Variables.Mat2),
                 () => new LoopsForm(true, 1, 1, Compensation.Off),
                 () => new TipupAvoidanceForm(),
                 () => new DALVEREX.DORROTRA.PlotStyleForm(Program.MainForm),
