@@ -20,6 +20,7 @@ namespace Tests.Host
             "Cam2d2.EnterStandardSheetForm", "Cam2d2.StartRapidsForm", "Cam2d2.LoopsForm", "Cam2d2.TileCutForm",
             "DALVEREX.DORROTRA.CAD.AttDefForm", "Cam2d2.QuickTiltForm", "DALVEREX.DORROTRA.LineTypeForm",
             "DALVEREX.DORROTRA.LineWeightForm", "DALVEREX.DORROTRA.EditAttributesForm", "DORROTRA.ParamShape.EditShapeForm",
+            "Cam2d2.TACCalculatorForm", "Cam2d2.PartBrowserForm",
         };
 
         static object Argument(Type t) =>
