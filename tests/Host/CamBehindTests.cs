@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Cam2d2;
+using DALVEREX.DORROTRA;
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Xunit;
+using static Tests.Host.InputDriver;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// CAM commands whose licence check refuses (TheCamLicenceChecksRefuseWithoutALicence), run
+    /// from just behind the check: the command's own step that its Execute calls next, given the
+    /// picks, keys and dialog answers a user would, on a drawing with a part or sheet made here.
+    /// </summary>
+    [Collection("Program")]
+    public class CamBehindTests
+    {
+        const string NewId = "873639c9-3772-4fc5-8f34-49c12dff789b";
+
+        static Drawing NewCamDrawing()
+        {
+            Program.MainForm.GetUserCommand(NewId).Execute();
+            CamAPI.Variables.Mac2 = new Machine2();
+            CamAPI.Variables.Mat2 = new Material2();
+            return CoreAPI.CurrentDrawing;
+        }
+
+        const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+
+        /// <summary>The command made as the program makes it.</summary>
+        static object Command(string name) => System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Cam2d2." + name), true);
+
+        static object Call(object o, string method, params object[] args) => o.GetType().GetMethod(method, Any).Invoke(o, args);
+
+        static void Set(object o, string field, object value) => o.GetType().GetField(field, Any).SetValue(o, value);
+
+        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
+
+        static Poly2d Circle(double x, double y, double r)
+        {
+            var pl = new Poly2d();
+            pl.Add(new Point2d(x + r, y), 1);
+            pl.Add(new Point2d(x - r, y), 1);
+            pl.Closed = true;
+            return pl;
+        }
+
+        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
+
+        /// <summary>A pick with the cursor there (commands that read the cursor's place for the pick box).</summary>
+        static Func<bool> PickAt(double x, double y)
+        {
+            Func<bool> pick = Pick(x, y);
+            return () =>
+            {
+                Program.MainForm.MouseWorldPos = new Point2d(x, y);
+                return pick();
+            };
+        }
+
+        [Fact]
+        public void HolesPutsAPointOperationAtTheCentreOfThePartsRoundHole()
+        {
+            // The hole picked (as the selection hands it over) goes to the point operations of its part.
+            Drawing drw = NewCamDrawing();
+            var outline = new Region2d();
+            outline.Add(Rect(0, 0, 100, 100));
+            outline.Add(Circle(50, 50, 10));
+            var def = new PartDef(outline.NormalizeSplit()[0], "P1", 1, 0, 0);
+            int hole = def.Geometry.FindIndex(p => p.ToPoly().Area < 1000);
+            LinkListNode<Entity> node = drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(200, 0)));
+            Call(Command("CommandHoles"), "PointConnected", new List<MultiObject> { new MultiObject(node, CuttingSource.Contour, hole) }, Quality.Medium);
+            PrepPoint point = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepPoint>().Single();
+            Assert.Equal(50, point.Pos.x, 6);
+            Assert.Equal(50, point.Pos.y, 6);
+            Assert.Equal(10, point.Radius, 6);
+            Assert.Equal(hole, point.Index);
+        }
+
+        [Fact]
+        public void MarkingMarksThePickedContourOfThePart()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            object cmd = Command("CommandMarking");
+            Point2d cursor = Program.MainForm.MouseWorldPos;
+            try { Run(new Behind(() => Call(cmd, "CutSingle", new Set<EntityPart>(), true, true, "", false)), PickAt(50, 0)); }
+            finally { Program.MainForm.MouseWorldPos = cursor; }
+            PrepMark mark = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepMark>().Single();
+            Assert.Equal(CuttingSource.Contour, mark.Source);
+            Assert.Equal(0, mark.Index);
+        }
+
+        [Fact]
+        public void MicrojointsSplitsTheCutAtThePickLeavingTheJointUncut()
+        {
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef(new Region2d(Rect(0, 0, 100, 50)), "P1", 1, 0, 0);
+            var inst = new PartInstance(def);
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
+            CoreAPI.AddEntity(drw, new EntityPart(inst, new Matrix2d()));
+            object cmd = Command("CommandMicrojoints");
+            Set(cmd, "mac", CamAPI.Variables.Mac2);
+            Set(cmd, "mat", CamAPI.Variables.Mat2);
+            var joint = new Lead { Overcut = -2, Type = LeadType.Microjoint };
+            Run(new Behind(() => Call(cmd, "PerformBridge", joint, false)), Pick(50, 0));
+            List<PrepCut> cuts = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepCut>().ToList();
+            Assert.Equal(2, cuts.Count);
+            Poly2d i, o;
+            Assert.Equal(298, cuts.Sum(c => c.Cutting(out i, out o).ToPoly().Length), 6);
+        }
+
+        [Fact]
+        public void ManualRapidMovesThroughThePicksOnTheCopyOfThePickedVoidPart()
+        {
+            // The void part picked (the command's copy of it takes its place), then Rapid.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(200, 200, 10, 10), 1, "V");
+            ((EntityPart)node.Data).Part.Part.VoidPart = true;
+            Entity picked = node.Data;
+            object cmd = Command("CommandManual");
+            Set(cmd, "CurrentPart", Call(cmd, "FullCopyPart", node));
+            Set(cmd, "OldPartEnt", node);
+            Run(new Behind(() => Call(cmd, "DoRapid")), Pick(10, 0), Pick(20, 5));
+            EntityPart part = All<EntityPart>(drw).Single();
+            PrepRapid rapid = part.Part.Operations.OfType<PrepRapid>().Single();
+            Assert.Equal(2, rapid.Points.NodeCount);
+            var end = new Point2d(rapid.Points.End);
+            end.Transform(part.Matrix);
+            Assert.Equal(20, end.x, 6);
+            Assert.Equal(5, end.y, 6);
+            Assert.NotSame(picked, part);
+        }
+
+        [Fact]
+        public void IcamCalibrateKeepsThePickedPointOfEachGridPoint()
+        {
+            NewCamDrawing();
+            object cmd = Command("CommandICAMCalibrate");
+            using (var icf = new ICAMCalibrateForm())
+            {
+                // The fields filled as a user would, then what its Pick points button does.
+                ((TextBox)icf.GetType().GetField("tbID", Any).GetValue(icf)).Text = "cambehindtests";
+                ((NumericUpDown)icf.GetType().GetField("nuX", Any).GetValue(icf)).Value = 2;
+                ((NumericUpDown)icf.GetType().GetField("nuY", Any).GetValue(icf)).Value = 2;
+                Call(icf, "Apply");
+                Run(new Behind(() => Call(cmd, "PickPoints", icf)), Pick(1, 2), Pick(101, 3), Pick(2, 98), Pick(100, 100));
+                global::CaldeRo.CameraCalibration c = icf.CurrentCalibration;
+                string file = CommandICAMCalibrate.SuggestedCalibrationFileName(c);
+                try
+                {
+                    Assert.True(c.HaveValidPoints);
+                    Assert.Equal(new System.Drawing.PointF(400, 0), c.WorldPoints[1, 0]);
+                    Assert.Equal(new System.Drawing.PointF(101, 3), c.MappedPoints[1, 0]);
+                    Assert.Equal(new System.Drawing.PointF(100, 100), c.MappedPoints[1, 1]);
+                    Assert.True(global::CaldeRo.CameraCalibration.Load(file).HaveValidPoints);
+                }
+                finally { File.Delete(file); }
+            }
+        }
+
+        [Fact]
+        public void HistoryListsThePartLockedOnTheSheet()
+        {
+            NewCamDrawing();
+            var sheet = (EntitySheet)CamAPI.CreateSheet(Rect(0, 0, 300, 200), 0, "S1").Data;
+            CamAPI.CreatePart(Rect(50, 50, 100, 50), 1, "P1");
+            EntitySheet locked = CommandLockSheet.Lock(sheet, true);
+            ListView list = null;
+            Run(new Behind(() => ((CommandHistory)Command("CommandHistory")).Apply(new List<EntitySheet> { locked })),
+                Dialog<HistoryForm>(f => list = f.Controls.OfType<ListView>().Single()));
+            Assert.Equal("P1", list.Items.Cast<ListViewItem>().Single().SubItems[3].Text);
+        }
+
+        [Fact]
+        public void DefineBevelUniformKeepsTheOutlineOnTopAndGrowsTheBottomByTheBevel()
+        {
+            NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            // The outline picked, then its start point; 30 degrees (45 the machine's most).
+            Run(new Behind(() => Call(Command("CommandDefineBevel"), "AddUniformBevel", node, 30.0, 45.0)), Pick(50, 0), Key(Keys.Enter), Pick(0, 0));
+            PartDef def = ((EntityPart)node.Data).Part.Part;
+            Assert.Single(def.Advanced);
+            Extents2d top = def.Geometry[0].ToPoly().Extents, bottom = def.OtherObjects.Single().ToPoly().Extents;
+            Assert.Equal(100, top.Width, 6);
+            Assert.Equal(50, top.Height, 6);
+            // Each side 10 * tan(30 degrees) out.
+            Assert.Equal(100 + 20 * Math.Tan(Math.PI / 6), bottom.Width, 4);
+            Assert.Equal(50 + 20 * Math.Tan(Math.PI / 6), bottom.Height, 4);
+        }
+
+        [Fact]
+        public void InlayFindsTheTwoEqualPiecesTheLineCutsTheSquareInto()
+        {
+            object cmd = Command("CommandInlay");
+            var segs = new List<Arc2d>();
+            foreach (Arc2d a in Rect(0, 0, 100, 100)) segs.Add(a);
+            segs.Add(new Arc2d(new Point2d(50, 0), new Point2d(50, 100), 0));
+            var faces = (List<Poly2d>)Call(cmd, "FindFaces", segs);
+            var parts = (List<Region2d>)Call(cmd, "ExtractParts", faces);
+            var similar = (System.Collections.IList)Call(cmd, "FindSimilarParts", parts);
+            Assert.Equal(2, parts.Count);
+            Assert.All(parts, p => Assert.Equal(5000, p.Area, 6));
+            Assert.Equal(2, ((InlayPart)similar.Cast<object>().Single()).ids.Count);
+        }
+            /// <summary>Once the form of type T is open and has run its Shown handler (ready says so): filled, then closed with OK.</summary>
+        static Func<bool> Shown<T>(Func<T, bool> ready, Action<T> fill) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+            if (form == null || !ready(form)) return false;
+            fill(form);
+            form.DialogResult = DialogResult.OK;
+            return true;
+        };
+
+        static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
+
+        [Fact]
+        public void CuttingParametersOkPutsTheEditedSetOnTheMachine()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Run(new Behind(() => { using (var f = new CuttingParametersForm(mac, CamAPI.Variables.Mat2)) f.ShowDialog(); }),
+                Shown<CuttingParametersForm>(f => Get<object>(f, "cutpars") != null, f =>
+                {
+                    Get<UniEdit>(f, "WaterPressure").Value = 3000;
+                    Call(f, "WaterPressure_Validated", null, EventArgs.Empty);
+                    Call(f, "button1_Click", null, EventArgs.Empty);
+                }));
+            Assert.Equal(3000, mac.CutPars.Single().WaterPressure, 6);
+        }
+
+        [Fact]
+        public void MethodOkPutsTheEditedStandOffOnTheMachine()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            // Its page is kept under a hidden (empty) id, the slot other settings share: it
+            // starts and leaves that slot empty.
+            ProgramFixture.FreshSettings();
+            try
+            {
+                Run(new Behind(() => { using (var f = new MethodForm(mac)) f.ShowDialog(); }),
+                    Shown<MethodForm>(f => Get<object>(f, "pages") != null, f =>
+                    {
+                        Get<UniEdit>(f, "ZAxisStandOff").Value = 7;
+                        Call(f, "button1_Click", null, EventArgs.Empty);
+                    }));
+            }
+            finally { ProgramFixture.FreshSettings(); }
+            Assert.Equal(7, mac.ZStandOff, 6);
+        }
+    }
+}
