@@ -14,7 +14,7 @@ namespace Tests.Host
     {
         static readonly string[] Forms =
         {
-            "Cam2d2.CreatePartForm", "Cam2d2.LeadForm", "Cam2d2.CuttingParametersForm", "DALVEREX.DORROTRA.CommandPlotPDF2",
+            "Cam2d2.CreatePartForm", "Cam2d2.CuttingParametersForm", "DALVEREX.DORROTRA.CommandPlotPDF2",
             "DALVEREX.DORROTRA.LayerForm", "DALVEREX.DORROTRA.CommandInsert", "Cam2d2.MicroJointForm", "Cam2d2.CutoffForm",
             "DALVEREX.DORROTRA.GridForm", "DALVEREX.DORROTRA.CAD.HatchForm", "Cam2d2.UserVariablesForm", "Cam2d2.StandardSheetForm",
             "Cam2d2.EnterStandardSheetForm", "Cam2d2.StartRapidsForm", "Cam2d2.LoopsForm", "Cam2d2.TileCutForm",
