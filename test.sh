@@ -9,9 +9,7 @@ cmake -S stubs/win32 -B stubs/win32/build -DCMAKE_BUILD_TYPE=Release >/dev/null 
 dotnet build CAM.slnx -nologo -v:q -clp:NoSummary || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 out=$(mktemp)
-# One worker thread runs every test: the main window's thread is then the one whose message loop the
-# tests run, so a finalizer's call handed to that window (Entity.Dispose) is answered, not left waiting.
-xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel collections -maxthreads 1 2>&1 | tee "$out"
+xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none 2>&1 | tee "$out"
 line=$(grep -E 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+' "$out" | tail -1)
 total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$line"); errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$line")
 failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$line"); skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$line")

@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -18,38 +17,19 @@ namespace Tests.Host
     [Collection("Program")]
     public class SelratecTests
     {
-        const string AddIn = @"
-using System.Collections.Generic;
-public static class TestAddIn
-{
-    public static void Init()
-    {
-        SELRATEC.API.RegisterCommand(""selratec-test.line"", ""Line"", null, delegate { SELRATEC.API.DrawLine(0, 0, 10, 0); });
-        SELRATEC.PAR.RegisterParametricPart(""selratec-test"", ""Plate"", null,
-            delegate (Dictionary<string, double> p) { return new List<object> { SELRATEC.PAR.Rectangle(0, 0, p[""width""], p[""height""]) }; },
-            SELRATEC.PARVal.ParDist(""width"", 100), SELRATEC.PARVal.ParDist(""height"", 50), SELRATEC.PARVal.ParDist(""width"", 40));
-    }
-}";
-
         static Drawing NewDrawing()
         {
             API.NewDrawing();
             return CoreAPI.CurrentDrawing;
         }
 
-        static string BuildAddIn()
-        {
-            string path = Path.Combine(Path.GetTempPath(), "selratec-test-" + Guid.NewGuid().ToString("N") + ".API");
-            var options = new CompilerParameters(new[] { "System.dll", "System.Core.dll", "System.Drawing.dll", typeof(API).Assembly.Location }, path);
-            CompilerResults res = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, AddIn);
-            Assert.False(res.Errors.HasErrors, string.Join("\n", res.Errors.Cast<CompilerError>()));
-            return path;
-        }
+        /// <summary>The add-in built beside the tests (tests/AddIn), as its maker ships it.</summary>
+        static string AddInFile() => Path.Combine(Path.GetDirectoryName(typeof(SelratecTests).Assembly.Location), "TestAddIn.dll");
 
         [Fact]
         public void AnAddInLoadedAsTheProgramLoadsAppsRegistersItsCommandAndParametricPart()
         {
-            string path = BuildAddIn();
+            string path = AddInFile();
             Assert.True(CoreAPI.LoadAPILibrary(path));
 
             DllAPIInfo cmd = CoreAPI.DllCallbacks.Last(d => d.UniqueId == "selratec-test.line");
