@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Cam2d2;
 using DALVEREX.DORROTRA;
 using Xunit;
+using static Tests.Host.InputDriver;
 
 namespace Tests.Host
 {
@@ -17,7 +18,7 @@ namespace Tests.Host
         [Fact]
         public void FormsWithListEntriesFromTheirResourcesAreMade()
         {
-            Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute(); // a new drawing, with the CAM module's variables
+            NewDrawing(); // with the CAM module's variables
             CamAPI.Variables.Mac2 = new Machine2();
             CamAPI.Variables.Mat2 = new Material2();
             Func<Form>[] makes =

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Cam2d2;
 using DALVEREX.DORROTRA;
 using Xunit;
+using static Tests.Host.InputDriver;
 
 namespace Tests.Host
 {
@@ -32,7 +33,7 @@ namespace Tests.Host
         [Fact]
         public void EachFormPlacesItsControlsApart()
         {
-            Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute(); // New: the forms read the current drawing
+            NewDrawing(); // the forms read the current drawing
             foreach (string name in Forms)
             {
                 ConstructorInfo ctor = typeof(MainForm).Assembly.GetType(name, true)
