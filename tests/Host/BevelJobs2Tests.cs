@@ -21,7 +21,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class BevelJobs2Tests
     {
-        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
         /// <summary>A part whose 5-axis cut runs a half circle of radius 50 with its cut direction tilted outwards.</summary>
         static EntityPart PartWith3dCut()
@@ -38,8 +37,6 @@ namespace Tests.Host
             part.Part.OperationsAdd(cut);
             return part;
         }
-
-        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
 
         /// <summary>
         /// The abrasive waterjet speed studies plot their curves of the picked part's 5-axis cut
@@ -69,8 +66,6 @@ namespace Tests.Host
             act(form);
             return true;
         };
-
-        static void Click(Form f, string handler) => f.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
 
         /// <summary>
         /// The fixture window opens over the model (its preview grid); closed before any

@@ -39,8 +39,6 @@ namespace Tests.Host
         /// <summary>The numeric entry a typed character opened, ended with OK as typed.</summary>
         static Func<bool> Typed() => Dialog<InputStringForm>(f => { });
 
-        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
-
         static T Add<T>(Drawing drw, T e, bool selected = false) where T : Entity
         {
             CoreAPI.AddEntity(drw, e);

@@ -30,19 +30,6 @@ namespace Tests.Host
 
         static void Set(object o, string field, object value) => o.GetType().GetField(field, Any).SetValue(o, value);
 
-        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
-
-        static Poly2d Circle(double x, double y, double r)
-        {
-            var pl = new Poly2d();
-            pl.Add(new Point2d(x + r, y), 1);
-            pl.Add(new Point2d(x - r, y), 1);
-            pl.Closed = true;
-            return pl;
-        }
-
-        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
-
         /// <summary>A pick with the cursor there (commands that read the cursor's place for the pick box).</summary>
         static Func<bool> PickAt(double x, double y)
         {
@@ -209,8 +196,6 @@ namespace Tests.Host
             form.DialogResult = DialogResult.OK;
             return true;
         };
-
-        static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
 
         [Fact]
         public void CuttingParametersOkPutsTheEditedSetOnTheMachine()

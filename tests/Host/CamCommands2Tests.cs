@@ -37,8 +37,6 @@ namespace Tests.Host
             return (T)System.Activator.CreateInstance(typeof(T), true);
         }
 
-        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
-
         /// <summary>A command class the program keeps internal, by name.</summary>
         static IUserCommand Command(string name)
         {

@@ -25,10 +25,6 @@ namespace Tests.Host
 
         static IUserCommand Command(string name) => Registered("Cam2d2." + name);
 
-        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
-
-        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
-
         static LinkListNode<Entity> Part(Poly2d outline, string name = "P1") => CamAPI.CreatePart(outline, 1, name);
 
         /// <summary>

@@ -38,11 +38,6 @@ namespace Tests.Host
 
         static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "camcommands4tests")).FullName;
 
-        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
-
-        /// <summary>What the form's button with that click handler does.</summary>
-        static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
-
         /// <summary>Once a window of type T is shown (not the command's own unshown instance): fills it and ends it with its result.</summary>
         static Func<bool> Shown<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
         {

@@ -20,7 +20,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class CamJobsTests
     {
-        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
         [Fact]
         public void MachineAndMaterialSetOnTheDrawingAreTheValidPair()

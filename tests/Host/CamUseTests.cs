@@ -21,21 +21,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class CamUseTests
     {
-        static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-
-        static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
-
-        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
-
-        static Poly2d Circle(double x, double y, double r)
-        {
-            var pl = new Poly2d();
-            pl.Add(new Point2d(x + r, y), 1);
-            pl.Add(new Point2d(x - r, y), 1);
-            pl.Closed = true;
-            return pl;
-        }
-
         static Drawing NewCamDrawing()
         {
             Drawing drw = InputDriver.NewCamDrawing();

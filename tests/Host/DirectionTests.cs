@@ -20,12 +20,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class DirectionTests
     {
-        static List<T> All<T>(Drawing drw) => drw.ModelSpace.Data.Entities.OfType<T>().ToList();
-
-        static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-
-        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
-
         [Fact]
         public void NfpOfTwoRectanglesIsTheRectangleOfTheirSummedSides()
         {
@@ -133,7 +127,6 @@ namespace Tests.Host
             List<EntityPart> parts = order.Nodes.Where(n => n.Part != null).Select(n => n.Part).ToList();
             Assert.Equal(new[] { "I", "F" }, parts.Select(p => p.Part.Part.Name));
         }
-    
 
         [Fact]
         public void BumpKeepsThePartDistanceFromTheOtherPart()

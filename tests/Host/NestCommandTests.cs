@@ -95,8 +95,6 @@ namespace Tests.Host
             }
         }
 
-        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
-
         // Auto colour parts: the selected parts' definitions each get their own colour.
         [Fact]
         public void AutoColorPartsGivesEachPartDefinitionItsColour()
