@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Cam2d2;
 using DALVEREX.DORROTRA;
@@ -25,9 +24,6 @@ namespace Tests.Host
     {
         static void Xdo(string args) => Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }).WaitForExit();
 
-        static void Click(Form form, string button) =>
-            form.GetType().GetMethod(button, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
-
         // Six parts 30 x 20 selected, the command run with its dialog's corner choice, corners
         // picked at (0, 0) and (150, 80); Escape held once the search shows all six in the
         // drawing (or after 20 s, so a search that never places them fails): the command must
@@ -35,7 +31,7 @@ namespace Tests.Host
         static void NestInPickedRegion(string command, Func<bool> corner)
         {
             Drawing drw = NewCamDrawing();
-            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 6, "P");
+            LinkListNode<Entity> part = CamAPI.CreatePart(Rect(-500, -500, 30, 20), 6, "P");
             part.Data.Selected = true;
             Func<List<Extents2d>> placed = () => drw.ModelSpace.Data.Entities.Where(e => e is EntityPart && e != part.Data).Select(e => e.Extents).ToList();
             var clock = Stopwatch.StartNew();
