@@ -48,6 +48,9 @@ namespace Tests.Host
 
         public static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 
+        /// <summary>Keys on the X display the program reads (xdotool), e.g. Escape held down for a search that runs until it is.</summary>
+        public static void Xdo(string args) => System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", args) { UseShellExecute = false }).WaitForExit();
+
         /// <summary>What the form's button with that click handler does.</summary>
         public static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
 

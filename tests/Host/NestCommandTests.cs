@@ -32,8 +32,6 @@ namespace Tests.Host
         static object Field(object target, string name) =>
             target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
 
-        static void Xdo(string args) => Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }).WaitForExit();
-
         /// <summary>Once no input waits and done() holds: Escape held down (let go after Run).</summary>
         static Func<bool> EscapeWhen(Func<bool> done) => () =>
         {

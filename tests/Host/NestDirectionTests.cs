@@ -20,8 +20,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class NestDirectionTests
     {
-        static void Xdo(string args) => Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }).WaitForExit();
-
         static Poly2d Outline(params double[] xy)
         {
             var p = new Poly2d();

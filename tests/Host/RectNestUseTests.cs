@@ -22,8 +22,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class RectNestUseTests
     {
-        static void Xdo(string args) => Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }).WaitForExit();
-
         // Six parts 30 x 20 selected, the command run with its dialog's corner choice, corners
         // picked at (0, 0) and (150, 80); Escape held once the search shows all six in the
         // drawing (or after 20 s, so a search that never places them fails): the command must
