@@ -191,7 +191,6 @@ namespace Turtle
 
             tran = Transform2.Stretch(1, -1) * tran; // Flip the Y axis
 
-            if (align != TextAlign.TopLeft)
             {
                 // Move origin based on alignment
                 double dx, dy;
@@ -207,7 +206,7 @@ namespace Turtle
 
         /// <summary>
         /// The offsets are in the scaled text unit, already multiplied by size. With no vertical
-        /// flag the text is shifted by a full line spacing, and with no horizontal flag dx stays 0.
+        /// flag the text stands on its descent line (as Bottom), and with no horizontal flag dx stays 0.
         /// </summary>
         public static void ComputeTextAlign(CachedFont cf, Graphics gfx, TextAlign align, string text, double size, out double dx, out double dy)
         {
@@ -216,11 +215,11 @@ namespace Turtle
             if ((align & TextAlign.Baseline) != 0)
                 dy = -cf.AscentPixels * size; // The glyphs are laid out from the top of the line, the baseline an ascent below
             else if ((align & TextAlign.Middle) != 0)
-                dy = -cf.LineSpacingPixels / 2 * size;
+                dy = (0.5 - cf.AscentPixels) * size; // Half the capital height (the H is one unit high) above the baseline
             else if ((align & TextAlign.Top) != 0)
-                dy = 0;
+                dy = (1 - cf.AscentPixels) * size;
             else
-                dy = -cf.LineSpacingPixels * size;
+                dy = -(cf.AscentPixels + cf.DescentPixels) * size;
 
             // Handle horizontal alignment
             if ((align & TextAlign.Left) != 0)

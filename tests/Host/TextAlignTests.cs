@@ -1,0 +1,49 @@
+using DALVEREX.DORROTRA.CAD;
+using DALVEREX.Genamo;
+using Turtle;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>Where justified text stands against its point (capital height 10, the DXF text alignments).</summary>
+    [Collection("Program")]
+    public class TextAlignTests
+    {
+        /// <summary>
+        /// The text entity at each horizontal justification, top (Right) and middle (Center) on y: the
+        /// capitals' top, or their middle, is at the point; left, centre or right of the text there on x.
+        /// </summary>
+        [Fact]
+        public void TopAndMiddleJustifiedTextStandsOnItsPoint()
+        {
+            foreach (TextJustify xj in new[] { TextJustify.Left, TextJustify.Center, TextJustify.Right })
+                foreach (TextJustify yj in new[] { TextJustify.Right, TextJustify.Center })
+                {
+                    var t = new EntityText("Arial", "H", new Point2d(0, 0), 0, 10, xj, yj, 0);
+                    Extents2d e = t.ToRegion(0.01).Extents;
+                    double top = yj == TextJustify.Right ? 0 : 5;
+                    Assert.InRange(e.TopRight.y, top - 0.3, top + 0.3);
+                    Assert.InRange(e.BottomLeft.y, top - 10.3, top - 9.7);
+                    double x = xj == TextJustify.Left ? e.BottomLeft.x : xj == TextJustify.Right ? -e.TopRight.x : 0;
+                    Assert.InRange(x, 0, 2);
+                    if (xj == TextJustify.Center)
+                        Assert.InRange(e.BottomLeft.x + e.TopRight.x, -1, 1);
+                }
+        }
+
+        /// <summary>
+        /// Bottom-aligned text (as the painter the text entity uses draws it) stands on the descent line:
+        /// the foot of a "g" just above the point, at each horizontal alignment.
+        /// </summary>
+        [Fact]
+        public void BottomAlignedTextStandsOnItsDescentLine()
+        {
+            using (var p = new PainterGDIPlus(true))
+            {
+                p.Font = "Arial";
+                foreach (TextAlign a in new[] { TextAlign.BottomLeft, TextAlign.BottomCenter, TextAlign.Bottom | TextAlign.Right })
+                    Assert.InRange(p.GetTextPath("Hg", 0, 0, 10, 0, a).Extents.YMin, -0.3, 1);
+            }
+        }
+    }
+}
