@@ -32,8 +32,6 @@ namespace Tests.Host
         static object Field(object target, string name) =>
             target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
 
-        static void Xdo(string args) => Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }).WaitForExit();
-
         /// <summary>Once no input waits and done() holds: Escape held down (let go after Run).</summary>
         static Func<bool> EscapeWhen(Func<bool> done) => () =>
         {
@@ -94,8 +92,6 @@ namespace Tests.Host
                 }
             }
         }
-
-        static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
         // Auto colour parts: the selected parts' definitions each get their own colour.
         [Fact]
