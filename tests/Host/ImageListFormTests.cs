@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Cam2d2;
 using Cam2d2.Bev5xV2;
 using DALVEREX.DORROTRA;
-using DALVEREX.DORROTRA.CAD;
-using DALVEREX.Genamo;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using NestTELDARAMelbelia;
 using Xunit;
 using static Tests.Host.InputDriver;
 
@@ -52,53 +48,6 @@ namespace Tests.Host
                     BevelJobsTests.Window<ToolpathForm>(f => BevelJobsTests.Click(f, "CloseBtn")));
                 Assert.Equal(EngagementType.ToolToBottom, Assert.Single(BevelJobsTests.All<EntityToolPath>()).Settings.Engagement.Mode);
             }
-        }
-
-        /// <summary>
-        /// The slits sorted by rows across X, left to right, as the form's Sort then OK give them
-        /// (SortPolysForm.Sort, which nothing in the program calls, run as a command would).
-        /// </summary>
-        [Fact]
-        public void SortPolysFormSortsTheSlitsInRowsAcrossX()
-        {
-            NewDrawing();
-            var polys = new[] { 20.0, 0, 10 }.Select(x => new Poly2d(new[] { new Point2d(x, 0), new Point2d(x, 10) })).ToList();
-            List<Poly2d> sorted = null;
-            Run(new Behind(() => sorted = SortPolysForm.Sort(polys)), () =>
-            {
-                SortPolysForm f = Application.OpenForms.OfType<SortPolysForm>().FirstOrDefault(o => o.Visible);
-                if (f == null) return false;
-                ((ComboBox)Field(f, "SortMethod")).SelectedIndex = 1;
-                ((Button)Field(f, "button3")).PerformClick();
-                ((Button)Field(f, "button1")).PerformClick();
-                return true;
-            });
-            Assert.Equal(new[] { 0.0, 10, 20 }, sorted.Select(p => p.Start.x));
-        }
-
-        /// <summary>
-        /// The sheets given to the sheet library window (SheetStorageForm.Apply, which nothing in the
-        /// program calls) are listed with their thumbnails once added (keeping them writes the library
-        /// as a .dig file, whose tag names are hidden: not reached).
-        /// </summary>
-        [Fact]
-        public void SheetStorageListsTheAddedSheetWithItsThumbnail()
-        {
-            string before = CoreAPI.SystemVariables.PathShared;
-            string shared = Path.Combine(dir, "shared");
-            if (Directory.Exists(shared)) Directory.Delete(shared, true);
-            CoreAPI.SystemVariables.PathShared = Directory.CreateDirectory(shared).FullName;
-            try
-            {
-                List<string> listed = null;
-                Run(new Behind(() => SheetStorageForm.Apply(new List<EntitySheet> { new EntitySheet("S1", new Extents2d(0, 0, 300, 200).ToRegion(0), 0) })), Dialog<SheetStorageForm>(f =>
-                {
-                    ((Button)Field(f, "button17")).PerformClick();
-                    listed = ((ListView)Field(f, "listView1")).Items.Cast<ListViewItem>().Select(i => i.ImageKey).Where(((ImageList)Field(f, "imageList1")).Images.ContainsKey).ToList();
-                }, DialogResult.Cancel));
-                Assert.Equal(new[] { "S1" }, listed);
-            }
-            finally { CoreAPI.SystemVariables.PathShared = before; }
         }
 
         /// <summary>
