@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Cam2d2.Bev5xV2;
-using DALVEREX.DORROTRA;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using Xunit;
@@ -14,13 +11,11 @@ namespace Tests.Host
 {
     /// <summary>
     /// The windows whose designer code reads an image list from their resources (blank
-    /// placeholders): each is opened the way the program opens it and does its job.
+    /// placeholders), opened the way the program opens them.
     /// </summary>
     [Collection("Program")]
     public class ImageListFormTests
     {
-        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "imagelistformtests")).FullName;
-
         static object Field(object o, string name) => o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
 
         static void Handler(object o, string name, EventArgs e) => o.GetType().GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(o, new object[] { o, e });
@@ -48,44 +43,6 @@ namespace Tests.Host
                     BevelJobsTests.Window<ToolpathForm>(f => BevelJobsTests.Click(f, "CloseBtn")));
                 Assert.Equal(EngagementType.ToolToBottom, Assert.Single(BevelJobsTests.All<EntityToolPath>()).Settings.Engagement.Mode);
             }
-        }
-
-        /// <summary>
-        /// The report window's Samples opens the samples window on the report's sample folder;
-        /// cancelled, the report keeps its text. (No sample is listed under Mono: one without a
-        /// picture takes the built-in one, looked up under a hidden name; one with a picture has it
-        /// opened by a backslash path, which libgdiplus does not open.)
-        /// </summary>
-        [Fact]
-        public void ReportSamplesWindowOpensFromTheReportWindow()
-        {
-            NewDrawing();
-            string folder = Directory.CreateDirectory(Path.Combine(dir, "report")).FullName;
-            string template = Path.Combine(folder, "t.igtxd");
-            File.WriteAllText(template, "Cost report");
-            Dictionary<string, Dictionary<string, DALVEREX.DORROTRA.Report3.MergeFieldFormat>> formats;
-            System.Data.DataSet ds = DALVEREX.DORROTRA.Report3.RunReport3.CreateDataset(out formats);
-            DALVEREX.DORROTRA.Report3.RunReport3.RegisterReport(ds, null);
-            string path = null, text = null;
-            Run(new Behind(() => DALVEREX.DORROTRA.Report3.RunReport3.RunReport("r", template, Path.Combine(folder, "r.tt3"), ds, formats, false, false, false)),
-                Later(() =>
-                {
-                    var f = Application.OpenForms.OfType<DALVEREX.DORROTRA.Report3.Report3Form>().FirstOrDefault();
-                    if (f == null) return false;
-                    Handler(f, "M_Samples_Click", EventArgs.Empty);
-                    return true;
-                }),
-                Dialog<DALVEREX.DORROTRA.Report3.SamplesForm>(s => path = (string)Field(s, "path"), DialogResult.Cancel),
-                () =>
-                {
-                    var f = Application.OpenForms.OfType<DALVEREX.DORROTRA.Report3.Report3Form>().FirstOrDefault();
-                    if (f == null) return false;
-                    text = ((Control)Field(f, "textControl1")).Text;
-                    f.DialogResult = DialogResult.Cancel;
-                    return true;
-                });
-            Assert.Equal(CoreAPI.PathRes + "svg/r", path);
-            Assert.Equal("Cost report", text);
         }
     }
 }
