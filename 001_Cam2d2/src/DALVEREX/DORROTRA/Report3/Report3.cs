@@ -52,8 +52,9 @@ namespace DALVEREX.DORROTRA.Report3
 {
     /// <summary>
     /// The names in the report data set RunReport3 builds: its tables ("Table..." names the
-    /// table) and their columns, which report templates name as merge fields; and the query of the
-    /// organizer's extra part columns.
+    /// table) and their columns, which report templates name as merge fields; and the organizer's
+    /// queries and columns (a part's Drawings row by its DBID, the PartInfo rows naming its extra
+    /// columns; the ImportPart names without an organizer column read as empty).
     /// </summary>
     internal static class DataStruct2
     {
@@ -84,20 +85,20 @@ namespace DALVEREX.DORROTRA.Report3
         public const string IdField = "IdField";
         public const string IdPart = "IdPart";
         public const string IdReportDB = "IdReportDB";
-        public const string ImportPartArvikaDateCol = "ImportPartArvikaDateCol";
-        public const string ImportPartCustomerCol = "ImportPartCustomerCol";
+        public const string ImportPartArvikaDateCol = Organizer.Strings.Date;
+        public const string ImportPartCustomerCol = Organizer.Strings.Customer;
         public const string ImportPartEditedCol = "ImportPartEditedCol";
-        public const string ImportPartIdCol = "ImportPartIdCol";
+        public const string ImportPartIdCol = Organizer.Strings.Id;
         public const string ImportPartInviCopiesCol = "ImportPartInviCopiesCol";
-        public const string ImportPartMatCol = "ImportPartMatCol";
+        public const string ImportPartMatCol = Organizer.Strings.Material;
         public const string ImportPartModifiedCol = "ImportPartModifiedCol";
-        public const string ImportPartNameCol = "ImportPartNameCol";
+        public const string ImportPartNameCol = Organizer.Strings.PartName;
         public const string ImportPartPOSTCol = "ImportPartPOSTCol";
         public const string ImportPartParentIdCol = "ImportPartParentIdCol";
-        public const string ImportPartPartCopiesCol = "ImportPartPartCopiesCol";
+        public const string ImportPartPartCopiesCol = Organizer.Strings.Quantity;
         public const string ImportPartQtyWeightCol = "ImportPartQtyWeightCol";
-        public const string ImportPartQualCol = "ImportPartQualCol";
-        public const string ImportPartThickCol = "ImportPartThickCol";
+        public const string ImportPartQualCol = Organizer.Strings.Quality;
+        public const string ImportPartThickCol = Organizer.Strings.Thickness;
         public const string ImportPartTotalInviCopiesCol = "ImportPartTotalInviCopiesCol";
         public const string InchString = "InchString";
         public const string InlayMat = "InlayMat";
@@ -133,7 +134,7 @@ namespace DALVEREX.DORROTRA.Report3
         public const string JobTotalHours = "JobTotalHours";
         public const string JobTotalMinutes = "JobTotalMinutes";
         public const string JobTotalTime = "JobTotalTime";
-        public const string MacNameCol = "MacNameCol";
+        public const string MacNameCol = Organizer.Strings.Machine;
         public const string MachineAbrasive = "MachineAbrasive";
         public const string MachineMixingTube = "MachineMixingTube";
         public const string MachineOrifice = "MachineOrifice";
@@ -188,7 +189,7 @@ namespace DALVEREX.DORROTRA.Report3
         public const string PartitionUser3Default = "PartitionUser3Default";
         public const string PartitionUser4Default = "PartitionUser4Default";
         public const string PartitionUser5Default = "PartitionUser5Default";
-        public const string PartsWhere = "PartsWhere";
+        public const string PartsWhere = "SELECT * FROM Drawings WHERE " + Organizer.Strings.PartDBID + " = ";
         public const string PierceCost = "PierceCost";
         public const string PierceCurrent = "PierceCurrent";
         public const string PiercingTimeCost = "PiercingTimeCost";

@@ -5,14 +5,15 @@ using MySqlConnector;
 namespace DALVEREX.DORROTRA.DB.Internal
 {
     /// <summary>
-    /// An open SQLite database file, through the native library (pinvoke).
+    /// An open SQLite database file, through the native library (pinvoke). A backslash in the name
+    /// parts folders, as in the program's own file calls (MONO_IOMAP), not as part of a file name.
     /// </summary>
     public class Connection : IDisposable
     {
         public Connection(string databasefile)
         {
             IntPtr db;
-            if (pinvoke.sqlite3_open(databasefile, out db) != 0)
+            if (pinvoke.sqlite3_open(databasefile.Replace('\\', '/'), out db) != 0)
             {
                 string msg = pinvoke.sqlite3_errmsg(db);
                 pinvoke.sqlite3_close(db);
