@@ -9417,7 +9417,7 @@ namespace DALVEREX.Genamo
 
 		public Region2d ToRegion(double tol)
 		{
-			return new Region2d(this);
+			return new Region2d(new Poly2d(this));
 		}
 
 		internal PathD ToPath(double tol)
@@ -10268,8 +10268,9 @@ namespace DALVEREX.Genamo
 {
 	/// <summary>
 	/// Boolean operations by winding: counter clockwise outlines add, clockwise ones take away
-	/// (so a set turned clockwise and added is subtracted). DrawArc and DrawPoint let a caller
-	/// watch the work; they are handed the edges of the result.
+	/// (so a set turned clockwise and added is subtracted). DrawArc and DrawPoint are hooks a caller
+	/// may set to watch the work (CommandBoolean's add what they are handed to the drawing); the
+	/// result is not handed to them.
 	/// </summary>
 	public static class PolyClip2d
 	{
@@ -10294,7 +10295,6 @@ namespace DALVEREX.Genamo
 					foreach (PolyPoint2d m in tagged)
 						if (n.Tag == null && n.Distance(m) < 1e-6)
 							n.Tag = m.Tag;
-			Show(res);
 			return res;
 		}
 
@@ -10309,17 +10309,7 @@ namespace DALVEREX.Genamo
 		public static Region2d Intersect(Region2d a, Region2d b)
 		{
 			Region2d res = Region2d.FromPaths(Clipper2Lib.Clipper.Intersect(a.ToPaths(), b.ToPaths(), FillRule.NonZero, Region2d.Precision));
-			Show(res);
 			return res;
-		}
-
-		static void Show(Region2d r)
-		{
-			if (DrawArc == null)
-				return;
-			foreach (Poly2d p in r)
-				foreach (Arc2d a in p)
-					DrawArc(a, 1, false);
 		}
 	}
 }
