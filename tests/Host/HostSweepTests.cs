@@ -26,6 +26,7 @@ namespace Tests.Host
             CoreAPI.AddEntity(drw, new EntityCircle(0, 0, 5));
             CoreAPI.AddEntity(drw, new EntityCircle(6, 0, 5));
             Run(Cmd("CommandBoolean"), P(-5, 0), P(11, 0), Later(Key(Keys.Enter)));
+            ProgramFixture.FreshSettings();
             Assert.IsType<EntityPoly>(drw.ModelSpace.Data.Entities.Cast<Entity>().Single());
         }
 
@@ -37,6 +38,7 @@ namespace Tests.Host
             CoreAPI.AddEntity(drw, square).Data.Selected = true;
             // The paths run at 45 degrees, one apart.
             Run(Cmd("Pocketing.CommandPocketing"), P(0, 0), P(10, 10), P(0, 0), P(0, 1));
+            ProgramFixture.FreshSettings(); // it keeps its answers under hidden (empty) ids: the slot other settings share
             Assert.True(drw.ModelSpace.Data.Entities.Count > 1);
             Extents2d e = square.Poly.Extents;
             Assert.Equal(new[] { 0.0, 0, 10, 10 }, new[] { e.Left, e.Bottom, e.Right, e.Top }.Select(v => Math.Round(v, 6)));
