@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -52,6 +53,33 @@ namespace Tests.Host
             Point2d mid = ((EntityEllipse)res.Single()).Ellipse.MidPoint;
             mid.Transform(m.Inverse);
             Assert.Equal(0, mid.Distance(new Point2d(d, d)), 6);
+        }
+
+        /// <summary>A union of two circles adds its one outline and nothing else.</summary>
+        [Fact]
+        public void BooleanUnionAddsOnlyTheResultOutline()
+        {
+            Drawing drw = NewDrawing();
+            CoreAPI.AddEntity(drw, new EntityCircle(0, 0, 5));
+            CoreAPI.AddEntity(drw, new EntityCircle(6, 0, 5));
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandBoolean"), Later(Pick(-5, 0)), Later(Pick(11, 0)), Later(Key(Keys.Enter)));
+            ProgramFixture.FreshSettings(); // its prompts keep their answers under hidden (empty) ids: the slot other settings share
+            Assert.IsType<EntityPoly>(drw.ModelSpace.Data.Entities.Cast<Entity>().Single());
+        }
+
+        /// <summary>Pocketing paths its own copy of the selected outline: the outline stays where it is.</summary>
+        [Fact]
+        public void PocketingLeavesTheSelectedOutlineWhereItIs()
+        {
+            Drawing drw = NewDrawing();
+            var square = new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true });
+            CoreAPI.AddEntity(drw, square).Data.Selected = true;
+            // The paths run at 45 degrees, one apart.
+            Run(Registered("DALVEREX.DORROTRA.CAD.Pocketing.CommandPocketing"), Later(Pick(0, 0)), Later(Pick(10, 10)), Later(Pick(0, 0)), Later(Pick(0, 1)));
+            ProgramFixture.FreshSettings();
+            Assert.True(drw.ModelSpace.Data.Entities.Count > 1);
+            Extents2d e = square.Poly.Extents;
+            Assert.Equal(new[] { 0.0, 0, 10, 10 }, new[] { e.Left, e.Bottom, e.Right, e.Top }.Select(v => Math.Round(v, 6)));
         }
     }
 }
