@@ -16,8 +16,6 @@ namespace Tests.Host
     [Collection("Program")]
     public class ImageListFormTests
     {
-        static object Field(object o, string name) => o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
-
         static void Handler(object o, string name, EventArgs e) => o.GetType().GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(o, new object[] { o, e });
 
         /// <summary>The toolpath window's engagement link: the style picked in its chooser is the toolpath's.</summary>
@@ -36,10 +34,10 @@ namespace Tests.Host
                 BevelJobsTests.Run(frm, "ToolPath",
                     Later(BevelJobsTests.Window<ToolpathForm>(f =>
                     {
-                        ((ListBox)Field(f, "listBox1")).SelectedIndex = 0;
+                        Get<ListBox>(f, "listBox1").SelectedIndex = 0;
                         Handler(f, "linkLabel1_LinkClicked", null);
                     })),
-                    BevelJobsTests.Dialog<EngagementForm>(d => ((ComboBox)Field(d, "Engagement")).SelectedIndex = (int)EngagementType.ToolToBottom),
+                    BevelJobsTests.Dialog<EngagementForm>(d => Get<ComboBox>(d, "Engagement").SelectedIndex = (int)EngagementType.ToolToBottom),
                     BevelJobsTests.Window<ToolpathForm>(f => BevelJobsTests.Click(f, "CloseBtn")));
                 Assert.Equal(EngagementType.ToolToBottom, Assert.Single(BevelJobsTests.All<EntityToolPath>()).Settings.Engagement.Mode);
             }
