@@ -8864,6 +8864,9 @@ namespace DALVEREX.Genamo
 		{
 			double[] cum = CumulativeLengths();
 			int n = cum.Length - 1;
+			// A closed polygon goes round: -0.25 is 0.75, 1.25 is 0.25.
+			if (Closed && (t < 0 || t > 1))
+				t -= Math.Floor(t);
 			double l = t * cum[n];
 			edge = 0;
 			while (edge < n - 1 && cum[edge + 1] < l)

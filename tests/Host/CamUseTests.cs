@@ -68,10 +68,11 @@ namespace Tests.Host
         /// The NC text of the part on a sheet (zero point at its lower left corner, -50, -50), as
         /// the post-processor writes it with the script.
         /// </summary>
-        static List<string> Nc(LinkListNode<Entity> part)
+        static List<string> Nc(LinkListNode<Entity> part, Poly2d rapid = null)
         {
             CamAPI.CreateSheet(Rect(-50, -50, 500, 300), 0, "S1");
-            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part });
+            var cutorder = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part }).Data;
+            cutorder.Nodes[0] = new CutOrderNode(part, rapid);
             string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"), Script);
@@ -124,6 +125,37 @@ namespace Tests.Host
             Assert.DoesNotContain(nc, l => l.EndsWith(";C 150.00,100.00"));
         }
 
+        [Fact]
+        public void AManualRapidLeadsToItsPartAndTheDrillingIsWhereItsRapidWent()
+        {
+            // A drilling at 30, 30 of the part, and a rapid through 250, 200 and 350, 200 (drawing)
+            // on the part's node: from the zero point (-50, -50) they are at 80, 80 and 300, 250 and 400, 250.
+            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            ((EntityPart)node.Data).Part.OperationsAdd(new PrepPoint(((EntityPart)node.Data).Part.Part) { Pos = new Point2d(30, 30), Type = PointType.Drilling });
+            var rapid = new Poly2d();
+            rapid.Add(new Point2d(250, 200));
+            rapid.Add(new Point2d(350, 200));
+            List<string> nc = Nc(node, rapid);
+            int first = nc.IndexOf("G0 X300.00 Y250.00");
+            Assert.True(first >= 0 && nc[first + 1] == "G0 X400.00 Y250.00" && first < nc.FindIndex(l => l.StartsWith("(PART")), string.Join("\n", nc));
+            Assert.Equal("DRILL X80.00 Y80.00", nc[nc.IndexOf("G0 X80.00 Y80.00") + 2]);
+        }
+
+        [Fact]
+        public void LoopsAtTheCornersOfTheOutlineKeepItsCutToTheEnd()
+        {
+            // The outline's cut starts at the corner 200, 100 (250, 150 from the zero point) and
+            // runs clockwise; each other corner gets a loop (r 10, 9.5 for the tool), the last
+            // at 0, 100, and the cut ends along the top edge at the start corner.
+            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            PrepCut outline = ((EntityPart)node.Data).Part.Operations.OfType<PrepCut>().Single(c => c.Index == 0);
+            outline.HasLoops = true;
+            outline.InvalidateCache();
+            List<string> nc = Nc(node);
+            int end = nc.FindLastIndex(l => l.StartsWith("G3 X254.50 Y155.00"));
+            Assert.Equal(new[] { "G3 X40.00 Y150.50", "G1 X50.00 Y150.50", "G1 X250.00 Y150.50" }, nc.Skip(end - 3).Take(3).Select(l => l.Substring(0, l.IndexOf(" Y") + 8)));
+        }
+
         internal const string Script =
             "(defun on-header () (write \"%\"))\n" +
             "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \")\")))\n" +
@@ -134,6 +166,7 @@ namespace Tests.Host
             "(defun on-arc () (setq sx (- pd-Iabs pd-I)) (setq sy (- pd-Jabs pd-J))\n" +
             " (write (strcat (if (> (- (* (- pd-Xmid sx) (- pd-Y pd-Ymid)) (* (- pd-Ymid sy) (- pd-X pd-Xmid))) 0) \"G3\" \"G2\")\n" +
             "  \" X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3) \" I\" (rtos pd-I 2 3) \" J\" (rtos pd-J 2 3) \" ;C \" (rtos pd-Iabs 2 3) \",\" (rtos pd-Jabs 2 3))))\n" +
+            "(defun on-drilling () (write (strcat \"DRILL X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3))))\n" +
             "(defun program-tail-end () (write \"M30\"))\n";
     }
 }

@@ -429,6 +429,13 @@ namespace Cam2d2.PostProcess
 
         private void HandleCutorderNode(CutOrderNode node, ProcessOperations procparts, bool inOptimizedOrder)
         {
+            if (node.Rapid != null)
+            {
+                // A manual rapid on the node leads to its part, so it is emitted before the part's
+                // operations, as a chain of rapids to each of its points.
+                this.HandleRapid(node.Rapid, 0, RapidReason.ManualInOrder, 0);
+
+            }
             if (node.Part != null)
             {
                 EntityPart part = node.Part;
@@ -453,13 +460,6 @@ namespace Cam2d2.PostProcess
                     this.HandlePreparation(op, m, node.Part.Tools, node, procparts, inOptimizedOrder, (opindex == 0 || opindex == partindex));
                     opindex++;
                 }
-            }
-            if (node.Rapid != null)
-            {
-                // A manual rapid on the node is emitted after its operations, as a chain of rapids
-                // to each segment end.
-                this.HandleRapid(node.Rapid, 0, RapidReason.ManualInOrder, 0);
-
             }
         }
 
@@ -651,11 +651,13 @@ namespace Cam2d2.PostProcess
 
         private void HandleRapid(Poly2d geom, double z, RapidReason reason, double c)
         {
-            foreach (var arc in geom)
+            foreach (PolyPoint2d p in geom.Points)
             {
-                // Only the end of each segment is used, so arcs in a manual rapid path become
-                // straight rapid moves between their end points.
-                this.HandleRapid(arc.End, z, reason, c);
+                // Each point of the path (drawing coordinates) is shifted by the zero point as the
+                // parts are; arcs in a manual rapid path become straight rapid moves.
+                Point2d target = new Point2d(p.x, p.y);
+                target.Transform(this.GlobalTransform);
+                this.HandleRapid(target, z, reason, c);
             }
         }
 
@@ -1295,8 +1297,8 @@ namespace Cam2d2.PostProcess
             // Drill indices start at 1 and increase across the whole run, not per part.
             drill.Index = this.currentDrillIndex++;
             drill.Feed = Header.FeedDrilling;
+            // toolpos is already placed by the part's matrix and the zero point.
             drill.Position = new Point2d(this.toolpos);
-            drill.Position.Transform(matrix);
             drill.Z = this.Material.Thickness;
             // The field named HoleDiameter receives the value passed as the radius.
             drill.HoleDiameter = radius;
