@@ -2791,7 +2791,7 @@ namespace DORROTRA.ILISP
             if (start > 0)
                 start--;
             else
-                start += len;
+                start += len - 1;
             if (start < 0)
                 start = 0;
             if (start >= len)
@@ -2799,7 +2799,7 @@ namespace DORROTRA.ILISP
             if (end > 0)
                 end--;
             else
-                end += len;
+                end += len - 1;
             if (end >= len)
                 end = len - 1;
             if (end < start)
@@ -2887,10 +2887,10 @@ namespace DORROTRA.ILISP
             return "ILISP 1.0";
         }
 
-        // Replaces 'old with n unless 'old is preceded by a `
+        // Replaces 'old with n unless 'old is preceded by a `, which makes it the regex literal \old
         static string WCMatchReplace(string orig, string old, string n)
         {
-            return  orig.Replace("`" + old, TheCatInTheHat).Replace(old, n).Replace(TheCatInTheHat, "`" + old);
+            return  orig.Replace("`" + old, TheCatInTheHat).Replace(old, n).Replace(TheCatInTheHat, "\\" + old);
         }
 
         /// <summary>
@@ -2906,11 +2906,11 @@ namespace DORROTRA.ILISP
             L.GetStringArg(ref args, ref s);
             L.GetStringArg(ref args, ref ptrnOrig);
 
-            ptrnOrig = ptrnOrig.Replace("`'", TheTitanicCat);
+            ptrnOrig = ptrnOrig.Replace("`,", TheTitanicCat);
             string[] ptrns = ptrnOrig.Split(new char[] { ',' });
             for (int i = 0; i < ptrns.Length; i++)
             {
-                ptrns[i].Replace(TheTitanicCat, ",");
+                ptrns[i] = ptrns[i].Replace(TheTitanicCat, ",");
                 ptrns[i] = WCMatchReplace(ptrns[i], "*", ".*");
                 ptrns[i] = WCMatchReplace(ptrns[i], "?", ".");
                 ptrns[i] = WCMatchReplace(ptrns[i],  "#", "[\\d]");
@@ -3119,10 +3119,15 @@ namespace DORROTRA.ILISP
                 sb.Append(")");
             else
             {
-                sb.Append(String.Join<Symbol>(" ", f.ArgNames));
+                // Names past the required ones are locals and go after the "/" marker.
+                var names = new List<object>(f.ArgNames);
+                if (names.Count > f.RequiredArguments) names.Insert(f.RequiredArguments, "/");
+                sb.Append(String.Join(" ", names));
                 sb.Append(")");
             }
-            sb.Append(LispEngine.Prin1String(f.Code));
+            // Each body form follows on its own, not wrapped in the list that holds them.
+            foreach (object form in LispEngine.ListToArray(f.Code))
+                sb.Append(" " + LispEngine.Prin1String(form));
             sb.Append(")");
             return sb.ToString();
         }

@@ -61,6 +61,25 @@ namespace Tests.LISP
         }
 
         [Fact]
+        public void StrsubCountsZeroAndNegativePositionsFromTheLastCharacter()
+        {
+            Assert.Equal("(\"ef\" \"f\" \"abcde\" \"abcdef\")", Show("(list (strsub \"abcdef\" -1) (strsub \"abcdef\" 0) (strsub \"abcdef\" 1 -1) (strsub \"abcdef\" 1 0))"));
+        }
+
+        [Fact]
+        public void WcmatchBackquoteMakesCommaAndWildcardsLiteral()
+        {
+            Assert.Equal("(T T nil T nil)", Show("(list (wcmatch \"a,b\" \"a`,b\") (wcmatch \"a*b\" \"a`*b\") (wcmatch \"axb\" \"a`*b\") (wcmatch \"a#\" \"a`#\") (wcmatch \"a1\" \"a`#\"))"));
+        }
+
+        [Fact]
+        public void FuntostrGivesSourceThatDefinesTheSameFunction()
+        {
+            Assert.Equal("(DEFUN FF (A / B) (SETQ B (+ A 1)) (* B 2))", Run("(defun ff (a / b) (setq b (+ a 1)) (* b 2)) (funtostr ff)"));
+            Assert.Equal(8, Run("(defun ff (a / b) (setq b (+ a 1)) (* b 2)) (dostring (funtostr ff)) (ff 3)"));
+        }
+
+        [Fact]
         public void ErrorsThrowLispExceptionCallTheErrorHookAndLeaveEngineUsable()
         {
             using (var L = new LispEngine())
