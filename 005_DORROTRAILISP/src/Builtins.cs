@@ -660,6 +660,9 @@ namespace DORROTRA.ILISP
                 {
                     if (!EqualityHelper(L, ca.Car, cb.Car, tol))
                         return false;
+                    // A dotted tail (a Cdr that is not a list) is compared as a value.
+                    if (!(ca.Cdr is Cons) || !(cb.Cdr is Cons))
+                        return EqualityHelper(L, ca.Cdr, cb.Cdr, tol);
                     ca = ca.Cdr as Cons;
                     cb = cb.Cdr as Cons;
                 }
@@ -1690,7 +1693,7 @@ namespace DORROTRA.ILISP
             L.CheckArgSentinel(args);
             // On an improper list the loop stops at a non-Cons tail, which the as-cast turns into
             // null.
-            while (al.Cdr != null)
+            while (al != null && al.Cdr != null)
                 al = al.Cdr as Cons;
 
             if (al == null)

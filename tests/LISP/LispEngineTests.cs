@@ -61,6 +61,13 @@ namespace Tests.LISP
         }
 
         [Fact]
+        public void DottedPairTailsCountForEqualAndLastOfOneIsNil()
+        {
+            Assert.Equal("(nil T nil ((1 . 2)))", Show("(list (equal (cons 'a 1) (cons 'a 2)) (equal (cons 'a 1) (cons 'a 1)) (equal (cons 1 2) (list 1)) (member (cons 1 2) (list (cons 1 3) (cons 1 2))))"));
+            Assert.Null(Run("(last (cons 1 2))"));
+        }
+
+        [Fact]
         public void StrsubCountsZeroAndNegativePositionsFromTheLastCharacter()
         {
             Assert.Equal("(\"ef\" \"f\" \"abcde\" \"abcdef\")", Show("(list (strsub \"abcdef\" -1) (strsub \"abcdef\" 0) (strsub \"abcdef\" 1 -1) (strsub \"abcdef\" 1 0))"));
