@@ -1756,8 +1756,8 @@ namespace DORROTRA.ILISP
             object theRestO = null;
             bool captureExceptions = ((Control.ModifierKeys & Keys.Control) != Keys.None) && ((Control.ModifierKeys & Keys.Shift) != Keys.None);
             // Snapshot of the execution stack so that it can be restored before the fallback runs
-            // after a failure part-way through.
-            Stack<Cons> stack = new Stack<Cons>(L.ExecStack);
+            // after a failure part-way through; copied twice, as each copy reverses the order.
+            Stack<Cons> stack = new Stack<Cons>(new Stack<Cons>(L.ExecStack));
             L.GetStringArg(ref args, ref fileName);
             bool onErrOnly = L.TryGetArg(ref args, ref theRestO, false);
             L.CheckArgSentinel(args);
@@ -1814,7 +1814,7 @@ namespace DORROTRA.ILISP
             string code = null;
             L.GetStringArg(ref args, ref code);
             object theRestO = null;
-            Stack<Cons> stack = new Stack<Cons>(L.ExecStack);
+            Stack<Cons> stack = new Stack<Cons>(new Stack<Cons>(L.ExecStack));
             bool onErrOnly = L.TryGetArg(ref args, ref theRestO, false);
             L.CheckArgSentinel(args);
             try

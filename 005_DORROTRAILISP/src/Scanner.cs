@@ -106,7 +106,7 @@ namespace DORROTRA.ILISP
             {
                 readpos++;
                 int qpos = readpos;
-                Cons qparm = new Cons(L["QUOTE"],new Cons(ScanAtom(L, datadescription))) { DebugIndex = qpos };
+                Cons qparm = new Cons(L.CreateSymbol("QUOTE"),new Cons(ScanAtom(L, datadescription))) { DebugIndex = qpos };
                 (qparm.Cdr as Cons).DebugIndex = readpos;
                 (qparm.Cdr as Cons).SourceDescription = datadescription;
                 return qparm;

@@ -87,6 +87,23 @@ namespace Tests.LISP
         }
 
         [Fact]
+        public void QuoteReadsAsTheQuoteSymbolSoQuotedFormsPrintAndReadBack()
+        {
+            Assert.Equal("(QUOTE A)", Show("(car '('a))"));
+            Assert.Equal("A", Show("(defun f () 'a) (dostring (funtostr f)) (f)"));
+        }
+
+        [Fact]
+        public void AFailedDostringLeavesTheCallersFramesInOrder()
+        {
+            using (var L = new LispEngine())
+            {
+                var e = Assert.Throws<LispException>(() => L.DoString("(progn (list (dostring \"(car 1)\" 'x) (car 2)))", "t"));
+                Assert.Matches(@"in \(CAR 2\)\s+in \(LIST .*\s+in \(PROGN ", e.Message);
+            }
+        }
+
+        [Fact]
         public void ErrorsThrowLispExceptionCallTheErrorHookAndLeaveEngineUsable()
         {
             using (var L = new LispEngine())
