@@ -60,19 +60,9 @@ namespace DALVEREXReader
                         {
                             Point2d pnt;
                             if (Math.Abs(a) > 1e-6 && Math.Abs(e) > 1e-6)
-                            {
-                                if (Start.x < End.x)
-                                    pnt = new Point2d(t, -a / e * t * t);
-                                else
-                                    pnt = new Point2d(-t, -a / e * t * t);
-                            }
+                                pnt = new Point2d(t, -a / e * t * t);
                             else
-                            {
-                                if (Start.y < End.y)
-                                    pnt = new Point2d(-c / d * t * t, t);
-                                else
-                                    pnt = new Point2d(-c / d * t * t, -t);
-                            }
+                                pnt = new Point2d(-c / d * t * t, t);
                             pnt.Transform(projmat);
                             return pnt;
                         });

@@ -98,8 +98,8 @@ namespace DALVEREXReader
 
         public LinkList<Point3d> Flatten(double acc)
         {
-            int iind = degree - 1;
-            int uind = knots.Count - degree;
+            int iind = degree;
+            int uind = knots.Count - degree - 1;
             LinkList<Point3d> res = new LinkList<Point3d>();
             res.AddLast(Eval(knots[iind]));
             for (int t = iind; t < uind; t++)
