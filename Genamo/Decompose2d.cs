@@ -190,10 +190,16 @@ namespace DALVEREX.Genamo
 				((d3 > 1e-12 && d4 < -1e-12) || (d3 < -1e-12 && d4 > 1e-12));
 		}
 
+		// p lies on the segment a-b between its ends (where a cut would touch a corner it passes)
+		static bool Through(Point2d a, Point2d b, Point2d p)
+		{
+			return Math.Abs(Cross(a, b, p)) <= 1e-12 && (p - a).Dot(b - a) > 1e-12 && (p - b).Dot(a - b) > 1e-12;
+		}
+
 		static bool CrossesAny(Point2d a, Point2d b, List<Point2d> ring)
 		{
 			for (int i = 0; i < ring.Count; i++)
-				if (SegmentsCross(a, b, ring[i], ring[(i + 1) % ring.Count]))
+				if (SegmentsCross(a, b, ring[i], ring[(i + 1) % ring.Count]) || Through(a, b, ring[i]))
 					return true;
 			return false;
 		}
@@ -214,7 +220,9 @@ namespace DALVEREX.Genamo
 			for (int i = 0; i < outer.Count; i++)
 			{
 				double d = outer[i].Distance(hp);
-				if (d >= bestd || CrossesAny(hp, outer[i], outer))
+				// nor may it set out through the hole itself (along a diagonal of it), nor reach a
+				// point that an earlier cut doubled from the side where it doesn't belong
+				if (d >= bestd || CrossesAny(hp, outer[i], outer) || Inside(hp + (outer[i] - hp) * 1e-6, hole) || !InWedge(outer, i, hp))
 					continue;
 				bool blocked = false;
 				foreach (List<Point2d> h in holes)
@@ -240,6 +248,17 @@ namespace DALVEREX.Genamo
 				merged.Add(outer[i]);
 			outer.Clear();
 			outer.AddRange(merged);
+		}
+
+		/// <summary>
+		/// True when p lies within the inside corner of the counter clockwise outline at node i.
+		/// </summary>
+		static bool InWedge(List<Point2d> ring, int i, Point2d p)
+		{
+			Point2d a = ring[(i + ring.Count - 1) % ring.Count], b = ring[i], c = ring[(i + 1) % ring.Count];
+			if (Cross(a, b, c) >= 0)
+				return Cross(b, c, p) > 0 && Cross(b, p, a) > 0;
+			return !(Cross(b, a, p) >= 0 && Cross(b, p, c) >= 0);
 		}
 
 		static bool InTriangle(Point2d p, Point2d a, Point2d b, Point2d c)

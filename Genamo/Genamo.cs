@@ -495,7 +495,9 @@ namespace DALVEREX.Genamo
 			double d = c.Angle(p) - c.Angle(Start);
 			if (Bulge < 0)
 				d = -d;
-			return Calc.NormalizeAngle(d) / SweepAngle;
+			// a point at Start may come out a rounding error short of a full turn
+			d = Calc.NormalizeAngle(d);
+			return (d > Math.PI * 2 - 1e-9 ? 0 : d) / SweepAngle;
 		}
 
 		/// <summary>

@@ -402,6 +402,27 @@ namespace Tests.Genamo
         }
 
         [Fact]
+        public void TriangulationJoinsEachHoleByACutThatStaysInTheArea()
+        {
+            // the nearest corner lies across the hole's own diagonal; the cut to a corner of an
+            // earlier hole must come from its side; a cut may not run through a corner of another
+            var cases = new[] {
+                new[] { new Extents2d(1, 1, 2, 2) },
+                new[] { new Extents2d(15, 7, 17, 8), new Extents2d(14, 10, 16, 11) },
+                new[] { new Extents2d(16, 2, 17, 3), new Extents2d(15, 4, 16, 5) } };
+            foreach (Extents2d[] holes in cases)
+            {
+                Region2d r = Square(0, 0, 20);
+                foreach (Extents2d h in holes)
+                    r.Add(h.ToPoly());
+                r.Normalize();
+                Region2d tri = new Decompose2d().Triangulate(r), pieces = new Decompose2d().YMonotonePieces(r);
+                Assert.Equal(r.Area, tri.Polys.Sum(t => t.SignedArea), 9);
+                Assert.Equal(r.Area, pieces.Polys.Sum(t => t.SignedArea), 9);
+            }
+        }
+
+        [Fact]
         public void BoundaryScanFindsTheFaceAroundThePickWithItsIslands()
         {
             BoundaryPoly2d scan = new BoundaryPoly2d();

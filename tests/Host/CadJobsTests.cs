@@ -264,6 +264,19 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void OffsetOfAnArcTakesTheSideFromTheTangentAtItsStart()
+        {
+            // the start projected back on its circle lands a rounding error short of it: still parameter 0
+            Arc2d a = new Arc2d(new Point2d(1, 1), new Point2d(11, 1), 0.5);
+            Assert.Equal(0, a.Param(a.ClosestPointInfinite(a.Start)), 9);
+            Assert.Equal(0, a.ToPoly().Param(a.Start), 9);
+            // a side point outside the circle, beyond the start: the arc grows
+            var result = new List<Entity>();
+            new EntityArc(a).Offset(result, 1, OffsetGapMode.Round, null, new Point2d(-1, 1));
+            Assert.Equal(7.25, ((EntityArc)result[0]).Arc.Radius, 9);
+        }
+
+        [Fact]
         public void TrimCutsAwayThePickedSideAtTheCuttingEdge()
         {
             Drawing drw = NewDrawing();
