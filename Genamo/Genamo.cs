@@ -7874,13 +7874,14 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The raw offset with its loops cut away: a closed polygon keeps the area that winds as
-		/// the polygon does; an open one is returned raw.
+		/// the polygon does; an open one loses the pieces between its crossings that come nearer
+		/// the polygon than dist (the rest joined where it meets).
 		/// </summary>
 		public static Region2d GetTrimmed(Poly2d p, double dist, double chamfer, OffsetGapType gap)
 		{
 			Poly2d raw = GetUntrimmed(p, dist, chamfer, gap);
 			if (!p.Closed)
-				return new Region2d(raw);
+				return TrimOpen(p, raw, dist);
 			Extents2d e = raw.Extents;
 			double tol = System.Math.Min(System.Math.Max(e.Width, e.Height) * 1e-5, 1e-4) + 1e-9;
 			PathsD paths = new PathsD();
@@ -7891,6 +7892,38 @@ namespace DALVEREX.Genamo
 			foreach (Poly2d q in fitted)
 				q.Direction = p.Direction;
 			return fitted;
+		}
+
+		static Region2d TrimOpen(Poly2d p, Poly2d raw, double dist)
+		{
+			double len = raw.Length, acc = 0;
+			if (len == 0)
+				return new Region2d(raw);
+			List<double> starts = new List<double>(), ts = new List<double>();
+			foreach (Arc2d a in raw)
+			{
+				starts.Add(acc);
+				acc += a.Length;
+			}
+			for (int i = 0; i < raw.EdgeCount; i++)
+				for (int j = i + 2; j < raw.EdgeCount; j++)
+					foreach (Point2d x in Intersect2d.ArcArc(raw.Arc(i), raw.Arc(j)))
+					{
+						ts.Add((starts[i] + raw.Arc(i).Param(x) * raw.Arc(i).Length) / len);
+						ts.Add((starts[j] + raw.Arc(j).Param(x) * raw.Arc(j).Length) / len);
+					}
+			Region2d res = new Region2d();
+			Poly2d cur = null;
+			foreach (Poly2d piece in raw.Split(ts))
+			{
+				if (piece.Length <= 1e-9 || p.Distance(piece.Eval(0.5)) < System.Math.Abs(dist) * (1 - 1e-6))
+					continue;
+				if (cur != null && cur.End.IsEqualTo(piece.Start, 1e-6))
+					cur.Add(piece);
+				else
+					res.Add(cur = new Poly2d(piece));
+			}
+			return res;
 		}
 
 		/// <summary>

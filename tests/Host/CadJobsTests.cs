@@ -277,6 +277,17 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void OffsetOfAnOpenPolylineCutsTheLoopsAtItsInnerCorners()
+        {
+            // inside the corner the moved edges cross: (0,1)-(9,1)-(9,10), the loop past (9,1) cut away
+            var result = new List<Entity>();
+            new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10))).Offset(result, 1, OffsetGapMode.Round, null, new Point2d(5, 5));
+            Poly2d p = ((EntityPoly)result.Single()).Poly;
+            Assert.Equal(18, p.Length, 9);
+            Assert.True(p[1].IsEqualTo(new Point2d(9, 1), 1e-9));
+        }
+
+        [Fact]
         public void TrimCutsAwayThePickedSideAtTheCuttingEdge()
         {
             Drawing drw = NewDrawing();
