@@ -68,11 +68,13 @@ namespace Tests.Host
         /// The NC text of the part on a sheet (zero point at its lower left corner, -50, -50), as
         /// the post-processor writes it with the script.
         /// </summary>
-        static List<string> Nc(LinkListNode<Entity> part, Poly2d rapid = null)
+        static List<string> Nc(LinkListNode<Entity> part, Poly2d rapid = null, Poly2d last = null)
         {
             CamAPI.CreateSheet(Rect(-50, -50, 500, 300), 0, "S1");
             var cutorder = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part }).Data;
             cutorder.Nodes[0] = new CutOrderNode(part, rapid);
+            if (last != null)
+                cutorder.Nodes.Add(new CutOrderNode(null, last));
             string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"), Script);
@@ -156,9 +158,25 @@ namespace Tests.Host
             Assert.Equal(new[] { "G3 X40.00 Y150.50", "G1 X50.00 Y150.50", "G1 X250.00 Y150.50" }, nc.Skip(end - 3).Take(3).Select(l => l.Substring(0, l.IndexOf(" Y") + 8)));
         }
 
+        [Fact]
+        public void APartsBoxIsWhereThePartLiesAndARapidAfterTheLastPartEndsTheProgram()
+        {
+            // The part lies at 100, 20 (150, 70 from the zero point); the cut order's last node is
+            // a rapid only (the cut order command's Add rapids), to 400, 200.
+            NewCamDrawing();
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(100, 20, 100, 50), 1, "P1");
+            PartInstance part = ((EntityPart)node.Data).Part;
+            part.OperationsAdd(new PrepCut(part.Part, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
+            var rapid = new Poly2d();
+            rapid.Add(new Point2d(400, 200));
+            List<string> nc = Nc(node, null, rapid);
+            Assert.Contains("(PART P1 150.00 70.00)", nc);
+            Assert.Equal(new[] { "G0 X450.00 Y250.00", "M30" }, nc.Skip(nc.Count - 2));
+        }
+
         internal const string Script =
             "(defun on-header () (write \"%\"))\n" +
-            "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \")\")))\n" +
+            "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \" \" (rtos (car pd-part-extents) 2 3) \" \" (rtos (car (cdr pd-part-extents)) 2 3) \")\")))\n" +
             "(defun on-rapid () (write (strcat \"G0 X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3))))\n" +
             "(defun do-tool-down () (write \"M3\"))\n" +
             "(defun do-tool-up () (write \"M5\"))\n" +

@@ -481,9 +481,9 @@ namespace Cam2d2.PostProcess
             proc.Connected = part.Part.Part.VoidPart;
             proc.ID = this.partIDCounter++;
             Extents2d ext = part.Part.Extents;
-            // The extents are shifted by the zero-point translation only, not by the part's own
-            // placement matrix.
-            ext.Transform(this.GlobalTransform);
+            // The part's extents (its own coordinates) are placed as its cuts are: by its matrix,
+            // then the zero-point shift.
+            ext.Transform(part.Matrix * this.GlobalTransform);
             proc.Extents = ext;
             proc.OrderAttribute = orderAttrib;
             this.PostProcessor.OnBeginPart(proc);
@@ -492,8 +492,8 @@ namespace Cam2d2.PostProcess
         /// <summary>
         /// Splits the nodes into half-open ranges [start, end) of consecutive nodes with equal tool
         /// configurations. For example, tool configurations A, A, B, A give (0,2), (2,3), (3,4). It
-        /// reads Nodes[0] and each node's Part, so it needs at least one node and a part on every
-        /// node.
+        /// reads Nodes[0]'s Part, so it needs at least one node with a part first; a node without a
+        /// part (a rapid only) stays in the range before it.
         /// </summary>
         private List<Tuple<int, int>> GetToolSetupIndices(EntityCutOrder cutorder)
         {
@@ -503,7 +503,7 @@ namespace Cam2d2.PostProcess
 
             for (int i = 1; i < cutorder.Nodes.Count; i++)
             {
-                if (!cutorder.Nodes[i].Part.Tools.Equals(config))
+                if (cutorder.Nodes[i].Part != null && !cutorder.Nodes[i].Part.Tools.Equals(config))
                 {
                     // A configuration that returns later starts a new range, so only adjacent
                     // equal configurations are grouped.

@@ -647,11 +647,9 @@ namespace Cam2d2.PostProcess {
             // decompose cutorder - there can be missing part-nodes, which mean appliances (on various positions!)
             // and raster-nodes, which mean etchings on various positions, additionally with arbitrary angle
             foreach (CutOrderNode node in cutorder.Nodes) {
-                // Properties are stored for every node before the part check, yet
-                // GetCutorderNodeProperties reads node.Part.Part directly, so a node without a
-                // part reaches that call unguarded.
-                globData.CutOrderNodesProperties[node] = GetCutorderNodeProperties(node);
+                // A node without a part (a rapid only) has no properties.
                 if (node.Part != null) {
+                    globData.CutOrderNodesProperties[node] = GetCutorderNodeProperties(node);
                     // get the part entity, this is sure to be there
                     EntityPart entity = node.Part;
                     // check if we get a new toolchange (we do not execute this tool change here - just account)
