@@ -856,11 +856,13 @@ namespace PSN
 			OpGraphicState.initgraphics(ps);
 		}
 
-		// - currentpagedevice dict: PageSize is the device's default clip
+		// - currentpagedevice dict: PageSize is the device's default clip in default user space
 		internal static void currentpagedevice(ExecutionContext ps)
 		{
 			double x1, y1, x2, y2;
 			ps.Interpreter.Device.DefaultClip(out x1, out y1, out x2, out y2);
+			ps.Interpreter.Device.DefaultMatrix.ApplyInverse(ref x1, ref y1);
+			ps.Interpreter.Device.DefaultMatrix.ApplyInverse(ref x2, ref y2);
 			TDict d = new TDict(ps.CurrentMemory, 2);
 			TArray size = new TArray(ps.CurrentMemory, 2, true);
 			size.Put(0, new TReal(x2 - x1));

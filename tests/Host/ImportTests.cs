@@ -67,6 +67,19 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void EpsLineWidthFollowsTheScaleAndTheClipAndPageSizeAreA4()
+        {
+            var ents = Open(Write(".eps", "%!PS-Adobe-3.0 EPSF-3.0\n0.1 0.1 scale 10 setlinewidth 0 0 moveto 720 0 lineto stroke\n" +
+                "initgraphics clippath pathbbox newpath moveto lineto stroke\n" +
+                "currentpagedevice /PageSize get aload pop moveto 0 0 lineto stroke\n"));
+
+            Assert.Equal(3, ents.Count);
+            Assert.Equal(LineWeightID.LW0_35, ents[0].LineWeightID); // 10 units of 0.1 pt are 1 pt, 0.35 mm
+            foreach (var e in ents.Skip(1))
+                Assert.Equal(new[] { 210.0, 297.0, 0.0, 0.0 }, ((EntityPoly)e).Poly.Points.SelectMany(n => new[] { Math.Round(n.x, 2), Math.Round(n.y, 2) }).ToArray());
+        }
+
+        [Fact]
         public void IgesLineArcAndPolylineBecomePolysWithTheirColours()
         {
             Assert.Contains(Program.MainForm.FileReaderFormats, f => f.Type == typeof(FileReaderDALVEREX));

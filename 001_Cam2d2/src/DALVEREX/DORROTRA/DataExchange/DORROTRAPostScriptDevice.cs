@@ -150,7 +150,8 @@ namespace DALVEREX.DORROTRA.DataExchange
             for(int i=0;i<reg.Count;i++)
             {
                 EntityPoly epoly = new EntityPoly(reg[i]);                
-                epoly.LineWeightID = FindLineWeight(lwt);
+                // lwt is in user space: the CTM's scale over the default matrix's gives points.
+                epoly.LineWeightID = FindLineWeight(lwt * Math.Sqrt(Math.Abs(transform.Determinant)) / DefaultMatrix.m00);
                 epoly.Color = ColorToNegRGB(color);
                 CoreAPI.AddEntity(rootblock,epoly);
             }
@@ -188,11 +189,11 @@ namespace DALVEREX.DORROTRA.DataExchange
         }
         public override void  DefaultClip(out double x1, out double y1, out double x2, out double y2)
         {
-            // The default clip is an A4 page, 210 by 297 mm.
+            // The default clip is an A4 page, 210 by 297 mm, in device units.
             x1 = 0.0;
             y1 = 0.0;
-            x2 = 210.0;
-            y2 = 297.0;
+            x2 = 210.0 * unitMultiplier;
+            y2 = 297.0 * unitMultiplier;
         }
 
         public override void Message(string txt)
