@@ -258,9 +258,11 @@ namespace PSN
       else
       {
         // For collinear points, a zero-radius arc with equal angles only adds a line to (x2, y2).
-        // It then returns without pushing any tangent points.
+        // Both tangent points are then (x2, y2).
         InternalArc(ps, x2, y2, 0, 0, 0, true);
         ps.PopOp(5);
+        ps.PushOp(new TReal(x2)); ps.PushOp(new TReal(y2));
+        ps.PushOp(new TReal(x2)); ps.PushOp(new TReal(y2));
         return;
       }
 

@@ -159,6 +159,11 @@ namespace PSN
 				case 'b':
 					this.buffer.Add('\b');
 					break;
+				case '\r': // a backslash before an end of line drops both
+					if (src.PeekChar() == '\n') src.ReadChar();
+					break;
+				case '\n':
+					break;
 				default:
 					this.buffer.Add((char)c);
 					break;

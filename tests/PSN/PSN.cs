@@ -125,6 +125,7 @@ namespace Tests.PSN
         [InlineData("1 2 3 3 -1 roll 2 index", "2 3 1 2")]
         [InlineData("(abc) (abd) lt 2.0 2 eq /a (a) eq 5 3 xor 1 3 bitshift", "true true true 6 8")]
         [InlineData("16#FF 2#101 <4142> (a\\101\\n) length 12 (xxxx) cvs { //add }", "255 5 (AB) 3 (12) {-add-}")]
+        [InlineData("(a\\\nb) length (c\\\r\nd) length", "2 2")]
         public void DictionariesStacksAndTokens(string program, string stack)
         {
             Assert.Equal(stack, Stack(program));
@@ -138,6 +139,7 @@ namespace Tests.PSN
         [InlineData("/Helvetica findfont [10 0 0 20 0 0] makefont 2 scalefont /FontMatrix get", "[20 0 0 40 0 0]")]
         [InlineData("0 1 1 sethsbcolor currentrgbcolor 1 0 0 0 setcmykcolor currentrgbcolor", "1 0 0 0 1 1")]
         [InlineData("100 100 translate 0 0 moveto 10 0 lineto { } { } { } { } pathforall pathbbox", "0 0 10 0 0 0 10 0")]
+        [InlineData("0 0 moveto 10 0 20 0 2 arcto", "10 0 10 0")]
         public void MatricesColorsAndPathQueries(string program, string stack)
         {
             Assert.Equal(stack, Stack(program));
