@@ -660,6 +660,9 @@ namespace DORROTRA.ILISP
                 {
                     if (!EqualityHelper(L, ca.Car, cb.Car, tol))
                         return false;
+                    // A dotted tail (a Cdr that is not a list) is compared as a value.
+                    if (!(ca.Cdr is Cons) || !(cb.Cdr is Cons))
+                        return EqualityHelper(L, ca.Cdr, cb.Cdr, tol);
                     ca = ca.Cdr as Cons;
                     cb = cb.Cdr as Cons;
                 }
@@ -1690,7 +1693,7 @@ namespace DORROTRA.ILISP
             L.CheckArgSentinel(args);
             // On an improper list the loop stops at a non-Cons tail, which the as-cast turns into
             // null.
-            while (al.Cdr != null)
+            while (al != null && al.Cdr != null)
                 al = al.Cdr as Cons;
 
             if (al == null)
@@ -1753,8 +1756,8 @@ namespace DORROTRA.ILISP
             object theRestO = null;
             bool captureExceptions = ((Control.ModifierKeys & Keys.Control) != Keys.None) && ((Control.ModifierKeys & Keys.Shift) != Keys.None);
             // Snapshot of the execution stack so that it can be restored before the fallback runs
-            // after a failure part-way through.
-            Stack<Cons> stack = new Stack<Cons>(L.ExecStack);
+            // after a failure part-way through; copied twice, as each copy reverses the order.
+            Stack<Cons> stack = new Stack<Cons>(new Stack<Cons>(L.ExecStack));
             L.GetStringArg(ref args, ref fileName);
             bool onErrOnly = L.TryGetArg(ref args, ref theRestO, false);
             L.CheckArgSentinel(args);
@@ -1811,7 +1814,7 @@ namespace DORROTRA.ILISP
             string code = null;
             L.GetStringArg(ref args, ref code);
             object theRestO = null;
-            Stack<Cons> stack = new Stack<Cons>(L.ExecStack);
+            Stack<Cons> stack = new Stack<Cons>(new Stack<Cons>(L.ExecStack));
             bool onErrOnly = L.TryGetArg(ref args, ref theRestO, false);
             L.CheckArgSentinel(args);
             try
@@ -2791,7 +2794,7 @@ namespace DORROTRA.ILISP
             if (start > 0)
                 start--;
             else
-                start += len;
+                start += len - 1;
             if (start < 0)
                 start = 0;
             if (start >= len)
@@ -2799,7 +2802,7 @@ namespace DORROTRA.ILISP
             if (end > 0)
                 end--;
             else
-                end += len;
+                end += len - 1;
             if (end >= len)
                 end = len - 1;
             if (end < start)
@@ -2887,10 +2890,10 @@ namespace DORROTRA.ILISP
             return "ILISP 1.0";
         }
 
-        // Replaces 'old with n unless 'old is preceded by a `
+        // Replaces 'old with n unless 'old is preceded by a `, which makes it the regex literal \old
         static string WCMatchReplace(string orig, string old, string n)
         {
-            return  orig.Replace("`" + old, TheCatInTheHat).Replace(old, n).Replace(TheCatInTheHat, "`" + old);
+            return  orig.Replace("`" + old, TheCatInTheHat).Replace(old, n).Replace(TheCatInTheHat, "\\" + old);
         }
 
         /// <summary>
@@ -2906,11 +2909,11 @@ namespace DORROTRA.ILISP
             L.GetStringArg(ref args, ref s);
             L.GetStringArg(ref args, ref ptrnOrig);
 
-            ptrnOrig = ptrnOrig.Replace("`'", TheTitanicCat);
+            ptrnOrig = ptrnOrig.Replace("`,", TheTitanicCat);
             string[] ptrns = ptrnOrig.Split(new char[] { ',' });
             for (int i = 0; i < ptrns.Length; i++)
             {
-                ptrns[i].Replace(TheTitanicCat, ",");
+                ptrns[i] = ptrns[i].Replace(TheTitanicCat, ",");
                 ptrns[i] = WCMatchReplace(ptrns[i], "*", ".*");
                 ptrns[i] = WCMatchReplace(ptrns[i], "?", ".");
                 ptrns[i] = WCMatchReplace(ptrns[i],  "#", "[\\d]");
@@ -3119,10 +3122,15 @@ namespace DORROTRA.ILISP
                 sb.Append(")");
             else
             {
-                sb.Append(String.Join<Symbol>(" ", f.ArgNames));
+                // Names past the required ones are locals and go after the "/" marker.
+                var names = new List<object>(f.ArgNames);
+                if (names.Count > f.RequiredArguments) names.Insert(f.RequiredArguments, "/");
+                sb.Append(String.Join(" ", names));
                 sb.Append(")");
             }
-            sb.Append(LispEngine.Prin1String(f.Code));
+            // Each body form follows on its own, not wrapped in the list that holds them.
+            foreach (object form in LispEngine.ListToArray(f.Code))
+                sb.Append(" " + LispEngine.Prin1String(form));
             sb.Append(")");
             return sb.ToString();
         }
