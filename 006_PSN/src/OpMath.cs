@@ -18,8 +18,8 @@ namespace PSN
 
 			TAny sum;
 			// Any real operand makes the result real, so 1 2.5 add gives 3.5. Two integers give an
-			// integer. sub and mul follow the same rule.
-			if (n1.IsReal() || n2.IsReal()){
+			// integer, unless the sum leaves the integer range. sub and mul follow the same rule.
+			if (n1.IsReal() || n2.IsReal() || (long)n1.IntValue + n2.IntValue != n1.IntValue + n2.IntValue){
 				sum = new TReal(n1.RealValue + n2.RealValue);
 			}else{
 				sum = new TInt(n1.IntValue + n2.IntValue);
@@ -38,7 +38,7 @@ namespace PSN
 			TNumber n2 = TNumber.Cast(ps.PeekOp(-1));
 
 			TAny diff;
-			if (n1.IsReal() || n2.IsReal()){
+			if (n1.IsReal() || n2.IsReal() || (long)n1.IntValue - n2.IntValue != n1.IntValue - n2.IntValue){
 				diff = new TReal(n1.RealValue - n2.RealValue);
 			}else{
 				diff = new TInt(n1.IntValue - n2.IntValue);
@@ -57,7 +57,7 @@ namespace PSN
 			TNumber n2 = TNumber.Cast(ps.PeekOp(-1));
 
 			TAny prod;
-			if (n1.IsReal() || n2.IsReal()){
+			if (n1.IsReal() || n2.IsReal() || (long)n1.IntValue * n2.IntValue != n1.IntValue * n2.IntValue){
 				prod= new TReal(n1.RealValue * n2.RealValue);
 			}else{
 				prod= new TInt(n1.IntValue * n2.IntValue);
