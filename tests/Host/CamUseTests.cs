@@ -119,8 +119,11 @@ namespace Tests.Host
         public void OnATableWithMirroredXTheArcCentresAreMirroredWithTheArcs()
         {
             LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            ((EntityPart)node.Data).Part.OperationsAdd(new PrepPoint(((EntityPart)node.Data).Part.Part) { Pos = new Point2d(30, 30), Type = PointType.Drilling });
             CamAPI.Variables.Mac2.AxisDirection = 1; // -X, Y: the machine form's second entry
             List<string> nc = Nc(node);
+            // The drilling at 30, 30 (80, 80 from the zero point) is where its rapid went.
+            Assert.Equal("DRILL X-80.00 Y80.00", nc[nc.IndexOf("G0 X-80.00 Y80.00") + 2]);
             // The hole (centre 100, 50; 150, 100 from the zero point) is cut round -150, 100.
             Assert.Contains(nc, l => l.StartsWith("G1 X-1"));
             Assert.Contains(nc, l => l.EndsWith(";C -150.00,100.00"));

@@ -121,6 +121,9 @@ namespace Cam2d2.PostProcess
 
         public override void OnDrilling(ProcDataDrilling d)
         {
+            // The drilling is where the rapid before it went: in table axes too.
+            d.Position.Transform(tableTransform);
+
             if (subPost != null)
                 subPost.OnDrilling(d);
         }
