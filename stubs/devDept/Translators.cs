@@ -137,6 +137,7 @@ namespace devDept.Eyeshot.Translators
                         double? x = null;
                         foreach (var kv in g)
                         {
+                            if (kv.Key != 10 && kv.Key != 20) continue;
                             double v = double.Parse(kv.Value, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat);
                             if (kv.Key == 10) x = v;
                             else if (kv.Key == 20 && x != null) { pts.Add(new Point3D(x.Value, v, 0)); x = null; }

@@ -168,6 +168,15 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void NcReaderReadsIsoNumbersWithoutALeadingDigit()
+        {
+            var iso = (INCParser)System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.DataExchange.ISOMachine"), true);
+            CommandNew.Apply();
+            Arc2d cut = iso.ParseLines(new[] { "G1 X10 Y0", "G1 X.5 Y-.5" }, true).Last().Arc;
+            Assert.Equal(new[] { 10.0, 0.0, 0.5, -0.5 }, new[] { cut.X1, cut.Y1, cut.X2, cut.Y2 });
+        }
+
+        [Fact]
         public void DwfAndPdfComeInEmptyFromTheStandInTranslators()
         {
             foreach (string name in new[] { "a.dwf", "a.pdf" })

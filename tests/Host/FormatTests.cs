@@ -101,6 +101,25 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SvgPathAfterZGoesOnFromTheSubpathStart()
+        {
+            SvgPathGeometry path = SvgPathGeometry.FromSVGString("M10 10 l10 0 l0 10 z m5 5 l1 0");
+            Assert.Equal(new[] { 15.0, 15.0 }, new[] { path.Points[3].X, path.Points[3].Y });
+        }
+
+        [Fact]
+        public void SvgSmoothCurvesMirrorOnlyTheControlPointOfTheCurveJustBefore()
+        {
+            // After a line, S and T take the current point (20,0) as their first control point.
+            Point2d t = SvgPathGeometry.FromSVGString("M0 0 Q5 5 10 0 L20 0 T30 0").Points[4];
+            Point2d s = SvgPathGeometry.FromSVGString("M0 0 C0 5 10 5 10 0 L20 0 S30 5 30 0").Points[5];
+            Assert.Equal(new[] { 20.0, 0.0, 20.0, 0.0 }, new[] { t.X, t.Y, s.X, s.Y });
+            // Right after a curve the control point is mirrored through the current point.
+            Point2d mirrored = SvgPathGeometry.FromSVGString("M0 0 Q5 5 10 0 T20 0").Points[3];
+            Assert.Equal(new[] { 15.0, -5.0 }, new[] { mirrored.X, mirrored.Y });
+        }
+
+        [Fact]
         public void SvgWithoutAnSvgElementThrows()
         {
             Assert.ThrowsAny<Exception>(() => Open("none.svg", "<html/>"));
@@ -172,6 +191,17 @@ namespace Tests.Host
             Drawing drw = Open("a.skm", "{nodes:[{x:0,y:0},{x:10,y:5}],elements:{lines:[{a:0,b:1}],curves:[]}}");
             Assert.Equal(10.0, ((EntityLine)Assert.Single(Entities(drw))).Line.End.X, 6);
             Assert.Throws<IndexOutOfRangeException>(() => Open("b.skm", "{nodes:[{x:0,y:0}],elements:{lines:[{a:0,b:1}],curves:[]}}"));
+        }
+
+        [Fact]
+        public void SkyMakerImportPutsTheLinesIntoTheInsertedBlock()
+        {
+            string file = Path.Combine(dir, "import.skm");
+            File.WriteAllText(file, "{nodes:[{x:0,y:0},{x:10,y:5}],elements:{lines:[{a:0,b:1}],curves:[]}}");
+            CommandNew.Apply();
+            Assert.True(CoreAPI.InsertFile(file, "x", new Point2d(100, 0), false, false));
+            EntityInsert insert = Assert.IsType<EntityInsert>(Assert.Single(Entities(CoreAPI.CurrentDrawing)));
+            Assert.Equal(110.0, insert.Extents.TopRight.X, 6);
         }
 
         [Fact]
@@ -260,10 +290,19 @@ namespace Tests.Host
             Assert.Equal(10.0, ((EntityArc)ents[1]).Arc.End.Y, 6);
         }
 
+        [Fact]
+        public void DxfLwpolylineWithSubclassMarkersAndANamedLayerIsRead()
+        {
+            string dxf = string.Join("\n", "0", "SECTION", "2", "ENTITIES", "0", "LWPOLYLINE", "5", "2F", "100", "AcDbEntity", "8", "Walls", "100", "AcDbPolyline",
+                "90", "3", "70", "1", "10", "0", "20", "0", "10", "10", "20", "0", "10", "10", "20", "10", "0", "ENDSEC", "0", "EOF") + "\n";
+            EntityPoly ply = (EntityPoly)Assert.Single(Entities(Open("lw.dxf", dxf)));
+            Assert.True(ply.Poly.Closed);
+            Assert.Equal(3, ply.Poly.EdgeCount);
+        }
+
         // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
         // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
-        [Fact]
-        public void WmfMoveToAndLineToGiveALineBehindTheEnumeration()
+        static List<Entity> Wmf(params Tuple<System.Drawing.Imaging.EmfPlusRecordType, short[]>[] records)
         {
             const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
             byte[] wmf = Convert.FromBase64String("183GmgAAAAAAAOgD6APoAwAAAAD5VAEACQAAAxYAAAAAAAUAAAAAAAUAAAAUAgAAAAAFAAAAEwIAAGQAAwAAAAAA");
@@ -274,15 +313,36 @@ namespace Tests.Host
             wmfreader.GetField("drawing", all).SetValue(reader, drw);
             wmfreader.GetField("rootblock", all).SetValue(reader, drw.ModelSpace);
             var callback = wmfreader.GetMethod("EnumMetaRecordCallback", all);
-            foreach (var rec in new[] { Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfMoveTo, new short[] { 0, 0 }), Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfLineTo, new short[] { 0, 96 }) })
+            foreach (var rec in records)
             {
                 var h = System.Runtime.InteropServices.GCHandle.Alloc(rec.Item2, System.Runtime.InteropServices.GCHandleType.Pinned);
-                try { callback.Invoke(reader, new object[] { rec.Item1, 0, 4, h.AddrOfPinnedObject(), null }); }
+                try { callback.Invoke(reader, new object[] { rec.Item1, 0, 2 * rec.Item2.Length, h.AddrOfPinnedObject(), null }); }
                 finally { h.Free(); }
             }
-            Line2d line = ((EntityLine)Assert.Single(Entities(drw))).Line;
+            return Entities(drw);
+        }
+
+        [Fact]
+        public void WmfMoveToAndLineToGiveALineBehindTheEnumeration()
+        {
+            Line2d line = ((EntityLine)Assert.Single(Wmf(Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfMoveTo, new short[] { 0, 0 }),
+                Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfLineTo, new short[] { 0, 96 })))).Line;
             Assert.True(line.End.X > 0);
             Assert.Equal(line.Start.Y, line.End.Y, 6);
+        }
+
+        [Fact]
+        public void WmfLineToAndPolygonDrawWithThePenAndThePolygonIsClosed()
+        {
+            // A red pen (COLORREF 0x0000FF) is made and selected; the default brush is hollow.
+            List<Entity> ents = Wmf(Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfCreatePenIndirect, new short[] { 0, 1, 0, 0xFF, 0 }),
+                Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfSelectObject, new short[] { 0 }),
+                Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfMoveTo, new short[] { 0, 0 }),
+                Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfLineTo, new short[] { 0, 96 }),
+                Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfPolygon, new short[] { 3, 0, 0, 96, 0, 96, 96 }));
+            Assert.Equal(2, ents.Count);
+            Assert.All(ents, e => Assert.Equal(-0xFF0000, e.Color));
+            Assert.True(((EntityPoly)ents[1]).Poly.Closed);
         }
 
         static string Acd(string name, Action<BinaryWriter> entities, string header = "ACD:2DFILE ")

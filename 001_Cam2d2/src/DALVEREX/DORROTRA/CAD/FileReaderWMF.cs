@@ -138,6 +138,7 @@ namespace DALVEREX.DORROTRA.CAD
 
 				// Only polygons are filled; polylines get just an outline. The fill is added
 				// before the outline.
+				poly.Closed = recordType==EmfPlusRecordType.WmfPolygon;
 				if (recordType==EmfPlusRecordType.WmfPolygon && !brush_transparent)
 				{
 					LinkListNode<Entity> hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start));
@@ -275,7 +276,7 @@ namespace DALVEREX.DORROTRA.CAD
 				Point2d newp = TransformPoint(penx, peny);
 
 				LinkListNode<Entity> line = drawing.AddEntity(rootblock, new EntityLine(new Line2d(oldp,newp)));
-				line.Data.Color = -brushcolor;
+				line.Data.Color = -pencolor;
 			}
 			else if (recordType==EmfPlusRecordType.WmfSetWindowOrg || recordType == EmfPlusRecordType.WmfSetWindowExt ||
 				recordType == EmfPlusRecordType.WmfSetMapMode)

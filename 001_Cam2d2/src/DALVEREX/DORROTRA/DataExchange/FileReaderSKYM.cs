@@ -31,7 +31,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 				double y0 = sf.nodes[line.a].y;
 				double x1 = sf.nodes[line.b].x;
 				double y1 = sf.nodes[line.b].y;
-				target.AddEntity(new EntityLine(x0, y0, x1, y1));
+				target.AddEntity(rootblock, new EntityLine(x0, y0, x1, y1));
 			}
 			foreach(var curve in sf.elements.curves)
 			{
@@ -40,7 +40,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 				double x1 = sf.nodes[curve.b].x;
 				double y1 = sf.nodes[curve.b].y;
 				var e2 = CalcEllipseParameters(new Point2d(x0, y0), new Point2d(x1, y1), curve.r1, curve.r2, curve.w);
-				target.AddEntity(new EntityEllipse(e2));
+				target.AddEntity(rootblock, new EntityEllipse(e2));
             }
 			
 		}

@@ -434,7 +434,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 				return;
 			}
 
-			Regex r = new Regex("(X|Y|I|J|G|R)\\s?(-?\\d+\\.?\\d*)");
+			Regex r = new Regex("(X|Y|I|J|G|R)\\s?(-?\\d*\\.?\\d+)");
 			foreach(Match m in r.Matches(line))
 			{
 				string pre = m.Groups[1].Value.ToUpper();

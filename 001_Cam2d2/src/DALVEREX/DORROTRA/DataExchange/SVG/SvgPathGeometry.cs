@@ -39,6 +39,8 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
             // Current position
             double curx = 0;
             double cury = 0;
+            // Start of the current subpath, where Z leaves the current point
+            double startx = 0, starty = 0;
 
 
             double new_x, new_y;
@@ -48,6 +50,8 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
 
             // Previous control point for cubic and quadratic
             Point2d last_control_pt = null;
+            // Previous command: S mirrors only after C or S, T only after Q or T
+            char prevCMD = ' ';
 
             SvgPathGeometry path = new SvgPathGeometry();
             char c;
@@ -85,6 +89,7 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
                         }
 
                         path.MoveTo(curx, cury);
+                        startx = curx; starty = cury;
 
                         // "after a moveto, any subsequent coordinate pairs are to
                         //  be treated as implicit absolute (or relative) lineto commands
@@ -161,9 +166,9 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
                         double first_c2y = ReadNumber(dstr, ref readpos);
                         new_x = ReadNumber(dstr, ref readpos);
                         new_y = ReadNumber(dstr, ref readpos);
-                        // With no earlier control point, the first control point coincides with
-                        // the current point.
-                        if (last_control_pt == null)
+                        // Unless the previous command was C or S, the first control point
+                        // coincides with the current point.
+                        if (last_control_pt == null || (prevCMD != 'C' && prevCMD != 'S'))
                         {
                             c1x = curx;
                             c1y = cury;
@@ -215,7 +220,7 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
                     case 'T':
                         new_x = ReadNumber(dstr, ref readpos);
                         new_y = ReadNumber(dstr, ref readpos);
-                        if (last_control_pt == null)
+                        if (last_control_pt == null || (prevCMD != 'Q' && prevCMD != 'T'))
                         {
                             c1x = curx;
                             c1y = cury;
@@ -264,11 +269,13 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
                         break;
                     case 'Z':
                         path.Close();
+                        curx = startx; cury = starty;
                         break;
                     default:
                         throw new FormatException("Bad path command: " + command.ToString());
 
                 }
+                prevCMD = CMD;
             }
 
             return path;
