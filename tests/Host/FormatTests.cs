@@ -120,6 +120,16 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SvgSizesComeToPixelsAt96PerInchAndPxIsThePixel()
+        {
+            foreach (var size in new[] { Tuple.Create("10px", 10.0), Tuple.Create("10", 10.0), Tuple.Create("1in", 96.0), Tuple.Create("25.4mm", 96.0) })
+            {
+                var doc = SvgDocument.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<svg width=\"" + size.Item1 + "\" height=\"" + size.Item1 + "\"/>")));
+                Assert.Equal(size.Item2, new SvgContext(doc, new SvgCadRenderTarget(new Drawing()), 96.0, new SvgTextData()).Width, 6);
+            }
+        }
+
+        [Fact]
         public void SvgWithoutAnSvgElementThrows()
         {
             Assert.ThrowsAny<Exception>(() => Open("none.svg", "<html/>"));

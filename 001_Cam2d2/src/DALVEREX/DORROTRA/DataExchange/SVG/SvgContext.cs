@@ -326,7 +326,7 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
         }
 
         /// <summary>
-        /// Unitless numbers are returned as-is, while "px" is multiplied by DPI, e.g. "2mm" at 96
+        /// Unitless numbers and "px" are returned as-is, while "in" is multiplied by DPI, e.g. "2mm" at 96
         /// DPI gives 2 / 25.4 * 96 ≈ 7.56.
         /// </summary>
         public double ToPixels(double value, string valueUnit, UnitDirection unidir, double? lengthForPercent)
@@ -334,8 +334,9 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
             switch (valueUnit)
             {
                 case "":
-                    return value;
                 case "px":
+                    return value;
+                case "in":
                     return value * DPI;
                 case "mm":
                     return value / 25.4 * DPI;
