@@ -264,6 +264,30 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void OffsetOfAnArcTakesTheSideFromTheTangentAtItsStart()
+        {
+            // the start projected back on its circle lands a rounding error short of it: still parameter 0
+            Arc2d a = new Arc2d(new Point2d(1, 1), new Point2d(11, 1), 0.5);
+            Assert.Equal(0, a.Param(a.ClosestPointInfinite(a.Start)), 9);
+            Assert.Equal(0, a.ToPoly().Param(a.Start), 9);
+            // a side point outside the circle, beyond the start: the arc grows
+            var result = new List<Entity>();
+            new EntityArc(a).Offset(result, 1, OffsetGapMode.Round, null, new Point2d(-1, 1));
+            Assert.Equal(7.25, ((EntityArc)result[0]).Arc.Radius, 9);
+        }
+
+        [Fact]
+        public void OffsetOfAnOpenPolylineCutsTheLoopsAtItsInnerCorners()
+        {
+            // inside the corner the moved edges cross: (0,1)-(9,1)-(9,10), the loop past (9,1) cut away
+            var result = new List<Entity>();
+            new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10))).Offset(result, 1, OffsetGapMode.Round, null, new Point2d(5, 5));
+            Poly2d p = ((EntityPoly)result.Single()).Poly;
+            Assert.Equal(18, p.Length, 9);
+            Assert.True(p[1].IsEqualTo(new Point2d(9, 1), 1e-9));
+        }
+
+        [Fact]
         public void TrimCutsAwayThePickedSideAtTheCuttingEdge()
         {
             Drawing drw = NewDrawing();

@@ -61,6 +61,49 @@ namespace Tests.LISP
         }
 
         [Fact]
+        public void DottedPairTailsCountForEqualAndLastOfOneIsNil()
+        {
+            Assert.Equal("(nil T nil ((1 . 2)))", Show("(list (equal (cons 'a 1) (cons 'a 2)) (equal (cons 'a 1) (cons 'a 1)) (equal (cons 1 2) (list 1)) (member (cons 1 2) (list (cons 1 3) (cons 1 2))))"));
+            Assert.Null(Run("(last (cons 1 2))"));
+        }
+
+        [Fact]
+        public void StrsubCountsZeroAndNegativePositionsFromTheLastCharacter()
+        {
+            Assert.Equal("(\"ef\" \"f\" \"abcde\" \"abcdef\")", Show("(list (strsub \"abcdef\" -1) (strsub \"abcdef\" 0) (strsub \"abcdef\" 1 -1) (strsub \"abcdef\" 1 0))"));
+        }
+
+        [Fact]
+        public void WcmatchBackquoteMakesCommaAndWildcardsLiteral()
+        {
+            Assert.Equal("(T T nil T nil)", Show("(list (wcmatch \"a,b\" \"a`,b\") (wcmatch \"a*b\" \"a`*b\") (wcmatch \"axb\" \"a`*b\") (wcmatch \"a#\" \"a`#\") (wcmatch \"a1\" \"a`#\"))"));
+        }
+
+        [Fact]
+        public void FuntostrGivesSourceThatDefinesTheSameFunction()
+        {
+            Assert.Equal("(DEFUN FF (A / B) (SETQ B (+ A 1)) (* B 2))", Run("(defun ff (a / b) (setq b (+ a 1)) (* b 2)) (funtostr ff)"));
+            Assert.Equal(8, Run("(defun ff (a / b) (setq b (+ a 1)) (* b 2)) (dostring (funtostr ff)) (ff 3)"));
+        }
+
+        [Fact]
+        public void QuoteReadsAsTheQuoteSymbolSoQuotedFormsPrintAndReadBack()
+        {
+            Assert.Equal("(QUOTE A)", Show("(car '('a))"));
+            Assert.Equal("A", Show("(defun f () 'a) (dostring (funtostr f)) (f)"));
+        }
+
+        [Fact]
+        public void AFailedDostringLeavesTheCallersFramesInOrder()
+        {
+            using (var L = new LispEngine())
+            {
+                var e = Assert.Throws<LispException>(() => L.DoString("(progn (list (dostring \"(car 1)\" 'x) (car 2)))", "t"));
+                Assert.Matches(@"in \(CAR 2\)\s+in \(LIST .*\s+in \(PROGN ", e.Message);
+            }
+        }
+
+        [Fact]
         public void ErrorsThrowLispExceptionCallTheErrorHookAndLeaveEngineUsable()
         {
             using (var L = new LispEngine())
