@@ -130,6 +130,15 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SvgArcFlagsWrittenTogetherWithTheEndPointAreOneDigitEach()
+        {
+            // Flags 1 (large arc) and 0 (sweep) run into x = 10: a half circle through (5,5).
+            SvgPathGeometry path = SvgPathGeometry.FromSVGString("M0 0 a5 5 0 1010 0");
+            Assert.Equal(new[] { 10.0, 0.0 }, new[] { path.Points.Last().X, path.Points.Last().Y });
+            Assert.Equal(5.0, path.Box.Top, 6);
+        }
+
+        [Fact]
         public void SvgWithoutAnSvgElementThrows()
         {
             Assert.ThrowsAny<Exception>(() => Open("none.svg", "<html/>"));

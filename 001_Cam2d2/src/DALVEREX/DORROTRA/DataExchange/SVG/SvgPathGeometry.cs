@@ -250,9 +250,9 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
                         double ry = ReadNumber(dstr, ref readpos);
                         double angle = ReadNumber(dstr, ref readpos);
 
-                        // Flags are read as numbers, and any nonzero value counts as set.
-                        bool largeArcFlag = !Calc.Equals(ReadNumber(dstr, ref readpos), 0);
-                        bool sweepFlag = !Calc.Equals(ReadNumber(dstr, ref readpos), 0);
+                        // A flag is one digit and may run into the next number, as in "0 1010 0".
+                        bool largeArcFlag = ReadFlag(dstr, ref readpos);
+                        bool sweepFlag = ReadFlag(dstr, ref readpos);
                         new_x = ReadNumber(dstr, ref readpos);
                         new_y = ReadNumber(dstr, ref readpos);
                         if (is_relative)
@@ -536,6 +536,13 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
             }
 
             return ret;
+        }
+
+        static bool ReadFlag(string dstr, ref int readpos)
+        {
+            char c = SkipDummyChars(dstr, ref readpos);
+            readpos++;
+            return c != '0';
         }
 
         /// <summary>
