@@ -1,5 +1,5 @@
 // Stand-in for devDept Eyeshot's file translators (devDept.Eyeshot.Translators). ReadAutodesk reads
-// the entity section of ASCII DXF files (LINE, CIRCLE, ARC, LWPOLYLINE, POINT, TEXT) and ReadSTL
+// the entity section of ASCII DXF files (LINE, CIRCLE, ARC, LWPOLYLINE with bulges, POINT, TEXT) and ReadSTL
 // reads ASCII and binary STL; the other readers (DWG, DWF, PDF, STEP, IGES, OBJ, ASC) belong to
 // the engine this replaces and read no entities. The writers write nothing.
 using System;
@@ -134,16 +134,22 @@ namespace devDept.Eyeshot.Translators
                 case "LWPOLYLINE":
                     {
                         var pts = new List<Point3D>();
+                        var bulges = new List<double>(); // 42 after a vertex: tan of a quarter of the arc's sweep to the next, CCW when positive
                         double? x = null;
                         foreach (var kv in g)
                         {
-                            if (kv.Key != 10 && kv.Key != 20) continue;
+                            if (kv.Key != 10 && kv.Key != 20 && kv.Key != 42) continue;
                             double v = double.Parse(kv.Value, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat);
                             if (kv.Key == 10) x = v;
-                            else if (kv.Key == 20 && x != null) { pts.Add(new Point3D(x.Value, v, 0)); x = null; }
+                            else if (kv.Key == 20 && x != null) { pts.Add(new Point3D(x.Value, v, 0)); bulges.Add(0); x = null; }
+                            else if (kv.Key == 42 && bulges.Count > 0) bulges[bulges.Count - 1] = v;
                         }
                         if ((int)D(g, 70) % 2 == 1 && pts.Count > 0) pts.Add((Point3D)pts[0].Clone());
-                        return pts.Count > 1 ? new LinearPath(pts) : null;
+                        if (pts.Count < 2) return null;
+                        if (bulges.All(b => b == 0)) return new LinearPath(pts);
+                        // An arc segment passes through the chord's middle moved by bulge * half the chord to the right.
+                        return new CompositeCurve(Enumerable.Range(0, pts.Count - 1).Select(i => bulges[i] == 0 ? (ICurve)new Line(pts[i], pts[i + 1]) :
+                            new Arc(pts[i], new Point3D((pts[i].X + pts[i + 1].X) / 2 + bulges[i] / 2 * (pts[i + 1].Y - pts[i].Y), (pts[i].Y + pts[i + 1].Y) / 2 - bulges[i] / 2 * (pts[i + 1].X - pts[i].X), 0), pts[i + 1])));
                     }
             }
             return null;

@@ -319,6 +319,18 @@ namespace Tests.Host
             Assert.Equal(3, ply.Poly.EdgeCount);
         }
 
+        [Fact]
+        public void DxfLwpolylineBulgesBecomeArcsOnTheirSide()
+        {
+            // (0,0) -> (10,0) with bulge 1, a half circle counter-clockwise, so below the chord; then back straight.
+            string dxf = string.Join("\n", "0", "SECTION", "2", "ENTITIES", "0", "LWPOLYLINE", "8", "0", "90", "2", "70", "1",
+                "10", "0", "20", "0", "42", "1", "10", "10", "20", "0", "0", "ENDSEC", "0", "EOF") + "\n";
+            EntityPoly ply = (EntityPoly)Assert.Single(Entities(Open("bulge.dxf", dxf)));
+            Assert.Equal(1.0, ply.Poly[0].Bulge, 6);
+            Assert.Equal(-5.0, ply.Extents.Bottom, 6);
+            Assert.Equal(0.0, ply.Extents.Top, 6);
+        }
+
         // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
         // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
         static List<Entity> Wmf(params Tuple<System.Drawing.Imaging.EmfPlusRecordType, short[]>[] records)
