@@ -139,6 +139,25 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SvgLineAndCircleTakeTheirYInPercentOfTheHeight()
+        {
+            // The element names are hidden, so the shapes are made from their nodes as the document would.
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<svg width=\"100\" height=\"200\"><l x1=\"0\" y1=\"50%\" x2=\"100%\" y2=\"100%\"/><c cx=\"50%\" cy=\"25%\" r=\"10\"/></svg>");
+            var doc = SvgDocument.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml.OuterXml)));
+            var target = new SvgCadRenderTarget(new Drawing());
+            var ctx = new SvgContext(doc, target, 96.0, new SvgTextData());
+            SvgShape line = new SvgShapeLine(xml.DocumentElement.ChildNodes[0], doc, doc), circle = new SvgShapeCircle(xml.DocumentElement.ChildNodes[1], doc, doc);
+            ctx.Push(line, target);
+            Assert.Equal(new[] { 100.0, 200.0 }, line.ToPath(ctx).Points.Select(p => p.Y).ToArray());
+            ctx.Pop(target);
+            ctx.Push(circle, target);
+            Point2d start = circle.ToPath(ctx).Points[0]; // the circle starts at (cx + r, cy)
+            Assert.Equal(new[] { 60.0, 50.0 }, new[] { start.X, start.Y });
+            ctx.Pop(target);
+        }
+
+        [Fact]
         public void SvgWithoutAnSvgElementThrows()
         {
             Assert.ThrowsAny<Exception>(() => Open("none.svg", "<html/>"));

@@ -58,7 +58,7 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
         {
             SvgPathGeometry ret = new SvgPathGeometry();
             double cx = context.ResolveXCoord("cx", 0);
-            double cy = context.ResolveXCoord("cy", 0);
+            double cy = context.ResolveYCoord("cy", 0);
             double r = context.ResolveXCoord("r", 0);
 
             // "Approximation of a circle by cubic Bezier curves"
@@ -103,8 +103,8 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
         public override SvgPathGeometry ToPath(SvgContext context)
         {
             SvgPathGeometry geom = new SvgPathGeometry();
-            geom.MoveTo(context.ResolveXCoord("x1"), context.ResolveXCoord("y1"));
-            geom.LineTo(context.ResolveXCoord("x2"), context.ResolveXCoord("y2"));
+            geom.MoveTo(context.ResolveXCoord("x1"), context.ResolveYCoord("y1"));
+            geom.LineTo(context.ResolveXCoord("x2"), context.ResolveYCoord("y2"));
 
             return geom;
         }
