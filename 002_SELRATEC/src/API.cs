@@ -964,7 +964,7 @@ namespace SELRATEC
 		/// </summary>
 		public static string CurrentDrawing()
 		{
-			return CoreAPI.CurrentDrawing.FileName;
+			return Path.GetFileName(CoreAPI.CurrentDrawing.FileName);
 		}
 
 		/// <summary>

@@ -114,5 +114,27 @@ namespace Tests.Host
             Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
             Assert.Null(API.NestCreate());
         }
+
+        [Fact]
+        public void EntityTypeNamesTheKindOfEachDrawnEntity()
+        {
+            NewDrawing();
+            Assert.Equal("LINE", API.EntityType(API.DrawLine(0, 0, 10, 0)));
+            Assert.Equal("CIRCLE", API.EntityType(API.DrawCircle(0, 0, 5)));
+            Assert.Equal("ELLIPSE", API.EntityType(API.DrawEllipse(0, 0, 10, 5)));
+            Assert.Equal("", API.EntityType("not an entity"));
+        }
+
+        [Fact]
+        public void CurrentDrawingGivesTheOpenedFileNameWithoutItsPath()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "selratec-open");
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "plate.plt");
+            File.WriteAllText(file, "IN;SP1;PU400,400;PD4400,400;PU;");
+            API.OpenDrawing(file);
+            Assert.Equal("plate.plt", API.CurrentDrawing());
+            Assert.Equal(110, API.Extents(API.SelectAll().Single()).Right, 6);
+        }
     }
 }

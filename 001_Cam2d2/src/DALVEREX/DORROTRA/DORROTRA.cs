@@ -563,7 +563,7 @@ namespace DALVEREX.DORROTRA
         public const string Color = "Color";
         public const string Layer = "Layer";
         public const string Length = "Length";
-        public const string Type = "Type";
+        public const string Type = "TYPE";
         public const string Selected = "Selected";
         public const string Extents = "Extents";
         public const string Z = "Z";
