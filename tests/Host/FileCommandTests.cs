@@ -241,5 +241,23 @@ namespace Tests.Host
             // The line across the drawing's extents runs across the A4 page (595 points wide).
             Assert.Contains(" m 595.2756 ", File.ReadAllText(file));
         }
+
+        [Fact]
+        public void PlotPdfDrawsWithThePlotStyleChosenInItsDialog()
+        {
+            DrawingWithALine();
+            var wide = new PlotStyle("Wide", false);
+            for (int i = 0; i < wide.Penwidth.Length; i++) wide.Penwidth[i] = 2;
+            var plot = Registered("DALVEREX.DORROTRA.CommandPlotPDF2");
+            var styles = Get<List<PlotStyle>>(plot, "plotstyles");
+            styles.Add(wide);
+            try
+            {
+                Run(plot, Dialog<CommandPlotPDF2>(f => { var list = Get<ComboBox>(f, "PlotStylesList"); list.SelectedIndex = list.Items.IndexOf(wide); }));
+                // 2 mm pens are 5.6693 points wide.
+                Assert.Contains("5.6693 w", File.ReadAllText(CoreAPI.PathData + @"\plot.pdf"));
+            }
+            finally { styles.Remove(wide); }
+        }
     }
 }

@@ -204,7 +204,7 @@ namespace DALVEREX.DORROTRA
             painter.DrawPicture(background, 0, 0);
         }
 
-        using (PlotterAggregate plotter = new PlotterAggregate(CoreAPI.CurrentDrawing, painter, 0x00FFFFFF))
+        using (PlotterAggregate plotter = new PlotterAggregate(CoreAPI.CurrentDrawing, painter, ps, 0x00FFFFFF))
         {
             DALVEREX.Genamo.Extents2d worldextents = GetAreaToPlot();
             if (worldextents == null) { return null; }
