@@ -3979,6 +3979,8 @@ namespace DALVEREX.Genamo
 			bool full = t1 - t0 >= Math.PI * 2 - 1e-12;
 			// P(t) = u cos t + v sin t is longest at phi with tan(2 phi) = 2 u.v / (u.u - v.v)
 			double phi = 0.5 * Math.Atan2(2 * u.Dot(v), u.Dot(u) - v.Dot(v));
+			if (Math.Abs(2 * u.Dot(v)) + Math.Abs(u.Dot(u) - v.Dot(v)) <= 1e-12 * (u.Dot(u) + v.Dot(v)))
+				phi = 0; // a circle: u stays the major axis (rounding would otherwise turn it by up to 45 degrees)
 			Vector2d a = u * Math.Cos(phi) + v * Math.Sin(phi);
 			Vector2d b = v * Math.Cos(phi) - u * Math.Sin(phi);
 			t0 -= phi;
@@ -4227,7 +4229,7 @@ namespace DALVEREX.Genamo
 			foreach (double t in parameters)
 			{
 				double x = StartParam + Calc.NormalizeAngle(t - StartParam);
-				if (x > StartParam && x < EndParam)
+				if ((x > StartParam || !IsArc()) && x < EndParam)
 					ts.Add(x);
 			}
 			ts.Sort();

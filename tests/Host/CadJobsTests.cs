@@ -410,5 +410,88 @@ namespace Tests.Host
             Assert.Equal(2, insert.Extents.Left, 6);
             Assert.Equal(7, insert.Extents.Top, 6);
         }
+    
+
+        /// <summary>
+        /// A pattern hatch is drawn at its PatternScale: scaled by 2 its pattern grows with it (1.5 to 3),
+        /// so the square four times the size holds as many pattern lines as before.
+        /// </summary>
+        [Fact]
+        public void ScaleOfAPatternHatchScalesItsPattern()
+        {
+            var square = new Region2d(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true });
+            string name = HatchPattern.Patterns.Keys.First();
+            var hatch = new EntityHatch(square, name, 0.3, 1.5, new Point2d(5, 5));
+            var before = new List<Line2d>();
+            hatch.GeneratePatternHatch(name, hatch.PatternScale, before);
+            hatch.Transform(Matrix2d.CreateScaling(2));
+            var after = new List<Line2d>();
+            hatch.GeneratePatternHatch(name, hatch.PatternScale, after);
+            Assert.Equal(3, hatch.PatternScale, 9);
+            Assert.Equal(before.Count, after.Count);
+        }
+
+        /// <summary>
+        /// An insert scaled 2 in x and 1 in y shows its quarter arc of radius 10 as a quarter ellipse:
+        /// its extents end at 20 and 10, not round the circular arc through the scaled ends (10.81 high).
+        /// </summary>
+        [Fact]
+        public void ExtentsOfAnInsertUnderUnequalScaleAreThoseOfItsEllipse()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<BlockDefinition> block = drw.AddBlock(new BlockDefinition("q"));
+            double d = 10 * System.Math.Sqrt(0.5);
+            drw.AddEntity(block, new EntityArc(Arc2d.Create3p(new Point2d(10, 0), new Point2d(d, d), new Point2d(0, 10))));
+            Extents2d e = new EntityInsert(block, new Point2d(0, 0), 0, 2, 1).Extents;
+            Assert.Equal(new[] { 0.0, 0, 20, 10 }, new[] { e.Left, e.Bottom, e.Right, e.Top }.Select(v => System.Math.Round(v, 6)));
+        }
+
+        /// <summary>
+        /// Closed curves keep every piece where it was: a full ellipse broken at its two major axis ends
+        /// gives the two halves (the cut at the ellipse's own start was dropped), and a circle trimmed
+        /// at x = 8 on its right keeps the arc from (8,6) round the left to (8,-6) (it came out turned
+        /// by 45 degrees).
+        /// </summary>
+        [Fact]
+        public void BreakAndTrimOfClosedCurvesKeepThePiecesWhereTheyWere()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> ellipse = CoreAPI.AddEntity(drw, new EntityEllipse(new Ellipse2d(new Point2d(0, 0), 10, 5)));
+            Run<CommandBreak>(drw, "BreakEllipse", ellipse, new List<Point2d> { new Point2d(10, 0), new Point2d(-10, 0) });
+            List<Ellipse2d> halves = drw.ModelSpace.Data.Entities.Cast<EntityEllipse>().Select(e => e.Ellipse).ToList();
+            Assert.Equal(2, halves.Count);
+            Assert.All(halves, h => Assert.Equal(System.Math.PI, h.EndParam - h.StartParam, 9));
+
+            drw = NewDrawing();
+            LinkListNode<Entity> circle = CoreAPI.AddEntity(drw, new EntityCircle(0, 0, 10)), edge = AddLine(drw, 8, -20, 8, 20);
+            var cutting = new List<Pair<LinkListNode<Entity>, Extents2d>> { new Pair<LinkListNode<Entity>, Extents2d>(edge, edge.Data.Extents) };
+            System.Type undoType = typeof(CommandTrim).GetNestedType("TrimUndo", BindingFlags.NonPublic);
+            var undo = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(undoType));
+            typeof(CommandTrim).GetMethod("Trim", BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new[] { typeof(Drawing), typeof(LinkListNode<Entity>), typeof(Point2d), typeof(bool), cutting.GetType(), undo.GetType() }, null)
+                .Invoke(new CommandTrim(), new object[] { drw, circle, new Point2d(10, 0), false, cutting, undo });
+            Arc2d rest = drw.ModelSpace.Data.Entities.OfType<EntityArc>().Single().Arc;
+            Assert.True(rest.Start.IsEqualTo(new Point2d(8, 6), 1e-6) && rest.End.IsEqualTo(new Point2d(8, -6), 1e-6));
+            Assert.True(rest.MidPoint.IsEqualTo(new Point2d(-10, 0), 1e-6));
+        }
+
+        /// <summary>
+        /// Extend picked near the start of a quarter ellipse arc (radii 10 and 5) carries the start on
+        /// round to the line y = -3, at (8,-3); picked near its end, on to the line x = -6, at (-6,4).
+        /// </summary>
+        [Fact]
+        public void ExtendCarriesAnEllipticArcOnToTheEdge()
+        {
+            foreach (var c in new[] { new { pick = new Point2d(10, 0.1), edge = new[] { -20.0, -3, 20, -3 }, start = new Point2d(8, -3), end = new Point2d(0, 5) },
+                                      new { pick = new Point2d(0.1, 5), edge = new[] { -6.0, -20, -6, 20 }, start = new Point2d(10, 0), end = new Point2d(-6, 4) } })
+            {
+                Drawing drw = NewDrawing();
+                CoreAPI.AddEntity(drw, new EntityEllipse(new Ellipse2d(new Point2d(0, 0), 10, 5, 0, 0, System.Math.PI / 2)));
+                AddLine(drw, c.edge[0], c.edge[1], c.edge[2], c.edge[3]);
+                InputDriver.Run(new CommandExtend(), Later(Pick(c.pick.x, c.pick.y)), Later(Key(System.Windows.Forms.Keys.Escape)));
+                Ellipse2d arc = drw.ModelSpace.Data.Entities.OfType<EntityEllipse>().Single().Ellipse;
+                Assert.True(arc.Start.IsEqualTo(c.start, 1e-6) && arc.End.IsEqualTo(c.end, 1e-6));
+            }
+        }
     }
 }

@@ -166,14 +166,15 @@ namespace DALVEREX.DORROTRA
 		{
 			get
 			{
-				// Each child is copied before it is transformed, so that the shared block
-				// definition stays in block space.
+				// Each child is converted as Explode converts it (an arc under an unequal scale
+				// becomes an ellipse), so that the shared block definition stays in block space.
 				Extents2d extents2d = new Extents2d();
 				foreach (object obj in this.ReferencedBlock.Data.Entities)
 				{
-					Entity entity = ((Entity)obj).Copy();
-					entity.Transform(this.matrix);
-					extents2d.Append(entity.Extents);
+					List<Entity> parts = new List<Entity>();
+					((Entity)obj).TransformConvert(this.matrix, parts);
+					foreach (Entity entity in parts)
+						extents2d.Append(entity.Extents);
 				}
 				return extents2d;
 			}

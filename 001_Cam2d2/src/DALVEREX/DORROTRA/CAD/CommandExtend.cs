@@ -72,17 +72,17 @@ namespace DALVEREX.DORROTRA.CAD
 							// Normalised 0..1 position of the pick along the arc: below 0.5 means
 							// the start end is extended, otherwise the end.
 							double num = ellipse.Param01(ellipse.Param(ellipse.ClosestPoint(extendSelect.PickedPoint)));
-							// The complementary arc, from EndParam round to StartParam, is the gap
+							// The complementary arc, from EndParam round to StartParam a turn on, is the gap
 							// the extension may cover; intersections are searched only there.
 							Ellipse2d ellipse2d = new Ellipse2d(ellipse);
 							ellipse2d.StartParam = ellipse.EndParam;
-							ellipse2d.EndParam = ellipse.StartParam;
+							ellipse2d.EndParam = ellipse.StartParam + Math.PI * 2.0;
 							Point2d pt = null;
 							if (this.FindClosestInt(ellipse2d, list, num, ref pt))
 							{
 								if (num < 0.5)
 								{
-									ellipse.StartParam = ellipse.Param(pt);
+									ellipse.StartParam = ellipse.Param(pt) - Math.PI * 2.0;
 								}
 								else
 								{

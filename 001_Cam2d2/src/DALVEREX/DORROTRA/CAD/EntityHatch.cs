@@ -636,7 +636,9 @@ namespace DALVEREX.DORROTRA.CAD
 			dir1.Transform(matrix);
 			dir2.Transform(matrix);
 			Line2d l = new Line2d(0d, 0d, dir1.x, dir1.y);
+			double oldspacing = spacing;
 			spacing = l.DistanceInfinite(new Point2d(dir2.x, dir2.y)); // adjust according to render scale
+			if (oldspacing > 0) PatternScale *= spacing / oldspacing; // a pattern is drawn at PatternScale: it grows as the spacing does
 			angle = dir1.Angle;
 			Uncache();
 		}
