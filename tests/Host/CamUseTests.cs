@@ -177,6 +177,20 @@ namespace Tests.Host
             Assert.Equal(new[] { "G0 X450.00 Y250.00", "M30" }, nc.Skip(nc.Count - 2));
         }
 
+        [Fact]
+        public void AMirroredPartsHoleIsStillCutInsideTheHole()
+        {
+            // The part mirrored about its own middle (x 100), as a mirror transform converts it: its
+            // hole (r 20, centre 150, 100 from the zero point) is cut at r 19.5 (tool diameter 1), in the hole.
+            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            var mirrored = new List<Entity>();
+            node.Data.TransformConvert(Matrix2d.CreateMirroring(new Point2d(100, 0), new Point2d(100, 1)), mirrored);
+            CoreAPI.CurrentDrawing.EraseEntity(node);
+            List<string> nc = Nc(CoreAPI.CurrentDrawing.AddEntity(mirrored.Single()));
+            Assert.Contains(nc, l => l.StartsWith("G2 X150.00 Y119.50 ") && l.EndsWith(";C 150.00,100.00"));
+            Assert.DoesNotContain(nc, l => l.EndsWith(";C 150.00,100.00") && l.Contains("20.50"));
+        }
+
         internal const string Script =
             "(defun on-header () (write \"%\"))\n" +
             "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \" \" (rtos (car pd-part-extents) 2 3) \" \" (rtos (car (cdr pd-part-extents)) 2 3) \")\")))\n" +

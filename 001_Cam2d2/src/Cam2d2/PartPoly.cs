@@ -281,6 +281,8 @@ namespace Cam2d2 {
 			bool mirrored = matrix.IsMirroring();
 			foreach (var item in Geometry.Points) {
 				item.Transform(matrix);
+				if (mirrored)
+					item.Bulge = -item.Bulge;
 				if (item is PartPoint pp) {
 					if (pp.loopPoly != null) {
 						pp.loopPoly.Transform(matrix);
