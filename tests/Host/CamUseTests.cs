@@ -191,6 +191,15 @@ namespace Tests.Host
             Assert.DoesNotContain(nc, l => l.EndsWith(";C 150.00,100.00") && l.Contains("20.50"));
         }
 
+        [Fact]
+        public void TheCostEstimateShowsTheSimulatedTimeInSeconds()
+        {
+            // A 1000 long cut at 1000 a minute (the simulation's times are milliseconds): one minute.
+            var nodes = new List<SimNode> { new SimSetup(0, 0, 0, 3000, 1500, 3000, 1, 0, 0, false, 0, 10000, 0, 0, 0, 0), new SimOn(true, 1000), new SimLine(1000, 0, 0, 1000, 1000, 0, 1000, 0, 0, 1000) };
+            using (var form = new CostEstimateForm(nodes, null, null))
+                Assert.Equal("00:01:00", form.Controls.OfType<ListView>().Single().Items[0].SubItems[1].Text);
+        }
+
         internal const string Script =
             "(defun on-header () (write \"%\"))\n" +
             "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \" \" (rtos (car pd-part-extents) 2 3) \" \" (rtos (car (cdr pd-part-extents)) 2 3) \")\")))\n" +
