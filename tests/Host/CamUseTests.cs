@@ -192,6 +192,35 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void AMirroredPartsCutOfALineInsideItKeepsItsLeadsMirrorImage()
+        {
+            // A line inside the part cut with an arc lead (r 5, 0.5 rad); the part mirrored about x 100.
+            NewCamDrawing();
+            var ep = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1").Data;
+            var line = new Poly2d();
+            line.Add(new Point2d(50, 50));
+            line.Add(new Point2d(150, 60));
+            ep.Part.Part.OtherObjects.Add(new PartPoly(line));
+            ep.Part.OperationsAdd(new PrepCut(ep.Part.Part, CuttingSource.OtherObject, 0, 0, 1, new Lead("", 10, 5, 0.5, 10, 5, 0.5, 0, PiercingType.OnContour), Compensation.ToolOnLeft, ""));
+            var mirrored = new List<Entity>();
+            ep.TransformConvert(Matrix2d.CreateMirroring(new Point2d(100, 0), new Point2d(100, 1)), mirrored);
+            Func<EntityPart, Poly2d> leadin = e =>
+            {
+                Poly2d li, lo;
+                e.Part.Operations.OfType<PrepCut>().Single().Cutting(out li, out lo);
+                li.Transform(e.Matrix);
+                return li;
+            };
+            Poly2d before = leadin(ep), after = leadin((EntityPart)mirrored.Single());
+            Assert.Equal(before.NodeCount, after.NodeCount);
+            for (int i = 0; i < before.NodeCount; i++)
+            {
+                Assert.Equal(200 - before[i].X, after[i].X, 6);
+                Assert.Equal(before[i].Y, after[i].Y, 6);
+            }
+        }
+
+        [Fact]
         public void TheCostEstimateShowsTheSimulatedTimeInSeconds()
         {
             // A 1000 long cut at 1000 a minute (the simulation's times are milliseconds): one minute.

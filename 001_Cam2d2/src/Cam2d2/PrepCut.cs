@@ -234,7 +234,7 @@ namespace Cam2d2
 		/// <summary>
 		/// Mirroring reverses the traversal: the start becomes 1-start, the length changes sign,
 		/// and left and right compensation swap so the tool stays on the same material side. For
-		/// other objects only the lead angles are negated.
+		/// other objects only the leads are mirrored (their side, or a straight lead's angle).
 		/// </summary>
 		internal override void RealizeMirror()
 		{
@@ -270,8 +270,9 @@ namespace Cam2d2
 			}
 			else if(Source == CuttingSource.OtherObject)
 			{
-				lead.InAngle=Calc.NormalizeAngle(-lead.InAngle);
-				lead.OutAngle=Calc.NormalizeAngle(-lead.OutAngle);
+				// A lead's side is its radius's sign; a straight lead (radius 0) turns by its angle.
+				if(lead.InRadius!=0) lead.InRadius=-lead.InRadius; else lead.InAngle=Calc.NormalizeAngle(-lead.InAngle);
+				if(lead.OutRadius!=0) lead.OutRadius=-lead.OutRadius; else lead.OutAngle=Calc.NormalizeAngle(-lead.OutAngle);
 				if(compensation == Cam2d2.Compensation.ToolOnLeft)
 				{
 					compensation=Cam2d2.Compensation.ToolOnRight;
