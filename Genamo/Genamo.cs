@@ -9513,8 +9513,8 @@ namespace DALVEREX.Genamo
 		/// Each edge moved by dist to the right of the direction of travel (left when negative),
 		/// kept as lines and arcs; where a gap opens at a corner it is filled as gap says (an arc
 		/// around the corner, the edges extended to meet while within limit times dist, or a
-		/// straight cut), elsewhere the moved edges are joined end to start. Loops that cross
-		/// themselves are left in.
+		/// straight cut), elsewhere the moved edges are joined end to start (two straight ones
+		/// where they cross). Loops that cross themselves are left in.
 		/// </summary>
 		internal Poly2d RawOffset(double dist, OffsetGapType gap, double limit)
 		{
@@ -9544,10 +9544,13 @@ namespace DALVEREX.Genamo
 			int n = src.Count;
 			for (int i = 0; i < n; i++)
 			{
-				Arc2d a = src[i];
+				Arc2d a = src[i], o = a.Offset(d[i]);
 				if (i > 0)
 					Corner(res, src[i - 1], a, d[i], gap, limit);
-				res.Add(a.Offset(d[i]));
+				// an inner corner joined where the moved edges meet: the next edge starts there
+				if (i > 0 && o.Linear && !res.End.IsEqualTo(o.Start, 1e-9) && new Line2d(o.Start, o.End).Distance(res.End) <= Math.Abs(d[i]) * 1e-9 + 1e-12)
+					o = new Arc2d(res.End, o.End, 0);
+				res.Add(o);
 			}
 			if (Closed && n > 1)
 			{
@@ -9572,7 +9575,14 @@ namespace DALVEREX.Genamo
 				res.Add(Arc2d.CreateCSE(corner, from, to, turn > 0 ? Direction.CCW : Direction.CW));
 				return;
 			}
-			Point2d ip = outer ? LineIntersect(from, prev.EndTangent, to, a.StartTangent) : null;
+			Point2d ip = LineIntersect(from, prev.EndTangent, to, a.StartTangent);
+			if (!outer && ip != null && prev.Linear && a.Linear && res.NodeCount > 1 && new Line2d(res[res.NodeCount - 2], from).Distance(ip) <= tol && new Line2d(to, a.Offset(dist).End).Distance(ip) <= tol)
+			{
+				res.Points[res.NodeCount - 1] = new PolyPoint2d(ip);
+				return;
+			}
+			if (!outer)
+				ip = null;
 			if (ip != null)
 			{
 				// the edges meet within reach of the corner, else they are cut square to the

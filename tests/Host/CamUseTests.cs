@@ -221,6 +221,31 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void AtAnInnerCornerTheToolpathTurnsWhereItsTwoEdgesMeet()
+        {
+            // An L-shaped part (its inner corner at 50, 50: 100, 100 from the zero point), its
+            // toolpath made by the part command: the tool (diameter 1) turns at 100.5, 100.5, and
+            // never comes onto either edge there (at 100.5, 100 or 100, 100.5).
+            Drawing drw = NewCamDrawing();
+            var l = new Poly2d();
+            foreach (double[] xy in new[] { new[] { 0.0, 0 }, new[] { 200.0, 0 }, new[] { 200.0, 50 }, new[] { 50.0, 50 }, new[] { 50.0, 150 }, new[] { 0.0, 150 } })
+                l.Add(new Point2d(xy[0], xy[1]));
+            l.Closed = true;
+            drw.AddEntity(new EntityPoly(l)).Data.Selected = true;
+            Run(Registered("Cam2d2.CommandCreatePart"), Dialog<CreatePartForm>(f =>
+            {
+                Get<CheckBox>(f, "CreateToolpath").Checked = true;
+                Get<CheckBox>(f, "GeometryOptimization").Checked = false;
+                Click(f, "button1_Click");
+            }));
+            LinkListNode<Entity> node = null;
+            CoreAPI.TraverseEntities(e => { if (e.Data is EntityPart) node = e; });
+            List<string> nc = Nc(node);
+            Assert.Contains("G1 X100.50 Y100.50", nc);
+            Assert.DoesNotContain(nc, c => c.StartsWith("G1 X100.50 Y100.00") || c.StartsWith("G1 X100.00 Y100.50"));
+        }
+
+        [Fact]
         public void TheCostEstimateShowsTheSimulatedTimeInSeconds()
         {
             // A 1000 long cut at 1000 a minute (the simulation's times are milliseconds): one minute.
