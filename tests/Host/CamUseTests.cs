@@ -177,6 +177,83 @@ namespace Tests.Host
             Assert.Equal(new[] { "G0 X450.00 Y250.00", "M30" }, nc.Skip(nc.Count - 2));
         }
 
+        [Fact]
+        public void AMirroredPartsHoleIsStillCutInsideTheHole()
+        {
+            // The part mirrored about its own middle (x 100), as a mirror transform converts it: its
+            // hole (r 20, centre 150, 100 from the zero point) is cut at r 19.5 (tool diameter 1), in the hole.
+            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            var mirrored = new List<Entity>();
+            node.Data.TransformConvert(Matrix2d.CreateMirroring(new Point2d(100, 0), new Point2d(100, 1)), mirrored);
+            CoreAPI.CurrentDrawing.EraseEntity(node);
+            List<string> nc = Nc(CoreAPI.CurrentDrawing.AddEntity(mirrored.Single()));
+            Assert.Contains(nc, l => l.StartsWith("G2 X150.00 Y119.50 ") && l.EndsWith(";C 150.00,100.00"));
+            Assert.DoesNotContain(nc, l => l.EndsWith(";C 150.00,100.00") && l.Contains("20.50"));
+        }
+
+        [Fact]
+        public void AMirroredPartsCutOfALineInsideItKeepsItsLeadsMirrorImage()
+        {
+            // A line inside the part cut with an arc lead (r 5, 0.5 rad); the part mirrored about x 100.
+            NewCamDrawing();
+            var ep = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1").Data;
+            var line = new Poly2d();
+            line.Add(new Point2d(50, 50));
+            line.Add(new Point2d(150, 60));
+            ep.Part.Part.OtherObjects.Add(new PartPoly(line));
+            ep.Part.OperationsAdd(new PrepCut(ep.Part.Part, CuttingSource.OtherObject, 0, 0, 1, new Lead("", 10, 5, 0.5, 10, 5, 0.5, 0, PiercingType.OnContour), Compensation.ToolOnLeft, ""));
+            var mirrored = new List<Entity>();
+            ep.TransformConvert(Matrix2d.CreateMirroring(new Point2d(100, 0), new Point2d(100, 1)), mirrored);
+            Func<EntityPart, Poly2d> leadin = e =>
+            {
+                Poly2d li, lo;
+                e.Part.Operations.OfType<PrepCut>().Single().Cutting(out li, out lo);
+                li.Transform(e.Matrix);
+                return li;
+            };
+            Poly2d before = leadin(ep), after = leadin((EntityPart)mirrored.Single());
+            Assert.Equal(before.NodeCount, after.NodeCount);
+            for (int i = 0; i < before.NodeCount; i++)
+            {
+                Assert.Equal(200 - before[i].X, after[i].X, 6);
+                Assert.Equal(before[i].Y, after[i].Y, 6);
+            }
+        }
+
+        [Fact]
+        public void AtAnInnerCornerTheToolpathTurnsWhereItsTwoEdgesMeet()
+        {
+            // An L-shaped part (its inner corner at 50, 50: 100, 100 from the zero point), its
+            // toolpath made by the part command: the tool (diameter 1) turns at 100.5, 100.5, and
+            // never comes onto either edge there (at 100.5, 100 or 100, 100.5).
+            Drawing drw = NewCamDrawing();
+            var l = new Poly2d();
+            foreach (double[] xy in new[] { new[] { 0.0, 0 }, new[] { 200.0, 0 }, new[] { 200.0, 50 }, new[] { 50.0, 50 }, new[] { 50.0, 150 }, new[] { 0.0, 150 } })
+                l.Add(new Point2d(xy[0], xy[1]));
+            l.Closed = true;
+            drw.AddEntity(new EntityPoly(l)).Data.Selected = true;
+            Run(Registered("Cam2d2.CommandCreatePart"), Dialog<CreatePartForm>(f =>
+            {
+                Get<CheckBox>(f, "CreateToolpath").Checked = true;
+                Get<CheckBox>(f, "GeometryOptimization").Checked = false;
+                Click(f, "button1_Click");
+            }));
+            LinkListNode<Entity> node = null;
+            CoreAPI.TraverseEntities(e => { if (e.Data is EntityPart) node = e; });
+            List<string> nc = Nc(node);
+            Assert.Contains("G1 X100.50 Y100.50", nc);
+            Assert.DoesNotContain(nc, c => c.StartsWith("G1 X100.50 Y100.00") || c.StartsWith("G1 X100.00 Y100.50"));
+        }
+
+        [Fact]
+        public void TheCostEstimateShowsTheSimulatedTimeInSeconds()
+        {
+            // A 1000 long cut at 1000 a minute (the simulation's times are milliseconds): one minute.
+            var nodes = new List<SimNode> { new SimSetup(0, 0, 0, 3000, 1500, 3000, 1, 0, 0, false, 0, 10000, 0, 0, 0, 0), new SimOn(true, 1000), new SimLine(1000, 0, 0, 1000, 1000, 0, 1000, 0, 0, 1000) };
+            using (var form = new CostEstimateForm(nodes, null, null))
+                Assert.Equal("00:01:00", form.Controls.OfType<ListView>().Single().Items[0].SubItems[1].Text);
+        }
+
         internal const string Script =
             "(defun on-header () (write \"%\"))\n" +
             "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \" \" (rtos (car pd-part-extents) 2 3) \" \" (rtos (car (cdr pd-part-extents)) 2 3) \")\")))\n" +
