@@ -18,12 +18,18 @@ namespace Tests.Host
     [Collection("Program")]
     public class NestUseTests
     {
-        // The CNS nest as the dialog's Perform nest and the result form's OK run it.
-        static void CnsNest(LinkListNode<Entity> part, LinkListNode<Entity> sheet, params LinkListNode<Entity>[] obstacles)
+        // The CNS nest as the dialog's Perform nest and the result form's OK run it (the part
+        // distance of the material, or the given one).
+        static void CnsNest(LinkListNode<Entity> part, LinkListNode<Entity> sheet, params LinkListNode<Entity>[] obstacles) => CnsNest(null, part, sheet, obstacles);
+
+        static void CnsNest(double? gap, LinkListNode<Entity> part, LinkListNode<Entity> sheet, params LinkListNode<Entity>[] obstacles)
         {
             Assembly asm = typeof(NestCNSMelbelia.LISPMelbelia).Assembly;
             Type form1 = asm.GetType("NestCNSMelbelia.Form1"), result = asm.GetType("NestCNSMelbelia.ResultForm");
             object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { sheet }, obstacles.ToList(), false, false, false);
+            var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);
+            settings.PartDistanceByMaterial = gap == null;
+            settings.PartDistance = gap ?? 0;
             form1.GetMethod("Respond", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { LTF.PerformNest });
             object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm),
                 form1.GetField("dictsheets").GetValue(frm), form1.GetField("Settings").GetValue(frm), false);
@@ -94,8 +100,8 @@ namespace Tests.Host
             }
         }
 
-        // CNS nest of an L-shaped part, its rotation automatic, on a sheet that takes all copies only
-        // with one turned: the copies put in the drawing lie on the sheet and apart (their outlines).
+        // CNS nest of an L-shaped part, its rotation automatic, no part distance, on a sheet that
+        // takes all copies only with one turned: the copies put in the drawing lie on the sheet and apart (their outlines).
         [Fact]
         public void CnsNestPutsTurnedLShapedPartsOnTheSheet()
         {
@@ -107,7 +113,7 @@ namespace Tests.Host
             LinkListNode<Entity> part = CamAPI.CreatePart(l, 4, "L");
             ((EntityPart)part.Data).Part.Part.Rot = NestCNSMelbelia.RotSteps.Auto;
             LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 50, 65).ToPoly(), 0, "S");
-            CnsNest(part, sheet);
+            CnsNest(0, part, sheet);
 
             var placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != part.Data).Select(e => new Region2d(e.CollisionGeometry(true, true, true, false))).ToList();
             var all = new Region2d();
@@ -116,6 +122,27 @@ namespace Tests.Host
             Assert.Equal(4, placed.Count);
             Assert.Equal(4 * 400, all.Area, 3);
             Assert.True(new Extents2d(-1e-6, -1e-6, 50 + 1e-6, 65 + 1e-6).Contains(all.Extents), $"({all.Extents.Left}, {all.Extents.Bottom}, {all.Extents.Right}, {all.Extents.Top})");
+        }
+    
+        // CNS nest with the dialog's part distance of 5 (not the material's): the engine keeps the
+        // copies 5 apart; on a 120 x 70 sheet with a collar of 10 six of seven fit.
+        [Fact]
+        public void CnsNestKeepsThePartDistanceBetweenTheParts()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 7, "P");
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 120, 70).ToPoly(), 0, "S");
+            ((EntitySheet)sheet.Data).CollarWidth = 10;
+            CnsNest(5, part, sheet);
+
+            List<Extents2d> placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != part.Data).Select(e => e.Extents).ToList();
+            Assert.Equal(6, placed.Count);
+            for (int i = 0; i < placed.Count; i++)
+            {
+                Assert.True(new Extents2d(10 - 1e-6, 10 - 1e-6, 110 + 1e-6, 60 + 1e-6).Contains(placed[i]), $"({placed[i].Left}, {placed[i].Bottom}, {placed[i].Right}, {placed[i].Top})");
+                for (int j = 0; j < i; j++)
+                    Assert.True(placed[i].Left >= placed[j].Right + 5 - 1e-6 || placed[j].Left >= placed[i].Right + 5 - 1e-6 || placed[i].Bottom >= placed[j].Top + 5 - 1e-6 || placed[j].Bottom >= placed[i].Top + 5 - 1e-6);
+            }
         }
     }
 }

@@ -307,13 +307,15 @@ namespace NestCNSMelbelia
         }
 
         /// <summary>
-        /// Parts still to be nested go into a fresh order (the engine cannot take parts out of
-        /// one); dictparts maps the engine parts back, the sheets are registered again.
+        /// Parts still to be nested go into a fresh order with the part distance as its interpart
+        /// gap (the engine cannot take parts out of one); dictparts maps the engine parts back,
+        /// the sheets are registered again.
         /// </summary>
         public void CalcPartdDict()
         {
             CNS.DeleteLaunchingOrder(order);
             order = CNS.NewLaunchingOrder();
+            CNS.SetInterpartGap(order, Settings.PartDistanceByMaterial ? PartDistance() : Settings.PartDistance);
             dictsheets.Clear();
             dictparts.Clear();
             foreach (PartProperties p in Parts)
