@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Cam2d2;
 using Cam2d2.Bev5xV2;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
@@ -43,6 +44,22 @@ namespace Tests.Host
                 Assert.Equal(14.04, tilts.Min(), 2);
                 Assert.Equal(19.47, tilts.Max(), 2);
             }
+        }
+
+        /// <summary>
+        /// The head angles of a tool leaning 30 degrees towards +X on the default head (C about Z,
+        /// then B about Y), as the 5-axis output turns a measure point's direction into them: by hand
+        /// (C 0, B -30) or (C 180, B 30). With C limited to +-90 the second is out of reach, so the
+        /// first is given even when the previous C was positive (the second's B was checked against
+        /// the C limit, so C 180 went out).
+        /// </summary>
+        [Fact]
+        public void HeadAnglesOfA30DegreeBevelStayInsideTheMajorAxisLimits()
+        {
+            var head = new HeadDefinition { MajorMin = -90, MajorMax = 90 };
+            DALVEREX.Genamo.Vector3d ab = Cam2d2.Bev5xV2.HeadAdjustForm.ABC(head, 0, new DALVEREX.Genamo.Vector3d(0.5, 0, -Math.Sqrt(0.75)), 0.1);
+            Assert.Equal(0, ab.x * 180 / Math.PI, 2);
+            Assert.Equal(-30, ab.y * 180 / Math.PI, 2);
         }
     }
 }

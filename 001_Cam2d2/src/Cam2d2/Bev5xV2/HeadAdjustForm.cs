@@ -133,9 +133,8 @@ namespace Cam2d2.Bev5xV2
                 //Check valid
                 if (VecRot[0] >= head.MajorMin * Calc.Deg2Rad && VecRot[0] <= head.MajorMax * Calc.Deg2Rad)
                 {
-                    // Index 2 is checked against the lower limit and index 3 against the upper,
-                    // both against the major limits.
-                    if (VecRot[2] >= head.MajorMin * Calc.Deg2Rad && VecRot[3] <= head.MajorMax * Calc.Deg2Rad)
+                    // The second solution's major angle (index 2) against the major limits.
+                    if (VecRot[2] >= head.MajorMin * Calc.Deg2Rad && VecRot[2] <= head.MajorMax * Calc.Deg2Rad)
                     {
                         //decide which is best
                         if (Math.Sign(olda) == Math.Sign(VecRot[0]))
