@@ -107,6 +107,31 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(items, sheet);
         }
 
+        // Beldevan shape cut (BCut.Cut2 -> BeldevanCut.CutConvex): a closed outline split at two
+        // points gives the two pieces either side: the halves of an octagon 1000 x 800 with 100
+        // chamfers and its four corner wastes of 100 x 100 / 2, a square's section away from a
+        // corner, a strip taken off at x = 50.
+        [Fact]
+        public void BeldevanShapeCutSplitsAClosedOutlineIntoTheTwoPiecesEitherSide()
+        {
+            Type cut = typeof(Beldevan.BeldevanCut);
+            Func<string, object[], object> call = (name, a) => cut.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, a);
+            var octagon = new Poly2d(new Point2d(600, 300), new Point2d(1400, 300), new Point2d(1500, 400), new Point2d(1500, 1000),
+                new Point2d(1400, 1100), new Point2d(600, 1100), new Point2d(500, 1000), new Point2d(500, 400)) { Closed = true };
+            object[] args = { octagon, null, null, null, null, null, null, null, null, null };
+            Assert.True((bool)call("PrepareConvex", args));
+            Assert.All(args.Skip(6), q => Assert.Equal(5000, Math.Abs(((Poly2d)q).Area), 6));
+
+            var section = (Poly2d)call("SplitSection", new object[] { new Extents2d(0, 0, 100, 100).ToPoly(), new Point2d(0, 100), new Point2d(100, 0), new Point2d(100, 100), false });
+            Assert.Equal(200, section.Length, 6);
+            Assert.Equal(0, section.Distance(new Point2d(0, 0)), 6);
+
+            Poly2d strip = new Extents2d(0, 0, 100, 100).ToPoly();
+            object[] extract = { strip, strip.Param(new Point2d(50, 0)), strip.Param(new Point2d(50, 100)), false };
+            Assert.Equal(50, ((Poly2d)call("Extract", extract)).Extents.Left, 6);
+            Assert.Equal(50, ((Poly2d)extract[0]).Extents.Right, 6);
+        }
+
         // CNS nest (CommandMelbelia after the dialog's Perform nest and the result's OK): the
         // dialog's order goes to the engine (stubs/liblcns), the result form's OK puts the placed
         // parts on the sheet.

@@ -268,6 +268,30 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void FontTracerTurnsThePickedPathSoItsTextStandsOnTheSidePointsSide()
+        {
+            // Behind its licence check, the font tracer's object-and-side pick: the text stands on
+            // the left of the path it returns, so that side must be the side point's, for an open
+            // line (above and below) as for a closed outline (inside).
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 100, 0);
+            CoreAPI.AddEntity(drw, new EntityCircle(300, 0, 50));
+            object command = System.Activator.CreateInstance(Program_.GetType("DALVEREX.DORROTRA.SignMaker.FontTracer.CommandFontTracer"), true);
+            MethodInfo pick = command.GetType().GetMethod("CreateWritePolyFromPick", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (var c in new[] { new { obj = new Point2d(50, 0), side = new Point2d(30, 40) }, new { obj = new Point2d(50, 0), side = new Point2d(70, -40) },
+                new { obj = new Point2d(350, 0), side = new Point2d(320, 25) } })
+            {
+                Poly2d path = null;
+                object[] args = { null };
+                Run(new Behind(() => path = (Poly2d)pick.Invoke(command, args)), Shown, Pick(c.obj.x, c.obj.y), Pick(c.side.x, c.side.y));
+                Point2d at = (Point2d)args[0];
+                double angle;
+                path.Eval(path.Param(at), out angle);
+                Assert.Equal(Side.Left, new Line2d(at, at.Polar(angle, 1)).Side(c.side, 1e-6));
+            }
+        }
+
+        [Fact]
         public void FontTracerWritesTheTypedCharactersOnItsBaselineAndBackspaceTakesOneBack()
         {
             // Behind its licence check, the writer its window types with, on the baseline its

@@ -228,14 +228,15 @@ namespace DALVEREX.DORROTRA.SignMaker.FontTracer
         {
             double parat, pointat;
             // The direction that Eval returns at the cursor parameter defines a short line through
-            // the cursor. A side point on its left reverses the polyline.
+            // the cursor. Text stands on the left of the path, so a side point on its right
+            // reverses the polyline (as the closed case and curved text do).
             origpoly.Eval(origpoly.Param(cursorpoint), out parat);
             pointat = parat;
 
             Line2d linePerpendierToSidePoint = new Line2d(cursorpoint, cursorpoint.Polar(pointat, 1.0));
             Side sideSide = linePerpendierToSidePoint.Side(sidepoint, 1e-6);
 
-            if (sideSide == Side.Left)
+            if (sideSide == Side.Right)
                 origpoly.Reverse();
 
             return origpoly;
