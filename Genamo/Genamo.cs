@@ -9039,7 +9039,8 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The pieces between the given length parameters, from the start to the end.
+		/// The pieces between the given length parameters, from the start to the end; on a closed
+		/// polygon the last piece runs on round to the first split (unless one is at the start).
 		/// </summary>
 		public List<Poly2d> Split(params double[] parameters)
 		{
@@ -9047,6 +9048,20 @@ namespace DALVEREX.Genamo
 		}
 
 		public List<Poly2d> Split(List<double> parameters)
+		{
+			List<Poly2d> res = Pieces(parameters);
+			if (Closed && res.Count > 1 && !parameters.Exists(t => t <= 0 || t >= 1))
+			{
+				res[res.Count - 1].Add(res[0], false);
+				res.RemoveAt(0);
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// The pieces between the given length parameters, from the start to the end.
+		/// </summary>
+		List<Poly2d> Pieces(List<double> parameters)
 		{
 			List<double> ts = new List<double>();
 			foreach (double t in parameters)
@@ -9065,8 +9080,8 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// The pieces between the points of the polygon nearest the given points; on a closed
-		/// polygon the last piece runs on round to the first point (unless one is at the start).
+		/// The pieces between the points of the polygon nearest the given points, as Split of their
+		/// parameters.
 		/// </summary>
 		public List<Poly2d> Split(List<Point2d> pts)
 		{
@@ -9078,13 +9093,7 @@ namespace DALVEREX.Genamo
 			List<double> ts = new List<double>();
 			foreach (Point2d p in pts)
 				ts.Add(Param(p));
-			List<Poly2d> res = Split(ts);
-			if (Closed && res.Count > 1 && !ts.Exists(t => t <= 0 || t >= 1))
-			{
-				res[res.Count - 1].Add(res[0], false);
-				res.RemoveAt(0);
-			}
-			return res;
+			return Split(ts);
 		}
 
 		/// <summary>
@@ -9405,7 +9414,7 @@ namespace DALVEREX.Genamo
 			if (dist > 0)
 				for (double d = dist; d < l - 1e-9; d += dist)
 					ts.Add(d / l);
-			return Split(ts);
+			return Pieces(ts);
 		}
 
 		/// <summary>

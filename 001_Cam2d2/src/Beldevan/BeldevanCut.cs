@@ -777,7 +777,7 @@ namespace Beldevan
 					}
 				}
 			}
-			List<Poly2d> list2 = pl.Split(a, a2);
+			List<Poly2d> list2 = pl.Split(pl.Param(a), pl.Param(a2));
 			if (list2.Count == 2)
 			{
 				Poly2d poly2d = list2[0];
@@ -1289,7 +1289,7 @@ namespace Beldevan
 			double param2 = pl.Param(p2);
 			param = Calc.Clamp(param, 0.0, 1.0);
 			param2 = Calc.Clamp(param2, 0.0, 1.0);
-			List<Poly2d> list = pl.Split(pl.Eval(param), pl.Eval(param2));
+			List<Poly2d> list = pl.Split(param, param2);
 			if (list.Count != 2)
 			{
 				return null;
@@ -1447,7 +1447,7 @@ namespace Beldevan
 			double param2 = pl.Param(point2d);
 			param = Calc.Clamp(param, 0.0, 1.0);
 			param2 = Calc.Clamp(param2, 0.0, 1.0);
-			List<Poly2d> list = pl.Split(pl.Eval(param), pl.Eval(param2));
+			List<Poly2d> list = pl.Split(param, param2);
 			if (list.Count != 2)
 			{
 				return null;
@@ -1613,7 +1613,7 @@ namespace Beldevan
 			{
 				par2 = 0.0;
 			}
-			List<Poly2d> list = pl.Split(pl.Eval(par1), pl.Eval(par2));
+			List<Poly2d> list = pl.Split(par1, par2);
 			list[0].Closed = true;
 			list[1].Closed = true;
 			if (hor)
