@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
@@ -6,6 +7,7 @@ using DALVEREX.DORROTRA.DB;
 using DALVEREX.DORROTRA.Organizer;
 using DALVEREX.DORROTRA.Report3;
 using DALVEREX.Genamo;
+using Cam2d2;
 using Xunit;
 using static Tests.Host.InputDriver;
 
@@ -59,6 +61,37 @@ namespace Tests.Host
                     db.Delete("PartInfo", info);
                 sv.OrganizerUseMySQL = before;
             }
+        }
+
+        [Fact]
+        public void ReportOfASheetGivesItsPartsAreasWeightsUsageAndScrap()
+        {
+            NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            CamAPI.Variables.Mat2.Density = 7850;
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            // A 200x100 plate with an r20 hole and a 100x50 plate on a 1000x500 sheet, 10 mm at 7850 kg/m³.
+            var parts = CamAPI.CreatePart(new Region2d { Rect(10, 10, 200, 100), Circle(60, 60, 20) }, 3, "P");
+            parts.Add(CamAPI.CreatePart(Rect(300, 10, 100, 50), 1, "Q"));
+            Dictionary<string, Dictionary<string, MergeFieldFormat>> formats;
+            DataSet ds = RunReport3.CreateDataset(out formats);
+            RunReport3.RegisterReport(ds, null);
+            RunReport3.AddParts(ds, parts);
+            RunReport3.AddSheet(ds, (EntitySheet)sheet.Data);
+            DataRow p = ds.Tables["Parts"].Rows[0], sh = ds.Tables["Sheet"].Rows[0];
+            double area = 20000 - Math.PI * 400;
+            Assert.Equal(area * 1e-6, (double)p["PartUnitArea"], 9);
+            Assert.Equal(600 + Math.PI * 40, (double)p["PartUnitLength"], 6);
+            Assert.Equal(area * 10 * 7850e-9, (double)p["PartUnitWeight"], 9);
+            Assert.Equal(3, p["PartCopies"]);
+            Assert.Equal(2, ds.Tables["SheetParts"].Rows.Count);
+            Assert.Equal(2, sh["Parts"]);
+            Assert.Equal(39.25, (double)sh["PartUnitWeight"], 9);
+            Assert.Equal((area + 5000) / 500000 * 100, (double)sh["YieldPercentage"], 6);
+            Assert.Equal((area + 5000) / (390 * 100) * 100, (double)sh["PartForceYieldPercentage"], 6);
+            // Scrap is the sheet less the parts' outlines (their holes are scrap too, inside the outline).
+            Assert.Equal(0.475, (double)sh["ScrapArea"], 6);
+            Assert.Equal(0.475 * 10 * 7850e-3, (double)sh["ScrapWeight"], 6);
         }
     }
 }

@@ -1795,9 +1795,9 @@ namespace DALVEREX.DORROTRA.Report3
             {
                 foreach (Poly2d po in p.ToRegionAll(0.1))
                 {
-                    // Only closed clockwise polys are added to the union, so the scrap subtraction
-                    // below uses the outer part boundaries.
-                    if (po.Closed && po.Direction == Direction.CW)
+                    // Only closed counter clockwise polys (the outlines) are added to the union, so the
+                    // scrap subtraction below uses the outer part boundaries.
+                    if (po.Closed && po.Direction == Direction.CCW)
                         all.Add(po);
                     
                 }
