@@ -30,10 +30,13 @@ namespace Tests.Host
         }
 
         /// <summary>A 200 x 100 part with a round hole (r 20) in its middle, its toolpath made as the part dialog makes it.</summary>
-        static LinkListNode<Entity> PartWithHole(Drawing drw)
+        static LinkListNode<Entity> PartWithHole(Drawing drw) => PartOf(drw, Rect(0, 0, 200, 100), Circle(100, 50, 20));
+
+        /// <summary>A part of the outlines, its toolpath made as the part dialog makes it.</summary>
+        static LinkListNode<Entity> PartOf(Drawing drw, params Poly2d[] outlines)
         {
-            drw.AddEntity(new EntityPoly(Rect(0, 0, 200, 100))).Data.Selected = true;
-            drw.AddEntity(new EntityPoly(Circle(100, 50, 20))).Data.Selected = true;
+            foreach (Poly2d outline in outlines)
+                drw.AddEntity(new EntityPoly(outline)).Data.Selected = true;
             Run(Registered("Cam2d2.CommandCreatePart"), Dialog<CreatePartForm>(f =>
             {
                 Get<CheckBox>(f, "CreateToolpath").Checked = true;
@@ -231,16 +234,7 @@ namespace Tests.Host
             foreach (double[] xy in new[] { new[] { 0.0, 0 }, new[] { 200.0, 0 }, new[] { 200.0, 50 }, new[] { 50.0, 50 }, new[] { 50.0, 150 }, new[] { 0.0, 150 } })
                 l.Add(new Point2d(xy[0], xy[1]));
             l.Closed = true;
-            drw.AddEntity(new EntityPoly(l)).Data.Selected = true;
-            Run(Registered("Cam2d2.CommandCreatePart"), Dialog<CreatePartForm>(f =>
-            {
-                Get<CheckBox>(f, "CreateToolpath").Checked = true;
-                Get<CheckBox>(f, "GeometryOptimization").Checked = false;
-                Click(f, "button1_Click");
-            }));
-            LinkListNode<Entity> node = null;
-            CoreAPI.TraverseEntities(e => { if (e.Data is EntityPart) node = e; });
-            List<string> nc = Nc(node);
+            List<string> nc = Nc(PartOf(drw, l));
             Assert.Contains("G1 X100.50 Y100.50", nc);
             Assert.DoesNotContain(nc, c => c.StartsWith("G1 X100.50 Y100.00") || c.StartsWith("G1 X100.00 Y100.50"));
         }
