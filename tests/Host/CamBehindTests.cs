@@ -174,6 +174,22 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void DefineBevelOffersTheTwoSidesOfAClosedOutlineBetweenItsPoints()
+        {
+            NewCamDrawing();
+            object cmd = Command("CommandDefineBevel");
+            // From (100, 25) to (0, 25) round the 100 x 50 outline: over the top, or under the bottom.
+            foreach (var side in new[] { (y: 50.0, forward: true), (y: 0.0, forward: false) })
+            {
+                var args = new object[] { Rect(0, 0, 100, 50), new Point2d(100, 25), new Point2d(0, 25), null, null, null, null, null };
+                object chosen = null;
+                Run(new Behind(() => chosen = Call(cmd, "SelectSide", args)), Pick(50, side.y));
+                Assert.Equal(true, chosen);
+                Assert.Equal(side.forward, args[3]);
+            }
+        }
+
+        [Fact]
         public void InlayFindsTheTwoEqualPiecesTheLineCutsTheSquareInto()
         {
             object cmd = Command("CommandInlay");
