@@ -7898,15 +7898,11 @@ namespace DALVEREX.Genamo
 
 		static Region2d TrimOpen(Poly2d p, Poly2d raw, double dist)
 		{
-			double len = raw.Length, acc = 0;
+			double[] starts = raw.CumulativeLengths();
+			double len = starts[starts.Length - 1];
 			if (len == 0)
 				return new Region2d(raw);
-			List<double> starts = new List<double>(), ts = new List<double>();
-			foreach (Arc2d a in raw)
-			{
-				starts.Add(acc);
-				acc += a.Length;
-			}
+			List<double> ts = new List<double>();
 			for (int i = 0; i < raw.EdgeCount; i++)
 				for (int j = i + 2; j < raw.EdgeCount; j++)
 					foreach (Point2d x in Intersect2d.ArcArc(raw.Arc(i), raw.Arc(j)))
@@ -8884,7 +8880,7 @@ namespace DALVEREX.Genamo
 			return false;
 		}
 
-		double[] CumulativeLengths()
+		internal double[] CumulativeLengths()
 		{
 			int n = EdgeCount;
 			double[] cum = new double[n + 1];
