@@ -545,6 +545,24 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// A cone on a tilted sketch plane stands on its base circle with its apex at the height
+        /// picked along the plane's normal (it was built along world Z and, for a negative height,
+        /// mirrored through the base plane while still at the origin).
+        /// </summary>
+        [Fact]
+        public void ConeOnATiltedSketchPlaneRisesAlongItsNormal()
+        {
+            using (var frm = OpenEditor())
+            {
+                BevAPI.SetSketchPlane(B3D5XV2Form.SetSketchPlane(new Plane(Point3D.Origin, Vector3D.AxisX, new Vector3D(0, 1, 1))));
+                Point3D apex = Point3D.Origin + frm.viewportLayout1.SketchPlane.AxisZ * 9;
+                Run(frm, "PrimCone", Pick(0, 0), Pick(4, 0), Pick(apex.X, apex.Y, apex.Z));
+                Point3D top = Assert.Single(All<Brep>()).Vertices.OrderBy(v => v.DistanceTo(Point3D.Origin)).Last();
+                Assert.Equal(0, top.DistanceTo(apex), 1);
+            }
+        }
+
         [Fact]
         public void ModelExtrudeMakesASolidOfTheSelectedOutline()
         {

@@ -493,19 +493,18 @@ namespace Cam2d2.Bev5xV2
                 if (hh.SelectedHeight == 0) return;
 
                 // The cone is built at the origin with a positive height. A negative height is
-                // then handled by mirroring through the base circle's plane, and the result is
-                // moved to the circle's center.
+                // then handled by mirroring through its base plane, and the result is placed on
+                // the base circle's plane.
                 Brep brp = Brep.CreateCone(circ.Radius, Math.Abs(hh.SelectedHeight));
                 if (hh.SelectedHeight < 0)
                 {
                     Transformation trn = new Transformation();
-                    trn.Mirror(circ.Plane);
+                    trn.Mirror(Plane.XY);
                     brp.TransformBy(trn);
                   }
                 
-                // The shape is only moved, not rotated, so it keeps the library's default axis
-                // rather than the sketch plane normal.
-                brp.Translate(circ.Center.X, circ.Center.Y, circ.Center.Z);
+                // Its axis becomes the sketch plane normal, along which the height was picked.
+                brp.TransformBy(new Align3D(Plane.XY, circ.Plane));
 
                 if (brp != null)
                 {
