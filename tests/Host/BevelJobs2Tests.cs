@@ -167,6 +167,24 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// ModifySketch moves a tilted sketch plane along its own normal and keeps it tilted (it
+        /// took the normal of the sketch grid, which stayed on XY when the plane was set).
+        /// </summary>
+        [Fact]
+        public void ModifySketchKeepsTheTiltedPlanesNormal()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.SetSketchPlane(B3D5XV2Form.SetSketchPlane(new Plane(Point3D.Origin, Vector3D.AxisX, new Vector3D(0, 1, 1))));
+                Vector3D n = frm.viewportLayout1.SketchPlane.AxisZ;
+                Point3D q = Point3D.Origin + n * 5;
+                BevelJobsTests.Run(frm, "ModifySketch", BevelJobsTests.Pick(q.X, q.Y, q.Z));
+                Assert.Equal(1, Vector3D.Dot(frm.viewportLayout1.SketchPlane.AxisZ, n), 6);
+                Assert.Equal(0, frm.viewportLayout1.SketchPlane.Origin.DistanceTo(q), 1);
+            }
+        }
+
+        /// <summary>
         /// Axis offers the axis of each arc to pick and takes the offered lines away again after
         /// the pick (its red marker of the picked axis is not reached with the stand-in's points:
         /// see the report).

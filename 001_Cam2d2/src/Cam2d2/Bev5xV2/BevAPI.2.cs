@@ -324,11 +324,13 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// The sketch plane that new curves are drawn on; null leaves sketch mode.
+        /// The sketch plane that new curves are drawn on; null leaves sketch mode. The sketch grid
+        /// (grid 1, which ModifySketch moves) follows it.
         /// </summary>
         public static void SetSketchPlane(Plane plane)
         {
             Viewport.SketchPlane = plane;
+            if (plane != null) Viewport.ActiveViewport.Grids[1].Plane = plane;
             Viewport.Invalidate();
         }
 
