@@ -248,6 +248,19 @@ namespace Tests.Host
                 Assert.Equal("00:01:00", form.Controls.OfType<ListView>().Single().Items[0].SubItems[1].Text);
         }
 
+        [Fact]
+        public void BumpPlacesNoCopyWhereTheWholeSearchWindowIsTaken()
+        {
+            // A wide part (400 x 10) put down in the middle of a 1000 x 1000 part: every place the
+            // search tries round the pick lies in the big part, so no copy is placed.
+            NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 1000, 1000), 1, "BIG");
+            LinkListNode<Entity> wide = CamAPI.CreatePart(Rect(2000, 0, 400, 10), 5, "WIDE");
+            Run(new Behind(() => CommandBump.Apply(new List<LinkListNode<Entity>> { wide }, false)), Pick(500, 500));
+            var parts = All<EntityPart>(CoreAPI.CurrentDrawing);
+            Assert.Equal(2, parts.Count);
+        }
+
         internal const string Script =
             "(defun on-header () (write \"%\"))\n" +
             "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \" \" (rtos (car pd-part-extents) 2 3) \" \" (rtos (car (cdr pd-part-extents)) 2 3) \")\")))\n" +

@@ -598,7 +598,7 @@ namespace Cam2d2 {
 			bb0.Left -= offx;
 			bb0.Right += offx;
 			bb0.Bottom -= offy;
-			bb0.Top += offx;
+			bb0.Top += offy;
 			LinkListNode<Entity> n=drw.ModelSpace.Data.Entities.First;
 			List<Poly2d> all = new List<Poly2d>();
 			Poly2d result = null;
