@@ -261,6 +261,31 @@ namespace Tests.Host
             Assert.Equal(2, parts.Count);
         }
 
+        [Fact]
+        public void MarkingAPickedLineOfAPartMarksThatLineWhenAnInkjetLineComesBeforeIt()
+        {
+            // The part's other objects: an inkjet line at y 20 (never offered), then a line at y 60.
+            NewCamDrawing();
+            var ep = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1").Data;
+            foreach (double y in new[] { 20.0, 60 })
+            {
+                var line = new Poly2d();
+                line.Add(new Point2d(20, y));
+                line.Add(new Point2d(180, y));
+                ep.Part.Part.OtherObjects.Add(new PartPoly(line) { IsInkjet = y == 20 });
+            }
+            Run(Registered("DALVEREX.DORROTRA.CommandZoomExtents"));
+            // The marking command's single pick, joined to the part, just behind its licence check and dialog.
+            IUserCommand cmd = Registered("Cam2d2.CommandMarking");
+            MethodInfo single = cmd.GetType().GetMethod("CutSingle", BindingFlags.NonPublic | BindingFlags.Instance);
+            // The mouse over the line at 100, 60 as it is picked.
+            Program.MainForm.MouseWorldPos = new Point2d(100, 60);
+            Run(new Behind(() => single.Invoke(cmd, new object[] { new Set<EntityPart>(), true, true, "", false })), Pick(100, 60));
+            PrepMark mark = All<EntityPart>(CoreAPI.CurrentDrawing).Single().Part.Operations.OfType<PrepMark>().Single();
+            Assert.Equal(CuttingSource.OtherObject, mark.Source);
+            Assert.Equal(1, mark.Index);
+        }
+
         internal const string Script =
             "(defun on-header () (write \"%\"))\n" +
             "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \" \" (rtos (car pd-part-extents) 2 3) \" \" (rtos (car (cdr pd-part-extents)) 2 3) \")\")))\n" +

@@ -841,7 +841,7 @@ namespace Cam2d2
                         if (Intersect2d.PolyPoly(worldpickbox, otherobjpoly).Count > 0)
                         {
                             otherobj = pp;
-                            i = j;
+                            i = o;
                             break;
                         }
                         j++;
