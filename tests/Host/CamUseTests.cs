@@ -286,6 +286,24 @@ namespace Tests.Host
             Assert.Equal(1, mark.Index);
         }
 
+        [Fact]
+        public void AMarkedTextOfATurnedPartIsWrittenTurnedWithThePart()
+        {
+            // A text (angle 0) at 50, 20 of the part, marked; the part turned a quarter turn about
+            // 150, 0: its text runs upward (angle pi/2) where the part put it.
+            NewCamDrawing();
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
+            var ep = (EntityPart)node.Data;
+            var text = new EntityText(CamAPI.Variables.Mac2.LabelFont, "AB", new Point2d(50, 20), 0, 10);
+            ep.Part.Part.AttachedObjects.Add(text);
+            ep.Part.OperationsAdd(new PrepText(ep.Part.Part, CuttingSource.AttachedObject, 0, "M", false));
+            ep.Transform(Matrix2d.CreateRotation(Math.PI / 2, new Point2d(150, 0)));
+            Point2d centre = text.Extents.Center;
+            centre.Transform(ep.Matrix);
+            List<string> nc = Nc(node);
+            Assert.Contains(string.Format(System.Globalization.CultureInfo.InvariantCulture, "TEXT AB X{0:F2} Y{1:F2} A1.57", centre.x + 50, centre.y + 50), nc);
+        }
+
         internal const string Script =
             "(defun on-header () (write \"%\"))\n" +
             "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \" \" (rtos (car pd-part-extents) 2 3) \" \" (rtos (car (cdr pd-part-extents)) 2 3) \")\")))\n" +
@@ -297,6 +315,7 @@ namespace Tests.Host
             " (write (strcat (if (> (- (* (- pd-Xmid sx) (- pd-Y pd-Ymid)) (* (- pd-Ymid sy) (- pd-X pd-Xmid))) 0) \"G3\" \"G2\")\n" +
             "  \" X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3) \" I\" (rtos pd-I 2 3) \" J\" (rtos pd-J 2 3) \" ;C \" (rtos pd-Iabs 2 3) \",\" (rtos pd-Jabs 2 3))))\n" +
             "(defun on-drilling () (write (strcat \"DRILL X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3))))\n" +
+            "(defun on-text () (write (strcat \"TEXT \" pd-text \" X\" (rtos pd-X 2 2) \" Y\" (rtos pd-Y 2 2) \" A\" (rtos pd-angle 2 4))))\n" +
             "(defun program-tail-end () (write \"M30\"))\n";
     }
 }

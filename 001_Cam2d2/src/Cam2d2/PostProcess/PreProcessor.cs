@@ -714,7 +714,10 @@ namespace Cam2d2.PostProcess
             if (txt.Attribute == "")
                 return;
             EntityText e = ptxt.Entity;
-            txt.Angle = e.Angle;
+            // The text's direction turns with the part, as its position does.
+            Vector2d dir = Vector2d.CreateFromAngle(e.Angle);
+            dir.Transform(matrix);
+            txt.Angle = dir.Angle;
             txt.Attribute = ptxt.Attribute;
             txt.Height = e.Height;
             txt.Length = e.DX;
