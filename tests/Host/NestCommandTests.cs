@@ -338,6 +338,34 @@ namespace Tests.Host
             Assert.Equal(20 - placed, (int)Field(item, "qty"));
         }
 
+        // No-fit polygon (CommandNFP) of a rectangle 10 x 20 moving around a triangle with legs 40
+        // and 30: their Minkowski sum, its box 50 x 50 less the 40 x 30 / 2 corner beyond the
+        // slanted side (that side pairs with the rectangle's corner that touches it).
+        [Fact]
+        public void NfpOfARectangleAroundATriangleIsTheirMinkowskiSum()
+        {
+            Drawing drw = NewCamDrawing();
+            drw.AddEntity(new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(40, 0), new Point2d(0, 30)) { Closed = true }));
+            drw.AddEntity(new EntityPoly(Rect(100, 0, 10, 20)));
+            Run(Registered("Cam2d2.CommandNFP"), P(20, 0), K(Keys.Enter), P(105, 0), K(Keys.Enter), P(60, 10));
+            Assert.Equal(50 * 50 - 40 * 30 / 2, All<EntityPoly>(drw)[2].Poly.Area, 3);
+        }
+
+        // Circle multi nest: a nest's used length is measured from the sheet's left edge, so ten
+        // circles r 10 on a 100 x 40 sheet give the same length and yield wherever the sheet lies.
+        [Fact]
+        public void CircleMultiNestMeasuresTheLengthFromTheSheetsLeftEdge()
+        {
+            NewCamDrawing();
+            object cmd = Command("DALVEREX.Nest.CommandCircleMultiNest");
+            Func<Extents2d, CircleNestResult> nest = sheet => (CircleNestResult)Invoke(cmd, "InitialNests", sheet,
+                Enumerable.Range(0, 10).Select(i => new MyCircle(0, 0, 10, i, Math.PI * 100)).ToList());
+            CircleNestResult at0 = nest(new Extents2d(0, 0, 100, 40)), left = nest(new Extents2d(-200, -100, -100, -60));
+            Assert.Equal(at0.cnt, left.cnt);
+            Assert.Equal(at0.length, left.length, 6);
+            Assert.Equal(at0.ubox, left.ubox, 6);
+        }
+
         // Squeaky wheel's choice of the best layout: one that places every part is never given up
         // for one that leaves parts out, and a tie keeps the layout held.
         [Fact]

@@ -494,7 +494,7 @@ namespace DALVEREX.Nest
         }
       }
 
-      double lmax = 0;
+      double lmax = bb.Left;
       int cnt = 0;
       double area = 0;
       foreach (MyCircle c in circles)

@@ -534,8 +534,9 @@ namespace DALVEREX.Nest {
                     IntPoint pt22 = p2[j];
                     double ang2 = Angle(pt21, pt22) + Math.PI / 2;
                     // An edge is used only when its normal falls between the normals of the
-                    // vertex's two adjacent edges, which is where that vertex can touch that edge.
-                    if (i > 0 && i < np1 && !Calc.IsAngleBetween(ang2, ang10, ang11, Direction.CW))
+                    // vertex's two adjacent edges (counter-clockwise, as the outlines run), which
+                    // is where that vertex can touch that edge.
+                    if (i > 0 && i < np1 && !Calc.IsAngleBetween(ang2, ang10, ang11, Direction.CCW))
                         continue;
                     IntPoint v = new IntPoint(pt1.X + pt21.X, pt1.Y + pt21.Y); 
                     IntPoint v2 = new IntPoint( v.X + pt22.X - pt21.X, v.Y + pt22.Y - pt21.Y); 
