@@ -135,6 +135,8 @@ namespace Tests.Host
             Poly2d chamfered = ((EntityPoly)drw.ModelSpace.Data.Entities.Single()).Poly;
             Assert.True(chamfered.Closed);
             Assert.Equal(100 - 12.5, Math.Abs(chamfered.SignedArea), 6);
+            // Five corners, the first not repeated at the end (an edge of no length there).
+            Assert.Equal(5, chamfered.NodeCount);
         }
 
         [Fact]

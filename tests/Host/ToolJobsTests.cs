@@ -118,6 +118,17 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CleanUpProgressIsTheShareOfSegmentsDone()
+        {
+            Drawing drw = NewDrawing();
+            var ents = Enumerable.Range(0, 3).Select(i => drw.AddEntity(new EntityLine(new Line2d(new Point2d(0, 10 * i), new Point2d(5, 10 * i))))).ToList();
+            Program_.GetType("DORROTRA.CAMTools.CommandCleanUp").GetMethod("Apply").Invoke(null, new object[] { drw, 0.01, ents, true });
+            Assert.Equal(3, Entities(drw).Count);
+            // The last segment starts with two of three done.
+            Assert.Equal(2 / 3.0, Get<double>(Program.MainForm, "progress"), 6);
+        }
+
+        [Fact]
         public void DivideCutsTheContourIntoPiecesOfTheDistance()
         {
             Drawing drw = NewDrawing();

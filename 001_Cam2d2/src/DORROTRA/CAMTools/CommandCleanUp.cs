@@ -241,7 +241,7 @@ namespace DORROTRA.CAMTools
 			int count1 = linkedList.Count;
 			while (linkedList.Count > 0)
 			{
-				CoreAPI.SetProgress((double)(count1 - linkedList.Count) / (double)linkedList.Count);
+				CoreAPI.SetProgress((double)(count1 - linkedList.Count) / (double)count1);
 				SourceArc sourceArc1 = linkedList.First.Value;
 				linkedList.RemoveFirst();
 				LinkedListNode<SourceArc> linkedListNode = linkedList.First;

@@ -112,6 +112,8 @@ namespace DORROTRA.CAMTools
                     a.Reverse();
                     poly.Add(a);
                 }
+                // Both ways the outline ends on its start node, which closing makes a repeat.
+                poly.Pop();
                 poly.Closed = true;
             }
             else
