@@ -10350,7 +10350,7 @@ namespace DALVEREX.Genamo
 					foreach (PolyPoint2d m in tagged)
 						if (n.Tag == null && n.Distance(m) < 1e-6)
 							n.Tag = m.Tag;
-			return res;
+			return WithArcs(res, r);
 		}
 
 		public static Region2d Union(Poly2d p, bool unused1, bool unused2)
@@ -10364,6 +10364,62 @@ namespace DALVEREX.Genamo
 		public static Region2d Intersect(Region2d a, Region2d b)
 		{
 			Region2d res = Region2d.FromPaths(Clipper2Lib.Clipper.Intersect(a.ToPaths(), b.ToPaths(), FillRule.NonZero, Region2d.Precision));
+			return WithArcs(res, a, b);
+		}
+
+		/// <summary>
+		/// The result's runs of chords that lie on one of the sources' arcs (as ToPaths flattened
+		/// it) made that arc again; a tagged node stays a node.
+		/// </summary>
+		static Region2d WithArcs(Region2d res, params Region2d[] src)
+		{
+			List<Arc2d> arcs = new List<Arc2d>();
+			foreach (Region2d r in src)
+				foreach (Poly2d q in r)
+					foreach (Arc2d a in q)
+						if (!a.Linear)
+							arcs.Add(a);
+			foreach (Poly2d p in res)
+			{
+				int n = p.NodeCount;
+				if (!p.Closed || n < 3)
+					continue;
+				List<PolyPoint2d> pts = p.Points;
+				// the arc each edge's chord lies on, -1 for none
+				int[] on = new int[n];
+				for (int i = 0; i < n; i++)
+				{
+					PolyPoint2d s = pts[i], e = pts[(i + 1) % n];
+					Point2d mid = new Point2d((s.x + e.x) / 2, (s.y + e.y) / 2);
+					on[i] = arcs.FindIndex(a => a.IsOn(s, 0.0011) && a.IsOn(e, 0.0011) && a.IsOn(mid, 0.0011));
+				}
+				bool circle = Array.TrueForAll(on, k => k == on[0]);
+				// a run starts at each node whose edge lies on another arc than the edge before it,
+				// and at a tagged node; a whole circle runs from its first and its middle node
+				Func<int, bool> starts = i => on[i] < 0 || on[i] != on[(i + n - 1) % n] || pts[i].Tag != null || (circle && (i == 0 || i == n / 2));
+				List<PolyPoint2d> kept = new List<PolyPoint2d>();
+				for (int i = 0; i < n; i++)
+				{
+					if (!starts(i))
+						continue;
+					PolyPoint2d node = pts[i];
+					if (on[i] >= 0)
+					{
+						Point2d c = arcs[on[i]].Center;
+						double sweep = 0;
+						int j = i;
+						do
+						{
+							sweep += Calc.NormalizeAngle(c.Angle(pts[(j + 1) % n]) - c.Angle(pts[j]) + Math.PI) - Math.PI;
+							j = (j + 1) % n;
+						} while (!starts(j));
+						node.Bulge = Math.Tan(sweep / 4);
+					}
+					kept.Add(node);
+				}
+				pts.Clear();
+				pts.AddRange(kept);
+			}
 			return res;
 		}
 	}

@@ -528,6 +528,10 @@ namespace Tests.Host
             Assert.Empty(All<EntityCircle>(drw));
             Poly2d p = All<EntityPoly>(drw).Single().Poly;
             Assert.Equal(16, p.Extents.Width, 2);
+            // Its outline is the circles' four arcs (each circle's halves, cut where they cross).
+            Assert.Equal(4, p.NodeCount);
+            Assert.All(p.Points, n => Assert.NotEqual(0, n.Bulge));
+            Assert.Equal(2 * Math.PI * 25 - (50 * Math.Acos(0.6) - 24), Math.Abs(p.Area), 1);
         }
 
         [Fact]
