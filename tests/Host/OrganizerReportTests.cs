@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.DB;
 using DALVEREX.DORROTRA.Organizer;
@@ -92,6 +93,37 @@ namespace Tests.Host
             // Scrap is the sheet less the parts' outlines (their holes are scrap too, inside the outline).
             Assert.Equal(0.475, (double)sh["ScrapArea"], 6);
             Assert.Equal(0.475 * 10 * 7850e-3, (double)sh["ScrapWeight"], 6);
+        }
+
+        [Fact]
+        public void RegisteringAPartInAnInchDrawingGivesItsWeightInPounds()
+        {
+            SystemVariables sv = CoreAPI.SystemVariables;
+            bool before = sv.OrganizerUseMySQL;
+            try
+            {
+                sv.OrganizerUseMySQL = false;
+                Drawing drw = NewCamDrawing();
+                drw.Variables.UnitSystem = UnitSystem.USInch;
+                CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+                CamAPI.Variables.Mat2.Density = 7850;
+                // The ordered parts' table as the organizer installation has it (the columns the register writes).
+                DBSQLite3 db = DBSQLite3.Create(CoreAPI.PathShared + @"\DORROTRA.db");
+                db.SQL("DROP TABLE IF EXISTS SQLiteTable_TaldavikOrderedParts");
+                db.SQL("CREATE TABLE SQLiteTable_TaldavikOrderedParts (OrderedID INTEGER PRIMARY KEY AUTOINCREMENT, ProdID INT, Qty INT, Prod INT, InProd INT, Released INT, " +
+                    "Partname TEXT, Cust TEXT, Scheddate DOUBLE, Regdate DOUBLE, RegisterID INT, Width TEXT, Height TEXT, Area TEXT, Weight DOUBLE, Length TEXT, " +
+                    "NumIcons INT, MaterialName TEXT, QualityName TEXT, Thickness TEXT, MachineName TEXT, MachineType INT)");
+                // A 100 x 50 plate, 10 thick at 7850 kg/m³: 0.3925 kg, 0.865 lb.
+                LinkListNode<Entity> part = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P");
+                // The part's geometry goes on as a DIG drawing, whose XML names are hidden strings (empty) here: that step throws.
+                Assert.ThrowsAny<ArgumentException>(() => RegisterForm.RegisterParts(new List<LinkListNode<Entity>> { part }, true));
+                Row row = db.Select("SELECT * FROM SQLiteTable_TaldavikOrderedParts").Single();
+                Assert.Equal("0.87 3.937 11.811", row.AsString("Weight") + " " + row.AsString("Width") + " " + row.AsString("Length"));
+            }
+            finally
+            {
+                sv.OrganizerUseMySQL = before;
+            }
         }
     }
 }

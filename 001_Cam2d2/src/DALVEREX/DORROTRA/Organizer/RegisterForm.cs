@@ -341,7 +341,7 @@ namespace DALVEREX.DORROTRA.Organizer
                 bool usinch = CoreAPI.CurrentDrawing.Variables.UnitSystem == UnitSystem.USInch;
                 
                 double weight = ep.Part.Part.Original.Area * m.Thickness * m.Density * 1e-9;
-                double usweight = weight * UnitConverter.Convert(weight, UnitType.KiloGram, UnitType.USPound);
+                double usweight = UnitConverter.Convert(weight, UnitType.KiloGram, UnitType.USPound);
                 
                 Row insRow = new Row();
                 insRow["Qty"] = ep.Part.Part.Quantity;
@@ -417,7 +417,7 @@ namespace DALVEREX.DORROTRA.Organizer
             bool usinch = CoreAPI.CurrentDrawing.Variables.UnitSystem == UnitSystem.USInch;
             
             double weight = ep.Part.Part.Original.Area * mat.Thickness * mat.Density * 1e-9;
-            double usweight = weight * UnitConverter.Convert(weight, UnitType.KiloGram, UnitType.USPound);
+            double usweight = UnitConverter.Convert(weight, UnitType.KiloGram, UnitType.USPound);
             
             if (ep.Part.Part.DBID < 0)
             {
