@@ -248,6 +248,17 @@ namespace Tests.Host
                 Assert.Equal("00:01:00", form.Controls.OfType<ListView>().Single().Items[0].SubItems[1].Text);
         }
 
+        [Fact]
+        public void TheCostEstimateCountsThePartsOfTheSelectionNotItsSheetNorAPartTwice()
+        {
+            // As the command collects them: each entity its selection filter accepted, sheets too,
+            // and a part again when the filter is asked about it once more.
+            NewCamDrawing();
+            Entity sheet = CamAPI.CreateSheet(Rect(0, 0, 500, 300), 0, "S1").Data, part = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P").Data;
+            using (var form = new CostEstimateForm(new List<SimNode>(), new List<Entity> { sheet, part, part }, null))
+                Assert.Equal("1", form.Controls.OfType<ListView>().Single().Items[1].SubItems[1].Text);
+        }
+
         internal const string Script =
             "(defun on-header () (write \"%\"))\n" +
             "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \" \" (rtos (car pd-part-extents) 2 3) \" \" (rtos (car (cdr pd-part-extents)) 2 3) \")\")))\n" +

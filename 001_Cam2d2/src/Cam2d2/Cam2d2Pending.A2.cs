@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DALVEREX.DORROTRA;
 
 namespace Cam2d2
@@ -333,7 +334,7 @@ namespace Cam2d2
 			list.Columns.Add(LTF.Name, 180);
 			list.Columns.Add(LTF.Value, 160);
 			Add(list, LTF.Time, TimeSpan.FromSeconds(Math.Round(sim.TotalTime * 0.001)).ToString());
-			Add(list, LTF.Parts, (parts == null ? 0 : parts.Count).ToString());
+			Add(list, LTF.Parts, (parts == null ? 0 : parts.OfType<EntityPart>().Distinct().Count()).ToString());
 			Add(list, "Piercings", sim.PierceCount.ToString());
 			Add(list, "Machine", Cost(sim.CostMac));
 			Add(list, "Material", Cost(sim.CostMat));
