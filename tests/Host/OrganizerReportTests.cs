@@ -95,16 +95,18 @@ namespace Tests.Host
             Assert.Equal(0.475 * 10 * 7850e-3, (double)sh["ScrapWeight"], 6);
         }
 
-        [Fact]
-        public void RegisteringAPartInAnInchDrawingGivesItsWeightInPounds()
+        /// <summary>
+        /// The ordered parts' row of a 100 x 50 plate (10 thick at 7850 kg/m³: 0.005 m², 0.3925 kg,
+        /// 0.865 lb) registered in a drawing of the unit system, with the organizer database a file.
+        /// </summary>
+        static Row Registered(UnitSystem units)
         {
             SystemVariables sv = CoreAPI.SystemVariables;
             bool before = sv.OrganizerUseMySQL;
             try
             {
                 sv.OrganizerUseMySQL = false;
-                Drawing drw = NewCamDrawing();
-                drw.Variables.UnitSystem = UnitSystem.USInch;
+                NewCamDrawing().Variables.UnitSystem = units;
                 CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
                 CamAPI.Variables.Mat2.Density = 7850;
                 // The ordered parts' table as the organizer installation has it (the columns the register writes).
@@ -113,17 +115,30 @@ namespace Tests.Host
                 db.SQL("CREATE TABLE SQLiteTable_TaldavikOrderedParts (OrderedID INTEGER PRIMARY KEY AUTOINCREMENT, ProdID INT, Qty INT, Prod INT, InProd INT, Released INT, " +
                     "Partname TEXT, Cust TEXT, Scheddate DOUBLE, Regdate DOUBLE, RegisterID INT, Width TEXT, Height TEXT, Area TEXT, Weight DOUBLE, Length TEXT, " +
                     "NumIcons INT, MaterialName TEXT, QualityName TEXT, Thickness TEXT, MachineName TEXT, MachineType INT)");
-                // A 100 x 50 plate, 10 thick at 7850 kg/m³: 0.3925 kg, 0.865 lb.
                 LinkListNode<Entity> part = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P");
                 // The part's geometry goes on as a DIG drawing, whose XML names are hidden strings (empty) here: that step throws.
                 Assert.ThrowsAny<ArgumentException>(() => RegisterForm.RegisterParts(new List<LinkListNode<Entity>> { part }, true));
-                Row row = db.Select("SELECT * FROM SQLiteTable_TaldavikOrderedParts").Single();
-                Assert.Equal("0.87 3.937 11.811", row.AsString("Weight") + " " + row.AsString("Width") + " " + row.AsString("Length"));
+                return db.Select("SELECT * FROM SQLiteTable_TaldavikOrderedParts").Single();
             }
             finally
             {
                 sv.OrganizerUseMySQL = before;
             }
+        }
+
+        [Fact]
+        public void RegisteringAPartInAnInchDrawingGivesItsWeightInPounds()
+        {
+            Row row = Registered(UnitSystem.USInch);
+            Assert.Equal("0.87 3.937 11.811", row.AsString("Weight") + " " + row.AsString("Width") + " " + row.AsString("Length"));
+        }
+
+        [Fact]
+        public void RegisteringAPartInAMetricDrawingGivesItsAreaInSquareMetres()
+        {
+            // The register asks for the area in metres (a linear unit): its square is meant.
+            Row row = Registered(UnitSystem.Metric);
+            Assert.Equal("0.005 0.39 100", row.AsString("Area") + " " + row.AsString("Weight") + " " + row.AsString("Width"));
         }
     }
 }

@@ -86,10 +86,16 @@ namespace DALVEREX.DORROTRA
             return AngleToString(drw, angle, decimals, trimzeros, showunit, UnitType.None);
         }
 
+        /// <summary>
+        /// An area (square millimetres) in the area unit, or in the square of a linear unit (None:
+        /// the drawing's).
+        /// </summary>
         public static string AreaToString(Drawing drw, double area, int decimals, bool trimzeros, bool showunit, UnitType unit)
         {
             if (unit == UnitType.None)
                 unit = CoreAPI.CorrespondingAreaUnit(LinearUnits(drw));
+            else if (CoreAPI.CorrespondingAreaUnit(unit) != UnitType.None)
+                unit = CoreAPI.CorrespondingAreaUnit(unit);
             return WithUnit(area, unit, decimals, trimzeros, showunit);
         }
 
