@@ -399,6 +399,9 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public static Arc2d CreateCSE(Point2d center, Point2d start, Point2d end, Direction dir = Direction.CCW)
 		{
+			// no turning direction: the straight edge (a line's Direction and Center are passed for it)
+			if (dir == Direction.None)
+				return new Arc2d(start, end, 0);
 			double r = center.Distance(start);
 			Arc2d a = CreateCRAA(center, r, center.Angle(start), center.Angle(end), dir);
 			a.Start = new Point2d(start);
@@ -1873,6 +1876,9 @@ namespace DALVEREX.Genamo
 				if (a.Chord <= tol)
 					continue;
 				int u = node(a.Start), v = node(a.End);
+				// an edge drawn twice (an outline found earlier, over the edges it was found from) is walked once
+				if (halves.Exists(h => h.From == u && h.To == v && h.Arc.MidPoint.Distance(a.MidPoint) <= tol * 100))
+					continue;
 				Arc2d r = new Arc2d(a);
 				r.Reverse();
 				HalfEdge h1 = new HalfEdge { From = u, To = v, Arc = a, Angle = a.StartTangent };

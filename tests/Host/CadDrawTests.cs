@@ -499,6 +499,43 @@ namespace Tests.Host
             Assert.Equal(100, Math.Abs(All<EntityPoly>(drw).Single().Poly.Area), 6);
         }
 
+        /// <summary>
+        /// Each pick gets its own area, though the outlines found at the earlier picks lie over
+        /// the edges the later ones are found from.
+        /// </summary>
+        [Fact]
+        public void BPolyFindsEachPickedAreaOfOverlappingSquaresInOneRun()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true }));
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(5, 5), new Point2d(15, 5), new Point2d(15, 15), new Point2d(5, 15)) { Closed = true }));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-5, -5), new Point2d(20, 20)));
+            Run(Cmd("CommandBPoly"), P(7, 7), P(2, 2), P(12, 12));
+            var found = All<EntityPoly>(drw).Skip(2).Select(e => Math.Round(Math.Abs(e.Poly.Area), 6));
+            Assert.Equal(new[] { 25.0, 75, 75 }, found);
+        }
+
+        /// <summary>
+        /// A straight edge rebuilt from its fixed end stays straight: the end of an open
+        /// polyline lengthened, and a line's far end carried to the corner by fillet zero.
+        /// </summary>
+        [Fact]
+        public void LengthenAndFilletZeroMoveTheEndOfAStraightEdge()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10))));
+            Run(Cmd("CommandLengthen"), P(10, 9), P(3, 15));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(25, p.Length, 6);
+            Assert.Equal(15, p.End.y, 6);
+
+            drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(12, 10, 12, 2));
+            Run(Cmd("CommandFilletZero"), P(5, 0), P(12, 6));
+            AssertLine(drw, 12, 10, 12, 0);
+        }
+
         [Fact]
         public void ProjectionStretchesAcrossTheTilt()
         {
