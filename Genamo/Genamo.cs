@@ -7863,12 +7863,6 @@ namespace DALVEREX.Genamo
 	/// </summary>
 	public static class Offset2d
 	{
-		// chamfer is how far a corner may reach out from the original corner
-		static double Limit(double dist, double chamfer)
-		{
-			return dist == 0 ? 0 : System.Math.Abs(chamfer / dist);
-		}
-
 		/// <summary>
 		/// The moved edges joined (see Poly2d.RawOffset): Chamfer extends the edges at outer
 		/// corners up to chamfer away from the corner, then cuts; Round fills with arcs.
@@ -7877,7 +7871,7 @@ namespace DALVEREX.Genamo
 		{
 			if (gap == OffsetGapType.Square)
 				gap = OffsetGapType.Extended;
-			return p.RawOffset(dist, gap, Limit(dist, chamfer));
+			return p.RawOffset(dist, gap, chamfer);
 		}
 
 		/// <summary>
@@ -7932,7 +7926,7 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The raw offset with its own distance for each edge, corners extended while within
-		/// limit times the distance.
+		/// limit of the corner.
 		/// </summary>
 		public static Poly2d GetRawOffsetExtend(Poly2d p, List<double> dists, double limit)
 		{
@@ -9492,8 +9486,8 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The outline at distance dist on the right side of the direction of travel (left for
-		/// negative values), corners filled as gap says; limit caps an extended corner, as a
-		/// multiple of dist. Several pieces of a closed outline give a region.
+		/// negative values), corners filled as gap says; limit caps an extended corner (a
+		/// distance from the corner). Several pieces of a closed outline give a region.
 		/// </summary>
 		public Region2d OffsetUnion(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
@@ -9505,7 +9499,7 @@ namespace DALVEREX.Genamo
 			if (Closed)
 			{
 				double delta = Direction == Direction.CCW ? dist : -dist;
-				res = Clipper2Lib.Clipper.InflatePaths(paths, delta, Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Region2d.Precision, tol);
+				res = Clipper2Lib.Clipper.InflatePaths(paths, delta, Join(gap), EndType.Polygon, limit > 0 ? limit / Math.Abs(dist) : 2.0, Region2d.Precision, tol);
 			}
 			else
 				res = OpenOffset(dist, gap, limit, tol);
@@ -9525,7 +9519,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Each edge moved by dist to the right of the direction of travel (left when negative),
 		/// kept as lines and arcs; where a gap opens at a corner it is filled as gap says (an arc
-		/// around the corner, the edges extended to meet while within limit times dist, or a
+		/// around the corner, the edges extended to meet while within limit of it, or a
 		/// straight cut), elsewhere the moved edges are joined end to start (two straight ones
 		/// where they cross). Loops that cross themselves are left in.
 		/// </summary>
@@ -9600,7 +9594,7 @@ namespace DALVEREX.Genamo
 			{
 				// the edges meet within reach of the corner, else they are cut square to the
 				// corner's bisector at that reach
-				double reach = Math.Abs(dist) * (gap == OffsetGapType.Extended ? (limit > 0 ? limit : 2.0) : 1.0);
+				double reach = gap == OffsetGapType.Extended && limit > 0 ? limit : Math.Abs(dist) * (gap == OffsetGapType.Extended ? 2.0 : 1.0);
 				if (ip.Distance(corner) <= reach)
 				{
 					res.Add(new Arc2d(from, ip, 0));
@@ -9662,7 +9656,7 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The offset outline in lines and arcs, dist to the right of the direction of travel,
-		/// corners filled as gap says (limit caps an extended corner as a multiple of dist): an
+		/// corners filled as gap says (limit caps an extended corner, a distance from it): an
 		/// open polygon's moved edges joined, a closed one's trimmed of its loops (Offset2d);
 		/// where a closed outline falls apart, the longest piece. With keep, each node carries the
 		/// Tag of the node that starts the nearest edge of this polygon (see KeepTags).
@@ -9671,7 +9665,7 @@ namespace DALVEREX.Genamo
 		{
 			if (!Closed)
 				return KeepTags(RawOffset(dist, gap, limit), keep);
-			double reach = gap == OffsetGapType.Square ? Math.Abs(dist) : (limit > 0 ? limit : 2.0) * Math.Abs(dist);
+			double reach = gap == OffsetGapType.Square ? Math.Abs(dist) : (limit > 0 ? limit : 2.0 * Math.Abs(dist));
 			Region2d r = Offset2d.GetTrimmed(this, dist, reach, gap);
 			Poly2d best = null;
 			foreach (Poly2d p in r)
@@ -11279,12 +11273,12 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The region grown by dist (shrunk when negative), corners filled as gap says; limit caps
-		/// an extended corner as a multiple of dist.
+		/// an extended corner (a distance from the corner).
 		/// </summary>
 		public Region2d Offset(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
 			PathsD solid = Clipper2Lib.Clipper.BooleanOp(ClipType.Union, ToPaths(), null, FillRule.EvenOdd, Precision);
-			PathsD res = Clipper2Lib.Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Precision, FlattenTolerance);
+			PathsD res = Clipper2Lib.Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 0 ? limit / Math.Abs(dist) : 2.0, Precision, FlattenTolerance);
 			return FromPaths(res);
 		}
 

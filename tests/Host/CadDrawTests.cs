@@ -446,6 +446,18 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void MultiOffsetWithChamferCutsTheCornersAtTheDistance()
+        {
+            // A 10 x 10 square grown by 1 with the Chamfer option: each corner cut square to its
+            // bisector 1 from the corner, 4 x (sqrt 2 - 1)^2 off the 12 x 12 square.
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(Rect(0, 0, 10, 10)), true);
+            Run(Cmd("CommandMultiOffset"), Option(0), P(0, 0), P(0, 1));
+            double area = All<EntityPoly>(drw).Max(e => Math.Abs(e.Poly.Area));
+            Assert.Equal(144 - 4 * (Math.Sqrt(2) - 1) * (Math.Sqrt(2) - 1), area, 2);
+        }
+
+        [Fact]
         public void MultiCopyCopiesTheSelectionToEachPick()
         {
             Drawing drw = NewDrawing();
