@@ -399,6 +399,9 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public static Arc2d CreateCSE(Point2d center, Point2d start, Point2d end, Direction dir = Direction.CCW)
 		{
+			// no turning direction: the straight edge (a line's Direction and Center are passed for it)
+			if (dir == Direction.None)
+				return new Arc2d(start, end, 0);
 			double r = center.Distance(start);
 			Arc2d a = CreateCRAA(center, r, center.Angle(start), center.Angle(end), dir);
 			a.Start = new Point2d(start);
@@ -1873,6 +1876,9 @@ namespace DALVEREX.Genamo
 				if (a.Chord <= tol)
 					continue;
 				int u = node(a.Start), v = node(a.End);
+				// an edge drawn twice (an outline found earlier, over the edges it was found from) is walked once
+				if (halves.Exists(h => h.From == u && h.To == v && h.Arc.MidPoint.Distance(a.MidPoint) <= tol * 100))
+					continue;
 				Arc2d r = new Arc2d(a);
 				r.Reverse();
 				HalfEdge h1 = new HalfEdge { From = u, To = v, Arc = a, Angle = a.StartTangent };
@@ -7857,12 +7863,6 @@ namespace DALVEREX.Genamo
 	/// </summary>
 	public static class Offset2d
 	{
-		// chamfer is how far a corner may reach out from the original corner
-		static double Limit(double dist, double chamfer)
-		{
-			return dist == 0 ? 0 : System.Math.Abs(chamfer / dist);
-		}
-
 		/// <summary>
 		/// The moved edges joined (see Poly2d.RawOffset): Chamfer extends the edges at outer
 		/// corners up to chamfer away from the corner, then cuts; Round fills with arcs.
@@ -7871,7 +7871,7 @@ namespace DALVEREX.Genamo
 		{
 			if (gap == OffsetGapType.Square)
 				gap = OffsetGapType.Extended;
-			return p.RawOffset(dist, gap, Limit(dist, chamfer));
+			return p.RawOffset(dist, gap, chamfer);
 		}
 
 		/// <summary>
@@ -7926,7 +7926,7 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The raw offset with its own distance for each edge, corners extended while within
-		/// limit times the distance.
+		/// limit of the corner.
 		/// </summary>
 		public static Poly2d GetRawOffsetExtend(Poly2d p, List<double> dists, double limit)
 		{
@@ -9486,8 +9486,8 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The outline at distance dist on the right side of the direction of travel (left for
-		/// negative values), corners filled as gap says; limit caps an extended corner, as a
-		/// multiple of dist. Several pieces of a closed outline give a region.
+		/// negative values), corners filled as gap says; limit caps an extended corner (a
+		/// distance from the corner). Several pieces of a closed outline give a region.
 		/// </summary>
 		public Region2d OffsetUnion(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
@@ -9499,7 +9499,7 @@ namespace DALVEREX.Genamo
 			if (Closed)
 			{
 				double delta = Direction == Direction.CCW ? dist : -dist;
-				res = Clipper2Lib.Clipper.InflatePaths(paths, delta, Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Region2d.Precision, tol);
+				res = Clipper2Lib.Clipper.InflatePaths(paths, delta, Join(gap), EndType.Polygon, limit > 0 ? limit / Math.Abs(dist) : 2.0, Region2d.Precision, tol);
 			}
 			else
 				res = OpenOffset(dist, gap, limit, tol);
@@ -9519,7 +9519,7 @@ namespace DALVEREX.Genamo
 		/// <summary>
 		/// Each edge moved by dist to the right of the direction of travel (left when negative),
 		/// kept as lines and arcs; where a gap opens at a corner it is filled as gap says (an arc
-		/// around the corner, the edges extended to meet while within limit times dist, or a
+		/// around the corner, the edges extended to meet while within limit of it, or a
 		/// straight cut), elsewhere the moved edges are joined end to start (two straight ones
 		/// where they cross). Loops that cross themselves are left in.
 		/// </summary>
@@ -9594,7 +9594,7 @@ namespace DALVEREX.Genamo
 			{
 				// the edges meet within reach of the corner, else they are cut square to the
 				// corner's bisector at that reach
-				double reach = Math.Abs(dist) * (gap == OffsetGapType.Extended ? (limit > 0 ? limit : 2.0) : 1.0);
+				double reach = gap == OffsetGapType.Extended && limit > 0 ? limit : Math.Abs(dist) * (gap == OffsetGapType.Extended ? 2.0 : 1.0);
 				if (ip.Distance(corner) <= reach)
 				{
 					res.Add(new Arc2d(from, ip, 0));
@@ -9656,7 +9656,7 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The offset outline in lines and arcs, dist to the right of the direction of travel,
-		/// corners filled as gap says (limit caps an extended corner as a multiple of dist): an
+		/// corners filled as gap says (limit caps an extended corner, a distance from it): an
 		/// open polygon's moved edges joined, a closed one's trimmed of its loops (Offset2d);
 		/// where a closed outline falls apart, the longest piece. With keep, each node carries the
 		/// Tag of the node that starts the nearest edge of this polygon (see KeepTags).
@@ -9665,7 +9665,7 @@ namespace DALVEREX.Genamo
 		{
 			if (!Closed)
 				return KeepTags(RawOffset(dist, gap, limit), keep);
-			double reach = gap == OffsetGapType.Square ? Math.Abs(dist) : (limit > 0 ? limit : 2.0) * Math.Abs(dist);
+			double reach = gap == OffsetGapType.Square ? Math.Abs(dist) : (limit > 0 ? limit : 2.0 * Math.Abs(dist));
 			Region2d r = Offset2d.GetTrimmed(this, dist, reach, gap);
 			Poly2d best = null;
 			foreach (Poly2d p in r)
@@ -10350,7 +10350,7 @@ namespace DALVEREX.Genamo
 					foreach (PolyPoint2d m in tagged)
 						if (n.Tag == null && n.Distance(m) < 1e-6)
 							n.Tag = m.Tag;
-			return res;
+			return WithArcs(res, r);
 		}
 
 		public static Region2d Union(Poly2d p, bool unused1, bool unused2)
@@ -10364,6 +10364,62 @@ namespace DALVEREX.Genamo
 		public static Region2d Intersect(Region2d a, Region2d b)
 		{
 			Region2d res = Region2d.FromPaths(Clipper2Lib.Clipper.Intersect(a.ToPaths(), b.ToPaths(), FillRule.NonZero, Region2d.Precision));
+			return WithArcs(res, a, b);
+		}
+
+		/// <summary>
+		/// The result's runs of chords that lie on one of the sources' arcs (as ToPaths flattened
+		/// it) made that arc again; a tagged node stays a node.
+		/// </summary>
+		static Region2d WithArcs(Region2d res, params Region2d[] src)
+		{
+			List<Arc2d> arcs = new List<Arc2d>();
+			foreach (Region2d r in src)
+				foreach (Poly2d q in r)
+					foreach (Arc2d a in q)
+						if (!a.Linear)
+							arcs.Add(a);
+			foreach (Poly2d p in res)
+			{
+				int n = p.NodeCount;
+				if (!p.Closed || n < 3)
+					continue;
+				List<PolyPoint2d> pts = p.Points;
+				// the arc each edge's chord lies on, -1 for none
+				int[] on = new int[n];
+				for (int i = 0; i < n; i++)
+				{
+					PolyPoint2d s = pts[i], e = pts[(i + 1) % n];
+					Point2d mid = new Point2d((s.x + e.x) / 2, (s.y + e.y) / 2);
+					on[i] = arcs.FindIndex(a => a.IsOn(s, 0.0011) && a.IsOn(e, 0.0011) && a.IsOn(mid, 0.0011));
+				}
+				bool circle = Array.TrueForAll(on, k => k == on[0]);
+				// a run starts at each node whose edge lies on another arc than the edge before it,
+				// and at a tagged node; a whole circle runs from its first and its middle node
+				Func<int, bool> starts = i => on[i] < 0 || on[i] != on[(i + n - 1) % n] || pts[i].Tag != null || (circle && (i == 0 || i == n / 2));
+				List<PolyPoint2d> kept = new List<PolyPoint2d>();
+				for (int i = 0; i < n; i++)
+				{
+					if (!starts(i))
+						continue;
+					PolyPoint2d node = pts[i];
+					if (on[i] >= 0)
+					{
+						Point2d c = arcs[on[i]].Center;
+						double sweep = 0;
+						int j = i;
+						do
+						{
+							sweep += Calc.NormalizeAngle(c.Angle(pts[(j + 1) % n]) - c.Angle(pts[j]) + Math.PI) - Math.PI;
+							j = (j + 1) % n;
+						} while (!starts(j));
+						node.Bulge = Math.Tan(sweep / 4);
+					}
+					kept.Add(node);
+				}
+				pts.Clear();
+				pts.AddRange(kept);
+			}
 			return res;
 		}
 	}
@@ -11217,12 +11273,12 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The region grown by dist (shrunk when negative), corners filled as gap says; limit caps
-		/// an extended corner as a multiple of dist.
+		/// an extended corner (a distance from the corner).
 		/// </summary>
 		public Region2d Offset(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
 			PathsD solid = Clipper2Lib.Clipper.BooleanOp(ClipType.Union, ToPaths(), null, FillRule.EvenOdd, Precision);
-			PathsD res = Clipper2Lib.Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 1 ? limit : 2.0, Precision, FlattenTolerance);
+			PathsD res = Clipper2Lib.Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 0 ? limit / Math.Abs(dist) : 2.0, Precision, FlattenTolerance);
 			return FromPaths(res);
 		}
 
