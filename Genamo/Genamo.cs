@@ -11032,7 +11032,7 @@ namespace DALVEREX.Genamo
 		{
 			int depth = 0;
 			foreach (Poly2d o in Polys)
-				if (o != p && o.Closed && o.NodeCount > 2 && p.NodeCount > 0 && o.Inside(p.Start))
+				if (o != p && o.Closed && o.EdgeCount > 1 && p.NodeCount > 0 && o.Inside(p.Start))
 					depth++;
 			return depth;
 		}

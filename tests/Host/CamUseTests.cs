@@ -95,6 +95,17 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void AWasherMadeByThePartCommandIsOnePartWithItsHole()
+        {
+            // Two circles round one centre (r 60 and r 50; each a closed outline of two half arcs):
+            // one part, the inner circle its hole, area pi (60^2 - 50^2).
+            Drawing drw = NewCamDrawing();
+            PartDef def = ((EntityPart)PartOf(drw, Circle(100, 100, 60), Circle(100, 100, 50)).Data).Part.Part;
+            Assert.Single(All<EntityPart>(drw));
+            Assert.Equal(Math.PI * 1100, def.Original.Area, 6);
+        }
+
+        [Fact]
         public void AfterAMicrojointTheCutGoesOnFromWhereTheToolWasPutDown()
         {
             LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
