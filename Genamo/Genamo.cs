@@ -9740,9 +9740,22 @@ namespace DALVEREX.Genamo
 			paths.Add(ToPath(tol));
 			PathsD res = Clipper2Lib.Clipper.InflatePaths(paths, r, JoinType.Round, Closed ? EndType.Polygon : EndType.Round, 2.0, Region2d.Precision, tol);
 			Poly2d best = null;
-			foreach (Poly2d p in Region2d.FromPaths(res))
+			Region2d loops = Region2d.FromPaths(res);
+			foreach (Poly2d p in loops)
 				if (best == null || p.Area > best.Area)
 					best = p;
+			// An open line that comes back on itself leaves a hole in its band: the hole is joined
+			// to the outline by a slit (there and back), so the one outline leaves it out.
+			foreach (Poly2d h in loops)
+				if (!Closed && h != best && best.Inside(h.Start))
+				{
+					h.Direction = best.Direction == Direction.CCW ? Direction.CW : Direction.CCW;
+					best.Closed = false;
+					best.Add(best.Start.x, best.Start.y, 0);
+					best.Points.AddRange(h.Points);
+					best.Add(h.Start.x, h.Start.y, 0);
+					best.Closed = true;
+				}
 			return best ?? new Poly2d();
 		}
 

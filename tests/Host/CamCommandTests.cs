@@ -125,6 +125,20 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void DivideSheetAlongAClosedLoopCutsOutThePieceInsideIt()
+        {
+            // A loop 200 x 100 at 100, 100 on a 1000 x 500 sheet, cut 1 wide (the tool): the piece
+            // inside it (199 x 99) is a sheet of its own beside the sheet with the hole.
+            NewCamDrawing();
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            CommandDivideSheet.Apply(new List<LinkListNode<Entity>> { sheet }, new List<Poly2d> { Rect(100, 100, 200, 100) });
+            List<EntitySheet> sheets = CamAPI.FindAllSheets();
+            sheets.Remove((EntitySheet)sheet.Data);
+            Assert.Equal(2, sheets.Count);
+            Assert.Equal(199 * 99, sheets.Single(s => s.Extents.Width < 500).Geometry.Area, 3);
+        }
+
+        [Fact]
         public void CreateSheetMakesASheetFromTheSelectedOutline()
         {
             Drawing drw = NewCamDrawing();
