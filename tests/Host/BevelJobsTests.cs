@@ -87,6 +87,7 @@ namespace Tests.Host
             Point3D s = vp.WorldToScreen(new Point3D(x, y, z));
             int sx = (int)Math.Round(s.X), sy = (int)Math.Round(vp.Height - s.Y);
             typeof(Control).GetMethod("OnMouseMove", Any).Invoke(vp, new object[] { new MouseEventArgs(MouseButtons.None, 0, sx, sy, 0) });
+            vp.Refresh();
             typeof(Control).GetMethod("OnMouseDown", Any).Invoke(vp, new object[] { new MouseEventArgs(MouseButtons.Left, 1, sx, sy, 0) });
             return true;
         };
@@ -388,8 +389,10 @@ namespace Tests.Host
                     ((DALVEREX.DORROTRA.UniEdit)Field(f, "uniEdit1")).Value = 90;
                     Click(f, "OkBtn");
                 })));
+                // 90 degrees counter-clockwise seen from above: the XY sketch's normal points at
+                // the viewer of the top view.
                 Line l = Assert.Single(All<Line>());
-                Assert.Equal(10, Math.Abs(l.EndPoint.Y), 1);
+                Assert.Equal(10, l.EndPoint.Y, 1);
             }
         }
 
