@@ -9110,10 +9110,17 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The piece from length parameter start over length len; on a closed polygon it may run
-		/// on past the start node.
+		/// on past the start node. A negative len runs back from start (as PartPoly.SubPoly).
 		/// </summary>
 		public Poly2d SubPoly(double start, double len)
 		{
+			if (len < 0)
+			{
+				double s = start + len;
+				Poly2d back = Closed ? SubPoly(s - Math.Floor(s), -len) : Piece(Math.Max(s, 0), start);
+				back.Reverse();
+				return back;
+			}
 			double end = start + len;
 			if (end <= 1 || !Closed)
 				return Piece(start, Math.Min(end, 1));

@@ -240,6 +240,19 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void APolyLeadsPieceTheOtherWayRoundAClosedContourRunsBackFromThePick()
+        {
+            // The poly lead's piece of a closed contour against its direction (SubPoly with a
+            // negative length, behind its licence check): from the top of a r 50 circle (drawn
+            // counter-clockwise) clockwise once round, through 50, 0 first (it was empty).
+            Poly2d circle = Circle(0, 0, 50);
+            Poly2d back = circle.SubPoly(circle.Param(new Point2d(0, 50)), -1);
+            Assert.Equal(Math.PI * 100, back.Length, 6);
+            Assert.Equal(Direction.Clockwise, back.Direction);
+            Assert.Equal("0 50 50 0", string.Join(" ", new[] { back[0].X, back[0].Y, back[1].X, back[1].Y }.Select(v => Math.Round(v, 6))));
+        }
+
+        [Fact]
         public void TheCostEstimateShowsTheSimulatedTimeInSeconds()
         {
             // A 1000 long cut at 1000 a minute (the simulation's times are milliseconds): one minute.
