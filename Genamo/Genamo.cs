@@ -4144,8 +4144,8 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Feet of the perpendiculars from p to the arc: the points where the tangent is at right
-		/// angles to the line from p.
+		/// Feet of the perpendiculars from p to the whole ellipse (an arc's too, as an arc's snaps
+		/// use its whole circle): the points where the tangent is at right angles to the line from p.
 		/// </summary>
 		public Point2d[] Perpendicular(Point2d p)
 		{
@@ -4156,10 +4156,10 @@ namespace DALVEREX.Genamo
 				return (q - p).Dot(Vector2d.CreateFromAngle(TangentAngle(t)));
 			};
 			int n = 144;
-			double span = EndParam - StartParam;
+			double span = 2 * Math.PI;
 			for (int i = 0; i < n; i++)
 			{
-				double a = StartParam + span * i / n, b = StartParam + span * (i + 1) / n;
+				double a = span * i / n, b = span * (i + 1) / n;
 				double fa = f(a), fb = f(b);
 				if (fa == 0)
 					res.Add(Eval(a));

@@ -710,5 +710,24 @@ namespace Tests.Host
             Assert.Equal(0, p.Extents.Left, 6);
             Assert.Equal(12, Math.Abs(p.Area), 6);
         }
+
+        [Fact]
+        public void PerpendicularSnapOnAnEllipticArcTakesTheFootOnItsEllipse()
+        {
+            // No foot from (0,-200) lies on the arc itself; as for an arc's circle, the snap takes
+            // the nearer one on the whole ellipse (it threw on the empty list before).
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityEllipse(new Ellipse2d(new Point2d(0, 0), 60, 30, 0, 0.3, 1.2)));
+            SystemVariables sv = CoreAPI.SystemVariables;
+            ObjectSnapType mode = sv.DefaultSnapMode;
+            bool running = sv.RunningObjectSnap;
+            sv.DefaultSnapMode = ObjectSnapType.Perpendicular;
+            sv.RunningObjectSnap = true;
+            try { Run(Cmd("CommandLine"), P(0, -200), P(33.9, 24.75)); }
+            finally { sv.DefaultSnapMode = mode; sv.RunningObjectSnap = running; }
+            Line2d l = All<EntityLine>(drw).Single().Line;
+            Assert.Equal(0, l.End.x, 6);
+            Assert.Equal(30, l.End.y, 6);
+        }
     }
 }
