@@ -40,5 +40,26 @@ namespace Tests.Host
             Run(Registered("DALVEREX.DORROTRA.CAD.CommandNGon"), K(Keys.Enter), P(0, 0), P(5, 0));
             Assert.Equal(edges, drw.ModelSpace.Data.Entities.OfType<EntityPoly>().Single().Poly.NodeCount);
         }
+
+        [Fact]
+        public void PreferencesKeepTheRunningSnapModesOnOk()
+        {
+            // The form showed every snap mode checked, so its OK turned them all on.
+            SystemVariables sv = CoreAPI.SystemVariables;
+            ObjectSnapType mode = sv.DefaultSnapMode;
+            ProgramFixture.FreshSettings();
+            sv.DefaultSnapMode = ObjectSnapType.EndPoint;
+            try
+            {
+                Run(Registered("DALVEREX.DORROTRA.CommandPreferences"), () =>
+                {
+                    PreferencesForm f = Application.OpenForms.OfType<PreferencesForm>().FirstOrDefault(x => x.Visible);
+                    f?.Controls.Find("OKBtn", true).OfType<Button>().Single().PerformClick();
+                    return f != null;
+                });
+                Assert.Equal(ObjectSnapType.EndPoint | ObjectSnapType.Point, sv.DefaultSnapMode);
+            }
+            finally { sv.DefaultSnapMode = mode; }
+        }
     }
 }

@@ -287,9 +287,9 @@ public partial class PreferencesForm : Form
     }
 
     /// <summary>
-    /// Point serves as the empty mask here; a mode counts as on when its bit survives the AND.
+    /// A mode counts as on when its bit survives the AND.
     /// </summary>
-    private bool SnapModeOn(ObjectSnapType snapmode, ObjectSnapType objectsnapmode) => (snapmode & objectsnapmode) != ObjectSnapType.Point;
+    private bool SnapModeOn(ObjectSnapType snapmode, ObjectSnapType objectsnapmode) => (snapmode & objectsnapmode) != ObjectSnapType.None;
 
     /// <summary>
     /// The saved language is matched by its two-letter ISO code; a value equal to the
