@@ -10034,13 +10034,13 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Index of the edge nearest p, and the parameter (0 to 1) of the point of that edge
-		/// nearest p.
+		/// Index of the edge nearest p, and the distance from p to that edge (as the callers read
+		/// it: a tolerance test, the nearest of several polys).
 		/// </summary>
-		public int ClosestSegment(Point2d p, out double param)
+		public int ClosestSegment(Point2d p, out double dist)
 		{
 			int i = ClosestSegment(p);
-			param = i < 0 ? 0 : Arc(i).Param(Arc(i).ClosestPoint(p));
+			dist = i < 0 ? 0 : Arc(i).Distance(p);
 			return i;
 		}
 

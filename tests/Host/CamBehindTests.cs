@@ -203,6 +203,23 @@ namespace Tests.Host
             Assert.All(parts, p => Assert.Equal(5000, p.Area, 6));
             Assert.Equal(2, ((InlayPart)similar.Cast<object>().Single()).ids.Count);
         }
+
+        [Fact]
+        public void InlayTakesTheTwoSideTrianglesAsOnePieceOneOfThemMirrored()
+        {
+            // Lines from the top middle to the bottom corners: a middle triangle and two right
+            // triangles that are mirror images (matched only if a piece's start may lie anywhere on
+            // the other's outline).
+            object cmd = Command("CommandInlay");
+            var segs = new List<Arc2d>();
+            foreach (Arc2d a in Rect(0, 0, 100, 100)) segs.Add(a);
+            segs.Add(new Arc2d(new Point2d(50, 100), new Point2d(0, 0), 0));
+            segs.Add(new Arc2d(new Point2d(50, 100), new Point2d(100, 0), 0));
+            var parts = (List<Region2d>)Call(cmd, "ExtractParts", Call(cmd, "FindFaces", segs));
+            InlayPart sides = ((System.Collections.IList)Call(cmd, "FindSimilarParts", parts)).Cast<InlayPart>().Single(p => p.ids.Count > 1);
+            Assert.Equal(2500, parts[sides.ids[0]].Area, 6);
+            Assert.Equal(new[] { false, true }, sides.mirrored);
+        }
             /// <summary>Once the form of type T is open and has run its Shown handler (ready says so): filled, then closed with OK.</summary>
         static Func<bool> Shown<T>(Func<T, bool> ready, Action<T> fill) where T : Form => () =>
         {

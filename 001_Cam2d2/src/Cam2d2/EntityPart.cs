@@ -1642,8 +1642,7 @@ namespace Cam2d2
 			{
 				double param;
 				int segm = p.ClosestSegment(frompt, out param);
-				// The out value of ClosestSegment is compared as if it were a distance; the
-				// segment picked is the one with the smallest value.
+				// The segment picked is the nearest of all the polys' nearest ones.
 				if (param < dist)
 				{
 					dist = param;
