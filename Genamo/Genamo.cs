@@ -4144,8 +4144,8 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Feet of the perpendiculars from p to the arc: the points where the tangent is at right
-		/// angles to the line from p.
+		/// Feet of the perpendiculars from p to the whole ellipse (an arc's too, as an arc's snaps
+		/// use its whole circle): the points where the tangent is at right angles to the line from p.
 		/// </summary>
 		public Point2d[] Perpendicular(Point2d p)
 		{
@@ -4156,10 +4156,10 @@ namespace DALVEREX.Genamo
 				return (q - p).Dot(Vector2d.CreateFromAngle(TangentAngle(t)));
 			};
 			int n = 144;
-			double span = EndParam - StartParam;
+			double span = 2 * Math.PI;
 			for (int i = 0; i < n; i++)
 			{
-				double a = StartParam + span * i / n, b = StartParam + span * (i + 1) / n;
+				double a = span * i / n, b = span * (i + 1) / n;
 				double fa = f(a), fb = f(b);
 				if (fa == 0)
 					res.Add(Eval(a));
@@ -9110,10 +9110,17 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// The piece from length parameter start over length len; on a closed polygon it may run
-		/// on past the start node.
+		/// on past the start node. A negative len runs back from start (as PartPoly.SubPoly).
 		/// </summary>
 		public Poly2d SubPoly(double start, double len)
 		{
+			if (len < 0)
+			{
+				double s = start + len;
+				Poly2d back = Closed ? SubPoly(s - Math.Floor(s), -len) : Piece(Math.Max(s, 0), start);
+				back.Reverse();
+				return back;
+			}
 			double end = start + len;
 			if (end <= 1 || !Closed)
 				return Piece(start, Math.Min(end, 1));
@@ -10047,13 +10054,13 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Index of the edge nearest p, and the parameter (0 to 1) of the point of that edge
-		/// nearest p.
+		/// Index of the edge nearest p, and the distance from p to that edge (as the callers read
+		/// it: a tolerance test, the nearest of several polys).
 		/// </summary>
-		public int ClosestSegment(Point2d p, out double param)
+		public int ClosestSegment(Point2d p, out double dist)
 		{
 			int i = ClosestSegment(p);
-			param = i < 0 ? 0 : Arc(i).Param(Arc(i).ClosestPoint(p));
+			dist = i < 0 ? 0 : Arc(i).Distance(p);
 			return i;
 		}
 
