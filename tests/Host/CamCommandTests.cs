@@ -98,6 +98,23 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheContourCutCutsTheOutlineOfAHoleDetectorRing()
+        {
+            // A circle r 5 gives a ring r 6 outside, r 5 inside, run as the part command runs an
+            // outline and its hole: the contour cut cuts its outline (12 across).
+            Drawing drw = NewCamDrawing();
+            drw.AddEntity(new EntityCircle(0, 0, 5)).Data.Selected = true;
+            Run(new HoleDetector());
+            LinkListNode<Entity> node = null;
+            CoreAPI.TraverseEntities(e => { if (e.Data is EntityPart) node = e; });
+            AutoContourCut(node);
+            CoreAPI.TraverseEntities(e => { if (e.Data is EntityPart) node = e; });
+            Poly2d li, lo;
+            PrepCut cut = ((EntityPart)node.Data).Part.Operations.OfType<PrepCut>().Single();
+            Assert.Equal(12, cut.Cutting(out li, out lo).ToPoly().Extents.Width, 6);
+        }
+
+        [Fact]
         public void DisconnectToolpathMovesTheCutsToAVoidPart()
         {
             Drawing drw = NewCamDrawing();

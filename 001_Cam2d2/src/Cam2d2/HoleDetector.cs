@@ -82,13 +82,13 @@ namespace Cam2d2 {
         
         private EntityPart CreatePart(double radius) {
             Circle2d r = new Circle2d(0, 0, radius);
-            // The ring is one unit wide, with the outer contour clockwise and the inner
-            // counter-clockwise; no cutting operation is attached here.
+            // The ring is one unit wide, with the outer contour counter-clockwise and the inner
+            // clockwise, as a part's outline and hole run; no cutting operation is attached here.
             Circle2d cl = new Circle2d(0, 0, radius + 1);
             Poly2d pl = cl.ToPoly();
             Poly2d pr = r.ToPoly();
-            pl.Direction = Direction.CW;
-            pr.Direction = Direction.CCW;
+            pl.Direction = Direction.CCW;
+            pr.Direction = Direction.CW;
 			return new EntityPart(new PartDef(new Region2d { pl, pr }, ad.ajm.fgc(), 1, 0, ContourFlags.None), new Matrix2d());
 		}
     }
