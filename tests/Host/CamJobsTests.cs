@@ -86,5 +86,23 @@ namespace Tests.Host
             Assert.EndsWith("M30", nc);
             Assert.Contains("(PART P1)", nc);
         }
+
+        [Fact]
+        public void StepFactorOfAnUnlistedQualityIsTheMediumStepFactorBlendedBetweenTheCards()
+        {
+            NewCamDrawing();
+            Material2 mat;
+            Machine2 mac;
+            Assert.True(CamAPI.GetMatMac(out mat, out mac));
+            mac.Type = MachineType.AWJ;
+            var q = new MaterialQuality { Name = "Q1" };
+            var t10 = new MaterialThickness { Thickness = 10, MStepFactor = 0.2, AvailableQualities = new List<string> { "Q1" } };
+            var t20 = new MaterialThickness { Thickness = 20, MStepFactor = 0.4, AvailableQualities = new List<string> { "Q1" } };
+            mat.AvailableQualities = new List<MaterialQuality> { q };
+            mat.AvailableThicknesses = new List<MaterialThickness> { t10, t20 };
+            mat.SelectQuality("Q1");
+            // 15 lies halfway between the cards: (0.2 + 0.4) / 2, not the outer corner dec factor 1.0.
+            Assert.Equal(0.3, new FormulaMaterial(mat, mac).StepFactor(15, Quality.None), 9);
+        }
     }
 }

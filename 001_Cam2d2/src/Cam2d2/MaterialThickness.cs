@@ -498,7 +498,7 @@ namespace Cam2d2
 				case Quality.Medium: return MStepFactor;
 				case Quality.Fine: return FStepFactor;
 				case Quality.XFine: return XFStepFactor;
-				default: return MOuterCornerDecFactor;
+				default: return MStepFactor;
 			}
 		}
 
