@@ -74,7 +74,7 @@ namespace ScintillaNET
         public int Count => owner.Text.Split('\n').Length;
         public Line this[int index] => new Line(owner, index);
         /// <summary>The line holding the caret.</summary>
-        public Line Current => new Line(owner, owner.GetLineFromCharIndex(owner.CurrentPos));
+        public Line Current => new Line(owner, owner.Text.Substring(0, owner.CurrentPos).Count(c => c == '\n'));
     }
 
     public class ConfigurationManager
@@ -174,7 +174,7 @@ namespace ScintillaNET
         protected override void OnMouseUp(MouseEventArgs e) { base.OnMouseUp(e); SelectionChanged?.Invoke(this, EventArgs.Empty); }
 
         /// <summary>The column of a position within its line.</summary>
-        public int GetColumn(int position) => position - GetFirstCharIndexFromLine(GetLineFromCharIndex(position));
+        public int GetColumn(int position) => position - Text.Substring(0, position).LastIndexOf('\n') - 1;
 
         public void InsertText(int position, string text)
         {

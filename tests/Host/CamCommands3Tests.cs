@@ -101,6 +101,24 @@ namespace Tests.Host
             Assert.Equal(2, EditorRuns("CommandEditAppScript", file, true, false));
         }
 
+        [Fact]
+        public void EditAppScriptReopensWithTheErrorLineInTheStatusBar()
+        {
+            NewCamDrawing();
+            string file = Path.Combine(dir, "err.lsp");
+            File.WriteAllText(file, "(setq a 1)\r\n(setq b 2)\r\n(undefined-fn 3)\r\n");
+            MainForm.SetAppToRun(file, "app");
+            string cwd = Directory.GetCurrentDirectory(), status = null;
+            try
+            {
+                Run(Command("CommandEditAppScript"), Dialog<Cam2d2.LispEditor.LispEditForm3>(f => f.Run = true, DialogResult.Cancel),
+                    Dialog<Cam2d2.LispEditor.LispEditForm3>(f => { f.UpdateStatusBar(); status = f.Controls.Find("statusStrip1", true).OfType<StatusStrip>().Single().Items[0].Text; }, DialogResult.Cancel));
+            }
+            finally { Directory.SetCurrentDirectory(cwd); }
+            // The error is the call on the third line, at its first column.
+            Assert.Equal("1 : 3", status);
+        }
+
         [Theory]
         [InlineData("CommandEditReportScript")]
         [InlineData("CommandEditLeadScript")]
