@@ -119,6 +119,26 @@ namespace Tests.Host
             Assert.Equal("1 : 3", status);
         }
 
+        [Fact]
+        public void APostStringErrorOpensTheEditorAtTheFailingForm()
+        {
+            NewCamDrawing();
+            string file = Path.Combine(dir, "prep.lsp");
+            string src = "(setq a 1)\r\n(undefined-fn 3)";
+            File.WriteAllText(file, src);
+            Cam2d2.CamAPI.GetMatMacOrDefault(out Cam2d2.Material2 mat, out Cam2d2.Machine2 mac);
+            Assert.False(new Cam2d2.NCLisp2(null, null, mac, mat, null, null, 0).DoLispStringWithEditor(src, file));
+            MainForm.SetAppToRun(file, "app");
+            string cwd = Directory.GetCurrentDirectory(), status = null;
+            try
+            {
+                Run(Command("CommandEditAppScript"), Dialog<Cam2d2.LispEditor.LispEditForm3>(f => { f.UpdateStatusBar(); status = f.Controls.Find("statusStrip1", true).OfType<StatusStrip>().Single().Items[0].Text; }, DialogResult.Cancel));
+            }
+            finally { Directory.SetCurrentDirectory(cwd); }
+            // The undefined call starts the second line.
+            Assert.Equal("1 : 2", status);
+        }
+
         [Theory]
         [InlineData("CommandEditReportScript")]
         [InlineData("CommandEditLeadScript")]

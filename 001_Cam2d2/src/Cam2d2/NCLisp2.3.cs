@@ -679,7 +679,7 @@ namespace Cam2d2
             result = null;
             try
             {
-                result = DoString(src, null);
+                result = DoString(src, srcdescription);
                 return true;
             }
             catch (QuitException ex)
