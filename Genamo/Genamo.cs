@@ -9481,6 +9481,14 @@ namespace DALVEREX.Genamo
 			return path;
 		}
 
+		/// <summary>
+		/// The clipper's miter limit (a multiple of dist) for a corner limit given as a distance.
+		/// </summary>
+		internal static double MiterLimit(double dist, double limit)
+		{
+			return limit > 0 ? limit / Math.Abs(dist) : 2.0;
+		}
+
 		internal static JoinType Join(OffsetGapType gap)
 		{
 			switch (gap)
@@ -9506,7 +9514,7 @@ namespace DALVEREX.Genamo
 			if (Closed)
 			{
 				double delta = Direction == Direction.CCW ? dist : -dist;
-				res = Clipper2Lib.Clipper.InflatePaths(paths, delta, Join(gap), EndType.Polygon, limit > 0 ? limit / Math.Abs(dist) : 2.0, Region2d.Precision, tol);
+				res = Clipper2Lib.Clipper.InflatePaths(paths, delta, Join(gap), EndType.Polygon, MiterLimit(dist, limit), Region2d.Precision, tol);
 			}
 			else
 				res = OpenOffset(dist, gap, limit, tol);
@@ -11298,7 +11306,7 @@ namespace DALVEREX.Genamo
 		public Region2d Offset(double dist, OffsetGapType gap = OffsetGapType.Round, double limit = 0)
 		{
 			PathsD solid = Clipper2Lib.Clipper.BooleanOp(ClipType.Union, ToPaths(), null, FillRule.EvenOdd, Precision);
-			PathsD res = Clipper2Lib.Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, limit > 0 ? limit / Math.Abs(dist) : 2.0, Precision, FlattenTolerance);
+			PathsD res = Clipper2Lib.Clipper.InflatePaths(solid, dist, Poly2d.Join(gap), EndType.Polygon, Poly2d.MiterLimit(dist, limit), Precision, FlattenTolerance);
 			return FromPaths(res);
 		}
 

@@ -231,7 +231,7 @@ namespace NestCNSMelbelia
         /// </summary>
         void RegisterSheets()
         {
-            double dist = Settings.PartDistanceByMaterial ? PartDistance() : Settings.PartDistance;
+            double dist = PartDistance();
             foreach (SheetProperties sp in Sheets)
             {
                 if (dictsheets.ContainsValue(sp)) continue;
@@ -239,8 +239,13 @@ namespace NestCNSMelbelia
             }
         }
 
-        static double PartDistance()
+        /// <summary>
+        /// The distance between parts: the material's, or the settings' own.
+        /// </summary>
+        double PartDistance()
         {
+            if (!Settings.PartDistanceByMaterial)
+                return Settings.PartDistance;
             Cam2d2.Material2 mat; Cam2d2.Machine2 mac; Cam2d2.CamAPI.GetMatMacOrDefault(out mat, out mac);
             return mat.PartDistance;
         }
@@ -315,7 +320,7 @@ namespace NestCNSMelbelia
         {
             CNS.DeleteLaunchingOrder(order);
             order = CNS.NewLaunchingOrder();
-            CNS.SetInterpartGap(order, Settings.PartDistanceByMaterial ? PartDistance() : Settings.PartDistance);
+            CNS.SetInterpartGap(order, PartDistance());
             dictsheets.Clear();
             dictparts.Clear();
             foreach (PartProperties p in Parts)
