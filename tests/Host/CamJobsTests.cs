@@ -81,7 +81,6 @@ namespace Tests.Host
             string error;
             Assert.True(pre.RunPostprocessor(order, out error), error);
             string nc = string.Join("\n", post.Result);
-            File.WriteAllText("/tmp/cj/nc.txt", nc);
             Assert.StartsWith("%", nc);
             Assert.EndsWith("M30", nc);
             Assert.Contains("(PART P1)", nc);
