@@ -236,6 +236,20 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void LispTubePointTakesTheDistanceAlongTheTubeThenTheAngleRoundIt()
+        {
+            NewCamDrawing();
+            var tube = new Cam2d2.Tube.EntityTube(Circle(0, 0, 10), 200, Point2d.Origo);
+            var lisp = new NCLisp2(null, null, CamAPI.Variables.Mac2, CamAPI.Variables.Mat2, tube, null, 0);
+            object p = typeof(NCLisp2).GetMethod("LISPTubeXYZ", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(lisp, new object[] { lisp, new DORROTRA.ILISP.Cons(50.0, new DORROTRA.ILISP.Cons(Math.PI / 2, null)) });
+            object[] zyx = DORROTRA.ILISP.LispEngine.ListToArray((DORROTRA.ILISP.Cons)p).ToArray();
+            Assert.Equal(50.0, (double)zyx[0], 6);
+            Assert.Equal(10.0, (double)zyx[1], 6);
+            Assert.Equal(0.0, (double)zyx[2], 6);
+        }
+
+        [Fact]
         public void LispMaterialBoolVariableIsSetByAnyNonNilValueAndReadAsT()
         {
             NewCamDrawing();

@@ -832,7 +832,7 @@ namespace Cam2d2
             L.GetNumberArg(ref args, ref distOffset);
             L.GetNumberArg(ref args, ref degOffset);
             L.CheckArgSentinel(args);
-            Point3d p = this.tube.GetPointOnTube(distOffset, degOffset);
+            Point3d p = this.tube.GetPointOnTube(degOffset, distOffset);
 	    
             // The order is reversed: the script receives (z y x), not (x y z).
             return LispEngine.ArrayToList(new List<object>() { p.z, p.y, p.x });
