@@ -302,6 +302,48 @@ namespace Tests.Host
             Assert.Single(All<EntityInsert>(drw));
         }
 
+        /// <summary>
+        /// The zero mark's two arrows are 20 long times the dimension scaling: at scaling 2 they
+        /// reach from the base point (1,2) to x = 41 and y = 42.
+        /// </summary>
+        [Fact]
+        public void DimPositionZeroMarkGrowsWithTheDimensionScaling()
+        {
+            Drawing drw = NewDrawing();
+            drw.Variables.DIMDimensionScaling = 2;
+            Run(Cmd("CommandDimPosition"), P(1, 2), K(Keys.Enter));
+            Extents2d e = All<EntityInsert>(drw).Single().Extents;
+            Assert.Equal(41, e.Right, 6);
+            Assert.Equal(42, e.Top, 6);
+        }
+
+        /// <summary>
+        /// Each copy of a position dimension is moved on its own: copied up by 5 and by 10, the
+        /// original stays at y = 5 (copies shared its point, so all three ended at y = 15).
+        /// </summary>
+        [Fact]
+        public void MultiCopyOfAPositionDimensionMovesOnlyTheCopies()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityDimPosition(new Point2d(0, 0), new Point2d(20, 5)), true);
+            Run(Cmd("CommandMultiCopy"), P(0, 0), P(0, 5), P(0, 10));
+            Assert.Equal(new[] { 5.0, 10, 15 }, All<EntityDimPosition>(drw).Select(d => Get<Point2d>(d, "pos").y).OrderBy(y => y));
+        }
+
+        /// <summary>
+        /// A vertical dimension right of the edge (0,0)-(25,40) snaps its line 22 from the edge's
+        /// nearer end, to x = 47 (it snapped from the far end (0,0), or not at all).
+        /// </summary>
+        [Fact]
+        public void DimLinearSnapsItsLineFromTheNearerEndOfTheEdge()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandDimLinear"), P(0, 0), P(25, 40), P(48, 20));
+            var grips = new List<Grip>();
+            All<EntityDimLinear>(drw).Single().GetGripPoints(grips);
+            Assert.Equal(47, grips[3].x, 6);
+        }
+
         [Fact]
         public void DimSettingsTakesTheDialogsSettings()
         {

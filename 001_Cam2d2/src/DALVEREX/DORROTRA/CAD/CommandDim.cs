@@ -119,7 +119,7 @@ namespace DALVEREX.DORROTRA.CAD
 			{
 				edge = snapedge_in;
 			}
-			else if (snapedge_in.Side(pt) == Side.Right)
+			else if (new Line2d(snapedge_in.Start, snapedge_in.Start.Polar(dimangle, 100)).DistanceInfinite(pt) < new Line2d(snapedge_in.End, snapedge_in.End.Polar(dimangle, 100)).DistanceInfinite(pt))
 			{
 				// The 100 length only fixes a direction for the infinite-line distance and
 				// closest-point calls below, so its value does not matter.
@@ -416,7 +416,7 @@ namespace DALVEREX.DORROTRA.CAD
 		public void Execute()
 		{
 			Point2d origo, tempbase;
-			DimensionSettings dset = EntityDim.GetScaledDimSettings(CoreAPI.GetDrawingOrExcept());
+			DimensionSettings dset = CoreAPI.GetDrawingOrExcept().GetDimensionSettings(false);
 			if (dset == null) return;
 
 			InputResult ir = CoreAPI.GetPoint(out origo, Point2d.Origo, LTF.SpecifyBasePoint);

@@ -73,7 +73,7 @@ namespace DALVEREX.DORROTRA.CAD
 		public EntityDimPosition(EntityDimPosition toCopy) : base(toCopy)
 		{
 			this.basepos = toCopy.basepos;
-			this.pos = toCopy.pos;
+			this.pos = new Point2d(toCopy.pos);
 			this.diam = toCopy.diam;
 			this.showdiam = toCopy.showdiam;
 		}
