@@ -353,6 +353,22 @@ namespace Tests.Host
             Assert.True(drw.Modified);
         }
 
+        /// <summary>
+        /// The dialog's automatic scaling is 0.005 per unit of the height the drawing shows: a
+        /// 300 x 200 drawing, narrower than the view, shows its 200 high, so 1 (it took the height
+        /// of the width fitted to the view, 131.3, for any drawing wider than high).
+        /// </summary>
+        [Fact]
+        public void DimSettingsAutoScalingFollowsTheHeightTheDrawingShows()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(Rect(0, 0, 300, 200)));
+            Extents2d view = DirectDrawUtil.VisibleWorldRect(drw);
+            Assert.True(view.Width / view.Height > 1.5);
+            Run(Cmd("CommandDimSettings"), Dialog<DimSettingsForm>(f => Click(f, "button1_Click")));
+            Assert.Equal(1, drw.Variables.DIMDimensionScaling, 6);
+        }
+
         [Fact]
         public void DimAngularBetweenTwoPickedLines()
         {

@@ -247,7 +247,7 @@ namespace DALVEREX.DORROTRA.CAD
             // Keeps the scaling from dropping to zero when the drawing has no height.
             if ( h < 0.1 ) h = 0.1;
             double shapeAspect = ex.Width / ex.Height;
-            if ( shapeAspect > 1.0 )
+            if ( shapeAspect > screenAspect )
                 h *= shapeAspect / screenAspect;
             DimScaling.Value = h * 0.005;
         }
