@@ -5,8 +5,8 @@ using System.Drawing;
 namespace Turtle
 {
     /// <summary>
-    /// Font scaled so that a capital H is 1 pixel high. The metrics are in the same unit and are
-    /// multiplied by the text size when used.
+    /// Font scaled so that a capital H is 1000 pixels high (FontUtils.PathScale). The metrics are in
+    /// units of the H height and are multiplied by the text size when used.
     /// </summary>
     public class CachedFont
     {
@@ -30,6 +30,9 @@ namespace Turtle
         /// it is not safe for concurrent use.
         /// </summary>
         static Dictionary<string, CachedFont> _fontCache = new Dictionary<string, CachedFont>();
+
+        /// <summary>The font's pixels to the capital height.</summary>
+        internal const float PathScale = 1000f;
 
         internal static CachedFont FindOrCreateFont(string pangoname)
         {
@@ -70,23 +73,26 @@ namespace Turtle
                 using (System.Drawing.Drawing2D.GraphicsPath gpath = new System.Drawing.Drawing2D.GraphicsPath())
                 {
                     string testchar = "H";
-                    drawingsize = 1f; // The first guess
+                    drawingsize = PathScale; // The first guess
                     gpath.AddString(testchar, fontfamily, (int)fontstyle, drawingsize, Point.Empty, StringFormat.GenericTypographic);
                     RectangleF bounds = gpath.GetBounds();
-                    // Scales the trial size by 1/height of the H outline. For example, if H is 0.7
-                    // high at size 1, the size becomes about 1.43.
-                    drawingsize = drawingsize / bounds.Height * drawingsize; // Norm to 1 unit high letter H
+                    // Scales the trial size by PathScale/height of the H outline. For example, if H
+                    // is 700 high at size 1000, the size becomes about 1430: the font is made
+                    // PathScale pixels to the H (libgdiplus lays the glyphs out on whole pixels and
+                    // their outlines on a 1/64 pixel grid), and its metrics and measures are divided
+                    // back by PathScale.
+                    drawingsize = drawingsize / bounds.Height * PathScale; // Norm to PathScale high letter H
                     gfxfont = new Font(fontname, drawingsize, fontstyle, GraphicsUnit.Pixel);
                     // Where the layout puts the baseline (the foot of the H): the cell ascent on GDI+,
                     // rounded up to a whole pixel by Mono's libgdiplus.
                     gpath.Reset();
                     gpath.AddString(testchar, fontfamily, (int)fontstyle, drawingsize, Point.Empty, StringFormat.GenericTypographic);
-                    baseline = gpath.GetBounds().Bottom;
+                    baseline = gpath.GetBounds().Bottom / PathScale;
                 }
 
                 // Design units per em, divided by the pixel size, convert family metrics into the
                 // same H-normalised unit as the font.
-                double ems_per_meter = (double)fontfamily.GetEmHeight(fontstyle) / gfxfont.Size;
+                double ems_per_meter = (double)fontfamily.GetEmHeight(fontstyle) / gfxfont.Size * PathScale;
                 double linespace = fontfamily.GetLineSpacing(fontstyle) / ems_per_meter;
                 double ascent = baseline;
                 double descent = fontfamily.GetCellDescent(fontstyle) / ems_per_meter;
@@ -198,7 +204,7 @@ namespace Turtle
                 tran = Transform2.Translate(dx, dy) * tran;
             }
             // Scale font height
-            tran = Transform2.Scale(size) * tran;
+            tran = Transform2.Scale(size / PathScale) * tran;
             if (t != null)
                 return (tran * t); // Where t will be applied first, i.e. local transform
             return tran;
@@ -256,8 +262,8 @@ namespace Turtle
             }
 
             SizeF textsize = gfx.MeasureString(txt, cf.Font, int.MaxValue, MeasureStringFormat);
-            w = textsize.Width * size;
-            h = textsize.Height * size;
+            w = textsize.Width / PathScale * size;
+            h = textsize.Height / PathScale * size;
         }
     }
 }

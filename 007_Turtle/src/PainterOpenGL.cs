@@ -1620,7 +1620,7 @@ namespace Turtle
                 return base.GetTextBounds(txt, x, y, size, angle, align); // old method
 
             // calculate text dimensions in pixels
-            GetTextSize(txt, 1, out w, out h);
+            GetTextSize(txt, FontUtils.PathScale, out w, out h);
             // get all 4 corners
             double[] box = { 0, h, w, h, w, 0, 0, 0 };
 

@@ -2193,7 +2193,7 @@ namespace Turtle
 			}
 
 			double w, h;
-			GetTextSize(txt, 1, out w, out h);
+			GetTextSize(txt, FontUtils.PathScale, out w, out h);
 
 			double[] bounds = new double[]{
 				0, h,

@@ -2452,7 +2452,8 @@ namespace Turtle
         {
             CachedFont cf = TrueTypeFont();
             double w, h;
-            GetTextSize(txt, 1, out w, out h);
+            // In the font's pixels (FontUtils.PathScale to the capital height) for a TrueType font.
+            GetTextSize(txt, cf != null ? FontUtils.PathScale : 1, out w, out h);
             double[] box;
             Transform2 tt;
             if (cf != null)
