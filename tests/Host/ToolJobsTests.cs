@@ -170,6 +170,34 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CurvedTextTurnsEachCharacterToThePathAtItsMiddle()
+        {
+            // On a circle of radius 50 from its foot: the first H stands at (0,-50), turned by the
+            // angle of the arc to its middle, half its width over the radius.
+            Drawing drw = NewDrawing();
+            var typing = new CurvedTextInteraction(drw, Circle(0, 0, 50), new Point2d(0, -50), 10);
+            typing.OnKeyPress('H');
+            EntityText h = Entities(drw).Cast<EntityText>().Single();
+            Assert.Equal(0, h.Position.Distance(new Point2d(0, -50)), 6);
+            Assert.Equal(h.DX / 2 / 50, h.Angle, 6);
+        }
+
+        [Fact]
+        public void RightJustifiedCurvedTextEndsAtItsPoint()
+        {
+            Drawing drw = NewDrawing();
+            var writer = new DALVEREX.DORROTRA.SignMaker.FontTracer.CurvedTextWriter(drw, new Poly2d(new Point2d(0, 0), new Point2d(100, 0)), new Point2d(50, 0));
+            writer.SetHeight(10);
+            writer.SetFont("Arial", TextJustify.Left, TextJustify.Right);
+            foreach (char c in "HiH")
+                writer.GetType().GetMethod("AddChar", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(writer, new object[] { c });
+            List<EntityText> chars = Entities(drw).Cast<EntityText>().ToList();
+            // Each character one width after the one before, the last ending at x = 50.
+            Assert.Equal(chars[0].Position.x + chars[0].DX, chars[1].Position.x, 6);
+            Assert.Equal(50, chars[2].Position.x + chars[2].DX, 6);
+        }
+
+        [Fact]
         public void VectorizeTurnsACircleIntoChordsAndCurveFitBringsBackArcs()
         {
             Drawing drw = NewDrawing();

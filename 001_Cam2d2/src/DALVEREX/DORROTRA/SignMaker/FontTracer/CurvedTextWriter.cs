@@ -188,6 +188,12 @@ namespace DALVEREX.DORROTRA.SignMaker.FontTracer
             {
                 minpospar = basepar - sizepar;
                 maxpospar = basepar;
+
+                if (text.Count > 0)
+                {
+                    EntityText t = text[text.Count - 1].Second.Data as EntityText;
+                    rsideoffset = DX(t.Text[0], t.Height) / polylength;
+                }
             }
 
             for (int ix = 0; ix < text.Count; ix++)
@@ -225,6 +231,7 @@ namespace DALVEREX.DORROTRA.SignMaker.FontTracer
         {
             using (PainterGDIPlus painter = new PainterGDIPlus(true)) {
                 double dx, dy;
+                painter.Font = fontname;
                 painter.GetTextSize(ch.ToString(), height, out dx, out dy);
                 return dx;
             }
@@ -239,6 +246,7 @@ namespace DALVEREX.DORROTRA.SignMaker.FontTracer
             using (PainterGDIPlus painter = new PainterGDIPlus(true))
             {
                 double dx, dy;
+                painter.Font = fontname;
                 painter.GetTextSize(ch.ToString(), th, out dx, out dy);
                 return dx;
             }
