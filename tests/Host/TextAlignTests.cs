@@ -1,3 +1,4 @@
+using System.Linq;
 using DALVEREX.DORROTRA.CAD;
 using DALVEREX.Genamo;
 using Turtle;
@@ -29,6 +30,26 @@ namespace Tests.Host
                     if (xj == TextJustify.Center)
                         Assert.InRange(e.BottomLeft.x + e.TopRight.x, -1, 1);
                 }
+        }
+
+        /// <summary>
+        /// Multi-line text exploded into one text per line: each line stands where it stood in the
+        /// text, at each horizontal justification (turned 30 degrees, top-justified).
+        /// </summary>
+        [Fact]
+        public void ExplodedLinesStandWhereTheTextStood()
+        {
+            foreach (TextJustify xj in new[] { TextJustify.Left, TextJustify.Center, TextJustify.Right })
+            {
+                var t = new EntityText("Arial", "AB\nC", new Point2d(100, 50), System.Math.PI / 6, 10, xj, TextJustify.Right, 0);
+                var lines = new System.Collections.Generic.List<DALVEREX.DORROTRA.Entity>();
+                t.ExplodeMultiLineText(lines, new Matrix2d(), false);
+                var whole = t.ToRegion(0.01).Polys.Select(p => p.Extents.Center).OrderBy(p => p.x).ThenBy(p => p.y).ToList();
+                var parts = lines.SelectMany(l => l.ToRegion(0.01).Polys).Select(p => p.Extents.Center).OrderBy(p => p.x).ThenBy(p => p.y).ToList();
+                Assert.Equal(whole.Count, parts.Count);
+                for (int i = 0; i < whole.Count; i++)
+                    Assert.Equal(0, whole[i].Distance(parts[i]), 3);
+            }
         }
 
         /// <summary>

@@ -889,9 +889,9 @@ namespace DALVEREX.DORROTRA.CAD
 				if( xjustify == TextJustify.Right ) {
 					// Each line is shifted left by all or half of its own width, giving per-line
 					// right or center justification from a left-aligned text.
-					xx = -et.Extents.Width ;
+					xx = -et.DX ;
 				} else if ( xjustify == TextJustify.Center ) {
-					xx = -et.Extents.Width * 0.5;
+					xx = -et.DX * 0.5;
 				}
 				et.Transform(Matrix2d.CreateTranslation(xx,yy));
 				lst.Add(et);
