@@ -52,6 +52,17 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>Multi-line text exploded: each line keeps the text's colour.</summary>
+        [Fact]
+        public void ExplodedLinesKeepTheTextsColour()
+        {
+            var t = new EntityText("Arial", "A\nB", new Point2d(0, 0), 0, 10);
+            t.Color = 3;
+            var lines = new System.Collections.Generic.List<DALVEREX.DORROTRA.Entity>();
+            t.ExplodeMultiLineText(lines, new Matrix2d(), false);
+            Assert.Equal(new[] { 3, 3 }, lines.Select(l => l.Color));
+        }
+
         /// <summary>
         /// Bottom-aligned text (as the painter the text entity uses draws it) stands on the descent line:
         /// the foot of a "g" just above the point, at each horizontal alignment.

@@ -885,6 +885,7 @@ namespace DALVEREX.DORROTRA.CAD
 			for ( int i = ss.Length - 1 ; i>= 0 ; i-- ) {
 				string s = ss[i];
 				EntityText et = new EntityText( fontname , s , t.BasePoint , t.Angle , t.Height );
+				this.CopyBasePropertiesTo(et);
 				double xx = 0;
 				if( xjustify == TextJustify.Right ) {
 					// Each line is shifted left by all or half of its own width, giving per-line
