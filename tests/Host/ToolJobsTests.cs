@@ -198,6 +198,18 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CurvedTextBackspaceTakesAStopOutOfTheDrawingAndASpaceOnlyOutOfTheText()
+        {
+            // "A. B" and three backspaces: the B, the space (never in the drawing) and the stop go.
+            Drawing drw = NewDrawing();
+            var typing = new CurvedTextInteraction(drw, new Poly2d(new Point2d(0, 0), new Point2d(100, 0)), new Point2d(10, 0), 10);
+            foreach (char c in "A. B\b\b\b")
+                typing.OnKeyPress(c);
+            Assert.Equal("A", Entities(drw).Cast<EntityText>().Single().Text);
+            Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
+        }
+
+        [Fact]
         public void VectorizeTurnsACircleIntoChordsAndCurveFitBringsBackArcs()
         {
             Drawing drw = NewDrawing();

@@ -74,7 +74,7 @@ namespace DALVEREX.DORROTRA.SignMaker.FontTracer
 
             if (lle != null)
             {
-                if ((lle.Data as EntityText).Text != ".") // ignore "." when erasing
+                if ((lle.Data as EntityText).Text != " ") // a space is not in the drawing
                     drw.EraseEntity(lle);
 
                 // Removed from CreatedEntities so that a later explode does not touch it.
