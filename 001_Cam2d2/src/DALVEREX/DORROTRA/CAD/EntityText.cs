@@ -885,13 +885,14 @@ namespace DALVEREX.DORROTRA.CAD
 			for ( int i = ss.Length - 1 ; i>= 0 ; i-- ) {
 				string s = ss[i];
 				EntityText et = new EntityText( fontname , s , t.BasePoint , t.Angle , t.Height );
+				this.CopyBasePropertiesTo(et);
 				double xx = 0;
 				if( xjustify == TextJustify.Right ) {
 					// Each line is shifted left by all or half of its own width, giving per-line
 					// right or center justification from a left-aligned text.
-					xx = -et.Extents.Width ;
+					xx = -et.DX ;
 				} else if ( xjustify == TextJustify.Center ) {
-					xx = -et.Extents.Width * 0.5;
+					xx = -et.DX * 0.5;
 				}
 				et.Transform(Matrix2d.CreateTranslation(xx,yy));
 				lst.Add(et);
