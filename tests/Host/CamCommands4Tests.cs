@@ -136,6 +136,58 @@ namespace Tests.Host
             Assert.Contains("M7 2.50 8.00 321.00", post.Result);
         }
 
+        /// <summary>
+        /// A laser machine and a material of two cards saved as the setup saves them, chosen in the
+        /// machine and material dialog as a user does: machine, material, quality Q2, 20 mm, OK.
+        /// </summary>
+        static MacMatForm2 ChooseLaserPair()
+        {
+            NewCamDrawing();
+            Assert.True(new Machine2 { Name = "camC4laser", Type = MachineType.LASER, LaserToolDiameter = 0.3 }.Save());
+            var mat = new Material2 { Name = "camC4steel" };
+            mat.AvailableQualities = new List<MaterialQuality> { new MaterialQuality { Name = "Q1" }, new MaterialQuality { Name = "Q2" } };
+            mat.AvailableThicknesses = new List<MaterialThickness>
+            {
+                new MaterialThickness { Thickness = 10, AvailableLaser = true, LaserCuttingSpeedSlow = 510, LaserPartDistance = 6, AvailableQualities = new List<string> { "Q1", "Q2" } },
+                new MaterialThickness { Thickness = 20, AvailableLaser = true, LaserCuttingSpeedSlow = 320, LaserPartDistance = 7, AvailableQualities = new List<string> { "Q2" } },
+            };
+            Assert.True(mat.Save());
+            NewCamDrawing();
+            MacMatForm2 shown = null;
+            Run(Command("CommandMacMat2"), Dialog<MacMatForm2>(f =>
+            {
+                shown = f;
+                Get<ComboBox>(f, "cbMachine").SelectedItem = "camC4laser";
+                Get<ComboBox>(f, "cbMaterial").SelectedItem = "camC4steel";
+                Get<ComboBox>(f, "cbQuality").SelectedItem = "Q2";
+                ComboBox thickness = Get<ComboBox>(f, "cbThickness");
+                thickness.SelectedItem = thickness.Items.Cast<MaterialThickness>().Single(t => t.Thickness == 20);
+                Click(f, "ok_Click");
+            }));
+            return shown;
+        }
+
+        [Fact]
+        public void MachineAndMaterialDialogPutsTheChosenPairOnTheDrawing()
+        {
+            ChooseLaserPair();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            Assert.Equal("camC4laser 0.3 camC4steel Q2 20", mac.Name + " " + mac.ToolDiameter + " " + mat.Name + " " + mat.SelectedQuality.Name + " " + mat.Thickness);
+            // A Fine edge of a fixed-speed laser cut runs at the 20 mm card's slow speed.
+            var edge = new PartPoly(Rect(0, 0, 100, 50));
+            for (int i = 0; i < edge.NodeCount; i++) edge[i].Quality = Quality.Fine;
+            List<Vector3d> tac = null;
+            Assert.Equal(320, Abrasive2.Calculate(edge, Side.Left, true, mat, mac, BevelMode.None, false, false, Quality.None, ref tac)[0].Feed, 6);
+        }
+
+        [Fact]
+        public void TheChosenMaterialGivesTheValuesOfTheMachinesType()
+        {
+            // The laser part distance of the 20 mm card, not the waterjet one (4).
+            Assert.Equal(7, ChooseLaserPair().SelectedMaterial.PartDistance, 6);
+        }
+
         [Fact]
         public void Process3WritesTheProgramOfTheCutOrderAndHandsItToTheShell()
         {

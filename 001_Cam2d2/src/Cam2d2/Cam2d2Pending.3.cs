@@ -9,7 +9,8 @@ namespace Cam2d2
 	/// Picks the machine and the material with its quality and thickness. Machines are the
 	/// ".IMD" files in the shared Machines folder, materials the ".xml" files in the shared
 	/// material folder of the current drawing's unit system. On OK both are loaded from their
-	/// files into SelectedMachine and SelectedMaterial.
+	/// files into SelectedMachine and SelectedMaterial and made the current drawing's (its
+	/// callers show it and go on with the drawing's pair).
 	/// </summary>
 	public class MacMatForm2 : Form
 	{
@@ -138,8 +139,8 @@ namespace Cam2d2
 		}
 
 		/// <summary>
-		/// Loads the chosen machine and material; the dialog stays open when either is not chosen
-		/// or its file can't be read.
+		/// Loads the chosen machine and material and sets them on the drawing; the dialog stays
+		/// open when either is not chosen or its file can't be read.
 		/// </summary>
 		private void ok_Click(object sender, EventArgs e)
 		{
@@ -149,8 +150,12 @@ namespace Cam2d2
 			Material2 mat = Material2.Load((string)cbMaterial.SelectedItem, ((MaterialThickness)cbThickness.SelectedItem).Thickness, (string)cbQuality.SelectedItem);
 			if (mac == null || mat == null)
 				return;
+			// As a drawing read sets it: the material's values are read for this machine's type.
+			mat.SelectedMachineType = mac.Type;
 			SelectedMachine = mac;
 			SelectedMaterial = mat;
+			CamAPI.Variables.Mac2 = mac;
+			CamAPI.Variables.Mat2 = mat;
 			DialogResult = DialogResult.OK;
 		}
 	}
