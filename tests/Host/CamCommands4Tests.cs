@@ -188,6 +188,37 @@ namespace Tests.Host
             Assert.Equal(7, ChooseLaserPair().SelectedMaterial.PartDistance, 6);
         }
 
+        /// <summary>The cursor over that point of the active input, which draws its rubber band there.</summary>
+        static Func<bool> Hover(double x, double y) => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            sink.TriggerTempGraphics(new XORDrawer(new global::Turtle.PainterExtentsRecorder()) { TrackingPoint = new Point2d(x, y) });
+            return true;
+        };
+
+        [Fact]
+        public void QualityCloneKeepsTheChosenOutlineInPlace()
+        {
+            // Behind the quality command's licence check and its form's Clone button: the outline
+            // of part A (its bottom edge Fine) picked, then part B's outline of the same shape,
+            // started at another corner, chosen in a box.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            ((EntityPart)a.Data).Part.Part.Geometry[0][0].Quality = Quality.Fine;
+            var outline = new Poly2d();
+            foreach (var p in new[] { new Point2d(100, 0), new Point2d(100, 50), new Point2d(0, 50), new Point2d(0, 0) }) outline.Add(p);
+            outline.Closed = true;
+            LinkListNode<Entity> b = drw.AddEntity(new EntityPart(new PartDef(new Region2d(new[] { outline }), "B", 1, 0, 0), Matrix2d.CreateTranslation(300, 0)));
+            var quality = new CommandQuality();
+            MethodInfo clone = typeof(CommandQuality).GetMethod("DoClone", BindingFlags.NonPublic | BindingFlags.Instance);
+            Run(new Behind(() => clone.Invoke(quality, new object[] { a })), Hover(50, 0), Pick(50, 0), Later(Pick(290, -10)), Pick(410, 60), Key(Keys.Enter));
+            // B keeps its outline, one of its long edges now Fine.
+            PartPoly cloned = ((EntityPart)b.Data).Part.Part.Geometry.Single();
+            Assert.Equal("0 0 100 50", string.Join(" ", new[] { cloned.Extents.Left, cloned.Extents.Bottom, cloned.Extents.Right, cloned.Extents.Top }.Select(v => Math.Round(v, 6))));
+            Assert.Equal(new[] { 100.0 }, Enumerable.Range(0, cloned.EdgeCount).Where(i => cloned[i].Quality == Quality.Fine).Select(i => Math.Round(cloned.Arc(i).Length, 6)));
+        }
+
         [Fact]
         public void Process3WritesTheProgramOfTheCutOrderAndHandsItToTheShell()
         {

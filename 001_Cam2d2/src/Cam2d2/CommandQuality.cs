@@ -130,7 +130,7 @@ namespace Cam2d2
         /// <summary>
         /// Copies the qualities of one picked contour onto all selected contours of the same shape,
         /// in any part. Each target gets a copy of the template rotated by the matched angle and
-        /// moved so its start is on the target's start.
+        /// moved onto the target's extents.
         /// </summary>
         void DoClone(LinkListNode<Entity> workpart)
         {
@@ -190,7 +190,9 @@ namespace Cam2d2
                 {
                     PartPoly newpoly = new PartPoly(modify, true);
                     newpoly.Transform(Matrix2d.CreateRotation(-diff));
-                    newpoly.Translate(part.Start - newpoly.Start);
+                    // Placed as the matcher matched them, by the extents' lower-left corners (its
+                    // rotation need not take the start onto the start).
+                    newpoly.Translate(part.Extents.Left - newpoly.Extents.Left, part.Extents.Bottom - newpoly.Extents.Bottom);
 
                     edited.Part.Part.Geometry[re.Index] = newpoly;
                     SmartReplace(re.Part, edited);
