@@ -220,6 +220,24 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void QualityCloneFromATurnedPartKeepsTheChosenOutline()
+        {
+            // As above, the template part A turned a quarter round in the drawing, part B not.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            ((EntityPart)a.Data).Part.Part.Geometry[0][0].Quality = Quality.Fine;
+            ((EntityPart)a.Data).Matrix = Matrix2d.CreateRotation(Math.PI / 2);
+            LinkListNode<Entity> b = CamAPI.CreatePart(Rect(300, 0, 100, 50), 1, "B");
+            var quality = new CommandQuality();
+            MethodInfo clone = typeof(CommandQuality).GetMethod("DoClone", BindingFlags.NonPublic | BindingFlags.Instance);
+            Run(new Behind(() => clone.Invoke(quality, new object[] { a })), Hover(0, 50), Pick(0, 50), Later(Pick(290, -10)), Pick(410, 60), Key(Keys.Enter));
+            Extents2d outline = b.Data.Extents;
+            Assert.Equal("300 0 400 50", string.Join(" ", new[] { outline.Left, outline.Bottom, outline.Right, outline.Top }.Select(v => Math.Round(v, 6))));
+            PartPoly cloned = ((EntityPart)b.Data).Part.Part.Geometry.Single();
+            Assert.Equal(new[] { 100.0 }, Enumerable.Range(0, cloned.EdgeCount).Where(i => cloned[i].Quality == Quality.Fine).Select(i => Math.Round(cloned.Arc(i).Length, 6)));
+        }
+
+        [Fact]
         public void Process3WritesTheProgramOfTheCutOrderAndHandsItToTheShell()
         {
             CutOrderAndScript("(defun on-header () (write (strcat \"N \" pd-header-machine)))\n");

@@ -185,8 +185,8 @@ namespace Cam2d2
                 PartPoly part = edited.Part.Part.Geometry[re.Index];
                 double diff;
                 // The match is repeated on each target to obtain the rotation between template and
-                // target.
-                if (GeometryMatcher.IsSamePoly(filter, part.ToPoly(), GrainType.Free, out diff))
+                // target, both in their parts' coordinates (the picked outline is in the drawing's).
+                if (GeometryMatcher.IsSamePoly(modify.ToPoly(), part.ToPoly(), GrainType.Free, out diff))
                 {
                     PartPoly newpoly = new PartPoly(modify, true);
                     newpoly.Transform(Matrix2d.CreateRotation(-diff));
