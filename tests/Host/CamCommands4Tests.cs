@@ -16,8 +16,8 @@ namespace Tests.Host
     /// <summary>
     /// The CAM commands no other class names (taper and ramping marks, sheet drawings, the part
     /// browser, the laser's HPGL, scripts, imports, the sheet table, the post-processing
-    /// commands) as the program runs them, and the machine and material settings the LISP
-    /// post-processor reads.
+    /// commands, the machine and material dialog, the quality clone) as the program runs them,
+    /// and the machine and material settings the LISP post-processor reads.
     /// </summary>
     [Collection("Program")]
     public class CamCommands4Tests : IDisposable
