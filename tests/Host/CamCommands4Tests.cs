@@ -16,8 +16,8 @@ namespace Tests.Host
     /// <summary>
     /// The CAM commands no other class names (taper and ramping marks, sheet drawings, the part
     /// browser, the laser's HPGL, scripts, imports, the sheet table, the post-processing
-    /// commands) as the program runs them, and the machine and material settings the LISP
-    /// post-processor reads.
+    /// commands, the machine and material dialog, the quality clone) as the program runs them,
+    /// and the machine and material settings the LISP post-processor reads.
     /// </summary>
     [Collection("Program")]
     public class CamCommands4Tests : IDisposable
@@ -134,6 +134,107 @@ namespace Tests.Host
             string error;
             pre.RunPostprocessor(order, out error);
             Assert.Contains("M7 2.50 8.00 321.00", post.Result);
+        }
+
+        /// <summary>
+        /// A laser machine and a material of two cards saved as the setup saves them, chosen in the
+        /// machine and material dialog as a user does: machine, material, quality Q2, 20 mm, OK.
+        /// </summary>
+        static MacMatForm2 ChooseLaserPair()
+        {
+            NewCamDrawing();
+            Assert.True(new Machine2 { Name = "camC4laser", Type = MachineType.LASER, LaserToolDiameter = 0.3 }.Save());
+            var mat = new Material2 { Name = "camC4steel" };
+            mat.AvailableQualities = new List<MaterialQuality> { new MaterialQuality { Name = "Q1" }, new MaterialQuality { Name = "Q2" } };
+            mat.AvailableThicknesses = new List<MaterialThickness>
+            {
+                new MaterialThickness { Thickness = 10, AvailableLaser = true, LaserCuttingSpeedSlow = 510, LaserPartDistance = 6, AvailableQualities = new List<string> { "Q1", "Q2" } },
+                new MaterialThickness { Thickness = 20, AvailableLaser = true, LaserCuttingSpeedSlow = 320, LaserPartDistance = 7, AvailableQualities = new List<string> { "Q2" } },
+            };
+            Assert.True(mat.Save());
+            NewCamDrawing();
+            MacMatForm2 shown = null;
+            Run(Command("CommandMacMat2"), Dialog<MacMatForm2>(f =>
+            {
+                shown = f;
+                Get<ComboBox>(f, "cbMachine").SelectedItem = "camC4laser";
+                Get<ComboBox>(f, "cbMaterial").SelectedItem = "camC4steel";
+                Get<ComboBox>(f, "cbQuality").SelectedItem = "Q2";
+                ComboBox thickness = Get<ComboBox>(f, "cbThickness");
+                thickness.SelectedItem = thickness.Items.Cast<MaterialThickness>().Single(t => t.Thickness == 20);
+                Click(f, "ok_Click");
+            }));
+            return shown;
+        }
+
+        [Fact]
+        public void MachineAndMaterialDialogPutsTheChosenPairOnTheDrawing()
+        {
+            ChooseLaserPair();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            Assert.Equal("camC4laser 0.3 camC4steel Q2 20", mac.Name + " " + mac.ToolDiameter + " " + mat.Name + " " + mat.SelectedQuality.Name + " " + mat.Thickness);
+            // A Fine edge of a fixed-speed laser cut runs at the 20 mm card's slow speed.
+            var edge = new PartPoly(Rect(0, 0, 100, 50));
+            for (int i = 0; i < edge.NodeCount; i++) edge[i].Quality = Quality.Fine;
+            List<Vector3d> tac = null;
+            Assert.Equal(320, Abrasive2.Calculate(edge, Side.Left, true, mat, mac, BevelMode.None, false, false, Quality.None, ref tac)[0].Feed, 6);
+        }
+
+        [Fact]
+        public void TheChosenMaterialGivesTheValuesOfTheMachinesType()
+        {
+            // The laser part distance of the 20 mm card, not the waterjet one (4).
+            Assert.Equal(7, ChooseLaserPair().SelectedMaterial.PartDistance, 6);
+        }
+
+        /// <summary>The cursor over that point of the active input, which draws its rubber band there.</summary>
+        static Func<bool> Hover(double x, double y) => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot") return false;
+            sink.TriggerTempGraphics(new XORDrawer(new global::Turtle.PainterExtentsRecorder()) { TrackingPoint = new Point2d(x, y) });
+            return true;
+        };
+
+        [Fact]
+        public void QualityCloneKeepsTheChosenOutlineInPlace()
+        {
+            // Behind the quality command's licence check and its form's Clone button: the outline
+            // of part A (its bottom edge Fine) picked, then part B's outline of the same shape,
+            // started at another corner, chosen in a box.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            ((EntityPart)a.Data).Part.Part.Geometry[0][0].Quality = Quality.Fine;
+            var outline = new Poly2d();
+            foreach (var p in new[] { new Point2d(100, 0), new Point2d(100, 50), new Point2d(0, 50), new Point2d(0, 0) }) outline.Add(p);
+            outline.Closed = true;
+            LinkListNode<Entity> b = drw.AddEntity(new EntityPart(new PartDef(new Region2d(new[] { outline }), "B", 1, 0, 0), Matrix2d.CreateTranslation(300, 0)));
+            var quality = new CommandQuality();
+            MethodInfo clone = typeof(CommandQuality).GetMethod("DoClone", BindingFlags.NonPublic | BindingFlags.Instance);
+            Run(new Behind(() => clone.Invoke(quality, new object[] { a })), Hover(50, 0), Pick(50, 0), Later(Pick(290, -10)), Pick(410, 60), Key(Keys.Enter));
+            // B keeps its outline, one of its long edges now Fine.
+            PartPoly cloned = ((EntityPart)b.Data).Part.Part.Geometry.Single();
+            Assert.Equal("0 0 100 50", string.Join(" ", new[] { cloned.Extents.Left, cloned.Extents.Bottom, cloned.Extents.Right, cloned.Extents.Top }.Select(v => Math.Round(v, 6))));
+            Assert.Equal(new[] { 100.0 }, Enumerable.Range(0, cloned.EdgeCount).Where(i => cloned[i].Quality == Quality.Fine).Select(i => Math.Round(cloned.Arc(i).Length, 6)));
+        }
+
+        [Fact]
+        public void QualityCloneFromATurnedPartKeepsTheChosenOutline()
+        {
+            // As above, the template part A turned a quarter round in the drawing, part B not.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            ((EntityPart)a.Data).Part.Part.Geometry[0][0].Quality = Quality.Fine;
+            ((EntityPart)a.Data).Matrix = Matrix2d.CreateRotation(Math.PI / 2);
+            LinkListNode<Entity> b = CamAPI.CreatePart(Rect(300, 0, 100, 50), 1, "B");
+            var quality = new CommandQuality();
+            MethodInfo clone = typeof(CommandQuality).GetMethod("DoClone", BindingFlags.NonPublic | BindingFlags.Instance);
+            Run(new Behind(() => clone.Invoke(quality, new object[] { a })), Hover(0, 50), Pick(0, 50), Later(Pick(290, -10)), Pick(410, 60), Key(Keys.Enter));
+            Extents2d outline = b.Data.Extents;
+            Assert.Equal("300 0 400 50", string.Join(" ", new[] { outline.Left, outline.Bottom, outline.Right, outline.Top }.Select(v => Math.Round(v, 6))));
+            PartPoly cloned = ((EntityPart)b.Data).Part.Part.Geometry.Single();
+            Assert.Equal(new[] { 100.0 }, Enumerable.Range(0, cloned.EdgeCount).Where(i => cloned[i].Quality == Quality.Fine).Select(i => Math.Round(cloned.Arc(i).Length, 6)));
         }
 
         [Fact]
