@@ -81,6 +81,19 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void MprSeesTwoLevelSquaresThatOverlapByOne()
+        {
+            // The bump and glide inputs' overlap test: squares 10 wide, the second at 9, their
+            // centres level (the origin lies on the edge of the first portal).
+            Type mpr = typeof(MainForm).Assembly.GetType("MPR.Mpr");
+            var a = new MPR.RigidBody(Rect(0, 0, 10, 10));
+            var b = new MPR.RigidBody(Rect(9, 0, 10, 10));
+            Type body = typeof(MPR.RigidBody);
+            Assert.True((bool)mpr.GetMethod("Overlaps", new[] { body, body, typeof(double), typeof(int) }).Invoke(null, new object[] { a, b, 0.01, 20 }));
+            Assert.Equal(1, (double)mpr.GetMethod("PenetrationDistance").Invoke(null, new object[] { a, b }), 6);
+        }
+
+        [Fact]
         public void TaperControlTurnsTheTaperOfTheChosenContourOffAndItsWindowEnds()
         {
             NewCamDrawing();

@@ -46,11 +46,12 @@ namespace MPR
             var ab = b - a;
             var ac = a - c;
 
-            // The origin lies in the wedge when it falls on the same side of both edges.
+            // The origin lies in the wedge when it falls on the same side of both edges, or on one
+            // of them.
             var cd = (-a).Cross(ab);
             var db = (-c).Cross(ac);
 
-            if (Math.Sign(cd) != Math.Sign(db))
+            if (Math.Sign(cd) * Math.Sign(db) < 0)
                 return false;
             return true;
         }
