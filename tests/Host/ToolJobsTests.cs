@@ -91,6 +91,24 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void PipeStripCutOpenOnADiagonalStartsThere()
+        {
+            // A leg of radius 75 up to 200, mitred at 45 degrees to the next: the generator at angle a
+            // from East is 200 + 75 sin a long, and the strip's first edge is the one it is cut at.
+            foreach (var split in new[] { global::DORROTRA.Piping.SplitPoint.NorthEast, global::DORROTRA.Piping.SplitPoint.NorthWest })
+            {
+                var pb = new global::DORROTRA.Piping.PipeBuilder();
+                var k0 = pb.AddKnot(new Point3d(0, 0, 0), 0, 0, 75, 75);
+                var k1 = pb.AddKnot(new Point3d(0, 200, 0), 0, 0, 75, 75);
+                var k2 = pb.AddKnot(new Point3d(250, 200, 0), 0, 0, 75, 75);
+                pb.Connect(k0, k1, new Vector3d(-1, 0, 0)).SplitPoint = split;
+                pb.Connect(k1, k2, new Vector3d(0, 1, 0));
+                Poly2d strip = pb.Unfold()[0].Polys.Single();
+                Assert.Equal(200 + 75 * Math.Sin(Math.PI / 4), strip.Arc(0).Length, 6);
+            }
+        }
+
+        [Fact]
         public void ConvexHullOfTheSelectionIsAddedAsAClosedOutline()
         {
             Drawing drw = NewDrawing();

@@ -353,9 +353,9 @@ namespace DORROTRA.Piping
                     case SplitPoint.South:
                         return (SPQ + 2) * 3;
                     case SplitPoint.NorthEast:
-                        return SPQ / 2;
+                        return SPQ / 2 + 1;
                     case SplitPoint.NorthWest:
-                        return (SPQ + 1) + (SPQ / 2) + 1;
+                        return (SPQ + 2) + (SPQ / 2) + 1;
                     case SplitPoint.SouthWest:
                         return (SPQ + 2) * 2 + (SPQ / 2) + 1;
                     case SplitPoint.SouthEast:
