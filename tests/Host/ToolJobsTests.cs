@@ -109,6 +109,26 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void HeightFieldOfARampMeshReachesItsTopAtItsFarEdge()
+        {
+            // The height field form's Convert of a mesh: a ramp 100 long and 50 wide rising to 100,
+            // sampled 5 x 4 (the first and last samples on its edges, as the field is read).
+            Drawing drw = NewDrawing();
+            var mesh = new devDept.Eyeshot.Entities.Mesh(
+                new List<devDept.Geometry.Point3D> { new devDept.Geometry.Point3D(0, 0, 0), new devDept.Geometry.Point3D(100, 0, 100), new devDept.Geometry.Point3D(100, 50, 100), new devDept.Geometry.Point3D(0, 50, 0) },
+                new List<devDept.Geometry.IndexTriangle> { new devDept.Geometry.IndexTriangle(0, 1, 2), new devDept.Geometry.IndexTriangle(0, 2, 3) });
+            using (var form = new HeightFieldForm(null))
+            {
+                Get<System.Windows.Forms.NumericUpDown>(form, "SamplesX").Value = 5;
+                Get<System.Windows.Forms.NumericUpDown>(form, "SamplesY").Value = 4;
+                form.GetType().GetMethod("LoadMeshes", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new List<devDept.Eyeshot.Entities.Mesh> { mesh } });
+            }
+            HeightMap hf = All<EntityHeightfield>(drw).Single().hf;
+            Assert.Equal(100, hf.Max, 6);
+            Assert.Equal(50, hf.GetLerp(50, 25), 6);
+        }
+
+        [Fact]
         public void ConvexHullOfTheSelectionIsAddedAsAClosedOutline()
         {
             Drawing drw = NewDrawing();

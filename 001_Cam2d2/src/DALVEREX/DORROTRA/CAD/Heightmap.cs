@@ -240,9 +240,9 @@ namespace DALVEREX.DORROTRA.CAD
             set
             {
                 this.sx = value;
-                // Sample spacing: SizeX 100 over w 50 gives 2 units per sample. This assumes w is
-                // already set.
-                sxpixel = this.sx / this.w;
+                // Sample spacing: the first and last samples lie on 0 and SizeX, as GetLerp reads
+                // them, so SizeX 100 over w 51 gives 2 units per sample. This assumes w is already set.
+                sxpixel = this.sx / (this.w - 1);
             }
         }
         public double SizeY
@@ -251,7 +251,7 @@ namespace DALVEREX.DORROTRA.CAD
             set
             {
                 this.sy = value;
-                sypixel = this.sy / this.h;
+                sypixel = this.sy / (this.h - 1);
             }
         }
         public int Width
