@@ -94,6 +94,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void GlideStopsTheMovingPartAtTheGapBeforeTheOtherPart()
+        {
+            // What the glide input slides (CommandGlideBump past its licence check): part B, its
+            // right side 200 left of part A, pushed 400 to the right stops at A's gap of 5.
+            NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            LinkListNode<Entity> b = CamAPI.CreatePart(Rect(-300, 0, 100, 50), 1, "B");
+            var glide = new InputBump2(new List<LinkListNode<Entity>> { b }, new List<LinkListNode<Entity>> { a }, new List<EntitySheet>(), 5);
+            object contacts = System.Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(MainForm).Assembly.GetType("Cam2d2.GManifold")));
+            double free = (double)typeof(InputBump2).GetMethod("GBump", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(glide,
+                new object[] { Get<Region2d>(glide, "rm").Polys, Get<Region2d>(glide, "rs").Polys, new Vector2d(400, 0), contacts, null });
+            Assert.Equal(195, free, 6);
+        }
+
+        [Fact]
         public void TaperControlTurnsTheTaperOfTheChosenContourOffAndItsWindowEnds()
         {
             NewCamDrawing();

@@ -898,12 +898,12 @@ namespace Cam2d2
         /// </summary>
         bool RightOuter(Point2d cur, Point2d prev, Point2d next)
         {
-            return cur.Side(prev, next, 1e-6) == Side.Left
+            return cur.Side(prev, next, 1e-6) == Side.Right
                 && (prev.y < cur.y || next.y > cur.y);
         }
         bool LeftOuter(Point2d cur, Point2d prev, Point2d next)
         {
-            return cur.Side(prev, next, 1e-6) == Side.Left
+            return cur.Side(prev, next, 1e-6) == Side.Right
                 && (prev.y > cur.y || next.y < cur.y);
         }
 
