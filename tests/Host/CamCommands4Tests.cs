@@ -109,6 +109,25 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void GlideRollsThePartOverItsCornerOntoTheOtherPartTowardTheCursor()
+        {
+            // Past the slide the glide turns the parts about the contact nearest the cursor: a 20
+            // square standing on the other part's top (55 with the gap), the cursor right of its
+            // corner at 20, rolls a quarter turn clockwise onto its side.
+            NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            LinkListNode<Entity> b = CamAPI.CreatePart(Rect(-300, 0, 100, 50), 1, "B");
+            var glide = new InputBump2(new List<LinkListNode<Entity>> { b }, new List<LinkListNode<Entity>> { a }, new List<EntitySheet>(), 5);
+            var stat = new Region2d(new[] { Rect(0, 0, 100, 55) });
+            var moving = new Region2d(new[] { Rect(0, 55, 20, 20) });
+            var cg = new Point2d(10, 65);
+            typeof(InputBump2).GetMethod("RotateBody", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(glide,
+                new object[] { stat, moving, cg, new Point2d(40, 60), new List<MPR.RigidBody>(), new Point2d(20, 55), new Vector2d(0, 1), null });
+            Assert.Equal(30, cg.x, 6);
+            Assert.Equal(65, cg.y, 6);
+        }
+
+        [Fact]
         public void TaperControlTurnsTheTaperOfTheChosenContourOffAndItsWindowEnds()
         {
             NewCamDrawing();

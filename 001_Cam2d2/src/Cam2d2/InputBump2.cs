@@ -1009,8 +1009,8 @@ namespace Cam2d2
             BumpAngle(rs.Polys, rm.Polys, cp, d, ref sa, pnt, cg);
             if (sa > 0)
             {
-                // A CCW rotation is applied with a negative angle here.
-                if (d == Direction.CCW)
+                // A CW rotation is applied with a negative angle here.
+                if (d == Direction.CW)
                     sa = -sa;
                 rm.Rotate(sa, cp);
                 Matrix2d m = Matrix2d.CreateRotation(sa, cp);
@@ -1106,7 +1106,7 @@ namespace Cam2d2
                     Point2d p = pm[i - 1];
                     Point2d n = pm[i + 1];
 
-                    if (pp.Side(p, n, 1e-6) != Side.Left)
+                    if (pp.Side(p, n, 1e-6) != Side.Right)
                         continue;
 
                     Extents2d eb = Arc2d.CreateCSA(cp, pp, ang, dir).Extents;
