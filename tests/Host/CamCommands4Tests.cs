@@ -128,6 +128,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void GlideStopsThePartAtTheSheetEdge()
+        {
+            // The glide's obstacle of a sheet is its edge (its collar, here none): a part with its
+            // right side at 200, pushed 2000 to the right on a sheet 1000 wide, goes 800.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            LinkListNode<Entity> b = CamAPI.CreatePart(Rect(100, 100, 100, 50), 1, "B");
+            var glide = new InputBump2(new List<LinkListNode<Entity>> { b }, new List<LinkListNode<Entity>>(), All<EntitySheet>(drw), 5);
+            object contacts = System.Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(MainForm).Assembly.GetType("Cam2d2.GManifold")));
+            double free = (double)typeof(InputBump2).GetMethod("GBump", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(glide,
+                new object[] { Get<Region2d>(glide, "rm").Polys, Get<Region2d>(glide, "rs").Polys, new Vector2d(2000, 0), contacts, null });
+            Assert.Equal(800, free, 6);
+        }
+
+        [Fact]
         public void TaperControlTurnsTheTaperOfTheChosenContourOffAndItsWindowEnds()
         {
             NewCamDrawing();

@@ -932,8 +932,9 @@ namespace Cam2d2
        
 
         /// <summary>
-        /// CCW polygons are reversed and offset by dist. For CW polygons, a 0.01 offset copy is
-        /// kept, and a reversed copy is widened by the collar width when that is positive.
+        /// CW polygons (the sheet's holes) are reversed and offset by dist. For CCW polygons, a 0.01
+        /// offset copy is kept, and a reversed copy is widened by the collar width when that is
+        /// positive.
         /// </summary>
         Region2d CalcSheet(EntitySheet s, double dist = 0)
         {
@@ -947,7 +948,7 @@ namespace Cam2d2
                 double tol = (bb.Width + bb.Height) * 0.5 / 200.0;
 
 
-                if (poly.Direction == Direction.CCW)
+                if (poly.Direction == Direction.CW)
                 {
                     Poly2d po = new Poly2d(poly);
                     po.Reverse();
