@@ -143,6 +143,19 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void StretchPartLeavesNoGripMarksWhenItsWindowIsCancelled()
+        {
+            // The command's work past its licence check: the grips of the parts are shown as
+            // points for the window; Escape at the window takes them away again.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            object cmd = Registered("Cam2d2.CommandStretchPart");
+            Run(new Behind(() => cmd.GetType().GetMethod("StretchPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)), Later(Key(Keys.Escape)));
+            Assert.Empty(All<EntityPoint>(drw));
+            Assert.Single(All<EntityPart>(drw));
+        }
+
+        [Fact]
         public void TaperControlTurnsTheTaperOfTheChosenContourOffAndItsWindowEnds()
         {
             NewCamDrawing();

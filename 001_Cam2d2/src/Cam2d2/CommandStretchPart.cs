@@ -240,6 +240,8 @@ namespace Cam2d2
                     p.Part.Part.Uncache();
                 }
             }
+            else
+                CoreAPI.CurrentDrawing.EraseEntities(SelectionEntities);
 
 
             CoreAPI.Redraw();
