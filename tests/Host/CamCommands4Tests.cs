@@ -81,6 +81,81 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void MprSeesTwoLevelSquaresThatOverlapByOne()
+        {
+            // The bump and glide inputs' overlap test: squares 10 wide, the second at 9, their
+            // centres level (the origin lies on the edge of the first portal).
+            Type mpr = typeof(MainForm).Assembly.GetType("MPR.Mpr");
+            var a = new MPR.RigidBody(Rect(0, 0, 10, 10));
+            var b = new MPR.RigidBody(Rect(9, 0, 10, 10));
+            Type body = typeof(MPR.RigidBody);
+            Assert.True((bool)mpr.GetMethod("Overlaps", new[] { body, body, typeof(double), typeof(int) }).Invoke(null, new object[] { a, b, 0.01, 20 }));
+            Assert.Equal(1, (double)mpr.GetMethod("PenetrationDistance").Invoke(null, new object[] { a, b }), 6);
+        }
+
+        [Fact]
+        public void GlideStopsTheMovingPartAtTheGapBeforeTheOtherPart()
+        {
+            // What the glide input slides (CommandGlideBump past its licence check): part B, its
+            // right side 200 left of part A, pushed 400 to the right stops at A's gap of 5.
+            NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            LinkListNode<Entity> b = CamAPI.CreatePart(Rect(-300, 0, 100, 50), 1, "B");
+            var glide = new InputBump2(new List<LinkListNode<Entity>> { b }, new List<LinkListNode<Entity>> { a }, new List<EntitySheet>(), 5);
+            object contacts = System.Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(MainForm).Assembly.GetType("Cam2d2.GManifold")));
+            double free = (double)typeof(InputBump2).GetMethod("GBump", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(glide,
+                new object[] { Get<Region2d>(glide, "rm").Polys, Get<Region2d>(glide, "rs").Polys, new Vector2d(400, 0), contacts, null });
+            Assert.Equal(195, free, 6);
+        }
+
+        [Fact]
+        public void GlideRollsThePartOverItsCornerOntoTheOtherPartTowardTheCursor()
+        {
+            // Past the slide the glide turns the parts about the contact nearest the cursor: a 20
+            // square standing on the other part's top (55 with the gap), the cursor right of its
+            // corner at 20, rolls a quarter turn clockwise onto its side.
+            NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            LinkListNode<Entity> b = CamAPI.CreatePart(Rect(-300, 0, 100, 50), 1, "B");
+            var glide = new InputBump2(new List<LinkListNode<Entity>> { b }, new List<LinkListNode<Entity>> { a }, new List<EntitySheet>(), 5);
+            var stat = new Region2d(new[] { Rect(0, 0, 100, 55) });
+            var moving = new Region2d(new[] { Rect(0, 55, 20, 20) });
+            var cg = new Point2d(10, 65);
+            typeof(InputBump2).GetMethod("RotateBody", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(glide,
+                new object[] { stat, moving, cg, new Point2d(40, 60), new List<MPR.RigidBody>(), new Point2d(20, 55), new Vector2d(0, 1), null });
+            Assert.Equal(30, cg.x, 6);
+            Assert.Equal(65, cg.y, 6);
+        }
+
+        [Fact]
+        public void GlideStopsThePartAtTheSheetEdge()
+        {
+            // The glide's obstacle of a sheet is its edge (its collar, here none): a part with its
+            // right side at 200, pushed 2000 to the right on a sheet 1000 wide, goes 800.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            LinkListNode<Entity> b = CamAPI.CreatePart(Rect(100, 100, 100, 50), 1, "B");
+            var glide = new InputBump2(new List<LinkListNode<Entity>> { b }, new List<LinkListNode<Entity>>(), All<EntitySheet>(drw), 5);
+            object contacts = System.Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(MainForm).Assembly.GetType("Cam2d2.GManifold")));
+            double free = (double)typeof(InputBump2).GetMethod("GBump", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(glide,
+                new object[] { Get<Region2d>(glide, "rm").Polys, Get<Region2d>(glide, "rs").Polys, new Vector2d(2000, 0), contacts, null });
+            Assert.Equal(800, free, 6);
+        }
+
+        [Fact]
+        public void StretchPartLeavesNoGripMarksWhenItsWindowIsCancelled()
+        {
+            // The command's work past its licence check: the grips of the parts are shown as
+            // points for the window; Escape at the window takes them away again.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            object cmd = Registered("Cam2d2.CommandStretchPart");
+            Run(new Behind(() => cmd.GetType().GetMethod("StretchPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)), Later(Key(Keys.Escape)));
+            Assert.Empty(All<EntityPoint>(drw));
+            Assert.Single(All<EntityPart>(drw));
+        }
+
+        [Fact]
         public void TaperControlTurnsTheTaperOfTheChosenContourOffAndItsWindowEnds()
         {
             NewCamDrawing();

@@ -91,6 +91,44 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void PipeStripCutOpenOnADiagonalStartsThere()
+        {
+            // A leg of radius 75 up to 200, mitred at 45 degrees to the next: the generator at angle a
+            // from East is 200 + 75 sin a long, and the strip's first edge is the one it is cut at.
+            foreach (var split in new[] { global::DORROTRA.Piping.SplitPoint.NorthEast, global::DORROTRA.Piping.SplitPoint.NorthWest })
+            {
+                var pb = new global::DORROTRA.Piping.PipeBuilder();
+                var k0 = pb.AddKnot(new Point3d(0, 0, 0), 0, 0, 75, 75);
+                var k1 = pb.AddKnot(new Point3d(0, 200, 0), 0, 0, 75, 75);
+                var k2 = pb.AddKnot(new Point3d(250, 200, 0), 0, 0, 75, 75);
+                pb.Connect(k0, k1, new Vector3d(-1, 0, 0)).SplitPoint = split;
+                pb.Connect(k1, k2, new Vector3d(0, 1, 0));
+                Poly2d strip = pb.Unfold()[0].Polys.Single();
+                Assert.Equal(200 + 75 * Math.Sin(Math.PI / 4), strip.Arc(0).Length, 6);
+            }
+        }
+
+        [Fact]
+        public void HeightFieldOfARampMeshReachesItsTopAtItsFarEdge()
+        {
+            // The height field form's Convert of a mesh: a ramp 100 long and 50 wide rising to 100,
+            // sampled 5 x 4 (the first and last samples on its edges, as the field is read).
+            Drawing drw = NewDrawing();
+            var mesh = new devDept.Eyeshot.Entities.Mesh(
+                new List<devDept.Geometry.Point3D> { new devDept.Geometry.Point3D(0, 0, 0), new devDept.Geometry.Point3D(100, 0, 100), new devDept.Geometry.Point3D(100, 50, 100), new devDept.Geometry.Point3D(0, 50, 0) },
+                new List<devDept.Geometry.IndexTriangle> { new devDept.Geometry.IndexTriangle(0, 1, 2), new devDept.Geometry.IndexTriangle(0, 2, 3) });
+            using (var form = new HeightFieldForm(null))
+            {
+                Get<System.Windows.Forms.NumericUpDown>(form, "SamplesX").Value = 5;
+                Get<System.Windows.Forms.NumericUpDown>(form, "SamplesY").Value = 4;
+                form.GetType().GetMethod("LoadMeshes", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new List<devDept.Eyeshot.Entities.Mesh> { mesh } });
+            }
+            HeightMap hf = All<EntityHeightfield>(drw).Single().hf;
+            Assert.Equal(100, hf.Max, 6);
+            Assert.Equal(50, hf.GetLerp(50, 25), 6);
+        }
+
+        [Fact]
         public void ConvexHullOfTheSelectionIsAddedAsAClosedOutline()
         {
             Drawing drw = NewDrawing();

@@ -898,12 +898,12 @@ namespace Cam2d2
         /// </summary>
         bool RightOuter(Point2d cur, Point2d prev, Point2d next)
         {
-            return cur.Side(prev, next, 1e-6) == Side.Left
+            return cur.Side(prev, next, 1e-6) == Side.Right
                 && (prev.y < cur.y || next.y > cur.y);
         }
         bool LeftOuter(Point2d cur, Point2d prev, Point2d next)
         {
-            return cur.Side(prev, next, 1e-6) == Side.Left
+            return cur.Side(prev, next, 1e-6) == Side.Right
                 && (prev.y > cur.y || next.y < cur.y);
         }
 
@@ -932,8 +932,9 @@ namespace Cam2d2
        
 
         /// <summary>
-        /// CCW polygons are reversed and offset by dist. For CW polygons, a 0.01 offset copy is
-        /// kept, and a reversed copy is widened by the collar width when that is positive.
+        /// CW polygons (the sheet's holes) are reversed and offset by dist. For CCW polygons, a 0.01
+        /// offset copy is kept, and a reversed copy is widened by the collar width when that is
+        /// positive.
         /// </summary>
         Region2d CalcSheet(EntitySheet s, double dist = 0)
         {
@@ -947,7 +948,7 @@ namespace Cam2d2
                 double tol = (bb.Width + bb.Height) * 0.5 / 200.0;
 
 
-                if (poly.Direction == Direction.CCW)
+                if (poly.Direction == Direction.CW)
                 {
                     Poly2d po = new Poly2d(poly);
                     po.Reverse();
@@ -1009,8 +1010,8 @@ namespace Cam2d2
             BumpAngle(rs.Polys, rm.Polys, cp, d, ref sa, pnt, cg);
             if (sa > 0)
             {
-                // A CCW rotation is applied with a negative angle here.
-                if (d == Direction.CCW)
+                // A CW rotation is applied with a negative angle here.
+                if (d == Direction.CW)
                     sa = -sa;
                 rm.Rotate(sa, cp);
                 Matrix2d m = Matrix2d.CreateRotation(sa, cp);
@@ -1106,7 +1107,7 @@ namespace Cam2d2
                     Point2d p = pm[i - 1];
                     Point2d n = pm[i + 1];
 
-                    if (pp.Side(p, n, 1e-6) != Side.Left)
+                    if (pp.Side(p, n, 1e-6) != Side.Right)
                         continue;
 
                     Extents2d eb = Arc2d.CreateCSA(cp, pp, ang, dir).Extents;
