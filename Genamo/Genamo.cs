@@ -162,6 +162,9 @@ namespace DALVEREX.Genamo
 				seeds.Add(mid.Polar(i * Math.PI / 4, scale * 0.5));
 			foreach (Point2d p in anchors)
 				seeds.Add(p + new Vector2d(scale * 0.1, scale * 0.07));
+			// then seeds far out beyond each anchor, for the far circle of two lines and a point
+			List<Point2d> farSeeds = anchors.ConvertAll(p => p + (p - mid) * 10);
+			foreach (List<Point2d> seedSet in new[] { seeds, farSeeds })
 			for (int signs = 0; signs < 8; signs++)
 			{
 				double[] s = new double[3];
@@ -175,7 +178,7 @@ namespace DALVEREX.Genamo
 				}
 				if (skip)
 					continue;
-				foreach (Point2d seed in seeds)
+				foreach (Point2d seed in seedSet)
 				{
 					double x = seed.x, y = seed.y, r = scale * 0.25;
 					if (Newton(c, s, ref x, ref y, ref r, scale) && r > 1e-9 * scale)

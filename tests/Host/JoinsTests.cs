@@ -127,6 +127,66 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheFeedAtAPlaceFollowsTheRampNotTheAverageSpeed()
+        {
+            var cc = new GalilHMI.AccelerationCalculator();
+            // 0 to 10 over the first 5 at acceleration 10: a quarter of the way up, v = sqrt(2 * 10 * 1.25) = 5.
+            cc.Init(10, 10, 0, 0, 10, 10, 100);
+            Assert.Equal(5, cc.GetFeedPar(0.0125), 6);
+            // The program's own trial profile: programmed 10 to 30 over 30, braking at 30 to a stop from 19.6 on.
+            cc.Init(10, 30, 10, 0, 30, 30, 30);
+            Assert.Equal(Math.Sqrt(100 + 2 * (800.0 / 60) * 15), cc.GetFeedPar(0.5), 6);
+            Assert.Equal(Math.Sqrt(2 * 30 * 3), cc.GetFeedPar(0.9), 6);
+        }
+
+        [Fact]
+        public void TheLookAheadSlowsForAGentleCornerByItsRoundingArc()
+        {
+            // A 45 degree turn between two 100 long lines, chord error 0.1: the rounding arc has
+            // r = 0.1 sin(67.5) / (1 - sin(67.5)) = 1.2137, so the joint feed is sqrt(2 * 400 * r).
+            var pts = new[] { new Point3d(0, 0, 0), new Point3d(100, 0, 0), new Point3d(100 + 100 / Math.Sqrt(2), 100 / Math.Sqrt(2), 0) };
+            var segs = new List<GalilHMI.LookAheadSegment>();
+            for (int i = 0; i < 2; i++)
+                segs.Add(new GalilHMI.LookAheadSegment(null, new Arc3d(pts[i], new Point3d((pts[i].x + pts[i + 1].x) / 2, (pts[i].y + pts[i + 1].y) / 2, 0), pts[i + 1]),
+                    300, 300, Vector3d.ZAxis, Vector3d.ZAxis, 400, 400));
+            GalilHMI.LookAhead.Calculate(segs, 10, 0.1);
+            double s = Math.Sin(67.5 * Math.PI / 180);
+            Assert.Equal(Math.Sqrt(800 * 0.1 * s / (1 - s)), segs[0].EndFeed, 6);
+            Assert.Equal(segs[0].EndFeed, segs[1].StartFeed, 9);
+        }
+
+        [Fact]
+        public void TheGCodeParserTakesG70InchValuesInMillimetres()
+        {
+            var data = TrajectoryCalculator.CNCParser.ParseGCode("G70 G2 X1 Y2 I0.5 J0\nG71 G1 X1", new TrajectoryCalculator.CNCParserSettings());
+            Assert.Equal(new[] { 25.4, 50.8, 12.7, 1 }, new[] { data[0].AbsPosition.X, data[0].AbsPosition.Y, data[0].ArcCenter.x, data[1].AbsPosition.X }.Select(v => Math.Round(v, 9)));
+        }
+
+        [Fact]
+        public void TheGCodeParserPutsEachVariableByItsWholeNumber()
+        {
+            var data = TrajectoryCalculator.CNCParser.ParseGCode("#1=5\n#12=7\nG1 X#12 Y#1", new TrajectoryCalculator.CNCParserSettings());
+            Assert.Equal(7, data.Single().AbsPosition.X);
+            Assert.Equal(5, data.Single().AbsPosition.Y);
+        }
+
+        [Fact]
+        public void TheCentreLineOfAStrokeRunsMidStroke()
+        {
+            // A stroke 30 pixels long and 3 thick: its outline is y 10 to 13, so its centre line runs at y 11.5.
+            var grid = new BitGrid(40, 20);
+            for (int x = 5; x < 35; x++)
+                for (int y = 10; y < 13; y++)
+                    grid[x, y] = true;
+            Region2d raw, fitted;
+            ImageTracer.Tracer.Trace(grid, out raw, out fitted, new ImageTracer.TracerSettings { CenterLine = true });
+            Poly2d line = Assert.Single(fitted.Polys);
+            Assert.False(line.Closed);
+            Assert.All(line.Points, p => Assert.Equal(11.5, p.Y, 9));
+            Assert.Equal("6.5 32.5", Math.Round(line.Start.X, 9) + " " + Math.Round(line.End.X, 9));
+        }
+
+        [Fact]
         public void TheLispEditorConsoleEvaluatesWhatIsTypedAfterThePrompt()
         {
             Type formType = typeof(MainForm).Assembly.GetTypes().First(t => t.Name == "LispEditForm3");

@@ -92,11 +92,9 @@ namespace GalilHMI
                 double acc = ((feed1 * feed1) - (feed0 * feed0)) / (2 * length1);
                 double dist = seglength * par;
 
-                //solve dist = v0*t + acc*t*t*0.5
+                // v^2 = v0^2 + 2*acc*dist
 
-                double tt = 2 * dist / (feed0 + feed1);
-
-                return feed0 + acc * tt;
+                return Math.Sqrt(feed0 * feed0 + 2 * acc * dist);
             }
             else if (par <= t2 && t2 > 0)
             {
@@ -105,11 +103,9 @@ namespace GalilHMI
                 double acc = ((v3 * v3) - (v2 * v2)) / (2 * length2);
                 double dist = seglength * par - length1;
 
-                //solve dist = v0*t + acc*t*t*0.5
+                // v^2 = v0^2 + 2*acc*dist
 
-                double tt = 2 * dist / (v2 + v3);
-
-                return v2 + acc * tt;
+                return Math.Sqrt(v2 * v2 + 2 * acc * dist);
             }
             else
             {
@@ -120,11 +116,9 @@ namespace GalilHMI
                 double acc = ((v3 * v3) - (v2 * v2)) / (2 * length3);
                 double dist = seglength * par - length1 - length2;
 
-                //solve dist = v0*t + acc*t*t*0.5
+                // v^2 = v0^2 + 2*acc*dist
 
-                double tt = 2 * dist / (v3 + v2);
-
-                return v2 + acc * tt;
+                return Math.Sqrt(Math.Max(0, v2 * v2 + 2 * acc * dist));
             }
         }
 

@@ -28,6 +28,8 @@ namespace ImageTracer
                 // Thinning changes grid in place before the skeleton is extracted.
                 ThinImage.Compute(grid);
                 reg = ExtractSkeleton.Compute(grid);
+                // The skeleton runs through pixel indexes; pixel (x, y) is the square (x, y)-(x+1, y+1).
+                reg.Translate(0.5, 0.5);
             }
             else
             {
@@ -77,8 +79,9 @@ namespace ImageTracer
             for (int i = 0; i < reg.Count; i++)
             {
                 Poly2d copy = CurveFit.Compute(reg[i], tset);
-                // Fitted outlines with area of 2 or less are discarded as noise.
-                if (copy.Area > 2.0)
+                // Fitted outlines with area of 2 or less, and open centre lines of length 2 or
+                // less, are discarded as noise.
+                if (copy.Closed ? copy.Area > 2.0 : copy.Length > 2.0)
                     res2.Add(copy);
             }
         }

@@ -152,8 +152,8 @@ namespace TrajectoryCalculator
 
             foreach (KeyValuePair<string,string> kvp in reps)
             {
-                // A plain text replace, so "#1" also matches inside "#12" when #1 is defined.
-                gcode = gcode.Replace("#" + kvp.Key, kvp.Value);
+                // "#1" does not match inside "#12".
+                gcode = Regex.Replace(gcode, "#" + kvp.Key + "(?![0-9])", kvp.Value);
             }
 
             return gcode;
@@ -260,14 +260,14 @@ namespace TrajectoryCalculator
                 }
                 else if (cmd == "I")
                 {
-                    I = val;
+                    I = val * scalefactor;
                     RMode = false;
                     DoMove = true;
                     Idefined = true;
                 }
                 else if (cmd == "J")
                 {
-                    J = val;
+                    J = val * scalefactor;
                     RMode = false;
                     DoMove = true;
                     Idefined = true;
@@ -300,6 +300,9 @@ namespace TrajectoryCalculator
 
         CNCParserAxes ApplyCoord(double value, CNCParserAxes axis, AxisPos pos, bool incr)
         {
+            // G70 inch values are kept in mm; the rotary axes stay in degrees.
+            if (axis == CNCParserAxes.XAxis || axis == CNCParserAxes.YAxis || axis == CNCParserAxes.ZAxis)
+                value *= scalefactor;
             switch (axis)
             {
                 case CNCParserAxes.XAxis:
