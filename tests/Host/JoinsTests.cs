@@ -140,6 +140,15 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ASegmentEnteredAtItsFeedBrakesFromThatFeedAtTimeZero()
+        {
+            var cc = new GalilHMI.AccelerationCalculator();
+            // In at feed 10, braking at 10 to a stop over 5: 1 s, feed 10 at the start.
+            Assert.Equal(1, cc.Init(10, 10, 10, 0, 10, 10, 5), 9);
+            Assert.Equal(10, cc.GetFeed(0), 9);
+        }
+
+        [Fact]
         public void TheLookAheadSlowsForAGentleCornerByItsRoundingArc()
         {
             // A 45 degree turn between two 100 long lines, chord error 0.1: the rounding arc has
@@ -183,7 +192,19 @@ namespace Tests.Host
             Poly2d line = Assert.Single(fitted.Polys);
             Assert.False(line.Closed);
             Assert.All(line.Points, p => Assert.Equal(11.5, p.Y, 9));
-            Assert.Equal("6.5 32.5", Math.Round(line.Start.X, 9) + " " + Math.Round(line.End.X, 9));
+            // As long as the stroke, less up to its thickness at the ends.
+            Assert.InRange(line.Length, 26, 30);
+        }
+
+        [Fact]
+        public void ThinningKeepsAStrokeTwoPixelsThickOnTheDiagonal()
+        {
+            // Rows 5 to 29, two pixels a row stepping one right a row: thinned, every row keeps a pixel.
+            var grid = new BitGrid(40, 40);
+            for (int i = 5; i < 30; i++)
+                grid[i, i] = grid[i + 1, i] = true;
+            ImageTracer.ThinImage.Compute(grid);
+            Assert.All(Enumerable.Range(5, 25), y => Assert.Contains(Enumerable.Range(0, 40), x => grid[x, y]));
         }
 
         [Fact]

@@ -130,7 +130,7 @@ namespace GalilHMI
                 double tt = t;
                 return feed0 + acc * tt;
             }
-            else if (t <= t1 + t2)
+            else if (t <= t1 + t2 && t2 > 0)
             {
                 double v2 = feed1;
                 double v3 = feed2;

@@ -160,8 +160,9 @@ namespace ImageTracer
 
         /// <summary>
         /// The neighbours P2..P9 run round the pixel from north, clockwise. A pixel goes when it
-        /// has 2 to 6 set neighbours, exactly one unset-to-set step round them, and (first pass)
-        /// P2*P4*P6 = 0 and P4*P6*P8 = 0, (second pass) P2*P4*P8 = 0 and P2*P6*P8 = 0.
+        /// has 3 to 6 set neighbours (with 2, a stroke 2 pixels thick on the diagonal is erased),
+        /// exactly one unset-to-set step round them, and (first pass) P2*P4*P6 = 0 and
+        /// P4*P6*P8 = 0, (second pass) P2*P4*P8 = 0 and P2*P6*P8 = 0.
         /// </summary>
         private static bool Removable(BitGrid g, int x, int y, int pass)
         {
@@ -178,7 +179,7 @@ namespace ImageTracer
                 if (!p[i] && p[(i + 1) % 8])
                     steps++;
             }
-            if (count < 2 || count > 6 || steps != 1)
+            if (count < 3 || count > 6 || steps != 1)
                 return false;
             bool p2 = p[0], p4 = p[2], p6 = p[4], p8 = p[6];
             if (pass == 0)
