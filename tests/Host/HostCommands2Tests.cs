@@ -237,5 +237,24 @@ namespace Tests.Host
             Assert.Empty(drw.ModelSpace.Data.Entities);
             Assert.Equal(blocks, drw.Blocks.Count);
         }
+
+        /// <summary>
+        /// A pattern hatch lays its pattern from its base point, so a moved hatch shows its pattern
+        /// moved with it (laid from the world origin, the pattern stayed where it was).
+        /// </summary>
+        [Fact]
+        public void PatternHatchMovedCarriesItsPatternWithIt()
+        {
+            string name = HatchPattern.Patterns.Keys.First();
+            var hatch = new EntityHatch(new Region2d(Rect(0, 0, 10, 10)), name, 0.2, 1, new Point2d(5, 5));
+            var before = new List<Line2d>();
+            hatch.GeneratePatternHatch(name, 1, before);
+            hatch.Transform(Matrix2d.CreateTranslation(1, 0.3));
+            var after = new List<Line2d>();
+            hatch.GeneratePatternHatch(name, 1, after);
+            Assert.Equal(before.Count, after.Count);
+            Assert.All(before, l => Assert.Contains(after, m =>
+                m.Start.Distance(new Point2d(l.X1 + 1, l.Y1 + 0.3)) < 1e-6 && m.End.Distance(new Point2d(l.X2 + 1, l.Y2 + 0.3)) < 1e-6));
+        }
     }
 }

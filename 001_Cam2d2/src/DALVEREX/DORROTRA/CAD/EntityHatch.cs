@@ -398,9 +398,10 @@ namespace DALVEREX.DORROTRA.CAD
 		{
 			double ang = this.angle + hl.Angle;
 			Point2d origin = new Point2d(hl.Origin);
-			// The pattern origin is rotated with the hatch angle so the whole pattern turns as
-			// one, not each line about its own origin.
+			// The pattern origin is rotated with the hatch angle and set off from the base point,
+			// so the whole pattern turns as one and moves with the hatch.
 			origin.Rotate(angle);
+			origin = origin + basepoint;
 			double spac = Math.Abs(hl.DY);
 			List<Arc2d> arcs = new List<Arc2d>();
 			Extents2d ext = new Extents2d();
