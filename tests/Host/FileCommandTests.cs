@@ -259,5 +259,22 @@ namespace Tests.Host
             }
             finally { styles.Remove(wide); }
         }
+
+        /// <summary>
+        /// A picture keeps the border asked on each side: a 100 x 50 area drawn 200 x 100 with a
+        /// 4 pixel border spans 92 rows (scale 1.84); the border was kept twice (84 rows).
+        /// </summary>
+        [Fact]
+        public void DumpedImageKeepsTheBorderAskedAroundTheArea()
+        {
+            Drawing drw = DrawingWithALine();
+            var ents = new List<Entity> { new EntityLine(0, 0, 100, 0) { Color = 1 }, new EntityLine(0, 50, 100, 50) { Color = 1 } };
+            using (var bmp = new ImageDumper2().CreateImage(drw, ents, 200, 100, new Extents2d(0, 0, 100, 50), 4, System.Drawing.Color.White, false))
+            {
+                var rows = Enumerable.Range(0, 100).Where(y => bmp.GetPixel(100, y).G < 200).ToList();
+                Assert.Equal(2, rows.Count);
+                Assert.Equal(92, rows[1] - rows[0]);
+            }
+        }
     }
 }

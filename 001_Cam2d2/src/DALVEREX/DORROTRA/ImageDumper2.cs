@@ -118,7 +118,7 @@ namespace DALVEREX.DORROTRA
             }
 
             painter.Transform = CenterRectInRect(
-                new Extents2d(borderpixels, borderpixels, painter.Width - borderpixels, painter.Height - borderpixels),
+                new Extents2d(0, 0, painter.Width, painter.Height),
                     borderpixels, ext);
 
             var regendata = new RegenData(drawing);
@@ -260,10 +260,9 @@ namespace DALVEREX.DORROTRA
             double tw = Math.Max(0.01, tofit.Width);
             double th = Math.Max(0.01, tofit.Height);
 
-            // The frame passed in is already inset by borderpixels, and the border is subtracted
-            // twice more here. For example, a 200 px surface with border 10 gives a frame 180 wide
-            // and 160 px usable. The 1e-9 floor keeps the scale positive when the border is larger
-            // than the frame.
+            // The border is kept on each side of the frame. For example, a 200 px surface with
+            // border 10 leaves 180 px usable. The 1e-9 floor keeps the scale positive when the
+            // border is larger than the frame.
             double sx = Math.Max(0.000000001, (frame.Width - borderpixels * 2) / tw);
             double sy = Math.Max(0.000000001, (frame.Height - borderpixels * 2) / th);
 
