@@ -256,5 +256,22 @@ namespace Tests.Host
             Assert.All(before, l => Assert.Contains(after, m =>
                 m.Start.Distance(new Point2d(l.X1 + 1, l.Y1 + 0.3)) < 1e-6 && m.End.Distance(new Point2d(l.X2 + 1, l.Y2 + 0.3)) < 1e-6));
         }
+
+        /// <summary>
+        /// A hatch line that only touches a round island runs on past it, whether it touches an arc
+        /// between its ends or where two arcs meet: cross hatched at spacing 2 from the island's
+        /// centre, the lines 2 off it are whole (twice 10 + 10 + 6 + 10 + 10); they ended there.
+        /// </summary>
+        [Fact]
+        public void HatchLineTouchingARoundIslandRunsOnPastIt()
+        {
+            var region = new Region2d(Rect(0, 0, 10, 10));
+            region.AddRaw(Circle(5, 5, 2));
+            var hatch = new EntityHatch(region, HatchStyle.Cross, 0, 2, new Point2d(5, 5));
+            var lines = new List<Line2d>();
+            hatch.GenerateHatch(0, 2, lines);
+            hatch.GenerateHatch(Math.PI / 2, 2, lines);
+            Assert.Equal(92, lines.Sum(l => l.Length), 6);
+        }
     }
 }

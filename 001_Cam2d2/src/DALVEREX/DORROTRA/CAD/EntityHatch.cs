@@ -455,19 +455,20 @@ namespace DALVEREX.DORROTRA.CAD
 					int inters = Intersect2d.ArcLine(arc, linetry, ref ip1, ref ip2);
 					// Crossings at an arc's start or end are skipped here. The same vertex is
 					// shared by two consecutive arcs, and counting it twice would break the in/out
-					// pairing below.
-					if (inters > 0 && !ip1.Equals(arc.Start, 1e-6) && !ip1.Equals(arc.End, 1e-6))
+					// pairing below. So is the one point where the line only touches an arc.
+					if (inters > 0 && !ip1.Equals(arc.Start, 1e-6) && !ip1.Equals(arc.End, 1e-6) &&
+						(inters > 1 || !Touches(arc, yy)))
 						intersections[i].Add(ip1.X);
 					if (inters > 1 && !ip2.Equals(arc.Start, 1e-6) && !ip2.Equals(arc.End, 1e-6))
 						intersections[i].Add(ip2.X);
 
 					// A vertex lying on the line is counted once, only from the arc whose tangent
-					// points upward (start) or arrives downward (end). A vertex where the outline
-					// only touches the line then adds 0 or 2 points, not 1, and the even-odd
-					// pairing stays intact.
-					if (Calc.Equals(arc.Start.Y, yy, 1e-6) && arc.StartTangent <= Math.PI)
+					// points upward (start) or arrives downward (end), or, touching the line there,
+					// lies above it. A vertex where the outline only touches the line then adds 0
+					// or 2 points, not 1, and the even-odd pairing stays intact.
+					if (Calc.Equals(arc.Start.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.StartTangent <= Math.PI))
 						intersections[i].Add(arc.Start.X);
-					if (Calc.Equals(arc.End.Y, yy, 1e-6) && arc.EndTangent > Math.PI)
+					if (Calc.Equals(arc.End.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.EndTangent > Math.PI))
 						intersections[i].Add(arc.End.X);
 				}
 			}
@@ -491,6 +492,12 @@ namespace DALVEREX.DORROTRA.CAD
 					}
 				}
 			}
+		}
+
+		/// <summary>Whether the hatch line at height yy only touches the arc's circle.</summary>
+		private static bool Touches(Arc2d arc, double yy)
+		{
+			return !arc.Linear && Calc.Equals(Math.Abs(arc.Center.Y - yy), arc.Radius, 1e-6);
 		}
 
 		private List<Line2d> ApplyPattern(Line2d l, HatchLine h, Point2d bp)
@@ -577,14 +584,15 @@ namespace DALVEREX.DORROTRA.CAD
 
 					Point2d ip1 = new Point2d(), ip2 = new Point2d();
 					int inters = Intersect2d.ArcLine(arc, linetry, ref ip1, ref ip2);
-					if (inters > 0 && !ip1.Equals(arc.Start, 1e-6) && !ip1.Equals(arc.End, 1e-6))
+					if (inters > 0 && !ip1.Equals(arc.Start, 1e-6) && !ip1.Equals(arc.End, 1e-6) &&
+						(inters > 1 || !Touches(arc, yy)))
 						intersections[i].Add(ip1.X);
 					if (inters > 1 && !ip2.Equals(arc.Start, 1e-6) && !ip2.Equals(arc.End, 1e-6))
 						intersections[i].Add(ip2.X);
 
-					if (Calc.Equals(arc.Start.Y, yy, 1e-6) && arc.StartTangent <= Math.PI)
+					if (Calc.Equals(arc.Start.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.StartTangent <= Math.PI))
 						intersections[i].Add(arc.Start.X);
-					if (Calc.Equals(arc.End.Y, yy, 1e-6) && arc.EndTangent > Math.PI)
+					if (Calc.Equals(arc.End.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.EndTangent > Math.PI))
 						intersections[i].Add(arc.End.X);
 				}
 			}
