@@ -276,5 +276,25 @@ namespace Tests.Host
                 Assert.Equal(92, rows[1] - rows[0]);
             }
         }
+
+        /// <summary>
+        /// A template renamed to a name typed with spaces around it takes the name as checked,
+        /// without them (the new file was named before the check trimmed it: " b .tpl").
+        /// </summary>
+        [Fact]
+        public void TemplateRenamedTakesTheCheckedName()
+        {
+            string folder = Directory.CreateDirectory(CoreAPI.PathTemplates).FullName;
+            File.WriteAllText(Path.Combine(folder, "renamed-a.tpl"), "");
+            File.Delete(Path.Combine(folder, "renamed-b.tpl"));
+            Run(Command("DALVEREX.DORROTRA.CommandTemplates"), Later(Dialog<TemplateForm>(f =>
+            {
+                ListBox list = f.Controls.OfType<ListBox>().Single();
+                list.SelectedItem = list.Items.Cast<object>().Single(i => i.ToString() == "renamed-a");
+                Click(f, "btnRename_Click");
+            })), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = " renamed-b "));
+            Assert.True(File.Exists(Path.Combine(folder, "renamed-b.tpl")));
+            Assert.False(File.Exists(Path.Combine(folder, "renamed-a.tpl")));
+        }
     }
 }

@@ -192,18 +192,18 @@ namespace DALVEREX.DORROTRA
 
             if (InputStringForm.Show(LTF.Name, LTF.Name, ref name, true, false, false))
             {
-                string nname = Path.Combine(new FileInfo(fname).DirectoryName, name + "." + extension);
-                // A name left unchanged is not an error and ends the rename quietly.
-                if (nname == fname)
-                    return;
-
-                // The check runs on the typed name and may change it, but the target path was
-                // built before this call.
+                // The check runs on the typed name and may change it; the target path is built
+                // from the result.
                 if (!CoreUtil.ValidateObjectName(ref name))
                 {
                     MessageBox.Show(LTF.InvalidValue);
                     return;
                 }
+
+                string nname = Path.Combine(new FileInfo(fname).DirectoryName, name + "." + extension);
+                // A name left unchanged is not an error and ends the rename quietly.
+                if (nname == fname)
+                    return;
 
                 if (File.Exists(nname))
                 {
