@@ -296,5 +296,28 @@ namespace Tests.Host
             Assert.True(File.Exists(Path.Combine(folder, "renamed-b.tpl")));
             Assert.False(File.Exists(Path.Combine(folder, "renamed-a.tpl")));
         }
+
+        /// <summary>
+        /// The default plot style (gray scale) plots a red line gray (30% of its red: 0.298), a
+        /// black and white one plots it black; the gray scale style plotted it black, the black
+        /// and white one red.
+        /// </summary>
+        [Fact]
+        public void PlotPdfDrawsInTheColourModeOfItsPlotStyle()
+        {
+            DrawingWithALine().ModelSpace.Data.Entities.First.Data.Color = 1;
+            var bw = new PlotStyle("Black", false) { ColorMode = PlotColorMode.BlackAndWhite };
+            var plot = Registered("DALVEREX.DORROTRA.CommandPlotPDF2");
+            var styles = Get<List<PlotStyle>>(plot, "plotstyles");
+            styles.Add(bw);
+            try
+            {
+                Run(plot, Dialog<CommandPlotPDF2>(f => Get<ComboBox>(f, "PlotStylesList").SelectedIndex = 0));
+                Assert.Contains("\n0.298 0.298 0.298 RG", File.ReadAllText(CoreAPI.PathData + @"\plot.pdf"));
+                Run(plot, Dialog<CommandPlotPDF2>(f => { var list = Get<ComboBox>(f, "PlotStylesList"); list.SelectedIndex = list.Items.IndexOf(bw); }));
+                Assert.Contains("\n0 0 0 RG", File.ReadAllText(CoreAPI.PathData + @"\plot.pdf"));
+            }
+            finally { styles.Remove(bw); }
+        }
     }
 }

@@ -108,10 +108,10 @@ namespace DALVEREX.DORROTRA
             {
                 // no need to do anything
             }
-            else if (PlotStyle.ColorMode == PlotColorMode.GrayScale)
+            else if (PlotStyle.ColorMode == PlotColorMode.BlackAndWhite)
             {
-                // Gray mode is two-tone: everything except the background-like colour becomes the
-                // contrasting colour, black on light backgrounds and white on dark ones.
+                // Black and white mode is two-tone: everything except the background-like colour
+                // becomes the contrasting colour, black on light backgrounds and white on dark ones.
                 if (backgroundcolorislight)
                 {
                     if (rgb != 0xFFFFFF)
