@@ -273,5 +273,19 @@ namespace Tests.Host
             hatch.GenerateHatch(Math.PI / 2, 2, lines);
             Assert.Equal(92, lines.Sum(l => l.Length), 6);
         }
+
+        /// <summary>
+        /// A hatch line along an edge of the outline gives no line of no length: the square hatched
+        /// at spacing 1 from its centre has the 9 lines inside it (its bottom edge gave a tenth, a
+        /// dot).
+        /// </summary>
+        [Fact]
+        public void HatchAlongAnEdgeGivesNoLineOfNoLength()
+        {
+            var hatch = new EntityHatch(new Region2d(Rect(0, 0, 10, 10)), HatchStyle.Diagonal, 0, 1, new Point2d(5, 5));
+            var lines = new List<Line2d>();
+            hatch.GenerateHatch(0, 1, lines);
+            Assert.Equal(9, lines.Count);
+        }
     }
 }

@@ -482,6 +482,7 @@ namespace DALVEREX.DORROTRA.CAD
 				if (intersections[i].Count == 0) continue;
 				for(int j=1; j<intersections[i].Count; j+= 2)
 				{
+					if (intersections[i][j] - intersections[i][j-1] < 1e-9) continue; // an edge or touching point, no line
 					Line2d line = new Line2d(intersections[i][j-1], yy, intersections[i][j], yy);
 					foreach(Line2d l2 in ApplyPattern(line, hl, origin))
 					{
@@ -603,6 +604,7 @@ namespace DALVEREX.DORROTRA.CAD
 				if (intersections[i].Count == 0) continue;
 				for(int j=1; j<intersections[i].Count; j+= 2)
 				{
+					if (intersections[i][j] - intersections[i][j-1] < 1e-9) continue; // an edge or touching point, no line
 					Line2d line = new Line2d(intersections[i][j-1], yy, intersections[i][j], yy);
 					line.Rotate(ang, basepoint);
 					lines.Add(line);
