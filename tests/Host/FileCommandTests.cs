@@ -259,5 +259,65 @@ namespace Tests.Host
             }
             finally { styles.Remove(wide); }
         }
+
+        /// <summary>
+        /// A picture keeps the border asked on each side: a 100 x 50 area drawn 200 x 100 with a
+        /// 4 pixel border spans 92 rows (scale 1.84); the border was kept twice (84 rows).
+        /// </summary>
+        [Fact]
+        public void DumpedImageKeepsTheBorderAskedAroundTheArea()
+        {
+            Drawing drw = DrawingWithALine();
+            var ents = new List<Entity> { new EntityLine(0, 0, 100, 0) { Color = 1 }, new EntityLine(0, 50, 100, 50) { Color = 1 } };
+            using (var bmp = new ImageDumper2().CreateImage(drw, ents, 200, 100, new Extents2d(0, 0, 100, 50), 4, System.Drawing.Color.White, false))
+            {
+                var rows = Enumerable.Range(0, 100).Where(y => bmp.GetPixel(100, y).G < 200).ToList();
+                Assert.Equal(2, rows.Count);
+                Assert.Equal(92, rows[1] - rows[0]);
+            }
+        }
+
+        /// <summary>
+        /// A template renamed to a name typed with spaces around it takes the name as checked,
+        /// without them (the new file was named before the check trimmed it: " b .tpl").
+        /// </summary>
+        [Fact]
+        public void TemplateRenamedTakesTheCheckedName()
+        {
+            string folder = Directory.CreateDirectory(CoreAPI.PathTemplates).FullName;
+            File.WriteAllText(Path.Combine(folder, "renamed-a.tpl"), "");
+            File.Delete(Path.Combine(folder, "renamed-b.tpl"));
+            Run(Command("DALVEREX.DORROTRA.CommandTemplates"), Later(Dialog<TemplateForm>(f =>
+            {
+                ListBox list = f.Controls.OfType<ListBox>().Single();
+                list.SelectedItem = list.Items.Cast<object>().Single(i => i.ToString() == "renamed-a");
+                Click(f, "btnRename_Click");
+            })), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = " renamed-b "));
+            Assert.True(File.Exists(Path.Combine(folder, "renamed-b.tpl")));
+            Assert.False(File.Exists(Path.Combine(folder, "renamed-a.tpl")));
+        }
+
+        /// <summary>
+        /// The default plot style (gray scale) plots a red line gray (30% of its red: 0.298), a
+        /// black and white one plots it black; the gray scale style plotted it black, the black
+        /// and white one red.
+        /// </summary>
+        [Fact]
+        public void PlotPdfDrawsInTheColourModeOfItsPlotStyle()
+        {
+            DrawingWithALine().ModelSpace.Data.Entities.First.Data.Color = 1;
+            var bw = new PlotStyle("Black", false) { ColorMode = PlotColorMode.BlackAndWhite };
+            var plot = Registered("DALVEREX.DORROTRA.CommandPlotPDF2");
+            var styles = Get<List<PlotStyle>>(plot, "plotstyles");
+            styles.Add(bw);
+            try
+            {
+                Run(plot, Dialog<CommandPlotPDF2>(f => Get<ComboBox>(f, "PlotStylesList").SelectedIndex = 0));
+                Assert.Contains("\n0.298 0.298 0.298 RG", File.ReadAllText(CoreAPI.PathData + @"\plot.pdf"));
+                Run(plot, Dialog<CommandPlotPDF2>(f => { var list = Get<ComboBox>(f, "PlotStylesList"); list.SelectedIndex = list.Items.IndexOf(bw); }));
+                Assert.Contains("\n0 0 0 RG", File.ReadAllText(CoreAPI.PathData + @"\plot.pdf"));
+            }
+            finally { styles.Remove(bw); }
+        }
     }
 }

@@ -237,5 +237,55 @@ namespace Tests.Host
             Assert.Empty(drw.ModelSpace.Data.Entities);
             Assert.Equal(blocks, drw.Blocks.Count);
         }
+
+        /// <summary>
+        /// A pattern hatch lays its pattern from its base point, so a moved hatch shows its pattern
+        /// moved with it (laid from the world origin, the pattern stayed where it was).
+        /// </summary>
+        [Fact]
+        public void PatternHatchMovedCarriesItsPatternWithIt()
+        {
+            string name = HatchPattern.Patterns.Keys.First();
+            var hatch = new EntityHatch(new Region2d(Rect(0, 0, 10, 10)), name, 0.2, 1, new Point2d(5, 5));
+            var before = new List<Line2d>();
+            hatch.GeneratePatternHatch(name, 1, before);
+            hatch.Transform(Matrix2d.CreateTranslation(1, 0.3));
+            var after = new List<Line2d>();
+            hatch.GeneratePatternHatch(name, 1, after);
+            Assert.Equal(before.Count, after.Count);
+            Assert.All(before, l => Assert.Contains(after, m =>
+                m.Start.Distance(new Point2d(l.X1 + 1, l.Y1 + 0.3)) < 1e-6 && m.End.Distance(new Point2d(l.X2 + 1, l.Y2 + 0.3)) < 1e-6));
+        }
+
+        /// <summary>
+        /// A hatch line that only touches a round island runs on past it, whether it touches an arc
+        /// between its ends or where two arcs meet: cross hatched at spacing 2 from the island's
+        /// centre, the lines 2 off it are whole (twice 10 + 10 + 6 + 10 + 10); they ended there.
+        /// </summary>
+        [Fact]
+        public void HatchLineTouchingARoundIslandRunsOnPastIt()
+        {
+            var region = new Region2d(Rect(0, 0, 10, 10));
+            region.AddRaw(Circle(5, 5, 2));
+            var hatch = new EntityHatch(region, HatchStyle.Cross, 0, 2, new Point2d(5, 5));
+            var lines = new List<Line2d>();
+            hatch.GenerateHatch(0, 2, lines);
+            hatch.GenerateHatch(Math.PI / 2, 2, lines);
+            Assert.Equal(92, lines.Sum(l => l.Length), 6);
+        }
+
+        /// <summary>
+        /// A hatch line along an edge of the outline gives no line of no length: the square hatched
+        /// at spacing 1 from its centre has the 9 lines inside it (its bottom edge gave a tenth, a
+        /// dot).
+        /// </summary>
+        [Fact]
+        public void HatchAlongAnEdgeGivesNoLineOfNoLength()
+        {
+            var hatch = new EntityHatch(new Region2d(Rect(0, 0, 10, 10)), HatchStyle.Diagonal, 0, 1, new Point2d(5, 5));
+            var lines = new List<Line2d>();
+            hatch.GenerateHatch(0, 1, lines);
+            Assert.Equal(9, lines.Count);
+        }
     }
 }
