@@ -160,6 +160,48 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void Process3ShowsAMetricMachinesToolDiameterInMillimetres()
+        {
+            // A 1.2 mm tool on a machine with millimetre output (one toggle shown, so the options
+            // window opens): 1.200 mm (it showed 0.0472 in).
+            CutOrderAndScript("(defun on-header () (write \"H\"))\n");
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Name = "M9";
+            mac.OutputUnit = (int)Cam2d2.PostProcess.OutputUnits.Millimeters;
+            mac.ToolDiameter = 1.2;
+            mac.AddCommentsI = 1;
+            string shown = null;
+            Func<bool> ok = () =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "M9");
+                if (form == null) return false;
+                Func<Control, IEnumerable<Control>> all = null;
+                all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+                List<Control> controls = all(form).ToList();
+                int edit = controls.FindIndex(c => c is TextBox);
+                shown = controls[edit].Text + " " + controls[edit + 1].Text;
+                controls.OfType<Button>().First(b => b.Text == LTF.OK).PerformClick();
+                return true;
+            };
+            Record.Exception(() => Run(Registered("Cam2d2.PostProcess.CommandProcess3"), ok));
+            Assert.Equal("1.200 mm", shown);
+        }
+
+        [Fact]
+        public void TheSimulationsZMoveAfterATubeMoveStaysWhereTheTubeMoveWent()
+        {
+            // A tube move to 5, 6, 7, then a Z move to 20: the line ends at 5, 6, 20, its rapid
+            // drawn up from 5, 6, 7 (it went to 100, 0, where the move before the tube move ended).
+            var nodes = new List<SimNode> { new SimSetup(0, 0, 0, 3000, 1500, 3000, 1, 0, 0, false, 0, 10000, 0, 0, 0, 50), new SimRapid(100, 0, 50, 1000, 1000, 0), new SimTubeMove(5, 6, 7, 0, 0, 0, 0), new SimZ(20, 100, 100), new SimInfoText("N1") };
+            var curves = new List<devDept.Eyeshot.Entities.Entity>();
+            Point3d initial, origin, caxisorigin;
+            Vector3d caxisdir;
+            var line = Cam2d2.Sim3d2.SimNodeParser.Load(nodes, out initial, out origin, out caxisorigin, out caxisdir, new List<devDept.Eyeshot.Entities.Entity>(), curves).Single();
+            Assert.Equal("5,6,20", line.Pos.ToString());
+            Assert.Equal("5, 6, 20", ((devDept.Eyeshot.Entities.Line)curves.Last()).EndPoint.ToString());
+        }
+
+        [Fact]
         public void MultiProcessPostProcessesEachSelectedCutOrder()
         {
             LinkListNode<Entity> order = CutOrderAndScript("(defun on-header () (write \"H\"))\n");

@@ -44,7 +44,7 @@ namespace Cam2d2.PostProcess
 
             bool machineModeIsImperial = PostProcessorAbstract.ComputeIfOutputModeIsImperial(drawing1, machine);
 
-            ProcessUserOptions UserOption = GetUserOptions(material, machine, machineModeIsImperial);
+            ProcessUserOptions UserOption = GetUserOptions(material, machine, !machineModeIsImperial);
 
             // The post processor is built before the user has answered, so the null check below
             // only runs after it exists.
@@ -102,8 +102,7 @@ namespace Cam2d2.PostProcess
         }
 
         /// <summary>
-        /// The metric parameter gets the value named machineModeIsImperial from the caller, so the
-        /// unit sense here is the reverse of that name. Returns null on cancel.
+        /// Returns null on cancel.
         /// </summary>
         private ProcessUserOptions GetUserOptions(Material2 material, Machine2 machine, bool metric)
         {

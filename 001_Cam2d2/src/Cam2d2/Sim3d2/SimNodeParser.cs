@@ -172,9 +172,10 @@ namespace Cam2d2.Sim3d2{
 
                     SimTubeMove simTubeMove = node as SimTubeMove;
 
-                    // A tube move sets the rotation and the drawing start point but adds no
+                    // A tube move sets the rotation and the tool position but adds no
                     // geometry. It adds pause only when its SimTime is positive.
                     c = simTubeMove.TubeAngleAbs;
+                    toolx = simTubeMove.X; tooly = simTubeMove.Y; toolz = simTubeMove.Z;
 
 
                     if (pauseTime < 0) pauseTime = 0;
