@@ -166,6 +166,8 @@ namespace Tests.Host
             // window opens): 1.200 mm (it showed 0.0472 in).
             CutOrderAndScript("(defun on-header () (write \"H\"))\n");
             Machine2 mac = CamAPI.Variables.Mac2;
+            int unit = mac.OutputUnit, comments = mac.AddCommentsI;
+            double diameter = mac.ToolDiameter;
             mac.Name = "M9";
             mac.OutputUnit = (int)Cam2d2.PostProcess.OutputUnits.Millimeters;
             mac.ToolDiameter = 1.2;
@@ -184,6 +186,7 @@ namespace Tests.Host
                 return true;
             };
             Record.Exception(() => Run(Registered("Cam2d2.PostProcess.CommandProcess3"), ok));
+            mac.OutputUnit = unit; mac.AddCommentsI = comments; mac.ToolDiameter = diameter;
             Assert.Equal("1.200 mm", shown);
         }
 
@@ -192,6 +195,7 @@ namespace Tests.Host
         {
             // A tube move to 5, 6, 7, then a Z move to 20: the line ends at 5, 6, 20, its rapid
             // drawn up from 5, 6, 7 (it went to 100, 0, where the move before the tube move ended).
+            NewCamDrawing();
             var nodes = new List<SimNode> { new SimSetup(0, 0, 0, 3000, 1500, 3000, 1, 0, 0, false, 0, 10000, 0, 0, 0, 50), new SimRapid(100, 0, 50, 1000, 1000, 0), new SimTubeMove(5, 6, 7, 0, 0, 0, 0), new SimZ(20, 100, 100), new SimInfoText("N1") };
             var curves = new List<devDept.Eyeshot.Entities.Entity>();
             Point3d initial, origin, caxisorigin;
