@@ -16,7 +16,7 @@ namespace Tests.Host
     /// <summary>
     /// The CAM commands no other class names (taper and ramping marks, sheet drawings, the part
     /// browser, the laser's HPGL, scripts, imports, the sheet table, the post-processing
-    /// commands, the machine and material dialog, the quality clone) as the program runs them,
+    /// commands, the machine and material dialog, the quality clone, quick cut) as the program runs them,
     /// and the machine and material settings the LISP post-processor reads.
     /// </summary>
     [Collection("Program")]
@@ -373,6 +373,66 @@ namespace Tests.Host
             }), Key(Keys.Enter));
             Extents2d outline = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Single().Extents;
             Assert.Equal("100 50", Math.Round(outline.Width, 6) + " " + Math.Round(outline.Height, 6));
+        }
+
+        static object Call(object o, string method, params object[] args) => o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+
+        /// <summary>
+        /// Quick cut's form (tool 2 wide) in contour mode, and its step just behind the licence
+        /// check run on what the drawing holds: the void part it made, or null.
+        /// </summary>
+        static EntityPart Quick(string step, Action<QuickForm> set, params Func<bool>[] steps)
+        {
+            object cmd = Command("CommandQuick");
+            var qf = new QuickForm(2);
+            qf.ModeCombo.SelectedIndex = 1;
+            set(qf);
+            var args = new object[] { qf, Call(cmd, "CollectGeometries"), new Set<LinkListNode<Entity>>(), null, "" };
+            Run(new Behind(() => Call(cmd, step, args)), steps);
+            return (EntityPart)args[3];
+        }
+
+        [Fact]
+        public void QuickContoursOfAPartLeftApartAreCutAsTheVoidPartsOwnCopies()
+        {
+            NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            EntityPart voidpart = Quick("DoMultiSlit", f => ((CheckBox)f.GetType().GetField("cbMulti", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f)).Checked = true,
+                Later(Pick(-10, -10)), Pick(110, 60), Key(Keys.Enter));
+            // The outline is copied to the void part's other objects and cut there in full.
+            PrepCut cut = voidpart.Part.Operations.OfType<PrepCut>().Single();
+            Assert.Equal(CuttingSource.OtherObject, cut.Source);
+            Assert.Equal(300, cut.GetPoly().Length, 6);
+        }
+
+        [Fact]
+        public void QuickCompensatedContourOfAPartCutsOutsideItsOutline()
+        {
+            NewCamDrawing();
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            // From (50, 0) to (100, 25) over the bottom right corner: forward round the outline.
+            Quick("DoSingleContour", f => { f.Compensated.Checked = true; f.ConnectPart.Checked = true; }, Pick(50, 1), Pick(100, 25), Pick(100, 10));
+            PrepCut cut = All<EntityPart>(CoreAPI.CurrentDrawing).Single().Part.Operations.OfType<PrepCut>().Single();
+            Poly2d lin, lout;
+            Extents2d path = cut.Cutting(out lin, out lout, 1, 1).ToPoly().Extents;
+            // A tool of radius 1 runs 1 below the bottom edge and 1 right of the right edge.
+            Assert.Equal(-1, path.Bottom, 6);
+            Assert.Equal(101, path.Right, 6);
+        }
+
+        [Fact]
+        public void QuickContourCompensatedOnThePickedSideLeadsInFromThatSide()
+        {
+            NewCamDrawing();
+            CoreAPI.AddEntity(CoreAPI.CurrentDrawing, new EntityPoly(Rect(0, 0, 100, 50)));
+            // Forward from (50, 0) to (100, 25), the tool outside the rectangle (below its bottom edge).
+            EntityPart voidpart = Quick("DoSingleContour", f => f.Compensated.Checked = true, Pick(50, 1), Pick(100, 25), Pick(100, 10), Pick(50, -10));
+            PrepCut cut = voidpart.Part.Operations.OfType<PrepCut>().Single();
+            Poly2d lin, lout;
+            cut.Cutting(out lin, out lout, 1, 1);
+            // The lead in, as long as the tool is wide, starts 2 below the start point.
+            Assert.Equal(50, lin.Start.x, 6);
+            Assert.Equal(-2, lin.Start.y, 6);
         }
     }
 }

@@ -350,11 +350,11 @@ namespace Cam2d2
 					// direction and is not asked for.
 					if(qf.ConnectPart.Checked && qg.source == CuttingSource.Contour)
 					{
-						comp = (backward ? Compensation.ToolOnRight : Compensation.ToolOnLeft);
+						comp = (backward ? Compensation.ToolOnLeft : Compensation.ToolOnRight);
 					}
 					else
 					{
-						Compensation cExpective = (backward ? Compensation.ToolOnRight : Compensation.ToolOnLeft);
+						Compensation cExpective = (backward ? Compensation.ToolOnLeft : Compensation.ToolOnRight);
 						comp = SelectCompensation(qg, backward, pickpar, length);
 						// If the picked side is not the one the direction implies, the automatic
 						// leads are flipped again so they sit on the tool's side. Leads placed
@@ -876,7 +876,7 @@ namespace Cam2d2
 								overcut = 0;
 						}
 					}
-					PrepCut fuse = new PrepCut(host.Part.Part, current.source, idxInPart, start, len, lead, Compensation.Off, ad.ajm.swl());
+					PrepCut fuse = new PrepCut(host.Part.Part, needcreatevoidpart ? CuttingSource.OtherObject : current.source, idxInPart, start, len, lead, Compensation.Off, ad.ajm.swl());
 					fuse.Attribute = attr;
 					fuse.RampingLength = overcut;
 					host.Part.OperationsAdd(fuse);
