@@ -266,6 +266,35 @@ namespace Tests.Host
             Assert.Same(part, All<EntityPart>(drw).Single());
         }
 
+        [Fact]
+        public void EditPartRapidInsertsThePickedWayBeforeTheChosenCut()
+        {
+            // Past the licence check: the form's Rapid on the second cut of a part placed at (200, 0).
+            Drawing drw = NewCamDrawing();
+            var outline = new Region2d { Rect(0, 0, 100, 50), Circle(50, 25, 10) };
+            var def = new PartDef(outline.NormalizeSplit()[0], "P1", 1, 0, 0);
+            LinkListNode<Entity> node = drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(200, 0)));
+            var part = (EntityPart)node.Data;
+            foreach (int i in new[] { 1, 0 })
+                part.Part.OperationsAdd(new PrepCut(def, CuttingSource.Contour, i, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            var cmd = new CommandEditPart();
+            var shared = new CommandEditPart.SharedVariables { EditedPart = part, entity = node, SelectedGroup = 1 };
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(CommandEditPart).GetField("shared", any).SetValue(cmd, shared);
+            using (var form = new EditPartForm(shared, drw))
+            {
+                form.Show();
+                // A way point above the part, then Enter: the rapid runs from the hole's end over it to the outline's start.
+                Run(new Behind(() => typeof(CommandEditPart).GetMethod("DefineRapid", any).Invoke(cmd, new object[] { form })), Pick(250, 80), Key(Keys.Enter));
+            }
+            var rapid = (PrepRapid)shared.EditedPart.Part.OperationsGet(1);
+            Assert.Equal(3, shared.EditedPart.Part.OperationsCount);
+            // Kept in the part's own coordinates.
+            Assert.Equal(1, rapid.Points.NodeCount);
+            Assert.Equal(50, rapid.Points[0].x, 6);
+            Assert.Equal(80, rapid.Points[0].y, 6);
+        }
+
         /// <summary>
         /// The cost needs the post-processor's run, which stops at its hidden (empty) strings (a text
         /// replace of an empty string): the run gets as far as the post-processor's questions.

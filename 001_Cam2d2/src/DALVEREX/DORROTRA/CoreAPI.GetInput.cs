@@ -366,7 +366,8 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// A point, or one of the caller's options (chosen: then OK with no point); snap tells how
+        /// A point, or one of the caller's options (chosen: then OK with no point), or Default (the
+        /// default point, when given; else no point, as the callers take it); snap tells how
         /// the point was snapped.
         /// </summary>
         public static InputResult GetPoint(out Point2d pt, Point2d defaultpoint, string prompt, PaintDelegate paint, Point2d basept,
@@ -394,11 +395,7 @@ namespace DALVEREX.DORROTRA
                 EchoLine("");
             }
             else
-            {
                 EchoLine("");
-                if (res == InputResult.Default)
-                    res = InputResult.Cancel;
-            }
             return res;
         }
     }
