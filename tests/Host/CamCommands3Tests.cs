@@ -281,6 +281,7 @@ namespace Tests.Host
             var shared = new CommandEditPart.SharedVariables { EditedPart = part, entity = node, SelectedGroup = 1 };
             const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
             typeof(CommandEditPart).GetField("shared", any).SetValue(cmd, shared);
+            ProgramFixture.FreshSettings();
             using (var form = new EditPartForm(shared, drw))
             {
                 form.Show();
@@ -293,6 +294,40 @@ namespace Tests.Host
             Assert.Equal(1, rapid.Points.NodeCount);
             Assert.Equal(50, rapid.Points[0].x, 6);
             Assert.Equal(80, rapid.Points[0].y, 6);
+        }
+
+        [Fact]
+        public void EditPartRapidBeforeTheChosenCutTakesTheNewWayFromTheZeroPoint()
+        {
+            // Past the licence check: the form's Rapid on the cut that a rapid leads to, first in a part placed at (200, 0).
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = drw.AddEntity(new EntityPart(new PartDef(new Region2d { Rect(0, 0, 100, 50) }, "P1", 1, 0, 0), Matrix2d.CreateTranslation(200, 0)));
+            var part = (EntityPart)node.Data;
+            var old = new PrepRapid(part.Part.Part);
+            old.Points.Add(new Point2d(50, 80));
+            part.Part.OperationsAdd(old);
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            var cmd = new CommandEditPart();
+            var shared = new CommandEditPart.SharedVariables { EditedPart = part, entity = node, SelectedGroup = 1 };
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(CommandEditPart).GetField("shared", any).SetValue(cmd, shared);
+            Point2d from = null;
+            ProgramFixture.FreshSettings();
+            using (var form = new EditPartForm(shared, drw))
+            {
+                form.Show();
+                Func<bool> pick = Pick(240, 90);
+                Run(new Behind(() => typeof(CommandEditPart).GetMethod("DefineRapid", any).Invoke(cmd, new object[] { form })),
+                    () => { from = new Point2d(drw.Variables.LastPoint); return pick(); }, Key(Keys.Enter));
+            }
+            // The way starts at the part's zero point (its corner, at 200, 0), and replaces the rapid's.
+            Assert.Equal(200, from.x, 6);
+            Assert.Equal(0, from.y, 6);
+            Assert.Equal(2, shared.EditedPart.Part.OperationsCount);
+            Poly2d way = ((PrepRapid)shared.EditedPart.Part.OperationsGet(0)).Points;
+            Assert.Equal(1, way.NodeCount);
+            Assert.Equal(40, way[0].x, 6);
+            Assert.Equal(90, way[0].y, 6);
         }
 
         /// <summary>

@@ -1114,9 +1114,9 @@ namespace Cam2d2
 					rapid = new PrepRapid(shared.EditedPart.Part.Part);
 					inserted = true;
 				}
-				else if (form.GroupList.Items[idx2] is PrepRapid)
+				else if (shared.EditedPart.Part.OperationsGet(idx2) is PrepRapid)
 				{
-					rapid = form.GroupList.Items[idx2] as PrepRapid;
+					rapid = shared.EditedPart.Part.OperationsGet(idx2) as PrepRapid;
 					idx = idx2;
 				}
 				else
@@ -1133,7 +1133,7 @@ namespace Cam2d2
 	
 			Point2d startpos;
 			if (startidx < 0)
-				startpos = new Point2d(shared.EditedPart.ZeroPoint);
+				startpos = new Point2d(shared.EditedPart.Part.Part.ZeroPoint);
 			else
 				startpos = new Point2d(shared.EditedPart.Part.OperationsGet(startidx).CutEnd);
 			startpos.Transform(shared.EditedPart.Matrix);
