@@ -9282,10 +9282,12 @@ namespace DALVEREX.Genamo
 
 		/// <summary>
 		/// As IsOuterCorner at the node found at length parameter t (false between nodes); the
-		/// outside is taken from the polygon's own direction.
+		/// outside is taken from the polygon's own direction. A closed polygon goes round: 1.25 is 0.25.
 		/// </summary>
 		public bool IsOuterCornerAtParam(double t, double angle)
 		{
+			if (Closed)
+				t -= Math.Floor(t);
 			double[] cum = CumulativeLengths();
 			double total = cum[cum.Length - 1], l = t * total;
 			for (int i = 0; i < cum.Length; i++)

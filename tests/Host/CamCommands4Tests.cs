@@ -434,5 +434,19 @@ namespace Tests.Host
             Assert.Equal(50, lin.Start.x, 6);
             Assert.Equal(-2, lin.Start.y, 6);
         }
+
+        [Fact]
+        public void QuickContourEndingAtACornerPastItsStartLeadsOutAlongTheEdge()
+        {
+            NewCamDrawing();
+            CoreAPI.AddEntity(CoreAPI.CurrentDrawing, new EntityPoly(Rect(0, 0, 100, 50)));
+            // From (50, 50) forward over the left edge to the corner (100, 0), past the rectangle's start (0, 0).
+            EntityPart voidpart = Quick("DoSingleContour", f => { }, Pick(50, 51), Pick(100, -1), Pick(0, 25));
+            Poly2d lin, lout;
+            voidpart.Part.Operations.OfType<PrepCut>().Single().Cutting(out lin, out lout, 1, 1);
+            // At an outer corner the lead out (2 long) runs on along the last edge.
+            Assert.Equal(102, lout.End.x, 6);
+            Assert.Equal(0, lout.End.y, 6);
+        }
     }
 }
