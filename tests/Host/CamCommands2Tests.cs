@@ -250,6 +250,30 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TubeHoleIsCutInTheWallAtItsAngleNotInTheWallAcross()
+        {
+            NewCamDrawing();
+            var tube = new Cam2d2.Tube.EntityTube(Circle(0, 0, 10), 200, Point2d.Origo);
+            var hole = new Cam2d2.Tube.TubeFeatureCircularHole(3, 50, Math.PI / 2, 0, 0, 0, 0);
+            List<Cam2d2.Tube.FeatureGeometry> cut = hole.GetGeometry(tube, new Cam2d2.Tube.Tube3d(tube, true), out _, Cam2d2.Tube.GeometryFlags.None, 0);
+            Assert.All(cut, g => Assert.InRange(g.Start.y, 9.5, 10));
+            Assert.Equal(47, cut.Min(g => g.Start.z), 2);
+            Assert.Equal(53, cut.Max(g => g.Start.z), 2);
+        }
+
+        [Fact]
+        public void TubeTurnedAQuarterByTheMachineHasTheExtentsOfItsTurnedOutline()
+        {
+            NewCamDrawing();
+            var tube = new Cam2d2.Tube.EntityTube(Rect(-20, -4, 40, 20), 200, Point2d.Origo);
+            typeof(Cam2d2.Tube.EntityTube).GetField("cachedTubeDir", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tube, 1);
+            Extents2d ext = tube.Extents;
+            Assert.Equal(-16, ext.Left, 6);
+            Assert.Equal(4, ext.Right, 6);
+            Assert.Equal(200, ext.Top, 6);
+        }
+
+        [Fact]
         public void LispMaterialBoolVariableIsSetByAnyNonNilValueAndReadAsT()
         {
             NewCamDrawing();

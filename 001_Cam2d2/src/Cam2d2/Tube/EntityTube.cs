@@ -132,13 +132,13 @@ namespace Cam2d2.Tube
                 // DirectDraw, so extents follow the direction seen at the last draw.
                 switch (cachedTubeDir) {
                     case 1: // Y verticaal
-                        ext = new Extents2d(min, 0, max, Length);
+                        ext = new Extents2d(-max, 0, -min, Length);
                         break;
                     case 2: // -Y verticaal
                         ext = new Extents2d(-Length, -max, 0, -min);
                         break;
                     case 3: // -X verticaal
-                        ext = new Extents2d(-max, -Length, -min, 0);
+                        ext = new Extents2d(min, -Length, max, 0);
                         break;
                     default: // X horisontaal
                         ext = new Extents2d(0, min, Length, max);

@@ -293,12 +293,12 @@ namespace Cam2d2.Tube
             var pickgeom = Util.Join3d(geom, tt.Start, epsilon + 0.000000001);
 
             // The sweep can cross the tube more than once, for example through both walls; the
-            // piece closest to the sweep end is kept.
+            // piece closest to the sweep start, the hole's place at Angle and Pos, is kept.
             if (pickgeom.Count > 1)
             {
                 int takegeom = 0;
 
-                var endd = tt.End;
+                var endd = tt.Start;
 
                 var far = Util.Distance(endd, pickgeom[0]);
 
