@@ -10130,7 +10130,16 @@ namespace DALVEREX.Genamo
             Closed = p.Closed;
         }
 
-        public Point3d this[int i] { get { return Points[i]; } set { Points[i] = value; } }
+        /// <summary>
+        /// The index wraps round as Poly2d's: -1 is the last node, NodeCount the first.
+        /// </summary>
+        public Point3d this[int i] { get { return Points[Wrap(i)]; } set { Points[Wrap(i)] = value; } }
+
+        private int Wrap(int i)
+        {
+            int n = Points.Count;
+            return n > 0 ? ((i % n) + n) % n : i;
+        }
 
         public int NodeCount { get { return Points.Count; } }
 

@@ -274,6 +274,17 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TubeHoleChamferRunsItsDepthTimesTheTangentOfItsAngleOutsideTheCut()
+        {
+            NewCamDrawing();
+            var tube = new Cam2d2.Tube.EntityTube(Circle(0, 0, 50), 200, Point2d.Origo);
+            var hole = new Cam2d2.Tube.TubeFeatureCircularHole(3, 50, 0, 0, 0, 0, 0) { ChamferDepth = 1, ChamferAngle = Math.PI / 4 };
+            hole.GetChamferGeometry(tube, new Cam2d2.Tube.Tube3d(tube, true), out List<Line3d> dirs, out List<Cam2d2.Tube.FeatureGeometry> cut, -0.5, Cam2d2.Tube.GeometryFlags.ToolOffset);
+            Assert.Equal(cut.Count + 1, dirs.Count);
+            Assert.All(cut, g => Assert.Equal(3.5, Math.Sqrt(g.Start.y * g.Start.y + (g.Start.z - 50) * (g.Start.z - 50)), 2));
+        }
+
+        [Fact]
         public void LispMaterialBoolVariableIsSetByAnyNonNilValueAndReadAsT()
         {
             NewCamDrawing();
