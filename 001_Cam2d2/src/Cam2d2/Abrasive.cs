@@ -520,13 +520,13 @@ namespace Cam2d2
             // perpendicular to the direction there. The distance from that point to the corner is
             // the overlap each edge loses.
             if (a2.Linear)
-                pos1 = ins.Polar((double)(a2.Start.Angle(a2.End) - Math.PI * 0.5), loff);
+                pos1 = ins.Polar((double)(a2.Start.Angle(a2.End) - Math.PI * 0.5), -loff);
             else
-                pos1 = ins.Polar((double)(a2.Tangent(ins) - Math.PI * 0.5), loff);
+                pos1 = ins.Polar((double)(a2.Tangent(ins) - Math.PI * 0.5), -loff);
             if (b2.Linear)
-                pos2 = ins.Polar((double)(b2.Start.Angle(b2.End) - Math.PI * 0.5), loff);
+                pos2 = ins.Polar((double)(b2.Start.Angle(b2.End) - Math.PI * 0.5), -loff);
             else
-                pos2 = ins.Polar((double)(b2.Tangent(ins) - Math.PI * 0.5), loff);
+                pos2 = ins.Polar((double)(b2.Tangent(ins) - Math.PI * 0.5), -loff);
             a.SetStart(pos1);
             b.SetEnd(pos2);
             e1.EndDist = (double)(a.Length);
