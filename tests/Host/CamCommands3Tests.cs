@@ -302,5 +302,32 @@ namespace Tests.Host
             Assert.Equal(1, e1.EndDist, 6);
             Assert.Equal(1, e2.StartDist, 6);
         }
+
+        /// <summary>
+        /// The waterjet feed plan of a 100 x 50 rectangle cut with the tool on the left (radius 1,
+        /// feeds 200 to 1000 in 4 steps over 40): the first edge loses one radius at its far corner
+        /// and ramps up and down like the opposite edge (its corner loss was taken from the last
+        /// edge, whose offset crosses it at its start: 99, so it stayed at 200).
+        /// </summary>
+        [Fact]
+        public void WaterjetFeedsRampOnTheFirstEdgeOfACompensatedOutline()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Type = MachineType.WATER;
+            mac.SpeedMaxCutting = 100000;
+            mac.SpeedMinCutting = mac.MaxToolDiameter = mac.ToolDiameter = 0;
+            mac.InternalToolCompensationI = 1;
+            MaterialThickness t = mat.SelectedThickness;
+            t.WaterHighSpeed = 1000;
+            t.WaterLowSpeed = 200;
+            t.WaterSteps = 4;
+            t.WaterAccDist = t.WaterDecDist = 40;
+            var first = Abrasive2.Calculate(new PartPoly(Rect(0, 0, 100, 50)), Side.Left, 1, mat, mac, false, BevelMode.None, false, Quality.None, false)
+                .Where(r => r.Original == 0).ToList();
+            Assert.Equal(new double[] { 200, 400, 600, 800, 1000, 800, 600, 400, 200 }, first.Select(r => r.Feed));
+            Assert.Equal(59, first[4].Seg.End.x, 6);
+        }
     }
 }

@@ -2150,8 +2150,8 @@ namespace Cam2d2
 
         /// <summary>
         /// Only when internal tool compensation is on, this finds how much of each edge end is used
-        /// up by offset intersections with later edges. The outer ends of the first and last edges
-        /// get the tool diameter.
+        /// up by the offset intersection with the next edge of some length. The outer ends of the
+        /// first and last edges get the tool diameter.
         /// </summary>
         void CalcIntersectionDist()
         {
@@ -2169,6 +2169,7 @@ namespace Cam2d2
                         if (this.Nodes[j].Seg.Length >= 0.000001)
                         {
                             this.IntersectDist(this.Nodes[i - 1], this.Nodes[j]);
+                            break;
                         }
                     }
                 }
