@@ -329,5 +329,25 @@ namespace Tests.Host
             Assert.Equal(new double[] { 200, 400, 600, 800, 1000, 800, 600, 400, 200 }, first.Select(r => r.Feed));
             Assert.Equal(59, first[4].Seg.End.x, 6);
         }
+
+        /// <summary>
+        /// The speeds dialog of a waterjet card whose taper is the fixed angle 10 degrees shows
+        /// that angle as its TAC (the taper is the kerf's width difference, 2 t tan 10: each side
+        /// leans by half of it; half the arctangent of the whole gave 9.71).
+        /// </summary>
+        [Fact]
+        public void SpeedsDialogShowsTheCardsFixedTaperAngle()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Type = MachineType.AWJ;
+            mac.ClampTAC = false;
+            mat.SelectedThickness.AWJFixedTAC = true;
+            mat.SelectedThickness.AWJFixedTACAngle = 10;
+            double shown = double.NaN;
+            Run(new Behind(() => EditSpeedsForm.Apply(mat, mac, true)), Dialog<EditSpeedsForm>(f => shown = Get<UniEdit>(f, "XRoughTAC").Value, DialogResult.Cancel));
+            Assert.Equal(10, shown, 6);
+        }
     }
 }

@@ -134,10 +134,10 @@ namespace Cam2d2
             this.PopulateEdits();
         }
         /// <summary>
-        /// Turns the tac value from fm.TVL into the angle shown in the TAC editors. The angle is
-        /// half the arctangent of tac divided by thickness, in degrees, with the sign flipped.
-        /// Example: thickness 10 and tac 1 give atan(0.1) = 0.0997 rad, halved to 0.0498 rad, which
-        /// is 2.86° and is shown as -2.86.
+        /// Turns the tac value from fm.TVL into the angle shown in the TAC editors. tac is the
+        /// width difference of the kerf, so each side leans by half of it: the angle is the
+        /// arctangent of half tac over the thickness, in degrees, with the sign flipped.
+        /// Example: thickness 10 and tac 1 give atan(0.05), 2.86°, shown as -2.86.
         /// </summary>
         private double TACAngle(double tac)
         {
@@ -150,7 +150,7 @@ namespace Cam2d2
             // A ratio within 1e-6 of zero is shown as exactly 0, so the display never reads "-0".
             if (Math.Abs(vt) <= 1.0e-6)
                 return 0.0;
-            return -Math.Atan(vt) * 0.5 * 180.0 / Math.PI;
+            return -Math.Atan(vt * 0.5) * 180.0 / Math.PI;
         }
         /// <summary>
         /// Writes every editor from the thickness's stored factors. Speeds come from the Abrasive
