@@ -347,5 +347,71 @@ namespace Tests.Host
             Assert.True(asked);
             Assert.False(shown);
         }
+
+        /// <summary>
+        /// The abrasive feed plan of a left turn cut with the tool on the left (radius 1): the two
+        /// offset edges overlap in the corner by one radius on each side (the point found on the
+        /// offset was taken back to the path the wrong way, a further radius off it).
+        /// </summary>
+        [Fact]
+        public void AbrasiveCornerOverlapIsOneToolRadiusOnEachEdge()
+        {
+            NewCamDrawing();
+            var e1 = new AbrEdge(new Arc2d(new Point2d(0, 0), new Point2d(100, 0), 0), Quality.Medium, Compensation.ToolOnLeft, 10, 10, 0);
+            var e2 = new AbrEdge(new Arc2d(new Point2d(100, 0), new Point2d(100, 100), 0), Quality.Medium, Compensation.ToolOnLeft, 10, 10, 1);
+            var edges = new LinkList<AbrEdge>();
+            edges.AddLast(e1);
+            edges.AddLast(e2);
+            new Abrasive(CamAPI.Variables.Mat2, CamAPI.Variables.Mac2) { Offset = 1 }.Calculate(edges);
+            Assert.Equal(1, e1.EndDist, 6);
+            Assert.Equal(1, e2.StartDist, 6);
+        }
+
+        /// <summary>
+        /// The waterjet feed plan of a 100 x 50 rectangle cut with the tool on the left (radius 1,
+        /// feeds 200 to 1000 in 4 steps over 40): the first edge loses one radius at its far corner
+        /// and ramps up and down like the opposite edge (its corner loss was taken from the last
+        /// edge, whose offset crosses it at its start: 99, so it stayed at 200).
+        /// </summary>
+        [Fact]
+        public void WaterjetFeedsRampOnTheFirstEdgeOfACompensatedOutline()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Type = MachineType.WATER;
+            mac.SpeedMaxCutting = 100000;
+            mac.SpeedMinCutting = mac.MaxToolDiameter = mac.ToolDiameter = 0;
+            mac.InternalToolCompensationI = 1;
+            MaterialThickness t = mat.SelectedThickness;
+            t.WaterHighSpeed = 1000;
+            t.WaterLowSpeed = 200;
+            t.WaterSteps = 4;
+            t.WaterAccDist = t.WaterDecDist = 40;
+            var first = Abrasive2.Calculate(new PartPoly(Rect(0, 0, 100, 50)), Side.Left, 1, mat, mac, false, BevelMode.None, false, Quality.None, false)
+                .Where(r => r.Original == 0).ToList();
+            Assert.Equal(new double[] { 200, 400, 600, 800, 1000, 800, 600, 400, 200 }, first.Select(r => r.Feed));
+            Assert.Equal(59, first[4].Seg.End.x, 6);
+        }
+
+        /// <summary>
+        /// The speeds dialog of a waterjet card whose taper is the fixed angle 10 degrees shows
+        /// that angle as its TAC (the taper is the kerf's width difference, 2 t tan 10: each side
+        /// leans by half of it; half the arctangent of the whole gave 9.71).
+        /// </summary>
+        [Fact]
+        public void SpeedsDialogShowsTheCardsFixedTaperAngle()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Type = MachineType.AWJ;
+            mac.ClampTAC = false;
+            mat.SelectedThickness.AWJFixedTAC = true;
+            mat.SelectedThickness.AWJFixedTACAngle = 10;
+            double shown = double.NaN;
+            Run(new Behind(() => EditSpeedsForm.Apply(mat, mac, true)), Dialog<EditSpeedsForm>(f => shown = Get<UniEdit>(f, "XRoughTAC").Value, DialogResult.Cancel));
+            Assert.Equal(10, shown, 6);
+        }
     }
 }
