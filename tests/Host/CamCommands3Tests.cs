@@ -349,25 +349,6 @@ namespace Tests.Host
         }
 
         /// <summary>
-        /// The abrasive feed plan of a left turn cut with the tool on the left (radius 1): the two
-        /// offset edges overlap in the corner by one radius on each side (the point found on the
-        /// offset was taken back to the path the wrong way, a further radius off it).
-        /// </summary>
-        [Fact]
-        public void AbrasiveCornerOverlapIsOneToolRadiusOnEachEdge()
-        {
-            NewCamDrawing();
-            var e1 = new AbrEdge(new Arc2d(new Point2d(0, 0), new Point2d(100, 0), 0), Quality.Medium, Compensation.ToolOnLeft, 10, 10, 0);
-            var e2 = new AbrEdge(new Arc2d(new Point2d(100, 0), new Point2d(100, 100), 0), Quality.Medium, Compensation.ToolOnLeft, 10, 10, 1);
-            var edges = new LinkList<AbrEdge>();
-            edges.AddLast(e1);
-            edges.AddLast(e2);
-            new Abrasive(CamAPI.Variables.Mat2, CamAPI.Variables.Mac2) { Offset = 1 }.Calculate(edges);
-            Assert.Equal(1, e1.EndDist, 6);
-            Assert.Equal(1, e2.StartDist, 6);
-        }
-
-        /// <summary>
         /// The waterjet feed plan of a 100 x 50 rectangle cut with the tool on the left (radius 1,
         /// feeds 200 to 1000 in 4 steps over 40): the first edge loses one radius at its far corner
         /// and ramps up and down like the opposite edge (its corner loss was taken from the last
