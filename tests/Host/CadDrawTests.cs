@@ -127,6 +127,20 @@ namespace Tests.Host
             Assert.Equal(5, a.Radius, 6);
         }
 
+        /// <summary>
+        /// A direction pointing away from the end gives the straight edge: from (0,0) to (10,0) at
+        /// 180 degrees it had a bulge of rounding size (radius 2e16, its midpoint at (1.25,0)).
+        /// </summary>
+        [Fact]
+        public void ArcStartEndDirectionAwayFromTheEndGivesTheStraightEdge()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandArcSED"), P(0, 0), P(10, 0), P(-5, 0));
+            Arc2d a = All<EntityArc>(drw).Single().Arc;
+            Assert.True(a.Linear);
+            Assert.Equal(5, a.MidPoint.x, 6);
+        }
+
         [Fact]
         public void ArcStartEndRadiusRaisesASmallRadiusToHalfTheChord()
         {

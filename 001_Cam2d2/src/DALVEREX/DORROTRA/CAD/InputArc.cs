@@ -329,9 +329,10 @@ namespace DALVEREX.DORROTRA.CAD
                         new EntityArc(Arc2d.CreateSED(sp, ep, angle)).DirectDraw(s.GetPainter(), CoreAPI.CurrentDrawing.CreateRegenData(), DirectDrawMode.Normal, CoreAPI.CurrentDrawing);
                     }) == InputResult.OK)
                     {
-                        // The same substitution as the preview, applied to the committed angle.
+                        // The same substitution as the preview, applied to the committed angle: the
+                        // direction toward the end itself, so the edge is exactly straight.
                         if(Calc.AngleEquals(ang,tan0,1e-6))
-                            ang = tan0+ Math.PI;
+                            ang = sp.Angle(ep);
                         arc = Arc2d.CreateSED(sp, ep, ang);
                         return InputResult.OK;
                     }
