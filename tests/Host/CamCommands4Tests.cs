@@ -143,6 +143,36 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void BumpAlignTurnsTheTiltedPartBackParallelToTheEdgeItCrosses()
+        {
+            // The bump input's Align (CommandBump past its licence check): a 40 square tilted 0.1
+            // rad counter-clockwise, its corner dipped over part A's top edge, turns 0.1 back
+            // (or by a quarter turn less 0.1 the other way), so its sides lie along A's edges.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            Poly2d square = Rect(-320, -20, 40, 40);
+            square.Rotate(0.1, new Point2d(-300, 0));
+            LinkListNode<Entity> b = CamAPI.CreatePart(square, 1, "SQ");
+            var bump = (InputPoint)System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Cam2d2.InputBump"), drw, new List<LinkListNode<Entity>> { b }, false, 0, 0.0);
+            Program.MainForm.MouseWorldPos = new Point2d(50, 60);
+            bump.OnCmdOption(new CmdOption("Align", "", null, CommandOptionFlag.RightMenu, null));
+            Assert.Equal(0, Math.IEEERemainder(Get<double>(bump, "rot") + 0.1, Math.PI / 2), 6);
+        }
+
+        [Fact]
+        public void BumpCountsAPlacementOfTwoPartsOnceAndItsUndoTakesItBack()
+        {
+            // Two parts (5 of each wanted) bumped as one: one pick places the pair, 1 of 5; undone, 0.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> p1 = CamAPI.CreatePart(Rect(-300, 0, 40, 40), 5, "P1"), p2 = CamAPI.CreatePart(Rect(-250, 0, 40, 40), 5, "P2");
+            var bump = (InputPoint)System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Cam2d2.InputBump"), drw, new List<LinkListNode<Entity>> { p1, p2 }, false, 0, 0.0);
+            Run(new Behind(() => { while (bump.Activate() == InputResult.OK) ; }), Pick(500, 500));
+            Assert.EndsWith("; 1/5", CoreAPI.TemporaryInfoText);
+            bump.OnCmdOption(new CmdOption("Undo", "", null, CommandOptionFlag.RightMenu, null));
+            Assert.EndsWith("; 0/5", CoreAPI.TemporaryInfoText);
+        }
+
+        [Fact]
         public void StretchPartLeavesNoGripMarksWhenItsWindowIsCancelled()
         {
             // The command's work past its licence check: the grips of the parts are shown as

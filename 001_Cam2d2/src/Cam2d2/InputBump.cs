@@ -449,11 +449,11 @@ namespace Cam2d2 {
 			if(minangle >= 2 * Math.PI && minangle2 >= 2 * Math.PI)
 				return false;
 			double res = minangle;
-			// 2π − minangle2 turns by minangle2 the other way round. Example: minangle2 0.1 gives
-			// rot += 6.18.
+			// minangle is a clockwise turn, so it is taken off rot; 2π − minangle2 turns by
+			// minangle2 the other way round. Example: minangle2 0.1 gives rot -= 6.18.
 			if(minangle2 < res)
 				res = 2 * Math.PI - minangle2;
-			rot += res;
+			rot -= res;
 			return true;
 		}
 
@@ -521,10 +521,10 @@ namespace Cam2d2 {
 						foreach(LinkListNode<Entity> node in ents)
 							node.Data.Copy().TransformConvert(mr, clones);
 						foreach(Entity e in clones) {
-							// Every clone goes on the undo list, and placed counts entities.
+							// Every clone goes on the undo list, and placed counts placements.
 							undo.Add(CoreAPI.AddEntity(CoreAPI.CurrentDrawing, e));
-							placed++;
 						}
+						placed++;
 						ShowCopies();
 					}
 				}
