@@ -718,6 +718,23 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void PolylineEditorAsksForThePolylineWhenTwoAreSelected()
+        {
+            // Two polylines selected: the editor is not for the first of them but for the one then picked.
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10))), true);
+            EntityPoly picked = Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 50), new Point2d(10, 50), new Point2d(10, 60))), true);
+            Entity edited = null;
+            Run(Cmd("CommandPolylineEditor"), P(5, 50), () =>
+            {
+                PolylineEditorForm form = Application.OpenForms.OfType<PolylineEditorForm>().FirstOrDefault(f => f.Visible);
+                edited = form == null ? null : Get<LinkListNode<Entity>>(form, "node").Data;
+                return form != null;
+            });
+            Assert.Same(picked, edited);
+        }
+
+        [Fact]
         public void HeightFieldStopsAtItsLicenceCheck()
         {
             Drawing drw = NewDrawing();

@@ -32,6 +32,7 @@ namespace DALVEREX.DORROTRA.CAD
                
                if (count > 1)
                {
+                  res = null;
                   return false;
                }
 
