@@ -232,6 +232,14 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SkyMakerCurveOfTwoRadiiAsLongAsTheChordIsTheHalfCircleOverIt()
+        {
+            // r1 + r2 = the nodes' distance: the centre (5,0) lies on the chord, the half circle reaches y = 5.
+            EntityEllipse ell = (EntityEllipse)Assert.Single(Entities(Open("half.skm", "{nodes:[{x:0,y:0},{x:10,y:0}],elements:{lines:[],curves:[{a:0,b:1,r1:5,r2:5,w:0}]}}")));
+            Assert.Equal(new[] { 0.0, 0.0, 10.0, 5.0 }, new[] { ell.Extents.Left, ell.Extents.Bottom, ell.Extents.Right, ell.Extents.Top }.Select(v => Math.Round(v, 6)));
+        }
+
+        [Fact]
         public void SkyMakerImportPutsTheLinesIntoTheInsertedBlock()
         {
             string file = Path.Combine(dir, "import.skm");
@@ -393,6 +401,17 @@ namespace Tests.Host
             Assert.Equal(2, ents.Count);
             Assert.All(ents, e => Assert.Equal(-0xFF0000, e.Color));
             Assert.True(((EntityPoly)ents[1]).Poly.Closed);
+        }
+
+        [Fact]
+        public void WmfEllipseOutlineIsClosed()
+        {
+            // The record holds bottom, right, top, left: the 1000 x 1000 unit square at 1000 units per inch.
+            EntityPoly ply = (EntityPoly)Assert.Single(Wmf(Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfCreatePenIndirect, new short[] { 0, 1, 0, 0xFF, 0 }),
+                Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfSelectObject, new short[] { 0 }),
+                Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfEllipse, new short[] { 1000, 1000, 0, 0 })));
+            Assert.True(ply.Poly.Closed);
+            Assert.Equal(25.4, ply.Extents.Right, 6);
         }
 
         static string Acd(string name, Action<BinaryWriter> entities, string header = "ACD:2DFILE ")

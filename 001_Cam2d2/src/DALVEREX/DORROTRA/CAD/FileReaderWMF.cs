@@ -301,6 +301,7 @@ namespace DALVEREX.DORROTRA.CAD
 				Poly2d poly=new Poly2d();
 
 				VectEllipse(ubermiddle.MidPoint, 0, Math.Abs(p2.x-p1.x)/2, Math.Abs(p2.y-p1.y)/2, 0, 6.28, 0.01, poly);
+				poly.Closed = true;
 
 				if (!brush_transparent)
 				{

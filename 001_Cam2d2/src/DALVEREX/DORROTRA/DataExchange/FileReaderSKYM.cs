@@ -53,12 +53,12 @@ namespace DALVEREX.DORROTRA.DataExchange
 			// vertex.
 			double beta = Math.Acos(-(c*c-r1*r1-r2*r2)/(2 * r1 * r2));
 			double horg = 0.0;
-			// When rounding puts the cosine outside (-1, 1), a quarter turn is used instead of NaN
-			// from Acos.
+			// At a cosine of 1 or -1 or past it (the centre on the chord's line, as for a half
+			// circle), the angle is 0 or a half turn, as Acos gives at the ends, not NaN.
 			double horgval = -(r2*r2 - c*c - r1*r1) / (2 * c * r1);
 			if(horgval <= -1 || horgval >= 1)
 			{
-				horg = Math.PI * 0.25;
+				horg = horgval >= 1 ? 0.0 : Math.PI;
 			}
 			else
 			{
