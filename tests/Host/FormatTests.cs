@@ -73,6 +73,13 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void HpglFullTurnWithThePenUpDrawsNoCircle()
+        {
+            // The pen is lifted after the line: the full turn around (0,0) draws nothing.
+            Assert.IsType<EntityLine>(Assert.Single(Entities(Open("upcircle.plt", "IN;PU0,0;PD4000,0;PU;AA0,0,360;PU;"))));
+        }
+
+        [Fact]
         public void GeoPointsLinesAndArcs()
         {
             Drawing drw = Open("a.geo", "P\n1\n0 0\nP\n2\n10 0\nP\n3\n0 10\nLIN\n3\n1 2\nARC\n1\n1 2 3\n1\n");
@@ -215,6 +222,14 @@ namespace Tests.Host
             Assert.Equal(3, ply.Poly.EdgeCount);
             Assert.Equal(100.0, ply.Extents.BottomLeft.X, 6);
             Assert.Equal(110.0, ply.Extents.TopRight.X, 6);
+        }
+
+        [Fact]
+        public void NcpArcBackToItsStartIsTheFullCircle()
+        {
+            // G3 from (10,0) round the centre (0,0) back to (10,0), the part placed at x = 100.
+            EntityPoly ply = (EntityPoly)Assert.Single(Entities(Open("circle.ncp", "NEST\nX100Y0A0P1\nENDNEST\nPROFILE\nPART\nG0X10Y0\nG3X10Y0R0S0\nENDPART\nENDPROFILE\n")));
+            Assert.Equal(new[] { 90.0, -10.0, 110.0, 10.0 }, new[] { ply.Extents.Left, ply.Extents.Bottom, ply.Extents.Right, ply.Extents.Top }.Select(v => Math.Round(v, 6)));
         }
 
         [Fact]

@@ -77,10 +77,10 @@ namespace DALVEREX.DORROTRA.DataExchange {
                     var center               = new Point2d(args[0] / 40.0, args[1] / 40.0);
                     double angle             = args[2] * Angle.DEG2RAD;
                     // Sweeps within 0.1% of a full turn become a circle. Its radius is the
-                    // distance from the current point, and a zero radius is skipped.
+                    // distance from the current point; a zero radius, or the pen up, draws none.
                     if (Math.Abs(angle) >= Angle.TwoPi * 0.999) {
                         EntityCircle ec      = new EntityCircle(center.x, center.y, new Point2d(prevX, prevY).Distance(center));
-                        if (ec.Circle.Radius <= 1e-6) continue;
+                        if (ec.Circle.Radius <= 1e-6 || !regionDraw) continue;
                         ec.Color             = 7;
                         CoreAPI.AddEntity(rootblock, ec);
                     } else {

@@ -122,6 +122,16 @@ namespace DALVEREX.DORROTRA.DataExchange
 					if (inPart && p && cmd != 0)
 					{
 						// linje eller båge
+						// An arc back to its start is the full circle: its first half is added here
+						// and the arc below goes on from the opposite point, as one edge holds no
+						// full turn.
+						if ((cmd == 2 || cmd == 3) && new Point2d(x1, y1).Distance(new Point2d(x, y)) < 0.001)
+						{
+							Point2d half = new Point2d(2 * r - x1, 2 * s - y1);
+							current.Add(Arc2d.CreateCSE(new Point2d(r, s), new Point2d(x1, y1), half, cmd == 3 ? Direction.CounterClockwise : Direction.Clockwise));
+							x1 = half.x;
+							y1 = half.y;
+						}
 						if (cmd == 1)
 						{
 							Line2d e = new Line2d(x1, y1, x, y);
