@@ -73,6 +73,13 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void HpglFullTurnWithThePenUpDrawsNoCircle()
+        {
+            // The pen is lifted after the line: the full turn around (0,0) draws nothing.
+            Assert.IsType<EntityLine>(Assert.Single(Entities(Open("upcircle.plt", "IN;PU0,0;PD4000,0;PU;AA0,0,360;PU;"))));
+        }
+
+        [Fact]
         public void GeoPointsLinesAndArcs()
         {
             Drawing drw = Open("a.geo", "P\n1\n0 0\nP\n2\n10 0\nP\n3\n0 10\nLIN\n3\n1 2\nARC\n1\n1 2 3\n1\n");
@@ -218,6 +225,14 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void NcpArcBackToItsStartIsTheFullCircle()
+        {
+            // G3 from (10,0) round the centre (0,0) back to (10,0), the part placed at x = 100.
+            EntityPoly ply = (EntityPoly)Assert.Single(Entities(Open("circle.ncp", "NEST\nX100Y0A0P1\nENDNEST\nPROFILE\nPART\nG0X10Y0\nG3X10Y0R0S0\nENDPART\nENDPROFILE\n")));
+            Assert.Equal(new[] { 90.0, -10.0, 110.0, 10.0 }, new[] { ply.Extents.Left, ply.Extents.Bottom, ply.Extents.Right, ply.Extents.Top }.Select(v => Math.Round(v, 6)));
+        }
+
+        [Fact]
         public void NcpWithoutTheEndOfTheNestIsRejected()
         {
             Assert.Throws<Exception>(() => Open("b.ncp", "NEST\nX0Y0A0P1\n"));
@@ -229,6 +244,14 @@ namespace Tests.Host
             Drawing drw = Open("a.skm", "{nodes:[{x:0,y:0},{x:10,y:5}],elements:{lines:[{a:0,b:1}],curves:[]}}");
             Assert.Equal(10.0, ((EntityLine)Assert.Single(Entities(drw))).Line.End.X, 6);
             Assert.Throws<IndexOutOfRangeException>(() => Open("b.skm", "{nodes:[{x:0,y:0}],elements:{lines:[{a:0,b:1}],curves:[]}}"));
+        }
+
+        [Fact]
+        public void SkyMakerCurveOfTwoRadiiAsLongAsTheChordIsTheHalfCircleOverIt()
+        {
+            // r1 + r2 = the nodes' distance: the centre (5,0) lies on the chord, the half circle reaches y = 5.
+            EntityEllipse ell = (EntityEllipse)Assert.Single(Entities(Open("half.skm", "{nodes:[{x:0,y:0},{x:10,y:0}],elements:{lines:[],curves:[{a:0,b:1,r1:5,r2:5,w:0}]}}")));
+            Assert.Equal(new[] { 0.0, 0.0, 10.0, 5.0 }, new[] { ell.Extents.Left, ell.Extents.Bottom, ell.Extents.Right, ell.Extents.Top }.Select(v => Math.Round(v, 6)));
         }
 
         [Fact]
@@ -393,6 +416,17 @@ namespace Tests.Host
             Assert.Equal(2, ents.Count);
             Assert.All(ents, e => Assert.Equal(-0xFF0000, e.Color));
             Assert.True(((EntityPoly)ents[1]).Poly.Closed);
+        }
+
+        [Fact]
+        public void WmfEllipseOutlineIsClosed()
+        {
+            // The record holds bottom, right, top, left: the 1000 x 1000 unit square at 1000 units per inch.
+            EntityPoly ply = (EntityPoly)Assert.Single(Wmf(Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfCreatePenIndirect, new short[] { 0, 1, 0, 0xFF, 0 }),
+                Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfSelectObject, new short[] { 0 }),
+                Tuple.Create(System.Drawing.Imaging.EmfPlusRecordType.WmfEllipse, new short[] { 1000, 1000, 0, 0 })));
+            Assert.True(ply.Poly.Closed);
+            Assert.Equal(25.4, ply.Extents.Right, 6);
         }
 
         static string Acd(string name, Action<BinaryWriter> entities, string header = "ACD:2DFILE ")
