@@ -101,11 +101,13 @@ namespace DALVEREXReader
             int iind = degree;
             int uind = knots.Count - degree - 1;
             LinkList<Point3d> res = new LinkList<Point3d>();
-            res.AddLast(Eval(knots[iind]));
+            res.AddLast(Eval(startparam));
             for (int t = iind; t < uind; t++)
             {
-                double t0 = knots[t];
-                double t1 = knots[t + 1];
+                double t0 = Math.Max(knots[t], startparam);
+                double t1 = Math.Min(knots[t + 1], endparam);
+                if (t1 <= t0)
+                    continue;
                 double tc = (t1 + t0) * 0.5;
                 LinkListNode<Point3d> posptr = res.AddLast(Eval(tc));
                 {
