@@ -101,6 +101,17 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void AnIgesEntityIsFoundInTheDrawingViewItsViewFieldPointsAt()
+        {
+            // The line's view field holds the directory entry of the view (1), whose own view number is 7.
+            string line = "     110       3" + string.Concat(Enumerable.Repeat("       0", 3));
+            var ents = Open(Write(".iges", Iges((410, "410,7,1.,0,0,0,0,0,0;", 0, 0, "00000000"), (404, "404,1,1,0.,0.,0;", 0, 0, "00000000"),
+                (110, "110,0.,0.,0.,10.,0.,0.;", 0, 0, "00000000")).Replace(line + "       0", line + "       1")));
+
+            Assert.Equal(new[] { 0.0, 10.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => n.x));
+        }
+
+        [Fact]
         public void MalformedFilesAreRefusedAndTheImportLeavesNothingBehind()
         {
             IFileReader eps = CoreAPI.FindFileReaderForFile("x.eps", true);

@@ -48,6 +48,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 		void TraverseDatabase(DALVEREXReader.IGESDB igdrw, Drawing target, Genamo.LinkListNode<BlockDefinition> rootblock, Genamo.Extents2d viewextents)
 		{
 			DALVEREXReader.IE410View mostrecentview = null;
+			int mostrecentviewde = 0;
 			DALVEREXReader.IE404Drawing drw = null;
 
 			Genamo.Matrix3d rootmatrix = new Genamo.Matrix3d();
@@ -61,6 +62,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 				if (e is DALVEREXReader.IE410View)
 				{
 					mostrecentview = e as DALVEREXReader.IE410View;
+					mostrecentviewde = entry.Key;
 					continue;
 				}
 				else if (e is DALVEREXReader.IE404Drawing)
@@ -76,7 +78,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 			}
 			else if (mostrecentview != null)
 			{
-				TraverseView(mostrecentview, igdrw, target, rootblock, viewextents);
+				TraverseView(mostrecentview, mostrecentviewde, igdrw, target, rootblock, viewextents);
 			}
 			else
 			{
@@ -96,7 +98,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 
 				if (v != null)
 				{
-					TraverseView(v, igdrw, target, rootblock, viewextents);
+					TraverseView(v, viewref.Pointer, igdrw, target, rootblock, viewextents);
 				}
 			}
 		}
@@ -112,7 +114,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 			return null;
 		}
 
-		void TraverseView(DALVEREXReader.IE410View view, DALVEREXReader.IGESDB igdrw, Drawing target, Genamo.LinkListNode<BlockDefinition> rootblock, Genamo.Extents2d viewextents)
+		void TraverseView(DALVEREXReader.IE410View view, int viewde, DALVEREXReader.IGESDB igdrw, Drawing target, Genamo.LinkListNode<BlockDefinition> rootblock, Genamo.Extents2d viewextents)
 		{
 			Genamo.Matrix3d rootmatrix;
 
@@ -123,7 +125,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 			else
 				rootmatrix = rootMat.Matrix;
 
-			TraverseEntities(view.ViewNumber, igdrw, target, rootblock, viewextents, rootmatrix);
+			TraverseEntities(viewde, igdrw, target, rootblock, viewextents, rootmatrix);
 		}
 
 		/// <summary>
