@@ -112,6 +112,19 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void AnIgesTransformIsFollowedByTheTransformItPointsAt()
+        {
+            // The line (0,0)-(10,0) points at a quarter turn (DE 3), which points at a move by (100,0) (DE 1).
+            string z = string.Concat(Enumerable.Repeat("       0", 4));
+            var ents = Open(Write(".iges", Iges((124, "124,1.,0.,0.,100.,0.,1.,0.,0.,0.,0.,1.,0.;", 0, 0, "00000000"),
+                (124, "124,0.,-1.,0.,0.,1.,0.,0.,0.,0.,0.,1.,0.;", 0, 0, "00000000"), (110, "110,0.,0.,0.,10.,0.,0.;", 0, 0, "00000000"))
+                .Replace("     124       2" + z + "       0", "     124       2" + z + "       1").Replace("     110       3" + z + "       0", "     110       3" + z + "       3")));
+
+            Poly2d line = ((EntityPoly)ents.Single()).Poly;
+            Assert.Equal(new[] { 100.0, 0.0, 100.0, 10.0 }, line.Points.SelectMany(n => new[] { n.x, n.y }));
+        }
+
+        [Fact]
         public void MalformedFilesAreRefusedAndTheImportLeavesNothingBehind()
         {
             IFileReader eps = CoreAPI.FindFileReaderForFile("x.eps", true);

@@ -146,13 +146,14 @@ namespace DALVEREX.DORROTRA.DataExchange
 					{
 						if (e.Usage == DALVEREXReader.Usage.Geometry || e.Usage == DALVEREXReader.Usage.Annotation)
 						{
-							// Only the entity's own transform is applied; rootmatrix is passed in
-							// but not combined here.
+							// The entity's transform and the transforms it points on to are applied;
+							// rootmatrix is passed in but not combined here.
 							Genamo.Matrix3d finalmat = mat;
 							var transform = GetEntityFromPtr(igdrw, e.Transform) as DALVEREXReader.IE124TrasformationMatrix;
-							if (transform != null)
+							while (transform != null)
 							{
-								finalmat = transform.Matrix * finalmat;
+								finalmat = finalmat * transform.Matrix;
+								transform = GetEntityFromPtr(igdrw, transform.Transform) as DALVEREXReader.IE124TrasformationMatrix;
 							}
 
 							// The entity is flattened to polylines with a tolerance of 0.001
