@@ -143,8 +143,11 @@ namespace DALVEREXReader
                     throw new Exception("Invalid start in globalsection"); // This is not a valid dalverex file
                 RecordDelimiter = sRecDelCode[2];
 	        }
-            // The result is discarded; the call only walks the global parameters.
-            ParseParameterLines(globalsection, 72);
+            // Parameters 13 and 14: the model space scale (model to real size) and the units flag
+            // (1 inch, 2 mm, 4 foot, 5 mile, 6 m, 7 km, 8 mil, 9 micron, 10 cm, 11 microinch).
+            Parameters global = ParseParameterLines(globalsection, 72);
+            int units = global.GetInt(13, 2);
+            MillimetresPerUnit = (units >= 1 && units <= 11 ? new[] { 1, 25.4, 1, 1, 304.8, 1609344, 1e3, 1e6, 0.0254, 0.001, 10, 0.0000254 }[units] : 1) / (global.Count > 12 && global[12] is double ? (double)global[12] : 1);
 	    }
 
         /// <summary>
@@ -365,6 +368,8 @@ namespace DALVEREXReader
 		
         // Data
         public Dictionary<int, IGESEntity> Entities = new Dictionary<int, IGESEntity>();
+		/// <summary>Millimetres per model unit, from the global section's units flag and scale.</summary>
+		public double MillimetresPerUnit = 1;
 		/// <summary>
 		/// A set, so each type/form pair is listed once however often it occurs.
 		/// </summary>

@@ -125,6 +125,15 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void AnIgesFileInInchesAtModelScale2IsReadInMillimetres()
+        {
+            // Global parameters 13 (model space scale 2) and 14 (units flag 1, inches): 10 model units are 5 in, 127 mm.
+            var ents = Open(Write(".iges", Iges((110, "110,0.,0.,0.,10.,0.,0.;", 0, 0, "00000000")).Replace(",,4HTEST;        ", ",,,,,,,,,,,,2.,1;")));
+
+            Assert.Equal(new[] { 0.0, 127.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => Math.Round(n.x, 9)));
+        }
+
+        [Fact]
         public void MalformedFilesAreRefusedAndTheImportLeavesNothingBehind()
         {
             IFileReader eps = CoreAPI.FindFileReaderForFile("x.eps", true);

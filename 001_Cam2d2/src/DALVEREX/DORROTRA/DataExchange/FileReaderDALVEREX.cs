@@ -155,6 +155,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 								finalmat = finalmat * transform.Matrix;
 								transform = GetEntityFromPtr(igdrw, transform.Transform) as DALVEREXReader.IE124TrasformationMatrix;
 							}
+							finalmat = finalmat * Genamo.Matrix3d.Scale(igdrw.MillimetresPerUnit, igdrw.MillimetresPerUnit, igdrw.MillimetresPerUnit);
 
 							// The entity is flattened to polylines with a tolerance of 0.001
 							// drawing units.
