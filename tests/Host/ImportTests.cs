@@ -101,6 +101,39 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void AnIgesEntityIsFoundInTheDrawingViewItsViewFieldPointsAt()
+        {
+            // The line's view field holds the directory entry of the view (1), whose own view number is 7.
+            string line = "     110       3" + string.Concat(Enumerable.Repeat("       0", 3));
+            var ents = Open(Write(".iges", Iges((410, "410,7,1.,0,0,0,0,0,0;", 0, 0, "00000000"), (404, "404,1,1,0.,0.,0;", 0, 0, "00000000"),
+                (110, "110,0.,0.,0.,10.,0.,0.;", 0, 0, "00000000")).Replace(line + "       0", line + "       1")));
+
+            Assert.Equal(new[] { 0.0, 10.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => n.x));
+        }
+
+        [Fact]
+        public void AnIgesTransformIsFollowedByTheTransformItPointsAt()
+        {
+            // The line (0,0)-(10,0) points at a quarter turn (DE 3), which points at a move by (100,0) (DE 1).
+            string z = string.Concat(Enumerable.Repeat("       0", 4));
+            var ents = Open(Write(".iges", Iges((124, "124,1.,0.,0.,100.,0.,1.,0.,0.,0.,0.,1.,0.;", 0, 0, "00000000"),
+                (124, "124,0.,-1.,0.,0.,1.,0.,0.,0.,0.,0.,1.,0.;", 0, 0, "00000000"), (110, "110,0.,0.,0.,10.,0.,0.;", 0, 0, "00000000"))
+                .Replace("     124       2" + z + "       0", "     124       2" + z + "       1").Replace("     110       3" + z + "       0", "     110       3" + z + "       3")));
+
+            Poly2d line = ((EntityPoly)ents.Single()).Poly;
+            Assert.Equal(new[] { 100.0, 0.0, 100.0, 10.0 }, line.Points.SelectMany(n => new[] { n.x, n.y }));
+        }
+
+        [Fact]
+        public void AnIgesFileInInchesAtModelScale2IsReadInMillimetres()
+        {
+            // Global parameters 13 (model space scale 2) and 14 (units flag 1, inches): 10 model units are 5 in, 127 mm.
+            var ents = Open(Write(".iges", Iges((110, "110,0.,0.,0.,10.,0.,0.;", 0, 0, "00000000")).Replace(",,4HTEST;        ", ",,,,,,,,,,,,2.,1;")));
+
+            Assert.Equal(new[] { 0.0, 127.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => Math.Round(n.x, 9)));
+        }
+
+        [Fact]
         public void MalformedFilesAreRefusedAndTheImportLeavesNothingBehind()
         {
             IFileReader eps = CoreAPI.FindFileReaderForFile("x.eps", true);
