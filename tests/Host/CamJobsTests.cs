@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Cam2d2;
 using Cam2d2.PostProcess;
 using DALVEREX.DORROTRA;
@@ -84,6 +85,40 @@ namespace Tests.Host
             Assert.StartsWith("%", nc);
             Assert.EndsWith("M30", nc);
             Assert.Contains("(PART P1)", nc);
+        }
+
+        /// <summary>
+        /// A water machine pierces for its card's piercing time stretched to the machine's delay
+        /// after piercing (2 s to 5 s): the script gets 5, not the delay after cutting (7).
+        /// </summary>
+        [Fact]
+        public void WaterPiercingTimeIsStretchedToTheDelayAfterPiercing()
+        {
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Type = MachineType.WATER;
+            mat.SelectedThickness.AvailableWater = true;
+            mat.SelectedThickness.WaterPiercingTime = 2;
+            mac.WaterDelayAfterPiercing = 5;
+            mac.WaterDelayAfterCutting = 7;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
+            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+                "(defun on-piercing () (write (strcat \"P\" (rts pd-cutoff-time))))\n");
+            EntityCutOrder order;
+            Assert.True(Utils.GetCutOrder(out order, mac));
+            var options = new ProcessUserOptions();
+            var post = new PostProcessorLISP(drw, mac, mat, options);
+            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            Assert.Equal(new[] { "P" + post.FormatDist(5) }, post.Result.Where(l => l.StartsWith("P")));
         }
 
         [Fact]

@@ -1119,15 +1119,15 @@ namespace Cam2d2.PostProcess
             out double circTurns)
         {
             // Water machines always pierce stationary, whatever mode was asked. The time is the
-            // longer of the piercing time and the delay after cutting.
+            // longer of the piercing time and the delay after piercing.
             if (this.Machine.Type == MachineType.WATER)
             {
                 pmode = PiercingMode.Stationary;
                 isCircular = false;
                 delay = 0;
                 time = this.Material.SelectedThickness.WaterPiercingTime;
-                if (this.Machine.WaterDelayAfterCutting > time)
-                    time = this.Machine.WaterDelayAfterCutting;
+                if (this.Machine.WaterDelayAfterPiercing > time)
+                    time = this.Machine.WaterDelayAfterPiercing;
                 circFeed = 0;
                 circRadius = 0;
                 circTurns = 0;
