@@ -121,6 +121,41 @@ namespace Tests.Host
             Assert.Equal(new[] { "P" + post.FormatDist(5) }, post.Result.Where(l => l.StartsWith("P")));
         }
 
+        /// <summary>
+        /// The pump's pressure changes wait the machine's delay for the way they go: up to the
+        /// cutting pressure first (11 s), down to 0 at the end (22 s); the two were swapped.
+        /// </summary>
+        [Fact]
+        public void PressureChangesTakeTheDelayOfTheirDirection()
+        {
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Type = MachineType.WATER;
+            mat.SelectedThickness.AvailableWater = true;
+            mac.WaterPressure = 3000;
+            mac.AWJDelayPressureUp = 11;
+            mac.AWJDelayPressureDown = 22;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
+            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+                "(defun on-change-bar-gram () (write (strcat \"B\" (rts pd-bar) \" \" (rts pd-delay))))\n");
+            EntityCutOrder order;
+            Assert.True(Utils.GetCutOrder(out order, mac));
+            var options = new ProcessUserOptions();
+            var post = new PostProcessorLISP(drw, mac, mat, options);
+            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            Assert.Equal(new[] { "B" + post.FormatDist(3000) + " " + post.FormatDist(11), "B" + post.FormatDist(0) + " " + post.FormatDist(22) },
+                post.Result.Where(l => l.StartsWith("B") && !l.StartsWith("BY")));
+        }
+
         [Fact]
         public void StepFactorOfAnUnlistedQualityIsTheMediumStepFactorBlendedBetweenTheCards()
         {

@@ -943,7 +943,7 @@ namespace Cam2d2.PostProcess
                 // This is the change from the last pressure sent. For example, going from 2000 to
                 // 3500 bar gives +1500, and a negative value means the pressure drops.
                 proc.BarRelative = n - this.currentBars;
-                proc.Delay = (n <= this.currentBars) ? this.Machine.AWJDelayPressureUp : this.Machine.AWJDelayPressureDown;
+                proc.Delay = (n <= this.currentBars) ? this.Machine.AWJDelayPressureDown : this.Machine.AWJDelayPressureUp;
                 // A pressure within 1 bar of the header's high pressure counts as high. This
                 // absorbs rounding from the int casts in CalcPumpPressure.
                 proc.HighPressure = Math.Abs(n - this.Header.HighPressure) <= 1;
