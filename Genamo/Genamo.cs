@@ -8815,8 +8815,7 @@ namespace DALVEREX.Genamo
 
 		private int Wrap(int idx)
 		{
-			int n = Points.Count;
-			return n > 0 ? ((idx % n) + n) % n : idx;
+			return Points.Count > 0 ? Calc.Mod(idx, Points.Count) : idx;
 		}
 
 		public PolyPoint2d First
@@ -10139,8 +10138,7 @@ namespace DALVEREX.Genamo
 
         private int Wrap(int i)
         {
-            int n = Points.Count;
-            return n > 0 ? ((i % n) + n) % n : i;
+            return Points.Count > 0 ? Calc.Mod(i, Points.Count) : i;
         }
 
         public int NodeCount { get { return Points.Count; } }

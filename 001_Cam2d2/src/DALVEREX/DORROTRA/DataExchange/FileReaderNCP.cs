@@ -122,32 +122,21 @@ namespace DALVEREX.DORROTRA.DataExchange
 					if (inPart && p && cmd != 0)
 					{
 						// linje eller båge
-						// An arc back to its start is the full circle: its first half is added here
-						// and the arc below goes on from the opposite point, as one edge holds no
-						// full turn.
-						if ((cmd == 2 || cmd == 3) && new Point2d(x1, y1).Distance(new Point2d(x, y)) < 0.001)
-						{
-							Point2d half = new Point2d(2 * r - x1, 2 * s - y1);
-							current.Add(Arc2d.CreateCSE(new Point2d(r, s), new Point2d(x1, y1), half, cmd == 3 ? Direction.CounterClockwise : Direction.Clockwise));
-							x1 = half.x;
-							y1 = half.y;
-						}
 						if (cmd == 1)
 						{
 							Line2d e = new Line2d(x1, y1, x, y);
 							current.Add(e);
                         }
-						else if (cmd == 3)
+						else if (cmd == 3 || cmd == 2)
 						{
 							// R and S give the absolute centre of the arc, and the previous point
-							// is its start.
-							Arc2d e = Arc2d.CreateCSE(new Point2d(r, s), new Point2d(x1, y1), new Point2d(x, y), Direction.CounterClockwise);
+							// is its start; an arc back to its start is the full circle, in two
+							// halves, as the NC reader makes it.
+							Arc2d e, extra;
+							ISOMachine.MakeArc(new Point2d(r, s), new Point2d(x1, y1), new Point2d(x, y), cmd == 3 ? Direction.CounterClockwise : Direction.Clockwise, out e, out extra);
 							current.Add(e);
-						}
-						else if (cmd == 2)
-						{
-							Arc2d e = Arc2d.CreateCSE(new Point2d(r, s), new Point2d(x1, y1), new Point2d(x, y), Direction.Clockwise);
-							current.Add(e);
+							if (extra != null)
+								current.Add(extra);
 						}
                     }
 					// The end point is stored even for lines that add nothing, so rapid moves set

@@ -390,7 +390,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 			return res;
 		}
 
-		private void MakeArc(Point2d center, Point2d start, Point2d end, Direction direction, out Arc2d arc, out Arc2d extraarc)
+		internal static void MakeArc(Point2d center, Point2d start, Point2d end, Direction direction, out Arc2d arc, out Arc2d extraarc)
 		{
 			// When start and end coincide within 0.001 the move is a full circle, which one arc
 			// cannot hold, so it is split into two halves.
