@@ -77,6 +77,23 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(placed, sheet.Extents);
         }
 
+        // The rectangle nests' working area on a 1000 x 500 sheet with 50 clamps on each side and
+        // a 10 collar: 50 in from every edge, the clamps covering the collar (the right and top
+        // edges took the collar off twice more: 930 x 430).
+        [Fact]
+        public void RectangleNestWorksInsideTheClampZonesOnEverySide()
+        {
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.UseClamps = true;
+            mac.ClampLeft = mac.ClampRight = mac.ClampBottom = mac.ClampTop = 50;
+            var sheet = drw.AddEntity(new EntitySheet("S", new Extents2d(0, 0, 1000, 500).ToRegion(0), 10)).Data as EntitySheet;
+            sheet.UseClampZones = true;
+            Extents2d ext = sheet.GetClampedExtents();
+            ext.Offset(-sheet.CollarWidth);
+            Assert.Equal("50 50 950 450", ext.Left + " " + ext.Bottom + " " + ext.Right + " " + ext.Top);
+        }
+
         // Beldevan nest (BeldevanNest after its dialog's OK): BNest.MultiNest on the selected
         // outlines and the dialog's sheet; the placed outlines carry the nest item mark.
         [Fact]

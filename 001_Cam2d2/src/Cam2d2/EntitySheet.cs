@@ -604,13 +604,13 @@ namespace Cam2d2
 			if (mac.UseClamps) {
 				if (mac.ClampLeft>0 || mac.ClampRight>0 ||
 						mac.ClampBottom>0 || mac.ClampTop>0) {
-					// Each active clamp side shrinks the usable box by the clamp depth, and the
-					// collar width is also subtracted on the right and top. For example, with a
+					// Each active clamp side shrinks the usable box by the clamp depth less the
+					// collar width, which the callers then take off all round. For example, with a
 					// left clamp of 50 and a collar of 10, Left moves by 40.
 					if (mac.ClampLeft>0) res.Left += mac.ClampLeft - CollarWidth;
-					if (mac.ClampRight>0) res.Right -= mac.ClampRight + CollarWidth;
+					if (mac.ClampRight>0) res.Right -= mac.ClampRight - CollarWidth;
 					if (mac.ClampBottom>0) res.Bottom += mac.ClampBottom - CollarWidth;
-					if (mac.ClampTop>0) res.Top -= mac.ClampTop + CollarWidth;
+					if (mac.ClampTop>0) res.Top -= mac.ClampTop - CollarWidth;
 				}
 			}
 
