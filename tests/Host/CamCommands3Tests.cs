@@ -331,6 +331,22 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A 100 x 50 part in the corner of a 300 x 200 sheet, tool diameter 1: the locked sheet is
+        /// one outline, the sheet less the grown part's 101 x 51 on it (the grown part crossed the
+        /// outline as a hole: the area came out negative).
+        /// </summary>
+        [Fact]
+        public void LockSheetCutsAPartAtTheSheetsEdgeOutOfItsOutline()
+        {
+            NewCamDrawing();
+            var sheet = (EntitySheet)CamAPI.CreateSheet(Rect(0, 0, 300, 200), 0, "S1").Data;
+            Part(Rect(0, 0, 100, 50));
+            EntitySheet locked = CommandLockSheet.Lock(sheet, true);
+            Assert.Single(locked.Geometry.Polys);
+            Assert.Equal(300 * 200 - 101 * 51, locked.Geometry.Area, 0);
+        }
+
+        /// <summary>
         /// The cost needs the post-processor's run, which stops at its hidden (empty) strings (a text
         /// replace of an empty string): the run gets as far as the post-processor's questions.
         /// </summary>

@@ -211,7 +211,8 @@ namespace Cam2d2
 				}
 
 				// Reg Här är de Poly2d som skall in i geometryn hos det låsta arket.
-				plate.Geometry = reg;
+				// The holes take away where they lie on the outline: the union by positive winding.
+				plate.Geometry = PolyClip2d.Union(reg, false, false);
 
 				plate.ExtraTexts.AddRange(textents);
 				plate.AppendLockedParts(lpi);
@@ -385,7 +386,7 @@ namespace Cam2d2
 			}
 
 			// Reg Här är de Poly2d som skall in i geometryn hos det låsta arket.
-			plate.Geometry = reg;
+			plate.Geometry = PolyClip2d.Union(reg, false, false);
 
 			plate.ExtraTexts.AddRange(textents);
 			plate.AppendLockedParts(lpi);
