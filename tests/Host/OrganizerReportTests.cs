@@ -95,6 +95,24 @@ namespace Tests.Host
             Assert.Equal(0.475 * 10 * 7850e-3, (double)sh["ScrapWeight"], 6);
         }
 
+        [Fact]
+        public void ReportOfASheetPricedPerKilogramGivesItsPricePerPound()
+        {
+            // 10 per kg is 10 / 2.20462262 = 4.54 per lb, as the sheet dialog converts it (it was
+            // multiplied: 22.05).
+            NewCamDrawing();
+            var sheet = (EntitySheet)CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1").Data;
+            sheet.UseCostPerKg = true;
+            sheet.CostPerKg = 10;
+            Dictionary<string, Dictionary<string, MergeFieldFormat>> formats;
+            DataSet ds = RunReport3.CreateDataset(out formats);
+            RunReport3.RegisterReport(ds, null);
+            RunReport3.AddSheet(ds, sheet);
+            DataRow sh = ds.Tables["Sheet"].Rows[0];
+            Assert.Equal(10, (double)sh["CostPerMeter"], 6);
+            Assert.Equal(4.535924, (double)sh["CostPerFoot"], 6);
+        }
+
         /// <summary>
         /// The ordered parts' row of a 100 x 50 plate (10 thick at 7850 kg/m³: 0.005 m², 0.3925 kg,
         /// 0.865 lb) registered in a drawing of the unit system, with the organizer database a file.

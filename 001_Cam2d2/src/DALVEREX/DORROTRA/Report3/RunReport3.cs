@@ -1754,9 +1754,8 @@ namespace DALVEREX.DORROTRA.Report3
             dr[DataStruct2.Cost] = drw != null ? sht.GetSheetValue(mat, mac) : 0;
             double costperkg = sht.UseCostPerKg ? sht.CostPerKg : 0;
             dr[DataStruct2.CostPerMeter] = costperkg;
-            // This multiplies by the kilograms-to-pounds factor, so a cost of 10 per kg becomes
-            // 22.05 in this column.
-            dr[DataStruct2.CostPerFoot] = costperkg * 2.20462262;
+            // The cost per pound: a cost of 10 per kg becomes 4.54 in this column.
+            dr[DataStruct2.CostPerFoot] = costperkg / 2.20462262;
             dr[DataStruct2.TotSheetArea] = UnitConverter.Convert(r.Area * sht.Quantity, UnitType.SquareMillimeter, metric ? UnitType.SquareMeter : UnitType.SquareInch);
             dr[DataStruct2.TotSheetWeight] = UnitConverter.Convert(sht.Quantity*r.Area * mat.Thickness * mat.Density * 1e-9, UnitType.KiloGram, metric ? UnitType.KiloGram : UnitType.USPound);
             dr[DataStruct2.TotSheetCost] = drw != null ? sht.Quantity*sht.GetSheetValue(mat, mac) : 0;
