@@ -347,6 +347,22 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// Create sheet on a selected sheet edits it: a sheet of 4 keeps its quantity, which the
+        /// dialog does not offer (OK stored 1).
+        /// </summary>
+        [Fact]
+        public void EditingASheetKeepsItsQuantity()
+        {
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            Entity sheet = CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1").Data;
+            ((EntitySheet)sheet).Quantity = 4;
+            sheet.Selected = true;
+            Run(Command("CommandCreateSheet"), Dialog<CreateSheetForm>(f => Click(f, "button1_Click")));
+            Assert.Equal(4, All<EntitySheet>(drw).Single().Quantity);
+        }
+
+        /// <summary>
         /// The cost needs the post-processor's run, which stops at its hidden (empty) strings (a text
         /// replace of an empty string): the run gets as far as the post-processor's questions.
         /// </summary>

@@ -52,8 +52,8 @@ namespace Cam2d2
 			OldUseCost = sheet.UseCostPerKg;
 			OldCostPerKg = sheet.CostPerKg;
 
-			// A negative quantity keeps the control visible but disabled. In that case qty stays
-			// at 1, and 1 is what gets stored on the sheet.
+			// A negative quantity keeps the control visible but disabled. In that case the
+			// sheet's own quantity is what gets stored on it.
 			if(quantity >= 0)
 			{
 				Quantity.Visible = true;
@@ -64,6 +64,7 @@ namespace Cam2d2
 			{
 				Quantity.Visible = true;
 				Quantity.Enabled = false;
+				this.qty = sheet.Quantity;
 			}
 
 			comboBox1.DropDown += new System.EventHandler(comboBox1_DropDown);
