@@ -331,6 +331,38 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A 100 x 50 part in the corner of a 300 x 200 sheet, tool diameter 1: the locked sheet is
+        /// one outline, the sheet less the grown part's 101 x 51 on it (the grown part crossed the
+        /// outline as a hole: the area came out negative).
+        /// </summary>
+        [Fact]
+        public void LockSheetCutsAPartAtTheSheetsEdgeOutOfItsOutline()
+        {
+            NewCamDrawing();
+            var sheet = (EntitySheet)CamAPI.CreateSheet(Rect(0, 0, 300, 200), 0, "S1").Data;
+            Part(Rect(0, 0, 100, 50));
+            EntitySheet locked = CommandLockSheet.Lock(sheet, true);
+            Assert.Single(locked.Geometry.Polys);
+            Assert.Equal(300 * 200 - 101 * 51, locked.Geometry.Area, 0);
+        }
+
+        /// <summary>
+        /// Create sheet on a selected sheet edits it: a sheet of 4 keeps its quantity, which the
+        /// dialog does not offer (OK stored 1).
+        /// </summary>
+        [Fact]
+        public void EditingASheetKeepsItsQuantity()
+        {
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            Entity sheet = CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1").Data;
+            ((EntitySheet)sheet).Quantity = 4;
+            sheet.Selected = true;
+            Run(Command("CommandCreateSheet"), Dialog<CreateSheetForm>(f => Click(f, "button1_Click")));
+            Assert.Equal(4, All<EntitySheet>(drw).Single().Quantity);
+        }
+
+        /// <summary>
         /// The cost needs the post-processor's run, which stops at its hidden (empty) strings (a text
         /// replace of an empty string): the run gets as far as the post-processor's questions.
         /// </summary>
