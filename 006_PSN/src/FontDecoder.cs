@@ -688,15 +688,12 @@ namespace PSN
 		{
 			double dx, dy;
 			GetGlyphShape(font, (char)ch, 0.02, out dx, out dy);
-			// Width is the length of the advance after font matrix and ctm, so it is always non
-			// negative and in device units.
-			Matrix2d savedctm = FontMatrixMatrix * ps.GraphicState.ctm;
+			// Width is the advance vector through the font matrix only, in user space as show
+			// moves the current point (the Type 1 decoder does the same).
 			Vector2d v1 = new Vector2d(dx * (1.0 / 100.0), 0);
-			Vector2d v2 = new Vector2d(0, dy * (1.0 / 100.0));
-			v1.Transform(savedctm);
-			v2.Transform(savedctm);
-			x = v1.Length;
-			y = v2.Length;
+			v1.Transform(FontMatrixMatrix);
+			x = v1.x;
+			y = v1.y;
 		}
 		#endregion
 

@@ -292,8 +292,9 @@ namespace PSN {
 
             ps.PopOp(2);
 
-            // for each character push its code and its width
-            foreach (char c in ash.RawString) {
+            // for each character push its code and its width, then run the procedure
+            for (int i = 0; i < ash.Length; i++) {
+                char c = ash.Get(i);
                 ps.PushOp(new TInt((int) c));
 
                 if (ps.GraphicState.FontDecoder == null) {
@@ -304,6 +305,7 @@ namespace PSN {
                     ps.PushOp(new TReal(width));
                     ps.PushOp(new TReal(height));
                 }
+                aa.Exec(ps);
             }
         }
 
@@ -467,10 +469,10 @@ namespace PSN {
 
             ps.PopOp(1);
 
-            // The supplied matrix is multiplied in front of the font's own matrix, so for an
-            // identity FontMatrix the result equals the supplied matrix, e.g. [10 0 0 20 0 0]
-            // makefont gives [10 0 0 20 0 0].
-            Matrix2d mat2 = mat * mat1;
+            // The font's own matrix comes first and the supplied one after it (FontMatrix x
+            // matrix), so for an identity FontMatrix the result equals the supplied matrix, e.g.
+            // [10 0 0 20 0 0] makefont gives [10 0 0 20 0 0].
+            Matrix2d mat2 = mat1 * mat;
 
             TArray newMat = new TArray(ps.CurrentMemory, 6, true);
 

@@ -163,7 +163,7 @@ namespace PSN
 		{
 			TNumber t = TNumber.Cast(ps.PeekOp(-1));
 			TAny abs;
-			if (t.IsReal()){
+			if (t.IsReal() || t.IntValue == int.MinValue){
 				abs = new TReal(Math.Abs(t.RealValue));
 			}else{
 				abs = new TInt(Math.Abs(t.IntValue));
@@ -176,7 +176,7 @@ namespace PSN
 		{
 			TNumber t = TNumber.Cast(ps.PeekOp(-1));
 			TAny neg;
-			if (t.IsReal()){
+			if (t.IsReal() || t.IntValue == int.MinValue){
 				neg = new TReal(-t.RealValue);
 			}else{
 				neg = new TInt(-t.IntValue);
@@ -216,12 +216,12 @@ namespace PSN
 		public static void round(ExecutionContext ps)
 		{
 			TNumber t = TNumber.Cast(ps.PeekOp(-1));
-			// Integers are left on the stack unchanged. For reals the value is shifted by about a
-			// half and the cast then truncates toward zero: 2.4 gives 2, and -3.6 gives
-			// -4.09999999 and then -4. The result stays a real.
+			// Integers are left on the stack unchanged. A real goes to the nearest whole number, a
+			// half to the greater one: 2.4 gives 2, -3.6 gives -4 and -3.5 gives -3. The result
+			// stays a real.
 			if (t.IsReal()){
 				double num = t.RealValue;
-				num = (int)(num > 0 ? num + 0.5 : num - .49999999);
+				num = Math.Floor(num + 0.5);
 				ps.PopOp(1);
 				ps.PushOp(new TReal(num));
 			}

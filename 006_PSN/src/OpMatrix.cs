@@ -299,8 +299,8 @@ namespace PSN
 		} //end currentmatrix()
 		
 		/// <summary>
-		/// Sets the given array to the default matrix, which is taken to be the identity matrix mapping one
-		/// user space unit (1 point) to 1/72 inch.
+		/// Sets the given array to the device's default matrix, the one initmatrix sets: it maps one
+		/// user space unit (1 point) to 1/72 inch on the device.
 		/// </summary>
 		/// <param name="ps">The execution context that does the defaultmatrix operation.</param>
 		public static void  defaultmatrix(ExecutionContext ps)
@@ -311,12 +311,11 @@ namespace PSN
 				throw new Stop(PostScriptError.rangecheck, "defaultmatrix => array is to short for matrix");
 			}
 			
-			TArray.Put(0, one);
-			TArray.Put(1, zero);
-			TArray.Put(2, zero);
-			TArray.Put(3, one);
-			TArray.Put(4, zero);
-			TArray.Put(5, zero);
+			Matrix2d dm = ps.GraphicState.device.DefaultMatrix;
+			for (int i = 0; i < 6; i++)
+			{
+				TArray.Put(i, new TReal(dm[i]));
+			}
 		} //end defaultmatrix()
 		
 		/// <summary>

@@ -442,17 +442,16 @@ namespace PSN
         throw new Stop(PostScriptError.nocurrentpoint, "pathbbox => no path defined");
 
       Matrix2d imatrix = ps.GraphicState.ctm.Inverse;
-      Point2d bl = ext.BottomLeft;
-      Point2d tr = ext.TopRight;
-      ((Geometry2d)bl).Transform(imatrix);
-      ((Geometry2d)tr).Transform(imatrix);
+      Point2d[] corners = { new Point2d(ext.Left, ext.Bottom), new Point2d(ext.Right, ext.Bottom), new Point2d(ext.Right, ext.Top), new Point2d(ext.Left, ext.Top) };
+      foreach (Point2d c in corners)
+        ((Geometry2d)c).Transform(imatrix);
 
-      // Min and max reorder the corners in case the inverse transform flips an axis, for example a
-      // negative scale.
-      ps.PushOp(new TReal(Math.Min(bl.x, tr.x)));
-      ps.PushOp(new TReal(Math.Min(bl.y, tr.y)));
-      ps.PushOp(new TReal(Math.Max(bl.x, tr.x)));
-      ps.PushOp(new TReal(Math.Max(bl.y, tr.y)));
+      // All four corners of the device box go back to user space, as a rotation or skew moves
+      // each of them; the result is the box around them.
+      ps.PushOp(new TReal(corners.Min(c => c.x)));
+      ps.PushOp(new TReal(corners.Min(c => c.y)));
+      ps.PushOp(new TReal(corners.Max(c => c.x)));
+      ps.PushOp(new TReal(corners.Max(c => c.y)));
     }
 
     //*********************************************************************************************

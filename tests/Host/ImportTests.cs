@@ -79,6 +79,64 @@ namespace Tests.Host
                 Assert.Equal(new[] { 210.0, 297.0, 0.0, 0.0 }, ((EntityPoly)e).Poly.Points.SelectMany(n => new[] { Math.Round(n.x, 2), Math.Round(n.y, 2) }).ToArray());
         }
 
+        /// <summary>The one stroked poly an EPS program makes, as x, y pairs in mm to 3 places.</summary>
+        static double[] EpsLine(string program)
+        {
+            return Open(Write(".eps", program)).OfType<EntityPoly>().Single().Poly.Points.SelectMany(n => new[] { Math.Round(n.x, 3), Math.Round(n.y, 3) }).ToArray();
+        }
+
+        [Fact]
+        public void EpsRoundOfARealBeyondTheIntegerRangeKeepsItsValue()
+        {
+            Assert.Equal(new[] { 76.2, 0, 0, 0 }, EpsLine("3e9 round 1e9 div 72 mul 0 moveto 0 0 lineto stroke\n")); // 216 pt
+        }
+
+        [Fact]
+        public void EpsAbsAndNegOfTheMostNegativeIntegerGiveAReal()
+        {
+            // 2^31 + 2^31 over 2^31 is 2: a line of 144 pt, 50.8 mm
+            Assert.Equal(new[] { 50.8, 0, 0, 0 }, EpsLine("-2147483648 abs -2147483648 neg add 2147483648 div 72 mul 0 moveto 0 0 lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsDefaultMatrixIsTheDevicesOwn()
+        {
+            Assert.Equal(new[] { 0, 0, 25.4, 0 }, EpsLine("2 2 scale matrix defaultmatrix setmatrix 0 0 moveto 72 0 lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsPathbboxUnderARotationEnclosesThePath()
+        {
+            // (0,0) (72,0) (36,36) turned 45 degrees: the device box's four corners back in user space span 0 -36 72 36
+            Assert.Equal(new[] { 25.4, 12.7, 0, -12.7 }, EpsLine("45 rotate 0 0 moveto 72 0 lineto 36 36 lineto pathbbox\n" +
+                "initgraphics newpath moveto lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsStringwidthIsTheAdvanceShowMakesInUserSpace()
+        {
+            double[] line = EpsLine("/Helvetica findfont 10 scalefont setfont 0 0 moveto (II) show currentpoint\n" +
+                "newpath 0 0 moveto lineto (II) stringwidth rlineto stroke\n");
+            Assert.InRange(line[2], 1, 3);
+            Assert.Equal(2 * line[2], line[4], 0.002);
+            Assert.Equal(new[] { 0.0, 0, 0 }, new[] { line[1], line[3], line[5] });
+        }
+
+        [Fact]
+        public void EpsMakefontAppliesTheFontMatrixBeforeTheGivenMatrix()
+        {
+            // [72 0 0 36 0 0] then a quarter turn: FontMatrix [0 72 -36 0 0 0], drawn from (c, d) to (a, b)
+            Assert.Equal(new[] { -12.7, 0, 0, 25.4 }, EpsLine("/Helvetica findfont [72 0 0 36 0 0] makefont [0 1 -1 0 0 0] makefont\n" +
+                "/FontMatrix get aload pop pop pop moveto lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsCshowRunsItsProcedureOnEachCharacterOfTheString()
+        {
+            // codes 72 (H) and 36 ($) of the substring, each a rlineto of its code in pt
+            Assert.Equal(new[] { 0, 0, 25.4, 0, 38.1, 0 }, EpsLine("0 0 moveto { pop pop 0 rlineto } (xH$x) 1 2 getinterval cshow stroke\n"));
+        }
+
         [Fact]
         public void IgesLineArcAndPolylineBecomePolysWithTheirColours()
         {
