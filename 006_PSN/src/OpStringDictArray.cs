@@ -410,7 +410,7 @@ namespace PSN
 			TString seek = TString.Cast(ps.PeekOp(-1));
 			string search = orig.CVSString();
 			string compare = seek.CVSString();
-			int idx = search.IndexOf(compare);
+			int idx = search.IndexOf(compare, StringComparison.Ordinal);
 		
 			ps.PopOp(2);
 			if ((!anchorsearch && idx >= 0) || (anchorsearch && idx == 0))

@@ -594,13 +594,14 @@ namespace PSN
 			ps.PushOp(res);
 		}
 
-		// int1 shift bitshift int2: left for a positive shift, right for a negative one
+		// int1 shift bitshift int2: left for a positive shift, right for a negative one; 32 places
+		// or more shift every bit out
 		internal static void bitshift(ExecutionContext ps)
 		{
 			int v = ps.ReadInt(-2);
 			int shift = ps.ReadInt(-1);
 			ps.PopOp(2);
-			ps.PushOp(new TInt(shift >= 0 ? v << shift : (int)((uint)v >> -shift)));
+			ps.PushOp(new TInt(shift >= 32 || shift <= -32 ? 0 : shift >= 0 ? v << shift : (int)((uint)v >> -shift)));
 		}
 
 		public static void Register(Interpreter i)

@@ -186,7 +186,7 @@ namespace PSN
 					ReadEscapeSequence(ps, src);
 					continue;
 				}
-				else if (c == '\r') continue;
+				else if (c == '\r') { if (src.PeekChar() == '\n') continue; c = '\n'; } // an end of line is a newline
 				if (level < 0)
 				{
 					char[] cs = BufferString;

@@ -138,6 +138,25 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void EpsStringWithALoneCarriageReturnKeepsItAsANewline()
+        {
+            Assert.Equal(new[] { 76.2, 0, 0, 0 }, EpsLine("(a\rb) length 72 mul 0 moveto 0 0 lineto stroke\n")); // 3 characters, 216 pt
+        }
+
+        [Fact]
+        public void EpsSearchComparesCharacterByCharacter()
+        {
+            // (ab) is not in (a\000b): search gives false and the line is 36 pt
+            Assert.Equal(new[] { 12.7, 0, 0, 0 }, EpsLine("(a\\000b) (ab) search { 72 } { 36 } ifelse 0 moveto 0 0 lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsBitshiftBy32PlacesOrMoreShiftsEveryBitOut()
+        {
+            Assert.Equal(new[] { 25.4, 0, 0, 0 }, EpsLine("1 32 bitshift 1 -32 bitshift add 72 add 0 moveto 0 0 lineto stroke\n"));
+        }
+
+        [Fact]
         public void IgesLineArcAndPolylineBecomePolysWithTheirColours()
         {
             Assert.Contains(Program.MainForm.FileReaderFormats, f => f.Type == typeof(FileReaderDALVEREX));
