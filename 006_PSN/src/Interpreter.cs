@@ -93,11 +93,8 @@ namespace PSN
       systemdict.Put(new TName("StandardEncoding", true),
         StandardEncoding.Create(globalmemory));
 
-      // The return value is discarded; the name ISOLatin1Encoding is bound to a value made by
-      // StandardEncoding.Create.
-      ISOLatin1Encoding.Create(globalmemory);
       systemdict.Put(new TName("ISOLatin1Encoding", true),
-        StandardEncoding.Create(globalmemory));
+        ISOLatin1Encoding.Create(globalmemory));
      
       
       systemdict.Put( new TName("FontDirectory", true), fontdirectory );

@@ -239,8 +239,8 @@ namespace PSN
 					throw new Stop(PostScriptError.rangecheck, "image => invalid / unsupported bit depth");
 				}
 				
-				// Calculate bytes to read: columns * rows * bitspercomponent / byte
-				long bytestoread = (long) System.Math.Ceiling((double)((long) width * height * bitspercomponent) / 8);
+				// Calculate bytes to read: each row starts on a byte boundary, rows * (columns * bitspercomponent / byte)
+				long bytestoread = ((long) width * bitspercomponent + 7) / 8 * height;
 				
 				char [] data_ = ReadSampleData(ps, TArray, bytestoread);
 				
@@ -264,6 +264,7 @@ namespace PSN
 						int sample = ExtractSample(bitspercomponent, data_, ref byteoffset, ref bitoffset);
 						raster[i + (j * pixelsPerRow)] = (uint)(0xFF000000 | (uint)(sample << 16) | (uint)(sample << 8) | ((uint) sample));
 					}
+					if (bitoffset != 0) { bitoffset = 0; ++byteoffset; } // the next row starts on a new byte
 				}
 				
 				bi.UnlockBits(biData);
@@ -314,8 +315,8 @@ namespace PSN
 					throw new Stop(PostScriptError.rangecheck, "imagemask => invalid image dimensions");
 				}
 				
-				// Calculate bytes to read: columns * rows / byte
-				long bytestoread = (long) System.Math.Ceiling((double)((long) width * height) / 8);
+				// Calculate bytes to read: each row starts on a byte boundary, rows * (columns / byte)
+				long bytestoread = ((long) width + 7) / 8 * height;
 				
 				char [] data_ = ReadSampleData(ps, TArray, bytestoread);
 				Point2d p, u, v;
@@ -363,6 +364,7 @@ namespace PSN
 						
 						raster[i + (j * pixelsPerRow)] = colorfuel;
 					}
+					if (bitoffset != 0) { bitoffset = 0; ++byteoffset; } // the next row starts on a new byte
 				}
 				bi.UnlockBits(biData);
 				

@@ -157,6 +157,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void EpsOneBitImageRowsStartOnAByteSoAllTheirDataIsRead()
+        {
+            // 3 samples a row, a byte each (E0, C0): the line after the data is drawn
+            Assert.Equal(new[] { 0, 0, 25.4, 0 }, EpsLine("3 2 1 [3 0 0 -2 0 2] {currentfile 1 string readhexstring pop} image\nE0C0\n" +
+                "3 2 true [3 0 0 -2 0 2] {currentfile 1 string readhexstring pop} imagemask\nE0C0\n0 0 moveto 72 0 lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsISOLatin1EncodingIsItsOwnVector()
+        {
+            // code 233 is /eacute there (/Oslash in StandardEncoding): a line of 72 pt
+            Assert.Equal(new[] { 25.4, 0, 0, 0 }, EpsLine("ISOLatin1Encoding 233 get /eacute eq { 72 } { 36 } ifelse 0 moveto 0 0 lineto stroke\n"));
+        }
+
+        [Fact]
         public void IgesLineArcAndPolylineBecomePolysWithTheirColours()
         {
             Assert.Contains(Program.MainForm.FileReaderFormats, f => f.Type == typeof(FileReaderDALVEREX));
