@@ -53,6 +53,11 @@ namespace PSN
 		/// </summary>
 		private bool charwidthmode;
 
+		/// <summary>
+		/// The glyph origin in character space, where setcurrentpoint's absolute coordinates start.
+		/// </summary>
+		private Point2d glyphorigin;
+
 		#region Constructor
 		internal Type1Decoder(TDict font)
 			: base(font)
@@ -159,7 +164,7 @@ namespace PSN
 				// Charstring units go through the font matrix first, then the current transform.
 				ps.GraphicState.ctm = FontMatrixMatrix * ps.GraphicState.ctm;
 				// The start point is read in character space, where the advance below is added.
-				Point2d ptbb = ps.GraphicState.CurrentPoint;
+				Point2d ptbb = glyphorigin = ps.GraphicState.CurrentPoint;
 				ExecuteEncryptedCharString(ps, charstring);
 				// If the charstring had no hsbw, charwidthx is still Int32.MinValue and this moves
 				// far off.
@@ -459,8 +464,8 @@ namespace PSN
 		{
 			int y = Pop();
 			int x = Pop();
-			ps.PushOp(new TInt(x));
-			ps.PushOp(new TInt(y));
+			ps.PushOp(new TReal(glyphorigin.x + x));
+			ps.PushOp(new TReal(glyphorigin.y + y));
 			OpPath.moveto(ps);
 		}
 
@@ -494,8 +499,9 @@ namespace PSN
 				}
 				else if (othersubr == 0)
 				{
-					int x = Pop();
+					// The operands are flex height, x and y, so y is on top.
 					int y = Pop();
+					int x = Pop();
 					Pop();
 					// Pushed in this order so the two later pop commands bring x back first, then
 					// y.

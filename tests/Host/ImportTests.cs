@@ -172,6 +172,27 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void EpsType1FlexEndSetsTheCurrentPointFromTheGlyphOrigin()
+        {
+            // /A: 0 100 hsbw 36 36 rmoveto, flex end 50 36 72 3 0 callothersubr pop pop setcurrentpoint,
+            // 36 0 rlineto 0 36 rlineto closepath endchar; charstring cipher 4330, a glyph unit is 1 pt
+            int r = 4330;
+            var hex = new System.Text.StringBuilder();
+            foreach (int p in new[] { 0, 0, 0, 0, 139, 239, 13, 175, 175, 21, 189, 175, 211, 142, 139, 12, 16, 12, 17, 12, 17, 12, 33, 175, 139, 5, 139, 175, 5, 9, 14 })
+            {
+                int c = p ^ (r >> 8);
+                hex.Append(c.ToString("x2"));
+                r = ((c + r) * 52845 + 22719) & 0xFFFF;
+            }
+            var ents = Open(Write(".eps", "/T1 << /FontType 1 /FontMatrix [0.001 0 0 0.001 0 0] /Encoding 256 array dup 65 /A put /Private << /Subrs [ ] >>\n" +
+                "/CharStrings << /A <" + hex + "> >> >> definefont 1000 scalefont setfont 72 72 moveto (A) show\n"));
+
+            // the glyph starts at 72 72 + (36, 72): (108,144) (144,144) (144,180) pt
+            Poly2d glyph = ((EntityHatch)ents.Single()).RawRegion.Single();
+            Assert.Equal(new[] { 38.1, 50.8, 50.8, 50.8, 50.8, 63.5 }, glyph.Points.SelectMany(n => new[] { Math.Round(n.x, 3), Math.Round(n.y, 3) }));
+        }
+
+        [Fact]
         public void IgesLineArcAndPolylineBecomePolysWithTheirColours()
         {
             Assert.Contains(Program.MainForm.FileReaderFormats, f => f.Type == typeof(FileReaderDALVEREX));
