@@ -25,8 +25,8 @@ namespace PSN
 		private Matrix2d FontMatrixMatrix; // matrix representing the font matrix array
 
 		/// <summary>
-		/// Count of decrypted leading bytes discarded before the first command; taken from lenIV,
-		/// negative values become 0, default 4.
+		/// Count of decrypted leading bytes discarded before the first command; taken from lenIV
+		/// (a Private entry), default 4; -1 means the charstrings are not encrypted.
 		/// </summary>
 		private int decryptskip;   // bytes to skip into encrypted char string data
 		private int stackindex;
@@ -64,8 +64,8 @@ namespace PSN
 		{
 
 			// 'global' settings
-			TNumber lenIV_ = font.TryGet(new TName("lenIV", true)) as TNumber;
-			if (lenIV_ != null) decryptskip = Math.Max(lenIV_.IntValue, 0);
+			TNumber lenIV_ = (TDict.Cast(font.Get(new TName("Private", true))).TryGet(new TName("lenIV", true)) ?? font.TryGet(new TName("lenIV", true))) as TNumber;
+			if (lenIV_ != null) decryptskip = lenIV_.IntValue;
 			else decryptskip = 4;
 
 			CharStrings = TDict.Cast(font.Get(new TName("CharStrings", true)));
@@ -126,6 +126,7 @@ namespace PSN
 		{
 			int cv = source.ReadChar();
 			if (cv < 0) { return -1; }
+			if (decryptskip < 0) return cv;
 			// Shift binds tighter than xor, so this is cv ^ (seed >> 8).
 			int pt = (byte)(cv ^ seed >> 8);
 			ushort c1 = 52845;

@@ -193,6 +193,17 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void EpsType1LenIVMinusOneInPrivateMeansPlainCharstrings()
+        {
+            // /A as plain bytes: 0 100 hsbw 36 0 rmoveto 36 0 rlineto 0 36 rlineto closepath endchar
+            var ents = Open(Write(".eps", "/T1 << /FontType 1 /FontMatrix [0.001 0 0 0.001 0 0] /Encoding 256 array dup 65 /A put /Private << /lenIV -1 /Subrs [ ] >>\n" +
+                "/CharStrings << /A <8BEF0DAF8B15AF8B058BAF05090E> >> >> definefont 1000 scalefont setfont 72 72 moveto (A) show\n"));
+
+            Poly2d glyph = ((EntityHatch)ents.Single()).RawRegion.Single();
+            Assert.Equal(new[] { 38.1, 25.4, 50.8, 25.4, 50.8, 38.1 }, glyph.Points.SelectMany(n => new[] { Math.Round(n.x, 3), Math.Round(n.y, 3) }));
+        }
+
+        [Fact]
         public void IgesLineArcAndPolylineBecomePolysWithTheirColours()
         {
             Assert.Contains(Program.MainForm.FileReaderFormats, f => f.Type == typeof(FileReaderDALVEREX));
