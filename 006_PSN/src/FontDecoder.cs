@@ -25,8 +25,8 @@ namespace PSN
 		private Matrix2d FontMatrixMatrix; // matrix representing the font matrix array
 
 		/// <summary>
-		/// Count of decrypted leading bytes discarded before the first command; taken from lenIV,
-		/// negative values become 0, default 4.
+		/// Count of decrypted leading bytes discarded before the first command; taken from lenIV
+		/// (a Private entry), default 4; -1 means the charstrings are not encrypted.
 		/// </summary>
 		private int decryptskip;   // bytes to skip into encrypted char string data
 		private int stackindex;
@@ -53,14 +53,19 @@ namespace PSN
 		/// </summary>
 		private bool charwidthmode;
 
+		/// <summary>
+		/// The glyph origin in character space, where setcurrentpoint's absolute coordinates start.
+		/// </summary>
+		private Point2d glyphorigin;
+
 		#region Constructor
 		internal Type1Decoder(TDict font)
 			: base(font)
 		{
 
 			// 'global' settings
-			TNumber lenIV_ = font.TryGet(new TName("lenIV", true)) as TNumber;
-			if (lenIV_ != null) decryptskip = Math.Max(lenIV_.IntValue, 0);
+			TNumber lenIV_ = (TDict.Cast(font.Get(new TName("Private", true))).TryGet(new TName("lenIV", true)) ?? font.TryGet(new TName("lenIV", true))) as TNumber;
+			if (lenIV_ != null) decryptskip = lenIV_.IntValue;
 			else decryptskip = 4;
 
 			CharStrings = TDict.Cast(font.Get(new TName("CharStrings", true)));
@@ -121,6 +126,7 @@ namespace PSN
 		{
 			int cv = source.ReadChar();
 			if (cv < 0) { return -1; }
+			if (decryptskip < 0) return cv;
 			// Shift binds tighter than xor, so this is cv ^ (seed >> 8).
 			int pt = (byte)(cv ^ seed >> 8);
 			ushort c1 = 52845;
@@ -159,7 +165,7 @@ namespace PSN
 				// Charstring units go through the font matrix first, then the current transform.
 				ps.GraphicState.ctm = FontMatrixMatrix * ps.GraphicState.ctm;
 				// The start point is read in character space, where the advance below is added.
-				Point2d ptbb = ps.GraphicState.CurrentPoint;
+				Point2d ptbb = glyphorigin = ps.GraphicState.CurrentPoint;
 				ExecuteEncryptedCharString(ps, charstring);
 				// If the charstring had no hsbw, charwidthx is still Int32.MinValue and this moves
 				// far off.
@@ -459,8 +465,8 @@ namespace PSN
 		{
 			int y = Pop();
 			int x = Pop();
-			ps.PushOp(new TInt(x));
-			ps.PushOp(new TInt(y));
+			ps.PushOp(new TReal(glyphorigin.x + x));
+			ps.PushOp(new TReal(glyphorigin.y + y));
 			OpPath.moveto(ps);
 		}
 
@@ -494,8 +500,9 @@ namespace PSN
 				}
 				else if (othersubr == 0)
 				{
-					int x = Pop();
+					// The operands are flex height, x and y, so y is on top.
 					int y = Pop();
+					int x = Pop();
 					Pop();
 					// Pushed in this order so the two later pop commands bring x back first, then
 					// y.
@@ -688,15 +695,12 @@ namespace PSN
 		{
 			double dx, dy;
 			GetGlyphShape(font, (char)ch, 0.02, out dx, out dy);
-			// Width is the length of the advance after font matrix and ctm, so it is always non
-			// negative and in device units.
-			Matrix2d savedctm = FontMatrixMatrix * ps.GraphicState.ctm;
+			// Width is the advance vector through the font matrix only, in user space as show
+			// moves the current point (the Type 1 decoder does the same).
 			Vector2d v1 = new Vector2d(dx * (1.0 / 100.0), 0);
-			Vector2d v2 = new Vector2d(0, dy * (1.0 / 100.0));
-			v1.Transform(savedctm);
-			v2.Transform(savedctm);
-			x = v1.Length;
-			y = v2.Length;
+			v1.Transform(FontMatrixMatrix);
+			x = v1.x;
+			y = v1.y;
 		}
 		#endregion
 

@@ -79,6 +79,130 @@ namespace Tests.Host
                 Assert.Equal(new[] { 210.0, 297.0, 0.0, 0.0 }, ((EntityPoly)e).Poly.Points.SelectMany(n => new[] { Math.Round(n.x, 2), Math.Round(n.y, 2) }).ToArray());
         }
 
+        /// <summary>The one stroked poly an EPS program makes, as x, y pairs in mm to 3 places.</summary>
+        static double[] EpsLine(string program)
+        {
+            return Open(Write(".eps", program)).OfType<EntityPoly>().Single().Poly.Points.SelectMany(n => new[] { Math.Round(n.x, 3), Math.Round(n.y, 3) }).ToArray();
+        }
+
+        [Fact]
+        public void EpsRoundOfARealBeyondTheIntegerRangeKeepsItsValue()
+        {
+            Assert.Equal(new[] { 76.2, 0, 0, 0 }, EpsLine("3e9 round 1e9 div 72 mul 0 moveto 0 0 lineto stroke\n")); // 216 pt
+        }
+
+        [Fact]
+        public void EpsAbsAndNegOfTheMostNegativeIntegerGiveAReal()
+        {
+            // 2^31 + 2^31 over 2^31 is 2: a line of 144 pt, 50.8 mm
+            Assert.Equal(new[] { 50.8, 0, 0, 0 }, EpsLine("-2147483648 abs -2147483648 neg add 2147483648 div 72 mul 0 moveto 0 0 lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsDefaultMatrixIsTheDevicesOwn()
+        {
+            Assert.Equal(new[] { 0, 0, 25.4, 0 }, EpsLine("2 2 scale matrix defaultmatrix setmatrix 0 0 moveto 72 0 lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsPathbboxUnderARotationEnclosesThePath()
+        {
+            // (0,0) (72,0) (36,36) turned 45 degrees: the device box's four corners back in user space span 0 -36 72 36
+            Assert.Equal(new[] { 25.4, 12.7, 0, -12.7 }, EpsLine("45 rotate 0 0 moveto 72 0 lineto 36 36 lineto pathbbox\n" +
+                "initgraphics newpath moveto lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsStringwidthIsTheAdvanceShowMakesInUserSpace()
+        {
+            double[] line = EpsLine("/Helvetica findfont 10 scalefont setfont 0 0 moveto (II) show currentpoint\n" +
+                "newpath 0 0 moveto lineto (II) stringwidth rlineto stroke\n");
+            Assert.InRange(line[2], 1, 3);
+            Assert.Equal(2 * line[2], line[4], 0.002);
+            Assert.Equal(new[] { 0.0, 0, 0 }, new[] { line[1], line[3], line[5] });
+        }
+
+        [Fact]
+        public void EpsMakefontAppliesTheFontMatrixBeforeTheGivenMatrix()
+        {
+            // [72 0 0 36 0 0] then a quarter turn: FontMatrix [0 72 -36 0 0 0], drawn from (c, d) to (a, b)
+            Assert.Equal(new[] { -12.7, 0, 0, 25.4 }, EpsLine("/Helvetica findfont [72 0 0 36 0 0] makefont [0 1 -1 0 0 0] makefont\n" +
+                "/FontMatrix get aload pop pop pop moveto lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsCshowRunsItsProcedureOnEachCharacterOfTheString()
+        {
+            // codes 72 (H) and 36 ($) of the substring, each a rlineto of its code in pt
+            Assert.Equal(new[] { 0, 0, 25.4, 0, 38.1, 0 }, EpsLine("0 0 moveto { pop pop 0 rlineto } (xH$x) 1 2 getinterval cshow stroke\n"));
+        }
+
+        [Fact]
+        public void EpsStringWithALoneCarriageReturnKeepsItAsANewline()
+        {
+            Assert.Equal(new[] { 76.2, 0, 0, 0 }, EpsLine("(a\rb) length 72 mul 0 moveto 0 0 lineto stroke\n")); // 3 characters, 216 pt
+        }
+
+        [Fact]
+        public void EpsSearchComparesCharacterByCharacter()
+        {
+            // (ab) is not in (a\000b): search gives false and the line is 36 pt
+            Assert.Equal(new[] { 12.7, 0, 0, 0 }, EpsLine("(a\\000b) (ab) search { 72 } { 36 } ifelse 0 moveto 0 0 lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsBitshiftBy32PlacesOrMoreShiftsEveryBitOut()
+        {
+            Assert.Equal(new[] { 25.4, 0, 0, 0 }, EpsLine("1 32 bitshift 1 -32 bitshift add 72 add 0 moveto 0 0 lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsOneBitImageRowsStartOnAByteSoAllTheirDataIsRead()
+        {
+            // 3 samples a row, a byte each (E0, C0): the line after the data is drawn
+            Assert.Equal(new[] { 0, 0, 25.4, 0 }, EpsLine("3 2 1 [3 0 0 -2 0 2] {currentfile 1 string readhexstring pop} image\nE0C0\n" +
+                "3 2 true [3 0 0 -2 0 2] {currentfile 1 string readhexstring pop} imagemask\nE0C0\n0 0 moveto 72 0 lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsISOLatin1EncodingIsItsOwnVector()
+        {
+            // code 233 is /eacute there (/Oslash in StandardEncoding): a line of 72 pt
+            Assert.Equal(new[] { 25.4, 0, 0, 0 }, EpsLine("ISOLatin1Encoding 233 get /eacute eq { 72 } { 36 } ifelse 0 moveto 0 0 lineto stroke\n"));
+        }
+
+        [Fact]
+        public void EpsType1FlexEndSetsTheCurrentPointFromTheGlyphOrigin()
+        {
+            // /A: 0 100 hsbw 36 36 rmoveto, flex end 50 36 72 3 0 callothersubr pop pop setcurrentpoint,
+            // 36 0 rlineto 0 36 rlineto closepath endchar; charstring cipher 4330, a glyph unit is 1 pt
+            int r = 4330;
+            var hex = new System.Text.StringBuilder();
+            foreach (int p in new[] { 0, 0, 0, 0, 139, 239, 13, 175, 175, 21, 189, 175, 211, 142, 139, 12, 16, 12, 17, 12, 17, 12, 33, 175, 139, 5, 139, 175, 5, 9, 14 })
+            {
+                int c = p ^ (r >> 8);
+                hex.Append(c.ToString("x2"));
+                r = ((c + r) * 52845 + 22719) & 0xFFFF;
+            }
+            var ents = Open(Write(".eps", "/T1 << /FontType 1 /FontMatrix [0.001 0 0 0.001 0 0] /Encoding 256 array dup 65 /A put /Private << /Subrs [ ] >>\n" +
+                "/CharStrings << /A <" + hex + "> >> >> definefont 1000 scalefont setfont 72 72 moveto (A) show\n"));
+
+            // the glyph starts at 72 72 + (36, 72): (108,144) (144,144) (144,180) pt
+            Poly2d glyph = ((EntityHatch)ents.Single()).RawRegion.Single();
+            Assert.Equal(new[] { 38.1, 50.8, 50.8, 50.8, 50.8, 63.5 }, glyph.Points.SelectMany(n => new[] { Math.Round(n.x, 3), Math.Round(n.y, 3) }));
+        }
+
+        [Fact]
+        public void EpsType1LenIVMinusOneInPrivateMeansPlainCharstrings()
+        {
+            // /A as plain bytes: 0 100 hsbw 36 0 rmoveto 36 0 rlineto 0 36 rlineto closepath endchar
+            var ents = Open(Write(".eps", "/T1 << /FontType 1 /FontMatrix [0.001 0 0 0.001 0 0] /Encoding 256 array dup 65 /A put /Private << /lenIV -1 /Subrs [ ] >>\n" +
+                "/CharStrings << /A <8BEF0DAF8B15AF8B058BAF05090E> >> >> definefont 1000 scalefont setfont 72 72 moveto (A) show\n"));
+
+            Poly2d glyph = ((EntityHatch)ents.Single()).RawRegion.Single();
+            Assert.Equal(new[] { 38.1, 25.4, 50.8, 25.4, 50.8, 38.1 }, glyph.Points.SelectMany(n => new[] { Math.Round(n.x, 3), Math.Round(n.y, 3) }));
+        }
+
         [Fact]
         public void IgesLineArcAndPolylineBecomePolysWithTheirColours()
         {
