@@ -507,6 +507,25 @@ namespace Tests.Host
             AssertLine(drw, 0, 2, 10, 2);
         }
 
+        /// <summary>
+        /// A 10 x 10 square offset out by 1: with no corner option (Extend) the edges are carried on
+        /// to sharp corners, 12 x 12; with the Arc option the corners are rounded, 140 + pi (the two
+        /// were swapped).
+        /// </summary>
+        [Fact]
+        public void OffsetExtendsTheCornersOfAPolylineAndRoundsThemWithTheArcOption()
+        {
+            foreach (bool arc in new[] { false, true })
+            {
+                Drawing drw = NewDrawing();
+                Add(drw, new EntityPoly(Rect(0, 0, 10, 10)));
+                var steps = new List<Func<bool>> { P(0, 0), P(0, 1), P(5, 0), P(5, -3) };
+                if (arc) steps.Insert(0, Option(1));
+                Run(Cmd("CommandOffset"), steps.ToArray());
+                Assert.Equal(arc ? 140 + Math.PI : 144, Math.Abs(All<EntityPoly>(drw).Last().Poly.Area), 4);
+            }
+        }
+
         [Fact]
         public void MultiOffsetAddsTheOffsetOutlineAndKeepsTheOriginal()
         {
@@ -561,6 +580,21 @@ namespace Tests.Host
             AssertLine(drw, 0, 0, 12, 0);
         }
     
+        /// <summary>
+        /// Fillet zero carries the first line on to the corner from its end nearer the corner,
+        /// wherever it is picked: (0,0)-(5,0) picked at (2,0) meets the half circle at (15,0) (its
+        /// start was moved there, so the line turned into (15,0)-(5,0)).
+        /// </summary>
+        [Fact]
+        public void FilletZeroCarriesTheNearerEndOfTheFirstLineToTheCorner()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 5, 0));
+            Add(drw, new EntityArc(new Arc2d(new Point2d(20, 5), new Point2d(20, -5), 1)));
+            Run(Cmd("CommandFilletZero"), P(2, 0), P(16.4645, 3.5355));
+            AssertLine(drw, 0, 0, 15, 0);
+        }
+
         [Fact]
         public void SwellAddsTheOutlineAroundTheSelection()
         {

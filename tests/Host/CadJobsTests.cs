@@ -356,6 +356,20 @@ namespace Tests.Host
             Assert.Equal(0, ((Point2d)args[2]).Distance(new Point2d(8, 0)), 6);
         }
 
+        /// <summary>
+        /// A line is extended to a cutting edge however far off it is: 145 past its end (the search
+        /// ray was 100 long, so the line stayed as it was).
+        /// </summary>
+        [Fact]
+        public void ExtendReachesACuttingEdgeFarFromTheLineEnd()
+        {
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 5, 0);
+            AddLine(drw, 150, -5, 150, 5);
+            InputDriver.Run(new CommandExtend(), Later(Pick(4, 0)), Later(Key(System.Windows.Forms.Keys.Escape)));
+            AssertLine(drw.ModelSpace.Data.Entities.Last.Data, 0, 0, 150, 0);
+        }
+
         [Fact]
         public void HatchFillsTheSquareWithLinesAtTheSpacing()
         {

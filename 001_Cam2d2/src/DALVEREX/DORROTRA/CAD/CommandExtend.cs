@@ -213,9 +213,12 @@ namespace DALVEREX.DORROTRA.CAD
 		private bool FindClosestInt(Arc2d a1, List<Pair<LinkListNode<Entity>, Extents2d>> cutting, ref Point2d pt)
 		{
 			double num = -1.0;
-			// A 100-unit ray from the end along its tangent; only hits ahead of the end (Param >
-			// 0) are taken.
-			Line2d line2d = new Line2d(a1.End, a1.End.Polar(a1.EndTangent, 100.0));
+			// A ray from the end along its tangent, long enough to reach past every cutting edge;
+			// only hits ahead of the end (Param > 0) are taken.
+			Extents2d reach = new Extents2d(a1.End, a1.End);
+			foreach (Pair<LinkListNode<Entity>, Extents2d> c in cutting)
+				reach.Append(c.Second);
+			Line2d line2d = new Line2d(a1.End, a1.End.Polar(a1.EndTangent, reach.Width + reach.Height));
 			// The remainder of the full circle, from the arc's end back to its start, for
 			// extending along the curve.
 			Arc2d arc2d = Arc2d.CreateCRAA(a1.Center, a1.Radius, a1.EndAngle, a1.StartAngle, a1.Direction);

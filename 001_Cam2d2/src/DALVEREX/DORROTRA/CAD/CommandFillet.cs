@@ -264,13 +264,14 @@ namespace DALVEREX.DORROTRA.CAD
 				{
 					Point2d tratt1 = leg1.ClosestPoint(pick1);
 					// A leg that passes through the fillet center is treated as a circle; the side
-					// of the pick relative to the fillet point is then kept.
+					// of the pick relative to the fillet point is then kept. A leg that stops short
+					// of the fillet point has its end nearer that point carried on to it.
 					if (leg1.Distance(filletarc.Center) < 0.001)                       // == circle
 					{
 						if (leg1.Param(tratt1) < leg1.Param(filletarc.Start)) leg1.SetEnd(filletarc.Start);
 						else leg1.SetStart(filletarc.Start);
 					}
-					else if (leg1.Param(tratt1) < 0.5) leg1.SetStart(filletarc.Start);
+					else if (leg1.Start.Distance(filletarc.Start) < leg1.End.Distance(filletarc.Start)) leg1.SetStart(filletarc.Start);
 					else leg1.SetEnd(filletarc.Start);
 				}
 				else

@@ -368,10 +368,11 @@ namespace DALVEREX.DORROTRA.CAD
                 chamfer = System.Math.Abs(dist);
                 gt = OffsetGapType.Chamfer;
             }
-            else if (mode == OffsetGapMode.Round)
+            else if (mode == OffsetGapMode.Extend)
             {
-                // Round-corner mode still uses the chamfer gap type, but with a chamfer a thousand
-                // times the distance. A dist of 2 gives 2000.
+                // Extend mode uses the chamfer gap type with a chamfer a thousand times the
+                // distance (a dist of 2 gives 2000), so outer corners are extended until the edges
+                // meet, as Multi Offset's Extend; Round fills them with arcs.
                 chamfer = dist * 1000.0;
                 gt = OffsetGapType.Chamfer;
             }
