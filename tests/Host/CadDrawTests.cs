@@ -595,6 +595,23 @@ namespace Tests.Host
             AssertLine(drw, 0, 0, 15, 0);
         }
 
+        /// <summary>
+        /// The corner at the start of a closed triangle is rounded when its two edges are picked,
+        /// in either order: radius 1 at the right angle takes 1 - pi/4 off the area 50 (the edges
+        /// were taken as two apart, with the third between them, and refused).
+        /// </summary>
+        [Fact]
+        public void FilletRoundsTheCornerAtTheStartOfAClosedTriangle()
+        {
+            foreach (bool swap in new[] { false, true })
+            {
+                Drawing drw = NewDrawing();
+                Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(0, 10)) { Closed = true }));
+                Run(Cmd("CommandFillet"), P(0, 0), P(0, 1), swap ? P(0, 5) : P(5, 0), swap ? P(5, 0) : P(0, 5));
+                Assert.Equal(50 - (1 - Math.PI / 4), Math.Abs(All<EntityPoly>(drw).Single().Poly.Area), 6);
+            }
+        }
+
         [Fact]
         public void SwellAddsTheOutlineAroundTheSelection()
         {

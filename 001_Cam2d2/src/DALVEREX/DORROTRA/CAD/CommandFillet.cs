@@ -184,7 +184,14 @@ namespace DALVEREX.DORROTRA.CAD
 		{
 			Arc2d foundarc, arc1, arc2;
 			bool match = false;
-			if (seg2 - seg1 <= 2 && seg2 - seg1 > 0) match = true;
+			if (!fullpolyfillet && inp.Closed && inp.EdgeCount == 3 && Math.Abs(seg2 - seg1) == 2)
+			{
+				// A triangle's first and last edges are two apart but meet at its start: the last
+				// one comes first.
+				if (seg1 < seg2) Swap(ref seg1, ref seg2);
+				match = true;
+			}
+			else if (seg2 - seg1 <= 2 && seg2 - seg1 > 0) match = true;
 			else if (seg1 - seg2 <= 2 && seg1 - seg2 > 0)
 			{
 				if (!fullpolyfillet) Swap(ref seg1, ref seg2);
