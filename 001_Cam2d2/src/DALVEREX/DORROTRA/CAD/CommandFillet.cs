@@ -184,7 +184,14 @@ namespace DALVEREX.DORROTRA.CAD
 		{
 			Arc2d foundarc, arc1, arc2;
 			bool match = false;
-			if (seg2 - seg1 <= 2 && seg2 - seg1 > 0) match = true;
+			if (!fullpolyfillet && inp.Closed && inp.EdgeCount == 3 && Math.Abs(seg2 - seg1) == 2)
+			{
+				// A triangle's first and last edges are two apart but meet at its start: the last
+				// one comes first.
+				if (seg1 < seg2) Swap(ref seg1, ref seg2);
+				match = true;
+			}
+			else if (seg2 - seg1 <= 2 && seg2 - seg1 > 0) match = true;
 			else if (seg1 - seg2 <= 2 && seg1 - seg2 > 0)
 			{
 				if (!fullpolyfillet) Swap(ref seg1, ref seg2);
@@ -264,13 +271,14 @@ namespace DALVEREX.DORROTRA.CAD
 				{
 					Point2d tratt1 = leg1.ClosestPoint(pick1);
 					// A leg that passes through the fillet center is treated as a circle; the side
-					// of the pick relative to the fillet point is then kept.
+					// of the pick relative to the fillet point is then kept. A leg that stops short
+					// of the fillet point has its end nearer that point carried on to it.
 					if (leg1.Distance(filletarc.Center) < 0.001)                       // == circle
 					{
 						if (leg1.Param(tratt1) < leg1.Param(filletarc.Start)) leg1.SetEnd(filletarc.Start);
 						else leg1.SetStart(filletarc.Start);
 					}
-					else if (leg1.Param(tratt1) < 0.5) leg1.SetStart(filletarc.Start);
+					else if (leg1.Start.Distance(filletarc.Start) < leg1.End.Distance(filletarc.Start)) leg1.SetStart(filletarc.Start);
 					else leg1.SetEnd(filletarc.Start);
 				}
 				else
