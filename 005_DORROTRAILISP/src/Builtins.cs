@@ -1045,14 +1045,13 @@ namespace DORROTRA.ILISP
         /// <summary>
         /// Applies a two-input truth table bit by bit. Bit 8 of func selects the case 0,0; bit 4
         /// the case 0,1; bit 2 the case 1,0; bit 1 the case 1,1. Example: func 1 is AND, func 6 is
-        /// XOR, func 7 is OR. Only the low 31 bits are produced, so the sign bit of the result is
-        /// always clear.
+        /// XOR, func 7 is OR. All 32 bits are produced, the sign bit too.
         /// </summary>
         static int InternalBoole(int func, int i1, int i2)
         {
             int res = 0;
             int mask = 1;
-            for (int i = 0; i < 31; i++)
+            for (int i = 0; i < 32; i++)
             {
                 bool b1 = (i1 & 1) != 0;
                 bool b2 = (i2 & 1) != 0;

@@ -343,18 +343,19 @@ namespace DORROTRA.ILISP
         /// </summary>
         public object CallLispFunction(LispFunction lf, Cons args, bool evalargs)
         {
-            object[] save = null;
+            object[] save = null, vals = null;
 
             if (lf.ArgNames != null)
             {
                 int i = 0;
                 save = new object[lf.ArgNames.Length];
+                vals = new object[lf.ArgNames.Length];
                 foreach (Symbol arg in lf.ArgNames)
                 {
-                    object var = null;
-                    save[i] = arg.Value;
-                    // Only the first RequiredArguments names are bound; later names keep their
-                    // current values, and any argument left over is reported as too many.
+                    // Every argument is read before any name is bound, so an argument naming a
+                    // parameter reads the caller's value; the names after the first
+                    // RequiredArguments are locals and start as nil, and any argument left over
+                    // is reported as too many.
                     if (i < lf.RequiredArguments)
                     {
                         if (args == null)
@@ -362,8 +363,7 @@ namespace DORROTRA.ILISP
                             Errors.TooFewArguments(this);
                             return null;
                         }
-                        GetArg(ref args, ref var, evalargs);
-                        arg.Value = var;
+                        GetArg(ref args, ref vals[i], evalargs);
                     }
                     i++;
                 }
@@ -373,19 +373,27 @@ namespace DORROTRA.ILISP
                 Errors.TooManyArguments(this);
                 return null;
             }
+            if (save != null)
+                for (int i = 0; i < save.Length; i++)
+                {
+                    save[i] = lf.ArgNames[i].Value;
+                    lf.ArgNames[i].Value = vals[i];
+                }
             Cons progn = lf.Code;
             object res = null;
-            // Every body form is evaluated in turn and the value of the last becomes the result;
-            // an empty body yields null.
-            while (TryGetArg(ref progn, ref res, true))
-                ;
-            // The restore happens only on normal return; if the body throws, the parameter symbols
-            // keep the bound values.
-            if (save != null)
+            try
             {
-                int i=0;
-                foreach (Symbol arg in lf.ArgNames)
-                    arg.Value = save[i++];
+                // Every body form is evaluated in turn and the value of the last becomes the result;
+                // an empty body yields null.
+                while (TryGetArg(ref progn, ref res, true))
+                    ;
+            }
+            finally
+            {
+                // The names get their saved values back even when the body throws.
+                if (save != null)
+                    for (int i = save.Length - 1; i >= 0; i--)
+                        lf.ArgNames[i].Value = save[i];
             }
             return res;
         }

@@ -187,7 +187,18 @@ namespace DORROTRA.ILISP
                 {
                     throw (new EndParenthesisException(line, true));
                 }
-                else LispEngine.GrowList(ref curent, ref head, ScanAtom(L, datadescription));
+                else
+                {
+                    object atom = ScanAtom(L, datadescription);
+                    // "(a . b)" is a list whose last tail is b, as the printer writes a dotted pair.
+                    if (curent != null && atom is Symbol && ((Symbol)atom).Name == ".")
+                    {
+                        SkipWhities();
+                        curent.Cdr = ScanAtom(L, datadescription);
+                    }
+                    else
+                        LispEngine.GrowList(ref curent, ref head, atom);
+                }
             }
         }
 

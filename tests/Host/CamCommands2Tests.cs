@@ -294,6 +294,52 @@ namespace Tests.Host
             Assert.Null(CallLisp("LISPGetMatVar", "*Brittle*"));
         }
 
+        /// <summary>
+        /// Runs a script in the program's LISP engine and gives its last value as printed. The
+        /// hooks' script names are hidden strings (empty here), so each hook named is bound under
+        /// its handler's name.
+        /// </summary>
+        static string Lisp(string src, params string[] hooks)
+        {
+            using (var L = new DORROTRALispEngine())
+            {
+                foreach (string name in hooks)
+                    L.Defun(name, (DORROTRA.ILISP.LispSharpDelegate)Delegate.CreateDelegate(typeof(DORROTRA.ILISP.LispSharpDelegate), L,
+                        typeof(CoreLisp).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance)));
+                return DORROTRA.ILISP.LispEngine.Prin1String(L.DoString(src, "test"));
+            }
+        }
+
+        [Fact]
+        public void LispFunctionReadsAllItsArgumentsBeforeBindingItsParameters()
+        {
+            Assert.Equal("24", Lisp("(defun fact (n acc) (if (= n 0) acc (fact (- n 1) (* acc n)))) (fact 4 1)"));
+        }
+
+        [Fact]
+        public void LispLocalsAfterTheSlashStartAsNil()
+        {
+            Assert.Equal("(nil 5)", Lisp("(setq x 5) (defun f (/ x) x) (list (f) x)"));
+        }
+
+        [Fact]
+        public void LispParameterGetsItsValueBackWhenTheBodyFails()
+        {
+            Assert.Equal("(5)", Lisp("(setq x 5) (defun f (x) (car x)) (dostring \"(f 1)\" nil) (list x)"));
+        }
+
+        [Fact]
+        public void LispReadsADottedPairAsTheTailOfTheList()
+        {
+            Assert.Equal("(2 2)", Lisp("(list (cdr '(1 . 2)) (length '(1 2 . 3)))"));
+        }
+
+        [Fact]
+        public void LispBooleWorksOnAll32Bits()
+        {
+            Assert.Equal("(-1 -15)", Lisp("(list (boole 1 -1 -1) (boole 8 12 10))"));
+        }
+
         [Fact]
         public void LispEditorOpensAndEndsWhenClosedWithoutRun()
         {
