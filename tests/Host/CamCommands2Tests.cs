@@ -341,6 +341,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void LispCirclePointsLieAtTheRadiusAsked()
+        {
+            Assert.Equal("(2.0 2.0 2.0 2.0)", Lisp("(mapcar '(lambda (p) (distance p '(0 0 0))) (LispCirclePoints '(0 0 5) 2 4))", "LispCirclePoints"));
+        }
+
+        [Fact]
+        public void LispFileSizeIsANumberTheScriptCanCountWith()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(file, "abcde");
+            Assert.Equal("6", Lisp("(+ 1 (LispFileSize \"" + file.Replace('\\', '/') + "\"))", "LispFileSize"));
+            System.IO.File.Delete(file);
+        }
+
+        [Fact]
         public void LispEditorOpensAndEndsWhenClosedWithoutRun()
         {
             NewCamDrawing();

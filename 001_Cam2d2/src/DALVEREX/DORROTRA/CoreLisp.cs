@@ -286,7 +286,7 @@ namespace DALVEREX.DORROTRA
         pt.Length = radius;
         // Each point is the plane's X axis scaled to radius and then rotated about the normal.
         // Points lie around the origin and are not offset by center.
-        pt = pt.GetRotated(angle * (Math.PI / 180.0), pVec, true);
+        pt = pt.GetRotated(angle * (Math.PI / 180.0), pVec, false);
         pts.Add(pt.ToPoint());
       }
       return ToPointList(pts);
@@ -2271,7 +2271,7 @@ namespace DALVEREX.DORROTRA
         L.GetStringArg(ref args, ref str);
         FileInfo fileInfo = new FileInfo(str);
         // A missing or inaccessible file gives nil through the exception.
-        return fileInfo.Length;
+        return (int)fileInfo.Length;
       }
       catch (Exception)
       {
