@@ -2638,10 +2638,10 @@ namespace DORROTRA.ILISP
             L.GetStringArg(ref args, ref nucle);
             L.CheckArgSentinel(args);
 
-            // An empty search string would make String.Replace throw, so it is handled first. That
-            // case, and an empty original, both return "".
+            // An empty search string would make String.Replace throw, so it is handled first: there
+            // is nothing to replace, and the original comes back as it is.
             if ((old == "") || (original == ""))
-                return "";
+                return original;
 
             return original.Replace(old, nucle);
         }
