@@ -117,9 +117,9 @@ namespace DORROTRA.ILISP
                 ScanSingleList(L, out res, datadescription);
                 return res;
             }
-            // An atom ends at whitespace, a parenthesis, a quote or the end of text; a ';' is not
-            // a delimiter inside an atom.
-            while (c != 0 && !Char.IsWhiteSpace(c) && c != '(' && c != ')' && c!='"')
+            // An atom ends at whitespace, a parenthesis, a quote, a ';' that starts a comment or
+            // the end of text.
+            while (c != 0 && !Char.IsWhiteSpace(c) && c != '(' && c != ')' && c!='"' && c != ';')
             {
                 str.Append(c);
                 readpos++;

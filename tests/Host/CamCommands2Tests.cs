@@ -335,6 +335,12 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void LispCommentStartsAtASemicolonRightAfterAnAtom()
+        {
+            Assert.Equal("(1 2)", Lisp("(list 1;one\n 2)"));
+        }
+
+        [Fact]
         public void LispBooleWorksOnAll32Bits()
         {
             Assert.Equal("(-1 -15)", Lisp("(list (boole 1 -1 -1) (boole 8 12 10))"));
