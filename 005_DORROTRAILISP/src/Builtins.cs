@@ -2053,8 +2053,7 @@ namespace DORROTRA.ILISP
             return LispEngine.ListToArray(l);
         }
         /// <summary>
-        /// Zero-based index into a list or array. An out-of-range or negative array index and a
-        /// list index past the end both give NIL. A negative list index returns the first element.
+        /// Zero-based index into a list or array. An out-of-range or negative index gives NIL.
         /// </summary>
         internal static object DefunNth(LispEngine L, Cons args)
         {
@@ -2086,6 +2085,8 @@ namespace DORROTRA.ILISP
                         return a[index];
                 }
             }
+            if (index < 0)
+                return null;
             for (int i = 0; i < index; i++)
             {
                 l = l.Cdr as Cons;

@@ -347,6 +347,12 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void LispNthOfANegativeIndexIsNil()
+        {
+            Assert.Equal("nil", Lisp("(nth -1 '(a b c))"));
+        }
+
+        [Fact]
         public void LispStrreplaceWithNothingToFindGivesTheTextBack()
         {
             Assert.Equal("\"abc\"", Lisp("(strreplace \"abc\" \"\" \"x\")"));
