@@ -206,6 +206,7 @@ namespace DORROTRA.ILISP
         {
             source = str;
             readpos = 0;
+            SkipWhities();
             return ScanAtom(L, datadescription);
         }
         public List<object> Scan(LispEngine L, string source, string data_description)

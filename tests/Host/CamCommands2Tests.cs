@@ -341,6 +341,12 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void LispReadSkipsTheSpaceBeforeTheExpression()
+        {
+            Assert.Equal("12", Lisp("(read \"  12\")"));
+        }
+
+        [Fact]
         public void LispBooleWorksOnAll32Bits()
         {
             Assert.Equal("(-1 -15)", Lisp("(list (boole 1 -1 -1) (boole 8 12 10))"));
