@@ -822,8 +822,8 @@ namespace DORROTRA.ILISP
         }
 
         /// <summary>
-        /// Returns the canonical T rather than the last value. The arguments arrive already
-        /// evaluated, so every one is evaluated even after a NIL.
+        /// Returns the canonical T rather than the last value. The arguments are evaluated in turn
+        /// and the first NIL ends it, so those after it are not evaluated.
         /// </summary>
         internal static object DefunAnd(LispEngine L, Cons args)
         {
