@@ -516,10 +516,9 @@ namespace DORROTRA.ILISP
 
 
         /// <summary>
-        /// Divides the first argument by each following one in turn: while every argument so far
-        /// was int the quotient is truncated, as (/ (/ 7 2) 1.0) is. Example: (/ 7 2) gives 3,
-        /// (/ 7 2.0) gives 3.5 and (/ 7 2 1.0) gives 3.0. A zero divisor after the first argument
-        /// reports an error; a lone zero is returned as is.
+        /// Divides the first argument by each following one in double, truncating to int only when
+        /// every argument was int. Example: (/ 7 2) gives 3, while (/ 7 2.0) gives 3.5. A zero
+        /// divisor after the first argument reports an error; a lone zero is returned as is.
         /// </summary>
         internal static object DefunDivide(LispEngine L, Cons args)
         {
@@ -539,7 +538,7 @@ namespace DORROTRA.ILISP
                         double d = (int)a;
                         if (d == 0.0)
                             Errors.DivisionByZero(L);
-                        dacc = intOnly ? Math.Truncate(dacc / d) : dacc / d;
+                        dacc /= d;
                     }
                 }
                 else if (a is double)

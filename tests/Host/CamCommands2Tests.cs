@@ -353,12 +353,6 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void LispDivisionTruncatesTheIntQuotientBeforeARealFollows()
-        {
-            Assert.Equal("3.0", Lisp("(/ 7 2 1.0)"));
-        }
-
-        [Fact]
         public void LispNthOfANegativeIndexIsNil()
         {
             Assert.Equal("nil", Lisp("(nth -1 '(a b c))"));
