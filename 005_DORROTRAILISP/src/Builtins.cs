@@ -821,8 +821,8 @@ namespace DORROTRA.ILISP
         }
 
         /// <summary>
-        /// Returns the canonical T rather than the last value. The arguments arrive already
-        /// evaluated, so every one is evaluated even after a NIL.
+        /// Returns the canonical T rather than the last value. The arguments are evaluated in turn
+        /// and the first NIL ends it, so those after it are not evaluated.
         /// </summary>
         internal static object DefunAnd(LispEngine L, Cons args)
         {
@@ -1045,14 +1045,13 @@ namespace DORROTRA.ILISP
         /// <summary>
         /// Applies a two-input truth table bit by bit. Bit 8 of func selects the case 0,0; bit 4
         /// the case 0,1; bit 2 the case 1,0; bit 1 the case 1,1. Example: func 1 is AND, func 6 is
-        /// XOR, func 7 is OR. Only the low 31 bits are produced, so the sign bit of the result is
-        /// always clear.
+        /// XOR, func 7 is OR. All 32 bits are produced, the sign bit too.
         /// </summary>
         static int InternalBoole(int func, int i1, int i2)
         {
             int res = 0;
             int mask = 1;
-            for (int i = 0; i < 31; i++)
+            for (int i = 0; i < 32; i++)
             {
                 bool b1 = (i1 & 1) != 0;
                 bool b2 = (i2 & 1) != 0;
@@ -2054,8 +2053,7 @@ namespace DORROTRA.ILISP
             return LispEngine.ListToArray(l);
         }
         /// <summary>
-        /// Zero-based index into a list or array. An out-of-range or negative array index and a
-        /// list index past the end both give NIL. A negative list index returns the first element.
+        /// Zero-based index into a list or array. An out-of-range or negative index gives NIL.
         /// </summary>
         internal static object DefunNth(LispEngine L, Cons args)
         {
@@ -2087,6 +2085,8 @@ namespace DORROTRA.ILISP
                         return a[index];
                 }
             }
+            if (index < 0)
+                return null;
             for (int i = 0; i < index; i++)
             {
                 l = l.Cdr as Cons;
@@ -2639,10 +2639,10 @@ namespace DORROTRA.ILISP
             L.GetStringArg(ref args, ref nucle);
             L.CheckArgSentinel(args);
 
-            // An empty search string would make String.Replace throw, so it is handled first. That
-            // case, and an empty original, both return "".
+            // An empty search string would make String.Replace throw, so it is handled first: there
+            // is nothing to replace, and the original comes back as it is.
             if ((old == "") || (original == ""))
-                return "";
+                return original;
 
             return original.Replace(old, nucle);
         }

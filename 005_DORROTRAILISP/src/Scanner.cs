@@ -117,9 +117,9 @@ namespace DORROTRA.ILISP
                 ScanSingleList(L, out res, datadescription);
                 return res;
             }
-            // An atom ends at whitespace, a parenthesis, a quote or the end of text; a ';' is not
-            // a delimiter inside an atom.
-            while (c != 0 && !Char.IsWhiteSpace(c) && c != '(' && c != ')' && c!='"')
+            // An atom ends at whitespace, a parenthesis, a quote, a ';' that starts a comment or
+            // the end of text.
+            while (c != 0 && !Char.IsWhiteSpace(c) && c != '(' && c != ')' && c!='"' && c != ';')
             {
                 str.Append(c);
                 readpos++;
@@ -187,7 +187,18 @@ namespace DORROTRA.ILISP
                 {
                     throw (new EndParenthesisException(line, true));
                 }
-                else LispEngine.GrowList(ref curent, ref head, ScanAtom(L, datadescription));
+                else
+                {
+                    object atom = ScanAtom(L, datadescription);
+                    // "(a . b)" is a list whose last tail is b, as the printer writes a dotted pair.
+                    if (curent != null && atom is Symbol && ((Symbol)atom).Name == ".")
+                    {
+                        SkipWhities();
+                        curent.Cdr = ScanAtom(L, datadescription);
+                    }
+                    else
+                        LispEngine.GrowList(ref curent, ref head, atom);
+                }
             }
         }
 
@@ -195,6 +206,7 @@ namespace DORROTRA.ILISP
         {
             source = str;
             readpos = 0;
+            SkipWhities();
             return ScanAtom(L, datadescription);
         }
         public List<object> Scan(LispEngine L, string source, string data_description)

@@ -294,6 +294,91 @@ namespace Tests.Host
             Assert.Null(CallLisp("LISPGetMatVar", "*Brittle*"));
         }
 
+        /// <summary>
+        /// Runs a script in the program's LISP engine and gives its last value as printed. The
+        /// hooks' script names are hidden strings (empty here), so each hook named is bound under
+        /// its handler's name.
+        /// </summary>
+        static string Lisp(string src, params string[] hooks)
+        {
+            using (var L = new DORROTRALispEngine())
+            {
+                foreach (string name in hooks)
+                    L.Defun(name, (DORROTRA.ILISP.LispSharpDelegate)Delegate.CreateDelegate(typeof(DORROTRA.ILISP.LispSharpDelegate), L,
+                        typeof(CoreLisp).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance)));
+                return DORROTRA.ILISP.LispEngine.Prin1String(L.DoString(src, "test"));
+            }
+        }
+
+        [Fact]
+        public void LispFunctionReadsAllItsArgumentsBeforeBindingItsParameters()
+        {
+            Assert.Equal("24", Lisp("(defun fact (n acc) (if (= n 0) acc (fact (- n 1) (* acc n)))) (fact 4 1)"));
+        }
+
+        [Fact]
+        public void LispLocalsAfterTheSlashStartAsNil()
+        {
+            Assert.Equal("(nil 5)", Lisp("(setq x 5) (defun f (/ x) x) (list (f) x)"));
+        }
+
+        [Fact]
+        public void LispParameterGetsItsValueBackWhenTheBodyFails()
+        {
+            Assert.Equal("(5)", Lisp("(setq x 5) (defun f (x) (car x)) (dostring \"(f 1)\" nil) (list x)"));
+        }
+
+        [Fact]
+        public void LispReadsADottedPairAsTheTailOfTheList()
+        {
+            Assert.Equal("(2 2)", Lisp("(list (cdr '(1 . 2)) (length '(1 2 . 3)))"));
+        }
+
+        [Fact]
+        public void LispCommentStartsAtASemicolonRightAfterAnAtom()
+        {
+            Assert.Equal("(1 2)", Lisp("(list 1;one\n 2)"));
+        }
+
+        [Fact]
+        public void LispReadSkipsTheSpaceBeforeTheExpression()
+        {
+            Assert.Equal("12", Lisp("(read \"  12\")"));
+        }
+
+        [Fact]
+        public void LispBooleWorksOnAll32Bits()
+        {
+            Assert.Equal("(-1 -15)", Lisp("(list (boole 1 -1 -1) (boole 8 12 10))"));
+        }
+
+        [Fact]
+        public void LispNthOfANegativeIndexIsNil()
+        {
+            Assert.Equal("nil", Lisp("(nth -1 '(a b c))"));
+        }
+
+        [Fact]
+        public void LispStrreplaceWithNothingToFindGivesTheTextBack()
+        {
+            Assert.Equal("\"abc\"", Lisp("(strreplace \"abc\" \"\" \"x\")"));
+        }
+
+        [Fact]
+        public void LispCirclePointsLieAtTheRadiusAsked()
+        {
+            Assert.Equal("(2.0 2.0 2.0 2.0)", Lisp("(mapcar '(lambda (p) (distance p '(0 0 0))) (LispCirclePoints '(0 0 5) 2 4))", "LispCirclePoints"));
+        }
+
+        [Fact]
+        public void LispFileSizeIsANumberTheScriptCanCountWith()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(file, "abcde");
+            Assert.Equal("6", Lisp("(+ 1 (LispFileSize \"" + file.Replace('\\', '/') + "\"))", "LispFileSize"));
+            System.IO.File.Delete(file);
+        }
+
         [Fact]
         public void LispEditorOpensAndEndsWhenClosedWithoutRun()
         {
