@@ -9696,9 +9696,13 @@ namespace DALVEREX.Genamo
 			if (Closed && best.Direction != Direction)
 				best.Reverse();
 			// node i as the moved node i of this polygon (CommandOffsetPart copies node by node):
-			// no node in the middle of a straight run, the start the node nearest this start
+			// no node in the middle of a straight run, the start the node nearest this start; where
+			// no loop was cut away the moved edges themselves (the fit splits arcs anywhere)
 			Extents2d be = best.Extents;
 			double tol = 10 * (Math.Min(Math.Max(be.Width, be.Height) * 1e-5, 1e-4) + 1e-9);
+			Poly2d raw = Offset2d.GetUntrimmed(this, dist, reach, gap);
+			if (r.Count == 1 && Math.Abs(raw.Length - best.Length) <= tol)
+				best = raw;
 			for (int i = best.NodeCount - 1; i >= 0 && best.NodeCount > 3; i--)
 			{
 				PolyPoint2d a = best[i - 1], b = best[i], c = best[i + 1];

@@ -599,5 +599,25 @@ namespace Tests.Host
             Assert.Equal(102, lout.End.x, 6);
             Assert.Equal(0, lout.End.y, 6);
         }
+
+        [Fact]
+        public void OffsetPartMovesTheCutStartOfARoundPartWithItsOutline()
+        {
+            // A round part (r 25 round 50, 50: two half arcs from 75, 50) cut from its start; the
+            // diameter 10 typed moves its outline out by 5, and the cut's start with it to 80, 50.
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            var def = new PartDef(new Region2d(Circle(50, 50, 25)), "P1", 1, 0, 0);
+            var inst = new PartInstance(def);
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0, -1, new Lead(), Compensation.ToolOnLeft, ""));
+            CoreAPI.AddEntity(drw, new EntityPart(inst, new Matrix2d()));
+            object cmd = System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Cam2d2.CommandOffsetPart"), true);
+            Run(new Behind(() => cmd.GetType().GetMethod("OffsetPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)),
+                Pick(75, 50), Key(Keys.Enter), Later(KeyPress('1')), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "10"));
+            Poly2d lin, lout;
+            Point2d start = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepCut>().Single().Cutting(out lin, out lout).ToPoly().Start;
+            Assert.Equal(80, start.x, 6);
+            Assert.Equal(50, start.y, 6);
+        }
     }
 }
