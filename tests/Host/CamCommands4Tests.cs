@@ -619,5 +619,35 @@ namespace Tests.Host
             Assert.Equal(80, start.x, 6);
             Assert.Equal(50, start.y, 6);
         }
+
+        [Fact]
+        public void CommonCutlineSkippingHolesCutsTheOutlinesAndLeavesTheHole()
+        {
+            // Two parts 4 apart side by side, the left one with a 20 x 20 hole; part by part, part
+            // distance 4, holes skipped: the outlines moved out by 2 are cut once each where they
+            // meet, 2 * (104 + 54) + 104 + 54 + 104 = 578 in all, and the hole is left uncut.
+            Drawing drw = NewCamDrawing();
+            var outline = new Region2d();
+            outline.Add(Rect(0, 0, 100, 50));
+            Poly2d hole = Rect(20, 10, 20, 20);
+            hole.Reverse();
+            outline.Add(hole);
+            CoreAPI.AddEntity(drw, new EntityPart(new PartInstance(new PartDef(outline.NormalizeSplit()[0], "P1", 1, 0, 0)), new Matrix2d()));
+            CamAPI.CreatePart(Rect(104, 0, 100, 50), 1, "P2");
+            // The window is not modal: its OK button is pressed and the window closed.
+            Run(Command("CommandCommonCutline"), Shown<CommonCutlineForm>(f =>
+            {
+                Get<ComboBox>(f, "comboBox1").SelectedIndex = 0;
+                Get<CheckBox>(f, "checkBox2").Checked = false;
+                Get<UniEdit>(f, "uniEdit1").Value = f.PartDistance = 4;
+                Get<CheckBox>(f, "IgnoreHoles").Checked = true;
+                Click(f, "button4_Click");
+                Click(f, "button1_Click");
+                f.Close();
+            }), Pick(50, 50), Pick(150, 50), Key(Keys.Enter));
+            EntityPart cuts = All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart);
+            Poly2d lin, lout;
+            Assert.Equal(578, cuts.Part.Operations.OfType<PrepCut>().Sum(c => c.Cutting(out lin, out lout).ToPoly().Length), 6);
+        }
     }
 }

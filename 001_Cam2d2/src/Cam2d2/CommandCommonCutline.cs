@@ -2192,7 +2192,7 @@ namespace Cam2d2
 					if (HasOperation(parts[i], j))
 						continue;
 					PartPoly pp = new PartPoly(parts[i].Part.Part.Geometry[j], true);
-					if (ignoreholes == true && pp.Direction == Direction.CW)
+					if (ignoreholes == true && pp.ToPoly().Direction == Direction.CW)
 						continue;
 					pp.Transform(parts[i].Matrix);
 					pp.Clean(0.001);
