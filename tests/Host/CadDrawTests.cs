@@ -691,6 +691,20 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void PocketingAroundAnIslandRunsEveryPassHalfASpacingInside()
+        {
+            // Spacing 1 in 20 x 10 with the island 8..12 x 3.2..6.7: passes at y 0.5 to 9.5, from
+            // x 0.5 to 19.5, those at 3.5 to 6.5 broken by the island grown by 0.5 (7.5..12.5).
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(Rect(0, 0, 20, 10)), true);
+            Add(drw, new EntityPoly(Rect(8, 3.2, 4, 3.5)), true);
+            Run(Cmd("Pocketing.CommandPocketing"), P(0, 0), P(10, 0), P(0, 0), P(0, 1));
+            var edges = All<EntityPoly>(drw).Skip(2).SelectMany(e => e.Poly).Where(a => a.Linear && Math.Abs(a.Start.y - a.End.y) < 1e-6).ToList();
+            for (int k = 0; k < 10; k++)
+                Assert.Equal(k >= 3 && k <= 6 ? 14 : 19, edges.Where(a => Math.Abs(a.Start.y - (k + 0.5)) < 1e-4).Sum(a => a.Length), 3);
+        }
+
+        [Fact]
         public void PuzzleCutsTheBoxIntoTheDialogsRowsAndColumns()
         {
             Drawing drw = NewDrawing();

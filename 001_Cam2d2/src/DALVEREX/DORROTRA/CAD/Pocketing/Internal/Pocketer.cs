@@ -178,7 +178,9 @@ namespace DALVEREX.DORROTRA.CAD.Pocketing.Internal {
         static Set<Poly2d> SliceRegion(Region2d r, List<Point2d> slicePoints) {
             var soup = new Set<Poly2d>();
             foreach(var poly in r) {
-                foreach(var p in poly.Split(slicePoints)) {
+                // Each outline is split only at the crossings on it (Split takes the nearest point
+                // of the outline for any other point, which left pieces ending at no node).
+                foreach(var p in poly.Split(slicePoints.FindAll(pt => poly.Distance(pt) < 0.0001))) {
                     p.Clean(0.0001);
                     // Pieces shorter than 0.0001 after cleaning are dropped. Otherwise they would
                     // make a point look as if it had more than two pieces, and it would not become
