@@ -268,6 +268,20 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void BiarcPickedTwiceClosesTheCurveWithTwoArcsBackToItsStart()
+        {
+            // From (10,10) going up back to (0,0) going along x: two arcs of radius 10 about (0,10).
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10))));
+            Run(Cmd("CommandBiarc"), P(5, 0), P(10, 5));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.True(p.Closed);
+            Assert.Equal(4, p.EdgeCount);
+            Assert.Equal(10, p.Arc(3).Radius, 6);
+            Assert.Equal(0, p.Arc(3).End.Distance(new Point2d(0, 0)), 6);
+        }
+
+        [Fact]
         public void SolidFillsThePickedCircle()
         {
             Drawing drw = NewDrawing();

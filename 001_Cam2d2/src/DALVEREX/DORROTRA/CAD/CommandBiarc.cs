@@ -41,7 +41,7 @@ namespace DALVEREX.DORROTRA.CAD
 						chain1.Closed = false;
 						chain1.Add(biarc1);
 						chain1.Add(biarc2);
-						chain1.Closed = true;
+						chain1.TryClose();
 						ep = new EntityPoly(chain1);
 						ent1.Data.CopyBasePropertiesTo(ep);
 						CoreAPI.ReplaceEntity(CoreAPI.CurrentDrawing, ent1, ep);
