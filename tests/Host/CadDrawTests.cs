@@ -718,6 +718,42 @@ namespace Tests.Host
                 Assert.Equal(k >= 3 && k <= 6 ? 14 : 19, edges.Where(a => Math.Abs(a.Start.y - (k + 0.5)) < 1e-4).Sum(a => a.Length), 3);
         }
 
+        /// <summary>The outline of a standard parametric shape with its default values.</summary>
+        static Poly2d ShapeOutline(string name)
+        {
+            if (!CoreAPI.ParametricShapes.Any(s => s.Group == "STANDARD" && s.Name == name))
+                CoreAPI.LoadParamParts();
+            return CoreAPI.ParametricShapes.First(s => s.Group == "STANDARD" && s.Name == name).Generate().OfType<EntityPoly>().Single().Poly;
+        }
+
+        [Fact]
+        public void ParametricShape032CutsItsBottomLeftCornerByAQuarterCircle()
+        {
+            // 200 x 150 less the corner (200,70)-(60,150) and a quarter circle of radius 40 about the origin.
+            Poly2d p = ShapeOutline("032");
+            Assert.Equal(200 * 150 - 140 * 80 / 2 - Math.PI * 40 * 40 / 4, Math.Abs(p.Area), 6);
+            Assert.Equal(0, p.Extents.Left, 6);
+        }
+
+        [Fact]
+        public void ParametricShape034RoundsItsNotchCornerAndCutsItsBottomLeftCorner()
+        {
+            // 200 x 150 less the notch 60 x 70, its inner corner rounded by 40, the corner at the
+            // origin cut by a quarter circle of radius 50.
+            Poly2d p = ShapeOutline("034");
+            Assert.Equal(200 * 150 - 60 * 70 + (1 - Math.PI / 4) * 40 * 40 - Math.PI * 50 * 50 / 4, Math.Abs(p.Area), 6);
+            Assert.Equal("0 0 200 150", string.Join(" ", new[] { p.Extents.Left, p.Extents.Bottom, p.Extents.Right, p.Extents.Top }.Select(v => Math.Round(v, 6))));
+        }
+
+        [Fact]
+        public void ParametricShape047IsTheRingSectorOfItsAngle()
+        {
+            // Radii 200 and 400 over 30 degrees, moved left by 200.
+            Poly2d p = ShapeOutline("047");
+            Assert.Equal((400 * 400 - 200 * 200) * Math.PI / 6 / 2, Math.Abs(p.Area), 6);
+            Assert.Equal(200 * Math.Cos(Math.PI / 6) - 200, p.Extents.Left, 6);
+        }
+
         [Fact]
         public void PuzzleCutsTheBoxIntoTheDialogsRowsAndColumns()
         {

@@ -569,7 +569,7 @@ namespace DORROTRA.ParamShape
                 // This arc from (0, e) to (e, 0) about the origin is the last piece; the closed
                 // polyline then runs back to (a, 0), so the bottom-left corner is cut as a quarter
                 // circle of radius e.
-                poly.Add(Arc2d.CreateCSE(Point2d.Origo, new Point2d(0, e), new Point2d(e, 0), Direction.CounterClockwise));
+                poly.Add(Arc2d.CreateCSE(Point2d.Origo, new Point2d(0, e), new Point2d(e, 0), Direction.Clockwise));
 
                 return StandardShapesUtil.EntityList(new EntityPoly(poly));
             }
@@ -629,13 +629,13 @@ namespace DORROTRA.ParamShape
                 poly.Add(a, b - d);
                 // The arc starts at (x, y - e), which is only the end of the previous line when x
                 // = a; for other values the polyline joins them with a straight segment.
-                poly.Add(Arc2d.CreateCSE(new Point2d(x, y), new Point2d(x, y - e), new Point2d(x - e, y), Direction.CounterClockwise));
+                poly.Add(Arc2d.CreateCSE(new Point2d(x, y), new Point2d(x, y - e), new Point2d(x - e, y), Direction.Clockwise));
                 poly.Add(a - c, b);
                 poly.Add(0, b);
                 // The last arc rounds the bottom-left corner with radius f about the origin;
                 // because Closed is set, the outline returns from (f, 0) to the first point (a,
                 // 0).
-                poly.Add(Arc2d.CreateCSE(Point2d.Origo, new Point2d(0, f), new Point2d(f, 0), Direction.CounterClockwise));
+                poly.Add(Arc2d.CreateCSE(Point2d.Origo, new Point2d(0, f), new Point2d(f, 0), Direction.Clockwise));
                 poly.Closed = true;
 
                 return StandardShapesUtil.EntityList(new EntityPoly(poly));
@@ -999,8 +999,8 @@ namespace DORROTRA.ParamShape
             {
                 // The inner arc of radius a runs from angle c back to 0 and the outer arc of
                 // radius b from 0 to c, so the two arcs plus the closing edges form a ring sector.
-                Arc2d arc1 = Arc2d.CreateCRAA(Point2d.Origo, a, c, 0, Direction.CounterClockwise);
-                Arc2d arc2 = Arc2d.CreateCRAA(Point2d.Origo, b, 0, c, Direction.Clockwise);
+                Arc2d arc1 = Arc2d.CreateCRAA(Point2d.Origo, a, c, 0, Direction.Clockwise);
+                Arc2d arc2 = Arc2d.CreateCRAA(Point2d.Origo, b, 0, c, Direction.CounterClockwise);
 
                 Poly2d poly = new Poly2d();
                 poly.Add(arc1);
