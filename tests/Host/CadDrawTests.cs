@@ -755,6 +755,15 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ParametricShape039RoundsItsTipAboutTheHole()
+        {
+            // The tip is rounded by radius 60 about the hole's centre (60,150): up x = 0 from the
+            // origin, over the top at 210.
+            Poly2d p = ShapeOutline("039");
+            Assert.Equal("0 0 200 210", string.Join(" ", new[] { p.Extents.Left, p.Extents.Bottom, p.Extents.Right, p.Extents.Top }.Select(v => Math.Round(v, 6))));
+        }
+
+        [Fact]
         public void PuzzleCutsTheBoxIntoTheDialogsRowsAndColumns()
         {
             Drawing drw = NewDrawing();

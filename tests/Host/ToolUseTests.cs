@@ -39,11 +39,11 @@ namespace Tests.Host
             // The flange (special 005): round the 55 radius middle and the two end lobes.
             Extents2d flange = Shape("SPECIAL", "005").OfType<EntityPoly>().Single().Poly.Extents;
             Assert.Equal("-85 -55 85 55", string.Join(" ", new[] { flange.Left, flange.Bottom, flange.Right, flange.Top }.Select(v => Math.Round(v, 6))));
-            // The rounded triangle (041) on its 200 x 50 base strip: the triangle 200 wide and 110
-            // high less what the tip's radius 60 rounds off.
-            double tip = 2 * Math.Atan(100.0 / 110);
+            // The rounded triangle (041) on its 200 x 50 base strip: the tangents from the strip's
+            // top corners to the radius 60 round the hole's centre (100,160), and that arc.
+            double d = Math.Sqrt(100 * 100 + 110 * 110);
             Poly2d outline = Shape("STANDARD", "041").OfType<EntityPoly>().Single().Poly;
-            Assert.Equal(200 * 50 + 200 * 110 / 2 - (3600 / Math.Tan(tip / 2) - 3600 * (Math.PI - tip) / 2), Math.Abs(outline.SignedArea), 6);
+            Assert.Equal(200 * 50 + 200 * 110 / 2 + 60 * Math.Sqrt(d * d - 3600) + 1800 * (2 * Math.PI - 2 * Math.Acos(60 / d) - 2 * Math.Atan(100.0 / 110)), Math.Abs(outline.SignedArea), 6);
         }
 
         [Fact]

@@ -80,14 +80,17 @@ namespace DORROTRA.ParamShape
         }
 
         /// <summary>
-        /// The polygon p0, p2, p1 with its corner at p2 (between the sides from p0 and to p1)
-        /// rounded with radius r, ending at p1. The caller closes it or goes on from p1.
+        /// The polygon p0, p2, p1 with its corner at p2 rounded by an arc of radius r about p2 (the
+        /// shapes' hole centre), met by the tangents from p0 and p1, ending at p1. The caller closes
+        /// it or goes on from p1.
         /// </summary>
         public static Poly2d FilletPoly(Point2d p0, Point2d p1, Point2d p2, double r)
         {
             Poly2d poly = new Poly2d();
             poly.Add(p0);
-            AddFillet(poly, p0, p2, p1, r);
+            double s = (p2.x - p0.x) * (p1.y - p2.y) - (p2.y - p0.y) * (p1.x - p2.x) >= 0 ? 1 : -1;
+            poly.Add(Arc2d.CreateCSE(p2, p2.Polar(p2.Angle(p0) + s * Math.Acos(r / p2.Distance(p0)), r),
+                p2.Polar(p2.Angle(p1) - s * Math.Acos(r / p2.Distance(p1)), r), s > 0 ? Direction.CCW : Direction.CW));
             poly.Add(p1);
             return poly;
         }

@@ -750,8 +750,9 @@ namespace DORROTRA.ParamShape
 
             public override List<Entity> Generate()
             {
-                // FilletPoly rounds the corner at (d, b) with radius d between the sides to (a, 0)
-                // and to the origin; the closed result is a triangle with a rounded tip.
+                // FilletPoly rounds the tip with radius d about (d, b), met by the sides from (a, 0)
+                // and from the origin (straight up x = 0); the closed result is a triangle with a
+                // rounded tip.
                 Poly2d poly = StandardShapesUtil.FilletPoly(new Point2d(a, 0), Point2d.Origo, new Point2d(d, b), d);
                 poly.Closed = true;
 
