@@ -268,6 +268,20 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void BiarcPickedTwiceClosesTheCurveWithTwoArcsBackToItsStart()
+        {
+            // From (10,10) going up back to (0,0) going along x: two arcs of radius 10 about (0,10).
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10))));
+            Run(Cmd("CommandBiarc"), P(5, 0), P(10, 5));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.True(p.Closed);
+            Assert.Equal(4, p.EdgeCount);
+            Assert.Equal(10, p.Arc(3).Radius, 6);
+            Assert.Equal(0, p.Arc(3).End.Distance(new Point2d(0, 0)), 6);
+        }
+
+        [Fact]
         public void SolidFillsThePickedCircle()
         {
             Drawing drw = NewDrawing();
@@ -739,6 +753,65 @@ namespace Tests.Host
             Run(Cmd("Pocketing.CommandPocketing"), P(0, 0), P(10, 0), P(0, 0), P(0, 1));
             Assert.True(All<EntityPoly>(drw).Count > 1);
             Assert.All(All<EntityPoly>(drw), e => Assert.True(e.Poly.Extents.Width <= 10 + 1e-6));
+        }
+
+        [Fact]
+        public void PocketingAroundAnIslandRunsEveryPassHalfASpacingInside()
+        {
+            // Spacing 1 in 20 x 10 with the island 8..12 x 3.2..6.7: passes at y 0.5 to 9.5, from
+            // x 0.5 to 19.5, those at 3.5 to 6.5 broken by the island grown by 0.5 (7.5..12.5).
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(Rect(0, 0, 20, 10)), true);
+            Add(drw, new EntityPoly(Rect(8, 3.2, 4, 3.5)), true);
+            Run(Cmd("Pocketing.CommandPocketing"), P(0, 0), P(10, 0), P(0, 0), P(0, 1));
+            var edges = All<EntityPoly>(drw).Skip(2).SelectMany(e => e.Poly).Where(a => a.Linear && Math.Abs(a.Start.y - a.End.y) < 1e-6).ToList();
+            for (int k = 0; k < 10; k++)
+                Assert.Equal(k >= 3 && k <= 6 ? 14 : 19, edges.Where(a => Math.Abs(a.Start.y - (k + 0.5)) < 1e-4).Sum(a => a.Length), 3);
+        }
+
+        /// <summary>The outline of a standard parametric shape with its default values.</summary>
+        static Poly2d ShapeOutline(string name)
+        {
+            if (!CoreAPI.ParametricShapes.Any(s => s.Group == "STANDARD" && s.Name == name))
+                CoreAPI.LoadParamParts();
+            return CoreAPI.ParametricShapes.First(s => s.Group == "STANDARD" && s.Name == name).Generate().OfType<EntityPoly>().Single().Poly;
+        }
+
+        [Fact]
+        public void ParametricShape032CutsItsBottomLeftCornerByAQuarterCircle()
+        {
+            // 200 x 150 less the corner (200,70)-(60,150) and a quarter circle of radius 40 about the origin.
+            Poly2d p = ShapeOutline("032");
+            Assert.Equal(200 * 150 - 140 * 80 / 2 - Math.PI * 40 * 40 / 4, Math.Abs(p.Area), 6);
+            Assert.Equal(0, p.Extents.Left, 6);
+        }
+
+        [Fact]
+        public void ParametricShape034RoundsItsNotchCornerAndCutsItsBottomLeftCorner()
+        {
+            // 200 x 150 less the notch 60 x 70, its inner corner rounded by 40, the corner at the
+            // origin cut by a quarter circle of radius 50.
+            Poly2d p = ShapeOutline("034");
+            Assert.Equal(200 * 150 - 60 * 70 + (1 - Math.PI / 4) * 40 * 40 - Math.PI * 50 * 50 / 4, Math.Abs(p.Area), 6);
+            Assert.Equal("0 0 200 150", string.Join(" ", new[] { p.Extents.Left, p.Extents.Bottom, p.Extents.Right, p.Extents.Top }.Select(v => Math.Round(v, 6))));
+        }
+
+        [Fact]
+        public void ParametricShape047IsTheRingSectorOfItsAngle()
+        {
+            // Radii 200 and 400 over 30 degrees, moved left by 200.
+            Poly2d p = ShapeOutline("047");
+            Assert.Equal((400 * 400 - 200 * 200) * Math.PI / 6 / 2, Math.Abs(p.Area), 6);
+            Assert.Equal(200 * Math.Cos(Math.PI / 6) - 200, p.Extents.Left, 6);
+        }
+
+        [Fact]
+        public void ParametricShape039RoundsItsTipAboutTheHole()
+        {
+            // The tip is rounded by radius 60 about the hole's centre (60,150): up x = 0 from the
+            // origin, over the top at 210.
+            Poly2d p = ShapeOutline("039");
+            Assert.Equal("0 0 200 210", string.Join(" ", new[] { p.Extents.Left, p.Extents.Bottom, p.Extents.Right, p.Extents.Top }.Select(v => Math.Round(v, 6))));
         }
 
         [Fact]
