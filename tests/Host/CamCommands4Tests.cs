@@ -80,6 +80,53 @@ namespace Tests.Host
             return Directory.CreateDirectory(path).FullName;
         }
 
+
+        [Fact]
+        public void MovedCutOrderKeepsItsStartRapidsAttribute()
+        {
+            // A cut order whose start rapid (through 0,200) carries the attribute the Start rapids
+            // action sets, moved by 10,20 as the move command moves the selection.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(Rect(100, 100, 100, 50), 1, "P1");
+            var order = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part }).Data;
+            var rapid = new Poly2d();
+            rapid.Add(new Point2d(0, 200));
+            order.Nodes[0] = new CutOrderNode(part, rapid);
+            order.Nodes[0].RapidAttribute = "A";
+            order.Selected = true;
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandMove"), Later(Pick(0, 0)), Later(Pick(10, 20)));
+            CutOrderNode moved = All<EntityCutOrder>(drw).Single().Nodes[0];
+            Assert.Equal(10, moved.Rapid[0].X, 6);
+            Assert.Equal(220, moved.Rapid[0].Y, 6);
+            Assert.Equal("A", moved.RapidAttribute);
+        }
+
+        [Fact]
+        public void UndoOfTheCutOrdersResortBringsBackTheRapidItCleared()
+        {
+            // Resort (created order) from the cut order's window clears the rapids drawn for the
+            // old order; its undo gives back the order as it was, the rapid through 250,0 included.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> p1 = CamAPI.CreatePart(Rect(100, 100, 100, 50), 1, "P1");
+            LinkListNode<Entity> p2 = CamAPI.CreatePart(Rect(300, 100, 100, 50), 1, "P2");
+            LinkListNode<Entity> node = CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { p1, p2 });
+            var rapid = new Poly2d();
+            rapid.Add(new Point2d(250, 0));
+            ((EntityCutOrder)node.Data).Nodes[1] = new CutOrderNode(p2, rapid);
+            drw.UndoStep("cut order");
+            var cmd = new CommandCutorder();
+            cmd.cutorder = (EntityCutOrder)node.Data;
+            foreach (var f in new Dictionary<string, object> { { "node", node }, { "mac", CamAPI.Variables.Mac2 } })
+                typeof(CommandCutorder).GetField(f.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, f.Value);
+            typeof(CommandCutorder).GetMethod("Resort", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { 4 });
+            drw.UndoStep("resort");
+            Assert.Equal(0, ((EntityCutOrder)node.Data).Nodes[1].Rapid.NodeCount);
+            drw.Undo();
+            Poly2d back = All<EntityCutOrder>(drw).Single().Nodes[1].Rapid;
+            Assert.Equal(1, back.NodeCount);
+            Assert.Equal(250, back[0].X, 6);
+        }
+
         [Fact]
         public void MprSeesTwoLevelSquaresThatOverlapByOne()
         {

@@ -882,10 +882,13 @@ namespace Cam2d2
 			}
 
 			// All old rapids are cleared, since they were drawn for the previous order and would
-			// be wrong after a resort.
-			foreach (CutOrderNode node in cutorder.Nodes)
+			// be wrong after a resort; on copies of the nodes, which the order before the edit
+			// (what undo brings back) shares.
+			for (int i = 0; i < cutorder.Nodes.Count; i++)
 			{
+				CutOrderNode node = new CutOrderNode(cutorder.Nodes[i]);
 				node.Rapid.Clear();
+				cutorder.Nodes[i] = node;
 			}
 
 			PointSort sortmethod = null;

@@ -349,13 +349,13 @@ namespace Cam2d2
 
       ZeroPoint.Transform(matrix);
 
-      // Rapid is readonly on CutOrderNode, so each node is rebuilt around a transformed copy of
-      // its rapid.
+      // Each node is replaced by a copy (stops and attributes kept) with its rapid transformed, as
+      // the nodes are shared with the cut order this one was copied from.
       for (int i = 0; i < Nodes.Count; i++)
       {
-        Poly2d p = new Poly2d(Nodes[i].Rapid);
-        p.Transform(matrix);
-        Nodes[i] = new CutOrderNode(Nodes[i].PartNode, p);
+        CutOrderNode n = new CutOrderNode(Nodes[i]);
+        n.Rapid.Transform(matrix);
+        Nodes[i] = n;
       }
     }
     /// <summary>
