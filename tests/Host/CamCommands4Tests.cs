@@ -128,6 +128,29 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void UndoOfTheCutOrdersZeroPointPutsItBack()
+        {
+            // The cut order window's Zero point, picked at -50,-60, then Done: its undo gives the
+            // zero point the order had.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(Rect(10, 10, 10, 5), 1, "P1");
+            LinkListNode<Entity> node = CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part });
+            double x = ((EntityCutOrder)node.Data).ZeroPoint.x;
+            drw.UndoStep("cut order");
+            Func<string, Func<bool>> press = text => () =>
+            {
+                CutorderForm form = Application.OpenForms.OfType<CutorderForm>().FirstOrDefault(f => f.Visible);
+                form?.Controls.OfType<Button>().Single(b => b.Text == text).PerformClick();
+                return form != null;
+            };
+            Run(new Behind(() => new CommandCutorder().ApplyCommand(node, false)), press("Zero point"), Later(Pick(-50, -60)), press("Done"));
+            Assert.Equal(-50, ((EntityCutOrder)node.Data).ZeroPoint.x, 6);
+            drw.UndoStep("zero point");
+            drw.Undo();
+            Assert.Equal(x, ((EntityCutOrder)node.Data).ZeroPoint.x, 6);
+        }
+
+        [Fact]
         public void MprSeesTwoLevelSquaresThatOverlapByOne()
         {
             // The bump and glide inputs' overlap test: squares 10 wide, the second at 9, their

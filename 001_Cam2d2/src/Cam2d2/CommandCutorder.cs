@@ -746,10 +746,10 @@ namespace Cam2d2
 						else if (dlg.Action == CutOrderFormAction.ZeroPoint)
 						{
 							Point2d pt;
-							// Works on the current order directly, without ReplaceEntity, and with
-							// no check for a null order.
+							// No check for a null order.
 							if (CoreAPI.GetPoint(out pt, null, LTF.SelectZeroPoint, null, null, GetPointFlags.SetLastPoint) == InputResult.OK)
 							{
+								this.ReplaceEntity();
 								cutorder.ZeroPoint = new ZeroPoint(pt);
 							}
 						}
