@@ -151,6 +151,28 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TipUpCollisionsOfACutOrderEndingInAnAddedRapidKeepItsRapids()
+        {
+            // Find collisions (tip-up avoidance) after Add rapids: two parts of 200 by 200, none
+            // small enough to tip up, so no rapid is redrawn and the added rapid to 1000,1000 stays.
+            NewCamDrawing();
+            LinkListNode<Entity> p1 = CamAPI.CreatePart(Rect(0, 0, 200, 200), 1, "P1");
+            LinkListNode<Entity> p2 = CamAPI.CreatePart(Rect(300, 0, 200, 200), 1, "P2");
+            LinkListNode<Entity> node = CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { p1, p2 });
+            var rapid = new Poly2d();
+            rapid.Add(new Point2d(1000, 1000));
+            ((EntityCutOrder)node.Data).Nodes.Add(new CutOrderNode(null, rapid));
+            var cmd = new CommandCutorder();
+            cmd.cutorder = (EntityCutOrder)node.Data;
+            typeof(CommandCutorder).GetField("node", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, node);
+            Run(new Behind(() => typeof(CommandCutorder).GetMethod("TipUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)));
+            var order = (EntityCutOrder)node.Data;
+            Assert.Equal(3, order.Nodes.Count);
+            Assert.Equal(1000, order.Nodes[2].Rapid[0].X, 6);
+            Assert.Equal(0, order.Nodes[1].Rapid.NodeCount);
+        }
+
+        [Fact]
         public void MprSeesTwoLevelSquaresThatOverlapByOne()
         {
             // The bump and glide inputs' overlap test: squares 10 wide, the second at 9, their

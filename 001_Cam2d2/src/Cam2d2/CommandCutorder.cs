@@ -1050,6 +1050,11 @@ namespace Cam2d2
 			List<Poly2d> exceptionRegions = new List<Poly2d>();
 			for (int i = 0; i < cutorder.Nodes.Count; i++)
 			{
+				// The rapid that Add rapids puts last has no part to reach.
+				if (cutorder.Nodes[i].Part == null)
+				{
+					continue;
+				}
 				List<Poly2d> polys = cutorder.Nodes[i].Part.ToRegion().Polys;
 				if (polys.Count <= 0)
 				{
@@ -1101,6 +1106,10 @@ namespace Cam2d2
 			int tipup = 1;
 			for (int i = 0; i < cutorder.Nodes.Count; i++)
 			{
+				if (cutorder.Nodes[i].Part == null)
+				{
+					continue;
+				}
 				List<Poly2d> polys = cutorder.Nodes[i].Part.ToRegion().Polys;
 				if (polys.Count <= 0)
 				{
