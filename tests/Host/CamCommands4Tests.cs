@@ -173,6 +173,42 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ManualLineGoesOnTheContourOfTheLastCut()
+        {
+            // The manual toolpath's Line on a picked void part whose last cut (20,0 to 30,0) is on
+            // its first contour: the line picked to 30,10 continues that contour, not the last one.
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef();
+            def.VoidPart = true;
+            foreach (double x in new[] { 20.0, 0.0 })
+            {
+                var line = new Poly2d();
+                line.Add(new Point2d(x, 0));
+                line.Add(new Point2d(x + 10, 0));
+                def.Geometry.Add(new PartPoly(line));
+            }
+            var inst = new PartInstance(def);
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 1, 0, 1, new Lead(), Compensation.Off, ""));
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
+            LinkListNode<Entity> node = CoreAPI.AddEntity(drw, new EntityPart(inst, new Matrix2d()));
+            var cmd = new CommandManual();
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+            Func<string, object[], object> call = (m, a) => typeof(CommandManual).GetMethod(m, any).Invoke(cmd, a);
+            typeof(CommandManual).GetField("CurrentPart", any).SetValue(cmd, call("FullCopyPart", new object[] { node }));
+            typeof(CommandManual).GetField("OldPartEnt", any).SetValue(cmd, node);
+            typeof(CommandManual).GetField("last_added_arc", any).SetValue(cmd, call("CalcLastCuttingArc", new object[0]));
+            using (var form = new ManualForm())
+            {
+                typeof(CommandManual).GetField("manualform", any).SetValue(cmd, form);
+                Run(new Behind(() => call("DoLine", new object[] { Quality.Medium })), Pick(30, 10));
+            }
+            List<PartPoly> geometry = All<EntityPart>(drw).Single().Part.Part.Geometry;
+            Assert.Equal(3, geometry[0].NodeCount);
+            Assert.Equal(10, ((Point2d)geometry[0][2]).Y, 6);
+            Assert.Equal(2, geometry[1].NodeCount);
+        }
+
+        [Fact]
         public void MprSeesTwoLevelSquaresThatOverlapByOne()
         {
             // The bump and glide inputs' overlap test: squares 10 wide, the second at 9, their

@@ -480,7 +480,7 @@ namespace Cam2d2
         leadstart = null; leadend = null;
       } else {
         PrepCut pc = CurrentPart.Part.OperationsGet(opcount-1) as PrepCut;
-        PartPoly pp = CurrentPart.Part.Part.Geometry[CurrentPart.Part.Part.Geometry.Count - 1];
+        PartPoly pp = CurrentPart.Part.Part.Geometry[pc.Index];
         pp.Add(arc);
         pp[pp.NodeCount-2].Quality = q;
         pc.InvalidateCache();
