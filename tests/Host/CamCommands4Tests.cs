@@ -80,6 +80,134 @@ namespace Tests.Host
             return Directory.CreateDirectory(path).FullName;
         }
 
+
+        [Fact]
+        public void MovedCutOrderKeepsItsStartRapidsAttribute()
+        {
+            // A cut order whose start rapid (through 0,200) carries the attribute the Start rapids
+            // action sets, moved by 10,20 as the move command moves the selection.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(Rect(100, 100, 100, 50), 1, "P1");
+            var order = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part }).Data;
+            var rapid = new Poly2d();
+            rapid.Add(new Point2d(0, 200));
+            order.Nodes[0] = new CutOrderNode(part, rapid);
+            order.Nodes[0].RapidAttribute = "A";
+            order.Selected = true;
+            Run(Registered("DALVEREX.DORROTRA.CAD.CommandMove"), Later(Pick(0, 0)), Later(Pick(10, 20)));
+            CutOrderNode moved = All<EntityCutOrder>(drw).Single().Nodes[0];
+            Assert.Equal(10, moved.Rapid[0].X, 6);
+            Assert.Equal(220, moved.Rapid[0].Y, 6);
+            Assert.Equal("A", moved.RapidAttribute);
+        }
+
+        [Fact]
+        public void UndoOfTheCutOrdersResortBringsBackTheRapidItCleared()
+        {
+            // Resort (created order) from the cut order's window clears the rapids drawn for the
+            // old order; its undo gives back the order as it was, the rapid through 250,0 included.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> p1 = CamAPI.CreatePart(Rect(100, 100, 100, 50), 1, "P1");
+            LinkListNode<Entity> p2 = CamAPI.CreatePart(Rect(300, 100, 100, 50), 1, "P2");
+            LinkListNode<Entity> node = CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { p1, p2 });
+            var rapid = new Poly2d();
+            rapid.Add(new Point2d(250, 0));
+            ((EntityCutOrder)node.Data).Nodes[1] = new CutOrderNode(p2, rapid);
+            drw.UndoStep("cut order");
+            var cmd = new CommandCutorder();
+            cmd.cutorder = (EntityCutOrder)node.Data;
+            foreach (var f in new Dictionary<string, object> { { "node", node }, { "mac", CamAPI.Variables.Mac2 } })
+                typeof(CommandCutorder).GetField(f.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, f.Value);
+            typeof(CommandCutorder).GetMethod("Resort", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { 4 });
+            drw.UndoStep("resort");
+            Assert.Equal(0, ((EntityCutOrder)node.Data).Nodes[1].Rapid.NodeCount);
+            drw.Undo();
+            Poly2d back = All<EntityCutOrder>(drw).Single().Nodes[1].Rapid;
+            Assert.Equal(1, back.NodeCount);
+            Assert.Equal(250, back[0].X, 6);
+        }
+
+        [Fact]
+        public void UndoOfTheCutOrdersZeroPointPutsItBack()
+        {
+            // The cut order window's Zero point, picked at -50,-60, then Done: its undo gives the
+            // zero point the order had.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(Rect(10, 10, 10, 5), 1, "P1");
+            LinkListNode<Entity> node = CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part });
+            double x = ((EntityCutOrder)node.Data).ZeroPoint.x;
+            drw.UndoStep("cut order");
+            Func<string, Func<bool>> press = text => () =>
+            {
+                CutorderForm form = Application.OpenForms.OfType<CutorderForm>().FirstOrDefault(f => f.Visible);
+                form?.Controls.OfType<Button>().Single(b => b.Text == text).PerformClick();
+                return form != null;
+            };
+            Run(new Behind(() => new CommandCutorder().ApplyCommand(node, false)), press("Zero point"), Later(Pick(-50, -60)), press("Done"));
+            Assert.Equal(-50, ((EntityCutOrder)node.Data).ZeroPoint.x, 6);
+            drw.UndoStep("zero point");
+            drw.Undo();
+            Assert.Equal(x, ((EntityCutOrder)node.Data).ZeroPoint.x, 6);
+        }
+
+        [Fact]
+        public void TipUpCollisionsOfACutOrderEndingInAnAddedRapidKeepItsRapids()
+        {
+            // Find collisions (tip-up avoidance) after Add rapids: two parts of 200 by 200, none
+            // small enough to tip up, so no rapid is redrawn and the added rapid to 1000,1000 stays.
+            NewCamDrawing();
+            LinkListNode<Entity> p1 = CamAPI.CreatePart(Rect(0, 0, 200, 200), 1, "P1");
+            LinkListNode<Entity> p2 = CamAPI.CreatePart(Rect(300, 0, 200, 200), 1, "P2");
+            LinkListNode<Entity> node = CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { p1, p2 });
+            var rapid = new Poly2d();
+            rapid.Add(new Point2d(1000, 1000));
+            ((EntityCutOrder)node.Data).Nodes.Add(new CutOrderNode(null, rapid));
+            var cmd = new CommandCutorder();
+            cmd.cutorder = (EntityCutOrder)node.Data;
+            typeof(CommandCutorder).GetField("node", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, node);
+            Run(new Behind(() => typeof(CommandCutorder).GetMethod("TipUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)));
+            var order = (EntityCutOrder)node.Data;
+            Assert.Equal(3, order.Nodes.Count);
+            Assert.Equal(1000, order.Nodes[2].Rapid[0].X, 6);
+            Assert.Equal(0, order.Nodes[1].Rapid.NodeCount);
+        }
+
+        [Fact]
+        public void ManualLineGoesOnTheContourOfTheLastCut()
+        {
+            // The manual toolpath's Line on a picked void part whose last cut (20,0 to 30,0) is on
+            // its first contour: the line picked to 30,10 continues that contour, not the last one.
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef();
+            def.VoidPart = true;
+            foreach (double x in new[] { 20.0, 0.0 })
+            {
+                var line = new Poly2d();
+                line.Add(new Point2d(x, 0));
+                line.Add(new Point2d(x + 10, 0));
+                def.Geometry.Add(new PartPoly(line));
+            }
+            var inst = new PartInstance(def);
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 1, 0, 1, new Lead(), Compensation.Off, ""));
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
+            LinkListNode<Entity> node = CoreAPI.AddEntity(drw, new EntityPart(inst, new Matrix2d()));
+            var cmd = new CommandManual();
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+            Func<string, object[], object> call = (m, a) => typeof(CommandManual).GetMethod(m, any).Invoke(cmd, a);
+            typeof(CommandManual).GetField("CurrentPart", any).SetValue(cmd, call("FullCopyPart", new object[] { node }));
+            typeof(CommandManual).GetField("OldPartEnt", any).SetValue(cmd, node);
+            typeof(CommandManual).GetField("last_added_arc", any).SetValue(cmd, call("CalcLastCuttingArc", new object[0]));
+            using (var form = new ManualForm())
+            {
+                typeof(CommandManual).GetField("manualform", any).SetValue(cmd, form);
+                Run(new Behind(() => call("DoLine", new object[] { Quality.Medium })), Pick(30, 10));
+            }
+            List<PartPoly> geometry = All<EntityPart>(drw).Single().Part.Part.Geometry;
+            Assert.Equal(3, geometry[0].NodeCount);
+            Assert.Equal(10, ((Point2d)geometry[0][2]).Y, 6);
+            Assert.Equal(2, geometry[1].NodeCount);
+        }
+
         [Fact]
         public void MprSeesTwoLevelSquaresThatOverlapByOne()
         {

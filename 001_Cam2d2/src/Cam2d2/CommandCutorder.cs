@@ -746,10 +746,10 @@ namespace Cam2d2
 						else if (dlg.Action == CutOrderFormAction.ZeroPoint)
 						{
 							Point2d pt;
-							// Works on the current order directly, without ReplaceEntity, and with
-							// no check for a null order.
+							// No check for a null order.
 							if (CoreAPI.GetPoint(out pt, null, LTF.SelectZeroPoint, null, null, GetPointFlags.SetLastPoint) == InputResult.OK)
 							{
+								this.ReplaceEntity();
 								cutorder.ZeroPoint = new ZeroPoint(pt);
 							}
 						}
@@ -882,10 +882,13 @@ namespace Cam2d2
 			}
 
 			// All old rapids are cleared, since they were drawn for the previous order and would
-			// be wrong after a resort.
-			foreach (CutOrderNode node in cutorder.Nodes)
+			// be wrong after a resort; on copies of the nodes, which the order before the edit
+			// (what undo brings back) shares.
+			for (int i = 0; i < cutorder.Nodes.Count; i++)
 			{
+				CutOrderNode node = new CutOrderNode(cutorder.Nodes[i]);
 				node.Rapid.Clear();
+				cutorder.Nodes[i] = node;
 			}
 
 			PointSort sortmethod = null;
@@ -1047,6 +1050,11 @@ namespace Cam2d2
 			List<Poly2d> exceptionRegions = new List<Poly2d>();
 			for (int i = 0; i < cutorder.Nodes.Count; i++)
 			{
+				// The rapid that Add rapids puts last has no part to reach.
+				if (cutorder.Nodes[i].Part == null)
+				{
+					continue;
+				}
 				List<Poly2d> polys = cutorder.Nodes[i].Part.ToRegion().Polys;
 				if (polys.Count <= 0)
 				{
@@ -1098,6 +1106,10 @@ namespace Cam2d2
 			int tipup = 1;
 			for (int i = 0; i < cutorder.Nodes.Count; i++)
 			{
+				if (cutorder.Nodes[i].Part == null)
+				{
+					continue;
+				}
 				List<Poly2d> polys = cutorder.Nodes[i].Part.ToRegion().Polys;
 				if (polys.Count <= 0)
 				{
