@@ -199,6 +199,26 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 60));
         }
 
+        // Circle nest, direction Auto: a sheet wider than tall is filled along its length, as the
+        // rectangle nests do: the circles (r 14.14) of four 20 x 20 parts on a 300 x 60 sheet stay
+        // at its left end, the last at x = 60.80 (the sweep ran along the height: the second part
+        // went to the far end, x = 275.86).
+        [Fact]
+        public void CircleNestAutoFillsAWideSheetAlongItsLength()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> part = AddPart(drw, 20, 20, 4);
+            var cmd = System.Activator.CreateInstance(typeof(MyCircle).Assembly.GetType("DALVEREX.Nest.CommandCircleNestR11"), true);
+            var sheet = new SWCircleSheet(new Point2d(0, 0), new Point2d(300, 60), 0, StartCorner.BottomLeft, NestDirection.Auto);
+            var circles = Enumerable.Range(0, 4).Select(i => new MyCircle(-490, -490, Math.Sqrt(200), 0, 400, part)).ToList();
+            ((SWCircleSheet)Invoke(cmd, "InitialNests", sheet, circles)).Plot(1);
+
+            List<Extents2d> placed = Placed(drw, new[] { part.Data });
+            Assert.Equal(4, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 300, 60));
+            Assert.InRange(placed.Max(b => b.Right), 0, 60.80 + 14.15);
+        }
+
         // R11 rectangle nest (CommandRectangleNestR11 after its dialog's OK): one pass of the
         // sheet search (the full search runs until Escape), plotted into the drawing.
         [Fact]

@@ -427,7 +427,7 @@ namespace DALVEREX.Nest
         void CalcSheetTransform(Point2d p1, Point2d p2, StartCorner corner, NestDirection dir)
         {
             // p2 - p1
-            double w = Width, h = Height;
+            double w = sheet.Width, h = sheet.Height;
             StartCorner sc;
             NestDirection nd = h >= w ? NestDirection.Horizontal : NestDirection.Vertical;
 
