@@ -77,6 +77,28 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(placed, sheet.Extents);
         }
 
+        // Rectangle nest without rotation on a sheet wider than tall (nested turned to portrait and
+        // turned back): each copy of the triangle (0,0) (30,0) (0,10) keeps its right angle at its
+        // box's lower left, as on a portrait sheet (it came out turned half a turn, at the upper
+        // right).
+        [Fact]
+        public void RectangleNestWithoutRotationKeepsThePartsUpright()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> tri = drw.AddEntity(new EntityPoly(new Poly2d(new Point2d(200, 300), new Point2d(230, 300), new Point2d(200, 310)) { Closed = true }));
+            var parts = Enumerable.Range(0, 3).Select(i => new RectPart(tri.Data.Extents, tri, 1, "P")).ToList();
+            var rs = new RectSheet(new Extents2d(0, 0, 100, 50));
+            rs.parts = new RectangleTestNest(false).Calculate(rs, parts, 4);
+            rs.Update();
+            rs.PlotSheet(1);
+
+            List<EntityPoly> placed = drw.ModelSpace.Data.Entities.OfType<EntityPoly>().Where(e => e != tri.Data).ToList();
+            Assert.Equal(3, placed.Count);
+            AssertOnSheetWithoutOverlap(placed.Select(e => e.Extents).ToList(), new Extents2d(0, 0, 100, 50));
+            foreach (EntityPoly e in placed)
+                Assert.True(e.Poly[0].Distance(e.Extents.BottomLeft) < 1e-6, e.Poly[0].x + " " + e.Poly[0].y);
+        }
+
         // The rectangle nests' working area on a 1000 x 500 sheet with 50 clamps on each side and
         // a 10 collar: 50 in from every edge, the clamps covering the collar (the right and top
         // edges took the collar off twice more: 930 x 430).

@@ -88,9 +88,9 @@ namespace DALVEREX.Nest {
 				if( rect == null ) continue;
 				if( rect.Top > top ) top = rect.Top;
 				rp.mat *= msp;
-				// On a sheet that was turned to portrait, the part is mirrored about its own
+				// On a sheet that was turned to portrait, the part is mirrored about its own upright
 				// centre line so the layout comes out right when the sheet turn is undone.
-				if( rot ) rp.mat *= Matrix2d.CreateMirroring(rect.Center, rect.Center.Polar(0, 1)); 
+				if( rot ) rp.mat *= Matrix2d.CreateMirroring(rect.Center, rect.Center.Polar(Math.PI * 0.5, 1)); 
 				
 				PlacePart(rp, it, rect);
 			}
