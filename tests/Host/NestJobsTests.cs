@@ -77,6 +77,28 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(placed, sheet.Extents);
         }
 
+        // Rectangle nest without rotation on a sheet wider than tall (nested turned to portrait and
+        // turned back): each copy of the triangle (0,0) (30,0) (0,10) keeps its right angle at its
+        // box's lower left, as on a portrait sheet (it came out turned half a turn, at the upper
+        // right).
+        [Fact]
+        public void RectangleNestWithoutRotationKeepsThePartsUpright()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> tri = drw.AddEntity(new EntityPoly(new Poly2d(new Point2d(200, 300), new Point2d(230, 300), new Point2d(200, 310)) { Closed = true }));
+            var parts = Enumerable.Range(0, 3).Select(i => new RectPart(tri.Data.Extents, tri, 1, "P")).ToList();
+            var rs = new RectSheet(new Extents2d(0, 0, 100, 50));
+            rs.parts = new RectangleTestNest(false).Calculate(rs, parts, 4);
+            rs.Update();
+            rs.PlotSheet(1);
+
+            List<EntityPoly> placed = drw.ModelSpace.Data.Entities.OfType<EntityPoly>().Where(e => e != tri.Data).ToList();
+            Assert.Equal(3, placed.Count);
+            AssertOnSheetWithoutOverlap(placed.Select(e => e.Extents).ToList(), new Extents2d(0, 0, 100, 50));
+            foreach (EntityPoly e in placed)
+                Assert.True(e.Poly[0].Distance(e.Extents.BottomLeft) < 1e-6, e.Poly[0].x + " " + e.Poly[0].y);
+        }
+
         // The rectangle nests' working area on a 1000 x 500 sheet with 50 clamps on each side and
         // a 10 collar: 50 in from every edge, the clamps covering the collar (the right and top
         // edges took the collar off twice more: 930 x 430).
@@ -197,6 +219,26 @@ namespace Tests.Host
             List<Extents2d> placed = Placed(drw, new[] { part.Data });
             Assert.Equal(5, placed.Count);
             AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 60));
+        }
+
+        // Circle nest, direction Auto: a sheet wider than tall is filled along its length, as the
+        // rectangle nests do: the circles (r 14.14) of four 20 x 20 parts on a 300 x 60 sheet stay
+        // at its left end, the last at x = 60.80 (the sweep ran along the height: the second part
+        // went to the far end, x = 275.86).
+        [Fact]
+        public void CircleNestAutoFillsAWideSheetAlongItsLength()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> part = AddPart(drw, 20, 20, 4);
+            var cmd = System.Activator.CreateInstance(typeof(MyCircle).Assembly.GetType("DALVEREX.Nest.CommandCircleNestR11"), true);
+            var sheet = new SWCircleSheet(new Point2d(0, 0), new Point2d(300, 60), 0, StartCorner.BottomLeft, NestDirection.Auto);
+            var circles = Enumerable.Range(0, 4).Select(i => new MyCircle(-490, -490, Math.Sqrt(200), 0, 400, part)).ToList();
+            ((SWCircleSheet)Invoke(cmd, "InitialNests", sheet, circles)).Plot(1);
+
+            List<Extents2d> placed = Placed(drw, new[] { part.Data });
+            Assert.Equal(4, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 300, 60));
+            Assert.InRange(placed.Max(b => b.Right), 0, 60.80 + 14.15);
         }
 
         // R11 rectangle nest (CommandRectangleNestR11 after its dialog's OK): one pass of the
