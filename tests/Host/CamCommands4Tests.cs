@@ -599,5 +599,39 @@ namespace Tests.Host
             Assert.Equal(102, lout.End.x, 6);
             Assert.Equal(0, lout.End.y, 6);
         }
+
+        [Fact]
+        public void MarkingAPartsPointTwiceMarksItOnce()
+        {
+            // The point at 30, 30 of the part, picked twice with the pick joined to the part: the
+            // second pick finds it marked, as a text picked twice is.
+            Drawing drw = NewCamDrawing();
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            part.Part.Part.AttachedObjects.Add(new EntityPoint(new Point2d(30, 30)));
+            object cmd = Command("CommandMarking");
+            Point2d cursor = Program.MainForm.MouseWorldPos;
+            Func<bool> pick = Pick(30, 30);
+            Func<bool> pickAt = () => { Program.MainForm.MouseWorldPos = new Point2d(30, 30); return pick(); };
+            try { Run(new Behind(() => Call(cmd, "CutSingle", new Set<EntityPart>(), true, true, "", false)), pickAt, pickAt, Key(Keys.Escape)); }
+            finally { Program.MainForm.MouseWorldPos = cursor; }
+            PrepPoint point = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepPoint>().Single();
+            Assert.Equal(CuttingSource.AttachedObject, point.Source);
+            Assert.Equal(0, point.Index);
+        }
+
+        [Fact]
+        public void AMarkingDropsItsStepsShorterThanTheMachinesLeast()
+        {
+            // Steps of 0.05 (under the least line length, 0.1) at the start and at the corner: the
+            // marking runs 0,0 - 10,0 - 10,10.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.MinLineLength = 0.1;
+            var ply = new Poly2d();
+            foreach (var p in new[] { new Point2d(0, 0), new Point2d(0.05, 0), new Point2d(10, 0), new Point2d(10, 0.05), new Point2d(10, 10) })
+                ply.Add(p);
+            var marked = (Poly2d)typeof(PrepMark).GetMethod("DivideMarkingPolyGeometry", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { mac, ply });
+            Assert.Equal("0,0 10,0 10,10", string.Join(" ", marked.Points.Select(p => p.x + "," + p.y)));
+        }
     }
 }

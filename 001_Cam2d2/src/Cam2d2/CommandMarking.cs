@@ -454,6 +454,8 @@ namespace Cam2d2
                             {
                                 newpreppoint = new PrepPoint(currparttoattach.Part.Part);
                                 newpreppoint.Pos = new Point2d((enttxt as EntityPoint).Point);
+                                newpreppoint.Source = CuttingSource.AttachedObject;
+                                newpreppoint.Index = mo.Index;
                                 newpreppoint.Attribute = attribute;
                                 usedparts.Add(currparttoattach);
                             }
@@ -713,6 +715,8 @@ namespace Cam2d2
                             PrepPoint newprep = new PrepPoint(currpart.Part.Part);
                             newprep.Attribute = attribute;
                             newprep.Pos = new Point2d(sel_point.Point);
+                            newprep.Source = CuttingSource.AttachedObject;
+                            newprep.Index = index;
 
                             int alreadyindex = currpart.Part.RemovePrep(CuttingSource.AttachedObject, index, null);
                             if (alreadyindex < 0) currpart.Part.OperationsAdd(newprep);

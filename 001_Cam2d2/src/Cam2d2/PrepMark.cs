@@ -154,7 +154,10 @@ namespace Cam2d2
                 {
                     continue;
                 }
-                else if (mac.FlattenAllArcs)
+                // A kept arc runs from the last kept node, so the short steps skipped before it
+                // are left out of the marking.
+                arc.Start = new Point2d(start);
+                if (mac.FlattenAllArcs)
                 {
                     //ok, we don't do any tricks with short arcs we consider all lines
                     ply2.Add(arc.Flatten(mac.VectorizingAcc));
