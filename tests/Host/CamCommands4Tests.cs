@@ -633,5 +633,23 @@ namespace Tests.Host
             var marked = (Poly2d)typeof(PrepMark).GetMethod("DivideMarkingPolyGeometry", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { mac, ply });
             Assert.Equal("0,0 10,0 10,10", string.Join(" ", marked.Points.Select(p => p.x + "," + p.y)));
         }
+
+        [Fact]
+        public void MarkingManyObjectsIntoANewPartTakesThemNearestFirstWhereTheyLie()
+        {
+            // A part placed at -1000, 0 and a loose line from 10, -20 to 20, -20, both marked into a
+            // new part: from the origin the line comes first, then the part's outline from its
+            // corner nearest the line's end, -900, 0.
+            Drawing drw = NewCamDrawing();
+            ((EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data).Matrix = Matrix2d.CreateTranslation(-1000, 0);
+            var line = new Poly2d();
+            line.Add(new Point2d(10, -20));
+            line.Add(new Point2d(20, -20));
+            CoreAPI.AddEntity(drw, new EntityPoly(line));
+            object cmd = Command("CommandMarking");
+            Run(new Behind(() => Call(cmd, "CutMulti", new Set<EntityPart>(), true, false, "", false)), Later(Pick(-2000, -100)), Pick(100, 100), Key(Keys.Enter));
+            EntityPart marks = All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart);
+            Assert.Equal("OtherObject 10,-20 Contour -900,0", string.Join(" ", marks.Part.Operations.Select(o => o.Source + " " + Math.Round(o.CutStart.x, 6) + "," + Math.Round(o.CutStart.y, 6))));
+        }
     }
 }

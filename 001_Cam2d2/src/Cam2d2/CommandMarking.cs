@@ -335,10 +335,9 @@ namespace Cam2d2
                     CoreAPI.ReplaceEntity(CoreAPI.CurrentDrawing, mos[0].Part, newpart);
                     replacedparts.Add(newpart);
                     currparttoattach = newpart;
+                    // The tool position is kept in world coordinates, where the objects of
+                    // every part and the loose ones are compared.
                     mousetranspos = currparttoattach.Extents.BottomLeft;
-                    // The extents are in world coordinates, but picks are compared with the part's
-                    // own geometry, so the corner is moved into part coordinates.
-                    mousetranspos.Transform(currparttoattach.Matrix.Inverse);
                 }
                 while (mos.Count > 0) {
                     // This removes the chosen object from mos, which is what ends the loop.
@@ -386,6 +385,7 @@ namespace Cam2d2
                     {
                         double startparam, paramlen;
                         Poly2d ply = currparttoattach.Part.Part.OtherObjects[mo.Index].ToPoly();
+                        ply.Transform(currparttoattach.Matrix);
                         ComputeStartEndParam(mousetranspos, ply, out startparam, out paramlen);
                         mousetranspos = ply.Eval(startparam + paramlen);
 
@@ -398,8 +398,7 @@ namespace Cam2d2
                         else
                         {
                             // The new part uses an identity matrix, so the copied polyline is
-                            // moved into world coordinates first.
-                            ply.Transform(currparttoattach.Matrix);
+                            // taken in world coordinates.
                             newpartdef.OtherObjects.Add(new PartPoly(ply, null));
                             newprepmark = new PrepMark(newpartdef, attribute, startparam, paramlen, newpartdef.OtherObjects.Count - 1, CuttingSource.OtherObject, SpecialMarking);
                         }
@@ -409,6 +408,7 @@ namespace Cam2d2
                     {
                         double startparam, paramlen;
                         Poly2d ply = currparttoattach.Part.Part.Geometry[mo.Index].ToPoly();
+                        ply.Transform(currparttoattach.Matrix);
                         ComputeStartEndParam(mousetranspos, ply, out startparam, out paramlen);
                         mousetranspos = ply.Eval(startparam + paramlen);
 
@@ -420,7 +420,6 @@ namespace Cam2d2
                         }
                         else
                         {
-                            ply.Transform(currparttoattach.Matrix);
                             newpartdef.Geometry.Add(new PartPoly(ply, null));
                             newprepmark = new PrepMark(newpartdef, attribute, startparam, paramlen, newpartdef.Geometry.Count - 1, CuttingSource.Contour, SpecialMarking);
                         }
@@ -521,9 +520,9 @@ namespace Cam2d2
         private MultiObject FindNextAndRemove(List<MultiObject> mos, Point2d toolpos) {
             if (mos.Count <= 0) return null;
             MultiObject nearest = mos[0];
-            double mindis = Math.Min(nearest.GetPoly().Start.Distance(toolpos), nearest.GetPoly().End.Distance(toolpos));
+            double mindis = WorldDistance(nearest, toolpos);
             for (int i = 1; i < mos.Count; i++) {
-                double dis = Math.Min(mos[i].GetPoly().Start.Distance(toolpos), mos[i].GetPoly().End.Distance(toolpos));
+                double dis = WorldDistance(mos[i], toolpos);
                 if (dis < mindis) {
                     mindis = dis;
                     nearest = mos[i];
@@ -531,6 +530,15 @@ namespace Cam2d2
             }
             mos.Remove(nearest); 
             return nearest;
+        }
+
+        /// <summary>
+        /// The distance from toolpos to the nearer end of the object, placed by its part's matrix.
+        /// </summary>
+        private static double WorldDistance(MultiObject mo, Point2d toolpos) {
+            Poly2d ply = mo.GetPoly();
+            if (mo.Part.Data is EntityPart) ply.Transform((mo.Part.Data as EntityPart).Matrix);
+            return Math.Min(ply.Start.Distance(toolpos), ply.End.Distance(toolpos));
         }
 
         /// <summary>
