@@ -651,5 +651,22 @@ namespace Tests.Host
             EntityPart marks = All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart);
             Assert.Equal("OtherObject 10,-20 Contour -900,0", string.Join(" ", marks.Part.Operations.Select(o => o.Source + " " + Math.Round(o.CutStart.x, 6) + "," + Math.Round(o.CutStart.y, 6))));
         }
+
+        [Fact]
+        public void AMirroredPartsMarkedOutlineIsMarkedFromTheMirrorImageOfItsStart()
+        {
+            // The outline marked whole from its corner 100, 0; the part mirrored about the x axis:
+            // the marking starts at 100, 0 and runs down to 100, -50, the mirror image of its way.
+            NewCamDrawing();
+            var ep = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            double corner = ep.Part.Part.Geometry[0].Param(new Point2d(100, 0));
+            ep.Part.OperationsAdd(new PrepMark(ep.Part.Part, "", corner, 1, 0, CuttingSource.Contour, false));
+            var mirrored = new List<Entity>();
+            ep.TransformConvert(Matrix2d.CreateMirroring(new Point2d(0, 0), new Point2d(1, 0)), mirrored);
+            var part = (EntityPart)mirrored.Single();
+            Poly2d marked = part.Part.Operations.OfType<PrepMark>().Single().ToPoly();
+            marked.Transform(part.Matrix);
+            Assert.Equal("100,0 100,-50", string.Join(" ", marked.Points.Take(2).Select(p => Math.Round(p.x, 6) + "," + Math.Round(p.y, 6))));
+        }
     }
 }

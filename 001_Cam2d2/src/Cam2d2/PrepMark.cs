@@ -58,6 +58,19 @@ namespace Cam2d2
         }
 
         /// <summary>
+        /// A mirrored part's contours are reversed, so a contour's marking starts at 1 - start and
+        /// runs back, over the mirror image of the marked stretch.
+        /// </summary>
+        internal override void RealizeMirror()
+        {
+            if (Source == CuttingSource.Contour)
+            {
+                start = 1.0 - start;
+                length = -length;
+            }
+        }
+
+        /// <summary>
         /// For an attached text the base point is returned, for an attached point its position;
         /// start and end are the same point and start/length are ignored.
         /// </summary>
