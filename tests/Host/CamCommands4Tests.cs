@@ -668,5 +668,25 @@ namespace Tests.Host
             marked.Transform(part.Matrix);
             Assert.Equal("100,0 100,-50", string.Join(" ", marked.Points.Take(2).Select(p => Math.Round(p.x, 6) + "," + Math.Round(p.y, 6))));
         }
+
+        [Fact]
+        public void MarkingsOkAfterARoundOfSinglePicksStartsTheManyPick()
+        {
+            // The marking dialog as the command shows it again after a round: Single first, then OK.
+            NewCamDrawing();
+            var actions = new List<MarkingAction>();
+            Run(new Behind(() =>
+            {
+                using (var form = new MarkingForm())
+                    for (int i = 0; i < 2; i++)
+                    {
+                        form.ShowDialog();
+                        actions.Add(form.Action);
+                        // What the dialog kept on closing fills the one slot of the hidden ids.
+                        ProgramFixture.FreshSettings();
+                    }
+            }), Shown<MarkingForm>(f => Click(f, "button3_Click")), Shown<MarkingForm>(f => Click(f, "OkBtn_Click")));
+            Assert.Equal("Single Multi", string.Join(" ", actions));
+        }
     }
 }

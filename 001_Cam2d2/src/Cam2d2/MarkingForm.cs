@@ -181,6 +181,7 @@ namespace Cam2d2
 
 		private void OkBtn_Click(object sender, System.EventArgs e) {
 			SpecialMarking = radioButton2.Checked;
+			Action = MarkingAction.Multi;
 			DialogResult = DialogResult.OK;
 		}
 
