@@ -688,5 +688,22 @@ namespace Tests.Host
             }), Shown<MarkingForm>(f => Click(f, "button3_Click")), Shown<MarkingForm>(f => Click(f, "OkBtn_Click")));
             Assert.Equal("Single Multi", string.Join(" ", actions));
         }
+
+        [Fact]
+        public void AMarkingKeepsItsStartWhenItsFirstStepIsUnderTheLeastChord()
+        {
+            // A first arc with a chord of 0.3 (over the least line length, 0.1, under the least
+            // chord, 0.5) is marked as a line from the start: 0,0 - 0.3,0 - 10,0.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.MinLineLength = 0.1;
+            mac.MinChordLength = 0.5;
+            var ply = new Poly2d();
+            ply.Add(new Point2d(0, 0), 0.5);
+            ply.Add(new Point2d(0.3, 0));
+            ply.Add(new Point2d(10, 0));
+            var marked = (Poly2d)typeof(PrepMark).GetMethod("DivideMarkingPolyGeometry", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { mac, ply });
+            Assert.Equal("0,0,0 0.3,0,0 10,0,0", string.Join(" ", marked.Points.Select(p => p.x + "," + p.y + "," + p.Bulge)));
+        }
     }
 }

@@ -182,7 +182,7 @@ namespace Cam2d2
                 }
                 else if (arc.Start.Distance(arc.End) < mac.MinChordLength)
                 {
-                    ply2.Add(arc.End);  //discard tiny.. arcs
+                    ply2.Add(new Arc2d(arc.Start, arc.End));  //discard tiny.. arcs
                 }
                 else if (arc.SweepAngle > mac.LargestSegmentAngle * Math.PI / 180)
                 {
