@@ -705,5 +705,27 @@ namespace Tests.Host
             var marked = (Poly2d)typeof(PrepMark).GetMethod("DivideMarkingPolyGeometry", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { mac, ply });
             Assert.Equal("0,0,0 0.3,0,0 10,0,0", string.Join(" ", marked.Points.Select(p => p.x + "," + p.y + "," + p.Bulge)));
         }
+
+        [Fact]
+        public void EtsningRampsTheFeedAlongEachPassAsTheHeightRises()
+        {
+            // A height field 10 x 10 rising evenly from 0 at y 0 to 10 at y 10, etched over its
+            // whole box at feeds 50 to 200: the first pass runs 0,0 - 0,10, its feed from 50 to 200.
+            Drawing drw = NewCamDrawing();
+            var map = new HeightMap(11, 11, 10, 10);
+            for (int x = 0; x < 11; x++)
+                for (int y = 0; y < 11; y++)
+                    map.Set(x, y, y);
+            CoreAPI.AddEntity(drw, new EntityHeightfield { hf = map });
+            Run(Command("Etsning"), Number("50").Concat(Number("200")).Concat(Number("48")).Concat(new[] { Pick(5, 5), Pick(0, 0), Pick(10, 10) }).ToArray());
+            PartPoint start = All<EntityPart>(drw).Single().Part.Part.Geometry[0].First();
+            Assert.Equal("0,0 50-200", start.X + "," + start.Y + " " + start.Feed + "-" + start.Feed2);
+        }
+
+        static IEnumerable<Func<bool>> Number(string text)
+        {
+            yield return Later(KeyPress(text[0]));
+            yield return Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = text);
+        }
     }
 }

@@ -113,6 +113,10 @@ namespace Cam2d2
                     feed = minfeed + feed * (maxfeed - minfeed);
 
                     p.Feed = p.Feed2 = feed;
+                    // Feed2 is the next node's feed, so the feed ramps along the edge as the
+                    // height does; the last node keeps its own.
+                    if (j < pline.NodeCount - 1)
+                        p.Feed2 = minfeed + (((Point2d)pline[j + 1]).y - a) / b * (maxfeed - minfeed);
 
                     pgon.Add(p);
                 }
