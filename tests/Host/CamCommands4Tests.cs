@@ -777,5 +777,133 @@ namespace Tests.Host
             Poly2d lin, lout;
             Assert.Equal(578, cuts.Part.Operations.OfType<PrepCut>().Sum(c => c.Cutting(out lin, out lout).ToPoly().Length), 6);
         }
+
+        [Fact]
+        public void MarkingAPartsPointTwiceMarksItOnce()
+        {
+            // The point at 30, 30 of the part, picked twice with the pick joined to the part: the
+            // second pick finds it marked, as a text picked twice is.
+            Drawing drw = NewCamDrawing();
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            part.Part.Part.AttachedObjects.Add(new EntityPoint(new Point2d(30, 30)));
+            object cmd = Command("CommandMarking");
+            Point2d cursor = Program.MainForm.MouseWorldPos;
+            Func<bool> pick = Pick(30, 30);
+            Func<bool> pickAt = () => { Program.MainForm.MouseWorldPos = new Point2d(30, 30); return pick(); };
+            try { Run(new Behind(() => Call(cmd, "CutSingle", new Set<EntityPart>(), true, true, "", false)), pickAt, pickAt, Key(Keys.Escape)); }
+            finally { Program.MainForm.MouseWorldPos = cursor; }
+            PrepPoint point = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepPoint>().Single();
+            Assert.Equal(CuttingSource.AttachedObject, point.Source);
+            Assert.Equal(0, point.Index);
+        }
+
+        [Fact]
+        public void AMarkingDropsItsStepsShorterThanTheMachinesLeast()
+        {
+            // Steps of 0.05 (under the least line length, 0.1) at the start and at the corner: the
+            // marking runs 0,0 - 10,0 - 10,10.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.MinLineLength = 0.1;
+            var ply = new Poly2d();
+            foreach (var p in new[] { new Point2d(0, 0), new Point2d(0.05, 0), new Point2d(10, 0), new Point2d(10, 0.05), new Point2d(10, 10) })
+                ply.Add(p);
+            var marked = (Poly2d)typeof(PrepMark).GetMethod("DivideMarkingPolyGeometry", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { mac, ply });
+            Assert.Equal("0,0 10,0 10,10", string.Join(" ", marked.Points.Select(p => p.x + "," + p.y)));
+        }
+
+        [Fact]
+        public void MarkingManyObjectsIntoANewPartTakesThemNearestFirstWhereTheyLie()
+        {
+            // A part placed at -1000, 0 and a loose line from 10, -20 to 20, -20, both marked into a
+            // new part: from the origin the line comes first, then the part's outline from its
+            // corner nearest the line's end, -900, 0.
+            Drawing drw = NewCamDrawing();
+            ((EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data).Matrix = Matrix2d.CreateTranslation(-1000, 0);
+            var line = new Poly2d();
+            line.Add(new Point2d(10, -20));
+            line.Add(new Point2d(20, -20));
+            CoreAPI.AddEntity(drw, new EntityPoly(line));
+            object cmd = Command("CommandMarking");
+            Run(new Behind(() => Call(cmd, "CutMulti", new Set<EntityPart>(), true, false, "", false)), Later(Pick(-2000, -100)), Pick(100, 100), Key(Keys.Enter));
+            EntityPart marks = All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart);
+            Assert.Equal("OtherObject 10,-20 Contour -900,0", string.Join(" ", marks.Part.Operations.Select(o => o.Source + " " + Math.Round(o.CutStart.x, 6) + "," + Math.Round(o.CutStart.y, 6))));
+        }
+
+        [Fact]
+        public void AMirroredPartsMarkedOutlineIsMarkedFromTheMirrorImageOfItsStart()
+        {
+            // The outline marked whole from its corner 100, 0; the part mirrored about the x axis:
+            // the marking starts at 100, 0 and runs down to 100, -50, the mirror image of its way.
+            NewCamDrawing();
+            var ep = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            double corner = ep.Part.Part.Geometry[0].Param(new Point2d(100, 0));
+            ep.Part.OperationsAdd(new PrepMark(ep.Part.Part, "", corner, 1, 0, CuttingSource.Contour, false));
+            var mirrored = new List<Entity>();
+            ep.TransformConvert(Matrix2d.CreateMirroring(new Point2d(0, 0), new Point2d(1, 0)), mirrored);
+            var part = (EntityPart)mirrored.Single();
+            Poly2d marked = part.Part.Operations.OfType<PrepMark>().Single().ToPoly();
+            marked.Transform(part.Matrix);
+            Assert.Equal("100,0 100,-50", string.Join(" ", marked.Points.Take(2).Select(p => Math.Round(p.x, 6) + "," + Math.Round(p.y, 6))));
+        }
+
+        [Fact]
+        public void MarkingsOkAfterARoundOfSinglePicksStartsTheManyPick()
+        {
+            // The marking dialog as the command shows it again after a round: Single first, then OK.
+            NewCamDrawing();
+            var actions = new List<MarkingAction>();
+            Run(new Behind(() =>
+            {
+                using (var form = new MarkingForm())
+                    for (int i = 0; i < 2; i++)
+                    {
+                        form.ShowDialog();
+                        actions.Add(form.Action);
+                        // What the dialog kept on closing fills the one slot of the hidden ids.
+                        ProgramFixture.FreshSettings();
+                    }
+            }), Shown<MarkingForm>(f => Click(f, "button3_Click")), Shown<MarkingForm>(f => Click(f, "OkBtn_Click")));
+            Assert.Equal("Single Multi", string.Join(" ", actions));
+        }
+
+        [Fact]
+        public void AMarkingKeepsItsStartWhenItsFirstStepIsUnderTheLeastChord()
+        {
+            // A first arc with a chord of 0.3 (over the least line length, 0.1, under the least
+            // chord, 0.5) is marked as a line from the start: 0,0 - 0.3,0 - 10,0.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.MinLineLength = 0.1;
+            mac.MinChordLength = 0.5;
+            var ply = new Poly2d();
+            ply.Add(new Point2d(0, 0), 0.5);
+            ply.Add(new Point2d(0.3, 0));
+            ply.Add(new Point2d(10, 0));
+            var marked = (Poly2d)typeof(PrepMark).GetMethod("DivideMarkingPolyGeometry", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { mac, ply });
+            Assert.Equal("0,0,0 0.3,0,0 10,0,0", string.Join(" ", marked.Points.Select(p => p.x + "," + p.y + "," + p.Bulge)));
+        }
+
+        [Fact]
+        public void EtsningRampsTheFeedAlongEachPassAsTheHeightRises()
+        {
+            // A height field 10 x 10 rising evenly from 0 at y 0 to 10 at y 10, etched over its
+            // whole box at feeds 50 to 200: the first pass runs 0,0 - 0,10, its feed from 50 to 200.
+            Drawing drw = NewCamDrawing();
+            var map = new HeightMap(11, 11, 10, 10);
+            for (int x = 0; x < 11; x++)
+                for (int y = 0; y < 11; y++)
+                    map.Set(x, y, y);
+            CoreAPI.AddEntity(drw, new EntityHeightfield { hf = map });
+            Run(Command("Etsning"), Number("50").Concat(Number("200")).Concat(Number("48")).Concat(new[] { Pick(5, 5), Pick(0, 0), Pick(10, 10) }).ToArray());
+            PartPoint start = All<EntityPart>(drw).Single().Part.Part.Geometry[0].First();
+            Assert.Equal("0,0 50-200", start.X + "," + start.Y + " " + start.Feed + "-" + start.Feed2);
+        }
+
+        static IEnumerable<Func<bool>> Number(string text)
+        {
+            yield return Later(KeyPress(text[0]));
+            yield return Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = text);
+        }
     }
 }

@@ -58,6 +58,19 @@ namespace Cam2d2
         }
 
         /// <summary>
+        /// A mirrored part's contours are reversed, so a contour's marking starts at 1 - start and
+        /// runs back, over the mirror image of the marked stretch.
+        /// </summary>
+        internal override void RealizeMirror()
+        {
+            if (Source == CuttingSource.Contour)
+            {
+                start = 1.0 - start;
+                length = -length;
+            }
+        }
+
+        /// <summary>
         /// For an attached text the base point is returned, for an attached point its position;
         /// start and end are the same point and start/length are ignored.
         /// </summary>
@@ -154,7 +167,10 @@ namespace Cam2d2
                 {
                     continue;
                 }
-                else if (mac.FlattenAllArcs)
+                // A kept arc runs from the last kept node, so the short steps skipped before it
+                // are left out of the marking.
+                arc.Start = new Point2d(start);
+                if (mac.FlattenAllArcs)
                 {
                     //ok, we don't do any tricks with short arcs we consider all lines
                     ply2.Add(arc.Flatten(mac.VectorizingAcc));
@@ -166,7 +182,7 @@ namespace Cam2d2
                 }
                 else if (arc.Start.Distance(arc.End) < mac.MinChordLength)
                 {
-                    ply2.Add(arc.End);  //discard tiny.. arcs
+                    ply2.Add(new Arc2d(arc.Start, arc.End));  //discard tiny.. arcs
                 }
                 else if (arc.SweepAngle > mac.LargestSegmentAngle * Math.PI / 180)
                 {
