@@ -351,5 +351,107 @@ namespace Tests.Host
                 Assert.DoesNotContain(result.Triangles, t => result.Vertices[t.V1].Z == 5);
             }
         }
+
+        /// <summary>
+        /// Stock shows the box of the model (a 40 x 20 x 10 block) with its top raised by the
+        /// stock height, and takes it away when its window closes.
+        /// </summary>
+        [Fact]
+        public void StockShowsTheModelsBoxRaisedByTheStockHeight()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges();
+                frm.FlatMode = false;
+                BevAPI.Viewport.StockDZ = 3;
+                devDept.Eyeshot.Entities.Entity stock = null;
+                BevelJobsTests.Run(frm, "Stock", BevelJobsTests.Window<StockMaterialForm>(f =>
+                {
+                    stock = (devDept.Eyeshot.Entities.Entity)BevelJobsTests.Field(f, "stock");
+                    f.Close();
+                }));
+                Assert.Equal(new[] { 0.0, 0, 0, 40, 20, 13 }, new[] { stock.BoxMin.X, stock.BoxMin.Y, stock.BoxMin.Z, stock.BoxMax.X, stock.BoxMax.Y, stock.BoxMax.Z }.Select(v => Math.Round(v, 6)));
+                Assert.DoesNotContain(stock, frm.viewportLayout1.Entities);
+            }
+        }
+
+        /// <summary>Two blocks 10 apart and a toolpath on each, with their rapids, on a bevel head (not flat mode).</summary>
+        static B3D5XV2Form TwoToolpaths()
+        {
+            var frm = BevelJobsTests.OpenEditor();
+            AddBlockEdges();
+            AddBlockEdges(50);
+            BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+            frm.FlatMode = false;
+            return frm;
+        }
+
+        /// <summary>
+        /// HandleRapids' lift raises each move the offset (10) above its higher end: the toolpaths'
+        /// lead-ins and lead-outs lie at Z 10, so every move runs at Z 20, and OK keeps that
+        /// height for each toolpath and the end move.
+        /// </summary>
+        [Fact]
+        public void HandleRapidsLiftsTheMovesByTheOffset()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button10");
+                    BevelJobsTests.Click(f, "button4");
+                }));
+                Assert.All(BevelJobsTests.All<EntityToolPath>(), tp => Assert.Equal(20, tp.DefaultRapidZ, 6));
+                Point3D end = Assert.Single(BevAPI.GetRapids().EndRapid.Vertices);
+                Assert.Equal(new[] { 72, -0.5, 20 }, new[] { end.X, end.Y, end.Z }.Select(v => Math.Round(v, 6)));
+            }
+        }
+
+        /// <summary>
+        /// CatcherRapids shows the move into each toolpath at the toolpath's rapid height (100):
+        /// down onto the first lead-in, then up from the first lead-out, across and down onto the
+        /// second lead-in.
+        /// </summary>
+        [Fact]
+        public void CatcherRapidsShowsTheMovesAtTheRapidHeight()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                List<LinearPath> paths = null;
+                BevelJobsTests.Run(frm, "CatcherRapids", BevelJobsTests.Window<CatcherRapidsForm>(f =>
+                {
+                    paths = f.paths.ToList();
+                    f.Close();
+                }));
+                Assert.Equal(2, paths.Count);
+                Assert.Equal(new[] { 22, -0.5, 10, 22, -0.5, 100, 65, -0.5, 100, 65, -0.5, 10 },
+                    paths[1].Vertices.SelectMany(v => new[] { v.X, v.Y, v.Z }).Select(v => Math.Round(v, 6)));
+                Assert.Equal(100, paths[0].StartPoint.Z, 6);
+            }
+        }
+
+        /// <summary>
+        /// DesignTube, just behind its licence check: the tube designer opens on the default round
+        /// tube (radius 100, length 800) lying along X from the origin, with its axis.
+        /// </summary>
+        [Fact]
+        public void DesignTubeShowsTheRoundTubeAlongX()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                var boxes = new List<double[]>();
+                Run(new Behind(() => { B3D5XV2Form.tfrm = new TubeDesign(); B3D5XV2Form.tfrm.ShowDialog(); }), () =>
+                {
+                    var f = Application.OpenForms.OfType<TubeDesign>().FirstOrDefault();
+                    if (f == null || !f.Visible) return false;
+                    foreach (var e in ((devDept.Eyeshot.Control.Design)BevelJobsTests.Field(f, "viewportLayout1")).Entities)
+                        boxes.Add(new[] { e.BoxMin.X, e.BoxMin.Y, e.BoxMin.Z, e.BoxMax.X, e.BoxMax.Y, e.BoxMax.Z }.Select(v => Math.Round(v, 6)).ToArray());
+                    f.Close();
+                    return true;
+                });
+                Assert.Contains(new[] { 0.0, -100, -100, 800, 100, 100 }, boxes);
+                Assert.Contains(new[] { 0.0, 0, 0, 800, 0, 0 }, boxes);
+            }
+        }
     }
 }
