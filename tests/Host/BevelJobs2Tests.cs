@@ -453,5 +453,33 @@ namespace Tests.Host
                 Assert.Contains(new[] { 0.0, 0, 0, 800, 0, 0 }, boxes);
             }
         }
+
+        /// <summary>
+        /// HandleRapids' standard moves, for toolpaths whose moves were stored as drawn (here the
+        /// flat moves, kept by OK), run at the machine's rapid height (100), as the loaded moves
+        /// of a toolpath with no height do (they ran at Z -1, the height that marks a drawn move,
+        /// into the block).
+        /// </summary>
+        [Fact]
+        public void HandleRapidsStandardMovesOfDrawnRapidsRunAtTheRapidHeight()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button14");
+                    BevelJobsTests.Click(f, "button4");
+                }));
+                List<LinearPath> paths = null;
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button1");
+                    paths = ((List<LinearPath>)BevelJobsTests.Field(f, "paths")).ToList();
+                    f.Close();
+                }));
+                Assert.Equal(new[] { 10.0, 100, 100, 10 }, paths[1].Vertices.Select(v => Math.Round(v.Z, 6)));
+                Assert.Equal(100, paths[2].EndPoint.Z, 6);
+            }
+        }
     }
 }

@@ -288,8 +288,9 @@ namespace Cam2d2.Bev5xV2 {
 
         /// <summary>
         /// Regenerates all moves at their own heights, using each toolpath's default height where
-        /// none is set. rapid.Positions() returns lead-out/lead-in pairs, so pts[i-1] is the
-        /// previous lead-out and pts[i] is the next lead-in. With n toolpaths the loop fills
+        /// none is set, and the machine's maximum height where that is unset too (negative).
+        /// rapid.Positions() returns lead-out/lead-in pairs, so pts[i-1] is the previous lead-out
+        /// and pts[i] is the next lead-in. With n toolpaths the loop fills
         /// rapidinfo[0..n-1], and the end move uses index n.
         /// </summary>
         private void Standard() {
@@ -300,7 +301,7 @@ namespace Cam2d2.Bev5xV2 {
             double z;
             for (int i = 0; i < pts.Count - 1; i += 2) {
                 z = rapidinfo[j];
-                if (z < 0) { z = ents[j].DefaultRapidZ; }
+                if (z < 0) { z = ents[j].DefaultRapidZ < 0 ? BevAPI.ZMaxMovement : ents[j].DefaultRapidZ; }
 
                 rapidinfo[j] = z;
                 if (i == 0) {
@@ -320,7 +321,7 @@ namespace Cam2d2.Bev5xV2 {
                 j++;
             }
             z = rapidinfo[j];
-            if (z < 0) { z = ents[ents.Count - 1].DefaultRapidZ; }
+            if (z < 0) { z = ents[ents.Count - 1].DefaultRapidZ < 0 ? BevAPI.ZMaxMovement : ents[ents.Count - 1].DefaultRapidZ; }
 
             rapidinfo[j] = z;
             paths.Add(CreateRapidAR(ents[ents.Count - 1].LeadoutPos(), null, z, appret[ents.Count - 1].Second, null));
