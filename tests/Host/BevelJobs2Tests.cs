@@ -481,5 +481,25 @@ namespace Tests.Host
                 Assert.Equal(100, paths[2].EndPoint.Z, 6);
             }
         }
+
+        /// <summary>
+        /// HandleRapids' lift keeps the moves below the machine's maximum height (here 15, under
+        /// the lift's 20), and OK stores that height for the toolpaths (it stored the unclamped
+        /// 20 that the window did not show).
+        /// </summary>
+        [Fact]
+        public void HandleRapidsLiftStoresTheHeightItClampedTo()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                CamAPI.Variables.Mac2.ZMaxMovement = 15;
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button10");
+                    BevelJobsTests.Click(f, "button4");
+                }));
+                Assert.All(BevelJobsTests.All<EntityToolPath>(), tp => Assert.Equal(15, tp.DefaultRapidZ, 6));
+            }
+        }
     }
 }

@@ -1357,7 +1357,9 @@ namespace Cam2d2.Bev5xV2 {
             lastdef = false;
             Lift(Offset.Value);
 
-            // Lifted moves may not exceed the machine's maximum height.
+            // Lifted moves, and the heights OK stores for them, may not exceed the machine's
+            // maximum height.
+            for (int i = 0; i < rapidinfo.Count; i++) rapidinfo[i] = Math.Min(rapidinfo[i], mac.ZMaxMovement);
             foreach (LinearPath lp in paths) {
                 for (int i = 0; i < lp.Vertices.Length; i++) {
                     if (lp.Vertices[i].Z > mac.ZMaxMovement) {
