@@ -501,5 +501,32 @@ namespace Tests.Host
                 Assert.All(BevelJobsTests.All<EntityToolPath>(), tp => Assert.Equal(15, tp.DefaultRapidZ, 6));
             }
         }
+
+        /// <summary>
+        /// HandleRapids' route round the part (its outline offset by 100) from the right block's
+        /// toolpath back to the left one's: up, straight to the offset outline below, along it to
+        /// the left, and up to the left lead-in (it jumped to the left end first and ran the
+        /// outline back to the right, as the outline runs).
+        /// </summary>
+        [Fact]
+        public void HandleRapidsRoutesRoundThePartTowardsTheNextToolpath()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges(50);
+                AddBlockEdges();
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+                frm.FlatMode = false;
+                LinearPath move = null;
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button12");
+                    move = ((List<LinearPath>)BevelJobsTests.Field(f, "paths"))[1];
+                    f.Close();
+                }));
+                Assert.Equal(new[] { 72, -0.5, 10, 72, -0.5, 20, 72, -100, 20, 15, -100, 20, 15, -0.5, 20, 15, -0.5, 10 },
+                    move.Vertices.SelectMany(v => new[] { v.X, v.Y, v.Z }).Select(v => Math.Round(v, 6)));
+            }
+        }
     }
 }

@@ -1612,6 +1612,9 @@ namespace Cam2d2.Bev5xV2 {
 
                     Poly2d pt = split[0].Length < split[1].Length ? split[0] : split[1];
                     pt = pt.Flatten(0.1, FlattenMode.Chord);
+                    // The pieces follow the outline's own direction, so the one chosen may run
+                    // from pp2 to pp1: it is turned to run from p1's end to p2's.
+                    if (pt.Points[0].Distance(pp1) > pt.Points[pt.Points.Count - 1].Distance(pp1)) pt.Reverse();
                     rapidinfo[j] = -1;
 
                     List<Point3D> pts2 = new List<Point3D>();
