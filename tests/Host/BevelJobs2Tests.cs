@@ -528,5 +528,32 @@ namespace Tests.Host
                     move.Vertices.SelectMany(v => new[] { v.X, v.Y, v.Z }).Select(v => Math.Round(v, 6)));
             }
         }
+
+        /// <summary>
+        /// HandleRapids' lift clears the model under a move by the offset (10): a 30 high block
+        /// near the second toolpath, under the move between the two (with a 100 high column far
+        /// off), lifts that move to 40 (the wall it searched left out the lower part of its far
+        /// half: the move ran at 25, through the block).
+        /// </summary>
+        [Fact]
+        public void HandleRapidsLiftClearsTheModelUnderTheMove()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                Mesh block = Mesh.CreateBox(4, 10, 30), column = Mesh.CreateBox(1, 1, 100);
+                block.Translate(58, -5, 0);
+                column.Translate(200, 200, 0);
+                BevAPI.Viewport.Add(block, System.Drawing.Color.Gray);
+                BevAPI.Viewport.Add(column, System.Drawing.Color.Gray);
+                LinearPath move = null;
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button10");
+                    move = ((List<LinearPath>)BevelJobsTests.Field(f, "paths"))[1];
+                    f.Close();
+                }));
+                Assert.Equal(new[] { 10.0, 40, 40, 10 }, move.Vertices.Select(v => Math.Round(v.Z, 6)));
+            }
+        }
     }
 }

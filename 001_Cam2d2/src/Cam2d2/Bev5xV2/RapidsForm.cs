@@ -484,7 +484,7 @@ namespace Cam2d2.Bev5xV2 {
             // The two triangles together cover the vertical quad between the start and end
             // columns.
             Triangle3d t = new Triangle3d(p1, p2, p3);
-            Triangle3d t2 = new Triangle3d(p1, p2, p4);
+            Triangle3d t2 = new Triangle3d(p2, p4, p3);
 
             List<Triangle3d> tris = grid.Collect(e);
 
