@@ -351,5 +351,209 @@ namespace Tests.Host
                 Assert.DoesNotContain(result.Triangles, t => result.Vertices[t.V1].Z == 5);
             }
         }
+
+        /// <summary>
+        /// Stock shows the box of the model (a 40 x 20 x 10 block) with its top raised by the
+        /// stock height, and takes it away when its window closes.
+        /// </summary>
+        [Fact]
+        public void StockShowsTheModelsBoxRaisedByTheStockHeight()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges();
+                frm.FlatMode = false;
+                BevAPI.Viewport.StockDZ = 3;
+                devDept.Eyeshot.Entities.Entity stock = null;
+                BevelJobsTests.Run(frm, "Stock", BevelJobsTests.Window<StockMaterialForm>(f =>
+                {
+                    stock = (devDept.Eyeshot.Entities.Entity)BevelJobsTests.Field(f, "stock");
+                    f.Close();
+                }));
+                Assert.Equal(new[] { 0.0, 0, 0, 40, 20, 13 }, new[] { stock.BoxMin.X, stock.BoxMin.Y, stock.BoxMin.Z, stock.BoxMax.X, stock.BoxMax.Y, stock.BoxMax.Z }.Select(v => Math.Round(v, 6)));
+                Assert.DoesNotContain(stock, frm.viewportLayout1.Entities);
+            }
+        }
+
+        /// <summary>Two blocks 10 apart and a toolpath on each, with their rapids, on a bevel head (not flat mode).</summary>
+        static B3D5XV2Form TwoToolpaths()
+        {
+            var frm = BevelJobsTests.OpenEditor();
+            AddBlockEdges();
+            AddBlockEdges(50);
+            BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+            frm.FlatMode = false;
+            return frm;
+        }
+
+        /// <summary>
+        /// HandleRapids' lift raises each move the offset (10) above its higher end: the toolpaths'
+        /// lead-ins and lead-outs lie at Z 10, so every move runs at Z 20, and OK keeps that
+        /// height for each toolpath and the end move.
+        /// </summary>
+        [Fact]
+        public void HandleRapidsLiftsTheMovesByTheOffset()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button10");
+                    BevelJobsTests.Click(f, "button4");
+                }));
+                Assert.All(BevelJobsTests.All<EntityToolPath>(), tp => Assert.Equal(20, tp.DefaultRapidZ, 6));
+                Point3D end = Assert.Single(BevAPI.GetRapids().EndRapid.Vertices);
+                Assert.Equal(new[] { 72, -0.5, 20 }, new[] { end.X, end.Y, end.Z }.Select(v => Math.Round(v, 6)));
+            }
+        }
+
+        /// <summary>
+        /// CatcherRapids shows the move into each toolpath at the toolpath's rapid height (100):
+        /// down onto the first lead-in, then up from the first lead-out, across and down onto the
+        /// second lead-in.
+        /// </summary>
+        [Fact]
+        public void CatcherRapidsShowsTheMovesAtTheRapidHeight()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                List<LinearPath> paths = null;
+                BevelJobsTests.Run(frm, "CatcherRapids", BevelJobsTests.Window<CatcherRapidsForm>(f =>
+                {
+                    paths = f.paths.ToList();
+                    f.Close();
+                }));
+                Assert.Equal(2, paths.Count);
+                Assert.Equal(new[] { 22, -0.5, 10, 22, -0.5, 100, 65, -0.5, 100, 65, -0.5, 10 },
+                    paths[1].Vertices.SelectMany(v => new[] { v.X, v.Y, v.Z }).Select(v => Math.Round(v, 6)));
+                Assert.Equal(100, paths[0].StartPoint.Z, 6);
+            }
+        }
+
+        /// <summary>
+        /// DesignTube, just behind its licence check: the tube designer opens on the default round
+        /// tube (radius 100, length 800) lying along X from the origin, with its axis.
+        /// </summary>
+        [Fact]
+        public void DesignTubeShowsTheRoundTubeAlongX()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                var boxes = new List<double[]>();
+                Run(new Behind(() => { B3D5XV2Form.tfrm = new TubeDesign(); B3D5XV2Form.tfrm.ShowDialog(); }), () =>
+                {
+                    var f = Application.OpenForms.OfType<TubeDesign>().FirstOrDefault();
+                    if (f == null || !f.Visible) return false;
+                    foreach (var e in ((devDept.Eyeshot.Control.Design)BevelJobsTests.Field(f, "viewportLayout1")).Entities)
+                        boxes.Add(new[] { e.BoxMin.X, e.BoxMin.Y, e.BoxMin.Z, e.BoxMax.X, e.BoxMax.Y, e.BoxMax.Z }.Select(v => Math.Round(v, 6)).ToArray());
+                    f.Close();
+                    return true;
+                });
+                Assert.Contains(new[] { 0.0, -100, -100, 800, 100, 100 }, boxes);
+                Assert.Contains(new[] { 0.0, 0, 0, 800, 0, 0 }, boxes);
+            }
+        }
+
+        /// <summary>
+        /// HandleRapids' standard moves, for toolpaths whose moves were stored as drawn (here the
+        /// flat moves, kept by OK), run at the machine's rapid height (100), as the loaded moves
+        /// of a toolpath with no height do (they ran at Z -1, the height that marks a drawn move,
+        /// into the block).
+        /// </summary>
+        [Fact]
+        public void HandleRapidsStandardMovesOfDrawnRapidsRunAtTheRapidHeight()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button14");
+                    BevelJobsTests.Click(f, "button4");
+                }));
+                List<LinearPath> paths = null;
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button1");
+                    paths = ((List<LinearPath>)BevelJobsTests.Field(f, "paths")).ToList();
+                    f.Close();
+                }));
+                Assert.Equal(new[] { 10.0, 100, 100, 10 }, paths[1].Vertices.Select(v => Math.Round(v.Z, 6)));
+                Assert.Equal(100, paths[2].EndPoint.Z, 6);
+            }
+        }
+
+        /// <summary>
+        /// HandleRapids' lift keeps the moves below the machine's maximum height (here 15, under
+        /// the lift's 20), and OK stores that height for the toolpaths (it stored the unclamped
+        /// 20 that the window did not show).
+        /// </summary>
+        [Fact]
+        public void HandleRapidsLiftStoresTheHeightItClampedTo()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                CamAPI.Variables.Mac2.ZMaxMovement = 15;
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button10");
+                    BevelJobsTests.Click(f, "button4");
+                }));
+                Assert.All(BevelJobsTests.All<EntityToolPath>(), tp => Assert.Equal(15, tp.DefaultRapidZ, 6));
+            }
+        }
+
+        /// <summary>
+        /// HandleRapids' route round the part (its outline offset by 100) from the right block's
+        /// toolpath back to the left one's: up, straight to the offset outline below, along it to
+        /// the left, and up to the left lead-in (it jumped to the left end first and ran the
+        /// outline back to the right, as the outline runs).
+        /// </summary>
+        [Fact]
+        public void HandleRapidsRoutesRoundThePartTowardsTheNextToolpath()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges(50);
+                AddBlockEdges();
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+                frm.FlatMode = false;
+                LinearPath move = null;
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button12");
+                    move = ((List<LinearPath>)BevelJobsTests.Field(f, "paths"))[1];
+                    f.Close();
+                }));
+                Assert.Equal(new[] { 72, -0.5, 10, 72, -0.5, 20, 72, -100, 20, 15, -100, 20, 15, -0.5, 20, 15, -0.5, 10 },
+                    move.Vertices.SelectMany(v => new[] { v.X, v.Y, v.Z }).Select(v => Math.Round(v, 6)));
+            }
+        }
+
+        /// <summary>
+        /// HandleRapids' lift clears the model under a move by the offset (10): a 30 high block
+        /// near the second toolpath, under the move between the two (with a 100 high column far
+        /// off), lifts that move to 40 (the wall it searched left out the lower part of its far
+        /// half: the move ran at 25, through the block).
+        /// </summary>
+        [Fact]
+        public void HandleRapidsLiftClearsTheModelUnderTheMove()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                Mesh block = Mesh.CreateBox(4, 10, 30), column = Mesh.CreateBox(1, 1, 100);
+                block.Translate(58, -5, 0);
+                column.Translate(200, 200, 0);
+                BevAPI.Viewport.Add(block, System.Drawing.Color.Gray);
+                BevAPI.Viewport.Add(column, System.Drawing.Color.Gray);
+                LinearPath move = null;
+                BevelJobsTests.Run(frm, "HandleRapids", BevelJobsTests.Window<RapidsForm>(f =>
+                {
+                    BevelJobsTests.Click(f, "button10");
+                    move = ((List<LinearPath>)BevelJobsTests.Field(f, "paths"))[1];
+                    f.Close();
+                }));
+                Assert.Equal(new[] { 10.0, 40, 40, 10 }, move.Vertices.Select(v => Math.Round(v.Z, 6)));
+            }
+        }
     }
 }

@@ -288,8 +288,9 @@ namespace Cam2d2.Bev5xV2 {
 
         /// <summary>
         /// Regenerates all moves at their own heights, using each toolpath's default height where
-        /// none is set. rapid.Positions() returns lead-out/lead-in pairs, so pts[i-1] is the
-        /// previous lead-out and pts[i] is the next lead-in. With n toolpaths the loop fills
+        /// none is set, and the machine's maximum height where that is unset too (negative).
+        /// rapid.Positions() returns lead-out/lead-in pairs, so pts[i-1] is the previous lead-out
+        /// and pts[i] is the next lead-in. With n toolpaths the loop fills
         /// rapidinfo[0..n-1], and the end move uses index n.
         /// </summary>
         private void Standard() {
@@ -300,7 +301,7 @@ namespace Cam2d2.Bev5xV2 {
             double z;
             for (int i = 0; i < pts.Count - 1; i += 2) {
                 z = rapidinfo[j];
-                if (z < 0) { z = ents[j].DefaultRapidZ; }
+                if (z < 0) { z = ents[j].DefaultRapidZ < 0 ? BevAPI.ZMaxMovement : ents[j].DefaultRapidZ; }
 
                 rapidinfo[j] = z;
                 if (i == 0) {
@@ -320,7 +321,7 @@ namespace Cam2d2.Bev5xV2 {
                 j++;
             }
             z = rapidinfo[j];
-            if (z < 0) { z = ents[ents.Count - 1].DefaultRapidZ; }
+            if (z < 0) { z = ents[ents.Count - 1].DefaultRapidZ < 0 ? BevAPI.ZMaxMovement : ents[ents.Count - 1].DefaultRapidZ; }
 
             rapidinfo[j] = z;
             paths.Add(CreateRapidAR(ents[ents.Count - 1].LeadoutPos(), null, z, appret[ents.Count - 1].Second, null));
@@ -483,7 +484,7 @@ namespace Cam2d2.Bev5xV2 {
             // The two triangles together cover the vertical quad between the start and end
             // columns.
             Triangle3d t = new Triangle3d(p1, p2, p3);
-            Triangle3d t2 = new Triangle3d(p1, p2, p4);
+            Triangle3d t2 = new Triangle3d(p2, p4, p3);
 
             List<Triangle3d> tris = grid.Collect(e);
 
@@ -1356,7 +1357,9 @@ namespace Cam2d2.Bev5xV2 {
             lastdef = false;
             Lift(Offset.Value);
 
-            // Lifted moves may not exceed the machine's maximum height.
+            // Lifted moves, and the heights OK stores for them, may not exceed the machine's
+            // maximum height.
+            for (int i = 0; i < rapidinfo.Count; i++) rapidinfo[i] = Math.Min(rapidinfo[i], mac.ZMaxMovement);
             foreach (LinearPath lp in paths) {
                 for (int i = 0; i < lp.Vertices.Length; i++) {
                     if (lp.Vertices[i].Z > mac.ZMaxMovement) {
@@ -1609,6 +1612,9 @@ namespace Cam2d2.Bev5xV2 {
 
                     Poly2d pt = split[0].Length < split[1].Length ? split[0] : split[1];
                     pt = pt.Flatten(0.1, FlattenMode.Chord);
+                    // The pieces follow the outline's own direction, so the one chosen may run
+                    // from pp2 to pp1: it is turned to run from p1's end to p2's.
+                    if (pt.Points[0].Distance(pp1) > pt.Points[pt.Points.Count - 1].Distance(pp1)) pt.Reverse();
                     rapidinfo[j] = -1;
 
                     List<Point3D> pts2 = new List<Point3D>();
