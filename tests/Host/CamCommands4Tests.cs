@@ -777,5 +777,21 @@ namespace Tests.Host
             Poly2d lin, lout;
             Assert.Equal(578, cuts.Part.Operations.OfType<PrepCut>().Sum(c => c.Cutting(out lin, out lout).ToPoly().Length), 6);
         }
+
+        [Fact]
+        public void LoopsOfACutStartedMidEdgeGoOnceRoundTheOutline()
+        {
+            // A 100 x 50 outline cut once round from 30, 0 with loops (r 3, at turns of 80 degrees
+            // or more): each corner gets 3 on, three quarters of a circle and 3 back, 6 + 4.5 pi,
+            // so 300 + 24 + 18 pi. The end's parameter on the looped outline came out a hair past
+            // the start's, and the cut was taken as that hair long (nothing: it threw).
+            NewCamDrawing();
+            var def = new PartDef(new Region2d(Rect(0, 0, 100, 50)), "P1", 1, 0, 0);
+            var cut = new PrepCut(def, CuttingSource.Contour, 0, 0.1, 1, new Lead(), Compensation.Off, "") { HasLoops = true, LoopAngle = 80, LoopRadius = 3 };
+            Poly2d lin, lout;
+            Poly2d path = cut.Cutting(out lin, out lout).ToPoly();
+            Assert.Equal(324 + 18 * Math.PI, path.Length, 6);
+            Assert.Equal(0, path.Start.Distance(new Point2d(30, 0)), 6);
+        }
     }
 }

@@ -633,10 +633,11 @@ namespace Cam2d2
 					double new_length;
 					// Forward case. If the end parameter wrapped past the start, the length goes
 					// through 1.0. Example: start 0.9 and end 0.1 give 0.2. A pass over more than
-					// one full turn gets one extra turn added back.
+					// one full turn gets one extra turn added back. Parameters equal within 1e-9 (a
+					// whole turn from a start mid-edge) count as a full turn.
 					if(ParametricLength>0)
 					{
-						if(new_end>new_Start)
+						if(new_end>new_Start+1e-9)
 							new_length=new_end-new_Start;
 						else
 							new_length=1-new_Start+new_end;
@@ -645,9 +646,9 @@ namespace Cam2d2
 					}
 					else
 					{
-						// Backward case mirrors the forward one. Equal parameters count as a full
-						// reverse turn (-1).
-						if(new_end>=new_Start)
+						// Backward case mirrors the forward one. Equal parameters (within 1e-9)
+						// count as a full reverse turn (-1).
+						if(new_end>=new_Start-1e-9)
 							new_length=-1+new_end-new_Start;
 						else
 							new_length=-new_Start+new_end;
