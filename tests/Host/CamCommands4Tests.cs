@@ -793,5 +793,23 @@ namespace Tests.Host
             Assert.Equal(324 + 18 * Math.PI, path.Length, 6);
             Assert.Equal(0, path.Start.Distance(new Point2d(30, 0)), 6);
         }
+
+        [Fact]
+        public void LeadFormPreviewRunsTheToolOnTheLeadsSideOfTheOutline()
+        {
+            // The lead dialog's preview (ccw: the tool on the right, as the edit part form opens
+            // it) cuts its 300 x 300 square round the outside, where the lead lies: the tool
+            // (1 across) from -0.5 to 300.5. It ran inside, 0.5 to 299.5, away from the lead.
+            NewCamDrawing();
+            using (var f = new LeadForm(LeadType.External, CamAPI.Variables.Mac2.Type, true, 0))
+            {
+                var list = Get<ListBox>(f, "listBox1");
+                list.Items.Add(new Lead("L", 4, 0, Math.PI / 2, 4, 0, Math.PI / 2, 0, PiercingType.Direct));
+                list.SelectedIndex = 0;
+                global::Turtle.Rectangle2 cut = Get<global::Turtle.GFXPath>(f, "Path_cutpoly").Extents;
+                Assert.Equal(-0.5, cut.XMin, 6);
+                Assert.Equal(300.5, cut.YMax, 6);
+            }
+        }
     }
 }

@@ -999,7 +999,9 @@ namespace Cam2d2
 				pp.Add(cp);
 			}
 
-			Compensation comp = ccw ? Compensation.ToolOnLeft : Compensation.ToolOnRight;
+			// The tool runs on the lead's side: on the right of counter-clockwise travel round the
+			// counter-clockwise square (ccw is tool on the right, as the edit part form gives it).
+			Compensation comp = ccw ? Compensation.ToolOnRight : Compensation.ToolOnLeft;
 
 			dir = ccw ? 1 : -1;
 
@@ -1008,7 +1010,7 @@ namespace Cam2d2
 			if (lstyle == 2 || lstyle == 3)
 			{
 				dir = -1 * dir;
-				comp = ccw ? Compensation.ToolOnRight : Compensation.ToolOnLeft;
+				comp = ccw ? Compensation.ToolOnLeft : Compensation.ToolOnRight;
 			}
 
 			// The kerf is half the tool diameter, with a floor of 0.1. This keeps the swell and
