@@ -811,5 +811,30 @@ namespace Tests.Host
                 Assert.Equal(300.5, cut.YMax, 6);
             }
         }
+
+        [Fact]
+        public void ALeadComboSetToANameSelectsThatLeadNotOneWhoseNameStartsWithIt()
+        {
+            // The machine's lead list holds "Long" (9 in) before "L" (4 in); the combo set to the
+            // stored name "L" selects "L" (it took "Long", the first name starting with "L").
+            NewCamDrawing();
+            MachineType type = CamAPI.Variables.Mac2.Type;
+            string file = CoreAPI.PathShared + @"PROFILES\Leadins\" + type + ".xml";
+            Directory.CreateDirectory(Path.GetDirectoryName(file.Replace('\\', '/')));
+            File.WriteAllText(file.Replace('\\', '/'), "<leads><lead><name>Long</name><in_length>9</in_length></lead><lead><name>L</name><in_length>4</in_length></lead></leads>");
+            try
+            {
+                using (var combo = new LeadCombo())
+                {
+                    combo.Populate((int)type);
+                    combo.SetLead("L");
+                    Assert.Equal(4, combo.SelectedLead.InLength, 6);
+                }
+            }
+            finally
+            {
+                File.Delete(file.Replace('\\', '/'));
+            }
+        }
     }
 }

@@ -47,9 +47,9 @@ namespace Cam2d2
 
 		public int SetLead(string lead)
 		{
-			// FindString matches by prefix and ignores case, and returns -1 when nothing matches,
-			// which leaves the combo with no selection.
-			comboBox1.SelectedIndex = comboBox1.FindString(lead);
+			// FindStringExact matches the whole name and ignores case, and returns -1 when nothing
+			// matches, which leaves the combo with no selection.
+			comboBox1.SelectedIndex = comboBox1.FindStringExact(lead);
 
 			// If the name is not found and the list has items, the first lead is selected instead,
 			// so a populated list always ends up with a selection.
