@@ -905,5 +905,64 @@ namespace Tests.Host
             yield return Later(KeyPress(text[0]));
             yield return Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = text);
         }
+
+        [Fact]
+        public void LoopsOfACutStartedMidEdgeGoOnceRoundTheOutline()
+        {
+            // A 100 x 50 outline cut once round from 30, 0 with loops (r 3, at turns of 80 degrees
+            // or more): each corner gets 3 on, three quarters of a circle and 3 back, 6 + 4.5 pi,
+            // so 300 + 24 + 18 pi. The end's parameter on the looped outline came out a hair past
+            // the start's, and the cut was taken as that hair long (nothing: it threw).
+            NewCamDrawing();
+            var def = new PartDef(new Region2d(Rect(0, 0, 100, 50)), "P1", 1, 0, 0);
+            var cut = new PrepCut(def, CuttingSource.Contour, 0, 0.1, 1, new Lead(), Compensation.Off, "") { HasLoops = true, LoopAngle = 80, LoopRadius = 3 };
+            Poly2d lin, lout;
+            Poly2d path = cut.Cutting(out lin, out lout).ToPoly();
+            Assert.Equal(324 + 18 * Math.PI, path.Length, 6);
+            Assert.Equal(0, path.Start.Distance(new Point2d(30, 0)), 6);
+        }
+
+        [Fact]
+        public void LeadFormPreviewRunsTheToolOnTheLeadsSideOfTheOutline()
+        {
+            // The lead dialog's preview (ccw: the tool on the right, as the edit part form opens
+            // it) cuts its 300 x 300 square round the outside, where the lead lies: the tool
+            // (1 across) from -0.5 to 300.5. It ran inside, 0.5 to 299.5, away from the lead.
+            NewCamDrawing();
+            using (var f = new LeadForm(LeadType.External, CamAPI.Variables.Mac2.Type, true, 0))
+            {
+                var list = Get<ListBox>(f, "listBox1");
+                list.Items.Add(new Lead("L", 4, 0, Math.PI / 2, 4, 0, Math.PI / 2, 0, PiercingType.Direct));
+                list.SelectedIndex = 0;
+                global::Turtle.Rectangle2 cut = Get<global::Turtle.GFXPath>(f, "Path_cutpoly").Extents;
+                Assert.Equal(-0.5, cut.XMin, 6);
+                Assert.Equal(300.5, cut.YMax, 6);
+            }
+        }
+
+        [Fact]
+        public void ALeadComboSetToANameSelectsThatLeadNotOneWhoseNameStartsWithIt()
+        {
+            // The machine's lead list holds "Long" (9 in) before "L" (4 in); the combo set to the
+            // stored name "L" selects "L" (it took "Long", the first name starting with "L").
+            NewCamDrawing();
+            MachineType type = CamAPI.Variables.Mac2.Type;
+            string file = CoreAPI.PathShared + @"PROFILES\Leadins\" + type + ".xml";
+            Directory.CreateDirectory(Path.GetDirectoryName(file.Replace('\\', '/')));
+            File.WriteAllText(file.Replace('\\', '/'), "<leads><lead><name>Long</name><in_length>9</in_length></lead><lead><name>L</name><in_length>4</in_length></lead></leads>");
+            try
+            {
+                using (var combo = new LeadCombo())
+                {
+                    combo.Populate((int)type);
+                    combo.SetLead("L");
+                    Assert.Equal(4, combo.SelectedLead.InLength, 6);
+                }
+            }
+            finally
+            {
+                File.Delete(file.Replace('\\', '/'));
+            }
+        }
     }
 }
