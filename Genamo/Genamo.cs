@@ -3465,7 +3465,7 @@ namespace DALVEREX.Genamo
 {
     /// <summary>
     /// The edges of many outlines, gridded over an area, to test whether a new outline crosses any
-    /// of them. When set, DrawArc and DrawPoint are shown the edge and point of a crossing found.
+    /// of them. DrawArc and DrawPoint are debug hooks its callers set; the test draws nothing.
     /// </summary>
     public class CollisionGrid2d
     {
@@ -3497,13 +3497,7 @@ namespace DALVEREX.Genamo
                 {
                     List<Point2d> pts = Intersect2d.ArcArc(a, b);
                     if (pts.Count > 0)
-                    {
-                        if (DrawArc != null)
-                            DrawArc(b, 1);
-                        if (DrawPoint != null)
-                            DrawPoint(pts[0], 1);
                         return true;
-                    }
                 }
             }
             return false;

@@ -106,6 +106,17 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ThePartsToolpathLeavesNothingInTheDrawingButThePart()
+        {
+            // A 100 x 50 part with a round hole (r 10): the leads tried against the outlines and
+            // found crossing them leave no marks (the kernel's collision test drew each crossing:
+            // 210 arcs and 210 points).
+            Drawing drw = NewCamDrawing();
+            PartOf(drw, Rect(0, 0, 100, 50), Circle(50, 25, 10));
+            Assert.IsType<EntityPart>(drw.ModelSpace.Data.Entities.Single());
+        }
+
+        [Fact]
         public void AfterAMicrojointTheCutGoesOnFromWhereTheToolWasPutDown()
         {
             LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
