@@ -212,6 +212,27 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void PartDistanceJustBehindItsLicenceCheckFindsPartsWithoutCutsTooClose()
+        {
+            // Two 100 x 50 parts without toolpaths, 0.5 apart, the tool 1 wide: too close (the
+            // parts' lead geometry was left unset without cuts, and the check threw).
+            NewCamDrawing();
+            var order = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> {
+                CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A"), CamAPI.CreatePart(Rect(100.5, 0, 100, 50), 1, "B") }).Data;
+            bool ok = true;
+            Run(new Behind(() =>
+            {
+                Material2 mat;
+                Machine2 mac;
+                Assert.True(CamAPI.GetMatMac(out mat, out mac));
+                const BindingFlags priv = BindingFlags.NonPublic | BindingFlags.Static;
+                object geoms = typeof(CommandPartDistance).GetMethod("CollectGeoms", priv).Invoke(null, new object[] { order, mac, mat, mat.PartDistance });
+                ok = (bool)typeof(CommandPartDistance).GetMethod("CheckDistance2", priv).Invoke(null, new[] { mac, geoms });
+            }));
+            Assert.False(ok);
+        }
+
+        [Fact]
         public void MachineAndMaterialDialogOpensOnTheCurrentPair()
         {
             NewCamDrawing();
