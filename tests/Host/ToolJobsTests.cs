@@ -142,6 +142,42 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ConvexHullWithArcsOfAnOutlineSpansItsNotch()
+        {
+            // A 10 x 10 square whose top edge is a half circle dipping in: its hull is the square.
+            var notched = new Poly2d();
+            notched.Add(0, 0, 0);
+            notched.Add(10, 0, 0);
+            notched.Add(10, 10, -1);
+            notched.Add(0, 10, 0);
+            notched.Closed = true;
+            Assert.Equal(100, Math.Abs(Cam2d2.ConvexHullArcs.Hull(new List<Poly2d> { notched }).SignedArea), 6);
+        }
+
+        [Fact]
+        public void SimplifyFillsTheNotchAndDropsTheNodesLeftInLine()
+        {
+            // What the simplify command runs on the closed outline it is given, down to 4 nodes with
+            // no area limit: a square with a notch up into its bottom edge.
+            var notched = new Poly2d(new Point2d(0, 0), new Point2d(4, 0), new Point2d(5, 1), new Point2d(6, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true };
+            object cmd = System.Activator.CreateInstance(Program_.GetType("Cam2d2.CommandSimplify"), true);
+            var square = (Poly2d)cmd.GetType().GetMethod("Simplify2", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { notched, 4, 0.0 });
+            Assert.Equal(4, square.NodeCount);
+            Assert.Equal(100, square.Area, 6);
+        }
+
+        [Fact]
+        public void SimplifyStopsBeforeTheAreaLimit()
+        {
+            // The notch (area 1) is more than 0.5 % of the outline's 99: the outline stays as it is.
+            var notched = new Poly2d(new Point2d(0, 0), new Point2d(4, 0), new Point2d(5, 1), new Point2d(6, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true };
+            object cmd = System.Activator.CreateInstance(Program_.GetType("Cam2d2.CommandSimplify"), true);
+            var same = (Poly2d)cmd.GetType().GetMethod("Simplify2", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { notched, 4, 0.005 });
+            Assert.Equal(7, same.NodeCount);
+            Assert.Equal(99, same.Area, 6);
+        }
+
+        [Fact]
         public void CleanUpJoinsOverlappingSegmentsIntoOne()
         {
             Drawing drw = NewDrawing();

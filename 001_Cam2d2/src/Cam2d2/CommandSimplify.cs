@@ -134,10 +134,10 @@ namespace Cam2d2
                         // back afterwards, so the ordering stays valid.
                         t.Erase(cur.s);
                         nodes.Erase(cur.n);
-                        CalcArea(nodes, prev);
-                        CalcArea(nodes, next);
                         t.Erase(prev.Data.s);
                         t.Erase(next.Data.s);
+                        CalcArea(nodes, prev);
+                        CalcArea(nodes, next);
                         prev.Data.s = t.Add(prev.Data);
                         next.Data.s = t.Add(next.Data);
                         foundone = true;
@@ -223,7 +223,7 @@ namespace Cam2d2
             n.Data.area = double.MaxValue;
             if (p1.Side(p0, p2, 1e-6) != Side.Outside)
             {
-                n.Data.area = Calc.TriangleArea(p0,p1,p2);
+                n.Data.area = Math.Abs(Calc.TriangleArea(p0,p1,p2));
             }
         }
         #endregion

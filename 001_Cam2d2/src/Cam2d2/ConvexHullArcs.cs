@@ -82,7 +82,7 @@ namespace Cam2d2 {
             int aidx, pidx;
             bool ispoint;
             // Picks the lowest point, or the leftmost among equal y, which is always on the hull,
-            // so the walk can start there with heading 0.
+            // so the walk, which goes clockwise, can start there heading west.
             var start = FindStartPoint(arcs, points, out pidx, out aidx, out ispoint);
             Point2d first = new Point2d(start);
             // When the start lies on an arc, that arc is split at the start so the walk can leave
@@ -174,7 +174,7 @@ namespace Cam2d2 {
         bool ValidLine(Poly2d pl, Line2d l, Arc2d a) {
             // A zero-length line has no direction, so it is accepted as valid.
             if (l.Length < 1e-9) return true;
-            double lang = 0;
+            double lang = Math.PI;
             if (pl.EdgeCount > 0) lang = pl.LastEdge.EndTangent;
             // Leaving along an arc, the reference heading is the arc tangent at the line start
             // rather than the heading of the last edge.
@@ -195,7 +195,7 @@ namespace Cam2d2 {
         /// <param name="ispoint">IF index to next point</param>
         /// <param name="pl">Partitial outline</param>
         private Point2d FromArc(List<Arc2d> arcs, List<Point2d> points, ref int aidx, ref int pidx, ref bool ispoint, Poly2d pl) {
-            double lastangle = 0;
+            double lastangle = Math.PI;
             if (pl.EdgeCount > 0) lastangle = pl.LastEdge.EndTangent;
             int oidx = aidx;
             Circle2d ci = new Circle2d(arcs[aidx].Center, arcs[aidx].Radius);
@@ -305,7 +305,7 @@ namespace Cam2d2 {
         /// <param name="ispoint">If index to next point</param>
         /// <param name="pl">Partitial outline</param>
         private Point2d FromPoint(List<Arc2d> arcs, List<Point2d> points, ref int aidx, ref int pidx, ref bool ispoint, Poly2d pl) {
-            var lastangle = 0.0;
+            var lastangle = Math.PI;
             if (pl.EdgeCount > 0)
                 lastangle = pl.LastEdge.EndTangent;
             HLine best = null;
@@ -353,9 +353,10 @@ namespace Cam2d2 {
                     //right now we cannot tell its endpoints reflected like a vertical line so avoid calc
                     double angle = lineToCheck.Angle;
                     HLine hl;
-                    // A zero-length candidate means the walk stands on the arc; it gets turn 0 so
-                    // continuing along the arc beats any other choice.
+                    // A zero-length candidate means the walk stands on the arc (not at its end); it
+                    // gets turn 0 so continuing along the arc beats any other choice.
                     if (lineToCheck.Length < 1e-9) {
+                        if (arcs[i].End.Distance(pl.End) <= 1e-9) continue;
                         angle = arcs[i].Center.Angle(lineToCheck.Start) + Calc.DEGTORAD90;
                         hl = new HLine(lineToCheck, 0, 0);
                     } else {
