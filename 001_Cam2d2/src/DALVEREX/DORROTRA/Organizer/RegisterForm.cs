@@ -157,12 +157,12 @@ namespace DALVEREX.DORROTRA.Organizer
             CancelBtn.Enabled = false;
             CamAPI.GetMatMacOrDefault(out mat, out mac);
             var dbfile = DBSQLite3.Create(CoreAPI.PathShared + @"\DORROTRA.db");
-            // Register id starts at 1. If the max query yields no row, a RegNumber row is written
-            // to SQLiteTable_TaldavikInfo instead.
+            // The register id is one past the highest kept: 1 in an empty table. If the max query
+            // yields no row, a RegNumber row is written to SQLiteTable_TaldavikInfo instead.
             regid = 1;
             List<Row> data = dbfile.Select(@"Select Max(RegisterID) as RegisterID FROM SQLiteTable_TaldavikOrderedParts");
             if (data.Count > 0)
-                regid = data[0].AsInt("RegisterID");
+                regid = data[0].AsInt("RegisterID") + 1;
             else
             {
                 Row r = new Row();
@@ -310,7 +310,7 @@ namespace DALVEREX.DORROTRA.Organizer
             int regid = 1;
             List<Row> data = dbfile.Select(@"Select Max(RegisterID) as RegisterID FROM SQLiteTable_TaldavikOrderedParts");
             if (data.Count > 0)
-                regid = data[0].AsInt("RegisterID");
+                regid = data[0].AsInt("RegisterID") + 1;
             else
             {
                 Row r = new Row();
