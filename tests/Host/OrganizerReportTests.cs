@@ -158,5 +158,64 @@ namespace Tests.Host
             Row row = Registered(UnitSystem.Metric);
             Assert.Equal("0.005 0.39 100", row.AsString("Area") + " " + row.AsString("Weight") + " " + row.AsString("Width"));
         }
+            [Fact]
+        public void EachRegistrationGetsTheNextRegisterNumberStartingAtOne()
+        {
+            // The first registration in an empty table is 1 (0 is a released row's "none"), the next 2: it
+            // was the highest kept, so 0 and then 0 again, and the organizer's filter of a registration
+            // showed the earlier ones' parts too.
+            Row first = Registered(UnitSystem.Metric);
+            SystemVariables sv = CoreAPI.SystemVariables;
+            bool before = sv.OrganizerUseMySQL;
+            try
+            {
+                sv.OrganizerUseMySQL = false;
+                LinkListNode<Entity> part = CamAPI.CreatePart(Rect(0, 0, 10, 10), 1, "Q");
+                Assert.ThrowsAny<ArgumentException>(() => RegisterForm.RegisterParts(new List<LinkListNode<Entity>> { part }, true));
+                Row second = DBSQLite3.Create(CoreAPI.PathShared + @"\DORROTRA.db").Select("SELECT * FROM SQLiteTable_TaldavikOrderedParts WHERE Partname = 'Q'").Single();
+                Assert.Equal("1 2", first.AsString("RegisterID") + " " + second.AsString("RegisterID"));
+            }
+            finally
+            {
+                sv.OrganizerUseMySQL = before;
+            }
+        }
+
+        [Fact]
+        public void VariablesListOnTheOrganizerServerKeepsTheirPositions()
+        {
+            // Eleven names of one part at positions 0 to 10, as the list's Add writes them, on this machine's
+            // MariaDB: listed 0 to 10 as from the file (the server keeps Pos as text, where "10" came before "2").
+            SystemVariables sv = CoreAPI.SystemVariables;
+            var before = new object[] { sv.OrganizerUseMySQL, sv.OrganizerServer, sv.OrganizerPort, sv.OrganizerDB, sv.OrganizerUser, sv.OrganizerPassword };
+            try
+            {
+                sv.OrganizerUseMySQL = true;
+                sv.OrganizerServer = "127.0.0.1";
+                sv.OrganizerPort = "3306";
+                sv.OrganizerDB = "organizer";
+                sv.OrganizerUser = sv.OrganizerPassword = "dorrotra";
+                NewDrawing();
+                OrganizerForm.UpdateDatabase();
+                DBSQLite3 db = DBSQLite3.Create(null);
+                db.SQL("DELETE FROM VariableNames WHERE VariableRowId = 4711");
+                for (int i = 0; i <= 10; i++)
+                    db.Insert("VariableNames", new Row { ["PartName"] = "V" + i, ["VariableRowId"] = 4711, ["Pos"] = i });
+                string listed = null;
+                var form = new ListVariablesForm(4711);
+                Run(new Behind(() => form.ShowDialog()), Dialog<ListVariablesForm>(f =>
+                    listed = string.Join(" ", Get<System.Windows.Forms.ListBox>(f, "listBox1").Items.Cast<string>())));
+                Assert.Equal(string.Join(" ", Enumerable.Range(0, 11).Select(i => "V" + i)), listed);
+            }
+            finally
+            {
+                sv.OrganizerUseMySQL = (bool)before[0];
+                sv.OrganizerServer = (string)before[1];
+                sv.OrganizerPort = (string)before[2];
+                sv.OrganizerDB = (string)before[3];
+                sv.OrganizerUser = (string)before[4];
+                sv.OrganizerPassword = (string)before[5];
+            }
+        }
     }
 }

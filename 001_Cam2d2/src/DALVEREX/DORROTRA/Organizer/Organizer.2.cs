@@ -45,7 +45,10 @@ namespace DALVEREX.DORROTRA.Organizer
 
         public const string idString = "SELECT * FROM Drawings WHERE ID = ";
         public const string SelectVariables = "SELECT * FROM VariableNames WHERE VariableRowId = ";
-        public const string OrderVariablePos = " ORDER BY Pos";
+        /// <summary>
+        /// By number: a MySQL server keeps Pos as text.
+        /// </summary>
+        public const string OrderVariablePos = " ORDER BY Pos + 0";
 
         public const string Id = "ID";
         public const string PartDBID = "PartDBID";
