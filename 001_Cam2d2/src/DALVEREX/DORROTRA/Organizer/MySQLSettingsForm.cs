@@ -429,10 +429,11 @@ namespace DALVEREX.DORROTRA.Organizer
             label6.Refresh();
             dbSQL.SQL("DELETE FROM DrawingFields");
             // Every column of the local Drawings table is added to the server's Drawings table
-            // before the rows are inserted again.
+            // before the rows are inserted again, in place of the first pass's rows.
             var fields = dbAccess.DescribeTable("Drawings");
             foreach (var field in fields)
                 dbSQL.AddField("Drawings", field);
+            dbSQL.SQL("DELETE FROM Drawings");
 
             tableOrg = dbAccess.SQL("SELECT * FROM Drawings").ToRows();
             var wrongs = 0;
