@@ -267,5 +267,21 @@ namespace Tests.Host
                 sv.OrganizerPassword = (string)before[5];
             }
         }
+            [Fact]
+        public void ReportOfAPartInAnInchDrawingNamesTheSquareInchesItsAreasAreIn()
+        {
+            // A 100 x 50 mm plate is 5000 / 645.16 = 7.75 in², as the report's areas are converted: their unit (the
+            // units row and each area field's format) said ft².
+            NewCamDrawing().Variables.UnitSystem = UnitSystem.USInch;
+            LinkListNode<Entity> part = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P");
+            Dictionary<string, Dictionary<string, MergeFieldFormat>> formats;
+            DataSet ds = RunReport3.CreateDataset(out formats);
+            RunReport3.RegisterReport(ds, null);
+            RunReport3.RegisterUnits(ds);
+            RunReport3.AddParts(ds, new List<LinkListNode<Entity>> { part });
+            string squareinch = UnitConverter.Units[UnitType.SquareInch].Symbol;
+            Assert.Equal(5000 / 645.16, (double)ds.Tables["Parts"].Rows[0]["PartUnitArea"], 9);
+            Assert.Equal(squareinch + " " + squareinch, ds.Tables["Units"].Rows[0]["PartUnitArea"] + " " + formats["Parts"]["PartUnitArea"].unit);
+        }
     }
 }

@@ -363,7 +363,7 @@ namespace DALVEREX.DORROTRA.Report3
 
             // Select metric or imperial
             string UnitDist = metric ? Distance : Distance2;
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
             string UnitMass = metric ? Mass : Mass2;
 
             // Register the fieldformat manually so that it comes out as strings, that has a default unit
@@ -414,7 +414,7 @@ namespace DALVEREX.DORROTRA.Report3
 
             // Select metric or imperial
             string UnitDist = metric ? Distance : Distance2;
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
             string UnitMass = metric ? Mass : Mass2;
 
             // Register the fieldformat manually so that it comes out as strings, that has a default unit
@@ -485,7 +485,7 @@ namespace DALVEREX.DORROTRA.Report3
 
             // Select metric or imperial
             string UnitDist = metric ? Distance : Distance2;
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
 
             var ff = fieldformat[t.TableName];
             
@@ -517,7 +517,7 @@ namespace DALVEREX.DORROTRA.Report3
 
             // Select metric or imperial
             string UnitDist = metric ? Distance : Distance2;
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
 
             var ff = fieldformat[t.TableName];
             
@@ -543,7 +543,7 @@ namespace DALVEREX.DORROTRA.Report3
 
             // Select metric or imperial
             string UnitDist = metric ? Distance : Distance2;
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
 
             var ff = fieldformat[t.TableName];
             
@@ -573,7 +573,7 @@ namespace DALVEREX.DORROTRA.Report3
 
             // Select metric or imperial
             string UnitDist = metric ? Distance : Distance2;
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
             string UnitMass = metric ? Mass : Mass2;
 
             var ff = fieldformat[t.TableName];
@@ -610,7 +610,7 @@ namespace DALVEREX.DORROTRA.Report3
             string Mass2 = UnitConverter.Units[UnitType.USPound].Symbol;
 
             // Select metric or imperial
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
             string UnitMass = metric ? Mass : Mass2;
 
             var ff = fieldformat[t.TableName];
@@ -640,7 +640,7 @@ namespace DALVEREX.DORROTRA.Report3
             string Mass2 = UnitConverter.Units[UnitType.USPound].Symbol;
 
             // Select metric or imperial
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
             string UnitMass = metric ? Mass : Mass2;
 
             var ff = fieldformat[t.TableName];
@@ -667,7 +667,7 @@ namespace DALVEREX.DORROTRA.Report3
             string Area2 = UnitConverter.Units[UnitType.SquareFoot].Symbol;
 
             // Select metric or imperial
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
 
             var ff = fieldformat[t.TableName];
             
@@ -710,7 +710,7 @@ namespace DALVEREX.DORROTRA.Report3
             
             // Select metric or imperial
             string UnitDist = metric ? Distance : Distance2;
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
             string UnitMass = metric ? Mass : Mass2;
 
             var ff = fieldformat[t.TableName];
@@ -805,7 +805,7 @@ namespace DALVEREX.DORROTRA.Report3
 
             // Select metric or imperial
             string UnitDist = metric ? Distance : Distance2;
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
             string UnitMass = metric ? Mass : Mass2;
             string UnitSpeed = metric ? Distance+Core.Sep+minUnit : Distance2 + Core.Sep+minUnit;
             
@@ -1086,7 +1086,7 @@ namespace DALVEREX.DORROTRA.Report3
 
             // Select metric or imperial
             string UnitDist = metric ? Distance : Distance2;
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
             string UnitMass = metric ? Mass : Mass2;
 
             // Register the fieldformat manually so that it comes out as strings, that has a default unit
@@ -1265,7 +1265,7 @@ namespace DALVEREX.DORROTRA.Report3
             string minUnit = UnitConverter.Units[UnitType.Minute].Symbol;
 
             string UnitDist = metric ? Distance : Distance2;
-            string UnitArea = metric ? Area : Area2;
+            string UnitArea = metric ? Area : areaImperial;
             string UnitMass = metric ? Mass : Mass2;
             string UnitDensity = metric ? Mass + Core.Sep + PowerMetric : Mass2 + Core.Sep + PowerImperial;
 
