@@ -158,5 +158,130 @@ namespace Tests.Host
             Row row = Registered(UnitSystem.Metric);
             Assert.Equal("0.005 0.39 100", row.AsString("Area") + " " + row.AsString("Weight") + " " + row.AsString("Width"));
         }
+            [Fact]
+        public void EachRegistrationGetsTheNextRegisterNumberStartingAtOne()
+        {
+            // The first registration in an empty table is 1 (0 is a released row's "none"), the next 2: it
+            // was the highest kept, so 0 and then 0 again, and the organizer's filter of a registration
+            // showed the earlier ones' parts too.
+            Row first = Registered(UnitSystem.Metric);
+            SystemVariables sv = CoreAPI.SystemVariables;
+            bool before = sv.OrganizerUseMySQL;
+            try
+            {
+                sv.OrganizerUseMySQL = false;
+                LinkListNode<Entity> part = CamAPI.CreatePart(Rect(0, 0, 10, 10), 1, "Q");
+                Assert.ThrowsAny<ArgumentException>(() => RegisterForm.RegisterParts(new List<LinkListNode<Entity>> { part }, true));
+                Row second = DBSQLite3.Create(CoreAPI.PathShared + @"\DORROTRA.db").Select("SELECT * FROM SQLiteTable_TaldavikOrderedParts WHERE Partname = 'Q'").Single();
+                Assert.Equal("1 2", first.AsString("RegisterID") + " " + second.AsString("RegisterID"));
+            }
+            finally
+            {
+                sv.OrganizerUseMySQL = before;
+            }
+        }
+
+        [Fact]
+        public void VariablesListOnTheOrganizerServerKeepsTheirPositions()
+        {
+            // Eleven names of one part at positions 0 to 10, as the list's Add writes them, on this machine's
+            // MariaDB: listed 0 to 10 as from the file (the server keeps Pos as text, where "10" came before "2").
+            SystemVariables sv = CoreAPI.SystemVariables;
+            var before = new object[] { sv.OrganizerUseMySQL, sv.OrganizerServer, sv.OrganizerPort, sv.OrganizerDB, sv.OrganizerUser, sv.OrganizerPassword };
+            try
+            {
+                sv.OrganizerUseMySQL = true;
+                sv.OrganizerServer = "127.0.0.1";
+                sv.OrganizerPort = "3306";
+                sv.OrganizerDB = "organizer";
+                sv.OrganizerUser = sv.OrganizerPassword = "dorrotra";
+                NewDrawing();
+                OrganizerForm.UpdateDatabase();
+                DBSQLite3 db = DBSQLite3.Create(null);
+                db.SQL("DELETE FROM VariableNames WHERE VariableRowId = 4711");
+                for (int i = 0; i <= 10; i++)
+                    db.Insert("VariableNames", new Row { ["PartName"] = "V" + i, ["VariableRowId"] = 4711, ["Pos"] = i });
+                string listed = null;
+                var form = new ListVariablesForm(4711);
+                Run(new Behind(() => form.ShowDialog()), Dialog<ListVariablesForm>(f =>
+                    listed = string.Join(" ", Get<System.Windows.Forms.ListBox>(f, "listBox1").Items.Cast<string>())));
+                Assert.Equal(string.Join(" ", Enumerable.Range(0, 11).Select(i => "V" + i)), listed);
+            }
+            finally
+            {
+                sv.OrganizerUseMySQL = (bool)before[0];
+                sv.OrganizerServer = (string)before[1];
+                sv.OrganizerPort = (string)before[2];
+                sv.OrganizerDB = (string)before[3];
+                sv.OrganizerUser = (string)before[4];
+                sv.OrganizerPassword = (string)before[5];
+            }
+        }
+            [Fact]
+        public void CopyOfTheOrganizerFileToTheServerKeepsEachDrawingsId()
+        {
+            // The settings window's Copy of the organizer file to this machine's MariaDB, whose Drawings has
+            // the file's columns: each drawing was inserted a second time (after adding the columns) over
+            // its own id, and every one was reported as copied under another id.
+            SystemVariables sv = CoreAPI.SystemVariables;
+            var before = new object[] { sv.OrganizerUseMySQL, sv.OrganizerServer, sv.OrganizerPort, sv.OrganizerDB, sv.OrganizerUser, sv.OrganizerPassword };
+            var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("closer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            closer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+            try
+            {
+                sv.OrganizerUseMySQL = false;
+                sv.OrganizerServer = "127.0.0.1";
+                sv.OrganizerPort = "3306";
+                sv.OrganizerDB = "organizer";
+                sv.OrganizerUser = sv.OrganizerPassword = "dorrotra";
+                NewDrawing();
+                DBSQLite3 file = DBSQLite3.Create(CoreAPI.PathShared + @"\organizer.mdb");
+                OrganizerForm.CreateOrganizerDatabase(file);
+                file.SQL("DELETE FROM Drawings");
+                int hook = file.Insert("Drawings", new Row { ["PartName"] = "Hook" }), plate = file.Insert("Drawings", new Row { ["PartName"] = "Plate" });
+                var server = new DBSQLite3MYSQL(DBSQLite3.ConStrOrganizer);
+                OrganizerForm.CreateOrganizerDatabase(server);
+                server.AddFields("Drawings", file.DescribeTable("Drawings"));
+                string said = null;
+                Func<System.Windows.Forms.DialogResult, Func<bool>> answer = result => () =>
+                {
+                    System.Windows.Forms.Form box = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                    if (box == null) return false;
+                    said = Get<string>(box, "msgbox_text");
+                    box.DialogResult = result;
+                    return true;
+                };
+                Run(new Behind(() => MySQLSettingsForm.Apply("Organizer")), Later(Dialog<MySQLSettingsForm>(f => Click(f, "MYSQLCopyDB_Click"))),
+                    answer(System.Windows.Forms.DialogResult.Yes), answer(System.Windows.Forms.DialogResult.OK));
+                Assert.Equal("Database copied.", said);
+                Assert.Equal("Hook Plate", string.Join(" ", server.Select("SELECT * FROM Drawings WHERE ID IN (" + hook + ", " + plate + ") ORDER BY ID").Select(r => r.AsString("PartName"))));
+            }
+            finally
+            {
+                closer.Change(300, 300);
+                sv.OrganizerUseMySQL = (bool)before[0];
+                sv.OrganizerServer = (string)before[1];
+                sv.OrganizerPort = (string)before[2];
+                sv.OrganizerDB = (string)before[3];
+                sv.OrganizerUser = (string)before[4];
+                sv.OrganizerPassword = (string)before[5];
+            }
+        }
+            [Fact]
+        public void ReportOfAPartInAnInchDrawingNamesTheSquareInchesItsAreasAreIn()
+        {
+            // A 100 x 50 mm plate is 5000 / 645.16 = 7.75 in², as the report's areas are converted: their unit (the
+            // units row and each area field's format) said ft².
+            NewCamDrawing().Variables.UnitSystem = UnitSystem.USInch;
+            LinkListNode<Entity> part = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P");
+            Dictionary<string, Dictionary<string, MergeFieldFormat>> formats;
+            DataSet ds = RunReport3.CreateDataset(out formats);
+            RunReport3.RegisterReport(ds, null);
+            RunReport3.RegisterUnits(ds);
+            RunReport3.AddParts(ds, new List<LinkListNode<Entity>> { part });
+            string squareinch = UnitConverter.Units[UnitType.SquareInch].Symbol;
+            Assert.Equal(5000 / 645.16, (double)ds.Tables["Parts"].Rows[0]["PartUnitArea"], 9);
+            Assert.Equal(squareinch + " " + squareinch, ds.Tables["Units"].Rows[0]["PartUnitArea"] + " " + formats["Parts"]["PartUnitArea"].unit);
+        }
     }
 }
