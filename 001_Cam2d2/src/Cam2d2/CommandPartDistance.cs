@@ -145,10 +145,8 @@ namespace Cam2d2 {
 						prepgeom.Transform(pdg.part.Matrix);
 						lead.Add(prepgeom);
 					}
-					// Stays unset when the part has no operations; GhostifyRegion then gets a null
-					// region.
-					pdg.leadgeom=lead;
 				}
+				pdg.leadgeom=lead;
 				pdg.geom=GhostifyRegion(pdg.geom, pdg.part, mac);
 				pdg.extents=pdg.geom.Extents;
 				// Grown by half the check distance on each side so two boxes meet when the parts
