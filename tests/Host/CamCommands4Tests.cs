@@ -914,6 +914,28 @@ namespace Tests.Host
             Assert.False((bool)t.GetMethod("CheckDistance2", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { mac, geoms }));
         }
 
+        [Fact]
+        public void SpeedRampingRedrawsADrawingWithAQuickTiltCut()
+        {
+            // The quick tilt cut (past its licence check) lies on a ruled bevel, which the ramping
+            // marks leave alone: a redraw while the ramping window is open draws without a fault.
+            Drawing drw = NewCamDrawing();
+            CoreAPI.AddEntity(drw, new EntityLine(0, 0, 100, 0));
+            object tilt = Registered("Cam2d2.CommandQuickTilt");
+            object geoms = Call(tilt, "CollectGeometries");
+            Run(new Behind(() => Call(tilt, "PerformSingle", geoms, PiercingType.Direct, 10.0, 5.0, Quality.Medium, 3.0)), Pick(90, 0), Key(Keys.Escape));
+            Exception fault = null;
+            Func<bool> redraw = () =>
+            {
+                if (!Application.OpenForms.OfType<CommandTaperControl>().Any(f => f.Visible)) return false;
+                try { typeof(SystemEvents).GetMethod("TriggerOnRedrawWorld", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new global::Turtle.PainterExtentsRecorder(), drw }); }
+                catch (TargetInvocationException e) { fault = e.InnerException; }
+                return true;
+            };
+            Run(Command("CommandSpeedRamping"), redraw, CancelShown<CommandTaperControl>());
+            Assert.Null(fault);
+        }
+
         static IEnumerable<Func<bool>> Number(string text)
         {
             yield return Later(KeyPress(text[0]));

@@ -213,10 +213,12 @@ namespace Cam2d2
                     {
                         pp = ep.Part.Part.Geometry[rg.Index];
                     }
-                    else
+                    else if (rg.Source == CuttingSource.OtherObject)
                     {
                         pp = ep.Part.Part.OtherObjects[rg.Index];
                     }
+                    else
+                        continue;
 
                     if (rampingMode)
                     {
