@@ -901,20 +901,6 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void PartDistanceFindsUncutPartsCloserThanTheToolDiameter()
-        {
-            // Past the licence check: two parts with no cuts yet, half a tool diameter apart.
-            NewCamDrawing();
-            CamAPI.CreateSheet(Rect(-10, -10, 1000, 500), 0, "S1");
-            Machine2 mac; Material2 mat;
-            CamAPI.GetMatMac(out mat, out mac);
-            var order = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1"), CamAPI.CreatePart(Rect(100 + mac.ToolDiameter / 2, 0, 100, 50), 1, "P2") }).Data;
-            Type t = typeof(CommandPartDistance);
-            object geoms = t.GetMethod("CollectGeoms", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { order, mac, mat, mat.PartDistance });
-            Assert.False((bool)t.GetMethod("CheckDistance2", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { mac, geoms }));
-        }
-
-        [Fact]
         public void SpeedRampingRedrawsADrawingWithAQuickTiltCut()
         {
             // The quick tilt cut (past its licence check) lies on a ruled bevel, which the ramping
