@@ -155,6 +155,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ConvexHullWithArcsOfTwoCirclesRunsAlongTheirTangents()
+        {
+            // Circles r 5 at (0, 0) and (20, 0): the hull is a slot, two half circles and a 20 x 10 strip.
+            var left = new Poly2d();
+            left.Add(-5, 0, 1);
+            left.Add(5, 0, 1);
+            left.Closed = true;
+            var right = new Poly2d();
+            right.Add(15, 0, 1);
+            right.Add(25, 0, 1);
+            right.Closed = true;
+            Assert.Equal(Math.PI * 25 + 200, Math.Abs(Cam2d2.ConvexHullArcs.Hull(new List<Poly2d> { left, right }).SignedArea), 6);
+        }
+
+        [Fact]
         public void SimplifyFillsTheNotchAndDropsTheNodesLeftInLine()
         {
             // What the simplify command runs on the closed outline it is given, down to 4 nodes with

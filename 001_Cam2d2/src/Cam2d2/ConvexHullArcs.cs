@@ -219,8 +219,8 @@ namespace Cam2d2 {
                         //point on arc - vertical line
                         Line2d lineToCheck = new Line2d(points[i], points[i]);
                         // A point already on the arc is reached along the arc itself, so its exit
-                        // heading is the tangent there, the radius angle plus 90 degrees.
-                        double ang = a.Center.Angle(points[i]) + Calc.DEGTORAD90;
+                        // heading is the tangent there, the radius angle minus 90 degrees (arcs run CW).
+                        double ang = a.Center.Angle(points[i]) - Calc.DEGTORAD90;
                         //ang is angle where tangent line will pop off the arc
                         lineset.Add(new HLine(lineToCheck, a.Param(points[i]), Calc.AngularDifferance(lastangle, ang, Direction.CW)));
                     } else {
