@@ -294,6 +294,21 @@ namespace Tests.Host
             Assert.Null(CallLisp("LISPGetMatVar", "*Brittle*"));
         }
 
+        [Fact]
+        public void LispSetLeadGivesEachLengthRadiusAndAngleItsOwnLeadField()
+        {
+            NewCamDrawing();
+            var engine = new DORROTRALispEngine();
+            DORROTRA.ILISP.Cons args = null;
+            // slot, name, in-length, dynamic minimum, out-length, in/out angle (degrees), in/out radius, overcut, piercing
+            foreach (object a in Enumerable.Reverse(new object[] { 0, "L", 5.0, 5.0, 6.0, 90.0, 45.0, 1.0, 2.0, 0.5, 0 }))
+                args = new DORROTRA.ILISP.Cons(a, args);
+            typeof(CommandContourCut).GetMethod("SetLead", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new CommandContourCut(), new object[] { engine, args });
+            var lead = (Lead)engine[""]; // the slots' names are hidden (empty)
+            Assert.Equal("5 1 90 6 2 45 0.5", string.Join(" ", lead.InLength, lead.InRadius, Math.Round(lead.InAngle * 180 / Math.PI, 6),
+                lead.OutLength, lead.OutRadius, Math.Round(lead.OutAngle * 180 / Math.PI, 6), lead.Overcut));
+        }
+
         /// <summary>
         /// Runs a script in the program's LISP engine and gives its last value as printed. The
         /// hooks' script names are hidden strings (empty here), so each hook named is bound under

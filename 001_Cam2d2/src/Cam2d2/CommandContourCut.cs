@@ -65,7 +65,7 @@ namespace Cam2d2
                 Errors.Error(l, ad.ajm.sml());
             }
 
-            L = new Lead(Name, InLength, OutLength, InAngle, OutAngle, InRadius, OutRadius, DynMax, (PiercingType)Piercing);
+            L = new Lead(Name, InLength, InRadius, InAngle, OutLength, OutRadius, OutAngle, DynMax, (PiercingType)Piercing);
             // An overcut shorter than the in-length turns the lead dynamic, with the overcut as
             // the minimum in-length.
             if (Overcut < InLength)
