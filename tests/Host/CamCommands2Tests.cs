@@ -309,6 +309,19 @@ namespace Tests.Host
                 lead.OutLength, lead.OutRadius, Math.Round(lead.OutAngle * 180 / Math.PI, 6), lead.Overcut));
         }
 
+        [Fact]
+        public void LispAddCircleTakesItsSizeAsTheDiameter()
+        {
+            NewCamDrawing();
+            using (var L = new DORROTRALispEngine())
+            {
+                L.Defun("LISPAddCircle", (DORROTRA.ILISP.LispSharpDelegate)Delegate.CreateDelegate(typeof(DORROTRA.ILISP.LispSharpDelegate), L,
+                    typeof(DORROTRALispEngine).GetMethod("LISPAddCircle", BindingFlags.NonPublic | BindingFlags.Instance)));
+                var node = (LinkListNode<Entity>)L.DoString("(LISPAddCircle '(10 20) 8)", "test");
+                Assert.Equal(4, ((EntityCircle)node.Data).Circle.Radius, 6);
+            }
+        }
+
         /// <summary>
         /// Runs a script in the program's LISP engine and gives its last value as printed. The
         /// hooks' script names are hidden strings (empty here), so each hook named is bound under

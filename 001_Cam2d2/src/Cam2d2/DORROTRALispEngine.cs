@@ -3725,7 +3725,7 @@ namespace Cam2d2
                 L.GetIntArg(ref args, ref color);
 
             L.CheckArgSentinel(args);
-            return CadAPI.AddCircle(new Circle2d(pos, dia), color);
+            return CadAPI.AddCircle(new Circle2d(pos, dia / 2), color);
         }
 
         object LISPAddSpline(LispEngine L, Cons args)
