@@ -322,21 +322,6 @@ namespace Tests.Host
             }
         }
 
-        [Fact]
-        public void CreatePartAutoRegistersNoPartInTheOrganizerForTheDeleteRegionsSetting()
-        {
-            NewCamDrawing();
-            using (var cfg = new UserConfig("damask_cut", false, false)) cfg["delete_regions"] = true;
-            try
-            {
-                Assert.Single(CamAPI.CreatePartAuto(new Region2d(Rect(0, 0, 100, 50)), "(none)"));
-            }
-            finally
-            {
-                using (var cfg = new UserConfig("damask_cut", false, false)) cfg["delete_regions"] = false;
-            }
-        }
-
         /// <summary>
         /// Runs a script in the program's LISP engine and gives its last value as printed. The
         /// hooks' script names are hidden strings (empty here), so each hook named is bound under

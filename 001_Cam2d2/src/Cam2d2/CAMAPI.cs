@@ -244,7 +244,7 @@ namespace Cam2d2 {
             }
 
             return CreatePartForm.Apply(defname, reg, false, mac, defqty, g, defcust, defdate,
-                curvefit, null, (Quality)cutq, (Quality)markq, (Quality)engraveq, false, SystemVariables.CreateToolpath, usetextnames);
+                curvefit, null, (Quality)cutq, (Quality)markq, (Quality)engraveq, deletergns, SystemVariables.CreateToolpath, usetextnames);
         }
 
         /// <summary>
