@@ -7878,7 +7878,14 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public static Region2d GetTrimmed(Poly2d p, double dist, double chamfer, OffsetGapType gap)
 		{
-			Poly2d raw = GetUntrimmed(p, dist, chamfer, gap);
+			return Trim(p, GetUntrimmed(p, dist, chamfer, gap), dist);
+		}
+
+		/// <summary>
+		/// GetTrimmed of the raw offset raw of p, already made.
+		/// </summary>
+		internal static Region2d Trim(Poly2d p, Poly2d raw, double dist)
+		{
 			if (!p.Closed)
 				return TrimOpen(p, raw, dist);
 			Extents2d e = raw.Extents;
@@ -9679,7 +9686,8 @@ namespace DALVEREX.Genamo
 			if (!Closed)
 				return KeepTags(RawOffset(dist, gap, limit), keep);
 			double reach = gap == OffsetGapType.Square ? Math.Abs(dist) : (limit > 0 ? limit : 2.0 * Math.Abs(dist));
-			Region2d r = Offset2d.GetTrimmed(this, dist, reach, gap);
+			Poly2d raw = Offset2d.GetUntrimmed(this, dist, reach, gap);
+			Region2d r = Offset2d.Trim(this, raw, dist);
 			Poly2d best = null;
 			foreach (Poly2d p in r)
 				if (best == null || p.Length > best.Length)
@@ -9694,7 +9702,6 @@ namespace DALVEREX.Genamo
 			// no loop was cut away the moved edges themselves (the fit splits arcs anywhere)
 			Extents2d be = best.Extents;
 			double tol = 10 * (Math.Min(Math.Max(be.Width, be.Height) * 1e-5, 1e-4) + 1e-9);
-			Poly2d raw = Offset2d.GetUntrimmed(this, dist, reach, gap);
 			if (r.Count == 1 && Math.Abs(raw.Length - best.Length) <= tol)
 				best = raw;
 			for (int i = best.NodeCount - 1; i >= 0 && best.NodeCount > 3; i--)

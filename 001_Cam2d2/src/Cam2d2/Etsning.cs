@@ -102,21 +102,20 @@ namespace Cam2d2
 
                 pline = pline.LineFit(0.1);
 
+                // Height is normalised to 0..1 over the field's full range, so feed runs from
+                // minfeed at the lowest point to maxfeed at the highest; a flat field makes b
+                // zero and the division undefined.
+                Func<int, double> feedAt = k => minfeed + (((Point2d)pline[k]).y - a) / b * (maxfeed - minfeed);
+
                 for (int j = 0; j < pline.NodeCount; j++)
                 {
                     PartPoint p = new PartPoint(l.Start.x + hfe.basepoint.x, ((Point2d)pline[j]).x + hfe.basepoint.y, 0d);
 
-                    // Height is normalised to 0..1 over the field's full range, so feed runs from
-                    // minfeed at the lowest point to maxfeed at the highest; a flat field makes b
-                    // zero and the division undefined.
-                    Double feed = (((Point2d)pline[j]).y - a) / b;
-                    feed = minfeed + feed * (maxfeed - minfeed);
-
-                    p.Feed = p.Feed2 = feed;
+                    p.Feed = p.Feed2 = feedAt(j);
                     // Feed2 is the next node's feed, so the feed ramps along the edge as the
                     // height does; the last node keeps its own.
                     if (j < pline.NodeCount - 1)
-                        p.Feed2 = minfeed + (((Point2d)pline[j + 1]).y - a) / b * (maxfeed - minfeed);
+                        p.Feed2 = feedAt(j + 1);
 
                     pgon.Add(p);
                 }
