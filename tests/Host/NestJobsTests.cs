@@ -308,5 +308,35 @@ namespace Tests.Host
             Assert.Equal(4, placed.Count);
             AssertOnSheetWithoutOverlap(placed, sheet.Extents);
         }
+
+        // The NFP nest's span grid (SpanGrid2, as NFPSNest places with it) on a 1.2 grid: two
+        // bars 1190 x 7.2 (six rows each) stand at y 0 and 7.2, so a strip one row high goes on
+        // at 14.4 (the second bar's row 7 * 1.2 / 1.2 came out a hair over 7 and was taken as
+        // row 8, leaving row 7 free inside the bar).
+        [Fact]
+        public void SpanGridStampsAPartOnTheRowItWasFoundOn()
+        {
+            var sheet = DALVEREX.DORROTRA.Nest2.SpanGrid2.Create(new Extents2d(0, 0, 1200, 40), 1.2, true);
+            Func<Poly2d, double> place = pl =>
+            {
+                var g = DALVEREX.DORROTRA.Nest2.SpanGrid2.Create(pl, 1.2);
+                Assert.True(sheet.BLF(g, out Point2d pos, null));
+                return sheet.Stamp(g, pos, false).y;
+            };
+            Assert.Equal(0, place(Rect(0, 0, 1190, 7.2)), 6);
+            Assert.Equal(7.2, place(Rect(0, 0, 1190, 7.2)), 6);
+            Assert.Equal(14.4, place(Rect(0, 0, 1190, 1.2)), 6);
+        }
+
+        // The span grid's side-by-side pair (SpanGrid3.XSeparation): a 5 x 5 square at y 3 set
+        // beside a 10 x 20 rectangle at the origin moves only along x, to x 10 (it was also moved
+        // down 6, twice its rows' offset, as g2's row i was laid on g1's row i - 6, not i + 6).
+        [Fact]
+        public void SpanGridXSeparationKeepsThePartnersRows()
+        {
+            Vector2d v = DALVEREX.DORROTRA.Nest2.SpanGrid3.XSeparation(new Region2d(Rect(0, 0, 10, 20)), new Region2d(Rect(50, 3, 5, 5)), 0.5);
+            Assert.Equal(-40, v.x, 6);
+            Assert.Equal(0, v.y, 6);
+        }
     }
 }

@@ -51,10 +51,10 @@ namespace DALVEREX.DORROTRA.Nest2 {
 
         /// <summary>
         /// Ceiling means a y exactly on a grid line maps to that line's row, and anything above it
-        /// maps up to the next row.
+        /// maps up to the next row; a y a rounding error above its line (7 * 1.2 / 1.2) stays on it.
         /// </summary>
         public int Row(double y) {
-            return (int)Math.Ceiling(y / GridSize);
+            return (int)Math.Ceiling(y / GridSize - 1e-9);
         }
 
         /// <summary>

@@ -246,7 +246,7 @@ namespace DALVEREX.DORROTRA.Nest2 {
             Vector2d best = null;
             double bestv = 0, besta = 0;
             int lo = -(g2.Count - 1), hi = g1.Count - 1;
-            if (type == PairType3.X || type == PairType3.Row) lo = hi = g1.BottomRow - g2.BottomRow;
+            if (type == PairType3.X || type == PairType3.Row) lo = hi = g2.BottomRow - g1.BottomRow;
             for (int d = lo; d <= hi; d++) {
                 // smallest x of g2 (relative to g1's base) so each of its spans ends up right of g1's
                 double x = double.MinValue;
