@@ -263,6 +263,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void GridCutCutsAtTheCuttingFeedOverAPartOnTheSheet()
+        {
+            // A line from x -100 to 1100 over a sheet 0 to 1000 with a part on it (400 to 500),
+            // distance 10: the seek feed to -10, the cutting feed on to 1010, over the part too.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            CamAPI.CreatePart(Rect(400, 200, 100, 100), 1, "P1");
+            drw.AddEntity(new EntityLine(new Line2d(new Point2d(-100, 250), new Point2d(1100, 250))));
+            Run(Command("CommandGridCut"), Dialog<GridCutForm>(f => f.DistanceEdit.Value = 10), Pick(0, 250), Key(Keys.Enter));
+            List<PartPoint> path = All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart).Part.Part.OtherObjects.OfType<PartPoly>().Single().ToList();
+            Assert.Equal(new[] { -100.0, -10, 1010, 1100 }, path.Select(p => Math.Round(p.x, 6)));
+            Assert.True(path[1].Feed < path[0].Feed && path[2].Feed == path[0].Feed);
+        }
+
+        [Fact]
         public void CenterHolesMovesTheRoundPartToTheMiddleOfItsHole()
         {
             Drawing drw = NewCamDrawing();

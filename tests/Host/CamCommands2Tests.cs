@@ -171,6 +171,20 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SubSheetTakesThePartInTheHoleOutOfTheSubSheet()
+        {
+            // The sub-sheet's hole outline 160 to 340 holds a part 200 to 250: grown by 10, it is
+            // the sub-sheet's hole, 190 to 260.
+            NewCamDrawing();
+            var sheet = (EntitySheet)CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1").Data;
+            CamAPI.CreatePart(Rect(200, 200, 50, 50), 1, "P2");
+            var geom = (Region2d)typeof(CommandSubSheet).GetMethod("AddHolesTosheet", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Command<CommandSubSheet>(), new object[] { Rect(160, 160, 180, 180), sheet, 10.0 });
+            Extents2d hole = geom.Single(p => p.Direction == Direction.CW).Extents;
+            Assert.Equal(new[] { 190.0, 190, 260, 260 }, new[] { hole.Left, hole.Bottom, hole.Right, hole.Top }.Select(v => Math.Round(v, 6)));
+        }
+
+        [Fact]
         public void SplitPartsMakesOnePartOfEachSeparateOutline()
         {
             Drawing drw = NewCamDrawing();

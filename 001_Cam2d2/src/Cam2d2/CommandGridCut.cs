@@ -92,14 +92,12 @@ namespace Cam2d2
                     // ones.
                     if (p.Part.Part.VoidPart)
                         return;
-                    reg = p.ToRegion();
-                    foreach (Poly2d ppp in reg)
-                        trimRegion.AddRaw(ppp);
+                    trimRegion = trimRegion.Union(p.ToRegion());
                 }
                 else if (e.Data is EntitySheet)
                 {
-                    foreach (Poly2d ppp in ((EntitySheet)e.Data).Geometry)
-                        trimRegion.AddRaw(ppp);
+                    // A union, so a part lying on a sheet stays material and not a hole in it.
+                    trimRegion = trimRegion.Union(((EntitySheet)e.Data).Geometry);
                 }
 
             });

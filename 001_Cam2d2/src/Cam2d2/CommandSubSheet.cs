@@ -181,10 +181,9 @@ namespace Cam2d2
 							{
 								Poly2d poly2d = entityPart.Part.Part.Geometry[i].ToPoly();
 								poly2d.Transform(entityPart.Matrix * item);
-								// Only contours with undefined direction whose start point lies in
-								// the hole are added, so only their area is taken from the new
-								// sheet.
-								if (poly2d.Direction == Direction.Undefined && hole.Contains(poly2d.Start))
+								// Only outer outlines (positive) whose start point lies in the hole
+								// are added, so only their area is taken from the new sheet.
+								if (poly2d.Direction == Direction.Positive && hole.Contains(poly2d.Start))
 								{
 									Region2d region2d = new Region2d();
 									for (int j = 0; j < entityPart.Part.OperationsCount; j++)
@@ -200,7 +199,7 @@ namespace Cam2d2
 									region2d2 = AddLeadGeometry(region2d2, region2d);
 									foreach (Poly2d item2 in region2d2)
 									{
-										if (item2.Direction == Direction.Undefined)
+										if (item2.Direction == Direction.Positive)
 										{
 											res.Add(item2);
 										}
