@@ -185,6 +185,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SubSheetTakesTheSheetsHoleInTheHoleOutOfTheSubSheet()
+        {
+            // The sheet has a hole 270 to 290 within the sub-sheet's outline 160 to 340: the sheet
+            // shrunk by 10 round it, the sub-sheet's hole is 260 to 300.
+            NewCamDrawing();
+            var outline = new Region2d { Rect(0, 0, 1000, 500), Rect(270, 270, 20, 20) };
+            outline.Normalize();
+            var sheet = (EntitySheet)CamAPI.CreateSheet(outline, 0, "S1").Data;
+            var geom = (Region2d)typeof(CommandSubSheet).GetMethod("AddHolesTosheet", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Command<CommandSubSheet>(), new object[] { Rect(160, 160, 180, 180), sheet, 10.0 });
+            Extents2d hole = geom.Single(p => p.Direction == Direction.CW).Extents;
+            Assert.Equal(new[] { 260.0, 260, 300, 300 }, new[] { hole.Left, hole.Bottom, hole.Right, hole.Top }.Select(v => Math.Round(v, 6)));
+        }
+
+        [Fact]
         public void SplitPartsMakesOnePartOfEachSeparateOutline()
         {
             Drawing drw = NewCamDrawing();

@@ -160,8 +160,8 @@ namespace Cam2d2
 
 		/// <summary>
 		/// Builds the sheet region: the hole outline, plus the grown outlines and leads of parts
-		/// whose start lies inside it, plus the parent sheet's positive contours, shrunk by the
-		/// offset.
+		/// whose start lies inside it, plus the parent sheet's holes, the sheet shrunk by the
+		/// offset round them.
 		/// </summary>
 		private Region2d AddHolesTosheet(Poly2d hole, EntitySheet sht, double off)
 		{
@@ -212,7 +212,7 @@ namespace Cam2d2
 			});
 			foreach (Poly2d item3 in sht.Geometry)
 			{
-				if (item3.Direction == Direction.Positive && hole.Contains(item3.Start))
+				if (item3.Direction == Direction.Negative && hole.Contains(item3.Start))
 				{
 					res.Add(item3.OffsetUnion(0.0 - off, OffsetGapType.Square, 0.0));
 				}
