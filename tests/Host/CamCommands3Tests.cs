@@ -426,5 +426,23 @@ namespace Tests.Host
             Run(new Behind(() => EditSpeedsForm.Apply(mat, mac, true)), Dialog<EditSpeedsForm>(f => shown = Get<UniEdit>(f, "XRoughTAC").Value, DialogResult.Cancel));
             Assert.Equal(10, shown, 6);
         }
+
+        /// <summary>
+        /// The taper angle dialog for a card of no thickness: a bottom width 2 under the top gives
+        /// no angle (its guard set 0 and went on to divide by the thickness: 90 degrees).
+        /// </summary>
+        [Fact]
+        public void TaperAngleDialogGivesNoAngleForNoThickness()
+        {
+            NewCamDrawing();
+            double tac = 5;
+            Run(new Behind(() => TACAngleForm.Apply(0, ref tac)), Dialog<TACAngleForm>(f =>
+            {
+                Get<UniEdit>(f, "B").Value = 98;
+                Click(f, "B_Validated");
+                Click(f, "button1_Click");
+            }));
+            Assert.Equal(0, tac);
+        }
     }
 }

@@ -58,13 +58,13 @@ namespace Cam2d2
 			if (Math.Abs(num) < 1E-06)
 			{
 				this.V.Value = 0.0;
+				return;
 			}
-			// Thickness below 1e-6 is not guarded by an early return, so this division can give
-			// infinity or NaN and overwrites the zero set above.
 			double num3 = num2 / num;
 			if (Math.Abs(num3) <= 1E-06)
 			{
 				this.V.Value = 0.0;
+				return;
 			}
 			// Half the width difference over the thickness is the tangent of the taper; with
 			// A=100, B=98, thickness 10 this gives atan(-0.1) negated, about 5.71 degrees.
