@@ -444,5 +444,30 @@ namespace Tests.Host
             }));
             Assert.Equal(0, tac);
         }
+
+        /// <summary>
+        /// The feed planner's centripetal cap on an arc of radius 10 (acceleration 1: v = sqrt(3600 r)):
+        /// with the tool (radius 5) on the right of a clockwise arc it runs inside, on radius 5; with no
+        /// compensation it runs on the arc (both took radius 15: 232.4).
+        /// </summary>
+        [Fact]
+        public void FeedPlannerCapsAnArcByTheRadiusTheToolRuns()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Type = MachineType.WATER;
+            mac.EnableCentripetal = true;
+            mac.CentripetalAcceleration = 1;
+            mac.SpeedMaxCutting = 100000;
+            double t = CamAPI.Variables.Mat2.Thickness;
+            foreach (var (comp, radius) in new[] { (Compensation.ToolOnRight, 5.0), (Compensation.Off, 10.0) })
+            {
+                var pts = new[] { new Point3d(-50, 0, t), new Point3d(0, 0, t), new Point3d(20, 0, t), new Point3d(70, 0, t) }
+                    .Select(p => new PrepCut3d.Point3DVec(p, new Vector3d(0, 0, -t), Quality.Medium)).ToList();
+                pts[1].ArcPos = new Point3d(10, 10, t); // clockwise round (10, 0)
+                var res = FormulaLabForm.PlanFeeds3(pts, comp, false, false, false, false, 0.1, 0, null, 0, 0.1, false, 5);
+                Assert.Equal(Math.Sqrt(3600 * radius), res.Where(p => p.Position.y > 0.05).Max(p => p.Feed), 6);
+            }
+        }
     }
 }

@@ -571,10 +571,11 @@ namespace Cam2d2
                     if (cmac.EnableCentripetal && !a.Linear)
                     {
                         double radius = a.Radius;
-                        // Compensation moves the real tool radius by ±compradius. ToolOnLeft
-                        // shrinks the radius and the other sides grow it, so the feed cap follows
-                        // the radius that is actually cut.
-                        double compoffset = comp == Compensation.ToolOnLeft ? -compradius : compradius;
+                        // Compensation moves the real tool radius by ±compradius: a tool on the
+                        // side the arc turns to (left of a counter-clockwise arc, right of a
+                        // clockwise one) runs inside it, so the feed cap follows the radius that
+                        // is actually cut; without compensation the tool runs on the arc.
+                        double compoffset = comp == Compensation.Unknown || comp == Compensation.Off ? 0 : (comp == Compensation.ToolOnLeft) == (a.Normal.z > 0) ? -compradius : compradius;
                         radius += compoffset;
 
                         // A radius of zero or less after compensation would give a NaN or zero
