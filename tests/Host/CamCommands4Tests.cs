@@ -551,6 +551,58 @@ namespace Tests.Host
             Assert.NotNull(((EntityCutOrder)order.Data).NCFile);
         }
 
+        [Fact]
+        public void ReportAbrasiveWeightCountsTheTimeOfMoreThanEightHeads()
+        {
+            // The default AWJ machine's 350 g/min for one minute of cutting with 10 heads:
+            // 350 * 1 * 10 g = 3.5 kg (it gave 0: heads past 8 were not counted).
+            NewCamDrawing();
+            var info = new SimNodeInfo(new List<SimNode>(), 0);
+            info.Total.HeadCuttingTime[10] = 60000;
+            Assert.Equal(3.5, CommandProcess2.CalcSandWeight(info), 6);
+        }
+
+        [Fact]
+        public void ACachedPreparationIsNotTakenForARunThatAlwaysPierces()
+        {
+            // Always piercing decides whether pre-piercing is prepared, so settings that differ in
+            // it only can't share one preparation (they were taken as equivalent).
+            var cached = new ProcessSettings(0.5, 0.5);
+            Assert.False(cached.IsEquivalentWith(new ProcessSettings(0.5, 0.5) { PiercingAlways = true }));
+        }
+
+        [Fact]
+        public void HeightProbingPointsAreThinnedNearestFirstFromTheZeroPoint()
+        {
+            // Inkjet labels at the cut order's zero point (1000, 0) and 6 mm beside it on either
+            // side, probed at least 10 mm apart: taken nearest-first from the zero point, the one
+            // there is probed and the two beside it are too near (two were probed: the points,
+            // relative to the zero point, were sorted from its drawing place).
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.ZMeasure = true; mac.ZAxisOption = 3; mac.ZMeasureType = 1; mac.ZMeasureDist = 10; mac.Inkjet = true;
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(990, -5, 20, 10), 1, "P");
+            var part = (EntityPart)node.Data;
+            foreach (var pt in new[] { new Point2d(1000, 0), new Point2d(1006, 0), new Point2d(994, 1) })
+            {
+                pt.Transform(part.Matrix.Inverse);
+                part.Labels.Add(new PartLabel("T", "L", pt, 1.0));
+            }
+            var order = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node }).Data;
+            order.ZeroPoint = new ZeroPoint(1000, 0);
+            var lisp = new NCLisp2(null, null, mac, CamAPI.Variables.Mat2, null, order, 0, "");
+            Func<string, string> probes = method =>
+            {
+                var sw = new StringWriter();
+                typeof(NCLisp2).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lisp, new object[] { sw, order });
+                return sw.ToString().Trim().Split('\n').Last().Trim();
+            };
+            // The last probe's serial (the command names are hidden strings), per part and by sheet.
+            Assert.Equal("1", probes("MeasureInkjetSpecialMarking"));
+            mac.ZMeasureType = 0;
+            Assert.Equal("1", probes("MeasureBySheet"));
+        }
+
         /// <summary>
         /// The sheet drawing of the current material, as OpenSheet or OpenRestSheet opens it (just
         /// behind their licence checks): a new drawing named after the material, quality and

@@ -405,7 +405,7 @@ namespace Cam2d2
         }
 
         /// <summary>
-        /// Abrasive mass for the job in kg. The simulation times are in ms per head count (1..8),
+        /// Abrasive mass for the job in kg. The simulation times are in ms per head count (1..12),
         /// the flows are in g/min, and each head uses the full flow. Example: 400 g/min with 2
         /// heads for 60000 ms gives 400*1*2*0.001 = 0.8 kg. Non-AWJ machines always get 0.
         /// </summary>
@@ -428,9 +428,8 @@ namespace Cam2d2
                 piercingflow = mac.AWJAbrasiveFlow;
 
             double weight = 0;
-            // Index 0 of the per-head time arrays is never read; the arrays must hold at least 9
-            // entries.
-            for (int heads = 1; heads <= 8; heads++)
+            // Index 0 of the per-head time arrays is never read.
+            for (int heads = 1; heads <= 12; heads++)
             {
                 if (mat.SelectedMachineType == MachineType.AWJ)
                 {

@@ -131,7 +131,7 @@ namespace Cam2d2
             var points = new List<Point2d>();
             points.AddRange(CollectInkjetPoints(cutorder));
             points.AddRange(CollectSpecialMarkingPoints(cutorder));
-            points = PointSortClosest.Sort(points, cutorder.ZeroPoint.As2dPoint());
+            points = PointSortClosest.Sort(points, new Point2d(0, 0));
             var box = new Extents2d();
             foreach (Point2d pt in points)
                 box.Append(pt);
@@ -157,7 +157,7 @@ namespace Cam2d2
 
             allpoints.AddRange(CollectInkjetPoints(cutorder));
             allpoints.AddRange(CollectSpecialMarkingPoints(cutorder));
-            allpoints = PointSortClosest.Sort(allpoints, cutorder.ZeroPoint.As2dPoint());
+            allpoints = PointSortClosest.Sort(allpoints, new Point2d(0, 0));
             var box = new Extents2d();
             foreach (Point2d pt in allpoints)
                 box.Append(pt);

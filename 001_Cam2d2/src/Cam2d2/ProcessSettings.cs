@@ -128,6 +128,8 @@ namespace Cam2d2
                 return false;
             if (procSet.PrintCost != PrintCost)
                 return false;
+            if (procSet.PiercingAlways != PiercingAlways)
+                return false;
 
 
             // Tile geometry is compared only when tiling is on, so stale tile values do not
