@@ -257,6 +257,29 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void DisconnectAllGivesEachOperationItsOwnVoidPartWithItsGeometry()
+        {
+            // A cut on the outline, a rapid and a cut on a 5 by 5 other object: three void parts,
+            // the rapid's with no geometry, the last with the square as its other object. The
+            // rapid (index -1) threw, and the other object's cut took the outline.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = Part(Rect(0, 0, 100, 50));
+            var ep = (EntityPart)node.Data;
+            PartDef def = ep.Part.Part;
+            def.OtherObjects.Add(new PartPoly(Rect(10, 10, 5, 5)));
+            ep.Part.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0, 4, new Lead(), Compensation.Off, ""));
+            var rapid = new PrepRapid(def);
+            rapid.Points.Add(new Point2d(50, 80));
+            ep.Part.OperationsAdd(rapid);
+            ep.Part.OperationsAdd(new PrepCut(def, CuttingSource.OtherObject, 0, 0, 4, new Lead(), Compensation.Off, ""));
+            CommandDisconnectToolpath.Apply(new List<LinkListNode<Entity>> { node }, true);
+            List<EntityPart> voids = All<EntityPart>(drw).Where(p => p.Part.Part.VoidPart).ToList();
+            Assert.Equal(new[] { 1, 0, 0 }, voids.Select(p => p.Part.Part.Geometry.Count));
+            Assert.Equal(25, voids[2].Part.Part.OtherObjects.Single().ToPoly().Area, 6);
+            Assert.Equal(0, voids[2].Part.OperationsGet(0).Index);
+        }
+
+        [Fact]
         public void EditPartStopsAtItsLicenceCheckAfterThePick()
         {
             Drawing drw = NewCamDrawing();

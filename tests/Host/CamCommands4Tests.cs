@@ -325,6 +325,24 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheDividerCutsALineTwiceTheLongestLineIntoTwoHalves()
+        {
+            // A 200 long cut on the default machine (longest line 100): 0, 100, 200. It made three
+            // pieces of 66.7; the 3D/5-axis divider alike.
+            NewCamDrawing();
+            var line = new Poly2d();
+            line.Add(new Point2d(0, 0));
+            line.Add(new Point2d(200, 0));
+            var def = new PartDef();
+            def.Geometry.Add(new PartPoly(line));
+            var cut = new PrepCut(def, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, "");
+            PartPoly flat = ToolpathDivider.DivideToolpath(cut, def.Geometry[0], new Machine2(), new Material2(), null, Math.PI / 4, false, BevelMode.None);
+            Assert.Equal(new[] { 0.0, 100, 200 }, Enumerable.Range(0, flat.NodeCount).Select(i => Math.Round(((Point2d)flat[i]).x, 6)));
+            var pts = new List<PrepCut3d.Point3DVec> { new PrepCut3d.Point3DVec(new Point3d(0, 0, 0), new Vector3d(0, 0, 1)), new PrepCut3d.Point3DVec(new Point3d(200, 0, 0), new Vector3d(0, 0, 1)) };
+            Assert.Equal(new[] { 0.0, 100, 200 }, ToolpathDivider3d5x.DivideToolpath3d5x(false, pts, new Machine2(), new Material2(), null, Math.PI / 4, 0.01).Select(p => Math.Round(p.Position.x, 6)));
+        }
+
+        [Fact]
         public void SpeedRampingTurnsTheRampingOfTheChosenContourOff()
         {
             NewCamDrawing();

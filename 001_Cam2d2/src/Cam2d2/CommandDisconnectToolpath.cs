@@ -78,8 +78,8 @@ namespace Cam2d2
 		}
 
 		/// <summary>
-		/// Creates one void part for each operation, each holding only the geometry polygon that
-		/// operation uses, re-indexed to 0.
+		/// Creates one void part for each operation, each holding only the geometry that operation
+		/// uses (a contour, other object or attached object; none for a rapid), re-indexed to 0.
 		/// </summary>
 		private static void ApplyDisconnectAll(List<LinkListNode<Entity>> ents)
 		{
@@ -95,8 +95,21 @@ namespace Cam2d2
 					var res = CreateEmptyPartFrom(ep);
 					PrepBase c = p.Copy();
 					c.Part = res.Part.Part;
-					res.Part.Part.Geometry.Add(new PartPoly(ep.Part.Part.Geometry[p.Index], true));
-					c.Index = res.Part.Part.Geometry.Count - 1;
+					if (p.Source == CuttingSource.Contour)
+					{
+						res.Part.Part.Geometry.Add(new PartPoly(ep.Part.Part.Geometry[p.Index], true));
+						c.Index = res.Part.Part.Geometry.Count - 1;
+					}
+					else if (p.Source == CuttingSource.OtherObject)
+					{
+						res.Part.Part.OtherObjects.Add(new PartPoly(ep.Part.Part.OtherObjects[p.Index], true));
+						c.Index = res.Part.Part.OtherObjects.Count - 1;
+					}
+					else if (p.Source == CuttingSource.AttachedObject)
+					{
+						res.Part.Part.AttachedObjects.Add(ep.Part.Part.AttachedObjects[p.Index].Copy());
+						c.Index = res.Part.Part.AttachedObjects.Count - 1;
+					}
 					res.Part.OperationsAdd(c);
 
 					res.Part.Part.VoidPart = true;

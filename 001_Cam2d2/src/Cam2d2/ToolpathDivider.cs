@@ -124,9 +124,9 @@ namespace Cam2d2
 								{
 									 divideLength = 1;
 								}
-								// Floor means each piece comes out no shorter than divideLength.
-								// DoDivideSegment then produces numSplits+1 pieces.
-								double numSplits = Math.Floor(geometry.Length/divideLength);
+								// DoDivideSegment produces numSplits+1 pieces: the fewest that are
+								// no longer than divideLength.
+								double numSplits = Math.Ceiling(geometry.Length/divideLength - 1e-9) - 1;
 								if (numSplits < 1)
 								{
 									 numSplits = 1;

@@ -119,7 +119,7 @@ namespace Cam2d2
 						  }
 						  else
 						  {
-								double numSplits = Math.Floor(xyline.Length/divideLength);
+								double numSplits = Math.Ceiling(xyline.Length/divideLength - 1e-9) - 1;
 								if (numSplits < 1)
 								{
 									 numSplits = 1;
