@@ -163,7 +163,8 @@ namespace Cam2d2
 		public const string ErrorRunningPreparationSNowResetting = "";
 		public const string Filen = "";
 		public const string GSQ = "";
-		public const string HARDHAT = "";
+		// The master password is hidden too; null, so no entry (an empty one neither) matches it.
+		public const string HARDHAT = null;
 		public const string I = "";
 		public const string LT = "";
 		public const string LTGSPSBGT = "";
