@@ -426,5 +426,36 @@ namespace Tests.Host
             Run(new Behind(() => EditSpeedsForm.Apply(mat, mac, true)), Dialog<EditSpeedsForm>(f => shown = Get<UniEdit>(f, "XRoughTAC").Value, DialogResult.Cancel));
             Assert.Equal(10, shown, 6);
         }
+
+        /// <summary>
+        /// The cut order's Resort by sortidx, as its window runs it, on 2 x 2 parts A, B, ... at the
+        /// given bottom-left corners: the part names in the new order.
+        /// </summary>
+        static string ResortedNames(int sortidx, params double[] corners)
+        {
+            NewCamDrawing();
+            var parts = new List<LinkListNode<Entity>>();
+            for (int i = 0; i < corners.Length; i += 2)
+                parts.Add(Part(Rect(corners[i], corners[i + 1], 2, 2), ((char)('A' + i / 2)).ToString()));
+            LinkListNode<Entity> node = CommandCutorder.CreateCutorderRaw(parts);
+            var cmd = new CommandCutorder { cutorder = (EntityCutOrder)node.Data };
+            foreach (var f in new Dictionary<string, object> { { "node", node }, { "mac", CamAPI.Variables.Mac2 } })
+                typeof(CommandCutorder).GetField(f.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, f.Value);
+            typeof(CommandCutorder).GetMethod("Resort", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { sortidx });
+            return string.Concat(cmd.cutorder.Nodes.Where(n => n.Part != null).Select(n => n.Part.Part.Part.Name));
+        }
+
+        [Fact]
+        public void CutOrderBottomToTopKeepsTheRowHeightFromTheRowsFirstPart()
+        {
+            // Row height 3: C, 4 above A where the row starts, opens the next row, so D (at 0) is cut before it.
+            Assert.Equal("ABDC", ResortedNames(7, 0, 0, 10, 2, 20, 4, 30, 0));
+        }
+
+        [Fact]
+        public void CutOrderTopToBottomStartsAtTheTopLeft()
+        {
+            Assert.Equal("CDBA", ResortedNames(8, 0, 0, 50, 0, 0, 50, 50, 50));
+        }
     }
 }

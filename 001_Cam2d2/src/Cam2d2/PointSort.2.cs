@@ -115,7 +115,7 @@ namespace Cam2d2
 
             // The startpos argument is always overwritten here. The walk starts from a corner of
             // the points' own extents, never from the position passed in.
-            startpos = ext.TopRight;
+            startpos = ext.TopLeft;
             if (downtoup)
                 startpos = ext.BottomLeft;
 
@@ -128,9 +128,8 @@ namespace Cam2d2
                 Point2d p = FindClosestAndRemove(res.Last.Value, ly, all);
                 res.AddAfter(res.Last, p);
                 // The current row's y is followed only when the new point is more than acc away
-                // from ly. The test compares the point's X with ly, so the row is switched
-                // according to that X value.
-                if (!Calc.Equals(res.Last.Value.X, ly, acc))
+                // from ly.
+                if (!Calc.Equals(res.Last.Value.Y, ly, acc))
                     ly = res.Last.Value.Y;
             }
             return [.. res];
