@@ -278,6 +278,25 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void HolesOnAPartsPointLeavesThePointOfThePartWhereItWas()
+        {
+            // The holes command unconnected to the part (its CutSingle, past the unit check and
+            // the pick): the point (30, 20) of a part at (200, 0) gets an operation at (230, 20)
+            // in a new void part, and the part keeps its point.
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef(new Region2d(Rect(0, 0, 100, 50)), "P1", 1, 0, 0);
+            var point = new Poly2d();
+            point.Add(new Point2d(30, 20));
+            def.Geometry.Add(new PartPoly(point, null));
+            LinkListNode<Entity> node = drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(200, 0)));
+            object cmd = System.Activator.CreateInstance(typeof(CommandHoles));
+            typeof(CommandHoles).GetMethod("CutSingle", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd,
+                new object[] { new List<MultiObject> { new MultiObject(node, CuttingSource.Contour, 1) }, Quality.Medium });
+            Assert.Equal(30, def.Geometry[1][0].x, 6);
+            Assert.Equal(20, def.Geometry[1][0].y, 6);
+        }
+
+        [Fact]
         public void JoinPartsMakesOnePartOfBoth()
         {
             // What the command does past its licence check and the two part picks.

@@ -324,7 +324,7 @@ namespace Cam2d2
                 PartPoly temppoly = ep.Part.Part.Geometry[obj.Index];
                 if (temppoly.NodeCount == 1)
                 {
-                    ret = temppoly[0];
+                    ret = new Point2d(temppoly[0]);
                 }
                 else
                 {
@@ -343,7 +343,7 @@ namespace Cam2d2
                 PartPoly temppoly = ep.Part.Part.OtherObjects[obj.Index];
                 if (temppoly.NodeCount == 1)
                 {
-                    ret = temppoly[0];
+                    ret = new Point2d(temppoly[0]);
                 }
                 else
                 {
