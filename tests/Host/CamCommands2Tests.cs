@@ -200,6 +200,48 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void StretchPartMovesAMarkInItsWindowOnceWithTheStretch()
+        {
+            // The outline and its hole both have grips in the window; the mark there moves by the
+            // stretch (20) once, not once for each outline, though it is still in the window after.
+            Drawing drw = NewCamDrawing();
+            var outlines = new Region2d { Rect(0, 0, 100, 50) };
+            Poly2d hole = Rect(85, 5, 10, 5);
+            hole.Reverse();
+            outlines.Add(hole);
+            var part = (EntityPart)CamAPI.CreatePart(outlines, 1, "P1")[0].Data;
+            part.Part.OperationsAdd(new PrepPoint(part.Part.Part) { Pos = new Point2d(95, 40) });
+            object cmd = Registered("Cam2d2.CommandStretchPart");
+            Run(new Behind(() => cmd.GetType().GetMethod("StretchPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)),
+                Later(Pick(150, 60)), Later(Pick(80, -10)), Later(Key(Keys.Enter)), Later(Pick(0, 0)), Later(Pick(20, 0)));
+            EntityPart after = All<EntityPart>(drw).Single();
+            Point2d mark = after.Part.Operations.OfType<PrepPoint>().Single().Pos;
+            mark.Transform(after.Matrix);
+            Assert.Equal(120, after.Extents.Right, 6);
+            Assert.Equal(115, mark.x, 6);
+        }
+
+        [Fact]
+        public void StretchPartMovesTheCentreMarkOfATurnedRoundPartWithIt()
+        {
+            // A round part turned a quarter, its mark at the centre (290, 10): moved whole by
+            // (20, 0), the mark goes with the centre to (310, 10).
+            Drawing drw = NewCamDrawing();
+            var part = (EntityPart)CamAPI.CreatePart(Circle(0, 0, 10), 1, "C1").Data;
+            part.Matrix = Matrix2d.CreateRotation(Math.PI / 2) * Matrix2d.CreateTranslation(300, 0);
+            part.Part.OperationsAdd(new PrepPoint(part.Part.Part) { Pos = part.Part.Part.Original.Extents.Center });
+            object cmd = Registered("Cam2d2.CommandStretchPart");
+            Run(new Behind(() => cmd.GetType().GetMethod("StretchPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)),
+                Later(Pick(320, 40)), Later(Pick(260, -20)), Later(Key(Keys.Enter)), Later(Pick(0, 0)), Later(Pick(20, 0)));
+            EntityPart after = All<EntityPart>(drw).Single();
+            Point2d mark = after.Part.Operations.OfType<PrepPoint>().Single().Pos;
+            mark.Transform(after.Matrix);
+            Assert.Equal(310, after.Extents.Center.x, 6);
+            Assert.Equal(310, mark.x, 6);
+            Assert.Equal(10, mark.y, 6);
+        }
+
+        [Fact]
         public void SplitPartsMakesOnePartOfEachSeparateOutline()
         {
             Drawing drw = NewCamDrawing();

@@ -204,7 +204,7 @@ namespace Cam2d2
                                 // The stretched outline must be assigned before UpdateCutting,
                                 // which reads the new shape at the same index.
                                 part.Geometry[index] = ComputeStretchPolyFromGrips(part.Geometry[index],
-                                gl[i], vv, parentcircle, p.Matrix.Inverse);
+                                gl[i], new Vector2d(vv), parentcircle, p.Matrix.Inverse);
                                 UpdateCutting(p, old_parts[p][index], part.Geometry[index], index);
                                 foreach (var x in found_p)
                                 {
@@ -222,6 +222,8 @@ namespace Cam2d2
                                         (p.Part.OperationsGet(x.Second) as PrepPoint).Pos = pt;
                                     }
                                 }
+                                // A part's points move once, however many of its outlines are stretched.
+                                found_p.RemoveAll(x => x.First == p);
                             }
                         }
                     }
