@@ -302,6 +302,25 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SplitPartsLeavesAMarkWhereItWasOnItsPiece()
+        {
+            // The mark at (65, 8) on the piece from 50 to 70 stays at (65, 8) once the piece stands alone.
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef(new Region2d { Rect(0, 0, 10, 10), Rect(50, 0, 20, 10) }, "P2", 1, 0, ContourFlags.None);
+            var part = new EntityPart(def, new Matrix2d());
+            part.Part.OperationsAdd(new PrepPoint(def) { Pos = new Point2d(65, 8) });
+            LinkListNode<Entity> node = Add(drw, part);
+            object cmd = Command("Cam2d2.CommandSplitParts");
+            cmd.GetType().GetMethod("SplitPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { node });
+            EntityPart piece = Entities(drw).OfType<EntityPart>().Single(p => p.Part.OperationsCount > 0);
+            Point2d mark = piece.Part.Operations.OfType<PrepPoint>().Single().Pos;
+            mark.Transform(piece.Matrix);
+            Assert.Equal(50, piece.Extents.Left, 6);
+            Assert.Equal(65, mark.x, 6);
+            Assert.Equal(8, mark.y, 6);
+        }
+
+        [Fact]
         public void RunCommandRunsTheCommandWhoseIdIsTyped()
         {
             NewCamDrawing();
