@@ -305,6 +305,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void JoinPartsLeavesTheMarksWhereTheyWere()
+        {
+            // The second part's mark, 50, 25 into it, is at (250, 125) in the drawing before and after.
+            NewCamDrawing();
+            var first = (EntityPart)CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1").Data;
+            var second = (EntityPart)CamAPI.CreatePart(Rect(200, 100, 100, 50), 1, "P2").Data;
+            second.Part.OperationsAdd(new PrepPoint(second.Part.Part) { Pos = new Point2d(50, 25) });
+            EntityPart joined = CamAPI.JoinParts(first, new List<EntityPart> { second });
+            Point2d mark = joined.Part.Operations.OfType<PrepPoint>().Single().Pos;
+            mark.Transform(joined.Matrix);
+            Assert.Equal(250, mark.x, 6);
+            Assert.Equal(125, mark.y, 6);
+        }
+
+        [Fact]
         public void MaterialSetupAndImportSheetOnlyShowTheirMessage()
         {
             Drawing drw = NewCamDrawing();

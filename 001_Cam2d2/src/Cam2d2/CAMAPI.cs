@@ -481,6 +481,8 @@ namespace Cam2d2 {
                     pb.Part = res.Part.Part;
                     if (pb is PrepCut)
                         (pb as PrepCut).InvalidateCache();
+                    if (pb is PrepPoint)
+                        (pb as PrepPoint).Transform(pm);
                     switch (pb.Source) {
                         case CuttingSource.AttachedObject:
                             pb.Index += gatt;
