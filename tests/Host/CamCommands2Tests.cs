@@ -200,6 +200,92 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void StretchPartMovesAMarkInItsWindowOnceWithTheStretch()
+        {
+            // The outline and its hole both have grips in the window; the mark there moves by the
+            // stretch (20) once, not once for each outline, though it is still in the window after.
+            Drawing drw = NewCamDrawing();
+            var outlines = new Region2d { Rect(0, 0, 100, 50) };
+            Poly2d hole = Rect(85, 5, 10, 5);
+            hole.Reverse();
+            outlines.Add(hole);
+            var part = (EntityPart)CamAPI.CreatePart(outlines, 1, "P1")[0].Data;
+            part.Part.OperationsAdd(new PrepPoint(part.Part.Part) { Pos = new Point2d(95, 40) });
+            object cmd = Registered("Cam2d2.CommandStretchPart");
+            Run(new Behind(() => cmd.GetType().GetMethod("StretchPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)),
+                Later(Pick(150, 60)), Later(Pick(80, -10)), Later(Key(Keys.Enter)), Later(Pick(0, 0)), Later(Pick(20, 0)));
+            EntityPart after = All<EntityPart>(drw).Single();
+            Point2d mark = after.Part.Operations.OfType<PrepPoint>().Single().Pos;
+            mark.Transform(after.Matrix);
+            Assert.Equal(120, after.Extents.Right, 6);
+            Assert.Equal(115, mark.x, 6);
+        }
+
+        [Fact]
+        public void StretchPartMovesTheCentreMarkOfATurnedRoundPartWithIt()
+        {
+            // A round part turned a quarter, its mark at the centre (290, 10): moved whole by
+            // (20, 0), the mark goes with the centre to (310, 10).
+            Drawing drw = NewCamDrawing();
+            var part = (EntityPart)CamAPI.CreatePart(Circle(0, 0, 10), 1, "C1").Data;
+            part.Matrix = Matrix2d.CreateRotation(Math.PI / 2) * Matrix2d.CreateTranslation(300, 0);
+            part.Part.OperationsAdd(new PrepPoint(part.Part.Part) { Pos = part.Part.Part.Original.Extents.Center });
+            object cmd = Registered("Cam2d2.CommandStretchPart");
+            Run(new Behind(() => cmd.GetType().GetMethod("StretchPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)),
+                Later(Pick(320, 40)), Later(Pick(260, -20)), Later(Key(Keys.Enter)), Later(Pick(0, 0)), Later(Pick(20, 0)));
+            EntityPart after = All<EntityPart>(drw).Single();
+            Point2d mark = after.Part.Operations.OfType<PrepPoint>().Single().Pos;
+            mark.Transform(after.Matrix);
+            Assert.Equal(310, after.Extents.Center.x, 6);
+            Assert.Equal(310, mark.x, 6);
+            Assert.Equal(10, mark.y, 6);
+        }
+
+        /// <summary>Runs the unit fix, its question answered Yes (the fixture's closer held meanwhile).</summary>
+        static void UnitFix()
+        {
+            var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("closer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            closer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+            try
+            {
+                Run(new Behind(() => new CommandUnitFix().Execute()), () =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                    if (box != null) box.DialogResult = DialogResult.Yes;
+                    return box != null;
+                });
+            }
+            finally { closer.Change(300, 300); }
+        }
+
+        [Fact]
+        public void UnitFixScalesAPartShownTwiceOnce()
+        {
+            // A metric drawing is scaled by 1/25.4: two instances of one part 25.4 x 50.8 are each 1 x 2 after.
+            Drawing drw = NewCamDrawing();
+            var first = (EntityPart)Part(Rect(254, 0, 25.4, 50.8)).Data;
+            var second = new EntityPart(first) { Matrix = Matrix2d.CreateTranslation(508, 0) };
+            Add(drw, second);
+            UnitFix();
+            Assert.Equal(1, first.Extents.Width, 6);
+            Assert.Equal(2, second.Extents.Height, 6);
+            Assert.Equal(20, second.Extents.Left, 6);
+        }
+
+        [Fact]
+        public void UnitFixScalesThePartsMarkingsAndTextsWithIt()
+        {
+            // A metric drawing is scaled by 1/25.4: the part's marking 25.4 wide and its text 25.4 high become 1.
+            NewCamDrawing();
+            var part = (EntityPart)Part(Rect(0, 0, 254, 254)).Data;
+            part.Part.Part.OtherObjects.Add(new PartPoly(Rect(25.4, 25.4, 25.4, 25.4), null));
+            part.Part.Part.AttachedObjects.Add(new EntityText(CamAPI.Variables.Mac2.LabelFont, "AB", new Point2d(127, 127), 0, 25.4));
+            UnitFix();
+            Assert.Equal(1, part.Part.Part.OtherObjects[0].Extents.Width, 6);
+            Assert.Equal(1, ((EntityText)part.Part.Part.AttachedObjects[0]).Height, 6);
+        }
+
+        [Fact]
         public void SplitPartsMakesOnePartOfEachSeparateOutline()
         {
             Drawing drw = NewCamDrawing();
@@ -213,6 +299,25 @@ namespace Tests.Host
             List<EntityPart> parts = Entities(drw).OfType<EntityPart>().ToList();
             Assert.Equal(2, parts.Count);
             Assert.All(parts, p => Assert.Equal(100, p.Part.Part.Original.Area, 6));
+        }
+
+        [Fact]
+        public void SplitPartsLeavesAMarkWhereItWasOnItsPiece()
+        {
+            // The mark at (65, 8) on the piece from 50 to 70 stays at (65, 8) once the piece stands alone.
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef(new Region2d { Rect(0, 0, 10, 10), Rect(50, 0, 20, 10) }, "P2", 1, 0, ContourFlags.None);
+            var part = new EntityPart(def, new Matrix2d());
+            part.Part.OperationsAdd(new PrepPoint(def) { Pos = new Point2d(65, 8) });
+            LinkListNode<Entity> node = Add(drw, part);
+            object cmd = Command("Cam2d2.CommandSplitParts");
+            cmd.GetType().GetMethod("SplitPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { node });
+            EntityPart piece = Entities(drw).OfType<EntityPart>().Single(p => p.Part.OperationsCount > 0);
+            Point2d mark = piece.Part.Operations.OfType<PrepPoint>().Single().Pos;
+            mark.Transform(piece.Matrix);
+            Assert.Equal(50, piece.Extents.Left, 6);
+            Assert.Equal(65, mark.x, 6);
+            Assert.Equal(8, mark.y, 6);
         }
 
         [Fact]
