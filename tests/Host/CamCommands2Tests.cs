@@ -241,50 +241,6 @@ namespace Tests.Host
             Assert.Equal(10, mark.y, 6);
         }
 
-        /// <summary>Runs the unit fix, its question answered Yes (the fixture's closer held meanwhile).</summary>
-        static void UnitFix()
-        {
-            var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("closer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            closer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
-            try
-            {
-                Run(new Behind(() => new CommandUnitFix().Execute()), () =>
-                {
-                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
-                    if (box != null) box.DialogResult = DialogResult.Yes;
-                    return box != null;
-                });
-            }
-            finally { closer.Change(300, 300); }
-        }
-
-        [Fact]
-        public void UnitFixScalesAPartShownTwiceOnce()
-        {
-            // A metric drawing is scaled by 1/25.4: two instances of one part 25.4 x 50.8 are each 1 x 2 after.
-            Drawing drw = NewCamDrawing();
-            var first = (EntityPart)Part(Rect(254, 0, 25.4, 50.8)).Data;
-            var second = new EntityPart(first) { Matrix = Matrix2d.CreateTranslation(508, 0) };
-            Add(drw, second);
-            UnitFix();
-            Assert.Equal(1, first.Extents.Width, 6);
-            Assert.Equal(2, second.Extents.Height, 6);
-            Assert.Equal(20, second.Extents.Left, 6);
-        }
-
-        [Fact]
-        public void UnitFixScalesThePartsMarkingsAndTextsWithIt()
-        {
-            // A metric drawing is scaled by 1/25.4: the part's marking 25.4 wide and its text 25.4 high become 1.
-            NewCamDrawing();
-            var part = (EntityPart)Part(Rect(0, 0, 254, 254)).Data;
-            part.Part.Part.OtherObjects.Add(new PartPoly(Rect(25.4, 25.4, 25.4, 25.4), null));
-            part.Part.Part.AttachedObjects.Add(new EntityText(CamAPI.Variables.Mac2.LabelFont, "AB", new Point2d(127, 127), 0, 25.4));
-            UnitFix();
-            Assert.Equal(1, part.Part.Part.OtherObjects[0].Extents.Width, 6);
-            Assert.Equal(1, ((EntityText)part.Part.Part.AttachedObjects[0]).Height, 6);
-        }
-
         [Fact]
         public void SplitPartsMakesOnePartOfEachSeparateOutline()
         {

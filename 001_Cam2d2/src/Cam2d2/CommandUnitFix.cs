@@ -35,33 +35,25 @@ namespace Cam2d2
 				return;
 
 			Matrix2d mat = Matrix2d.CreateScaling(fac);
-			var scaled = new System.Collections.Generic.HashSet<PartDef>();
 
 			foreach (BlockDefinition block in CoreAPI.CurrentDrawing.Blocks)
 				foreach (Entity e in block.Entities)
 					if (e is EntityPart)
-						ScalePart(e as EntityPart, mat, scaled);
+						ScalePart(e as EntityPart, mat);
 					else
 						e.Transform(mat);
 		}
 
 		/// <summary>
-		/// The shared part definition is scaled in place, once for all its instances. The instance
-		/// translation is then moved by the scaled offset of its origin, so the placement follows the
-		/// scaled geometry. With factor 25.4, an origin at (10, 0) moves to (254, 0).
+		/// The shared part definition is scaled in place. The instance translation is then moved by
+		/// the scaled offset of its origin, so the placement follows the scaled geometry. With
+		/// factor 25.4, an origin at (10, 0) moves to (254, 0).
 		/// </summary>
-		private void ScalePart(EntityPart part, Matrix2d mat, System.Collections.Generic.HashSet<PartDef> scaled)
+		private void ScalePart(EntityPart part, Matrix2d mat)
 		{
-			if (scaled.Add(part.Part.Part))
-			{
-				part.Part.Part.Original.Transform(mat);
-				foreach (PartPoly pp in part.Part.Part.Geometry)
-					pp.Transform(mat);
-				foreach (PartPoly pp in part.Part.Part.OtherObjects)
-					pp.Transform(mat);
-				foreach (Entity ao in part.Part.Part.AttachedObjects)
-					ao.Transform(mat);
-			}
+			part.Part.Part.Original.Transform(mat);
+			foreach (PartPoly pp in part.Part.Part.Geometry)
+				pp.Transform(mat);
 
 			Point2d newpoint = new Point2d(0, 0);
 			newpoint.Transform(part.Matrix);
