@@ -284,6 +284,34 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheDockedBrowserListsAPartAgainWhenRedoBringsItBack()
+        {
+            // B added, undone (gone from the list), redone: A and B listed once each (B stayed
+            // known to the browser after the undo, so the redo listed only A).
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "A");
+            drw.UndoStep("a");
+            Run(Registered("Cam2d2.CommandDockedBrowser"));
+            DockedBrowser browser = CommandDockedBrowser.dockbrowser;
+            try
+            {
+                CamAPI.CreatePart(Rect(200, 10, 100, 50), 1, "B");
+                drw.UndoStep("b");
+                drw.Undo();
+                drw.Redo();
+                Control flow = browser.Controls.Find("flowLayoutPanel1", true).Single();
+                Assert.Equal("A 1 B 1", string.Join(" ", flow.Controls.Cast<Control>().Select(p => Get<string>(p, "pname") + " " + p.GetType().GetProperty("Qty").GetValue(p))));
+            }
+            finally
+            {
+                CoreAPI.DockPanel().Controls.Remove(browser);
+                browser.End();
+                browser.Dispose();
+                CommandDockedBrowser.dockbrowser = null;
+            }
+        }
+
+        [Fact]
         public void TheCostEstimateCountsThePartsOfTheSelectionNotItsSheetNorAPartTwice()
         {
             // As the command collects them: each entity its selection filter accepted, sheets too,

@@ -212,8 +212,8 @@ namespace Cam2d2
                 new_panels[part_def.guid] = new PartPanel(part_def, kv.Value, this.Width - 23, this.Width - 23);
             }
             // Existing panels whose part still exists are updated in place to keep their order;
-            // others are removed from the layout.
-            foreach (var kv in Panels)
+            // others are removed from the layout and the list.
+            foreach (var kv in new List<KeyValuePair<Guid, PartPanel>>(Panels))
             {
                 Guid key = kv.Key;
                 if (new_panels.ContainsKey(key))
@@ -223,6 +223,7 @@ namespace Cam2d2
                 else
                 {
                     flowLayoutPanel1.Controls.Remove(kv.Value);
+                    Panels.Remove(key);
                 }
             }
             foreach (var kv in new_panels)
