@@ -312,6 +312,16 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheSimulationDrawsItsMovesOverThePartsWhereverTheTableIsPlaced()
+        {
+            // Zero point 10, 20, the table placed -100, -50 off it: a rapid to 100, 0 and a cut to
+            // 100, 40 (from the zero point) end at 110, 20 and 110, 60 (they ended 100, 50 lower left).
+            var nodes = new List<SimNode> { new SimRapid(100, 0, 0, 6000, 0, 0), new SimLine(100, 40, 0, 1000, 1000, 0, 100, 40, 0, 40) };
+            using (var form = new SimulateForm(nodes, new Point2d(10, 20), new Point2d(-100, -50)))
+                Assert.Equal("110,20 110,60", string.Join(" ", Get<List<Arc2d>>(form, "moves").Select(m => m.End.x + "," + m.End.y)));
+        }
+
+        [Fact]
         public void TheCostEstimateCountsThePartsOfTheSelectionNotItsSheetNorAPartTwice()
         {
             // As the command collects them: each entity its selection filter accepted, sheets too,

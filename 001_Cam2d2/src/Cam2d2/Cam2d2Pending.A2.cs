@@ -239,8 +239,8 @@ namespace Cam2d2
 {
 	/// <summary>
 	/// Plays the processed cut order in the drawing: the moves of the simulation (rapids dashed
-	/// grey, cuts in the cut colour), placed at the zero point plus the offset chosen, drawn up to
-	/// the move that the slider is at.
+	/// grey, cuts in the cut colour), placed at the zero point (over the parts, wherever the offset
+	/// chosen puts the table), drawn up to the move that the slider is at.
 	/// </summary>
 	public class SimulateForm : System.Windows.Forms.Form
 	{
@@ -251,7 +251,7 @@ namespace Cam2d2
 
 		public SimulateForm(List<SimNode> nodes, DALVEREX.Genamo.Point2d origo, DALVEREX.Genamo.Point2d offset)
 		{
-			DALVEREX.Genamo.Point2d zero = new DALVEREX.Genamo.Point2d(origo.x + offset.x, origo.y + offset.y);
+			DALVEREX.Genamo.Point2d zero = new DALVEREX.Genamo.Point2d(origo);
 			DALVEREX.Genamo.Point2d cur = new DALVEREX.Genamo.Point2d(zero);
 			foreach (SimNode n in nodes)
 			{
