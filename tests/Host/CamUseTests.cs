@@ -322,6 +322,33 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheDockedBrowserListsNoVoidPartAddedWhileItIsOpen()
+        {
+            // A void part put in the drawing while the browser is open: only A listed, and the
+            // count of the parts on the sheets runs (the void part's panel had no count: it threw).
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 500, 300), 0, "S1");
+            CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "A");
+            Run(Registered("Cam2d2.CommandDockedBrowser"));
+            DockedBrowser browser = CommandDockedBrowser.dockbrowser;
+            try
+            {
+                var def = new PartDef(new Region2d(Rect(200, 10, 50, 50)), "V", 1, 0, ContourFlags.None) { VoidPart = true };
+                drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(0, 0)));
+                browser.GetType().GetMethod("CountParts", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(browser, null);
+                Control flow = browser.Controls.Find("flowLayoutPanel1", true).Single();
+                Assert.Equal("A 1", string.Join(" ", flow.Controls.Cast<Control>().Select(p => Get<string>(p, "pname") + " " + Get<int>(p, "onsheet"))));
+            }
+            finally
+            {
+                CoreAPI.DockPanel().Controls.Remove(browser);
+                browser.End();
+                browser.Dispose();
+                CommandDockedBrowser.dockbrowser = null;
+            }
+        }
+
+        [Fact]
         public void TheCostEstimateCountsThePartsOfTheSelectionNotItsSheetNorAPartTwice()
         {
             // As the command collects them: each entity its selection filter accepted, sheets too,

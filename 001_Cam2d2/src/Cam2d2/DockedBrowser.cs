@@ -121,6 +121,9 @@ namespace Cam2d2
 
         private void DockedBrowser_OnPartAdd(object sender, DockedBrowserAddPartArgs e)
         {
+            // Void parts get no panel, as in FindAllParts (the sheet count has none for them).
+            if (e.newpart.Part.Part.VoidPart)
+                return;
             var guid = e.newpart.Part.Part.guid;
             if (Panels.ContainsKey(guid))
             {
