@@ -284,6 +284,71 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheDockedBrowserListsAPartAgainWhenRedoBringsItBack()
+        {
+            // B added, undone (gone from the list), redone: A and B listed once each (B stayed
+            // known to the browser after the undo, so the redo listed only A).
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "A");
+            drw.UndoStep("a");
+            Run(Registered("Cam2d2.CommandDockedBrowser"));
+            DockedBrowser browser = CommandDockedBrowser.dockbrowser;
+            try
+            {
+                CamAPI.CreatePart(Rect(200, 10, 100, 50), 1, "B");
+                drw.UndoStep("b");
+                drw.Undo();
+                drw.Redo();
+                Control flow = browser.Controls.Find("flowLayoutPanel1", true).Single();
+                Assert.Equal("A 1 B 1", string.Join(" ", flow.Controls.Cast<Control>().Select(p => Get<string>(p, "pname") + " " + p.GetType().GetProperty("Qty").GetValue(p))));
+            }
+            finally
+            {
+                CoreAPI.DockPanel().Controls.Remove(browser);
+                browser.End();
+                browser.Dispose();
+                CommandDockedBrowser.dockbrowser = null;
+            }
+        }
+
+        [Fact]
+        public void TheSimulationDrawsItsMovesOverThePartsWhereverTheTableIsPlaced()
+        {
+            // Zero point 10, 20, the table placed -100, -50 off it: a rapid to 100, 0 and a cut to
+            // 100, 40 (from the zero point) end at 110, 20 and 110, 60 (they ended 100, 50 lower left).
+            var nodes = new List<SimNode> { new SimRapid(100, 0, 0, 6000, 0, 0), new SimLine(100, 40, 0, 1000, 1000, 0, 100, 40, 0, 40) };
+            using (var form = new SimulateForm(nodes, new Point2d(10, 20), new Point2d(-100, -50)))
+                Assert.Equal("110,20 110,60", string.Join(" ", Get<List<Arc2d>>(form, "moves").Select(m => m.End.x + "," + m.End.y)));
+        }
+
+        [Fact]
+        public void TheDockedBrowserListsNoVoidPartAddedWhileItIsOpen()
+        {
+            // A void part put in the drawing while the browser is open: only A listed, and the
+            // count of the parts on the sheets runs (the void part's panel had no count: it threw).
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 500, 300), 0, "S1");
+            CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "A");
+            Run(Registered("Cam2d2.CommandDockedBrowser"));
+            DockedBrowser browser = CommandDockedBrowser.dockbrowser;
+            try
+            {
+                var def = new PartDef(new Region2d(Rect(200, 10, 50, 50)), "V", 1, 0, ContourFlags.None) { VoidPart = true };
+                drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(0, 0)));
+                browser.GetType().GetMethod("CountParts", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(browser, null);
+                Control flow = browser.Controls.Find("flowLayoutPanel1", true).Single();
+                Assert.Equal("A 1", string.Join(" ", flow.Controls.Cast<Control>().Select(p => Get<string>(p, "pname") + " " + Get<int>(p, "onsheet"))));
+            }
+            finally
+            {
+                CoreAPI.DockPanel().Controls.Remove(browser);
+                browser.End();
+                browser.Dispose();
+                CommandDockedBrowser.dockbrowser = null;
+            }
+        }
+
+        [Fact]
         public void TheCostEstimateCountsThePartsOfTheSelectionNotItsSheetNorAPartTwice()
         {
             // As the command collects them: each entity its selection filter accepted, sheets too,
