@@ -108,19 +108,30 @@ namespace Tests.Host
             Assert.Equal(new Point2d(5, 10), drw.Variables.Limit2);
         }
 
+        /// <summary>
+        /// OK sets the grid in force, the one the grid shown and the grid snap read (the system
+        /// variables); it set the drawing's grid variables, which nothing reads.
+        /// </summary>
         [Fact]
         public void GridSettingsSetsTheSpacingAndModeOnOk()
         {
-            Drawing drw = NewDrawing();
-            Run(Cmd("CommandGridSettings"), Press<GridForm>(f =>
+            NewDrawing();
+            SystemVariables sv = CoreAPI.SystemVariables;
+            double dx = sv.GridDX, dy = sv.GridDY;
+            GridMode mode = sv.GridMode;
+            try
             {
-                Field<UniEdit>(f, "DX").Value = 7;
-                Field<UniEdit>(f, "DY").Value = 3;
-                Field<RadioButton>(f, "Lines").Checked = true;
-            }, "OkBtn"));
-            Assert.Equal(7, drw.Variables.GridDX, 6);
-            Assert.Equal(3, drw.Variables.GridDY, 6);
-            Assert.Equal(GridMode.Lines, drw.Variables.GridMode);
+                Run(Cmd("CommandGridSettings"), Press<GridForm>(f =>
+                {
+                    Field<UniEdit>(f, "DX").Value = 7;
+                    Field<UniEdit>(f, "DY").Value = 3;
+                    Field<RadioButton>(f, "Lines").Checked = true;
+                }, "OkBtn"));
+                Assert.Equal(7, sv.GridDX, 6);
+                Assert.Equal(3, sv.GridDY, 6);
+                Assert.Equal(GridMode.Lines, sv.GridMode);
+            }
+            finally { sv.GridDX = dx; sv.GridDY = dy; sv.GridMode = mode; }
         }
 
         [Fact]
@@ -166,10 +177,10 @@ namespace Tests.Host
         [Fact]
         public void GridSettingsCancelKeepsTheSettings()
         {
-            Drawing drw = NewDrawing();
-            double dx = drw.Variables.GridDX;
+            NewDrawing();
+            double dx = CoreAPI.SystemVariables.GridDX;
             Run(Cmd("CommandGridSettings"), Press<GridForm>(f => Field<UniEdit>(f, "DX").Value = dx + 5, "CancelBtn"));
-            Assert.Equal(dx, drw.Variables.GridDX);
+            Assert.Equal(dx, CoreAPI.SystemVariables.GridDX);
         }
 
         [Fact]

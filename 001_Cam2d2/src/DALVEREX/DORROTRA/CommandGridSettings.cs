@@ -17,14 +17,15 @@ namespace DALVEREX.DORROTRA
     {
       Drawing dwg = CoreAPI.GetDrawingOrExcept();
 
-      // The form starts from the drawing's current grid values; settings change only on OK.
-      using (GridForm gf = new GridForm(dwg.Variables.GridDX, dwg.Variables.GridDY, dwg.Variables.GridMode))
+      // The form starts from the grid values in force (the ones the grid shown and the grid snap
+      // read); settings change only on OK.
+      using (GridForm gf = new GridForm(CoreAPI.SystemVariables.GridDX, CoreAPI.SystemVariables.GridDY, CoreAPI.SystemVariables.GridMode))
         if (gf.ShowDialog() == DialogResult.OK)
         {
           
-          dwg.Variables.GridDX = gf.GridDX;
-          dwg.Variables.GridDY = gf.GridDY;
-          dwg.Variables.GridMode = gf.GridMode;
+          CoreAPI.SystemVariables.GridDX = gf.GridDX;
+          CoreAPI.SystemVariables.GridDY = gf.GridDY;
+          CoreAPI.SystemVariables.GridMode = gf.GridMode;
         }
     }
 
