@@ -555,5 +555,17 @@ namespace Tests.Host
                 Assert.Equal(new[] { 10.0, 40, 40, 10 }, move.Vertices.Select(v => Math.Round(v.Z, 6)));
             }
         }
+
+        /// <summary>
+        /// A length typed into the distance input is worked out as an expression, and a minus
+        /// before a bracket negates it: 2*-(1+2) is -6 (it gave -3: the minus was taken as a
+        /// subtraction from 2 times nothing).
+        /// </summary>
+        [Fact]
+        public void DistanceInputNegatesTheBracketAfterAMinus()
+        {
+            using (var input = new DistanceInput("2*-(1+2)"))
+                Assert.Equal(-6, input.Distance, 6);
+        }
     }
 }

@@ -113,8 +113,8 @@ namespace Cam2d2.Bev5xV2
 
 
     /// <summary>
-    /// A parenthesis restarts at the lowest precedence; anything else is handed to
-    /// Format.ParseReal, and its remainder replaces data.
+    /// A parenthesis restarts at the lowest precedence; a minus negates the term after it (so
+    /// 2*-(3) is -6); anything else is handed to Format.ParseReal, and its remainder replaces data.
     /// </summary>
     private static double SolveSubExpression(ref string data)
     {
@@ -127,6 +127,11 @@ namespace Cam2d2.Bev5xV2
           throw new Exception(AD.kvm.cqx);
         DropChar(ref data);
         return d;
+      }
+      if (SkipWhities(ref data) == '-')
+      {
+        DropChar(ref data);
+        return -SolveSubExpression(ref data);
       }
 
       string remt;
