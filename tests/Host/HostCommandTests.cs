@@ -358,6 +358,41 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void PurgeErasesARedefinedBlockThatNoInsertUses()
+        {
+            Drawing drw = NewDrawing();
+            int blocks = drw.Blocks.Count;
+            AddLine(drw, 0, 0, 10, 0);
+            Func<bool>[] Make() => new[]
+            {
+                Dialog<CreateBlockForm>(f => f.Action = CreateBlockFormAction.PickObjects),
+                Pick(5, 0), Key(Keys.Enter),
+                Dialog<CreateBlockForm>(f => { f.BlockName = "B3"; f.Action = CreateBlockFormAction.CreateBlockRetain; }),
+            };
+            Run(Cmd("CommandBlock"), Make());
+            Run(Cmd("CommandBlock"), Make());
+            CommandPurge.Apply(drw, PurgeFlags.Blocks, true);
+            Assert.Equal(blocks, drw.Blocks.Count);
+        }
+
+        [Fact]
+        public void InsertKeepsAnAttributeValueClearedInItsDialog()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<BlockDefinition> block = drw.AddBlock(new BlockDefinition("A1"));
+            drw.AddEntity(block, new EntityAttDef("", "T", "P", "V", new Point2d(1, 1), 2, false));
+            Run(Cmd("CommandInsert"),
+                Dialog<CommandInsert>(f =>
+                {
+                    Get<ComboBox>(f, "comboBox1").Text = "A1";
+                    foreach (string n in new[] { "checkBox1", "checkBox2", "checkBox3", "checkBox4" }) Get<CheckBox>(f, n).Checked = false;
+                    Click(f, "button2_Click");
+                }),
+                Dialog<EditAttributesForm>(f => { Get<DataGridView>(f, "Grid").Rows[0].Cells[1].Value = ""; Click(f, "button1_Click"); }));
+            Assert.Equal("", All<EntityInsert>(drw).Single().GetBlkAttribute("T", "V"));
+        }
+
+        [Fact]
         public void CustomRunsTheChosenCustomCommand()
         {
             int runs = 0;

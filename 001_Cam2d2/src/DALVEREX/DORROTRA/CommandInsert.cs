@@ -101,9 +101,9 @@ public class CommandInsert : System.Windows.Forms.Form, IUserCommand
 
 					//Replace entity attributes with new ones
 					foreach(var att in att_gather) {
-						// An attribute missing from the entity reads as "", so any non-empty
-						// edited value is written back.
-						if(entity.GetBlkAttribute( att.Key, "" ) != att.Value)
+						// An attribute missing from the entity reads as null, so every edited
+						// value, an empty one too, is written back.
+						if(entity.GetBlkAttribute( att.Key, null ) != att.Value)
 							entity.SetBlkAttribute( att.Key, att.Value );
 					}
 				}

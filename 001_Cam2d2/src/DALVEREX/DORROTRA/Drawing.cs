@@ -896,6 +896,7 @@ namespace DALVEREX.DORROTRA
 
 		public void ReplaceBlock(LinkListNode<BlockDefinition> oldblock, BlockDefinition newblock)
 		{
+			newblock.Drawing = this;
 			UndoableReplaceBlock ul = new UndoableReplaceBlock(oldblock, newblock);
 			ul.Do(this);
 			RecordUndo(ul);
