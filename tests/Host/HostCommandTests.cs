@@ -393,6 +393,20 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void AttDefEditedByDoubleClickIsUndone()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> node = CoreAPI.AddEntity(drw, new EntityAttDef("", "T", "P", "V", new Point2d(0, 0), 2, false));
+            drw.UndoStep("attdef");
+            Run(new Behind(() => node.Data.OnDoubleClick(node)),
+                Dialog<AttDefForm>(f => { Get<TextBox>(f, "textBox3").Text = "W"; Click(f, "button1_Click"); }));
+            drw.UndoStep("edit");
+            Assert.Equal("W", ((EntityAttDef)node.Data).Value);
+            drw.Undo();
+            Assert.Equal("V", ((EntityAttDef)node.Data).Value);
+        }
+
+        [Fact]
         public void CustomRunsTheChosenCustomCommand()
         {
             int runs = 0;

@@ -24,7 +24,7 @@ namespace DALVEREX.DORROTRA.CAD
         {
             // The node must hold an EntityAttDef; any other entity type makes attdef null and the
             // next line throws.
-            attdef = ent.Data as EntityAttDef;
+            attdef = ent.Data.Copy() as EntityAttDef;
 
             textBox1.Text = attdef.Text;
             textBox2.Text = attdef.Prompt;
@@ -45,8 +45,7 @@ namespace DALVEREX.DORROTRA.CAD
 
         private void button1_Click(object sender, EventArgs e)
         {
-            // Edits go into the entity object directly, so they stay on it even if the replace
-            // step is never reached.
+            // Edits go into the copy, which replaces the entity once the dialog returns OK.
             attdef.Text = textBox1.Text;
             attdef.Prompt = textBox2.Text;
             attdef.Value = textBox3.Text;
