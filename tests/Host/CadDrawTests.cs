@@ -359,6 +359,20 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A position dimension scaled by 2 with its circle shows the circle's new diameter, 8 (it kept 4).
+        /// </summary>
+        [Fact]
+        public void ScaleOfAPositionDimensionScalesItsDiameter()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(12, 10, 2), true);
+            Add(drw, new EntityDimPosition(new Point2d(0, 0), new Point2d(12, 10), 4), true);
+            Run(Cmd("CommandScale"), P(0, 0), P(0, 2));
+            Assert.Equal(8, All<EntityCircle>(drw).Single().Circle.Radius * 2, 6);
+            Assert.Equal(8, Get<double>(All<EntityDimPosition>(drw).Single(), "diam"), 6);
+        }
+
+        /// <summary>
         /// A vertical dimension right of the edge (0,0)-(25,40) snaps its line 22 from the edge's
         /// nearer end, to x = 47 (it snapped from the far end (0,0), or not at all).
         /// </summary>
@@ -370,6 +384,21 @@ namespace Tests.Host
             var grips = new List<Grip>();
             All<EntityDimLinear>(drw).Single().GetGripPoints(grips);
             Assert.Equal(47, grips[3].x, 6);
+        }
+
+        /// <summary>
+        /// An aligned dimension picked 62 right of the edge (0,0)-(30,40) keeps its line there, ending
+        /// at (79.6,2.8) (its line grip sat 62 left of the edge, so a stretch flipped the line over).
+        /// </summary>
+        [Fact]
+        public void DimLinearAlignedKeepsItsLineOnThePickedSide()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandDimLinear"), P(0, 0), P(30, 40), P(49.6, -37.2));
+            var grips = new List<Grip>();
+            All<EntityDimLinear>(drw).Single().GetGripPoints(grips);
+            Assert.Equal(79.6, grips[3].x, 6);
+            Assert.Equal(2.8, grips[3].y, 6);
         }
 
         [Fact]

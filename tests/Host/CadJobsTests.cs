@@ -228,6 +228,24 @@ namespace Tests.Host
             Assert.Contains("12", diameter.ComputeFinalText(dset));
         }
 
+        /// <summary>
+        /// A dimension's text keeps its decimals' zeros unless the settings suppress them: 30.00 at
+        /// two places, 30 when suppressed (the two were swapped).
+        /// </summary>
+        [Fact]
+        public void DimensionTextSuppressesZerosOnlyWhenSet()
+        {
+            Drawing drw = NewDrawing();
+            var linear = new EntityDimLinear(new Point2d(0, 0), new Point2d(30, 0), new Point2d(0, 10), null, false);
+            CoreAPI.AddEntity(drw, linear);
+            DimensionSettings dset = EntityDim.GetScaledDimSettings(drw);
+            dset.DecimalPlaces = 2;
+            dset.SuppressZeroes = false;
+            Assert.Equal("30.00", linear.ComputeFinalText(dset));
+            dset.SuppressZeroes = true;
+            Assert.Equal("30", linear.ComputeFinalText(dset));
+        }
+
         [Fact]
         public void ChamferCutsTheCornerOfTwoLines()
         {
@@ -443,6 +461,24 @@ namespace Tests.Host
             hatch.GeneratePatternHatch(name, hatch.PatternScale, after);
             Assert.Equal(3, hatch.PatternScale, 9);
             Assert.Equal(before.Count, after.Count);
+        }
+
+        /// <summary>
+        /// A pattern hatch of the square (0,0)-(10,10) mirrored in the y axis holds the mirror image
+        /// of its six dashes along x, 13.65 long, and no dash of no length (a dash ending where a
+        /// line starts left a dot at (0,9.525)).
+        /// </summary>
+        [Fact]
+        public void MirrorOfAPatternHatchLeavesNoDot()
+        {
+            var square = new Region2d(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true });
+            string name = HatchPattern.Patterns.Keys.First();
+            var hatch = new EntityHatch(square, name, 0, 1, new Point2d(0, 0));
+            hatch.Transform(Matrix2d.CreateMirroring(new Point2d(0, 0), new Point2d(0, 1)));
+            var lines = new List<Line2d>();
+            hatch.GenerateHatch(HatchPattern.Patterns[name].Lines[0], lines);
+            Assert.Equal(6, lines.Count);
+            Assert.Equal(13.65, lines.Sum(l => l.Length), 6);
         }
 
         /// <summary>

@@ -152,16 +152,16 @@ namespace DALVEREX.DORROTRA.CAD
             if (drw == null)
             {
                 dimText = prefix + Format.RealToString(val,
-                        angularDim ? dset.AngularDecimalPlaces : dset.DecimalPlaces, !dset.SuppressZeroes);
+                        angularDim ? dset.AngularDecimalPlaces : dset.DecimalPlaces, dset.SuppressZeroes);
             }
             else if (angularDim)
             {
-                dimText = prefix + Format.AngleToString(drw, val, dset.AngularDecimalPlaces, !dset.SuppressZeroes, true,
+                dimText = prefix + Format.AngleToString(drw, val, dset.AngularDecimalPlaces, dset.SuppressZeroes, true,
                     drw.Variables.AngularUnits);
             }
             else
             {
-                dimText = prefix + Format.DistToString(drw, val, dset.DecimalPlaces, !dset.SuppressZeroes, false,
+                dimText = prefix + Format.DistToString(drw, val, dset.DecimalPlaces, dset.SuppressZeroes, false,
                     drw.Variables.LinearUnits);
             }
 

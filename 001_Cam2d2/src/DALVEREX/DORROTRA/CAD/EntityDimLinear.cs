@@ -210,8 +210,9 @@ namespace DALVEREX.DORROTRA.CAD
             {
                 Line2d buildLine = new Line2d(witness1Origin, witness2Origin);
                 // The sign keeps the offset on the same side of the witness line as
-                // dimLinePosition, since the distance used below has no sign.
-                double side = buildLine.Side(dimLinePosition) == Side.Left ? 1.0 : -1.0;
+                // dimLinePosition, since the distance used below has no sign (Offset goes right
+                // for a positive distance).
+                double side = buildLine.Side(dimLinePosition) == Side.Left ? -1.0 : 1.0;
                 // Example: witness origins (0,0) and (100,0) with dimLinePosition (30,20) give a
                 // dimension line from (0,20) to (100,20).
                 return Arc2d.CreateFromLine(buildLine.Offset(buildLine.DistanceInfinite(dimLinePosition) * side));

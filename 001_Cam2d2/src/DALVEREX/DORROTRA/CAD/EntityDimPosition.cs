@@ -127,12 +127,13 @@ namespace DALVEREX.DORROTRA.CAD
 			grips.Add(new Grip(0, pos));
 		}
 		/// <summary>
-		/// Only pos is transformed and basepos stays put, so moving or rotating the entity changes
-		/// the displayed X and Y offsets.
+		/// Only pos (and the diameter, by the scale) is transformed and basepos stays put, so moving
+		/// or rotating the entity changes the displayed X and Y offsets.
 		/// </summary>
 		public override void Transform(Matrix2d matrix)
 		{
 			pos.Transform(matrix);
+			diam *= Math.Sqrt(matrix.m00 * matrix.m00 + matrix.m10 * matrix.m10);
 			Uncache();
 		}
 

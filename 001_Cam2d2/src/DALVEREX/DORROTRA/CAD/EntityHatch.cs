@@ -528,8 +528,8 @@ namespace DALVEREX.DORROTRA.CAD
 					if (x1 >= l.X2) {x = l.X2; break;} // nothing more to do
 					// Negative pattern entries are gaps, so only non-negative ones make dashes. A
 					// zero entry yields a dot-length segment, and each dash is clipped to [X1,
-					// X2].
-					if (x2 > l.X1 && h.Pattern[i] >= 0)
+					// X2]; a dash that ends at X1 (within rounding) gives none.
+					if (x2 > l.X1 + 1e-9 && h.Pattern[i] >= 0)
 					{
 						if (x1 < l.X1) x1 = l.X1;
 						if (x2 > l.X2) x2 = l.X2;
