@@ -910,6 +910,23 @@ namespace Tests.Host
             Assert.Empty(Application.OpenForms.OfType<HeightFieldForm>());
         }
 
+        /// <summary>
+        /// A smart horizontal dimension of the line (0,0)-(200,0.5) picked at y = 22.5 snaps its line
+        /// 22 from the nearer end, so it stays at 22.5 (the far end's line was taken, as the cursor
+        /// is nearer the far end along the edge, and the dimension snapped to 22 from it).
+        /// </summary>
+        [Fact]
+        public void SmartDimensionSnapsFromTheNearerEndOfTheLine()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 200, 0.5));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-10, -60), new Point2d(210, 60)));
+            Run(Cmd("CommandSmartDimension"), P(100, 0.25), P(1, 22.5));
+            var grips = new List<Grip>();
+            All<EntityDimLinear>(drw).Single().GetGripPoints(grips);
+            Assert.Equal(22.5, grips[3].y, 6);
+        }
+
         [Fact]
         public void SmartDimensionOfThePickedLine()
         {

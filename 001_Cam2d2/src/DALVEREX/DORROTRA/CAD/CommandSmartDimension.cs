@@ -484,7 +484,7 @@ namespace DALVEREX.DORROTRA.CAD
                 Line2d dimline_left = new Line2d(baseline.Start, baseline.Start.Polar(dimlineangle, 100));
                 Line2d dimline_right = new Line2d(baseline.End, baseline.End.Polar(dimlineangle, 100));
 
-                if (dimline_left.Distance(pt) < dimline_right.Distance(pt))
+                if (dimline_left.DistanceInfinite(pt) < dimline_right.DistanceInfinite(pt))
                     dimline = dimline_left;
                 else
                     dimline = dimline_right;
