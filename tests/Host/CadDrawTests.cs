@@ -359,6 +359,20 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A position dimension scaled by 2 with its circle shows the circle's new diameter, 8 (it kept 4).
+        /// </summary>
+        [Fact]
+        public void ScaleOfAPositionDimensionScalesItsDiameter()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(12, 10, 2), true);
+            Add(drw, new EntityDimPosition(new Point2d(0, 0), new Point2d(12, 10), 4), true);
+            Run(Cmd("CommandScale"), P(0, 0), P(0, 2));
+            Assert.Equal(8, All<EntityCircle>(drw).Single().Circle.Radius * 2, 6);
+            Assert.Equal(8, Get<double>(All<EntityDimPosition>(drw).Single(), "diam"), 6);
+        }
+
+        /// <summary>
         /// A vertical dimension right of the edge (0,0)-(25,40) snaps its line 22 from the edge's
         /// nearer end, to x = 47 (it snapped from the far end (0,0), or not at all).
         /// </summary>
@@ -370,6 +384,21 @@ namespace Tests.Host
             var grips = new List<Grip>();
             All<EntityDimLinear>(drw).Single().GetGripPoints(grips);
             Assert.Equal(47, grips[3].x, 6);
+        }
+
+        /// <summary>
+        /// An aligned dimension picked 62 right of the edge (0,0)-(30,40) keeps its line there, ending
+        /// at (79.6,2.8) (its line grip sat 62 left of the edge, so a stretch flipped the line over).
+        /// </summary>
+        [Fact]
+        public void DimLinearAlignedKeepsItsLineOnThePickedSide()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandDimLinear"), P(0, 0), P(30, 40), P(49.6, -37.2));
+            var grips = new List<Grip>();
+            All<EntityDimLinear>(drw).Single().GetGripPoints(grips);
+            Assert.Equal(79.6, grips[3].x, 6);
+            Assert.Equal(2.8, grips[3].y, 6);
         }
 
         [Fact]
@@ -879,6 +908,23 @@ namespace Tests.Host
             // Its window is not reached (the licence stand-in refuses); an unanswered window would block here.
             Run(Cmd("Commands.CommandHeightField"));
             Assert.Empty(Application.OpenForms.OfType<HeightFieldForm>());
+        }
+
+        /// <summary>
+        /// A smart horizontal dimension of the line (0,0)-(200,0.5) picked at y = 22.5 snaps its line
+        /// 22 from the nearer end, so it stays at 22.5 (the far end's line was taken, as the cursor
+        /// is nearer the far end along the edge, and the dimension snapped to 22 from it).
+        /// </summary>
+        [Fact]
+        public void SmartDimensionSnapsFromTheNearerEndOfTheLine()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 200, 0.5));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-10, -60), new Point2d(210, 60)));
+            Run(Cmd("CommandSmartDimension"), P(100, 0.25), P(1, 22.5));
+            var grips = new List<Grip>();
+            All<EntityDimLinear>(drw).Single().GetGripPoints(grips);
+            Assert.Equal(22.5, grips[3].y, 6);
         }
 
         [Fact]
