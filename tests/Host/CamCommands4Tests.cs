@@ -1056,5 +1056,39 @@ namespace Tests.Host
                 File.Delete(file.Replace('\\', '/'));
             }
         }
+
+        [Fact]
+        public void InlayWithRoundedCornersNestsEachHandOfAGroupAsManyTimesAsItLies()
+        {
+            // A 300 x 50 strip in three cells, two cut by / and one by \: four right triangles of
+            // one hand and two of the other. Made past the licence check as the inlay window
+            // makes them (rounding on, grouped): the one of A1's hand (legs 100 and 50) four
+            // times, its mirror twice. With rounding the group took its last (mirrored) piece as
+            // its shape, so the counts went to the wrong hands.
+            Drawing drw = NewCamDrawing();
+            var cmd = (CommandInlay)Command("CommandInlay");
+            Func<double, double, double, double, Poly2d> line = (x1, y1, x2, y2) => new Poly2d(new Point2d(x1, y1), new Point2d(x2, y2));
+            List<Region2d> parts = cmd.CreateSolids(new List<Poly2d> { Rect(0, 0, 300, 50), line(100, 0, 100, 50), line(200, 0, 200, 50),
+                line(0, 0, 100, 50), line(100, 0, 200, 50), line(300, 0, 200, 50) });
+            List<InlayPart> similar = ((System.Collections.IList)Call(cmd, "FindSimilarParts", parts)).Cast<InlayPart>().ToList();
+            var tex = new InlayTexture(new Texture(System.Drawing.Color.Red), "red");
+            var texdict = new Dictionary<LinkListNode<Entity>, InlayTexture>();
+            foreach (InlayPart p in similar)
+            {
+                p.tex = tex;
+                foreach (int u in p.ids) { var n = CadAPI.AddTextureRegion(parts[u], tex.tex); p.Add(n); texdict[n] = tex; }
+            }
+            using (var f = new InlayForm(similar, parts, new Extents2d(0, 0, 300, 50), new List<InlayTexture> { tex }, texdict, null))
+            {
+                Call(f, "UpdateParts");
+                Get<CheckBox>(f, "checkBox1").Checked = true;
+                Get<CheckBox>(f, "checkBox2").Checked = false;
+                Click(f, "button1_Click");
+            }
+            var a1 = new Region2d { new Poly2d(new Point2d(0, 0), new Point2d(100, 0), new Point2d(100, 50)) { Closed = true } };
+            List<PartDef> defs = All<EntityPart>(drw).Select(e => e.Part.Part).ToList();
+            Assert.Equal(4, defs.Single(d => GeometryMatcher.IsSameRegion(d.Original, a1, GrainType.Free)).Quantity);
+            Assert.Equal(2, defs.Single(d => !GeometryMatcher.IsSameRegion(d.Original, a1, GrainType.Free)).Quantity);
+        }
     }
 }

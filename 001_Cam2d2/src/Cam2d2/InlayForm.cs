@@ -646,9 +646,10 @@ namespace Cam2d2
                     // An entry is stored for every entity, rounded or not. button1_Click indexes
                     // rounded for all entities once it is non-empty.
                     rounded[pp.parent.ents[id].Data] = parr;
-                    // The Part's shared region becomes this entity's rounded region, and grouped
-                    // mode aligns and nests it.
-                    pp.parent.part = parr;
+                    // The Part's shared region becomes an unmirrored entity's rounded region, and
+                    // grouped mode aligns and nests it (its mirror for the mirrored entities).
+                    if (!pp.parent.mirrored[id])
+                        pp.parent.part = parr;
                 }
             }
         }
