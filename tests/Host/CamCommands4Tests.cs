@@ -1090,5 +1090,18 @@ namespace Tests.Host
             Assert.Equal(4, defs.Single(d => GeometryMatcher.IsSameRegion(d.Original, a1, GrainType.Free)).Quantity);
             Assert.Equal(2, defs.Single(d => !GeometryMatcher.IsSameRegion(d.Original, a1, GrainType.Free)).Quantity);
         }
+
+        [Fact]
+        public void InlayOfASquareCrossedByTwoBarsFindsItsNineCells()
+        {
+            // A 90 square with a bar 30 wide across it each way (rectangles drawn over it, their
+            // ends on its edges): nine 30 x 30 cells. An edge drawn twice was dropped only when it
+            // came next to its copy in a node's unsorted list: a cell was lost.
+            NewCamDrawing();
+            var cmd = (CommandInlay)Command("CommandInlay");
+            List<Region2d> parts = cmd.CreateSolids(new List<Poly2d> { Rect(0, 0, 90, 90), Rect(30, 0, 30, 90), Rect(0, 30, 90, 30) });
+            Assert.Equal(9, parts.Count);
+            Assert.All(parts, p => Assert.Equal(900, p.Area, 6));
+        }
     }
 }

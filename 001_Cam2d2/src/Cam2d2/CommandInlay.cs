@@ -1203,8 +1203,9 @@ namespace Cam2d2
 					edge.SetEnd(edge.to);
 					edge.SetAngle();
 				}
-				// RemoveDuplicates runs before the sort by angle. It drops self-loops, then drops
-				// an edge only if it matches the edge kept just before it.
+				// RemoveDuplicates drops self-loops, then drops an edge only if it matches the edge
+				// kept just before it, so the edges are sorted by angle first.
+				n.Sort();
 				n.RemoveDuplicates();
 			}
 			
