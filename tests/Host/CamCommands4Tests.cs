@@ -819,6 +819,35 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ContourCutAllHolesFirstOffThePartsLeavesOneVoidPartWithTheNewCuts()
+        {
+            // Two 100 x 50 parts, each with its outline cut, cut again all holes first and not
+            // connected to the parts: one void part holds the two new cuts. The joined copy of the
+            // parts that the cut sorts on (with copies of their cuts) is not left in the drawing.
+            Drawing drw = NewCamDrawing();
+            var nodes = new List<LinkListNode<Entity>>();
+            foreach (double x in new[] { 0.0, 200 })
+            {
+                LinkListNode<Entity> node = CamAPI.CreatePart(Rect(x, 0, 100, 50), 1, "P" + x);
+                PartInstance inst = ((EntityPart)node.Data).Part;
+                inst.OperationsAdd(new PrepCut(inst.Part, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
+                nodes.Add(node);
+            }
+            CamAPI.Variables.Mac2.Name = "M";
+            ProgramFixture.FreshSettings("M");
+            var form = new ContourCutForm(false);
+            form.AutoForm_Load(null, null);
+            Get<CheckBox>(form, "checkBox7").Checked = false;
+            Get<CheckBox>(form, "AllHolesFirst").Checked = true;
+            form.SaveSettings();
+            Assert.True(form.HolesFirst);
+            var cut = new CommandContourCut();
+            cut.Init();
+            cut.PerformAutoAlgorithm(form, nodes, null);
+            Assert.Equal(2, All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart).Part.OperationsCount);
+        }
+
+        [Fact]
         public void CommonCutlineSkippingHolesCutsTheOutlinesAndLeavesTheHole()
         {
             // Two parts 4 apart side by side, the left one with a 20 x 20 hole; part by part, part

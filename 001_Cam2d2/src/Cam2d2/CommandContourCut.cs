@@ -574,6 +574,9 @@ namespace Cam2d2
                 List<int> idxs = GetIndexes(add, multi, pos);
                 if (!AutoOnPart(unite, form, ref lastpos, rs, idxs, testcnt, true, pos))
                     done = false;
+                // The cuts went onto a void part of their own; the joined copy (with copies of the
+                // parts' cuts) only served the sort.
+                CoreAPI.CurrentDrawing.EraseEntity(add);
             }
             else
             {
