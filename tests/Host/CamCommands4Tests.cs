@@ -848,6 +848,39 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ContourCutAllHolesFirstOffThePartsCutsThePickedContour()
+        {
+            // Two 100 x 50 parts, each with a 20 x 20 hole; the first part's hole picked, cut all
+            // holes first and not connected to the parts: that hole (20 to 40 across) gets the one cut.
+            Drawing drw = NewCamDrawing();
+            var nodes = new List<LinkListNode<Entity>>();
+            foreach (double x in new[] { 0.0, 200 })
+            {
+                var outline = new Region2d();
+                outline.Add(Rect(x, 0, 100, 50));
+                Poly2d hole = Rect(x + 20, 10, 20, 20);
+                hole.Reverse();
+                outline.Add(hole);
+                nodes.Add(CoreAPI.AddEntity(drw, new EntityPart(new PartInstance(new PartDef(outline.NormalizeSplit()[0], "P" + x, 1, 0, 0)), new Matrix2d())));
+            }
+            CamAPI.Variables.Mac2.Name = "M";
+            ProgramFixture.FreshSettings("M");
+            var form = new ContourCutForm(false);
+            form.AutoForm_Load(null, null);
+            Get<CheckBox>(form, "checkBox7").Checked = false;
+            Get<CheckBox>(form, "AllHolesFirst").Checked = true;
+            form.SaveSettings();
+            var cut = new CommandContourCut();
+            cut.Init();
+            cut.PerformAutoAlgorithm(form, nodes, new List<MultiObject> { new MultiObject(nodes[0], CuttingSource.Contour, 1) });
+            EntityPart cuts = All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart);
+            Poly2d lin, lout;
+            Poly2d path = cuts.Part.Operations.OfType<PrepCut>().Single().Cutting(out lin, out lout).ToPoly();
+            path.Transform(cuts.Matrix);
+            Assert.Equal(new[] { 20.0, 40 }, new[] { Math.Round(path.Extents.Left, 6), Math.Round(path.Extents.Right, 6) });
+        }
+
+        [Fact]
         public void CommonCutlineSkippingHolesCutsTheOutlinesAndLeavesTheHole()
         {
             // Two parts 4 apart side by side, the left one with a 20 x 20 hole; part by part, part

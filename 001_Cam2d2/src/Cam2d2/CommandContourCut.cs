@@ -572,6 +572,16 @@ namespace Cam2d2
                 List<Region2d> rs = FindSheet(unite, allSheets);
                 Dictionary<int, Point2d> pos = new Dictionary<int, Point2d>();
                 List<int> idxs = GetIndexes(add, multi, pos);
+                // Picked contours name their own part: in the joined copy each part's contours
+                // follow those of the parts before it (JoinParts put the first part last).
+                int first = 0;
+                foreach (EntityPart p in multi == null ? new List<EntityPart>() : parts)
+                {
+                    foreach (MultiObject mo in multi)
+                        if (mo.Part.Data == p)
+                            idxs.Add(first + mo.Index);
+                    first += p.Part.Part.Geometry.Count;
+                }
                 if (!AutoOnPart(unite, form, ref lastpos, rs, idxs, testcnt, true, pos))
                     done = false;
                 // The cuts went onto a void part of their own; the joined copy (with copies of the
