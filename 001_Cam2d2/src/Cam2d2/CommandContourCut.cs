@@ -574,13 +574,10 @@ namespace Cam2d2
                 List<int> idxs = GetIndexes(add, multi, pos);
                 // Picked contours name their own part: in the joined copy each part's contours
                 // follow those of the parts before it (JoinParts put the first part last).
-                int first = 0;
-                foreach (EntityPart p in multi == null ? new List<EntityPart>() : parts)
+                foreach (MultiObject mo in multi ?? new List<MultiObject>())
                 {
-                    foreach (MultiObject mo in multi)
-                        if (mo.Part.Data == p)
-                            idxs.Add(first + mo.Index);
-                    first += p.Part.Part.Geometry.Count;
+                    int first = parts.TakeWhile(p => p != mo.Part.Data).Sum(p => p.Part.Part.Geometry.Count);
+                    idxs.Add(first + mo.Index);
                 }
                 if (!AutoOnPart(unite, form, ref lastpos, rs, idxs, testcnt, true, pos))
                     done = false;
