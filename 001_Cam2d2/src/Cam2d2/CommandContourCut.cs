@@ -572,8 +572,18 @@ namespace Cam2d2
                 List<Region2d> rs = FindSheet(unite, allSheets);
                 Dictionary<int, Point2d> pos = new Dictionary<int, Point2d>();
                 List<int> idxs = GetIndexes(add, multi, pos);
+                // Picked contours name their own part: in the joined copy each part's contours
+                // follow those of the parts before it (JoinParts put the first part last).
+                foreach (MultiObject mo in multi ?? new List<MultiObject>())
+                {
+                    int first = parts.TakeWhile(p => p != mo.Part.Data).Sum(p => p.Part.Part.Geometry.Count);
+                    idxs.Add(first + mo.Index);
+                }
                 if (!AutoOnPart(unite, form, ref lastpos, rs, idxs, testcnt, true, pos))
                     done = false;
+                // The cuts went onto a void part of their own; the joined copy (with copies of the
+                // parts' cuts) only served the sort.
+                CoreAPI.CurrentDrawing.EraseEntity(add);
             }
             else
             {
