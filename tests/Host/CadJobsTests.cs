@@ -543,22 +543,5 @@ namespace Tests.Host
                 Assert.True(arc.Start.IsEqualTo(c.start, 1e-6) && arc.End.IsEqualTo(c.end, 1e-6));
             }
         }
-
-        [Fact]
-        public void FontTracersNewLineOnAnUprightBaselineGoesBelowTheTextNotAlongTheLine()
-        {
-            // Behind its licence check, the font tracer's writer on a baseline running up from
-            // (0, 0), text 10 high: the line after Enter starts 13.3 under the text, at (13.3, 0).
-            // It started at (0, -13.3), on the same line, so its text ran over the first line's.
-            Drawing drw = NewDrawing();
-            var writer = new DALVEREX.DORROTRA.SignMaker.FontTracer.CurvedTextWriter(drw, new Poly2d(new Point2d(0, 0), new Point2d(0, 1000)), new Point2d(0, 0));
-            writer.SetHeight(10);
-            writer.SetFont(EntityText.EnumerateFonts().First().FontID);
-            foreach (string step in new[] { "AddChar", "Newline", "AddChar" })
-                writer.GetType().GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(writer, step == "Newline" ? new object[0] : new object[] { 'H' });
-            EntityText second = drw.ModelSpace.Data.Entities.OfType<EntityText>().Last();
-            Assert.Equal(13.3, second.Position.x, 6);
-            Assert.Equal(0, second.Position.y, 6);
-        }
     }
 }

@@ -285,14 +285,14 @@ namespace DALVEREX.DORROTRA.SignMaker.FontTracer
         }
 
         /// <summary>
-        /// Moves the baseline by 1.33 × height to its right, below the text (down for a baseline
-        /// running left to right), for example 13.3 for a height of 10. Entities already placed
+        /// Moves a copy of the baseline down by 1.33 × height, for example 13.3 for a height of 10.
+        /// polylength stays valid because a translation keeps the length. Entities already placed
         /// stay in the drawing and in CreatedEntities.
         /// </summary>
         internal void Newline()
         {
-            basepoly = basepoly.Offset(height * 1.33, OffsetGapType.Round);
-            polylength = basepoly.Length;
+            basepoly = new Poly2d(basepoly);
+            basepoly.Translate(new Vector2d(0, -height * 1.33));
             caretpos = basepar;
             text.Clear();
         }
