@@ -287,5 +287,34 @@ namespace Tests.Host
             hatch.GenerateHatch(0, 1, lines);
             Assert.Equal(9, lines.Count);
         }
+
+        [Fact]
+        public void AnAppsButtonRunsTheRunAppCommandAndItsEditItemOpensItsScript()
+        {
+            // A LISP app of the app list, on the toolbar as the program loads it: its button runs the
+            // run-app command (stopped here by its licence check), its Edit script item the script editor.
+            const BindingFlags S = BindingFlags.NonPublic | BindingFlags.Static;
+            string lsp = Path.Combine(dir, "app.lsp"), cfg = CoreAPI.PathData + "/CustomApps.cfg";
+            File.WriteAllText(lsp, "");
+            string before = File.Exists(cfg) ? File.ReadAllText(cfg) : null;
+            try
+            {
+                File.WriteAllText(cfg, "(app-load \"A1@G1\" \"" + lsp + "\" nil \"id1\" 1)");
+                typeof(CommandAppLoad).GetMethod("ReloadCustomApps", S).Invoke(null, new object[] { false });
+                var button = ((Control)typeof(MainForm).GetField("AppToolbar", S).GetValue(null)).Controls.OfType<DALVEREX.DORROTRA.RPTools.RPToolButton>().Single(b => b.UniqueID == "0");
+                typeof(CommandAppLoad).GetMethod("AppButtonClick", S).Invoke(null, new object[] { button, EventArgs.Empty });
+                Assert.Equal("Cam2d2.CommandRunApp", Program.MainForm.GetUserCommand(Get<string>(Program.MainForm, "LastCommand")).GetType().FullName);
+                ToolStripItem edit = button.RightMenu.Items.Cast<ToolStripItem>().Single(i => i.Tag as string == lsp);
+                string opened = null;
+                Run(new Behind(() => typeof(CommandAppLoad).GetMethod("AppEditScriptClick", S).Invoke(null, new object[] { edit, EventArgs.Empty })),
+                    Dialog<Cam2d2.LispEditor.LispEditForm3>(f => opened = f.CurrentFileName, DialogResult.Cancel));
+                Assert.Equal(lsp, opened);
+            }
+            finally
+            {
+                if (before == null) File.Delete(cfg); else File.WriteAllText(cfg, before);
+                typeof(CommandAppLoad).GetMethod("ReloadCustomApps", S).Invoke(null, new object[] { false });
+            }
+        }
     }
 }

@@ -360,14 +360,14 @@ namespace DALVEREX.DORROTRA
 			System.Windows.Forms.ToolStripMenuItem tsmi = sender as System.Windows.Forms.ToolStripMenuItem;
 			if (tsmi == null) return;
 			MainForm.SetAppToRun(tsmi.Tag as string, LTF.Edit + ": " + tsmi.Tag?.ToString());
-			Program.MainForm.RunUserCommand("{D663B585-2D44-4FD5-9AD6-4AAF92925A19}");
+			Program.MainForm.RunUserCommand("A8F56E78-16A7-426C-B5A6-BA11888AE424");
 		}
 		static void AppButtonClick(object sender, EventArgs e)
 		{
 			RPToolButton tb = sender as RPToolButton;
 			if (tb == null) return;
 			MainForm.SetAppToRun(tb.UniqueID, tb.Caption);
-			Program.MainForm.RunUserCommand("{5B219FD2-6B22-4eb0-9BF4-15F80A296C2A}");
+			Program.MainForm.RunUserCommand("{360C531F-AFD6-4469-8B64-AFD5739FAE5B}");
 		}
 
 		private void CommandAppLoad_KeyDown(object sender, KeyEventArgs e)
