@@ -316,5 +316,27 @@ namespace Tests.Host
                 typeof(CommandAppLoad).GetMethod("ReloadCustomApps", S).Invoke(null, new object[] { false });
             }
         }
+
+        [Fact]
+        public void AReportScriptGetsTheReportsEntitiesInTheirOrderOnEveryCall()
+        {
+            // The template's script (beside it, .lsp) asks twice for the entities the report was run on: both lists start with the same one.
+            Drawing drw = NewDrawing();
+            var ents = new List<LinkListNode<Entity>> { CoreAPI.AddEntity(drw, new EntityLine(new Line2d(new Point2d(0, 0), new Point2d(10, 0)))),
+                CoreAPI.AddEntity(drw, new EntityCircle(new Circle2d(new Point2d(0, 0), 5))) };
+            string folder = Directory.CreateDirectory(Path.Combine(dir, "reportscript")).FullName;
+            string template = Path.Combine(folder, "t.igtxd"), result = Path.Combine(folder, "r.tt3"), written = Path.Combine(folder, "ents.txt");
+            File.WriteAllText(template, "Report");
+            File.WriteAllText(Path.ChangeExtension(template, ".lsp"), "(setq f (open \"" + written + "\" \"w\"))\n" +
+                "(write-line (tostr (eq (car (REP:ENTS)) (car (REP:ENTS)))) f)\n(close f)\n(REP:QUIT)");
+            Dictionary<string, Dictionary<string, DALVEREX.DORROTRA.Report3.MergeFieldFormat>> formats;
+            System.Data.DataSet ds = DALVEREX.DORROTRA.Report3.RunReport3.CreateDataset(out formats);
+            DALVEREX.DORROTRA.Report3.RunReport3.RegisterReport(ds, null);
+            bool scripts = CoreAPI.SystemVariables.RunReportScripts;
+            CoreAPI.SystemVariables.RunReportScripts = true;
+            try { Run(new Behind(() => DALVEREX.DORROTRA.Report3.RunReport3.RunReport("r", template, result, ds, formats, true, false, true, ents))); }
+            finally { CoreAPI.SystemVariables.RunReportScripts = scripts; }
+            Assert.Equal("T", File.ReadAllText(written).Trim());
+        }
     }
 }

@@ -207,12 +207,10 @@ namespace DALVEREX.DORROTRA.Report3
             if (LispEnts == null || LispEnts.Count <= 0)
                 return null;
             Cons result = null;
-            // Reverses LispEnts in place, so each call flips the stored order; consing from the
-            // front restores the original order in the result only on the first call.
-            LispEnts.Reverse();
-            foreach(LinkListNode<Entity> ent in LispEnts)
+            // Consed from the last entity back, so the list keeps the stored order.
+            for (int i = LispEnts.Count - 1; i >= 0; i--)
             {
-                result = new Cons(ent, result);
+                result = new Cons(LispEnts[i], result);
             }
             return result;
         }
