@@ -338,5 +338,21 @@ namespace Tests.Host
             finally { CoreAPI.SystemVariables.RunReportScripts = scripts; }
             Assert.Equal("T", File.ReadAllText(written).Trim());
         }
+
+        [Fact]
+        public void AReportTemplatesEditScriptOpensItsScriptInTheReportScriptEditor()
+        {
+            // The report window's Edit script: the template's script goes to a file that the editor opens.
+            string opened = null;
+            Run(new Behind(() =>
+            {
+                using (var report = new DALVEREX.DORROTRA.Report3.Report3Form(new Cam2d2.DORROTRALispEngine(), new List<string>()))
+                {
+                    typeof(DALVEREX.DORROTRA.Report3.Report3Form).GetField("startupscript", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(report, "(setq a 1)");
+                    typeof(DALVEREX.DORROTRA.Report3.Report3Form).GetMethod("M_EditScriptBtn_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(report, new object[] { null, EventArgs.Empty });
+                }
+            }), Dialog<Cam2d2.LispEditor.LispEditForm3>(f => opened = f.CurrentFileName, DialogResult.Cancel));
+            Assert.Equal("(setq a 1)", File.ReadAllText(opened));
+        }
     }
 }

@@ -806,7 +806,7 @@ namespace DALVEREX.DORROTRA.Report3
             var file = CoreAPI.PathData + @"\ReportScript.ilsp";
             File.WriteAllText(file, this.startupscript);
             MainForm.SetAppToRun(file, "");
-            Program.MainForm.InvokeUserCommand("APPT", true);
+            Program.MainForm.InvokeUserCommand("60DFC12B-1035-4f73-B4D2-71C21D93C226", true);
             this.startupscript = File.ReadAllText(file);
             this.NeedSave = true;
             if (MessageBox.Show(Program.LTF.RunScriptQuestion, LTF.Info, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.No)
