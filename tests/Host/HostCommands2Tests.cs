@@ -287,5 +287,72 @@ namespace Tests.Host
             hatch.GenerateHatch(0, 1, lines);
             Assert.Equal(9, lines.Count);
         }
+
+        [Fact]
+        public void AnAppsButtonRunsTheRunAppCommandAndItsEditItemOpensItsScript()
+        {
+            // A LISP app of the app list, on the toolbar as the program loads it: its button runs the
+            // run-app command (stopped here by its licence check), its Edit script item the script editor.
+            const BindingFlags S = BindingFlags.NonPublic | BindingFlags.Static;
+            string lsp = Path.Combine(dir, "app.lsp"), cfg = CoreAPI.PathData + "/CustomApps.cfg";
+            File.WriteAllText(lsp, "");
+            string before = File.Exists(cfg) ? File.ReadAllText(cfg) : null;
+            try
+            {
+                File.WriteAllText(cfg, "(app-load \"A1@G1\" \"" + lsp + "\" nil \"id1\" 1)");
+                typeof(CommandAppLoad).GetMethod("ReloadCustomApps", S).Invoke(null, new object[] { false });
+                var button = ((Control)typeof(MainForm).GetField("AppToolbar", S).GetValue(null)).Controls.OfType<DALVEREX.DORROTRA.RPTools.RPToolButton>().Single(b => b.UniqueID == "0");
+                typeof(CommandAppLoad).GetMethod("AppButtonClick", S).Invoke(null, new object[] { button, EventArgs.Empty });
+                Assert.Equal("Cam2d2.CommandRunApp", Program.MainForm.GetUserCommand(Get<string>(Program.MainForm, "LastCommand")).GetType().FullName);
+                ToolStripItem edit = button.RightMenu.Items.Cast<ToolStripItem>().Single(i => i.Tag as string == lsp);
+                string opened = null;
+                Run(new Behind(() => typeof(CommandAppLoad).GetMethod("AppEditScriptClick", S).Invoke(null, new object[] { edit, EventArgs.Empty })),
+                    Dialog<Cam2d2.LispEditor.LispEditForm3>(f => opened = f.CurrentFileName, DialogResult.Cancel));
+                Assert.Equal(lsp, opened);
+            }
+            finally
+            {
+                if (before == null) File.Delete(cfg); else File.WriteAllText(cfg, before);
+                typeof(CommandAppLoad).GetMethod("ReloadCustomApps", S).Invoke(null, new object[] { false });
+            }
+        }
+
+        [Fact]
+        public void AReportScriptGetsTheReportsEntitiesInTheirOrderOnEveryCall()
+        {
+            // The template's script (beside it, .lsp) asks twice for the entities the report was run on: both lists start with the same one.
+            Drawing drw = NewDrawing();
+            var ents = new List<LinkListNode<Entity>> { CoreAPI.AddEntity(drw, new EntityLine(new Line2d(new Point2d(0, 0), new Point2d(10, 0)))),
+                CoreAPI.AddEntity(drw, new EntityCircle(new Circle2d(new Point2d(0, 0), 5))) };
+            string folder = Directory.CreateDirectory(Path.Combine(dir, "reportscript")).FullName;
+            string template = Path.Combine(folder, "t.igtxd"), result = Path.Combine(folder, "r.tt3"), written = Path.Combine(folder, "ents.txt");
+            File.WriteAllText(template, "Report");
+            File.WriteAllText(Path.ChangeExtension(template, ".lsp"), "(setq f (open \"" + written + "\" \"w\"))\n" +
+                "(write-line (tostr (eq (car (REP:ENTS)) (car (REP:ENTS)))) f)\n(close f)\n(REP:QUIT)");
+            Dictionary<string, Dictionary<string, DALVEREX.DORROTRA.Report3.MergeFieldFormat>> formats;
+            System.Data.DataSet ds = DALVEREX.DORROTRA.Report3.RunReport3.CreateDataset(out formats);
+            DALVEREX.DORROTRA.Report3.RunReport3.RegisterReport(ds, null);
+            bool scripts = CoreAPI.SystemVariables.RunReportScripts;
+            CoreAPI.SystemVariables.RunReportScripts = true;
+            try { Run(new Behind(() => DALVEREX.DORROTRA.Report3.RunReport3.RunReport("r", template, result, ds, formats, true, false, true, ents))); }
+            finally { CoreAPI.SystemVariables.RunReportScripts = scripts; }
+            Assert.Equal("T", File.ReadAllText(written).Trim());
+        }
+
+        [Fact]
+        public void AReportTemplatesEditScriptOpensItsScriptInTheReportScriptEditor()
+        {
+            // The report window's Edit script: the template's script goes to a file that the editor opens.
+            string opened = null;
+            Run(new Behind(() =>
+            {
+                using (var report = new DALVEREX.DORROTRA.Report3.Report3Form(new Cam2d2.DORROTRALispEngine(), new List<string>()))
+                {
+                    typeof(DALVEREX.DORROTRA.Report3.Report3Form).GetField("startupscript", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(report, "(setq a 1)");
+                    typeof(DALVEREX.DORROTRA.Report3.Report3Form).GetMethod("M_EditScriptBtn_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(report, new object[] { null, EventArgs.Empty });
+                }
+            }), Dialog<Cam2d2.LispEditor.LispEditForm3>(f => opened = f.CurrentFileName, DialogResult.Cancel));
+            Assert.Equal("(setq a 1)", File.ReadAllText(opened));
+        }
     }
 }
