@@ -318,6 +318,23 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ALispFileTypedAsACommandGoesToTheBuiltinAppCommandAndJustBehindItsLicenceCheckRuns()
+        {
+            // A command typed as a .lsp file name: the builtin app command takes it (its licence
+            // check stops it here, the file does not run); just behind the check, the file runs.
+            NewDrawing();
+            string lsp = Path.Combine(dir, "typed.lsp"), written = Path.Combine(dir, "typed.txt");
+            File.Delete(written);
+            File.WriteAllText(lsp, "(setq f (open \"" + written + "\" \"w\")) (write-line \"ran\" f) (close f)\n");
+            Program.MainForm.RunUserCommand(lsp);
+            Assert.Equal(lsp, MainForm.AppFileToRun);
+            Assert.False(File.Exists(written));
+            IUserCommand start = Program.MainForm.GetUserCommand("DALVEREX.DORROTRA.Apps.CommandStart");
+            Run(new Behind(() => start.GetType().GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { MainForm.AppFileToRun })));
+            Assert.Equal("ran", File.ReadAllText(written).Trim());
+        }
+
+        [Fact]
         public void AReportScriptGetsTheReportsEntitiesInTheirOrderOnEveryCall()
         {
             // The template's script (beside it, .lsp) asks twice for the entities the report was run on: both lists start with the same one.
