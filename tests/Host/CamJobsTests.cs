@@ -156,6 +156,67 @@ namespace Tests.Host
                 post.Result.Where(l => l.StartsWith("B") && !l.StartsWith("BY")));
         }
 
+        /// <summary>
+        /// The first pressure and abrasive change counts from nothing sent (the pump off): up to
+        /// 3000 bar is +3000 and no abrasive +0 (they counted from the unsent mark -1: +3001, +1).
+        /// </summary>
+        [Fact]
+        public void TheFirstPressureChangeCountsFromThePumpOff()
+        {
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Type = MachineType.WATER;
+            mat.SelectedThickness.AvailableWater = true;
+            mac.WaterPressure = 3000;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
+            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+                "(defun on-change-bar-gram () (write (strcat \"R\" (rts pd-barrel) \" \" (rts pd-gramrel))))\n");
+            EntityCutOrder order;
+            Assert.True(Utils.GetCutOrder(out order, mac));
+            var options = new ProcessUserOptions();
+            var post = new PostProcessorLISP(drw, mac, mat, options);
+            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            Assert.Equal(new[] { "R" + post.FormatDist(3000) + " " + post.FormatDist(0), "R" + post.FormatDist(-3000) + " " + post.FormatDist(0) },
+                post.Result.Where(l => l.StartsWith("R")));
+        }
+
+        /// <summary>
+        /// A drilling of a hole of radius 5 tells the script the hole's diameter, 10 (it was 5).
+        /// </summary>
+        [Fact]
+        public void ADrillingTellsTheHolesDiameter()
+        {
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepPoint(part.Part.Part) { Pos = new Point2d(30, 30), Type = PointType.Drilling, Radius = 5 });
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
+            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+                "(defun on-drilling () (write (strcat \"D\" (rts pd-drill-hole-diameter))))\n");
+            EntityCutOrder order;
+            Assert.True(Utils.GetCutOrder(out order, mac));
+            var options = new ProcessUserOptions();
+            var post = new PostProcessorLISP(drw, mac, mat, options);
+            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            Assert.Equal(new[] { "D" + post.FormatDist(10) }, post.Result.Where(l => l.StartsWith("D")));
+        }
+
         [Fact]
         public void StepFactorOfAnUnlistedQualityIsTheMediumStepFactorBlendedBetweenTheCards()
         {

@@ -941,8 +941,9 @@ namespace Cam2d2.PostProcess
                 proc.ChangeBar = true;
                 proc.Bar = n;
                 // This is the change from the last pressure sent. For example, going from 2000 to
-                // 3500 bar gives +1500, and a negative value means the pressure drops.
-                proc.BarRelative = n - this.currentBars;
+                // 3500 bar gives +1500, and a negative value means the pressure drops. Before any
+                // pressure was sent (-1) the pump is off, so the change counts from 0.
+                proc.BarRelative = n - Math.Max(0, this.currentBars);
                 proc.Delay = (n <= this.currentBars) ? this.Machine.AWJDelayPressureDown : this.Machine.AWJDelayPressureUp;
                 // A pressure within 1 bar of the header's high pressure counts as high. This
                 // absorbs rounding from the int casts in CalcPumpPressure.
@@ -960,7 +961,7 @@ namespace Cam2d2.PostProcess
                 int n = (int)grams;
                 proc.ChangeGram = true;
                 proc.GramsPerMinute = n;
-                proc.GramRelative = n - this.currentAbrasiveGrams;
+                proc.GramRelative = n - Math.Max(0, this.currentAbrasiveGrams);
                 // Zero grams means abrasive off, which is reported as a clean.
                 proc.Clean = (n == 0);
                 this.currentAbrasiveGrams = n;
@@ -1303,8 +1304,7 @@ namespace Cam2d2.PostProcess
             // toolpos is already placed by the part's matrix and the zero point.
             drill.Position = new Point2d(this.toolpos);
             drill.Z = this.Material.Thickness;
-            // The field named HoleDiameter receives the value passed as the radius.
-            drill.HoleDiameter = radius;
+            drill.HoleDiameter = 2 * radius;
 
             PostProcessor.OnDrilling(drill);
             return true;
