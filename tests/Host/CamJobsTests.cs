@@ -217,6 +217,38 @@ namespace Tests.Host
             Assert.Equal(new[] { "D" + post.FormatDist(10) }, post.Result.Where(l => l.StartsWith("D")));
         }
 
+        /// <summary>
+        /// On a table whose X is the drawing's Y and whose Y is the drawing's -X (axis direction
+        /// 5), a drilling at 30, 20 of a part placed at 10, 10 (40, 30 from the zero point at the
+        /// origin) is at 30, -40 (it was at -30, 40).
+        /// </summary>
+        [Fact]
+        public void OnATableTurnedAQuarterTheDrillingIsInTableAxes()
+        {
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.AxisDirection = 5;
+            mac.DefaultZeroCorner = SheetCorner.Origo;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepPoint(part.Part.Part) { Pos = new Point2d(30, 20), Type = PointType.Drilling, Radius = 5 });
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
+            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+                "(defun on-drilling () (write (strcat \"D\" (rts pd-X) \" \" (rts pd-Y))))\n");
+            EntityCutOrder order;
+            Assert.True(Utils.GetCutOrder(out order, mac));
+            var options = new ProcessUserOptions();
+            var post = new PostProcessorLISP(drw, mac, mat, options);
+            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            Assert.Equal(new[] { "D" + post.FormatDist(30) + " " + post.FormatDist(-40) }, post.Result.Where(l => l.StartsWith("D")));
+        }
+
         [Fact]
         public void StepFactorOfAnUnlistedQualityIsTheMediumStepFactorBlendedBetweenTheCards()
         {

@@ -64,8 +64,8 @@ namespace Cam2d2.PostProcess
             }
 
             // Rows are the new axis vectors with zero translation. For YX, point (3, 5) maps to
-            // (5, 3); for _X_Y, (3, 5) maps to (-3, 5).
-            tableTransform = new Matrix2d(xAxis.x, xAxis.y, yAxis.x, yAxis.y, 0, 0);
+            // (5, 3); for _X_Y, (3, 5) maps to (-3, 5); for Y_X, (3, 5) maps to (5, -3).
+            tableTransform = new Matrix2d(xAxis.x, yAxis.x, xAxis.y, yAxis.y, 0, 0);
         }
 
         private List<SimNode> simulatorNodes;
