@@ -249,6 +249,43 @@ namespace Tests.Host
             Assert.Equal(new[] { "D" + post.FormatDist(30) + " " + post.FormatDist(-40) }, post.Result.Where(l => l.StartsWith("D")));
         }
 
+        /// <summary>
+        /// An abrasive machine that pierces by part, its piercing pressure the cutting pressure:
+        /// no piercing pass is made, so the cut pierces circular, for its card's 4 s (it took
+        /// it as pierced before and started in the air, for 0 s).
+        /// </summary>
+        [Fact]
+        public void WithNoPiercingPassTheCutPiercesItself()
+        {
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Type = MachineType.AWJ;
+            mac.PiercingByType = DrillMarkType.ByPart;
+            mac.AWJDelayAfterPiercing = 0;
+            mat.SelectedThickness.AvailableAWJ = true;
+            mat.SelectedThickness.AWJPiercingPressureByMachine = true;
+            mat.SelectedThickness.AWJCuttingPressureByMachine = true;
+            mat.SelectedThickness.AWJCircularPiercing = 4;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Circular), Compensation.Off, "Cutting"));
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
+            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+                "(defun on-piercing () (write (strcat \"P\" (rts pd-cutoff-time))))\n");
+            EntityCutOrder order;
+            Assert.True(Utils.GetCutOrder(out order, mac));
+            var options = new ProcessUserOptions();
+            var post = new PostProcessorLISP(drw, mac, mat, options);
+            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            Assert.Equal(new[] { "P" + post.FormatDist(4) }, post.Result.Where(l => l.StartsWith("P")));
+        }
+
         [Fact]
         public void StepFactorOfAnUnlistedQualityIsTheMediumStepFactorBlendedBetweenTheCards()
         {

@@ -1178,8 +1178,8 @@ namespace Cam2d2.PostProcess
 
         /// <summary>
         /// In the pre-piercing pass, only circular and stationary pierces are performed. In the
-        /// cutting pass, unless piercing is by start, such pierces become air starts because the
-        /// hole was already made. The mode is changed through ref.
+        /// cutting pass, unless piercing is by start or no piercing pass was possible, such pierces
+        /// become air starts because the hole was already made. The mode is changed through ref.
         /// </summary>
         private bool CheckPiercingExecution(ref PiercingMode piercemode, bool inOptimizedOrder)
         {
@@ -1188,7 +1188,7 @@ namespace Cam2d2.PostProcess
                 if (piercemode != PiercingMode.Circular && piercemode != PiercingMode.Stationary)
                     return false;
             }
-            else if (this.Machine.PiercingByType != DrillMarkType.ByStart)
+            else if (this.Machine.PiercingByType != DrillMarkType.ByStart && CheckIfPrePiercingPossible())
             {
                 // Circular and stationary are the only modes rewritten. Drilling, marking and
                 // other modes pass unchanged.
