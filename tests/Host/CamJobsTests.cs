@@ -58,19 +58,16 @@ namespace Tests.Host
             Assert.Equal(-100, cutorder.ZeroPoint.y, 6);
         }
 
-        [Fact]
-        public void LispPostProcessorWritesTheNcText()
+        /// <summary>
+        /// The cut order of the part processed as the program does, through the pre-processor and
+        /// the LISP post-processor running script: the post-processor, its Result the NC text.
+        /// </summary>
+        static PostProcessorLISP Process(Drawing drw, LinkListNode<Entity> part, string script)
         {
-            Drawing drw = NewCamDrawing();
-            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
-            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1") });
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part });
             string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
-                "(defun on-header () (write \"%\"))\n" +
-                "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \")\")))\n" +
-                "(defun on-rapid () (write (strcat \"G0 X\" (rts pd-X) \" Y\" (rts pd-Y))))\n" +
-                "(defun program-tail-end () (write \"M30\"))\n");
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"), script);
             Material2 mat;
             Machine2 mac;
             Assert.True(CamAPI.GetMatMac(out mat, out mac));
@@ -81,6 +78,19 @@ namespace Tests.Host
             var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
             string error;
             Assert.True(pre.RunPostprocessor(order, out error), error);
+            return post;
+        }
+
+        [Fact]
+        public void LispPostProcessorWritesTheNcText()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            PostProcessorLISP post = Process(drw, CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1"),
+                "(defun on-header () (write \"%\"))\n" +
+                "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \")\")))\n" +
+                "(defun on-rapid () (write (strcat \"G0 X\" (rts pd-X) \" Y\" (rts pd-Y))))\n" +
+                "(defun program-tail-end () (write \"M30\"))\n");
             string nc = string.Join("\n", post.Result);
             Assert.StartsWith("%", nc);
             Assert.EndsWith("M30", nc);
@@ -106,18 +116,8 @@ namespace Tests.Host
             LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
             var part = (EntityPart)node.Data;
             part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
-            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
-            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+            PostProcessorLISP post = Process(drw, node,
                 "(defun on-piercing () (write (strcat \"P\" (rts pd-cutoff-time))))\n");
-            EntityCutOrder order;
-            Assert.True(Utils.GetCutOrder(out order, mac));
-            var options = new ProcessUserOptions();
-            var post = new PostProcessorLISP(drw, mac, mat, options);
-            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
-            string error;
-            Assert.True(pre.RunPostprocessor(order, out error), error);
             Assert.Equal(new[] { "P" + post.FormatDist(5) }, post.Result.Where(l => l.StartsWith("P")));
         }
 
@@ -140,18 +140,8 @@ namespace Tests.Host
             LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
             var part = (EntityPart)node.Data;
             part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
-            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
-            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+            PostProcessorLISP post = Process(drw, node,
                 "(defun on-change-bar-gram () (write (strcat \"B\" (rts pd-bar) \" \" (rts pd-delay))))\n");
-            EntityCutOrder order;
-            Assert.True(Utils.GetCutOrder(out order, mac));
-            var options = new ProcessUserOptions();
-            var post = new PostProcessorLISP(drw, mac, mat, options);
-            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
-            string error;
-            Assert.True(pre.RunPostprocessor(order, out error), error);
             Assert.Equal(new[] { "B" + post.FormatDist(3000) + " " + post.FormatDist(11), "B" + post.FormatDist(0) + " " + post.FormatDist(22) },
                 post.Result.Where(l => l.StartsWith("B") && !l.StartsWith("BY")));
         }
@@ -173,18 +163,8 @@ namespace Tests.Host
             LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
             var part = (EntityPart)node.Data;
             part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
-            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
-            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+            PostProcessorLISP post = Process(drw, node,
                 "(defun on-change-bar-gram () (write (strcat \"R\" (rts pd-barrel) \" \" (rts pd-gramrel))))\n");
-            EntityCutOrder order;
-            Assert.True(Utils.GetCutOrder(out order, mac));
-            var options = new ProcessUserOptions();
-            var post = new PostProcessorLISP(drw, mac, mat, options);
-            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
-            string error;
-            Assert.True(pre.RunPostprocessor(order, out error), error);
             Assert.Equal(new[] { "R" + post.FormatDist(3000) + " " + post.FormatDist(0), "R" + post.FormatDist(-3000) + " " + post.FormatDist(0) },
                 post.Result.Where(l => l.StartsWith("R")));
         }
@@ -202,18 +182,8 @@ namespace Tests.Host
             LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
             var part = (EntityPart)node.Data;
             part.Part.OperationsAdd(new PrepPoint(part.Part.Part) { Pos = new Point2d(30, 30), Type = PointType.Drilling, Radius = 5 });
-            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
-            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+            PostProcessorLISP post = Process(drw, node,
                 "(defun on-drilling () (write (strcat \"D\" (rts pd-drill-hole-diameter))))\n");
-            EntityCutOrder order;
-            Assert.True(Utils.GetCutOrder(out order, mac));
-            var options = new ProcessUserOptions();
-            var post = new PostProcessorLISP(drw, mac, mat, options);
-            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
-            string error;
-            Assert.True(pre.RunPostprocessor(order, out error), error);
             Assert.Equal(new[] { "D" + post.FormatDist(10) }, post.Result.Where(l => l.StartsWith("D")));
         }
 
@@ -234,18 +204,8 @@ namespace Tests.Host
             LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
             var part = (EntityPart)node.Data;
             part.Part.OperationsAdd(new PrepPoint(part.Part.Part) { Pos = new Point2d(30, 20), Type = PointType.Drilling, Radius = 5 });
-            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
-            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+            PostProcessorLISP post = Process(drw, node,
                 "(defun on-drilling () (write (strcat \"D\" (rts pd-X) \" \" (rts pd-Y))))\n");
-            EntityCutOrder order;
-            Assert.True(Utils.GetCutOrder(out order, mac));
-            var options = new ProcessUserOptions();
-            var post = new PostProcessorLISP(drw, mac, mat, options);
-            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
-            string error;
-            Assert.True(pre.RunPostprocessor(order, out error), error);
             Assert.Equal(new[] { "D" + post.FormatDist(30) + " " + post.FormatDist(-40) }, post.Result.Where(l => l.StartsWith("D")));
         }
 
@@ -271,18 +231,8 @@ namespace Tests.Host
             LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
             var part = (EntityPart)node.Data;
             part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Circular), Compensation.Off, "Cutting"));
-            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { node });
-            string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"),
+            PostProcessorLISP post = Process(drw, node,
                 "(defun on-piercing () (write (strcat \"P\" (rts pd-cutoff-time))))\n");
-            EntityCutOrder order;
-            Assert.True(Utils.GetCutOrder(out order, mac));
-            var options = new ProcessUserOptions();
-            var post = new PostProcessorLISP(drw, mac, mat, options);
-            var pre = new PreProcessor(new PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
-            string error;
-            Assert.True(pre.RunPostprocessor(order, out error), error);
             Assert.Equal(new[] { "P" + post.FormatDist(4) }, post.Result.Where(l => l.StartsWith("P")));
         }
 
