@@ -402,6 +402,22 @@ namespace Tests.Host
             Assert.True(hatch.TooManyLines(5));
         }
 
+        /// <summary>
+        /// Ring (0,0)-(10,10) minus the hole (2,2)-(8,8), spacing 1: the lines on the hole's bottom and top edge keep
+        /// both pieces [0,2] and [8,10]. By hand 2*10 + 5*4 + 2*4 = 48 (the outer edges at y=0 and y=10 give none).
+        /// </summary>
+        [Fact]
+        public void HatchKeepsBothPiecesOfALineOnAHoleEdge()
+        {
+            var ring = new Region2d();
+            ring.Add(Rect(0, 0, 10, 10));
+            ring.Add(Rect(2, 2, 6, 6));
+            var hatch = new EntityHatch(ring, HatchStyle.Pattern, 0, 1, new Point2d(5, 5));
+            var lines = new List<Line2d>();
+            hatch.GenerateHatch(0, 1, lines);
+            Assert.Equal(48, lines.Sum(l => l.Length), 6);
+        }
+
         [Fact]
         public void TextTypesTheKeysIntoTheTextEntity()
         {

@@ -436,6 +436,7 @@ namespace DALVEREX.DORROTRA.CAD
 			{
 				intersections.Add(new List<double>());
 			}
+			List<double[]> flats = new List<double[]>(); // straight edges on a line: {line, x1, x2}
 			foreach(Arc2d arc in arcs)
 			{
 				Extents2d arcext = arc.Extents;
@@ -465,12 +466,24 @@ namespace DALVEREX.DORROTRA.CAD
 					// A vertex lying on the line is counted once, only from the arc whose tangent
 					// points upward (start) or arrives downward (end), or, touching the line there,
 					// lies above it. A vertex where the outline only touches the line then adds 0
-					// or 2 points, not 1, and the even-odd pairing stays intact.
-					if (Calc.Equals(arc.Start.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.StartTangent <= Math.PI))
+					// or 2 points, not 1, and the even-odd pairing stays intact. A straight edge
+					// lying on the line adds nothing here; it is kept for the check below.
+					bool flat = arc.Linear && Calc.Equals(arc.Start.Y, yy, 1e-6) && Calc.Equals(arc.End.Y, yy, 1e-6);
+					if (flat) flats.Add(new double[] {i, arc.Start.X, arc.End.X});
+					if (!flat && Calc.Equals(arc.Start.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.StartTangent <= Math.PI))
 						intersections[i].Add(arc.Start.X);
-					if (Calc.Equals(arc.End.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.EndTangent > Math.PI))
+					if (!flat && Calc.Equals(arc.End.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.EndTangent > Math.PI))
 						intersections[i].Add(arc.End.X);
 				}
+			}
+			// A straight edge on a line has the inside on one side only, so no line is drawn along
+			// it: where the spans so far cover it (an odd count left of its middle), its two ends
+			// are added, and the pieces on both sides of it stay.
+			foreach(double[] f in flats)
+			{
+				int left = 0;
+				foreach(double x in intersections[(int)f[0]]) if (x < (f[1] + f[2])/2) left++;
+				if (left % 2 == 1) intersections[(int)f[0]].AddRange(new double[] {f[1], f[2]});
 			}
 			for(int i=0; i<intersections.Count; i++)
 			{
@@ -571,6 +584,7 @@ namespace DALVEREX.DORROTRA.CAD
 			{
 				intersections.Add(new List<double>());
 			}
+			List<double[]> flats = new List<double[]>(); // straight edges on a line: {line, x1, x2}
 			foreach(Arc2d arc in arcs)
 			{
 				Extents2d arcext = arc.Extents;
@@ -591,11 +605,19 @@ namespace DALVEREX.DORROTRA.CAD
 					if (inters > 1 && !ip2.Equals(arc.Start, 1e-6) && !ip2.Equals(arc.End, 1e-6))
 						intersections[i].Add(ip2.X);
 
-					if (Calc.Equals(arc.Start.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.StartTangent <= Math.PI))
+					bool flat = arc.Linear && Calc.Equals(arc.Start.Y, yy, 1e-6) && Calc.Equals(arc.End.Y, yy, 1e-6);
+					if (flat) flats.Add(new double[] {i, arc.Start.X, arc.End.X});
+					if (!flat && Calc.Equals(arc.Start.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.StartTangent <= Math.PI))
 						intersections[i].Add(arc.Start.X);
-					if (Calc.Equals(arc.End.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.EndTangent > Math.PI))
+					if (!flat && Calc.Equals(arc.End.Y, yy, 1e-6) && (Touches(arc, yy) ? arc.Center.Y > yy : arc.EndTangent > Math.PI))
 						intersections[i].Add(arc.End.X);
 				}
+			}
+			foreach(double[] f in flats)
+			{
+				int left = 0;
+				foreach(double x in intersections[(int)f[0]]) if (x < (f[1] + f[2])/2) left++;
+				if (left % 2 == 1) intersections[(int)f[0]].AddRange(new double[] {f[1], f[2]});
 			}
 			for(int i=0; i<intersections.Count; i++)
 			{
