@@ -449,6 +449,22 @@ namespace Tests.Host
         };
 
         [Fact]
+        public void CuttingParametersShowThePumpCapacityTheUsageIsTakenOf()
+        {
+            // A 36.8 kW pump gives 36.8 / 9.69 = 3.8 l/min; a 0.33 mm orifice at 4000 bar uses
+            // 3.21 l/min of it, 84 %.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Type = MachineType.AWJ;
+            mac.AWJPumpSize = 36.8;
+            mac.CutPars = new List<CuttingParameters> { new CuttingParameters("A", 1, 0, 4000, 0.33, AbrasiveQuality.GMAGarnet80, 300, 1.016, 0.2, 3500, 1.5, 1.2, 0.3, false, false) };
+            string shown = null;
+            Run(new Behind(() => { using (var f = new CuttingParametersForm(mac, CamAPI.Variables.Mat2)) f.ShowDialog(); }),
+                Shown<CuttingParametersForm>(f => shown = Get<Label>(f, "PumpCapacity").Text + " " + Get<Label>(f, "PumpUsage").Text, DialogResult.Cancel));
+            Assert.Equal("3.8 l/min 84 (84) %", shown);
+        }
+
+        [Fact]
         public void QualityCloneKeepsTheChosenOutlineInPlace()
         {
             // Behind the quality command's licence check and its form's Clone button: the outline

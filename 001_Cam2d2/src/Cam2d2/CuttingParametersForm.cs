@@ -296,7 +296,8 @@ namespace Cam2d2
 			double orifice = mac.AWJAvailableOrifices[Orifice.SelectedIndex];
 			double p = AWJPressure.Value;
 			double qWater = Abrasive.CalcWFlow(orifice, p, 0.7);
-			// Default pump figure, used when no pump curve file gives a value.
+			// Default pump figure in l/min from the pump power in kW (36.8 kW gives 3.8 l/min),
+			// used when no pump curve file gives a value.
 			double pumpsize = mac.AWJPumpSize / 9.690;
 			bool found = false;
 			string fn = mac.Name;
@@ -341,7 +342,7 @@ namespace Cam2d2
 			// The bracketed figure is multiplied by ToolQuantity for all heads.
 			double pumpusage = qWater * 1 / pumpsize * 100.0;
 			double pumpusage100 = pumpusage * mac.ToolQuantity;
-			PumpCapacity.Text = mac.AWJPumpSize.ToString() + " l/min";
+			PumpCapacity.Text = Format.RealToString(pumpsize, 2, true) + " l/min";
 			WaterUsage.Text = Format.RealToString(qWater, 2, true) + " (" + Format.RealToString(qWater * mac.ToolQuantity, 2, true) + ") l/min";
 			PumpUsage.Text =((int)pumpusage).ToString() + " (" + (int)pumpusage100 + ") %";
 			if (found) PumpUsage.Text += " - " + "c+-\u00ff\u00ffi\u0003\u0002{i\u0013\u00cbW\u008bAv\u00acY\u0093{\u00eeU\u0084z\u00ed\u008b\u007fr\u00f8\u0086|w\u00f8\u0080sS\u00ed\u0086\u00915O";
