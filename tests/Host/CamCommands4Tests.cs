@@ -465,6 +465,36 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CuttingParametersDeletingTheShownSetShowsTheOneBefore()
+        {
+            // Of the sets A (4000 bar) and B (3000 bar), B shown and deleted: A shown, and kept on OK.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Type = MachineType.AWJ;
+            mac.CutPars = new List<CuttingParameters>
+            {
+                new CuttingParameters("A", 1, 0, 4000, 0.33, AbrasiveQuality.GMAGarnet80, 300, 1.016, 0.2, 3500, 1.5, 1.2, 0.3, false, false),
+                new CuttingParameters("B", 1, 0, 3000, 0.33, AbrasiveQuality.GMAGarnet80, 300, 1.016, 0.2, 3500, 1.5, 1.2, 0.3, false, false),
+            };
+            mac.SetPar("B");
+            string shown = null;
+            Run(new Behind(() => { using (var f = new CuttingParametersForm(mac, CamAPI.Variables.Mat2)) f.ShowDialog(); }),
+                Later(Pressed<CuttingParametersForm>("button3_Click")),
+                () =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                    if (box != null) box.DialogResult = DialogResult.Yes;
+                    return box != null;
+                },
+                Shown<CuttingParametersForm>(f =>
+                {
+                    shown = Get<ComboBox>(f, "comboBox1").Text + " " + Get<UniEdit>(f, "AWJPressure").Value;
+                    Click(f, "button1_Click");
+                }));
+            Assert.Equal("A 4000 A", shown + " " + string.Join(",", mac.CutPars.Select(c => c.Name)));
+        }
+
+        [Fact]
         public void QualityCloneKeepsTheChosenOutlineInPlace()
         {
             // Behind the quality command's licence check and its form's Clone button: the outline

@@ -176,6 +176,8 @@ namespace Cam2d2
 		}
 		private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
 		{
+			// Removing the selected set clears the selection first; the next set is loaded then.
+			if (comboBox1.SelectedIndex < 0) return;
 			// Blocks Save while the controls are loaded from the selected set; otherwise each
 			// control's change event would write partial values back into it.
 			starting = true;
