@@ -170,6 +170,18 @@ namespace Tests.Host
             Assert.Equal(2, Entities(drw).Count);
         }
 
+        /// <summary>
+        /// The sub-sheet region made for the hole outline 160 to 340 on the sheet, offset 10: its
+        /// one hole's left, bottom, right and top.
+        /// </summary>
+        static IEnumerable<double> SubSheetHole(EntitySheet sheet)
+        {
+            var geom = (Region2d)typeof(CommandSubSheet).GetMethod("AddHolesTosheet", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Command<CommandSubSheet>(), new object[] { Rect(160, 160, 180, 180), sheet, 10.0 });
+            Extents2d hole = geom.Single(p => p.Direction == Direction.CW).Extents;
+            return new[] { hole.Left, hole.Bottom, hole.Right, hole.Top }.Select(v => Math.Round(v, 6));
+        }
+
         [Fact]
         public void SubSheetTakesThePartInTheHoleOutOfTheSubSheet()
         {
@@ -178,10 +190,7 @@ namespace Tests.Host
             NewCamDrawing();
             var sheet = (EntitySheet)CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1").Data;
             CamAPI.CreatePart(Rect(200, 200, 50, 50), 1, "P2");
-            var geom = (Region2d)typeof(CommandSubSheet).GetMethod("AddHolesTosheet", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Command<CommandSubSheet>(), new object[] { Rect(160, 160, 180, 180), sheet, 10.0 });
-            Extents2d hole = geom.Single(p => p.Direction == Direction.CW).Extents;
-            Assert.Equal(new[] { 190.0, 190, 260, 260 }, new[] { hole.Left, hole.Bottom, hole.Right, hole.Top }.Select(v => Math.Round(v, 6)));
+            Assert.Equal(new[] { 190.0, 190, 260, 260 }, SubSheetHole(sheet));
         }
 
         [Fact]
@@ -193,10 +202,7 @@ namespace Tests.Host
             var outline = new Region2d { Rect(0, 0, 1000, 500), Rect(270, 270, 20, 20) };
             outline.Normalize();
             var sheet = (EntitySheet)CamAPI.CreateSheet(outline, 0, "S1").Data;
-            var geom = (Region2d)typeof(CommandSubSheet).GetMethod("AddHolesTosheet", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Command<CommandSubSheet>(), new object[] { Rect(160, 160, 180, 180), sheet, 10.0 });
-            Extents2d hole = geom.Single(p => p.Direction == Direction.CW).Extents;
-            Assert.Equal(new[] { 260.0, 260, 300, 300 }, new[] { hole.Left, hole.Bottom, hole.Right, hole.Top }.Select(v => Math.Round(v, 6)));
+            Assert.Equal(new[] { 260.0, 260, 300, 300 }, SubSheetHole(sheet));
         }
 
         [Fact]

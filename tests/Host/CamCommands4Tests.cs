@@ -864,6 +864,25 @@ namespace Tests.Host
             Assert.Equal(50, start.y, 6);
         }
 
+        /// <summary>
+        /// The contour cut of the parts (the picked contours, or all with null) as its form sets it:
+        /// all holes first, not connected to the parts.
+        /// </summary>
+        static void ContourCutAllHolesFirstOffTheParts(List<LinkListNode<Entity>> nodes, List<MultiObject> picked)
+        {
+            CamAPI.Variables.Mac2.Name = "M";
+            ProgramFixture.FreshSettings("M");
+            var form = new ContourCutForm(false);
+            form.AutoForm_Load(null, null);
+            Get<CheckBox>(form, "checkBox7").Checked = false;
+            Get<CheckBox>(form, "AllHolesFirst").Checked = true;
+            form.SaveSettings();
+            Assert.True(form.HolesFirst);
+            var cut = new CommandContourCut();
+            cut.Init();
+            cut.PerformAutoAlgorithm(form, nodes, picked);
+        }
+
         [Fact]
         public void ContourCutAllHolesFirstOffThePartsLeavesOneVoidPartWithTheNewCuts()
         {
@@ -879,17 +898,7 @@ namespace Tests.Host
                 inst.OperationsAdd(new PrepCut(inst.Part, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
                 nodes.Add(node);
             }
-            CamAPI.Variables.Mac2.Name = "M";
-            ProgramFixture.FreshSettings("M");
-            var form = new ContourCutForm(false);
-            form.AutoForm_Load(null, null);
-            Get<CheckBox>(form, "checkBox7").Checked = false;
-            Get<CheckBox>(form, "AllHolesFirst").Checked = true;
-            form.SaveSettings();
-            Assert.True(form.HolesFirst);
-            var cut = new CommandContourCut();
-            cut.Init();
-            cut.PerformAutoAlgorithm(form, nodes, null);
+            ContourCutAllHolesFirstOffTheParts(nodes, null);
             Assert.Equal(2, All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart).Part.OperationsCount);
         }
 
@@ -909,16 +918,7 @@ namespace Tests.Host
                 outline.Add(hole);
                 nodes.Add(CoreAPI.AddEntity(drw, new EntityPart(new PartInstance(new PartDef(outline.NormalizeSplit()[0], "P" + x, 1, 0, 0)), new Matrix2d())));
             }
-            CamAPI.Variables.Mac2.Name = "M";
-            ProgramFixture.FreshSettings("M");
-            var form = new ContourCutForm(false);
-            form.AutoForm_Load(null, null);
-            Get<CheckBox>(form, "checkBox7").Checked = false;
-            Get<CheckBox>(form, "AllHolesFirst").Checked = true;
-            form.SaveSettings();
-            var cut = new CommandContourCut();
-            cut.Init();
-            cut.PerformAutoAlgorithm(form, nodes, new List<MultiObject> { new MultiObject(nodes[0], CuttingSource.Contour, 1) });
+            ContourCutAllHolesFirstOffTheParts(nodes, new List<MultiObject> { new MultiObject(nodes[0], CuttingSource.Contour, 1) });
             EntityPart cuts = All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart);
             Poly2d lin, lout;
             Poly2d path = cuts.Part.Operations.OfType<PrepCut>().Single().Cutting(out lin, out lout).ToPoly();

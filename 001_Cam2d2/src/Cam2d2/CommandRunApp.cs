@@ -48,14 +48,7 @@ namespace Cam2d2
 			// script resolve there.
 			Directory.SetCurrentDirectory(Path.GetDirectoryName(dllpath));
 
-			try
-			{
-				using (DORROTRALispEngine control = new DORROTRALispEngine())
-				{
-					control.Load(dllpath);
-				}
-			}
-			catch (DORROTRA.ILISP.QuitException) { }
+			CommandStart.Run(dllpath);
 		}
 	}
 }
@@ -65,7 +58,7 @@ namespace DALVEREX.DORROTRA
 	/// <summary>
 	/// The builtin LISP app command: the main window runs it for a command typed as a .lsp file
 	/// name, with the file's path in AppFileToRun. Like an app of the list, it runs only where
-	/// apps may run.
+	/// apps may run; Run loads a LISP file for both.
 	/// </summary>
 	class CommandStart : IUserCommand
 	{

@@ -476,15 +476,7 @@ namespace DALVEREX.DORROTRA.CAD
 						intersections[i].Add(arc.End.X);
 				}
 			}
-			// A straight edge on a line has the inside on one side only, so no line is drawn along
-			// it: where the spans so far cover it (an odd count left of its middle), its two ends
-			// are added, and the pieces on both sides of it stay.
-			foreach(double[] f in flats)
-			{
-				int left = 0;
-				foreach(double x in intersections[(int)f[0]]) if (x < (f[1] + f[2])/2) left++;
-				if (left % 2 == 1) intersections[(int)f[0]].AddRange(new double[] {f[1], f[2]});
-			}
+			AddFlatEdges(intersections, flats);
 			for(int i=0; i<intersections.Count; i++)
 			{
 				// After sorting, points are paired in order (0-1, 2-3, ...) as inside spans by the
@@ -505,6 +497,21 @@ namespace DALVEREX.DORROTRA.CAD
 						lines.Add(l2);
 					}
 				}
+			}
+		}
+
+		/// <summary>
+		/// A straight edge on a line ({line, x1, x2}) has the inside on one side only, so no line
+		/// is drawn along it: where the spans so far cover it (an odd count left of its middle),
+		/// its two ends are added, and the pieces on both sides of it stay.
+		/// </summary>
+		private static void AddFlatEdges(List<List<double>> intersections, List<double[]> flats)
+		{
+			foreach(double[] f in flats)
+			{
+				int left = 0;
+				foreach(double x in intersections[(int)f[0]]) if (x < (f[1] + f[2])/2) left++;
+				if (left % 2 == 1) intersections[(int)f[0]].AddRange(new double[] {f[1], f[2]});
 			}
 		}
 
@@ -613,12 +620,7 @@ namespace DALVEREX.DORROTRA.CAD
 						intersections[i].Add(arc.End.X);
 				}
 			}
-			foreach(double[] f in flats)
-			{
-				int left = 0;
-				foreach(double x in intersections[(int)f[0]]) if (x < (f[1] + f[2])/2) left++;
-				if (left % 2 == 1) intersections[(int)f[0]].AddRange(new double[] {f[1], f[2]});
-			}
+			AddFlatEdges(intersections, flats);
 			for(int i=0; i<intersections.Count; i++)
 			{
 				intersections[i].Sort(); // x-values
