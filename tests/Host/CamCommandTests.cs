@@ -360,6 +360,28 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CameraSnapshotKeepsThePickAsNextDefaultAndFindsTheCameraByItsCalibrationName()
+        {
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            Run(Command("CommandICAMSnap"), Pick(12, 34)); // the picture itself stays behind its licence
+            Assert.Equal(0, drw.ModelSpace.Data.Entities.Count);
+            using (var config = new UserConfig(string.Empty)) // its settings group is a hidden (empty) id
+                Assert.Equal(34, config.Real("snapshot_insertion_point_lastY", 0), 6);
+            // Just behind the check: the camera named as its calibration was saved.
+            var calibration = new global::CaldeRo.CameraCalibration("127.0.0.1/snap.png", "Bench", 2, 2, 100, 100, 0, 1000);
+            string file = CommandICAMCalibrate.SuggestedCalibrationFileName(calibration);
+            calibration.Save(file);
+            try
+            {
+                string id;
+                Assert.True(CommandICAMSnap.ResolveCameraUUID("Bench", out id));
+                Assert.Equal("127.0.0.1/snap.png", id);
+            }
+            finally { System.IO.File.Delete(file); }
+        }
+
+        [Fact]
         public void TheCamLicenceChecksRefuseWithoutALicence()
         {
             Drawing drw = NewCamDrawing();

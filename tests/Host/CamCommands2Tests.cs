@@ -518,9 +518,16 @@ namespace Tests.Host
             NewCamDrawing();
             EntityPart part = (EntityPart)Part(Rect(0, 0, 100, 50)).Data;
             MethodInfo view = typeof(CamAPI).Assembly.GetType("Cam2d2.CommandView3d").GetMethod("ViewPart", BindingFlags.NonPublic | BindingFlags.Static);
-            bool opened = false;
-            Run(new Behind(() => view.Invoke(null, new object[] { CamAPI.Variables.Mat2, part })), Dialog<ViewerTest>(f => opened = true));
-            Assert.True(opened);
+            List<devDept.Eyeshot.Entities.Entity> shown = null;
+            Run(new Behind(() => view.Invoke(null, new object[] { CamAPI.Variables.Mat2, part })), Dialog<ViewerTest>(f => shown = Get<devDept.Eyeshot.Control.Model>(f, "viewport").Entities.ToList()));
+            // The faces span the material from its top (z 0) down to minus its thickness; the
+            // outline stands at both.
+            double t = CamAPI.Variables.Mat2.Thickness;
+            var mesh = shown.OfType<devDept.Eyeshot.Entities.Mesh>().Single();
+            Assert.Equal(-t, mesh.Vertices.Min(v => v.Z));
+            Assert.Equal(0, mesh.Vertices.Max(v => v.Z));
+            Assert.Equal(100, mesh.Vertices.Max(v => v.X), 6);
+            Assert.Equal(new[] { -t, 0 }, shown.OfType<devDept.Eyeshot.Entities.LinearPath>().Select(p => p.Vertices[0].Z).OrderBy(z => z));
         }
 
         [Fact]

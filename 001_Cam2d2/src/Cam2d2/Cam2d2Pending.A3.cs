@@ -137,8 +137,8 @@ namespace Cam2d2
 {
 	/// <summary>
 	/// Shows a part in 3D: the triangles of its faces (every three points one triangle, as
-	/// CommandView3d gathers them) as one mesh, with the part's outline at the bottom and at the
-	/// top of the material.
+	/// CommandView3d gathers them) as one mesh, with the part's outline at the top (z 0) and at the
+	/// bottom (z minus the thickness) of the material, as the mesh has them.
 	/// </summary>
 	public class ViewerTest : System.Windows.Forms.Form
 	{
@@ -166,7 +166,7 @@ namespace Cam2d2
 			{
 				foreach (DALVEREX.Genamo.Poly2d p in outline.Polys)
 				{
-					foreach (double z in new[] { 0.0, thickness })
+					foreach (double z in new[] { 0.0, -thickness })
 					{
 						List<devDept.Geometry.Point3D> pts = new List<devDept.Geometry.Point3D>();
 						foreach (DALVEREX.Genamo.Point2d q in p.Flatten(0.01).ToPoints())
