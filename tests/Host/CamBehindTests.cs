@@ -74,10 +74,12 @@ namespace Tests.Host
             Assert.Equal(0, mark.Index);
         }
 
-        [Fact]
-        public void MicrojointsSplitsTheCutAtThePickLeavingTheJointUncut()
+        /// <summary>
+        /// The microjoint command on a 100 x 50 part cut all round, with a joint 2 wide put where
+        /// the pick (50, 0) is, as its single insert does.
+        /// </summary>
+        static object MicrojointAt50(Drawing drw)
         {
-            Drawing drw = NewCamDrawing();
             var def = new PartDef(new Region2d(Rect(0, 0, 100, 50)), "P1", 1, 0, 0);
             var inst = new PartInstance(def);
             inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
@@ -87,10 +89,55 @@ namespace Tests.Host
             Set(cmd, "mat", CamAPI.Variables.Mat2);
             var joint = new Lead { Overcut = -2, Type = LeadType.Microjoint };
             Run(new Behind(() => Call(cmd, "PerformBridge", joint, false)), Pick(50, 0));
+            return cmd;
+        }
+
+        [Fact]
+        public void MicrojointsSplitsTheCutAtThePickLeavingTheJointUncut()
+        {
+            Drawing drw = NewCamDrawing();
+            MicrojointAt50(drw);
             List<PrepCut> cuts = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepCut>().ToList();
             Assert.Equal(2, cuts.Count);
             Poly2d i, o;
             Assert.Equal(298, cuts.Sum(c => c.Cutting(out i, out o).ToPoly().Length), 6);
+        }
+
+        [Fact]
+        public void MicrojointsRemoveJoinsTheCutsAtThePickedJointAgain()
+        {
+            // The dialog's Remove: the joint's line picked, then Enter; the lines shown go again.
+            Drawing drw = NewCamDrawing();
+            object cmd = MicrojointAt50(drw);
+            Run(new Behind(() => Call(cmd, "Remove")), Pick(50, 0), Key(Keys.Enter));
+            PrepCut cut = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepCut>().Single();
+            Poly2d i, o;
+            Assert.Equal(300, cut.Cutting(out i, out o).ToPoly().Length, 6);
+            Assert.Single(drw.ModelSpace.Data.Entities);
+        }
+
+        [Fact]
+        public void MicrojointDialogShowsItsValuesAndHandsOnTheRepeatedInsert()
+        {
+            NewCamDrawing();
+            ProgramFixture.FreshSettings(CamAPI.Variables.Mac2.Type.ToString()); // its settings' group
+            using (var form = new MicroJointForm())
+            {
+                string width = null;
+                Run(new Behind(() => form.ShowDialog()), Dialog<MicroJointForm>(f =>
+                {
+                    width = Get<TextBox>(Get<UniEdit>(f, "Width"), "textBox1").Text;
+                    Get<RadioButton>(f, "radioButton1").Checked = true; // speed-up
+                    Get<UniEdit>(f, "uniEdit2").Value = 4;
+                    Click(f, "button4_Click");
+                }));
+                // The width field shows its 3 mm (a field of fixed decimals showed "0.2", its format).
+                Assert.Equal("3.00", width);
+                Assert.True(form.insert && form.multiinsert && form.Speedup);
+                Assert.Equal(3, form.SpeedupWidth);
+                Assert.Equal(100, form.MultiDist);
+                Assert.Equal(4, form.MultiMaxQty);
+            }
         }
 
         [Fact]

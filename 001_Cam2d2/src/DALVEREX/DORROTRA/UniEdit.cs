@@ -347,7 +347,7 @@ namespace DALVEREX.DORROTRA
                 // Changes to this count only show after SetText runs again.
                 int n = ActualDecimalPlaces;
                 if (fixeddecimals)
-                    return string.Format("0.{0}", n);
+                    return string.Format(Constants.F, n);
                 else
                     return RTOFormatBase + new string('#', n) + "}";
             }
