@@ -325,6 +325,26 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ATaperTurnedOffStaysOffThroughTheFeedPlanAndTheCAxisSplit()
+        {
+            // The NC start command's taper flag (64) is read from the cut path after the feed plan
+            // and the C-axis split; both made the path anew with the taper on. (The NC text itself
+            // is blocked: its string escapes are hidden strings.)
+            NewCamDrawing();
+            CamAPI.Variables.Mac2.SpeedMode = SpeedMode.ByMachine;
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            part.Part.Part.Geometry[0].TaperMod = false;
+            var cut = new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, "");
+            Poly2d lin, lout;
+            var path = (PartPoly)Call(cut, "ApplyTVL", cut.Cutting(out lin, out lout, 0.5, 0.5), false, false, false, true, false, 1.0, 0.5);
+            Assert.False(path.TaperMod);
+            for (int i = 0; i < path.NodeCount; i++) path[i].ToolDir = new Vector3d(Math.Cos(i), Math.Sin(i), -3);
+            var args = new object[] { path };
+            Call(cut, "SplitLinesForLargeCAxisChange", args);
+            Assert.False(((PartPoly)args[0]).TaperMod);
+        }
+
+        [Fact]
         public void TheDividerCutsALineTwiceTheLongestLineIntoTwoHalves()
         {
             // A 200 long cut on the default machine (longest line 100): 0, 100, 200. It made three

@@ -1599,6 +1599,7 @@ namespace Cam2d2
 				                                        flin,0.1,g4142 ? compdia : 0,null,
 				                                        addlen,0.04,false,compradius);
 			PartPoly plys=PrepCut3d.Point3DVec.ToPartPoly(srcvec);
+			plys.ContourFlags=pp.ContourFlags;
 			double tvlwarnfeed;
 			// A warning is raised when any node feed falls outside the material TAC table's feed
 			// range.
@@ -3169,6 +3170,7 @@ namespace Cam2d2
 				}
 			}
 			np.Add(cutpol[cutpol.NodeCount-1]);
+			np.ContourFlags=cutpol.ContourFlags;
 			cutpol=np;
 		}
 		
