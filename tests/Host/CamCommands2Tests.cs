@@ -113,6 +113,27 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ExportXmlWritesEachSheetWithItsWeightAndThePartsOnIt()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mat2.Density = 7850;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> part = Part(Rect(0, 0, 100, 50));
+            Part(Rect(2000, 0, 100, 50), "P2");
+            CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part });
+            foreach (Entity e in Entities(drw)) e.Selected = true;
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "exportxml.xml");
+            System.IO.File.Delete(file);
+            // Registered under its own id; the tag names are hidden strings (empty), and the cut
+            // order's post-processing asks for the tile fixture (its name matches the hidden one).
+            Run(Program.MainForm.GetUserCommand("{DA7EC447-09E7-419c-A215-34CE94C771E4}"), FileName(file), Dialog<TileFixtureForm>(f => { }, DialogResult.Cancel));
+            List<string> lines = System.IO.File.ReadAllLines(file).Select(l => l.Trim()).SkipWhile(l => l != "<>S1</>").ToList();
+            // Perimeter, width, height (m), area (m²), weight (kg: 0.5 m² of 1 mm at 7850 kg/m³), then its parts: P1 only.
+            Assert.Equal(new[] { "<>3.000000</>", "<>1.000000</>", "<>0.500000</>", "<>0.500000</>", "<>3.925000</>", "<>", "<>", "<>P1</>" }, lines.Skip(1).Take(8));
+            Assert.DoesNotContain("<>P2</>", lines);
+        }
+
+        [Fact]
         public void ShowCollisionGeometryDrawsThePartsCollisionLoops()
         {
             Drawing drw = NewCamDrawing();
