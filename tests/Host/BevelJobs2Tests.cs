@@ -455,6 +455,42 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// DesignTube on a rounded-rectangle tube 120 x 60 (the outline's X upright, as the solid
+        /// is built): a planar cutoff at rotation 0 is placed on the tube's top face, 60 above the
+        /// axis (it was placed at 30, inside the tube: the outline the cuts are placed on lay a
+        /// quarter turn from the solid's section).
+        /// </summary>
+        [Fact]
+        public void DesignTubePlacesACutOnTheRectangularTubesFace()
+        {
+            using (BevelJobsTests.OpenEditor())
+            {
+                Point3D at = null;
+                double top = 0;
+                Run(new Behind(() => { B3D5XV2Form.tfrm = new TubeDesign(); B3D5XV2Form.tfrm.ShowDialog(); }), () =>
+                {
+                    var f = Application.OpenForms.OfType<TubeDesign>().FirstOrDefault();
+                    if (f == null || !f.Visible) return false;
+                    BevelJobsTests.Click(f, "TubeBtn");
+                    ((RadioButton)BevelJobsTests.Field(f, "radioButton2")).Checked = true;
+                    ((UniEdit)BevelJobsTests.Field(f, "TX")).Value = 120;
+                    ((UniEdit)BevelJobsTests.Field(f, "TY")).Value = 60;
+                    BevelJobsTests.Click(f, "OKTube");
+                    BevelJobsTests.Click(f, "CutoffPlanarBtn");
+                    BevelJobsTests.Click(f, "OKPCO");
+                    object cutoff = ((ListBox)BevelJobsTests.Field(f, "listBox1")).Items[0];
+                    at = new Point3D();
+                    at.TransformBy((Transformation)cutoff.GetType().GetMethod("GetTransformation").Invoke(cutoff, new[] { BevelJobsTests.Field(f, "TubeDefinition") }));
+                    top = ((Solid)BevelJobsTests.Field(f, "Tube")).BoxMax.Z;
+                    f.Close();
+                    return true;
+                });
+                Assert.Equal(60, top, 6);
+                Assert.Equal(new[] { 100.0, 0, 60 }, new[] { at.X, at.Y, at.Z }.Select(v => Math.Round(v, 6)));
+            }
+        }
+
+        /// <summary>
         /// HandleRapids' standard moves, for toolpaths whose moves were stored as drawn (here the
         /// flat moves, kept by OK), run at the machine's rapid height (100), as the loaded moves
         /// of a toolpath with no height do (they ran at Z -1, the height that marks a drawn move,

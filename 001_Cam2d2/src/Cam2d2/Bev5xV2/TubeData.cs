@@ -34,7 +34,13 @@ namespace Cam2d2.Bev5xV2
         public List<TubeOperation> Operations = new List<TubeOperation>();
 
         /// <summary>
-        /// Builds the tube as a solid lying along X. Also sets Outer and Inner in the YZ plane so
+        /// The plane of the built tube's section: the XY plane of the outline turned a quarter
+        /// about Y as the solid is (the outline's X along -Z, its Y along Y).
+        /// </summary>
+        static Plane Section => new Plane(Point3D.Origin, -Vector3D.AxisZ, Vector3D.AxisY);
+
+        /// <summary>
+        /// Builds the tube as a solid lying along X. Also sets Outer and Inner in its section so
         /// operations can intersect them with lines in that plane. Returns null for an unknown
         /// Type.
         /// </summary>
@@ -85,8 +91,8 @@ namespace Cam2d2.Bev5xV2
                 Solid tube = new Region(c1, c2).ExtrudeAsSolid(Length, 0.01);
                 tube.Rotate(Math.PI / 2, Vector3D.AxisY);
 
-                Outer = BevAPI.Poly2dToICurve(outer, Plane.YZ);
-                Inner = BevAPI.Poly2dToICurve(inner, Plane.YZ);
+                Outer = BevAPI.Poly2dToICurve(outer, Section);
+                Inner = BevAPI.Poly2dToICurve(inner, Section);
                 // Poly holds the rotated, centred rectangle so later extents match the built
                 // solid.
                 Poly = outer;
@@ -108,8 +114,8 @@ namespace Cam2d2.Bev5xV2
                 Solid tube = new Region(c1, c2).ExtrudeAsSolid(Length, 0.01);
                 tube.Rotate(Math.PI / 2, Vector3D.AxisY);
 
-                Outer = BevAPI.Poly2dToICurve(outer, Plane.YZ);
-                Inner = BevAPI.Poly2dToICurve(inner, Plane.YZ);
+                Outer = BevAPI.Poly2dToICurve(outer, Section);
+                Inner = BevAPI.Poly2dToICurve(inner, Section);
 
                 return tube;
             }
@@ -166,8 +172,8 @@ namespace Cam2d2.Bev5xV2
                 Brep tube = new Region(c1, c2).ExtrudeAsBrep(Length, 0, 0);
                 tube.Rotate(Math.PI / 2, Vector3D.AxisY);
 
-                Outer = BevAPI.Poly2dToICurve(outer, Plane.YZ);
-                Inner = BevAPI.Poly2dToICurve(inner, Plane.YZ);
+                Outer = BevAPI.Poly2dToICurve(outer, Section);
+                Inner = BevAPI.Poly2dToICurve(inner, Section);
 
                 return tube;
             }
