@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Cam2d2;
 using Cam2d2.Bev5xV2;
@@ -25,24 +26,56 @@ namespace Tests.Host
         {
             using (var frm = BevelJobsTests.OpenEditor())
             {
-                Point3D[] bot = { new Point3D(-3, -2, 0), new Point3D(3, -2, 0), new Point3D(3, 2, 0), new Point3D(-3, 2, 0), new Point3D(-3, -2, 0) };
-                Point3D[] top = bot.Select(p => new Point3D(p.X - Math.Sign(p.X) * 0.5, p.Y - Math.Sign(p.Y) * 0.5, 2)).ToArray();
-                foreach (Point3D[] outline in new[] { bot, top })
-                {
-                    BevAPI.Viewport.Add(new LinearPath(outline), System.Drawing.Color.Red);
-                    BevelJobsTests.Run(frm, "PrimSurface", BevelJobsTests.SelectAll);
-                }
-                for (int i = 0; i < 4; i++)
-                    BevAPI.Viewport.Add(new Line(bot[i], top[i]), System.Drawing.Color.Red);
-                BevelJobsTests.Run(frm, "Curves", InputDriver.Later(BevelJobsTests.Window<ContourForm>(f => BevelJobsTests.Click(f, "button3"))),
-                    BevelJobsTests.Pick(0, 0, 2), BevelJobsTests.Pick(2.8, 1.8, 0), BevelJobsTests.Key(System.Windows.Forms.Keys.Return),
-                    BevelJobsTests.Window<ContourForm>(f => BevelJobsTests.Click(f, "button7")));
-                BevelJobsTests.Run(frm, "ToolPath", InputDriver.Later(BevelJobsTests.Window<ToolpathForm>(f => BevelJobsTests.Click(f, "button7"))),
-                    BevelJobsTests.Pick(0, -1.5, 2));
-                EntityToolPath tp = Assert.Single(BevelJobsTests.All<EntityToolPath>());
+                EntityToolPath tp = ToolpathOnBevelledBlock(frm, 1);
                 double[] tilts = tp.Recalculate(false).SelectMany(l => l).Select(l => Vector3D.AngleBetween(Vector3D.AxisZ, new Vector3D(l.EndPoint, l.StartPoint)) * 180 / Math.PI).ToArray();
                 Assert.Equal(14.04, tilts.Min(), 2);
                 Assert.Equal(19.47, tilts.Max(), 2);
+            }
+        }
+
+        /// <summary>The toolpath above on the block made k times as large.</summary>
+        static EntityToolPath ToolpathOnBevelledBlock(B3D5XV2Form frm, double k)
+        {
+            Point3D[] bot = { new Point3D(-3 * k, -2 * k, 0), new Point3D(3 * k, -2 * k, 0), new Point3D(3 * k, 2 * k, 0), new Point3D(-3 * k, 2 * k, 0), new Point3D(-3 * k, -2 * k, 0) };
+            Point3D[] top = bot.Select(p => new Point3D(p.X - Math.Sign(p.X) * 0.5 * k, p.Y - Math.Sign(p.Y) * 0.5 * k, 2 * k)).ToArray();
+            foreach (Point3D[] outline in new[] { bot, top })
+            {
+                BevAPI.Viewport.Add(new LinearPath(outline), System.Drawing.Color.Red);
+                BevelJobsTests.Run(frm, "PrimSurface", BevelJobsTests.SelectAll);
+            }
+            for (int i = 0; i < 4; i++)
+                BevAPI.Viewport.Add(new Line(bot[i], top[i]), System.Drawing.Color.Red);
+            BevelJobsTests.Run(frm, "Curves", InputDriver.Later(BevelJobsTests.Window<ContourForm>(f => BevelJobsTests.Click(f, "button3"))),
+                BevelJobsTests.Pick(0, 0, 2 * k), BevelJobsTests.Pick(2.8 * k, 1.8 * k, 0), BevelJobsTests.Key(System.Windows.Forms.Keys.Return),
+                BevelJobsTests.Window<ContourForm>(f => BevelJobsTests.Click(f, "button7")));
+            BevelJobsTests.Run(frm, "ToolPath", InputDriver.Later(BevelJobsTests.Window<ToolpathForm>(f => BevelJobsTests.Click(f, "button7"))),
+                BevelJobsTests.Pick(0, -1.5 * k, 2 * k));
+            return Assert.Single(BevelJobsTests.All<EntityToolPath>());
+        }
+
+        /// <summary>
+        /// That toolpath on the block 10 times as large (top 50 x 30), with loops (LoopCalculator)
+        /// from a lean of 5 degrees, line-arc-line of radius 2: each face is cut at its own lean
+        /// (14.04 degrees) on past the corner, where the cut turns round a loop of radius 2 (out
+        /// to 27.5 + 2 from the middle) onto the next face; the tool no longer sweeps through the
+        /// corner edges' 19.47 degrees, and the cut ends where it began.
+        /// </summary>
+        [Fact]
+        public void LoopsCutEachFaceAtItsLeanAndTurnRoundTheCorners()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                EntityToolPath tp = ToolpathOnBevelledBlock(frm, 10);
+                tp.Settings.Loops = true;
+                tp.Settings.LoopsTiltByMachine = false;
+                tp.Settings.LoopsTilt = 5;
+                tp.Settings.LoopsAngle = 30;
+                tp.Settings.LoopsType = 2;
+                tp.Settings.LoopsMinRadius = 2;
+                List<Line> lines = tp.Recalculate(false).SelectMany(l => l).ToList();
+                Assert.All(lines, l => Assert.InRange(Vector3D.AngleBetween(Vector3D.AxisZ, new Vector3D(l.EndPoint, l.StartPoint)) * 180 / Math.PI, 5, 14.05));
+                Assert.InRange(lines.Max(l => l.StartPoint.X), 29.4, 29.52);
+                Assert.Equal(0, lines[0].StartPoint.DistanceTo(lines[lines.Count - 1].StartPoint), 6);
             }
         }
 
