@@ -455,6 +455,31 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// DesignTube's circular hole (radius 20, 100 along the round tube, at its top): its page
+        /// shows the cut swept from the axis out through the wall and on by the outline's diagonal
+        /// (282.84 past the wall), 40 wide round X 100 (the page threw on opening).
+        /// </summary>
+        [Fact]
+        public void DesignTubeCircularHoleShowsItsCutFromTheAxisThroughTheWall()
+        {
+            using (BevelJobsTests.OpenEditor())
+            {
+                double[] box = null;
+                Run(new Behind(() => { B3D5XV2Form.tfrm = new TubeDesign(); B3D5XV2Form.tfrm.ShowDialog(); }), () =>
+                {
+                    var f = Application.OpenForms.OfType<TubeDesign>().FirstOrDefault();
+                    if (f == null || !f.Visible) return false;
+                    BevelJobsTests.Click(f, "CircularHoleBtn");
+                    Solid cut = ((List<devDept.Eyeshot.Entities.Entity>)BevelJobsTests.Field(f, "Preview")).OfType<Solid>().Single();
+                    box = new[] { cut.BoxMin.X, cut.BoxMin.Y, cut.BoxMin.Z, cut.BoxMax.X, cut.BoxMax.Y, cut.BoxMax.Z }.Select(v => Math.Round(v, 3)).ToArray();
+                    f.Close();
+                    return true;
+                });
+                Assert.Equal(new[] { 80, -20, 0, 120, 20, 382.843 }, box);
+            }
+        }
+
+        /// <summary>
         /// DesignTube on a rounded-rectangle tube 120 x 60 (the outline's X upright, as the solid
         /// is built): a planar cutoff at rotation 0 is placed on the tube's top face, 60 above the
         /// axis (it was placed at 30, inside the tube: the outline the cuts are placed on lay a
