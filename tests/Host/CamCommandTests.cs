@@ -179,6 +179,22 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CutoffAlongAClosedOutlineCutsRoundThePartNotOverIt()
+        {
+            // A 200 x 150 outline whose left edge crosses a part: the cut runs the 640 round the
+            // outside, from 5 off one side of the part to 5 off the other (it ran the 60 over it).
+            Drawing drw = NewCamDrawing();
+            FreshSettings();
+            CamAPI.CreateSheet(Rect(0, 0, 500, 250), 0, "S1");
+            CamAPI.CreatePart(Rect(200, 100, 100, 50), 1, "P1");
+            drw.AddEntity(new EntityPoly(Rect(250, 50, 200, 150)));
+            Run(Command("CommandCutoff"), Dialog<CutoffForm>(f => f.DistanceEdit.Value = 5), Pick(450, 100), Key(Keys.Enter));
+            var cut = (PrepCut)All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart).Part.OperationsGet(0);
+            Poly2d lin, lout;
+            Assert.Equal(640, cut.Cutting(out lin, out lout).ToPoly().Length, 6);
+        }
+
+        [Fact]
         public void CommonCutlineOpensItsWindowAndCancelLeavesTheDrawing()
         {
             Drawing drw = NewCamDrawing();

@@ -376,6 +376,7 @@ namespace Cam2d2
             foreach (Poly2d p in sp)
             {
                 Poly2d pl = new Poly2d(p);
+                bool back = first && insheet;
                 // Only the first remaining piece is reversed when cutting in the sheet is chosen;
                 // the others keep the path direction.
                 if (first)
@@ -390,6 +391,10 @@ namespace Cam2d2
                 // coordinates first; a reversed piece gives a negative span.
                 double st = ruka.Param(pl.Start);
                 double lenp = ruka.Param(pl.End)-st;
+                // On a closed path a piece may run on over the start node, or round the whole path
+                // (its end is its start): its span is its length over the path's.
+                if (ruka.Closed)
+                    lenp = (back ? -1 : 1) * pl.Length / ruka.Length;
 
                 // All lead dimensions are zero, so only the piercing type from the dialog applies.
                 Lead ld = new Lead(VES.uid(), 0,0,0,0,0,0,0, piercing);
