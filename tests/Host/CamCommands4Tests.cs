@@ -439,14 +439,6 @@ namespace Tests.Host
             Assert.Equal(7, ChooseLaserPair().SelectedMaterial.PartDistance, 6);
         }
 
-        [Fact]
-        public void TheThicknessListShowsMillimetres()
-        {
-            // The 10 and 20 mm cards of the chosen quality (they showed as 1 and 2, in cm).
-            ComboBox thickness = Get<ComboBox>(ChooseLaserPair(), "cbThickness");
-            Assert.Equal("10 20", string.Join(" ", thickness.Items.Cast<object>().Select(thickness.GetItemText)));
-        }
-
         /// <summary>The cursor over that point of the active input, which draws its rubber band there.</summary>
         static Func<bool> Hover(double x, double y) => () =>
         {

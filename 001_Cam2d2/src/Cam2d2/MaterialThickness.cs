@@ -208,13 +208,13 @@ namespace Cam2d2
 
 		/// <summary>
 		/// Display depends on the drawing that is current when this is called. Metric shows
-		/// millimetres with 2 decimals; otherwise inches with 3 decimals. The same object can
+		/// centimetres with 2 decimals; otherwise inches with 3 decimals. The same object can
 		/// therefore print differently in different drawings.
 		/// </summary>
 		public override string ToString()
 		{
 			var isMetric = CoreAPI.CurrentDrawing.Variables.UnitSystem == UnitSystem.Metric;
-			return Format.DistToString(CoreAPI.CurrentDrawing, Thickness, isMetric ? 2 : 3, true, false, isMetric ? UnitType.Millimeter : UnitType.Inch);
+			return Format.DistToString(CoreAPI.CurrentDrawing, Thickness, isMetric ? 2 : 3, true, false, isMetric ? UnitType.Centimeter : UnitType.Inch);
 		}
 
 		public double Thickness { get; set; }
