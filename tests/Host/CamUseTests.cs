@@ -95,6 +95,23 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void WithoutACutOrderTheSelectedPartGetsOneFromTheCornerOfItsSheet()
+        {
+            // As the running program is used (part, sheet, then the processing command with no cut
+            // order drawn): the cut order of the selected part is made, its zero point at the lower
+            // left corner of the sheet under it (-50, -50), and kept in the drawing.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = PartWithHole(drw);
+            CamAPI.CreateSheet(Rect(-50, -50, 500, 300), 0, "S1");
+            node.Data.Selected = true;
+            EntityCutOrder order = null;
+            Run(new Behind(() => Cam2d2.PostProcess.Utils.GetCutOrder(out order, CamAPI.Variables.Mac2)));
+            Assert.Same(node, order.Nodes.Single().PartNode);
+            Assert.Equal("-50 -50", order.ZeroPoint.x + " " + order.ZeroPoint.y);
+            Assert.Contains(order, All<EntityCutOrder>(drw));
+        }
+
+        [Fact]
         public void AWasherMadeByThePartCommandIsOnePartWithItsHole()
         {
             // Two circles round one centre (r 60 and r 50; each a closed outline of two half arcs):
