@@ -257,6 +257,25 @@ namespace Tests.Host
             Assert.Equal(new[] { 0.0, 127.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => Math.Round(n.x, 9)));
         }
 
+        /// <summary>
+        /// In an ESSI program a lone sign is a zero: "+1000+" moves 100 along x, and the arc's
+        /// trailing sign (its turning direction) leaves "+2000++1500+-" as a clockwise half circle
+        /// round (150,0). The lone signs were made "+,0", which no integer parse takes, so both
+        /// lines were dropped.
+        /// </summary>
+        [Fact]
+        public void EssiLoneSignsAreZerosSoTheMoveAndTheArcAreRead()
+        {
+            string[] lines = { "3", "4", "7", "8", "+1000+", "+2000++1500+-" };
+            var parser = (INCParser)typeof(CommandNCReader).GetMethod("DetectParser", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(new CommandNCReader(), new object[] { lines });
+            List<Arc2d> moves = parser.ParseLines(lines, false).Where(l => l.Arc != null).Select(l => l.Arc).ToList();
+
+            Assert.Equal(2, moves.Count);
+            Assert.Equal(new[] { 0.0, 0.0, 100.0, 0.0 }, new[] { moves[0].X1, moves[0].Y1, moves[0].X2, moves[0].Y2 });
+            Assert.Equal(new[] { 200.0, 0.0, 150.0, 0.0, -1.0 }, new[] { moves[1].X2, moves[1].Y2, moves[1].Center.x, moves[1].Center.y, moves[1].Bulge }.Select(v => Math.Round(v, 9)));
+        }
+
         [Fact]
         public void MalformedFilesAreRefusedAndTheImportLeavesNothingBehind()
         {

@@ -145,8 +145,8 @@ namespace DALVEREX.DORROTRA.DataExchange
 
 			for(int i=0; i<res.Count; i++)
 			{
-				// A lone sign stands for zero, so "+" becomes "+,0".
-				if(res[i].Length == 1) res[i] += ",0"; // make "+" to "+,0", "-" to "-,0"
+				// A lone sign stands for zero, so "+" becomes "+0".
+				if(res[i].Length == 1) res[i] += "0"; // make "+" to "+0", "-" to "-0"
 			}
 			return res.ToArray();
 		}
