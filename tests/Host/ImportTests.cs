@@ -257,6 +257,18 @@ namespace Tests.Host
             Assert.Equal(new[] { 0.0, 127.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => Math.Round(n.x, 9)));
         }
 
+        /// <summary>The dialect the NC reader detects for the lines.</summary>
+        static INCParser NcParser(string[] lines)
+        {
+            return (INCParser)typeof(CommandNCReader).GetMethod("DetectParser", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(new CommandNCReader(), new object[] { lines });
+        }
+
+        static List<Arc2d> Moves(INCParser parser, string[] lines)
+        {
+            return parser.ParseLines(lines, false).Where(l => l.Arc != null).Select(l => l.Arc).ToList();
+        }
+
         /// <summary>
         /// In an ESSI program a lone sign is a zero: "+1000+" moves 100 along x, and the arc's
         /// trailing sign (its turning direction) leaves "+2000++1500+-" as a clockwise half circle
@@ -267,13 +279,25 @@ namespace Tests.Host
         public void EssiLoneSignsAreZerosSoTheMoveAndTheArcAreRead()
         {
             string[] lines = { "3", "4", "7", "8", "+1000+", "+2000++1500+-" };
-            var parser = (INCParser)typeof(CommandNCReader).GetMethod("DetectParser", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(new CommandNCReader(), new object[] { lines });
-            List<Arc2d> moves = parser.ParseLines(lines, false).Where(l => l.Arc != null).Select(l => l.Arc).ToList();
+            List<Arc2d> moves = Moves(NcParser(lines), lines);
 
             Assert.Equal(2, moves.Count);
             Assert.Equal(new[] { 0.0, 0.0, 100.0, 0.0 }, new[] { moves[0].X1, moves[0].Y1, moves[0].X2, moves[0].Y2 });
             Assert.Equal(new[] { 200.0, 0.0, 150.0, 0.0, -1.0 }, new[] { moves[1].X2, moves[1].Y2, moves[1].Center.x, moves[1].Center.y, moves[1].Bulge }.Select(v => Math.Round(v, 9)));
+        }
+
+        /// <summary>
+        /// The NC reader's window parses an ESSI program again when its box is ticked: the second
+        /// parse starts absolute as the first did (the "$METR" near the end left the parser
+        /// incremental, so "+2000+0" before it became a step, to (300,0), not a move to (200,0)).
+        /// </summary>
+        [Fact]
+        public void AnEssiProgramParsedAgainStartsAbsoluteAsTheFirstTime()
+        {
+            string[] lines = { "3", "4", "7", "8", "+1000+0", "+2000+0", "$METR", "+1000+0" };
+            INCParser parser = NcParser(lines);
+            Moves(parser, lines);
+            Assert.Equal(new[] { 100.0, 200.0, 300.0 }, Moves(parser, lines).Select(a => a.X2));
         }
 
         [Fact]

@@ -70,6 +70,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 		public List<NCLine> ParseLines(string[] lines, bool incremental_arcs)
 		{
 			BurnerOn = false;
+			incrementalMode = false;
 			ToolX = 0;
 			ToolY = 0;
 			List<NCLine> NCLines = new List<NCLine>();
@@ -90,8 +91,8 @@ namespace DALVEREX.DORROTRA.DataExchange
 				}
 				else if(l == "$INCH")
 				{
-					// $INCH switches to absolute coordinates and $METR to incremental ones; the
-					// flag is not reset between parses.
+					// $INCH switches to absolute coordinates and $METR to incremental ones; each
+					// parse starts absolute.
 					incrementalMode = false;
 					NCLines.Add(new NCLine(line, 0, null, false));
 				}
