@@ -300,6 +300,20 @@ namespace Tests.Host
             Assert.Equal(new[] { 100.0, 200.0, 300.0 }, Moves(parser, lines).Select(a => a.X2));
         }
 
+        /// <summary>
+        /// An ISO program back in absolute coordinates (G90) after incremental ones leaves the
+        /// axis a block does not name where the tool is: G1 Y5 from (40,0) goes to (40,5) (the G90
+        /// block, read as incremental until its G90, cleared X, so the move went to (0,5)).
+        /// </summary>
+        [Fact]
+        public void AnIsoProgramBackInAbsoluteCoordinatesKeepsTheAxisABlockLeavesOut()
+        {
+            CommandNew.Apply();
+            string[] lines = { "G0 X30 Y0", "G91", "G1 X10", "G90", "G1 Y5" };
+            Arc2d last = Moves(NcParser(lines), lines).Last();
+            Assert.Equal(new[] { 40.0, 0.0, 40.0, 5.0 }, new[] { last.X1, last.Y1, last.X2, last.Y2 });
+        }
+
         [Fact]
         public void MalformedFilesAreRefusedAndTheImportLeavesNothingBehind()
         {

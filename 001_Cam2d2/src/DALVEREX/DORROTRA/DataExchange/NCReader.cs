@@ -447,7 +447,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 				{
 					// G0 to G3 set the move mode, which stays in force for later blocks.
 					if(value >= 0 && value <= 3) MoveMode = (int) value;
-					else if(value == 90) Incr = false;
+					else if(value == 90) { X = PhysicalX; Y = PhysicalY; Incr = false; }
 					else if(value == 91) { X = Y = 0; Incr = true; }
 					else if(value == 70) scalefactor = 25.4;
 					else if(value == 71) scalefactor = 1;
