@@ -314,6 +314,20 @@ namespace Tests.Host
             Assert.Equal(new[] { 40.0, 0.0, 40.0, 5.0 }, new[] { last.X1, last.Y1, last.X2, last.Y2 });
         }
 
+        /// <summary>
+        /// With incremental arc centres an ISO arc's I or J left out is 0, as the axes are in
+        /// incremental blocks: G3 X0 Y20 I-10 from (20,20) turns round (10,20) (the J10 of the
+        /// arc before was kept, which put the centre at (10,30)).
+        /// </summary>
+        [Fact]
+        public void AnIsoArcCentreLeftOutIsZeroWhenTheCentresAreIncremental()
+        {
+            CommandNew.Apply();
+            string[] lines = { "G0 X0 Y0", "G3 X20 Y0 I10 J0", "G3 X20 Y20 J10", "G3 X0 Y20 I-10" };
+            Point2d centre = NcParser(lines).ParseLines(lines, true).Last().Arc.Center;
+            Assert.Equal(new[] { 10.0, 20.0 }, new[] { centre.x, centre.y }.Select(v => Math.Round(v, 9)));
+        }
+
         [Fact]
         public void MalformedFilesAreRefusedAndTheImportLeavesNothingBehind()
         {

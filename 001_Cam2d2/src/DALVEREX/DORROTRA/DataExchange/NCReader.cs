@@ -423,6 +423,12 @@ namespace DALVEREX.DORROTRA.DataExchange
 				X = 0;
 				Y = 0;
 			}
+			if(Incr || IncrArc)
+			{
+				// An incremental arc centre left out of a block is 0, as an incremental axis is.
+				I = 0;
+				J = 0;
+			}
 
 			line = line.Replace(ad.ajm.fgf(), "R");
 			line = line.Replace(ad.ajm.fgh(), "R");
