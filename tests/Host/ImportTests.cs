@@ -328,6 +328,20 @@ namespace Tests.Host
             Assert.Equal(new[] { 10.0, 20.0 }, new[] { centre.x, centre.y }.Select(v => Math.Round(v, 9)));
         }
 
+        /// <summary>
+        /// A SkyMaker curve of two unequal radii runs from node to node: r1 9 and r2 8 over the
+        /// nodes (0,0) and (10,0) give an elliptic arc from (10,0) to (0,0) (its end vectors were
+        /// turned the wrong way before the ellipse was fitted through them: it began at
+        /// (10.53,0.88), off its node).
+        /// </summary>
+        [Fact]
+        public void ASkyMakerCurveOfTwoRadiiRunsFromNodeToNode()
+        {
+            var ents = Open(Write(".skm", "{nodes:[{x:0,y:0},{x:10,y:0}],elements:{lines:[],curves:[{a:0,b:1,r1:9,r2:8,w:0}]}}"));
+            Ellipse2d ell = ((EntityEllipse)ents.Single()).Ellipse;
+            Assert.Equal(new[] { 10.0, 0.0, 0.0, 0.0 }, new[] { ell.Start.x, ell.Start.y, ell.End.x, ell.End.y }.Select(v => Math.Round(v, 6)));
+        }
+
         [Fact]
         public void MalformedFilesAreRefusedAndTheImportLeavesNothingBehind()
         {

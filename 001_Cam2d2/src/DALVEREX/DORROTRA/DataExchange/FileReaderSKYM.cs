@@ -72,12 +72,13 @@ namespace DALVEREX.DORROTRA.DataExchange
 			var sh = eh - beta;
 			var v0 = p1 - org;
 			var v1 = p2 - org;
-			// rv0 and rv1 are the end vectors turned so that v0 lies on the X axis.
+			// rv0 and rv1 are the end vectors turned so that v0 lies on the X axis: rang is the
+			// clockwise turn from v0 to it (and the ellipse's rotation).
 			var rang = v0.AngleCW(Vector2d.XAxis);
 			Vector2d rv0 = new Vector2d(v0);
 			Vector2d rv1 = new Vector2d(v1);
-			rv0.Rotate(rang);
-			rv1.Rotate(rang);
+			rv0.Rotate(-rang);
+			rv1.Rotate(-rang);
 			double er2 = r2;
 			if(Math.Abs(sh)<(0.5*Math.PI))
 			{
