@@ -257,6 +257,91 @@ namespace Tests.Host
             Assert.Equal(new[] { 0.0, 127.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => Math.Round(n.x, 9)));
         }
 
+        /// <summary>The dialect the NC reader detects for the lines.</summary>
+        static INCParser NcParser(string[] lines)
+        {
+            return (INCParser)typeof(CommandNCReader).GetMethod("DetectParser", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(new CommandNCReader(), new object[] { lines });
+        }
+
+        static List<Arc2d> Moves(INCParser parser, string[] lines)
+        {
+            return parser.ParseLines(lines, false).Where(l => l.Arc != null).Select(l => l.Arc).ToList();
+        }
+
+        /// <summary>
+        /// In an ESSI program a lone sign is a zero: "+1000+" moves 100 along x, and the arc's
+        /// trailing sign (its turning direction) leaves "+2000++1500+-" as a clockwise half circle
+        /// round (150,0). The lone signs were made "+,0", which no integer parse takes, so both
+        /// lines were dropped.
+        /// </summary>
+        [Fact]
+        public void EssiLoneSignsAreZerosSoTheMoveAndTheArcAreRead()
+        {
+            string[] lines = { "3", "4", "7", "8", "+1000+", "+2000++1500+-" };
+            List<Arc2d> moves = Moves(NcParser(lines), lines);
+
+            Assert.Equal(2, moves.Count);
+            Assert.Equal(new[] { 0.0, 0.0, 100.0, 0.0 }, new[] { moves[0].X1, moves[0].Y1, moves[0].X2, moves[0].Y2 });
+            Assert.Equal(new[] { 200.0, 0.0, 150.0, 0.0, -1.0 }, new[] { moves[1].X2, moves[1].Y2, moves[1].Center.x, moves[1].Center.y, moves[1].Bulge }.Select(v => Math.Round(v, 9)));
+        }
+
+        /// <summary>
+        /// The NC reader's window parses an ESSI program again when its box is ticked: the second
+        /// parse starts absolute as the first did (the "$METR" near the end left the parser
+        /// incremental, so "+2000+0" before it became a step, to (300,0), not a move to (200,0)).
+        /// </summary>
+        [Fact]
+        public void AnEssiProgramParsedAgainStartsAbsoluteAsTheFirstTime()
+        {
+            string[] lines = { "3", "4", "7", "8", "+1000+0", "+2000+0", "$METR", "+1000+0" };
+            INCParser parser = NcParser(lines);
+            Moves(parser, lines);
+            Assert.Equal(new[] { 100.0, 200.0, 300.0 }, Moves(parser, lines).Select(a => a.X2));
+        }
+
+        /// <summary>
+        /// An ISO program back in absolute coordinates (G90) after incremental ones leaves the
+        /// axis a block does not name where the tool is: G1 Y5 from (40,0) goes to (40,5) (the G90
+        /// block, read as incremental until its G90, cleared X, so the move went to (0,5)).
+        /// </summary>
+        [Fact]
+        public void AnIsoProgramBackInAbsoluteCoordinatesKeepsTheAxisABlockLeavesOut()
+        {
+            CommandNew.Apply();
+            string[] lines = { "G0 X30 Y0", "G91", "G1 X10", "G90", "G1 Y5" };
+            Arc2d last = Moves(NcParser(lines), lines).Last();
+            Assert.Equal(new[] { 40.0, 0.0, 40.0, 5.0 }, new[] { last.X1, last.Y1, last.X2, last.Y2 });
+        }
+
+        /// <summary>
+        /// With incremental arc centres an ISO arc's I or J left out is 0, as the axes are in
+        /// incremental blocks: G3 X0 Y20 I-10 from (20,20) turns round (10,20) (the J10 of the
+        /// arc before was kept, which put the centre at (10,30)).
+        /// </summary>
+        [Fact]
+        public void AnIsoArcCentreLeftOutIsZeroWhenTheCentresAreIncremental()
+        {
+            CommandNew.Apply();
+            string[] lines = { "G0 X0 Y0", "G3 X20 Y0 I10 J0", "G3 X20 Y20 J10", "G3 X0 Y20 I-10" };
+            Point2d centre = NcParser(lines).ParseLines(lines, true).Last().Arc.Center;
+            Assert.Equal(new[] { 10.0, 20.0 }, new[] { centre.x, centre.y }.Select(v => Math.Round(v, 9)));
+        }
+
+        /// <summary>
+        /// A SkyMaker curve of two unequal radii runs from node to node: r1 9 and r2 8 over the
+        /// nodes (0,0) and (10,0) give an elliptic arc from (10,0) to (0,0) (its end vectors were
+        /// turned the wrong way before the ellipse was fitted through them: it began at
+        /// (10.53,0.88), off its node).
+        /// </summary>
+        [Fact]
+        public void ASkyMakerCurveOfTwoRadiiRunsFromNodeToNode()
+        {
+            var ents = Open(Write(".skm", "{nodes:[{x:0,y:0},{x:10,y:0}],elements:{lines:[],curves:[{a:0,b:1,r1:9,r2:8,w:0}]}}"));
+            Ellipse2d ell = ((EntityEllipse)ents.Single()).Ellipse;
+            Assert.Equal(new[] { 10.0, 0.0, 0.0, 0.0 }, new[] { ell.Start.x, ell.Start.y, ell.End.x, ell.End.y }.Select(v => Math.Round(v, 6)));
+        }
+
         [Fact]
         public void MalformedFilesAreRefusedAndTheImportLeavesNothingBehind()
         {

@@ -70,6 +70,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 		public List<NCLine> ParseLines(string[] lines, bool incremental_arcs)
 		{
 			BurnerOn = false;
+			incrementalMode = false;
 			ToolX = 0;
 			ToolY = 0;
 			List<NCLine> NCLines = new List<NCLine>();
@@ -90,8 +91,8 @@ namespace DALVEREX.DORROTRA.DataExchange
 				}
 				else if(l == "$INCH")
 				{
-					// $INCH switches to absolute coordinates and $METR to incremental ones; the
-					// flag is not reset between parses.
+					// $INCH switches to absolute coordinates and $METR to incremental ones; each
+					// parse starts absolute.
 					incrementalMode = false;
 					NCLines.Add(new NCLine(line, 0, null, false));
 				}
@@ -145,8 +146,8 @@ namespace DALVEREX.DORROTRA.DataExchange
 
 			for(int i=0; i<res.Count; i++)
 			{
-				// A lone sign stands for zero, so "+" becomes "+,0".
-				if(res[i].Length == 1) res[i] += ",0"; // make "+" to "+,0", "-" to "-,0"
+				// A lone sign stands for zero, so "+" becomes "+0".
+				if(res[i].Length == 1) res[i] += "0"; // make "+" to "+0", "-" to "-0"
 			}
 			return res.ToArray();
 		}
@@ -422,6 +423,12 @@ namespace DALVEREX.DORROTRA.DataExchange
 				X = 0;
 				Y = 0;
 			}
+			if(Incr || IncrArc)
+			{
+				// An incremental arc centre left out of a block is 0, as an incremental axis is.
+				I = 0;
+				J = 0;
+			}
 
 			line = line.Replace(ad.ajm.fgf(), "R");
 			line = line.Replace(ad.ajm.fgh(), "R");
@@ -446,7 +453,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 				{
 					// G0 to G3 set the move mode, which stays in force for later blocks.
 					if(value >= 0 && value <= 3) MoveMode = (int) value;
-					else if(value == 90) Incr = false;
+					else if(value == 90) { X = PhysicalX; Y = PhysicalY; Incr = false; }
 					else if(value == 91) { X = Y = 0; Incr = true; }
 					else if(value == 70) scalefactor = 25.4;
 					else if(value == 71) scalefactor = 1;
