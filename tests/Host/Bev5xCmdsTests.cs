@@ -141,5 +141,20 @@ namespace Tests.Host
                 Assert.Equal(0, m.BoxMin.Z, 6);
             }
         }
+
+        /// <summary>A circle offset outwards is the circle 2 larger (it came out as a point: the circle was taken for an open arc).</summary>
+        [Fact]
+        public void OffsetOfACircleKeepsItsDistance()
+        {
+            using (var frm = B.OpenEditor())
+            {
+                B.SketchXY(frm);
+                BevAPI.Viewport.Add(new Circle(0, 0, 0, 10), System.Drawing.Color.Red);
+                B.Run(frm, "Offset", B.Pick(10, 0), B.Pick(0, 0), B.Pick(0, 2), B.Pick(13, 0));
+                var c = Assert.Single(B.All<CompositeCurve>());
+                Assert.Equal(2 * Math.PI * 12, c.Length(), 0);
+                Assert.All(c.Vertices, v => Assert.Equal(12, v.DistanceTo(Point3D.Origin), 1));
+            }
+        }
     }
 }
