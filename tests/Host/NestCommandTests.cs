@@ -297,6 +297,35 @@ namespace Tests.Host
             Assert.Equal(1, sheets);
         }
 
+        // The CNS nest's result view (InputNestResult, as the nest window's Perform nest opens it;
+        // from just behind that answer, which the window's loop cannot tell from the others by its
+        // empty text): the result form nests when shown, and its OK puts the nest in the drawing.
+        [Fact]
+        public void CnsNestResultViewPutsTheNestInTheDrawingOnItsOK()
+        {
+            Drawing drw = NewCamDrawing();
+            var part = CamAPI.CreatePart(Rect(150, 0, 30, 20), 5, "P");
+            var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
+            Assembly asm = typeof(MainForm).Assembly;
+            var none = new List<LinkListNode<Entity>>();
+            object frm = System.Activator.CreateInstance(asm.GetType("NestCNSMelbelia.Form1"), new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { sheet }, none, false, false, false);
+            Invoke(frm, "Respond", LTF.PerformNest);
+            var res = (Form)System.Activator.CreateInstance(asm.GetType("NestCNSMelbelia.ResultForm"), Field(frm, "order"), Field(frm, "dictparts"), Field(frm, "dictsheets"), Field(frm, "Settings"), false);
+            var view = (EventSink)System.Activator.CreateInstance(asm.GetType("NestCNSMelbelia.InputNestResult"), res);
+            InputResult result = InputResult.None;
+            Run(new Behind(() => result = view.Activate()), () =>
+            {
+                Button ok = res.Controls.OfType<Button>().FirstOrDefault(b => b.Enabled && b.DialogResult == DialogResult.None);
+                if (!res.Visible || ok == null) return false;
+                ok.PerformClick();
+                return true;
+            });
+            Assert.Equal(InputResult.OK, result);
+            List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data }).Select(e => e.Extents).ToList();
+            Assert.Equal(5, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, sheet.Data.Extents);
+        }
+
         // The licence checks: each command behind one stops there, asks for nothing and adds
         // nothing to the drawing (Beldevan cut and process included).
         [Fact]
