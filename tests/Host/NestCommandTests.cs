@@ -276,18 +276,18 @@ namespace Tests.Host
             Assert.Equal(2, found);
         }
 
-        // CNS nest (CommandMelbelia) with nothing selected: it asks for the parts, then for the
-        // sheets, and opens the nest window on them (the picked part with its quantity, the sheet).
+        // CNS nest (CommandMelbelia) on a selected part: it asks for the sheets and opens the nest
+        // window on them (the part with its quantity, the sheet).
         [Fact]
-        public void CnsNestAsksForThePartsAndSheetsItOpensTheNestWindowOn()
+        public void CnsNestOpensTheNestWindowOnTheSelectedPartAndThePickedSheet()
         {
             NewCamDrawing();
             CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
-            CamAPI.CreatePart(Rect(150, 0, 30, 20), 5, "P");
+            CamAPI.CreatePart(Rect(150, 0, 30, 20), 5, "P").Data.Selected = true;
             CamAPI.CreatePart(Rect(200, 0, 10, 10), 2, "Q");
             string parts = null;
             int sheets = 0;
-            Run((IUserCommand)Command("NestCNSMelbelia.CommandMelbelia"), P(165, 0), K(Keys.Enter), P(50, 0), K(Keys.Enter), Window("NestCNSMelbelia.Form1", f =>
+            Run((IUserCommand)Command("NestCNSMelbelia.CommandMelbelia"), P(50, 0), K(Keys.Enter), Window("NestCNSMelbelia.Form1", f =>
             {
                 parts = string.Join(",", ((System.Collections.IDictionary)Field(f, "dictparts")).Values.Cast<NestCNSMelbelia.PartProperties>().Select(p => p.pdef.Name + p.Quantity));
                 sheets = ((System.Collections.ICollection)Field(f, "Sheets")).Count;

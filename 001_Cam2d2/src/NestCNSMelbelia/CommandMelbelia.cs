@@ -25,7 +25,7 @@ namespace NestCNSMelbelia
 
         public void Execute()
         {
-            // Stops at once when the drawing holds nothing to select, so neither picker below is
+            // Stops at once when the selection prompt is declined, so neither picker below is
             // shown.
             if (!CoreAPI.SelectionRequired(LTF.SelectNonEmpty))
                 return;

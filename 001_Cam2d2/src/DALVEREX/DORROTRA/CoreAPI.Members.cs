@@ -171,15 +171,15 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// There must be something in the current drawing to select; says the prompt when there
-        /// is nothing.
+        /// Something must be selected in the current drawing; says the prompt when nothing is.
         /// </summary>
         public static bool SelectionRequired(string prompt)
         {
             Drawing drw = CurrentDrawing;
             bool any = false;
             if (drw != null)
-                foreach (Entity ent in drw.ModelSpace.Data.Entities) { any = true; break; }
+                foreach (Entity ent in drw.ModelSpace.Data.Entities)
+                    if (ent.Selected) { any = true; break; }
             if (!any)
                 EchoLine(NotifyString(prompt));
             return any;
