@@ -378,5 +378,59 @@ namespace Tests.Host
             Assert.False(better(4, 0.5, 4, 0.9, 0.5));
             Assert.True(better(5, 0.5, 5, 0.6, 0.1));
         }
+
+        // Rectangle nest's dialog as shown: its sheet, corner and cancel buttons each take their
+        // own place (its resx was not in the sources: every control stood at the form's corner,
+        // the remove box over the buttons, so no button could be clicked).
+        [Fact]
+        public void RectangleNestDialogShowsItsButtonsApart()
+        {
+            using (var f = new RectangleNestForm(new Material2()))
+            {
+                f.Show();
+                foreach (string name in new[] { "button3", "button4", "button2" })
+                {
+                    var b = (Button)Field(f, name);
+                    Assert.Same(b, f.GetChildAtPoint(new Point(b.Left + b.Width / 2, b.Top + b.Height / 2)));
+                }
+            }
+        }
+
+        // Circle nest R11 as registered: the selected part goes to its dialog (its list entries,
+        // looked up under hidden names, were missing and the dialog threw before it opened).
+        [Fact]
+        public void CircleNestR11OpensItsDialogWithTheSelectedPart()
+        {
+            NewCamDrawing();
+            CamAPI.CreatePart(Circle(0, 0, 10), 5, "C").Data.Selected = true;
+            int listed = -1;
+            Run(Registered("DALVEREX.Nest.CommandCircleNestR11"), Window("DALVEREX.Nest.CircleNestForm", f =>
+            {
+                listed = ((System.Collections.ICollection)Field(f, "parts")).Count;
+                f.Close();
+            }));
+            Assert.Equal(1, listed);
+        }
+
+        // Nest report (the data set of CommandNestReport behind its licence check): the sheet's row
+        // takes its image and the report window opens (the image column was named apart from the
+        // one the report writes, so it threw).
+        [Fact]
+        public void NestReportOpensTheReportOfTheSheet()
+        {
+            Drawing drw = NewCamDrawing();
+            var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
+            var part = CamAPI.CreatePart(Rect(10, 10, 30, 20), 1, "P");
+            Type report = typeof(MyCircle).Assembly.GetType("DALVEREX.Nest.CommandNestReport");
+            object inv = System.Activator.CreateInstance(report.GetNestedType("SheetInv", BindingFlags.NonPublic), sheet);
+            inv.GetType().GetMethod("AddPart").Invoke(inv, new object[] { part });
+            var sheets = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(inv.GetType()));
+            sheets.Add(inv);
+            bool shown = false;
+            Run(new Behind(() => report.GetMethod("RunReportNewReport", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null,
+                new object[] { sheets, drw, new List<LinkListNode<Entity>> { part }, 1, 1, 12.0, 12.0, 600.0, 5000.0 })),
+                Window("DALVEREX.DORROTRA.Report3.Report3Form", f => { shown = true; f.Close(); }));
+            Assert.True(shown);
+        }
     }
 }

@@ -80,7 +80,7 @@ namespace DALVEREX.DORROTRA.Report3
         public const string FilterComment = "FilterComment";
         public const string HandlingCost = "HandlingCost";
         public const string HasBeenEdited = "HasBeenEdited";
-        public const string HeadImage = "HeadImage";
+        public const string HeadImage = "Image";
         public const string HourCost = "HourCost";
         public const string IdField = "IdField";
         public const string IdPart = "IdPart";
