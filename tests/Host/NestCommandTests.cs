@@ -402,6 +402,7 @@ namespace Tests.Host
         public void CircleNestR11OpensItsDialogWithTheSelectedPart()
         {
             NewCamDrawing();
+            ProgramFixture.FreshSettings(); // its settings are under a hidden (empty) id that others share
             CamAPI.CreatePart(Circle(0, 0, 10), 5, "C").Data.Selected = true;
             int listed = -1;
             Run(Registered("DALVEREX.Nest.CommandCircleNestR11"), Window("DALVEREX.Nest.CircleNestForm", f =>
