@@ -2274,13 +2274,14 @@ namespace Turtle
 
         /// <summary>
         /// The TrueType font the name gives, or null for an SHX font (a font name GDI+ doesn't
-        /// know may still give a substitute, so SHX names are looked at first).
+        /// know may still give a substitute, so SHX names are looked at first). No name (the
+        /// default state) is the basic font, Arial, as the program names it.
         /// </summary>
         private CachedFont TrueTypeFont()
         {
             if (FindSHXFont(Font) != null)
                 return null;
-            return FontUtils.FindOrCreateFont(Font);
+            return FontUtils.FindOrCreateFont(string.IsNullOrEmpty(Font) ? "Arial" : Font);
         }
 
         /// <summary>A Graphics to measure text with; disposed by the caller.</summary>

@@ -278,6 +278,26 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A dimension drawn into a picture shows its line and its text: a painter with no font set
+        /// draws text in the basic font (it drew none, and the empty text's box cut the whole
+        /// dimension line away, leaving the arrows and witness lines).
+        /// </summary>
+        [Fact]
+        public void DumpedImageShowsADimensionsLineAndText()
+        {
+            Drawing drw = DrawingWithALine();
+            var dim = new EntityDimLinear(new Point2d(0, 0), new Point2d(100, 0), new Point2d(50, 20), null, true);
+            CoreAPI.AddEntity(drw, dim);
+            using (var bmp = new ImageDumper2().CreateImage(drw, new List<Entity> { dim }, 200, 100, new Extents2d(0, 0, 100, 50), 0, System.Drawing.Color.White, false))
+            {
+                // Rows inked between the columns: the dimension line a fifth of the way along, the text in the middle.
+                Func<int, int, int> rows = (x0, x1) => Enumerable.Range(0, 100).Count(y => Enumerable.Range(x0, x1 - x0).Any(x => bmp.GetPixel(x, y).B < 128));
+                Assert.InRange(rows(20, 21), 1, 3);
+                Assert.InRange(rows(80, 120), 5, 12);
+            }
+        }
+
+        /// <summary>
         /// A template renamed to a name typed with spaces around it takes the name as checked,
         /// without them (the new file was named before the check trimmed it: " b .tpl").
         /// </summary>
