@@ -1217,9 +1217,34 @@ namespace Turtle
         #region Pictures
         public abstract void DrawPicture(Picture p, double x, double y);
 
-        /// <summary>Draws the picture into the box its corners are transformed to (scaled with the view).</summary>
+        /// <summary>
+        /// Draws the picture into the box its corners are transformed to (scaled with the view); a
+        /// turned or mirrored picture pixel by pixel, each taking the picture pixel it falls on.
+        /// </summary>
         public virtual void DrawPictureT(Picture p, double x, double y)
         {
+            Transform2 t = Transform;
+            if (t.ay != 0 || t.bx != 0 || t.ax < 0 || t.by < 0)
+            {
+                SoftPicture sp = p.ToSoftPicture();
+                Rectangle2 box = new Rectangle2();
+                foreach (double[] c in new[] { new[] { x, y }, new[] { x + p.Width, y }, new[] { x, y + p.Height }, new[] { x + p.Width, y + p.Height } })
+                {
+                    double cx, cy;
+                    t.Apply(c[0], c[1], out cx, out cy, true);
+                    box.Append(cx, cy);
+                }
+                Rectangle2i clip = Clip;
+                for (int j = (int)Math.Max(clip.YMin, Math.Floor(box.YMin)); j < Math.Min(clip.YMax, box.YMax); j++)
+                    for (int i = (int)Math.Max(clip.XMin, Math.Floor(box.XMin)); i < Math.Min(clip.XMax, box.XMax); i++)
+                    {
+                        double u, v;
+                        t.ApplyInverse(i + 0.5, j + 0.5, out u, out v, true);
+                        if (u >= x && v >= y && u < x + p.Width && v < y + p.Height)
+                            SetPixel(i, j, sp.GetPixel((int)(u - x), (int)(v - y)));
+                    }
+                return;
+            }
             double x2, y2;
             Transform.Apply(x + p.Width, y + p.Height, out x2, out y2, true);
             Transform.Apply(x, y, out x, out y, true);
@@ -1318,6 +1343,7 @@ namespace Turtle
         public override void DrawText(string txt, double x, double y, double size, double angle, TextAlign align) { a.DrawText(txt, x, y, size, angle, align); b.DrawText(txt, x, y, size, angle, align); }
         public override void DrawTextT(string txt, double x, double y, double size, double angle, TextAlign align) { a.DrawTextT(txt, x, y, size, angle, align); b.DrawTextT(txt, x, y, size, angle, align); }
         public override void DrawPicture(Picture p, double x, double y) { a.DrawPicture(p, x, y); b.DrawPicture(p, x, y); }
+        public override void DrawPictureT(Picture p, double x, double y) { a.DrawPictureT(p, x, y); b.DrawPictureT(p, x, y); }
         public override void Blit(Picture p, int dx, int dy, int dw, int dh, int sx, int sy, int sw, int sh) { a.Blit(p, dx, dy, dw, dh, sx, sy, sw, sh); b.Blit(p, dx, dy, dw, dh, sx, sy, sw, sh); }
         public override Picture CreatePictureFromSize(int width, int height) { return a.CreatePictureFromSize(width, height); }
         public override Picture CreatePictureFromStream(Stream str) { return a.CreatePictureFromStream(str); }
@@ -1856,6 +1882,27 @@ namespace Turtle
             Blit(p, (int)x, (int)y, p.Width, p.Height, 0, 0, p.Width, p.Height);
         }
 
+        /// <summary>The picture at (x,y), one unit per picture pixel, through the transform (turned, mirrored).</summary>
+        public override void DrawPictureT(Picture p, double x, double y)
+        {
+            PictureGDIPlus gp = p as PictureGDIPlus ?? new PictureGDIPlus(p.ToSoftPicture());
+            // The image's upper left, upper right and lower left corners, on the flipped rows.
+            PointF[] pts = new PointF[3];
+            double[] c = { x, y + p.Height, x + p.Width, y + p.Height, x, y };
+            for (int i = 0; i < 3; i++)
+            {
+                double px, py;
+                Transform.Apply(c[2 * i], c[2 * i + 1], out px, out py, true);
+                pts[i] = new PointF((float)px, (float)(Height - py));
+            }
+            GraphicsState st = gfx.Save();
+            gfx.ResetTransform();
+            gfx.DrawImage(gp.Image, pts);
+            gfx.Restore(st);
+            if (gp != p)
+                gp.Dispose();
+        }
+
         public override void Blit(Picture p, int dst_x, int dst_y, int dst_w, int dst_h, int src_x, int src_y, int src_w, int src_h)
         {
             PictureGDIPlus gp = p as PictureGDIPlus ?? new PictureGDIPlus(p.ToSoftPicture());
@@ -2166,6 +2213,15 @@ namespace Turtle
             PDFObjectImage img = new PDFObjectImage(this, p);
             page.AddResource(img);
             Emit("q " + p.Width + " 0 0 " + p.Height + " " + RTOS(x) + " " + RTOS(y) + " cm /" + img.ResourceName + " Do Q");
+        }
+
+        /// <summary>The picture at (x,y), one unit per picture pixel, through the transform (turned, mirrored).</summary>
+        public override void DrawPictureT(Picture p, double x, double y)
+        {
+            PDFObjectImage img = new PDFObjectImage(this, p);
+            page.AddResource(img);
+            Transform2 t = Transform2.Stretch(p.Width, p.Height) * Transform2.Translate(x, y) * Transform;
+            Emit("q " + RTOS(t.ax) + " " + RTOS(t.ay) + " " + RTOS(t.bx) + " " + RTOS(t.by) + " " + RTOS(t.tx) + " " + RTOS(t.ty) + " cm /" + img.ResourceName + " Do Q");
         }
 
         /// <summary>The source box of p scaled onto the destination box.</summary>

@@ -298,6 +298,32 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A picture turned a quarter turn stands turned in the dumped image (GDI+) and on the
+        /// screen's software painter: red, blue left to right, turned, is red below blue
+        /// (both drew the picture unturned, squeezed into the box of its turned corners).
+        /// </summary>
+        [Fact]
+        public void DumpedImageShowsATurnedPictureTurned()
+        {
+            Drawing drw = DrawingWithALine();
+            var bmp = new System.Drawing.Bitmap(20, 10);
+            for (int i = 0; i < 200; i++)
+                bmp.SetPixel(i % 20, i / 20, i % 20 < 10 ? System.Drawing.Color.Red : System.Drawing.Color.Blue);
+            var ents = new List<Entity> { new EntityImage(bmp, 0, 0, Math.PI / 2, 1, 1) }; // x -10..0, y 0..20
+            var area = new Extents2d(-10, 0, 0, 20);
+            using (var dump = new ImageDumper2().CreateImage(drw, ents, 100, 200, area, 0, System.Drawing.Color.White, false))
+                foreach (int x in new[] { 25, 75 })
+                {
+                    Assert.True(dump.GetPixel(x, 150).R > 200 && dump.GetPixel(x, 150).B < 50);  // rows top down
+                    Assert.True(dump.GetPixel(x, 50).B > 200 && dump.GetPixel(x, 50).R < 50);
+                }
+            var pic = new global::Turtle.PictureWinRGB(100, 200);
+            using (var p = new global::Turtle.PainterWinRGB(pic))
+                new ImageDumper2().CreateImage(drw, p, ents, area, 0, System.Drawing.Color.White, false);
+            Assert.Equal(new[] { 0xFF0000, 0xFF0000, 0x0000FF, 0x0000FF }, new[] { pic.GetPixel(25, 50), pic.GetPixel(75, 50), pic.GetPixel(25, 150), pic.GetPixel(75, 150) });
+        }
+
+        /// <summary>
         /// A template renamed to a name typed with spaces around it takes the name as checked,
         /// without them (the new file was named before the check trimmed it: " b .tpl").
         /// </summary>
