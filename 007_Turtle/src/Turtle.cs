@@ -1799,9 +1799,10 @@ namespace Turtle
             return bitmap.GetPixel(x, Height - 1 - y).ToArgb() & 0xFFFFFF;
         }
 
+        /// <summary>The colour everywhere; -1 clears to transparent (as the image dumper asks for it).</summary>
         public override void Clear(int rgb)
         {
-            gfx.Clear(System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb));
+            gfx.Clear(rgb == -1 ? System.Drawing.Color.Transparent : System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb));
         }
 
         /// <summary>A pen of the current colour, width and dashes (GDI+ scales dashes by the width).</summary>

@@ -324,6 +324,21 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A thumbnail (a transparent image of the entities) is transparent around them: the image
+        /// painter cleared to opaque white for the transparent colour the dumper asks with.
+        /// </summary>
+        [Fact]
+        public void DumpedThumbnailIsTransparentAroundTheEntities()
+        {
+            DrawingWithALine();
+            using (var bmp = new ImageDumper2().CreateImage(new List<Entity> { new EntityCircle(0, 0, 5) }, 40, 40))
+            {
+                Assert.Equal(0, bmp.GetPixel(1, 1).A);
+                Assert.NotEqual(0, bmp.GetPixel(20, 1).A);  // the circle's top
+            }
+        }
+
+        /// <summary>
         /// A template renamed to a name typed with spaces around it takes the name as checked,
         /// without them (the new file was named before the check trimmed it: " b .tpl").
         /// </summary>
