@@ -1217,9 +1217,34 @@ namespace Turtle
         #region Pictures
         public abstract void DrawPicture(Picture p, double x, double y);
 
-        /// <summary>Draws the picture into the box its corners are transformed to (scaled with the view).</summary>
+        /// <summary>
+        /// Draws the picture into the box its corners are transformed to (scaled with the view); a
+        /// turned or mirrored picture pixel by pixel, each taking the picture pixel it falls on.
+        /// </summary>
         public virtual void DrawPictureT(Picture p, double x, double y)
         {
+            Transform2 t = Transform;
+            if (t.ay != 0 || t.bx != 0 || t.ax < 0 || t.by < 0)
+            {
+                SoftPicture sp = p.ToSoftPicture();
+                Rectangle2 box = new Rectangle2();
+                foreach (double[] c in new[] { new[] { x, y }, new[] { x + p.Width, y }, new[] { x, y + p.Height }, new[] { x + p.Width, y + p.Height } })
+                {
+                    double cx, cy;
+                    t.Apply(c[0], c[1], out cx, out cy, true);
+                    box.Append(cx, cy);
+                }
+                Rectangle2i clip = Clip;
+                for (int j = (int)Math.Max(clip.YMin, Math.Floor(box.YMin)); j < Math.Min(clip.YMax, box.YMax); j++)
+                    for (int i = (int)Math.Max(clip.XMin, Math.Floor(box.XMin)); i < Math.Min(clip.XMax, box.XMax); i++)
+                    {
+                        double u, v;
+                        t.ApplyInverse(i + 0.5, j + 0.5, out u, out v, true);
+                        if (u >= x && v >= y && u < x + p.Width && v < y + p.Height)
+                            SetPixel(i, j, sp.GetPixel((int)(u - x), (int)(v - y)));
+                    }
+                return;
+            }
             double x2, y2;
             Transform.Apply(x + p.Width, y + p.Height, out x2, out y2, true);
             Transform.Apply(x, y, out x, out y, true);
@@ -1318,6 +1343,7 @@ namespace Turtle
         public override void DrawText(string txt, double x, double y, double size, double angle, TextAlign align) { a.DrawText(txt, x, y, size, angle, align); b.DrawText(txt, x, y, size, angle, align); }
         public override void DrawTextT(string txt, double x, double y, double size, double angle, TextAlign align) { a.DrawTextT(txt, x, y, size, angle, align); b.DrawTextT(txt, x, y, size, angle, align); }
         public override void DrawPicture(Picture p, double x, double y) { a.DrawPicture(p, x, y); b.DrawPicture(p, x, y); }
+        public override void DrawPictureT(Picture p, double x, double y) { a.DrawPictureT(p, x, y); b.DrawPictureT(p, x, y); }
         public override void Blit(Picture p, int dx, int dy, int dw, int dh, int sx, int sy, int sw, int sh) { a.Blit(p, dx, dy, dw, dh, sx, sy, sw, sh); b.Blit(p, dx, dy, dw, dh, sx, sy, sw, sh); }
         public override Picture CreatePictureFromSize(int width, int height) { return a.CreatePictureFromSize(width, height); }
         public override Picture CreatePictureFromStream(Stream str) { return a.CreatePictureFromStream(str); }
@@ -1773,9 +1799,10 @@ namespace Turtle
             return bitmap.GetPixel(x, Height - 1 - y).ToArgb() & 0xFFFFFF;
         }
 
+        /// <summary>The colour everywhere; -1 clears to transparent (as the image dumper asks for it).</summary>
         public override void Clear(int rgb)
         {
-            gfx.Clear(System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb));
+            gfx.Clear(rgb == -1 ? System.Drawing.Color.Transparent : System.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb));
         }
 
         /// <summary>A pen of the current colour, width and dashes (GDI+ scales dashes by the width).</summary>
@@ -1854,6 +1881,27 @@ namespace Turtle
         public override void DrawPicture(Picture p, double x, double y)
         {
             Blit(p, (int)x, (int)y, p.Width, p.Height, 0, 0, p.Width, p.Height);
+        }
+
+        /// <summary>The picture at (x,y), one unit per picture pixel, through the transform (turned, mirrored).</summary>
+        public override void DrawPictureT(Picture p, double x, double y)
+        {
+            PictureGDIPlus gp = p as PictureGDIPlus ?? new PictureGDIPlus(p.ToSoftPicture());
+            // The image's upper left, upper right and lower left corners, on the flipped rows.
+            PointF[] pts = new PointF[3];
+            double[] c = { x, y + p.Height, x + p.Width, y + p.Height, x, y };
+            for (int i = 0; i < 3; i++)
+            {
+                double px, py;
+                Transform.Apply(c[2 * i], c[2 * i + 1], out px, out py, true);
+                pts[i] = new PointF((float)px, (float)(Height - py));
+            }
+            GraphicsState st = gfx.Save();
+            gfx.ResetTransform();
+            gfx.DrawImage(gp.Image, pts);
+            gfx.Restore(st);
+            if (gp != p)
+                gp.Dispose();
         }
 
         public override void Blit(Picture p, int dst_x, int dst_y, int dst_w, int dst_h, int src_x, int src_y, int src_w, int src_h)
@@ -2168,6 +2216,15 @@ namespace Turtle
             Emit("q " + p.Width + " 0 0 " + p.Height + " " + RTOS(x) + " " + RTOS(y) + " cm /" + img.ResourceName + " Do Q");
         }
 
+        /// <summary>The picture at (x,y), one unit per picture pixel, through the transform (turned, mirrored).</summary>
+        public override void DrawPictureT(Picture p, double x, double y)
+        {
+            PDFObjectImage img = new PDFObjectImage(this, p);
+            page.AddResource(img);
+            Transform2 t = Transform2.Stretch(p.Width, p.Height) * Transform2.Translate(x, y) * Transform;
+            Emit("q " + RTOS(t.ax) + " " + RTOS(t.ay) + " " + RTOS(t.bx) + " " + RTOS(t.by) + " " + RTOS(t.tx) + " " + RTOS(t.ty) + " cm /" + img.ResourceName + " Do Q");
+        }
+
         /// <summary>The source box of p scaled onto the destination box.</summary>
         public override void Blit(Picture p, int dst_x, int dst_y, int dst_w, int dst_h, int src_x, int src_y, int src_w, int src_h)
         {
@@ -2274,13 +2331,14 @@ namespace Turtle
 
         /// <summary>
         /// The TrueType font the name gives, or null for an SHX font (a font name GDI+ doesn't
-        /// know may still give a substitute, so SHX names are looked at first).
+        /// know may still give a substitute, so SHX names are looked at first). No name (the
+        /// default state) is the basic font, Arial, as the program names it.
         /// </summary>
         private CachedFont TrueTypeFont()
         {
             if (FindSHXFont(Font) != null)
                 return null;
-            return FontUtils.FindOrCreateFont(Font);
+            return FontUtils.FindOrCreateFont(string.IsNullOrEmpty(Font) ? "Arial" : Font);
         }
 
         /// <summary>A Graphics to measure text with; disposed by the caller.</summary>
