@@ -186,9 +186,10 @@ namespace Turtle
             int right = hspan.Right;
             int netdir = 0;
             bool changes = false;
-            // Assumes crossings come in pairs. Because RemoveRange shifts later elements down, the
-            // next pair to check lands at index x after a removal.
-            for (int x = 0; x < n; x += 2)
+            // Walks the crossings in pairs; an odd last one (a row a spike of the outline only
+            // touches) is left as it is. Because RemoveRange shifts later elements down, the next
+            // pair to check lands at index x after a removal.
+            for (int x = 0; x + 1 < n; x += 2)
             {
                 if (right >= hh[x].X && left <= hh[x + 1].X)
                 {

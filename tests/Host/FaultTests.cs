@@ -13,8 +13,9 @@ using static Tests.Host.InputDriver;
 namespace Tests.Host
 {
     /// <summary>
-    /// Faults the jobs showed, each where the job meets it: a dashed line type drawn, the app list
-    /// saved and read back, a point inside a circle made of two arcs.
+    /// Faults the jobs showed, each where the job meets it: a dashed line type drawn, an outline
+    /// filled on the display, the app list saved and read back, a point inside a circle made of two
+    /// arcs.
     /// </summary>
     [Collection("Program")]
     public class FaultTests
@@ -35,6 +36,25 @@ namespace Tests.Host
             Func<int, int> gaps = y => Enumerable.Range(0, 190).Count(x => pic.GetPixel(x, y) == 0);
             Assert.Equal(0, gaps(10));
             Assert.True(gaps(30) > 20);
+        }
+
+        [Fact]
+        public void AnOutlineWithASpikeAlongARowIsFilledOnTheDisplay()
+        {
+            // A small text's glyphs, rounded to pixels, run out and back along one row; the fill
+            // read a crossing past the row's last and threw, so the screen drew nothing after it.
+            var path = new GFXPath();
+            path.MoveTo(0, 0);
+            foreach (var pt in new[] { new[] { 8, 0 }, new[] { 8, 4 }, new[] { 4, 4 }, new[] { 8, 4 }, new[] { 8, 8 }, new[] { 0, 8 } })
+                path.LineTo(pt[0], pt[1]);
+            path.CloseSubPath();
+            var pic = new PictureWinRGB(10, 10);
+            using (var p = new PainterWinRGB(pic) { Color = 0xffffff })
+            {
+                p.Clear(0);
+                p.FillPath(path);
+            }
+            Assert.Equal(0xffffff, pic.GetPixel(2, 2));
         }
 
         [Fact]
