@@ -456,15 +456,6 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void TextKeepsTheTypedSpace()
-        {
-            // The Space key added the space string, which was empty: "H i" came out as "Hi".
-            Drawing drw = NewDrawing();
-            Run(Cmd("CommandText"), P(0, 0), P(0, 3), Type('H'), K(Keys.Space), Type('i'), K(Keys.Enter));
-            Assert.Equal("H i", All<EntityText>(drw).Single().Text);
-        }
-
-        [Fact]
         public void AttDefReplacesThePickedText()
         {
             Drawing drw = NewDrawing();

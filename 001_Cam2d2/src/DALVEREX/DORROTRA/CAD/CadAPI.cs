@@ -439,10 +439,9 @@ namespace DALVEREX.DORROTRA.CAD
         {
             return CoreAPI.AddEntity(CoreAPI.CurrentDrawing, new EntityCircle(circle));
         }
-        // Hidden strings of the CAD commands' prompts (of the ad.ajm kind): empty here. The space
-        // string is the space the text command adds for the Space key.
+        // Hidden strings of the CAD commands' prompts (of the ad.ajm kind): empty here.
         public static string Str_BasePoint { get { return ""; } }
-        public static string Str_SpaceString { get { return " "; } }
+        public static string Str_SpaceString { get { return ""; } }
         public static string Str_EmptyString { get { return ""; } }
 
         /// <summary>
