@@ -283,5 +283,28 @@ namespace Tests.Host
             Assert.Equal(5000 / 645.16, (double)ds.Tables["Parts"].Rows[0]["PartUnitArea"], 9);
             Assert.Equal(squareinch + " " + squareinch, ds.Tables["Units"].Rows[0]["PartUnitArea"] + " " + formats["Parts"]["PartUnitArea"].unit);
         }
+
+        [Fact]
+        public void ReplaceInTheRegisterGivesThePartTheChosenOrdersId()
+        {
+            // The register's Replace offers the orders of a part of the same name by their ProdID (the
+            // organizer id the chooser previews) and gives the part the one chosen: it offered and gave
+            // the order's produced count (Prod), so OK registered the part as a new order.
+            Registered(UnitSystem.Metric);
+            DBSQLite3 db = DBSQLite3.Create(CoreAPI.PathShared + @"\DORROTRA.db");
+            db.SQL("UPDATE SQLiteTable_TaldavikOrderedParts SET ProdID = OrderedID, Prod = 2");
+            int order = db.Select("SELECT * FROM SQLiteTable_TaldavikOrderedParts").Single().AsInt("ProdID");
+            var form = new RegisterForm(new List<LinkListNode<Entity>> { CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P") }, false, new Dictionary<Guid, int>(), new List<Cam2d2.EntityCutOrder>(), new List<Cam2d2.EntitySheet>());
+            string offered = null;
+            Run(new Behind(() => form.ShowDialog()), Later(Dialog<RegisterForm>(f => Click(f, "ReplaceBtn_Click"), System.Windows.Forms.DialogResult.Cancel)),
+                Dialog<RegisterReplaceForm>(f =>
+                {
+                    var list = Get<System.Windows.Forms.ListView>(f, "listView1");
+                    offered = list.Items[0].Text;
+                    list.Items[0].Selected = true;
+                    Click(f, "button1_Click");
+                }));
+            Assert.Equal(order + " " + order, offered + " " + ((Cam2d2.EntityPart)form.parts[0].Data).Part.Part.DBID);
+        }
     }
 }

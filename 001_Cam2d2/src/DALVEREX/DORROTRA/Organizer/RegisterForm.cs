@@ -534,7 +534,7 @@ namespace DALVEREX.DORROTRA.Organizer
 
             var db = DBSQLite3.Create(CoreAPI.PathShared + @"\DORROTRA.db");
             // Candidates are rows with the same part name and a nonzero ProdID. The chooser gets
-            // each row's Prod value as the id.
+            // each row's ProdID as the id.
             List<Row> res = db.Select(@"Select * from SQLiteTable_TaldavikOrderedParts Where PartName = """ + QuoteSql(ep.Part.Part.Name) + @""" AND ProdID != 0");
             if (res.Count <= 0)
             {
@@ -546,7 +546,7 @@ namespace DALVEREX.DORROTRA.Organizer
             foreach (Row row in res)
             {
                 names.Add(row.AsString("PartName"));
-                ids.Add(row.AsInt("Prod"));
+                ids.Add(row.AsInt("ProdID"));
             }
             int id = RegisterReplaceForm.RegisterReplacePart(ids, names);
             if (id >= 0)
@@ -581,7 +581,7 @@ namespace DALVEREX.DORROTRA.Organizer
                     foreach (Row row in res)
                     {
                         names.Add(row.AsString("PartName"));
-                        ids.Add(row.AsInt("Prod"));
+                        ids.Add(row.AsInt("ProdID"));
                     }
                     int id = RegisterReplaceForm.RegisterReplacePart(ids, names);
                     if (id >= 0)
@@ -611,7 +611,7 @@ namespace DALVEREX.DORROTRA.Organizer
 
         /// <summary>
         /// Runs only when a row is selected, but matches every unregistered row without asking. It
-        /// takes the Prod value of the first candidate row.
+        /// takes the ProdID of the first candidate row.
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
@@ -628,7 +628,7 @@ namespace DALVEREX.DORROTRA.Organizer
                     {
                         continue;
                     }
-                    var id = res[0].AsInt("Prod");
+                    var id = res[0].AsInt("ProdID");
                     if (id >= 0)
                     {
                         ep.Part.Part.DBID = id;
