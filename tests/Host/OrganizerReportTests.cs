@@ -306,5 +306,20 @@ namespace Tests.Host
                 }));
             Assert.Equal(order + " " + order, offered + " " + ((Cam2d2.EntityPart)form.parts[0].Data).Part.Part.DBID);
         }
+
+        [Fact]
+        public void RegisterDialogOkStoresANewOrderWithItsProducedCount()
+        {
+            // The register command's dialog with a cut order selected (produce mode): part Q, 5 ordered and 2
+            // in the order, is stored as the next registration's new order, 3 still in production.
+            Registered(UnitSystem.Metric);
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 100, 50), 5, "Q");
+            var form = new RegisterForm(new List<LinkListNode<Entity>> { node }, true, new Dictionary<Guid, int> { [((Cam2d2.EntityPart)node.Data).Part.Part.guid] = 2 },
+                new List<Cam2d2.EntityCutOrder>(), new List<Cam2d2.EntitySheet>());
+            // The part's geometry goes on as a DIG drawing, whose XML names are hidden strings (empty) here: that step throws.
+            Run(new Behind(() => form.ShowDialog()), Dialog<RegisterForm>(f => Assert.ThrowsAny<Exception>(() => Click(f, "OkBtn_Click_1"))));
+            Row row = DBSQLite3.Create(CoreAPI.PathShared + @"\DORROTRA.db").Select("SELECT * FROM SQLiteTable_TaldavikOrderedParts WHERE Partname = 'Q'").Single();
+            Assert.Equal("5 2 3 2", string.Join(" ", new[] { "Qty", "Prod", "InProd", "RegisterID" }.Select(row.AsString)));
+        }
     }
 }
