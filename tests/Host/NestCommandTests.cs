@@ -483,5 +483,29 @@ namespace Tests.Host
                 Window("DALVEREX.DORROTRA.Report3.Report3Form", f => { shown = true; f.Close(); }));
             Assert.True(shown);
         }
+
+        // Auto nest's window (NestForm, as CommandAutoNest shows it behind its licence check): the
+        // selected part listed with its quantity; Nest takes the typed distance and answers OK.
+        [Fact]
+        public void AutoNestWindowNestsTheListedPartsAtTheTypedDistance()
+        {
+            NewCamDrawing();
+            Material2 mat;
+            Machine2 mac;
+            CamAPI.GetMatMacOrDefault(out mat, out mac);
+            var part = CamAPI.CreatePart(Rect(0, 0, 30, 20), 4, "P");
+            var dialog = new NestForm(mat, mac);
+            dialog.AddPart(part.Data as EntityPart);
+            dialog.Init();
+            DialogResult res = DialogResult.None;
+            Run(new Behind(() => res = dialog.ShowDialog()), Window("DALVEREX.Nest.NestForm", f =>
+            {
+                Assert.Equal(4, dialog.nestdata.Parts[0].Quantity);
+                f.Controls.OfType<TextBox>().First().Text = "2.5";
+                f.Controls.OfType<Button>().First().PerformClick();
+            }));
+            Assert.Equal(DialogResult.OK, res);
+            Assert.Equal(2.5, dialog.nestdata.PartDistance, 6);
+        }
     }
 }
