@@ -566,9 +566,7 @@ namespace Tests.Host
             {
                 Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "M8");
                 if (form == null) return false;
-                Func<Control, IEnumerable<Control>> all = null;
-                all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
-                all(form).OfType<Button>().First(b => b.Text == LTF.OK).PerformClick();
+                AllControls(form).OfType<Button>().First(b => b.Text == LTF.OK).PerformClick();
                 return true;
             };
             Exception e = Record.Exception(() => Run(Registered("Cam2d2.PostProcess.CommandProcess3"), ok));
@@ -595,9 +593,7 @@ namespace Tests.Host
             {
                 Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "M9");
                 if (form == null) return false;
-                Func<Control, IEnumerable<Control>> all = null;
-                all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
-                List<Control> controls = all(form).ToList();
+                List<Control> controls = AllControls(form).ToList();
                 int edit = controls.FindIndex(c => c is TextBox);
                 shown = controls[edit].Text + " " + controls[edit + 1].Text;
                 controls.OfType<Button>().First(b => b.Text == LTF.OK).PerformClick();

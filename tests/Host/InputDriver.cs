@@ -33,6 +33,9 @@ namespace Tests.Host
             return drw;
         }
 
+        /// <summary>Every control inside c, at any depth, in order.</summary>
+        public static IEnumerable<Control> AllControls(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(AllControls(k)));
+
         public static Poly2d Rect(double x, double y, double w, double h) => new Extents2d(x, y, x + w, y + h).ToPoly();
 
         public static Poly2d Circle(double x, double y, double r)

@@ -82,10 +82,9 @@ namespace Tests.Host
             };
             foreach (Func<Form> make in makes)
                 using (Form form = make())
-                    Assert.All(Controls(form).OfType<ComboBox>().Where(c => c.DropDownStyle == ComboBoxStyle.DropDownList), c => Assert.DoesNotContain(null, c.Items.Cast<object>()));
+                    Assert.All(AllControls(form).OfType<ComboBox>().Where(c => c.DropDownStyle == ComboBoxStyle.DropDownList), c => Assert.DoesNotContain(null, c.Items.Cast<object>()));
         }
 
-        static System.Collections.Generic.IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(Controls(k)));
     }
 }
 
