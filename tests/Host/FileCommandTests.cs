@@ -93,6 +93,29 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ExportAsksAmongTheOtherFormatsStartingAtTheLastExtension()
+        {
+            DrawingWithALine();
+            string file = Path.Combine(dir, "export.svg"), filter = null, name = file;
+            int index = 0;
+            IFileWriter writer = null;
+            Func<bool> look = () =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
+                if (form == null) return false;
+                var dlg = (FileDialog)form.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                filter = dlg.Filter;
+                index = dlg.FilterIndex;
+                return true;
+            };
+            // As CommandExport asks behind its licence check, after an export to .svgz.
+            Run(new Behind(() => CoreAPI.SelectSaveFileName(ref name, out writer, false, false, ".svgz")), look, FileName(file));
+            Assert.Equal("SVG-files (*.SVG)|*.SVG|SVGZ-files (*.SVGZ)|*.SVGZ", filter);
+            Assert.Equal(2, index);
+            Assert.IsType<FileWriterSVG>(writer);
+        }
+
+        [Fact]
         public void CommandsBehindTheLicenceAskNothingAndWriteNothingWithoutIt()
         {
             DrawingWithALine();

@@ -364,12 +364,13 @@ namespace DALVEREX.DORROTRA
 
         /// <summary>
         /// Asks for the name to save a drawing under, starting at filename: any format a writer
-        /// handles with allformats, else only the program's own; the writer comes from the
-        /// format chosen, or from the name's extension. overwriteprompt asks before replacing a
-        /// file.
+        /// handles, the program's own only with withdig (Export offers the others), the one
+        /// whose pattern ends defaultfilter (Export's last extension, ".svg") chosen first; the
+        /// writer comes from the name's extension, or from the format chosen. overwriteprompt
+        /// asks before replacing a file.
         /// </summary>
-        public static bool SelectSaveFileName(ref string filename, out IFileWriter writer, bool allformats,
-            bool overwriteprompt, string title)
+        public static bool SelectSaveFileName(ref string filename, out IFileWriter writer, bool withdig,
+            bool overwriteprompt, string defaultfilter)
         {
             writer = null;
             using (System.Windows.Forms.SaveFileDialog dlg = new System.Windows.Forms.SaveFileDialog())
@@ -378,7 +379,7 @@ namespace DALVEREX.DORROTRA
                 List<string> filters = new List<string>();
                 foreach (DrawingFormat format in Program.MainForm.FileWriterFormats)
                 {
-                    if (!allformats && format.Type != typeof(FileWriterDIG))
+                    if (!withdig && format.Type == typeof(FileWriterDIG))
                         continue;
                     List<string> patterns = FormatExtensions(format).ConvertAll(e => "*." + e);
                     if (patterns.Count == 0)
@@ -388,8 +389,9 @@ namespace DALVEREX.DORROTRA
                 }
                 dlg.Filter = string.Join("|", filters.ToArray());
                 dlg.OverwritePrompt = overwriteprompt;
-                if (!string.IsNullOrEmpty(title))
-                    dlg.Title = title;
+                int chosen = formats.FindIndex(f => FormatExtensions(f).Exists(e => (defaultfilter ?? "").EndsWith("." + e, StringComparison.OrdinalIgnoreCase)));
+                if (chosen >= 0)
+                    dlg.FilterIndex = chosen + 1;
                 if (!string.IsNullOrEmpty(filename))
                 {
                     dlg.FileName = Path.GetFileName(filename);
