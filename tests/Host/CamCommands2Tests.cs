@@ -352,6 +352,31 @@ namespace Tests.Host
             Assert.Null(CallLisp("LISPGetMacVar", "*NoSuchName*"));
         }
 
+        /// <summary>
+        /// The tube's length window as CommandTube.Apply shows it (non-modal, behind the command's
+        /// licence check): OK closes it, and the tube takes the typed length (OK left it open).
+        /// </summary>
+        [Fact]
+        public void TubeLengthWindowClosesOnOkWithTheTypedLength()
+        {
+            NewCamDrawing();
+            var tube = new Cam2d2.Tube.EntityTube(Circle(0, 0, 50), 1000, Point2d.Origo);
+            CoreAPI.AddEntity(CoreAPI.CurrentDrawing, tube);
+            bool closed = false;
+            MethodInfo apply = typeof(Cam2d2.Tube.EntityTube).Assembly.GetType("Cam2d2.Tube.CommandTube").GetMethod("Apply");
+            Run(new Behind(() => apply.Invoke(null, new object[] { tube })), () =>
+            {
+                var f = Application.OpenForms.OfType<Cam2d2.Tube.TubeForm>().FirstOrDefault();
+                if (f == null || !f.Visible) return false;
+                AllControls(f).OfType<UniEdit>().Single().Value = 500;
+                ((Button)f.AcceptButton).PerformClick();
+                closed = !f.Visible;
+                return true;
+            });
+            Assert.True(closed);
+            Assert.Equal(500, tube.Length);
+        }
+
         [Fact]
         public void LispTubePointTakesTheDistanceAlongTheTubeThenTheAngleRoundIt()
         {

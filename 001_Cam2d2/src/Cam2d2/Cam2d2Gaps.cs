@@ -629,6 +629,10 @@ namespace Cam2d2.Tube
 		{
 			tube = t;
 			length = AddDist(LTF.Length, t.Length);
+			// Shown non-modally (InputTubeForm), where a button's dialog result alone does not
+			// close the form.
+			((System.Windows.Forms.Button)AcceptButton).Click += delegate { Close(); };
+			((System.Windows.Forms.Button)CancelButton).Click += delegate { Close(); };
 			FormClosed += delegate
 			{
 				if (DialogResult == System.Windows.Forms.DialogResult.OK)
