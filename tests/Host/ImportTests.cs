@@ -204,6 +204,20 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void EpsImportPutsTheLowerLeftCornerAtTheInsertPointAndKeepsArcnClockwise()
+        {
+            // a quarter circle clockwise about (144,72) pt from (144,144) to (216,72): its lower left corner is (144,72) pt
+            string file = Write(".eps", "newpath 144 72 72 90 0 arcn stroke\n");
+            CommandNew.Apply();
+            try { Assert.True(CoreAPI.InsertFile(file, "x", new Point2d(100, 0), false, true)); }
+            finally { File.Delete(file); }
+
+            Poly2d arc = ((EntityPoly)CoreAPI.CurrentDrawing.ModelSpace.Data.Entities.Single()).Poly;
+            Assert.Equal(new[] { 100.0, 25.4, 125.4, 0.0 }, new[] { arc[0].x, arc[0].y, arc[arc.NodeCount - 1].x, arc[arc.NodeCount - 1].y }.Select(v => Math.Round(v, 3)));
+            Assert.All(arc.Points.Take(arc.NodeCount - 1), n => Assert.True(n.Bulge < 0));
+        }
+
+        [Fact]
         public void IgesLineArcAndPolylineBecomePolysWithTheirColours()
         {
             Assert.Contains(Program.MainForm.FileReaderFormats, f => f.Type == typeof(FileReaderDALVEREX));
