@@ -426,6 +426,34 @@ namespace Tests.Host
                 lead.OutLength, lead.OutRadius, Math.Round(lead.OutAngle * 180 / Math.PI, 6), lead.Overcut));
         }
 
+        /// <summary>
+        /// The machine's sheet value script is told whether the sheet is rectangular as LISP
+        /// truth: an L-shaped sheet's mat-rectangular is nil (it was C#'s false, which LISP takes
+        /// as true, so the script priced it as a rectangle).
+        /// </summary>
+        [Fact]
+        public void SheetValueScriptSeesAnLShapedSheetAsNotRectangular()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            string dir = CoreAPI.PathShared + "SheetValues";
+            System.IO.Directory.CreateDirectory(dir);
+            string script = System.IO.Path.Combine(dir, mac.SheetValueName + ".LSP");
+            System.IO.File.WriteAllText(script, "(if mat-rectangular 1 2)");
+            try
+            {
+                var pl = new Poly2d();
+                pl.Add(0, 0); pl.Add(100, 0); pl.Add(100, 50); pl.Add(50, 50); pl.Add(50, 100); pl.Add(0, 100);
+                pl.Closed = true;
+                var sheet = (EntitySheet)CamAPI.CreateSheet(pl, 0, "L").Data;
+                Assert.Equal(2, sheet.RunSheetValueScript(CamAPI.Variables.Mat2, mac));
+            }
+            finally
+            {
+                System.IO.File.Delete(script);
+            }
+        }
+
         [Fact]
         public void LispAddCircleTakesItsSizeAsTheDiameter()
         {

@@ -98,7 +98,7 @@ namespace Cam2d2
 			L["mat-area"]=Geometry.Area * 1e-06;
 			L["mat-width"]=Extents.Width;
 			L["mat-height"]=Extents.Height;
-			L["mat-rectangular"]=IsRectangular();
+			L["mat-rectangular"]=IsRectangular() ? TypeT.T : null;
 			L["mat-name"]=Name;
 			L["mat-info"]=Info;
 			L["mat-reference"]=Reference;
