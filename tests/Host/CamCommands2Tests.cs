@@ -454,6 +454,24 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// The point sort hands each point's items after x and y back as they were given: a
+        /// symbol stays the symbol, a list the list (they were evaluated: the symbol became nil,
+        /// the list a call of A that failed).
+        /// </summary>
+        [Fact]
+        public void LispPointSortKeepsThePointsExtraItemsAsGiven()
+        {
+            NewCamDrawing();
+            using (var L = new DORROTRALispEngine())
+            {
+                L.Defun("POINTSORT", (DORROTRA.ILISP.LispSharpDelegate)Delegate.CreateDelegate(typeof(DORROTRA.ILISP.LispSharpDelegate),
+                    typeof(NCLisp2).GetMethod("LISPPointSort", BindingFlags.NonPublic | BindingFlags.Static)));
+                Assert.Equal("((3.0 0.0 (A 1)) (1.0 0.0 B))",
+                    DORROTRA.ILISP.LispEngine.Prin1String(L.DoString("(pointsort '((3 0 (a 1)) (1 0 b)) 4)", "test")));
+            }
+        }
+
         [Fact]
         public void LispAddCircleTakesItsSizeAsTheDiameter()
         {

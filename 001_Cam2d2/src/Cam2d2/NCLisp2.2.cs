@@ -316,7 +316,7 @@ namespace Cam2d2 {
 			point2d.Tag = list;
 			while (cons != null) {
 				object arg4 = null;
-				L.GetArg(ref cons, ref arg4, true);
+				L.GetArg(ref cons, ref arg4, false);
 				list.Add(arg4);
 			}
 			return point2d;
