@@ -472,6 +472,22 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// A hatch asked for no entities adds none and gives nil (it gave C#'s false, which LISP
+        /// takes as true: the script went on as if a hatch had been made).
+        /// </summary>
+        [Fact]
+        public void LispAddHatchOfNoEntitiesGivesNil()
+        {
+            NewCamDrawing();
+            using (var L = new DORROTRALispEngine())
+            {
+                L.Defun("ADDHATCH", (DORROTRA.ILISP.LispSharpDelegate)Delegate.CreateDelegate(typeof(DORROTRA.ILISP.LispSharpDelegate), L,
+                    typeof(DORROTRALispEngine).GetMethod("LISPAddHatch", BindingFlags.NonPublic | BindingFlags.Instance)));
+                Assert.Null(L.DoString("(addhatch nil)", "test"));
+            }
+        }
+
         [Fact]
         public void LispAddCircleTakesItsSizeAsTheDiameter()
         {

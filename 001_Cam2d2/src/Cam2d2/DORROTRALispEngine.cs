@@ -3668,7 +3668,7 @@ namespace Cam2d2
             }
 
             if (!found)
-                return false;
+                return null;
 
             if (pos == null)
                 pos = reg.Centroid;
