@@ -85,8 +85,9 @@ namespace DORROTRA.ILISP
                         case '"': c = '"';break;
                     }
                 }
-                // A literal newline, or a \n escape, stores "\r\n".
-                if (c == '\n') str.Append('\r');
+                // A literal newline, or a \n escape, stores "\r\n"; a CR already before it (a
+                // CR-LF line end, or \r\n) is that line end's own.
+                if (c == '\n' && (str.Length == 0 || str[str.Length - 1] != '\r')) str.Append('\r');
                 str.Append(c);
                 readpos++;
                 c = CurrentChar;

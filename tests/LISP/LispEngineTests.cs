@@ -60,6 +60,16 @@ namespace Tests.LISP
             Assert.Equal("bcd", Run("(substr \"abcdef\" 2 3)"));
         }
 
+        /// <summary>
+        /// A line end inside a string is one CR LF, from a script with CR-LF line ends too (it
+        /// read as CR CR LF, and so the NC text written from it).
+        /// </summary>
+        [Fact]
+        public void AStringsLineEndIsOneCrLfWhateverTheScriptsLineEnds()
+        {
+            Assert.Equal("%\r\nO1\r\nO2", Run("(strcat \"%\r\nO1\" \"\n\" \"O2\")"));
+        }
+
         [Fact]
         public void DottedPairTailsCountForEqualAndLastOfOneIsNil()
         {
