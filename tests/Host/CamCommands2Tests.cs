@@ -451,6 +451,68 @@ namespace Tests.Host
                 lead.OutLength, lead.OutRadius, Math.Round(lead.OutAngle * 180 / Math.PI, 6), lead.Overcut));
         }
 
+        /// <summary>
+        /// The machine's sheet value script is told whether the sheet is rectangular as LISP
+        /// truth: an L-shaped sheet's mat-rectangular is nil (it was C#'s false, which LISP takes
+        /// as true, so the script priced it as a rectangle).
+        /// </summary>
+        [Fact]
+        public void SheetValueScriptSeesAnLShapedSheetAsNotRectangular()
+        {
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            string dir = CoreAPI.PathShared + "SheetValues";
+            System.IO.Directory.CreateDirectory(dir);
+            string script = System.IO.Path.Combine(dir, mac.SheetValueName + ".LSP");
+            System.IO.File.WriteAllText(script, "(if mat-rectangular 1 2)");
+            try
+            {
+                var pl = new Poly2d();
+                pl.Add(0, 0); pl.Add(100, 0); pl.Add(100, 50); pl.Add(50, 50); pl.Add(50, 100); pl.Add(0, 100);
+                pl.Closed = true;
+                var sheet = (EntitySheet)CamAPI.CreateSheet(pl, 0, "L").Data;
+                Assert.Equal(2, sheet.RunSheetValueScript(CamAPI.Variables.Mat2, mac));
+            }
+            finally
+            {
+                System.IO.File.Delete(script);
+            }
+        }
+
+        /// <summary>
+        /// The point sort hands each point's items after x and y back as they were given: a
+        /// symbol stays the symbol, a list the list (they were evaluated: the symbol became nil,
+        /// the list a call of A that failed).
+        /// </summary>
+        [Fact]
+        public void LispPointSortKeepsThePointsExtraItemsAsGiven()
+        {
+            NewCamDrawing();
+            using (var L = new DORROTRALispEngine())
+            {
+                L.Defun("POINTSORT", (DORROTRA.ILISP.LispSharpDelegate)Delegate.CreateDelegate(typeof(DORROTRA.ILISP.LispSharpDelegate),
+                    typeof(NCLisp2).GetMethod("LISPPointSort", BindingFlags.NonPublic | BindingFlags.Static)));
+                Assert.Equal("((3.0 0.0 (A 1)) (1.0 0.0 B))",
+                    DORROTRA.ILISP.LispEngine.Prin1String(L.DoString("(pointsort '((3 0 (a 1)) (1 0 b)) 4)", "test")));
+            }
+        }
+
+        /// <summary>
+        /// A hatch asked for no entities adds none and gives nil (it gave C#'s false, which LISP
+        /// takes as true: the script went on as if a hatch had been made).
+        /// </summary>
+        [Fact]
+        public void LispAddHatchOfNoEntitiesGivesNil()
+        {
+            NewCamDrawing();
+            using (var L = new DORROTRALispEngine())
+            {
+                L.Defun("ADDHATCH", (DORROTRA.ILISP.LispSharpDelegate)Delegate.CreateDelegate(typeof(DORROTRA.ILISP.LispSharpDelegate), L,
+                    typeof(DORROTRALispEngine).GetMethod("LISPAddHatch", BindingFlags.NonPublic | BindingFlags.Instance)));
+                Assert.Null(L.DoString("(addhatch nil)", "test"));
+            }
+        }
+
         [Fact]
         public void LispAddCircleTakesItsSizeAsTheDiameter()
         {
