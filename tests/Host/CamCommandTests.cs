@@ -411,6 +411,38 @@ namespace Tests.Host
             Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
         }
 
+        static bool CloseMessageBox()
+        {
+            Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+            if (box != null) box.DialogResult = DialogResult.OK;
+            return box != null;
+        }
+
+        [Fact]
+        public void ChainCuttingJoinsTheOuterCutsAlongTheFenceOnceEach()
+        {
+            // Past its licence check: three 100 x 50 parts in a row, cut clockwise, the middle one's
+            // cut turned the other way; the fence crosses all three, the gap picked through (275, 70).
+            // The middle cut (reported) stays on its part; the chain cuts A, leaves it by its lead-out
+            // once, and goes through the pick into C's lead-in.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity>[] parts = { CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A"), CamAPI.CreatePart(Rect(150, 0, 100, 50), 1, "B"), CamAPI.CreatePart(Rect(300, 0, 100, 50), 1, "C") };
+            AutoContourCut(parts);
+            var b = (EntityPart)parts[1].Data;
+            PrepCut cw = b.Part.Operations.OfType<PrepCut>().Single();
+            b.Part = new PartInstance(b.Part.Part);
+            b.Part.OperationsAdd(new PrepCut(b.Part.Part, CuttingSource.Contour, 0, cw.Start, 1, new Lead(cw.Lead), Compensation.ToolOnRight, ""));
+            DirectDrawUtil.ZoomExtents(drw);
+            Func<Func<bool>, Func<bool>> past = step => () => !CloseMessageBox() && step();
+            Run(PastCheck("Cam2d2.CommandChainCutting"), Dialog<ChainCuttingForm>(f => { }), Later(Pick(-20, 25)), Pick(420, 25), Key(Keys.Enter), Key(Keys.Enter),
+                past(Pick(275, 70)), past(Key(Keys.Enter)), CloseMessageBox);
+            Assert.Equal("0 1 0 1", string.Join(" ", All<EntityPart>(drw).Select(e => e.Part.OperationsCount)));
+            Poly2d li, lo;
+            PrepCut chain = All<EntityPart>(drw).Single(e => e.Part.Part.VoidPart).Part.Operations.OfType<PrepCut>().Single();
+            Assert.Equal("100,50 100,0 0,0 0,50 100,50 105,55 105,60 275,70 405,57.07 401.46,53.54 400,50 400,0 300,0 300,50 400,50",
+                string.Join(" ", chain.Cutting(out li, out lo).ToPoly().Points.Select(p => Math.Round(p.x, 2) + "," + Math.Round(p.y, 2))));
+        }
+
         [Fact]
         public void LispPostProcessorWritesTheCutOfTheToolpath()
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Windows.Forms;
 using Cam2d2;
 using DALVEREX.DORROTRA;
@@ -141,6 +142,106 @@ namespace Tests.Host
             public Behind(Action run) { this.run = run; }
             public void Execute() { run(); }
             public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey) { name = unique_id = ""; }
+        }
+
+        /// <summary>
+        /// The command's own Execute run from just behind its licence check, for a command whose
+        /// work follows the check in Execute itself: its code as compiled (copied instruction by
+        /// instruction into a method of the command's class), the check (its argument, the call
+        /// to clu and the test of its answer) replaced by a jump to where the passed check goes on.
+        /// </summary>
+        public static IUserCommand PastCheck(string type)
+        {
+            Type t = typeof(MainForm).Assembly.GetType(type, true);
+            MethodInfo execute = t.GetMethod("Execute");
+            MethodBody body = execute.GetMethodBody();
+            byte[] il = body.GetILAsByteArray();
+            var codes = typeof(OpCodes).GetFields().Select(f => (OpCode)f.GetValue(null)).ToDictionary(o => (ushort)o.Value);
+            // The instructions: offset, opcode, operand (raw).
+            var ins = new List<Tuple<int, OpCode, long, int[]>>();
+            for (int at = 0; at < il.Length;)
+            {
+                int start = at;
+                ushort v = il[at++];
+                if (v == 0xFE) v = (ushort)(0xFE00 | il[at++]);
+                OpCode op = codes[v];
+                long arg = 0;
+                int[] targets = null;
+                switch (op.OperandType)
+                {
+                    case OperandType.InlineNone: break;
+                    case OperandType.ShortInlineBrTarget: arg = (sbyte)il[at]; at += 1; targets = new[] { at + (int)arg }; break;
+                    case OperandType.ShortInlineI: arg = op == OpCodes.Ldc_I4_S ? (sbyte)il[at] : il[at]; at += 1; break;
+                    case OperandType.ShortInlineVar: arg = il[at]; at += 1; break;
+                    case OperandType.InlineVar: arg = BitConverter.ToUInt16(il, at); at += 2; break;
+                    case OperandType.InlineI8:
+                    case OperandType.InlineR: arg = BitConverter.ToInt64(il, at); at += 8; break;
+                    case OperandType.InlineSwitch:
+                        int n = BitConverter.ToInt32(il, at);
+                        int end = at + 4 + 4 * n;
+                        targets = Enumerable.Range(0, n).Select(k => end + BitConverter.ToInt32(il, at + 4 + 4 * k)).ToArray();
+                        at = end;
+                        break;
+                    case OperandType.InlineBrTarget: arg = BitConverter.ToInt32(il, at); at += 4; targets = new[] { at + (int)arg }; break;
+                    default: arg = BitConverter.ToInt32(il, at); at += 4; break;
+                }
+                ins.Add(Tuple.Create(start, op, arg, targets));
+            }
+            Module module = t.Module;
+            int check = ins.FindIndex(i => i.Item2 == OpCodes.Call && module.ResolveMethod((int)i.Item3).Name == "clu");
+            int test = ins.FindIndex(check, i => i.Item2 == OpCodes.Brfalse_S || i.Item2 == OpCodes.Brfalse);
+            var dm = new DynamicMethod("Execute", typeof(void), new[] { t }, t, true);
+            ILGenerator g = dm.GetILGenerator();
+            foreach (LocalVariableInfo local in body.LocalVariables) g.DeclareLocal(local.LocalType, local.IsPinned);
+            var labels = ins.Where(i => i.Item4 != null).SelectMany(i => i.Item4).Distinct().ToDictionary(o => o, o => g.DefineLabel());
+            var clauses = body.ExceptionHandlingClauses;
+            for (int k = 0; k < ins.Count; k++)
+            {
+                var i = ins[k];
+                int at = i.Item1;
+                // The generator writes its own leave/endfinally at the block edges: after the
+                // method's own, never reached.
+                foreach (var c in clauses.Where(c => c.HandlerOffset + c.HandlerLength == at).OrderByDescending(c => c.TryOffset)) g.EndExceptionBlock();
+                foreach (var c in clauses.Where(c => c.HandlerOffset == at))
+                    if (c.Flags == ExceptionHandlingClauseOptions.Finally) g.BeginFinallyBlock();
+                    else if (c.Flags == ExceptionHandlingClauseOptions.Fault) g.BeginFaultBlock();
+                    else g.BeginCatchBlock(c.CatchType);
+                foreach (var c in clauses.Where(c => c.TryOffset == at).OrderByDescending(c => c.HandlerOffset + c.HandlerLength)) g.BeginExceptionBlock();
+                if (labels.ContainsKey(at)) g.MarkLabel(labels[at]);
+                if (k == check - 1) { g.Emit(OpCodes.Br, labels[ins[test].Item4[0]]); continue; }
+                if (k >= check && k <= test) continue;
+                OpCode op = i.Item2;
+                switch (op.OperandType)
+                {
+                    case OperandType.InlineNone: g.Emit(op); break;
+                    case OperandType.ShortInlineBrTarget:
+                    case OperandType.InlineBrTarget:
+                        // Long forms: the code is not the same length as it was.
+                        var longForm = op.OperandType == OperandType.InlineBrTarget ? op : codes.Values.First(o => o.OperandType == OperandType.InlineBrTarget && o.Name == op.Name.Replace(".s", ""));
+                        g.Emit(longForm, labels[i.Item4[0]]);
+                        break;
+                    case OperandType.InlineSwitch: g.Emit(op, i.Item4.Select(o => labels[o]).ToArray()); break;
+                    case OperandType.ShortInlineI: if (op == OpCodes.Ldc_I4_S) g.Emit(op, (sbyte)i.Item3); else g.Emit(op, (byte)i.Item3); break;
+                    case OperandType.ShortInlineVar: g.Emit(op, (byte)i.Item3); break;
+                    case OperandType.InlineVar: g.Emit(op, (short)i.Item3); break;
+                    case OperandType.InlineI: g.Emit(op, (int)i.Item3); break;
+                    case OperandType.InlineI8: g.Emit(op, i.Item3); break;
+                    case OperandType.ShortInlineR: g.Emit(op, BitConverter.ToSingle(BitConverter.GetBytes((int)i.Item3), 0)); break;
+                    case OperandType.InlineR: g.Emit(op, BitConverter.Int64BitsToDouble(i.Item3)); break;
+                    case OperandType.InlineString: g.Emit(op, module.ResolveString((int)i.Item3)); break;
+                    case OperandType.InlineField: g.Emit(op, module.ResolveField((int)i.Item3)); break;
+                    case OperandType.InlineType: g.Emit(op, module.ResolveType((int)i.Item3)); break;
+                    default:
+                        MemberInfo m = module.ResolveMember((int)i.Item3);
+                        if (m is ConstructorInfo) g.Emit(op, (ConstructorInfo)m);
+                        else if (m is MethodInfo) g.Emit(op, (MethodInfo)m);
+                        else if (m is FieldInfo) g.Emit(op, (FieldInfo)m);
+                        else g.Emit(op, (Type)m);
+                        break;
+                }
+            }
+            object command = System.Activator.CreateInstance(t, true);
+            return new Behind(() => dm.Invoke(null, new[] { command }));
         }
 
         /// <summary>

@@ -111,10 +111,11 @@ namespace Cam2d2
                                     lead.Overcut = 0.0;
                                     chainLength = prepCut.ParametricLength;
                                 }
-                                else
+                                else if (Math.Sign(prepCut.ParametricLength) == Math.Sign(chainLength))
                                 {
                                     // The previous cut's lead-out is appended first, so bridge
-                                    // points follow on from where that cut leaves its contour.
+                                    // points follow on from where that cut leaves its contour;
+                                    // only for a cut that is joined, so it is appended once.
                                     partPoly.Add(leadoutPoly);
                                     Poly2d jigpoly = partPoly.ToPoly();
                                     // Picking ends for good on Cancel; after that, later cuts are
