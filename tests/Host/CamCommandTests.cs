@@ -444,6 +444,28 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CloneCuttingGivesThePartsOtherPlacementTheSourcesCutWhereItLies()
+        {
+            // Past its licence check: part A cut, then a placement of A's definition turned a
+            // quarter round about its middle (at 250, 25) and a part of its own: A picked, a box
+            // drawn round all. The turned placement shares A's cutting and is cut where it lies.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            AutoContourCut(a);
+            drw.AddEntity(new EntityPart(((EntityPart)a.Data).Part.Part, Matrix2d.CreateRotation(Math.PI / 2, new Point2d(50, 25)) * Matrix2d.CreateTranslation(200, 0)));
+            LinkListNode<Entity> other = CamAPI.CreatePart(Rect(0, 150, 100, 50), 1, "O");
+            DirectDrawUtil.ZoomExtents(drw);
+            Run(PastCheck("Cam2d2.CommandCloneCutting"), Pick(50, 0), Later(Pick(-60, -60)), Pick(600, 300), Key(Keys.Enter));
+            EntityPart turned = All<EntityPart>(drw).Single(e => e.Extents.Left > 200);
+            Assert.Same(((EntityPart)a.Data).Part, turned.Part);
+            Poly2d li, lo;
+            Poly2d path = turned.Part.Operations.OfType<PrepCut>().Single().Cutting(out li, out lo).ToPoly();
+            path.Transform(turned.Matrix);
+            Assert.Equal("225 -25 275 75", string.Join(" ", new[] { path.Extents.Left, path.Extents.Bottom, path.Extents.Right, path.Extents.Top }.Select(v => Math.Round(v, 6))));
+            Assert.Equal(0, ((EntityPart)other.Data).Part.OperationsCount);
+        }
+
+        [Fact]
         public void LispPostProcessorWritesTheCutOfTheToolpath()
         {
             // The NC text of a part whose toolpath the contour cut made (a script made here).
