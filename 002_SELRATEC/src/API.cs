@@ -1276,7 +1276,7 @@ namespace SELRATEC
 			p.Quantity = pinfo.Quantity;
 			// Rebuilds the tool config from the mask and distance while keeping the existing
 			// direction.
-			ent.Tools = ToolConfig.CreateFromTools(pinfo.Tools, pinfo.ToolDist, ent.Tools.Dir);
+			ent.Tools = new ToolConfig(pinfo.Tools, pinfo.ToolDist, ent.Tools.Dir);
 			p.User1 = pinfo.User1;
 			p.User2 = pinfo.User2;
 			p.User3 = pinfo.User3;

@@ -105,6 +105,26 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void PartInfoOfAnAddedPartIsWrittenBackWithItsToolsKept()
+        {
+            InputDriver.NewCamDrawing();
+            var reg = new Region2d(new Poly2d[] { InputDriver.Rect(10, 20, 100, 50), InputDriver.Circle(60, 45, 10) });
+            object part = API.CreatePart(reg, "P1", 3, "Smith", new DateTime(2020, 5, 6)).Single();
+            var ent = (EntityPart)((LinkListNode<Entity>)part).Data;
+            ent.Tools = new ToolConfig(5, 300, ToolDirection.LeftToRight); // tools 1 and 3
+            PartInfo info = API.GetPartInfo(part);
+            Assert.Equal("Smith", info.Customer);
+            Assert.Equal(2, info.Contours);
+            Assert.Equal((5000 - Math.PI * 100) * 1e-6, info.Area, 6);
+            Assert.Equal(20, info.BasePoint.y, 6);
+            info.Name = "P2";
+            Assert.True(API.SetPartInfo(info));
+            Assert.Equal("P2", ent.Part.Part.Name);
+            Assert.Equal(5, ent.Tools.Mask);
+            Assert.Equal(300, ent.Tools.Distance);
+        }
+
+        [Fact]
         public void SheetDatabaseAndNestCallsRefuseWithoutALicence()
         {
             Drawing drw = NewDrawing();
