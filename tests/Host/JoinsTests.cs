@@ -116,6 +116,39 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ACalibratedCameraPictureTracesToItsShapeInPlaceAndScale()
+        {
+            // A picture 200 x 100 with a black L (its foot at the bottom), a grid of 100 x 60 mm
+            // whose corners are the pixels (20,20) to (120,80) counted from the bottom: 1 mm a pixel.
+            var bmp = new Bitmap(200, 100);
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.White);
+                g.FillRectangle(Brushes.Black, 20, 20, 20, 60);
+                g.FillRectangle(Brushes.Black, 20, 60, 80, 20);
+            }
+            var cc = new global::CaldeRo.CameraCalibration("127.0.0.1", "Bench", 2, 2, 100, 60, 0, 1000) { HaveValidPoints = true };
+            cc.MappedPoints[0, 0] = new PointF(20, 20);
+            cc.MappedPoints[1, 0] = new PointF(120, 20);
+            cc.MappedPoints[0, 1] = new PointF(20, 80);
+            cc.MappedPoints[1, 1] = new PointF(120, 80);
+            var pic = global::CaldeRo.Camera.GetCalibratedImageFromRawImage(cc, global::CaldeRo.CameraPicture.FromBitmap(bmp), 0, out double su, out double sv);
+            InputDriver.NewDrawing();
+            // Placed at the picked point as the snapshot places it (CommandICAMSnap.TakeSnapshot, behind its licence).
+            global::Turtle.Picture picture;
+            using (global::Turtle.Painter painter = CoreAPI.GFX.CreateDisplayPainter())
+                picture = painter.CreatePictureFromSoftPicture(new global::Turtle.SoftPicture(pic.Width, pic.Height, pic.Pixels));
+            DALVEREX.DORROTRA.CAD.ImageTracer.CommandImageTracer.Apply(new EntityImage(picture, 1000, 500, 0, su, sv));
+            Poly2d outline = CoreAPI.CurrentDrawing.ModelSpace.Data.Entities.Single().ToPoly();
+            Assert.Equal(2400, outline.Area, 0);
+            Assert.Equal(1000, outline.Extents.Left, 6);
+            Assert.Equal(500, outline.Extents.Bottom, 6);
+            Assert.Equal(1080, outline.Extents.Right, 6);
+            Assert.Equal(560, outline.Extents.Top, 6);
+            Assert.True(new Region2d(new Poly2d[] { outline }).Contains(new Point2d(1070, 510)));
+        }
+
+        [Fact]
         public void TheAccelerationProfileAcceleratesCruisesAndStops()
         {
             var cc = new GalilHMI.AccelerationCalculator();
