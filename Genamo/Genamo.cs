@@ -1812,6 +1812,25 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// The direction an edge leaves its start in, just under 2 pi taken as 0, so edges that
+		/// touch there sort together.
+		/// </summary>
+		static double Leaving(Arc2d a)
+		{
+			double t = a.StartTangent;
+			return t > Math.PI * 2 - 1e-9 ? t - Math.PI * 2 : t;
+		}
+
+		/// <summary>
+		/// Signed curvature: of edges leaving a node in one direction (a tangent contact), one
+		/// bending left lies counter clockwise of a straight one, one bending right clockwise.
+		/// </summary>
+		static double Bend(Arc2d a)
+		{
+			return a.Linear ? 0 : Math.Sign(a.Bulge) / a.Radius;
+		}
+
+		/// <summary>
 		/// The boundary around pick; an empty region when there is none or progress says stop.
 		/// </summary>
 		public Region2d Compute(Point2d pick, BPolyProgressDelegate progress, bool islands)
@@ -1831,6 +1850,8 @@ namespace DALVEREX.Genamo
 				if (progress != null && !progress(i))
 					return res;
 				Extents2d ei = edges[i].Extents;
+				// grown by tol: an arc that touches a line has its box a rounding off the line's
+				ei.Offset(tol);
 				for (int j = i + 1; j < edges.Count; j++)
 				{
 					if (!ei.Overlaps(edges[j].Extents))
@@ -1884,8 +1905,8 @@ namespace DALVEREX.Genamo
 					continue;
 				Arc2d r = new Arc2d(a);
 				r.Reverse();
-				HalfEdge h1 = new HalfEdge { From = u, To = v, Arc = a, Angle = a.StartTangent };
-				HalfEdge h2 = new HalfEdge { From = v, To = u, Arc = r, Angle = r.StartTangent };
+				HalfEdge h1 = new HalfEdge { From = u, To = v, Arc = a, Angle = Leaving(a) };
+				HalfEdge h2 = new HalfEdge { From = v, To = u, Arc = r, Angle = Leaving(r) };
 				h1.Twin = h2;
 				h2.Twin = h1;
 				halves.Add(h1);
@@ -1897,7 +1918,7 @@ namespace DALVEREX.Genamo
 			foreach (HalfEdge h in halves)
 				outgoing[h.From].Add(h);
 			foreach (List<HalfEdge> l in outgoing)
-				l.Sort((x, y) => x.Angle.CompareTo(y.Angle));
+				l.Sort((x, y) => Math.Abs(x.Angle - y.Angle) > 1e-9 ? x.Angle.CompareTo(y.Angle) : Bend(x.Arc).CompareTo(Bend(y.Arc)));
 
 			// walk the faces, each keeping its face on the left: at every node the next edge is
 			// the one just clockwise of the way back

@@ -174,6 +174,27 @@ namespace Tests.Host
             Assert.Empty(drw.ModelSpace.Data.Entities.ToList());
         }
 
+        /// <summary>The area of the outline round the pick, built as the boundary scan's pick loop builds it.</summary>
+        static double Scanned(Point2d pick, params Poly2d[] polys)
+        {
+            var boundary = new BoundaryPoly2d();
+            foreach (Poly2d poly in polys)
+                for (int edge = 0; edge < poly.EdgeCount; edge++)
+                    boundary.Add(poly.Arc(edge));
+            return boundary.Compute(pick, c => true, false)[0].SignedArea;
+        }
+
+        [Fact]
+        public void BoundaryScanGoesRoundACircleThatTouchesTheOutline()
+        {
+            // Behind its licence check. A circle inscribed in the square: a side and the circle leave
+            // each touch point in one direction.
+            Assert.Equal((100 - 25 * Math.PI) / 4, Scanned(new Point2d(9.5, 9.5), Square(10), Circle(5, 5, 5)), 6);
+            // Circles touching the bottom side where their arcs' boxes and directions come out a rounding off.
+            Assert.Equal(100 - Math.PI * 1.7 * 1.7, Scanned(new Point2d(1, 9), Square(10), Circle(2.9, 1.7, 1.7)), 6);
+            Assert.Equal(100 - Math.PI * 1.7 * 1.7, Scanned(new Point2d(1, 9), Square(10), Circle(4.7, 1.7, 1.7)), 6);
+        }
+
         /// <summary>
         /// Runs with the organizer on this machine's MariaDB (.ci/mariadb.sh), made current as the
         /// register and organizer commands make it, on a new CAM drawing.
