@@ -1227,5 +1227,26 @@ namespace Tests.Host
             Assert.Equal(9, parts.Count);
             Assert.All(parts, p => Assert.Equal(900, p.Area, 6));
         }
+
+        [Fact]
+        public void LabelInsertPutsTheTemplateWhereThePartIsPicked()
+        {
+            // The label window's insert with the template ABC, then a pick in the part at 30, 20:
+            // the part has that label there (the window threw before it opened: its list entry,
+            // under a hidden name, was not in its resources).
+            ProgramFixture.FreshSettings();
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            Func<bool> insert = () =>
+            {
+                LabelForm form = Application.OpenForms.OfType<LabelForm>().FirstOrDefault(f => f.Visible);
+                if (form != null) { form.textBox1.Text = "ABC"; Click(form, "button11_Click"); }
+                return form != null;
+            };
+            Func<bool> hover = Hover(30, 20);
+            Run(Command("CommandLabel"), Pick(0, 25), Key(Keys.Enter), insert, () => Program.MainForm.ActiveEventSink is InputPoint && hover(), Pick(30, 20));
+            PartLabel label = All<EntityPart>(drw).Single().Labels.Last();
+            Assert.Equal("ABC 30 20", label.LabelName + " " + label.LabelPos.x + " " + label.LabelPos.y);
+        }
     }
 }
