@@ -677,6 +677,33 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// Etch's hatch over the block's top at a stepover of 5: one zig-zag row of lines across the
+        /// top, each from one side of the block to the other.
+        /// </summary>
+        [Fact]
+        public void EtchHatchesTheTopOfTheBlockFromSideToSide()
+        {
+            using (var frm = B.OpenEditor())
+            {
+                Block();
+                List<Poly3d> rows = null;
+                B.Run(frm, "Etch", () =>
+                {
+                    EtchForm f = Application.OpenForms.OfType<EtchForm>().FirstOrDefault();
+                    if (f == null || B.Field(f, "Triangles") == null) return false;
+                    ((UniEdit)B.Field(f, "Stepover")).Value = 5;
+                    B.Click(f, "Calculate");
+                    rows = (List<Poly3d>)B.Field(f, "Rows");
+                    B.Click(f, "Close");
+                    return true;
+                });
+                Poly3d row = Assert.Single(rows);
+                Assert.Equal("0,0 10,0 10,5 0,5 0,10 10,10 10,15 0,15 0,20 10,20", string.Join(" ", Enumerable.Range(0, row.NodeCount).Select(i => Math.Round(row[i].x, 6) + "," + Math.Round(row[i].y, 6))));
+                Assert.All(Enumerable.Range(0, row.NodeCount), i => Assert.Equal(5, row[i].z, 6));
+            }
+        }
+
         /// <summary>The line runs on from its nearer end to the plane picked (the ground: the pick lies nearest the model's bottom).</summary>
         [Fact]
         public void ExtendRunsTheCurveOnToThePickedPlane()

@@ -312,5 +312,33 @@ namespace Tests.Host
             finally { ProgramFixture.FreshSettings(); }
             Assert.Equal(7, mac.ZStandOff, 6);
         }
+
+        [Fact]
+        public void SheetReportListsTheMaterialModelsAndFiltersThemByMaterialAndThickness()
+        {
+            // The models of the shared Model.MM folder but its recipe database, then those with
+            // "steel" and "10" in their name.
+            NewCamDrawing();
+            string models = Directory.CreateDirectory(CoreAPI.PathShared + "Model.MM").FullName;
+            foreach (string name in new[] { "STEEL 10", "STEEL 2", "ALU 10", "RECIPE" })
+                File.WriteAllText(Path.Combine(models, name + ".txt"), "");
+            string listed = null, filtered = null;
+            try
+            {
+                Run(new Behind(() => { using (var f = new SheetReportForm()) f.ShowDialog(); }),
+                    Shown<SheetReportForm>(f => Get<ListView>(f, "listView1").Items.Count > 0, f =>
+                    {
+                        ListView list = Get<ListView>(f, "listView1");
+                        listed = string.Join("|", list.Items.Cast<ListViewItem>().Select(i => i.Text));
+                        Get<TextBox>(f, "Material").Text = "steel";
+                        Get<TextBox>(f, "Thickness").Text = "10";
+                        Call(f, "button1_Click", null, EventArgs.Empty);
+                        filtered = string.Join("|", list.Items.Cast<ListViewItem>().Select(i => i.Text));
+                    }));
+            }
+            finally { Directory.Delete(models, true); }
+            Assert.Equal("ALU 10|STEEL 10|STEEL 2", listed);
+            Assert.Equal("STEEL 10", filtered);
+        }
     }
 }
