@@ -103,9 +103,14 @@ namespace Tests.Host
                 zip.AddEntry("dorrotra/settings/dims/d.txt", "d");
                 zip.AddDirectoryByName("dorrotra/drawings");
                 zip.AddEntry("dorrotra/REPORT.TXT", "Version: 21.0.0.1234\n");
+                // A settings file lands in the data folder itself, with nothing more to copy.
+                zip.AddEntry("isftest.dat", "settings");
                 zip.Save();
             }
-            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), FileName(file), Guppy());
+            CoreAPI.BugReportDORROTRAVersion = "";
+            // Its error message, if one comes instead of the report, is closed too.
+            Func<bool> report = Guppy(), error = () => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).Select(f => f.DialogResult = DialogResult.OK).Any();
+            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), FileName(file), () => report() || error());
             Assert.Equal(": 21.0.0.12", CoreAPI.BugReportDORROTRAVersion);
             Assert.True(File.Exists(Path.Combine(CoreAPI.PathData, "dorrotra", "settings", "dims", "d.txt")));
         }

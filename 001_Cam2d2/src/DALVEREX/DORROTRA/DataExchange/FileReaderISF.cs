@@ -105,7 +105,8 @@ namespace DALVEREX.DORROTRA.DataExchange
                 foreach (var r in settingsfiles)
                 {
                     var z = File.GetCreationTime(r);
-                    File.Copy(r, CoreAPI.PathData + Path.GetFileName(r), true);
+                    if (r != CoreAPI.PathData + Path.GetFileName(r))
+                        File.Copy(r, CoreAPI.PathData + Path.GetFileName(r), true);
                     File.SetCreationTime(CoreAPI.PathData + Path.GetFileName(r), z);
                 }
                 string txt = File.ReadAllText(CoreAPI.PathData + @"dorrotra\REPORT.TXT");
