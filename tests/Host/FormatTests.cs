@@ -73,6 +73,19 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void HpglInLowerCaseIsReadWithoutAnUnknownCommandMessage()
+        {
+            bool message = false;
+            using (var t = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                t.Tick += delegate { foreach (var f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList()) { message = true; f.DialogResult = System.Windows.Forms.DialogResult.OK; } };
+                t.Start();
+                Assert.IsType<EntityLine>(Assert.Single(Entities(Open("lower.plt", "in;sp1;pu0,0;pd4000,0;pu;"))));
+            }
+            Assert.False(message);
+        }
+
+        [Fact]
         public void HpglFullTurnWithThePenUpDrawsNoCircle()
         {
             // The pen is lifted after the line: the full turn around (0,0) draws nothing.

@@ -20,7 +20,7 @@ namespace DALVEREX.DORROTRA.DataExchange {
             List<string> list  = new List<string>();
             foreach (string at in atoms) {
                 string at0     = at.Trim();
-                if (at0.Length == 0 || at0 == CT.IN || at0.ToUpperInvariant().StartsWith(CT.NO)) continue;
+                if (at0.Length == 0 || at0.ToUpperInvariant() == CT.IN || at0.ToUpperInvariant().StartsWith(CT.NO)) continue;
                 // Two-letter mnemonics glued to their data are split off, so "PD10" becomes "PD"
                 // and "10". Runs of letters are split two at a time.
                 while (at0.Length > 2 && Char.IsLetter(at0[0])) {
