@@ -655,6 +655,23 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// Two lines are chamfered after a polyline corner in the same run, 1 from their corner
+        /// (the polyline's edge count stayed with the next first pick, so the second line was
+        /// refused as not the same polyline).
+        /// </summary>
+        [Fact]
+        public void ChamferOfTwoLinesAfterAPolylineCornerInTheSameRun()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10))));
+            Add(drw, new EntityLine(20, 0, 28, 0));
+            Add(drw, new EntityLine(30, 2, 30, 10));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-10, -20), new Point2d(40, 20)));
+            Run(Cmd("CommandChamfer"), P(-5, 15), P(-5, 16), K(Keys.Enter), P(5, 0), P(10, 5), P(24, 0), P(30, 6));
+            AssertLine(drw, 29, 0, 30, 1);
+        }
+
         [Fact]
         public void SwellAddsTheOutlineAroundTheSelection()
         {

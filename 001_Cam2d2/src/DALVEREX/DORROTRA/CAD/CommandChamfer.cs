@@ -69,6 +69,8 @@ namespace DALVEREX.DORROTRA.CAD
 				}
 				else
 				{
+					// Counted anew for each first pick: a line leaves it 0.
+					edgeCount = 0;
 					if (!(e1.Data is EntityLine))
 					{	
 						if (e1.Data is EntityPoly)
