@@ -672,6 +672,23 @@ namespace Tests.Host
             AssertLine(drw, 29, 0, 30, 1);
         }
 
+        /// <summary>
+        /// A line extended to an edge is an edge for the next pick of the run: (12,-10)-(12,-3)
+        /// reaches (0,0)-(15,0), just extended from (10,0) (the run's edges kept the erased line,
+        /// which ends short of x = 12).
+        /// </summary>
+        [Fact]
+        public void ExtendReachesALineExtendedEarlierInTheRun()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(15, -5, 15, 5));
+            Add(drw, new EntityLine(12, -10, 12, -3));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-5, -15), new Point2d(20, 10)));
+            Run(Cmd("CommandExtend"), P(8, 0), P(12, -4));
+            AssertLine(drw, 12, -10, 12, 0);
+        }
+
         [Fact]
         public void SwellAddsTheOutlineAroundTheSelection()
         {

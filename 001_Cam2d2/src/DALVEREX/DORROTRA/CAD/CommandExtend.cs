@@ -92,6 +92,10 @@ namespace DALVEREX.DORROTRA.CAD
 								LinkListNode<Entity> linkListNode3 = CoreAPI.AddEntity(drawingOrExcept, entityEllipse);
 								extendSelect.SelectedEntity.Data.CopyBasePropertiesTo(linkListNode3.Data);
 								drawingOrExcept.EraseEntity(extendSelect.SelectedEntity);
+								// The extended curve takes the erased one's place among the cutting edges, so a
+								// later pick of this run can reach it.
+								int k = list.FindIndex(c => c.First == extendSelect.SelectedEntity);
+								if (k >= 0) list[k] = new Pair<LinkListNode<Entity>, Extents2d>(linkListNode3, linkListNode3.Data.Extents);
 							}
 						}
 					}
@@ -140,6 +144,10 @@ namespace DALVEREX.DORROTRA.CAD
 							LinkListNode<Entity> linkListNode4 = CadAPI.SmartAddPoly(poly2d, 1);
 							extendSelect.SelectedEntity.Data.CopyBasePropertiesTo(linkListNode4.Data);
 							drawingOrExcept.EraseEntity(extendSelect.SelectedEntity);
+							// The extended curve takes the erased one's place among the cutting edges, so a
+							// later pick of this run can reach it.
+							int k = list.FindIndex(c => c.First == extendSelect.SelectedEntity);
+							if (k >= 0) list[k] = new Pair<LinkListNode<Entity>, Extents2d>(linkListNode4, linkListNode4.Data.Extents);
 						}
 					}
 				}
