@@ -2981,6 +2981,7 @@ namespace DALVEREX.Genamo
 
 		public Circle2d(Circle2d c) : this(c.Center, c.Radius)
 		{
+			Tag = c.Tag;
 		}
 
 		/// <summary>

@@ -507,5 +507,29 @@ namespace Tests.Host
             Assert.Equal(DialogResult.OK, res);
             Assert.Equal(2.5, dialog.nestdata.PartDistance, 6);
         }
+
+        // Circle multi nest with no circle selected: the radii read from the data set file that
+        // its file dialog opens (first line: a number, then the box's width and height), nested in
+        // that box by its genetic search until Escape (the squeaky-wheel seeds read each copied
+        // circle's placed mark, which the kernel's circle copy lost, so the command threw).
+        [Fact]
+        public void CircleMultiNestNestsTheRadiiOfTheOpenedDataSetInItsBox()
+        {
+            Drawing drw = NewCamDrawing();
+            string file = System.IO.Path.Combine(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "nestcommandtests")).FullName, "circles.txt");
+            System.IO.File.WriteAllText(file, "7 100 40\n10\n10\n10\n8\n8\n5\n5\n");
+            var before = new List<Entity>();
+            var clock = Stopwatch.StartNew();
+            RunSearch((IUserCommand)Command("DALVEREX.Nest.CommandCircleMultiNest"), K(Keys.Enter), FileName(file),
+                EscapeWhen(() => Added<EntityCircle>(drw, before).Count >= 7 || clock.ElapsedMilliseconds > 20000));
+            List<Circle2d> placed = Added<EntityCircle>(drw, before).Select(c => c.Circle).ToList();
+            Assert.Equal(new[] { 5.0, 5, 8, 8, 10, 10, 10 }, placed.Select(c => c.Radius).OrderBy(r => r));
+            for (int i = 0; i < placed.Count; i++)
+            {
+                Assert.True(new Extents2d(-1e-6, -1e-6, 100 + 1e-6, 40 + 1e-6).Contains(placed[i].Extents));
+                for (int j = 0; j < i; j++)
+                    Assert.True(placed[i].Center.Distance(placed[j].Center) >= placed[i].Radius + placed[j].Radius - 1e-6);
+            }
+        }
     }
 }
