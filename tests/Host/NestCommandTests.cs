@@ -531,5 +531,72 @@ namespace Tests.Host
                     Assert.True(placed[i].Center.Distance(placed[j].Center) >= placed[i].Radius + placed[j].Radius - 1e-6);
             }
         }
+
+        // Circle nest R11's sheets button (part distance 2 typed, both sheets boxed): the 20
+        // circles, more than one sheet holds, go over both sheets (its multi-sheet search until
+        // Escape) the distance apart, and the nested original leaves the drawing.
+        [Fact]
+        public void CircleNestR11SpreadsThePartsOverTheBoxedSheets()
+        {
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings(); // its settings are under a hidden (empty) id that others share
+            var part = CamAPI.CreatePart(Circle(-300, 0, 10), 20, "C");
+            part.Data.Selected = true;
+            List<Extents2d> sheets = new[] { 0.0, 200 }.Select(x =>
+            {
+                CamAPI.CreateSheet(Rect(x, 0, 100, 60), 0, "S");
+                return new Extents2d(x - 1e-5, -1e-5, x + 100 + 1e-5, 60 + 1e-5);
+            }).ToList();
+            var clock = Stopwatch.StartNew();
+            RunSearch(Registered("DALVEREX.Nest.CommandCircleNestR11"), Window("DALVEREX.Nest.CircleNestForm", f =>
+            {
+                ((UniEdit)Field(f, "PartDistance")).Value = 2;
+                ((Button)Field(f, "button3")).PerformClick();
+            }), Later(P(-10, -10)), P(310, 70), K(Keys.Enter),
+                EscapeWhen(() => Added<EntityPart>(drw, new[] { part.Data }).Count >= 20 || clock.ElapsedMilliseconds > 20000));
+            List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data }).Select(e => e.Extents).ToList();
+            Assert.Equal(20, placed.Count);
+            Assert.All(sheets, sheet => Assert.Contains(placed, b => sheet.Contains(b)));
+            Assert.All(placed, b => Assert.Contains(sheets, sheet => sheet.Contains(b)));
+            for (int i = 0; i < placed.Count; i++)
+                for (int j = 0; j < i; j++)
+                    Assert.True(placed[i].Center.Distance(placed[j].Center) >= 22 - 1e-6);
+            Assert.DoesNotContain(part.Data, drw.ModelSpace.Data.Entities);
+        }
+
+        // Auto nest's result window (NestResult, as CommandAutoNest opens it on the sheets picked):
+        // it nests the two parts over both sheets when shown; its stop button, then its OK, leave
+        // the best layout in the drawing.
+        [Fact]
+        public void AutoNestResultWindowLeavesItsLayoutOverBothSheets()
+        {
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings(); // its settings are under a hidden (empty) id that others share
+            var a = CamAPI.CreatePart(Rect(-500, 0, 30, 20), 6, "A");
+            var b = CamAPI.CreatePart(Rect(-400, 0, 20, 20), 6, "B");
+            var sheets = new[] { 0.0, 200 }.Select(x => CamAPI.CreateSheet(Rect(x, 0, 100, 50), 0, "S").Data as EntitySheet).ToList();
+            var nr = new NestResult();
+            nr.nestdata.PartDistance = 0;
+            nr.nestdata.AddPart(a.Data as EntityPart);
+            nr.nestdata.AddPart(b.Data as EntityPart);
+            sheets.ForEach(nr.nestdata.AddSheet);
+            Func<List<EntityPart>> placed = () => Added<EntityPart>(drw, new[] { a.Data, b.Data });
+            var clock = Stopwatch.StartNew();
+            Run(new Behind(() => new InputNonModalDialog(nr).Activate()), () =>
+            {
+                if (placed().Count < 12 && clock.ElapsedMilliseconds < 20000) return false;
+                ((Button)Field(nr, "button3")).PerformClick();
+                return true;
+            }, () =>
+            {
+                if (nr.Visible) ((Button)Field(nr, "button3")).PerformClick();
+                return true;
+            });
+            List<Extents2d> boxes = placed().Select(e => e.Extents).ToList();
+            Assert.Equal(12, boxes.Count);
+            foreach (EntitySheet sheet in sheets)
+                AssertOnSheetWithoutOverlap(boxes.Where(x => sheet.Extents.Contains(x)).ToList(), sheet.Extents);
+            Assert.All(boxes, x => Assert.Contains(sheets, sheet => sheet.Extents.Contains(x)));
+        }
     }
 }

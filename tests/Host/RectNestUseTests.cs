@@ -78,5 +78,54 @@ namespace Tests.Host
                 return form != null;
             });
         }
+
+        // R11's sheets button on both sheets boxed, the second part's rotation set off in the
+        // dialog: the 14 parts, more than one sheet holds, go over both sheets apart, and the
+        // 40 x 10 part is never turned.
+        [Fact]
+        public void R11RectangleNestSpreadsThePartsOverTheBoxedSheetsTurningOnlyThoseAllowed()
+        {
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(-500, 0, 30, 20), 8, "A"), b = CamAPI.CreatePart(Rect(-400, 0, 40, 10), 6, "B");
+            a.Data.Selected = b.Data.Selected = true;
+            List<Extents2d> sheets = new[] { 0.0, 200 }.Select(x =>
+            {
+                CamAPI.CreateSheet(Rect(x, 0, 100, 50), 0, "S");
+                return new Extents2d(x - 1e-5, -1e-5, x + 100 + 1e-5, 50 + 1e-5);
+            }).ToList();
+            Func<List<EntityPart>> placed = () => drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != a.Data && e != b.Data).ToList();
+            var clock = Stopwatch.StartNew();
+            try
+            {
+                Run(Registered("DALVEREX.Nest.CommandRectangleNestR11"), () =>
+                {
+                    Form form = Application.OpenForms.OfType<RectangleNestR11Form>().FirstOrDefault(f => f.Visible);
+                    if (form == null) return false;
+                    foreach (DataGridViewRow row in AllControls(form).OfType<DataGridView>().First().Rows)
+                        row.Selected = row.Index == 1;
+                    Get<ComboBox>(form, "Rotation").SelectedIndex = 1;
+                    Get<UniEdit>(form, "PartDistance").Value = 0;
+                    Click(form, "button3_Click");
+                    return true;
+                }, Later(Pick(-10, -10)), Pick(310, 70), Key(Keys.Enter), () =>
+                {
+                    if (placed().Count < 14 && clock.ElapsedMilliseconds < 20000) return false;
+                    Xdo("keydown Escape");
+                    return true;
+                });
+            }
+            finally { Xdo("keyup Escape"); }
+            List<EntityPart> parts = placed();
+            Assert.Equal(14, parts.Count);
+            Assert.All(parts.Where(p => p.Part.Part.Name == "B"), p => Assert.Equal(40, p.Extents.Width, 6));
+            Assert.All(parts, p => Assert.Contains(sheets, s => s.Contains(p.Extents)));
+            for (int i = 0; i < parts.Count; i++)
+                for (int j = 0; j < i; j++)
+                {
+                    Extents2d p = parts[i].Extents, o = parts[j].Extents;
+                    Assert.False(p.Left < o.Right - 1e-6 && o.Left < p.Right - 1e-6 && p.Bottom < o.Top - 1e-6 && o.Bottom < p.Top - 1e-6);
+                }
+        }
     }
 }
