@@ -9092,7 +9092,12 @@ namespace DALVEREX.Genamo
 			List<double> ts = new List<double>();
 			foreach (Point2d p in pts)
 				ts.Add(Param(p));
-			return Split(ts);
+			List<Poly2d> res = Split(ts);
+			// points that all coincide on a closed polygon: the piece from one to the next runs once
+			// round, the loop from them, and so does the piece back
+			if (Closed && res.Count == 1 && pts.Length > 1)
+				res.Add(new Poly2d(res[0]));
+			return res;
 		}
 
 		/// <summary>

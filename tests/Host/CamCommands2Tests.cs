@@ -635,5 +635,57 @@ namespace Tests.Host
             Run(Command("Cam2d2.Etsning"), Number("50").Concat(Number("200")).Concat(Number("48")).Concat(new[] { Pick(50, 0) }).ToArray());
             Assert.Single(Entities(drw));
         }
+
+        /// <summary>The cursor over that point of the active input, which marks what it would pick there.</summary>
+        static Func<bool> Hover(double x, double y) => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot" || sink.GetType().Name == "InputRuled") return false;
+            sink.TriggerTempGraphics(new XORDrawer(new global::Turtle.PainterExtentsRecorder()) { TrackingPoint = new Point2d(x, y) });
+            return true;
+        };
+
+        /// <summary>
+        /// The ruled bevel window of the part, as CommandRuledBevel shows it behind its licence
+        /// check, given the steps; then Escape closes it.
+        /// </summary>
+        static RuledBevel RuledBevelOf(LinkListNode<Entity> part, params Func<bool>[] steps)
+        {
+            Run(new Behind(() =>
+            {
+                using (var f = new RuledBevelForm(part))
+                {
+                    var input = (EventSink)System.Activator.CreateInstance(typeof(RuledBevelForm).Assembly.GetType("Cam2d2.InputRuled"), BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance, null, new object[] { f }, null);
+                    while (input.Activate() == InputResult.OK && Get<CutBevelFormAction>(f, "Action") != CutBevelFormAction.Closing) ;
+                }
+            }), steps);
+            RuledBevel rb = ((EntityPart)part.Data).Part.Part.RuledBevels.Single();
+            rb.Calculate(10, 0.01);
+            return rb;
+        }
+
+        static Func<bool> Pressed(string button) => () =>
+        {
+            RuledBevelForm form = Application.OpenForms.OfType<RuledBevelForm>().FirstOrDefault(f => f.Visible);
+            if (form != null) Click(form, button);
+            return form != null;
+        };
+
+        [Fact]
+        public void RuledBevelJoinsTheClosedOutlinesOnceRoundFromTheirConnection()
+        {
+            // The part's 100 x 50 outline on top, one 5 larger round it below (10 down), joined at
+            // 50,0 - 50,-5 and closed there (Enter), each the side by the right edge: once round,
+            // 26.6 degrees along the edges, 35.3 at the corners. Split at the one point, the top
+            // came back in one piece and choosing its side threw.
+            NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            LinkListNode<Entity> part = Part(Rect(0, 0, 100, 50));
+            Add(CoreAPI.CurrentDrawing, new EntityPoly(Rect(-5, -5, 110, 60)));
+            RuledBevel rb = RuledBevelOf(part, Later(Pressed("button13_Click")), Hover(50, 0), Pick(50, 0), Hover(50, -5), Pick(50, -5),
+                Pick(50, 0), Pick(50, -5), Key(Keys.Enter), Key(Keys.Enter), Hover(100, 25), Pick(100, 25), Hover(105, 25), Pick(105, 25));
+            Assert.Equal(300, rb.p1.Length, 6);
+            Assert.Equal("26.6 35.3", Math.Round(rb.mina * 180 / Math.PI, 1) + " " + Math.Round(rb.maxa * 180 / Math.PI, 1));
+        }
     }
 }
