@@ -10400,6 +10400,20 @@ namespace DALVEREX.Genamo
 					foreach (PolyPoint2d m in tagged)
 						if (n.Tag == null && n.Distance(m) < 1e-6)
 							n.Tag = m.Tag;
+			// the clipper rounds to Precision decimals: a node the input has keeps its exact place
+			Dictionary<(long, long), Point2d> at = new Dictionary<(long, long), Point2d>();
+			double scale = Math.Pow(10, Region2d.Precision);
+			Func<Point2d, (long, long)> key = m => ((long)Math.Round(m.x * scale, MidpointRounding.AwayFromZero), (long)Math.Round(m.y * scale, MidpointRounding.AwayFromZero));
+			foreach (Poly2d q in r)
+				foreach (PolyPoint2d m in q.Points)
+					at[key(m)] = m;
+			foreach (Poly2d p in res)
+				foreach (PolyPoint2d n in p.Points)
+					if (at.TryGetValue(key(n), out Point2d m))
+					{
+						n.x = m.x;
+						n.y = m.y;
+					}
 			return WithArcs(res, r);
 		}
 
