@@ -10419,7 +10419,15 @@ namespace DALVEREX.Genamo
 
 		public static Region2d Union(Poly2d p, bool unused1, bool unused2)
 		{
-			return Union(new Region2d(p), unused1, unused2);
+			Region2d res = Union(new Region2d(p), unused1, unused2);
+			// each outline starts at its node nearest the start of p (the clipper starts anywhere)
+			foreach (Poly2d q in res)
+			{
+				int s = p.NodeCount > 0 && q.NodeCount > 0 ? q.ClosestNode(p.Start) : 0;
+				q.Points.AddRange(q.Points.GetRange(0, s));
+				q.Points.RemoveRange(0, s);
+			}
+			return res;
 		}
 
 		/// <summary>

@@ -687,5 +687,24 @@ namespace Tests.Host
             Assert.Equal(300, rb.p1.Length, 6);
             Assert.Equal("26.6 35.3", Math.Round(rb.mina * 180 / Math.PI, 1) + " " + Math.Round(rb.maxa * 180 / Math.PI, 1));
         }
+
+        [Fact]
+        public void UniformRuledBevelStartsAtThePickedCornerAndPointsTheCornersWithinTheMostAngle()
+        {
+            // 20 degrees (30 the most) round the 100 x 50 outline, started at its corner 100,50:
+            // the bevel starts there, and its corners (within 30 degrees) are points, 27.2 degrees.
+            // The union of the bottom outline moved its nodes off by its rounding (the corner arcs
+            // no longer had the offset's radius and stayed round: 20 degrees all round) and began
+            // at another corner.
+            NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            CamAPI.Variables.Mac2.HeadMaxTilt = 45;
+            LinkListNode<Entity> part = Part(Rect(0, 0, 100, 50));
+            RuledBevel rb = RuledBevelOf(part, Later(Pressed("button1_Click")),
+                Dialog<RuledBevelAnglesForm>(f => { Get<UniEdit>(f, "uniEdit1").Value = 20; Get<UniEdit>(f, "uniEdit2").Value = 30; Click(f, "button1_Click"); }),
+                Later(Pick(50, 0)), Key(Keys.Enter), Hover(100, 50), Pick(100, 50));
+            Assert.Equal(0, rb.p1.Start.Distance(new Point2d(100, 50)), 6);
+            Assert.Equal(Math.Atan(Math.Sqrt(2) * Math.Tan(Math.PI / 9)), rb.maxa, 6);
+        }
     }
 }
