@@ -636,6 +636,25 @@ namespace Tests.Host
             Assert.Single(Entities(drw));
         }
 
+        static object Call(object o, string method, params object[] args) => o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+
+        [Fact]
+        public void QuickTiltLeansTheCutsEndForwardByTheLag()
+        {
+            // The line picked near 100,0 is cut from there, upright until 10 before its end, then
+            // leaning until the bottom (10 down) is the lag, 5, ahead at the end.
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            Add(drw, new EntityLine(0, 0, 100, 0));
+            IUserCommand tilt = Command("Cam2d2.CommandQuickTilt");
+            Run(new Behind(() => Call(tilt, "PerformSingle", Call(tilt, "CollectGeometries"), PiercingType.Direct, 10.0, 5.0, Quality.Medium, 3.0)), Pick(90, 0));
+            Poly2d lin, lout;
+            PartPoly cut = ((PrepCut)Entities(drw).OfType<EntityPart>().Single().Part.OperationsGet(0)).Cutting(out lin, out lout);
+            Func<PartPoint, string> node = n => string.Join(",", new[] { n.x, n.y, n.ToolDir.x, n.ToolDir.y, n.ToolDir.z }.Select(v => Math.Round(v, 6)));
+            Assert.Equal("100,0,0,0,-10", node(cut[0]));
+            Assert.Equal("0,0,-5,0,-10", node(cut[cut.NodeCount - 1]));
+        }
+
         /// <summary>The cursor over that point of the active input, which marks what it would pick there.</summary>
         static Func<bool> Hover(double x, double y) => () =>
         {
@@ -647,10 +666,12 @@ namespace Tests.Host
 
         /// <summary>
         /// The ruled bevel window of the part, as CommandRuledBevel shows it behind its licence
-        /// check, given the steps; then Escape closes it.
+        /// check, given the steps; then Escape closes it. It keeps its angles under hidden ids (the
+        /// shared slot): it starts from fresh settings and leaves them so.
         /// </summary>
         static RuledBevel RuledBevelOf(LinkListNode<Entity> part, params Func<bool>[] steps)
         {
+            ProgramFixture.FreshSettings();
             Run(new Behind(() =>
             {
                 using (var f = new RuledBevelForm(part))
@@ -659,6 +680,7 @@ namespace Tests.Host
                     while (input.Activate() == InputResult.OK && Get<CutBevelFormAction>(f, "Action") != CutBevelFormAction.Closing) ;
                 }
             }), steps);
+            ProgramFixture.FreshSettings();
             RuledBevel rb = ((EntityPart)part.Data).Part.Part.RuledBevels.Single();
             rb.Calculate(10, 0.01);
             return rb;
@@ -705,6 +727,29 @@ namespace Tests.Host
                 Later(Pick(50, 0)), Key(Keys.Enter), Hover(100, 50), Pick(100, 50));
             Assert.Equal(0, rb.p1.Start.Distance(new Point2d(100, 50)), 6);
             Assert.Equal(Math.Atan(Math.Sqrt(2) * Math.Tan(Math.PI / 9)), rb.maxa, 6);
+        }
+
+        [Fact]
+        public void RuledBevel3d5xOpensTheEditorWithThePickedOutlinesOnTopAndBottom()
+        {
+            // The part's outline (moved to 200,0) picked as the top, the outline round it as the
+            // bottom: the editor (as Command3D5XV2 opens it) has the top 10 up, the bottom at 0.
+            NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            ((EntityPart)Part(Rect(0, 0, 100, 50)).Data).Matrix = Matrix2d.CreateTranslation(200, 0);
+            Add(CoreAPI.CurrentDrawing, new EntityPoly(Rect(195, -5, 110, 60)));
+            IUserCommand cmd = Command("Cam2d2.CommandRuledBevel3d5x");
+            var polys = (List<Poly2d>)Call(cmd, "CollectPolys");
+            var picked = new List<Poly2d>();
+            var none = new List<global::Turtle.GFXPath>();
+            foreach (double y in new[] { 0.0, -5 })
+                Run(new Behind(() => picked.Add(polys[(int)Call(cmd, "SelectPoly", polys, 0xff, "", none, none)])), Hover(250, y), Pick(250, y));
+            ProgramFixture.FreshSettings();
+            using (var editor = new Cam2d2.Bev5xV2.B3D5XV2Form("", null, null, picked.Take(1).ToList(), picked.Skip(1).ToList()))
+            {
+                var outlines = editor.viewportLayout1.Entities.OfType<Cam2d2.Bev5xV2.EntityContour>().Select(e => e.BoxMin + " " + e.BoxMax);
+                Assert.Equal(new[] { "200, 0, 10 300, 50, 10", "195, -5, 0 305, 55, 0" }, outlines);
+            }
         }
     }
 }
