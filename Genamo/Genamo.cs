@@ -9114,7 +9114,12 @@ namespace DALVEREX.Genamo
 			List<double> ts = new List<double>();
 			foreach (Point2d p in pts)
 				ts.Add(Param(p));
-			return Split(ts);
+			List<Poly2d> res = Split(ts);
+			// points that all coincide on a closed polygon: the piece from one to the next runs once
+			// round, the loop from them, and so does the piece back
+			if (Closed && res.Count == 1 && pts.Length > 1)
+				res.Add(new Poly2d(res[0]));
+			return res;
 		}
 
 		/// <summary>
@@ -10417,12 +10422,34 @@ namespace DALVEREX.Genamo
 					foreach (PolyPoint2d m in tagged)
 						if (n.Tag == null && n.Distance(m) < 1e-6)
 							n.Tag = m.Tag;
+			// the clipper rounds to Precision decimals: a node the input has keeps its exact place
+			Dictionary<(long, long), Point2d> at = new Dictionary<(long, long), Point2d>();
+			double scale = Math.Pow(10, Region2d.Precision);
+			Func<Point2d, (long, long)> key = m => ((long)Math.Round(m.x * scale, MidpointRounding.AwayFromZero), (long)Math.Round(m.y * scale, MidpointRounding.AwayFromZero));
+			foreach (Poly2d q in r)
+				foreach (PolyPoint2d m in q.Points)
+					at[key(m)] = m;
+			foreach (Poly2d p in res)
+				foreach (PolyPoint2d n in p.Points)
+					if (at.TryGetValue(key(n), out Point2d m))
+					{
+						n.x = m.x;
+						n.y = m.y;
+					}
 			return WithArcs(res, r);
 		}
 
 		public static Region2d Union(Poly2d p, bool unused1, bool unused2)
 		{
-			return Union(new Region2d(p), unused1, unused2);
+			Region2d res = Union(new Region2d(p), unused1, unused2);
+			// each outline starts at its node nearest the start of p (the clipper starts anywhere)
+			foreach (Poly2d q in res)
+			{
+				int s = p.NodeCount > 0 && q.NodeCount > 0 ? q.ClosestNode(p.Start) : 0;
+				q.Points.AddRange(q.Points.GetRange(0, s));
+				q.Points.RemoveRange(0, s);
+			}
+			return res;
 		}
 
 		/// <summary>
