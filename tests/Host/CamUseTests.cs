@@ -339,6 +339,73 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheProcessWindowsSimulationKeepsTheTableWithinItsTravelAndHidesTheRapidsWhileItPlays()
+        {
+            // The simulation the process window asks for (CommandProcess2 behind its licence
+            // check) on a 3000 x 1500 table: dragged 100 right of and 700 below the zero point, the
+            // table goes no further right than the zero point (its bar 200 past either end); the
+            // moves then play from the zero point with the parts' rapids hidden until it closes.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 500, 300), 5, "S1");
+            var order = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { PartOf(drw, Rect(10, 10, 100, 50)) }).Data;
+            Point2d zero = order.ZeroPoint.As2dPoint();
+            var nodes = new List<SimNode> { new SimSetup(0, 0, 0, 3000, 1500, 3000, 1, 0, 0, false, 0, 10000, 0, 0, 0, 0), new SimRapid(10, 10, 0, 6000, 0, 0), new SimLine(110, 10, 0, 1000, 1000, 0, 0, 0, 0, 100) };
+            Func<ProcessAction, Func<bool>> process = action => () =>
+            {
+                ProcessForm2 f = Application.OpenForms.OfType<ProcessForm2>().FirstOrDefault(x => x.Visible);
+                if (f == null) return false;
+                f.ProcessResult = new ProcessResult("", nodes);
+                f.Action = action;
+                f.Close();
+                return true;
+            };
+            string table = null, played = null;
+            bool rapids = true;
+            Func<bool> hover = () =>
+            {
+                EventSink sink = Program.MainForm.ActiveEventSink;
+                if (sink == null || sink.GetType().Name == "InputRoot") return false;
+                var drawn = new global::Turtle.PainterExtentsRecorder();
+                sink.TriggerTempGraphics(new XORDrawer(drawn) { TrackingPoint = new Point2d(zero.x + 100, zero.y - 700) });
+                var box = drawn.RecordedExtents;
+                table = string.Join(" ", new[] { box.XMin - zero.x, box.YMin - zero.y, box.XMax - zero.x, box.YMax - zero.y }.Select(v => Math.Round(v / 10) * 10));
+                return true;
+            };
+            Func<bool> play = () =>
+            {
+                SimulateForm f = Application.OpenForms.OfType<SimulateForm>().FirstOrDefault(x => x.Visible);
+                if (f == null) return false;
+                played = string.Join(" ", Get<List<Arc2d>>(f, "moves").Select(m => (m.End.x - zero.x) + "," + (m.End.y - zero.y)));
+                rapids = EntityPart.ShowRapids;
+                f.Close();
+                return true;
+            };
+            Run(new Behind(() => new CommandProcess2().Apply(order, null, null)), process(ProcessAction.Simulate), hover, Pick(zero.x + 100, zero.y - 700), play, process(ProcessAction.None));
+            Assert.Equal("-200 -700 3200 800", table);
+            Assert.Equal("10,10 110,10", played);
+            Assert.False(rapids);
+            Assert.True(EntityPart.ShowRapids);
+        }
+
+        [Fact]
+        public void TheSimulateCommandAddsThePickedOutlineWithoutItsZeroLengthEdge()
+        {
+            // CommandSimulate behind its licence check: the rectangle picked, with its corner
+            // 100, 0 given twice, comes back once more without the repeat.
+            Drawing drw = NewCamDrawing();
+            var outline = new Poly2d();
+            foreach (var pt in new[] { new Point2d(0, 0), new Point2d(100, 0), new Point2d(100, 0), new Point2d(100, 50), new Point2d(0, 50) })
+                outline.Add(pt);
+            outline.Closed = true;
+            drw.AddEntity(new EntityPoly(outline));
+            Run(PastCheck("Cam2d2.CommandSimulate"), Pick(100, 25));
+            Poly2d added = All<EntityPoly>(drw).Last().Poly;
+            Assert.Equal(2, All<EntityPoly>(drw).Count);
+            Assert.True(added.Closed);
+            Assert.Equal("0,0 100,0 100,50 0,50", string.Join(" ", added.Points.Select(q => q.x + "," + q.y)));
+        }
+
+        [Fact]
         public void TheDockedBrowserListsNoVoidPartAddedWhileItIsOpen()
         {
             // A void part put in the drawing while the browser is open: only A listed, and the

@@ -190,6 +190,8 @@ namespace Tests.Host
             Module module = t.Module;
             int check = ins.FindIndex(i => i.Item2 == OpCodes.Call && module.ResolveMethod((int)i.Item3).Name == "clu");
             int test = ins.FindIndex(check, i => i.Item2 == OpCodes.Brfalse_S || i.Item2 == OpCodes.Brfalse);
+            // The check's argument: a literal, or a literal looked up (Main.Language("...")).
+            int from = ins[check - 1].Item2 == OpCodes.Call && ins[check - 2].Item2 == OpCodes.Ldstr ? check - 2 : check - 1;
             var dm = new DynamicMethod("Execute", typeof(void), new[] { t }, t, true);
             ILGenerator g = dm.GetILGenerator();
             foreach (LocalVariableInfo local in body.LocalVariables) g.DeclareLocal(local.LocalType, local.IsPinned);
@@ -208,8 +210,8 @@ namespace Tests.Host
                     else g.BeginCatchBlock(c.CatchType);
                 foreach (var c in clauses.Where(c => c.TryOffset == at).OrderByDescending(c => c.HandlerOffset + c.HandlerLength)) g.BeginExceptionBlock();
                 if (labels.ContainsKey(at)) g.MarkLabel(labels[at]);
-                if (k == check - 1) { g.Emit(OpCodes.Br, labels[ins[test].Item4[0]]); continue; }
-                if (k >= check && k <= test) continue;
+                if (k == from) { g.Emit(OpCodes.Br, labels[ins[test].Item4[0]]); continue; }
+                if (k > from && k <= test) continue;
                 OpCode op = i.Item2;
                 switch (op.OperandType)
                 {
