@@ -8750,9 +8750,11 @@ namespace DALVEREX.Genamo
 				Add(q.Arc(i));
 		}
 
+		/// <summary>No nodes, and open (its callers add the nodes of an open outline, then close it).</summary>
 		public void Clear()
 		{
 			Points.Clear();
+			Closed = false;
 		}
 
 		/// <summary>

@@ -193,14 +193,15 @@ namespace Tests.Host
         {
             // The outline's cut starts at the corner 200, 100 (250, 150 from the zero point) and
             // runs clockwise; each other corner gets a loop (r 10, 9.5 for the tool), the last
-            // at 0, 100, and the cut ends along the top edge at the start corner.
+            // at 0, 100, and the cut ends along the top edge at the start corner (one edge: the
+            // cleaned path merges its edges in line).
             LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
             PrepCut outline = ((EntityPart)node.Data).Part.Operations.OfType<PrepCut>().Single(c => c.Index == 0);
             outline.HasLoops = true;
             outline.InvalidateCache();
             List<string> nc = Nc(node);
             int end = nc.FindLastIndex(l => l.StartsWith("G3 X254.50 Y155.00"));
-            Assert.Equal(new[] { "G3 X40.00 Y150.50", "G1 X50.00 Y150.50", "G1 X250.00 Y150.50" }, nc.Skip(end - 3).Take(3).Select(l => l.Substring(0, l.IndexOf(" Y") + 8)));
+            Assert.Equal(new[] { "G3 X40.00 Y150.50", "G1 X250.00 Y150.50" }, nc.Skip(end - 2).Take(2).Select(l => l.Substring(0, l.IndexOf(" Y") + 8)));
         }
 
         [Fact]
@@ -388,13 +389,14 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void TheSimulateCommandAddsThePickedOutlineWithoutItsZeroLengthEdge()
+        public void TheSimulateCommandAddsThePickedOutlineWithoutItsZeroLengthEdgeOrItsNodeInLine()
         {
             // CommandSimulate behind its licence check: the rectangle picked, with its corner
-            // 100, 0 given twice, comes back once more without the repeat.
+            // 100, 0 given twice and a node 50, 0 in line, comes back once more without either
+            // (the in-line edges were never merged: each node's chamfer is its own copy).
             Drawing drw = NewCamDrawing();
             var outline = new Poly2d();
-            foreach (var pt in new[] { new Point2d(0, 0), new Point2d(100, 0), new Point2d(100, 0), new Point2d(100, 50), new Point2d(0, 50) })
+            foreach (var pt in new[] { new Point2d(0, 0), new Point2d(50, 0), new Point2d(100, 0), new Point2d(100, 0), new Point2d(100, 50), new Point2d(0, 50) })
                 outline.Add(pt);
             outline.Closed = true;
             drw.AddEntity(new EntityPoly(outline));

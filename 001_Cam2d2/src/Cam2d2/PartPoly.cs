@@ -615,7 +615,7 @@ namespace Cam2d2 {
 					// merged edge.
 					lastArc.SetEnd(arc.End);
 					var mergeable = true;
-					if (this[-2].Quality != tmp[i].Quality || this[-2].Feed != tmp[i].Feed || this[-2].Feed2 != tmp[i].Feed2 || this[-2].Chamfer != tmp[i].Chamfer) {
+					if (this[-2].Quality != tmp[i].Quality || this[-2].Feed != tmp[i].Feed || this[-2].Feed2 != tmp[i].Feed2 || !this[-2].Chamfer.IsEqual(tmp[i].Chamfer)) {
 						mergeable = false;
 					}
 					if (mergeable) {
