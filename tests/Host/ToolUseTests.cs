@@ -63,6 +63,36 @@ namespace Tests.Host
             Assert.All(rows, r => Assert.True(r.Max(x => x.Right) >= 1000));
         }
 
+        [Fact]
+        public void TileMakerCoversTheAreaUpToTheCornerItsPickSnappedTo()
+        {
+            // Behind its licence check and dialog: the area picked corner to corner on a drawn
+            // 932 x 632 board, the running object snap on. The second pick, 4 short of the board's
+            // corner, snaps to it: the 300 x 200 tiles with 10 joints then take a fourth column
+            // (from 930) and a fourth row (from 630). The view tracks the cursor there first.
+            var input = new DALVEREX.DORROTRA.SignMaker.TileMaker.Internal.TileMakerInput { TileWidth = 300, TileHeight = 200, JointSize = 10 };
+            object command = System.Activator.CreateInstance(Program_.GetType("DALVEREX.DORROTRA.SignMaker.TileMaker.CommandTileMaker"), true);
+            MethodInfo run = command.GetType().GetMethod("RunCommand", BindingFlags.NonPublic | BindingFlags.Instance);
+            Drawing drw = NewDrawing();
+            CoreAPI.AddEntity(drw, new EntityPoly(Rect(0, 0, 932, 632)));
+            Run(Registered("DALVEREX.DORROTRA.CommandZoomExtents"));
+            Func<bool> track = Later(() =>
+            {
+                if (Program.MainForm.ActiveEventSink.GetType().Name != "InputTileMaker") return false;
+                var px = DirectDrawUtil.ToScreen(drw, new Point2d(928, 628));
+                typeof(MainForm).GetMethod("MainPanel_MouseMove", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(Program.MainForm, new object[] { null, new MouseEventArgs(MouseButtons.None, 0, px.X, Program.MainForm.FlipY(px.Y), 0) });
+                return true;
+            });
+            bool snap = CoreAPI.SystemVariables.RunningObjectSnap;
+            CoreAPI.SystemVariables.RunningObjectSnap = true;
+            try { Run(new Behind(() => run.Invoke(command, new object[] { input })), Later(Pick(0, 0)), track, Later(Pick(928, 628))); }
+            finally { CoreAPI.SystemVariables.RunningObjectSnap = snap; }
+            List<Extents2d> tiles = Entities(drw).Skip(1).Select(e => e.ToPoly().Extents).ToList();
+            Assert.Equal(16, tiles.Count);
+            Assert.Equal("930 630", tiles.Max(t => t.Left) + " " + tiles.Max(t => t.Bottom));
+        }
+
         /// <summary>Once the command's input waits (the drawing shown again before a pick is hit-tested).</summary>
         static bool Shown()
         {

@@ -47,7 +47,7 @@ namespace DALVEREX.DORROTRA.SignMaker.TileMaker
 				return;
 			}
 
-			Point2d otherPoint = inputblock.otherPoint;
+			Point2d otherPoint = inputblock.SelectedPoint;
 			AddEntities(engine, basePoint, otherPoint);
 		}
 
