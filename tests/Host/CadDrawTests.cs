@@ -844,6 +844,20 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ParametricShape049IsAnArchWithAnArchedHoleInside()
+        {
+            // 150 x 150 under a half circle over its top (radius 75, up to 225); the hole 70 x 50
+            // from (40,100) under its half circle of radius 35 (up to 185).
+            if (!CoreAPI.ParametricShapes.Any(s => s.Group == "STANDARD" && s.Name == "049"))
+                CoreAPI.LoadParamParts();
+            List<Poly2d> p = CoreAPI.ParametricShapes.First(s => s.Group == "STANDARD" && s.Name == "049").Generate().Select(e => e.ToPoly()).ToList();
+            Assert.Equal(150 * 150 + Math.PI * 75 * 75 / 2, Math.Abs(p[0].Area), 6);
+            Assert.Equal(225, p[0].Extents.Top, 6);
+            Assert.Equal(185, p[1].Extents.Top, 6);
+            Assert.True(p[0].Inside(p[1].Extents.Center));
+        }
+
+        [Fact]
         public void PuzzleCutsTheBoxIntoTheDialogsRowsAndColumns()
         {
             Drawing drw = NewDrawing();

@@ -1067,9 +1067,10 @@ namespace DORROTRA.ParamShape
             public double D { get { return d; } set { d = value; } }
 
             /// <summary>
-            /// Builds a U-shape: a rectangle a wide and b high whose top edge is replaced by a
-            /// clockwise half circle from (a, b) back to (0, b), centred on the top edge, then
-            /// moved by (x, y). The parameters a and b shadow the fields of the same names.
+            /// Builds an arch: a rectangle a wide and b high whose top edge is replaced by a
+            /// counter-clockwise half circle from (a, b) over the top back to (0, b), centred on
+            /// the top edge, then moved by (x, y). The parameters a and b shadow the fields of the
+            /// same names.
             /// </summary>
             private Poly2d Valve(double x, double y, double a, double b)
             {
@@ -1078,7 +1079,7 @@ namespace DORROTRA.ParamShape
                 Poly2d poly = StandardShapesUtil.ClosedPoly(
                     0, b, 0, 0, a, 0, a, b);
                 poly.Add(Arc2d.CreateCSE(new Point2d(a / 2, b), new Point2d(a, b),
-                    new Point2d(0, b), Direction.Clockwise));
+                    new Point2d(0, b), Direction.CounterClockwise));
                 poly.Translate(x, y);
                 return poly;
             }
