@@ -72,6 +72,9 @@ unsigned GetGlyphIndicesW(HANDLE hdc, const uint16_t *text, int count, uint16_t 
     return (unsigned)count;
 }
 
+/* gdi32: selecting an object into a device context (no previous object to give back). */
+HANDLE SelectObject(HANDLE hdc, HANDLE obj) { return 0; }
+
 /* shell32: no shell to open documents with (a result of 32 or less is a failure). */
 HANDLE ShellExecute(HANDLE hwnd, const char *op, const char *file, const char *params, const char *dir, int show) { return (HANDLE)(intptr_t)2; }
 HANDLE ShellExecuteA(HANDLE hwnd, const char *op, const char *file, const char *params, const char *dir, int show) { return (HANDLE)(intptr_t)2; }

@@ -259,6 +259,27 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CurvedTextTypedWithItsCharacterMapShownLeavesTheProgramRunning()
+        {
+            // Behind its licence check: the typing input, its character map shown (its option), a
+            // letter typed. The map lists the font's glyphs through gdi32, whose font selection
+            // found no entry on Mono: the Graphics it left behind ended the program once collected.
+            Drawing drw = NewDrawing();
+            var typing = new CurvedTextInteraction(drw, new Poly2d(new Point2d(0, 0), new Point2d(100, 0)), new Point2d(10, 0), 10);
+            Run(new Behind(() => typing.Activate()), Later(() =>
+            {
+                if (Program.MainForm.ActiveEventSink != typing) return false;
+                var options = new List<CmdOption>();
+                typing.GetCmdOptions(options);
+                typing.OnCmdOption(options[1]);
+                return true;
+            }), Later(KeyPress('A')));
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Equal("A", Entities(drw).Cast<EntityText>().Single().Text);
+        }
+
+        [Fact]
         public void CurvedTextTurnsEachCharacterToThePathAtItsMiddle()
         {
             // On a circle of radius 50 from its foot: the first H stands at (0,-50), turned by the
