@@ -2338,7 +2338,12 @@ namespace Turtle
         {
             if (FindSHXFont(Font) != null)
                 return null;
-            return FontUtils.FindOrCreateFont(string.IsNullOrEmpty(Font) ? "Arial" : Font);
+            string name = string.IsNullOrEmpty(Font) ? "Arial" : Font;
+            // The program's font ids carry their style after "::" ("Arial::BI": bold, italic).
+            int style = name.IndexOf("::");
+            if (style >= 0)
+                name = name.Substring(0, style) + "," + (name.IndexOf('B', style) > 0 ? " bold" : "") + (name.IndexOf('I', style) > 0 ? " italic" : "");
+            return FontUtils.FindOrCreateFont(name);
         }
 
         /// <summary>A Graphics to measure text with; disposed by the caller.</summary>

@@ -294,6 +294,25 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void FontTracerBoldWritesInTheBoldFaceOfItsFont()
+        {
+            // Behind its licence check, the writer as its window sets it with Bold ticked: the
+            // font id with the style after "::". The bold H of DejaVu Serif is wider than the
+            // regular one (the id unread gave another family, whose H was narrower still).
+            Drawing drw = NewDrawing();
+            double[] advance = new[] { "DejaVu Serif", "DejaVu Serif::B" }.Select(font =>
+            {
+                var writer = new DALVEREX.DORROTRA.SignMaker.FontTracer.CurvedTextWriter(drw, new Poly2d(new Point2d(0, 0), new Point2d(1e6, 0)), new Point2d(0, 0));
+                writer.SetHeight(20);
+                writer.SetFont(font);
+                foreach (char c in "HH")
+                    writer.GetType().GetMethod("AddChar", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(writer, new object[] { c });
+                return drw.ModelSpace.Data.Entities.OfType<EntityText>().Last().Position.x;
+            }).ToArray();
+            Assert.True(advance[1] > advance[0] * 1.05, string.Join(" ", advance));
+        }
+
+        [Fact]
         public void FontTracerWritesTheTypedCharactersOnItsBaselineAndBackspaceTakesOneBack()
         {
             // Behind its licence check, the writer its window types with, on the baseline its
