@@ -274,8 +274,13 @@ namespace Tests.Host
                 typing.OnCmdOption(options[1]);
                 return true;
             }), Later(KeyPress('A')));
+            // Collected, with this thread's messages run meanwhile: an entity's finalizer hands its
+            // uncaching to this thread (waiting here alone, the two waited on each other).
             GC.Collect();
-            GC.WaitForPendingFinalizers();
+            var finalized = new System.Threading.ManualResetEvent(false);
+            System.Threading.ThreadPool.QueueUserWorkItem(_ => { GC.WaitForPendingFinalizers(); finalized.Set(); });
+            while (!finalized.WaitOne(10))
+                System.Windows.Forms.Application.DoEvents();
             Assert.Equal("A", Entities(drw).Cast<EntityText>().Single().Text);
         }
 
