@@ -757,6 +757,12 @@ namespace PSN
 			PathData pd = gp.PathData;
 
 			Region2d rgn = new Region2d();
+			// The baseline is where the layout puts the foot of an H (the cell ascent on GDI+; libgdiplus
+			// puts it elsewhere for some fonts, e.g. Nimbus Sans).
+			GraphicsPath hp = new GraphicsPath();
+			hp.AddString("H", fnt.FontFamily, (int)fnt.Style, (float)(fnt.SizeInPoints * dpiconv), PointF.Empty, sf);
+			double ascentadjust = hp.GetBounds().Bottom;
+
 			GraphicsPathIterator gpi = new GraphicsPathIterator(gp);
 			int subpathcount = gpi.SubpathCount;
 			for (int i = 0; i < subpathcount; i++)
@@ -764,9 +770,8 @@ namespace PSN
 				int a, b;
 				bool closed;
 				gpi.NextSubpath(out a, out b, out closed);
-				// Y is flipped and shifted by the cell ascent so the baseline lands at y = 0
+				// Y is flipped and shifted by the baseline so it lands at y = 0
 				// instead of the top of the text cell.
-				double ascentadjust = ((double)fnt.FontFamily.GetCellAscent(fnt.Style) / (double)fnt.FontFamily.GetEmHeight(fnt.Style)) * fnt.SizeInPoints * dpiconv;
 				Poly2d cn = new Poly2d();
 				for (int j = a; j <= b; j++)
 				{

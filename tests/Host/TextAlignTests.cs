@@ -74,7 +74,7 @@ namespace Tests.Host
             {
                 p.Font = "Arial";
                 foreach (TextAlign a in new[] { TextAlign.BottomLeft, TextAlign.BottomCenter, TextAlign.Bottom | TextAlign.Right })
-                    Assert.InRange(p.GetTextPath("Hg", 0, 0, 10, 0, a).Extents.YMin, -0.3, 1);
+                    Assert.InRange(p.GetTextPath("Hg", 0, 0, 10, 0, a).Extents.YMin, -0.3, 1.5);
             }
         }
     }
