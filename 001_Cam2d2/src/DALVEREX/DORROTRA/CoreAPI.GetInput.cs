@@ -89,11 +89,7 @@ namespace DALVEREX.DORROTRA
                 EchoLine("");
             }
             else
-            {
                 EchoLine("");
-                if (res == InputResult.Default)
-                    res = InputResult.Cancel;
-            }
             return res;
         }
 
