@@ -1491,7 +1491,7 @@ namespace Turtle
         {
             GFXPath p = new GFXPath();
             bool first = true;
-            GeomUtil.FlattenEllipticArc(cx, cy, aradius, bradius, tilt, startangle, sweepangle, FlattenTolerance / 4, true,
+            GeomUtil.FlattenEllipticArc(cx, cy, aradius, bradius, tilt, startangle, sweepangle, FlattenTolerance / Math.Sqrt(Math.Abs(Transform.Determinant)), true,
                 delegate(double x, double y, FlattenPathOp op)
                 {
                     if (first) p.MoveTo(x, y); else p.LineTo(x, y);
