@@ -1036,5 +1036,197 @@ namespace Tests.Host
             Assert.Equal(0, l.End.x, 6);
             Assert.Equal(30, l.End.y, 6);
         }
+
+        /// <summary>
+        /// The Arc option turns the next edge into an arc leaving the last edge along it: from
+        /// (10,0) going along x to (10,10), a half circle about (10,5); Line goes back to straight.
+        /// </summary>
+        [Fact]
+        public void PolylineArcOptionMakesTheNextEdgeATangentArc()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandPolyline"), P(0, 0), P(10, 0), Option(0), P(10, 10), Option(0), P(0, 10), K(Keys.Enter));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(new[] { 0.0, 1, 0 }, p.Points.Take(3).Select(n => Math.Round(n.Bulge, 6)));
+            Assert.Equal(15, p.Extents.Right, 6);
+        }
+
+        [Fact]
+        public void LineCloseOptionDrawsBackToTheFirstPoint()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandLine"), P(0, 0), P(10, 0), P(10, 10), Option(0));
+            Assert.Equal(3, All<EntityLine>(drw).Count);
+            AssertLine(drw, 10, 10, 0, 0);
+        }
+
+        /// <summary>
+        /// Circumscribed (the option), the corners lie on the picked circle: a square of radius 5
+        /// has its corner at (5,0) and the area 50 (inscribed it would be 100).
+        /// </summary>
+        [Fact]
+        public void PolygonCircumscribedOptionPutsTheCornersOnThePickedCircle()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandNGon"), Type('4'), Typed(), P(0, 0), Option(0), P(5, 0));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(50, Math.Abs(p.Area), 6);
+            Assert.Equal(5, p.Extents.Right, 6);
+        }
+
+        [Fact]
+        public void EllipseCenterOptionTakesTheFirstPickAsItsCentre()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandEllipse"), Option(0), P(1, 1), P(5, 1), P(1, 3));
+            Ellipse2d e = All<EntityEllipse>(drw).Single().Ellipse;
+            Assert.Equal(0, e.Center.Distance(new Point2d(1, 1)), 6);
+            Assert.Equal(4, e.MajorRadius, 6);
+            Assert.Equal(2, e.MinorRadius, 6);
+        }
+
+        /// <summary>
+        /// A small ellipse zoomed to fill the view is drawn smooth: every point of it is within 2
+        /// pixels of the line in the dumped picture (it was flattened to a world tolerance, 1/16
+        /// drawing unit, so its chords fell far inside).
+        /// </summary>
+        [Fact]
+        public void EllipseIsDrawnSmoothAtAnyZoom()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandEllipse"), P(-1, 0), P(1, 0), P(0, 0.5));
+            var area = new Extents2d(-1.2, -0.8, 1.2, 0.8);
+            DirectDrawUtil.ZoomWindow(drw, area);
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "caddraw-ellipse.png");
+            Assert.True(DumpImage2Form.SaveToFile(area, file));
+            using (var img = new System.Drawing.Bitmap(file))
+            {
+                double s = Math.Min(img.Width / area.Width, img.Height / area.Height);
+                Func<int, int, bool> lit = (x, y) => x >= 0 && y >= 0 && x < img.Width && y < img.Height && img.GetPixel(x, y).GetBrightness() > 0.7;
+                for (int k = 0; k < 72; k++)
+                {
+                    double t = k * Math.PI / 36;
+                    int px = (int)Math.Round(img.Width / 2.0 + Math.Cos(t) * s), py = (int)Math.Round(img.Height / 2.0 - 0.5 * Math.Sin(t) * s);
+                    Assert.True(Enumerable.Range(-2, 5).Any(dx => Enumerable.Range(-2, 5).Any(dy => lit(px + dx, py + dy))), "no line near " + px + "," + py);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The Diameter option takes the picked distance as the diameter: 10 gives radius 5. The
+        /// mode is kept for the next circle (in the user's settings), so it is set back after.
+        /// </summary>
+        [Fact]
+        public void CircleDiameterOptionTakesThePickedDistanceAsTheDiameter()
+        {
+            using (var cfg = new UserConfig("commands"))
+                cfg["circlesr"] = true;
+            try
+            {
+                Drawing drw = NewDrawing();
+                Run(Cmd("CommandCircle"), P(0, 0), Option(0), P(10, 0));
+                Assert.Equal(5, All<EntityCircle>(drw).Single().Circle.Radius, 6);
+            }
+            finally
+            {
+                using (var cfg = new UserConfig("commands"))
+                    cfg["circlesr"] = true;
+            }
+        }
+
+        [Fact]
+        public void TextReturnStartsTheNextLineOneLineSpacingBelow()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandText"), P(0, 0), P(0, 3), Type('A'), K(Keys.Enter), Type('B'), K(Keys.Enter), K(Keys.Enter));
+            var texts = All<EntityText>(drw);
+            Assert.Equal(new[] { "A", "B" }, texts.Select(t => t.Text));
+            Assert.Equal(0, texts[1].BasePoint.x, 6);
+            Assert.Equal(-texts[0].GetLineSpacing() * 3, texts[1].BasePoint.y, 6);
+        }
+
+        /// <summary>Undo takes the last pick back; Close ends the spline closed.</summary>
+        [Fact]
+        public void SplineUndoAndCloseOptions()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandBezier"), P(0, 0), P(10, 0), P(10, 10), Option(1), P(20, 10), Option(0));
+            EntitySpline sp = All<EntitySpline>(drw).Single();
+            Assert.True(sp.Closed);
+            Assert.Equal(new[] { 0.0, 10, 20 }, sp.nodes.Select(n => n.pos.x));
+        }
+
+        static Func<bool> HatchDialog(string button, int style = -1, double spacing = -1) => Dialog<HatchForm>(f =>
+        {
+            if (style >= 0) Get<ComboBox>(f, "comboBox1").SelectedIndex = style;
+            if (spacing > 0) f.Distance.Value = spacing;
+            Click(f, button);
+        });
+
+        /// <summary>
+        /// Cross style, the spacing picked by the dialog's Distance step, the area found around a
+        /// picked point inside the square: one cross hatch of the square at spacing 2.
+        /// </summary>
+        [Fact]
+        public void HatchCrossOfTheAreaAroundThePickAtThePickedSpacing()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(Rect(0, 0, 10, 10)));
+            Run(Cmd("CommandHatch"), HatchDialog("DistanceButton_Click", 1), P(0, 0), P(0, 2), HatchDialog("button4_Click"), P(5, 5), K(Keys.Escape), HatchDialog("button1_Click"));
+            EntityHatch h = All<EntityHatch>(drw).Single();
+            Assert.Equal(HatchStyle.Cross, h.style);
+            Assert.Equal(2, h.spacing, 6);
+            Assert.Equal(10, h.Extents.Width, 6);
+        }
+
+        [Fact]
+        public void HatchOfTheSelectedCircle()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 5));
+            Run(Cmd("CommandHatch"), HatchDialog("button3_Click", 0), P(5, 0), K(Keys.Enter), HatchDialog("button1_Click"));
+            Assert.Equal(10, All<EntityHatch>(drw).Single().Extents.Width, 2);
+        }
+
+        /// <summary>A double click on a hatch opens its dialog; its OK puts the new settings in the drawing's hatch.</summary>
+        [Fact]
+        public void HatchDoubleClickedTakesTheDialogsSettings()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> node = CoreAPI.AddEntity(drw, new EntityHatch(new Region2d(Rect(0, 0, 10, 10)), HatchStyle.Diagonal, 0, 1, new Point2d(5, 5)));
+            typeof(CommandDoubleClick).GetField("doubleclicked_entity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, node);
+            Run(Registered("DALVEREX.DORROTRA.CommandDoubleClick"), HatchDialog("button1_Click", 1, 2.5));
+            EntityHatch h = All<EntityHatch>(drw).Single();
+            Assert.Equal(HatchStyle.Cross, h.style);
+            Assert.Equal(2.5, h.spacing, 6);
+        }
+
+        /// <summary>
+        /// The default key at the first point picks an edge to measure: the line (0,0)-(10,10)
+        /// measured from above is 10 across (the key cancelled the command).
+        /// </summary>
+        [Fact]
+        public void DimLinearDefaultKeyMeasuresThePickedEdge()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 10));
+            Run(Cmd("CommandDimLinear"), K(Keys.Enter), P(5, 5), P(5, 20));
+            Assert.Equal("10.000", All<EntityDimLinear>(drw).Single().ComputeFinalText(EntityDim.GetScaledDimSettings(drw)));
+        }
+
+        /// <summary>
+        /// The default key at the first point picks the object the leader points at: it starts on
+        /// the circle, on the way to its text at (10,10) (the key cancelled the command).
+        /// </summary>
+        [Fact]
+        public void DimLeaderDefaultKeyStartsOnThePickedCircle()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 5));
+            Run(Cmd("CommandDimLeader"), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "A1"), K(Keys.Enter), P(5, 0), P(10, 10));
+            Extents2d e = All<EntityDimLeader>(drw).Single().Extents;
+            Assert.Equal(5 / Math.Sqrt(2), e.Left, 6);
+            Assert.Equal(5 / Math.Sqrt(2), e.Bottom, 6);
+        }
     }
 }
