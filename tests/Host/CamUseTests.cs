@@ -435,6 +435,194 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheDockedBrowsersPanelDoubleClickedPlacesThePartWherePickedAndCountsItOnTheSheet()
+        {
+            // Panel A double-clicked (no command running), two picks: A placed centred on each,
+            // its panel 3 in the drawing, and 3 on the sheet once counted again.
+            NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 500, 300), 0, "S1");
+            CamAPI.CreatePart(Rect(10, 10, 100, 50), 3, "A");
+            Run(Registered("Cam2d2.CommandDockedBrowser"));
+            DockedBrowser browser = CommandDockedBrowser.dockbrowser;
+            try
+            {
+                Control flow = browser.Controls.Find("flowLayoutPanel1", true).Single();
+                Control panel = flow.Controls.Cast<Control>().Single();
+                Run(new Behind(() => panel.GetType().GetMethod("OnMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0) })),
+                    Pick(300, 150), Pick(300, 250));
+                Assert.Equal("10,10 250,125 250,225", string.Join(" ", All<EntityPart>(CoreAPI.CurrentDrawing).Select(p => p.Extents.Left + "," + p.Extents.Bottom)));
+                browser.GetType().GetMethod("CountParts", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(browser, null);
+                Assert.Equal("3 3", panel.GetType().GetProperty("Qty").GetValue(panel) + " " + Get<int>(panel, "onsheet"));
+            }
+            finally
+            {
+                CoreAPI.DockPanel().Controls.Remove(browser);
+                browser.End();
+                browser.Dispose();
+                CommandDockedBrowser.dockbrowser = null;
+            }
+        }
+
+        /// <summary>The part names the part browser's list shows (each item's tool tip starts with it).</summary>
+        static string Listed(PartBrowserForm f, string list) => string.Join(",", Get<ListView>(f, list).Items.Cast<ListViewItem>().Select(i => i.ToolTipText.Split('\n')[0]));
+
+        [Fact]
+        public void ThePartBrowserQuickNestsTheDoubleClickedPartWherePickedAndThenListsItNoMore()
+        {
+            // B (2 ordered, 1 on the sheet) and C (off it) listed; B double-clicked and a copy
+            // picked onto the sheet at 400, 200: the list shown again holds C only.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 500, 300), 0, "S1");
+            CamAPI.CreatePart(Rect(200, 100, 50, 50), 2, "B");
+            CamAPI.CreatePart(Rect(600, 100, 50, 50), 1, "C");
+            string first = null, again = null;
+            Func<bool> pick = () =>
+            {
+                var f = Application.OpenForms.OfType<PartBrowserForm>().FirstOrDefault(x => x.Visible);
+                if (f == null) return false;
+                first = Listed(f, "ListViewCount");
+                Get<ListView>(f, "ListViewCount").Items[0].Selected = true;
+                f.GetType().GetMethod("ListViewCount_MouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, null });
+                return true;
+            };
+            Func<bool> close = () =>
+            {
+                var f = Application.OpenForms.OfType<PartBrowserForm>().FirstOrDefault(x => x.Visible);
+                if (f == null) { Key(Keys.Escape)(); return false; }
+                again = Listed(f, "ListViewCount");
+                f.DialogResult = DialogResult.Cancel;
+                return true;
+            };
+            Run(Registered("Cam2d2.CommandPartBrowser"), pick, Pick(400, 200), close);
+            Assert.Equal("B,C", first);
+            Assert.Equal("C", again);
+            Assert.Equal("B 375,175", All<EntityPart>(drw).Skip(2).Select(p => p.Part.Part.Name + " " + p.Extents.Left + "," + p.Extents.Bottom).Single());
+        }
+
+        [Fact]
+        public void ThePartBrowserListsThePartsOfTheOtherDrawingsOfTheMaterialToImport()
+        {
+            // IX and IY in another drawing of the same material, IB in this one: IX and IY to
+            // import, IB not (the other drawings of the run are listed too).
+            NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 80, 40), 3, "IX");
+            CamAPI.CreatePart(Rect(100, 0, 80, 40), 3, "IY");
+            NewCamDrawing();
+            CamAPI.CreatePart(Rect(200, 100, 50, 50), 1, "IB");
+            using (var f = new PartBrowserForm(new CommandPartBrowser.GeometryVisualizer(), false))
+            {
+                f.Show();
+                Assert.Equal("IX,IY", string.Join(",", Listed(f, "ListViewImport").Split(',').Where(n => n.StartsWith("I") && n.Length == 2)));
+            }
+        }
+
+        [Fact]
+        public void ThePartBrowsersCleanErasesTheCopiesOffTheSheetsOfThePartsWhoseOrderIsFilled()
+        {
+            // B (1 ordered) on the sheet and a copy off it; C (2 ordered) once on it and twice
+            // off: only B's copy off the sheet goes.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 500, 300), 0, "S1");
+            var b = CamAPI.CreatePart(Rect(200, 100, 50, 50), 1, "B");
+            drw.AddEntity(b.Data.Copy()).Data.Transform(Matrix2d.CreateTranslation(500, 0));
+            var c = CamAPI.CreatePart(Rect(600, 200, 50, 50), 2, "C");
+            drw.AddEntity(c.Data.Copy()).Data.Transform(Matrix2d.CreateTranslation(-500, -100));
+            drw.AddEntity(c.Data.Copy()).Data.Transform(Matrix2d.CreateTranslation(0, 100));
+            using (var f = new PartBrowserForm(new CommandPartBrowser.GeometryVisualizer(), false))
+            {
+                f.Show();
+                Click(f, "button1_Click");
+            }
+            Assert.Equal("B 200,100 C 600,200 C 100,100 C 600,300", string.Join(" ", All<EntityPart>(drw).Select(p => p.Part.Part.Name + " " + p.Extents.Left + "," + p.Extents.Bottom)));
+        }
+
+        /// <summary>A 2000 x 1200 sheet less its 600 x 600 lower right corner.</summary>
+        static Region2d LSheet()
+        {
+            var pl = new Poly2d();
+            foreach (var q in new[] { new Point2d(0, 0), new Point2d(1400, 0), new Point2d(1400, 600), new Point2d(2000, 600), new Point2d(2000, 1200), new Point2d(0, 1200) })
+                pl.Add(q);
+            pl.Closed = true;
+            return new Region2d { pl };
+        }
+
+        [Fact]
+        public void TheSheetInventoryGroupsTheFreeRectanglesByTheirShorterSideAndSavesThemAsOutlines()
+        {
+            // The L sheet and a 1000 x 400 one (all sheets: none picked), 10 mm at 7850 kg/m³, on
+            // a grid of 4 and 2: at the limits 3000/1000/500 the 1396 x 1196 rectangle is medium, the
+            // 600 x 596 one small, the 400 high sheet none; set to 1100/550/300 they are large,
+            // medium and small (998 x 398), saved in the colours 1, 5 and 4.
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            CamAPI.Variables.Mat2.Density = 7850;
+            CamAPI.CreateSheet(LSheet(), 0, "S1");
+            CamAPI.CreateSheet(Rect(3000, 0, 1000, 400), 0, "S2");
+            CAMSystemVariables sv = CamAPI.SystemVariables;
+            string[] edits = { "uniEdit2", "uniEdit3", "uniEdit4", "uniEdit7", "uniEdit6", "uniEdit5", "uniEdit11", "uniEdit10", "uniEdit9", "uniEdit14", "uniEdit13" };
+            Func<SheetInventoryForm, string> shown = f => string.Join(" ", edits.Select(n => Math.Round(Get<UniEdit>(f, n).Value, 4)));
+            string before = null, after = null;
+            try
+            {
+                Run(PastCheck("Cam2d2.CommandSheetInventory"), Key(Keys.Enter), () =>
+                {
+                    var f = Application.OpenForms.OfType<SheetInventoryForm>().FirstOrDefault(x => x.Visible);
+                    if (f == null || Get<UniEdit>(f, "uniEdit14").Value == 0) return false;
+                    before = shown(f);
+                    Later(() => { Click(f, "button2_Click"); return true; })();
+                    return true;
+                }, Dialog<InventorySettingsForm>(f =>
+                {
+                    Get<UniEdit>(f, "uniEdit1").Value = 1100;
+                    Get<UniEdit>(f, "uniEdit2").Value = 550;
+                    Get<UniEdit>(f, "uniEdit3").Value = 300;
+                    Click(f, "OkBtn_Click");
+                }), () =>
+                {
+                    var f = Application.OpenForms.OfType<SheetInventoryForm>().FirstOrDefault(x => x.Visible);
+                    if (f == null) return false;
+                    after = shown(f);
+                    Click(f, "button3_Click");
+                    return true;
+                });
+            }
+            finally
+            {
+                sv.SheetInventoryLarge = 3000;
+                sv.SheetInventoryMedium = 1000;
+                sv.SheetInventorySmall = 500;
+            }
+            Assert.Equal("0 0 0 1 1.6696 131.0649 1 0.3576 28.0716 2.44 191.54", before);
+            Assert.Equal("1 1.6696 131.0649 1 0.3576 28.0716 1 0.3972 31.1805 2.44 191.54", after);
+            Assert.Equal("1:4,4,1400,1200 5:1400,604,2000,1200 4:3002,2,4000,400", string.Join(" ", All<EntityPoly>(drw).Select(e => e.Color + ":" + e.Extents.Left + "," + e.Extents.Bottom + "," + e.Extents.Right + "," + e.Extents.Top)));
+            Assert.Equal(2, All<EntityHatch>(drw).Count + All<EntitySheet>(drw).Count);
+        }
+
+        [Fact]
+        public void TheSheetValueScriptGetsTheWeightsOfTheSheetsFreeRectanglesSmallMediumLarge()
+        {
+            // The machine's sheet value script on the L sheet (10 mm, 7850 kg/m³): the medium
+            // 1.669616 m² weighs 131.064856 kg, the small 0.3576 m² 28.0716; at the widths given
+            // (300 550 1100) the first is large and the second medium.
+            NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            CamAPI.Variables.Mat2.Density = 7850;
+            var sheet = (EntitySheet)CamAPI.CreateSheet(LSheet(), 0, "S1").Data;
+            Machine2 mac = CamAPI.Variables.Mac2;
+            string file = (CoreAPI.PathShared + @"SheetValues\" + mac.SheetValueName + ".LSP").Replace('\\', '/');
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            const string weigh = " (+ (car w) (* (car (cdr w)) 10) (* (car (cdr (cdr w))) 100))";
+            try
+            {
+                File.WriteAllText(file, "(setq w (sheet-inventory))" + weigh);
+                Assert.Equal(28.0716 + 1310.64856, sheet.RunSheetValueScript(CamAPI.Variables.Mat2, mac), 6);
+                File.WriteAllText(file, "(setq w (sheet-inventory 300 550 1100))" + weigh);
+                Assert.Equal(280.716 + 13106.4856, sheet.RunSheetValueScript(CamAPI.Variables.Mat2, mac), 6);
+            }
+            finally { File.Delete(file); }
+        }
+
+        [Fact]
         public void TheCostEstimateCountsThePartsOfTheSelectionNotItsSheetNorAPartTwice()
         {
             // As the command collects them: each entity its selection filter accepted, sheets too,
