@@ -623,6 +623,52 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheJobReportSumsThePartsAreasAndTheSimulatedTimesAndLengthsOfTheCutOrder()
+        {
+            // The job report (no file: its window) of a cut order of P (200 x 100, an r20 hole)
+            // and Q (100 x 50) on a 1000 x 500 sheet, 10 mm at 7850 kg/m³, R off the sheet: P cut
+            // 200 and Q 100 at 1000 a minute (18 s, 300), rapids 14.14 + 90; the parts' net areas
+            // 0.0237 m² (1.864 kg), outlines 0.025, their box 390 x 100; scrap 0.5 - 0.025.
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            CamAPI.Variables.Mat2.Density = 7850;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            var p = CamAPI.CreatePart(new Region2d { Rect(10, 10, 200, 100), Circle(110, 60, 20) }, 3, "P")[0];
+            var q = CamAPI.CreatePart(Rect(300, 10, 100, 50), 2, "Q");
+            CamAPI.CreatePart(Rect(1500, 10, 100, 50), 2, "R");
+            var order = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { p, q }).Data;
+            var nodes = new List<SimNode> { new SimSetup(0, 0, 0, 3000, 1500, 3000, 1, 0, 0, false, 0, 10000, 0, 0, 0, 0),
+                new SimPart((EntityPart)p.Data), new SimRapid(10, 10, 0, 6000, 0, 0), new SimOn(true, 1000), new SimLine(210, 10, 0, 1000, 1000, 0, 0, 0, 0, 200),
+                new SimPart((EntityPart)q.Data), new SimRapid(300, 10, 0, 6000, 0, 0), new SimOn(true, 1000), new SimLine(400, 10, 0, 1000, 1000, 0, 0, 0, 0, 100) };
+            ProcessForm2.CachedProcessSettings = new ProcessSettings(0.6, 0.6); // as the process window leaves it
+            System.Data.DataSet ds = null;
+            try
+            {
+                Run(new Behind(() => CommandProcess2.RunReportNewReport(nodes, order, null, null)), () =>
+                {
+                    var r = Application.OpenForms.OfType<DALVEREX.DORROTRA.Report3.Report3Form>().FirstOrDefault();
+                    if (r == null) return false;
+                    ds = r.MainDataSet;
+                    r.Close();
+                    return true;
+                });
+            }
+            finally { ProcessForm2.CachedProcessSettings = null; }
+            System.Data.DataRow job = ds.Tables["Job"].Rows[0], sheet = ds.Tables["Sheet"].Rows[0];
+            double net = 25000 - Math.PI * 400;
+            Assert.Equal(net * 1e-6, (double)job["JobAllCutArea"], 9);
+            Assert.Equal(net * 1e-6 * 78.5, (double)job["JobAllCutWeight"], 9);
+            Assert.Equal(0.025, (double)job["ProdCutArea"], 9);
+            Assert.Equal("0.039 390 100 1.2", string.Join(" ", new[] { "JobAllSizeArea", "AllPartsWidth", "AllPartsHeight", "ToolDiameter" }.Select(c => Math.Round((double)job[c], 6))));
+            Assert.Equal(TimeSpan.FromSeconds(18), job["JobCuttingTime"]);
+            Assert.Equal(300, (double)job["JobCuttingLength"], 9);
+            Assert.Equal(90 + Math.Sqrt(200), (double)job["JobRapidLength"], 9);
+            Assert.Equal(1000, (double)job["JobOptFeed"], 9);
+            Assert.Equal("P 200, Q 100", string.Join(", ", Enumerable.Range(0, 2).Select(i => ds.Tables["Parts"].Rows[i]["Name"] + " " + ds.Tables["SimInfo"].Rows[i]["JobCuttingLength"])));
+            Assert.Equal("2 0.475", sheet["Parts"] + " " + Math.Round((double)sheet["ScrapArea"], 9));
+        }
+
+        [Fact]
         public void TheCostEstimateCountsThePartsOfTheSelectionNotItsSheetNorAPartTwice()
         {
             // As the command collects them: each entity its selection filter accepted, sheets too,
