@@ -669,6 +669,42 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheAutomaticJobReportIsWrittenFromTheMachinesTemplateToItsReportFolderAndBackedUp()
+        {
+            // As the process window ends (CreateJobReport) with the machine's automatic PDF report
+            // and backup on: the report of job.nc, from the template in the shared folder, goes to
+            // the report folder and is copied to the backup folder (its name's suffix and
+            // extension are hidden strings: "job"; the text control writes a file without a
+            // known extension as its document text).
+            NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            var p = CamAPI.CreatePart(Rect(10, 10, 200, 100), 1, "P");
+            var order = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { p }).Data;
+            var nodes = new List<SimNode> { new SimSetup(0, 0, 0, 3000, 1500, 3000, 1, 0, 0, false, 0, 10000, 0, 0, 0, 0),
+                new SimPart((EntityPart)p.Data), new SimOn(true, 1000), new SimLine(210, 10, 0, 1000, 1000, 0, 0, 0, 0, 200) };
+            string root = Path.Combine(Path.GetTempPath(), "camusetests-jobreport");
+            if (Directory.Exists(root)) Directory.Delete(root, true);
+            string folder = Directory.CreateDirectory(Path.Combine(root, "out")).FullName + "/", backup = Directory.CreateDirectory(Path.Combine(root, "bak")).FullName + "/";
+            File.WriteAllText(Path.Combine(root, "job.nc"), "G0 X0");
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.ReportCreateAutomatically = mac.ReportCreatePDF = mac.ReportMakeBackup = true;
+            mac.ReportFolder = folder;
+            mac.ReportBackupFolder = backup;
+            mac.ReportPostTemplate = "camusejob.igtxd";
+            string template = (CoreAPI.PathShared + mac.ReportPostTemplate).Replace('\\', '/');
+            File.WriteAllText(template, "Job report");
+            using (var form = new ProcessForm2(mac, CamAPI.Variables.Mat2, order, null))
+            {
+                ProcessForm2.CachedProcessSettings = new ProcessSettings(0.5, 0.5);
+                form.ProcessResult = new ProcessResult(Path.Combine(root, "job.nc"), nodes);
+                try { Run(new Behind(() => typeof(ProcessForm2).GetMethod("CreateJobReport", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null))); }
+                finally { ProcessForm2.CachedProcessSettings = null; File.Delete(template); }
+            }
+            Assert.Equal("Job report", File.ReadAllText(folder + "job").Trim('\uFEFF'));
+            Assert.Equal("Job report", File.ReadAllText(backup + "job").Trim('\uFEFF'));
+        }
+
+        [Fact]
         public void TheCostEstimateCountsThePartsOfTheSelectionNotItsSheetNorAPartTwice()
         {
             // As the command collects them: each entity its selection filter accepted, sheets too,
