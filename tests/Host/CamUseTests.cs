@@ -435,6 +435,276 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheDockedBrowsersPanelDoubleClickedPlacesThePartWherePickedAndCountsItOnTheSheet()
+        {
+            // Panel A double-clicked (no command running), two picks: A placed centred on each,
+            // its panel 3 in the drawing, and 3 on the sheet once counted again.
+            NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 500, 300), 0, "S1");
+            CamAPI.CreatePart(Rect(10, 10, 100, 50), 3, "A");
+            Run(Registered("Cam2d2.CommandDockedBrowser"));
+            DockedBrowser browser = CommandDockedBrowser.dockbrowser;
+            try
+            {
+                Control flow = browser.Controls.Find("flowLayoutPanel1", true).Single();
+                Control panel = flow.Controls.Cast<Control>().Single();
+                Run(new Behind(() => panel.GetType().GetMethod("OnMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0) })),
+                    Pick(300, 150), Pick(300, 250));
+                Assert.Equal("10,10 250,125 250,225", string.Join(" ", All<EntityPart>(CoreAPI.CurrentDrawing).Select(p => p.Extents.Left + "," + p.Extents.Bottom)));
+                browser.GetType().GetMethod("CountParts", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(browser, null);
+                Assert.Equal("3 3", panel.GetType().GetProperty("Qty").GetValue(panel) + " " + Get<int>(panel, "onsheet"));
+            }
+            finally
+            {
+                CoreAPI.DockPanel().Controls.Remove(browser);
+                browser.End();
+                browser.Dispose();
+                CommandDockedBrowser.dockbrowser = null;
+            }
+        }
+
+        /// <summary>The part names the part browser's list shows (each item's tool tip starts with it).</summary>
+        static string Listed(PartBrowserForm f, string list) => string.Join(",", Get<ListView>(f, list).Items.Cast<ListViewItem>().Select(i => i.ToolTipText.Split('\n')[0]));
+
+        [Fact]
+        public void ThePartBrowserQuickNestsTheDoubleClickedPartWherePickedAndThenListsItNoMore()
+        {
+            // B (2 ordered, 1 on the sheet) and C (off it) listed; B double-clicked and a copy
+            // picked onto the sheet at 400, 200: the list shown again holds C only.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 500, 300), 0, "S1");
+            CamAPI.CreatePart(Rect(200, 100, 50, 50), 2, "B");
+            CamAPI.CreatePart(Rect(600, 100, 50, 50), 1, "C");
+            string first = null, again = null;
+            Func<bool> pick = () =>
+            {
+                var f = Application.OpenForms.OfType<PartBrowserForm>().FirstOrDefault(x => x.Visible);
+                if (f == null) return false;
+                first = Listed(f, "ListViewCount");
+                Get<ListView>(f, "ListViewCount").Items[0].Selected = true;
+                f.GetType().GetMethod("ListViewCount_MouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, null });
+                return true;
+            };
+            Func<bool> close = () =>
+            {
+                var f = Application.OpenForms.OfType<PartBrowserForm>().FirstOrDefault(x => x.Visible);
+                if (f == null) { Key(Keys.Escape)(); return false; }
+                again = Listed(f, "ListViewCount");
+                f.DialogResult = DialogResult.Cancel;
+                return true;
+            };
+            Run(Registered("Cam2d2.CommandPartBrowser"), pick, Pick(400, 200), close);
+            Assert.Equal("B,C", first);
+            Assert.Equal("C", again);
+            Assert.Equal("B 375,175", All<EntityPart>(drw).Skip(2).Select(p => p.Part.Part.Name + " " + p.Extents.Left + "," + p.Extents.Bottom).Single());
+        }
+
+        [Fact]
+        public void ThePartBrowserListsThePartsOfTheOtherDrawingsOfTheMaterialToImport()
+        {
+            // IX and IY in another drawing of the same material, IB in this one: IX and IY to
+            // import, IB not (the other drawings of the run are listed too).
+            NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 80, 40), 3, "IX");
+            CamAPI.CreatePart(Rect(100, 0, 80, 40), 3, "IY");
+            NewCamDrawing();
+            CamAPI.CreatePart(Rect(200, 100, 50, 50), 1, "IB");
+            using (var f = new PartBrowserForm(new CommandPartBrowser.GeometryVisualizer(), false))
+            {
+                f.Show();
+                Assert.Equal("IX,IY", string.Join(",", Listed(f, "ListViewImport").Split(',').Where(n => n.StartsWith("I") && n.Length == 2)));
+            }
+        }
+
+        [Fact]
+        public void ThePartBrowsersCleanErasesTheCopiesOffTheSheetsOfThePartsWhoseOrderIsFilled()
+        {
+            // B (1 ordered) on the sheet and a copy off it; C (2 ordered) once on it and twice
+            // off: only B's copy off the sheet goes.
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 500, 300), 0, "S1");
+            var b = CamAPI.CreatePart(Rect(200, 100, 50, 50), 1, "B");
+            drw.AddEntity(b.Data.Copy()).Data.Transform(Matrix2d.CreateTranslation(500, 0));
+            var c = CamAPI.CreatePart(Rect(600, 200, 50, 50), 2, "C");
+            drw.AddEntity(c.Data.Copy()).Data.Transform(Matrix2d.CreateTranslation(-500, -100));
+            drw.AddEntity(c.Data.Copy()).Data.Transform(Matrix2d.CreateTranslation(0, 100));
+            using (var f = new PartBrowserForm(new CommandPartBrowser.GeometryVisualizer(), false))
+            {
+                f.Show();
+                Click(f, "button1_Click");
+            }
+            Assert.Equal("B 200,100 C 600,200 C 100,100 C 600,300", string.Join(" ", All<EntityPart>(drw).Select(p => p.Part.Part.Name + " " + p.Extents.Left + "," + p.Extents.Bottom)));
+        }
+
+        /// <summary>A 2000 x 1200 sheet less its 600 x 600 lower right corner.</summary>
+        static Region2d LSheet()
+        {
+            var pl = new Poly2d();
+            foreach (var q in new[] { new Point2d(0, 0), new Point2d(1400, 0), new Point2d(1400, 600), new Point2d(2000, 600), new Point2d(2000, 1200), new Point2d(0, 1200) })
+                pl.Add(q);
+            pl.Closed = true;
+            return new Region2d { pl };
+        }
+
+        [Fact]
+        public void TheSheetInventoryGroupsTheFreeRectanglesByTheirShorterSideAndSavesThemAsOutlines()
+        {
+            // The L sheet and a 1000 x 400 one (all sheets: none picked), 10 mm at 7850 kg/m³, on
+            // a grid of 4 and 2: at the limits 3000/1000/500 the 1396 x 1196 rectangle is medium, the
+            // 600 x 596 one small, the 400 high sheet none; set to 1100/550/300 they are large,
+            // medium and small (998 x 398), saved in the colours 1, 5 and 4.
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            CamAPI.Variables.Mat2.Density = 7850;
+            CamAPI.CreateSheet(LSheet(), 0, "S1");
+            CamAPI.CreateSheet(Rect(3000, 0, 1000, 400), 0, "S2");
+            CAMSystemVariables sv = CamAPI.SystemVariables;
+            string[] edits = { "uniEdit2", "uniEdit3", "uniEdit4", "uniEdit7", "uniEdit6", "uniEdit5", "uniEdit11", "uniEdit10", "uniEdit9", "uniEdit14", "uniEdit13" };
+            Func<SheetInventoryForm, string> shown = f => string.Join(" ", edits.Select(n => Math.Round(Get<UniEdit>(f, n).Value, 4)));
+            string before = null, after = null;
+            try
+            {
+                Run(PastCheck("Cam2d2.CommandSheetInventory"), Key(Keys.Enter), () =>
+                {
+                    var f = Application.OpenForms.OfType<SheetInventoryForm>().FirstOrDefault(x => x.Visible);
+                    if (f == null || Get<UniEdit>(f, "uniEdit14").Value == 0) return false;
+                    before = shown(f);
+                    Later(() => { Click(f, "button2_Click"); return true; })();
+                    return true;
+                }, Dialog<InventorySettingsForm>(f =>
+                {
+                    Get<UniEdit>(f, "uniEdit1").Value = 1100;
+                    Get<UniEdit>(f, "uniEdit2").Value = 550;
+                    Get<UniEdit>(f, "uniEdit3").Value = 300;
+                    Click(f, "OkBtn_Click");
+                }), () =>
+                {
+                    var f = Application.OpenForms.OfType<SheetInventoryForm>().FirstOrDefault(x => x.Visible);
+                    if (f == null) return false;
+                    after = shown(f);
+                    Click(f, "button3_Click");
+                    return true;
+                });
+            }
+            finally
+            {
+                sv.SheetInventoryLarge = 3000;
+                sv.SheetInventoryMedium = 1000;
+                sv.SheetInventorySmall = 500;
+            }
+            Assert.Equal("0 0 0 1 1.6696 131.0649 1 0.3576 28.0716 2.44 191.54", before);
+            Assert.Equal("1 1.6696 131.0649 1 0.3576 28.0716 1 0.3972 31.1805 2.44 191.54", after);
+            Assert.Equal("1:4,4,1400,1200 5:1400,604,2000,1200 4:3002,2,4000,400", string.Join(" ", All<EntityPoly>(drw).Select(e => e.Color + ":" + e.Extents.Left + "," + e.Extents.Bottom + "," + e.Extents.Right + "," + e.Extents.Top)));
+            Assert.Equal(2, All<EntityHatch>(drw).Count + All<EntitySheet>(drw).Count);
+        }
+
+        [Fact]
+        public void TheSheetValueScriptGetsTheWeightsOfTheSheetsFreeRectanglesSmallMediumLarge()
+        {
+            // The machine's sheet value script on the L sheet (10 mm, 7850 kg/m³): the medium
+            // 1.669616 m² weighs 131.064856 kg, the small 0.3576 m² 28.0716; at the widths given
+            // (300 550 1100) the first is large and the second medium.
+            NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            CamAPI.Variables.Mat2.Density = 7850;
+            var sheet = (EntitySheet)CamAPI.CreateSheet(LSheet(), 0, "S1").Data;
+            Machine2 mac = CamAPI.Variables.Mac2;
+            string file = (CoreAPI.PathShared + @"SheetValues\" + mac.SheetValueName + ".LSP").Replace('\\', '/');
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            const string weigh = " (+ (car w) (* (car (cdr w)) 10) (* (car (cdr (cdr w))) 100))";
+            try
+            {
+                File.WriteAllText(file, "(setq w (sheet-inventory))" + weigh);
+                Assert.Equal(28.0716 + 1310.64856, sheet.RunSheetValueScript(CamAPI.Variables.Mat2, mac), 6);
+                File.WriteAllText(file, "(setq w (sheet-inventory 300 550 1100))" + weigh);
+                Assert.Equal(280.716 + 13106.4856, sheet.RunSheetValueScript(CamAPI.Variables.Mat2, mac), 6);
+            }
+            finally { File.Delete(file); }
+        }
+
+        [Fact]
+        public void TheJobReportSumsThePartsAreasAndTheSimulatedTimesAndLengthsOfTheCutOrder()
+        {
+            // The job report (no file: its window) of a cut order of P (200 x 100, an r20 hole)
+            // and Q (100 x 50) on a 1000 x 500 sheet, 10 mm at 7850 kg/m³, R off the sheet: P cut
+            // 200 and Q 100 at 1000 a minute (18 s, 300), rapids 14.14 + 90; the parts' net areas
+            // 0.0237 m² (1.864 kg), outlines 0.025, their box 390 x 100; scrap 0.5 - 0.025.
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            CamAPI.Variables.Mat2.Density = 7850;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            var p = CamAPI.CreatePart(new Region2d { Rect(10, 10, 200, 100), Circle(110, 60, 20) }, 3, "P")[0];
+            var q = CamAPI.CreatePart(Rect(300, 10, 100, 50), 2, "Q");
+            CamAPI.CreatePart(Rect(1500, 10, 100, 50), 2, "R");
+            var order = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { p, q }).Data;
+            var nodes = new List<SimNode> { new SimSetup(0, 0, 0, 3000, 1500, 3000, 1, 0, 0, false, 0, 10000, 0, 0, 0, 0),
+                new SimPart((EntityPart)p.Data), new SimRapid(10, 10, 0, 6000, 0, 0), new SimOn(true, 1000), new SimLine(210, 10, 0, 1000, 1000, 0, 0, 0, 0, 200),
+                new SimPart((EntityPart)q.Data), new SimRapid(300, 10, 0, 6000, 0, 0), new SimOn(true, 1000), new SimLine(400, 10, 0, 1000, 1000, 0, 0, 0, 0, 100) };
+            ProcessForm2.CachedProcessSettings = new ProcessSettings(0.6, 0.6); // as the process window leaves it
+            System.Data.DataSet ds = null;
+            try
+            {
+                Run(new Behind(() => CommandProcess2.RunReportNewReport(nodes, order, null, null)), () =>
+                {
+                    var r = Application.OpenForms.OfType<DALVEREX.DORROTRA.Report3.Report3Form>().FirstOrDefault();
+                    if (r == null) return false;
+                    ds = r.MainDataSet;
+                    r.Close();
+                    return true;
+                });
+            }
+            finally { ProcessForm2.CachedProcessSettings = null; }
+            System.Data.DataRow job = ds.Tables["Job"].Rows[0], sheet = ds.Tables["Sheet"].Rows[0];
+            double net = 25000 - Math.PI * 400;
+            Assert.Equal(net * 1e-6, (double)job["JobAllCutArea"], 9);
+            Assert.Equal(net * 1e-6 * 78.5, (double)job["JobAllCutWeight"], 9);
+            Assert.Equal(0.025, (double)job["ProdCutArea"], 9);
+            Assert.Equal("0.039 390 100 1.2", string.Join(" ", new[] { "JobAllSizeArea", "AllPartsWidth", "AllPartsHeight", "ToolDiameter" }.Select(c => Math.Round((double)job[c], 6))));
+            Assert.Equal(TimeSpan.FromSeconds(18), job["JobCuttingTime"]);
+            Assert.Equal(300, (double)job["JobCuttingLength"], 9);
+            Assert.Equal(90 + Math.Sqrt(200), (double)job["JobRapidLength"], 9);
+            Assert.Equal(1000, (double)job["JobOptFeed"], 9);
+            Assert.Equal("P 200, Q 100", string.Join(", ", Enumerable.Range(0, 2).Select(i => ds.Tables["Parts"].Rows[i]["Name"] + " " + ds.Tables["SimInfo"].Rows[i]["JobCuttingLength"])));
+            Assert.Equal("2 0.475", sheet["Parts"] + " " + Math.Round((double)sheet["ScrapArea"], 9));
+        }
+
+        [Fact]
+        public void TheAutomaticJobReportIsWrittenFromTheMachinesTemplateToItsReportFolderAndBackedUp()
+        {
+            // As the process window ends (CreateJobReport) with the machine's automatic PDF report
+            // and backup on: the report of job.nc, from the template in the shared folder, goes to
+            // the report folder and is copied to the backup folder (its name's suffix and
+            // extension are hidden strings: "job"; the text control writes a file without a
+            // known extension as its document text).
+            NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 0, "S1");
+            var p = CamAPI.CreatePart(Rect(10, 10, 200, 100), 1, "P");
+            var order = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { p }).Data;
+            var nodes = new List<SimNode> { new SimSetup(0, 0, 0, 3000, 1500, 3000, 1, 0, 0, false, 0, 10000, 0, 0, 0, 0),
+                new SimPart((EntityPart)p.Data), new SimOn(true, 1000), new SimLine(210, 10, 0, 1000, 1000, 0, 0, 0, 0, 200) };
+            string root = Path.Combine(Path.GetTempPath(), "camusetests-jobreport");
+            if (Directory.Exists(root)) Directory.Delete(root, true);
+            string folder = Directory.CreateDirectory(Path.Combine(root, "out")).FullName + "/", backup = Directory.CreateDirectory(Path.Combine(root, "bak")).FullName + "/";
+            File.WriteAllText(Path.Combine(root, "job.nc"), "G0 X0");
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.ReportCreateAutomatically = mac.ReportCreatePDF = mac.ReportMakeBackup = true;
+            mac.ReportFolder = folder;
+            mac.ReportBackupFolder = backup;
+            mac.ReportPostTemplate = "camusejob.igtxd";
+            string template = (CoreAPI.PathShared + mac.ReportPostTemplate).Replace('\\', '/');
+            File.WriteAllText(template, "Job report");
+            using (var form = new ProcessForm2(mac, CamAPI.Variables.Mat2, order, null))
+            {
+                ProcessForm2.CachedProcessSettings = new ProcessSettings(0.5, 0.5);
+                form.ProcessResult = new ProcessResult(Path.Combine(root, "job.nc"), nodes);
+                try { Run(new Behind(() => typeof(ProcessForm2).GetMethod("CreateJobReport", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null))); }
+                finally { ProcessForm2.CachedProcessSettings = null; File.Delete(template); }
+            }
+            Assert.Equal("Job report", File.ReadAllText(folder + "job").Trim('\uFEFF'));
+            Assert.Equal("Job report", File.ReadAllText(backup + "job").Trim('\uFEFF'));
+        }
+
+        [Fact]
         public void TheCostEstimateCountsThePartsOfTheSelectionNotItsSheetNorAPartTwice()
         {
             // As the command collects them: each entity its selection filter accepted, sheets too,
