@@ -98,6 +98,29 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ContourCutWithoutTheAlternativeLeadStillCutsThePartBesideAHoleNoLeadFits()
+        {
+            // A 200 x 100 part with a round hole (r 3) that the hole lead (r 5 arc, 5 long) does
+            // not fit, the alternative lead turned off: the outline is cut and the hole left, the
+            // part selected for another run (the missing alternative lead threw, and the part was
+            // left without any cut).
+            Drawing drw = NewCamDrawing();
+            var outline = new Region2d { Rect(0, 0, 200, 100), Circle(50, 50, 3) };
+            LinkListNode<Entity> node = drw.AddEntity(new EntityPart(new PartDef(outline.NormalizeSplit()[0], "P1", 1, 0, 0), new Matrix2d()));
+            FreshSettings();
+            var form = new ContourCutForm(false);
+            form.AutoForm_Load(null, null);
+            Get<CheckBox>(form, "checkBox5").Checked = false; // alternative lead
+            form.SaveSettings();
+            var cut = new CommandContourCut();
+            cut.Init();
+            Assert.False(cut.PerformAutoAlgorithm(form, new List<LinkListNode<Entity>> { node }, null));
+            EntityPart part = All<EntityPart>(drw).Single();
+            Assert.Equal(200, part.Part.Part.Geometry[part.Part.Operations.OfType<PrepCut>().Single().Index].ToPoly().Extents.Width, 6);
+            Assert.True(part.Selected);
+        }
+
+        [Fact]
         public void TheContourCutCutsTheOutlineOfAHoleDetectorRing()
         {
             // A circle r 5 gives a ring r 6 outside, r 5 inside, run as the part command runs an

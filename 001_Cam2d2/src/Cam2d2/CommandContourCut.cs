@@ -1347,9 +1347,9 @@ namespace Cam2d2
                     break;
             }
 
-            // The alternative lead is only tried after every point failed with the normal leads on
-            // all ten passes.
-            if (prep == null)
+            // The alternative lead, when enabled, is only tried after every point failed with the
+            // normal leads on all ten passes.
+            if (prep == null && alt != null)
             {
                 for (int i = 0; i < 10; i++)
                 {
