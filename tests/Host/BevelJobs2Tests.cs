@@ -90,7 +90,7 @@ namespace Tests.Host
         }
 
         /// <summary>The editor as Command3D5XV2.Apply makes it for a part (its outline bevelled down to the material's thickness).</summary>
-        static B3D5XV2Form PartEditor(bool bevelDefine, out EntityPart part)
+        internal static B3D5XV2Form PartEditor(bool bevelDefine, out EntityPart part)
         {
             EntityPart p = null;
             var frm = BevelJobsTests.OpenEditor(() =>

@@ -94,5 +94,39 @@ namespace Tests.Host
                 Assert.Equal("Bevel", Assert.Single(BevelJobsTests.All<EntityToolPath>()).Settings.Name);
             }
         }
+
+        /// <summary>
+        /// The quick bevel window on a part's bevel surfaces (100 x 50, 1 thick): it shows, outlining
+        /// the part's top face, and its top bevel of 45 degrees round the outline picked closed
+        /// from (50, 0) counter-clockwise gives a ruled cut whose tool leans 45 degrees out of the
+        /// part (its settings file was looked for under the data folder joined to the full
+        /// app-data path: the window's Load threw, it stayed hidden with no outline).
+        /// </summary>
+        [Fact]
+        public void QuickBevelWindowOutlinesThePartAndItsTopBevelLeansTheCutOut()
+        {
+            // Its piercing type (an int) and tilted piercing (a bool) are kept under hidden (empty)
+            // names, one slot: a window closed before leaves a bool that the next one's Load reads as an int.
+            string settings = Application.UserAppDataPath + typeof(QuickBevelForm).FullName;
+            using (var config = new DALVEREX.DORROTRA.UserConfig(settings, false, true)) config.Clear();
+            using (var frm = BevelJobs2Tests.PartEditor(false, out EntityPart part))
+            {
+                bool shown = false;
+                int outlines = 0;
+                BevelJobsTests.Run(frm, "QuickBevel",
+                    BevelJobsTests.Window<QuickBevelForm>(f => { shown = f.Visible; outlines = BevelJobsTests.All<EntityContour>().Count; }),
+                    InputDriver.Later(BevelJobsTests.Window<QuickBevelForm>(f => BevelJobsTests.Click(f, "button1"))),
+                    BevelJobsTests.Pick(50, 0, 1), BevelJobsTests.Pick(50, 0, 1), BevelJobsTests.Key(Keys.Return), BevelJobsTests.Pick(100, 25, 1),
+                    BevelJobsTests.Pick(50, -10, 1), BevelJobsTests.Pick(50, -10, 1));
+                Assert.True(shown);
+                Assert.Equal(1, outlines);
+                Line l = Assert.Single(BevelJobsTests.All<EntityToolPath>()).Recalculate(false).SelectMany(x => x).First();
+                Assert.Equal(50, l.StartPoint.X, 6);
+                // Down the tool as far as out of the part (-y): 45 degrees.
+                Assert.Equal(l.StartPoint.Z - l.EndPoint.Z, l.StartPoint.Y - l.EndPoint.Y, 3);
+                Assert.True(l.EndPoint.Y < l.StartPoint.Y);
+            }
+            using (var config = new DALVEREX.DORROTRA.UserConfig(settings, false, true)) config.Clear();
+        }
     }
 }

@@ -44,7 +44,7 @@ namespace Cam2d2.Bev5xV2
         {
             // The settings file is keyed by the user app-data path plus the full type name. It
             // must match the key used when saving in FormClosed.
-            using (UserConfig iniUser = new UserConfig(Application.UserAppDataPath + GetType().FullName, false, false))
+            using (UserConfig iniUser = new UserConfig(Application.UserAppDataPath + GetType().FullName, false, true))
             {
                 Ang.Value = iniUser.Real("Angle", 45.0);
                 PiercingCombo.SelectedPiercingType = (PiercingType)iniUser.Int(LTF.PiercingType, (int)PiercingType.Direct);
@@ -282,7 +282,7 @@ namespace Cam2d2.Bev5xV2
 
         private void QuickBevelForm_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)
         {
-            using (UserConfig iniUser = new UserConfig(Application.UserAppDataPath + GetType().FullName, false, false))
+            using (UserConfig iniUser = new UserConfig(Application.UserAppDataPath + GetType().FullName, false, true))
             {
                 iniUser["Angle"] = Ang.Value;
                 iniUser[LTF.PiercingType] = (int)PiercingCombo.SelectedPiercingType;
