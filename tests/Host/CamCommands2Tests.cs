@@ -714,6 +714,26 @@ namespace Tests.Host
             Assert.Equal(operations, part.Part.OperationsCount);
         }
 
+        /// <summary>
+        /// Quick bevel of 30 degrees along a 10 thick part's bottom edge, from corner to corner, led
+        /// in and out from below, through the LISP post-processor: the cut runs at the top of the
+        /// bevel, 10 tan 30 in from the edge less the tool radius across the tilt (0.5 / cos 30),
+        /// its tool leaning 30 degrees out of the part (5.77 out for 10 down); it pierces upright.
+        /// </summary>
+        [Fact]
+        public void QuickBevelAlongAnEdgeLeansTheCutsToolOutOfThePartInTheNc()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            CamAPI.CreateSheet(Rect(0, -100, 1000, 500), 5, "S1");
+            Part(Rect(0, 0, 100, 50));
+            Func<bool> bevelDialog = Dialog<CommandQuickBevel>(f => f.AngleEdit.Value = 30 * Math.PI / 180);
+            Run(Command("Cam2d2.CommandQuickBevel"), bevelDialog, Pick(0, 0), Pick(100, 0), Pick(50, -1), Pick(0, -10), Pick(100, -10));
+            var post = CamJobsTests.Process(drw, CamAPI.FindAllParts(false).Single(),
+                "(defun on-line () (write (strcat (rtos pd-X 2) \" \" (rtos pd-Y 2) \" \" (rtos (car (cdr pd-targetdir)) 2) \" \" (rtos (car (cdr (cdr pd-targetdir))) 2))))\n");
+            Assert.Equal(new[] { "0 105.2 0 -1", "100 105.2 -5.77 -10", "100 90 -5.77 -10" }, post.Result.Where(l => !l.EndsWith(":")));
+        }
+
         [Fact]
         public void EtsningStopsWhenThePickedEntityIsNoHeightField()
         {

@@ -62,7 +62,7 @@ namespace Tests.Host
         /// The cut order of the part processed as the program does, through the pre-processor and
         /// the LISP post-processor running script: the post-processor, its Result the NC text.
         /// </summary>
-        static PostProcessorLISP Process(Drawing drw, LinkListNode<Entity> part, string script)
+        internal static PostProcessorLISP Process(Drawing drw, LinkListNode<Entity> part, string script)
         {
             CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part });
             string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
