@@ -8732,7 +8732,7 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
-		/// Appends the edges of p (run backwards when reverse is set).
+		/// Appends the edges of p (run backwards when reverse is set), each node with its Tag.
 		/// </summary>
 		public void Add(Poly2d p, bool reverse)
 		{
@@ -8747,7 +8747,12 @@ namespace DALVEREX.Genamo
 				return;
 			}
 			for (int i = 0; i < n; i++)
-				Add(q.Arc(i));
+			{
+				Arc2d a = q.Arc(i);
+				a.Tag = q.Points[i].Tag;
+				Add(a);
+			}
+			End.Tag = q.Points[n % q.Points.Count].Tag;
 		}
 
 		/// <summary>No nodes, and open (its callers add the nodes of an open outline, then close it).</summary>

@@ -734,6 +734,33 @@ namespace Tests.Host
             Assert.Equal(new[] { "0 105.2 0 -1", "100 105.2 -5.77 -10", "100 90 -5.77 -10" }, post.Result.Where(l => !l.EndsWith(":")));
         }
 
+        /// <summary>
+        /// Quick bevel of 30 degrees round a 10 thick part's corner, its loops turned on as the part
+        /// editor's loop settings set them (every corner, loops of radius 3): the cut keeps the
+        /// first edge's lean (5.77 out for 10 down) up to the loop, which turns the tool round to
+        /// the second edge's lean, every node of the loop with its tool direction (the kernel's
+        /// Poly2d.Add(Poly2d) dropped the node tags the loop's vectors are kept in, and the cut
+        /// threw a NullReferenceException).
+        /// </summary>
+        [Fact]
+        public void QuickBevelRoundACornerWithLoopsTurnsTheToolRoundTheLoop()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            Part(Rect(0, 0, 100, 50));
+            Run(Command("Cam2d2.CommandQuickBevel"), Dialog<CommandQuickBevel>(f => f.AngleEdit.Value = 30 * Math.PI / 180), Pick(0, 0), Pick(100, 50), Pick(100, 10), Pick(0, -10), Pick(110, 50));
+            PrepCut cut = Entities(drw).OfType<EntityPart>().Single().Part.Operations.OfType<PrepCut>().Single();
+            cut.BevelLoops = new Cam2d2.Bev5xV2.BevelLoopSettings(false, true, 45, false, 15, 3);
+            cut.InvalidateCache();
+            PartPoly c = cut.Cutting(out Poly2d lin, out Poly2d lout, 0.5, 0.5, true);
+            Poly2d loop = c.Cast<PartPoint>().Select(n => n.loopPoly).First(l => l != null);
+            Vector3d[] dirs = loop.Points.Select(n => n.Tag as Vector3d).ToArray();
+            Assert.All(dirs, Assert.NotNull);
+            Assert.Equal("0 -5.77 -10", string.Join(" ", new[] { dirs[0].x, dirs[0].y, dirs[0].z }.Select(v => Math.Round(v, 2))));
+            Vector3d last = dirs[dirs.Length - 1];
+            Assert.Equal("5.77 0 -10", string.Join(" ", new[] { last.x, last.y, last.z }.Select(v => Math.Round(v, 2) + 0)));
+        }
+
         [Fact]
         public void EtsningStopsWhenThePickedEntityIsNoHeightField()
         {
