@@ -998,6 +998,19 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void QuickSelectByPartNameTakesOnlyThatPart()
+        {
+            // Its quick filter (option 7) with a part name, then all (option 2): the filter compared
+            // the type name, stripped of "Entity", with "EntityPart", so every part passed.
+            Drawing drw = NewCamDrawing();
+            Cam2d2.CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            Cam2d2.CamAPI.CreatePart(Rect(150, 0, 100, 50), 1, "B");
+            Run(Cmd("CommandErase"), Option(7), Dialog<QSelectForm>(f => { Get<CheckBox>(f, "usepartname").Checked = true; Get<TextBox>(f, "partname").Text = "A"; }),
+                Option(2), K(Keys.Enter));
+            Assert.Equal("B", All<Cam2d2.EntityPart>(drw).Single().ToString());
+        }
+
+        [Fact]
         public void CancelledOrEmptyInputLeavesNothing()
         {
             Drawing drw = NewDrawing();

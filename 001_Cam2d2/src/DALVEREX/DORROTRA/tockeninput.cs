@@ -467,7 +467,7 @@ namespace DALVEREX.DORROTRA
                 name = name.Substring(6);
             if (!qs.SelectedAll && qs.SelectedEntity != name)
                 return false;
-            if (qs.UseSelectedPartName && name == "EntityPart" && qs.SelectedPartName != e.ToString())
+            if (qs.UseSelectedPartName && name == "Part" && qs.SelectedPartName != e.ToString())
                 return false;
             if (e is EntityInsert && qs.BlockName != "" && (e as EntityInsert).ReferencedBlock.Data.Name != qs.BlockName)
                 return false;
