@@ -465,6 +465,20 @@ namespace Tests.Host
         /// so the square four times the size holds as many pattern lines as before.
         /// </summary>
         [Fact]
+        public void GroupAgainInTheDrawingGroupsIntoABlockOfItsOwn()
+        {
+            // Each group's block took one fixed name: the second group threw (the name was taken).
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 10, 0).Data.Selected = true;
+            new CommandGroup().Execute();
+            AddLine(drw, 0, 10, 10, 10).Data.Selected = true;
+            new CommandGroup().Execute();
+            List<EntityInsert> inserts = All<EntityInsert>(drw);
+            Assert.Equal(2, inserts.Count);
+            Assert.NotSame(inserts[0].ReferencedBlock, inserts[1].ReferencedBlock);
+        }
+
+        [Fact]
         public void ScaleOfAPatternHatchScalesItsPattern()
         {
             var square = new Region2d(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true });

@@ -19,7 +19,7 @@ namespace DALVEREX.DORROTRA.CAD
 			// Block contents are moved so that the lower left of the selection is at the origin;
 			// the insert uses the inverse of that move to put them back in place.
 			Matrix2d m = Matrix2d.CreateTranslation(-extent.Left, -extent.Bottom);
-			BlockDefinition d = new BlockDefinition("new nested block");
+			BlockDefinition d = new BlockDefinition(CoreAPI.GenerateBlockName(CoreAPI.CurrentDrawing, "new nested block"));
 			LinkListNode<BlockDefinition> block = CoreAPI.CurrentDrawing.AddBlock(d);
 			foreach (LinkListNode<Entity> e in input.SelectedEntites)
 			{
