@@ -1248,5 +1248,30 @@ namespace Tests.Host
             PartLabel label = All<EntityPart>(drw).Single().Labels.Last();
             Assert.Equal("ABC 30 20", label.LabelName + " " + label.LabelPos.x + " " + label.LabelPos.y);
         }
-    }
+
+        [Fact]
+        public void MachineSetupEditSavesTheSizeEnteredInTheMachineWindow()
+        {
+            // Machine setup (behind its licence check, as an expert user): the current drawing's
+            // machine chosen, Edit, its size 2500 x 1200 entered in the machine window, OK: the file
+            // and the drawing's machine have it (the window threw before it showed: its hidden-named
+            // list entries, its empty file patterns; and on OK, its head tilt read as a number).
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Name = "camC4setup";
+            Assert.True(mac.Save());
+            bool expert = CoreAPI.SystemVariables.ExpertUser;
+            CoreAPI.SystemVariables.ExpertUser = true;
+            try
+            {
+                Run(PastCheck("Cam2d2.CommandMachineSetup"),
+                    Later(Shown<MachineSetupForm>(f => { Get<ListBox>(f, "listBox1").SelectedItem = "camC4setup"; Click(f, "edit_Click"); }, DialogResult.None)),
+                    Shown<MachineForm2>(f => { Get<UniEdit>(f, "SizeInX").Value = 2500; Get<UniEdit>(f, "SizeInY").Value = 1200; Click(f, "button1_Click"); }),
+                    Shown<MachineSetupForm>(f => { }, DialogResult.Cancel));
+            }
+            finally { CoreAPI.SystemVariables.ExpertUser = expert; }
+            Machine2 saved = Machine2.Load("camC4setup");
+            Assert.Equal("2500 1200 2500", saved.SizeX + " " + saved.SizeY + " " + CamAPI.Variables.Mac2.SizeX);
+        }
+}
 }

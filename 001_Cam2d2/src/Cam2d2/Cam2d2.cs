@@ -212,10 +212,12 @@ namespace AutoRes
 		public const string NoneStr = "";
 		public const string defval = "";
 		public const string javamac = "";
-		public const string layoutfilt = "";
+		// The file patterns (layoutfilt, lsps, lspsi2, thsfilt): Mono refuses an empty pattern (Windows
+		// finds no file for it), so each hidden pattern is one control character that matches no file.
+		public const string layoutfilt = "\u0001";
 		public const string leadalgfolder = "";
-		public const string lsps = "";
-		public const string lspsi2 = "";
+		public const string lsps = "\u0001";
+		public const string lspsi2 = "\u0001";
 		public const string muheadfolder = "";
 		public const string orgenamac = "";
 		public const string ppfolder = "";
@@ -224,7 +226,7 @@ namespace AutoRes
 		public const string somedirorgenamac = "";
 		public const string staticheadfile = "";
 		public const string staticheadfolder = "";
-		public const string thsfilt = "";
+		public const string thsfilt = "\u0001";
 		public const string thsnone = "";
 		public const string thssheetrequired = "";
 		public const string thssheetvaluedir = "";

@@ -502,8 +502,10 @@ namespace DALVEREX.DORROTRA
         public static string _4Cut => string.Empty;
         public static string _4CutSlave => string.Empty;
         public static string alldot => string.Empty;
-        public static string dot3ppi => string.Empty;
-        public static string dotref => string.Empty;
+        // File patterns: Mono refuses an empty pattern (Windows finds no file for it), so each is one
+        // control character that matches no file.
+        public static string dot3ppi => "\u0001";
+        public static string dotref => "\u0001";
         public static string idString => string.Empty;
         public static string ja => string.Empty;
         public static string resolutionIs => string.Empty;

@@ -112,9 +112,13 @@ namespace DALVEREX.DORROTRA
             return DistToString(drw, pt.x, true, showunit) + ", " + DistToString(drw, pt.y, true, showunit);
         }
 
+        /// <summary>
+        /// A text that is no number reads as 0, as its callers take it (the machine window reads its
+        /// head tilt choice, a word, through it on each OK; the part converter calls it as atof).
+        /// </summary>
         public static double ParseReal(string src)
         {
-            return Cam2d2.Bev5xV2.Format.ParseReal(src);
+            return Cam2d2.Bev5xV2.Format.ParseReal(src, 0);
         }
 
         public static double ParseReal(string src, double _default)
