@@ -1273,5 +1273,31 @@ namespace Tests.Host
             Machine2 saved = Machine2.Load("camC4setup");
             Assert.Equal("2500 1200 2500", saved.SizeX + " " + saved.SizeY + " " + CamAPI.Variables.Mac2.SizeX);
         }
+
+        [Fact]
+        public void MachineWindowSaveAsMakesTheMachineUnderTheNewName()
+        {
+            // The machine window's Save As, the name camC4copy entered, and OK as its callers take
+            // it (the machine saved): both machines are listed, the copy with the size entered.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Name = "camC4orig";
+            Assert.True(mac.Save());
+            File.Delete(CoreAPI.PathShared + "Machines\\camC4copy.IMD");
+            string box = null;
+            Run(new Behind(() => { using (var f = new MachineForm2(mac)) if (f.ShowDialog() == DialogResult.OK) mac.Save(); }),
+                Shown<MachineForm2>(f => Get<UniEdit>(f, "SizeInX").Value = 2500, DialogResult.None),
+                Later(Pressed<MachineForm2>("button5_Click")),
+                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = "camC4copy"),
+                () =>
+                {
+                    Form b = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                    if (b != null) { box = "box"; b.DialogResult = DialogResult.OK; }
+                    return b != null;
+                },
+                Shown<MachineForm2>(f => { }, DialogResult.Cancel));
+            Assert.Null(box);
+            Assert.Equal("2020 2500", Machine2.Load("camC4orig").SizeX + " " + Machine2.Load("camC4copy")?.SizeX);
+        }
 }
 }

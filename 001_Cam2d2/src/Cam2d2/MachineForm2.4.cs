@@ -679,13 +679,13 @@ namespace Cam2d2
 			if (!DALVEREX.DORROTRA.InputStringForm.Show(DALVEREX.DORROTRA.LTF.Name,DALVEREX.DORROTRA.LTF.SaveAs,ref name,true))
 				return;
 			// Characters that are not allowed in file names become '_' before the name is used to
-			// build the .mac path.
+			// build the .IMD path.
 			foreach (char c in Path.GetInvalidFileNameChars())
 			{
 				name=name.Replace(c,'_');
 			}
-			string filepath=DALVEREX.DORROTRA.CoreAPI.PathShared+"machines\\"+name+".mac";
-			string orig=DALVEREX.DORROTRA.CoreAPI.PathShared+"machines\\"+mac.Name+".mac";
+			string filepath=DALVEREX.DORROTRA.CoreAPI.PathShared+"Machines\\"+name+".IMD";
+			string orig=DALVEREX.DORROTRA.CoreAPI.PathShared+"Machines\\"+mac.Name+".IMD";
 
 			if (!File.Exists(orig))
 			{
