@@ -1250,35 +1250,43 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void MachineSetupEditSavesTheSizeEnteredInTheMachineWindow()
+        public void MachineSetupEditGivesTheNcTheZTravelEnteredInTheMachineWindow()
         {
-            // Machine setup (behind its licence check, as an expert user): the current drawing's
-            // machine chosen, Edit, its size 2500 x 1200 entered in the machine window, OK: the file
-            // and the drawing's machine have it (the window threw before it showed: its hidden-named
-            // list entries, its empty file patterns; and on OK, its head tilt read as a number).
-            NewCamDrawing();
-            Machine2 mac = CamAPI.Variables.Mac2;
-            mac.Name = "camC4setup";
-            Assert.True(mac.Save());
+            // Machine setup (behind its licence check, as an expert user): the drawing's machine
+            // chosen, Edit, a Z travel of 7 entered in the machine window, OK: the file has it and
+            // the NC header lifts the cutting head 7, not its lift height 100 (the window threw
+            // before it showed: its hidden-named list entries, its empty file patterns; and on OK,
+            // its head tilt read as a number).
+            CutOrderAndScript("(defun on-header () (write (strcat \"Z\" (rtos pd-header-cuttingupz 2 1))))\n");
+            CamAPI.Variables.Mac2.Name = "camC4setup";
+            Assert.True(CamAPI.Variables.Mac2.Save());
             bool expert = CoreAPI.SystemVariables.ExpertUser;
             CoreAPI.SystemVariables.ExpertUser = true;
             try
             {
                 Run(PastCheck("Cam2d2.CommandMachineSetup"),
                     Later(Shown<MachineSetupForm>(f => { Get<ListBox>(f, "listBox1").SelectedItem = "camC4setup"; Click(f, "edit_Click"); }, DialogResult.None)),
-                    Shown<MachineForm2>(f => { Get<UniEdit>(f, "SizeInX").Value = 2500; Get<UniEdit>(f, "SizeInY").Value = 1200; Click(f, "button1_Click"); }),
+                    Shown<MachineForm2>(f => { Get<UniEdit>(f, "MaxZAxisMovement").Value = 7; Click(f, "button1_Click"); }),
                     Shown<MachineSetupForm>(f => { }, DialogResult.Cancel));
             }
             finally { CoreAPI.SystemVariables.ExpertUser = expert; }
-            Machine2 saved = Machine2.Load("camC4setup");
-            Assert.Equal("2500 1200 2500", saved.SizeX + " " + saved.SizeY + " " + CamAPI.Variables.Mac2.SizeX);
+            Assert.Equal(7, Machine2.Load("camC4setup").ZMaxMovement, 6);
+            Machine2 mac = CamAPI.Variables.Mac2;
+            var options = new Cam2d2.PostProcess.ProcessUserOptions();
+            var post = new Cam2d2.PostProcess.PostProcessorLISP(CoreAPI.CurrentDrawing, mac, CamAPI.Variables.Mat2, options);
+            var pre = new Cam2d2.PostProcess.PreProcessor(new Cam2d2.PostProcess.PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            EntityCutOrder order;
+            Assert.True(Cam2d2.PostProcess.Utils.GetCutOrder(out order, mac));
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            Assert.Contains("Z7.00", post.Result);
         }
 
         [Fact]
         public void MachineWindowSaveAsMakesTheMachineUnderTheNewName()
         {
             // The machine window's Save As, the name camC4copy entered, and OK as its callers take
-            // it (the machine saved): both machines are listed, the copy with the size entered.
+            // it (the machine saved): the original loads as it was, the copy with the size entered.
             NewCamDrawing();
             Machine2 mac = CamAPI.Variables.Mac2;
             mac.Name = "camC4orig";
@@ -1298,6 +1306,23 @@ namespace Tests.Host
                 Shown<MachineForm2>(f => { }, DialogResult.Cancel));
             Assert.Null(box);
             Assert.Equal("2020 2500", Machine2.Load("camC4orig").SizeX + " " + Machine2.Load("camC4copy")?.SizeX);
+        }
+
+        [Fact]
+        public void CuttingParametersReadThePumpCapacityFromTheMachinesPumpFile()
+        {
+            // The machine's pump file gives 3 l/min at 3000 bar and 5 at 5000: at 4000 bar 4 l/min,
+            // of which a 0.33 mm orifice uses 3.21, 80 %.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Name = "camC4pump";
+            mac.Type = MachineType.AWJ;
+            mac.CutPars = new List<CuttingParameters> { new CuttingParameters("A", 1, 0, 4000, 0.33, AbrasiveQuality.GMAGarnet80, 300, 1.016, 0.2, 3500, 1.5, 1.2, 0.3, false, false) };
+            File.WriteAllText(CoreAPI.PathShared + "camC4pump_PumpCharacteristic.ini", "3000\n3\n5000\n5\n");
+            string shown = null;
+            Run(new Behind(() => { using (var f = new CuttingParametersForm(mac, CamAPI.Variables.Mat2)) f.ShowDialog(); }),
+                Shown<CuttingParametersForm>(f => shown = Get<Label>(f, "PumpCapacity").Text + " " + Get<Label>(f, "PumpUsage").Text.Substring(0, 7), DialogResult.Cancel));
+            Assert.Equal("4 l/min 80 (80)", shown);
         }
 }
 }
