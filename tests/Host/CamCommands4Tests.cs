@@ -1324,5 +1324,33 @@ namespace Tests.Host
                 Shown<CuttingParametersForm>(f => shown = Get<Label>(f, "PumpCapacity").Text + " " + Get<Label>(f, "PumpUsage").Text.Substring(0, 7), DialogResult.Cancel));
             Assert.Equal("4 l/min 80 (80)", shown);
         }
+
+        [Fact]
+        public void ALeadAddedInTheLeadWindowIsSavedAndChosenInItsCombo()
+        {
+            // A lead combo's edit button, the lead window's Add with the name Lx, a lead-in of 12,
+            // OK: the machine type's lead file holds Lx and the combo shows it.
+            NewCamDrawing();
+            MachineType type = CamAPI.Variables.Mac2.Type;
+            string file = (CoreAPI.PathShared + @"PROFILES\Leadins\" + type + ".xml").Replace('\\', '/');
+            File.Delete(file);
+            try
+            {
+                using (var combo = new LeadCombo())
+                {
+                    combo.Populate((int)type);
+                    Run(new Behind(() => typeof(LeadCombo).GetMethod("button1_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(combo, new object[] { null, EventArgs.Empty })),
+                        Later(Pressed<LeadForm>("button1_Click")),
+                        Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = "Lx"),
+                        Shown<LeadForm>(f => { Get<UniEdit>(f, "uniEdit1").Value = 12; Click(f, "uniEdit1_Validated"); Click(f, "OkBtn_Click"); }));
+                    Assert.Equal("Lx 12", combo.SelectedLead.Name + " " + combo.SelectedLead.InLength);
+                }
+                Assert.Equal(12, LeadForm.LoadLeads(type, LeadType.External).Single(l => l.Name == "Lx").InLength, 6);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
 }
 }
