@@ -1352,5 +1352,27 @@ namespace Tests.Host
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void CuttingParametersNewSetIsTheMachinesOnOk()
+        {
+            // Of the set A (4000 bar), a new set B made, its pressure 3000, OK: the machine cuts
+            // with B at 3000, and A keeps 4000.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Type = MachineType.AWJ;
+            mac.CutPars = new List<CuttingParameters> { new CuttingParameters("A", 1, 0, 4000, 0.33, AbrasiveQuality.GMAGarnet80, 300, 1.016, 0.2, 3500, 1.5, 1.2, 0.3, false, false) };
+            mac.SetPar("A");
+            Run(new Behind(() => { using (var f = new CuttingParametersForm(mac, CamAPI.Variables.Mat2)) f.ShowDialog(); }),
+                Later(Pressed<CuttingParametersForm>("button4_Click")),
+                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = "B"),
+                Shown<CuttingParametersForm>(f =>
+                {
+                    Get<UniEdit>(f, "AWJPressure").Value = 3000;
+                    Click(f, "AWJPressure_Validated");
+                    Click(f, "button1_Click");
+                }));
+            Assert.Equal("B 3000 A:4000 B:3000", mac.CutPar + " " + mac.AWJPressure + " " + string.Join(" ", mac.CutPars.Select(c => c.Name + ":" + c.AWJPressure)));
+        }
 }
 }
