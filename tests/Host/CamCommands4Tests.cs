@@ -1248,5 +1248,131 @@ namespace Tests.Host
             PartLabel label = All<EntityPart>(drw).Single().Labels.Last();
             Assert.Equal("ABC 30 20", label.LabelName + " " + label.LabelPos.x + " " + label.LabelPos.y);
         }
-    }
+
+        [Fact]
+        public void MachineSetupEditGivesTheNcTheZTravelEnteredInTheMachineWindow()
+        {
+            // Machine setup (behind its licence check, as an expert user): the drawing's machine
+            // chosen, Edit, a Z travel of 7 entered in the machine window, OK: the file has it and
+            // the NC header lifts the cutting head 7, not its lift height 100 (the window threw
+            // before it showed: its hidden-named list entries, its empty file patterns; and on OK,
+            // its head tilt read as a number).
+            CutOrderAndScript("(defun on-header () (write (strcat \"Z\" (rtos pd-header-cuttingupz 2 1))))\n");
+            CamAPI.Variables.Mac2.Name = "camC4setup";
+            Assert.True(CamAPI.Variables.Mac2.Save());
+            bool expert = CoreAPI.SystemVariables.ExpertUser;
+            CoreAPI.SystemVariables.ExpertUser = true;
+            try
+            {
+                Run(PastCheck("Cam2d2.CommandMachineSetup"),
+                    Later(Shown<MachineSetupForm>(f => { Get<ListBox>(f, "listBox1").SelectedItem = "camC4setup"; Click(f, "edit_Click"); }, DialogResult.None)),
+                    Shown<MachineForm2>(f => { Get<UniEdit>(f, "MaxZAxisMovement").Value = 7; Click(f, "button1_Click"); }),
+                    Shown<MachineSetupForm>(f => { }, DialogResult.Cancel));
+            }
+            finally { CoreAPI.SystemVariables.ExpertUser = expert; }
+            Assert.Equal(7, Machine2.Load("camC4setup").ZMaxMovement, 6);
+            Machine2 mac = CamAPI.Variables.Mac2;
+            var options = new Cam2d2.PostProcess.ProcessUserOptions();
+            var post = new Cam2d2.PostProcess.PostProcessorLISP(CoreAPI.CurrentDrawing, mac, CamAPI.Variables.Mat2, options);
+            var pre = new Cam2d2.PostProcess.PreProcessor(new Cam2d2.PostProcess.PostProcessorSimTrans(post), new ProcessSettings(mac.ToolDiameter / 2, mac.ToolDiameter * 0.5), options);
+            EntityCutOrder order;
+            Assert.True(Cam2d2.PostProcess.Utils.GetCutOrder(out order, mac));
+            string error;
+            Assert.True(pre.RunPostprocessor(order, out error), error);
+            Assert.Contains("Z7.00", post.Result);
+        }
+
+        [Fact]
+        public void MachineWindowSaveAsMakesTheMachineUnderTheNewName()
+        {
+            // The machine window's Save As, the name camC4copy entered, and OK as its callers take
+            // it (the machine saved): the original loads as it was, the copy with the size entered.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Name = "camC4orig";
+            Assert.True(mac.Save());
+            File.Delete(CoreAPI.PathShared + "Machines\\camC4copy.IMD");
+            string box = null;
+            Run(new Behind(() => { using (var f = new MachineForm2(mac)) if (f.ShowDialog() == DialogResult.OK) mac.Save(); }),
+                Shown<MachineForm2>(f => Get<UniEdit>(f, "SizeInX").Value = 2500, DialogResult.None),
+                Later(Pressed<MachineForm2>("button5_Click")),
+                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = "camC4copy"),
+                () =>
+                {
+                    Form b = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                    if (b != null) { box = "box"; b.DialogResult = DialogResult.OK; }
+                    return b != null;
+                },
+                Shown<MachineForm2>(f => { }, DialogResult.Cancel));
+            Assert.Null(box);
+            Assert.Equal("2020 2500", Machine2.Load("camC4orig").SizeX + " " + Machine2.Load("camC4copy")?.SizeX);
+        }
+
+        [Fact]
+        public void CuttingParametersReadThePumpCapacityFromTheMachinesPumpFile()
+        {
+            // The machine's pump file gives 3 l/min at 3000 bar and 5 at 5000: at 4000 bar 4 l/min,
+            // of which a 0.33 mm orifice uses 3.21, 80 %.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Name = "camC4pump";
+            mac.Type = MachineType.AWJ;
+            mac.CutPars = new List<CuttingParameters> { new CuttingParameters("A", 1, 0, 4000, 0.33, AbrasiveQuality.GMAGarnet80, 300, 1.016, 0.2, 3500, 1.5, 1.2, 0.3, false, false) };
+            File.WriteAllText(CoreAPI.PathShared + "camC4pump_PumpCharacteristic.ini", "3000\n3\n5000\n5\n");
+            string shown = null;
+            Run(new Behind(() => { using (var f = new CuttingParametersForm(mac, CamAPI.Variables.Mat2)) f.ShowDialog(); }),
+                Shown<CuttingParametersForm>(f => shown = Get<Label>(f, "PumpCapacity").Text + " " + Get<Label>(f, "PumpUsage").Text.Substring(0, 7), DialogResult.Cancel));
+            Assert.Equal("4 l/min 80 (80)", shown);
+        }
+
+        [Fact]
+        public void ALeadAddedInTheLeadWindowIsSavedAndChosenInItsCombo()
+        {
+            // A lead combo's edit button, the lead window's Add with the name Lx, a lead-in of 12,
+            // OK: the machine type's lead file holds Lx and the combo shows it.
+            NewCamDrawing();
+            MachineType type = CamAPI.Variables.Mac2.Type;
+            string file = (CoreAPI.PathShared + @"PROFILES\Leadins\" + type + ".xml").Replace('\\', '/');
+            File.Delete(file);
+            try
+            {
+                using (var combo = new LeadCombo())
+                {
+                    combo.Populate((int)type);
+                    Run(new Behind(() => typeof(LeadCombo).GetMethod("button1_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(combo, new object[] { null, EventArgs.Empty })),
+                        Later(Pressed<LeadForm>("button1_Click")),
+                        Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = "Lx"),
+                        Shown<LeadForm>(f => { Get<UniEdit>(f, "uniEdit1").Value = 12; Click(f, "uniEdit1_Validated"); Click(f, "OkBtn_Click"); }));
+                    Assert.Equal("Lx 12", combo.SelectedLead.Name + " " + combo.SelectedLead.InLength);
+                }
+                Assert.Equal(12, LeadForm.LoadLeads(type, LeadType.External).Single(l => l.Name == "Lx").InLength, 6);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void CuttingParametersNewSetIsTheMachinesOnOk()
+        {
+            // Of the set A (4000 bar), a new set B made, its pressure 3000, OK: the machine cuts
+            // with B at 3000, and A keeps 4000.
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.Type = MachineType.AWJ;
+            mac.CutPars = new List<CuttingParameters> { new CuttingParameters("A", 1, 0, 4000, 0.33, AbrasiveQuality.GMAGarnet80, 300, 1.016, 0.2, 3500, 1.5, 1.2, 0.3, false, false) };
+            mac.SetPar("A");
+            Run(new Behind(() => { using (var f = new CuttingParametersForm(mac, CamAPI.Variables.Mat2)) f.ShowDialog(); }),
+                Later(Pressed<CuttingParametersForm>("button4_Click")),
+                Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().First().Text = "B"),
+                Shown<CuttingParametersForm>(f =>
+                {
+                    Get<UniEdit>(f, "AWJPressure").Value = 3000;
+                    Click(f, "AWJPressure_Validated");
+                    Click(f, "button1_Click");
+                }));
+            Assert.Equal("B 3000 A:4000 B:3000", mac.CutPar + " " + mac.AWJPressure + " " + string.Join(" ", mac.CutPars.Select(c => c.Name + ":" + c.AWJPressure)));
+        }
+}
 }
