@@ -288,6 +288,29 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void BumpMirroredPutsTheMirroredOutlineAtThePick()
+        {
+            // The bump input's vertical mirror, then a pick on free ground: the copy of the L
+            // (its upright on the left) stands with its upright on the right, its foot along the
+            // bottom, its box centred on the pick.
+            Drawing drw = NewCamDrawing();
+            var l = new Poly2d();
+            foreach (var q in new[] { new Point2d(-300, 0), new Point2d(-260, 0), new Point2d(-260, 10), new Point2d(-290, 10), new Point2d(-290, 30), new Point2d(-300, 30) })
+                l.Add(q);
+            l.Closed = true;
+            LinkListNode<Entity> b = CamAPI.CreatePart(l, 5, "L");
+            var bump = (InputPoint)System.Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Cam2d2.InputBump"), drw, new List<LinkListNode<Entity>> { b }, false, 0, 0.0);
+            bump.OnCmdOption(new CmdOption("MirrorV", "", null, CommandOptionFlag.RightMenu, null));
+            Run(new Behind(() => { while (bump.Activate() == InputResult.OK) ; }), Pick(500, 500));
+            EntityPart copy = All<EntityPart>(drw).Single(e => e != b.Data);
+            var r = new Region2d(copy.CollisionGeometry(true, true, true, false));
+            Assert.Equal(new[] { 480.0, 485, 520, 515 }, new[] { copy.Extents.Left, copy.Extents.Bottom, copy.Extents.Right, copy.Extents.Top }.Select(v => Math.Round(v, 6)));
+            Assert.Equal(600, r.Area, 6);
+            Assert.True(r.Contains(new Point2d(515, 510)) && r.Contains(new Point2d(485, 490)));
+            Assert.False(r.Contains(new Point2d(485, 510)));
+        }
+
+        [Fact]
         public void BumpCountsAPlacementOfTwoPartsOnceAndItsUndoTakesItBack()
         {
             // Two parts (5 of each wanted) bumped as one: one pick places the pair, 1 of 5; undone, 0.

@@ -598,5 +598,42 @@ namespace Tests.Host
                 AssertOnSheetWithoutOverlap(boxes.Where(x => sheet.Extents.Contains(x)).ToList(), sheet.Extents);
             Assert.All(boxes, x => Assert.Contains(sheets, sheet => sheet.Extents.Contains(x)));
         }
+    
+
+        // Auto nest's result window on a 100 x 100 frame (an 80 x 80 hole) and four 30 x 30
+        // squares on a 105 x 105 sheet, which holds the frame and nothing beside it: the squares
+        // go into the frame's hole, apart.
+        [Fact]
+        public void AutoNestResultWindowPutsThePartsIntoTheFramesHole()
+        {
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            var holed = new Region2d { Rect(-500, 0, 100, 100), Rect(-490, 10, 80, 80) };
+            holed.Normalize();
+            var frame = CamAPI.CreatePart(holed, 1, "F")[0];
+            var square = CamAPI.CreatePart(Rect(-300, 0, 30, 30), 4, "Q");
+            var nr = new NestResult();
+            nr.nestdata.PartDistance = 0;
+            nr.nestdata.AddPart(frame.Data as EntityPart);
+            nr.nestdata.AddPart(square.Data as EntityPart);
+            nr.nestdata.AddSheet(CamAPI.CreateSheet(Rect(0, 0, 105, 105), 0, "S").Data as EntitySheet);
+            Func<List<EntityPart>> placed = () => Added<EntityPart>(drw, new[] { frame.Data, square.Data });
+            var clock = Stopwatch.StartNew();
+            Run(new Behind(() => new InputNonModalDialog(nr).Activate()), () =>
+            {
+                if (placed().Count < 5 && clock.ElapsedMilliseconds < 20000) return false;
+                ((Button)Field(nr, "button3")).PerformClick();
+                return true;
+            }, () =>
+            {
+                if (nr.Visible) ((Button)Field(nr, "button3")).PerformClick();
+                return true;
+            });
+            Extents2d f = placed().Single(e => e.Part.Part.Name == "F").Extents;
+            List<Extents2d> squares = placed().Where(e => e.Part.Part.Name == "Q").Select(e => e.Extents).ToList();
+            Assert.Equal(4, squares.Count);
+            AssertOnSheetWithoutOverlap(squares, new Extents2d(f.Left + 10, f.Bottom + 10, f.Right - 10, f.Top - 10));
+            Assert.True(new Extents2d(-1e-6, -1e-6, 105 + 1e-6, 105 + 1e-6).Contains(f));
+        }
     }
 }

@@ -144,5 +144,26 @@ namespace Tests.Host
                     Assert.True(placed[i].Left >= placed[j].Right + 5 - 1e-6 || placed[j].Left >= placed[i].Right + 5 - 1e-6 || placed[i].Bottom >= placed[j].Top + 5 - 1e-6 || placed[j].Bottom >= placed[i].Top + 5 - 1e-6);
             }
         }
+    
+
+        // CNS nest of a part wanted twice with four fillers (the part's Filler): the sheet the
+        // two go on is filled up with the fillers, 6 of 30 x 20 on the 100 x 50 sheet, apart.
+        [Fact]
+        public void CnsNestFillsTheUsedSheetUpWithTheFillers()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 2, "P");
+            ((EntityPart)part.Data).Part.Part.Filler = 4;
+            CnsNest(0, part, CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S"));
+
+            List<Extents2d> placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != part.Data).Select(e => e.Extents).ToList();
+            Assert.Equal(6, placed.Count);
+            for (int i = 0; i < placed.Count; i++)
+            {
+                Assert.True(new Extents2d(-1e-6, -1e-6, 100 + 1e-6, 50 + 1e-6).Contains(placed[i]));
+                for (int j = 0; j < i; j++)
+                    Assert.False(placed[i].Left < placed[j].Right - 1e-6 && placed[j].Left < placed[i].Right - 1e-6 && placed[i].Bottom < placed[j].Top - 1e-6 && placed[j].Bottom < placed[i].Top - 1e-6);
+            }
+        }
     }
 }

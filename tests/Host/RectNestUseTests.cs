@@ -127,5 +127,44 @@ namespace Tests.Host
                     Assert.False(p.Left < o.Right - 1e-6 && o.Left < p.Right - 1e-6 && p.Bottom < o.Top - 1e-6 && o.Bottom < p.Top - 1e-6);
                 }
         }
+    
+
+        // The rectangle nest's sheet button on both sheets boxed, no part distance: the 14 parts
+        // 30 x 20, more than one 100 x 50 sheet holds, are spread over both, on them and apart.
+        [Fact]
+        public void RectangleNestSpreadsThePartsOverTheBoxedSheets()
+        {
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(-500, 0, 30, 20), 14, "A");
+            a.Data.Selected = true;
+            List<Extents2d> sheets = new[] { 0.0, 200 }.Select(x =>
+            {
+                CamAPI.CreateSheet(Rect(x, 0, 100, 50), 0, "S");
+                return new Extents2d(x - 1e-6, -1e-6, x + 100 + 1e-6, 50 + 1e-6);
+            }).ToList();
+            Func<List<Extents2d>> placed = () => drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != a.Data).Select(e => e.Extents).ToList();
+            var clock = Stopwatch.StartNew();
+            try
+            {
+                Run(Registered("DALVEREX.Nest.CommandRectangleNest"), Dialog<RectangleNestForm>(f => { Get<UniEdit>(f, "uniEdit1").Value = 0; Click(f, "button3_Click"); }),
+                    Later(Pick(-10, -10)), Pick(310, 70), Key(Keys.Enter), () =>
+                {
+                    if (placed().Count < 14 && clock.ElapsedMilliseconds < 20000) return false;
+                    Xdo("keydown Escape");
+                    return true;
+                });
+            }
+            finally { Xdo("keyup Escape"); }
+            List<Extents2d> boxes = placed();
+            Assert.Equal(14, boxes.Count);
+            Assert.All(boxes, b => Assert.Contains(sheets, s => s.Contains(b)));
+            for (int i = 0; i < boxes.Count; i++)
+                for (int j = 0; j < i; j++)
+                {
+                    Extents2d p = boxes[i], o = boxes[j];
+                    Assert.False(p.Left < o.Right - 1e-6 && o.Left < p.Right - 1e-6 && p.Bottom < o.Top - 1e-6 && o.Bottom < p.Top - 1e-6);
+                }
+        }
     }
 }
