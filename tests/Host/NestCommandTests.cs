@@ -635,5 +635,38 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(squares, new Extents2d(f.Left + 10, f.Bottom + 10, f.Right - 10, f.Top - 10));
             Assert.True(new Extents2d(-1e-6, -1e-6, 105 + 1e-6, 105 + 1e-6).Contains(f));
         }
+    
+
+        // Auto nest R11's nest area (what its Pick nest area answer runs after the pick, behind
+        // its licence check): the outline picked inside, 100 x 50 with a 20 x 20 island, becomes
+        // the sheet the 20 x 10 parts are nested on: 22 fit around the island, none over it.
+        [Fact]
+        public void AutoNestR11NestsThePickedAreaAroundItsIsland()
+        {
+            Drawing drw = NewCamDrawing();
+            CadAPI.AddPoly(Rect(0, 0, 100, 50), 1);
+            CadAPI.AddPoly(Rect(40, 15, 20, 20), 1);
+            var part = CamAPI.CreatePart(Rect(-500, -500, 20, 10), 30, "P");
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(-20, -20, 120, 70));
+            var area = (Region2d)Invoke(Command("DALVEREX.Nest.CommandAutoNestR11"), "GetArea", new Point2d(50, 5));
+            Run(new Behind(() =>
+            {
+                using (NestR11Form dialog = new NestR11Form())
+                {
+                    dialog.AddSheet(new EntitySheet("", area, 0.0));
+                    dialog.AddPart(CamAPI.CountPartsOnSheets(), part);
+                    new InputNonModalDialog(dialog).Activate();
+                }
+            }), Dialog<NestR11Form>(f =>
+            {
+                ((TextBox)Field(f, "distance")).Text = "0";
+                f.Controls.OfType<Button>().First(b => b.Left == 10).PerformClick();
+                f.Close();
+            }));
+            List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data }).Select(e => e.Extents).ToList();
+            Assert.Equal(22, placed.Count);
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 50));
+            Assert.All(placed, b => Assert.False(b.Left < 60 - 1e-6 && b.Right > 40 + 1e-6 && b.Bottom < 35 - 1e-6 && b.Top > 15 + 1e-6));
+        }
     }
 }
