@@ -165,5 +165,44 @@ namespace Tests.Host
                     Assert.False(placed[i].Left < placed[j].Right - 1e-6 && placed[j].Left < placed[i].Right - 1e-6 && placed[i].Bottom < placed[j].Top - 1e-6 && placed[j].Bottom < placed[i].Top - 1e-6);
             }
         }
+    
+
+        // CNS nest of an L forced mirrored: the copies put in the drawing are the mirrored L (its
+        // foot on top) as outlines running the way a part's outline runs, so a second CNS nest
+        // with them on the sheet as obstacles keeps its squares off them (the copies kept the
+        // mirroring in their matrices, their outlines ran clockwise and were taken as holes: the
+        // squares went onto them).
+        [Fact]
+        public void CnsNestKeepsTheNextPartsOffTheMirroredPartsItPlaced()
+        {
+            Drawing drw = NewCamDrawing();
+            var l = new Poly2d();
+            foreach (var p in new[] { new Point2d(-500, -500), new Point2d(-460, -500), new Point2d(-460, -490), new Point2d(-490, -490), new Point2d(-490, -470), new Point2d(-500, -470) })
+                l.Add(p);
+            l.Closed = true;
+            LinkListNode<Entity> part = CamAPI.CreatePart(l, 2, "L");
+            ((EntityPart)part.Data).Part.Part.Mirror = true;
+            ((EntityPart)part.Data).Part.Part.Rot = NestCNSMelbelia.RotSteps.None;
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
+            CnsNest(0, part, sheet);
+            var ls = new List<LinkListNode<Entity>>();
+            for (var n = drw.ModelSpace.Data.Entities.First; n != null; n = n.Next)
+                if (n.Data is EntityPart && n.Data != part.Data)
+                    ls.Add(n);
+            LinkListNode<Entity> square = CamAPI.CreatePart(new Extents2d(-300, -300, -280, -280).ToPoly(), 6, "Q");
+            CnsNest(0, square, sheet, ls.ToArray());
+
+            Assert.Equal(2, ls.Count);
+            List<Region2d> squares = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e.Part.Part.Name == "Q" && e != square.Data).Select(e => new Region2d(e.CollisionGeometry(true, true, true, false))).ToList();
+            Assert.NotEmpty(squares);
+            foreach (LinkListNode<Entity> n in ls)
+            {
+                var r = new Region2d(((EntityPart)n.Data).CollisionGeometry(true, true, true, false));
+                Extents2d b = r.Extents;
+                Assert.Equal(600, r.Area, 6);
+                Assert.True(r.Contains(new Point2d(b.Left + 30, b.Top - 5)) && !r.Contains(new Point2d(b.Left + 30, b.Bottom + 5)));
+                Assert.All(squares, q => Assert.Equal(0, q.Intersection(r).Area, 6));
+            }
+        }
     }
 }

@@ -121,9 +121,12 @@ namespace NestCNSMelbelia
                 List<object> added = new List<object> { sheetnode };
                 for (int i = 0; i < ss.Parts.Count; i++)
                 {
-                    Entity e = ss.Parts[i].partnode.Data.Copy();
-                    e.Transform(ss.PartMatrix[i] * Matrix2d.CreateTranslation(pos.x, pos.y));
-                    added.Add(CoreAPI.AddEntity(CoreAPI.CurrentDrawing, e));
+                    // A flipped part becomes a mirrored part definition (TransformConvert), as the
+                    // part keeps no mirroring in its matrix.
+                    List<Entity> placed = new List<Entity>();
+                    ss.Parts[i].partnode.Data.TransformConvert(ss.PartMatrix[i] * Matrix2d.CreateTranslation(pos.x, pos.y), placed);
+                    foreach (Entity e in placed)
+                        added.Add(CoreAPI.AddEntity(CoreAPI.CurrentDrawing, e));
                 }
                 es.Add(added);
             }
