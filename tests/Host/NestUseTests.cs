@@ -204,5 +204,43 @@ namespace Tests.Host
                 Assert.All(squares, q => Assert.Equal(0, q.Intersection(r).Area, 6));
             }
         }
+    
+
+        // CNS nest of ten parts on a sheet that holds six; then, as the nest command goes on with
+        // the four left (their quantities taken off, the order made anew), Perform nest again:
+        // with the used sheet's quantity spent, the command asks for sheets (the second sheet,
+        // selected) and the four go there (the used sheet was offered again and the four were put
+        // on it over the first six).
+        [Fact]
+        public void CnsNestAgainPutsThePartsLeftOnANewSheetNotOnTheUsedOne()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 10, "P");
+            LinkListNode<Entity> used = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S"), next = CamAPI.CreateSheet(new Extents2d(200, 0, 300, 50).ToPoly(), 0, "S");
+            next.Data.Selected = true;
+            Type form1 = typeof(NestCNSMelbelia.LISPMelbelia).Assembly.GetType("NestCNSMelbelia.Form1"), result = form1.Assembly.GetType("NestCNSMelbelia.ResultForm");
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+            object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { used }, new List<LinkListNode<Entity>>(), false, false, false);
+            var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);
+            settings.PartDistanceByMaterial = false;
+            settings.PartDistance = 0;
+            for (int pass = 0; pass < 2; pass++)
+            {
+                form1.GetMethod("Respond", any).Invoke(frm, new object[] { LTF.PerformNest });
+                var dictsheets = (Dictionary<CNS.Sheet, NestCNSMelbelia.SheetProperties>)form1.GetField("dictsheets").GetValue(frm);
+                if (dictsheets.Values.Sum(sp => sp.Quantity) <= 0)
+                    Run(new Behind(() => typeof(NestCNSMelbelia.CommandMelbelia).GetMethod("SelectSheetsOnDrawing", any).Invoke(null,
+                        new object[] { new List<LinkListNode<Entity>>(), new List<LinkListNode<Entity>>(), CamAPI.Variables.Mat2, frm })));
+                object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm), dictsheets, settings, false);
+                result.GetMethod("Compute", any).Invoke(res, null);
+                result.GetMethod("Accept", any).Invoke(res, null);
+                form1.GetMethod("ModifyQuantity", any).Invoke(frm, new[] { result.GetField("FinalSolution").GetValue(res) });
+                form1.GetMethod("CalcPartdDict", any).Invoke(frm, null);
+            }
+
+            List<Extents2d> placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != part.Data).Select(e => e.Extents).ToList();
+            Assert.Equal(6, placed.Count(b => new Extents2d(0, 0, 100, 50).Contains(b)));
+            Assert.Equal(4, placed.Count(b => new Extents2d(200, 0, 300, 50).Contains(b)));
+        }
     }
 }

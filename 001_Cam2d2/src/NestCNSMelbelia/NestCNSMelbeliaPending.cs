@@ -335,17 +335,23 @@ namespace NestCNSMelbelia
         }
 
         /// <summary>
-        /// Takes the parts that the solution placed off the quantities still to nest.
+        /// Takes the parts that the solution placed off the quantities still to nest, and the
+        /// sheets it used off the sheets' quantities.
         /// </summary>
         public void ModifyQuantity(Solution s)
         {
             foreach (SolutionSheet ss in s.SheetSolutions)
+            {
+                foreach (SheetProperties sp in ss.Sheets)
+                    if (sp.Quantity > 0) sp.Quantity--;
                 foreach (PartProperties p in ss.Parts)
                 {
                     if (p.Quantity > 0) p.Quantity--;
                     p.QuantityOnSheets++;
                 }
+            }
             SortPartList();
+            SortSheetList();
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
