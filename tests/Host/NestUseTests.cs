@@ -144,5 +144,103 @@ namespace Tests.Host
                     Assert.True(placed[i].Left >= placed[j].Right + 5 - 1e-6 || placed[j].Left >= placed[i].Right + 5 - 1e-6 || placed[i].Bottom >= placed[j].Top + 5 - 1e-6 || placed[j].Bottom >= placed[i].Top + 5 - 1e-6);
             }
         }
+    
+
+        // CNS nest of a part wanted twice with four fillers (the part's Filler): the sheet the
+        // two go on is filled up with the fillers, 6 of 30 x 20 on the 100 x 50 sheet, apart.
+        [Fact]
+        public void CnsNestFillsTheUsedSheetUpWithTheFillers()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 2, "P");
+            ((EntityPart)part.Data).Part.Part.Filler = 4;
+            CnsNest(0, part, CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S"));
+
+            List<Extents2d> placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != part.Data).Select(e => e.Extents).ToList();
+            Assert.Equal(6, placed.Count);
+            for (int i = 0; i < placed.Count; i++)
+            {
+                Assert.True(new Extents2d(-1e-6, -1e-6, 100 + 1e-6, 50 + 1e-6).Contains(placed[i]));
+                for (int j = 0; j < i; j++)
+                    Assert.False(placed[i].Left < placed[j].Right - 1e-6 && placed[j].Left < placed[i].Right - 1e-6 && placed[i].Bottom < placed[j].Top - 1e-6 && placed[j].Bottom < placed[i].Top - 1e-6);
+            }
+        }
+    
+
+        // CNS nest of an L forced mirrored: the copies put in the drawing are the mirrored L (its
+        // foot on top) as outlines running the way a part's outline runs, so a second CNS nest
+        // with them on the sheet as obstacles keeps its squares off them (the copies kept the
+        // mirroring in their matrices, their outlines ran clockwise and were taken as holes: the
+        // squares went onto them).
+        [Fact]
+        public void CnsNestKeepsTheNextPartsOffTheMirroredPartsItPlaced()
+        {
+            Drawing drw = NewCamDrawing();
+            var l = new Poly2d();
+            foreach (var p in new[] { new Point2d(-500, -500), new Point2d(-460, -500), new Point2d(-460, -490), new Point2d(-490, -490), new Point2d(-490, -470), new Point2d(-500, -470) })
+                l.Add(p);
+            l.Closed = true;
+            LinkListNode<Entity> part = CamAPI.CreatePart(l, 2, "L");
+            ((EntityPart)part.Data).Part.Part.Mirror = true;
+            ((EntityPart)part.Data).Part.Part.Rot = NestCNSMelbelia.RotSteps.None;
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
+            CnsNest(0, part, sheet);
+            var ls = new List<LinkListNode<Entity>>();
+            for (var n = drw.ModelSpace.Data.Entities.First; n != null; n = n.Next)
+                if (n.Data is EntityPart && n.Data != part.Data)
+                    ls.Add(n);
+            LinkListNode<Entity> square = CamAPI.CreatePart(new Extents2d(-300, -300, -280, -280).ToPoly(), 6, "Q");
+            CnsNest(0, square, sheet, ls.ToArray());
+
+            Assert.Equal(2, ls.Count);
+            List<Region2d> squares = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e.Part.Part.Name == "Q" && e != square.Data).Select(e => new Region2d(e.CollisionGeometry(true, true, true, false))).ToList();
+            Assert.NotEmpty(squares);
+            foreach (LinkListNode<Entity> n in ls)
+            {
+                var r = new Region2d(((EntityPart)n.Data).CollisionGeometry(true, true, true, false));
+                Extents2d b = r.Extents;
+                Assert.Equal(600, r.Area, 6);
+                Assert.True(r.Contains(new Point2d(b.Left + 30, b.Top - 5)) && !r.Contains(new Point2d(b.Left + 30, b.Bottom + 5)));
+                Assert.All(squares, q => Assert.Equal(0, q.Intersection(r).Area, 6));
+            }
+        }
+    
+
+        // CNS nest of ten parts on a sheet that holds six; then, as the nest command goes on with
+        // the four left (their quantities taken off, the order made anew), Perform nest again:
+        // with the used sheet's quantity spent, the command asks for sheets (the second sheet,
+        // selected) and the four go there (the used sheet was offered again and the four were put
+        // on it over the first six).
+        [Fact]
+        public void CnsNestAgainPutsThePartsLeftOnANewSheetNotOnTheUsedOne()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 10, "P");
+            LinkListNode<Entity> used = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S"), next = CamAPI.CreateSheet(new Extents2d(200, 0, 300, 50).ToPoly(), 0, "S");
+            next.Data.Selected = true;
+            Type form1 = typeof(NestCNSMelbelia.LISPMelbelia).Assembly.GetType("NestCNSMelbelia.Form1"), result = form1.Assembly.GetType("NestCNSMelbelia.ResultForm");
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+            object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { used }, new List<LinkListNode<Entity>>(), false, false, false);
+            var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);
+            settings.PartDistanceByMaterial = false;
+            settings.PartDistance = 0;
+            for (int pass = 0; pass < 2; pass++)
+            {
+                form1.GetMethod("Respond", any).Invoke(frm, new object[] { LTF.PerformNest });
+                var dictsheets = (Dictionary<CNS.Sheet, NestCNSMelbelia.SheetProperties>)form1.GetField("dictsheets").GetValue(frm);
+                if (dictsheets.Values.Sum(sp => sp.Quantity) <= 0)
+                    Run(new Behind(() => typeof(NestCNSMelbelia.CommandMelbelia).GetMethod("SelectSheetsOnDrawing", any).Invoke(null,
+                        new object[] { new List<LinkListNode<Entity>>(), new List<LinkListNode<Entity>>(), CamAPI.Variables.Mat2, frm })));
+                object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm), dictsheets, settings, false);
+                result.GetMethod("Compute", any).Invoke(res, null);
+                result.GetMethod("Accept", any).Invoke(res, null);
+                form1.GetMethod("ModifyQuantity", any).Invoke(frm, new[] { result.GetField("FinalSolution").GetValue(res) });
+                form1.GetMethod("CalcPartdDict", any).Invoke(frm, null);
+            }
+
+            List<Extents2d> placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => e != part.Data).Select(e => e.Extents).ToList();
+            Assert.Equal(6, placed.Count(b => new Extents2d(0, 0, 100, 50).Contains(b)));
+            Assert.Equal(4, placed.Count(b => new Extents2d(200, 0, 300, 50).Contains(b)));
+        }
     }
 }

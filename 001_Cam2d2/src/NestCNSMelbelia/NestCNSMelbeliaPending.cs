@@ -121,9 +121,12 @@ namespace NestCNSMelbelia
                 List<object> added = new List<object> { sheetnode };
                 for (int i = 0; i < ss.Parts.Count; i++)
                 {
-                    Entity e = ss.Parts[i].partnode.Data.Copy();
-                    e.Transform(ss.PartMatrix[i] * Matrix2d.CreateTranslation(pos.x, pos.y));
-                    added.Add(CoreAPI.AddEntity(CoreAPI.CurrentDrawing, e));
+                    // A flipped part becomes a mirrored part definition (TransformConvert), as the
+                    // part keeps no mirroring in its matrix.
+                    List<Entity> placed = new List<Entity>();
+                    ss.Parts[i].partnode.Data.TransformConvert(ss.PartMatrix[i] * Matrix2d.CreateTranslation(pos.x, pos.y), placed);
+                    foreach (Entity e in placed)
+                        added.Add(CoreAPI.AddEntity(CoreAPI.CurrentDrawing, e));
                 }
                 es.Add(added);
             }
@@ -332,17 +335,23 @@ namespace NestCNSMelbelia
         }
 
         /// <summary>
-        /// Takes the parts that the solution placed off the quantities still to nest.
+        /// Takes the parts that the solution placed off the quantities still to nest, and the
+        /// sheets it used off the sheets' quantities.
         /// </summary>
         public void ModifyQuantity(Solution s)
         {
             foreach (SolutionSheet ss in s.SheetSolutions)
+            {
+                foreach (SheetProperties sp in ss.Sheets)
+                    if (sp.Quantity > 0) sp.Quantity--;
                 foreach (PartProperties p in ss.Parts)
                 {
                     if (p.Quantity > 0) p.Quantity--;
                     p.QuantityOnSheets++;
                 }
+            }
             SortPartList();
+            SortSheetList();
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
