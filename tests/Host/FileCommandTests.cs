@@ -58,6 +58,25 @@ namespace Tests.Host
             Assert.Equal(100.0, ((EntityLine)Assert.Single(drw.ModelSpace.Data.Entities)).Line.Length, 6);
         }
 
+        /// <summary>
+        /// New with a default template set is the template's drawing under a new name, shown on
+        /// the drawing's tab too (the tab kept the template's file name: the changed name was
+        /// shown in the window's title only).
+        /// </summary>
+        [Fact]
+        public void NewFromTheDefaultTemplateIsItsDrawingUnderANewNameOnTheTab()
+        {
+            string tpl = Plt("template.plt"), before = CoreAPI.SystemVariables.DefaultTemplate;
+            CoreAPI.SystemVariables.DefaultTemplate = tpl;
+            try { NewDrawing(); }
+            finally { CoreAPI.SystemVariables.DefaultTemplate = before; }
+            Drawing drw = CoreAPI.CurrentDrawing;
+            Assert.Single(drw.ModelSpace.Data.Entities);
+            Assert.NotEqual(tpl, drw.FileName);
+            Assert.False(drw.Modified);
+            Assert.Equal(drw.FileName, Program.MainForm.toolbar.TabControl.ActiveDrawing.caption);
+        }
+
         [Fact]
         public void OpenSamplesOpensTheChosenSample()
         {

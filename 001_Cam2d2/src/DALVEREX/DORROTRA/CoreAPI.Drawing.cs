@@ -57,7 +57,7 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// Shows the current drawing's file name in the title of the main window.
+        /// Shows the current drawing's file name in the title of the main window and on its tab.
         /// </summary>
         public static void UpdateDisplayName()
         {
@@ -68,6 +68,8 @@ namespace DALVEREX.DORROTRA
             if (drw != null && !string.IsNullOrEmpty(drw.FileName))
                 name += " - [" + drw.FileName + "]";
             Program.MainForm.SetDisplayName(name);
+            if (drw != null && Program.MainForm.toolbar != null)
+                Program.MainForm.toolbar.TabControl.UpdateDrawingName(Path.GetFileName(drw.FileName), drw.FileName);
         }
 
         public static void UpdateGFX(UpdateGFXMode mode)
