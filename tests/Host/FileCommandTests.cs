@@ -77,6 +77,27 @@ namespace Tests.Host
             Assert.Equal(drw.FileName, Program.MainForm.toolbar.TabControl.ActiveDrawing.caption);
         }
 
+        /// <summary>With file locking on, an opened file is held: opened again it is refused, closed it is free.</summary>
+        [Fact]
+        public void OpenWithFileLockingHoldsTheFileUntilItsDrawingCloses()
+        {
+            string file = Plt("locked.plt");
+            CoreAPI.SystemVariables.UseFileLocking = true;
+            try
+            {
+                IUserCommand open = Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149");
+                Run(open, FileName(file));
+                Drawing drw = CoreAPI.CurrentDrawing;
+                Assert.True(FileLocker.IsFileLocked(file));
+                Run(open, FileName(file));
+                Assert.Same(drw, CoreAPI.CurrentDrawing);
+                Assert.Single(CoreAPI.Drawings, d => d.FileName == file);
+                Run(Command("DALVEREX.DORROTRA.CommandClose"));
+                Assert.False(FileLocker.IsFileLocked(file));
+            }
+            finally { CoreAPI.SystemVariables.UseFileLocking = false; }
+        }
+
         [Fact]
         public void OpenSamplesOpensTheChosenSample()
         {

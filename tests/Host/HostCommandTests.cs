@@ -81,6 +81,25 @@ namespace Tests.Host
             Assert.NotSame(first, CoreAPI.CurrentDrawing);
         }
 
+        /// <summary>A modified drawing closed with Yes is saved under the name asked for (it has none yet), then closed.</summary>
+        [Fact]
+        public void CloseAnsweredYesSavesTheDrawingUnderTheChosenNameFirst()
+        {
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 10, 0);
+            string file = System.IO.Path.Combine(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "closeyes")).FullName, "closed.svg");
+            System.IO.File.Delete(file);
+            Func<bool> yes = () =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == "MessageBoxForm" && x.Visible);
+                if (box != null) box.DialogResult = DialogResult.Yes;
+                return box != null;
+            };
+            Asking(() => Run(Cmd("CommandClose"), yes, FileName(file)));
+            Assert.True(System.IO.File.Exists(file));
+            Assert.DoesNotContain(drw, CoreAPI.Drawings);
+        }
+
         [Fact]
         public void CloseAllClosesEveryDrawing()
         {
