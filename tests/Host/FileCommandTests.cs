@@ -58,6 +58,46 @@ namespace Tests.Host
             Assert.Equal(100.0, ((EntityLine)Assert.Single(drw.ModelSpace.Data.Entities)).Line.Length, 6);
         }
 
+        /// <summary>
+        /// New with a default template set is the template's drawing under a new name, shown on
+        /// the drawing's tab too (the tab kept the template's file name: the changed name was
+        /// shown in the window's title only).
+        /// </summary>
+        [Fact]
+        public void NewFromTheDefaultTemplateIsItsDrawingUnderANewNameOnTheTab()
+        {
+            string tpl = Plt("template.plt"), before = CoreAPI.SystemVariables.DefaultTemplate;
+            CoreAPI.SystemVariables.DefaultTemplate = tpl;
+            try { NewDrawing(); }
+            finally { CoreAPI.SystemVariables.DefaultTemplate = before; }
+            Drawing drw = CoreAPI.CurrentDrawing;
+            Assert.Single(drw.ModelSpace.Data.Entities);
+            Assert.NotEqual(tpl, drw.FileName);
+            Assert.False(drw.Modified);
+            Assert.Equal(drw.FileName, Program.MainForm.toolbar.TabControl.ActiveDrawing.caption);
+        }
+
+        /// <summary>With file locking on, an opened file is held: opened again it is refused, closed it is free.</summary>
+        [Fact]
+        public void OpenWithFileLockingHoldsTheFileUntilItsDrawingCloses()
+        {
+            string file = Plt("locked.plt");
+            CoreAPI.SystemVariables.UseFileLocking = true;
+            try
+            {
+                IUserCommand open = Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149");
+                Run(open, FileName(file));
+                Drawing drw = CoreAPI.CurrentDrawing;
+                Assert.True(FileLocker.IsFileLocked(file));
+                Run(open, FileName(file));
+                Assert.Same(drw, CoreAPI.CurrentDrawing);
+                Assert.Single(CoreAPI.Drawings, d => d.FileName == file);
+                Run(Command("DALVEREX.DORROTRA.CommandClose"));
+                Assert.False(FileLocker.IsFileLocked(file));
+            }
+            finally { CoreAPI.SystemVariables.UseFileLocking = false; }
+        }
+
         [Fact]
         public void OpenSamplesOpensTheChosenSample()
         {
