@@ -1036,5 +1036,60 @@ namespace Tests.Host
             Assert.Equal(0, l.End.x, 6);
             Assert.Equal(30, l.End.y, 6);
         }
+
+        /// <summary>
+        /// The running snaps (the preferences' snap modes) take a pick near an entity to its
+        /// end, middle, centre, crossing, tangent point (from the last point) or nearest point.
+        /// </summary>
+        [Fact]
+        public void RunningSnapsTakeThePickToTheSnappedPoint()
+        {
+            Drawing drw = NewDrawing();
+            Run(Registered("DALVEREX.DORROTRA.CommandZoomWindow"), P(-20, -20), P(80, 80));
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(0, 20, 10, 10));
+            Add(drw, new EntityLine(0, 10, 10, 20));
+            Add(drw, new EntityCircle(new Circle2d(50, 0, 10)));
+            SystemVariables sv = CoreAPI.SystemVariables;
+            ObjectSnapType mode = sv.DefaultSnapMode;
+            bool running = sv.RunningObjectSnap;
+            Func<ObjectSnapType, double, double, string> snapped = (m, x, y) =>
+            {
+                sv.DefaultSnapMode = m;
+                Run(Cmd("CommandPoint"), P(x, y));
+                Point2d pt = All<EntityPoint>(drw).Last().Point;
+                return Math.Round(pt.x, 4) + "," + Math.Round(pt.y, 4);
+            };
+            sv.RunningObjectSnap = true;
+            try
+            {
+                Assert.Equal("10,0", snapped(ObjectSnapType.EndPoint, 9.5, 0.1));
+                Assert.Equal("5,0", snapped(ObjectSnapType.MidPoint, 4.5, 0.1));
+                Assert.Equal("3.3,0", snapped(ObjectSnapType.Nearest, 3.3, 0.1));
+                Assert.Equal("5,15", snapped(ObjectSnapType.Intersection, 5.1, 15));
+                Assert.Equal("50,0", snapped(ObjectSnapType.Center, 60.1, 0));
+                Assert.Equal("80,0", snapped(ObjectSnapType.Point, 80, 0));
+                // From (80,0), 30 from the centre: the tangent point is 10*10/30 = 3.333 along
+                // and 10*sqrt(800)/30 = 9.428 up.
+                Assert.Equal("53.3333,9.4281", snapped(ObjectSnapType.Tangent, 53, 9.6));
+            }
+            finally { sv.DefaultSnapMode = mode; sv.RunningObjectSnap = running; }
+        }
+
+        [Fact]
+        public void OrthoTurnsTheLineToTheNearestStepAngle()
+        {
+            Drawing drw = NewDrawing();
+            SystemVariables sv = CoreAPI.SystemVariables;
+            bool on = sv.AnchorOn;
+            double step = sv.AnchorStepAngle;
+            sv.AnchorOn = true;
+            sv.AnchorStepAngle = Math.PI / 4;
+            try { Run(Cmd("CommandLine"), P(0, 0), P(10, 9)); }
+            finally { sv.AnchorOn = on; sv.AnchorStepAngle = step; }
+            Line2d l = All<EntityLine>(drw).Single().Line;
+            Assert.Equal(9.5, l.End.x, 6);
+            Assert.Equal(9.5, l.End.y, 6);
+        }
     }
 }

@@ -403,5 +403,107 @@ namespace Tests.Host
             }
             finally { styles.Remove(bw); }
         }
+
+        /// <summary>The registered plot dialog as the other plot tests expect it: A4 portrait, the extents.</summary>
+        static void PlotDefaults(object plot)
+        {
+            Get<RadioButton>(plot, "Portrait").Checked = true;
+            Get<ComboBox>(plot, "PaperSize").SelectedIndex = 4;
+            Get<ComboBox>(plot, "Method").SelectedIndex = 1;
+        }
+
+        /// <summary>
+        /// A picked window (-5,-5)-(15,5) fills the width of a landscape A3 page (1190.55 points
+        /// wide, 59.53 a unit): the line starts 5 units in and lies at mid-height.
+        /// </summary>
+        [Fact]
+        public void PlotPdfFitsThePickedWindowToALandscapeA3Page()
+        {
+            DrawingWithALine();
+            var plot = Registered("DALVEREX.DORROTRA.CommandPlotPDF2");
+            try
+            {
+                Run(plot, Dialog<CommandPlotPDF2>(f =>
+                {
+                    Get<RadioButton>(f, "Landscape").Checked = true;
+                    Get<ComboBox>(f, "PaperSize").SelectedIndex = 3;
+                    Get<ComboBox>(f, "Method").SelectedIndex = 3;
+                }), Pick(-5, -5), Pick(15, 5));
+            }
+            finally { PlotDefaults(plot); }
+            string pdf = File.ReadAllText(CoreAPI.PathData + @"\plot.pdf");
+            Assert.Contains("[0 0 1190.5512 841.8898]", pdf);
+            Assert.Contains("297.6378 420.9449 m 892.9134 420.9449 l", pdf);
+        }
+
+        /// <summary>
+        /// The quick plot at 1 m = 1 m plots the page's size around the pick at one unit a
+        /// millimetre: the 10 long line is 28.35 points long, starting 100 mm from the left.
+        /// </summary>
+        [Fact]
+        public void QuickPlotPdfPlotsAtTheChosenScaleAroundThePick()
+        {
+            DrawingWithALine();
+            var plot = Registered("DALVEREX.DORROTRA.CommandPlotPDF2");
+            try
+            {
+                Run(plot, Dialog<CommandPlotPDF2>(f =>
+                {
+                    Get<ComboBox>(f, "Method").SelectedIndex = 4;
+                    Get<ComboBox>(f, "ScaleCombo").SelectedIndex = 9;
+                }), Pick(5, 0));
+            }
+            finally { PlotDefaults(plot); }
+            Assert.Contains("283.4646 420.9449 m 311.811 420.9449 l", File.ReadAllText(CoreAPI.PathData + @"\plot.pdf"));
+        }
+
+        /// <summary>
+        /// A new plot style (the dialog's add button) edited in the pen dialog is kept in the
+        /// style file and plots with its pen: colour 1 at 1.5 mm, 4.252 points.
+        /// </summary>
+        [Fact]
+        public void PlotStyleAddedAndGivenAPenWidthPlotsWithItAndIsKept()
+        {
+            DrawingWithALine().ModelSpace.Data.Entities.First.Data.Color = 1;
+            var plot = Registered("DALVEREX.DORROTRA.CommandPlotPDF2");
+            string file = CoreAPI.PathData + "PlotStyles.xml";
+            Func<string, Func<bool>> press = button => Later(() =>
+            {
+                Form f = Application.OpenForms.OfType<CommandPlotPDF2>().FirstOrDefault(x => x.Visible);
+                if (f != null) Click(f, button);
+                return f != null;
+            });
+            try
+            {
+                Run(plot, press("button7_Click"), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "Thick"),
+                    press("button8_Click"), Later(() =>
+                    {
+                        PlotStyleForm f = Application.OpenForms.OfType<PlotStyleForm>().FirstOrDefault(x => x.Visible);
+                        if (f == null) return false;
+                        var rows = Get<DataGridView>(f, "dataGridView1");
+                        rows.ClearSelection();
+                        rows.Rows[0].Selected = true;
+                        Click(f, "SelLineWeight_Click");
+                        return true;
+                    }), Dialog<InputStringForm>(f => f.Controls.OfType<ComboBox>().Single().Text = "1.5"),
+                    () =>
+                    {
+                        PlotStyleForm f = Application.OpenForms.OfType<PlotStyleForm>().FirstOrDefault(x => x.Visible);
+                        if (f != null) Click(f, "OkButton_Click");
+                        return f != null;
+                    }, () =>
+                    {
+                        bool edited = !Application.OpenForms.OfType<PlotStyleForm>().Any(x => x.Visible);
+                        return edited && Dialog<CommandPlotPDF2>(f => { })();
+                    });
+                Assert.Contains("\n4.252 w", File.ReadAllText(CoreAPI.PathData + @"\plot.pdf"));
+                Assert.Equal(1.5, CommandPlotPDF2.LoadPlotStyles().Single(s => s.Name == "Thick").Penwidth[1]);
+            }
+            finally
+            {
+                File.Delete(file);
+                Get<List<PlotStyle>>(plot, "plotstyles").RemoveAll(s => s.Name == "Thick");
+            }
+        }
     }
 }

@@ -535,5 +535,59 @@ namespace Tests.Host
             Run(Cmd("CommandUserDataFolder"));
             Run(Cmd("CommandSharedFolder"));
         }
+
+        /// <summary>The main window's handler of that name, given the event as the window would.</summary>
+        static void Handle(string handler, EventArgs e) =>
+            typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(object), e.GetType() }, null).Invoke(Program.MainForm, new object[] { null, e });
+
+        [Fact]
+        public void GridSnapOnF3TakesAClickToTheNearestGridNode()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandZoomWindow"), Pick(-20, -20), Pick(80, 80));
+            SystemVariables sv = CoreAPI.SystemVariables;
+            bool snap = sv.GridSnap;
+            double dx = sv.GridDX, dy = sv.GridDY;
+            sv.GridDX = sv.GridDY = 5;
+            Handle("MainForm_KeyDown", new KeyEventArgs(Keys.F3));
+            try
+            {
+                Assert.Equal(!snap, sv.GridSnap);
+                sv.GridSnap = true;
+                var at = DirectDrawUtil.ToScreen(drw, new Point2d(7.4, 12.6));
+                Run(Cmd("CAD.CommandPoint"), Later(() => { Handle("MainPanel_MouseDown", new MouseEventArgs(MouseButtons.Left, 1, at.X, Program.MainForm.FlipY(at.Y), 0)); return true; }));
+            }
+            finally { sv.GridSnap = snap; sv.GridDX = dx; sv.GridDY = dy; }
+            Assert.Equal(new Point2d(5, 15), drw.ModelSpace.Data.Entities.OfType<EntityPoint>().Single().Point);
+        }
+
+        [Fact]
+        public void AWheelNotchBackWidensTheViewByAFifthAboutTheCursor()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandZoomWindow"), Pick(-20, -20), Pick(80, 80));
+            Extents2d before = DirectDrawUtil.VisibleWorldRect(drw);
+            Program.MainForm.MouseWorldPos = new Point2d(10, 10);
+            Handle("OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120));
+            Extents2d after = DirectDrawUtil.VisibleWorldRect(drw);
+            Assert.Equal(before.Width * 1.2, after.Width, 3);
+            Assert.Equal(10 - (10 - before.Left) * 1.2, after.Left, 3);
+            Assert.Equal(10 - (10 - before.Bottom) * 1.2, after.Bottom, 3);
+        }
+
+        [Fact]
+        public void UnitsButtonSetsTheDrawingInInchesAsIdThenShows()
+        {
+            Drawing drw = NewDrawing();
+            try
+            {
+                Run(new Behind(() => Handle("button1_MouseClick", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0))),
+                    Dialog<UnitsForm>(f => f.Controls.OfType<RadioButton>().Last().Checked = true));
+                Assert.Equal(UnitType.Inch, drw.Variables.LinearUnits);
+                Run(Cmd("CommandId"), Pick(25.4, 50.8));
+                Assert.Contains("X:1.0000 Y:2.0000", CoreAPI.TemporaryInfoText);
+            }
+            finally { drw.Variables.LinearUnits = UnitType.Millimeter; }
+        }
     }
 }
