@@ -589,5 +589,31 @@ namespace Tests.Host
             }
             finally { drw.Variables.LinearUnits = UnitType.Millimeter; }
         }
+
+        /// <summary>
+        /// The dot grid has its top row on the limits' top edge, as its right column on the right
+        /// edge and the line grid's top line: the row at the top was left out.
+        /// </summary>
+        [Fact]
+        public void TheDotGridReachesTheTopOfTheLimits()
+        {
+            Drawing drw = NewDrawing();
+            drw.Variables.Limit1 = new Point2d(0, 0);
+            drw.Variables.Limit2 = new Point2d(100, 60);
+            Run(Cmd("CommandZoomWindow"), Pick(-10, -10), Pick(110, 70));
+            SystemVariables sv = CoreAPI.SystemVariables;
+            bool on = sv.GridOn;
+            GridMode mode = sv.GridMode;
+            double dx = sv.GridDX, dy = sv.GridDY;
+            sv.GridOn = true;
+            sv.GridMode = GridMode.Points;
+            sv.GridDX = sv.GridDY = 10;
+            try { Program.MainForm.RenderEntities(null); }
+            finally { sv.GridOn = on; sv.GridMode = mode; sv.GridDX = dx; sv.GridDY = dy; }
+            var display = Field<global::Turtle.PictureWinRGB>(Program.MainForm.GFX, "dib32");
+            Func<double, double, int> at = (x, y) => { var s = DirectDrawUtil.ToScreen(drw, new Point2d(x, y)); return display.GetPixel(s.X, s.Y) & 0xffffff; };
+            Assert.Equal(sv.RGBGrid & 0xffffff, at(100, 30));
+            Assert.Equal(sv.RGBGrid & 0xffffff, at(50, 60));
+        }
     }
 }

@@ -1331,8 +1331,7 @@ namespace DALVEREX.DORROTRA
 
                 for (double x = x1; x <= x2; x += dx)
                 {
-                    // Unlike the x loop, this loop uses < so the top row at y2 is not drawn.
-                    for (double y = y1; y < y2; y += dy)
+                    for (double y = y1; y <= y2; y += dy)
                     {
                         Turtle.Point2i s = DirectDrawUtil.ToScreen(drw, new DALVEREX.Genamo.Point2d(x, y));
                         where.SetPixel(s.X, s.Y, rgb);
