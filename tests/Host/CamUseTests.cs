@@ -33,7 +33,10 @@ namespace Tests.Host
         static LinkListNode<Entity> PartWithHole(Drawing drw) => PartOf(drw, Rect(0, 0, 200, 100), Circle(100, 50, 20));
 
         /// <summary>A part of the outlines, its toolpath made as the part dialog makes it.</summary>
-        static LinkListNode<Entity> PartOf(Drawing drw, params Poly2d[] outlines)
+        static LinkListNode<Entity> PartOf(Drawing drw, params Poly2d[] outlines) => PartOf(drw, null, outlines);
+
+        /// <summary>The same, the part dialog filled further first.</summary>
+        static LinkListNode<Entity> PartOf(Drawing drw, Action<CreatePartForm> fill, params Poly2d[] outlines)
         {
             foreach (Poly2d outline in outlines)
                 drw.AddEntity(new EntityPoly(outline)).Data.Selected = true;
@@ -41,6 +44,7 @@ namespace Tests.Host
             {
                 Get<CheckBox>(f, "CreateToolpath").Checked = true;
                 Get<CheckBox>(f, "GeometryOptimization").Checked = false;
+                fill?.Invoke(f);
                 Click(f, "button1_Click");
             }));
             LinkListNode<Entity> node = null;
@@ -71,7 +75,7 @@ namespace Tests.Host
         /// The NC text of the part on a sheet (zero point at its lower left corner, -50, -50), as
         /// the post-processor writes it with the script.
         /// </summary>
-        static List<string> Nc(LinkListNode<Entity> part, Poly2d rapid = null, Poly2d last = null)
+        static List<string> Nc(LinkListNode<Entity> part, Poly2d rapid = null, Poly2d last = null, string script = Script)
         {
             CamAPI.CreateSheet(Rect(-50, -50, 500, 300), 0, "S1");
             var cutorder = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part }).Data;
@@ -80,7 +84,7 @@ namespace Tests.Host
                 cutorder.Nodes.Add(new CutOrderNode(null, last));
             string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"), Script);
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"), script);
             Material2 mat;
             Machine2 mac;
             Assert.True(CamAPI.GetMatMac(out mat, out mac));
@@ -769,6 +773,104 @@ namespace Tests.Host
             centre.Transform(ep.Matrix);
             List<string> nc = Nc(node);
             Assert.Contains(string.Format(System.Globalization.CultureInfo.InvariantCulture, "TEXT AB X{0:F2} Y{1:F2} A1.57", centre.x + 50, centre.y + 50), nc);
+        }
+
+        [Fact]
+        public void TheTextInsideTheOutlineNamesThePartWhenTextIsTheName()
+        {
+            Drawing drw = NewCamDrawing();
+            drw.AddEntity(new EntityText("Arial", "ABC", new Point2d(50, 50), 0, 10));
+            var part = (EntityPart)PartOf(drw, f => Get<CheckBox>(f, "checkBox1").Checked = true, Rect(0, 0, 200, 100)).Data;
+            Assert.Equal("ABC", part.Part.Part.Name);
+        }
+
+        [Fact]
+        public void AutoQuantityMakesOnePartOfTwoLikeOutlinesAndTheHashNumbersTheNames()
+        {
+            // Two 100 x 50 outlines and a 60 x 50 one, named "P#": P1 twice, P2 once.
+            Drawing drw = NewCamDrawing();
+            drw.AddEntity(new EntityPoly(Rect(300, 0, 100, 50))).Data.Selected = true;
+            PartOf(drw, f => { Get<CheckBox>(f, "AutoQuantity").Checked = true; Get<TextBox>(f, "PartNameEdit").Text = "P#"; }, Rect(0, 0, 100, 50), Rect(0, 300, 60, 50));
+            Assert.Equal("P1 2, P2 1", string.Join(", ", All<EntityPart>(drw).Select(p => p.Part.Part.Name + " " + p.Part.Part.Quantity).OrderBy(n => n)));
+        }
+
+        [Fact]
+        public void TheNcGetsThePartsNameAndTheQuantityGivenInThePartDialog()
+        {
+            LinkListNode<Entity> node = PartOf(NewCamDrawing(), f => { Get<TextBox>(f, "PartNameEdit").Text = "W"; Get<UniEdit>(f, "uniEdit1").Value = 3; }, Rect(0, 0, 100, 50));
+            Assert.Contains("(PART W 3)", Nc(node, script: "(defun on-begin-part () (write (strcat \"(PART \" pd-part-name \" \" (itoa pd-part-quantity) \")\")))\n"));
+        }
+
+        [Fact]
+        public void ExplodingAPartGivesItsOutlineAndHoleWhereItLies()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = PartOf(drw, Rect(100, 50, 200, 100), Circle(150, 100, 20));
+            typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD.CommandExplode").GetMethod("Apply").Invoke(null, new object[] { drw, 0, new List<LinkListNode<Entity>> { node } });
+            Assert.Empty(All<EntityPart>(drw));
+            Assert.Equal("100 50 200 100", string.Join(" ", new[] { All<EntityPoly>(drw).Single().Extents }.SelectMany(e => new[] { e.Left, e.Bottom, e.Width, e.Height }).Select(v => Math.Round(v, 6))));
+            Assert.Equal(150, All<EntityCircle>(drw).Single().Circle.Center.x, 3);
+            Assert.Equal(20, All<EntityCircle>(drw).Single().Circle.Radius, 3);
+        }
+
+        [Fact]
+        public void ClonePartPutsTheSourceWithItsCutsWhereThePickedPartLay()
+        {
+            // Past its licence check: the part with its cut picked, then a window round a bare part at (500, 0).
+            Drawing drw = NewCamDrawing();
+            EntityPart source = (EntityPart)PartOf(drw, Rect(0, 0, 100, 50)).Data;
+            drw.AddEntity(new EntityPart(new PartDef(new Region2d { Rect(0, 0, 100, 50) }, "Q", 3, 0, 0), Matrix2d.CreateTranslation(500, 0)));
+            Run(PastCheck("Cam2d2.CommandClonePart"), Later(Pick(50, 0)), Later(Pick(490, -10)), Later(Pick(610, 60)), Later(Key(Keys.Enter)));
+            EntityPart copy = All<EntityPart>(drw).Single(p => p != source);
+            Assert.Equal(500, copy.Extents.Left, 6);
+            Assert.Equal(source.Part.Part.Name, copy.Part.Part.Name);
+            Assert.Equal(source.Part.OperationsCount, copy.Part.OperationsCount);
+        }
+
+        [Fact]
+        public void EditPartsZeroPointPickedIsKeptInThePartsOwnCoordinates()
+        {
+            // Past the licence check: the form's zero point picked at (210, 20) on a part at (200, 0).
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = PartOf(drw, Rect(200, 0, 200, 100));
+            var cmd = new CommandEditPart();
+            var shared = new CommandEditPart.SharedVariables { EditedPart = (EntityPart)node.Data, entity = node, SelectedGroup = 0 };
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(CommandEditPart).GetField("shared", any).SetValue(cmd, shared);
+            Run(new Behind(() => typeof(CommandEditPart).GetMethod("PickZero", any).Invoke(cmd, null)), Pick(210, 20));
+            Assert.Equal("10 20", shared.EditedPart.Part.Part.ZeroPoint.x + " " + shared.EditedPart.Part.Part.ZeroPoint.y);
+            Assert.Same(shared.EditedPart, All<EntityPart>(drw).Single());
+        }
+
+        [Fact]
+        public void EditPartsUpAndToTheTopMoveTheChosenCut()
+        {
+            // The form's list of the three cuts (outline, two holes): the third up one, then (still chosen) to the top.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = PartOf(drw, Rect(200, 0, 200, 100), Circle(250, 50, 20), Circle(350, 50, 20));
+            List<PrepBase> ops = ((EntityPart)node.Data).Part.Operations.ToList();
+            var shared = new CommandEditPart.SharedVariables { EditedPart = (EntityPart)node.Data, entity = node, SelectedGroup = 0 };
+            using (var form = new EditPartForm(shared, drw))
+            {
+                form.Show();
+                Get<ListBox>(form, "GroupList").SelectedIndex = 2;
+                Click(form, "BtnUp_Click");
+                Click(form, "button3_Click");
+            }
+            EntityPart edited = All<EntityPart>(drw).Single();
+            Assert.Equal(new[] { ops[2].CutStart, ops[0].CutStart, ops[1].CutStart }, edited.Part.Operations.Select(o => o.CutStart));
+        }
+
+        [Fact]
+        public void AStandardSheetIsPlacedAtThePickTurnedUpByASecondPickAbove()
+        {
+            // Nothing selected: the standard sizes (3000 x 1500 chosen), then the corner (100, 100) and a pick above it.
+            Drawing drw = NewCamDrawing();
+            CamAPI.SystemVariables.StandardSheetsMetric = "3000,1500;2000,1000";
+            Run(Registered("Cam2d2.CommandCreateSheet"), Key(Keys.Enter), Dialog<StandardSheetForm>(f => { Get<ComboBox>(f, "SizeCombo").SelectedIndex = 1; Click(f, "OKBtn_Click"); }),
+                Dialog<CreateSheetForm>(f => Click(f, "button1_Click")), Pick(100, 100), Pick(100, 2000));
+            Extents2d e = All<EntitySheet>(drw).Single().Extents;
+            Assert.Equal("100 100 1600 3100", Math.Round(e.Left, 6) + " " + Math.Round(e.Bottom, 6) + " " + Math.Round(e.Right, 6) + " " + Math.Round(e.Top, 6));
         }
 
         internal const string Script =
