@@ -47,6 +47,11 @@ namespace Tests.Host
                 fill?.Invoke(f);
                 Click(f, "button1_Click");
             }));
+            // The dialog keeps its choices for the next part (of any later test): back to their first values.
+            var vars = CamAPI.SystemVariables;
+            vars.AutoQuantity = vars.UseTextAsName = false;
+            vars.PartQuantity = 1;
+            if (fill != null) vars.DefaultPartName = "";
             LinkListNode<Entity> node = null;
             CoreAPI.TraverseEntities(e => { if (e.Data is EntityPart) node = e; });
             return node;
@@ -866,9 +871,11 @@ namespace Tests.Host
         {
             // Nothing selected: the standard sizes (3000 x 1500 chosen), then the corner (100, 100) and a pick above it.
             Drawing drw = NewCamDrawing();
+            string sizes = CamAPI.SystemVariables.StandardSheetsMetric;
             CamAPI.SystemVariables.StandardSheetsMetric = "3000,1500;2000,1000";
             Run(Registered("Cam2d2.CommandCreateSheet"), Key(Keys.Enter), Dialog<StandardSheetForm>(f => { Get<ComboBox>(f, "SizeCombo").SelectedIndex = 1; Click(f, "OKBtn_Click"); }),
                 Dialog<CreateSheetForm>(f => Click(f, "button1_Click")), Pick(100, 100), Pick(100, 2000));
+            CamAPI.SystemVariables.StandardSheetsMetric = sizes;
             Extents2d e = All<EntitySheet>(drw).Single().Extents;
             Assert.Equal("100 100 1600 3100", Math.Round(e.Left, 6) + " " + Math.Round(e.Bottom, 6) + " " + Math.Round(e.Right, 6) + " " + Math.Round(e.Top, 6));
         }
