@@ -1123,6 +1123,7 @@ namespace Tests.Host
                     Assert.True(Enumerable.Range(-2, 5).Any(dx => Enumerable.Range(-2, 5).Any(dy => lit(px + dx, py + dy))), "no line near " + px + "," + py);
                 }
             }
+            System.IO.File.Delete(file);
         }
 
         /// <summary>
