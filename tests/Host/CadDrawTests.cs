@@ -490,6 +490,85 @@ namespace Tests.Host
             AssertLine(drw, 1, 0, 5, 0);
         }
 
+        /// <summary>The keep-original question answered No (the program fixture's message box closer held, as it would cancel it).</summary>
+        [Fact]
+        public void MirrorAnsweredNoErasesTheOriginal()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(1, 0, 5, 0), true);
+            var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("closer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            closer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+            try
+            {
+                Run(Cmd("CommandMirror"), P(0, 0), P(0, 10), () =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                    if (box != null) box.DialogResult = DialogResult.No;
+                    return box != null;
+                });
+            }
+            finally { closer.Change(300, 300); }
+            AssertLine(drw, -1, 0, -5, 0);
+            Assert.Single(All<EntityLine>(drw));
+        }
+
+        /// <summary>
+        /// A linear dimension 30 long, its line at y 10, exploded: its text, its two witness lines
+        /// at x 0 and 30 reaching past the dimension line, and that line's pieces from 0 to 30.
+        /// </summary>
+        [Fact]
+        public void ExplodeOfALinearDimensionLeavesItsLinesAndText()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityDimLinear(new Point2d(0, 0), new Point2d(30, 0), new Point2d(0, 10), null, false), true);
+            Run(Cmd("CommandExplode"));
+            Assert.Empty(All<EntityDim>(drw));
+            Assert.Single(All<EntityText>(drw));
+            var lines = All<EntityLine>(drw).Select(e => e.Line).ToList();
+            foreach (double x in new[] { 0.0, 30 })
+                Assert.Contains(lines, l => Math.Abs(l.Start.x - x) < 1e-6 && Math.Abs(l.End.x - x) < 1e-6 && Math.Max(l.Start.y, l.End.y) > 10);
+            var dimLine = lines.Where(l => Math.Abs(l.Start.y - 10) < 1e-6 && Math.Abs(l.End.y - 10) < 1e-6).ToList();
+            Assert.Equal(0, dimLine.Min(l => Math.Min(l.Start.x, l.End.x)), 6);
+            Assert.Equal(30, dimLine.Max(l => Math.Max(l.Start.x, l.End.x)), 6);
+        }
+
+        /// <summary>
+        /// The Path page of the array dialog: three copies of the circle at (0, 0), 10 apart, along
+        /// the picked line from the picked start toward the picked direction (the cursor tracked
+        /// there first, as the input reads the path under it).
+        /// </summary>
+        [Fact]
+        public void ArrayAlongAPathStepsTheCopiesFromThePickedStart()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 1), true);
+            Add(drw, new EntityLine(0, 50, 100, 50));
+            Run(Registered("DALVEREX.DORROTRA.CommandZoomExtents"));
+            Func<double, Func<bool>> track = x => Later(() =>
+            {
+                EventSink sink = Program.MainForm.ActiveEventSink;
+                if (sink == null || sink.GetType().Name == "InputRoot" || sink.InputResult != InputResult.None) return false;
+                var px = DirectDrawUtil.ToScreen(drw, new Point2d(x, 50));
+                typeof(MainForm).GetMethod("MainPanel_MouseMove", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(Program.MainForm, new object[] { null, new MouseEventArgs(MouseButtons.None, 0, px.X, Program.MainForm.FlipY(px.Y), 0) });
+                return true;
+            });
+            Run(Cmd("CommandArray"), Dialog<ArrayForm>(f =>
+            {
+                f.tabControl1.SelectedTab = f.tabPage3;
+                f.PathQty.Value = 3;
+                f.PathDist.Value = 10;
+                f.PathX.Value = f.PathY.Value = 0;
+                f.PathRotate.Checked = false;
+                Click(f, "button1_Click");
+            }), P(60, 50), track(20), P(20, 50), track(30), P(30, 50));
+            var at = All<EntityCircle>(drw).Skip(1).Select(c => c.Circle.Center).ToList();
+            Assert.Equal(3, at.Count);
+            Assert.All(at, c => Assert.Equal(50, c.y, 6));
+            Assert.Equal(20, at[0].x, 1);
+            Assert.Equal(new[] { 10.0, 20 }, new[] { at[1].x - at[0].x, at[2].x - at[0].x }.Select(d => Math.Round(d, 6)));
+        }
+
         [Fact]
         public void RotateAddsTheTurnedCopy()
         {
@@ -530,6 +609,27 @@ namespace Tests.Host
             Add(drw, new EntityLine(0, 0, 10, 0));
             Run(Cmd("CommandStretch"), P(14, 30), P(8, -30), K(Keys.Enter), P(10, 0), P(15, 0));
             AssertLine(drw, 0, 0, 15, 0);
+        }
+
+        /// <summary>
+        /// A pick on a grip of a selected polyline drags that grip (the input root's grip editing):
+        /// the arc's midpoint (15, 5) of the half circle from (10, 0) to (10, 10) taken to (16, 5)
+        /// gives the arc through it, bulge 6 / 5; the corner (0, 10) taken to (-3, 12) moves only it.
+        /// </summary>
+        [Fact]
+        public void PickedGripsOfASelectedPolylineMoveItsArcMidpointAndCorner()
+        {
+            Drawing drw = NewDrawing();
+            var pl = new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10));
+            pl[1].Bulge = 1;
+            Add(drw, new EntityPoly(pl), true);
+            Run(Registered("DALVEREX.DORROTRA.CommandZoomExtents"));
+            var root = (EventSink)typeof(EventSink).Assembly.GetType("DALVEREX.DORROTRA.InputRoot").GetField("SingletonInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            Run(new Behind(() => root.TriggerMouseDown(new Point2d(15, 5))), P(16, 5));
+            Run(new Behind(() => root.TriggerMouseDown(new Point2d(0, 10))), P(-3, 12));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.Equal(1.2, p[1].Bulge, 6);
+            Assert.Equal("0 0 10 0 10 10 -3 12", string.Join(" ", Enumerable.Range(0, 4).Select(k => Math.Round(p[k].x, 6) + " " + Math.Round(p[k].y, 6))));
         }
 
         [Fact]
