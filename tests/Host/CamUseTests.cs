@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Cam2d2;
 using DALVEREX.DORROTRA;
 using DALVEREX.DORROTRA.CAD;
+using DALVEREX.DORROTRA.DataExchange;
 using DALVEREX.Genamo;
 using Xunit;
 using static Tests.Host.InputDriver;
@@ -769,6 +770,45 @@ namespace Tests.Host
             centre.Transform(ep.Matrix);
             List<string> nc = Nc(node);
             Assert.Contains(string.Format(System.Globalization.CultureInfo.InvariantCulture, "TEXT AB X{0:F2} Y{1:F2} A1.57", centre.x + 50, centre.y + 50), nc);
+        }
+
+        [Fact]
+        public void AMachineWithAbsoluteArcCentresGetsTheCentreFromTheZeroPointAsIAndJ()
+        {
+            // The hole (centre 100, 50: 150, 100 from the zero point) on a machine whose arc centres
+            // are absolute (the machine window's other choice to incremental): I150 J100 on each arc round it.
+            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            CamAPI.Variables.Mac2.IncrementalCircleCenter = false;
+            List<string> hole = Nc(node).Where(l => l.EndsWith(";C 150.00,100.00")).ToList();
+            Assert.NotEmpty(hole);
+            Assert.All(hole, l => Assert.Contains(" I150.00 J100.00 ", l));
+        }
+
+        [Fact]
+        public void TheNcReaderReadsTheWrittenArcsRoundTheCentresTheyWereWrittenWith()
+        {
+            // The part's NC read back by the NC reader (ISO, incremental centres): each G2/G3 is an
+            // arc from where the last move ended to its X Y, round the centre its comment names,
+            // clockwise for G2 (the outline's corners) and counter-clockwise for G3 (the hole).
+            string[] nc = Nc(PartWithHole(NewCamDrawing())).ToArray();
+            var parser = (INCParser)typeof(CommandNCReader).GetMethod("DetectParser", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new CommandNCReader(), new object[] { nc });
+            List<Arc2d> moves = parser.ParseLines(nc, true).Where(l => l.Arc != null).Select(l => l.Arc).ToList();
+            string[] written = nc.Where(l => l.StartsWith("G0") || l.StartsWith("G1") || l.StartsWith("G2") || l.StartsWith("G3")).ToArray();
+            Assert.Equal(written.Length, moves.Count);
+            for (int i = 0; i < written.Length; i++)
+            {
+                string[] w = written[i].Split(' ');
+                Assert.Equal(w[1] + " " + w[2], "X" + moves[i].X2.ToString("F2") + " Y" + moves[i].Y2.ToString("F2"));
+                if (w[0] == "G2" || w[0] == "G3")
+                {
+                    Assert.Equal(w[0] == "G2" ? Direction.CW : Direction.CCW, moves[i].Direction);
+                    string[] c = w[6].Split(',');
+                    Assert.Equal(double.Parse(c[0], System.Globalization.CultureInfo.InvariantCulture), moves[i].Center.x, 1);
+                    Assert.Equal(double.Parse(c[1], System.Globalization.CultureInfo.InvariantCulture), moves[i].Center.y, 1);
+                }
+            }
+            Assert.Contains(moves, a => a.Direction == Direction.CW);
+            Assert.Contains(moves, a => a.Direction == Direction.CCW);
         }
 
         internal const string Script =
