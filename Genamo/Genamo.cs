@@ -7917,6 +7917,9 @@ namespace DALVEREX.Genamo
 			FillRule rule = p.Direction == Direction.CW ? FillRule.Negative : FillRule.Positive;
 			Region2d res = Region2d.FromPaths(Clipper2Lib.Clipper.BooleanOp(ClipType.Union, paths, null, rule, Region2d.Precision));
 			Region2d fitted = res.ArcFit(tol * 10);
+			// a loop nearer the polygon than dist is no offset of it: a circle moved past its
+			// centre winds as the circle does, so the winding alone keeps it
+			fitted.Polys.RemoveAll(q => p.Distance(q.Eval(0.5)) < System.Math.Abs(dist) - 100 * tol);
 			foreach (Poly2d q in fitted)
 				q.Direction = p.Direction;
 			return fitted;

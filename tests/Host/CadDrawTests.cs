@@ -569,6 +569,19 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// A polyline circle of r 0.4 offset inward by 0.5 has no offset, as a square that small has
+        /// none: nothing is added (a circle of r 0.1 was, the circle moved past its centre).
+        /// </summary>
+        [Fact]
+        public void OffsetOfACircleInwardByMoreThanItsRadiusAddsNothing()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityPoly(Circle(0, 0, 0.4)));
+            Run(Cmd("CommandOffset"), P(0, 0), P(0, 0.5), P(0.4, 0), P(0, 0.05));
+            Assert.Single(All<EntityPoly>(drw));
+        }
+
         [Fact]
         public void MultiOffsetAddsTheOffsetOutlineAndKeepsTheOriginal()
         {
