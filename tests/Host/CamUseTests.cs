@@ -72,7 +72,7 @@ namespace Tests.Host
         /// The NC text of the part on a sheet (zero point at its lower left corner, -50, -50), as
         /// the post-processor writes it with the script.
         /// </summary>
-        static List<string> Nc(LinkListNode<Entity> part, Poly2d rapid = null, Poly2d last = null)
+        static List<string> Nc(LinkListNode<Entity> part, Poly2d rapid = null, Poly2d last = null, string script = Script)
         {
             CamAPI.CreateSheet(Rect(-50, -50, 500, 300), 0, "S1");
             var cutorder = (EntityCutOrder)CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part }).Data;
@@ -81,7 +81,7 @@ namespace Tests.Host
                 cutorder.Nodes.Add(new CutOrderNode(null, last));
             string dir = Path.Combine(CoreAPI.PathShared, "PostProcessorFolder");
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"), Script);
+            File.WriteAllText(Path.Combine(dir, "PostProcessorFile.lsp"), script);
             Material2 mat;
             Machine2 mac;
             Assert.True(CamAPI.GetMatMac(out mat, out mac));
@@ -809,6 +809,27 @@ namespace Tests.Host
             }
             Assert.Contains(moves, a => a.Direction == Direction.CW);
             Assert.Contains(moves, a => a.Direction == Direction.CCW);
+        }
+
+        [Fact]
+        public void OnATableWithMirroredXTheMarkedTextAndTheToolLiftAreInTableAxes()
+        {
+            // The part at 0, 0 (50, 50 from the zero point) cut on a -X, Y table from -50, 50; its
+            // text (centre c, angle 0) marked at -(c.x + 50), c.y + 50 running along -X (angle pi),
+            // and the tool lifted where the cut's last move ended (both were left in drawing axes).
+            NewCamDrawing();
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
+            var ep = (EntityPart)node.Data;
+            var text = new EntityText(CamAPI.Variables.Mac2.LabelFont, "AB", new Point2d(50, 20), 0, 10);
+            ep.Part.Part.AttachedObjects.Add(text);
+            ep.Part.OperationsAdd(new PrepText(ep.Part.Part, CuttingSource.AttachedObject, 0, "M", false));
+            ep.Part.OperationsAdd(new PrepCut(ep.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
+            CamAPI.Variables.Mac2.AxisDirection = 1;
+            Point2d centre = text.Extents.Center;
+            List<string> nc = Nc(node, null, null, Script + "(defun do-tool-up () (write (strcat \"M5 X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3))))\n");
+            Assert.Contains(string.Format(System.Globalization.CultureInfo.InvariantCulture, "TEXT AB X{0:F2} Y{1:F2} A3.14", -(centre.x + 50), centre.y + 50), nc);
+            Assert.StartsWith("G1 X-", nc[nc.Count - 3]);
+            Assert.Equal(nc[nc.Count - 3].Replace("G1", "M5"), nc[nc.Count - 2]);
         }
 
         internal const string Script =

@@ -231,6 +231,12 @@ namespace Cam2d2.PostProcess
 
         public override void OnText(ProcDataText d)
         {
+            // The text is where its part is cut, running as it does: in table axes too.
+            d.Center.Transform(tableTransform);
+            Vector2d dir = Vector2d.CreateFromAngle(d.Angle);
+            dir.Transform(tableTransform);
+            d.Angle = dir.Angle;
+
             if (subPost != null)
                 subPost.OnText(d);
         }
@@ -249,6 +255,12 @@ namespace Cam2d2.PostProcess
 
         public override void OnToolUp(ProcDataToolUp d)
         {
+            // The tool is lifted where the cut before it ended: in table axes too.
+            Point2d at = new Point2d(d.X, d.Y);
+            at.Transform(tableTransform);
+            d.X = at.x;
+            d.Y = at.y;
+
             if (subPost != null)
                 subPost.OnToolUp(d);
         }
