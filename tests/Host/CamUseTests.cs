@@ -812,11 +812,12 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void OnATableWithMirroredXTheMarkedTextAndTheToolLiftAreInTableAxes()
+        public void OnATableWithMirroredXThePartsBoxItsTextAndTheToolLiftAreInTableAxes()
         {
-            // The part at 0, 0 (50, 50 from the zero point) cut on a -X, Y table from -50, 50; its
-            // text (centre c, angle 0) marked at -(c.x + 50), c.y + 50 running along -X (angle pi),
-            // and the tool lifted where the cut's last move ended (both were left in drawing axes).
+            // The part at 0, 0 (50, 50 from the zero point) cut on a -X, Y table from -50, 50: its
+            // box from -250, 50, its text (centre c, angle 0) marked at -(c.x + 50), c.y + 50 running
+            // along -X (angle pi), and the tool lifted where the cut's last move ended (all three
+            // were left in drawing axes).
             NewCamDrawing();
             LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
             var ep = (EntityPart)node.Data;
@@ -828,6 +829,7 @@ namespace Tests.Host
             Point2d centre = text.Extents.Center;
             List<string> nc = Nc(node, null, null, Script + "(defun do-tool-up () (write (strcat \"M5 X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3))))\n");
             Assert.Contains(string.Format(System.Globalization.CultureInfo.InvariantCulture, "TEXT AB X{0:F2} Y{1:F2} A3.14", -(centre.x + 50), centre.y + 50), nc);
+            Assert.Contains("(PART P1 -250.00 50.00)", nc);
             Assert.StartsWith("G1 X-", nc[nc.Count - 3]);
             Assert.Equal(nc[nc.Count - 3].Replace("G1", "M5"), nc[nc.Count - 2]);
         }

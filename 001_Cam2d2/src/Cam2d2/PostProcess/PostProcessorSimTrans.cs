@@ -97,6 +97,9 @@ namespace Cam2d2.PostProcess
 
         public override void OnBeginPart(ProcDataBeginPart d)
         {
+            // The part's box is where its cuts go: in table axes too.
+            d.Extents.Transform(tableTransform);
+
             if (subPost != null)
                 subPost.OnBeginPart(d);
         }
