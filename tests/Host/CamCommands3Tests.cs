@@ -249,6 +249,8 @@ namespace Tests.Host
             inst.OperationsAdd(rapid);
             inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 1, 0, 1, new Lead(), Compensation.Off, ""));
             CoreAPI.AddEntity(drw, new EntityPart(inst, new Matrix2d()));
+            // The command looks for the rapid in the pick box under the mouse: the mouse is at the pick.
+            DALVEREX.DORROTRA.Program.MainForm.MouseWorldPos = new Point2d(5, 0);
             Run(Command("CommandBreakToolpath"), Pick(5, 0));
             List<EntityPart> parts = All<EntityPart>(drw);
             Assert.Equal(2, parts.Count);
