@@ -32,6 +32,10 @@ namespace Tests.Host
             DALVEREX.DORROTRA.Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
             Cam2d2.CamAPI.Variables.Mac2 = new Cam2d2.Machine2();
             Cam2d2.CamAPI.Variables.Mat2 = new Cam2d2.Material2();
+            // The X pointer (first in the screen's middle, over the viewport) kept off it: the moves
+            // X sends as windows show and hide reach the active input, and one that came after a
+            // Pick's click moved the picked point under the pointer.
+            Cursor.Position = System.Drawing.Point.Empty;
             var frm = make?.Invoke() ?? new B3D5XV2Form("", null, null);
             frm.Show();
             Application.DoEvents();
