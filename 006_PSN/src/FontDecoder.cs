@@ -759,9 +759,12 @@ namespace PSN
 			Region2d rgn = new Region2d();
 			// The baseline is where the layout puts the foot of an H (the cell ascent on GDI+; libgdiplus
 			// puts it elsewhere for some fonts, e.g. Nimbus Sans).
-			GraphicsPath hp = new GraphicsPath();
-			hp.AddString("H", fnt.FontFamily, (int)fnt.Style, (float)(fnt.SizeInPoints * dpiconv), PointF.Empty, sf);
-			double ascentadjust = hp.GetBounds().Bottom;
+			double ascentadjust;
+			using (GraphicsPath hp = new GraphicsPath())
+			{
+				hp.AddString("H", fnt.FontFamily, (int)fnt.Style, (float)(fnt.SizeInPoints * dpiconv), PointF.Empty, sf);
+				ascentadjust = hp.GetBounds().Bottom;
+			}
 
 			GraphicsPathIterator gpi = new GraphicsPathIterator(gp);
 			int subpathcount = gpi.SubpathCount;
