@@ -548,9 +548,7 @@ namespace Tests.Host
             {
                 EventSink sink = Program.MainForm.ActiveEventSink;
                 if (sink == null || sink.GetType().Name == "InputRoot" || sink.InputResult != InputResult.None) return false;
-                var px = DirectDrawUtil.ToScreen(drw, new Point2d(x, 50));
-                typeof(MainForm).GetMethod("MainPanel_MouseMove", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(Program.MainForm, new object[] { null, new MouseEventArgs(MouseButtons.None, 0, px.X, Program.MainForm.FlipY(px.Y), 0) });
+                MoveMouse(x, 50);
                 return true;
             });
             Run(Cmd("CommandArray"), Dialog<ArrayForm>(f =>

@@ -794,6 +794,7 @@ namespace Tests.Host
         {
             EventSink sink = Program.MainForm.ActiveEventSink;
             if (sink == null || sink.GetType().Name == "InputRoot" || sink.GetType().Name == "InputRuled") return false;
+            MoveMouse(x, y);
             sink.TriggerTempGraphics(new XORDrawer(new global::Turtle.PainterExtentsRecorder()) { TrackingPoint = new Point2d(x, y) });
             return true;
         };

@@ -29,7 +29,7 @@ namespace Tests.Host
         /// <summary>Once a shown dialog that matches is open: acts on it (the act closes it).</summary>
         static Func<bool> OnForm(Func<Form, bool> which, Action<Form> act) => () =>
         {
-            Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x != Program.MainForm && x.Visible && which(x));
+            Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x != Program.MainForm && x.Visible && which(x));
             if (f == null) return false;
             act(f);
             return true;

@@ -71,6 +71,14 @@ namespace Tests.Host
             return sink != null;
         };
 
+        /// <summary>The mouse moved over that point of the current drawing: the view takes it as the cursor's place.</summary>
+        public static void MoveMouse(double x, double y)
+        {
+            global::Turtle.Point2i at = DirectDrawUtil.ToScreen(CoreAPI.CurrentDrawing, new Point2d(x, y));
+            typeof(MainForm).GetMethod("MainPanel_MouseMove", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Program.MainForm, new object[] { null, new MouseEventArgs(MouseButtons.None, 0, at.X, Program.MainForm.FlipY(at.Y), 0) });
+        }
+
         public static Func<bool> Pick(double x, double y) => ToInput(s => s.TriggerMouseDown(new Point2d(x, y)));
 
         public static Func<bool> Key(Keys key) => ToInput(s => s.OnKeyDown(new KeyEventArgs(key)));
@@ -78,10 +86,10 @@ namespace Tests.Host
         /// <summary>A character typed to the active input (a digit opens its numeric entry).</summary>
         public static Func<bool> KeyPress(char c) => ToInput(s => s.OnKeyPress(c));
 
-        /// <summary>Once a dialog of type T is open: fills it and ends it with its result.</summary>
+        /// <summary>Once a dialog of type T is open (the newest shown: one closed and not disposed stays listed): fills it and ends it with its result.</summary>
         public static Func<bool> Dialog<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form => () =>
         {
-            T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+            T form = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible);
             if (form == null) return false;
             fill(form);
             form.DialogResult = result;
