@@ -22,7 +22,11 @@ namespace Tests.Host
         public static Drawing NewDrawing()
         {
             Program.MainForm.GetUserCommand("873639c9-3772-4fc5-8f34-49c12dff789b").Execute();
-            // The mouse where the program starts it (a test that moved it would leave the next test its place).
+            // The X pointer kept off the view (the bevel editor moves it, and the moves X sends as windows
+            // show and hide reach the active input), and the mouse where the program starts it (a test
+            // that moved it would leave the next test its place).
+            Cursor.Position = System.Drawing.Point.Empty;
+            Application.DoEvents();
             Program.MainForm.MouseWorldPos = new Point2d();
             typeof(MainForm).GetField("mousePos", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Program.MainForm, new global::Turtle.Point2i(0, 0));
             return CoreAPI.CurrentDrawing;
