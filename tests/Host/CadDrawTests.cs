@@ -496,18 +496,12 @@ namespace Tests.Host
         {
             Drawing drw = NewDrawing();
             Add(drw, new EntityLine(1, 0, 5, 0), true);
-            var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("closer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-            closer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
-            try
+            ProgramFixture.CloserHeld(() => Run(Cmd("CommandMirror"), P(0, 0), P(0, 10), () =>
             {
-                Run(Cmd("CommandMirror"), P(0, 0), P(0, 10), () =>
-                {
-                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
-                    if (box != null) box.DialogResult = DialogResult.No;
-                    return box != null;
-                });
-            }
-            finally { closer.Change(300, 300); }
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                if (box != null) box.DialogResult = DialogResult.No;
+                return box != null;
+            }));
             AssertLine(drw, -1, 0, -5, 0);
             Assert.Single(All<EntityLine>(drw));
         }

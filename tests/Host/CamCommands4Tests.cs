@@ -522,7 +522,7 @@ namespace Tests.Host
             };
             mac.SetPar("B");
             string shown = null;
-            Run(new Behind(() => { using (var f = new CuttingParametersForm(mac, CamAPI.Variables.Mat2)) f.ShowDialog(); }),
+            ProgramFixture.CloserHeld(() => Run(new Behind(() => { using (var f = new CuttingParametersForm(mac, CamAPI.Variables.Mat2)) f.ShowDialog(); }),
                 Later(Pressed<CuttingParametersForm>("button3_Click")),
                 () =>
                 {
@@ -534,7 +534,7 @@ namespace Tests.Host
                 {
                     shown = Get<ComboBox>(f, "comboBox1").Text + " " + Get<UniEdit>(f, "AWJPressure").Value;
                     Click(f, "button1_Click");
-                }));
+                })));
             Assert.Equal("A 4000 A", shown + " " + string.Join(",", mac.CutPars.Select(c => c.Name)));
         }
 

@@ -54,6 +54,17 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// Runs what asks a question in a message box that its steps answer, with the closer held
+        /// meanwhile: on its own timer it could close the box first, and the step would wait on.
+        /// </summary>
+        public static void CloserHeld(Action run)
+        {
+            closer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+            try { run(); }
+            finally { closer.Change(300, 300); }
+        }
+
+        /// <summary>
         /// Settings kept under hidden (here empty) ids or groups share one slot (the empty group's
         /// file), which any of them, here or in another run of the program on this machine, may have
         /// filled with a value of another type that a later read throws on: what runs next starts
