@@ -789,16 +789,6 @@ namespace Tests.Host
             Assert.Equal("0,0,-5,0,-10", node(cut[cut.NodeCount - 1]));
         }
 
-        /// <summary>The cursor over that point of the active input, which marks what it would pick there.</summary>
-        static Func<bool> Hover(double x, double y) => () =>
-        {
-            EventSink sink = Program.MainForm.ActiveEventSink;
-            if (sink == null || sink.GetType().Name == "InputRoot" || sink.GetType().Name == "InputRuled") return false;
-            MoveMouse(x, y);
-            sink.TriggerTempGraphics(new XORDrawer(new global::Turtle.PainterExtentsRecorder()) { TrackingPoint = new Point2d(x, y) });
-            return true;
-        };
-
         /// <summary>
         /// The ruled bevel window of the part, as CommandRuledBevel shows it behind its licence
         /// check, given the steps; then Escape closes it. It keeps its angles under hidden ids (the

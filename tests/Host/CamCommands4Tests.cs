@@ -482,16 +482,6 @@ namespace Tests.Host
             Assert.Equal(7, ChooseLaserPair().SelectedMaterial.PartDistance, 6);
         }
 
-        /// <summary>The cursor over that point of the active input, which draws its rubber band there.</summary>
-        static Func<bool> Hover(double x, double y) => () =>
-        {
-            EventSink sink = Program.MainForm.ActiveEventSink;
-            if (sink == null || sink.GetType().Name == "InputRoot") return false;
-            MoveMouse(x, y);
-            sink.TriggerTempGraphics(new XORDrawer(new global::Turtle.PainterExtentsRecorder()) { TrackingPoint = new Point2d(x, y) });
-            return true;
-        };
-
         [Fact]
         public void CuttingParametersShowThePumpCapacityTheUsageIsTakenOf()
         {

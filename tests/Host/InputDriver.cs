@@ -88,6 +88,19 @@ namespace Tests.Host
 
         public static Func<bool> Pick(double x, double y) => ToInput(s => s.TriggerMouseDown(new Point2d(x, y)));
 
+        /// <summary>
+        /// The cursor over that point of the active input, which marks what it would pick there (or
+        /// draws its rubber band there); the ruled bevel window's input is waited past.
+        /// </summary>
+        public static Func<bool> Hover(double x, double y) => () =>
+        {
+            EventSink sink = Program.MainForm.ActiveEventSink;
+            if (sink == null || sink.GetType().Name == "InputRoot" || sink.GetType().Name == "InputRuled") return false;
+            MoveMouse(x, y);
+            sink.TriggerTempGraphics(new XORDrawer(new global::Turtle.PainterExtentsRecorder()) { TrackingPoint = new Point2d(x, y) });
+            return true;
+        };
+
         public static Func<bool> Key(Keys key) => ToInput(s => s.OnKeyDown(new KeyEventArgs(key)));
 
         /// <summary>A character typed to the active input (a digit opens its numeric entry).</summary>
