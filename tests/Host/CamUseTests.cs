@@ -763,17 +763,26 @@ namespace Tests.Host
             Assert.Equal(1, mark.Index);
         }
 
+        /// <summary>On a new drawing, a 200 x 100 part P1 with a text "AB" (angle 0) at 50, 20 of it, marked.</summary>
+        static LinkListNode<Entity> PartWithMarkedText(out EntityText text)
+        {
+            NewCamDrawing();
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
+            var ep = (EntityPart)node.Data;
+            text = new EntityText(CamAPI.Variables.Mac2.LabelFont, "AB", new Point2d(50, 20), 0, 10);
+            ep.Part.Part.AttachedObjects.Add(text);
+            ep.Part.OperationsAdd(new PrepText(ep.Part.Part, CuttingSource.AttachedObject, 0, "M", false));
+            return node;
+        }
+
         [Fact]
         public void AMarkedTextOfATurnedPartIsWrittenTurnedWithThePart()
         {
             // A text (angle 0) at 50, 20 of the part, marked; the part turned a quarter turn about
             // 150, 0: its text runs upward (angle pi/2) where the part put it.
-            NewCamDrawing();
-            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
+            EntityText text;
+            LinkListNode<Entity> node = PartWithMarkedText(out text);
             var ep = (EntityPart)node.Data;
-            var text = new EntityText(CamAPI.Variables.Mac2.LabelFont, "AB", new Point2d(50, 20), 0, 10);
-            ep.Part.Part.AttachedObjects.Add(text);
-            ep.Part.OperationsAdd(new PrepText(ep.Part.Part, CuttingSource.AttachedObject, 0, "M", false));
             ep.Transform(Matrix2d.CreateRotation(Math.PI / 2, new Point2d(150, 0)));
             Point2d centre = text.Extents.Center;
             centre.Transform(ep.Matrix);
@@ -927,12 +936,9 @@ namespace Tests.Host
             // box from -250, 50, its text (centre c, angle 0) marked at -(c.x + 50), c.y + 50 running
             // along -X (angle pi), and the tool lifted where the cut's last move ended (all three
             // were left in drawing axes).
-            NewCamDrawing();
-            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 200, 100), 1, "P1");
+            EntityText text;
+            LinkListNode<Entity> node = PartWithMarkedText(out text);
             var ep = (EntityPart)node.Data;
-            var text = new EntityText(CamAPI.Variables.Mac2.LabelFont, "AB", new Point2d(50, 20), 0, 10);
-            ep.Part.Part.AttachedObjects.Add(text);
-            ep.Part.OperationsAdd(new PrepText(ep.Part.Part, CuttingSource.AttachedObject, 0, "M", false));
             ep.Part.OperationsAdd(new PrepCut(ep.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
             CamAPI.Variables.Mac2.AxisDirection = 1;
             Point2d centre = text.Extents.Center;
