@@ -583,6 +583,10 @@ namespace PSN
 		private bool bold;
 		private bool italic;
 		private System.Drawing.Font font;
+		// The baseline of the glyphs (see GetGlyphShape) and the font and size it was measured for.
+		private double ascentadjust;
+		private System.Drawing.Font ascentfont;
+		private float ascentemsize;
 
 		#region Constructor
 		internal Type99Decoder(TDict fntdict)
@@ -758,12 +762,17 @@ namespace PSN
 
 			Region2d rgn = new Region2d();
 			// The baseline is where the layout puts the foot of an H (the cell ascent on GDI+; libgdiplus
-			// puts it elsewhere for some fonts, e.g. Nimbus Sans).
-			double ascentadjust;
-			using (GraphicsPath hp = new GraphicsPath())
+			// puts it elsewhere for some fonts, e.g. Nimbus Sans); measured once for the font and size.
+			float emsize = (float)(fnt.SizeInPoints * dpiconv);
+			if (fnt != ascentfont || emsize != ascentemsize)
 			{
-				hp.AddString("H", fnt.FontFamily, (int)fnt.Style, (float)(fnt.SizeInPoints * dpiconv), PointF.Empty, sf);
-				ascentadjust = hp.GetBounds().Bottom;
+				using (GraphicsPath hp = new GraphicsPath())
+				{
+					hp.AddString("H", fnt.FontFamily, (int)fnt.Style, emsize, PointF.Empty, sf);
+					ascentadjust = hp.GetBounds().Bottom;
+				}
+				ascentfont = fnt;
+				ascentemsize = emsize;
 			}
 
 			GraphicsPathIterator gpi = new GraphicsPathIterator(gp);
