@@ -886,5 +886,68 @@ namespace Tests.Host
                 Assert.Equal(new[] { "200, 0, 10 300, 50, 10", "195, -5, 0 305, 55, 0" }, outlines);
             }
         }
+
+        [Fact]
+        public void SheetDatabaseListsTheInsertedSheetDeletesItAndGoesOnToTheNest()
+        {
+            // On this machine's MariaDB as the sheets server (the SQLite file's name is hidden: it is the
+            // folder), its sheets table with the columns the insert writes and the Part table of the drawings.
+            SystemVariables sv = CoreAPI.SystemVariables;
+            var before = new object[] { sv.SheetsUseMySQL, sv.SheetsServer, sv.SheetsPort, sv.SheetsDB, sv.SheetsUser, sv.SheetsPassword };
+            try
+            {
+                sv.SheetsUseMySQL = true;
+                sv.SheetsServer = "127.0.0.1";
+                sv.SheetsPort = "3306";
+                sv.SheetsDB = "organizer";
+                sv.SheetsUser = sv.SheetsPassword = "dorrotra";
+                NewCamDrawing();
+                var server = DALVEREX.DORROTRA.DB.DBSQLite3.CreateSheet(null);
+                server.SQL("DROP TABLE IF EXISTS sheets");
+                server.CreateTable("sheets");
+                server.AddFields("sheets", "name mat qual thick xsize ysize area weight partarea partweight macname costkg value scrap hasparts quantity info reference storage user1 user2 user3 user4 user5 modified date".Split(' ').ToList());
+                server.CreateTable("Part");
+                server.AddFields("Part", new List<string> { "SheetNumber", "Drawing" });
+                var sheet = (EntitySheet)CamAPI.CreateSheet(Rect(0, 0, 300, 200), 0, "S1").Data;
+                var db = new SheetDB();
+                CamAPI.GetMatMacOrDefault(out db.mat2, out db.mac);
+                // The row is written, then the drawing, whose DIG tag names are hidden: its write stops.
+                try { db.InsertOrUpdate2(sheet, new List<LinkListNode<Entity>> { Part(Rect(10, 10, 100, 50)) }, 2); }
+                catch (ArgumentException) { }
+                string listed = null, left = null;
+                bool nest = false;
+                Run(new CommandSheetDB(), () =>
+                {
+                    Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Visible && x.GetType() == typeof(Form));
+                    if (f == null) return false;
+                    ListView list = AllControls(f).OfType<ListView>().Single();
+                    listed = string.Join(",", list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text));
+                    list.Items[0].Selected = true;
+                    AllControls(f).OfType<Button>().Single(b => b.DialogResult == DialogResult.None).PerformClick();
+                    left = list.Items.Count + " " + server.Select("SELECT * FROM sheets").Count;
+                    ((Button)f.AcceptButton).PerformClick();
+                    return true;
+                }, () =>
+                {
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().FullName == "NestCNSMelbelia.Form1" && x.Visible);
+                    if (form == null) return false;
+                    nest = true;
+                    form.DialogResult = DialogResult.Cancel; // its Close button
+                    return true;
+                });
+                Assert.Equal("S1," + db.mat2.Name + ",1,300,200,2", listed);
+                Assert.Equal("0 0", left);
+                Assert.True(nest);
+            }
+            finally
+            {
+                sv.SheetsUseMySQL = (bool)before[0];
+                sv.SheetsServer = (string)before[1];
+                sv.SheetsPort = (string)before[2];
+                sv.SheetsDB = (string)before[3];
+                sv.SheetsUser = (string)before[4];
+                sv.SheetsPassword = (string)before[5];
+            }
+        }
     }
 }
