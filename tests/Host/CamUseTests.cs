@@ -122,6 +122,25 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheCutOrderCommandOrdersThePickedPartsFromTheCornerOfTheirSheet()
+        {
+            // The cut order command (just behind its check), the part with the hole picked, then a
+            // 50 x 30 part nearer the sheet's corner (-50, -50), Enter, its window closed: one
+            // order, its zero point at the corner, the nearer part cut first.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> big = PartWithHole(drw);
+            LinkListNode<Entity> small = CamAPI.CreatePart(Rect(-40, -40, 50, 30), 1, "P2");
+            ((EntityPart)small.Data).Part.OperationsAdd(new PrepCut(((EntityPart)small.Data).Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead(), Compensation.Off, ""));
+            CamAPI.CreateSheet(Rect(-50, -50, 500, 300), 0, "S1");
+            foreach (Entity e in drw.ModelSpace.Data.Entities) e.Selected = false;
+            ProgramFixture.FreshSettings("camuse"); // the part dialog's settings share the sort method's (hidden) id
+            Run(PastCheck("Cam2d2.CommandCutorder"), Pick(0, 50), Pick(-40, -25), Key(Keys.Enter));
+            EntityCutOrder order = All<EntityCutOrder>(drw).Single();
+            Assert.Equal("-50 -50", order.ZeroPoint.x + " " + order.ZeroPoint.y);
+            Assert.Equal(new[] { small.Data, big.Data }, order.Nodes.Where(n => n.Part != null).Select(n => (Entity)n.Part));
+        }
+
+        [Fact]
         public void AWasherMadeByThePartCommandIsOnePartWithItsHole()
         {
             // Two circles round one centre (r 60 and r 50; each a closed outline of two half arcs):
