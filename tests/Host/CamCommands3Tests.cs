@@ -79,6 +79,47 @@ namespace Tests.Host
             Assert.Equal("", CoreAPI.BugReportPath);
         }
 
+        [Fact]
+        public void BugReportSaveLeavesNoArchiveAndPutsItsFailureOnTheClipboard()
+        {
+            NewCamDrawing();
+            string zip = Path.Combine(dir, "support.zip"), config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            File.Delete(zip);
+            Clipboard.SetText("-");
+            // The archive's folder and file names are hidden (empty): its temporary tree is the data
+            // folder itself, which the save clears first, so it gets a data folder of its own.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(dir, "config")).FullName);
+            try { Run(Program.MainForm.GetUserCommand("8D2D6B75-E631-440A-A3FF-57F7CC70F939"), FileName(zip)); }
+            finally { Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config); }
+            // The report text is then written to the folder's own path, which fails.
+            Assert.False(File.Exists(zip));
+            Assert.Contains("Cam2d2.BugReportForm.SaveZip", Clipboard.GetText());
+        }
+
+        [Fact]
+        public void RunBugReportInstallsThePackageAndSetsTheSupportPathAndAZipWithoutItResetsIt()
+        {
+            NewCamDrawing();
+            string zip = Path.Combine(dir, "package.zip"), bad = Path.Combine(dir, "nopackage.zip");
+            using (var z = new Ionic.Zip.ZipFile()) { z.AddEntry("bugreportfolder/report.txt", "r"); z.AddDirectoryByName("bugreportfoldercfg"); z.Save(zip); }
+            using (var z = new Ionic.Zip.ZipFile()) { z.AddEntry("bugreportfoldercfg/report.txt", "r"); z.Save(bad); }
+            // The module's language table is not here and the filter's key is no filter: the row it holds.
+            var table = (Dictionary<string, string>)typeof(Translator).GetField("ltfdict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            table["openfiledialog_filterzipfile"] = "Zip|*.zip";
+            IUserCommand command = Program.MainForm.GetUserCommand("commandrunbugreport_id");
+            string installed;
+            try
+            {
+                Run(command, FileName(zip));
+                installed = CoreAPI.BugReportPath;
+                Assert.True(File.Exists(installed + "/report.txt"));
+                Run(command, FileName(bad));
+            }
+            finally { table.Remove("openfiledialog_filterzipfile"); }
+            Assert.Equal(CoreAPI.PathData + "bugreportfolder", installed);
+            Assert.Equal("", CoreAPI.BugReportPath);
+        }
+
         static int EditorRuns(string command, string file, params bool[] run)
         {
             MainForm.SetAppToRun(file, "app");
