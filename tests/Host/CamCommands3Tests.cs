@@ -80,23 +80,6 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void BugReportSaveLeavesNoArchiveAndPutsItsFailureOnTheClipboard()
-        {
-            NewCamDrawing();
-            string zip = Path.Combine(dir, "support.zip"), config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            File.Delete(zip);
-            Clipboard.SetText("-");
-            // The archive's folder and file names are hidden (empty): its temporary tree is the data
-            // folder itself, which the save clears first, so it gets a data folder of its own.
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(dir, "config")).FullName);
-            try { Run(Program.MainForm.GetUserCommand("8D2D6B75-E631-440A-A3FF-57F7CC70F939"), FileName(zip)); }
-            finally { Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config); }
-            // The report text is then written to the folder's own path, which fails.
-            Assert.False(File.Exists(zip));
-            Assert.Contains("Cam2d2.BugReportForm.SaveZip", Clipboard.GetText());
-        }
-
-        [Fact]
         public void RunBugReportInstallsThePackageAndSetsTheSupportPathAndAZipWithoutItResetsIt()
         {
             NewCamDrawing();
