@@ -22,7 +22,7 @@ namespace Tests.Host
             "DALVEREX.DORROTRA.CAD.AttDefForm", "Cam2d2.QuickTiltForm", "DALVEREX.DORROTRA.LineTypeForm",
             "DALVEREX.DORROTRA.LineWeightForm", "DALVEREX.DORROTRA.EditAttributesForm", "DORROTRA.ParamShape.EditShapeForm",
             "Cam2d2.TACCalculatorForm", "Cam2d2.PartBrowserForm",
-            "DALVEREX.DORROTRA.DumpImage2Form", "DALVEREX.DORROTRA.CAD.ArrayForm", "DALVEREX.DORROTRA.PlotStyleForm", "DALVEREX.DORROTRA.SignMaker.TileMaker.Internal.TileMakerForm",
+            "DALVEREX.DORROTRA.DumpImage2Form", "DALVEREX.DORROTRA.CAD.ArrayForm", "DALVEREX.DORROTRA.PlotStyleForm", "DALVEREX.DORROTRA.SignMaker.TileMaker.Internal.TileMakerForm", "DALVEREX.DORROTRA.SignMaker.FontTracer.FontTracerForm",
         };
 
         static object Argument(Type t) =>
