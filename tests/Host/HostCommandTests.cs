@@ -535,13 +535,16 @@ namespace Tests.Host
             var def = new PartDef(new Extents2d(0, 0, 50, 20).ToRegion(0), "P", 1, 0, ContourFlags.None);
             var part = (EntityPart)drw.AddEntity(new EntityPart(def, Matrix2d.CreateTranslation(-500, -500))).Data;
             var sheet = (EntitySheet)drw.AddEntity(new EntitySheet("S", new Extents2d(0, 0, 300, 200).ToRegion(0), 0)).Data;
+            bool apart = false;
             Run(new Behind(() => StoneForm.Apply(new List<EntityPart> { part }, new List<EntitySheet> { sheet })),
                 OnForm(f => f is StoneForm, f => f.BeginInvoke(new Action(() =>
                 {
+                    apart = Field<Button>(f, "button1").Location != Field<Button>(f, "button3").Location; // its buttons stand apart
                     Field<Button>(f, "button1").PerformClick();
                     Field<Button>(f, "button3").PerformClick();
                     f.Close();
                 }))));
+            Assert.True(apart);
             EntityPart placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Single(p => p != part);
             Assert.Equal(0, placed.Extents.Left, 6);
             Assert.Equal(200, placed.Extents.Top, 6);
