@@ -23,6 +23,7 @@ namespace Tests.Host
             "DALVEREX.DORROTRA.LineWeightForm", "DALVEREX.DORROTRA.EditAttributesForm", "DORROTRA.ParamShape.EditShapeForm",
             "Cam2d2.TACCalculatorForm", "Cam2d2.PartBrowserForm",
             "Cam2d2.MethodForm",
+            "DALVEREX.DORROTRA.DumpImage2Form", "DALVEREX.DORROTRA.CAD.ArrayForm", "DALVEREX.DORROTRA.PlotStyleForm", "DALVEREX.DORROTRA.SignMaker.TileMaker.Internal.TileMakerForm", "DALVEREX.DORROTRA.SignMaker.FontTracer.FontTracerForm",
         };
 
         static object Argument(Type t) =>
