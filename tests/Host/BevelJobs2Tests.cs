@@ -89,6 +89,20 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>The preferences window shows the viewport's shading and, cancelled, leaves it (it had set the first mode as it was made).</summary>
+        [Fact]
+        public void PreferencesShowTheViewportsShadingAndCancelledKeepIt()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.ActiveViewport.DisplayMode = devDept.Eyeshot.displayType.Shaded;
+                int shown = -1;
+                BevelJobsTests.Run(frm, "Preferences", BevelJobsTests.Dialog<SettingsForm>(f => shown = Get<ComboBox>(f, "Shading").SelectedIndex, DialogResult.Cancel));
+                Assert.Equal((int)devDept.Eyeshot.displayType.Shaded, shown);
+                Assert.Equal(devDept.Eyeshot.displayType.Shaded, BevAPI.Viewport.ActiveViewport.DisplayMode);
+            }
+        }
+
         /// <summary>The editor as Command3D5XV2.Apply makes it for a part (its outline bevelled down to the material's thickness).</summary>
         internal static B3D5XV2Form PartEditor(bool bevelDefine, out EntityPart part)
         {
