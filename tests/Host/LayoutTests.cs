@@ -22,12 +22,15 @@ namespace Tests.Host
             "DALVEREX.DORROTRA.CAD.AttDefForm", "Cam2d2.QuickTiltForm", "DALVEREX.DORROTRA.LineTypeForm",
             "DALVEREX.DORROTRA.LineWeightForm", "DALVEREX.DORROTRA.EditAttributesForm", "DORROTRA.ParamShape.EditShapeForm",
             "Cam2d2.TACCalculatorForm", "Cam2d2.PartBrowserForm",
+            "Cam2d2.CommonCutlineForm", "Cam2d2.ContourCutForm", "DALVEREX.Nest.RectangleNestR11Form", "Cam2d2.Bev5xV2.EngagementForm", "Cam2d2.Bev5xV2.SamplesForm", "Cam2d2.Bev5xV2.SettingsForm", "Cam2d2.Bev5xV2.FixtureForm",
         };
 
         static object Argument(Type t) =>
             t == typeof(Machine2) ? new Machine2() : t == typeof(Material2) ? new Material2() : t == typeof(string) ? "" :
             t == typeof(DORROTRA.ParamShape.ParametricShape) ? new DORROTRA.ParamShape.ShapeSpecial001() :
             t == typeof(DALVEREX.Genamo.Region2d) ? new DALVEREX.Genamo.Region2d() : t.IsValueType ? System.Activator.CreateInstance(t) :
+            t == typeof(System.Collections.Generic.List<string>) ? new System.Collections.Generic.List<string> { "" } :
+            t == typeof(System.Collections.Generic.List<System.Drawing.Image>) ? new System.Collections.Generic.List<System.Drawing.Image> { null } : // a chooser's one entry
             t.GetConstructor(Type.EmptyTypes)?.Invoke(null);
 
         [Fact]
