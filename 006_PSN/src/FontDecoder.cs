@@ -753,7 +753,8 @@ namespace PSN
 
 			// A lone space is measured as a period to get a nonzero width.
 			SizeF size = gr.MeasureString(str == " " ? "." : str, fnt, PointF.Empty, StringFormat.GenericTypographic);
-			gp.AddString(str, fnt.FontFamily, (int)fnt.Style, (float)(fnt.SizeInPoints * dpiconv), PointF.Empty, sf);
+			float emsize = (float)(fnt.SizeInPoints * dpiconv);
+			gp.AddString(str, fnt.FontFamily, (int)fnt.Style, emsize, PointF.Empty, sf);
 			dx = size.Width;
 			dy = size.Height;
 
@@ -763,7 +764,6 @@ namespace PSN
 			Region2d rgn = new Region2d();
 			// The baseline is where the layout puts the foot of an H (the cell ascent on GDI+; libgdiplus
 			// puts it elsewhere for some fonts, e.g. Nimbus Sans); measured once for the font and size.
-			float emsize = (float)(fnt.SizeInPoints * dpiconv);
 			if (fnt != ascentfont || emsize != ascentemsize)
 			{
 				using (GraphicsPath hp = new GraphicsPath())
