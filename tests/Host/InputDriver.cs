@@ -216,7 +216,7 @@ namespace Tests.Host
                 ins.Add(Tuple.Create(start, op, arg, targets));
             }
             Module module = t.Module;
-            int check = ins.FindIndex(i => i.Item2 == OpCodes.Call && (module.ResolveMethod((int)i.Item3).Name == "clu" || module.ResolveMethod((int)i.Item3).Name == "IgnoreSystemLocks"));
+            int check = ins.FindIndex(i => i.Item2 == OpCodes.Call && new[] { "clu", "IgnoreSystemLocks" }.Contains(module.ResolveMethod((int)i.Item3).Name));
             int test = ins.FindIndex(check, i => i.Item2 == OpCodes.Brfalse_S || i.Item2 == OpCodes.Brfalse);
             // The check's argument: a literal, or a literal looked up (Main.Language("...")).
             int from = ins[check - 1].Item2 == OpCodes.Call && ins[check - 2].Item2 == OpCodes.Ldstr ? check - 2 : check - 1;
