@@ -85,7 +85,7 @@ namespace Tests.Host
             NewCamDrawing();
             string zip = Path.Combine(dir, "package.zip"), bad = Path.Combine(dir, "nopackage.zip");
             using (var z = new Ionic.Zip.ZipFile()) { z.AddEntry("bugreportfolder/report.txt", "r"); z.AddDirectoryByName("bugreportfoldercfg"); z.Save(zip); }
-            using (var z = new Ionic.Zip.ZipFile()) { z.AddEntry("bugreportfoldercfg/report.txt", "r"); z.Save(bad); }
+            using (var z = new Ionic.Zip.ZipFile()) { z.AddEntry("nopackage/report.txt", "r"); z.Save(bad); }
             // The module's language table is not here and the filter's key is no filter: the row it holds.
             var table = (Dictionary<string, string>)typeof(Translator).GetField("ltfdict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             table["openfiledialog_filterzipfile"] = "Zip|*.zip";
