@@ -939,8 +939,9 @@ namespace Turtle
             set { clip = value == Rectangle2i.Empty ? null : value; }
         }
 
-        public virtual Picture Pattern { get { return pattern; } set { pattern = value; } }
-        public virtual Hatch Hatch { get { return hatch; } set { hatch = value; } }
+        // A picture or hatch set is the fill from then on (the program sets FillStyle back itself).
+        public virtual Picture Pattern { get { return pattern; } set { pattern = value; if (value != null) fillstyle = FillStyle.Pattern; } }
+        public virtual Hatch Hatch { get { return hatch; } set { hatch = value; fillstyle = FillStyle.Hatch; } }
         public virtual double[] LineStyleDashes { get { return linestyledashes; } set { linestyledashes = value; } }
         public virtual LineStyle LineStyle { get { return linestyle; } set { linestyle = value; } }
         public virtual FillStyle FillStyle { get { return fillstyle; } set { fillstyle = value; } }
@@ -1126,7 +1127,11 @@ namespace Turtle
             GFXPath p = new GFXPath();
             p.AppendPath(path);
             p.Transform(Transform);
+            // A picture fill's pixels are units of the path's space, as the path is.
+            Transform2 pt = PatternTransform;
+            PatternTransform = pt * Transform;
             FillPath(p);
+            PatternTransform = pt;
         }
 
         protected static GFXPath RectanglePath(double x1, double y1, double x2, double y2)

@@ -57,6 +57,48 @@ namespace Tests.Host
             Assert.Equal(0xffffff, pic.GetPixel(2, 2));
         }
 
+        /// <summary>
+        /// A sheet given a picture as its texture (the sheet window fits an image to it: the
+        /// picture's pixels mapped by the image's matrix) shows the picture at that size: here two
+        /// pixels, red and blue, ten units each. The texture never showed (the sheet colour was
+        /// filled), and a picture fill was laid in screen pixels.
+        /// </summary>
+        [Fact]
+        public void ASheetsPictureTextureIsDrawnInTheDrawingsUnits()
+        {
+            var drw = new Drawing();
+            var bmp = new System.Drawing.Bitmap(2, 1);
+            bmp.SetPixel(0, 0, System.Drawing.Color.Red);
+            bmp.SetPixel(1, 0, System.Drawing.Color.Blue);
+            var sheet = new Cam2d2.EntitySheet("", new Region2d(new Extents2d(0, 0, 20, 10).ToPoly()), 0) { Texture = new Texture(bmp), ShowText = false };
+            sheet.PatternTransform = Matrix2d.CreateScaling(10);
+            var pic = new PictureWinRGB(200, 100);
+            using (var p = new PainterWinRGB(pic) { Transform = Transform2.Scale(10) })
+            {
+                p.Clear(0);
+                sheet.DirectDraw(p, drw.CreateRegenData(), DirectDrawMode.Normal, drw);
+            }
+            Assert.Equal(new[] { 0xFF0000, 0x0000FF }, new[] { pic.GetPixel(50, 50), pic.GetPixel(150, 50) });
+        }
+
+        /// <summary>
+        /// A selected fill is marked by a cross hatch over it, so it still shows between the
+        /// hatch lines (the selection filled it solid black).
+        /// </summary>
+        [Fact]
+        public void ASelectedFillIsCrossHatchedOverItsColour()
+        {
+            var drw = new Drawing();
+            var hatch = new EntityHatch(new Extents2d(0, 0, 20, 10).ToPoly(), HatchStyle.Solid, 0, 1, new Point2d(0, 0)) { Color = 3 };
+            var pic = new PictureWinRGB(200, 100);
+            using (var p = new PainterWinRGB(pic) { Transform = Transform2.Scale(10) })
+                foreach (DirectDrawMode mode in new[] { DirectDrawMode.Normal, DirectDrawMode.Selected })
+                    hatch.DirectDraw(p, drw.CreateRegenData(), mode, drw);
+            var row = Enumerable.Range(40, 20).Select(x => pic.GetPixel(x, 49)).ToList();
+            Assert.Contains(ColorUtil.DORROTRAIntToRGB(3), row);
+            Assert.Contains(0, row);
+        }
+
         [Fact]
         public void TheAppListSavedIsTheOneLoadedBack()
         {
