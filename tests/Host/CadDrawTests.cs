@@ -794,6 +794,25 @@ namespace Tests.Host
             AssertLine(drw, 12, -10, 12, 0);
         }
 
+        /// <summary>
+        /// A full ellipse (radii 10 and 5) trimmed at y = 3, picked on its top, keeps the rest:
+        /// from (-8,3) round the bottom to (8,3) (the kept piece ran from its end parameter down
+        /// to its start, so the picked top stayed and the rest went).
+        /// </summary>
+        [Fact]
+        public void TrimOfAFullEllipseCutsAwayThePickedPiece()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityEllipse(new Ellipse2d(new Point2d(0, 0), 10, 5)));
+            Add(drw, new EntityLine(-20, 3, 20, 3));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-20, -20), new Point2d(20, 20)));
+            Run(Cmd("CommandTrim"), P(0, 5));
+            Ellipse2d rest = All<EntityEllipse>(drw).Single().Ellipse;
+            Assert.True(rest.Start.IsEqualTo(new Point2d(-8, 3), 1e-6) && rest.End.IsEqualTo(new Point2d(8, 3), 1e-6));
+            Assert.Equal(-5, rest.Extents.Bottom, 6);
+            Assert.Equal(3, rest.Extents.Top, 6);
+        }
+
         [Fact]
         public void SwellAddsTheOutlineAroundTheSelection()
         {

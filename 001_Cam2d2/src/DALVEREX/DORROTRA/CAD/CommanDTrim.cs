@@ -540,6 +540,10 @@ namespace DALVEREX.DORROTRA.CAD
                         f.EndParam = before;
                     }
 
+                    // Ellipse2d runs from StartParam up to EndParam: an end below the start lies a turn on.
+                    if (f.EndParam < f.StartParam)
+                        f.EndParam += 2.0 * Math.PI;
+
                     if (f.Length > NGEOM)
                         res.Add(f);
                 }
