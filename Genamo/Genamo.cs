@@ -4347,9 +4347,24 @@ namespace DALVEREX.Genamo
 			Init(c, u, v, StartParam, EndParam);
 		}
 
+		/// <summary>
+		/// The ends and the points where x or y turns back (tan t = minor / major axis component)
+		/// that lie on the arc.
+		/// </summary>
 		public override Extents2d Extents
 		{
-			get { return Flatten(Math.Max(MajorRadius, MinorRadius) * 1e-4).Extents; }
+			get
+			{
+				Extents2d e = new Extents2d(Start, End);
+				Vector2d v = MinorAxis;
+				foreach (double t0 in new double[] { Math.Atan2(v.x, MajorAxis.x), Math.Atan2(v.y, MajorAxis.y), Math.Atan2(-v.x, -MajorAxis.x), Math.Atan2(-v.y, -MajorAxis.y) })
+				{
+					double t = StartParam + Calc.NormalizeAngle(t0 - StartParam);
+					if (!IsArc() || t <= EndParam)
+						e.Append(Eval(t));
+				}
+				return e;
+			}
 		}
 	}
 }

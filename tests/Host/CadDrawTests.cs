@@ -188,6 +188,20 @@ namespace Tests.Host
             Assert.Equal(16, p.Area, 6);
         }
 
+        /// <summary>
+        /// The box of an ellipse (radii 10 and 5) turned by 30 degrees touches it: half sides
+        /// sqrt(100 cos^2 + 25 sin^2) = sqrt(81.25) and sqrt(43.75) (the box was that of a
+        /// polygon through the ellipse, 0.0006 short).
+        /// </summary>
+        [Fact]
+        public void RectangleBoundingBoxOfATurnedEllipseTouchesIt()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityEllipse(new Ellipse2d(new Point2d(0, 0), 10, 5, Math.PI / 6)), true);
+            Run(Cmd("CommandRectangleBB"));
+            Assert.Equal(4 * Math.Sqrt(81.25 * 43.75), All<EntityPoly>(drw).Single().Poly.Area, 6);
+        }
+
         [Fact]
         public void RectangleBySidesCenterAndAngle()
         {
