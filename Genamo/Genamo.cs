@@ -7937,6 +7937,15 @@ namespace DALVEREX.Genamo
 			fitted.Polys.RemoveAll(q => p.Distance(q.Eval(0.5)) < System.Math.Abs(dist) - 100 * tol);
 			foreach (Poly2d q in fitted)
 				q.Direction = p.Direction;
+			// where no loop was cut away, the moved edges themselves (the fit splits arcs anywhere)
+			if (fitted.Count == 1 && System.Math.Abs(raw.Length - fitted[0].Length) <= 10 * tol)
+			{
+				// no node in the middle of a straight run (an extended corner leaves them)
+				for (int i = raw.NodeCount - 1; i >= 0 && raw.NodeCount > 3; i--)
+					if (raw[i - 1].Bulge == 0 && raw[i].Bulge == 0 && new Line2d(raw[i - 1], raw[i + 1]).Distance(raw[i]) <= 10 * tol && (raw[i] - raw[i - 1]).Dot(raw[i + 1] - raw[i]) > 0)
+						raw.Points.RemoveAt(i);
+				return new Region2d(raw);
+			}
 			return fitted;
 		}
 

@@ -688,6 +688,24 @@ namespace Tests.Host
             Assert.Single(All<EntityPoly>(drw));
         }
 
+        /// <summary>
+        /// A closed outline of (0,0)-(10,0), a half circle about (10,5) and back by (0,10), offset
+        /// out by 1: 11 x 12 with the half circle of radius 6, starting at (10,-1) (it came out
+        /// refitted from a polygon: the arc began at (10.069,-0.9996), the area 0.0014 short).
+        /// </summary>
+        [Fact]
+        public void OffsetOfAnOutlineWithAnArcKeepsTheArcsEnds()
+        {
+            Drawing drw = NewDrawing();
+            var d = new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true };
+            d[1].Bulge = 1;
+            Add(drw, new EntityPoly(d));
+            Run(Cmd("CommandOffset"), P(0, 0), P(0, 1), P(5, 0), P(5, -3));
+            Poly2d p = All<EntityPoly>(drw).Last().Poly;
+            Assert.Equal(132 + 18 * Math.PI, Math.Abs(p.Area), 6);
+            Assert.Contains(p.Points, q => q.Bulge == 1 && q.Distance(new Point2d(10, -1)) < 1e-9);
+        }
+
         [Fact]
         public void MultiOffsetAddsTheOffsetOutlineAndKeepsTheOriginal()
         {
