@@ -4347,9 +4347,24 @@ namespace DALVEREX.Genamo
 			Init(c, u, v, StartParam, EndParam);
 		}
 
+		/// <summary>
+		/// The ends and the points where x or y turns back (tan t = minor / major axis component)
+		/// that lie on the arc.
+		/// </summary>
 		public override Extents2d Extents
 		{
-			get { return Flatten(Math.Max(MajorRadius, MinorRadius) * 1e-4).Extents; }
+			get
+			{
+				Extents2d e = new Extents2d(Start, End);
+				Vector2d v = MinorAxis;
+				foreach (double t0 in new double[] { Math.Atan2(v.x, MajorAxis.x), Math.Atan2(v.y, MajorAxis.y), Math.Atan2(-v.x, -MajorAxis.x), Math.Atan2(-v.y, -MajorAxis.y) })
+				{
+					double t = StartParam + Calc.NormalizeAngle(t0 - StartParam);
+					if (!IsArc() || t <= EndParam)
+						e.Append(Eval(t));
+				}
+				return e;
+			}
 		}
 	}
 }
@@ -7922,6 +7937,15 @@ namespace DALVEREX.Genamo
 			fitted.Polys.RemoveAll(q => p.Distance(q.Eval(0.5)) < System.Math.Abs(dist) - 100 * tol);
 			foreach (Poly2d q in fitted)
 				q.Direction = p.Direction;
+			// where no loop was cut away, the moved edges themselves (the fit splits arcs anywhere)
+			if (fitted.Count == 1 && System.Math.Abs(raw.Length - fitted[0].Length) <= 10 * tol)
+			{
+				// no node in the middle of a straight run (an extended corner leaves them)
+				for (int i = raw.NodeCount - 1; i >= 0 && raw.NodeCount > 3; i--)
+					if (raw[i - 1].Bulge == 0 && raw[i].Bulge == 0 && new Line2d(raw[i - 1], raw[i + 1]).Distance(raw[i]) <= 10 * tol && (raw[i] - raw[i - 1]).Dot(raw[i + 1] - raw[i]) > 0)
+						raw.Points.RemoveAt(i);
+				return new Region2d(raw);
+			}
 			return fitted;
 		}
 

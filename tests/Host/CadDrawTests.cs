@@ -188,6 +188,20 @@ namespace Tests.Host
             Assert.Equal(16, p.Area, 6);
         }
 
+        /// <summary>
+        /// The box of an ellipse (radii 10 and 5) turned by 30 degrees touches it: half sides
+        /// sqrt(100 cos^2 + 25 sin^2) = sqrt(81.25) and sqrt(43.75) (the box was that of a
+        /// polygon through the ellipse, 0.0006 short).
+        /// </summary>
+        [Fact]
+        public void RectangleBoundingBoxOfATurnedEllipseTouchesIt()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityEllipse(new Ellipse2d(new Point2d(0, 0), 10, 5, Math.PI / 6)), true);
+            Run(Cmd("CommandRectangleBB"));
+            Assert.Equal(4 * Math.Sqrt(81.25 * 43.75), All<EntityPoly>(drw).Single().Poly.Area, 6);
+        }
+
         [Fact]
         public void RectangleBySidesCenterAndAngle()
         {
@@ -674,6 +688,24 @@ namespace Tests.Host
             Assert.Single(All<EntityPoly>(drw));
         }
 
+        /// <summary>
+        /// A closed outline of (0,0)-(10,0), a half circle about (10,5) and back by (0,10), offset
+        /// out by 1: 11 x 12 with the half circle of radius 6, starting at (10,-1) (it came out
+        /// refitted from a polygon: the arc began at (10.069,-0.9996), the area 0.0014 short).
+        /// </summary>
+        [Fact]
+        public void OffsetOfAnOutlineWithAnArcKeepsTheArcsEnds()
+        {
+            Drawing drw = NewDrawing();
+            var d = new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10)) { Closed = true };
+            d[1].Bulge = 1;
+            Add(drw, new EntityPoly(d));
+            Run(Cmd("CommandOffset"), P(0, 0), P(0, 1), P(5, 0), P(5, -3));
+            Poly2d p = All<EntityPoly>(drw).Last().Poly;
+            Assert.Equal(132 + 18 * Math.PI, Math.Abs(p.Area), 6);
+            Assert.Contains(p.Points, q => q.Bulge == 1 && q.Distance(new Point2d(10, -1)) < 1e-9);
+        }
+
         [Fact]
         public void MultiOffsetAddsTheOffsetOutlineAndKeepsTheOriginal()
         {
@@ -792,6 +824,25 @@ namespace Tests.Host
             DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-5, -15), new Point2d(20, 10)));
             Run(Cmd("CommandExtend"), P(8, 0), P(12, -4));
             AssertLine(drw, 12, -10, 12, 0);
+        }
+
+        /// <summary>
+        /// A full ellipse (radii 10 and 5) trimmed at y = 3, picked on its top, keeps the rest:
+        /// from (-8,3) round the bottom to (8,3) (the kept piece ran from its end parameter down
+        /// to its start, so the picked top stayed and the rest went).
+        /// </summary>
+        [Fact]
+        public void TrimOfAFullEllipseCutsAwayThePickedPiece()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityEllipse(new Ellipse2d(new Point2d(0, 0), 10, 5)));
+            Add(drw, new EntityLine(-20, 3, 20, 3));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-20, -20), new Point2d(20, 20)));
+            Run(Cmd("CommandTrim"), P(0, 5));
+            Ellipse2d rest = All<EntityEllipse>(drw).Single().Ellipse;
+            Assert.True(rest.Start.IsEqualTo(new Point2d(-8, 3), 1e-6) && rest.End.IsEqualTo(new Point2d(8, 3), 1e-6));
+            Assert.Equal(-5, rest.Extents.Bottom, 6);
+            Assert.Equal(3, rest.Extents.Top, 6);
         }
 
         [Fact]
