@@ -1192,6 +1192,23 @@ namespace Tests.Host
             Assert.Equal(5, p.Extents.Right, 6);
         }
 
+        /// <summary>
+        /// The prompt's options are the command bar's buttons: the polygon's Circumscribed clicked
+        /// there puts the corners on the picked circle, as the option does (area 50, not 100).
+        /// </summary>
+        [Fact]
+        public void PolygonOptionClickedOnTheCommandBar()
+        {
+            Drawing drw = NewDrawing();
+            Func<bool> bar = Later(() =>
+            {
+                Get<ToolStrip>(Program.MainForm, "toolStrip1").Items.OfType<ToolStripButton>().FirstOrDefault(b => (b.Tag as CmdOption)?.ID == "35894")?.PerformClick();
+                return true;
+            });
+            Run(Cmd("CommandNGon"), Type('4'), Typed(), P(0, 0), bar, P(5, 0));
+            Assert.Equal(50, Math.Abs(All<EntityPoly>(drw).Single().Poly.Area), 6);
+        }
+
         [Fact]
         public void EllipseCenterOptionTakesTheFirstPickAsItsCentre()
         {

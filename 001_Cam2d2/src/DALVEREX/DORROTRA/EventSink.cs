@@ -34,23 +34,31 @@ namespace DALVEREX.DORROTRA
 
         /// <summary>
         /// The prompt with the options offered on the command line and the default, e.g.
-        /// "Specify point [Undo/Close] &lt;10&gt;: ".
+        /// "Specify point [Undo/Close] &lt;10&gt;: "; the same options (and the default, which
+        /// takes Enter) are the buttons of the main window's command bar.
         /// </summary>
         public string MakePrompt(string prompt, string def = null)
         {
             List<CmdOption> options = new List<CmdOption>();
             GetCmdOptions(options);
             List<string> names = new List<string>();
+            Program.MainForm.ClearOptions();
             foreach (CmdOption o in options)
             {
                 if (o != null && o.ShowInConsole)
+                {
                     names.Add(o.MenuText);
+                    Program.MainForm.AddOption(o, false);
+                }
             }
             string res = prompt;
             if (names.Count > 0)
                 res += " [" + string.Join("/", names.ToArray()) + "]";
             if (!string.IsNullOrEmpty(def))
+            {
                 res += " <" + def + ">";
+                Program.MainForm.AddOption(new CmdOption(null, "<" + def + ">", null, CommandOptionFlag.Console, null), true);
+            }
             return res + ": ";
         }
 
