@@ -260,6 +260,47 @@ namespace Tests.Host
             Assert.Equal(1, drw.ModelSpace.Data.Entities.Count);
         }
 
+        /// <summary>
+        /// A command run as the program runs it (by its id) is one undo step: one Undo takes the
+        /// move of both lines back, one Redo does it again.
+        /// </summary>
+        [Fact]
+        public void UndoTakesBackAWholeCommandRunByTheProgram()
+        {
+            Drawing drw = NewDrawing();
+            AddLine(drw, 0, 0, 1, 0).Data.Selected = true;
+            AddLine(drw, 0, 5, 1, 5).Data.Selected = true;
+            drw.UndoStep("lines");
+            Func<string, IUserCommand> byId = id => new Behind(() => Program.MainForm.RunUserCommand(id));
+            Func<string> xs = () => string.Join(" ", All<EntityLine>(drw).Select(l => l.Line.Start.x));
+            Run(byId("Prod105_Ver253218319_31M397230_33M10579823"), Later(Pick(0, 0)), Later(Pick(100, 0)));
+            Assert.Equal("100 100", xs());
+            Run(byId("<undo-command-id>"));
+            Assert.Equal("0 0", xs());
+            Run(byId("75BC0241-9244-11db-AA73-935956D89593"));
+            Assert.Equal("100 100", xs());
+        }
+
+        /// <summary>
+        /// Two picks on empty places of the view make a box: left to right it selects what lies
+        /// inside (the short line), right to left also what it crosses (the long line).
+        /// </summary>
+        [Fact]
+        public void ABoxDraggedRightSelectsWhatIsInsideAndLeftAlsoWhatItCrosses()
+        {
+            Drawing drw = NewDrawing();
+            Run(Cmd("CommandZoomWindow"), Pick(-20, -20), Pick(80, 80));
+            AddLine(drw, 0, 0, 10, 0);
+            AddLine(drw, 5, 2, 30, 2);
+            var root = (EventSink)typeof(EventSink).Assembly.GetType("DALVEREX.DORROTRA.InputRoot").GetField("SingletonInstance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Func<string> selected = () => string.Join(" ", drw.ModelSpace.Data.Entities.Select(e => e.Selected));
+            Run(new Behind(() => root.TriggerMouseDown(new Point2d(-5, -5))), Later(Pick(15, 5)));
+            Assert.Equal("True False", selected());
+            drw.UnselectAll();
+            Run(new Behind(() => root.TriggerMouseDown(new Point2d(15, 5))), Later(Pick(-5, -5)));
+            Assert.Equal("True True", selected());
+        }
+
         [Fact]
         public void InfoShowsTheCountAndLengthOfTheSelection()
         {
