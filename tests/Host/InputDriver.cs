@@ -65,8 +65,17 @@ namespace Tests.Host
         /// <summary>What the form's button with that click handler does.</summary>
         public static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
 
+        /// <summary>
+        /// The modal dialog a Dialog step answered last. Until its window is gone the input that
+        /// showed it has no result yet, and Mono runs the messages (the driver's ticks among them)
+        /// while it takes the window down: a pick given then went to that input (a number input
+        /// ended by it with its default).
+        /// </summary>
+        static Form answered;
+
         static EventSink Waiting()
         {
+            if (answered != null && answered.IsHandleCreated && !answered.IsDisposed) return null;
             EventSink sink = Program.MainForm.ActiveEventSink;
             return sink == null || sink.GetType().Name == "InputRoot" || sink.InputResult != InputResult.None ? null : sink;
         }
@@ -112,6 +121,7 @@ namespace Tests.Host
             T form = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible);
             if (form == null) return false;
             fill(form);
+            if (form.Modal) answered = form;
             form.DialogResult = result;
             return true;
         };
