@@ -15,7 +15,10 @@ namespace DALVEREX.Genamo
             move.Add(new PointD(0, 0));
             move.Add(new PointD(sweep.x, sweep.y));
             PathsD all = new PathsD();
-            foreach (PathD p in region.ToPaths())
+            // outlines counter clockwise, holes clockwise, as the sums (counter clockwise) wind
+            Region2d normal = new Region2d(region);
+            normal.Normalize();
+            foreach (PathD p in normal.ToPaths())
             {
                 all.Add(p);
                 PathD moved = new PathD(p.Count);

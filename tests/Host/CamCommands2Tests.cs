@@ -142,6 +142,29 @@ namespace Tests.Host
             Assert.NotEmpty(Entities(drw).OfType<EntityPoly>());
         }
 
+        /// <summary>
+        /// A square hole (20 x 20) whose edges all have a directional bevel of 45 degrees toward
+        /// +x, 1 thick, tool 1: the loop drawn for the bevel is the hole swept 1 + sqrt 2 along +x
+        /// (the hole, clockwise, was taken as a hole in nothing: only where the hole and its moved
+        /// copy overlap was drawn).
+        /// </summary>
+        [Fact]
+        public void ShowCollisionGeometryDrawsAHolesDirectionalBevelAsTheHoleSwept()
+        {
+            Drawing drw = NewCamDrawing();
+            Poly2d hole = Rect(40, 40, 20, 20);
+            hole.Reverse();
+            var def = new PartDef(new Region2d { Rect(0, 0, 100, 100), hole }, "P1", 1, 0, 0);
+            PartPoly h = def.Geometry.Single(g => g.ToPoly().Direction == Direction.CW);
+            for (int i = 0; i < h.NodeCount; i++)
+                h[i].Chamfer = new ChamferInfo { Directional = true, DirectionalAngle = Math.PI / 4, DirectionalDir = 0 };
+            CoreAPI.AddEntity(drw, new EntityPart(new PartInstance(def), new Matrix2d()));
+            Run(Command("Cam2d2.ShowCollisionGeometry"), Pick(0, 50));
+            Poly2d swept = Entities(drw).OfType<EntityPoly>().Select(e => e.Poly).Last();
+            Assert.Equal(20 * (21 + Math.Sqrt(2)), swept.Area, 4);
+            Assert.Equal(40, swept.Extents.Left, 6);
+        }
+
         /// <summary>A step that notes whether the command asked for input; it then ends it.</summary>
         static Func<bool> Asked(Action noted) => () =>
         {
