@@ -9612,8 +9612,8 @@ namespace DALVEREX.Genamo
 				if (i > 0)
 					Corner(res, src[i - 1], a, d[i], gap, limit);
 				// an inner corner joined where the moved edges meet: the next edge starts there
-				if (i > 0 && o.Linear && !res.End.IsEqualTo(o.Start, 1e-9) && new Line2d(o.Start, o.End).Distance(res.End) <= Math.Abs(d[i]) * 1e-9 + 1e-12)
-					o = new Arc2d(res.End, o.End, 0);
+				if (i > 0 && !res.End.IsEqualTo(o.Start, 1e-9) && o.Distance(res.End) <= Math.Abs(d[i]) * 1e-9 + 1e-12)
+					o.SetStart(res.End);
 				res.Add(o);
 			}
 			if (Closed && n > 1)
@@ -9638,6 +9638,22 @@ namespace DALVEREX.Genamo
 			{
 				res.Add(Arc2d.CreateCSE(corner, from, to, turn > 0 ? Direction.CCW : Direction.CW));
 				return;
+			}
+			// an inner corner at an arc: the moved edges cut back to where they cross
+			if (!outer && !(prev.Linear && a.Linear) && res.NodeCount > 1)
+			{
+				Arc2d last = res.LastEdge;
+				Point2d x = null;
+				foreach (Point2d p in Intersect2d.ArcArc(last, a.Offset(dist)))
+					if (x == null || p.Distance(corner) < x.Distance(corner))
+						x = p;
+				if (x != null)
+				{
+					last.SetEnd(x);
+					res[-2].Bulge = last.Bulge;
+					res.Points[res.NodeCount - 1] = new PolyPoint2d(x);
+					return;
+				}
 			}
 			Point2d ip = LineIntersect(from, prev.EndTangent, to, a.StartTangent);
 			if (!outer && ip != null && prev.Linear && a.Linear && res.NodeCount > 1 && new Line2d(res[res.NodeCount - 2], from).Distance(ip) <= tol && new Line2d(to, a.Offset(dist).End).Distance(ip) <= tol)

@@ -97,6 +97,30 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// The cut of a 100 x 100 part with a round tab (r 10) on top, the tool (r 1) outside: at
+        /// the tab's feet, where the edge meets the arc, the tool runs to where the moved edge and
+        /// arc cross (60.954, 101), never nearer the part than its radius (it ran onto the edge at
+        /// 61, 100 and back, cutting 1 into the part at each foot).
+        /// </summary>
+        [Fact]
+        public void CompensatedCutStaysTheToolRadiusOffAPartWithARoundTab()
+        {
+            Drawing drw = NewCamDrawing();
+            var outline = new Poly2d(new Point2d(0, 0), new Point2d(100, 0), new Point2d(100, 100));
+            outline.Add(60, 100, 1);
+            outline.Add(40, 100);
+            outline.Add(0, 100);
+            outline.Closed = true;
+            var def = new PartDef(new Region2d(outline).NormalizeSplit()[0], "P1", 1, 0, 0);
+            var inst = new PartInstance(def);
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0.1, 1, new Lead(), Compensation.ToolOnRight, ""));
+            drw.AddEntity(new EntityPart(inst, new Matrix2d()));
+            Poly2d leadin, leadout;
+            Poly2d cut = inst.Operations.OfType<PrepCut>().Single().Cutting(out leadin, out leadout, 1, 1).ToPoly();
+            Assert.Equal(1, Enumerable.Range(0, 1001).Min(i => outline.Distance(cut.Eval(i / 1000.0))), 6);
+        }
+
         [Fact]
         public void ContourCutWithoutTheAlternativeLeadStillCutsThePartBesideAHoleNoLeadFits()
         {
