@@ -9598,7 +9598,10 @@ namespace DALVEREX.Genamo
 			for (int i = 0; i < EdgeCount; i++)
 			{
 				Arc2d a = Arc(i);
-				if (a.Chord > 0)
+				// an arc between two edges of an open polygon moved past its center has no offset:
+				// they meet instead (a closed outline's loop there is trimmed away, Offset2d.Trim)
+				bool gone = !a.Linear && a.Radius + (a.Bulge > 0 ? dists[i] : -dists[i]) <= 0 && !Closed && i > 0 && i < EdgeCount - 1;
+				if (a.Chord > 0 && !gone)
 				{
 					src.Add(a);
 					d.Add(dists[i]);

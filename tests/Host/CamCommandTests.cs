@@ -121,6 +121,31 @@ namespace Tests.Host
             Assert.Equal(1, Enumerable.Range(0, 1001).Min(i => outline.Distance(cut.Eval(i / 1000.0))), 6);
         }
 
+        /// <summary>
+        /// The cut of an L-shaped part whose inner corner has a fillet (r 0.5) smaller than the
+        /// tool (r 1, outside): the tool turns where the moved edges meet (51, 51) (it ran round
+        /// the fillet's arc moved past its center, 0.49 into the part).
+        /// </summary>
+        [Fact]
+        public void CompensatedCutTurnsSharpAtAnInnerFilletSmallerThanTheTool()
+        {
+            Drawing drw = NewCamDrawing();
+            var outline = new Poly2d(new Point2d(0, 0), new Point2d(100, 0), new Point2d(100, 50));
+            outline.Add(50.5, 50, -Math.Tan(Math.PI / 8));
+            outline.Add(50, 50.5);
+            outline.Add(50, 100);
+            outline.Add(0, 100);
+            outline.Closed = true;
+            var def = new PartDef(new Region2d(outline).NormalizeSplit()[0], "P1", 1, 0, 0);
+            var inst = new PartInstance(def);
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0.1, 1, new Lead(), Compensation.ToolOnRight, ""));
+            drw.AddEntity(new EntityPart(inst, new Matrix2d()));
+            Poly2d leadin, leadout;
+            Poly2d cut = inst.Operations.OfType<PrepCut>().Single().Cutting(out leadin, out leadout, 1, 1).ToPoly();
+            Assert.Contains(cut.Points, n => n.Distance(new Point2d(51, 51)) < 1e-6);
+            Assert.Equal(1, Enumerable.Range(0, 1001).Min(i => outline.Distance(cut.Eval(i / 1000.0))), 6);
+        }
+
         [Fact]
         public void ContourCutWithoutTheAlternativeLeadStillCutsThePartBesideAHoleNoLeadFits()
         {
