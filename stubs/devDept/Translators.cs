@@ -1,5 +1,7 @@
 // Stand-in for devDept Eyeshot's file translators (devDept.Eyeshot.Translators). ReadAutodesk reads
-// the entity section of ASCII DXF files (LINE, CIRCLE, ARC, LWPOLYLINE with bulges, POINT, TEXT) and ReadSTL
+// ASCII DXF files: the layers with their colours, the BLOCKS section's blocks, and the entities (LINE,
+// CIRCLE, ARC, ELLIPSE, SPLINE, LWPOLYLINE and POLYLINE with bulges, POINT, TEXT, MTEXT, INSERT)
+// with their colours and the normal of those drawn in their own system; ReadSTL
 // reads ASCII and binary STL; the other readers (DWG, DWF, PDF, STEP, IGES, OBJ, ASC) belong to
 // the engine this replaces and read no entities. The writers write nothing.
 using System;
@@ -12,6 +14,7 @@ using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Control;
 using devDept.Serialization;
+using Color = System.Drawing.Color;
 
 namespace devDept.Eyeshot.Translators
 {
@@ -60,7 +63,7 @@ namespace devDept.Eyeshot.Translators
         public SheetKeyedCollection() : base(s => s.Name) { }
     }
 
-    /// <summary>Reads the ENTITIES section of an ASCII DXF file; DWG and binary DXF give no entities.</summary>
+    /// <summary>Reads the layers, blocks and entities of an ASCII DXF file; DWG and binary DXF give no entities.</summary>
     public class ReadAutodesk : ReadFileAsyncWithBlocksAndLayers
     {
         public ReadAutodesk(Stream stream, string password, bool fixErrors, bool skipProxies) : base(stream) { }
@@ -80,57 +83,156 @@ namespace devDept.Eyeshot.Translators
                 while ((code = r.ReadLine()) != null && (value = r.ReadLine()) != null)
                 {
                     if (!int.TryParse(code.Trim(), out int c)) return; // not ASCII DXF
-                    pairs.Add(new KeyValuePair<int, string>(c, value.Trim()));
+                    // Text (1, and 3 for the pieces of a long one) keeps its spaces.
+                    pairs.Add(new KeyValuePair<int, string>(c, c == 1 || c == 3 ? value : value.Trim()));
                 }
             }
             var ents = new List<Entity>();
-            bool inEntities = false;
+            string section = null;
+            Block block = null; // the BLOCKS section's block being read
             for (int i = 0; i < pairs.Count; i++)
             {
                 var p = pairs[i];
-                if (p.Key == 2 && p.Value == "ENTITIES" && i > 0 && pairs[i - 1].Value == "SECTION") { inEntities = true; continue; }
-                if (p.Key == 0 && p.Value == "ENDSEC") inEntities = false;
-                if (p.Key == 0 && p.Value == "LAYER") AddLayer(pairs, i);
-                if (!inEntities || p.Key != 0) continue;
-                int j = i + 1;
-                var g = new List<KeyValuePair<int, string>>();
-                while (j < pairs.Count && pairs[j].Key != 0) g.Add(pairs[j++]);
-                var e = Make(p.Value, g);
+                if (p.Key == 2 && i > 0 && pairs[i - 1].Value == "SECTION") { section = p.Value; continue; }
+                if (p.Key != 0) continue;
+                if (p.Value == "ENDSEC") section = null;
+                var g = Group(pairs, i);
+                if (p.Value == "LAYER") AddLayer(g);
+                if (section == "BLOCKS" && p.Value == "BLOCK")
+                {
+                    block = new Block(Get(g, 2) ?? "", new Point3D(D(g, 10), D(g, 20), D(g, 30)));
+                    // The model and paper space blocks stand for the drawing itself, not for a block to insert.
+                    if (!block.Name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase) && !block.Name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase)) Blocks.TryAdd(block);
+                    continue;
+                }
+                if (p.Value == "ENDBLK") block = null;
+                if (section != "ENTITIES" && block == null) continue;
+                var e = Make(p.Value, g, pairs, i);
                 if (e != null)
                 {
                     e.LayerName = Get(g, 8) ?? "0";
-                    ents.Add(e);
+                    // 62: the colour index; 256 (or none) is the layer's colour, 0 the block's.
+                    int aci = (int)D(g, 62, 256);
+                    e.ColorMethod = aci == 256 ? colorMethodType.byLayer : aci == 0 ? colorMethodType.byParent : colorMethodType.byEntity;
+                    if (e.ColorMethod == colorMethodType.byEntity) e.Color = Aci(aci);
+                    if (block != null) block.Entities.Add(e);
+                    else ents.Add(e);
                 }
             }
             Entities = ents.ToArray();
         }
 
-        void AddLayer(List<KeyValuePair<int, string>> pairs, int i)
+        static List<KeyValuePair<int, string>> Group(List<KeyValuePair<int, string>> pairs, int i)
         {
-            string name = null;
-            for (int j = i + 1; j < pairs.Count && pairs[j].Key != 0; j++) if (pairs[j].Key == 2) name = pairs[j].Value;
-            if (name != null) Layers.TryAdd(new Layer(name));
+            var g = new List<KeyValuePair<int, string>>();
+            for (int j = i + 1; j < pairs.Count && pairs[j].Key != 0; j++) g.Add(pairs[j]);
+            return g;
+        }
+
+        void AddLayer(List<KeyValuePair<int, string>> g)
+        {
+            string name = Get(g, 2);
+            int aci = (int)D(g, 62, 7); // negative: the layer is off
+            if (name != null) Layers.TryAdd(new Layer(name, Aci(aci)) { Visible = aci >= 0 });
+        }
+
+        /// <summary>The colour of a colour index: 1 to 9 the named ones (7, black on a light ground and
+        /// white on a dark one, as black); 10 to 249 hues 15 degrees apart (ten indices each) at five
+        /// brightnesses, full and half saturated in turn; 250 to 255 greys.</summary>
+        static Color Aci(int i)
+        {
+            i = Math.Abs(i);
+            if (i < 10) return new[] { Color.Black, Color.Red, Color.Yellow, Color.Lime, Color.Cyan, Color.Blue, Color.Magenta, Color.Black, Color.FromArgb(128, 128, 128), Color.FromArgb(192, 192, 192) }[i];
+            if (i >= 250) { int v = Math.Min(255, (int)(51 + (i - 250) * 40.8)); return Color.FromArgb(v, v, v); }
+            double h = (i - 10) / 10 * 15 / 60.0, max = new[] { 255, 204, 153, 127, 76 }[i % 10 / 2], min = i % 2 == 1 ? max / 2 : 0;
+            int sector = (int)h;
+            double up = min + (max - min) * (h - sector), down = max - (max - min) * (h - sector);
+            double[] rgb = sector == 0 ? new[] { max, up, min } : sector == 1 ? new[] { down, max, min } : sector == 2 ? new[] { min, max, up }
+                : sector == 3 ? new[] { min, down, max } : sector == 4 ? new[] { up, min, max } : new[] { max, min, down };
+            return Color.FromArgb((int)rgb[0], (int)rgb[1], (int)rgb[2]);
         }
 
         static string Get(List<KeyValuePair<int, string>> g, int code) => g.Where(x => x.Key == code).Select(x => x.Value).FirstOrDefault();
-        static double D(List<KeyValuePair<int, string>> g, int code) =>
-            double.TryParse(Get(g, code), NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? v : 0;
+        static double D(List<KeyValuePair<int, string>> g, int code, double missing = 0) =>
+            double.TryParse(Get(g, code), NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? v : missing;
+        static double P(string s) => double.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
 
-        static Entity Make(string type, List<KeyValuePair<int, string>> g)
+        /// <summary>The points given by the codes code, code + 10 and code + 20, in their order.</summary>
+        static List<Point3D> Points(List<KeyValuePair<int, string>> g, int code)
+        {
+            var pts = new List<Point3D>();
+            foreach (var kv in g)
+            {
+                if (kv.Key == code) pts.Add(new Point3D(P(kv.Value), 0, 0));
+                else if ((kv.Key == code + 10 || kv.Key == code + 20) && pts.Count > 0) pts[pts.Count - 1][kv.Key == code + 10 ? 1 : 2] = P(kv.Value);
+            }
+            return pts;
+        }
+
+        /// <summary>Moves an entity drawn in its own system (normal 210/220/230) into the world: its X axis
+        /// is world Y (Z where the normal is near Z) crossed with the normal, so 0,0,-1 mirrors X.</summary>
+        static Entity Ocs(Entity e, List<KeyValuePair<int, string>> g)
+        {
+            var n = new Vector3D(D(g, 210), D(g, 220), D(g, 230, 1));
+            if (e == null || (n.X == 0 && n.Y == 0 && n.Z > 0)) return e;
+            n.Normalize();
+            var ax = Vector3D.Cross(Math.Abs(n.X) < 1 / 64.0 && Math.Abs(n.Y) < 1 / 64.0 ? Vector3D.AxisY : Vector3D.AxisZ, n);
+            ax.Normalize();
+            e.TransformBy(new Transformation(Point3D.Origin, ax, Vector3D.Cross(n, ax), n));
+            return e;
+        }
+
+        static Entity Make(string type, List<KeyValuePair<int, string>> g, List<KeyValuePair<int, string>> pairs, int i)
         {
             switch (type)
             {
                 case "LINE": return new Line(D(g, 10), D(g, 20), D(g, 30), D(g, 11), D(g, 21), D(g, 31));
                 case "POINT": return new Point(D(g, 10), D(g, 20), D(g, 30));
-                case "CIRCLE": return new Circle(new Point3D(D(g, 10), D(g, 20), D(g, 30)), D(g, 40));
+                case "CIRCLE": return Ocs(new Circle(new Point3D(D(g, 10), D(g, 20), D(g, 30)), D(g, 40)), g);
                 case "ARC":
                     {
                         double a0 = D(g, 50) * Math.PI / 180, a1 = D(g, 51) * Math.PI / 180;
                         while (a1 <= a0) a1 += 2 * Math.PI;
-                        return new Arc(new Point3D(D(g, 10), D(g, 20), D(g, 30)), D(g, 40), a0, a1);
+                        return Ocs(new Arc(new Point3D(D(g, 10), D(g, 20), D(g, 30)), D(g, 40), a0, a1), g);
                     }
+                case "ELLIPSE":
+                    {
+                        // 11/21/31: the major axis' end from the centre; 40: minor to major; 41/42: start and end parameters.
+                        var major = new Vector3D(D(g, 11), D(g, 21), D(g, 31));
+                        var plane = new Plane(Point3D.Origin, major, Vector3D.Cross(new Vector3D(D(g, 210), D(g, 220), D(g, 230, 1)), major));
+                        var c = new Point3D(D(g, 10), D(g, 20), D(g, 30));
+                        double rx = major.Length, ry = rx * D(g, 40, 1), t0 = D(g, 41), t1 = D(g, 42, 2 * Math.PI);
+                        if (Math.Abs(t1 - t0) >= 2 * Math.PI - 1e-9) return new Ellipse(plane, c, rx, ry);
+                        while (t1 <= t0) t1 += 2 * Math.PI;
+                        return new EllipticalArc(plane, c, rx, ry, t0, t1);
+                    }
+                case "SPLINE":
+                    {
+                        // 71: degree; 40: knots; 10/20/30: control points with their weights 41; else 11/21/31: fit points.
+                        int degree = (int)D(g, 71, 3);
+                        var knots = g.Where(x => x.Key == 40).Select(x => P(x.Value)).ToArray();
+                        var w = g.Where(x => x.Key == 41).Select(x => P(x.Value)).ToList();
+                        var ctrl = Points(g, 10).Select((q, k) => new Point4D(q.X, q.Y, q.Z, k < w.Count ? w[k] : 1)).ToArray();
+                        if (ctrl.Length > degree && knots.Length == ctrl.Length + degree + 1) return new Curve(degree, knots, ctrl);
+                        var fit = Points(g, 11);
+                        return fit.Count > 1 ? Curve.GlobalInterpolation(fit, degree) : null;
+                    }
+                case "INSERT":
+                    return Ocs(new BlockReference(D(g, 10), D(g, 20), D(g, 30), Get(g, 2), D(g, 41, 1), D(g, 42, 1), D(g, 43, 1), D(g, 50) * Math.PI / 180), g);
                 case "TEXT":
-                    return new Text(new Point3D(D(g, 10), D(g, 20), D(g, 30)), Get(g, 1) ?? "", D(g, 40));
+                    return Ocs(new Text(new Point3D(D(g, 10), D(g, 20), D(g, 30)), Get(g, 1) ?? "", D(g, 40)), g);
+                case "MTEXT":
+                    {
+                        // 3: the pieces of a long text before its last one (1); 71: 1-3 top, 4-6 middle, 7-9 bottom, each left, centre, right.
+                        int a = (int)D(g, 71, 1);
+                        return new MultilineText
+                        {
+                            Contents = string.Concat(g.Where(x => x.Key == 3).Select(x => x.Value)) + Get(g, 1),
+                            InsertionPoint = new Point3D(D(g, 10), D(g, 20), D(g, 30)),
+                            Height = D(g, 40),
+                            Alignment = a >= 7 ? Text.alignmentType.BottomLeft + (a - 7) : (Text.alignmentType)Math.Max(0, a - 1)
+                        };
+                    }
                 case "LWPOLYLINE":
                     {
                         var pts = new List<Point3D>();
@@ -144,15 +246,36 @@ namespace devDept.Eyeshot.Translators
                             else if (kv.Key == 20 && x != null) { pts.Add(new Point3D(x.Value, v, 0)); bulges.Add(0); x = null; }
                             else if (kv.Key == 42 && bulges.Count > 0) bulges[bulges.Count - 1] = v;
                         }
-                        if ((int)D(g, 70) % 2 == 1 && pts.Count > 0) pts.Add((Point3D)pts[0].Clone());
-                        if (pts.Count < 2) return null;
-                        if (bulges.All(b => b == 0)) return new LinearPath(pts);
-                        // An arc segment passes through the chord's middle moved by bulge * half the chord to the right.
-                        return new CompositeCurve(Enumerable.Range(0, pts.Count - 1).Select(i => bulges[i] == 0 ? (ICurve)new Line(pts[i], pts[i + 1]) :
-                            new Arc(pts[i], new Point3D((pts[i].X + pts[i + 1].X) / 2 + bulges[i] / 2 * (pts[i + 1].Y - pts[i].Y), (pts[i].Y + pts[i + 1].Y) / 2 - bulges[i] / 2 * (pts[i + 1].X - pts[i].X), 0), pts[i + 1])));
+                        return Ocs(Path(pts, bulges, (int)D(g, 70) % 2 == 1), g);
+                    }
+                case "POLYLINE":
+                    {
+                        // The VERTEX records up to SEQEND (10/20/30, bulge 42); 70 bit 1 closes it. Meshes (70 bits 16, 64) are not drawn.
+                        if (((int)D(g, 70) & 80) != 0) return null;
+                        var pts = new List<Point3D>();
+                        var bulges = new List<double>();
+                        for (int k = i + 1; k < pairs.Count && (pairs[k].Key != 0 || pairs[k].Value == "VERTEX"); k++)
+                        {
+                            if (pairs[k].Key != 0) continue;
+                            var v = Group(pairs, k);
+                            if (((int)D(v, 70) & 16) != 0) continue; // a spline's frame point
+                            pts.Add(new Point3D(D(v, 10), D(v, 20), 0));
+                            bulges.Add(D(v, 42));
+                        }
+                        return Ocs(Path(pts, bulges, (int)D(g, 70) % 2 == 1), g);
                     }
             }
             return null;
+        }
+
+        static Entity Path(List<Point3D> pts, List<double> bulges, bool closed)
+        {
+            if (closed && pts.Count > 0) pts.Add((Point3D)pts[0].Clone());
+            if (pts.Count < 2) return null;
+            if (bulges.All(b => b == 0)) return new LinearPath(pts);
+            // An arc segment passes through the chord's middle moved by bulge * half the chord to the right.
+            return new CompositeCurve(Enumerable.Range(0, pts.Count - 1).Select(i => bulges[i] == 0 ? (ICurve)new Line(pts[i], pts[i + 1]) :
+                new Arc(pts[i], new Point3D((pts[i].X + pts[i + 1].X) / 2 + bulges[i] / 2 * (pts[i + 1].Y - pts[i].Y), (pts[i].Y + pts[i + 1].Y) / 2 - bulges[i] / 2 * (pts[i + 1].X - pts[i].X), 0), pts[i + 1])));
         }
     }
 

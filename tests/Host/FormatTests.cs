@@ -386,6 +386,37 @@ namespace Tests.Host
             Assert.Equal(0.0, ply.Extents.Top, 6);
         }
 
+        [Fact]
+        public void DxfColoursMirroredArcEllipseSplineAndBlockInsertAreRead()
+        {
+            // A layer "Blue" (5), a red circle (62 1), an arc with extrusion 0,0,-1 (centre 5,0 in its
+            // system is -5,0 seen from above), a full ellipse, a quadratic spline and block "Peg"
+            // (a line 2 long from its base point) inserted at 10,0, scaled 2, turned 90 degrees.
+            string dxf = string.Join("\n", "0", "SECTION", "2", "TABLES", "0", "TABLE", "2", "LAYER", "0", "LAYER", "2", "Blue", "70", "0", "62", "5", "0", "ENDTAB", "0", "ENDSEC",
+                "0", "SECTION", "2", "BLOCKS", "0", "BLOCK", "8", "0", "2", "Peg", "70", "0", "10", "1", "20", "1", "30", "0", "0", "LINE", "8", "0", "10", "1", "20", "1", "11", "3", "21", "1", "0", "ENDBLK", "0", "ENDSEC",
+                "0", "SECTION", "2", "ENTITIES", "0", "LINE", "8", "Blue", "10", "0", "20", "0", "11", "10", "21", "0",
+                "0", "CIRCLE", "8", "0", "62", "1", "10", "0", "20", "0", "40", "2",
+                "0", "ARC", "8", "0", "10", "5", "20", "0", "40", "2", "50", "0", "51", "90", "210", "0", "220", "0", "230", "-1",
+                "0", "ELLIPSE", "8", "0", "10", "20", "20", "0", "30", "0", "11", "4", "21", "0", "31", "0", "40", "0.5", "41", "0", "42", "6.283185307179586",
+                "0", "SPLINE", "8", "0", "71", "2", "72", "6", "73", "3", "40", "0", "40", "0", "40", "0", "40", "1", "40", "1", "40", "1", "10", "0", "20", "10", "10", "5", "20", "20", "10", "10", "20", "10",
+                "0", "INSERT", "8", "0", "2", "Peg", "10", "10", "20", "0", "41", "2", "42", "2", "50", "90", "0", "ENDSEC", "0", "EOF") + "\n";
+            Drawing drw = Open("mixed.dxf", dxf);
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(6, ents.Count);
+            Assert.Equal(256, ents[0].Color);
+            Assert.Equal(5, drw.LayerByName("Blue").Data.ColorIndex);
+            Assert.Equal(1, ((EntityCircle)ents[1]).Color);
+            Extents2d arc = ((EntityArc)ents[2]).Extents;
+            Assert.Equal(-7.0, arc.Left, 6);
+            Assert.Equal(-5.0, arc.Right, 6);
+            Assert.Equal(2.0, arc.Top, 6);
+            Assert.Equal(4.0, ((EntityEllipse)ents[3]).Ellipse.MajorRadius, 6);
+            Assert.Equal(15.0, ents[4].Extents.Top, 2);
+            Extents2d peg = ((EntityInsert)ents[5]).Extents;
+            Assert.Equal(10.0, peg.Left, 6);
+            Assert.Equal(4.0, peg.Top, 6);
+        }
+
         // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
         // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
         static List<Entity> Wmf(params Tuple<System.Drawing.Imaging.EmfPlusRecordType, short[]>[] records)
