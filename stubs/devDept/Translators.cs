@@ -1,8 +1,8 @@
 // Stand-in for devDept Eyeshot's file translators (devDept.Eyeshot.Translators). ReadAutodesk reads
 // ASCII DXF files: the layers with their colours, the BLOCKS section's blocks, and the entities (LINE,
-// CIRCLE, ARC, ELLIPSE, SPLINE, LWPOLYLINE and POLYLINE with bulges, POINT, TEXT, MTEXT, INSERT)
-// with their colours and the normal of those drawn in their own system; ReadSTL
-// reads ASCII and binary STL; the other readers (DWG, DWF, PDF, STEP, IGES, OBJ, ASC) belong to
+// CIRCLE, ARC, ELLIPSE, SPLINE, LWPOLYLINE and POLYLINE with bulges, POINT, TEXT with its justification
+// and rotation, MTEXT, INSERT) with their colours and the normal of those drawn in their own system;
+// ReadSTL reads ASCII and binary STL; the other readers (DWG, DWF, PDF, STEP, IGES, OBJ, ASC) belong to
 // the engine this replaces and read no entities. The writers write nothing.
 using System;
 using System.Collections.Generic;
@@ -220,7 +220,17 @@ namespace devDept.Eyeshot.Translators
                 case "INSERT":
                     return Ocs(new BlockReference(D(g, 10), D(g, 20), D(g, 30), Get(g, 2), D(g, 41, 1), D(g, 42, 1), D(g, 43, 1), D(g, 50) * Math.PI / 180), g);
                 case "TEXT":
-                    return Ocs(new Text(new Point3D(D(g, 10), D(g, 20), D(g, 30)), Get(g, 1) ?? "", D(g, 40)), g);
+                    {
+                        // 72: 0 left, 1 centre, 2 right, 4 middle (3 and 5 fit between the points: from the first);
+                        // 73: 0 baseline, 1 bottom, 2 middle, 3 top; a justified text stands at 11/21/31; 50: rotation.
+                        int h = (int)D(g, 72), v = (int)D(g, 73);
+                        if (h == 3 || h == 5) h = v = 0;
+                        bool first = h == 0 && v == 0;
+                        var t = new Text(new Point3D(D(g, first ? 10 : 11), D(g, first ? 20 : 21), D(g, first ? 30 : 31)), Get(g, 1) ?? "", D(g, 40));
+                        t.Alignment = h == 4 ? Text.alignmentType.MiddleCenter : (Text.alignmentType)(3 * new[] { 2, 3, 1, 0 }[Math.Min(3, v)] + Math.Min(2, h));
+                        t.Plane.Rotate(D(g, 50) * Math.PI / 180, Vector3D.AxisZ, t.InsertionPoint);
+                        return Ocs(t, g);
+                    }
                 case "MTEXT":
                     {
                         // 3: the pieces of a long text before its last one (1); 71: 1-3 top, 4-6 middle, 7-9 bottom, each left, centre, right.
