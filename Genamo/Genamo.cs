@@ -3865,8 +3865,8 @@ namespace DALVEREX.Genamo
 		{
 			double d = double.MaxValue;
 			foreach (Poly2d p in b)
-				d = Math.Min(d, RegionPoly(a, p, filled));
-			if (filled && FirstStart(a, s => b.Inside(s)))
+				d = Math.Min(d, RegionPoly(a, p, false));
+			if (filled && (FirstStart(a, s => b.Inside(s)) || FirstStart(b, s => a.Inside(s))))
 				return 0;
 			return d;
 		}

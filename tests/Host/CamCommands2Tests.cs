@@ -327,6 +327,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SplitPartsGivesAnAttachedRingToThePieceNearestItsMaterial()
+        {
+            // A hatched ring (0..100, hole 10..90) joined to a part of two pieces: one in the
+            // ring's hole, 35 from it, one 10 outside it. The ring goes to the outside piece.
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef(new Region2d { Rect(45, 45, 10, 10), Rect(110, 0, 10, 10) }, "P2", 1, 0, ContourFlags.None);
+            def.AttachedObjects.Add(new EntityHatch(new Region2d { Rect(0, 0, 100, 100), Rect(10, 10, 80, 80) }, 1));
+            LinkListNode<Entity> node = Add(drw, new EntityPart(def, new Matrix2d()));
+            object cmd = Command("Cam2d2.CommandSplitParts");
+            cmd.GetType().GetMethod("SplitPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { node });
+            EntityPart holder = Entities(drw).OfType<EntityPart>().Single(p => p.Part.Part.AttachedObjects.Count > 0);
+            Assert.Equal(115, holder.Extents.Center.x, 6);
+        }
+
+        [Fact]
         public void RunCommandRunsTheCommandWhoseIdIsTyped()
         {
             NewCamDrawing();
