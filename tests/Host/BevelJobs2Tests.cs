@@ -821,5 +821,25 @@ namespace Tests.Host
                 Assert.All(c.Vertices, v => Assert.Equal(12, v.DistanceTo(Point3D.Origin), 1));
             }
         }
+
+        /// <summary>
+        /// A DXF opened in the editor gives each entity once (the viewport's DoWork added them and
+        /// AddTo again), and its block insert exploded at the insert's scale (circles kept their size).
+        /// </summary>
+        [Fact]
+        public void OpeningADxfGivesItsEntitiesOnceAndItsBlockAtScale()
+        {
+            string fname = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bevel-open.dxf");
+            System.IO.File.WriteAllText(fname, string.Join("\n", ("0 SECTION 2 BLOCKS 0 BLOCK 2 B1 10 0 20 0 0 CIRCLE 10 0 20 0 40 2 0 ENDBLK 0 ENDSEC " +
+                "0 SECTION 2 ENTITIES 0 LINE 10 0 20 0 11 10 21 0 0 INSERT 2 B1 10 80 20 10 41 2 42 2 43 2 0 ENDSEC 0 EOF").Split(' ')));
+            using (var frm = B.OpenEditor())
+            {
+                B3D5XV2Form.OpenFile(fname, false, false);
+                Assert.Single(B.All<Line>());
+                var c = Assert.Single(B.All<Circle>());
+                Assert.Equal(4, c.Radius, 6);
+                Assert.Equal(0, c.Center.DistanceTo(new Point3D(80, 10, 0)), 6);
+            }
+        }
     }
 }
