@@ -97,6 +97,18 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>The cut of a part of that outline in a new drawing, the tool (r 1) outside.</summary>
+        static Poly2d CompensatedCut(Poly2d outline)
+        {
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef(new Region2d(outline).NormalizeSplit()[0], "P1", 1, 0, 0);
+            var inst = new PartInstance(def);
+            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0.1, 1, new Lead(), Compensation.ToolOnRight, ""));
+            drw.AddEntity(new EntityPart(inst, new Matrix2d()));
+            Poly2d leadin, leadout;
+            return inst.Operations.OfType<PrepCut>().Single().Cutting(out leadin, out leadout, 1, 1).ToPoly();
+        }
+
         /// <summary>
         /// The cut of a 100 x 100 part with a round tab (r 10) on top, the tool (r 1) outside: at
         /// the tab's feet, where the edge meets the arc, the tool runs to where the moved edge and
@@ -106,18 +118,12 @@ namespace Tests.Host
         [Fact]
         public void CompensatedCutStaysTheToolRadiusOffAPartWithARoundTab()
         {
-            Drawing drw = NewCamDrawing();
             var outline = new Poly2d(new Point2d(0, 0), new Point2d(100, 0), new Point2d(100, 100));
             outline.Add(60, 100, 1);
             outline.Add(40, 100);
             outline.Add(0, 100);
             outline.Closed = true;
-            var def = new PartDef(new Region2d(outline).NormalizeSplit()[0], "P1", 1, 0, 0);
-            var inst = new PartInstance(def);
-            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0.1, 1, new Lead(), Compensation.ToolOnRight, ""));
-            drw.AddEntity(new EntityPart(inst, new Matrix2d()));
-            Poly2d leadin, leadout;
-            Poly2d cut = inst.Operations.OfType<PrepCut>().Single().Cutting(out leadin, out leadout, 1, 1).ToPoly();
+            Poly2d cut = CompensatedCut(outline);
             Assert.Equal(1, Enumerable.Range(0, 1001).Min(i => outline.Distance(cut.Eval(i / 1000.0))), 6);
         }
 
@@ -129,19 +135,13 @@ namespace Tests.Host
         [Fact]
         public void CompensatedCutTurnsSharpAtAnInnerFilletSmallerThanTheTool()
         {
-            Drawing drw = NewCamDrawing();
             var outline = new Poly2d(new Point2d(0, 0), new Point2d(100, 0), new Point2d(100, 50));
             outline.Add(50.5, 50, -Math.Tan(Math.PI / 8));
             outline.Add(50, 50.5);
             outline.Add(50, 100);
             outline.Add(0, 100);
             outline.Closed = true;
-            var def = new PartDef(new Region2d(outline).NormalizeSplit()[0], "P1", 1, 0, 0);
-            var inst = new PartInstance(def);
-            inst.OperationsAdd(new PrepCut(def, CuttingSource.Contour, 0, 0.1, 1, new Lead(), Compensation.ToolOnRight, ""));
-            drw.AddEntity(new EntityPart(inst, new Matrix2d()));
-            Poly2d leadin, leadout;
-            Poly2d cut = inst.Operations.OfType<PrepCut>().Single().Cutting(out leadin, out leadout, 1, 1).ToPoly();
+            Poly2d cut = CompensatedCut(outline);
             Assert.Contains(cut.Points, n => n.Distance(new Point2d(51, 51)) < 1e-6);
             Assert.Equal(1, Enumerable.Range(0, 1001).Min(i => outline.Distance(cut.Eval(i / 1000.0))), 6);
         }
