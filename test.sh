@@ -9,10 +9,15 @@ cmake -S stubs/win32 -B stubs/win32/build -DCMAKE_BUILD_TYPE=Release >/dev/null 
 dotnet build CAM.slnx -nologo -v:q -clp:NoSummary || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 out=$(mktemp)
-xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none 2>&1 | tee "$out"
+MONO_DEBUG=no-gdb-backtrace xvfb-run -a timeout -k 30 2400 mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none -verbose 2>&1 | tee "$out"
 line=$(grep -E 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+' "$out" | tail -1)
 total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$line"); errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$line")
 failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$line"); skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$line")
+# Mono can die natively after the run, while the test domain's finalizers free fonts, before the summary (no gdb then, and the
+# timeout ends a hang): then count the tests it finished.
+if [ -z "$line" ] && grep -q '^  Finished: ' "$out"; then
+  total=$(grep -c '\[FINISHED\]' "$out"); failed=$(grep -c '\[FAIL\]' "$out"); errors=0; skipped=$(grep -c '\[SKIP\]' "$out"); line=counted
+fi
 [ -n "$line" ] || { echo "0 passed, 1 failed"; exit 1; }
 echo "$((total - failed - skipped)) passed, $((failed + errors)) failed"
 [ "$((failed + errors))" -eq 0 ]
