@@ -138,13 +138,14 @@ namespace devDept.Eyeshot.Translators
 
         /// <summary>The colour of a colour index: 1 to 9 the named ones (7, black on a light ground and
         /// white on a dark one, as black); 10 to 249 hues 15 degrees apart (ten indices each) at five
-        /// brightnesses, full and half saturated in turn; 250 to 255 greys.</summary>
+        /// brightnesses, full and half saturated in turn; 250 to 255 greys. Where such a colour would be one of 1
+        /// to 7 (10, 50, ..., 210 and 255), 254 stands for 255, so that the index stays apart.</summary>
         static Color Aci(int i)
         {
             i = Math.Abs(i);
             if (i < 10) return new[] { Color.Black, Color.Red, Color.Yellow, Color.Lime, Color.Cyan, Color.Blue, Color.Magenta, Color.Black, Color.FromArgb(128, 128, 128), Color.FromArgb(192, 192, 192) }[i];
-            if (i >= 250) { int v = Math.Min(255, (int)(51 + (i - 250) * 40.8)); return Color.FromArgb(v, v, v); }
-            double h = (i - 10) / 10 * 15 / 60.0, max = new[] { 255, 204, 153, 127, 76 }[i % 10 / 2], min = i % 2 == 1 ? max / 2 : 0;
+            if (i >= 250) { int v = Math.Min(254, (int)(51 + (i - 250) * 40.8)); return Color.FromArgb(v, v, v); }
+            double h = (i - 10) / 10 * 15 / 60.0, max = i % 40 == 10 ? 254 : new[] { 255, 204, 153, 127, 76 }[i % 10 / 2], min = i % 2 == 1 ? max / 2 : 0;
             int sector = (int)h;
             double up = min + (max - min) * (h - sector), down = max - (max - min) * (h - sector);
             double[] rgb = sector == 0 ? new[] { max, up, min } : sector == 1 ? new[] { down, max, min } : sector == 2 ? new[] { min, max, up }

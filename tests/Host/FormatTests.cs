@@ -417,6 +417,18 @@ namespace Tests.Host
             Assert.Equal(4.0, peg.Top, 6);
         }
 
+        static string Dxf(params string[] entities)
+        {
+            return string.Join("\n", new[] { "0", "SECTION", "2", "ENTITIES" }.Concat(entities).Concat(new[] { "0", "ENDSEC", "0", "EOF" })) + "\n";
+        }
+
+        [Fact]
+        public void DxfColourTenIsItsOwnNotRed()
+        {
+            EntityCircle cir = (EntityCircle)Assert.Single(Entities(Open("aci10.dxf", Dxf("0", "CIRCLE", "8", "0", "62", "10", "10", "0", "20", "0", "40", "2"))));
+            Assert.Equal(10, cir.Color);
+        }
+
         // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
         // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
         static List<Entity> Wmf(params Tuple<System.Drawing.Imaging.EmfPlusRecordType, short[]>[] records)
