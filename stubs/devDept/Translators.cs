@@ -235,14 +235,17 @@ namespace devDept.Eyeshot.Translators
                 case "MTEXT":
                     {
                         // 3: the pieces of a long text before its last one (1); 71: 1-3 top, 4-6 middle, 7-9 bottom, each left, centre, right.
+                        // 50: rotation in radians, or 11/21/31: the direction of its X axis; where both stand, the later one holds.
                         int a = (int)D(g, 71, 1);
-                        return new MultilineText
+                        var m = new MultilineText
                         {
                             Contents = string.Concat(g.Where(x => x.Key == 3).Select(x => x.Value)) + Get(g, 1),
                             InsertionPoint = new Point3D(D(g, 10), D(g, 20), D(g, 30)),
                             Height = D(g, 40),
                             Alignment = a >= 7 ? Text.alignmentType.BottomLeft + (a - 7) : (Text.alignmentType)Math.Max(0, a - 1)
                         };
+                        m.Plane.Rotate(g.FindLastIndex(x => x.Key == 11) > g.FindLastIndex(x => x.Key == 50) ? Math.Atan2(D(g, 21), D(g, 11)) : D(g, 50), Vector3D.AxisZ, m.InsertionPoint);
+                        return m;
                     }
                 case "LWPOLYLINE":
                     {

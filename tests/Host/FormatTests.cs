@@ -429,6 +429,14 @@ namespace Tests.Host
             Assert.Equal(10, cir.Color);
         }
 
+        [Fact]
+        public void DxfMtextRotationIsRead()
+        {
+            // 50: a quarter turn, in radians.
+            EntityText t = (EntityText)Assert.Single(Entities(Open("mtext.dxf", Dxf("0", "MTEXT", "8", "0", "10", "5", "20", "5", "40", "2", "1", "Up", "50", "1.5707963267948966"))));
+            Assert.Equal(Math.PI / 2, t.Matrix.XAxis.Angle, 6);
+        }
+
         // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
         // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
         static List<Entity> Wmf(params Tuple<System.Drawing.Imaging.EmfPlusRecordType, short[]>[] records)
