@@ -219,19 +219,25 @@ namespace devDept.Eyeshot.Translators
                         return fit.Count > 1 ? Curve.GlobalInterpolation(fit, degree) : null;
                     }
                 case "INSERT":
-                    return Ocs(new BlockReference(D(g, 10), D(g, 20), D(g, 30), Get(g, 2), D(g, 41, 1), D(g, 42, 1), D(g, 43, 1), D(g, 50) * Math.PI / 180), g);
-                case "TEXT":
                     {
-                        // 72: 0 left, 1 centre, 2 right, 4 middle (3 and 5 fit between the points: from the first);
-                        // 73: 0 baseline, 1 bottom, 2 middle, 3 top; a justified text stands at 11/21/31; 50: rotation.
-                        int h = (int)D(g, 72), v = (int)D(g, 73);
-                        if (h == 3 || h == 5) h = v = 0;
-                        bool first = h == 0 && v == 0;
-                        var t = new Text(new Point3D(D(g, first ? 10 : 11), D(g, first ? 20 : 21), D(g, first ? 30 : 31)), Get(g, 1) ?? "", D(g, 40));
-                        t.Alignment = h == 4 ? Text.alignmentType.MiddleCenter : (Text.alignmentType)(3 * new[] { 2, 3, 1, 0 }[Math.Min(3, v)] + Math.Min(2, h));
-                        t.Plane.Rotate(D(g, 50) * Math.PI / 180, Vector3D.AxisZ, t.InsertionPoint);
-                        return Ocs(t, g);
+                        var b = (BlockReference)Ocs(new BlockReference(D(g, 10), D(g, 20), D(g, 30), Get(g, 2), D(g, 41, 1), D(g, 42, 1), D(g, 43, 1), D(g, 50) * Math.PI / 180), g);
+                        // The ATTRIB records up to SEQEND: a tag (2) and its value placed as a text is, in the world; the
+                        // reference holds them in the block's own system.
+                        var inv = (Transformation)b.Transformation.Clone();
+                        inv.Invert();
+                        for (int k = i + 1; k < pairs.Count && (pairs[k].Key != 0 || pairs[k].Value == "ATTRIB"); k++)
+                        {
+                            if (pairs[k].Key != 0) continue;
+                            var t = Placed(new Text(), Group(pairs, k), 74);
+                            t.Height *= (inv * Vector3D.AxisX).Length;
+                            t.TransformBy(inv);
+                            b.Attributes[Get(Group(pairs, k), 2) ?? ""] = new AttributeReference(t.InsertionPoint, t.TextString, t.Height) { Alignment = t.Alignment, Plane = t.Plane };
+                        }
+                        return b;
                     }
+                case "TEXT": return Placed(new Text(), g, 73);
+                case "ATTDEF": // 2: tag; 3: prompt; 1: the default value; 70 bit 1: invisible
+                    return Placed(new Entities.Attribute { Tag = Get(g, 2), Prompt = Get(g, 3), Invisible = ((int)D(g, 70) & 1) != 0 }, g, 74);
                 case "MTEXT":
                     {
                         // 3: the pieces of a long text before its last one (1); 71: 1-3 top, 4-6 middle, 7-9 bottom, each left, centre, right.
@@ -280,6 +286,22 @@ namespace devDept.Eyeshot.Translators
                     }
             }
             return null;
+        }
+
+        /// <summary>A TEXT, ATTDEF or ATTRIB: 1 the text, 40 its height; 72: 0 left, 1 centre, 2 right, 4 middle (3 and 5 fit between
+        /// the points: from the first); v (73 in a TEXT, 74 in the others): 0 baseline, 1 bottom, 2 middle, 3 top; a justified text
+        /// stands at 11/21/31, else at 10/20/30; 50: rotation (degrees).</summary>
+        static T Placed<T>(T t, List<KeyValuePair<int, string>> g, int vcode) where T : Text
+        {
+            int h = (int)D(g, 72), v = (int)D(g, vcode);
+            if (h == 3 || h == 5) h = v = 0;
+            bool first = h == 0 && v == 0;
+            t.InsertionPoint = new Point3D(D(g, first ? 10 : 11), D(g, first ? 20 : 21), D(g, first ? 30 : 31));
+            t.TextString = Get(g, 1) ?? "";
+            t.Height = D(g, 40);
+            t.Alignment = h == 4 ? Text.alignmentType.MiddleCenter : (Text.alignmentType)(3 * new[] { 2, 3, 1, 0 }[Math.Min(3, v)] + Math.Min(2, h));
+            t.Plane.Rotate(D(g, 50) * Math.PI / 180, Vector3D.AxisZ, t.InsertionPoint);
+            return (T)Ocs(t, g);
         }
 
         static Entity Path(List<Point3D> pts, List<double> bulges, bool closed)

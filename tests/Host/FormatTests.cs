@@ -437,6 +437,17 @@ namespace Tests.Host
             Assert.Equal(Math.PI / 2, t.Matrix.XAxis.Angle, 6);
         }
 
+        [Fact]
+        public void DxfAttribGivesTheInsertItsValue()
+        {
+            // Block "Tag" holds the definition of NO; its insert carries NO = 42 (66 1: ATTRIB records up to SEQEND follow).
+            string dxf = string.Join("\n", "0", "SECTION", "2", "BLOCKS", "0", "BLOCK", "8", "0", "2", "Tag", "70", "2", "10", "0", "20", "0",
+                "0", "ATTDEF", "8", "0", "10", "0", "20", "0", "40", "1", "1", "0", "3", "Number", "2", "NO", "70", "0", "0", "ENDBLK", "0", "ENDSEC") + "\n"
+                + Dxf("0", "INSERT", "8", "0", "66", "1", "2", "Tag", "10", "5", "20", "5", "0", "ATTRIB", "8", "0", "10", "5", "20", "5", "40", "1", "1", "42", "2", "NO", "70", "0", "0", "SEQEND");
+            EntityInsert ins = (EntityInsert)Assert.Single(Entities(Open("attrib.dxf", dxf)));
+            Assert.Equal("42", ins.GetBlkAttribute("NO", null));
+        }
+
         // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
         // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
         static List<Entity> Wmf(params Tuple<System.Drawing.Imaging.EmfPlusRecordType, short[]>[] records)
