@@ -183,7 +183,7 @@ namespace devDept.Eyeshot.Translators
             return e;
         }
 
-        static Entity Make(string type, List<KeyValuePair<int, string>> g, List<KeyValuePair<int, string>> pairs, int i)
+        Entity Make(string type, List<KeyValuePair<int, string>> g, List<KeyValuePair<int, string>> pairs, int i)
         {
             switch (type)
             {
@@ -253,6 +253,53 @@ namespace devDept.Eyeshot.Translators
                         m.Plane.Rotate(g.FindLastIndex(x => x.Key == 11) > g.FindLastIndex(x => x.Key == 50) ? Math.Atan2(D(g, 21), D(g, 11)) : D(g, 50), Vector3D.AxisZ, m.InsertionPoint);
                         return m;
                     }
+                case "HATCH":
+                    {
+                        // 2: pattern name (SOLID a fill); 76: 0 a user-defined pattern, its spacing 41 and doubled where 77 is 1, else 41 the
+                        // scale; 52: angle (degrees); 78 pattern lines, each at 53 degrees (the angle included).
+                        var hatch = new Hatch { PatternName = Get(g, 2) ?? "SOLID", IsUserDefinedPattern = D(g, 76, 1) == 0, PatternDouble = D(g, 77) == 1, PatternScale = D(g, 41, 1), PatternAngle = D(g, 52) * Math.PI / 180 };
+                        if (hatch.PatternName != "SOLID")
+                            HatchPatterns.TryAdd(new HatchPattern { Name = hatch.PatternName, Lines = g.Where(x => x.Key == 53).Select(x => new HatchPatternLine { Angle = (P(x.Value) - D(g, 52)) * Math.PI / 180 }).ToArray() });
+                        // 91 boundary paths, each read in its order: 92 bit 2 a polyline (72 1: bulges 42 follow the vertices; 73 1: closed;
+                        // 93 vertices 10/20), else 93 edges, each 72: 1 a line 10/20 to 11/21; 2 an arc, centre 10/20, radius 40; 3 an
+                        // elliptic arc, centre 10/20, major axis' end 11/21 from it, minor to major 40; both from 50 to 51 degrees and
+                        // counter-clockwise where 73 is 1; 4 a spline, degree 94, 95 knots 40, 96 control points 10/20 (weights 42 where 73 is 1).
+                        int k = g.FindIndex(x => x.Key == 91), paths = k < 0 ? 0 : (int)P(g[k].Value);
+                        double Next(int code) { while (++k < g.Count && g[k].Key != code) { } return k < g.Count ? P(g[k].Value) : 0; }
+                        for (int n = 0; n < paths; n++)
+                        {
+                            if (((int)Next(92) & 2) != 0)
+                            {
+                                bool bulged = Next(72) != 0, closed = Next(73) != 0;
+                                var pts = new List<Point3D>();
+                                var bulges = new List<double>();
+                                for (int v = (int)Next(93); v > 0; v--) { pts.Add(new Point3D(Next(10), Next(20), 0)); bulges.Add(bulged ? Next(42) : 0); }
+                                if (Path(pts, bulges, closed) is ICurve path) hatch.ContourList.Add(path);
+                                continue;
+                            }
+                            var edges = new List<ICurve>();
+                            for (int m = (int)Next(93); m > 0; m--)
+                            {
+                                int edge = (int)Next(72);
+                                if (edge == 1) edges.Add(new Line(Next(10), Next(20), 0, Next(11), Next(21), 0));
+                                else if (edge == 2) edges.Add(ArcEdge(new Point3D(Next(10), Next(20), 0), new Vector3D(Next(40), 0, 0), 1, Next(50), Next(51), Next(73) != 0));
+                                else if (edge == 3) edges.Add(ArcEdge(new Point3D(Next(10), Next(20), 0), new Vector3D(Next(11), Next(21), 0), Next(40), Next(50), Next(51), Next(73) != 0));
+                                else if (edge == 4)
+                                {
+                                    int degree = (int)Next(94);
+                                    bool rational = Next(73) != 0;
+                                    int nk = (int)Next(95), nc = (int)Next(96);
+                                    var knots = Enumerable.Range(0, nk).Select(_ => Next(40)).ToArray();
+                                    var ctrl = Enumerable.Range(0, nc).Select(_ => new Point4D(Next(10), Next(20), 0, rational ? Next(42) : 1)).ToArray();
+                                    edges.Add(new Curve(degree, knots, ctrl));
+                                }
+                            }
+                            // A single edge (a circle, say) is the contour itself.
+                            if (edges.Count > 0) hatch.ContourList.Add(edges.Count == 1 ? edges[0] : new CompositeCurve(edges));
+                        }
+                        foreach (var c in hatch.ContourList) Ocs((Entity)c, g);
+                        return hatch;
+                    }
                 case "LWPOLYLINE":
                     {
                         var pts = new List<Point3D>();
@@ -302,6 +349,16 @@ namespace devDept.Eyeshot.Translators
             t.Alignment = h == 4 ? Text.alignmentType.MiddleCenter : (Text.alignmentType)(3 * new[] { 2, 3, 1, 0 }[Math.Min(3, v)] + Math.Min(2, h));
             t.Plane.Rotate(D(g, 50) * Math.PI / 180, Vector3D.AxisZ, t.InsertionPoint);
             return (T)Ocs(t, g);
+        }
+
+        /// <summary>A hatch boundary's arc (ratio 1, major the radius along X) or elliptic arc edge from the angle a0 to a1 (degrees,
+        /// from the major axis), counter-clockwise; clockwise ones have their angles measured clockwise.</summary>
+        static ICurve ArcEdge(Point3D c, Vector3D major, double ratio, double a0, double a1, bool ccw)
+        {
+            var plane = new Plane(c, major, ccw ? Vector3D.Cross(Vector3D.AxisZ, major) : Vector3D.Cross(major, Vector3D.AxisZ));
+            double t0 = Math.Atan2(Math.Sin(a0 * Math.PI / 180), ratio * Math.Cos(a0 * Math.PI / 180)), t1 = Math.Atan2(Math.Sin(a1 * Math.PI / 180), ratio * Math.Cos(a1 * Math.PI / 180));
+            while (t1 <= t0) t1 += 2 * Math.PI;
+            return ratio == 1 ? (ICurve)new Arc(plane, c, major.Length, t0, t1) : new EllipticalArc(plane, c, major.Length, major.Length * ratio, t0, t1);
         }
 
         static Entity Path(List<Point3D> pts, List<double> bulges, bool closed)

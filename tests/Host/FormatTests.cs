@@ -448,6 +448,17 @@ namespace Tests.Host
             Assert.Equal("42", ins.GetBlkAttribute("NO", null));
         }
 
+        [Fact]
+        public void DxfHatchWithAPolylineAndACircleBoundaryIsRead()
+        {
+            // A solid fill in the square 0..10 (a polyline path) less the circle of radius 2 at 5,5 (one arc edge).
+            EntityHatch h = (EntityHatch)Assert.Single(Entities(Open("hatch.dxf", Dxf("0", "HATCH", "8", "0", "10", "0", "20", "0", "30", "0", "2", "SOLID", "70", "1", "71", "0", "91", "2",
+                "92", "3", "72", "0", "73", "1", "93", "4", "10", "0", "20", "0", "10", "10", "20", "0", "10", "10", "20", "10", "10", "0", "20", "10", "97", "0",
+                "92", "16", "93", "1", "72", "2", "10", "5", "20", "5", "40", "2", "50", "0", "51", "360", "73", "1", "97", "0", "75", "0", "76", "1", "98", "0"))));
+            Assert.Equal(2, h.region.Polys.Count);
+            Assert.Equal(10.0, h.Extents.Right, 6);
+        }
+
         // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
         // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
         static List<Entity> Wmf(params Tuple<System.Drawing.Imaging.EmfPlusRecordType, short[]>[] records)
