@@ -1,7 +1,8 @@
 // Stand-in for devDept Eyeshot's file translators (devDept.Eyeshot.Translators). ReadAutodesk reads
 // ASCII DXF files: the layers with their colours, the BLOCKS section's blocks, and the entities (LINE,
 // CIRCLE, ARC, ELLIPSE, SPLINE, LWPOLYLINE and POLYLINE with bulges, POINT, TEXT with its justification
-// and rotation, MTEXT, INSERT) with their colours and the normal of those drawn in their own system;
+// and rotation, MTEXT with its rotation, INSERT with its ATTRIBs, ATTDEF, HATCH with its boundary paths and pattern, DIMENSION
+// exploded into its block's entities) with their colours and the normal of those drawn in their own system;
 // ReadSTL reads ASCII and binary STL; the other readers (DWG, DWF, PDF, STEP, IGES, OBJ, ASC) belong to
 // the engine this replaces and read no entities. The writers write nothing.
 using System;
@@ -107,19 +108,28 @@ namespace devDept.Eyeshot.Translators
                 }
                 if (p.Value == "ENDBLK") block = null;
                 if (section != "ENTITIES" && block == null) continue;
-                var e = Make(p.Value, g, pairs, i);
-                if (e != null)
+                // A DIMENSION, exploded, is the lines, arrows and text of its block (2) set at 12/22/32; those drawn in the block's colour take its own.
+                var made = p.Value == "DIMENSION" && ExplodeDimensions && Blocks[Get(g, 2) ?? ""] != null
+                    ? new BlockReference(D(g, 12), D(g, 22), D(g, 32), Get(g, 2), 1, 1, 1, 0).Explode(Blocks).Select(x => x.ColorMethod == colorMethodType.byParent ? Style(x, g) : x)
+                    : new[] { Style(Make(p.Value, g, pairs, i), g) };
+                foreach (var e in made.Where(x => x != null))
                 {
-                    e.LayerName = Get(g, 8) ?? "0";
-                    // 62: the colour index; 256 (or none) is the layer's colour, 0 the block's.
-                    int aci = (int)D(g, 62, 256);
-                    e.ColorMethod = aci == 256 ? colorMethodType.byLayer : aci == 0 ? colorMethodType.byParent : colorMethodType.byEntity;
-                    if (e.ColorMethod == colorMethodType.byEntity) e.Color = Aci(aci);
                     if (block != null) block.Entities.Add(e);
                     else ents.Add(e);
                 }
             }
             Entities = ents.ToArray();
+        }
+
+        static Entity Style(Entity e, List<KeyValuePair<int, string>> g)
+        {
+            if (e == null) return null;
+            e.LayerName = Get(g, 8) ?? "0";
+            // 62: the colour index; 256 (or none) is the layer's colour, 0 the block's.
+            int aci = (int)D(g, 62, 256);
+            e.ColorMethod = aci == 256 ? colorMethodType.byLayer : aci == 0 ? colorMethodType.byParent : colorMethodType.byEntity;
+            if (e.ColorMethod == colorMethodType.byEntity) e.Color = Aci(aci);
+            return e;
         }
 
         static List<KeyValuePair<int, string>> Group(List<KeyValuePair<int, string>> pairs, int i)

@@ -459,6 +459,18 @@ namespace Tests.Host
             Assert.Equal(10.0, h.Extents.Right, 6);
         }
 
+        [Fact]
+        public void DxfDimensionComesInAsTheEntitiesOfItsBlock()
+        {
+            // The dimension's block *D1 holds one line drawn in the block's colour (62 0); the dimension is green (3).
+            string dxf = string.Join("\n", "0", "SECTION", "2", "BLOCKS", "0", "BLOCK", "8", "0", "2", "*D1", "70", "1", "10", "0", "20", "0",
+                "0", "LINE", "8", "0", "62", "0", "10", "0", "20", "0", "11", "10", "21", "0", "0", "ENDBLK", "0", "ENDSEC") + "\n"
+                + Dxf("0", "DIMENSION", "8", "0", "62", "3", "2", "*D1", "10", "10", "20", "0", "11", "5", "21", "1", "70", "32", "13", "0", "23", "0", "14", "10", "24", "0");
+            EntityLine line = (EntityLine)Assert.Single(Entities(Open("dim.dxf", dxf)));
+            Assert.Equal(3, line.Color);
+            Assert.Equal(10.0, line.Line.End.X, 6);
+        }
+
         // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
         // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
         static List<Entity> Wmf(params Tuple<System.Drawing.Imaging.EmfPlusRecordType, short[]>[] records)
