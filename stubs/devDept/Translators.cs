@@ -1,7 +1,8 @@
 // Stand-in for devDept Eyeshot's file translators (devDept.Eyeshot.Translators). ReadAutodesk reads
 // ASCII DXF files: the layers with their colours, the BLOCKS section's blocks, and the entities (LINE,
 // CIRCLE, ARC, ELLIPSE, SPLINE, LWPOLYLINE and POLYLINE with bulges, POINT, TEXT with its justification
-// and rotation, MTEXT, INSERT) with their colours and the normal of those drawn in their own system;
+// and rotation, MTEXT with its rotation, INSERT with its ATTRIBs, ATTDEF, HATCH with its boundary paths and pattern, DIMENSION
+// exploded into its block's entities) with their colours and the normal of those drawn in their own system;
 // ReadSTL reads ASCII and binary STL; the other readers (DWG, DWF, PDF, STEP, IGES, OBJ, ASC) belong to
 // the engine this replaces and read no entities. The writers write nothing.
 using System;
@@ -107,19 +108,28 @@ namespace devDept.Eyeshot.Translators
                 }
                 if (p.Value == "ENDBLK") block = null;
                 if (section != "ENTITIES" && block == null) continue;
-                var e = Make(p.Value, g, pairs, i);
-                if (e != null)
+                // A DIMENSION, exploded, is the lines, arrows and text of its block (2) set at 12/22/32; those drawn in the block's colour take its own.
+                var made = p.Value == "DIMENSION" && ExplodeDimensions && Blocks[Get(g, 2) ?? ""] != null
+                    ? new BlockReference(D(g, 12), D(g, 22), D(g, 32), Get(g, 2), 1, 1, 1, 0).Explode(Blocks).Select(x => x.ColorMethod == colorMethodType.byParent ? Style(x, g) : x)
+                    : new[] { Style(Make(p.Value, g, pairs, i), g) };
+                foreach (var e in made.Where(x => x != null))
                 {
-                    e.LayerName = Get(g, 8) ?? "0";
-                    // 62: the colour index; 256 (or none) is the layer's colour, 0 the block's.
-                    int aci = (int)D(g, 62, 256);
-                    e.ColorMethod = aci == 256 ? colorMethodType.byLayer : aci == 0 ? colorMethodType.byParent : colorMethodType.byEntity;
-                    if (e.ColorMethod == colorMethodType.byEntity) e.Color = Aci(aci);
                     if (block != null) block.Entities.Add(e);
                     else ents.Add(e);
                 }
             }
             Entities = ents.ToArray();
+        }
+
+        static Entity Style(Entity e, List<KeyValuePair<int, string>> g)
+        {
+            if (e == null) return null;
+            e.LayerName = Get(g, 8) ?? "0";
+            // 62: the colour index; 256 (or none) is the layer's colour, 0 the block's.
+            int aci = (int)D(g, 62, 256);
+            e.ColorMethod = aci == 256 ? colorMethodType.byLayer : aci == 0 ? colorMethodType.byParent : colorMethodType.byEntity;
+            if (e.ColorMethod == colorMethodType.byEntity) e.Color = Aci(aci);
+            return e;
         }
 
         static List<KeyValuePair<int, string>> Group(List<KeyValuePair<int, string>> pairs, int i)
@@ -138,13 +148,14 @@ namespace devDept.Eyeshot.Translators
 
         /// <summary>The colour of a colour index: 1 to 9 the named ones (7, black on a light ground and
         /// white on a dark one, as black); 10 to 249 hues 15 degrees apart (ten indices each) at five
-        /// brightnesses, full and half saturated in turn; 250 to 255 greys.</summary>
+        /// brightnesses, full and half saturated in turn; 250 to 255 greys. Where such a colour would be one of 1
+        /// to 7 (10, 50, ..., 210 and 255), 254 stands for 255, so that the index stays apart.</summary>
         static Color Aci(int i)
         {
             i = Math.Abs(i);
             if (i < 10) return new[] { Color.Black, Color.Red, Color.Yellow, Color.Lime, Color.Cyan, Color.Blue, Color.Magenta, Color.Black, Color.FromArgb(128, 128, 128), Color.FromArgb(192, 192, 192) }[i];
-            if (i >= 250) { int v = Math.Min(255, (int)(51 + (i - 250) * 40.8)); return Color.FromArgb(v, v, v); }
-            double h = (i - 10) / 10 * 15 / 60.0, max = new[] { 255, 204, 153, 127, 76 }[i % 10 / 2], min = i % 2 == 1 ? max / 2 : 0;
+            if (i >= 250) { int v = Math.Min(254, (int)(51 + (i - 250) * 40.8)); return Color.FromArgb(v, v, v); }
+            double h = (i - 10) / 10 * 15 / 60.0, max = i % 40 == 10 ? 254 : new[] { 255, 204, 153, 127, 76 }[i % 10 / 2], min = i % 2 == 1 ? max / 2 : 0;
             int sector = (int)h;
             double up = min + (max - min) * (h - sector), down = max - (max - min) * (h - sector);
             double[] rgb = sector == 0 ? new[] { max, up, min } : sector == 1 ? new[] { down, max, min } : sector == 2 ? new[] { min, max, up }
@@ -182,7 +193,7 @@ namespace devDept.Eyeshot.Translators
             return e;
         }
 
-        static Entity Make(string type, List<KeyValuePair<int, string>> g, List<KeyValuePair<int, string>> pairs, int i)
+        Entity Make(string type, List<KeyValuePair<int, string>> g, List<KeyValuePair<int, string>> pairs, int i)
         {
             switch (type)
             {
@@ -218,30 +229,86 @@ namespace devDept.Eyeshot.Translators
                         return fit.Count > 1 ? Curve.GlobalInterpolation(fit, degree) : null;
                     }
                 case "INSERT":
-                    return Ocs(new BlockReference(D(g, 10), D(g, 20), D(g, 30), Get(g, 2), D(g, 41, 1), D(g, 42, 1), D(g, 43, 1), D(g, 50) * Math.PI / 180), g);
-                case "TEXT":
                     {
-                        // 72: 0 left, 1 centre, 2 right, 4 middle (3 and 5 fit between the points: from the first);
-                        // 73: 0 baseline, 1 bottom, 2 middle, 3 top; a justified text stands at 11/21/31; 50: rotation.
-                        int h = (int)D(g, 72), v = (int)D(g, 73);
-                        if (h == 3 || h == 5) h = v = 0;
-                        bool first = h == 0 && v == 0;
-                        var t = new Text(new Point3D(D(g, first ? 10 : 11), D(g, first ? 20 : 21), D(g, first ? 30 : 31)), Get(g, 1) ?? "", D(g, 40));
-                        t.Alignment = h == 4 ? Text.alignmentType.MiddleCenter : (Text.alignmentType)(3 * new[] { 2, 3, 1, 0 }[Math.Min(3, v)] + Math.Min(2, h));
-                        t.Plane.Rotate(D(g, 50) * Math.PI / 180, Vector3D.AxisZ, t.InsertionPoint);
-                        return Ocs(t, g);
+                        var b = (BlockReference)Ocs(new BlockReference(D(g, 10), D(g, 20), D(g, 30), Get(g, 2), D(g, 41, 1), D(g, 42, 1), D(g, 43, 1), D(g, 50) * Math.PI / 180), g);
+                        // The ATTRIB records up to SEQEND: a tag (2) and its value placed as a text is, in the world; the
+                        // reference holds them in the block's own system.
+                        var inv = (Transformation)b.Transformation.Clone();
+                        inv.Invert();
+                        for (int k = i + 1; k < pairs.Count && (pairs[k].Key != 0 || pairs[k].Value == "ATTRIB"); k++)
+                        {
+                            if (pairs[k].Key != 0) continue;
+                            var t = Placed(new Text(), Group(pairs, k), 74);
+                            t.Height *= (inv * Vector3D.AxisX).Length;
+                            t.TransformBy(inv);
+                            b.Attributes[Get(Group(pairs, k), 2) ?? ""] = new AttributeReference(t.InsertionPoint, t.TextString, t.Height) { Alignment = t.Alignment, Plane = t.Plane };
+                        }
+                        return b;
                     }
+                case "TEXT": return Placed(new Text(), g, 73);
+                case "ATTDEF": // 2: tag; 3: prompt; 1: the default value; 70 bit 1: invisible
+                    return Placed(new Entities.Attribute { Tag = Get(g, 2), Prompt = Get(g, 3), Invisible = ((int)D(g, 70) & 1) != 0 }, g, 74);
                 case "MTEXT":
                     {
                         // 3: the pieces of a long text before its last one (1); 71: 1-3 top, 4-6 middle, 7-9 bottom, each left, centre, right.
+                        // 50: rotation in radians, or 11/21/31: the direction of its X axis; where both stand, the later one holds.
                         int a = (int)D(g, 71, 1);
-                        return new MultilineText
+                        var m = new MultilineText
                         {
                             Contents = string.Concat(g.Where(x => x.Key == 3).Select(x => x.Value)) + Get(g, 1),
                             InsertionPoint = new Point3D(D(g, 10), D(g, 20), D(g, 30)),
                             Height = D(g, 40),
                             Alignment = a >= 7 ? Text.alignmentType.BottomLeft + (a - 7) : (Text.alignmentType)Math.Max(0, a - 1)
                         };
+                        m.Plane.Rotate(g.FindLastIndex(x => x.Key == 11) > g.FindLastIndex(x => x.Key == 50) ? Math.Atan2(D(g, 21), D(g, 11)) : D(g, 50), Vector3D.AxisZ, m.InsertionPoint);
+                        return m;
+                    }
+                case "HATCH":
+                    {
+                        // 2: pattern name (SOLID a fill); 76: 0 a user-defined pattern, its spacing 41 and doubled where 77 is 1, else 41 the
+                        // scale; 52: angle (degrees); 78 pattern lines, each at 53 degrees (the angle included).
+                        var hatch = new Hatch { PatternName = Get(g, 2) ?? "SOLID", IsUserDefinedPattern = D(g, 76, 1) == 0, PatternDouble = D(g, 77) == 1, PatternScale = D(g, 41, 1), PatternAngle = D(g, 52) * Math.PI / 180 };
+                        if (hatch.PatternName != "SOLID")
+                            HatchPatterns.TryAdd(new HatchPattern { Name = hatch.PatternName, Lines = g.Where(x => x.Key == 53).Select(x => new HatchPatternLine { Angle = (P(x.Value) - D(g, 52)) * Math.PI / 180 }).ToArray() });
+                        // 91 boundary paths, each read in its order: 92 bit 2 a polyline (72 1: bulges 42 follow the vertices; 73 1: closed;
+                        // 93 vertices 10/20), else 93 edges, each 72: 1 a line 10/20 to 11/21; 2 an arc, centre 10/20, radius 40; 3 an
+                        // elliptic arc, centre 10/20, major axis' end 11/21 from it, minor to major 40; both from 50 to 51 degrees and
+                        // counter-clockwise where 73 is 1; 4 a spline, degree 94, 95 knots 40, 96 control points 10/20 (weights 42 where 73 is 1).
+                        int k = g.FindIndex(x => x.Key == 91), paths = k < 0 ? 0 : (int)P(g[k].Value);
+                        double Next(int code) { while (++k < g.Count && g[k].Key != code) { } return k < g.Count ? P(g[k].Value) : 0; }
+                        for (int n = 0; n < paths; n++)
+                        {
+                            if (((int)Next(92) & 2) != 0)
+                            {
+                                bool bulged = Next(72) != 0, closed = Next(73) != 0;
+                                var pts = new List<Point3D>();
+                                var bulges = new List<double>();
+                                for (int v = (int)Next(93); v > 0; v--) { pts.Add(new Point3D(Next(10), Next(20), 0)); bulges.Add(bulged ? Next(42) : 0); }
+                                if (Path(pts, bulges, closed) is ICurve path) hatch.ContourList.Add(path);
+                                continue;
+                            }
+                            var edges = new List<ICurve>();
+                            for (int m = (int)Next(93); m > 0; m--)
+                            {
+                                int edge = (int)Next(72);
+                                if (edge == 1) edges.Add(new Line(Next(10), Next(20), 0, Next(11), Next(21), 0));
+                                else if (edge == 2) edges.Add(ArcEdge(new Point3D(Next(10), Next(20), 0), new Vector3D(Next(40), 0, 0), 1, Next(50), Next(51), Next(73) != 0));
+                                else if (edge == 3) edges.Add(ArcEdge(new Point3D(Next(10), Next(20), 0), new Vector3D(Next(11), Next(21), 0), Next(40), Next(50), Next(51), Next(73) != 0));
+                                else if (edge == 4)
+                                {
+                                    int degree = (int)Next(94);
+                                    bool rational = Next(73) != 0;
+                                    int nk = (int)Next(95), nc = (int)Next(96);
+                                    var knots = Enumerable.Range(0, nk).Select(_ => Next(40)).ToArray();
+                                    var ctrl = Enumerable.Range(0, nc).Select(_ => new Point4D(Next(10), Next(20), 0, rational ? Next(42) : 1)).ToArray();
+                                    edges.Add(new Curve(degree, knots, ctrl));
+                                }
+                            }
+                            // A single edge (a circle, say) is the contour itself.
+                            if (edges.Count > 0) hatch.ContourList.Add(edges.Count == 1 ? edges[0] : new CompositeCurve(edges));
+                        }
+                        foreach (var c in hatch.ContourList) Ocs((Entity)c, g);
+                        return hatch;
                     }
                 case "LWPOLYLINE":
                     {
@@ -276,6 +343,32 @@ namespace devDept.Eyeshot.Translators
                     }
             }
             return null;
+        }
+
+        /// <summary>A TEXT, ATTDEF or ATTRIB: 1 the text, 40 its height; 72: 0 left, 1 centre, 2 right, 4 middle (3 and 5 fit between
+        /// the points: from the first); v (73 in a TEXT, 74 in the others): 0 baseline, 1 bottom, 2 middle, 3 top; a justified text
+        /// stands at 11/21/31, else at 10/20/30; 50: rotation (degrees).</summary>
+        static T Placed<T>(T t, List<KeyValuePair<int, string>> g, int vcode) where T : Text
+        {
+            int h = (int)D(g, 72), v = (int)D(g, vcode);
+            if (h == 3 || h == 5) h = v = 0;
+            bool first = h == 0 && v == 0;
+            t.InsertionPoint = new Point3D(D(g, first ? 10 : 11), D(g, first ? 20 : 21), D(g, first ? 30 : 31));
+            t.TextString = Get(g, 1) ?? "";
+            t.Height = D(g, 40);
+            t.Alignment = h == 4 ? Text.alignmentType.MiddleCenter : (Text.alignmentType)(3 * new[] { 2, 3, 1, 0 }[Math.Min(3, v)] + Math.Min(2, h));
+            t.Plane.Rotate(D(g, 50) * Math.PI / 180, Vector3D.AxisZ, t.InsertionPoint);
+            return (T)Ocs(t, g);
+        }
+
+        /// <summary>A hatch boundary's arc (ratio 1, major the radius along X) or elliptic arc edge from the angle a0 to a1 (degrees,
+        /// from the major axis), counter-clockwise; clockwise ones have their angles measured clockwise.</summary>
+        static ICurve ArcEdge(Point3D c, Vector3D major, double ratio, double a0, double a1, bool ccw)
+        {
+            var plane = new Plane(c, major, ccw ? Vector3D.Cross(Vector3D.AxisZ, major) : Vector3D.Cross(major, Vector3D.AxisZ));
+            double t0 = Math.Atan2(Math.Sin(a0 * Math.PI / 180), ratio * Math.Cos(a0 * Math.PI / 180)), t1 = Math.Atan2(Math.Sin(a1 * Math.PI / 180), ratio * Math.Cos(a1 * Math.PI / 180));
+            while (t1 <= t0) t1 += 2 * Math.PI;
+            return ratio == 1 ? (ICurve)new Arc(plane, c, major.Length, t0, t1) : new EllipticalArc(plane, c, major.Length, major.Length * ratio, t0, t1);
         }
 
         static Entity Path(List<Point3D> pts, List<double> bulges, bool closed)

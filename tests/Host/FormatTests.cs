@@ -417,6 +417,60 @@ namespace Tests.Host
             Assert.Equal(4.0, peg.Top, 6);
         }
 
+        static string Dxf(params string[] entities)
+        {
+            return string.Join("\n", new[] { "0", "SECTION", "2", "ENTITIES" }.Concat(entities).Concat(new[] { "0", "ENDSEC", "0", "EOF" })) + "\n";
+        }
+
+        [Fact]
+        public void DxfColourTenIsItsOwnNotRed()
+        {
+            EntityCircle cir = (EntityCircle)Assert.Single(Entities(Open("aci10.dxf", Dxf("0", "CIRCLE", "8", "0", "62", "10", "10", "0", "20", "0", "40", "2"))));
+            Assert.Equal(10, cir.Color);
+        }
+
+        [Fact]
+        public void DxfMtextRotationIsRead()
+        {
+            // 50: a quarter turn, in radians.
+            EntityText t = (EntityText)Assert.Single(Entities(Open("mtext.dxf", Dxf("0", "MTEXT", "8", "0", "10", "5", "20", "5", "40", "2", "1", "Up", "50", "1.5707963267948966"))));
+            Assert.Equal(Math.PI / 2, t.Matrix.XAxis.Angle, 6);
+        }
+
+        [Fact]
+        public void DxfAttribGivesTheInsertItsValue()
+        {
+            // Block "Tag" holds the definition of NO; its insert carries NO = 42 (66 1: ATTRIB records up to SEQEND follow).
+            string dxf = string.Join("\n", "0", "SECTION", "2", "BLOCKS", "0", "BLOCK", "8", "0", "2", "Tag", "70", "2", "10", "0", "20", "0",
+                "0", "ATTDEF", "8", "0", "10", "0", "20", "0", "40", "1", "1", "0", "3", "Number", "2", "NO", "70", "0", "0", "ENDBLK", "0", "ENDSEC") + "\n"
+                + Dxf("0", "INSERT", "8", "0", "66", "1", "2", "Tag", "10", "5", "20", "5", "0", "ATTRIB", "8", "0", "10", "5", "20", "5", "40", "1", "1", "42", "2", "NO", "70", "0", "0", "SEQEND");
+            EntityInsert ins = (EntityInsert)Assert.Single(Entities(Open("attrib.dxf", dxf)));
+            Assert.Equal("42", ins.GetBlkAttribute("NO", null));
+        }
+
+        [Fact]
+        public void DxfHatchWithAPolylineAndACircleBoundaryIsRead()
+        {
+            // A solid fill in the square 0..10 (a polyline path) less the circle of radius 2 at 5,5 (one arc edge).
+            EntityHatch h = (EntityHatch)Assert.Single(Entities(Open("hatch.dxf", Dxf("0", "HATCH", "8", "0", "10", "0", "20", "0", "30", "0", "2", "SOLID", "70", "1", "71", "0", "91", "2",
+                "92", "3", "72", "0", "73", "1", "93", "4", "10", "0", "20", "0", "10", "10", "20", "0", "10", "10", "20", "10", "10", "0", "20", "10", "97", "0",
+                "92", "16", "93", "1", "72", "2", "10", "5", "20", "5", "40", "2", "50", "0", "51", "360", "73", "1", "97", "0", "75", "0", "76", "1", "98", "0"))));
+            Assert.Equal(2, h.region.Polys.Count);
+            Assert.Equal(10.0, h.Extents.Right, 6);
+        }
+
+        [Fact]
+        public void DxfDimensionComesInAsTheEntitiesOfItsBlock()
+        {
+            // The dimension's block *D1 holds one line drawn in the block's colour (62 0); the dimension is green (3).
+            string dxf = string.Join("\n", "0", "SECTION", "2", "BLOCKS", "0", "BLOCK", "8", "0", "2", "*D1", "70", "1", "10", "0", "20", "0",
+                "0", "LINE", "8", "0", "62", "0", "10", "0", "20", "0", "11", "10", "21", "0", "0", "ENDBLK", "0", "ENDSEC") + "\n"
+                + Dxf("0", "DIMENSION", "8", "0", "62", "3", "2", "*D1", "10", "10", "20", "0", "11", "5", "21", "1", "70", "32", "13", "0", "23", "0", "14", "10", "24", "0");
+            EntityLine line = (EntityLine)Assert.Single(Entities(Open("dim.dxf", dxf)));
+            Assert.Equal(3, line.Color);
+            Assert.Equal(10.0, line.Line.End.X, 6);
+        }
+
         // Mono's Graphics.EnumerateMetafile is not implemented, so the reader's record callback is
         // fed the records of a placeable metafile (MoveTo 0,0; LineTo 96,0) as the enumeration would.
         static List<Entity> Wmf(params Tuple<System.Drawing.Imaging.EmfPlusRecordType, short[]>[] records)
