@@ -5499,8 +5499,9 @@ namespace DALVEREX.Genamo
 	{
 		const double Eps = 1e-9;
 
-		// Points where the infinite carriers (line or circle) of two edges meet.
-		static List<Point2d> Carriers(Arc2d a, Arc2d b)
+		// Points where the infinite carriers (line or circle) of two edges meet; with ends, two
+		// lines on one carrier meet at the ends of both edges (bounded, the ends of their overlap).
+		static List<Point2d> Carriers(Arc2d a, Arc2d b, bool ends = false)
 		{
 			List<Point2d> res = new List<Point2d>();
 			if (a.Linear && b.Linear)
@@ -5508,6 +5509,10 @@ namespace DALVEREX.Genamo
 				Point2d p;
 				if (Lines(a.Start, a.End, b.Start, b.End, out p))
 					res.Add(p);
+				else if (ends && a.Chord > 0 && OnCarrier(a, b.Start) && OnCarrier(a, b.End))
+					foreach (Point2d q in new[] { a.Start, a.End, b.Start, b.End })
+						if (!res.Exists(r => r.IsEqualTo(q)))
+							res.Add(new Point2d(q));
 			}
 			else if (a.Linear)
 				res.AddRange(CircleLinePoints(b.Center, b.Radius, a.Start, a.End));
@@ -5516,6 +5521,12 @@ namespace DALVEREX.Genamo
 			else
 				res.AddRange(CirclePoints(a.Center, a.Radius, b.Center, b.Radius));
 			return res;
+		}
+
+		static bool OnCarrier(Arc2d a, Point2d q)
+		{
+			double dx = a.End.x - a.Start.x, dy = a.End.y - a.Start.y;
+			return Math.Abs((q.x - a.Start.x) * dy - (q.y - a.Start.y) * dx) / a.Chord <= 1e-9 * Math.Max(1, a.Chord);
 		}
 
 		static bool Lines(Point2d p1, Point2d p2, Point2d q1, Point2d q2, out Point2d p)
@@ -5627,7 +5638,7 @@ namespace DALVEREX.Genamo
 
 		public static List<Point2d> ArcArc(Arc2d a, Arc2d b)
 		{
-			return Filter(Carriers(a, b), a, b);
+			return Filter(Carriers(a, b, true), a, b);
 		}
 
 		/// <summary>
@@ -5669,7 +5680,7 @@ namespace DALVEREX.Genamo
 		public static List<Point2d> ArcSegment(Arc2d a, Line2d l)
 		{
 			Arc2d e = Edge(l);
-			return Filter(Carriers(a, e), a, e);
+			return Filter(Carriers(a, e, true), a, e);
 		}
 
 		public static List<Point2d> ArcCircle(Arc2d a, Circle2d c)

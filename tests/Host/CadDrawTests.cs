@@ -855,6 +855,24 @@ namespace Tests.Host
             Assert.Equal(12, p.Extents.Width, 2);
         }
 
+        /// <summary>
+        /// A square whose right side is drawn as two lines overlapping from 4 to 6: the boundary
+        /// is the square (the kernel's crossing of two segments on one line gave no point, the
+        /// lines were not cut at the ends of their overlap and the pick found no boundary).
+        /// </summary>
+        [Fact]
+        public void BPolyFindsTheSquareWhoseSideIsTwoOverlappingLines()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(10, 0, 10, 6));
+            Add(drw, new EntityLine(10, 4, 10, 10));
+            Add(drw, new EntityLine(10, 10, 0, 10));
+            Add(drw, new EntityLine(0, 10, 0, 0));
+            Run(Cmd("CommandBPoly"), P(5, 5));
+            Assert.Equal(100, Math.Abs(All<EntityPoly>(drw).Single().Poly.Area), 6);
+        }
+
         [Fact]
         public void BPolyAddsTheBoundaryAroundThePick()
         {
