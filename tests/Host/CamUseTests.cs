@@ -202,6 +202,19 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void OnATableWithMirroredXTheControllersToolSideIsMirroredWithTheCut()
+        {
+            // The controller compensates (the machine's third choice): the cuts have the tool on
+            // the left (1) in the drawing; on a -X, Y table they run the other way round, so the
+            // controller is told right (2), side and kerf, or it cuts into the part and the hole's rim.
+            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            CamAPI.Variables.Mac2.InternalToolCompensationI = 2;
+            CamAPI.Variables.Mac2.AxisDirection = 1;
+            List<string> nc = Nc(node, null, null, Script + "(defun on-piercing () (write (strcat \"SIDE \" (itoa pd-pierceside) \" \" (itoa pd-in-kerf))))\n");
+            Assert.Equal(new[] { "SIDE 2 2", "SIDE 2 2" }, nc.Where(l => l.StartsWith("SIDE")));
+        }
+
+        [Fact]
         public void AManualRapidLeadsToItsPartAndTheDrillingIsWhereItsRapidWent()
         {
             // A drilling at 30, 30 of the part, and a rapid through 250, 200 and 350, 200 (drawing)

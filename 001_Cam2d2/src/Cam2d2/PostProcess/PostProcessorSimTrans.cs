@@ -178,6 +178,14 @@ namespace Cam2d2.PostProcess
 
         public override void OnPiercing(ProcDataPiercing d)
         {
+            // On a mirrored table the cut runs the other way round in table axes (its arcs turn
+            // the other way), so the tool's side turns with it: left (1) is right (2).
+            if (tableTransform.IsMirroring())
+            {
+                d.Side = (3 - d.Side) % 3;
+                d.Kerf = (3 - d.Kerf) % 3;
+            }
+
             if (subPost != null)
                 subPost.OnPiercing(d);
         }
