@@ -215,6 +215,18 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void OnATableWithMirroredXTheToolChangeSetsTheHeadsWhereTheFirstCutStarts()
+        {
+            // A machine of two heads: the first part's tool change names where its first cut
+            // starts, the point its rapid then goes to, in table axes (it was left in drawing axes, X+).
+            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            CamAPI.Variables.Mac2.ToolQuantity = 2;
+            CamAPI.Variables.Mac2.AxisDirection = 1;
+            List<string> nc = Nc(node, null, null, Script + "(defun on-change-tool () (write (strcat \"TOOL X\" (rtos pd-X 2 3) \" Y\" (rtos pd-Y 2 3))))\n");
+            Assert.Equal(nc.First(l => l.StartsWith("G0")), nc.Single(l => l.StartsWith("TOOL")).Replace("TOOL", "G0"));
+        }
+
+        [Fact]
         public void AManualRapidLeadsToItsPartAndTheDrillingIsWhereItsRapidWent()
         {
             // A drilling at 30, 30 of the part, and a rapid through 250, 200 and 350, 200 (drawing)

@@ -112,6 +112,12 @@ namespace Cam2d2.PostProcess
 
         public override void OnChangeTool(ProcDataChangeTool d)
         {
+            // The heads are set where the next cut starts: in table axes too.
+            Point2d next = new Point2d(d.NextX, d.NextY);
+            next.Transform(tableTransform);
+            d.NextX = next.x;
+            d.NextY = next.y;
+
             if (subPost != null)
                 subPost.OnChangeTool(d);
         }
