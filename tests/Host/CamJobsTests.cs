@@ -236,6 +236,31 @@ namespace Tests.Host
             Assert.Equal(new[] { "P" + post.FormatDist(4) }, post.Result.Where(l => l.StartsWith("P")));
         }
 
+        /// <summary>
+        /// Piercing by sheet at its own pressure (1500 bar, cutting 4100): a cut that pierces
+        /// itself (direct) is left out of the piercing pass, so it is lowered and lifted once, in
+        /// its cut (the piercing pass cut it off and lifted it too, where it never was).
+        /// </summary>
+        [Fact]
+        public void APiercingPassLeavesACutThatPiercesItselfDown()
+        {
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Type = MachineType.AWJ;
+            mac.PiercingByType = DrillMarkType.BySheet;
+            mat.SelectedThickness.AvailableAWJ = true;
+            mat.SelectedThickness.AWJPiercingPressureByMachine = false;
+            mat.SelectedThickness.AWJPiercingPressure = 1500;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            PostProcessorLISP post = Process(drw, node,
+                "(defun do-tool-down () (write \"M3\"))\n(defun do-tool-up () (write \"M5\"))\n(defun do-lead-out () (write \"OFF\"))\n");
+            Assert.Equal(new[] { "M5", "M3", "OFF", "M5" }, post.Result.Where(l => l == "M3" || l == "M5" || l == "OFF"));
+        }
+
         [Fact]
         public void StepFactorOfAnUnlistedQualityIsTheMediumStepFactorBlendedBetweenTheCards()
         {

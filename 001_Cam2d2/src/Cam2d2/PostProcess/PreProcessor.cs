@@ -869,6 +869,12 @@ namespace Cam2d2.PostProcess
                     this.HandlePiercing(pmode, matrix, pcut.Lead.VerticalPiercing, sourceNode, procparts, "", false, (cuttingData.MaxTilt > 0.0001), cuttingData.EdgeType, cuttingData.Side, cuttingData.Kerf, cuttingData.MaxTilt, inOptimizedOrder, 0);
                 }
             }
+            else
+            {
+                // Not pierced in the piercing pass (the cut pierces itself later): nothing was
+                // lowered there, so nothing is cut off or lifted.
+                return;
+            }
             // The optimized pass only pierces and lifts. Lead-ins, contour segments and lead-outs
             // are emitted only in the per-part pass.
             if (!inOptimizedOrder)
