@@ -188,6 +188,27 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A cut that pierces by drilling, on a machine that drills by sheet: its lead's start is
+        /// drilled in the drilling pass, then the cut's rapid comes back there (it was not drilled
+        /// at all: the drilling pass skipped cuts and the cut's pass left drilling to it).
+        /// </summary>
+        [Fact]
+        public void ACutThatPiercesByDrillingIsDrilledInTheDrillingPass()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mac2.DrillByType = DrillMarkType.BySheet;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Drilling), Compensation.Off, "Cutting"));
+            PostProcessorLISP post = Process(drw, node,
+                "(defun on-rapid () (write (strcat \"G0 X\" (rts pd-X) \" Y\" (rts pd-Y))))\n(defun on-drilling () (write (strcat \"D X\" (rts pd-X) \" Y\" (rts pd-Y))))\n");
+            string[] moves = post.Result.Where(l => l.StartsWith("G0") || l.StartsWith("D")).ToArray();
+            Assert.Equal(3, moves.Length);
+            Assert.Equal(new[] { moves[0], moves[0].Replace("G0", "D"), moves[0] }, moves);
+        }
+
+        /// <summary>
         /// On a table whose X is the drawing's Y and whose Y is the drawing's -X (axis direction
         /// 5), a drilling at 30, 20 of a part placed at 10, 10 (40, 30 from the zero point at the
         /// origin) is at 30, -40 (it was at -30, 40).

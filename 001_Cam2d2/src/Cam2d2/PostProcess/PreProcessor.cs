@@ -819,8 +819,9 @@ namespace Cam2d2.PostProcess
 
         private void HandleCutting(PrepCut pcut, Matrix2d matrix, ToolConfig tools, CutOrderNode sourceNode, ProcessOperations procparts, bool inOptimizedOrder, bool firstOrLastPrepInPart)
         {
-            // Nothing is emitted unless piercing or cutting is among the requested operations.
-            if ((procparts & (ProcessOperations.Piercing | ProcessOperations.Cutting)) == 0)
+            // Nothing is emitted unless piercing or cutting is among the requested operations (or,
+            // for a lead that pierces by drilling, the drilling pass).
+            if ((procparts & (ProcessOperations.Piercing | ProcessOperations.Cutting)) == 0 && !(inOptimizedOrder && pcut.Lead.Piercing == PiercingType.Drilling))
             {
                 return;
             }
@@ -835,6 +836,19 @@ namespace Cam2d2.PostProcess
             Quality curq = cuttingData.cutpol[0].Quality;
             this.toolpos = new Point2d(cuttingData.lin.Start);
             this.toolpos.Transform(matrix);
+            // A lead that pierces by drilling is drilled in the drilling pass (by sheet, tool setup
+            // or part), as a drilling point is; the cut follows in the part's own pass.
+            if (inOptimizedOrder && pcut.Lead.Piercing == PiercingType.Drilling)
+            {
+                if (procparts.HasFlag(ProcessOperations.Drilling))
+                {
+                    this.HandleRapid(this.toolpos, this.Machine.ZMaxMovement, RapidReason.ToDrilling, 0);
+                    this.HandleToolDown(ToolUpDownReason.BetweenDrillings);
+                    this.HandleDrilling(procparts, sourceNode, matrix, "", 0);
+                    this.HandleToolUp(ToolUpDownReason.BetweenDrillings, this.toolpos.X, this.toolpos.Y);
+                }
+                return;
+            }
             // The lead's piercing value is read as a PiercingMode, and CheckPiercingExecution may
             // rewrite it.
             PiercingMode pmode = (PiercingMode)pcut.Lead.Piercing;
