@@ -188,6 +188,27 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A cut that pierces by drilling, on a machine that drills by sheet: its lead's start is
+        /// drilled in the drilling pass, then the cut's rapid comes back there (it was not drilled
+        /// at all: the drilling pass skipped cuts and the cut's pass left drilling to it).
+        /// </summary>
+        [Fact]
+        public void ACutThatPiercesByDrillingIsDrilledInTheDrillingPass()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mac2.DrillByType = DrillMarkType.BySheet;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Drilling), Compensation.Off, "Cutting"));
+            PostProcessorLISP post = Process(drw, node,
+                "(defun on-rapid () (write (strcat \"G0 X\" (rts pd-X) \" Y\" (rts pd-Y))))\n(defun on-drilling () (write (strcat \"D X\" (rts pd-X) \" Y\" (rts pd-Y))))\n");
+            string[] moves = post.Result.Where(l => l.StartsWith("G0") || l.StartsWith("D")).ToArray();
+            Assert.Equal(3, moves.Length);
+            Assert.Equal(new[] { moves[0], moves[0].Replace("G0", "D"), moves[0] }, moves);
+        }
+
+        /// <summary>
         /// On a table whose X is the drawing's Y and whose Y is the drawing's -X (axis direction
         /// 5), a drilling at 30, 20 of a part placed at 10, 10 (40, 30 from the zero point at the
         /// origin) is at 30, -40 (it was at -30, 40).
@@ -234,6 +255,31 @@ namespace Tests.Host
             PostProcessorLISP post = Process(drw, node,
                 "(defun on-piercing () (write (strcat \"P\" (rts pd-cutoff-time))))\n");
             Assert.Equal(new[] { "P" + post.FormatDist(4) }, post.Result.Where(l => l.StartsWith("P")));
+        }
+
+        /// <summary>
+        /// Piercing by sheet at its own pressure (1500 bar, cutting 4100): a cut that pierces
+        /// itself (direct) is left out of the piercing pass, so it is lowered and lifted once, in
+        /// its cut (the piercing pass cut it off and lifted it too, where it never was).
+        /// </summary>
+        [Fact]
+        public void APiercingPassLeavesACutThatPiercesItselfDown()
+        {
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            Material2 mat = CamAPI.Variables.Mat2;
+            mac.Type = MachineType.AWJ;
+            mac.PiercingByType = DrillMarkType.BySheet;
+            mat.SelectedThickness.AvailableAWJ = true;
+            mat.SelectedThickness.AWJPiercingPressureByMachine = false;
+            mat.SelectedThickness.AWJPiercingPressure = 1500;
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            PostProcessorLISP post = Process(drw, node,
+                "(defun do-tool-down () (write \"M3\"))\n(defun do-tool-up () (write \"M5\"))\n(defun do-lead-out () (write \"OFF\"))\n");
+            Assert.Equal(new[] { "M5", "M3", "OFF", "M5" }, post.Result.Where(l => l == "M3" || l == "M5" || l == "OFF"));
         }
 
         [Fact]

@@ -112,6 +112,12 @@ namespace Cam2d2.PostProcess
 
         public override void OnChangeTool(ProcDataChangeTool d)
         {
+            // The heads are set where the next cut starts: in table axes too.
+            Point2d next = new Point2d(d.NextX, d.NextY);
+            next.Transform(tableTransform);
+            d.NextX = next.x;
+            d.NextY = next.y;
+
             if (subPost != null)
                 subPost.OnChangeTool(d);
         }
@@ -178,6 +184,14 @@ namespace Cam2d2.PostProcess
 
         public override void OnPiercing(ProcDataPiercing d)
         {
+            // On a mirrored table the cut runs the other way round in table axes (its arcs turn
+            // the other way), so the tool's side turns with it: left (1) is right (2).
+            if (tableTransform.IsMirroring())
+            {
+                d.Side = (3 - d.Side) % 3;
+                d.Kerf = (3 - d.Kerf) % 3;
+            }
+
             if (subPost != null)
                 subPost.OnPiercing(d);
         }
