@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using System.IO;
+using System.Linq;
 
 namespace DORROTRA.ILISP
 {
@@ -52,7 +53,8 @@ namespace DORROTRA.ILISP
         }
         /// <summary>
         /// The *ERROR* hook is evaluated before the trace is built, and an error raised inside the
-        /// hook throws from here first, so the outer message is lost.
+        /// hook (its call is then on the stack) is not handed to it again but throws from here
+        /// first, so the outer message is lost.
         /// </summary>
         public static void Error(LispEngine L, string msg)
         {
@@ -61,7 +63,7 @@ namespace DORROTRA.ILISP
             sb.WriteLine(msg);
 
             object onerror = L["*ERROR*"];
-            if (onerror != null)
+            if (onerror != null && !L.ExecStack.Any(c => c.Car == onerror))
             {
                 Cons form = new Cons(onerror, new Cons(msg));
                 L.Eval(form);

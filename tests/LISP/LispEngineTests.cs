@@ -132,6 +132,21 @@ namespace Tests.LISP
             }
         }
 
+        /// <summary>
+        /// An error inside the *error* hook is thrown as it is, the hook having run once (it was
+        /// handed to the hook again, and so on, until the stack overflowed).
+        /// </summary>
+        [Fact]
+        public void AnErrorInsideTheErrorHookIsNotHandedToTheHookAgain()
+        {
+            using (var L = new LispEngine())
+            {
+                L.DoString("(setq n 0) (defun *error* (m) (setq n (+ n 1)) (car m))", "t");
+                Assert.Contains("LIST expected, got STR", Assert.Throws<LispException>(() => L.DoString("(car 2)", "t")).Message);
+                Assert.Equal(1, L["n"]);
+            }
+        }
+
         [Fact]
         public void CallFromCSharpReachesLispAndBuiltinFunctions()
         {
