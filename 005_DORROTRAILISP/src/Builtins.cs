@@ -1167,7 +1167,7 @@ namespace DORROTRA.ILISP
             object f = null;
             L.GetArg(ref args, ref f, true);
             L.CheckArgSentinel(args);
-            if (L.OpenFiles.ContainsKey(f))
+            if (f != null && L.OpenFiles.ContainsKey(f))
                 L.OpenFiles.Remove(f);
             StreamWriter sw = f as StreamWriter;
             if (sw != null)

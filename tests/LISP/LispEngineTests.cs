@@ -147,6 +147,16 @@ namespace Tests.LISP
             }
         }
 
+        /// <summary>
+        /// Closing nil (a file that failed to open) is a LISP error, FILE expected (it was a .NET
+        /// ArgumentNullException, which passed the *error* hook by).
+        /// </summary>
+        [Fact]
+        public void CloseOfNilIsALispError()
+        {
+            Assert.Contains("FILE expected", Assert.Throws<LispException>(() => Run("(close nil)")).Message);
+        }
+
         [Fact]
         public void CallFromCSharpReachesLispAndBuiltinFunctions()
         {
