@@ -2552,6 +2552,9 @@ namespace DORROTRA.ILISP
                 Errors.BadArgumentType(L, "LispFunction", fun);
 
             List<object> a = LispEngine.ListToArray(l1);
+            // List.Sort wraps an error raised by the comparator; the error itself is passed on.
+            try
+            {
             a.Sort(delegate(object aa, object b)
             {
                 object res = L.CallLispFunction(f, new Cons(aa, new Cons(b)), false);
@@ -2573,6 +2576,11 @@ namespace DORROTRA.ILISP
                     return 0;
             }
             );
+            }
+            catch (InvalidOperationException e) when (e.InnerException != null)
+            {
+                throw e.InnerException;
+            }
             return LispEngine.ArrayToList(a);
         }
 

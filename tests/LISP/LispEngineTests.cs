@@ -157,6 +157,16 @@ namespace Tests.LISP
             Assert.Contains("FILE expected", Assert.Throws<LispException>(() => Run("(close nil)")).Message);
         }
 
+        /// <summary>
+        /// An error in sort's comparator is that LISP error (List.Sort's InvalidOperationException
+        /// "Failed to compare two elements" came out in its place).
+        /// </summary>
+        [Fact]
+        public void AnErrorInSortsComparatorIsThatLispError()
+        {
+            Assert.Contains("expects number", Assert.Throws<LispException>(() => Run("(sort '(2 1) (lambda (a b) \"x\"))")).Message);
+        }
+
         [Fact]
         public void CallFromCSharpReachesLispAndBuiltinFunctions()
         {
