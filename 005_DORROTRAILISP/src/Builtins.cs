@@ -1167,7 +1167,7 @@ namespace DORROTRA.ILISP
             object f = null;
             L.GetArg(ref args, ref f, true);
             L.CheckArgSentinel(args);
-            if (L.OpenFiles.ContainsKey(f))
+            if (f != null && L.OpenFiles.ContainsKey(f))
                 L.OpenFiles.Remove(f);
             StreamWriter sw = f as StreamWriter;
             if (sw != null)
@@ -2552,6 +2552,9 @@ namespace DORROTRA.ILISP
                 Errors.BadArgumentType(L, "LispFunction", fun);
 
             List<object> a = LispEngine.ListToArray(l1);
+            // List.Sort wraps an error raised by the comparator; the error itself is passed on.
+            try
+            {
             a.Sort(delegate(object aa, object b)
             {
                 object res = L.CallLispFunction(f, new Cons(aa, new Cons(b)), false);
@@ -2573,6 +2576,11 @@ namespace DORROTRA.ILISP
                     return 0;
             }
             );
+            }
+            catch (InvalidOperationException e) when (e.InnerException != null)
+            {
+                throw e.InnerException;
+            }
             return LispEngine.ArrayToList(a);
         }
 

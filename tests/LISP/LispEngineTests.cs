@@ -132,6 +132,41 @@ namespace Tests.LISP
             }
         }
 
+        /// <summary>
+        /// An error inside the *error* hook is thrown as it is, the hook having run once (it was
+        /// handed to the hook again, and so on, until the stack overflowed).
+        /// </summary>
+        [Fact]
+        public void AnErrorInsideTheErrorHookIsNotHandedToTheHookAgain()
+        {
+            using (var L = new LispEngine())
+            {
+                L.DoString("(setq n 0) (defun *error* (m) (setq n (+ n 1)) (car m))", "t");
+                Assert.Contains("LIST expected, got STR", Assert.Throws<LispException>(() => L.DoString("(car 2)", "t")).Message);
+                Assert.Equal(1, L["n"]);
+            }
+        }
+
+        /// <summary>
+        /// Closing nil (a file that failed to open) is a LISP error, FILE expected (it was a .NET
+        /// ArgumentNullException, which passed the *error* hook by).
+        /// </summary>
+        [Fact]
+        public void CloseOfNilIsALispError()
+        {
+            Assert.Contains("FILE expected", Assert.Throws<LispException>(() => Run("(close nil)")).Message);
+        }
+
+        /// <summary>
+        /// An error in sort's comparator is that LISP error (List.Sort's InvalidOperationException
+        /// "Failed to compare two elements" came out in its place).
+        /// </summary>
+        [Fact]
+        public void AnErrorInSortsComparatorIsThatLispError()
+        {
+            Assert.Contains("expects number", Assert.Throws<LispException>(() => Run("(sort '(2 1) (lambda (a b) \"x\"))")).Message);
+        }
+
         [Fact]
         public void CallFromCSharpReachesLispAndBuiltinFunctions()
         {
