@@ -261,8 +261,11 @@ struct Layout {
         double g = gap - eps;
         for (const Box& p : placed)
             if (r.x0 < p.x1 + g && p.x0 < r.x1 + g && r.y0 < p.y1 + g && p.y0 < r.y1 + g) return false;
+        // Half the interpart gap is kept from the defects (the caller grows the parts already on
+        // the sheet by the other half).
+        Box near = in; near.x0 -= gap / 2; near.y0 -= gap / 2; near.x1 += gap / 2; near.y1 += gap / 2;
         for (const Poly& d : defects)
-            if (PolyMeetsBox(d, in)) return false;
+            if (PolyMeetsBox(d, near)) return false;
         return true;
     }
 
@@ -274,7 +277,7 @@ struct Layout {
         for (const Box& p : placed) { xs.push_back(p.x1 + gap); ys.push_back(p.y1 + gap); }
         for (const Poly& d : defects) {
             Box b; for (const Pt& q : d) b.add(q.x, q.y);
-            xs.push_back(b.x1); ys.push_back(b.y1);
+            xs.push_back(b.x1 + gap / 2); ys.push_back(b.y1 + gap / 2);
         }
         for (const Pt& q : outline) { xs.push_back(q.x); ys.push_back(q.y); }
         for (std::vector<double>* v : { &xs, &ys }) {

@@ -242,5 +242,23 @@ namespace Tests.Host
             Assert.Equal(6, placed.Count(b => new Extents2d(0, 0, 100, 50).Contains(b)));
             Assert.Equal(4, placed.Count(b => new Extents2d(200, 0, 300, 50).Contains(b)));
         }
+
+        // CNS nest with the dialog's part distance of 4 and a part already on the sheet (picked
+        // as an obstacle, grown by half the distance for the engine): the new parts keep the
+        // whole distance from it, as from each other (they came 2 from it).
+        [Fact]
+        public void CnsNestKeepsThePartDistanceFromThePartOnTheSheet()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 3, "P");
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
+            LinkListNode<Entity> onsheet = CamAPI.CreatePart(new Extents2d(0, 0, 30, 50).ToPoly(), 1, "Q");
+            var before = drw.ModelSpace.Data.Entities.ToList();
+            CnsNest(4, part, sheet, onsheet);
+
+            List<Extents2d> placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => !before.Contains(e)).Select(e => e.Extents).ToList();
+            Assert.Equal(3, placed.Count);
+            Assert.All(placed, b => Assert.True(b.Left >= 34 - 1e-6, $"({b.Left}, {b.Bottom}, {b.Right}, {b.Top})"));
+        }
     }
 }
