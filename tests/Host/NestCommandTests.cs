@@ -668,5 +668,33 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 50));
             Assert.All(placed, b => Assert.False(b.Left < 60 - 1e-6 && b.Right > 40 + 1e-6 && b.Bottom < 35 - 1e-6 && b.Top > 15 + 1e-6));
         }
+
+        // Auto nest R11's dialog on a 100 x 50 sheet with a collar of 10 (distance 0): the parts
+        // lie inside the sheet less its collar (the dialog nested on the whole sheet, into the
+        // collar).
+        [Fact]
+        public void AutoNestR11KeepsThePartsOffTheSheetsCollar()
+        {
+            Drawing drw = NewCamDrawing();
+            var part = CamAPI.CreatePart(Rect(-500, -500, 20, 10), 30, "P");
+            var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 10, "S").Data as EntitySheet;
+            Run(new Behind(() =>
+            {
+                using (NestR11Form dialog = new NestR11Form())
+                {
+                    dialog.AddSheet(sheet);
+                    dialog.AddPart(CamAPI.CountPartsOnSheets(), part);
+                    new InputNonModalDialog(dialog).Activate();
+                }
+            }), Dialog<NestR11Form>(f =>
+            {
+                ((TextBox)Field(f, "distance")).Text = "0";
+                f.Controls.OfType<Button>().First(b => b.Left == 10).PerformClick();
+                f.Close();
+            }));
+            List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data }).Select(e => e.Extents).ToList();
+            Assert.NotEmpty(placed);
+            AssertOnSheetWithoutOverlap(placed, new Extents2d(10, 10, 90, 40));
+        }
     }
 }

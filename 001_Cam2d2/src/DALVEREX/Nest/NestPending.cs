@@ -345,7 +345,12 @@ namespace DALVEREX.Nest
                 nest.Add(new NFPSGroup(np), p.qty);
             }
             for (int i = 0; i < sheets.Count; i++)
-                nest.AddSheet(sheets[i].Name ?? "", new Region2d(sheets[i].Geometry), new Region2d(sheets[i].Geometry), obstacles);
+            {
+                // the sheet less its collar, so the parts grown by half the distance keep it
+                double off = sheets[i].CollarWidth - partdist * 0.5;
+                Region2d usable = off > 0 ? new Region2d(sheets[i].Geometry).Offset(-off) : new Region2d(sheets[i].Geometry);
+                nest.AddSheet(sheets[i].Name ?? "", usable, new Region2d(sheets[i].Geometry), obstacles);
+            }
             nest.Sort();
             nest.MutateSortArea();
             NFPSTotalResult res = nest.Nest();
