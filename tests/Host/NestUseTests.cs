@@ -260,5 +260,36 @@ namespace Tests.Host
             Assert.Equal(3, placed.Count);
             Assert.All(placed, b => Assert.True(b.Left >= 34 - 1e-6, $"({b.Left}, {b.Bottom}, {b.Right}, {b.Top})"));
         }
+
+        // CNS renest (what CommandMelbelia2 hands the nest window, renest set: the three copies of
+        // P lying on the sheet, P wanted 3 times): the nest puts three copies back (each copy was
+        // taken at P's whole quantity: nine were asked for, six put on the sheet).
+        [Fact]
+        public void CnsRenestNestsTheCopiesOnTheSheetOnceEach()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(0, 0, 30, 20).ToPoly(), 3, "P");
+            var copies = new List<LinkListNode<Entity>> { part };
+            for (int k = 1; k < 3; k++)
+            {
+                Entity copy = part.Data.Copy();
+                copy.Transform(Matrix2d.CreateTranslation(35 * k, 0));
+                copies.Add(drw.AddEntity(copy));
+            }
+            var before = drw.ModelSpace.Data.Entities.ToList();
+            Type form1 = typeof(NestCNSMelbelia.LISPMelbelia).Assembly.GetType("NestCNSMelbelia.Form1"), result = form1.Assembly.GetType("NestCNSMelbelia.ResultForm");
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+            object frm = System.Activator.CreateInstance(form1, copies, new List<LinkListNode<Entity>> { sheet }, new List<LinkListNode<Entity>>(), true, false, false);
+            var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);
+            settings.PartDistanceByMaterial = false;
+            settings.PartDistance = 0;
+            form1.GetMethod("Respond", any).Invoke(frm, new object[] { LTF.PerformNest });
+            object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm), form1.GetField("dictsheets").GetValue(frm), settings, false);
+            result.GetMethod("Compute", any).Invoke(res, null);
+            result.GetMethod("Accept", any).Invoke(res, null);
+
+            Assert.Equal(3, drw.ModelSpace.Data.Entities.OfType<EntityPart>().Count(e => !before.Contains(e)));
+        }
     }
 }

@@ -181,8 +181,9 @@ namespace NestCNSMelbelia
             Controls.Add(close);
 
             order = CNS.NewLaunchingOrder();
+            // A renest's parts are the copies on its sheet: each is one part to nest again.
             foreach (LinkListNode<Entity> n in parts)
-                AddPart(n, false);
+                AddPart(n, false, renest);
             List<Pair<Region2d, bool>> os = new List<Pair<Region2d, bool>>();
             foreach (LinkListNode<Entity> ob in obstacles)
             {
@@ -256,7 +257,7 @@ namespace NestCNSMelbelia
         /// <summary>
         /// Adds a part once; a part already listed is skipped. update refreshes the list.
         /// </summary>
-        public void AddPart(LinkListNode<Entity> n, bool update)
+        public void AddPart(LinkListNode<Entity> n, bool update, bool one = false)
         {
             foreach (PartProperties p in Parts)
                 if (p.partnode == n) return;
@@ -266,7 +267,7 @@ namespace NestCNSMelbelia
             System.Drawing.Color pcolor = ColorUtil.DORROTRAIntToColor(117);
             if (pdef.PartColor.HasValue && CoreAPI.SystemVariables.ColoredParts)
                 pcolor = pdef.PartColor.Value;
-            Parts.Add(new PartProperties(n, pdef.Quantity, pcolor));
+            Parts.Add(new PartProperties(n, one ? 1 : pdef.Quantity, pcolor));
             if (update) SortPartList();
         }
 
