@@ -291,5 +291,25 @@ namespace Tests.Host
 
             Assert.Equal(3, drw.ModelSpace.Data.Entities.OfType<EntityPart>().Count(e => !before.Contains(e)));
         }
+
+        // CNS nest of a part wanted 5 times, two of them already on another sheet: the nest puts
+        // the three left on the sheet (it took the whole quantity: five).
+        [Fact]
+        public void CnsNestNestsOnlyWhatIsNotOnASheetYet()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 5, "P");
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
+            CamAPI.CreateSheet(new Extents2d(200, 0, 300, 50).ToPoly(), 0, "S");
+            for (int k = 0; k < 2; k++)
+            {
+                Entity copy = part.Data.Copy();
+                copy.Transform(Matrix2d.CreateTranslation(700 + 35 * k, 500));
+                drw.AddEntity(copy);
+            }
+            CnsNest(0, part, sheet);
+
+            Assert.Equal(3, drw.ModelSpace.Data.Entities.OfType<EntityPart>().Count(e => new Extents2d(0, 0, 100, 50).Contains(e.Extents)));
+        }
     }
 }

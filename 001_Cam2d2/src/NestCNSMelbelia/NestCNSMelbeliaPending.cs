@@ -267,7 +267,10 @@ namespace NestCNSMelbelia
             System.Drawing.Color pcolor = ColorUtil.DORROTRAIntToColor(117);
             if (pdef.PartColor.HasValue && CoreAPI.SystemVariables.ColoredParts)
                 pcolor = pdef.PartColor.Value;
-            Parts.Add(new PartProperties(n, one ? 1 : pdef.Quantity, pcolor));
+            // Of the ordered quantity only what is not on a sheet yet is nested.
+            int onsheets;
+            Cam2d2.CamAPI.CountPartsOnSheets().TryGetValue(pdef.guid, out onsheets);
+            Parts.Add(one ? new PartProperties(n, 1, pcolor) : new PartProperties(n, pcolor, onsheets));
             if (update) SortPartList();
         }
 
