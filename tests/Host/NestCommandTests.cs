@@ -696,5 +696,33 @@ namespace Tests.Host
             Assert.NotEmpty(placed);
             AssertOnSheetWithoutOverlap(placed, new Extents2d(10, 10, 90, 40));
         }
+            // Auto nest R11's dialog at a distance of 4 with a part on the sheet picked as an obstacle:
+        // the new parts keep the whole distance from it, as from each other (they came 2 from it).
+        [Fact]
+        public void AutoNestR11KeepsThePartDistanceFromTheObstacle()
+        {
+            Drawing drw = NewCamDrawing();
+            var part = CamAPI.CreatePart(Rect(-500, -500, 20, 10), 30, "P");
+            var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S").Data as EntitySheet;
+            var onsheet = CamAPI.CreatePart(Rect(0, 0, 30, 50), 1, "Q");
+            Run(new Behind(() =>
+            {
+                using (NestR11Form dialog = new NestR11Form())
+                {
+                    dialog.AddSheet(sheet);
+                    dialog.AddObstacle(onsheet);
+                    dialog.AddPart(CamAPI.CountPartsOnSheets(), part);
+                    new InputNonModalDialog(dialog).Activate();
+                }
+            }), Dialog<NestR11Form>(f =>
+            {
+                ((TextBox)Field(f, "distance")).Text = "4";
+                f.Controls.OfType<Button>().First(b => b.Left == 10).PerformClick();
+                f.Close();
+            }));
+            List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data, onsheet.Data }).Select(e => e.Extents).ToList();
+            Assert.NotEmpty(placed);
+            Assert.All(placed, b => Assert.True(b.Left >= 34 - 1e-6, $"({b.Left}, {b.Bottom}, {b.Right}, {b.Top})"));
+        }
     }
 }

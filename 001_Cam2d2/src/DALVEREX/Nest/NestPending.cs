@@ -344,12 +344,14 @@ namespace DALVEREX.Nest
                 NFPSPart np = new NFPSPart(reg, p.node, Math.Abs(reg.Area), rots, nest.SheetTransform, false, 0);
                 nest.Add(new NFPSGroup(np), p.qty);
             }
+            // the obstacles grown by the other half keep the whole distance to the parts
+            List<Region2d> grown = obstacles.ConvertAll(o => partdist > 0 ? o.Offset(partdist * 0.5) : o);
             for (int i = 0; i < sheets.Count; i++)
             {
                 // the sheet less its collar, so the parts grown by half the distance keep it
                 double off = sheets[i].CollarWidth - partdist * 0.5;
                 Region2d usable = off > 0 ? new Region2d(sheets[i].Geometry).Offset(-off) : new Region2d(sheets[i].Geometry);
-                nest.AddSheet(sheets[i].Name ?? "", usable, new Region2d(sheets[i].Geometry), obstacles);
+                nest.AddSheet(sheets[i].Name ?? "", usable, new Region2d(sheets[i].Geometry), grown);
             }
             nest.Sort();
             nest.MutateSortArea();
