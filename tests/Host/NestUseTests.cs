@@ -242,5 +242,74 @@ namespace Tests.Host
             Assert.Equal(6, placed.Count(b => new Extents2d(0, 0, 100, 50).Contains(b)));
             Assert.Equal(4, placed.Count(b => new Extents2d(200, 0, 300, 50).Contains(b)));
         }
+
+        // CNS nest with the dialog's part distance of 4 and a part already on the sheet (picked
+        // as an obstacle, grown by half the distance for the engine): the new parts keep the
+        // whole distance from it, as from each other (they came 2 from it).
+        [Fact]
+        public void CnsNestKeepsThePartDistanceFromThePartOnTheSheet()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 3, "P");
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
+            LinkListNode<Entity> onsheet = CamAPI.CreatePart(new Extents2d(0, 0, 30, 50).ToPoly(), 1, "Q");
+            var before = drw.ModelSpace.Data.Entities.ToList();
+            CnsNest(4, part, sheet, onsheet);
+
+            List<Extents2d> placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => !before.Contains(e)).Select(e => e.Extents).ToList();
+            Assert.Equal(3, placed.Count);
+            Assert.All(placed, b => Assert.True(b.Left >= 34 - 1e-6, $"({b.Left}, {b.Bottom}, {b.Right}, {b.Top})"));
+        }
+
+        // CNS renest (what CommandMelbelia2 hands the nest window, renest set: the three copies of
+        // P lying on the sheet, P wanted 3 times): the nest puts three copies back (each copy was
+        // taken at P's whole quantity: nine were asked for, six put on the sheet).
+        [Fact]
+        public void CnsRenestNestsTheCopiesOnTheSheetOnceEach()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(0, 0, 30, 20).ToPoly(), 3, "P");
+            var copies = new List<LinkListNode<Entity>> { part };
+            for (int k = 1; k < 3; k++)
+            {
+                Entity copy = part.Data.Copy();
+                copy.Transform(Matrix2d.CreateTranslation(35 * k, 0));
+                copies.Add(drw.AddEntity(copy));
+            }
+            var before = drw.ModelSpace.Data.Entities.ToList();
+            Type form1 = typeof(NestCNSMelbelia.LISPMelbelia).Assembly.GetType("NestCNSMelbelia.Form1"), result = form1.Assembly.GetType("NestCNSMelbelia.ResultForm");
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+            object frm = System.Activator.CreateInstance(form1, copies, new List<LinkListNode<Entity>> { sheet }, new List<LinkListNode<Entity>>(), true, false, false);
+            var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);
+            settings.PartDistanceByMaterial = false;
+            settings.PartDistance = 0;
+            form1.GetMethod("Respond", any).Invoke(frm, new object[] { LTF.PerformNest });
+            object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm), form1.GetField("dictsheets").GetValue(frm), settings, false);
+            result.GetMethod("Compute", any).Invoke(res, null);
+            result.GetMethod("Accept", any).Invoke(res, null);
+
+            Assert.Equal(3, drw.ModelSpace.Data.Entities.OfType<EntityPart>().Count(e => !before.Contains(e)));
+        }
+
+        // CNS nest of a part wanted 5 times, two of them already on another sheet: the nest puts
+        // the three left on the sheet (it took the whole quantity: five).
+        [Fact]
+        public void CnsNestNestsOnlyWhatIsNotOnASheetYet()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 5, "P");
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
+            CamAPI.CreateSheet(new Extents2d(200, 0, 300, 50).ToPoly(), 0, "S");
+            for (int k = 0; k < 2; k++)
+            {
+                Entity copy = part.Data.Copy();
+                copy.Transform(Matrix2d.CreateTranslation(700 + 35 * k, 500));
+                drw.AddEntity(copy);
+            }
+            CnsNest(0, part, sheet);
+
+            Assert.Equal(3, drw.ModelSpace.Data.Entities.OfType<EntityPart>().Count(e => new Extents2d(0, 0, 100, 50).Contains(e.Extents)));
+        }
     }
 }
