@@ -464,6 +464,22 @@ namespace Tests.Host
             Assert.All(cut, g => Assert.Equal(3.5, Math.Sqrt(g.Start.y * g.Start.y + (g.Start.z - 50) * (g.Start.z - 50)), 2));
         }
 
+        /// <summary>
+        /// A cutoff that takes off the tube's start (not AtEnd) is chamfered in the kept part: a
+        /// 2 deep 45 degree chamfer at 100 starts at 102 and its tool line meets the cut at 100 at
+        /// depth 2 (it started at 98, in the cut-off piece, its line never meeting the cut).
+        /// </summary>
+        [Fact]
+        public void TubeCutoffAtTheStartIsChamferedInTheKeptPartWhereItsToolLineMeetsTheCut()
+        {
+            NewCamDrawing();
+            var tube = new Cam2d2.Tube.EntityTube(Circle(0, 0, 10), 200, Point2d.Origo);
+            var cut = new Cam2d2.Tube.TubeFeatureCutoff(100, 0, 0, false, 0, 0, 0, 2, Math.PI / 4);
+            cut.GetChamferGeometry(tube, new Cam2d2.Tube.Tube3d(tube, true), out List<Line3d> dirs, out List<Cam2d2.Tube.FeatureGeometry> chamfer);
+            Assert.All(chamfer, g => Assert.Equal(102, g.Start.z, 6));
+            Assert.Equal(100, chamfer[0].Start.z - dirs[0].Direction.z, 6);
+        }
+
         [Fact]
         public void LispMaterialBoolVariableIsSetByAnyNonNilValueAndReadAsT()
         {

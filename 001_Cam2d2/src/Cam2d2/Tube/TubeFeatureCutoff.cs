@@ -388,8 +388,8 @@ namespace Cam2d2.Tube
 					// ChamferAngle, which scales how far that point shifts in Z.
 					double sangle = toLine4line1.Angle(vec1) / ChamferAngle;
 					double eangle = toLine4line2.Angle(vec2) / ChamferAngle;
-					newfg.Start.z += totalIncrement * - mulz * sangle;
-					newfg.End.z += totalIncrement * - mulz * (eangle);
+					newfg.Start.z -= totalIncrement * sangle;
+					newfg.End.z -= totalIncrement * (eangle);
 					resl.Add(newfg);
 					resv.Add(new Line3d(newfg.Start, newfg.Start + toLine4line1));
 					last = newfg;
