@@ -106,10 +106,12 @@ namespace Tests.Host
         [Fact]
         public void MicrojointsRemoveJoinsTheCutsAtThePickedJointAgain()
         {
-            // The dialog's Remove: the joint's line picked, then Enter; the lines shown go again.
+            // The dialog's Remove: the joint's line picked, then Enter; the lines shown go again. The line
+            // runs between the leads' ends, (48, -4) to (50, -4): a pick at the edge (50, 0) reached it only
+            // while the view was small enough for the pick box (6 pixels each way) to reach 4 below.
             Drawing drw = NewCamDrawing();
             object cmd = MicrojointAt50(drw);
-            Run(new Behind(() => Call(cmd, "Remove")), Pick(50, 0), Key(Keys.Enter));
+            Run(new Behind(() => Call(cmd, "Remove")), Pick(49, -4), Key(Keys.Enter));
             PrepCut cut = All<EntityPart>(drw).Single().Part.Operations.OfType<PrepCut>().Single();
             Poly2d i, o;
             Assert.Equal(300, cut.Cutting(out i, out o).ToPoly().Length, 6);
