@@ -182,7 +182,9 @@ namespace Tests.Host
             var bmp = new System.Drawing.Bitmap(10, 10);
             EntityImage image = new EntityImage(bmp, 0, 0, 0, 1, 1);
             CoreAPI.AddEntity(drw, image);
-            Run(Command("CommandEtch"), new[] { Pick(5, 5) }.Concat(Number("50")).Concat(Number("200")).Concat(Number("48")).ToArray());
+            // Picked on its frame (a picture is hit by its outline): a pick at its middle (5, 5) reached the
+            // frame only while the view was small enough for the pick box to take in the whole image.
+            Run(Command("CommandEtch"), new[] { Pick(5, 0) }.Concat(Number("50")).Concat(Number("200")).Concat(Number("48")).ToArray());
             EntityPart part = All<EntityPart>(drw).Single();
             Assert.True(part.Part.Part.VoidPart);
             Assert.Equal(1, part.Part.OperationsCount);
