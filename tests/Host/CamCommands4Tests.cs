@@ -1103,7 +1103,8 @@ namespace Tests.Host
                 for (int y = 0; y < 11; y++)
                     map.Set(x, y, y);
             CoreAPI.AddEntity(drw, new EntityHeightfield { hf = map });
-            Run(Command("Etsning"), Number("50").Concat(Number("200")).Concat(Number("48")).Concat(new[] { Pick(5, 5), Pick(0, 0), Pick(10, 10) }).ToArray());
+            // The field picked on its frame (5, 0): drawn as a picture, it is hit by its outline.
+            Run(Command("Etsning"), Number("50").Concat(Number("200")).Concat(Number("48")).Concat(new[] { Pick(5, 0), Pick(0, 0), Pick(10, 10) }).ToArray());
             PartPoint start = All<EntityPart>(drw).Single().Part.Part.Geometry[0].First();
             Assert.Equal("0,0 50-200", start.X + "," + start.Y + " " + start.Feed + "-" + start.Feed2);
         }

@@ -115,11 +115,13 @@ namespace Tests.Host
         {
             Drawing drw = NewCamDrawing();
             var before = new List<Entity>();
+            // The circles inside the drawing's limits, which a new drawing's view always shows (at -250 they
+            // fell off the view once the bottom row was laid out, and their picks found nothing).
             for (int i = 0; i < 5; i++)
-                before.Add(CadAPI.AddCircle(new Circle2d(-250 + 20 * i, 0, 8), 1).Data);
+                before.Add(CadAPI.AddCircle(new Circle2d(120 + 20 * i, 150, 8), 1).Data);
             before.Add(CadAPI.AddPoly(Rect(0, 0, 100, 60), 1).Data);
             RunSearch((IUserCommand)Command("DALVEREX.Nest.CommandCircleMultiNest"),
-                P(-242, 0), P(-222, 0), P(-202, 0), P(-182, 0), P(-162, 0), K(Keys.Enter), P(50, 0),
+                P(128, 150), P(148, 150), P(168, 150), P(188, 150), P(208, 150), K(Keys.Enter), P(50, 0),
                 EscapeWhen(() => Added<EntityCircle>(drw, before).Count > 0));
             List<Circle2d> placed = Added<EntityCircle>(drw, before).Select(c => c.Circle).ToList();
             Assert.Equal(5, placed.Count);
