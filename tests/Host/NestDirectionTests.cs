@@ -35,13 +35,15 @@ namespace Tests.Host
         public void BeamFillsThePickedSheetWithTheLShapedOutline()
         {
             Drawing drw = NewCamDrawing();
-            CadAPI.AddPoly(Outline(-200, 0, -180, 0, -180, 10, -190, 10, -190, 20, -200, 20), 1);
+            // Inside the drawing's limits, which a new drawing's view always shows (at x -200 it lay on the
+            // 1024 x 549 view's left edge and the pick found nothing).
+            CadAPI.AddPoly(Outline(150, 100, 170, 100, 170, 110, 160, 110, 160, 120, 150, 120), 1);
             Func<List<EntityHatch>> placed = () => drw.ModelSpace.Data.Entities.OfType<EntityHatch>().ToList();
             var sw = Stopwatch.StartNew();
             try
             {
                 // Escape at the latest after a minute, so a search that never fills the sheet fails.
-                Run(Registered("Cam2d2.CommandBeam"), Pick(-200, 5), Key(Keys.Enter), Pick(0, 0), Pick(60, 60), () =>
+                Run(Registered("Cam2d2.CommandBeam"), Pick(150, 105), Key(Keys.Enter), Pick(0, 0), Pick(60, 60), () =>
                 {
                     if (placed().Count < 12 && sw.ElapsedMilliseconds < 60000) return false;
                     Xdo("keydown Escape");
