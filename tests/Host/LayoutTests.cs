@@ -57,6 +57,32 @@ namespace Tests.Host
                 }
             }
         }
+
+        [Fact]
+        public void TheMainWindowsBottomRowShowsTheConsoleLineTheCommandBarAndTheButtonsApart()
+        {
+            NewDrawing();
+            Form main = Program.MainForm;
+            // Laid out as the shown window lays it out (the tests' window is never shown).
+            foreach (Control row in new[] { Get<Control>(main, "panel1"), Get<Control>(main, "panel5") })
+                foreach (Control c in new[] { row }.Concat(AllControls(row))) c.PerformLayout();
+            Func<Control, System.Drawing.Rectangle> inForm = c =>
+            {
+                var r = c.Bounds;
+                for (Control p = c.Parent; p != main; p = p.Parent) r.Offset(p.Location);
+                return r;
+            };
+            var parts = new[] { "ConsoleLabel", "toolStrip1", "SnapButton", "OrthoButton", "ColorButton", "UnitsButton", "PopupButton", "HelpButton" }
+                .Select(n => inForm(Get<Control>(main, n))).ToList();
+            int viewBottom = inForm(Program.MainForm.MainPanel).Bottom;
+            for (int i = 0; i < parts.Count; i++)
+            {
+                // Below the view, inside the window, each in a place of its own (before, all stood at the row's corner).
+                Assert.True(parts[i].Width > 20 && parts[i].Height > 10 && parts[i].Top >= viewBottom && parts[i].Bottom <= main.ClientSize.Height, parts[i].ToString());
+                Assert.False(parts.Where((o, j) => j != i && o.IntersectsWith(parts[i])).Any(), parts[i].ToString());
+            }
+            Assert.True(Get<TextBox>(main, "textBox1").Height > 40); // the history shows a few lines
+        }
     }
 }
 
