@@ -271,6 +271,15 @@ namespace Tests.Host
             Assert.Equal(new[] { 0.0, 127.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => Math.Round(n.x, 9)));
         }
 
+        [Fact]
+        public void AnIgesLineThatIsOnlyLogicallyDependentIsRead()
+        {
+            // Subordinate switch 02: the line belongs to a group, no parent draws it.
+            var ents = Open(Write(".iges", Iges((110, "110,0.,0.,0.,10.,0.,0.;", 0, 0, "00020000"))));
+
+            Assert.Equal(new[] { 0.0, 10.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => n.x));
+        }
+
         /// <summary>The dialect the NC reader detects for the lines.</summary>
         static INCParser NcParser(string[] lines)
         {

@@ -130,7 +130,8 @@ namespace DALVEREX.DORROTRA.DataExchange
 
 		/// <summary>
 		/// Adds every independent geometry or annotation entity seen in the given view or in all
-		/// views (view 0); dependent entities are skipped, as their parents draw them.
+		/// views (view 0), and those only logically dependent (members of a group); physically
+		/// dependent entities are skipped, as their parents draw them.
 		/// </summary>
 		void TraverseEntities(int viewid, DALVEREXReader.IGESDB igdrw, Drawing target, Genamo.LinkListNode<BlockDefinition> rootblock, Genamo.Extents2d viewextents, Genamo.Matrix3d rootmatrix)
 		{
@@ -142,7 +143,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 
 				if (e.View == viewid || e.View == 0)
 				{
-					if (e.Dependency == DALVEREXReader.Dependency.Independent)
+					if (e.Dependency == DALVEREXReader.Dependency.Independent || e.Dependency == DALVEREXReader.Dependency.LogicallyDependent)
 					{
 						if (e.Usage == DALVEREXReader.Usage.Geometry || e.Usage == DALVEREXReader.Usage.Annotation)
 						{
