@@ -128,6 +128,18 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SvgStrokedLineAfterZIsItsOwnPolylineFromTheSubpathStart()
+        {
+            CommandNew.Apply();
+            Drawing drw = CoreAPI.CurrentDrawing;
+            new SvgCadRenderTarget(drw).StrokePath(SvgPathGeometry.FromSVGString("M0 0 L10 0 L10 10 Z L20 20"), SvgColor.Black);
+            List<Entity> ents = Entities(drw);
+            Assert.Equal(2, ents.Count);
+            Assert.Equal(3, ((EntityPoly)ents[0]).Poly.NodeCount);
+            Assert.Equal(new[] { 0.0, 0.0, 20.0, 20.0 }, ((EntityPoly)ents[1]).Poly.Points.SelectMany(n => new[] { n.x, n.y }));
+        }
+
+        [Fact]
         public void SvgSmoothCurvesMirrorOnlyTheControlPointOfTheCurveJustBefore()
         {
             // After a line, S and T take the current point (20,0) as their first control point.

@@ -317,6 +317,13 @@ namespace DALVEREX.DORROTRA.DataExchange
 						break;
 					case SvgPathCommand.Close:
 						current.Closed = true;
+						// A command after Z starts a new subpath at the start of this one.
+						if (current.NodeCount > 1)
+						{
+							cpt = current.Start;
+							res.Add(current);
+							current = new Poly2d();
+						}
 						break;
 				}
 			}
