@@ -671,9 +671,11 @@ namespace PSN
 				{
 					Arc2d a = cn.Arc(i);
 					// Each polygon starts a new subpath at its first edge; later edges add only
-					// their end point.
+					// their end point, and a closed polygon's closing edge is a closepath, as in
+					// the Type 1 outlines.
 					if (i == 0) ps.GraphicState.MoveTo(basept.x + a.Start.x, basept.y + a.Start.y);
-					ps.GraphicState.LineTo(basept.x + a.End.X, basept.y + a.End.Y);
+					if (cn.Closed && i == arccount - 1) ps.GraphicState.ClosePath(false);
+					else ps.GraphicState.LineTo(basept.x + a.End.X, basept.y + a.End.Y);
 				}
 			}
 		}

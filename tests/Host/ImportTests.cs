@@ -204,6 +204,15 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void EpsCharpathOfASystemFontGlyphStrokesAClosedOutline()
+        {
+            // Helvetica is drawn from a system font: the outline of the I is one closed contour.
+            Poly2d glyph = ((EntityPoly)Open(Write(".eps", "/Helvetica findfont 100 scalefont setfont 0 0 moveto (I) false charpath stroke\n")).Single()).Poly;
+            Assert.True(glyph.Closed);
+            Assert.NotEqual(new[] { glyph[0].x, glyph[0].y }, new[] { glyph[glyph.NodeCount - 1].x, glyph[glyph.NodeCount - 1].y });
+        }
+
+        [Fact]
         public void EpsImportPutsTheLowerLeftCornerAtTheInsertPointAndKeepsArcnClockwise()
         {
             // a quarter circle clockwise about (144,72) pt from (144,144) to (216,72): its lower left corner is (144,72) pt
