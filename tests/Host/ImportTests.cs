@@ -204,6 +204,15 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void EpsCharpathOfASystemFontGlyphStrokesAClosedOutline()
+        {
+            // Helvetica is drawn from a system font: the outline of the I is one closed contour.
+            Poly2d glyph = ((EntityPoly)Open(Write(".eps", "/Helvetica findfont 100 scalefont setfont 0 0 moveto (I) false charpath stroke\n")).Single()).Poly;
+            Assert.True(glyph.Closed);
+            Assert.NotEqual(new[] { glyph[0].x, glyph[0].y }, new[] { glyph[glyph.NodeCount - 1].x, glyph[glyph.NodeCount - 1].y });
+        }
+
+        [Fact]
         public void EpsImportPutsTheLowerLeftCornerAtTheInsertPointAndKeepsArcnClockwise()
         {
             // a quarter circle clockwise about (144,72) pt from (144,144) to (216,72): its lower left corner is (144,72) pt
@@ -269,6 +278,15 @@ namespace Tests.Host
             var ents = Open(Write(".iges", Iges((110, "110,0.,0.,0.,10.,0.,0.;", 0, 0, "00000000")).Replace(",,4HTEST;        ", ",,,,,,,,,,,,2.,1;")));
 
             Assert.Equal(new[] { 0.0, 127.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => Math.Round(n.x, 9)));
+        }
+
+        [Fact]
+        public void AnIgesLineThatIsOnlyLogicallyDependentIsRead()
+        {
+            // Subordinate switch 02: the line belongs to a group, no parent draws it.
+            var ents = Open(Write(".iges", Iges((110, "110,0.,0.,0.,10.,0.,0.;", 0, 0, "00020000"))));
+
+            Assert.Equal(new[] { 0.0, 10.0 }, ((EntityPoly)ents.Single()).Poly.Points.Select(n => n.x));
         }
 
         /// <summary>The dialect the NC reader detects for the lines.</summary>
