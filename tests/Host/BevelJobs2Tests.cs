@@ -742,8 +742,9 @@ namespace Tests.Host
                 BevAPI.Viewport.Add(new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 5), new Point3D(10, 20, 5), new Point3D(0, 20, 0) },
                     new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) }), System.Drawing.Color.Gray);
                 BevAPI.Viewport.Add(new Line(1, 1, 10, 9, 19, 10), System.Drawing.Color.Red);
-                B.Run(frm, "DropCurve", B.Steps(B.SelectAll, Click(5, 10, 2.5), B.Key(Keys.Return), B.Key(Keys.Return),
-                    () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible) is Form box && (box.DialogResult = DialogResult.No) == DialogResult.No));
+                // The fixture's closer held: on its own timer it could close the question first (No unanswered).
+                ProgramFixture.CloserHeld(() => B.Run(frm, "DropCurve", B.Steps(B.SelectAll, Click(5, 10, 2.5), B.Key(Keys.Return), B.Key(Keys.Return),
+                    () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible) is Form box && (box.DialogResult = DialogResult.No) == DialogResult.No)));
                 var c = Assert.Single(B.All<CompositeCurve>());
                 Assert.Equal(0, c.StartPoint.DistanceTo(new Point3D(1, 1, 0.5)), 6);
                 Assert.Equal(0, c.EndPoint.DistanceTo(new Point3D(9, 19, 4.5)), 6);
