@@ -292,8 +292,9 @@ namespace devDept.Eyeshot.Translators
     /// <summary>Reads ASCII or binary STL into one mesh.</summary>
     public class ReadSTL : ReadFileAsync
     {
-        public ReadSTL(Stream stream, bool mergeVertices = true) : base(stream) { }
-        public ReadSTL(string fileName, bool mergeVertices = true) : base(fileName) { }
+        readonly bool merge;
+        public ReadSTL(Stream stream, bool mergeVertices = true) : base(stream) { merge = mergeVertices; }
+        public ReadSTL(string fileName, bool mergeVertices = true) : base(fileName) { merge = mergeVertices; }
 
         protected override void Read(Stream s)
         {
@@ -321,8 +322,16 @@ namespace devDept.Eyeshot.Translators
                         pts.Add(new Point3D(double.Parse(t[1], CultureInfo.InvariantCulture), double.Parse(t[2], CultureInfo.InvariantCulture), double.Parse(t[3], CultureInfo.InvariantCulture)));
                 }
             }
-            var tris = Enumerable.Range(0, pts.Count / 3).Select(i => new IndexTriangle(3 * i, 3 * i + 1, 3 * i + 2)).ToList();
-            Entities = pts.Count >= 3 ? new Entity[] { new Mesh(pts, tris) { MeshNature = Mesh.natureType.Smooth } } : new Entity[0];
+            // Merged, facets meeting at a corner share its vertex (and so their edges).
+            var verts = new List<Point3D>();
+            var at = new Dictionary<(double, double, double), int>();
+            int Index(Point3D p)
+            {
+                if (!merge || !at.TryGetValue((p.X, p.Y, p.Z), out int k)) { at[(p.X, p.Y, p.Z)] = k = verts.Count; verts.Add(p); }
+                return k;
+            }
+            var tris = Enumerable.Range(0, pts.Count / 3).Select(i => new IndexTriangle(Index(pts[3 * i]), Index(pts[3 * i + 1]), Index(pts[3 * i + 2]))).ToList();
+            Entities = pts.Count >= 3 ? new Entity[] { new Mesh(verts, tris) { MeshNature = Mesh.natureType.Smooth } } : new Entity[0];
         }
     }
 

@@ -842,5 +842,24 @@ namespace Tests.Host
                 Assert.Equal(0, c.Center.DistanceTo(new Point3D(80, 10, 0)), 6);
             }
         }
+
+        /// <summary>
+        /// An STL read in is one mesh whose facets share their corners, so the editor's mesh face
+        /// selection keeps a flat plane of two facets whole and a click on it deletes it all (the
+        /// facets came in apart: the plane split in two and one half was left).
+        /// </summary>
+        [Fact]
+        public void AClickDeletesAWholeStlPlane()
+        {
+            string stl = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bevel-plane.stl");
+            System.IO.File.WriteAllText(stl, "solid s\nfacet normal 0 0 1\nouter loop\nvertex 0 0 0\nvertex 10 0 0\nvertex 10 20 0\nendloop\nendfacet\n" +
+                "facet normal 0 0 1\nouter loop\nvertex 0 0 0\nvertex 10 20 0\nvertex 0 20 0\nendloop\nendfacet\nendsolid s\n");
+            using (var frm = B.OpenEditor())
+            {
+                B3D5XV2Form.OpenFile(stl, false, false);
+                B.Run(frm, "Delete", Click(8, 2, 0), B.Key(Keys.Return));
+                Assert.Empty(B.All<Mesh>());
+            }
+        }
     }
 }
