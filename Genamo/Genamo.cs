@@ -12229,7 +12229,7 @@ namespace DALVEREX.Genamo
         /// <summary>Closest point of the triangle (inside or on its edges).</summary>
         /// <summary>
         /// The part of the segment that lands on the triangle when moved along dir onto its
-        /// plane; null when no part lands on it (or dir runs parallel to the plane).
+        /// plane; null when no part, or only a point, lands on it (or dir runs parallel to the plane).
         /// </summary>
         public Line3d Project(Line3d l, Vector3d dir)
         {
@@ -12255,7 +12255,7 @@ namespace DALVEREX.Genamo
                 else if (fb > 0)
                     t1 = Math.Min(t1, fa / (fa - fb));
             }
-            if (t0 > t1)
+            if (t0 >= t1)
                 return null;
             Vector3d ab = b - a;
             return new Line3d(a + ab * t0, a + ab * t1);

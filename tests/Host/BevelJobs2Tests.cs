@@ -752,6 +752,21 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>A line that only touches the mesh's lower facet at its start (on the diagonal) drops as one curve, with no curve of no length beside it.</summary>
+        [Fact]
+        public void DropCurveMakesNoCurveWhereTheLineOnlyTouchesAFacet()
+        {
+            using (var frm = B.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 5), new Point3D(10, 20, 5), new Point3D(0, 20, 0) },
+                    new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) }), System.Drawing.Color.Gray);
+                BevAPI.Viewport.Add(new Line(1, 2, 10, 1, 18, 10), System.Drawing.Color.Red);
+                ProgramFixture.CloserHeld(() => B.Run(frm, "DropCurve", B.Steps(B.SelectAll, Click(5, 10, 2.5), B.Key(Keys.Return), B.Key(Keys.Return),
+                    () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible) is Form box && (box.DialogResult = DialogResult.No) == DialogResult.No)));
+                Assert.Equal(16, Assert.Single(B.All<CompositeCurve>()).Length(), 6);
+            }
+        }
+
         /// <summary>Measure draws the dimension of the two points picked, with its length as text.</summary>
         [Fact]
         public void MeasureDimensionsTheTwoPicks()
