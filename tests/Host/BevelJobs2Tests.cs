@@ -742,12 +742,28 @@ namespace Tests.Host
                 BevAPI.Viewport.Add(new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 5), new Point3D(10, 20, 5), new Point3D(0, 20, 0) },
                     new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) }), System.Drawing.Color.Gray);
                 BevAPI.Viewport.Add(new Line(1, 1, 10, 9, 19, 10), System.Drawing.Color.Red);
-                B.Run(frm, "DropCurve", B.Steps(B.SelectAll, Click(5, 10, 2.5), B.Key(Keys.Return), B.Key(Keys.Return),
-                    () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible) is Form box && (box.DialogResult = DialogResult.No) == DialogResult.No));
+                // The fixture's closer held: on its own timer it could close the question first (No unanswered).
+                ProgramFixture.CloserHeld(() => B.Run(frm, "DropCurve", B.Steps(B.SelectAll, Click(5, 10, 2.5), B.Key(Keys.Return), B.Key(Keys.Return),
+                    () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible) is Form box && (box.DialogResult = DialogResult.No) == DialogResult.No)));
                 var c = Assert.Single(B.All<CompositeCurve>());
                 Assert.Equal(0, c.StartPoint.DistanceTo(new Point3D(1, 1, 0.5)), 6);
                 Assert.Equal(0, c.EndPoint.DistanceTo(new Point3D(9, 19, 4.5)), 6);
                 Assert.Empty(B.All<Line>());
+            }
+        }
+
+        /// <summary>A line that only touches the mesh's lower facet at its start (on the diagonal) drops as one curve, with no curve of no length beside it.</summary>
+        [Fact]
+        public void DropCurveMakesNoCurveWhereTheLineOnlyTouchesAFacet()
+        {
+            using (var frm = B.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 5), new Point3D(10, 20, 5), new Point3D(0, 20, 0) },
+                    new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) }), System.Drawing.Color.Gray);
+                BevAPI.Viewport.Add(new Line(1, 2, 10, 1, 18, 10), System.Drawing.Color.Red);
+                ProgramFixture.CloserHeld(() => B.Run(frm, "DropCurve", B.Steps(B.SelectAll, Click(5, 10, 2.5), B.Key(Keys.Return), B.Key(Keys.Return),
+                    () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible) is Form box && (box.DialogResult = DialogResult.No) == DialogResult.No)));
+                Assert.Equal(16, Assert.Single(B.All<CompositeCurve>()).Length(), 6);
             }
         }
 
@@ -839,6 +855,25 @@ namespace Tests.Host
                 var c = Assert.Single(B.All<Circle>());
                 Assert.Equal(4, c.Radius, 6);
                 Assert.Equal(0, c.Center.DistanceTo(new Point3D(80, 10, 0)), 6);
+            }
+        }
+
+        /// <summary>
+        /// An STL read in is one mesh whose facets share their corners, so the editor's mesh face
+        /// selection keeps a flat plane of two facets whole and a click on it deletes it all (the
+        /// facets came in apart: the plane split in two and one half was left).
+        /// </summary>
+        [Fact]
+        public void AClickDeletesAWholeStlPlane()
+        {
+            string stl = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bevel-plane.stl");
+            System.IO.File.WriteAllText(stl, "solid s\nfacet normal 0 0 1\nouter loop\nvertex 0 0 0\nvertex 10 0 0\nvertex 10 20 0\nendloop\nendfacet\n" +
+                "facet normal 0 0 1\nouter loop\nvertex 0 0 0\nvertex 10 20 0\nvertex 0 20 0\nendloop\nendfacet\nendsolid s\n");
+            using (var frm = B.OpenEditor())
+            {
+                B3D5XV2Form.OpenFile(stl, false, false);
+                B.Run(frm, "Delete", Click(8, 2, 0), B.Key(Keys.Return));
+                Assert.Empty(B.All<Mesh>());
             }
         }
     }
