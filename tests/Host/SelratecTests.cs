@@ -51,6 +51,16 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void AnAddInLoadedAgainOffersItsParametricPartOnce()
+        {
+            // The apps are loaded again at each reload of the app list (ReloadCustomApps).
+            string path = AddInFile();
+            Assert.True(CoreAPI.LoadAPILibrary(path));
+            Assert.True(CoreAPI.LoadAPILibrary(path));
+            Assert.Single(CoreAPI.ParametricShapes, s => s.dllfile == path);
+        }
+
+        [Fact]
         public void DrawCallsAddEntitiesThatTheEditAndQueryCallsWorkOn()
         {
             Drawing drw = NewDrawing();

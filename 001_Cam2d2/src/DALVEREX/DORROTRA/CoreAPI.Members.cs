@@ -279,7 +279,8 @@ namespace DALVEREX.DORROTRA
         /// <summary>
         /// Loads an add-on library (.API): its classes' public static Init() run, and register
         /// their commands through SELRATEC.API.RegisterCommand (DllCallbacks). False when the file
-        /// cannot be loaded as a library.
+        /// cannot be loaded as a library. Loaded again (each reload of the app list), its
+        /// parametric parts replace those it registered before.
         /// </summary>
         public static bool LoadAPILibrary(string path)
         {
@@ -287,6 +288,7 @@ namespace DALVEREX.DORROTRA
             try
             {
                 asm = System.Reflection.Assembly.LoadFrom(path);
+                ParametricShapes.RemoveAll(s => s.dllfile == asm.Location);
                 foreach (Type t in asm.GetExportedTypes())
                 {
                     System.Reflection.MethodInfo init = t.GetMethod("Init", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, null, Type.EmptyTypes, null);
