@@ -9,12 +9,18 @@ cmake -S stubs/win32 -B stubs/win32/build -DCMAKE_BUILD_TYPE=Release >/dev/null 
 dotnet build CAM.slnx -nologo -v:q -clp:NoSummary || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 out=$(mktemp)
-MONO_DEBUG=no-gdb-backtrace xvfb-run -a timeout -k 30 2400 mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none -verbose 2>&1 | tee "$out"
+# Mono can die natively, in libgdiplus freeing a font's family twice on the finalizer thread (seen after and, at times, in
+# the middle of a run); it then stands still in its crash report, so it is ended there, and a run it ended early runs again.
+for try in 1 2; do
+  (MONO_DEBUG=no-gdb-backtrace xvfb-run -a timeout -k 30 2400 mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none -verbose 2>&1 | tee "$out") &
+  while kill -0 $! 2>/dev/null; do grep -q 'Native Crash Reporting' "$out" && { sleep 10; pkill -9 -f "^mono $runner"; }; sleep 5; done
+  grep -q 'Native Crash Reporting' "$out" && ! grep -q '^  Finished: ' "$out" || break
+  echo "Mono died before the end of the run: the tests run once more."
+done
 line=$(grep -E 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+' "$out" | tail -1)
 total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$line"); errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$line")
 failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$line"); skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$line")
-# Mono can die natively after the run, while the test domain's finalizers free fonts, before the summary (no gdb then, and the
-# timeout ends a hang): then count the tests it finished.
+# Where Mono died after the run, before the summary: the tests it finished.
 if [ -z "$line" ] && grep -q '^  Finished: ' "$out"; then
   total=$(grep -c '\[FINISHED\]' "$out"); failed=$(grep -c '\[FAIL\]' "$out"); errors=0; skipped=$(grep -c '\[SKIP\]' "$out"); line=counted
 fi
