@@ -354,6 +354,22 @@ namespace Tests.Host
             Assert.Equal(drw.Layers.First.Data.ColorIndex, drw.Layers.Last.Data.ColorIndex);
         }
 
+        /// <summary>
+        /// A selection that allows locked layers (as Export asks behind its licence check) picks an
+        /// entity of a locked layer; the lock filter was put on exactly when they were allowed.
+        /// </summary>
+        [Fact]
+        public void SelectionAllowingLockedLayersPicksALockedEntity()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Layer> layer = drw.AddLayer(new Layer("Locked", 1));
+            layer.Data.Locked = true;
+            AddLine(drw, 0, 0, 10, 0).Data.Layer = layer;
+            InputSelect sel = null;
+            Run(new Behind(() => { sel = new InputSelect(LTF.SelectObjects, LTF.All, InputSelectStyle.Reselect, true); sel.Activate(); }), Later(Pick(-1, -1)), Pick(11, 1), Key(Keys.Enter));
+            Assert.Single(sel.SelectedEntites);
+        }
+
         [Fact]
         public void LinetypeSetsTheSelectedEntitiesOrElseTheCurrentType()
         {

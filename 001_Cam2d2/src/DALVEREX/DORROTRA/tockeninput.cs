@@ -53,7 +53,7 @@ namespace DALVEREX.DORROTRA
             this.style = style;
             this.prompt = prompt;
             this.defaulttext = defaulttext;
-            if (allow_locked)
+            if (!allow_locked)
                 this.AddLockFilter();
         }
 
