@@ -651,20 +651,7 @@ namespace Tests.Host
             var part = CamAPI.CreatePart(Rect(-500, -500, 20, 10), 30, "P");
             DirectDrawUtil.ZoomWindow(drw, new Extents2d(-20, -20, 120, 70));
             var area = (Region2d)Invoke(Command("DALVEREX.Nest.CommandAutoNestR11"), "GetArea", new Point2d(50, 5));
-            Run(new Behind(() =>
-            {
-                using (NestR11Form dialog = new NestR11Form())
-                {
-                    dialog.AddSheet(new EntitySheet("", area, 0.0));
-                    dialog.AddPart(CamAPI.CountPartsOnSheets(), part);
-                    new InputNonModalDialog(dialog).Activate();
-                }
-            }), Dialog<NestR11Form>(f =>
-            {
-                ((TextBox)Field(f, "distance")).Text = "0";
-                f.Controls.OfType<Button>().First(b => b.Left == 10).PerformClick();
-                f.Close();
-            }));
+            NestR11(new EntitySheet("", area, 0.0), part, "0");
             List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data }).Select(e => e.Extents).ToList();
             Assert.Equal(22, placed.Count);
             AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 50));
@@ -680,25 +667,12 @@ namespace Tests.Host
             Drawing drw = NewCamDrawing();
             var part = CamAPI.CreatePart(Rect(-500, -500, 20, 10), 30, "P");
             var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 10, "S").Data as EntitySheet;
-            Run(new Behind(() =>
-            {
-                using (NestR11Form dialog = new NestR11Form())
-                {
-                    dialog.AddSheet(sheet);
-                    dialog.AddPart(CamAPI.CountPartsOnSheets(), part);
-                    new InputNonModalDialog(dialog).Activate();
-                }
-            }), Dialog<NestR11Form>(f =>
-            {
-                ((TextBox)Field(f, "distance")).Text = "0";
-                f.Controls.OfType<Button>().First(b => b.Left == 10).PerformClick();
-                f.Close();
-            }));
+            NestR11(sheet, part, "0");
             List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data }).Select(e => e.Extents).ToList();
             Assert.NotEmpty(placed);
             AssertOnSheetWithoutOverlap(placed, new Extents2d(10, 10, 90, 40));
         }
-            // Auto nest R11's dialog at a distance of 4 with a part on the sheet picked as an obstacle:
+        // Auto nest R11's dialog at a distance of 4 with a part on the sheet picked as an obstacle:
         // the new parts keep the whole distance from it, as from each other (they came 2 from it).
         [Fact]
         public void AutoNestR11KeepsThePartDistanceFromTheObstacle()
@@ -707,24 +681,30 @@ namespace Tests.Host
             var part = CamAPI.CreatePart(Rect(-500, -500, 20, 10), 30, "P");
             var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S").Data as EntitySheet;
             var onsheet = CamAPI.CreatePart(Rect(0, 0, 30, 50), 1, "Q");
+            NestR11(sheet, part, "4", onsheet);
+            List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data, onsheet.Data }).Select(e => e.Extents).ToList();
+            Assert.NotEmpty(placed);
+            Assert.All(placed, b => Assert.True(b.Left >= 34 - 1e-6, $"({b.Left}, {b.Bottom}, {b.Right}, {b.Top})"));
+        }
+
+        /// <summary>Auto nest R11's dialog on the sheet (and the obstacle), the part distance typed, its nest run, closed.</summary>
+        static void NestR11(EntitySheet sheet, LinkListNode<Entity> part, string distance, LinkListNode<Entity> obstacle = null)
+        {
             Run(new Behind(() =>
             {
                 using (NestR11Form dialog = new NestR11Form())
                 {
                     dialog.AddSheet(sheet);
-                    dialog.AddObstacle(onsheet);
+                    if (obstacle != null) dialog.AddObstacle(obstacle);
                     dialog.AddPart(CamAPI.CountPartsOnSheets(), part);
                     new InputNonModalDialog(dialog).Activate();
                 }
             }), Dialog<NestR11Form>(f =>
             {
-                ((TextBox)Field(f, "distance")).Text = "4";
+                ((TextBox)Field(f, "distance")).Text = distance;
                 f.Controls.OfType<Button>().First(b => b.Left == 10).PerformClick();
                 f.Close();
             }));
-            List<Extents2d> placed = Added<EntityPart>(drw, new[] { part.Data, onsheet.Data }).Select(e => e.Extents).ToList();
-            Assert.NotEmpty(placed);
-            Assert.All(placed, b => Assert.True(b.Left >= 34 - 1e-6, $"({b.Left}, {b.Bottom}, {b.Right}, {b.Top})"));
         }
     }
 }

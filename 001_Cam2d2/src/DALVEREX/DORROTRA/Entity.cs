@@ -1415,11 +1415,12 @@ namespace DALVEREX.DORROTRA
 				// The flag is set first, so Dispose followed later by finalization does not
 				// uncache twice.
 				this.disposedValue = true;
-				// A finalizer runs on the finalizer thread. Uncache is marshalled onto the main
-				// form's thread when that thread is required and the form is still alive, so the
-				// shared counter is changed there.
+				// A finalizer runs on the finalizer thread. Uncache is handed to the main form's
+				// thread when that thread is required and the form is still alive, so the shared
+				// counter is changed there; without waiting for it, as the main thread may itself be
+				// waiting on the finalizers (the program stood still in a file dialog).
 				if (Program.MainForm.InvokeRequired && !Program.MainForm.IsDisposed)
-					Program.MainForm.Invoke(new Action(Uncache));
+					Program.MainForm.BeginInvoke(new Action(Uncache));
 				else
 					Uncache();
 			}
