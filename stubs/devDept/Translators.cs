@@ -238,10 +238,11 @@ namespace devDept.Eyeshot.Translators
                         for (int k = i + 1; k < pairs.Count && (pairs[k].Key != 0 || pairs[k].Value == "ATTRIB"); k++)
                         {
                             if (pairs[k].Key != 0) continue;
-                            var t = Placed(new Text(), Group(pairs, k), 74);
+                            var attrib = Group(pairs, k);
+                            var t = Placed(new Text(), attrib, 74);
                             t.Height *= (inv * Vector3D.AxisX).Length;
                             t.TransformBy(inv);
-                            b.Attributes[Get(Group(pairs, k), 2) ?? ""] = new AttributeReference(t.InsertionPoint, t.TextString, t.Height) { Alignment = t.Alignment, Plane = t.Plane };
+                            b.Attributes[Get(attrib, 2) ?? ""] = new AttributeReference(t.InsertionPoint, t.TextString, t.Height) { Alignment = t.Alignment, Plane = t.Plane };
                         }
                         return b;
                     }

@@ -733,18 +733,26 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// The line and a sloping mesh (z = x / 2, two facets) in the editor, the line dropped onto the mesh by DropCurve, its
+        /// question answered No, with the fixture's closer held (on its own timer it could close the question first).
+        /// </summary>
+        static void DropOntoSlope(B3D5XV2Form frm, Line line)
+        {
+            BevAPI.Viewport.Add(new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 5), new Point3D(10, 20, 5), new Point3D(0, 20, 0) },
+                new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) }), System.Drawing.Color.Gray);
+            BevAPI.Viewport.Add(line, System.Drawing.Color.Red);
+            ProgramFixture.CloserHeld(() => B.Run(frm, "DropCurve", B.Steps(B.SelectAll, Click(5, 10, 2.5), B.Key(Keys.Return), B.Key(Keys.Return),
+                () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible) is Form box && (box.DialogResult = DialogResult.No) == DialogResult.No)));
+        }
+
         /// <summary>A line above a sloping mesh (z = x / 2), dropped straight down onto it by its triangles.</summary>
         [Fact]
         public void DropCurveLaysTheCurveOntoTheMesh()
         {
             using (var frm = B.OpenEditor())
             {
-                BevAPI.Viewport.Add(new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 5), new Point3D(10, 20, 5), new Point3D(0, 20, 0) },
-                    new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) }), System.Drawing.Color.Gray);
-                BevAPI.Viewport.Add(new Line(1, 1, 10, 9, 19, 10), System.Drawing.Color.Red);
-                // The fixture's closer held: on its own timer it could close the question first (No unanswered).
-                ProgramFixture.CloserHeld(() => B.Run(frm, "DropCurve", B.Steps(B.SelectAll, Click(5, 10, 2.5), B.Key(Keys.Return), B.Key(Keys.Return),
-                    () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible) is Form box && (box.DialogResult = DialogResult.No) == DialogResult.No)));
+                DropOntoSlope(frm, new Line(1, 1, 10, 9, 19, 10));
                 var c = Assert.Single(B.All<CompositeCurve>());
                 Assert.Equal(0, c.StartPoint.DistanceTo(new Point3D(1, 1, 0.5)), 6);
                 Assert.Equal(0, c.EndPoint.DistanceTo(new Point3D(9, 19, 4.5)), 6);
@@ -758,11 +766,7 @@ namespace Tests.Host
         {
             using (var frm = B.OpenEditor())
             {
-                BevAPI.Viewport.Add(new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 5), new Point3D(10, 20, 5), new Point3D(0, 20, 0) },
-                    new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) }), System.Drawing.Color.Gray);
-                BevAPI.Viewport.Add(new Line(1, 2, 10, 1, 18, 10), System.Drawing.Color.Red);
-                ProgramFixture.CloserHeld(() => B.Run(frm, "DropCurve", B.Steps(B.SelectAll, Click(5, 10, 2.5), B.Key(Keys.Return), B.Key(Keys.Return),
-                    () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible) is Form box && (box.DialogResult = DialogResult.No) == DialogResult.No)));
+                DropOntoSlope(frm, new Line(1, 2, 10, 1, 18, 10));
                 Assert.Equal(16, Assert.Single(B.All<CompositeCurve>()).Length(), 6);
             }
         }
