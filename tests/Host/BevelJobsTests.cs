@@ -529,6 +529,9 @@ namespace Tests.Host
         {
             using (var frm = OpenEditor())
             {
+                // The etch window lays its area over the model's triangles as it shows, inside Show
+                // (Mono raises Shown there): on an empty model that throws before its event waits.
+                if (name == "Etch") BevAPI.Viewport.Add(Mesh.CreateBox(10, 20, 5), System.Drawing.Color.Gray);
                 var seen = new List<string>();
                 Run(frm, name, () =>
                 {
