@@ -9,9 +9,10 @@ cmake -S stubs/win32 -B stubs/win32/build -DCMAKE_BUILD_TYPE=Release >/dev/null 
 dotnet build CAM.slnx -nologo -v:q -clp:NoSummary || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 out=$(mktemp)
-# Where Mono dies natively (a GDI+ object freed twice: seen as one font disposed by the finalizer thread and by the main
-# thread, which an entity's finalizer hands its uncaching to without waiting), it stands still in its crash report: it is
-# ended there, and a run it ended early runs again.
+# Where Mono dies natively (libgdiplus, built on pango, finds its heap spoilt as the finalizer thread deletes a font; traced:
+# no font is deleted twice, only the main and the finalizer thread touch fonts, and fonts reach the finalizer from Mono's
+# own message boxes and tool strips as well as the program's), it stands still in its crash report: it is ended there, and
+# a run it ended early runs again.
 for try in 1 2; do
   (MONO_DEBUG=no-gdb-backtrace xvfb-run -a timeout -k 30 2400 mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none -verbose 2>&1 | tee "$out") &
   while kill -0 $! 2>/dev/null; do grep -q 'Native Crash Reporting' "$out" && { sleep 10; pkill -9 -f "^mono $runner"; }; sleep 5; done
