@@ -759,6 +759,23 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void FastForwardLeavesTheLineItMadeNoPartOfInTheDrawing()
+        {
+            // Fast forward just behind its check, nothing selected: of the drawing's closed
+            // outline and open line, the outline becomes a part and goes, the line stays (it was
+            // erased with the outline). The cut order it then makes stops at its settings' hidden
+            // (empty) names, which the part's toolpath settings share: a cast of their value throws.
+            Drawing drw = NewCamDrawing();
+            CamAPI.Variables.Mac2.Name = "camC4fast";
+            ProgramFixture.FreshSettings("camC4fast");
+            drw.AddEntity(new EntityPoly(Rect(0, 0, 100, 50)));
+            drw.AddEntity(new EntityLine(new Line2d(new Point2d(300, 0), new Point2d(400, 0))));
+            try { Run(PastCheck("Cam2d2.CommandFastForward")); }
+            catch (TargetInvocationException e) when (e.InnerException is InvalidCastException) { }
+            Assert.Equal("EntityLine EntityPart", string.Join(" ", drw.ModelSpace.Data.Entities.Select(e => e.GetType().Name)));
+        }
+
+        [Fact]
         public void SheetcelSkipsAnUnreadableDrawingAndSavesTheTableHeader()
         {
             // The folder is the "sheetcelpath" text (the key itself: no language table here), under

@@ -78,10 +78,10 @@ namespace Cam2d2
                  });
             }
             CommandCreatePart.JoinEntities je = new CommandCreatePart.JoinEntities();
-            // Entities the join could not close into outlines go into this set and are left in the
-            // drawing.
-            Set<Entity> unjoined = new Set<Entity>();
-            Region2d nest = je.Compute(objs, unjoined);
+            // The join puts the entities it closed into outlines into this set; only they are
+            // erased below, the others are left in the drawing.
+            Set<Entity> joined = new Set<Entity>();
+            Region2d nest = je.Compute(objs, joined);
 
             string partname = CamAPI.SystemVariables.DefaultPartName;
             int ptcnt = 1;
@@ -109,7 +109,7 @@ namespace Cam2d2
             // keeps the drawing unchanged.
             if (entlist.Count > 0)
             {
-                CoreAPI.CurrentDrawing.EraseEntities(todel);
+                CoreAPI.CurrentDrawing.EraseEntities(todel.FindAll(n => joined.Contains(n.Data)));
                 // The stored mode flag decides whether a cut order is created and processed
                 // straight after part creation.
                 if (do_nest)
