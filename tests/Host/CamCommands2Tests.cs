@@ -250,6 +250,68 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SubSheetMultiMakesASheetOfThePickedPartShrunkByTheTool()
+        {
+            // Just behind its check, the 100 x 50 part picked: a sheet 1 in from it all round
+            // (tool 1), 98 x 48.
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 50));
+            Run(PastCheck("Cam2d2.CommandSubSheetMulti"), Pick(50, 0), Key(Keys.Enter));
+            Extents2d sheet = All<EntitySheet>(drw).Single().Extents;
+            Assert.Equal("1 1 99 49", sheet.Left + " " + sheet.Bottom + " " + sheet.Right + " " + sheet.Top);
+        }
+
+        [Fact]
+        public void UnlockSheetKeepsTheOutlineAndGivesTheHoleBackAsAnOutline()
+        {
+            // Just behind its check, a 300 x 200 sheet with a 20 x 20 hole picked: the sheet
+            // without its hole, and the hole an outline of its own.
+            Drawing drw = NewCamDrawing();
+            var outline = new Region2d { Rect(0, 0, 300, 200), Rect(100, 50, 20, 20) };
+            outline.Normalize();
+            CamAPI.CreateSheet(outline, 0, "S1");
+            Run(PastCheck("Cam2d2.CommandUnlockSheet"), Pick(0, 100), Key(Keys.Enter));
+            Assert.Equal(300 * 200, All<EntitySheet>(drw).Single().Geometry.Area, 6);
+            Assert.Equal(100, All<EntityPoly>(drw).Single().Extents.Left, 6);
+        }
+
+        [Fact]
+        public void ToolSetupAutoPutsTheCopiesOfAPartInARowOntoTheHeadsOfTheFirst()
+        {
+            // Just behind its check, copies of one part at x 0, 100, 200 and 400 on a machine of
+            // 4 heads 50 to 1000 apart: the first carries heads 1 to 3, 100 apart, in place of
+            // the next two (400 is head 5 of that row); the copy at 400 stays on its own.
+            Drawing drw = NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.ToolQuantity = 4;
+            mac.ToolMinDistance = 50;
+            mac.ToolMaxDistance = 1000;
+            var first = (EntityPart)Part(Rect(0, 0, 50, 50)).Data;
+            foreach (double x in new[] { 100.0, 200, 400 })
+            {
+                var copy = new EntityPart(first);
+                copy.Transform(Matrix2d.CreateTranslation(x, 0));
+                Add(drw, copy);
+            }
+            foreach (Entity e in Entities(drw)) e.Selected = true;
+            Run(PastCheck("Cam2d2.CommandToolSetupAuto"));
+            Assert.Equal("0:7:100 400:1", string.Join(" ", All<EntityPart>(drw).Select(p => p.Extents.Left + ":" + p.Tools.Mask + (p.Tools.Count > 1 ? ":" + p.Tools.Distance : ""))));
+        }
+
+        [Fact]
+        public void ToolSetupExplodeMakesAPartAtEachHeadOfAMultiHeadPart()
+        {
+            // Just behind its check, a part on heads 1 and 3, 100 apart: one-head parts at 0 and
+            // at 200, where head 3 cut its copy.
+            Drawing drw = NewCamDrawing();
+            var part = (EntityPart)Part(Rect(0, 0, 50, 50)).Data;
+            part.Tools = new ToolConfig(5, 100, ToolDirection.LeftToRight);
+            part.Selected = true;
+            Run(PastCheck("Cam2d2.CommandToolSetupExplode"));
+            Assert.Equal("0:1 200:1", string.Join(" ", All<EntityPart>(drw).Select(p => p.Extents.Left + ":" + p.Tools.Mask)));
+        }
+
+        [Fact]
         public void StretchPartMovesAMarkInItsWindowOnceWithTheStretch()
         {
             // The outline and its hole both have grips in the window; the mark there moves by the

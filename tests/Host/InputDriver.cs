@@ -186,7 +186,7 @@ namespace Tests.Host
         /// The command's own Execute run from just behind its licence check, for a command whose
         /// work follows the check in Execute itself: its code as compiled (copied instruction by
         /// instruction into a method of the command's class), the check (its argument, the call
-        /// to clu or IgnoreSystemLocks and the test of its answer) replaced by a jump to where the passed check goes on.
+        /// to clu, IgnoreSystemLocks, CanWriteFile or IsValidOrWarn and the test of its answer) replaced by a jump to where the passed check goes on.
         /// </summary>
         public static IUserCommand PastCheck(string type)
         {
@@ -226,7 +226,7 @@ namespace Tests.Host
                 ins.Add(Tuple.Create(start, op, arg, targets));
             }
             Module module = t.Module;
-            int check = ins.FindIndex(i => i.Item2 == OpCodes.Call && new[] { "clu", "IgnoreSystemLocks" }.Contains(module.ResolveMethod((int)i.Item3).Name));
+            int check = ins.FindIndex(i => i.Item2 == OpCodes.Call && new[] { "clu", "IgnoreSystemLocks", "CanWriteFile", "IsValidOrWarn" }.Contains(module.ResolveMethod((int)i.Item3).Name));
             int test = ins.FindIndex(check, i => i.Item2 == OpCodes.Brfalse_S || i.Item2 == OpCodes.Brfalse);
             // The check's argument: a literal, or a literal looked up (Main.Language("...")).
             int from = ins[check - 1].Item2 == OpCodes.Call && ins[check - 2].Item2 == OpCodes.Ldstr ? check - 2 : check - 1;
