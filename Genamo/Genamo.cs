@@ -9657,6 +9657,15 @@ namespace DALVEREX.Genamo
 			if (Closed && n > 1)
 			{
 				Corner(res, src[n - 1], src[0], d[0], gap, limit);
+				// an inner corner at the start joined where the moved edges meet: the first edge starts there
+				Arc2d first = res.Arc(0);
+				if (!res.End.IsEqualTo(first.Start, 1e-9) && first.Distance(res.End) <= Math.Abs(d[0]) * 1e-9 + 1e-12)
+				{
+					first.SetStart(res.End);
+					res[0].x = first.Start.x;
+					res[0].y = first.Start.y;
+					res[0].Bulge = first.Bulge;
+				}
 				if (!res.TryClose(Math.Abs(d[0]) * 1e-9 + 1e-12))
 					res.Closed = true;
 			}

@@ -706,6 +706,26 @@ namespace Tests.Host
             Assert.Contains(p.Points, q => q.Bulge == 1 && q.Distance(new Point2d(10, -1)) < 1e-9);
         }
 
+        /// <summary>
+        /// A 10 x 10 square whose bottom edge bows out (bulge 0.3: radius 9.0833), offset inward
+        /// by 1: one outline, its bottom the arc of radius 8.0833 from x = 1 to 9 (the corner at
+        /// the outline's start was left unjoined, the moved bottom edge starting past it, and the
+        /// trim added a sliver of that spur besides the refitted outline).
+        /// </summary>
+        [Fact]
+        public void OffsetInwardJoinsTheCornerAtTheOutlinesStart()
+        {
+            Drawing drw = NewDrawing();
+            Poly2d sq = Rect(0, 0, 10, 10);
+            sq[0].Bulge = 0.3;
+            Add(drw, new EntityPoly(sq));
+            Run(Cmd("CommandOffset"), P(0, 0), P(0, 1), P(5, 10), P(5, 5));
+            Poly2d p = All<EntityPoly>(drw).Skip(1).Single().Poly;
+            Arc2d bottom = p.Arc(p.ClosestSegment(new Point2d(5, 0)));
+            Assert.Equal(10 * 1.09 / 1.2 - 1, bottom.Radius, 6);
+            Assert.Equal(new[] { 1.0, 9 }, new[] { bottom.Start.x, bottom.End.x }.OrderBy(x => x).Select(x => Math.Round(x, 6)));
+        }
+
         [Fact]
         public void MultiOffsetAddsTheOffsetOutlineAndKeepsTheOriginal()
         {
