@@ -6397,22 +6397,24 @@ namespace DALVEREX.Genamo
 	/// </summary>
 	public class Join2d
 	{
-		readonly List<Arc2d> edges = new List<Arc2d>();
+		// the pieces as given: a polygon's edges stay together (split into edges, those shorter
+		// than the tolerance closed on their neighbours)
+		readonly List<Poly2d> edges = new List<Poly2d>();
 
 		public void Add(Arc2d a)
 		{
-			edges.Add(new Arc2d(a));
+			edges.Add(new Arc2d(a).ToPoly());
 		}
 
 		public void Add(Line2d l)
 		{
-			edges.Add(new Arc2d(l));
+			edges.Add(new Arc2d(l).ToPoly());
 		}
 
 		public void Add(Poly2d p)
 		{
-			foreach (Arc2d a in p)
-				edges.Add(a);
+			if (p.EdgeCount > 0)
+				edges.Add(new Poly2d(p));
 		}
 
 		public void Add(Region2d r)
@@ -6430,20 +6432,20 @@ namespace DALVEREX.Genamo
 				if (used[i])
 					continue;
 				used[i] = true;
-				LinkedList<Arc2d> chain = new LinkedList<Arc2d>();
-				chain.AddLast(new Arc2d(edges[i]));
+				LinkedList<Poly2d> chain = new LinkedList<Poly2d>();
+				chain.AddLast(new Poly2d(edges[i]));
 				// grow the chain at its end, then at its start
 				for (bool grown = true; grown;)
 				{
 					grown = false;
 					Point2d end = chain.Last.Value.End, start = chain.First.Value.Start;
-					if (end.Distance(start) <= tol && chain.Count > 1)
+					if ((end.Distance(start) <= tol && chain.Count > 1) || edges[i].Closed)
 						break;
 					for (int j = 0; j < edges.Count && !grown; j++)
 					{
-						if (used[j])
+						if (used[j] || edges[j].Closed)
 							continue;
-						Arc2d e = new Arc2d(edges[j]);
+						Poly2d e = new Poly2d(edges[j]);
 						if (e.End.Distance(end) <= tol)
 							e.Reverse();
 						if (e.Start.Distance(end) <= tol)
@@ -6462,12 +6464,13 @@ namespace DALVEREX.Genamo
 					}
 				}
 				Poly2d p = new Poly2d();
-				foreach (Arc2d a in chain)
-				{
-					if (p.NodeCount > 0)
-						a.Start = new Point2d(p.End);
-					p.Add(a);
-				}
+				foreach (Poly2d piece in chain)
+					foreach (Arc2d a in piece)
+					{
+						if (p.NodeCount > 0)
+							a.Start = new Point2d(p.End);
+						p.Add(a);
+					}
 				p.TryClose(tol);
 				res.Add(p);
 			}

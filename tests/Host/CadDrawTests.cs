@@ -770,6 +770,23 @@ namespace Tests.Host
             Assert.Equal(3, All<EntityPoly>(drw).Single().Poly.NodeCount);
         }
 
+        /// <summary>
+        /// A quarter ellipse (radii 10 and 5) and a line on from its end, joined with a tolerance
+        /// of 0.1: one open polyline from (10,0) to (-10,5) (the ellipse's flattened edges, shorter
+        /// than the tolerance, were joined as pieces of their own, each pair closed on itself).
+        /// </summary>
+        [Fact]
+        public void JoinKeepsAnEllipticArcWithEdgesShorterThanTheToleranceInOnePiece()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityEllipse(new Ellipse2d(new Point2d(0, 0), 10, 5, 0, 0, Math.PI / 2)), true);
+            Add(drw, new EntityLine(0, 5, -10, 5), true);
+            Run(Cmd("CommandJoin"), P(0, 0), P(0, 0.1));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.False(p.Closed);
+            Assert.Equal(new[] { -10.0, 5, 10, 0 }, (p.Start.x < 0 ? new[] { p.Start, p.End } : new[] { p.End, p.Start }).SelectMany(q => new[] { q.x, q.y }).Select(v => Math.Round(v, 6)));
+        }
+
         [Fact]
         public void FilletZeroExtendsTheTwoLinesToTheirCorner()
         {
