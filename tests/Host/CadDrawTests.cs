@@ -847,6 +847,23 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A line, then the second edge of a two-edge polyline: refused, as the polyline picked
+        /// first refuses the line (it was taken as its first edge: the line chamfered toward
+        /// (0,0) and the polyline erased, its picked edge gone).
+        /// </summary>
+        [Fact]
+        public void ChamferOfALineWithAnEdgeOfALongerPolylineLeavesBoth()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(12, 12, 20, 20));
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 8))));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-5, -5), new Point2d(25, 25)));
+            Run(Cmd("CommandChamfer"), P(0, 0), P(0, 1), K(Keys.Enter), P(16, 16), P(10, 4));
+            AssertLine(drw, 12, 12, 20, 20);
+            Assert.Equal(3, All<EntityPoly>(drw).Single().Poly.NodeCount);
+        }
+
+        /// <summary>
         /// A line extended to an edge is an edge for the next pick of the run: (12,-10)-(12,-3)
         /// reaches (0,0)-(15,0), just extended from (10,0) (the run's edges kept the erased line,
         /// which ends short of x = 12).

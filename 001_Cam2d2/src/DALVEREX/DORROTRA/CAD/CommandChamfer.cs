@@ -125,7 +125,8 @@ namespace DALVEREX.DORROTRA.CAD
 						if (e2.Data is EntityPoly)
 						{
 							Poly2d poly2 = (e2.Data as EntityPoly).Poly;
-							if (poly2.Arc(poly2.ClosestSegment(pick2)).Linear) break;
+							// A polyline of more edges chamfers only with itself, as when picked first.
+							if (poly2.Arc(poly2.ClosestSegment(pick2)).Linear && (e2 == e1 || poly2.EdgeCount < 2)) break;
 						}
 					}
 					// Create chamfers
