@@ -813,6 +813,27 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// Fillet zero of two parallel lines, (0,0)-(10,0) and (0,4)-(8,4), picked near their right
+        /// ends: the half circle about (10,2) joins them, the second carried on to (10,4), as with
+        /// any radius (its zero radius trimmed the second line as to a corner, at the first
+        /// line's end: (0,4)-(10,0), and no half circle).
+        /// </summary>
+        [Fact]
+        public void FilletZeroCapsTwoParallelLinesWithAHalfCircle()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(0, 4, 8, 4));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-5, -5), new Point2d(15, 10)));
+            Run(Cmd("CommandFilletZero"), P(9, 0), P(7, 4));
+            Arc2d cap = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(0, cap.Center.Distance(new Point2d(10, 2)), 6);
+            Assert.Equal(2, cap.Radius, 6);
+            Extents2d second = All<EntityLine>(drw).Single(l => l.Line.Start.y > 1).Extents;
+            Assert.Equal(new[] { 0.0, 4, 10, 4 }, new[] { second.Left, second.Bottom, second.Right, second.Top }.Select(v => Math.Round(v, 6)));
+        }
+
+        /// <summary>
         /// The corner at the start of a closed triangle is rounded when its two edges are picked,
         /// in either order: radius 1 at the right angle takes 1 - pi/4 off the area 50 (the edges
         /// were taken as two apart, with the third between them, and refused).

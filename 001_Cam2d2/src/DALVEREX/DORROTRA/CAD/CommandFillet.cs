@@ -460,20 +460,22 @@ namespace DALVEREX.DORROTRA.CAD
 				else
 				{
 					// Parallel legs get a half-circle cap rather than a radius fillet, so the set
-					// radius is ignored in that case.
+					// radius (zero too) is ignored in that case: the legs meet the cap's radius.
+					double rad = filletrad;
 					if (!(ent1.Data is EntityCircle) && !(ent2.Data is EntityCircle) && IsParalellSegments(arc1, arc2))
 					{
 						if (!ComputeParalellFillet(arc1, arc2, out filletarc)) continue;
+						rad = filletarc.Radius;
 					}
 					else if (!ComputeFilletArc(arc1, arc2, filletrad, out filletarc))
 					{
 						CoreAPI.EchoLine(LTF.NotPossible);
 						continue;
 					}
-					if (!TrimFilletLegArcs(filletarc, move1, move2, filletrad, ref arc1, ref arc2)) CoreAPI.EchoLine(LTF.NotPossible); 
+					if (!TrimFilletLegArcs(filletarc, move1, move2, rad, ref arc1, ref arc2)) CoreAPI.EchoLine(LTF.NotPossible); 
 					else
 					{
-						if (filletrad > 1e-06)
+						if (rad > 1e-06)
 						{
 							Entity tfilletarc;
 							if (filletarc.Linear) tfilletarc = new EntityLine(new Line2d(filletarc.Start, filletarc.End));
