@@ -689,6 +689,22 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A circle of radius 5 and a quarter arc of radius 10 offset inward by 12 have no offset,
+        /// as a polyline circle has none: nothing is added (each was moved through its centre, the
+        /// circle to radius 7, the arc to radius 2 on the far side).
+        /// </summary>
+        [Fact]
+        public void OffsetOfACircleOrArcInwardPastItsCentreAddsNothing()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 5));
+            Add(drw, new EntityArc(new Arc2d(new Point2d(10, 0), new Point2d(0, 10), Math.Tan(Math.PI / 8))));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-20, -20), new Point2d(20, 20)));
+            Run(Cmd("CommandOffset"), P(0, 0), P(0, 12), P(5, 0), P(1, 0), P(7.0711, 7.0711), P(3, 3));
+            Assert.Equal(2, drw.ModelSpace.Data.Entities.Count);
+        }
+
+        /// <summary>
         /// A closed outline of (0,0)-(10,0), a half circle about (10,5) and back by (0,10), offset
         /// out by 1: 11 x 12 with the half circle of radius 6, starting at (10,-1) (it came out
         /// refitted from a polygon: the arc began at (10.069,-0.9996), the area 0.0014 short).

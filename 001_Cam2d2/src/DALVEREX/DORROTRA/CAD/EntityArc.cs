@@ -314,6 +314,9 @@ namespace DALVEREX.DORROTRA.CAD
 			Side side = CadUtil.OffsetSide(this.ToPoly(), sidepoint);
 			if (side == Side.Left)
 				dist = -dist;
+			// moved to or past its center, the arc has no offset
+			if (!arc.Linear && arc.Radius + (arc.Bulge > 0 ? dist : -dist) <= 0)
+				return false;
 			ear.arc = ear.arc.Offset(dist);
 			result.Add(ear);
 			return true;

@@ -229,9 +229,10 @@ namespace DALVEREX.DORROTRA.CAD
 		public bool Offset(List<Entity> result, double dist, OffsetGapMode mode, Point2d pickpoint, Point2d sidepoint)
 		{
 			EntityCircle offsetc = Copy() as EntityCircle;
-			// A side point inside the circle shrinks it and a point outside grows it. Math.Abs
-			// keeps the radius positive, so an inset larger than the radius mirrors through the
-			// center: radius 5 inset by 8 gives radius 3.
+			// A side point inside the circle shrinks it and a point outside grows it. An inset of
+			// the radius or more leaves no circle (radius 5 inset by 8 has none).
+			if( circle.Contains( sidepoint) && dist >= offsetc.circle.Radius)
+				return false;
 			if( circle.Contains( sidepoint))
 				offsetc.circle.Radius = Math.Abs(offsetc.circle.Radius - dist); // inset
 			else
