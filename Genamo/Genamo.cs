@@ -6439,7 +6439,7 @@ namespace DALVEREX.Genamo
 				{
 					grown = false;
 					Point2d end = chain.Last.Value.End, start = chain.First.Value.Start;
-					if ((end.Distance(start) <= tol && chain.Count > 1) || edges[i].Closed)
+					if ((end.Distance(start) <= tol && (chain.Count > 1 || edges[i].EdgeCount > 1)) || edges[i].Closed)
 						break;
 					for (int j = 0; j < edges.Count && !grown; j++)
 					{
