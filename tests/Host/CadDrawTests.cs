@@ -689,6 +689,22 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A circle of radius 5 and a quarter arc of radius 10 offset inward by 12 have no offset,
+        /// as a polyline circle has none: nothing is added (each was moved through its centre, the
+        /// circle to radius 7, the arc to radius 2 on the far side).
+        /// </summary>
+        [Fact]
+        public void OffsetOfACircleOrArcInwardPastItsCentreAddsNothing()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 5));
+            Add(drw, new EntityArc(new Arc2d(new Point2d(10, 0), new Point2d(0, 10), Math.Tan(Math.PI / 8))));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-20, -20), new Point2d(20, 20)));
+            Run(Cmd("CommandOffset"), P(0, 0), P(0, 12), P(5, 0), P(1, 0), P(7.0711, 7.0711), P(3, 3));
+            Assert.Equal(2, drw.ModelSpace.Data.Entities.Count);
+        }
+
+        /// <summary>
         /// A closed outline of (0,0)-(10,0), a half circle about (10,5) and back by (0,10), offset
         /// out by 1: 11 x 12 with the half circle of radius 6, starting at (10,-1) (it came out
         /// refitted from a polygon: the arc began at (10.069,-0.9996), the area 0.0014 short).
@@ -704,6 +720,26 @@ namespace Tests.Host
             Poly2d p = All<EntityPoly>(drw).Last().Poly;
             Assert.Equal(132 + 18 * Math.PI, Math.Abs(p.Area), 6);
             Assert.Contains(p.Points, q => q.Bulge == 1 && q.Distance(new Point2d(10, -1)) < 1e-9);
+        }
+
+        /// <summary>
+        /// A 10 x 10 square whose bottom edge bows out (bulge 0.3: radius 9.0833), offset inward
+        /// by 1: one outline, its bottom the arc of radius 8.0833 from x = 1 to 9 (the corner at
+        /// the outline's start was left unjoined, the moved bottom edge starting past it, and the
+        /// trim added a sliver of that spur besides the refitted outline).
+        /// </summary>
+        [Fact]
+        public void OffsetInwardJoinsTheCornerAtTheOutlinesStart()
+        {
+            Drawing drw = NewDrawing();
+            Poly2d sq = Rect(0, 0, 10, 10);
+            sq[0].Bulge = 0.3;
+            Add(drw, new EntityPoly(sq));
+            Run(Cmd("CommandOffset"), P(0, 0), P(0, 1), P(5, 10), P(5, 5));
+            Poly2d p = All<EntityPoly>(drw).Skip(1).Single().Poly;
+            Arc2d bottom = p.Arc(p.ClosestSegment(new Point2d(5, 0)));
+            Assert.Equal(10 * 1.09 / 1.2 - 1, bottom.Radius, 6);
+            Assert.Equal(new[] { 1.0, 9 }, new[] { bottom.Start.x, bottom.End.x }.OrderBy(x => x).Select(x => Math.Round(x, 6)));
         }
 
         [Fact]
@@ -750,6 +786,23 @@ namespace Tests.Host
             Assert.Equal(3, All<EntityPoly>(drw).Single().Poly.NodeCount);
         }
 
+        /// <summary>
+        /// A quarter ellipse (radii 10 and 5) and a line on from its end, joined with a tolerance
+        /// of 0.1: one open polyline from (10,0) to (-10,5) (the ellipse's flattened edges, shorter
+        /// than the tolerance, were joined as pieces of their own, each pair closed on itself).
+        /// </summary>
+        [Fact]
+        public void JoinKeepsAnEllipticArcWithEdgesShorterThanTheToleranceInOnePiece()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityEllipse(new Ellipse2d(new Point2d(0, 0), 10, 5, 0, 0, Math.PI / 2)), true);
+            Add(drw, new EntityLine(0, 5, -10, 5), true);
+            Run(Cmd("CommandJoin"), P(0, 0), P(0, 0.1));
+            Poly2d p = All<EntityPoly>(drw).Single().Poly;
+            Assert.False(p.Closed);
+            Assert.Equal(new[] { -10.0, 5, 10, 0 }, (p.Start.x < 0 ? new[] { p.Start, p.End } : new[] { p.End, p.Start }).SelectMany(q => new[] { q.x, q.y }).Select(v => Math.Round(v, 6)));
+        }
+
         [Fact]
         public void FilletZeroExtendsTheTwoLinesToTheirCorner()
         {
@@ -773,6 +826,27 @@ namespace Tests.Host
             Add(drw, new EntityArc(new Arc2d(new Point2d(20, 5), new Point2d(20, -5), 1)));
             Run(Cmd("CommandFilletZero"), P(2, 0), P(16.4645, 3.5355));
             AssertLine(drw, 0, 0, 15, 0);
+        }
+
+        /// <summary>
+        /// Fillet zero of two parallel lines, (0,0)-(10,0) and (0,4)-(8,4), picked near their right
+        /// ends: the half circle about (10,2) joins them, the second carried on to (10,4), as with
+        /// any radius (its zero radius trimmed the second line as to a corner, at the first
+        /// line's end: (0,4)-(10,0), and no half circle).
+        /// </summary>
+        [Fact]
+        public void FilletZeroCapsTwoParallelLinesWithAHalfCircle()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Add(drw, new EntityLine(0, 4, 8, 4));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-5, -5), new Point2d(15, 10)));
+            Run(Cmd("CommandFilletZero"), P(9, 0), P(7, 4));
+            Arc2d cap = All<EntityArc>(drw).Single().Arc;
+            Assert.Equal(0, cap.Center.Distance(new Point2d(10, 2)), 6);
+            Assert.Equal(2, cap.Radius, 6);
+            Extents2d second = All<EntityLine>(drw).Single(l => l.Line.Start.y > 1).Extents;
+            Assert.Equal(new[] { 0.0, 4, 10, 4 }, new[] { second.Left, second.Bottom, second.Right, second.Top }.Select(v => Math.Round(v, 6)));
         }
 
         /// <summary>
@@ -807,6 +881,23 @@ namespace Tests.Host
             DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-10, -20), new Point2d(40, 20)));
             Run(Cmd("CommandChamfer"), P(-5, 15), P(-5, 16), K(Keys.Enter), P(5, 0), P(10, 5), P(24, 0), P(30, 6));
             AssertLine(drw, 29, 0, 30, 1);
+        }
+
+        /// <summary>
+        /// A line, then the second edge of a two-edge polyline: refused, as the polyline picked
+        /// first refuses the line (it was taken as its first edge: the line chamfered toward
+        /// (0,0) and the polyline erased, its picked edge gone).
+        /// </summary>
+        [Fact]
+        public void ChamferOfALineWithAnEdgeOfALongerPolylineLeavesBoth()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(12, 12, 20, 20));
+            Add(drw, new EntityPoly(new Poly2d(new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 8))));
+            DirectDrawUtil.ZoomWindow(drw, new Extents2d(new Point2d(-5, -5), new Point2d(25, 25)));
+            Run(Cmd("CommandChamfer"), P(0, 0), P(0, 1), K(Keys.Enter), P(16, 16), P(10, 4));
+            AssertLine(drw, 12, 12, 20, 20);
+            Assert.Equal(3, All<EntityPoly>(drw).Single().Poly.NodeCount);
         }
 
         /// <summary>
