@@ -361,6 +361,25 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// An angular and a diameter dimension draw their text centred on its position, as their
+        /// extents (and explode) place it: pictured in their extents within a 10 pixel border, no
+        /// ink reaches the picture's right side (the text ran from its position rightward, half
+        /// its width past the extents: a plot of the extents cut the angle's text off).
+        /// </summary>
+        [Fact]
+        public void DumpedAngleAndDiameterDimensionsKeepTheirTextInTheirExtents()
+        {
+            Drawing drw = DrawingWithALine();
+            foreach (EntityDim dim in new EntityDim[] { new EntityDimAngular(new Point2d(0, 0), new Point2d(10, 0), new Point2d(0, 10), new Point2d(7, 7)),
+                new EntityDimCircular(new Point2d(0, 0), 5, new Point2d(10, 5), true) })
+            {
+                CoreAPI.AddEntity(drw, dim);
+                using (var bmp = new ImageDumper2().CreateImage(drw, new List<Entity> { dim }, 200, 200, dim.Extents, 10, System.Drawing.Color.White, false))
+                    Assert.DoesNotContain(Enumerable.Range(0, 200), y => Enumerable.Range(194, 6).Any(x => bmp.GetPixel(x, y).B < 128));
+            }
+        }
+
+        /// <summary>
         /// A picture turned a quarter turn stands turned in the dumped image (GDI+) and on the
         /// screen's software painter: red, blue left to right, turned, is red below blue
         /// (both drew the picture unturned, squeezed into the box of its turned corners).

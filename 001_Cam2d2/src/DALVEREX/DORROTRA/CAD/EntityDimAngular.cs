@@ -268,7 +268,7 @@ namespace DALVEREX.DORROTRA.CAD
 			ComputeParts(GetScaledDimSettings(null), out dimlineDraw, out dim1, out dim2, out arrow1, out arrow2, out flippedArrows, out dimtext);
 			
 			Rectangle2 rtext=null;
-			GFXPath textPath=painter.GetTextPath(dimtext, textPosition.x, textPosition.y, dimsets.TextHeight, 0, TextAlign.Middle, Transform2.Identity);								
+			GFXPath textPath=painter.GetTextPath(dimtext, textPosition.x, textPosition.y, dimsets.TextHeight, 0, TextAlign.MiddleCenter, Transform2.Identity);								
 			rtext=textPath.Extents;
 			rtext=rtext.Offset(dimsets.TextHeight*0.25);
 			

@@ -278,7 +278,7 @@ namespace DALVEREX.DORROTRA.CAD
 			ComputeParts(GetScaledDimSettings(null), out dimlineDraw, out witness1, out witness2, out arrow1, out arrow2, out flippedArrow, out dimtext);
 			
 			Rectangle2 rtext=null;
-			GFXPath textPath=painter.GetTextPath(dimtext, textPosition.x, textPosition.y, dimsets.TextHeight, 0, TextAlign.Middle, Transform2.Identity);								
+			GFXPath textPath=painter.GetTextPath(dimtext, textPosition.x, textPosition.y, dimsets.TextHeight, 0, TextAlign.MiddleCenter, Transform2.Identity);								
 			rtext=textPath.Extents;
 			// The text box is grown by a quarter of the text height so the dimension line keeps a
 			// gap around the label.
