@@ -460,6 +460,21 @@ namespace Tests.Host
             Assert.Equal("42", ins.GetBlkAttribute("NO", null));
         }
 
+        /// <summary>
+        /// A block's line drawn by block (62 0) inserted by layer on layer Red is drawn red: the
+        /// insert handed its own colour code, by layer, to the line, which then drew white.
+        /// </summary>
+        [Fact]
+        public void DxfByBlockLineOfAnInsertOnARedLayerIsDrawnRed()
+        {
+            string dxf = string.Join("\n", "0", "SECTION", "2", "TABLES", "0", "TABLE", "2", "LAYER", "0", "LAYER", "2", "Red", "70", "0", "62", "1", "0", "ENDTAB", "0", "ENDSEC",
+                "0", "SECTION", "2", "BLOCKS", "0", "BLOCK", "8", "0", "2", "Bar", "70", "0", "10", "0", "20", "0", "0", "LINE", "8", "0", "62", "0", "10", "0", "20", "0", "11", "10", "21", "0", "0", "ENDBLK", "0", "ENDSEC") + "\n"
+                + Dxf("0", "INSERT", "8", "Red", "2", "Bar", "10", "0", "20", "0");
+            Drawing drw = Open("byblock.dxf", dxf);
+            using (var bmp = new ImageDumper2().CreateImage(drw, Entities(drw), 100, 20, new Extents2d(-1, -1, 11, 1), 0, Color.Black, false))
+                Assert.Contains(Enumerable.Range(0, 20), y => bmp.GetPixel(50, y).ToArgb() == Color.Red.ToArgb());
+        }
+
         [Fact]
         public void DxfHatchWithAPolylineAndACircleBoundaryIsRead()
         {

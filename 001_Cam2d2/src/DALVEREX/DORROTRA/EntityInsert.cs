@@ -108,7 +108,8 @@ namespace DALVEREX.DORROTRA
 			// The Transform2 arguments take the linear part first and the translation column last,
 			// which is the same mapping as this.matrix.
 			painter.Transform = new Transform2(this.matrix.m00, this.matrix.m10, this.matrix.m01, this.matrix.m11, this.matrix.m02, this.matrix.m12) * painter.Transform;
-			regenData.BlockColorIndex = this.Color;
+			// A by-layer insert hands its layer's colour to the entities drawn by block.
+			regenData.BlockColorIndex = this.Color == 256 && this.Layer != null ? this.Layer.Data.ColorIndex : this.Color;
 			regenData.BlockLineTypeID = this.LineTypeID;
 			foreach (Entity entity in this.definition.Data.Entities)
 			{
