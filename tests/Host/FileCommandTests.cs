@@ -380,6 +380,25 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A line of line type by block in a by-layer insert on a dashed layer is drawn dashed, as
+        /// the layer's own lines are (the insert handed its by-layer code on, which the line took
+        /// to its own layer 0: solid).
+        /// </summary>
+        [Fact]
+        public void DumpedByBlockLineOfAnInsertOnADashedLayerIsDashed()
+        {
+            Drawing drw = DrawingWithALine();
+            var dashed = drw.AddLayer(new Layer("Dashed", 1) { LineTypeID = LineTypeID.Dashed }, true);
+            var block = drw.AddBlock(new BlockDefinition("dashedbar"));
+            drw.AddEntity(block, new EntityLine(0, 0, 100, 0) { Color = 1, LineTypeID = LineTypeID.ByBlock });
+            var insert = new EntityInsert(block, Point2d.Origo, 0, 1, 1);
+            CoreAPI.AddEntity(drw, insert);
+            insert.Layer = dashed;
+            using (var bmp = new ImageDumper2().CreateImage(drw, new List<Entity> { insert }, 400, 20, new Extents2d(0, -1, 100, 1), 0, System.Drawing.Color.White, false))
+                Assert.InRange(Enumerable.Range(0, 20).Max(y => Enumerable.Range(0, 400).Count(x => bmp.GetPixel(x, y).G < 128)), 200, 360);
+        }
+
+        /// <summary>
         /// A picture turned a quarter turn stands turned in the dumped image (GDI+) and on the
         /// screen's software painter: red, blue left to right, turned, is red below blue
         /// (both drew the picture unturned, squeezed into the box of its turned corners).
