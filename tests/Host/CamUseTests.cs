@@ -347,6 +347,20 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void APolyLeadGivesTheSecondContourPickedTheOvercutToo()
+        {
+            // Past its licence check: a lead (in and out 5 along the contour, overcut 2), then two
+            // 100 x 50 outlines each picked at the middle of their bottom edge: each runs the lead
+            // in, once round, 2 on, and the lead out, 5 + 300 + 2 + 5 long (the second was 310).
+            Drawing drw = NewCamDrawing();
+            drw.AddEntity(new EntityPoly(Rect(0, 0, 100, 50)));
+            drw.AddEntity(new EntityPoly(Rect(200, 0, 100, 50)));
+            Run(PastCheck("Cam2d2.CommandPolyLead", "Apply"), Dialog<LeadForm>(f => f.selectedlead = new Lead("", 5, 0, 0, 5, 0, 0, 2, PiercingType.OnContour)),
+                Pick(50, 0), Pick(50, 0), Pick(40, -10), Pick(250, 0), Pick(250, 0), Pick(240, -10));
+            Assert.Equal(new[] { 312.0, 312 }, All<EntityPoly>(drw).Select(e => Math.Round(e.Poly.Length, 6)));
+        }
+
+        [Fact]
         public void TheCostEstimateShowsTheSimulatedTimeInSeconds()
         {
             // A 1000 long cut at 1000 a minute (the simulation's times are milliseconds): one minute.

@@ -183,15 +183,15 @@ namespace Tests.Host
         }
 
         /// <summary>
-        /// The command's own Execute run from just behind its licence check, for a command whose
-        /// work follows the check in Execute itself: its code as compiled (copied instruction by
+        /// The command's own Execute (or the method it hands over to) run from just behind its
+        /// licence check, for a command whose work follows the check in that method: its code as compiled (copied instruction by
         /// instruction into a method of the command's class), the check (its argument, the call
         /// to clu or IgnoreSystemLocks and the test of its answer) replaced by a jump to where the passed check goes on.
         /// </summary>
-        public static IUserCommand PastCheck(string type)
+        public static IUserCommand PastCheck(string type, string method = "Execute")
         {
             Type t = typeof(MainForm).Assembly.GetType(type, true);
-            MethodInfo execute = t.GetMethod("Execute");
+            MethodInfo execute = t.GetMethod(method);
             MethodBody body = execute.GetMethodBody();
             byte[] il = body.GetILAsByteArray();
             var codes = typeof(OpCodes).GetFields().Select(f => (OpCode)f.GetValue(null)).ToDictionary(o => (ushort)o.Value);

@@ -45,6 +45,7 @@ namespace Cam2d2
             if (lf.selectedlead == null) return;
 
             Lead newlead = lf.selectedlead;
+            double overcut = newlead.Overcut;
             // The chosen lead is stored back so the next run offers it again.
             using (DALVEREX.DORROTRA.UserConfig cfg = new DALVEREX.DORROTRA.UserConfig(lls.nad._pnd, false, false))
                 cfg[lls.nad._tsa] = newlead.Name;
@@ -93,7 +94,7 @@ namespace Cam2d2
                     Double l = ctl.Length;
                     // For closed contours the parameter range goes past one full loop by the
                     // overcut, e.g. length 100 with overcut 2 gives 1.02.
-                    Double p = (l + newlead.Overcut) / l;
+                    Double p = (l + overcut) / l;
 
                     pl1 = ctl.SubPoly(t0, p);
                     pl2 = ctl.SubPoly(t0, -p);
