@@ -427,6 +427,24 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void JoinPartsLeavesTheWayOfARapidWhereItWas()
+        {
+            // The second part's rapid (as the part editor's Rapid keeps it) runs through 50, 80 of
+            // it, (250, 180) in the drawing, before and after.
+            NewCamDrawing();
+            var first = (EntityPart)CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1").Data;
+            var second = (EntityPart)CamAPI.CreatePart(Rect(200, 100, 100, 50), 1, "P2").Data;
+            var rapid = new PrepRapid(second.Part.Part);
+            rapid.Points.Add(new Point2d(50, 80));
+            second.Part.OperationsAdd(rapid);
+            EntityPart joined = CamAPI.JoinParts(first, new List<EntityPart> { second });
+            Point2d way = new Point2d(joined.Part.Operations.OfType<PrepRapid>().Single().Points[0]);
+            way.Transform(joined.Matrix);
+            Assert.Equal(250, way.x, 6);
+            Assert.Equal(180, way.y, 6);
+        }
+
+        [Fact]
         public void MaterialSetupAndImportSheetOnlyShowTheirMessage()
         {
             Drawing drw = NewCamDrawing();

@@ -483,6 +483,8 @@ namespace Cam2d2 {
                         (pb as PrepCut).InvalidateCache();
                     if (pb is PrepPoint)
                         (pb as PrepPoint).Transform(pm);
+                    if (pb is PrepRapid)
+                        (pb as PrepRapid).Points.Transform(pm);
                     switch (pb.Source) {
                         case CuttingSource.AttachedObject:
                             pb.Index += gatt;
