@@ -327,6 +327,28 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SplitPartsLeavesTheWayOfARapidWhereItWasOnItsPiece()
+        {
+            // A rapid through (60, 20) before the cut of the piece from 50 to 70: once the piece
+            // stands alone its way still runs through (60, 20).
+            Drawing drw = NewCamDrawing();
+            var def = new PartDef(new Region2d { Rect(0, 0, 10, 10), Rect(50, 0, 20, 10) }, "P2", 1, 0, ContourFlags.None);
+            var part = new EntityPart(def, new Matrix2d());
+            var rapid = new PrepRapid(def);
+            rapid.Points.Add(new Point2d(60, 20));
+            part.Part.OperationsAdd(rapid);
+            part.Part.OperationsAdd(new PrepCut(def, CuttingSource.Contour, def.Geometry.FindIndex(g => g.Extents.Left > 40), 0, 1, new Lead(), Compensation.Off, ""));
+            LinkListNode<Entity> node = Add(drw, part);
+            object cmd = Command("Cam2d2.CommandSplitParts");
+            cmd.GetType().GetMethod("SplitPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { node });
+            EntityPart piece = Entities(drw).OfType<EntityPart>().Single(p => p.Part.OperationsCount > 0);
+            Point2d way = new Point2d(piece.Part.Operations.OfType<PrepRapid>().Single().Points[0]);
+            way.Transform(piece.Matrix);
+            Assert.Equal(60, way.x, 6);
+            Assert.Equal(20, way.y, 6);
+        }
+
+        [Fact]
         public void SplitPartsGivesAnAttachedRingToThePieceNearestItsMaterial()
         {
             // A hatched ring (0..100, hole 10..90) joined to a part of two pieces: one in the

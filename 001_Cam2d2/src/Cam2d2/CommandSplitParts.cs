@@ -217,6 +217,7 @@ namespace Cam2d2
 				np.Part.Part.Original.Translate(-call.x, -call.y);
 				foreach (PrepBase o in np.Part.Operations)
 					if (o is PrepPoint) (o as PrepPoint).Transform(Matrix2d.CreateTranslation(-call.x, -call.y));
+					else if (o is PrepRapid) (o as PrepRapid).Points.Transform(Matrix2d.CreateTranslation(-call.x, -call.y));
 				np.Matrix = Matrix2d.CreateTranslation(call.x, call.y) * np.Matrix;
 				CoreAPI.AddEntity(CoreAPI.CurrentDrawing, np);
 			}
