@@ -956,6 +956,26 @@ namespace Tests.Host
             Assert.Equal(new[] { 20.0, 40 }, new[] { Math.Round(path.Extents.Left, 6), Math.Round(path.Extents.Right, 6) });
         }
 
+        /// <summary>
+        /// The common cutline of the parts at (50, 50) and (150, 50) part by part, part distance 4,
+        /// holes skipped: the void part with the cuts.
+        /// </summary>
+        static EntityPart CommonCutlinePartByPart(Drawing drw)
+        {
+            // The window is not modal: its OK button is pressed and the window closed.
+            Run(Command("CommandCommonCutline"), Shown<CommonCutlineForm>(f =>
+            {
+                Get<ComboBox>(f, "comboBox1").SelectedIndex = 0;
+                Get<CheckBox>(f, "checkBox2").Checked = false;
+                Get<UniEdit>(f, "uniEdit1").Value = f.PartDistance = 4;
+                Get<CheckBox>(f, "IgnoreHoles").Checked = true;
+                Click(f, "button4_Click");
+                Click(f, "button1_Click");
+                f.Close();
+            }), Pick(50, 50), Pick(150, 50), Key(Keys.Enter));
+            return All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart);
+        }
+
         [Fact]
         public void CommonCutlineSkippingHolesCutsTheOutlinesAndLeavesTheHole()
         {
@@ -970,20 +990,26 @@ namespace Tests.Host
             outline.Add(hole);
             CoreAPI.AddEntity(drw, new EntityPart(new PartInstance(new PartDef(outline.NormalizeSplit()[0], "P1", 1, 0, 0)), new Matrix2d()));
             CamAPI.CreatePart(Rect(104, 0, 100, 50), 1, "P2");
-            // The window is not modal: its OK button is pressed and the window closed.
-            Run(Command("CommandCommonCutline"), Shown<CommonCutlineForm>(f =>
-            {
-                Get<ComboBox>(f, "comboBox1").SelectedIndex = 0;
-                Get<CheckBox>(f, "checkBox2").Checked = false;
-                Get<UniEdit>(f, "uniEdit1").Value = f.PartDistance = 4;
-                Get<CheckBox>(f, "IgnoreHoles").Checked = true;
-                Click(f, "button4_Click");
-                Click(f, "button1_Click");
-                f.Close();
-            }), Pick(50, 50), Pick(150, 50), Key(Keys.Enter));
-            EntityPart cuts = All<EntityPart>(drw).Single(p => p.Part.Part.VoidPart);
+            EntityPart cuts = CommonCutlinePartByPart(drw);
             Poly2d lin, lout;
             Assert.Equal(578, cuts.Part.Operations.OfType<PrepCut>().Sum(c => c.Cutting(out lin, out lout).ToPoly().Length), 6);
+        }
+
+        [Fact]
+        public void CommonCutlineTakesOverAPartsRapidWhereItWas()
+        {
+            // The second part's rapid (as the part editor's Rapid keeps it) through 50, 80 of it,
+            // (154, 80) in the drawing, goes over to the cuts' void part still through (154, 80).
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            var second = (EntityPart)CamAPI.CreatePart(Rect(104, 0, 100, 50), 1, "P2").Data;
+            var rapid = new PrepRapid(second.Part.Part);
+            rapid.Points.Add(new Point2d(50, 80));
+            second.Part.OperationsAdd(rapid);
+            EntityPart cuts = CommonCutlinePartByPart(drw);
+            Point2d way = new Point2d(cuts.Part.Operations.OfType<PrepRapid>().Single().Points[0]);
+            way.Transform(cuts.Matrix);
+            Assert.Equal("154 80", Math.Round(way.x, 6) + " " + Math.Round(way.y, 6));
         }
 
         [Fact]

@@ -1581,6 +1581,8 @@ namespace Cam2d2
 					PrepBase newprep = prep.Copy();
 					if (newprep is PrepPoint)
 						(newprep as PrepPoint).Transform(prt.Matrix);
+					if (newprep is PrepRapid)
+						(newprep as PrepRapid).Points.Transform(prt.Matrix);
 					newprep.Index = -1;
 					newprep.Part = pdef;
 					newprep.InvalidateCache();
