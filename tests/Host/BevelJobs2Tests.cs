@@ -880,5 +880,33 @@ namespace Tests.Host
                 Assert.Empty(B.All<Mesh>());
             }
         }
+
+        /// <summary>
+        /// NCReader3D draws the file's moves from the base point picked, here with the head's axis
+        /// letters A and B typed in: the rapid and the two cuts (the window threw as it was made:
+        /// its empty arc mode entries matched the translator's empty text, and the change handler
+        /// read the file before the window had it).
+        /// </summary>
+        [Fact]
+        public void NCReader3DDrawsTheMovesOfTheFileFromTheBasePoint()
+        {
+            string nc = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bevel-read.nc");
+            System.IO.File.WriteAllText(nc, "G0 X10 Y5\nG1 X20 Y5\nG1 X20 Y15\n");
+            using (var frm = B.OpenEditor())
+            {
+                B.SketchXY(frm);
+                var moves = new List<devDept.Eyeshot.Entities.Entity>();
+                B.Run(frm, "NCReader3D", B.Pick(0, 0), InputDriver.FileName(nc), B.Window<NCReader3DForm>(f =>
+                {
+                    ((TextBox)B.Field(f, "MajorAxis")).Text = "A";
+                    ((TextBox)B.Field(f, "MinorAxis")).Text = "B";
+                    f.GetType().GetMethod("MajorAxis_Validated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+                    moves.AddRange(((List<devDept.Eyeshot.Entities.Entity>)B.Field(f, "Rapids")).Take(1).Concat(((List<devDept.Eyeshot.Entities.Entity>)B.Field(f, "Lines")).Skip(1)));
+                    f.Close();
+                }));
+                Assert.Equal(new[] { 0.0, 0, 10, 5, 10, 5, 20, 5, 20, 5, 20, 15 },
+                    moves.Cast<Line>().SelectMany(l => new[] { l.StartPoint.X, l.StartPoint.Y, l.EndPoint.X, l.EndPoint.Y }).Select(v => Math.Round(v, 1)));
+            }
+        }
     }
 }

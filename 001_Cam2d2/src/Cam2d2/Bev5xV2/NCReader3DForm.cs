@@ -728,9 +728,9 @@ namespace Cam2d2.Bev5xV2
             this.ArcModeCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.ArcModeCombo.FormattingEnabled = true;
             this.ArcModeCombo.Items.AddRange(new object[] {
-            "",
-            "",
-            ""});
+            " ",
+            " ",
+            " "});
             this.ArcModeCombo.Location = new System.Drawing.Point(11, 19);
             this.ArcModeCombo.Margin = new System.Windows.Forms.Padding(2, 3, 2, 3);
             this.ArcModeCombo.Name = "ArcModeCombo";
