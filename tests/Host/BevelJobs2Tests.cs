@@ -908,5 +908,26 @@ namespace Tests.Host
                     moves.Cast<Line>().SelectMany(l => new[] { l.StartPoint.X, l.StartPoint.Y, l.EndPoint.X, l.EndPoint.Y }).Select(v => Math.Round(v, 1)));
             }
         }
+
+        /// <summary>
+        /// Align lays the model on the face picked (its side at x = 10, a surface): the face lies
+        /// on Z 0 under the model's middle and the far edge (the line at x = 0) 10 above it (the
+        /// devDept stand-in's surfaces gave no triangles to pick and did not move).
+        /// </summary>
+        [Fact]
+        public void AlignLaysThePickedFaceOnTheGround()
+        {
+            using (var frm = B.OpenEditor())
+            {
+                Surface face = devDept.Eyeshot.Entities.Region.CreateRectangle(Plane.YZ, 0, 0, 20, 5).ConvertToSurface();
+                face.Translate(10, 0, 0);
+                BevAPI.Viewport.Add(face, System.Drawing.Color.Gray);
+                Line edge = B.AddLine(0, 0, 0, 20);
+                B.Run(frm, "Align", B.Pick(10, 10, 2.5));
+                Assert.All(face.Vertices, v => Assert.Equal(0, v.Z, 6));
+                Assert.Equal(0, face.PointAt(0.5, 0.5).DistanceTo(new Point3D(5, 10, 0)), 6);
+                Assert.All(edge.Vertices, v => Assert.Equal(10, v.Z, 6));
+            }
+        }
     }
 }
