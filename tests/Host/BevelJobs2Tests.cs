@@ -217,6 +217,19 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>Axis offers the axis of a circle too (a hole drawn whole: only arcs gave one, and Axis ended at once).</summary>
+        [Fact]
+        public void AxisOffersTheAxisOfACircle()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new Circle(new Point3D(5, 0, 0), 10), System.Drawing.Color.Red);
+                Line offered = null;
+                BevelJobsTests.Run(frm, "Axis", () => (offered = BevelJobsTests.All<Line>().SingleOrDefault()) != null, BevelJobsTests.Pick(5, 0, 0));
+                Assert.Equal(new[] { 5.0, 0, -10, 5, 0, 10 }, new[] { offered.StartPoint.X, offered.StartPoint.Y, offered.StartPoint.Z, offered.EndPoint.X, offered.EndPoint.Y, offered.EndPoint.Z }.Select(v => Math.Round(v, 6)));
+            }
+        }
+
         [Fact]
         public void FixTopologyKeepsTheSolids()
         {

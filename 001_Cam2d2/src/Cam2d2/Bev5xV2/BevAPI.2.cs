@@ -900,7 +900,7 @@ namespace Cam2d2.Bev5xV2
             foreach (ICurve c in GetAllCurves(false, true))
                 foreach (ICurve part in c.GetIndividualCurves())
                 {
-                    Arc a = part as Arc;
+                    Circle a = part as Circle;
                     if (a == null) continue;
                     Vector3D n = (Vector3D)a.Plane.AxisZ.Clone();
                     n.Normalize();
