@@ -217,6 +217,19 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>Axis offers the axis of a circle too (a hole drawn whole: only arcs gave one, and Axis ended at once).</summary>
+        [Fact]
+        public void AxisOffersTheAxisOfACircle()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                BevAPI.Viewport.Add(new Circle(new Point3D(5, 0, 0), 10), System.Drawing.Color.Red);
+                Line offered = null;
+                BevelJobsTests.Run(frm, "Axis", () => (offered = BevelJobsTests.All<Line>().SingleOrDefault()) != null, BevelJobsTests.Pick(5, 0, 0));
+                Assert.Equal(new[] { 5.0, 0, -10, 5, 0, 10 }, new[] { offered.StartPoint.X, offered.StartPoint.Y, offered.StartPoint.Z, offered.EndPoint.X, offered.EndPoint.Y, offered.EndPoint.Z }.Select(v => Math.Round(v, 6)));
+            }
+        }
+
         [Fact]
         public void FixTopologyKeepsTheSolids()
         {
@@ -878,6 +891,55 @@ namespace Tests.Host
                 B3D5XV2Form.OpenFile(stl, false, false);
                 B.Run(frm, "Delete", Click(8, 2, 0), B.Key(Keys.Return));
                 Assert.Empty(B.All<Mesh>());
+            }
+        }
+
+        /// <summary>
+        /// NCReader3D draws the file's moves from the base point picked, here with the head's axis
+        /// letters A and B typed in: the rapid and the two cuts (the window threw as it was made:
+        /// its empty arc mode entries matched the translator's empty text, and the change handler
+        /// read the file before the window had it).
+        /// </summary>
+        [Fact]
+        public void NCReader3DDrawsTheMovesOfTheFileFromTheBasePoint()
+        {
+            string nc = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bevel-read.nc");
+            System.IO.File.WriteAllText(nc, "G0 X10 Y5\nG1 X20 Y5\nG1 X20 Y15\n");
+            using (var frm = B.OpenEditor())
+            {
+                B.SketchXY(frm);
+                var moves = new List<devDept.Eyeshot.Entities.Entity>();
+                B.Run(frm, "NCReader3D", B.Pick(0, 0), InputDriver.FileName(nc), B.Window<NCReader3DForm>(f =>
+                {
+                    ((TextBox)B.Field(f, "MajorAxis")).Text = "A";
+                    ((TextBox)B.Field(f, "MinorAxis")).Text = "B";
+                    f.GetType().GetMethod("MajorAxis_Validated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+                    moves.AddRange(((List<devDept.Eyeshot.Entities.Entity>)B.Field(f, "Rapids")).Take(1).Concat(((List<devDept.Eyeshot.Entities.Entity>)B.Field(f, "Lines")).Skip(1)));
+                    f.Close();
+                }));
+                Assert.Equal(new[] { 0.0, 0, 10, 5, 10, 5, 20, 5, 20, 5, 20, 15 },
+                    moves.Cast<Line>().SelectMany(l => new[] { l.StartPoint.X, l.StartPoint.Y, l.EndPoint.X, l.EndPoint.Y }).Select(v => Math.Round(v, 1)));
+            }
+        }
+
+        /// <summary>
+        /// Align lays the model on the face picked (its side at x = 10, a surface): the face lies
+        /// on Z 0 under the model's middle and the far edge (the line at x = 0) 10 above it (the
+        /// devDept stand-in's surfaces gave no triangles to pick and did not move).
+        /// </summary>
+        [Fact]
+        public void AlignLaysThePickedFaceOnTheGround()
+        {
+            using (var frm = B.OpenEditor())
+            {
+                Surface face = devDept.Eyeshot.Entities.Region.CreateRectangle(Plane.YZ, 0, 0, 20, 5).ConvertToSurface();
+                face.Translate(10, 0, 0);
+                BevAPI.Viewport.Add(face, System.Drawing.Color.Gray);
+                Line edge = B.AddLine(0, 0, 0, 20);
+                B.Run(frm, "Align", B.Pick(10, 10, 2.5));
+                Assert.All(face.Vertices, v => Assert.Equal(0, v.Z, 6));
+                Assert.Equal(0, face.PointAt(0.5, 0.5).DistanceTo(new Point3D(5, 10, 0)), 6);
+                Assert.All(edge.Vertices, v => Assert.Equal(10, v.Z, 6));
             }
         }
     }
