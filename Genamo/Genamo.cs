@@ -164,10 +164,12 @@ namespace DALVEREX.Genamo
 				seeds.Add(p + new Vector2d(scale * 0.1, scale * 0.07));
 			// then seeds far out beyond each anchor, for the far circle of two lines and a point
 			List<Point2d> farSeeds = anchors.ConvertAll(p => p + (p - mid) * 10);
+			// then the circles that enclose some of the given circles (d = r - R)
+			for (int around = 0; around < 8; around++)
 			foreach (List<Point2d> seedSet in new[] { seeds, farSeeds })
 			for (int signs = 0; signs < 8; signs++)
 			{
-				double[] s = new double[3];
+				double[] s = new double[3], k = new double[3];
 				bool skip = false;
 				for (int i = 0; i < 3; i++)
 				{
@@ -175,20 +177,25 @@ namespace DALVEREX.Genamo
 					// a point is only touched from outside
 					if (!c[i].IsLine && c[i].R < 0 && s[i] < 0)
 						skip = true;
+					if ((around & (1 << i)) != 0)
+					{
+						skip |= c[i].IsLine || c[i].R <= 0 || s[i] < 0;
+						k[i] = 2 * c[i].R;
+					}
 				}
 				if (skip)
 					continue;
 				foreach (Point2d seed in seedSet)
 				{
 					double x = seed.x, y = seed.y, r = scale * 0.25;
-					if (Newton(c, s, ref x, ref y, ref r, scale) && r > 1e-9 * scale)
+					if (Newton(c, s, k, ref x, ref y, ref r, scale) && r > 1e-9 * scale)
 						AddUnique(res, new Point2d(x, y), r, 1e-7 * scale);
 				}
 			}
 			return res;
 		}
 
-		static bool Newton(Carrier[] c, double[] s, ref double x, ref double y, ref double r, double scale)
+		static bool Newton(Carrier[] c, double[] s, double[] k, ref double x, ref double y, ref double r, double scale)
 		{
 			for (int it = 0; it < 60; it++)
 			{
@@ -197,7 +204,7 @@ namespace DALVEREX.Genamo
 				for (int i = 0; i < 3; i++)
 				{
 					double gx, gy;
-					f[i] = c[i].F(x, y, out gx, out gy) - s[i] * r;
+					f[i] = c[i].F(x, y, out gx, out gy) - s[i] * r + k[i];
 					j[i, 0] = gx;
 					j[i, 1] = gy;
 					j[i, 2] = -s[i];

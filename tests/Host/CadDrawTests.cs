@@ -1172,6 +1172,33 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CircleTangentToThreeCirclesPickedOnTheirOuterSidesGoesRoundThem()
+        {
+            // Each pick with the tangent snap (its option's id is a hidden string: the input's snap
+            // mode set as the option sets it). The circle round all three touches each from inside:
+            // centre (5.5575,2.4531), radius 7.0748 (the kernel gave only the one between them, 4.0748).
+            Drawing drw = NewDrawing();
+            Run(Registered("DALVEREX.DORROTRA.CommandZoomWindow"), P(-20, -20), P(30, 30));
+            Add(drw, new EntityCircle(new Circle2d(0, 0, 1)));
+            Add(drw, new EntityCircle(new Circle2d(10, 0, 2)));
+            Add(drw, new EntityCircle(new Circle2d(5, 8, 1.5)));
+            Func<bool> Tan() => Later(() =>
+            {
+                EventSink sink = Program.MainForm.ActiveEventSink;
+                if (sink == null || sink.GetType().Name == "InputRoot") return false;
+                const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                typeof(InputPoint).GetField("snaptype", all).SetValue(sink, ObjectSnapType.Tangent);
+                var mode = typeof(InputPoint).GetField("autosnapon", all);
+                mode.SetValue(sink, Enum.ToObject(mode.FieldType, 1));
+                return true;
+            });
+            Run(Cmd("CommandCircle3P"), Tan(), P(-1, 0.05), Tan(), P(12, 0.05), Tan(), P(5.05, 9.5));
+            Circle2d c = All<EntityCircle>(drw).Last().Circle;
+            Assert.Equal(7.0748, c.Radius, 4);
+            Assert.Equal(c.Radius - 2, c.Center.Distance(new Point2d(10, 0)), 6);
+        }
+
+        [Fact]
         public void QuickSelectByPartNameTakesOnlyThatPart()
         {
             // Its quick filter (option 7) with a part name, then all (option 2): the filter compared
