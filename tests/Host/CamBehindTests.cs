@@ -222,6 +222,24 @@ namespace Tests.Host
             Assert.Equal(50 + 20 * Math.Tan(Math.PI / 6), bottom.Height, 4);
         }
 
+        /// <summary>
+        /// That uniform bevel (30 degrees, 45 the most) cut as the part's advanced bevel: each top
+        /// corner is joined to its bottom corner, so the tool leans 30 degrees along the edges and
+        /// atan(sqrt(2) tan 30) = 39.23 at the corners (the closing offset piece lost its edge tag,
+        /// two corners went unpaired and the tool swept to 47.2 degrees, past the most).
+        /// </summary>
+        [Fact]
+        public void DefineBevelUniformLeansTheToolNoMoreThanItsCornersNeed()
+        {
+            NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            Run(new Behind(() => Call(Command("CommandDefineBevel"), "AddUniformBevel", node, 30.0, 45.0)), Pick(50, 0), Key(Keys.Enter), Pick(0, 0));
+            PartDef def = ((EntityPart)node.Data).Part.Part;
+            PartPoly cut = def.Advanced.Single().Calculate(def.Geometry[0], def.OtherObjects[0], 10, 0.011);
+            Assert.Equal(Math.Atan(Math.Sqrt(2) * Math.Tan(Math.PI / 6)) * 180 / Math.PI, cut.Cast<PartPoint>().Max(n => n.ToolDir.Angle(new Vector3d(0, 0, -1))) * 180 / Math.PI, 2);
+        }
+
         [Fact]
         public void DefineBevelOffersTheTwoSidesOfAClosedOutlineBetweenItsPoints()
         {

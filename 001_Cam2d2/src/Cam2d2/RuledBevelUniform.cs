@@ -343,6 +343,7 @@ namespace Cam2d2
           a2 = pl.Arc(ind++);
         } else if (pl.Closed) {
           arc3 = pl2.Arc(0);
+          arc3.Tag = pl2.Points[0].Tag;
           a2 = pl.Arc(0);
           iscl = true;
         } else {
