@@ -2,8 +2,9 @@
 // A small bottom-left / first-fit engine: each part copy is placed by the bounding box of its
 // outline (in every orientation the part allows) on the sheets, in sheet priority order, keeping
 // the interpart gap between parts, the sheet gaps to the border, inside the sheet outline and off
-// its defects. Every entry point is exported under its name and under its ordinal ("#N"), which is
-// the name Mono looks up for EntryPoint = "#N"; Mono finds liblcns.so for "liblcns.dll".
+// its defects, save the boundaries inside them (a hole of a part on the sheet). Every entry point
+// is exported under its name and under its ordinal ("#N"), which is the name Mono looks up for
+// EntryPoint = "#N"; Mono finds liblcns.so for "liblcns.dll".
 #include <algorithm>
 #include <cmath>
 #include <cstdio>
@@ -236,7 +237,7 @@ struct Frame {
 struct Layout {
     Frame frame;
     Poly outline;
-    std::vector<Poly> defects;
+    std::vector<Poly> defects, boundaries;
     Box usable;
     std::vector<Box> placed;
     double gap;
@@ -247,6 +248,7 @@ struct Layout {
         objective = s->objective >= 0 ? s->objective : o->objective;
         outline = frame.Map(s->outline);
         for (const Poly& d : s->defects) defects.push_back(frame.Map(d));
+        for (const Poly& b : s->boundaries) boundaries.push_back(frame.Map(b));
         Box b; for (const Pt& q : s->outline) b.add(q.x, q.y);
         usable.x0 = b.x0 + s->gl; usable.x1 = b.x1 - s->gr; usable.y0 = b.y0 + s->gb; usable.y1 = b.y1 - s->gt;
         usable = frame.Map(usable);
@@ -264,8 +266,9 @@ struct Layout {
         // Half the interpart gap is kept from the defects (the caller grows the parts already on
         // the sheet by the other half).
         Box near = in; near.x0 -= gap / 2; near.y0 -= gap / 2; near.x1 += gap / 2; near.y1 += gap / 2;
+        // A boundary inside a defect (the hole of a part on the sheet) is free again.
         for (const Poly& d : defects)
-            if (PolyMeetsBox(d, near)) return false;
+            if (PolyMeetsBox(d, near) && std::none_of(boundaries.begin(), boundaries.end(), [&](const Poly& b) { return BoxInPoly(b, near) && Inside(d, b[0].x, b[0].y); })) return false;
         return true;
     }
 
@@ -280,6 +283,8 @@ struct Layout {
             xs.push_back(b.x1 + gap / 2); ys.push_back(b.y1 + gap / 2);
         }
         for (const Pt& q : outline) { xs.push_back(q.x); ys.push_back(q.y); }
+        for (const Poly& b : boundaries)
+            for (const Pt& q : b) { xs.push_back(q.x + gap / 2); ys.push_back(q.y + gap / 2); }
         for (std::vector<double>* v : { &xs, &ys }) {
             std::sort(v->begin(), v->end());
             v->erase(std::unique(v->begin(), v->end(), [](double p, double q) { return std::fabs(p - q) < 1e-9; }), v->end());

@@ -311,5 +311,26 @@ namespace Tests.Host
 
             Assert.Equal(3, drw.ModelSpace.Data.Entities.OfType<EntityPart>().Count(e => new Extents2d(0, 0, 100, 50).Contains(e.Extents)));
         }
+
+        // CNS nest beside a 50 x 50 frame on the sheet (picked as an obstacle) with a 30 x 30
+        // hole: of six 20 x 20 squares, four go beside the frame and one into its hole (the
+        // stand-in engine took the hole's boundary and left it out: four).
+        [Fact]
+        public void CnsNestPutsAPartIntoTheHoleOfTheFrameOnTheSheet()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -480, -480).ToPoly(), 6, "P");
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
+            var holed = new Region2d { new Extents2d(0, 0, 50, 50).ToPoly(), new Extents2d(10, 10, 40, 40).ToPoly() };
+            holed.Normalize();
+            LinkListNode<Entity> frame = CamAPI.CreatePart(holed, 1, "F")[0];
+            var before = drw.ModelSpace.Data.Entities.ToList();
+            CnsNest(0, part, sheet, frame);
+
+            List<Extents2d> placed = drw.ModelSpace.Data.Entities.OfType<EntityPart>().Where(e => !before.Contains(e)).Select(e => e.Extents).ToList();
+            Assert.Equal(5, placed.Count);
+            Assert.Equal(4, placed.Count(b => b.Left >= 50 - 1e-6));
+            Assert.Single(placed, b => new Extents2d(10 - 1e-6, 10 - 1e-6, 40 + 1e-6, 40 + 1e-6).Contains(b));
+        }
     }
 }
