@@ -403,6 +403,21 @@ namespace Tests.Host
             Assert.Equal(50 * 50 - 40 * 30 / 2, All<EntityPoly>(drw)[2].Poly.Area, 3);
         }
 
+        // No-fit polygon with the triangle (legs 40 and 30) moving around the 10 x 20 rectangle,
+        // picked at its lower left: the triangle is put there as it was drawn, touching the
+        // rectangle at its slanted side (NFP.Calculate turned the picked outline itself: it came
+        // out a quarter turn round, 30 x 40, over the rectangle).
+        [Fact]
+        public void NfpPutsTheMovingOutlineAsDrawnAgainstTheOther()
+        {
+            Drawing drw = NewCamDrawing();
+            drw.AddEntity(new EntityPoly(Rect(0, 0, 10, 20)));
+            drw.AddEntity(new EntityPoly(new Poly2d(new Point2d(100, 0), new Point2d(140, 0), new Point2d(100, 30)) { Closed = true }));
+            Run(Registered("Cam2d2.CommandNFP"), P(5, 0), K(Keys.Enter), P(120, 0), K(Keys.Enter), P(-30, -30));
+            Region2d placed = new Region2d(All<EntityPoly>(drw)[3].Poly);
+            Assert.Equal("40 30 0", Math.Round(placed.Extents.Width, 3) + " " + Math.Round(placed.Extents.Height, 3) + " " + Math.Round(placed.Intersection(new Region2d(Rect(0, 0, 10, 20))).Area, 3));
+        }
+
         // Circle multi nest: a nest's used length is measured from the sheet's left edge, so ten
         // circles r 10 on a 100 x 40 sheet give the same length and yield wherever the sheet lies.
         [Fact]

@@ -139,12 +139,12 @@ namespace DALVEREX.Nest {
             // other region's smallest outline.
             foreach (Poly2d pl in r1) {
                 if (pl.Direction == Direction.CCW || pl.Area >= min2) {
-                    rr1.Add(pl);
+                    rr1.Add(new Poly2d(pl));
                 }
             }
             foreach (Poly2d pl in r2) {
                 if (pl.Direction == Direction.CCW || pl.Area >= min1) {
-                    rr2.Add(pl);
+                    rr2.Add(new Poly2d(pl));
                 }
 
             }
