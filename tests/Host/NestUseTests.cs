@@ -332,5 +332,29 @@ namespace Tests.Host
             Assert.Equal(4, placed.Count(b => b.Left >= 50 - 1e-6));
             Assert.Single(placed, b => new Extents2d(10 - 1e-6, 10 - 1e-6, 40 + 1e-6, 40 + 1e-6).Contains(b));
         }
+
+        // CNS nest with two copies of a part wanted 3 times selected: the nest puts three on the
+        // sheet (each copy was listed with the part's whole quantity: six).
+        [Fact]
+        public void CnsNestNestsAPartOfWhichTwoCopiesArePickedItsQuantityOnce()
+        {
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 3, "P");
+            Entity copy = part.Data.Copy();
+            copy.Transform(Matrix2d.CreateTranslation(0, -50));
+            LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
+            Type form1 = typeof(NestCNSMelbelia.LISPMelbelia).Assembly.GetType("NestCNSMelbelia.Form1"), result = form1.Assembly.GetType("NestCNSMelbelia.ResultForm");
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+            object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part, drw.AddEntity(copy) }, new List<LinkListNode<Entity>> { sheet }, new List<LinkListNode<Entity>>(), false, false, false);
+            var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);
+            settings.PartDistanceByMaterial = false;
+            settings.PartDistance = 0;
+            form1.GetMethod("Respond", any).Invoke(frm, new object[] { LTF.PerformNest });
+            object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm), form1.GetField("dictsheets").GetValue(frm), settings, false);
+            result.GetMethod("Compute", any).Invoke(res, null);
+            result.GetMethod("Accept", any).Invoke(res, null);
+
+            Assert.Equal(3, drw.ModelSpace.Data.Entities.OfType<EntityPart>().Count(e => new Extents2d(0, 0, 100, 50).Contains(e.Extents)));
+        }
     }
 }

@@ -255,15 +255,17 @@ namespace NestCNSMelbelia
         }
 
         /// <summary>
-        /// Adds a part once; a part already listed is skipped. update refreshes the list.
+        /// Adds a part once, and a part definition once (its quantity is for all its copies),
+        /// save a renest's copies (one), each nested again; a part already listed is skipped.
+        /// update refreshes the list.
         /// </summary>
         public void AddPart(LinkListNode<Entity> n, bool update, bool one = false)
         {
-            foreach (PartProperties p in Parts)
-                if (p.partnode == n) return;
             Cam2d2.PartDef pdef = new Cam2d2.PartDef();
             if (n.Data is Cam2d2.EntityPart)
                 pdef = (n.Data as Cam2d2.EntityPart).Part.Part;
+            foreach (PartProperties p in Parts)
+                if (p.partnode == n || !one && p.pdef == pdef) return;
             System.Drawing.Color pcolor = ColorUtil.DORROTRAIntToColor(117);
             if (pdef.PartColor.HasValue && CoreAPI.SystemVariables.ColoredParts)
                 pcolor = pdef.PartColor.Value;
