@@ -617,6 +617,40 @@ namespace Tests.Host
         }
     
 
+        // Auto nest (its dialog as CommandAutoNest fills it, then the result window) with two
+        // copies of a part wanted 3 times picked: three go on the sheet (each copy was listed
+        // with the part's whole quantity: six).
+        [Fact]
+        public void AutoNestNestsAPartOfWhichTwoCopiesArePickedItsQuantityOnce()
+        {
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            Material2 mat;
+            Machine2 mac;
+            CamAPI.GetMatMacOrDefault(out mat, out mac);
+            var a = CamAPI.CreatePart(Rect(-500, 0, 30, 20), 3, "A");
+            var b = drw.AddEntity(a.Data.Copy());
+            b.Data.Transform(Matrix2d.CreateTranslation(0, -50));
+            var dialog = new NestForm(mat, mac);
+            dialog.AddPart(a.Data as EntityPart);
+            dialog.AddPart(b.Data as EntityPart);
+            var nr = new NestResult { nestdata = dialog.nestdata };
+            nr.nestdata.PartDistance = 0;
+            nr.nestdata.AddSheet(CamAPI.CreateSheet(Rect(0, 0, 200, 100), 0, "S").Data as EntitySheet);
+            var clock = Stopwatch.StartNew();
+            Run(new Behind(() => new InputNonModalDialog(nr).Activate()), () =>
+            {
+                if (clock.ElapsedMilliseconds < 3000) return false;
+                ((Button)Field(nr, "button3")).PerformClick();
+                return true;
+            }, () =>
+            {
+                if (nr.Visible) ((Button)Field(nr, "button3")).PerformClick();
+                return true;
+            });
+            Assert.Equal(3, Added<EntityPart>(drw, new[] { a.Data, b.Data }).Count);
+        }
+
         // Auto nest's result window on a 100 x 100 frame (an 80 x 80 hole) and four 30 x 30
         // squares on a 105 x 105 sheet, which holds the frame and nothing beside it: the squares
         // go into the frame's hole, apart.

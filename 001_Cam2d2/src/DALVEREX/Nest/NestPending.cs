@@ -157,7 +157,7 @@ namespace DALVEREX.Nest
             if (prt == null)
                 return;
             foreach (NestPartInfo pi in nestdata.Parts)
-                if (pi.Prt == prt)
+                if (pi.Prt.Part.Part == prt.Part.Part)
                     return;
             nestdata.AddPart(prt);
             UpdateList();
