@@ -403,6 +403,21 @@ namespace Tests.Host
             Assert.Equal(50 * 50 - 40 * 30 / 2, All<EntityPoly>(drw)[2].Poly.Area, 3);
         }
 
+        // No-fit polygon with the triangle (legs 40 and 30) moving around the 10 x 20 rectangle,
+        // picked at its lower left: the triangle is put there as it was drawn, touching the
+        // rectangle at its slanted side (NFP.Calculate turned the picked outline itself: it came
+        // out a quarter turn round, 30 x 40, over the rectangle).
+        [Fact]
+        public void NfpPutsTheMovingOutlineAsDrawnAgainstTheOther()
+        {
+            Drawing drw = NewCamDrawing();
+            drw.AddEntity(new EntityPoly(Rect(0, 0, 10, 20)));
+            drw.AddEntity(new EntityPoly(new Poly2d(new Point2d(100, 0), new Point2d(140, 0), new Point2d(100, 30)) { Closed = true }));
+            Run(Registered("Cam2d2.CommandNFP"), P(5, 0), K(Keys.Enter), P(120, 0), K(Keys.Enter), P(-30, -30));
+            Region2d placed = new Region2d(All<EntityPoly>(drw)[3].Poly);
+            Assert.Equal("40 30 0", Math.Round(placed.Extents.Width, 3) + " " + Math.Round(placed.Extents.Height, 3) + " " + Math.Round(placed.Intersection(new Region2d(Rect(0, 0, 10, 20))).Area, 3));
+        }
+
         // Circle multi nest: a nest's used length is measured from the sheet's left edge, so ten
         // circles r 10 on a 100 x 40 sheet give the same length and yield wherever the sheet lies.
         [Fact]
@@ -601,6 +616,40 @@ namespace Tests.Host
             Assert.All(boxes, x => Assert.Contains(sheets, sheet => sheet.Extents.Contains(x)));
         }
     
+
+        // Auto nest (its dialog as CommandAutoNest fills it, then the result window) with two
+        // copies of a part wanted 3 times picked: three go on the sheet (each copy was listed
+        // with the part's whole quantity: six).
+        [Fact]
+        public void AutoNestNestsAPartOfWhichTwoCopiesArePickedItsQuantityOnce()
+        {
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            Material2 mat;
+            Machine2 mac;
+            CamAPI.GetMatMacOrDefault(out mat, out mac);
+            var a = CamAPI.CreatePart(Rect(-500, 0, 30, 20), 3, "A");
+            var b = drw.AddEntity(a.Data.Copy());
+            b.Data.Transform(Matrix2d.CreateTranslation(0, -50));
+            var dialog = new NestForm(mat, mac);
+            dialog.AddPart(a.Data as EntityPart);
+            dialog.AddPart(b.Data as EntityPart);
+            var nr = new NestResult { nestdata = dialog.nestdata };
+            nr.nestdata.PartDistance = 0;
+            nr.nestdata.AddSheet(CamAPI.CreateSheet(Rect(0, 0, 200, 100), 0, "S").Data as EntitySheet);
+            var clock = Stopwatch.StartNew();
+            Run(new Behind(() => new InputNonModalDialog(nr).Activate()), () =>
+            {
+                if (clock.ElapsedMilliseconds < 3000) return false;
+                ((Button)Field(nr, "button3")).PerformClick();
+                return true;
+            }, () =>
+            {
+                if (nr.Visible) ((Button)Field(nr, "button3")).PerformClick();
+                return true;
+            });
+            Assert.Equal(3, Added<EntityPart>(drw, new[] { a.Data, b.Data }).Count);
+        }
 
         // Auto nest's result window on a 100 x 100 frame (an 80 x 80 hole) and four 30 x 30
         // squares on a 105 x 105 sheet, which holds the frame and nothing beside it: the squares
