@@ -619,6 +619,34 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void Process3ShowsAnInchMachinesPressureAsTheWholePsiOfItsBar()
+        {
+            // 4100.5 bar on an AWJ machine with inch output: 59470 psi (4100.5 x 14.50326; it
+            // showed 59463.366, the whole bar taken before the conversion).
+            CutOrderAndScript("(defun on-header () (write \"H\"))\n");
+            Machine2 mac = CamAPI.Variables.Mac2;
+            int unit = mac.OutputUnit, comments = mac.AddCommentsI;
+            double pressure = mac.AWJPressure;
+            mac.Name = "M10";
+            mac.OutputUnit = (int)Cam2d2.PostProcess.OutputUnits.Inches;
+            mac.AWJPressure = 4100.5;
+            mac.AddCommentsI = 1;
+            List<string> shown = null;
+            Func<bool> ok = () =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "M10");
+                if (form == null) return false;
+                shown = AllControls(form).OfType<Label>().Select(l => l.Text).ToList();
+                AllControls(form).OfType<Button>().First(b => b.Text == LTF.OK).PerformClick();
+                return true;
+            };
+            Record.Exception(() => Run(Registered("Cam2d2.PostProcess.CommandProcess3"), ok));
+            mac.OutputUnit = unit; mac.AddCommentsI = comments; mac.AWJPressure = pressure;
+            Assert.Equal(MachineType.AWJ, mac.Type);
+            Assert.Contains(shown, t => t.StartsWith("59470 "));
+        }
+
+        [Fact]
         public void TheSimulationsZMoveAfterATubeMoveStaysWhereTheTubeMoveWent()
         {
             // A tube move to 5, 6, 7, then a Z move to 20: the line ends at 5, 6, 20, its rapid

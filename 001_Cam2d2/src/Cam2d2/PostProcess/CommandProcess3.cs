@@ -133,7 +133,7 @@ namespace Cam2d2.PostProcess
                 if (metric)
                     new Label(f, ((int)machine.AWJPressure).ToString() + ' ' + ErpGlobal.Languages.Get("bar"));
                 else
-                    new Label(f, ((int)machine.AWJPressure * 14.50326).ToString() + ' ' + ErpGlobal.Languages.Get("psi"));
+                    new Label(f, ((int)(machine.AWJPressure * 14.50326)).ToString() + ' ' + ErpGlobal.Languages.Get("psi"));
                 new Label(f, ErpGlobal.Languages.Get("Flow") + ':') { Align = LayoutAlign.East };
                 if (metric)
                     new Label(f, ((int)machine.AWJAbrasiveFlow).ToString() + ' ' + ErpGlobal.Languages.Get("gMinStd"));
