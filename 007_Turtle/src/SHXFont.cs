@@ -312,9 +312,10 @@ namespace Turtle
 			// the end so the same glyph may be used more than once in sequence.
 			if (!activeGlyphs.Add(glyphId))
 				throw new InvalidDataException("Recursive SHX subshape reference: " + glyphId);
-			// Scale, pen state and the point stack are local, so each subshape starts pen up at
-			// scale 1.
-			bool pen_down = false; double scale = 1.0;
+			// Scale, pen state and the point stack are local, so each subshape starts pen down (a
+			// shape draws from its start unless it lifts the pen) at scale 1.
+			bool pen_down = true; double scale = 1.0;
+			reg.MoveTo(penX, penY, transform);
 			double end_angle, radius;
 			Stack<DALVEREX.Genamo.Point2d> oldPositions = new Stack<DALVEREX.Genamo.Point2d>() { };
 			bool BigFontSkip = false;

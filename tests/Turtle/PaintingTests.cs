@@ -192,6 +192,25 @@ namespace Tests.Turtle
         }
 
         [Fact]
+        public void ShxShapeDrawsFromItsStartWithThePenDown()
+        {
+            // 'U' has no pen codes: 8 up, 8 right, 8 down are drawn, as a shape starts pen down.
+            string file = Path.GetTempFileName() + ".shx";
+            File.WriteAllBytes(file, ShxFont(new KeyValuePair<ushort, byte[]>('U', new byte[] { (byte)'U', 0, 0x84, 0x80, 0x8C, 0x00 })));
+            PictureWinRGB pic;
+            using (var p = NewPainter(100, 100, out pic))
+            {
+                p.Font = "file://" + file;
+                p.Color = Black;
+                p.DrawText("U", 20, 20, 40, 0, TextAlign.BaseLeft);
+            }
+            File.Delete(file);
+            Assert.Equal(Black, pic.GetPixel(20, 40));
+            Assert.Equal(Black, pic.GetPixel(40, 60));
+            Assert.Equal(Black, pic.GetPixel(60, 40));
+        }
+
+        [Fact]
         public void ShxVerticalOnlyCommandIsSkippedAndSelfReferenceRejected()
         {
             // 'V': a vertical-only 8 right (skipped), then 4 right; 'A' = subshape 'A'.
