@@ -530,7 +530,7 @@ namespace Turtle
 						DALVEREX.Genamo.Point2d fc = fp.Polar(MathUtil.DegToRad(fstart) + Math.PI, radius);
 						DALVEREX.Genamo.Point2d fe = fc.Polar(MathUtil.DegToRad(fend), radius);
 						DALVEREX.Genamo.Arc2d farc = DALVEREX.Genamo.Arc2d.CreateCSE(fc, fp, fe, fd);
-						reg.ArcTo(farc.End.x, farc.End.y, farc.Bulge, transform);
+						if (pen_down) reg.ArcTo(farc.End.x, farc.End.y, farc.Bulge, transform);
 						penX = fe.X;
 						penY = fe.Y;
 						break;
@@ -543,7 +543,7 @@ namespace Turtle
 						double bulge = (sbyte)sd[idx++] / 127.0;
 						if (BigFontSkip) break;
 						DALVEREX.Genamo.Arc2d arc3 = new DALVEREX.Genamo.Arc2d(penX, penY, penX + xoffset, penY + yoffset, bulge);
-						reg.ArcTo(arc3.End.x, arc3.End.y, arc3.Bulge, transform);
+						if (pen_down) reg.ArcTo(arc3.End.x, arc3.End.y, arc3.Bulge, transform);
 						penX += xoffset;
 						penY += yoffset;
 						break;
@@ -558,7 +558,7 @@ namespace Turtle
 							bulge = (sbyte)sd[idx++] / 127.0;
 							if (BigFontSkip) continue;
 							DALVEREX.Genamo.Arc2d arcflex = new DALVEREX.Genamo.Arc2d(penX, penY, penX + xoffset, penY + yoffset, bulge);
-							reg.ArcTo(arcflex.End.x, arcflex.End.y, arcflex.Bulge, transform);
+							if (pen_down) reg.ArcTo(arcflex.End.x, arcflex.End.y, arcflex.Bulge, transform);
 							penX += xoffset;
 							penY += yoffset;
 						}

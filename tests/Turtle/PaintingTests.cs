@@ -211,6 +211,26 @@ namespace Tests.Turtle
         }
 
         [Fact]
+        public void ShxArcWithThePenUpOnlyMovesThePen()
+        {
+            // 'C': pen up, a half circle bulge arc 8 right (below the baseline), pen down, 8 up.
+            string file = Path.GetTempFileName() + ".shx";
+            File.WriteAllBytes(file, ShxFont(new KeyValuePair<ushort, byte[]>('C', new byte[] { (byte)'C', 0, 0x02, 0x0C, 8, 0, 127, 0x01, 0x84, 0x00 })));
+            PictureWinRGB pic;
+            using (var p = NewPainter(100, 100, out pic))
+            {
+                p.Font = "file://" + file;
+                p.Color = Black;
+                p.DrawText("C", 20, 40, 40, 0, TextAlign.BaseLeft);
+            }
+            File.Delete(file);
+            Assert.Equal(Black, pic.GetPixel(60, 60));
+            for (int y = 0; y < 38; y++)
+                for (int x = 0; x < 100; x++)
+                    Assert.Equal(White, pic.GetPixel(x, y));
+        }
+
+        [Fact]
         public void ShxVerticalOnlyCommandIsSkippedAndSelfReferenceRejected()
         {
             // 'V': a vertical-only 8 right (skipped), then 4 right; 'A' = subshape 'A'.
