@@ -652,6 +652,21 @@ namespace PSN
 
 		#region BuildChar and internal decoding
 		/// <summary>
+		/// The character a reencoded font's Encoding names for the code, by its place in
+		/// ISOLatin1Encoding; the code itself where the name is StandardEncoding's or not there.
+		/// </summary>
+		int Latin1(ExecutionContext ps, int ch)
+		{
+			TDict systemdict = ps.ResolveIdentifier(new TName("systemdict", true)) as TDict;
+			TArray standard = systemdict.Get(new TName("StandardEncoding", true)) as TArray, latin1 = systemdict.Get(new TName("ISOLatin1Encoding", true)) as TArray;
+			TAny name = GetEncodingName(ch);
+			if (ch >= 0 && ch < standard.Length && standard.Get(ch).Equals(name)) return ch;
+			for (int i = latin1.Length - 1; i >= 0; i--)
+				if (latin1.Get(i).Equals(name)) return i;
+			return ch;
+		}
+
+		/// <summary>
 		/// Outline points are flattened to line segments; dx returns the advance in the same scaled
 		/// units.
 		/// </summary>
@@ -659,7 +674,7 @@ namespace PSN
 		{
 			double dy = 0;
 			dx = 0;
-			Region2d glyphshape = GetGlyphShape(font, (char)ch, 0.02, out dx, out dy);
+			Region2d glyphshape = GetGlyphShape(font, (char)Latin1(ps, ch), 0.02, out dx, out dy);
 			glyphshape.Scale(1.0 / 100.0);
 			dx = dx * (1.0 / 100.0);
 			dy = dy * (1.0 / 100.0);
@@ -700,7 +715,7 @@ namespace PSN
 		internal override void CharWidth(ExecutionContext ps, int ch, out double x, out double y)
 		{
 			double dx, dy;
-			GetGlyphShape(font, (char)ch, 0.02, out dx, out dy);
+			GetGlyphShape(font, (char)Latin1(ps, ch), 0.02, out dx, out dy);
 			// Width is the advance vector through the font matrix only, in user space as show
 			// moves the current point (the Type 1 decoder does the same).
 			Vector2d v1 = new Vector2d(dx * (1.0 / 100.0), 0);

@@ -45,6 +45,18 @@ namespace Tests.PSN
         }
 
         [Fact]
+        public void ReencodedSystemFontDrawsTheGlyphItsEncodingNames()
+        {
+            // code 65 named /W: stringwidth and show advance as Helvetica's W, not its A
+            var ctx = new RecordingDevice().Run(@"/Helvetica findfont dup length dict begin { 1 index /FID ne { def } { pop pop } ifelse } forall
+                /Encoding StandardEncoding 256 array copy def Encoding 65 /W put currentdict end /H2 exch definefont 10 scalefont setfont
+                (A) stringwidth pop 0 0 moveto (A) show currentpoint pop /Helvetica findfont 10 scalefont setfont (W) stringwidth pop (A) stringwidth pop");
+            Assert.Equal(Num(ctx, -2), Num(ctx, -4));
+            Assert.Equal(Num(ctx, -2), Num(ctx, -3));
+            Assert.NotEqual(Num(ctx, -1), Num(ctx, -2));
+        }
+
+        [Fact]
         public void EpsFileIsReadFromAStream()
         {
             string file = System.IO.Path.GetTempFileName();
