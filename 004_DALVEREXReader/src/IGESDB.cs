@@ -129,7 +129,7 @@ namespace DALVEREXReader
                 paroffset = 4;
             }
 	        // An empty second field keeps the default ';' record delimiter.
-	        if (pars[paroffset] == ',')
+	        if (pars[paroffset] == ParameterDelimiter)
 	        {
                 RecordDelimiter = ';';
 	        }
