@@ -135,9 +135,9 @@ namespace DALVEREXReader
 	        }
 	        else
 	        {
-	            // Searches for the current RecordDelimiter (still ';' at this point), so the span
-	            // runs up to and including the first ';' after the offset.
-	            string sRecDelCode = pars.Substring(paroffset, pars.IndexOf(RecordDelimiter, paroffset) - paroffset + 1);
+	            // The span runs up to and including the character after the first 'H' after the
+	            // offset: the delimiter the Hollerith string gives.
+	            string sRecDelCode = pars.Substring(paroffset, pars.IndexOf('H', paroffset) - paroffset + 2);
 	            sRecDelCode = sRecDelCode.Trim();
 	            if (!sRecDelCode.StartsWith("1H") || sRecDelCode.Length != 3)
                     throw new Exception("Invalid start in globalsection"); // This is not a valid dalverex file
