@@ -433,5 +433,23 @@ namespace Tests.Host
             }
             finally { sv.DefaultSnapMode = mode; }
         }
+
+        /// <summary>
+        /// Undo and Redo change the drawing, so a saved drawing undone is modified and Close asks
+        /// before it goes (it was left unmodified and closed unasked).
+        /// </summary>
+        [Fact]
+        public void UndoAndRedoLeaveTheDrawingModified()
+        {
+            Drawing drw = NewDrawing();
+            CoreAPI.AddEntity(drw, new EntityLine(0, 0, 10, 0));
+            drw.UndoStep("line");
+            drw.Modified = false;
+            Run(Registered("DALVEREX.DORROTRA.CommandUndo"));
+            Assert.True(drw.Modified);
+            drw.Modified = false;
+            Run(Registered("DALVEREX.DORROTRA.CommandRedo"));
+            Assert.True(drw.Modified);
+        }
     }
 }

@@ -656,6 +656,7 @@ namespace DALVEREX.DORROTRA
 
             // Forces DrawOrder to rebuild, since undo may add or remove entities.
             ModelSpace.Data.Entities.Modified = true;
+            Modified = true;
 
 			UndoStep us = undolist[undolist.Count - 1];
 			undolist.RemoveAt(undolist.Count - 1);
@@ -670,6 +671,7 @@ namespace DALVEREX.DORROTRA
 		{
 			if (redolist.Count <= 0) { return null; }
             ModelSpace.Data.Entities.Modified = true;
+            Modified = true;
 
 			UndoStep us = redolist[redolist.Count - 1];
 			redolist.RemoveAt(redolist.Count - 1);
