@@ -451,5 +451,49 @@ namespace Tests.Host
             Run(Registered("DALVEREX.DORROTRA.CommandRedo"));
             Assert.True(drw.Modified);
         }
+
+        /// <summary>Text typed into the edit as keys, then focus leaving it.</summary>
+        static void Type(UniEdit edit, string text)
+        {
+            TextBox box = Get<TextBox>(edit, "textBox1");
+            box.Text = "";
+            foreach (char c in text)
+            {
+                var key = new KeyPressEventArgs(c);
+                typeof(UniEdit).GetMethod("textBox1_KeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(edit, new object[] { box, key });
+                box.Text += key.KeyChar;
+            }
+            typeof(UniEdit).GetMethod("textBox1_Validating", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(edit, new object[] { box, new System.ComponentModel.CancelEventArgs() });
+        }
+
+        /// <summary>
+        /// The insert dialog's position and angle are typed in the drawing's units (here inches and
+        /// degrees): they were taken as millimetres and radians, so 1 inch at 90 degrees placed the
+        /// block 1 mm out, turned by 90 radians.
+        /// </summary>
+        [Fact]
+        public void InsertTakesThePositionAndAngleTypedInTheDrawingsUnits()
+        {
+            Drawing drw = NewDrawing();
+            drw.AddEntity(drw.AddBlock(new BlockDefinition("I1")), new EntityLine(0, 0, 1, 0));
+            drw.Variables.LinearUnits = UnitType.Inch;
+            try
+            {
+                Run(Registered("DALVEREX.DORROTRA.CommandInsert"), Dialog<CommandInsert>(f =>
+                {
+                    Get<ComboBox>(f, "comboBox1").Text = "I1";
+                    foreach (string n in new[] { "checkBox1", "checkBox2", "checkBox3", "checkBox4" }) Get<CheckBox>(f, n).Checked = false;
+                    Type(Get<UniEdit>(f, "XPos"), "1");
+                    Type(Get<UniEdit>(f, "uniEdit5"), "90");
+                    Click(f, "button2_Click");
+                }));
+            }
+            finally { drw.Variables.LinearUnits = UnitType.Millimeter; }
+            var lines = new List<Entity>();
+            All<EntityInsert>(drw).Single().Explode(lines, new Matrix2d(), true);
+            Line2d line = ((EntityLine)lines.Single()).Line;
+            Assert.Equal(25.4, line.End.x, 6);
+            Assert.Equal(1, line.End.y, 6);
+        }
     }
 }

@@ -405,6 +405,7 @@ public class CommandInsert : System.Windows.Forms.Form, IUserCommand
             this.YPos.Name = "YPos";
             this.YPos.TextBackColor = System.Drawing.SystemColors.Window;
             this.YPos.TextForeColor = System.Drawing.SystemColors.WindowText;
+            this.YPos.ValueUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
             // 
             // checkBox1
             // 
@@ -424,6 +425,7 @@ public class CommandInsert : System.Windows.Forms.Form, IUserCommand
             this.XPos.Name = "XPos";
             this.XPos.TextBackColor = System.Drawing.SystemColors.Window;
             this.XPos.TextForeColor = System.Drawing.SystemColors.WindowText;
+            this.XPos.ValueUnit = DALVEREX.DORROTRA.UnitType.Millimeter;
             // 
             // groupBox2
             // 
@@ -491,6 +493,7 @@ public class CommandInsert : System.Windows.Forms.Form, IUserCommand
             this.uniEdit5.Name = "uniEdit5";
             this.uniEdit5.TextBackColor = System.Drawing.SystemColors.Window;
             this.uniEdit5.TextForeColor = System.Drawing.SystemColors.WindowText;
+            this.uniEdit5.ValueUnit = DALVEREX.DORROTRA.UnitType.RadiansCCW;
             // 
             // button2
             // 
