@@ -598,6 +598,25 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void AcdTextIsReadUnturnedAsTurned()
+        {
+            string file = Acd("t.acd", bw =>
+            {
+                bw.Write(2);
+                foreach (double rotation in new[] { 0.0, 0.5 })
+                {
+                    bw.Write(7);
+                    bw.Write(2); bw.Write("AB".ToCharArray());
+                    foreach (double d in new[] { 5.0, 6.0, rotation, 2.5 })
+                        bw.Write(d);
+                    bw.Write(0); bw.Write(1); bw.Write(0);
+                }
+            });
+            Extents2d ext = new Extents2d();
+            Assert.Equal(new[] { "AB", "AB" }, Entities(CoreAPI.LoadDrawingFile(file, ref ext)).Cast<EntityText>().Select(t => t.Text));
+        }
+
+        [Fact]
         public void AcdOfTheSecondVersionReadsItsLongerInserts()
         {
             // A second-version file: an insert (of a block the file lacks) carries two counts and two

@@ -358,8 +358,7 @@ namespace Cam2d2 {
 						txte.Layer = layers[br.ReadInt32()];
 						txte.Color = ReadColor(br);
 
-						if (!Calc.Equals(rotation, 0))
-							ent = txte;
+						ent = txte;
 						break;
 					}
 
