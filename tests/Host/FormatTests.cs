@@ -450,6 +450,13 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void DxfMtextDegreeAndPlusMinusCodesAreTheirSigns()
+        {
+            EntityText t = (EntityText)Assert.Single(Entities(Open("mtextsigns.dxf", Dxf("0", "MTEXT", "8", "0", "10", "5", "20", "5", "40", "2", "1", "45%%d %%p0.1"))));
+            Assert.Equal("45\u00B0 \u00B10.1", t.Text);
+        }
+
+        [Fact]
         public void DxfAttribGivesTheInsertItsValue()
         {
             // Block "Tag" holds the definition of NO; its insert carries NO = 42 (66 1: ATTRIB records up to SEQEND follow).

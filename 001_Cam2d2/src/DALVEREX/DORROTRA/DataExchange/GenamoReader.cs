@@ -68,11 +68,11 @@ namespace DALVEREX.DORROTRA.DataExchange
 			switch (ch)
 			{
 				case 'd':
-					sb.Append('ø');
+					sb.Append('°');
 					return;
 
 				case 'p':
-					sb.Append('ñ');
+					sb.Append('±');
 					return;
 
 				case 'c':
