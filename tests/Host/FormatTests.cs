@@ -457,6 +457,13 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void DxfMtextSinglePercentIsKeptAsItIs()
+        {
+            EntityText t = (EntityText)Assert.Single(Entities(Open("mtextpercent.dxf", Dxf("0", "MTEXT", "8", "0", "10", "5", "20", "5", "40", "2", "1", "5% off 50%"))));
+            Assert.Equal("5% off 50%", t.Text);
+        }
+
+        [Fact]
         public void DxfAttribGivesTheInsertItsValue()
         {
             // Block "Tag" holds the definition of NO; its insert carries NO = 42 (66 1: ATTRIB records up to SEQEND follow).

@@ -47,10 +47,13 @@ namespace DALVEREX.DORROTRA.DataExchange
 						return;
 					case '%':
 						{
-							// A doubled %% control prefix is consumed as one; a single % is
-							// handled the same way.
-							if (PeekChar(content, readpos) == ('%'))
-								GetChar(content, ref readpos);
+							// A doubled %% starts a control code; a single % is itself.
+							if (PeekChar(content, readpos) != ('%'))
+							{
+								sb.Append(ch);
+								break;
+							}
+							GetChar(content, ref readpos);
 
 							ParseControlCode(sb, content, ref readpos);
 							break;
