@@ -5594,7 +5594,7 @@ namespace DALVEREX.Genamo
 		{
 			List<Point2d> res = new List<Point2d>();
 			double d = c1.Distance(c2);
-			if (d == 0 || d > r1 + r2 + Eps * (r1 + r2) || d < Math.Abs(r1 - r2) - Eps * (r1 + r2))
+			if (d <= Eps * (r1 + r2) || d > r1 + r2 + Eps * (r1 + r2) || d < Math.Abs(r1 - r2) - Eps * (r1 + r2))
 				return res;
 			double a = (r1 * r1 - r2 * r2 + d * d) / (2 * d);
 			double h2 = r1 * r1 - a * a;

@@ -534,6 +534,14 @@ namespace Tests.Genamo
         }
 
         [Fact]
+        public void ArcsOnOneCircleDoNotCrossMidOverlap()
+        {
+            // the centres, worked out from the bulges, differ by a rounding error
+            Arc2d upper = Arc2d.CreateCRAA(new Point2d(0, 0), 5, 0, Math.PI), left = Arc2d.CreateCRAA(new Point2d(0, 0), 5, Math.PI / 2, Math.PI * 1.5);
+            Assert.Empty(Intersect2d.ArcArc(upper, left));
+        }
+
+        [Fact]
         public void DistancesBetweenOutlines()
         {
             Poly2d a = new Extents2d(0, 0, 1, 1).ToPoly(), b = new Extents2d(3, 0.5, 4, 2).ToPoly();

@@ -284,7 +284,8 @@ namespace Tests.Host
             node.Data.TransformConvert(Matrix2d.CreateMirroring(new Point2d(100, 0), new Point2d(100, 1)), mirrored);
             CoreAPI.CurrentDrawing.EraseEntity(node);
             List<string> nc = Nc(CoreAPI.CurrentDrawing.AddEntity(mirrored.Single()));
-            Assert.Contains(nc, l => l.StartsWith("G2 X150.00 Y119.50 ") && l.EndsWith(";C 150.00,100.00"));
+            // the mirror image of the unmirrored part's cut, which starts 30 degrees round from (170, 100)
+            Assert.Contains(nc, l => l.StartsWith("G2 X130.50 Y100.00 I16.89 J-9.75 ") && l.EndsWith(";C 150.00,100.00"));
             Assert.DoesNotContain(nc, l => l.EndsWith(";C 150.00,100.00") && l.Contains("20.50"));
         }
 
