@@ -22,11 +22,15 @@ namespace Tests.Host
         // distance of the material, or the given one).
         static void CnsNest(LinkListNode<Entity> part, LinkListNode<Entity> sheet, params LinkListNode<Entity>[] obstacles) => CnsNest(null, part, sheet, obstacles);
 
-        static void CnsNest(double? gap, LinkListNode<Entity> part, LinkListNode<Entity> sheet, params LinkListNode<Entity>[] obstacles)
+        static void CnsNest(double? gap, LinkListNode<Entity> part, LinkListNode<Entity> sheet, params LinkListNode<Entity>[] obstacles) =>
+            CnsNest(gap, new List<LinkListNode<Entity>> { part }, false, sheet, obstacles);
+
+        // The parts picked (or, renest set, the copies on the sheet that the renest hands it).
+        static void CnsNest(double? gap, List<LinkListNode<Entity>> parts, bool renest, LinkListNode<Entity> sheet, params LinkListNode<Entity>[] obstacles)
         {
             Assembly asm = typeof(NestCNSMelbelia.LISPMelbelia).Assembly;
             Type form1 = asm.GetType("NestCNSMelbelia.Form1"), result = asm.GetType("NestCNSMelbelia.ResultForm");
-            object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { sheet }, obstacles.ToList(), false, false, false);
+            object frm = System.Activator.CreateInstance(form1, parts, new List<LinkListNode<Entity>> { sheet }, obstacles.ToList(), renest, false, false);
             var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);
             settings.PartDistanceByMaterial = gap == null;
             settings.PartDistance = gap ?? 0;
@@ -278,16 +282,7 @@ namespace Tests.Host
                 copies.Add(drw.AddEntity(copy));
             }
             var before = drw.ModelSpace.Data.Entities.ToList();
-            Type form1 = typeof(NestCNSMelbelia.LISPMelbelia).Assembly.GetType("NestCNSMelbelia.Form1"), result = form1.Assembly.GetType("NestCNSMelbelia.ResultForm");
-            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
-            object frm = System.Activator.CreateInstance(form1, copies, new List<LinkListNode<Entity>> { sheet }, new List<LinkListNode<Entity>>(), true, false, false);
-            var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);
-            settings.PartDistanceByMaterial = false;
-            settings.PartDistance = 0;
-            form1.GetMethod("Respond", any).Invoke(frm, new object[] { LTF.PerformNest });
-            object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm), form1.GetField("dictsheets").GetValue(frm), settings, false);
-            result.GetMethod("Compute", any).Invoke(res, null);
-            result.GetMethod("Accept", any).Invoke(res, null);
+            CnsNest(0, copies, true, sheet);
 
             Assert.Equal(3, drw.ModelSpace.Data.Entities.OfType<EntityPart>().Count(e => !before.Contains(e)));
         }
@@ -343,16 +338,7 @@ namespace Tests.Host
             Entity copy = part.Data.Copy();
             copy.Transform(Matrix2d.CreateTranslation(0, -50));
             LinkListNode<Entity> sheet = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S");
-            Type form1 = typeof(NestCNSMelbelia.LISPMelbelia).Assembly.GetType("NestCNSMelbelia.Form1"), result = form1.Assembly.GetType("NestCNSMelbelia.ResultForm");
-            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
-            object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part, drw.AddEntity(copy) }, new List<LinkListNode<Entity>> { sheet }, new List<LinkListNode<Entity>>(), false, false, false);
-            var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);
-            settings.PartDistanceByMaterial = false;
-            settings.PartDistance = 0;
-            form1.GetMethod("Respond", any).Invoke(frm, new object[] { LTF.PerformNest });
-            object res = System.Activator.CreateInstance(result, form1.GetField("order").GetValue(frm), form1.GetField("dictparts").GetValue(frm), form1.GetField("dictsheets").GetValue(frm), settings, false);
-            result.GetMethod("Compute", any).Invoke(res, null);
-            result.GetMethod("Accept", any).Invoke(res, null);
+            CnsNest(0, new List<LinkListNode<Entity>> { part, drw.AddEntity(copy) }, false, sheet);
 
             Assert.Equal(3, drw.ModelSpace.Data.Entities.OfType<EntityPart>().Count(e => new Extents2d(0, 0, 100, 50).Contains(e.Extents)));
         }
