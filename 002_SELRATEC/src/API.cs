@@ -158,10 +158,12 @@ namespace SELRATEC
 
 			if (curmac != null && !mat.AvailableForMachineType(curmac.Type)) return false;
 
-			// The current machine is written back unchanged together with the new material.
+			// The current machine is written back unchanged together with the new material; the
+			// parts' bevels go from the old thickness (-1 when none) to the new.
+			double oldthickness = CamAPI.Variables.Mat2 != null ? CamAPI.Variables.Mat2.Thickness : -1;
 			CamAPI.Variables.Mac2 = curmac;
 			CamAPI.Variables.Mat2 = mat;
-			CamAPI.UpdateCAMEnts(mat.Thickness);
+			CamAPI.UpdateCAMEnts(oldthickness);
 			return true;
 		}
 

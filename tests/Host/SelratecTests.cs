@@ -166,5 +166,23 @@ namespace Tests.Host
             Assert.Equal("plate.plt", API.CurrentDrawing());
             Assert.Equal(110, API.Extents(API.SelectAll().Single()).Right, 6);
         }
+
+        [Fact]
+        public void LoadMaterialCarriesAFullHeightBevelToTheNewThickness()
+        {
+            Drawing drw = InputDriver.NewCamDrawing();
+            var mat = new Material2 { Name = "selratec-bevel" };
+            mat.AvailableQualities.Add(new MaterialQuality { Name = "Q" });
+            foreach (double t in new[] { 10.0, 15.0 })
+                mat.AvailableThicknesses.Add(new MaterialThickness { Thickness = t, AvailableQualities = new List<string> { "Q" }, AvailableAWJ = true, AvailableWater = true, AvailablePlasma = true, AvailableOxyfuel = true, AvailableLaser = true });
+            mat.Save();
+            Assert.True(API.LoadMaterial("selratec-bevel", "Q", 10));
+            var def = new PartDef(new Region2d { InputDriver.Rect(0, 0, 100, 50) }, "P1", 1, 0, 0);
+            def.Geometry[0][0].Chamfer = new ChamferInfo { AngleTop = Math.PI / 6, HeightTop = 10 };
+            CoreAPI.AddEntity(drw, new EntityPart(new PartInstance(def), new Matrix2d()));
+            // A bevel through the whole 10 mm plate goes through the whole 15 mm plate.
+            Assert.True(API.LoadMaterial("selratec-bevel", "Q", 15));
+            Assert.Equal(15, def.Geometry[0][0].Chamfer.HeightTop, 6);
+        }
     }
 }
