@@ -819,9 +819,12 @@ namespace Cam2d2.PostProcess
 
         private void HandleCutting(PrepCut pcut, Matrix2d matrix, ToolConfig tools, CutOrderNode sourceNode, ProcessOperations procparts, bool inOptimizedOrder, bool firstOrLastPrepInPart)
         {
+            // A lead that pierces by drilling is drilled in the drilling pass (by sheet, tool setup
+            // or part), as a drilling point is; the cut follows in the part's own pass.
+            bool drilledLead = inOptimizedOrder && pcut.Lead.Piercing == PiercingType.Drilling;
             // Nothing is emitted unless piercing or cutting is among the requested operations (or,
-            // for a lead that pierces by drilling, the drilling pass).
-            if ((procparts & (ProcessOperations.Piercing | ProcessOperations.Cutting)) == 0 && !(inOptimizedOrder && pcut.Lead.Piercing == PiercingType.Drilling))
+            // for a drilled lead, the drilling pass).
+            if ((procparts & (ProcessOperations.Piercing | ProcessOperations.Cutting)) == 0 && !drilledLead)
             {
                 return;
             }
@@ -836,9 +839,7 @@ namespace Cam2d2.PostProcess
             Quality curq = cuttingData.cutpol[0].Quality;
             this.toolpos = new Point2d(cuttingData.lin.Start);
             this.toolpos.Transform(matrix);
-            // A lead that pierces by drilling is drilled in the drilling pass (by sheet, tool setup
-            // or part), as a drilling point is; the cut follows in the part's own pass.
-            if (inOptimizedOrder && pcut.Lead.Piercing == PiercingType.Drilling)
+            if (drilledLead)
             {
                 if (procparts.HasFlag(ProcessOperations.Drilling))
                 {
