@@ -58,6 +58,16 @@ namespace Tests.Host
             Assert.Equal(-100, cutorder.ZeroPoint.y, 6);
         }
 
+        // A 1000 x 500 sheet and a 90 x 40 part on it with one contour cut, its lead piercing as given.
+        static LinkListNode<Entity> SheetAndPartWithCut(PiercingType piercing)
+        {
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, piercing), Compensation.Off, "Cutting"));
+            return node;
+        }
+
         /// <summary>
         /// The cut order of the part processed as the program does, through the pre-processor and
         /// the LISP post-processor running script: the post-processor, its Result the NC text.
@@ -112,10 +122,7 @@ namespace Tests.Host
             mat.SelectedThickness.WaterPiercingTime = 2;
             mac.WaterDelayAfterPiercing = 5;
             mac.WaterDelayAfterCutting = 7;
-            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
-            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
-            var part = (EntityPart)node.Data;
-            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            LinkListNode<Entity> node = SheetAndPartWithCut(PiercingType.Direct);
             PostProcessorLISP post = Process(drw, node,
                 "(defun on-piercing () (write (strcat \"P\" (rts pd-cutoff-time))))\n");
             Assert.Equal(new[] { "P" + post.FormatDist(5) }, post.Result.Where(l => l.StartsWith("P")));
@@ -136,10 +143,7 @@ namespace Tests.Host
             mac.WaterPressure = 3000;
             mac.AWJDelayPressureUp = 11;
             mac.AWJDelayPressureDown = 22;
-            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
-            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
-            var part = (EntityPart)node.Data;
-            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            LinkListNode<Entity> node = SheetAndPartWithCut(PiercingType.Direct);
             PostProcessorLISP post = Process(drw, node,
                 "(defun on-change-bar-gram () (write (strcat \"B\" (rts pd-bar) \" \" (rts pd-delay))))\n");
             Assert.Equal(new[] { "B" + post.FormatDist(3000) + " " + post.FormatDist(11), "B" + post.FormatDist(0) + " " + post.FormatDist(22) },
@@ -159,10 +163,7 @@ namespace Tests.Host
             mac.Type = MachineType.WATER;
             mat.SelectedThickness.AvailableWater = true;
             mac.WaterPressure = 3000;
-            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
-            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
-            var part = (EntityPart)node.Data;
-            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            LinkListNode<Entity> node = SheetAndPartWithCut(PiercingType.Direct);
             PostProcessorLISP post = Process(drw, node,
                 "(defun on-change-bar-gram () (write (strcat \"R\" (rts pd-barrel) \" \" (rts pd-gramrel))))\n");
             Assert.Equal(new[] { "R" + post.FormatDist(3000) + " " + post.FormatDist(0), "R" + post.FormatDist(-3000) + " " + post.FormatDist(0) },
@@ -197,10 +198,7 @@ namespace Tests.Host
         {
             Drawing drw = NewCamDrawing();
             CamAPI.Variables.Mac2.DrillByType = DrillMarkType.BySheet;
-            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
-            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
-            var part = (EntityPart)node.Data;
-            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Drilling), Compensation.Off, "Cutting"));
+            LinkListNode<Entity> node = SheetAndPartWithCut(PiercingType.Drilling);
             PostProcessorLISP post = Process(drw, node,
                 "(defun on-rapid () (write (strcat \"G0 X\" (rts pd-X) \" Y\" (rts pd-Y))))\n(defun on-drilling () (write (strcat \"D X\" (rts pd-X) \" Y\" (rts pd-Y))))\n");
             string[] moves = post.Result.Where(l => l.StartsWith("G0") || l.StartsWith("D")).ToArray();
@@ -248,10 +246,7 @@ namespace Tests.Host
             mat.SelectedThickness.AWJPiercingPressureByMachine = true;
             mat.SelectedThickness.AWJCuttingPressureByMachine = true;
             mat.SelectedThickness.AWJCircularPiercing = 4;
-            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
-            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
-            var part = (EntityPart)node.Data;
-            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Circular), Compensation.Off, "Cutting"));
+            LinkListNode<Entity> node = SheetAndPartWithCut(PiercingType.Circular);
             PostProcessorLISP post = Process(drw, node,
                 "(defun on-piercing () (write (strcat \"P\" (rts pd-cutoff-time))))\n");
             Assert.Equal(new[] { "P" + post.FormatDist(4) }, post.Result.Where(l => l.StartsWith("P")));
@@ -273,10 +268,7 @@ namespace Tests.Host
             mat.SelectedThickness.AvailableAWJ = true;
             mat.SelectedThickness.AWJPiercingPressureByMachine = false;
             mat.SelectedThickness.AWJPiercingPressure = 1500;
-            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
-            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
-            var part = (EntityPart)node.Data;
-            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            LinkListNode<Entity> node = SheetAndPartWithCut(PiercingType.Direct);
             PostProcessorLISP post = Process(drw, node,
                 "(defun do-tool-down () (write \"M3\"))\n(defun do-tool-up () (write \"M5\"))\n(defun do-lead-out () (write \"OFF\"))\n");
             Assert.Equal(new[] { "M5", "M3", "OFF", "M5" }, post.Result.Where(l => l == "M3" || l == "M5" || l == "OFF"));
