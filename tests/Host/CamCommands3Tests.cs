@@ -414,21 +414,34 @@ namespace Tests.Host
         }
 
         /// <summary>
-        /// The cost needs the post-processor's run, which stops at its hidden (empty) strings (a text
-        /// replace of an empty string): the run gets as far as the post-processor's questions.
+        /// The cost of two parts with contour cuts, the tile window answered OK: the post-processor
+        /// writes its preparation file with both parts (the hidden texts it searched for with a
+        /// text replace were empty, and it threw before writing). The file's brackets and command
+        /// names are hidden texts as well, so the LISP engine refuses it and the cost window stays closed.
         /// </summary>
         [Fact]
-        public void CostEstimateRunsThePostProcessorOnACutOrderOfTheSelectedParts()
+        public void CostEstimateWritesThePostProcessorsPreparationFileOfTheSelectedParts()
         {
             NewCamDrawing();
             CamAPI.Variables.Mac2.Name = "M";
             foreach (string name in new[] { "", "M" })
                 using (var config = new UserConfig(name)) config.Clear();
-            Part(Rect(0, 0, 100, 50));
-            bool asked = false, shown = false;
-            Run(Command("CommandCostEstimate"), Pick(0, 25), Key(Keys.Enter), Dialog<TileFixtureForm>(f => asked = true, DialogResult.Cancel), Dialog<CostEstimateForm>(f => shown = true));
-            Assert.True(asked);
-            Assert.False(shown);
+            foreach (LinkListNode<Entity> node in new[] { Part(Rect(0, 0, 100, 50)), Part(Rect(200, 0, 100, 50), "P2") })
+            {
+                var part = (EntityPart)node.Data;
+                part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            }
+            ProcessForm2.CachedProcessSettings = null;
+            bool shown = false;
+            try
+            {
+                Run(Command("CommandCostEstimate"), Pick(0, 25), Pick(200, 25), Key(Keys.Enter), Dialog<TileFixtureForm>(f => { }), Dialog<CostEstimateForm>(f => shown = true));
+                string prep = ProcessForm2.CachedProcessSettings.PreparationFile;
+                Assert.Contains("\0P1\0", prep);
+                Assert.Contains("\0P2\0", prep);
+                Assert.False(shown);
+            }
+            finally { ProcessForm2.CachedProcessSettings = null; }
         }
 
         /// <summary>

@@ -153,7 +153,8 @@ namespace Cam2d2
 namespace Cam2d2
 {
 	// Holder of hidden strings, of the same kind as ad.ajm and Lex; its strings are not in the
-	// sources, so each one that the callers name is empty.
+	// sources, so each one that the callers name is empty (bs, n, r and draj are searched for with
+	// String.Replace, which takes no empty string, so each gets one zero char).
 	internal static class CamStrings
 	{
 		public const string C = "";
@@ -182,19 +183,19 @@ namespace Cam2d2
 		public const string TheReportFilename2 = "";
 		public const string TheReportFilenameCost = "";
 		public const string ThereSProblemWithTheMachine = "";
-		public const string bs = "";
+		public const string bs = "\0";
 		public const string bsbs = "";
 		public const string bsdd = "";
 		public const string bsn = "";
 		public const string bsr = "";
 		public const string bst = "";
-		public const string draj = "";
+		public const string draj = "\0";
 		public const string h6 = "";
 		public const string isconly2AndCost = "";
 		public const string job = "";
-		public const string n = "";
+		public const string n = "\0";
 		public const string pleaseUseCtrlF5ToCorrectLast = "";
-		public const string r = "";
+		public const string r = "\0";
 		public const string sb = "";
 		public const string sc = "";
 		public const string sd = "";
@@ -666,15 +667,16 @@ namespace Cam2d2
 namespace Cam2d2
 {
 	// Holder of hidden strings, of the same kind as ad.ajm and Lex; its strings are not in the
-	// sources, so each one that the callers name is empty.
+	// sources, so each one that the callers name is empty (ier, ies, iej and iet are searched for
+	// with String.Replace, which takes no empty string, so each gets one zero char, as in ad.ajm).
 	internal static class M
 	{
 		public static string dkb() => string.Empty;
 		public static string edn() => string.Empty;
-		public static string iej() => string.Empty;
-		public static string ier() => string.Empty;
-		public static string ies() => string.Empty;
-		public static string iet() => string.Empty;
+		public static string iej() => "\0";
+		public static string ier() => "\0";
+		public static string ies() => "\0";
+		public static string iet() => "\0";
 		public static string jqa() => string.Empty;
 		public static string ksa() => string.Empty;
 		public static string ktp() => string.Empty;
@@ -1037,14 +1039,16 @@ namespace Cam2d2
 namespace Cam2d2
 {
 	// Holder of hidden strings, of the same kind as ad.ajm and Lex; its strings are not in the
-	// sources, so each one that the callers name is empty.
+	// sources, so each one that the callers name is empty (DOUBLE_QUOTE, DOUBLE_QUOTE_ and
+	// SEMI_COLON are searched for with String.Replace, which takes no empty string, so each gets
+	// one zero char).
 	internal static class Param
 	{
 		public const string CANNOT_FIND_REPORT_ = "";
 		public const string COMMA_ESCAPE_ = "";
 		public const string DB_COLUMN_PART_INFO = "";
-		public const string DOUBLE_QUOTE = "";
-		public const string DOUBLE_QUOTE_ = "";
+		public const string DOUBLE_QUOTE = "\0";
+		public const string DOUBLE_QUOTE_ = "\0";
 		public const string DOUBLE_QUOTE_DQ_ESCAPE_ = "";
 		public const string DOUBLE_QUOTE_ESCAPE_ = "";
 		public const string EXT_PDF_DOT = "";
@@ -1198,7 +1202,7 @@ namespace Cam2d2
 		public const string RPT_USED_WIDTH = "";
 		public const string RPT_UTILIZATION = "";
 		public const string RPT_VARIOUS_TIME = "";
-		public const string SEMI_COLON = "";
+		public const string SEMI_COLON = "\0";
 		public const string SEMI_COLON_ESCAPE_ = "";
 		public const string SQL_SELECT_PART = "";
 		public const string TOOLSET_PREFIX = "";
@@ -1522,7 +1526,8 @@ namespace Cam2d2
 namespace Cam2d2
 {
 	// Holder of hidden strings, of the same kind as ad.ajm and Lex; its strings are not in the
-	// sources, so each one that the callers name is empty.
+	// sources, so each one that the callers name is empty (text 1350 is searched for with
+	// String.Replace, which takes no empty string, so it gets one zero char).
 	internal static class UtilAPI
 	{
 		public const string INSTR_ANGLE = "";
@@ -1530,7 +1535,7 @@ namespace Cam2d2
 		public const string INSTR_FEATURE = "";
 		public const string INSTR_STARTSEQ = "";
 		public const string RAPID_COMMAND = "";
-		public static string TXT(int p0) => string.Empty;
+		public static string TXT(int p0) => p0 == 1350 ? "\0" : string.Empty;
 	}
 }
 

@@ -6907,7 +6907,8 @@ namespace DALVEREX.DORROTRA
         public static string DefaultScale { get { return ""; } }
         public static string DefaultSpecialStyle { get { return ""; } }
         public static string DeselectAll { get { return ""; } }
-        public static string Dim_TextPlaceholder { get { return ""; } }
+        // Searched for with String.Replace, which takes no empty string: one zero char.
+        public static string Dim_TextPlaceholder { get { return "\0"; } }
         public static string Dist { get { return ""; } }
         public static string DoYouWantToChangeTheCurrentTable { get { return ""; } }
         public static string ERROR0027 { get { return ""; } }
