@@ -2676,6 +2676,15 @@ namespace DALVEREX.Genamo
 		}
 
 		/// <summary>
+		/// The values sorted, those within 1e-9 of the previous kept one removed: a break reached
+		/// two ways (0.1666... and 1.1666... - 1, which differ in the last digits) is one.
+		/// </summary>
+		public static List<double> Unique(List<double> values)
+		{
+			return Unique(values, 1e-9);
+		}
+
+		/// <summary>
 		/// The distinct items in their first order.
 		/// </summary>
 		public static List<T> Unique<T>(List<T> items)

@@ -164,6 +164,71 @@ namespace Tests.Host
             Assert.NotSame(picked, part);
         }
 
+        /// <summary>Once the manual toolpath's window shows: what its button with that click handler does.</summary>
+        static Func<bool> Manual(string button) => () =>
+        {
+            ManualForm form = Application.OpenForms.OfType<ManualForm>().FirstOrDefault(f => f.Visible);
+            if (form != null) Click(form, button);
+            return form != null;
+        };
+
+        [Fact]
+        public void ManualStartLineAndNextAlongTheArcMakeOneCutWithItsLead()
+        {
+            // A new toolpath (Enter), zero point 0,0; Start: its window as it opens (the tool on
+            // the right), the lead to 10,0; Line to 50,0; Next: the drawn arc from 50,0 round to
+            // 70,20; Done. The start window threw building its empty image list, so no cut began.
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            CoreAPI.AddEntity(drw, new EntityArc(new Arc2d(new Point2d(50, 0), new Point2d(70, 20), Math.Tan(Math.PI / 8))));
+            Run(PastCheck("Cam2d2.CommandManual"), Key(Keys.Enter), Pick(0, 0), Manual("StartBtn_Click"), Dialog<ManualStartForm>(f => { }), Pick(10, 0),
+                Manual("LineBtn_Click"), Pick(50, 0), Key(Keys.Escape), Manual("NextBtn_Click"), Manual("DoneBtn_Click"));
+            EntityPart part = All<EntityPart>(drw).Single();
+            PrepCut cut = part.Part.Operations.OfType<PrepCut>().Single();
+            PartPoly path = part.Part.Part.Geometry[cut.Index];
+            Assert.Equal("10,0 50,0 70,20", string.Join(" ", Enumerable.Range(0, path.NodeCount).Select(i => Math.Round(path[i].x, 6) + "," + Math.Round(path[i].y, 6))));
+            Assert.Equal(Math.Tan(Math.PI / 8), path[1].Bulge, 6);
+            Assert.Equal(10, cut.Lead.InLength, 6);
+            Assert.Equal(Compensation.ToolOnRight, cut.Compensation);
+        }
+
+        [Fact]
+        public void CutBevelCutsThePartOnceRoundWithItsTopBevel()
+        {
+            // The 100 x 50 part, 10 thick, bevelled 30 degrees through the whole top (V), picked;
+            // in the bevel window Cut: from 50,0 once round (Enter), forward (toward 100,25), the
+            // lead in and out picked at 50,-5. The window threw reading its empty image list, and
+            // the cut once round then threw on the zero-length piece between its two equal breaks.
+            NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            foreach (PartPoint p in ((EntityPart)node.Data).Part.Part.Geometry[0]) p.Chamfer = new ChamferInfo { AngleTop = Math.PI / 6, HeightTop = 10 };
+            Func<bool> cut = () =>
+            {
+                CutBevelForm2 form = Application.OpenForms.OfType<CutBevelForm2>().FirstOrDefault(f => f.Visible);
+                if (form != null) Click(form, "button5_Click");
+                return form != null;
+            };
+            // The window keeps its settings under hidden (empty) ids, the one slot the command then
+            // reads its lead settings of other types from: the slot is cleared before the last pick.
+            Func<bool> leadOut = Pick(50, -5);
+            Run(PastCheck("Cam2d2.CommandCutBevel2OLD"), Pick(50, 0), Later(cut), Pick(50, 0), Key(Keys.Enter), Pick(100, 25), Pick(50, -5),
+                () => { ProgramFixture.FreshSettings(); return leadOut(); });
+            PrepCut op = All<EntityPart>(CoreAPI.CurrentDrawing).Single().Part.Operations.OfType<PrepCut>().Single();
+            Assert.Equal(1, op.ParametricLength, 6);
+            Assert.All(op.bevelinfo, b => Assert.Equal(BevelEnum.Top, b.Second));
+            // On top the cut runs the bevel's width (10 tan 30) inside the outline, from above 50,0,
+            // its lead straight down from there.
+            Poly2d lin, lout;
+            Poly2d top = op.Cutting(out lin, out lout).ToPoly();
+            double inset = 10 * Math.Tan(Math.PI / 6);
+            Assert.Equal(50, top.Start.x, 6);
+            Assert.Equal(inset, top.Start.y, 6);
+            Assert.Equal(100 - 2 * inset, top.Extents.Width, 6);
+            Assert.Equal(50, lin.Start.x, 6);
+        }
+
         [Fact]
         public void IcamCalibrateKeepsThePickedPointOfEachGridPoint()
         {

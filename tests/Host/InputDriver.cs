@@ -186,7 +186,7 @@ namespace Tests.Host
         /// The command's own Execute (or the method it hands over to) run from just behind its
         /// licence check, for a command whose work follows the check in that method: its code as compiled (copied instruction by
         /// instruction into a method of the command's class), the check (its argument, the call
-        /// to clu, IgnoreSystemLocks, CanWriteFile or IsValidOrWarn and the test of its answer) replaced by a jump to where the passed check goes on.
+        /// to clu, IgnoreSystemLocks, CanWriteFile, IsValidOrWarn, CheckCAMPermission or RunningKey and the test of its answer) replaced by a jump to where the passed check goes on.
         /// </summary>
         public static IUserCommand PastCheck(string type, string method = "Execute")
         {
@@ -226,10 +226,11 @@ namespace Tests.Host
                 ins.Add(Tuple.Create(start, op, arg, targets));
             }
             Module module = t.Module;
-            int check = ins.FindIndex(i => i.Item2 == OpCodes.Call && new[] { "clu", "IgnoreSystemLocks", "CanWriteFile", "IsValidOrWarn" }.Contains(module.ResolveMethod((int)i.Item3).Name));
+            int check = ins.FindIndex(i => i.Item2 == OpCodes.Call && new[] { "clu", "IgnoreSystemLocks", "CanWriteFile", "IsValidOrWarn", "CheckCAMPermission", "get_RunningKey" }.Contains(module.ResolveMethod((int)i.Item3).Name));
             int test = ins.FindIndex(check, i => i.Item2 == OpCodes.Brfalse_S || i.Item2 == OpCodes.Brfalse);
-            // The check's argument: a literal, or a literal looked up (Main.Language("...")).
-            int from = ins[check - 1].Item2 == OpCodes.Call && ins[check - 2].Item2 == OpCodes.Ldstr ? check - 2 : check - 1;
+            // The check's argument: none, a literal, or a literal looked up (Main.Language("...")).
+            int from = module.ResolveMethod((int)ins[check].Item3).GetParameters().Length == 0 ? check
+                : ins[check - 1].Item2 == OpCodes.Call && ins[check - 2].Item2 == OpCodes.Ldstr ? check - 2 : check - 1;
             var dm = new DynamicMethod("Execute", typeof(void), new[] { t }, t, true);
             ILGenerator g = dm.GetILGenerator();
             foreach (LocalVariableInfo local in body.LocalVariables) g.DeclareLocal(local.LocalType, local.IsPinned);
