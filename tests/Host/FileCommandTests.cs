@@ -58,6 +58,40 @@ namespace Tests.Host
             Assert.Equal(100.0, ((EntityLine)Assert.Single(drw.ModelSpace.Data.Entities)).Line.Length, 6);
         }
 
+        /// <summary>Open's dialog shows the preview that the reader gives of the file chosen in its list (an ICDF file's picture).</summary>
+        [Fact]
+        public void OpensDialogShowsTheChosenFilesPreview()
+        {
+            string file = Path.Combine(dir, "preview.icdf");
+            using (var bmp = new System.Drawing.Bitmap(20, 10))
+            using (var png = new MemoryStream())
+            using (var bw = new BinaryWriter(File.Create(file)))
+            {
+                bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                bw.Write("ICDF");
+                bw.Write((byte)1);
+                bw.Write(0); // the preview record
+                bw.Write((byte)0);
+                bw.Write((int)png.Length);
+                bw.Write(png.ToArray());
+                bw.Write(999);
+            }
+            System.Drawing.Size shown = default;
+            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), () =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Controls.OfType<PreviewOpenDialog>().Any());
+                if (form == null) return false;
+                form.Controls.OfType<TextBox>().Single().Text = dir;
+                form.AcceptButton.PerformClick();
+                form.Controls.OfType<ListBox>().Single().SelectedItem = "preview.icdf";
+                shown = AllControls(form).OfType<PictureBox>().Single().Image.Size;
+                form.AcceptButton.PerformClick();
+                return true;
+            });
+            Assert.Equal(new System.Drawing.Size(20, 10), shown);
+            Assert.Equal(file, CoreAPI.CurrentDrawing.FileName);
+        }
+
         /// <summary>
         /// New with a default template set is the template's drawing under a new name, shown on
         /// the drawing's tab too (the tab kept the template's file name: the changed name was

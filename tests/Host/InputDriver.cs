@@ -141,15 +141,33 @@ namespace Tests.Host
         /// Once a file dialog is open: goes to the file's folder, then types the name and presses its
         /// Open/Save button. The dialog opens on the folder that the last one on this machine showed
         /// (~/.mono/mwf_config, shared by every run): once that folder is gone it opens on the desktop
-        /// (none here), and while it shows a folder that does not exist it refuses every name.
+        /// (none here), and while it shows a folder that does not exist it refuses every name. The
+        /// program's own open dialog (OpenFileDialogEx) is given the folder typed, then the file
+        /// chosen in its list, each with OK.
         /// </summary>
         public static Func<bool> FileName(string path)
         {
             bool there = false;
             return () =>
             {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
-                if (form == null || Listing(form)) return false;
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => (f.GetType().Name == "DialogForm" || f.Controls.OfType<CustomControls.Controls.OpenFileDialogEx>().Any()) && f.Visible);
+                if (form == null) return false;
+                if (form.GetType().Name != "DialogForm")
+                {
+                    ListBox list = form.Controls.OfType<ListBox>().Single();
+                    if (there)
+                    {
+                        list.SelectedItem = System.IO.Path.GetFileName(path);
+                        form.AcceptButton.PerformClick();
+                        return true;
+                    }
+                    list.ClearSelected();
+                    form.Controls.OfType<TextBox>().Single().Text = System.IO.Path.GetDirectoryName(path);
+                    form.AcceptButton.PerformClick();
+                    there = true;
+                    return false;
+                }
+                if (Listing(form)) return false;
                 const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
                 object dlg = form.GetType().GetField("owner", all).GetValue(form);
                 if (!there)

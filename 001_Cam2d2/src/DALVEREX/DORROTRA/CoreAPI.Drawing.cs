@@ -320,15 +320,16 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// Asks for a drawing file to open: only the program's own format with digonly, else any
-        /// format a reader handles, or only ext when given. startpath is a folder or file the
-        /// dialog starts at. Several names chosen come back joined by '|'.
+        /// Asks for a drawing file to open in the dialog that shows the chosen file's preview:
+        /// only the program's own format with digonly, else any format a reader handles, or only
+        /// ext when given. startpath is a folder or file the dialog starts at. Several names
+        /// chosen come back joined by '|'.
         /// </summary>
         public static bool SelectOpenFileName(out string filename, bool digonly, bool multiselect, string startpath = null,
             string ext = null)
         {
             filename = null;
-            using (System.Windows.Forms.OpenFileDialog dlg = new System.Windows.Forms.OpenFileDialog())
+            using (PreviewOpenDialog dlg = new PreviewOpenDialog())
             {
                 List<string> exts = new List<string>();
                 if (!string.IsNullOrEmpty(ext))
@@ -344,8 +345,7 @@ namespace DALVEREX.DORROTRA
                 List<string> patterns = new List<string>();
                 foreach (string e in exts)
                     patterns.Add("*." + e);
-                string all = string.Join(";", patterns.ToArray());
-                dlg.Filter = all + "|" + all + "|*.*|*.*";
+                dlg.Filter = string.Join(";", patterns.ToArray());
                 dlg.Multiselect = multiselect;
                 if (!string.IsNullOrEmpty(startpath))
                 {
