@@ -92,6 +92,35 @@ namespace Tests.Host
             Assert.Equal(file, CoreAPI.CurrentDrawing.FileName);
         }
 
+        /// <summary>With "ForceFilePreview" set, a file whose reader gives no preview (HPGL) is read and drawn: its line on the view's colour, not the crossed placeholder.</summary>
+        [Fact]
+        public void OpensDialogDrawsAFileWithoutPreviewWhenForced()
+        {
+            string file = Path.Combine(dir, "force.plt");
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,3000;PU;");
+            System.Drawing.Color background = default, middle = default;
+            CoreAPI.SystemVariables.ForceFilePreview = true;
+            try
+            {
+                Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), () =>
+                {
+                    Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Controls.OfType<PreviewOpenDialog>().Any());
+                    if (form == null) return false;
+                    form.Controls.OfType<TextBox>().Single().Text = dir;
+                    form.AcceptButton.PerformClick();
+                    form.Controls.OfType<ListBox>().Single().SelectedItem = "force.plt";
+                    var shown = (System.Drawing.Bitmap)AllControls(form).OfType<PictureBox>().Single().Image;
+                    background = shown.GetPixel(100, 5);
+                    middle = shown.GetPixel(100, 75);
+                    form.CancelButton.PerformClick();
+                    return true;
+                });
+            }
+            finally { CoreAPI.SystemVariables.ForceFilePreview = false; }
+            Assert.Equal(ColorUtil.RGBToColor(CoreAPI.SystemVariables.RGBGradientTop).ToArgb(), background.ToArgb());
+            Assert.NotEqual(background.ToArgb(), middle.ToArgb());
+        }
+
         /// <summary>
         /// New with a default template set is the template's drawing under a new name, shown on
         /// the drawing's tab too (the tab kept the template's file name: the changed name was

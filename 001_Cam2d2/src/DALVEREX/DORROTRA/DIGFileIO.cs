@@ -187,12 +187,15 @@ namespace DALVEREX.DORROTRA
         }
 
         /// <summary>
-        /// The preview image stored in a .dig file, or null when it has none.
+        /// A preview of a file that holds none: the file read by its reader into a drawing of its
+        /// own, drawn as a 200x150 picture on the view's background colour.
         /// </summary>
         public static Image DefaultForcePreviewImage(string filename)
         {
-            string info = null;
-            return new FileReaderDIG().GetPreviewImage(filename, ref info);
+            Extents2d view = new Extents2d();
+            Drawing drw = CoreAPI.LoadDrawingFile(filename, ref view);
+            return new ImageDumper2().CreateImage(drw, new List<Entity>(drw.ModelSpace.Data.Entities), 200, 150, null, 5,
+                ColorUtil.RGBToColor(CoreAPI.SystemVariables.RGBGradientTop), true);
         }
 
         static int Fid(XmlElement e)
