@@ -58,6 +58,69 @@ namespace Tests.Host
             Assert.Equal(100.0, ((EntityLine)Assert.Single(drw.ModelSpace.Data.Entities)).Line.Length, 6);
         }
 
+        /// <summary>Open's dialog shows the preview that the reader gives of the file chosen in its list (an ICDF file's picture).</summary>
+        [Fact]
+        public void OpensDialogShowsTheChosenFilesPreview()
+        {
+            string file = Path.Combine(dir, "preview.icdf");
+            using (var bmp = new System.Drawing.Bitmap(20, 10))
+            using (var png = new MemoryStream())
+            using (var bw = new BinaryWriter(File.Create(file)))
+            {
+                bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                bw.Write("ICDF");
+                bw.Write((byte)1);
+                bw.Write(0); // the preview record
+                bw.Write((byte)0);
+                bw.Write((int)png.Length);
+                bw.Write(png.ToArray());
+                bw.Write(999);
+            }
+            System.Drawing.Size shown = default;
+            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), () =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Controls.OfType<PreviewOpenDialog>().Any());
+                if (form == null) return false;
+                form.Controls.OfType<TextBox>().Single().Text = dir;
+                form.AcceptButton.PerformClick();
+                form.Controls.OfType<ListBox>().Single().SelectedItem = "preview.icdf";
+                shown = AllControls(form).OfType<PictureBox>().Single().Image.Size;
+                form.AcceptButton.PerformClick();
+                return true;
+            });
+            Assert.Equal(new System.Drawing.Size(20, 10), shown);
+            Assert.Equal(file, CoreAPI.CurrentDrawing.FileName);
+        }
+
+        /// <summary>With "ForceFilePreview" set, a file whose reader gives no preview (HPGL) is read and drawn: its line on the view's colour, not the crossed placeholder.</summary>
+        [Fact]
+        public void OpensDialogDrawsAFileWithoutPreviewWhenForced()
+        {
+            string file = Path.Combine(dir, "force.plt");
+            File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,3000;PU;");
+            System.Drawing.Color background = default, middle = default;
+            CoreAPI.SystemVariables.ForceFilePreview = true;
+            try
+            {
+                Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), () =>
+                {
+                    Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Controls.OfType<PreviewOpenDialog>().Any());
+                    if (form == null) return false;
+                    form.Controls.OfType<TextBox>().Single().Text = dir;
+                    form.AcceptButton.PerformClick();
+                    form.Controls.OfType<ListBox>().Single().SelectedItem = "force.plt";
+                    var shown = (System.Drawing.Bitmap)AllControls(form).OfType<PictureBox>().Single().Image;
+                    background = shown.GetPixel(100, 5);
+                    middle = shown.GetPixel(100, 75);
+                    form.CancelButton.PerformClick();
+                    return true;
+                });
+            }
+            finally { CoreAPI.SystemVariables.ForceFilePreview = false; }
+            Assert.Equal(ColorUtil.RGBToColor(CoreAPI.SystemVariables.RGBGradientTop).ToArgb(), background.ToArgb());
+            Assert.NotEqual(background.ToArgb(), middle.ToArgb());
+        }
+
         /// <summary>
         /// New with a default template set is the template's drawing under a new name, shown on
         /// the drawing's tab too (the tab kept the template's file name: the changed name was
