@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace Turtle
 {
@@ -88,73 +87,6 @@ namespace Turtle
                 Bitmap.Dispose();
             Metafile = null;
             Bitmap = null;
-        }
-    }
-
-    /// <summary>Paints on a PictureEMF through GDI+ (as PainterGDIPlus, y up).</summary>
-    public class PainterEMF : PainterGDIPlus
-    {
-        readonly Graphics gfx;
-
-        public PainterEMF(PictureEMF pic)
-            : this(pic.CreateGraphics())
-        {
-        }
-
-        PainterEMF(Graphics g)
-            : base(g)
-        {
-            gfx = g;
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            gfx.Dispose();
-        }
-    }
-
-    /// <summary>
-    /// Puts an enhanced metafile on the Windows clipboard (CF_ENHMETAFILE); where there is no
-    /// Windows clipboard, the picture goes there as a bitmap.
-    /// </summary>
-    public static class ClipboardMetafileHelper
-    {
-        const uint CF_ENHMETAFILE = 14;
-
-        [DllImport("user32.dll")]
-        static extern bool OpenClipboard(IntPtr hWndNewOwner);
-        [DllImport("user32.dll")]
-        static extern bool EmptyClipboard();
-        [DllImport("user32.dll")]
-        static extern IntPtr SetClipboardData(uint uFormat, IntPtr hMem);
-        [DllImport("user32.dll")]
-        static extern bool CloseClipboard();
-        [DllImport("gdi32.dll")]
-        static extern IntPtr CopyEnhMetaFile(IntPtr hemfSrc, IntPtr hNULL);
-        [DllImport("gdi32.dll")]
-        static extern bool DeleteEnhMetaFile(IntPtr hemf);
-
-        public static bool PutEnhMetafileOnClipboard(IntPtr hWnd, Metafile mf)
-        {
-            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
-            {
-                System.Windows.Forms.Clipboard.SetImage(new Bitmap(mf));
-                return true;
-            }
-            bool res = false;
-            IntPtr hemf = mf.GetHenhmetafile();
-            if (hemf == IntPtr.Zero)
-                return false;
-            IntPtr copy = CopyEnhMetaFile(hemf, IntPtr.Zero);
-            if (copy != IntPtr.Zero && OpenClipboard(hWnd))
-            {
-                if (EmptyClipboard())
-                    res = SetClipboardData(CF_ENHMETAFILE, copy) == copy;
-                CloseClipboard();
-            }
-            DeleteEnhMetaFile(hemf);
-            return res;
         }
     }
 }

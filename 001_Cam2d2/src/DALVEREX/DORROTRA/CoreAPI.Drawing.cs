@@ -459,10 +459,4 @@ namespace DALVEREX.DORROTRA
             return CurrentDrawing != null;
         }
     }
-
-    /// <summary>The space of a drawing that a command works in.</summary>
-    public enum DrawingSpace
-    {
-        Model,
-    }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Xml;
-using DALVEREX.Genamo;
 
 namespace DALVEREX.DORROTRA
 {
@@ -340,13 +339,5 @@ namespace DALVEREX.DORROTRA
             ParametricShapes.Add(ps);
         }
 
-    }
-
-    /// <summary>
-    /// Program versions a licence may run to: year (since 2000) times 100 plus the quarter.
-    /// </summary>
-    public enum LIC_VER
-    {
-        R24_1 = 2401
     }
 }

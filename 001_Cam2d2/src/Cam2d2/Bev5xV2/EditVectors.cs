@@ -1,0 +1,11 @@
+using System.Drawing.Design;
+
+namespace Cam2d2.Bev5xV2
+{
+	/// <summary>
+	/// Property grid editor named for ToolPathSettings.Vectors; edited through its rows.
+	/// </summary>
+	public class EditVectors : UITypeEditor
+	{
+	}
+}

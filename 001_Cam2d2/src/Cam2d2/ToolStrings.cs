@@ -1,0 +1,13 @@
+namespace Cam2d2
+{
+	/// <summary>
+	/// The text of a tool set that no operation has set yet.
+	/// </summary>
+	internal static class ToolStrings
+	{
+		public static string UnitialisedValue()
+		{
+			return "";
+		}
+	}
+}

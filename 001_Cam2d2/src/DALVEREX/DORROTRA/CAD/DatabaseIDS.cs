@@ -1,0 +1,7 @@
+namespace DALVEREX.DORROTRA.CAD
+{
+    public static class DatabaseIDS
+    {
+        public static readonly string default_ = "";
+    }
+}

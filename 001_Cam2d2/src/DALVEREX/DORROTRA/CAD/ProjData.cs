@@ -1,0 +1,7 @@
+namespace DALVEREX.DORROTRA.CAD
+{
+    public static class ProjData
+    {
+        public static string GetString(this ProjDataKey key) { return ""; }
+    }
+}

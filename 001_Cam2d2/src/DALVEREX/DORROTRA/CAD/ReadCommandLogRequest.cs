@@ -1,0 +1,7 @@
+namespace DALVEREX.DORROTRA.ServiceReference1
+{
+    // The request and response messages of the change-log web service (ChangeLogSoap in cad.cs).
+    // The program calls none of its operations, so the messages carry nothing more.
+
+    [System.ServiceModel.MessageContract] public class ReadCommandLogRequest { }
+}

@@ -1,0 +1,4 @@
+namespace DALVEREX.DORROTRA.ServiceReference1
+{
+    [System.ServiceModel.MessageContract] public class ReadDatabaseSubRequest { }
+}

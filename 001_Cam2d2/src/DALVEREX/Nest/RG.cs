@@ -1,0 +1,13 @@
+namespace DALVEREX.Nest
+{
+    /// <summary>
+    /// The nest texts by key; like Lex, each is empty (see PLAN.md, hidden strings).
+    /// </summary>
+    internal static class RG
+    {
+        public static string G(string key)
+        {
+            return "";
+        }
+    }
+}

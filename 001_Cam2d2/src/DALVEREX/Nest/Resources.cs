@@ -1,0 +1,13 @@
+namespace DALVEREX.Nest
+{
+    /// <summary>
+    /// The 1D nest's texts by key; like Lex, each is empty (see PLAN.md, hidden strings).
+    /// </summary>
+    internal static class Resources
+    {
+        public static string Get(params long[] key)
+        {
+            return "";
+        }
+    }
+}

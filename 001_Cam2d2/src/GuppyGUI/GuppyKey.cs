@@ -1,0 +1,12 @@
+namespace GuppyGUI
+{
+    public struct GuppyKey
+    {
+        public GuppyKey(KeyCode code)
+        {
+            KeyCode = code;
+        }
+
+        public KeyCode KeyCode;
+    }
+}

@@ -1,0 +1,4 @@
+namespace GuppyGUI
+{
+    public delegate void GuppyKeyEventHandler(GuppyKeyArgs e);
+}

@@ -1,0 +1,13 @@
+namespace NestCNSMelbelia
+{
+    /// <summary>
+    /// The module's texts by key; like Lex, each is empty (see PLAN.md, hidden strings).
+    /// </summary>
+    internal static class T
+    {
+        public static string H304(string key)
+        {
+            return "";
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Turtle.OpenGL
+{
+    public enum PixelFormat { Rgb = GL.GL_RGB, Rgba = GL.GL_RGBA }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+
+namespace DALVEREX.Genamo
+{
+    /// <summary>
+    /// Finds the pairs of items from different sets whose boxes (grown by each item's margin)
+    /// overlap, sweeping along X.
+    /// </summary>
+    public class OverScan3d<T> where T : IExtents3d
+    {
+        private List<Tripple<Extents3d, int, T>> items = new List<Tripple<Extents3d, int, T>>();
+
+        public void Add(T item, int set, double margin)
+        {
+            Extents3d e = new Extents3d(item.Extents);
+            e.Offset(margin);
+            items.Add(new Tripple<Extents3d, int, T>(e, set, item));
+        }
+
+        /// <summary>Calls found for each such pair; the scan stops when it returns true.</summary>
+        public void FindOverlaps(Func<T, T, bool> found)
+        {
+            items.Sort((a, b) => a.First.MinPoint.x.CompareTo(b.First.MinPoint.x));
+            List<Tripple<Extents3d, int, T>> active = new List<Tripple<Extents3d, int, T>>();
+            foreach (Tripple<Extents3d, int, T> it in items)
+            {
+                active.RemoveAll(a => a.First.MaxPoint.x < it.First.MinPoint.x);
+                foreach (Tripple<Extents3d, int, T> a in active)
+                    if (a.Second != it.Second && a.First.Overlaps(it.First) && found(a.Third, it.Third))
+                        return;
+                active.Add(it);
+            }
+        }
+    }
+}
