@@ -903,7 +903,7 @@ namespace Tests.Host
         [Fact]
         public void NCReader3DDrawsTheMovesOfTheFileFromTheBasePoint()
         {
-            string nc = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bevel-read.nc");
+            string nc = System.IO.Path.Combine(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bevel-read")).FullName, "bevel-read.nc");
             System.IO.File.WriteAllText(nc, "G0 X10 Y5\nG1 X20 Y5\nG1 X20 Y15\n");
             using (var frm = B.OpenEditor())
             {
