@@ -58,6 +58,22 @@ namespace Tests.Host
             Assert.Equal(100.0, ((EntityLine)Assert.Single(drw.ModelSpace.Data.Entities)).Line.Length, 6);
         }
 
+        /// <summary>Runs Open, enters this folder in its dialog and chooses name in the list: the preview shown goes to seen, then OK (ok) or Cancel.</summary>
+        static void ChooseInOpen(string name, Action<System.Drawing.Bitmap> seen, bool ok)
+        {
+            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), () =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Controls.OfType<PreviewOpenDialog>().Any());
+                if (form == null) return false;
+                form.Controls.OfType<TextBox>().Single().Text = dir;
+                form.AcceptButton.PerformClick();
+                form.Controls.OfType<ListBox>().Single().SelectedItem = name;
+                seen((System.Drawing.Bitmap)AllControls(form).OfType<PictureBox>().Single().Image);
+                (ok ? form.AcceptButton : form.CancelButton).PerformClick();
+                return true;
+            });
+        }
+
         /// <summary>Open's dialog shows the preview that the reader gives of the file chosen in its list (an ICDF file's picture).</summary>
         [Fact]
         public void OpensDialogShowsTheChosenFilesPreview()
@@ -77,17 +93,7 @@ namespace Tests.Host
                 bw.Write(999);
             }
             System.Drawing.Size shown = default;
-            Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), () =>
-            {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Controls.OfType<PreviewOpenDialog>().Any());
-                if (form == null) return false;
-                form.Controls.OfType<TextBox>().Single().Text = dir;
-                form.AcceptButton.PerformClick();
-                form.Controls.OfType<ListBox>().Single().SelectedItem = "preview.icdf";
-                shown = AllControls(form).OfType<PictureBox>().Single().Image.Size;
-                form.AcceptButton.PerformClick();
-                return true;
-            });
+            ChooseInOpen("preview.icdf", preview => shown = preview.Size, true);
             Assert.Equal(new System.Drawing.Size(20, 10), shown);
             Assert.Equal(file, CoreAPI.CurrentDrawing.FileName);
         }
@@ -102,19 +108,11 @@ namespace Tests.Host
             CoreAPI.SystemVariables.ForceFilePreview = true;
             try
             {
-                Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), () =>
+                ChooseInOpen("force.plt", preview =>
                 {
-                    Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Controls.OfType<PreviewOpenDialog>().Any());
-                    if (form == null) return false;
-                    form.Controls.OfType<TextBox>().Single().Text = dir;
-                    form.AcceptButton.PerformClick();
-                    form.Controls.OfType<ListBox>().Single().SelectedItem = "force.plt";
-                    var shown = (System.Drawing.Bitmap)AllControls(form).OfType<PictureBox>().Single().Image;
-                    background = shown.GetPixel(100, 5);
-                    middle = shown.GetPixel(100, 75);
-                    form.CancelButton.PerformClick();
-                    return true;
-                });
+                    background = preview.GetPixel(100, 5);
+                    middle = preview.GetPixel(100, 75);
+                }, false);
             }
             finally { CoreAPI.SystemVariables.ForceFilePreview = false; }
             Assert.Equal(ColorUtil.RGBToColor(CoreAPI.SystemVariables.RGBGradientTop).ToArgb(), background.ToArgb());
