@@ -164,14 +164,6 @@ namespace Tests.Host
             Assert.NotSame(picked, part);
         }
 
-        /// <summary>Once the manual toolpath's window shows: what its button with that click handler does.</summary>
-        static Func<bool> Manual(string button) => () =>
-        {
-            ManualForm form = Application.OpenForms.OfType<ManualForm>().FirstOrDefault(f => f.Visible);
-            if (form != null) Click(form, button);
-            return form != null;
-        };
-
         [Fact]
         public void ManualStartLineAndNextAlongTheArcMakeOneCutWithItsLead()
         {
@@ -181,8 +173,8 @@ namespace Tests.Host
             Drawing drw = NewCamDrawing();
             ProgramFixture.FreshSettings();
             CoreAPI.AddEntity(drw, new EntityArc(new Arc2d(new Point2d(50, 0), new Point2d(70, 20), Math.Tan(Math.PI / 8))));
-            Run(PastCheck("Cam2d2.CommandManual"), Key(Keys.Enter), Pick(0, 0), Manual("StartBtn_Click"), Dialog<ManualStartForm>(f => { }), Pick(10, 0),
-                Manual("LineBtn_Click"), Pick(50, 0), Key(Keys.Escape), Manual("NextBtn_Click"), Manual("DoneBtn_Click"));
+            Run(PastCheck("Cam2d2.CommandManual"), Key(Keys.Enter), Pick(0, 0), Pressed<ManualForm>("StartBtn_Click"), Dialog<ManualStartForm>(f => { }), Pick(10, 0),
+                Pressed<ManualForm>("LineBtn_Click"), Pick(50, 0), Key(Keys.Escape), Pressed<ManualForm>("NextBtn_Click"), Pressed<ManualForm>("DoneBtn_Click"));
             EntityPart part = All<EntityPart>(drw).Single();
             PrepCut cut = part.Part.Operations.OfType<PrepCut>().Single();
             PartPoly path = part.Part.Part.Geometry[cut.Index];

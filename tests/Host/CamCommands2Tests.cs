@@ -949,13 +949,6 @@ namespace Tests.Host
             return rb;
         }
 
-        static Func<bool> Pressed(string button) => () =>
-        {
-            RuledBevelForm form = Application.OpenForms.OfType<RuledBevelForm>().FirstOrDefault(f => f.Visible);
-            if (form != null) Click(form, button);
-            return form != null;
-        };
-
         [Fact]
         public void RuledBevelJoinsTheClosedOutlinesOnceRoundFromTheirConnection()
         {
@@ -967,7 +960,7 @@ namespace Tests.Host
             CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
             LinkListNode<Entity> part = Part(Rect(0, 0, 100, 50));
             Add(CoreAPI.CurrentDrawing, new EntityPoly(Rect(-5, -5, 110, 60)));
-            RuledBevel rb = RuledBevelOf(part, Later(Pressed("button13_Click")), Hover(50, 0), Pick(50, 0), Hover(50, -5), Pick(50, -5),
+            RuledBevel rb = RuledBevelOf(part, Later(Pressed<RuledBevelForm>("button13_Click")), Hover(50, 0), Pick(50, 0), Hover(50, -5), Pick(50, -5),
                 Pick(50, 0), Pick(50, -5), Key(Keys.Enter), Key(Keys.Enter), Hover(100, 25), Pick(100, 25), Hover(105, 25), Pick(105, 25));
             Assert.Equal(300, rb.p1.Length, 6);
             Assert.Equal("26.6 35.3", Math.Round(rb.mina * 180 / Math.PI, 1) + " " + Math.Round(rb.maxa * 180 / Math.PI, 1));
@@ -985,7 +978,7 @@ namespace Tests.Host
             CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
             CamAPI.Variables.Mac2.HeadMaxTilt = 45;
             LinkListNode<Entity> part = Part(Rect(0, 0, 100, 50));
-            RuledBevel rb = RuledBevelOf(part, Later(Pressed("button1_Click")),
+            RuledBevel rb = RuledBevelOf(part, Later(Pressed<RuledBevelForm>("button1_Click")),
                 Dialog<RuledBevelAnglesForm>(f => { Get<UniEdit>(f, "uniEdit1").Value = 20; Get<UniEdit>(f, "uniEdit2").Value = 30; Click(f, "button1_Click"); }),
                 Later(Pick(50, 0)), Key(Keys.Enter), Hover(100, 50), Pick(100, 50));
             Assert.Equal(0, rb.p1.Start.Distance(new Point2d(100, 50)), 6);

@@ -65,6 +65,14 @@ namespace Tests.Host
         /// <summary>What the form's button with that click handler does.</summary>
         public static void Click(Form f, string handler) => f.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
 
+        /// <summary>Once a window of type T shows: what its button with that click handler does.</summary>
+        public static Func<bool> Pressed<T>(string handler) where T : Form => () =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (form != null) Click(form, handler);
+            return form != null;
+        };
+
         /// <summary>
         /// The modal dialog a Dialog step answered last. Until its window is gone the input that
         /// showed it has no result yet, and Mono runs the messages (the driver's ticks among them)
