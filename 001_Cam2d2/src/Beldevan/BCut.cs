@@ -1358,6 +1358,8 @@ namespace Beldevan
             }
             nc.Add(BCutResult.Scrapmode(false));
             nc.Add(BCutResult.CutOff());
+            if (releaseclamps.Count > 0)
+                nc.Add(BCutResult.ReleaseClamps(releaseclamps));
             BCutResult large = new BCutResult();
             large.AddPiece(bb.ToPoly(), BCutPieceType.LARGE, ad.ajm.dpg());
             nc.Add(large);
