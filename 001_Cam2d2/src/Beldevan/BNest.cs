@@ -1008,6 +1008,10 @@ namespace Beldevan
 					break;
 				}
 			}
+			if (num < 0)
+			{
+				num = sheets.Count - 1;
+			}
 			// The average time to fill one sheet, times 20, becomes each Improve budget in
 			// milliseconds. For example, 150 ms over 3 sheets gives 50 ms, so each budget is 1000
 			// ms. The average is floored at 1 ms.
@@ -1018,7 +1022,7 @@ namespace Beldevan
 			}
 			int num3 = (int)(num2 * 20.0);
 			// Large parts are spread round-robin over the sheets, and the rest are renested. Any
-			// leftovers add one more sheet and the loop repeats.
+			// leftovers add one more sheet and the loop repeats while sheets remain.
 			while (true)
 			{
 				tonest = ZoneInit(list, sheets, lastsheet, num);
@@ -1028,7 +1032,7 @@ namespace Beldevan
 					ActionNestSheet(sheets[j]);
 					tonest = sheets[j].CleanLists();
 				}
-				if (tonest.Count <= 0)
+				if (tonest.Count <= 0 || num >= sheets.Count - 1)
 				{
 					break;
 				}
@@ -1095,9 +1099,13 @@ namespace Beldevan
 							list4.Sort((SwRect a, SwRect b) => b.area.CompareTo(a.area));
 							list4 = Improve(ref sheet, list4, num3 * 2, breakonimprove: false, out var _, lastsheet: true);
 							sheets[num] = sheet;
-							if (list4.Count > 0)
+							if (list4.Count > 0 && num < sheets.Count - 1)
 							{
 								num++;
+							}
+							else
+							{
+								break;
 							}
 						}
 						while (list4.Count > 0);
