@@ -304,7 +304,7 @@ namespace Beldevan
 				bCutResult2.AddPiece(poly2d2, BCutPieceType.SUCTION, rsw(), list4, dist2);
 				nc.Add(bCutResult2);
 				pl = poly2d;
-				Poly2d poly2d6 = new Poly2d(q3pl);
+				Poly2d poly2d6 = q3pl != null ? new Poly2d(q3pl) : new Poly2d(new Point2d(extents2d.Left, extents2d.Bottom + 1.0), extents2d.BottomLeft);
 				// q3pl runs from the left extreme downward, so it is reversed so the cut climbs
 				// from the bottom up to the top-left corner.
 				poly2d6.Reverse();
@@ -322,7 +322,10 @@ namespace Beldevan
 				nc.Add(bCutResult2);
 				// Q3 waste is removed after the shape has been lifted, using the original shape pl
 				// for the strip split.
-				RemoveQ3(pl, q3, q3pl, nc, list2, sheet);
+				if (q3 != null)
+				{
+					RemoveQ3(pl, q3, q3pl, nc, list2, sheet);
+				}
 				bCutResult2 = new BCutResult();
 				bCutResult2.AddPiece(poly2d3, BCutPieceType.SHAPEPART, rsx());
 				nc.Add(bCutResult2);
@@ -340,7 +343,10 @@ namespace Beldevan
 					nc.Add(BCutResult.CutOff());
 				}
 				// Q4 waste comes off before the Q2 edge and the dividing line are cut.
-				RemoveQ4(pl, q4, q4pl, nc, list2, sheet);
+				if (q4 != null)
+				{
+					RemoveQ4(pl, q4, q4pl, nc, list2, sheet);
+				}
 				Point2d p = new Point2d(q2pl.Start.x + LeadLength, q2pl.Start.y + LeadLength);
 				Poly2d poly2d8 = new Poly2d();
 				// The lead-in arc is 3π/2, entering q2pl from LeadLength to the lower right of its
