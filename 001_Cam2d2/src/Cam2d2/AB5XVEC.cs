@@ -95,6 +95,12 @@ namespace Cam2d2
             }
         }
 
+        private static double AngleGap(double a, double b)
+        {
+            double d = System.Math.Abs(a - b) % (2 * System.Math.PI);
+            return System.Math.Min(d, 2 * System.Math.PI - d);
+        }
+
         private void SelectRot(double[] ababin, double majminlimit, double majmaxlimit,
             double minminlimit, double minmaxlimit, double oldmaj, double oldmin, Bev5xV2.HeadAdjustPos def)
         {
@@ -117,8 +123,8 @@ namespace Cam2d2
             {
                 double cmaj = DALVEREX.Genamo.Calc.NormalizeAngle(def.Major);
                 double cmin = DALVEREX.Genamo.Calc.NormalizeAngle(def.Minor);
-                double d1=System.Math.Abs(cmaj-vec[0])+System.Math.Abs(cmin-vec[1]);
-                double d2=System.Math.Abs(cmaj-vec[2])+System.Math.Abs(cmin-vec[3]);
+                double d1=AngleGap(cmaj,vec[0])+AngleGap(cmin,vec[1]);
+                double d2=AngleGap(cmaj,vec[2])+AngleGap(cmin,vec[3]);
                 if (d1 < d2)
                 {
                     two = false;
