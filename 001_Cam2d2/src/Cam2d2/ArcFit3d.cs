@@ -62,7 +62,7 @@ namespace Cam2d2
                     else
                     {
                         // Second try: an arc built from the first segment's start tangent.
-                        a3 = new Arc3d(pts[i].Position, pts[i + 1].Position, a1.Tangent(0));
+                        a3 = new Arc3d(pts[i].Position, pts[i + 2].Position, a1.Tangent(0));
                         if (a3.Distance(a1.MidPoint) <= acc && a3.Distance(a2.MidPoint) <= acc)
                         {
                             pts[i].ArcPos = a3.MidPoint;
