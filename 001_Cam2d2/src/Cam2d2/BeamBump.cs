@@ -141,6 +141,7 @@ namespace Cam2d2 {
          double dy = GetY(x) - ey;
          if (dy < t && dy > -eps) {
             pt = new Point2d(x, ey);
+            angle = e.a.Tangent(pt);
             t = dy;
             if (t < 1e-6) { // cant get clearance so better off just continuing
                return 0;
