@@ -238,7 +238,7 @@ namespace Cam2d2.Bev5xV2
             {
                 int n2 = pid[i].Second;
 
-                Arc3d arc1 = new Arc3d(pl[n1], pl[n2], newarcs[newarcs.Count - 1].Tangent(1.0));
+                Arc3d arc1 = new Arc3d(pl[n1], pl[n2], newarcs[newarcs.Count - 1].Tangent(0.0));
                 // Built from n2 back to n1 along the reversed end tangent, so that after Reverse
                 // it runs n1 to n2 and its end direction matches arcs[i].
                 Arc3d arc2 = new Arc3d(pl[n2], pl[n1], -arcs[i].Tangent(1.0));
@@ -382,7 +382,7 @@ namespace Cam2d2.Bev5xV2
             for (int i = 1; i < arcs.Count; ++i)
             {
                 int n2 = pid[i].Second;
-                Arc2d arc1 = Arc2d.CreateSED(pl[n1], pl[n2], newarcs[newarcs.Count - 1].EndTangent);
+                Arc2d arc1 = Arc2d.CreateSED(pl[n1], pl[n2], newarcs[newarcs.Count - 1].StartTangent);
                 // Adding pi reverses the end direction. The arc is built from n2 back to n1 and
                 // then reversed, so it arrives at n2 along the original end tangent of arcs[i].
                 Arc2d arc2 = Arc2d.CreateSED(pl[n2], pl[n1], arcs[i].EndTangent + Math.PI);
