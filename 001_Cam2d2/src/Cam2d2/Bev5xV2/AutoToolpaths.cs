@@ -43,7 +43,7 @@ namespace Cam2d2.Bev5xV2
             
             // 1. Extract selected polyline-curves, if none selected, use all polylines 
             foreach (var e in BevAPI.Viewport.Entities)
-                if (e is EntityContour)
+                if (e is EntityContour && e.Selected)
                     selcnts.Add(e as EntityContour);
 
             var cv = new List<ICurve>();
@@ -266,9 +266,8 @@ namespace Cam2d2.Bev5xV2
 
                             if (!CheckVariable(ruled, dyn))
                             {
-                                // This sets the mode on the local settings object s, not on
-                                // ep.Settings.
-                                s.Engagement.Mode = EngagementType.TopToBottom;
+                                // This sets the mode on ep.Settings, which the toolpath uses.
+                                ep.Settings.Engagement.Mode = EngagementType.TopToBottom;
                                 ep.Settings.CutType = CuttingType.Ruled;
                                 ep.Recalculate(false);
                             }
