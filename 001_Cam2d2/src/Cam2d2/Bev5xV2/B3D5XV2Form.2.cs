@@ -585,9 +585,9 @@ namespace Cam2d2.Bev5xV2
             else if (uid == ".X\\N;@BTD")
                 BtnTube = retval;
             else if (uid == "EWW")
-                Shortcuts.Add(new ShortKey(Keys.Back, false, false, false), "EWW");
+                Shortcuts[new ShortKey(Keys.Back, false, false, false)] = "EWW";
             else if (uid == "DRQ")
-                Shortcuts.Add(new ShortKey(Keys.Delete, false, false, false), "DRQ");
+                Shortcuts[new ShortKey(Keys.Delete, false, false, false)] = "DRQ";
 
             return retval;
         }
