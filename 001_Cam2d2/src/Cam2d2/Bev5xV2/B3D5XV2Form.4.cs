@@ -569,7 +569,7 @@ namespace Cam2d2.Bev5xV2
                         // along, so it is left unchanged.
                         if (j>1)
                         {
-                            Line3d tmpLine = new Line3d(pl[j - 2], p1);
+                            Line3d tmpLine = new Line3d(p1, pl[j - 2]);
                             double tmp = 0.01 / tmpLine.Length;
                             Point3d newpos = tmpLine.Eval(tmp);
                             pl[j - 1].x = newpos.x;
