@@ -502,6 +502,7 @@ namespace Cam2d2.Bev5xV2
             axis.Project(compositeCurve.StartPoint, out double _);
 
 
+            body = (body as Entity).Clone() as ICurve;
             (body as Entity).TransformBy(transformation);
 
          
