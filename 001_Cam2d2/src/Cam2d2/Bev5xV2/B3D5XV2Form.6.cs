@@ -589,6 +589,13 @@ namespace Cam2d2.Bev5xV2
             }
             catch
             {
+                foreach (var x in oldLayers)
+                {
+                    vp.Layers.TryAdd(x);
+                }
+                vp.Entities.AddRange(oldRapids);
+                vp.RebuildEnts();
+                vp.Invalidate();
                 MessageBox.Show(DALVEREX.DORROTRA.LTF.Error);
                 b.Dispose();
                 return;
