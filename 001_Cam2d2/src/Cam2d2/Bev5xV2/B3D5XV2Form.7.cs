@@ -75,6 +75,8 @@ namespace Cam2d2.Bev5xV2 {
 			start.Arguments = args;
 
 			Process p = Process.Start(start);
+			p.BeginOutputReadLine();
+			p.BeginErrorReadLine();
 			// The call blocks until the converter exits. An empty string means no output was
 			// produced.
 			p.WaitForExit();
