@@ -169,8 +169,8 @@ namespace Cam2d2.Bev5xV2
             NoMacMat = false;
 
             // A missing material or machine setup does not stop construction; it only sets
-            // NoMacMat. The geometry helpers call GetMatMac again and read mat.Thickness without
-            // checking the result.
+            // NoMacMat. The geometry helpers call GetMatMac again and use zero thickness when no
+            // material is returned.
             if (!CamAPI.GetMatMac(out var mat, out var mac))
             {
                 NoMacMat = true;
@@ -199,7 +199,7 @@ namespace Cam2d2.Bev5xV2
         void AddRuledUniform(List<Tripple<Poly2d, Poly2d, List<Line3d>>> luniform)
         {
             CamAPI.GetMatMac(out var mat, out var mac);
-            var thickness = mat.Thickness;
+            var thickness = mat?.Thickness ?? 0;
             var plane_top = (devDept.Geometry.Plane)devDept.Geometry.Plane.XY.Clone();
             var plane_bot = (devDept.Geometry.Plane)devDept.Geometry.Plane.XY.Clone();
             // The bottom plane stays at Z=0 and the top plane is raised by the material thickness.
@@ -269,7 +269,7 @@ namespace Cam2d2.Bev5xV2
         private void AddRuledGeometry(List<Poly2d> top, List<Poly2d> bot)
         {
             CamAPI.GetMatMac(out var mat, out var mac);
-            var thickness = mat.Thickness;
+            var thickness = mat?.Thickness ?? 0;
             var plane_top = (devDept.Geometry.Plane)devDept.Geometry.Plane.XY.Clone();
             var plane_bot = (devDept.Geometry.Plane)devDept.Geometry.Plane.XY.Clone();
             plane_top.Origin.Z = thickness;
