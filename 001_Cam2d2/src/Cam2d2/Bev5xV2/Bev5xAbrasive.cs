@@ -148,14 +148,17 @@ namespace Cam2d2.Bev5xV2 {
 
                     // The two triangles split the ruled quad between the top and bottom edges.
                     // Their area is compared with a rectangle of top length times thickness.
-                    Triangle3d tri1 = new Triangle3d(pt1.Position, pt1.Position - pt1.CutDir, pt2.Position);
-                    Triangle3d tri2 = new Triangle3d(pt2.Position, pt1.Position - pt1.CutDir, pt2.Position - pt2.CutDir);
+                    Triangle3d tri1 = new Triangle3d(pt1.Position, pt1.Position + pt1.CutDir, pt2.Position);
+                    Triangle3d tri2 = new Triangle3d(pt2.Position, pt1.Position + pt1.CutDir, pt2.Position + pt2.CutDir);
                     double sa2 = tri1.Area + tri2.Area;
                     double sqa3 = distA * dg3;
                     
                     // Degenerate quad (coincident points): continue skips the endpoint, min/max
                     // and binfo steps, so this point gets no entry and is dropped from the output.
                     if(sa2 <= 1E-9) {
+                        if(i > 0) {
+                            d += pt1.Position.Distance(points1[i - 1].Position);
+                        }
                         continue;
                     }
                     // Example: a top edge of 10 with thickness 20 gives a rectangle of 200. If the
