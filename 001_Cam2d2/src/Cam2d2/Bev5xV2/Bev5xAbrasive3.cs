@@ -534,14 +534,14 @@ namespace Cam2d2.Bev5xV2
                 BevAbrInfo nw = new BevAbrInfo(ab, d, b.dir2, Math.Min(hh, h2), Math.Min(hh, h2), hh, ll, acc, dec, steps, quality);
                 b.dir2 = new Vector3d(d);
                 b.top = aa;
-                b.feed = Math.Min(hh, h1);
+                b.feed = b.feed2 = Math.Min(hh, h1);
                 var ne2 = res.AddAfter(n, nw);
                 DivideRecursive(res, n, quality, mat, mac);
                 DivideRecursive(res, ne2, quality, mat, mac);
             }
             else
                 // apply proposed feed to line
-                b.feed = Math.Min(h1, h2);
+                b.feed = b.feed2 = Math.Min(h1, h2);
 
         }
 
