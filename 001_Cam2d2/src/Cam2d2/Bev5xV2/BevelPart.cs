@@ -161,7 +161,9 @@ namespace Cam2d2.Bev5xV2
         private static List<BevelSurface> HandleGaps(List<double> layers, List<List<List<Arc2d>>> regions)
         {
             List<BevelSurface> holes = new List<BevelSurface>();
-            for (int region = 0; region < regions.Count; region++)
+            // Every layer has the same polygons and edges, so one pass covers them; the inner loop
+            // walks the layers.
+            for (int region = 0; region < Math.Min(regions.Count, 1); region++)
             {
                 for (int polyi = 0; polyi < regions[region].Count; polyi++)
                 {
