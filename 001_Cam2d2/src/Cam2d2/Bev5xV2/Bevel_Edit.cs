@@ -381,11 +381,11 @@ namespace Cam2d2.Bev5xV2
                         }
 
                         // Single-select mode overrides all the rules above. It keeps only surfaces
-                        // sharing the hovered ArcIndex, and a flat hover (negative index) uses
-                        // nothing.
+                        // sharing the hovered PolyIndex and ArcIndex, and a flat hover (negative
+                        // index) uses nothing.
                         if(multiselect == false)
                         {
-                            if(index >=0 && arc >=0 && bfent.ArcIndex == arc)
+                            if(index >=0 && arc >=0 && bfent.PolyIndex == index && bfent.ArcIndex == arc)
                             {
                                 use = true;
                             }
