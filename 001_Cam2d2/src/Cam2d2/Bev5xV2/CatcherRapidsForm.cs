@@ -16,6 +16,7 @@ namespace Cam2d2.Bev5xV2
     {
         public List<LinearPath> paths = new List<LinearPath>();
         List<EntityToolPath> ents = new List<EntityToolPath>();
+        List<bool> custom = new List<bool>();
         public List<double> rapidinfo = new List<double>();
         public List<Pair<Vector3D, Vector3D>> appret = new List<Pair<Vector3D, Vector3D>>();
         public EntityRapid rapid;
@@ -97,9 +98,10 @@ namespace Cam2d2.Bev5xV2
             // the same toolpath in all four.
             for (int i = 0; i < ents.Count; i++)
             {
-                // -1 marks a toolpath that already has a custom rapid polyline; any value of zero
-                // or more is the default lift height to restore on save.
+                // -1 marks a toolpath that already has a custom rapid polyline, and custom records
+                // it; for other toolpaths the value is the default lift height to restore on save.
                 rapidinfo.Add(ents[i].Rapid != null ? -1 : ents[i].DefaultRapidZ);
+                custom.Add(ents[i].Rapid != null);
                 appret.Add(new Pair<Vector3D, Vector3D>(ents[i].ApproachVector(-1), ents[i].RetractVector(-1)));
 
                 zmax = ents[i].DefaultRapidZ;
@@ -238,7 +240,10 @@ namespace Cam2d2.Bev5xV2
                 for (int i = 0; i < ents.Count; i++)
                 {
                     ents[i].DefaultRapidZ = rapidinfo[i];
-                    if (rapidinfo[i] >= 0)
+                    // Position is rewritten to the list index, so toolpaths that had a
+                    // negative Position become ordered after the sorted ones.
+                    ents[i].Position = i;
+                    if (!custom[i])
                     {
                         ents[i].Settings.Leads.Approach = appret[i].First.Length;
                         ents[i].Settings.Leads.Retract = appret[i].Second.Length;
@@ -250,9 +255,6 @@ namespace Cam2d2.Bev5xV2
                         ents[i].Settings.Leads.Approach = 0.0;
                         ents[i].Settings.Leads.Retract = 0.0;
                         ents[i].DefaultRapidZ = -1;
-                        // Position is rewritten to the list index, so toolpaths that had a
-                        // negative Position become ordered after the sorted ones.
-                        ents[i].Position = i;
 
                         var rapd = new List<Point3D>();
 
@@ -314,7 +316,7 @@ namespace Cam2d2.Bev5xV2
             var v3 = Vector3D.Cross(av, xc);
 
             var v = v3;
-            if (v1.Length > 1E-06) v = v1;
+            if (v1.Length > 1E-06) v = xa;
 
             var p3 = p1 + v;
 
@@ -484,6 +486,7 @@ namespace Cam2d2.Bev5xV2
                             // A redrawn rapid is stored as explicit vertices on save, not as a
                             // default lift height.
                             rapidinfo[index] = -1;
+                            if (index < custom.Count) custom[index] = true;
                             paths[index] = lp;
 
                             lp.LineWeightMethod = devDept.Eyeshot.Entities.colorMethodType.byLayer;
