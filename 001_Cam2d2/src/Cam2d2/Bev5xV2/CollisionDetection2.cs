@@ -235,16 +235,9 @@ namespace Cam2d2.Bev5xV2
         {
             List<Entity> l = new List<Entity>();
             ExplodeRecursive(vp, br, l);
-            // Any failure during regeneration or triangle extraction yields an empty list, which
-            // the collision checks treat as no geometry.
-            try
-            {
-                foreach (Entity e in l)
-                    e.Regen(0.1);
-                return BevAPI.GetTriangles(l, true);
-            }
-            catch { }
-            return new List<Triangle3d>();
+            foreach (Entity e in l)
+                e.Regen(0.1);
+            return BevAPI.GetTriangles(l, true);
         }
 
         /// <summary>
