@@ -40,6 +40,7 @@ namespace Cam2d2.Bev5xV2
             toolpaths = allTp;
 
             Point3D pt = BevAPI.GetPointOnCurve(DALVEREX.DORROTRA.LTF.PickCurveForBridge, null, null, out EventOption opt, out int idx, null, allCurves.ToArray());
+            if (pt == null || idx < 0 || idx >= allCurves.Count) return;
 
             
             CompCurve c1 = new CompCurve(allCurves[idx]);
