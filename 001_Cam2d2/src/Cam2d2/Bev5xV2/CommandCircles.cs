@@ -54,6 +54,7 @@ namespace Cam2d2.Bev5xV2
             else
             {
                 Point3D pt1 = BevAPI.GetPoint(LTF.SpecifyCenter, null, null, GetPointAccept.Lastpoint, true);
+                if (pt1 == null) return;
                 r = BevAPI.GetDist(LTF.SpecifyRadius, pt1, r,
                     new Action<Point2D, Point3D>((pt, fp) =>
                     {
