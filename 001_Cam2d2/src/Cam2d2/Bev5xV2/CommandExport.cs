@@ -279,7 +279,7 @@ namespace Cam2d2.Bev5xV2
                     ctrs.Add(e as EntityContour);
                 }
             }
-            // The cl list filled here is not read afterwards.
+            // The closed contours collected in cl are added to the region.
             if (surfs.Count <= 0 && ctrs.Count > 0)
             {
                 List<Poly2d> cl = new List<Poly2d>();
@@ -290,6 +290,8 @@ namespace Cam2d2.Bev5xV2
                         cl.Add(Project(ctr, p, p.AxisZ, 0.001));
                     }
                 }
+                foreach (Poly2d pc in cl)
+                    r.Add(pc);
             }
             foreach (Surface s in surfs)
             {
