@@ -61,10 +61,11 @@ namespace Cam2d2.Bev5xV2
                     if (eoPoint == back)
                     {
                         BevAPI.Viewport.UndoMicro();
-                        // After more lines, Back resumes from the last point GetPoint recorded.
-                        lastp = GetPoint.LastPoint;
+                        // After more lines, Back resumes from the start point of the removed line.
                         lines--;
                         oldPoints.RemoveAt(oldPoints.Count - 1);
+                        lastp = oldPoints[oldPoints.Count - 1];
+                        GetPoint.LastPoint = lastp;
                         continue;
                     }
                     else if (eoPoint == close)
