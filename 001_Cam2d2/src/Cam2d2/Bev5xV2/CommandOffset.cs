@@ -88,7 +88,25 @@ namespace Cam2d2.Bev5xV2
             }
 
             //Select side
-            if (SelectSide(l1, l2))
+            bool side;
+            try
+            {
+                side = SelectSide(l1, l2);
+            }
+            catch
+            {
+                foreach (var c1 in l1)
+                {
+                    BevAPI.Viewport.Remove(c1 as Entity);
+                }
+                foreach (var c2 in l2)
+                {
+                    BevAPI.Viewport.Remove(c2 as Entity);
+                }
+                BevAPI.Invalidate();
+                throw;
+            }
+            if (side)
             {
                 foreach (var c2 in l2)
                 {
