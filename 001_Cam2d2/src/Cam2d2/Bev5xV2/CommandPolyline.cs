@@ -79,9 +79,10 @@ namespace Cam2d2.Bev5xV2
                     if (opt == back)
                     {
                         BevAPI.Viewport.UndoMicro();
-                        sp = GetPoint.LastPoint;
                         c--;
                         ppoints.RemoveAt(ppoints.Count - 1);
+                        sp = ppoints[ppoints.Count - 1];
+                        GetPoint.LastPoint = sp;
 
                         continue;
                     }
