@@ -57,6 +57,8 @@ namespace Cam2d2.Bev5xV2
                 c.ClosestPointTo(pt1, out double t);
                 c.SubCurve(c.Domain.Left, t, out devDept.Eyeshot.Entities.ICurve subC1);
                 c.SubCurve(t, c.Domain.Right, out devDept.Eyeshot.Entities.ICurve subC2);
+                if (subC1 == null || subC2 == null)
+                    return;
                 // The pieces take the original's weight and colour so kept geometry looks
                 // unchanged.
                 subC1.LineWeight = c.LineWeight;
