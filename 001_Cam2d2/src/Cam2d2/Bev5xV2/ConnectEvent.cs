@@ -80,7 +80,7 @@ namespace Cam2d2.Bev5xV2
 
             RecalcCons();
 
-            Top = block.SubCurve.ToCompositeCurve();
+            Top = block.TopCurve.ToCompositeCurve();
             Top.LineWeightMethod = devDept.Eyeshot.Entities.colorMethodType.byLayer;
             Top.LineWeight = 4;
             Top.TransformBy(tp.Transformation);
