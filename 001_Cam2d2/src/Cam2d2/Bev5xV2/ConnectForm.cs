@@ -295,7 +295,7 @@ namespace Cam2d2.Bev5xV2
 
                     List<List<Point3D>> cp = new List<List<Point3D>>();
                     cp.Add(tpb.GetBotConnectionPoints(tp.Transformation));
-                    ConnectionVector newcon = ConRuled(null, bc, con.TopPos, cp);
+                    ConnectionVector newcon = ConRuled(null, bc, (Point3D)con.TopPos.Clone(), cp);
                     if(newcon != null) {
 						tpb.Connections[idx] = newcon;
 						// Sorting is allowed only for this one recalculation, so the new ruled
@@ -856,7 +856,7 @@ namespace Cam2d2.Bev5xV2
 				double normal_tt = tpb.TopCurve.Param(topcon);
 				double normal_tb = tpb.BotCurve.Param(pt);
 
-				return new ConnectionVector(normal_tb, normal_tt, topcon, pt);
+				return new ConnectionVector(normal_tt, normal_tb, topcon, pt);
 			}
 		}
 
@@ -1259,6 +1259,7 @@ namespace Cam2d2.Bev5xV2
 
 				for (int i = 0; i < tpb.Connections.Count; i++) {
 					Point3D conpos = (Point3D)tpb.Connections[i].TopPos.Clone();
+					conpos.TransformBy(tp.Transformation);
 					Vector3D condir = tpb.Connections[i].Dir;
 					condir = tp.TransformVectorToWorld(condir);
 					condir = BevAPI.GetBestNormal(conpos, grid, condir);
