@@ -54,6 +54,7 @@ namespace Cam2d2.Bev5xV2
     private CheckBox checkBox8;
     private UniEdit X8;
     private Button button9;
+    private bool loadingChecks;
 
     public EditLightsForm()
     {
@@ -89,6 +90,7 @@ namespace Cam2d2.Bev5xV2
       viewport.Light8.Type = devDept.Graphics.lightType.Directional;
 
       // initialize controls
+      loadingChecks = true;
       checkBox1.Checked = viewport.Light1.Active;
       checkBox2.Checked = viewport.Light2.Active;
       checkBox3.Checked = viewport.Light3.Active;
@@ -97,6 +99,7 @@ namespace Cam2d2.Bev5xV2
       checkBox6.Checked = viewport.Light6.Active;
       checkBox7.Checked = viewport.Light7.Active;
       checkBox8.Checked = viewport.Light8.Active;
+      loadingChecks = false;
       X1.Value = viewport.Light1.Direction.X;
       X2.Value = viewport.Light2.Direction.X;
       X3.Value = viewport.Light3.Direction.X;
@@ -276,6 +279,9 @@ namespace Cam2d2.Bev5xV2
     /// </summary>
     private void checkBox1_CheckedChanged(object sender, EventArgs e)
     {
+      if (loadingChecks)
+        return;
+
       var viewport = BevAPI.Viewport;
 
       viewport.Light1.Active = checkBox1.Checked;
