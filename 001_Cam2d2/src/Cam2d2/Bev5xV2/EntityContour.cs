@@ -219,6 +219,8 @@ namespace Cam2d2.Bev5xV2
             // Create return
             if (!seldir)
             {
+                if (t1 != t2)
+                    return fwd;
                 fwd = BevAPI.CreateCompositeCurve(new ICurve[] { fwd, bck });
                 return fwd;
             }
