@@ -155,7 +155,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
         EntityToolPath entity = entityToolPathList1[index];
         // A negative DefaultRapidZ means unset; it is filled once with the global clearance
         // height, but only when the path has no explicit rapid.
-        if (entity.Rapid == null && entity.DefaultRapidZ < 0.0)
+        if ((entity.Rapid == null || entity.Rapid.points.Count <= 0) && entity.DefaultRapidZ < 0.0)
           entity.DefaultRapidZ = BevAPI.ZMaxMovement;
         zMaxMovement = entity.DefaultRapidZ;
         Point3D point3D = entity.LeadinPos();
