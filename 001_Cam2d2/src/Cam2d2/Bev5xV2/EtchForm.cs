@@ -23,6 +23,7 @@ namespace Cam2d2.Bev5xV2
         List<Triangle3d> AllTriangles = new List<Triangle3d>();
         DALVEREX.Genamo.Extents3d Box;
         Region2d AreaRegion;
+        Region2d BoxRegion;
         GeometryGrid3d<Triangle3d> Triangles;
         private System.ComponentModel.IContainer components = null;
         private UniEdit Stepover;
@@ -280,10 +281,10 @@ namespace Cam2d2.Bev5xV2
             Extents2d b = new Extents2d(Left.Value, Front.Value, Right.Value, Back.Value);
             var reg = new Region2d();
             reg.Add(b.ToPoly());
-            // A region picked from contours overrides the Left/Right/Front/Back box. Once set,
-            // AreaRegion is reused on later calculations until SpecifyArea clears it.
-            if (AreaRegion != null) reg = AreaRegion;
-            else AreaRegion = reg;
+            // A region picked from contours overrides the Left/Right/Front/Back box and is reused
+            // on later calculations until SpecifyArea clears it. The typed box is rebuilt each time.
+            if (AreaRegion != null && !object.ReferenceEquals(AreaRegion, BoxRegion)) reg = AreaRegion;
+            else AreaRegion = BoxRegion = reg;
 
             if (PContour.Checked || PSpiral.Checked)
             {
@@ -306,7 +307,7 @@ namespace Cam2d2.Bev5xV2
                 reg.AddRange( DALVEREX.DORROTRA.CAD.Pocketing.Internal.Pocketer.Pocket(AreaRegion, (Angle.Value + 90) * Math.PI / 180, Stepover.Value));
 
 
-            progressBar1.Maximum = reg.Count - 1;
+            progressBar1.Maximum = Math.Max(reg.Count - 1, 0);
 
 
             for (int i = 0; i < reg.Count; i++)
@@ -372,7 +373,7 @@ namespace Cam2d2.Bev5xV2
                 }
             }
 
-            progressBar1.Maximum = reg.Count - 1;
+            progressBar1.Maximum = Math.Max(reg.Count - 1, 0);
 
 
             for (int i = 0; i < reg.Count; i++)
@@ -840,14 +841,14 @@ namespace Cam2d2.Bev5xV2
                 }
                 else
                 {
-                    // Flushes the running path as its own cut, then sets CurP to null. The loop
-                    // that triggered the flush is not added to any cut.
+                    // Flushes the running path as its own cut, then starts a new running path
+                    // with the loop that triggered the flush.
                     pd.Geometry.Add(CurP);
                     PrepCut pc = new PrepCut(pd, CuttingSource.Contour, pd.Geometry.Count - 1, 0, 1.0,
                         new Lead("Direct", 0, 0, 0, 0, 0, 0, 0, PiercingType.OnContour), Compensation.Off, "Etch");
                     pc.AWJRamping = false;
                     pi.OperationsAdd(pc);
-                    CurP = null;
+                    CurP = pp;
                 }
             }
             // The last running path still has to be emitted after the loop ends.
