@@ -195,6 +195,7 @@ namespace Cam2d2.Bev5xV2
 
 			if (S != null)
 				BevAPI.Viewport.Entities.Remove(S);
+			S = null;
 
 			try
 			{
