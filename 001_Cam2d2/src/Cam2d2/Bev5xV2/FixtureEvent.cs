@@ -198,11 +198,23 @@ namespace Cam2d2.Bev5xV2
             if (dragging)
             {
                 // Dragging can carry a bar past its neighbours, so both lists are re-sorted on
-                // release; the bar index picked on the next hover refers to the sorted order.
-                prop.xpos.Sort();
-                prop.ypos.Sort();
+                // release together with their bars; the bar index picked on the next hover refers
+                // to the sorted order.
+                SortWithBars(prop.xpos, xblocks);
+                SortWithBars(prop.ypos, yblocks);
             }
             dragging = false;
+        }
+        private static void SortWithBars<T>(List<T> pos, List<Entity> bars)
+        {
+            T[] keys = pos.ToArray();
+            Entity[] items = new Entity[keys.Length];
+            for (int i = 0; i < bars.Count && i + 1 < items.Length; i++) items[i + 1] = bars[i];
+            Array.Sort(keys, items);
+            pos.Clear();
+            pos.AddRange(keys);
+            int k = 0;
+            foreach (Entity b in items) if (b != null && k < bars.Count) bars[k++] = b;
         }
     }
 }
