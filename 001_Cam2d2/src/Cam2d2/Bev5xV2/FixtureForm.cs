@@ -90,12 +90,13 @@ namespace Cam2d2.Bev5xV2
             if (all.Count > 0)
             {
                 var fix = EntityFixture.Create(all);
-                // The selected source entities are removed whether or not a fixture was produced.
-                // The fixture is added only when Create returns one.
-                BevAPI.Viewport.RemoveRange(all);
-
+                // The selected source entities are removed and the fixture added only when
+                // Create returns one.
                 if (fix is object)
+                {
+                    BevAPI.Viewport.RemoveRange(all);
                     BevAPI.Viewport.Add(fix, false);
+                }
 
                 BevAPI.Invalidate();
             }
