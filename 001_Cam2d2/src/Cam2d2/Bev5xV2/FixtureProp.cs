@@ -349,9 +349,9 @@ namespace Cam2d2.Bev5xV2
         /// </summary>
         void CutOut(ref Poly2d pl1, ref Poly2d pl2, double pos1, double pos2)
         {
-            // The probe line runs only from z 0 to 100, so slab heights above 100 are not seen
+            // The probe line runs from z 0 to 1 above the slab top, so the full slab height is seen
             // when finding the height at the crossing.
-            Line2d ln = new Line2d(pos1, 0, pos1, 100);
+            Line2d ln = new Line2d(pos1, 0, pos1, pl1.Extents.Top + 1);
             List<Point2d> inters = new List<Point2d>();
             Intersect2d.PolyLine(pl1, ln, inters);
             // Highest intersection of the probe with pl1, starting from 0; if the probe misses pl1
