@@ -177,10 +177,9 @@ namespace Cam2d2.Bev5xV2
 			if (dragging)
 			{
 				int index = frm.paths.IndexOf(cur);
-				// Unlike the typed input, releasing a drag on the last path with a negative
-				// rapidinfo entry does not store its height, although the geometry may already
-				// have moved.
-				if (frm.rapidinfo[index] >= 0.0)
+				// As with the typed input, releasing a drag stores the height where rapidinfo
+				// is non-negative, or on the last path.
+				if (frm.rapidinfo[index] >= 0.0 || index == frm.rapidinfo.Count - 1)
 				{
 					if (index == 0)
 					{
