@@ -286,7 +286,7 @@ namespace Cam2d2.Bev5xV2
                     {
                         measr.Add(tp);
                     }
-                    if (tp.Position >= 0)
+                    else if (tp.Position >= 0)
                         ents.Add(tp);
                     else
                         undef.Add(tp);
