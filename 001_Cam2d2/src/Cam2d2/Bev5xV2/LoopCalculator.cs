@@ -91,11 +91,14 @@ namespace Cam2d2.Bev5xV2
 
             //find corners, create loops, swap to circular arcs if necessary
             List<int> origindex = new List<int>();//0,1,2
+            for (int i = 0; i < subcurve.Count; i++) { origindex.Add(i); }
             try
             {
-                // FixCorners2 both rewrites the curve list and fills origindex, so origindex must
-                // be empty before this call.
-                subcurve = FixCorners2(subcurve, origindex); //generates list of top and bottom curves like <t1,b1>,<t2,b2>,<t3,b3>
+                // FixCorners2 both rewrites the curve list and fills the index list it is given,
+                // so that list must be empty before this call.
+                List<int> fixindex = new List<int>();
+                subcurve = FixCorners2(subcurve, fixindex); //generates list of top and bottom curves like <t1,b1>,<t2,b2>,<t3,b3>
+                origindex = fixindex;
 
                 //its hard to generate micro loops, just extend all curves at loop and bottom will generate microloops
                 if (LoopType > 0)
@@ -129,7 +132,7 @@ namespace Cam2d2.Bev5xV2
                                     circb = CalcBotLoopBiarc(ref circt, circb);
                                 }
                             }
-                            catch (Exception e) { }
+                            catch (Exception e) { circt = new CompCurve(0.001); circb = new CompCurve(0.001); }
                         }
                         else
                         {
