@@ -877,7 +877,7 @@ namespace Cam2d2.Bev5xV2
             devDept.Eyeshot.Entities.Entity ent = vp.Entities[index];
             if (ent == null)
                 return;
-            if (ent.EntityData == null)
+            if (!(ent.EntityData is int))
                 return;
             int num = (int)ent.EntityData;
             if(num >= 0)
