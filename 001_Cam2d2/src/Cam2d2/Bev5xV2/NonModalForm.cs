@@ -24,7 +24,7 @@ namespace Cam2d2.Bev5xV2
       else if (e.KeyCode != Keys.F1)
       {
         // Enter and Space go to the focused text box instead of triggering the accept button.
-        if ((e.KeyCode == Keys.Return || e.KeyCode == Keys.Space) && (!(this.ActiveControl is TextBox) && this.AcceptButton != null))
+        if ((e.KeyCode == Keys.Return || (e.KeyCode == Keys.Space && !(this.ActiveControl is ButtonBase))) && (!(this.ActiveControl is TextBox) && this.AcceptButton != null))
           this.AcceptButton.PerformClick();
       }
       base.OnKeyDown(e);
