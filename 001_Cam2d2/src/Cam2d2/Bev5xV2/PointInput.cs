@@ -107,7 +107,7 @@ namespace Cam2d2.Bev5xV2
 			}
 			else
 			{
-				if (RelativePointCheck.Checked)
+				if (RelativePointCheck.Checked && basepoint != null)
 				{
 					Point3D offset = new Point3D(basepoint.X, basepoint.Y, basepoint.Z);
 
