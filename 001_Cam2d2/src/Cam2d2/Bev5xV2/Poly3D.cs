@@ -167,6 +167,7 @@ namespace Cam2d2.Bev5xV2
         {
             arcs.Clear();
             length = 0;
+            Grid = null;
             Extents = new Extents3d();
         }
 
@@ -597,6 +598,8 @@ namespace Cam2d2.Bev5xV2
         {
             Matrix3d m = BevAPI.ToMatrix3d(t);
             Extents = new Extents3d();
+            length = 0;
+            Grid = null;
             List<Genamo.Arc3d> arcs = new List<Arc3d>();
 
             foreach (Genamo.Arc3d a in this.arcs)
@@ -623,6 +626,7 @@ namespace Cam2d2.Bev5xV2
                 }
 
                 arcs.Add(a1);
+                length += a1.Length;
                 Extents.Append(ToPoint3D(a1.Extents.MinPoint));
                 Extents.Append(ToPoint3D(a1.Extents.MaxPoint));
             }
@@ -719,7 +723,7 @@ namespace Cam2d2.Bev5xV2
             }
 
             // Only arcs whose grid cells lie within dist of the point are tested. The grid is
-            // built once on first use.
+            // built on first use after the arcs change.
             List<Arc3d> nearby = Grid.Collect(pt.X, pt.Y, pt.Z, dist);
 
             // default is a linear search.
@@ -794,6 +798,7 @@ namespace Cam2d2.Bev5xV2
             // The order of the arcs and the direction of each arc are both flipped, so the old end
             // becomes Start. Length and Extents are unaffected.
             arcs.Reverse();
+            Grid = null;
 
             foreach (Genamo.Arc3d a in arcs)
             {
