@@ -87,7 +87,8 @@ namespace Cam2d2.Bev5xV2 {
 
     // all regions will be intersected in order to get an invariant region
     private Region2d Merge(Region2d rprev) {
-      // Expects at least one polygon, as rprev[0] is read with no check.
+      // With no polygon there is nothing to intersect, so the empty region is returned as is.
+      if (rprev.Count == 0) return rprev;
       Region2d reg = new Region2d(new Poly2d[] { rprev[0] });
       for (var i = 1; i< rprev.Count; i++) {
         reg = ClipperBoolean.Intersect(reg, new Region2d(new Poly2d[] { rprev[i] }));
