@@ -101,14 +101,16 @@ namespace Cam2d2.Bev5xV2
                 point3d.TransformBy(t);
                 point.First.x = point3d.X;
                 point.First.y = point3d.Y;
-                // Direction goes through Point3D.TransformBy, so any translation in t is applied
-                // to it as well as rotation and scale.
+                // Direction goes through Point3D.TransformBy, less the transformed origin, so only
+                // rotation and scale of t are applied to it.
                 point.First.z = point3d.Z;
                 if ((DALVEREX.Genamo.Vector3d)null != point.Second.Direction)
                 {
                     point3d = new devDept.Geometry.Point3D(point.Second.Direction.x, point.Second.Direction.y, point.Second.Direction.z);
                     point3d.TransformBy(t);
-                    point.Second.Direction = new DALVEREX.Genamo.Vector3d(point3d.X, point3d.Y, point3d.Z);
+                    devDept.Geometry.Point3D origin = new devDept.Geometry.Point3D(0.0, 0.0, 0.0);
+                    origin.TransformBy(t);
+                    point.Second.Direction = new DALVEREX.Genamo.Vector3d(point3d.X - origin.X, point3d.Y - origin.Y, point3d.Z - origin.Z);
                 }
             }
         }
