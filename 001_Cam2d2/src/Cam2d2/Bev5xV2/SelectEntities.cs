@@ -176,7 +176,10 @@ namespace Cam2d2.Bev5xV2
 
 			foreach (Entity e in vp.Entities)
 			{
-				e.Selectable = DictSelectable[e];
+				if (DictSelectable.TryGetValue(e, out bool wasSelectable))
+				{
+					e.Selectable = wasSelectable;
+				}
 			}
 		}
 
