@@ -81,7 +81,7 @@ namespace Cam2d2.Bev5xV2
                 {
                     foreach (Entity e in vp.Entities)
                     {
-                        e.Selectable = true;
+                        e.Selectable = DictSelectable.TryGetValue(e, out bool wasSelectable) ? wasSelectable : true;
                     }
 
                     BevAPI.MainForm.SetPrompt(Caption);
