@@ -103,6 +103,8 @@ namespace Cam2d2.Bev5xV2
                 SelectedSurfaces = new List<Surface>();
                 foreach (var b in sel)
                 {
+                    if (!b.Value)
+                        continue;
                     foreach (var c in b.Key.Parametric)
                         SelectedSurfaces.Add(c);
                 }
@@ -604,7 +606,7 @@ namespace Cam2d2.Bev5xV2
 
                 }
                 if (selected || highlighted)
-                    data.RenderContext.Draw(seldata[fidx], primitiveType.Points);
+                    data.RenderContext.Draw(seldata[fidx], primitiveType.Triangles);
                 if (BevAPI.Viewport.UseShaders)
                 {
                     data.RenderContext.PopShader();
