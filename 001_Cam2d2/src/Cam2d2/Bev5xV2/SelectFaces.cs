@@ -69,12 +69,12 @@ namespace Cam2d2.Bev5xV2
 		{
 			if (o == Accept)
 			{
-				// Surfaces are collected from every entry, so this relies on hover-only entries
-				// having been removed, which happens on every mouse move.
+				// Surfaces are collected only from selected entries, so a face that is merely
+				// hovered is not accepted.
 				SelectedSurfaces = new List<Surface>();
 				foreach (var e in Permanent)
 				{
-					SelectedSurfaces.AddRange(e.surfs);
+					if (e.Selected) SelectedSurfaces.AddRange(e.surfs);
 				}
 				End();
 			}
