@@ -204,7 +204,7 @@ namespace Cam2d2.Bev5xV2
             {
                 StockMode = 0;
             }
-            DesignedStock = StockMode == 4;
+            DesignedStock = StockMode == 4 || StockMode == 5;
             StockType.SelectedIndex = StockMode;
             groupBox1.Enabled = StockType.SelectedIndex == 2;
             UseForCollisions.Checked = StockCollisions;
