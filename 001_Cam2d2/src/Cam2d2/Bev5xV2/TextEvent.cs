@@ -105,6 +105,7 @@ namespace Cam2d2.Bev5xV2
                 else
                 {
                     // Backspace on empty text still redraws the cursor so Ents is not left empty.
+                    Ents.Clear();
                     AddCursor();
                     return;
                 }
