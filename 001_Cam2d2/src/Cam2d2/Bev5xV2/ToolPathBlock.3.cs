@@ -246,6 +246,7 @@ namespace Cam2d2.Bev5xV2 {
                 var ep = SubCurve.Param(loop[loop.Count-1].StartPoint);
                 if (ep < sp)     ep += 1;                
                 double par = (sp + ep) * 0.5;
+                if (par >= 1)    par -= 1;
                 Quality q = Settings.Quality;
                 foreach (var pq in Qualities) {
                     var l = pq.First.Left;
@@ -402,6 +403,10 @@ namespace Cam2d2.Bev5xV2 {
                 pl.Add(l.StartPoint.X, l.StartPoint.Y, l.StartPoint.Z);
             double len = pl.Length;
             var mjPts = new List<Point3d>();
+            CamAPI.GetMatMacOrDefault(out _, out Machine2 mac);
+            double tdia = Settings.ToolDiameterByMachine ? mac.ToolDiameter : Settings.ToolDiameter;
+            if (tdia <= 0.0 && Settings.ToolDiameterByMachine)
+                tdia = mac.MaxToolDiameter;
 
             foreach (var mj in microJoints) {
                 var p0 = new Point3D(
@@ -409,7 +414,7 @@ namespace Cam2d2.Bev5xV2 {
                 p0.TransformBy(trans);
                 // Half the tab width plus half the tool diameter, as a fraction of the path
                 // length. Example: width 2, diameter 2, length 100 gives 0.02.
-                double ohw = (mj.width+Settings.ToolDiameter)*0.5/ len;
+                double ohw = (mj.width+tdia)*0.5/ len;
 
                 double par  = pl.Param(
                     pl.ClosestPoint(
