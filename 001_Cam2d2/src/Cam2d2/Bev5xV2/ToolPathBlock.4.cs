@@ -46,7 +46,7 @@ namespace Cam2d2.Bev5xV2
 
             // The arc needs at least two vectors, since lines[1] supplies the direction the cut
             // leaves in.
-            if (mLeadinVector.Length > 0 && Settings.Leads.LeadinRadius > 0)
+            if (mLeadinVector.Length > 0 && Settings.Leads.LeadinRadius > 0 && lines.Count > 1)
             {
                 Arc lia = CreateLeadArc(leadinpt, mLeadinVector, mLeadinPlane, new Vector3D(lines[1].StartPoint, lines[0].StartPoint), Settings.Leads.LeadinRadius);
                 if (lia != null)
@@ -72,7 +72,7 @@ namespace Cam2d2.Bev5xV2
 
             if (mLeadoutVector.Length > 0)
             {
-                if (Settings.Leads.LeadoutRadius > 0)
+                if (Settings.Leads.LeadoutRadius > 0 && lines.Count > 1)
                 {
                     Plane mLeadoutPlane = (Plane)Settings.Leads.LeadoutPlane.Clone();
                     // The direction the cut arrives in, taken from the last two vectors, so the
