@@ -18,6 +18,7 @@ namespace Cam2d2.Bev5xV2
         {
             List<List<Cutting5xNode>> toolpaths = new List<List<Cutting5xNode>>();
             List<Cutting5xNode> tps = new List<Cutting5xNode>();
+            List<int> runIndex = new List<int>();
 
             if (pts.Count > 0)
             {
@@ -39,6 +40,7 @@ namespace Cam2d2.Bev5xV2
                     {
                         tps.Add(node);
                         toolpaths.Add(tps);
+                        runIndex.Add(org_index);
                         tps = new List<Cutting5xNode>(); //new tp block
 
                         org_index = next_index;
@@ -48,7 +50,10 @@ namespace Cam2d2.Bev5xV2
                 }
 
                 if (tps.Count > 0)
+                {
                     toolpaths.Add(tps);
+                    runIndex.Add(org_index);
+                }
 
                 //create subsurces
                 List<KeyValuePair<CompCurve, CompCurve>> subcurves = new List<KeyValuePair<CompCurve, CompCurve>>();
@@ -103,7 +108,7 @@ namespace Cam2d2.Bev5xV2
                                 // Every node made from pair i takes the source index recorded for
                                 // that pair. Inserted corner pairs carry the index of the run
                                 // before the corner.
-                                n.OriginalIndex = origindex[i];
+                                n.OriginalIndex = runIndex[origindex[i]];
                                 ra.Add(n);
                             }
                         }
@@ -117,7 +122,7 @@ namespace Cam2d2.Bev5xV2
                                 // the cut vector runs from the bottom point to the top point.
                                 Cutting5xNode n = new Cutting5xNode(pt, new Vector3D(x.Key, pt));
 
-                                n.OriginalIndex = origindex[i];
+                                n.OriginalIndex = runIndex[origindex[i]];
                                 ra.Add(n);
                             }
                         }
@@ -942,10 +947,10 @@ namespace Cam2d2.Bev5xV2
                             double ang1 = Vector3D.AngleBetween(v1t, v2t); //in rad
                             if (ang1 < ang)
                             {
-                                // The bottom check still evaluates on c1 here, exactly as the top
-                                // check does.
-                                Point3D ipt1 = c1.Eval(p1);
-                                Point3D ipt2 = c1.Eval(p2);
+                                // The bottom check evaluates on c2 here, as the top check does
+                                // on c1.
+                                Point3D ipt1 = c2.Eval(p1);
+                                Point3D ipt2 = c2.Eval(p2);
 
                                 v1t = new Vector3D(base_pt, ipt1);
                                 v2t = new Vector3D(base_pt, ipt2);
