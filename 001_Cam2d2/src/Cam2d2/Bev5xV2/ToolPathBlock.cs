@@ -57,8 +57,8 @@ namespace Cam2d2.Bev5xV2
         public List<ConnectionVector> ConnectionsNormal = new List<ConnectionVector>();
 
         /// <summary>
-        /// Picks the connection list for the current cut type. Any type other than Ruled or
-        /// Dynamic, Normal included, reads and writes ConnectionsRuled, never ConnectionsNormal.
+        /// Picks the connection list for the current cut type. Normal reads and writes
+        /// ConnectionsNormal; any other type than Ruled, Dynamic or Normal uses ConnectionsRuled.
         /// Settings must be set before this is used.
         /// </summary>
         public List<ConnectionVector> Connections
@@ -70,6 +70,9 @@ namespace Cam2d2.Bev5xV2
                 
                 if (Settings.CutType == CuttingType.Dynamic)
                     return ConnectionsDynamic;
+
+                if (Settings.CutType == CuttingType.Normal)
+                    return ConnectionsNormal;
                 
                 return ConnectionsRuled;
             }
@@ -79,6 +82,8 @@ namespace Cam2d2.Bev5xV2
                     ConnectionsRuled = value;
                 else if (Settings.CutType == CuttingType.Dynamic)
                     ConnectionsDynamic = value;
+                else if (Settings.CutType == CuttingType.Normal)
+                    ConnectionsNormal = value;
                 else
                     ConnectionsRuled= value;
             }
