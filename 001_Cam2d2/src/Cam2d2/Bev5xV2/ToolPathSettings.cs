@@ -542,7 +542,12 @@ namespace Cam2d2.Bev5xV2
 			Leads.LeadoutVector.TransformBy(t);
 			Leads.LeadoutPlane.TransformBy(t);
 			FixedVector.TransformBy(t);
-			ToolPos.OffsetPlane.TransformBy(t);
+			ToolPosType toolPosition = ToolPos.Position;
+			ToolPos.Position = ToolPosType.Follow;
+			Plane offsetPlane = ToolPos.OffsetPlane;
+			offsetPlane.TransformBy(t);
+			ToolPos.OffsetPlane = offsetPlane;
+			ToolPos.Position = toolPosition;
 			// The engagement plane is left as it is when it lies at Z = 0 with its normal along
 			// +Z, so that case stays put whatever the transformation. Its origin X and Y are not
 			// part of the test.
