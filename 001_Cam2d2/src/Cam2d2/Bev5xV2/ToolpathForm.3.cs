@@ -764,6 +764,7 @@ namespace Cam2d2.Bev5xV2
                 listBox1.Items.RemoveAt(i);
                 listBox1.Items.Insert(0, pp);
                 listBox1.SelectedIndex = 0;
+                (listBox1.Items[1] as ToolpathItem).tp.Rapid = null;
                 for (int j = 0; j < listBox1.Items.Count; j++)
                 {
                     (listBox1.Items[j] as ToolpathItem).tp.Position = j;
