@@ -345,15 +345,19 @@ namespace Cam2d2.Bev5xV2
 			List<Pair<Point3D, Point3D>> ends = new List<Pair<Point3D, Point3D>>();
 
 			// Items are keyed by their lead-in point so they can be recovered after the end pairs
-			// are sorted. Two items with the same lead-in point collapse into one entry, and that
-			// loses an item.
-			Dictionary<Point3D, ToolpathItem> sorter = new Dictionary<Point3D, ToolpathItem>();
+			// are sorted. Items with the same lead-in point share one entry and are taken in turn.
+			Dictionary<Point3D, List<ToolpathItem>> sorter = new Dictionary<Point3D, List<ToolpathItem>>();
 			foreach (ToolpathItem item in items)
 			{
 				var p1 = item.tp.LeadinPos();
 				var p2 = item.tp.LeadoutPos();
 				ends.Add(new Pair<Point3D, Point3D>(p1, p2));
-				sorter[p1] = item;
+				if (!sorter.TryGetValue(p1, out var same))
+				{
+					same = new List<ToolpathItem>();
+					sorter[p1] = same;
+				}
+				same.Add(item);
 			}
 
 
@@ -401,7 +405,9 @@ namespace Cam2d2.Bev5xV2
 			items.Clear();
 			foreach (var pair in ends)
 			{
-				items.Add(sorter[pair.First]);
+				var same = sorter[pair.First];
+				items.Add(same[0]);
+				same.RemoveAt(0);
 			}
 		}
 
@@ -692,9 +698,9 @@ namespace Cam2d2.Bev5xV2
 					if (!GetCurves(out r, out seg, cs, out workbox, out underride, out scrapbox,
 							connection, startpos, out b2, created))
 					{
-						// If GetCurves fails without requesting a rollback, nothing more can be
-						// joined, so the loop ends.
-						if (!b2)
+						// If GetCurves fails without requesting a rollback, or only the base path
+						// is left, nothing more can be joined, so the loop ends.
+						if (!b2 || cutout.Count < 2)
 						{
 							break;
 						}
