@@ -227,12 +227,11 @@ namespace Cam2d2.Bev5xV2
 			if( tp == null )
 				return;
 
-			// The list draws the attribute, so the item is redrawn through the non-public
+			// The list draws the attribute, so the item's area is invalidated and redrawn through
 			// ListBox.OnDrawItem.
 			tp.Settings.Attribute = Attributes.Text;
 			
-			Type t = typeof( ListBox );
-			t.InvokeMember( "OnDrawItem", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, listBox1, new object[0] );
+			listBox1.Invalidate( listBox1.GetItemRectangle( listBox1.SelectedIndex ) );
 		}
 
 		private void button16_Click(object sender, EventArgs e)
