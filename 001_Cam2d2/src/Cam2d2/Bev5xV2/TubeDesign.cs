@@ -29,6 +29,10 @@ namespace Cam2d2.Bev5xV2
         /// </summary>
         TubeHole CurTubeHole;
         /// <summary>
+        /// Puts back the values the stored picked hole had when its edit page was opened.
+        /// </summary>
+        private Action restoreHole;
+        /// <summary>
         /// Profile picked through AddTubePoly; OKTube and PreviewTube copy it into the tube
         /// definition.
         /// </summary>
@@ -245,6 +249,7 @@ namespace Cam2d2.Bev5xV2
 
             // Edit state is reset on every exit path, so the next page opens as a new operation.
             CurTubeHole = null;
+            restoreHole = null;
             EditOperation = false;
         }
 
@@ -610,6 +615,24 @@ namespace Cam2d2.Bev5xV2
                 // Only picked holes are edited in place; CurTubeHole points at the stored list
                 // item itself.
                 CurTubeHole = op as TubeHole;
+                var h = CurTubeHole;
+                var name = h.Name;
+                var pos = h.Pos;
+                var rot = h.Rot;
+                var tilt = h.Tilt;
+                var offset = h.Offset;
+                var rotAxis = h.RotAxis;
+                var through = h.Through;
+                restoreHole = () =>
+                {
+                    h.Name = name;
+                    h.Pos = pos;
+                    h.Rot = rot;
+                    h.Tilt = tilt;
+                    h.Offset = offset;
+                    h.RotAxis = rotAxis;
+                    h.Through = through;
+                };
                 EditHole(CurTubeHole);
             }
             else if (op is TubePlanarCutoff)
@@ -695,6 +718,12 @@ namespace Cam2d2.Bev5xV2
         private void CancelH_Click(object sender, EventArgs e)
         {
             tabControl1.SelectedTab = tabPage1;
+
+            if (restoreHole != null)
+            {
+                restoreHole();
+                listBox1.Refresh();
+            }
 
             CurTubeHole = null;
 
