@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
+using System.Linq;
 using devDept.Geometry;
 using DALVEREX.DORROTRA;
 
@@ -129,7 +130,9 @@ namespace Cam2d2.Bev5xV2
 
       void Sort()
       {
-        Items.Sort((a, b) => a.Key.CompareTo(b.Key));
+        var sorted = Items.OrderBy(a => a.Key).ToList();
+        Items.Clear();
+        Items.AddRange(sorted);
       }
 
       public int Count
