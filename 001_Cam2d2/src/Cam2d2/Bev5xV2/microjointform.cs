@@ -153,9 +153,11 @@ namespace Cam2d2.Bev5xV2
                 double d3 = param2 - ((_m.width + tooldia + 2) * 0.5) / plength;
                 double d4 = param2 + ((_m.width + tooldia + 2) * 0.5) / plength;
 
-                // Only the new span's ends are tested, so a new span that fully covers an existing
-                // one is not caught here.
+                // The new span is rejected if either end lies inside an existing one, or if it
+                // fully covers an existing one.
                 if (d1 >= d3 && d1 <= d4)
+                    return false;
+                if (d1 <= d3 && d2 >= d4)
                     return false;
                 if (d2 >= d3 && d2 <= d4)
                     return false;
