@@ -37,8 +37,8 @@ namespace Cam2d2
             // major angle from the major axis. There are zero, one or two such directions.
             List<Vector3d> solve = FindVectorsWithAnglesTo(majoraxis, majorAngle, minoraxis, minorAngle);
 
-            // The array is sized for every candidate. Rejected candidates leave their trailing
-            // slots at zero, yet the method still returns true whenever any candidate exists.
+            // The array is sized for every candidate; rejected slots are filled afterwards from
+            // the accepted ones, so the method returns true only when some candidate passes.
             abab = new double[solve.Count * 2];
 
             // There are two solutions:
@@ -65,6 +65,11 @@ namespace Cam2d2
                     abab[solution++] = beta;
                 }
             }
+            // Callers read two pairs, so a rejected candidate's slots repeat an accepted pair.
+            for (int k = solution; solution > 0 && k < abab.Length; k++)
+                abab[k] = abab[k - solution];
+            if (solution == 0)
+                abab = new double[0];
             return abab.Length > 0;
         }
 
@@ -181,8 +186,8 @@ namespace Cam2d2
 
             List<Vector3d> solve = FindVectorsWithAnglesTo(majoraxis, majorAngle, minoraxis, minorAngle);
 
-            // Slots of rejected candidates stay zero, and the return value depends only on the
-            // candidate count.
+            // Slots of rejected candidates are filled afterwards from the accepted ones, and the
+            // return value depends on the accepted count.
             abab = new double[solve.Count * 2];
 
             // There are two solutions:
@@ -207,6 +212,11 @@ namespace Cam2d2
                     abab[solution++] = beta;
                 }
             }
+            // Callers read two pairs, so a rejected candidate's slots repeat an accepted pair.
+            for (int k = solution; solution > 0 && k < abab.Length; k++)
+                abab[k] = abab[k - solution];
+            if (solution == 0)
+                abab = new double[0];
             return abab.Length > 0;
         }
 
