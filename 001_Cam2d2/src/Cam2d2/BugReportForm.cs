@@ -843,7 +843,7 @@ namespace Cam2d2
                     return false;
                 }
 
-                string[] ConfigFiles = Directory.GetFiles(PathFrom, ad.ajm.hae());
+                string[] ConfigFiles = Directory.GetFiles(PathFrom + ad.ajm.gvo() + ad.ajm.gvv(), ad.ajm.hae());
                 // The returned list is discarded; the call only throws if that folder is missing,
                 // which sends control to the catch.
                 Directory.GetFiles(PathFrom + ad.ajm.haf());
