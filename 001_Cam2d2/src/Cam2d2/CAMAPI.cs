@@ -1265,6 +1265,7 @@ namespace Cam2d2 {
             Dictionary<Region2d, LinkListNode<Entity>> prts = new Dictionary<Region2d, LinkListNode<Entity>>();
             List<Region2d> regs = new List<Region2d>();
             Dictionary<Region2d, int> cntridx = new Dictionary<Region2d, int>();
+            Set<Region2d> otherregs = new Set<Region2d>();
             CoreAPI.TraverseEntities(delegate (LinkListNode<Entity> ent) {
                 if (ent.Data is EntityPart) {
                     EntityPart p = ent.Data as EntityPart;
@@ -1273,9 +1274,8 @@ namespace Cam2d2 {
                         r.Transform(p.Matrix);
                         prts.Add(r, ent);
                         regs.Add(r);
-                        // Contours and other objects share cntridx with no sign of which list an
-                        // index comes from. An other object at index 2 gives the same entry as
-                        // contour 2.
+                        // Contours and other objects share cntridx; other objects are also listed
+                        // in otherregs, so their index is never reported as a contour.
                         cntridx.Add(r, i);
                     }
                     for (int i = 0; i < p.Part.Part.OtherObjects.Count; i++) {
@@ -1284,6 +1284,7 @@ namespace Cam2d2 {
                         prts.Add(r, ent);
                         regs.Add(r);
                         cntridx.Add(r, i);
+                        otherregs.Add(r);
                     }
                     for (int i = 0; i < p.Part.OperationsCount; i++) {
                         PrepBase op = p.Part.OperationsGet(i);
@@ -1340,7 +1341,7 @@ namespace Cam2d2 {
                 if (all.ContainsKey(r)) {
                     PrepCut c = p.Part.OperationsGet(all[r]) as PrepCut;
                     r2.Add(new Pair<PrepCut, LinkListNode<Entity>>(c, prt));
-                }else {
+                }else if (!otherregs.Contains(r)) {
                     if (!cntrdict.ContainsKey(prt))
                         cntrdict[prt] = new List<int>();
                     cntrdict[prt].Add(cntridx[r]);
