@@ -232,7 +232,8 @@ namespace Cam2d2
                 Vector3d intDir = startDir.Interpolate(endDir, worstCaseIndex);
                 // Solve exact motor angles at the split point, choosing the solution nearest to
                 // the linearly interpolated A/B so the motors do not jump.
-                FigureABForOptimalTool(Calc.Map(worstCaseIndex, 0, 1, astart, aend), Calc.Map(worstCaseIndex, 0, 1, bstart, bend), intDir, out maxa, out maxb);
+                if (!FigureABForOptimalTool(Calc.Map(worstCaseIndex, 0, 1, astart, aend), Calc.Map(worstCaseIndex, 0, 1, bstart, bend), intDir, out maxa, out maxb))
+                    return;
                 Point2d middle = line.Eval(worstCaseIndex);
                 RecursiveDivideLine(new Line2d(line.Start, middle), astart, bstart, startDir, maxa, maxb, intDir, maxAngularError, recursionDepth + 1, callback);
                 // The order is left half, the split point, then the right half, so the callback
@@ -264,7 +265,8 @@ namespace Cam2d2
             {
                 double maxa, maxb;
                 Vector3d intDir = arc.InterpolateVectors(startDir, endDir, worstCaseIndex, false, false);
-                FigureABForOptimalTool(Calc.Map(worstCaseIndex, 0, 1, startA, endA), Calc.Map(worstCaseIndex, 0, 1, startB, endB), intDir, out maxa, out maxb);
+                if (!FigureABForOptimalTool(Calc.Map(worstCaseIndex, 0, 1, startA, endA), Calc.Map(worstCaseIndex, 0, 1, startB, endB), intDir, out maxa, out maxb))
+                    return;
                 Point2d middle = arc.Eval(worstCaseIndex);
                 Point2d arcCenter = arc.Center;
                 // Both halves reuse the original centre and direction, so the sub-arcs stay on the
@@ -449,6 +451,7 @@ namespace Cam2d2
                     throw new Exception("Failed to generate optimal motor kinematic path");
                 }
                 sol.Reverse();
+                return sol;
             }
             return null;
         }
@@ -462,15 +465,15 @@ namespace Cam2d2
                 {
                     double d1 = newAngles[n];
                     double d2 = newAngles[n + 1];
-                    // Both A and B are wrapped against prevAngles.A, which leaves each just at or
-                    // below it.
+                    // A and B are each wrapped against their previous value, which leaves each just
+                    // at or below it.
                     while (d1 < prevAngles.A)
                         d1 += Deg360;
                     while (d1 > prevAngles.A)
                         d1 -= Deg360;
-                    while (d2 < prevAngles.A)
+                    while (d2 < prevAngles.B)
                         d2 += Deg360;
-                    while (d2 > prevAngles.A)
+                    while (d2 > prevAngles.B)
                         d2 -= Deg360;
 
                     // Tries the wrapped pair and the +360 degree variants on each axis, keeping
@@ -499,12 +502,16 @@ namespace Cam2d2
                 {
                     double d1 = newAngles[n];
                     double d2 = newAngles[n + 1];
-                    // Moves each angle down by whole turns to just above its minimum, then lists
+                    // Moves each angle by whole turns to just above its minimum, then lists
                     // every turn-equivalent that stays below the maximum.
                     while (d1 - Deg360 > minA)
                         d1 -= Deg360;
                     while (d2 - Deg360 > minB)
                         d2 -= Deg360;
+                    while (d1 < minA)
+                        d1 += Deg360;
+                    while (d2 < minB)
+                        d2 += Deg360;
                     for (double i1 = d1; i1 < maxA; i1 += Deg360)
                         for (double i2 = d2; i2 < maxB; i2 += Deg360)
                             alMotorAngles.Add(new MotorAngles(i1, i2));
