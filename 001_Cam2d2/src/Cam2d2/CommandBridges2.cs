@@ -135,6 +135,7 @@ namespace Cam2d2
                 {
                     if (lastGeomUsed == null)
                         break;
+                    undostack.Clear();
                     partNode = null;
                     curPoly = null;
                     leadPos = null;
@@ -459,8 +460,8 @@ namespace Cam2d2
                 if (opt4!=null)
                 distLookup.Add(opt4);
                 // Zero-bulge arcs stand for the two straight bridge sides.
-                distLookup.Add(new DALVEREX.Genamo.Arc2d(p1_1, p1_2, 0));
-                distLookup.Add(new DALVEREX.Genamo.Arc2d(p2_1, p2_2, 0));
+                distLookup.Add(new DALVEREX.Genamo.Arc2d(p1_1, p2_1, 0));
+                distLookup.Add(new DALVEREX.Genamo.Arc2d(p1_2, p2_2, 0));
             }
 
             // Order matters: first contour, rounding on one side, second contour, rounding on the
