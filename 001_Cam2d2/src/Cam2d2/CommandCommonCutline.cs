@@ -1050,6 +1050,9 @@ namespace Cam2d2
 		public static void CommonPartwise(List<LinkListNode<Entity>> prts, double partdistance, double leadlength, PiercingType piercing, int sortindex, bool trimtosheet, double minlength, bool ignoreholes)
 		{
 			CommandCommonCutline ccl = new CommandCommonCutline();
+			if (!CamAPI.GetMatMac(out ccl.mat, out ccl.mac))
+				return;
+			ccl.PartDistance = partdistance;
 			var sheet = new Region2d();
 			var sorter = ccl.GetSorter(sortindex);
 
@@ -1061,6 +1064,8 @@ namespace Cam2d2
 				eparts.Add(n.Data as EntityPart);
 			}
 			eparts = ccl.SortParts(eparts, sorter);
+			if (trimtosheet && eparts.Count > 0)
+				sheet = ccl.GetSheet(eparts[0].ToRegion());
 
 			var grid = CreateGrid(eparts);
 			List<CommonEdge> orgEdges = ccl.CollectEdges(partdistance, eparts, grid, sheet, sorter, ignoreholes);
@@ -1443,7 +1448,15 @@ namespace Cam2d2
 				Point2d bpl = p.Polar(inner ? start_angle + Math.PI : start_angle + Math.PI / 2, leadlength);
 				part.Add(p);
 				part.Add(bpl);
-				part = part.Swell(diam * 0.5 - 0.01);
+				if (diam * 0.5 - 0.01 < 0.001)
+				{
+					part.Clear();
+					part.Add(p.Polar(p.Angle(bpl), 0.01));
+					part.Add(bpl);
+					part = part.Swell(0.005);
+				}
+				else
+					part = part.Swell(diam * 0.5 - 0.01);
 				cols.Add(part);
 
 				l = new Lead(Language.fjn(), leadlength, 0, inner ? 0 : -Math.PI / 2, 0, 0, 0, 0, piercing);
