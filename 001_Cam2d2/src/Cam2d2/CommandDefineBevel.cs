@@ -126,6 +126,8 @@ namespace Cam2d2
                 // The start point is picked in world space, so the polygon is transformed there
                 // first and then back to part space for the calculation.
                 ply = (FixStartpoint(ply));
+                if (ply == null)
+                    break;
                 ply.Transform(p.Matrix.Inverse);
 
                 ply.Clean(0.001);
@@ -156,7 +158,7 @@ namespace Cam2d2
         Poly2d FixStartpoint(Poly2d pl)
         {
             Point2d pos;
-            CoreAPI.GetPoint(out pos, null,
+            var res = CoreAPI.GetPoint(out pos, null,
                 LTF.SpecifyStart, s =>
                  {
                      s.SetPen(false, 4, 0xFF0000);
@@ -165,6 +167,9 @@ namespace Cam2d2
                      int best = pl.ClosestNode(s.TrackingPoint);
                      s.DrawWorldLine(s.TrackingPoint, pl[best]);
                  }, null, GetPointFlags.SetLastPoint);
+
+            if (res != InputResult.OK)
+                return null;
 
             pl = pl.Split(pl[pl.ClosestNode(pos)])[0];
             pl.Closed = true;
