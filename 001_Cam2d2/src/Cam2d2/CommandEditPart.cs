@@ -41,18 +41,28 @@ namespace Cam2d2
 			public bool modified = false;
 			public List<Pair<DALVEREX.Genamo.Vector2d, Point2d>> arrows = new List<Pair<DALVEREX.Genamo.Vector2d, Point2d>>();
 			public bool ShowArrows = true;
+			private bool partdefcopied = false;
 			
 			/// <summary>
 			/// Replaces the edited part in the drawing with a copy before the first change, so
-			/// other placements sharing the instance or definition are not altered. The first call
-			/// wins: once modified is set, later calls do nothing, even if they ask for a new part
-			/// definition.
+			/// other placements sharing the instance or definition are not altered. Once modified
+			/// is set, later calls only copy the part definition, the first time one asks for it.
 			/// </summary>
 			public void NewPart(bool newpartdef=false, bool newpartinstance=false)
 			{
 				if (modified)
+				{
+					if (newpartdef && !partdefcopied)
+					{
+						partdefcopied = true;
+						EditedPart.Part.Part = new PartDef(EditedPart.Part.Part);
+						foreach (PrepBase op in EditedPart.Part.Operations)
+							op.Part = EditedPart.Part.Part;
+					}
 					return;
+				}
 				modified = true;
+				partdefcopied = newpartdef;
 				
 				// Create new copy of the part instance
 				EntityPart tempep = new EntityPart(EditedPart);
@@ -829,7 +839,7 @@ namespace Cam2d2
 				return;
 
 			// The zero point belongs to the part definition, so a new definition is requested. It
-			// has no effect if the part was already copied earlier in this session.
+			// is copied once per session, also when the part was copied by an earlier edit.
 			shared.NewPart(true);
 
 			// because the provided point was in the scaled system		
@@ -921,9 +931,9 @@ namespace Cam2d2
 			List<Point2d> cutpoints = new List<Point2d>();
 			List<Poly2d> cutpolys = new List<Poly2d>();
 			Dictionary<Poly2d, int> cuttingidmap = new Dictionary<Poly2d, int>();
-			// Keyed by point value. Two operations with the same start point would share a key,
-			// and the later one would overwrite the earlier.
-			Dictionary<Point2d, int> rapididmap = new Dictionary<Point2d, int>();
+			// Keyed by point value. Operations with the same start point share a key and are
+			// taken back in list order.
+			Dictionary<Point2d, Queue<int>> rapididmap = new Dictionary<Point2d, Queue<int>>();
 			
 			for (int i = 0; i < curpart.Part.OperationsCount; i++)
 			{
@@ -972,14 +982,18 @@ namespace Cam2d2
 					{
 						Point2d pos2 = curpart.Part.OperationsGet(i).CutStart;
 						cutpoints.Add(pos2);
-						rapididmap[pos2] = i;
+						if (!rapididmap.ContainsKey(pos2))
+							rapididmap[pos2] = new Queue<int>();
+						rapididmap[pos2].Enqueue(i);
 					}
 				}
 				else
 				{
 					Point2d pos2 = curpart.Part.OperationsGet(i).CutStart;
 					cutpoints.Add(pos2);
-					rapididmap[pos2] = i;
+					if (!rapididmap.ContainsKey(pos2))
+						rapididmap[pos2] = new Queue<int>();
+					rapididmap[pos2].Enqueue(i);
 				}
 			}
 			
@@ -1001,7 +1015,7 @@ namespace Cam2d2
 
 			foreach (Point2d pos in sortedrapids)
 			{
-				newrapidlist.Add(curpart.Part.OperationsGet(rapididmap[pos]));
+				newrapidlist.Add(curpart.Part.OperationsGet(rapididmap[pos].Dequeue()));
 			}
 			
 			List<Poly2d> sortedcut = LevSort.Sort(cutpolys, sorter, lastpos, endpos);
