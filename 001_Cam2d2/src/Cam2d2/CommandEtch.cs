@@ -28,7 +28,7 @@ namespace Cam2d2
 			Material2 m2; Machine2 m1; if (!CamAPI.GetMatMac(out m2, out m1)) return;
 			LinkListNode<Entity> ient;
 			CoreAPI.SelectEntity(out ient, ajm.rxv());
-			EntityImage img = ient.Data as EntityImage;
+			EntityImage img = ient == null ? null : ient.Data as EntityImage;
 			if (img == null) return;
 
 			Extents2d bound = img.Extents;
