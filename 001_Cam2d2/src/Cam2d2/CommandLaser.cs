@@ -102,7 +102,7 @@ namespace Cam2d2 {
 		/// </summary>
 		private string CreateHPGL(List<DALVEREX.Genamo.Poly2d> polys) {
 			StringBuilder sb = new StringBuilder();
-			sb.AppendLine("%-12345X@PJL JOB");
+			sb.AppendLine("\u001B%-12345X@PJL JOB");
 			sb.AppendLine("@PJL ENTER LANGUAGE = HP-GL/2 DEFAULT_HPGL_PEN = P1");
 			sb.AppendLine("IN");
 			foreach (var p in polys) {
