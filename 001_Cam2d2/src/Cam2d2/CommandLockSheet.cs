@@ -63,6 +63,7 @@ namespace Cam2d2
 				Extents2d sheetext = sheet.Extents;
 
 				textheight = sheet.TextHeight;
+				textents.Clear();
 				Region2d unionpolys = new Region2d(); // SolidUnion, som används sist och som bekräftar den slutgiltiga ytan. 
 				Region2d reg = new Region2d(); // Det låsta arket.
 				foreach (Poly2d ply in sheet.Geometry.Polys)
@@ -161,7 +162,8 @@ namespace Cam2d2
 					{
 						EntityText et = ent.Data as EntityText;
 						et.Color = textcolor;
-						textents.Add(et);
+						if (et.Extents.Overlaps(outerext))
+							textents.Add(et);
 					}
 					else
 					{
