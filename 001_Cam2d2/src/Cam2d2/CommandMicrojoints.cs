@@ -146,8 +146,10 @@ namespace Cam2d2
 					pt.Transform(ep.Matrix.Inverse);
 					PrepCut pc = dict[currentpoly];
 					// Continues on the returned poly, the part after the new joint; if that poly
-					// is null, the next lookups fail.
+					// is null, no further joints are placed on this cut.
 					currentpoly = SplitPrep(currentpoly, parts[currentpoly], pc, pt, l, stop);
+					if (currentpoly == null)
+						break;
 				}
 			}
 		}
@@ -216,10 +218,13 @@ namespace Cam2d2
 				return false;
 			};
 
-			// A cancel leaves the temporary lines in the drawing, because the erase below is
-			// skipped.
+			// A cancel erases the temporary lines before returning.
 			if (input.Activate() == InputResult.Cancel)
+			{
+				CoreAPI.CurrentDrawing.EraseEntities(speedups);
+				CoreAPI.Redraw();
 				return false;
+			}
 
 			bool removed = false;
 			foreach (LinkListNode<Entity> n in input.SelectedEntites)
