@@ -21,7 +21,7 @@ namespace Cam2d2
 		{
 			Region2d rr = new Region2d();
 			InputSelect selent = new InputSelect(prompt, ajm.dkb(), InputSelectStyle.Reselect);
-			if (selent.Activate() != InputResult.OK) return rr;
+			if (selent.Activate() != InputResult.OK) return null;
 
 			foreach (LinkListNode<Entity> ient in selent.SelectedEntites)
 				rr.Add(ient.Data.ToRegion());
@@ -32,7 +32,9 @@ namespace Cam2d2
 		public void Execute()
 		{
 			Region2d r1 = SelectRegions(ajm.niw());
+			if (r1 == null) return;
 			Region2d r2 = SelectRegions(ajm.rzs());
+			if (r2 == null) return;
 
 			// Both regions are flattened to polylines and cleaned before the no-fit calculation,
 			// which works on straight segments.
