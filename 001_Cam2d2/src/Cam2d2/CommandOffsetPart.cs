@@ -274,7 +274,7 @@ namespace Cam2d2
         {
             double plen = old.Length;
             int edge = old.EdgeCount - 1;
-            double tt = 0;
+            double tt = 1;
             double lastpar = 0;
             for (int i = 0; i < old.EdgeCount; i++)
             {
