@@ -159,6 +159,11 @@ namespace Cam2d2
                             break;
 
                         case ProcessAction.Report:
+                            if (co == null)
+                            {
+                                MessageBox.Show(LTF.NotPossible);
+                                break;
+                            }
                             RunReportNew(procform.ProcessResult.SimNodes, co, null, 
                                 procform.ProcessResult.GeneratedOutFile);
                             break;
