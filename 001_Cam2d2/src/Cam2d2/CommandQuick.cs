@@ -356,6 +356,8 @@ namespace Cam2d2
 					{
 						Compensation cExpective = (backward ? Compensation.ToolOnLeft : Compensation.ToolOnRight);
 						comp = SelectCompensation(qg, backward, pickpar, length);
+						if (comp == Compensation.Off)
+							return;
 						// If the picked side is not the one the direction implies, the automatic
 						// leads are flipped again so they sit on the tool's side. Leads placed
 						// interactively are kept as they are.
@@ -479,6 +481,8 @@ namespace Cam2d2
 				}
 
 			}, null, GetPointFlags.SetLastPoint);
+			if (ir == InputResult.Cancel)
+				return Compensation.Off;
 			double dr2 = right.Distance(er);
 			double dl2 = left.Distance(er);
 			if (dr2 <= dl2)
@@ -788,6 +792,7 @@ namespace Cam2d2
 				tocut.Add(d[r]);
 			}
 			if (tocut.Count <= 0) return;
+			List<LinkListNode<Entity>> savedents = tocut.Select(q => q.entity).ToList();
 			if(!qf.ConnectPart.Checked)
 			{
 				// Clearing the entity makes every selected object fall into the void-part group in
@@ -886,6 +891,13 @@ namespace Cam2d2
 					current.used = true;
 				}
 				CoreAPI.UpdateGFX(UpdateGFXMode.SoftRedraw);
+			}
+			if (!qf.ConnectPart.Checked)
+			{
+				for (int i = 0; i < tocut.Count; i++)
+				{
+					tocut[i].entity = savedents[i];
+				}
 			}
 		}
 		/// <summary>
