@@ -178,6 +178,17 @@ namespace Cam2d2
                         workpart.Part.Uncache();
                         CoreAPI.UpdateGFX(UpdateGFXMode.SoftRedraw);
                     }
+                    else if (!addedPart)
+                    {
+                        if (cuttingSource == CuttingSource.Contour)
+                        {
+                            workpart.Part.Part.Geometry.RemoveAt(workpart.Part.Part.Geometry.Count - 1);
+                        }
+                        else
+                        {
+                            workpart.Part.Part.OtherObjects.RemoveAt(workpart.Part.Part.OtherObjects.Count - 1);
+                        }
+                    }
                 }
             }
         }
