@@ -67,12 +67,11 @@ namespace Cam2d2
 							string[] cc = Directory.GetFiles(path + Main.Language("bugreportfolder"));
 							string[] ccf = Directory.GetFiles(path + Main.Language("bugreportfoldercfg"));
 							CoreAPI.BugReportPath = path + Main.Language("bugreportfolder");
-							// Each matching file gets a copy under the "oldpath" suffix; File.Copy
-							// without overwrite throws if such a copy already exists, which lands
-							// in the outer catch.
+							// Each matching file gets a copy under the "oldpath" suffix; a copy
+							// left over from an earlier run is overwritten.
 							foreach (var item in Directory.GetFiles(CoreAPI.PathData, Main.Language("allfetchpath")))
 							{
-								File.Copy(item, item + Main.Language("oldpath"));
+								File.Copy(item, item + Main.Language("oldpath"), true);
 							}
 
 							foreach (var item in ccf)
@@ -86,7 +85,7 @@ namespace Cam2d2
 							{
 								// Writes the entry-time contents back over whatever applying the
 								// configs changed in those files.
-								File.Copy(item, CoreAPI.PathData + Path.GetFileName(item), true);
+								File.Copy(item + Main.Language("oldpath"), item, true);
 							}
 
 
