@@ -95,6 +95,8 @@ namespace Cam2d2
                 // The new candidate is inserted in y order so the list stays sorted for the
                 // first-in processing.
                 LinkListNode<Point2d> iter = trypoints.First;
+                if (iter == null)
+                    trypoints.AddLast(newp);
                 while (iter != null)
                 {
                     if (iter.Data.y >= newp.y)
