@@ -234,7 +234,8 @@ namespace Cam2d2
 			nodes.Sort();
 
 			List<NFPNode> edgelist = new List<NFPNode>();
-			edgelist.Add(nodes[0]);
+			if (nodes.Count > 0)
+				edgelist.Add(nodes[0]);
 			for (int i = 1; i < nodes.Count; i++)
 			{
 				if (nodes[i].CompareTo(edgelist[edgelist.Count - 1]) == 0)
