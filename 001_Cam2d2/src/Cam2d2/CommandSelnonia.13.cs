@@ -772,7 +772,11 @@ namespace Cam2d2
             StringBuilder sb = new StringBuilder();
             foreach (LinkListNode<Entity> ent in input1.SelectedEntites)
             {
-                Poly2d poly = (ent.Data as EntityPoly).Poly;
+                if (ent.Data is not EntityPoly ep)
+                {
+                    continue;
+                }
+                Poly2d poly = ep.Poly;
                 sb.Append("M30.000000 30.000000 G01 G90 G17\r\n;\r\n");
                 foreach (Point2d point in poly.Points)
                 {
