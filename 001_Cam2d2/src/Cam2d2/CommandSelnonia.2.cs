@@ -294,16 +294,23 @@ namespace Cam2d2
             if (inpsel.Activate() != InputResult.OK)
                 return;
             List<Circle2d> circles = new List<Circle2d>();
+            List<LinkListNode<Entity>> found = new List<LinkListNode<Entity>>();
             foreach (LinkListNode<Entity> n in inpsel.SelectedEntites)
             {
                 if (n.Data is EntityCircle)
+                {
                     circles.Add(new Circle2d(((EntityCircle)n.Data).Circle));
+                    found.Add(n);
+                }
                 else
                 {
                     Poly2d pl = n.Data.ToPoly();
                     Circle2d ci;
                     if (pl.Closed && pl.IsCircular(out ci, 0.9))
+                    {
                         circles.Add(ci);
+                        found.Add(n);
+                    }
                 }
             }
             foreach (Circle2d ci in circles)
@@ -354,9 +361,9 @@ namespace Cam2d2
                     CoreAPI.AddEntity(CoreAPI.CurrentDrawing, part2);
                 }
             }
-            // All selected entities are erased, including ones that were not recognised as circles
-            // and so got no part.
-            CoreAPI.CurrentDrawing.EraseEntities(inpsel.SelectedEntites);
+            // Only the selected entities that were recognised as circles, and so got a part, are
+            // erased.
+            CoreAPI.CurrentDrawing.EraseEntities(found);
         }
         /// <summary>
         /// Builds a ring part with a gap of 1 around a hole of the given radius. The outer loop is
@@ -391,6 +398,8 @@ namespace Cam2d2
             LinkListNode<Entity> ne;
             CoreAPI.SelectEntity(out ne, TXT.SelectPolyForTangent);
             EntityArc ea = ne.Data as EntityArc;
+            if (ea == null)
+                return;
             Arc2d ac = ea.Arc;
             // Marks each of the four quadrant points (0, 90, 180 and 270 degrees) that lies on the
             // arc's sweep.
