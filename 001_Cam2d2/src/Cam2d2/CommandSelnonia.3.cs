@@ -369,6 +369,9 @@ namespace Cam2d2
             PartPoly lp = new PartPoly();
             for (int i = 0; i < part.Part.OperationsCount; ++i) {
                 PrepCut prep = part.Part.OperationsGet(i) as PrepCut;
+                if (prep == null) {
+                    continue;
+                }
                 PartPoly p = new PartPoly(prep.GetPoly(), true);
                 // A negative length means the cut runs backward, so the poly is reversed into
                 // cutting order.
@@ -451,6 +454,9 @@ namespace Cam2d2
         void TestNFPMelbelia() {
             List<LinkListNode<Entity>> sell = CamAPI.SelectParts();
             LinkListNode<Entity> seltonest = CamAPI.SelectPart();
+            if (seltonest == null) {
+                return;
+            }
 			CNS.Order order = CNS.NewLaunchingOrder();
 			List<CNS.Part> parts = new List<CNS.Part>();
 			foreach (LinkListNode<Entity> wp in sell) {
