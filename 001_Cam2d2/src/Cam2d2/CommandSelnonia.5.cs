@@ -134,6 +134,8 @@ namespace Cam2d2
 		private void TestGeometryOpt()
 		{
 			Poly2d poly = SelectPoly("VÄLJ POLY");
+			if (poly == null)
+				return;
 			double off = 10;
 			CoreAPI.GetDist(out off, null, "offset distans:", off, null);
 			poly.Clean(0.001);
@@ -172,9 +174,14 @@ namespace Cam2d2
 			bool lmin = false;
 			for (int ii = 0; ii < arcs.Count; ++ii)
 			{
+				if (!closed && ii == arcs.Count - 1)
+				{
+					res.Add(arcs[ii]);
+					break;
+				}
 				Arc2d arc0 = new Arc2d(arcs[ii]);
-				// Neighbours wrap with modulo, so the last arc is also joined to the first; for an
-				// open poly that joint is still computed.
+				// Neighbours wrap with modulo, so on a closed poly the last arc is also joined to the
+				// first; an open poly keeps its last arc unjoined.
 				Arc2d arc1 = new Arc2d(arcs[(ii + 1) % arcs.Count]);
 				Point2d ip0, ip1;
 				if (Intersect2d.ArcArc(arc0, arc1, out ip0, out ip1) > 0)
@@ -446,12 +453,15 @@ namespace Cam2d2
 		private void BPolyTest()
 		{
 			InputSelect select = new InputSelect("Select poly rim and two arcs", DEFAULT_STRING, InputSelectStyle.Reselect);
-			select.Activate();
+			if (select.Activate() != InputResult.OK)
+				return;
 			List<Poly2d> polys = new List<Poly2d>();
 			foreach (LinkListNode<Entity> l in select.SelectedEntites)
 				polys.Add(l.Data.ToPoly());
 			
-			// Only the first selected poly is merged; with nothing selected polys[0] throws.
+			if (polys.Count == 0)
+				return;
+			// Only the first selected poly is merged.
 			polys[0].MergeArcs(eps);
 			CadAPI.AddPoly(polys[0], 6);
 		}
@@ -464,7 +474,8 @@ namespace Cam2d2
 				return;			
 
 			LinkListNode<Entity> l;
-			CoreAPI.SelectEntity(out l, "Select a height map", null);
+			if (CoreAPI.SelectEntity(out l, "Select a height map", null) != InputResult.OK)
+				return;
 			EntityImage image = l.Data as EntityImage;
 			if (image == null)
 				return;
@@ -559,7 +570,11 @@ namespace Cam2d2
 		private void FindIntersections()
 		{
 			Poly2d p0 = SelectPoly(cm.cm(8293));
+			if (p0 == null)
+				return;
 			Poly2d p1 = SelectPoly(cm.cm(8294));
+			if (p1 == null)
+				return;
 			p0.Direction = Direction.CW;
 			p1.Direction = Direction.CW;
 			List<Point2d> interss = Intersect2d.PolyPoly(p0, p1);
@@ -603,7 +618,8 @@ namespace Cam2d2
         private Poly2d SelectPoly(string prompt)
         {
             LinkListNode<Entity> l;
-            CoreAPI.SelectEntity(out l, prompt, null);
+            if (CoreAPI.SelectEntity(out l, prompt, null) != InputResult.OK)
+                return null;
             Poly2d p = l.Data.ToPoly();
             return p;
         }
@@ -611,7 +627,8 @@ namespace Cam2d2
         private Region2d SelectRegion(string prompt)
         {
             LinkListNode<Entity> l;
-            CoreAPI.SelectEntity(out l, prompt, null);
+            if (CoreAPI.SelectEntity(out l, prompt, null) != InputResult.OK)
+                return null;
             return l.Data.ToRegion();
         }
 
@@ -652,8 +669,9 @@ namespace Cam2d2
             Bump.Add(bump);
             DirectDrawUtil.ToPath(target);
             Point2d pt;
-            CoreAPI.GetPoint(out pt, null, LTF.Bump, delegate (XORDrawer s)  {
-            }, center, GetPointFlags.SetLastPoint);
+            if (CoreAPI.GetPoint(out pt, null, LTF.Bump, delegate (XORDrawer s)  {
+            }, center, GetPointFlags.SetLastPoint) != InputResult.OK)
+                return;
 
             // The bump region moves along the direction from the target centroid to the picked
             // point, and the returned vector is applied to the target.
