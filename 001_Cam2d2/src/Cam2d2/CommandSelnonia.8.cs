@@ -424,6 +424,8 @@ namespace Cam2d2
         {
             LinkListNode<Entity> snode;
             CoreAPI.SelectEntity(out snode, LTF.SelectObject);
+            if (snode == null)
+                return;
             Poly2d s = snode.Data.ToPoly();
             // Shapes are flattened to segments, closed and made counter-clockwise so the
             // similarity measure compares like with like.
@@ -467,11 +469,15 @@ namespace Cam2d2
         {
             LinkListNode<Entity> snode;
             CoreAPI.SelectEntity(out snode, LTF.SelectObject);
+            if (snode == null)
+                return;
             Poly2d s = snode.Data.ToPoly();
             s = s.Flatten(0.1, FlattenMode.Hard);
             s.Closed = true;
             s.Direction = Direction.CCW;
             CoreAPI.SelectEntity(out snode, LTF.SelectObject);
+            if (snode == null)
+                return;
             Poly2d d = snode.Data.ToPoly();
             d = d.Flatten(0.1, FlattenMode.Hard);
             d.Closed = true;
