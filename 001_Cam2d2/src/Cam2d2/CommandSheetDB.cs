@@ -310,7 +310,7 @@ namespace Cam2d2
 			this.xsize = ext.Width;
 			this.ysize = ext.Height;
 			this.mat = this.mat2.Name;
-			this.macname = this.mac.Name;
+			if (this.mac != null) { this.macname = this.mac.Name; }
 			this.qual = this.mat2.SelectedQuality.Name;
 			this.thick = this.mat2.Thickness;
 			this.costkg = s.CostPerKg;
