@@ -74,7 +74,17 @@ namespace Cam2d2
                 DALVEREX.DORROTRA.Drawing d = new DALVEREX.DORROTRA.Drawing();
                 // The stream stays open only while the file is read; an unreadable file is logged
                 // and skipped.
-                using (FileStream fs = new FileStream(file, FileMode.Open))
+                FileStream fs;
+                try
+                {
+                    fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read);
+                }
+                catch
+                {
+                    CoreAPI.EchoLine(Main.Language("nestingpart3sep") + file);
+                    continue;
+                }
+                using (fs)
                 {
                     Extents2d ex = new Extents2d();
                     Point2d dpt;
@@ -91,7 +101,8 @@ namespace Cam2d2
                 }
                 // Files without a material are reported and skipped, because every weight needs
                 // density and thickness.
-                Material2 mat = (d.DrawingObjects[Main.Language("DOcamvariables")] as CAMVariables).Mat2;
+                CAMVariables cv = d.DrawingObjects[Main.Language("DOcamvariables")] as CAMVariables;
+                Material2 mat = cv == null ? null : cv.Mat2;
                 if (mat == null)
                 {
                     CoreAPI.EchoLine(Main.Language("nestingpart4sep") + file);
