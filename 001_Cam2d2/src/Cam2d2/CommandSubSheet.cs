@@ -70,9 +70,9 @@ namespace Cam2d2
 												region2d.Add((prepBase as PrepCut).GetLeadCollisionGeometry(mac, mat));
 											}
 										}
-										// The lead geometry gets only the part matrix, while the
-										// contour also gets the ghost transform.
-										region2d.Transform(entityPart.Matrix);
+										// The lead geometry gets the part matrix and the ghost
+										// transform, the same as the contour.
+										region2d.Transform(entityPart.Matrix * item);
 										candidates.Add(new Pair<Poly2d, Region2d>(poly0, region2d));
 									}
 								}
