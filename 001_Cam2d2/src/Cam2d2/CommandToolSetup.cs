@@ -36,6 +36,8 @@ namespace Cam2d2
             // attached.
             SystemEvents.OnRedrawWorld += new EventHandler<RedrawEventArgs>(SystemEvents_OnRedrawWorld);
             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
+            try
+            {
             using (ToolSetupForm tsf = new ToolSetupForm(mask, dist))
             {
                 // Each pick or apply closes the dialog so the user can work in the drawing, then
@@ -56,6 +58,12 @@ namespace Cam2d2
                         default: return;
                     }
                 }
+            }
+            }
+            finally
+            {
+                SystemEvents.OnRedrawWorld -= new EventHandler<RedrawEventArgs>(SystemEvents_OnRedrawWorld);
+                CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
             }
         }
         void Auto() 
@@ -181,7 +189,7 @@ namespace Cam2d2
                 mac.ToolDirection == ToolDirection.TopToBottom) 
                 dir = new Vector2d(0, 1);
             double sep = mat.PartDistance;
-            CoreAPI.GetDist(out sep, null, LTF.PartDistance, sep, null);
+            if (CoreAPI.GetDist(out sep, null, LTF.PartDistance, sep, null) == InputResult.Cancel) return;
             // Half the separation is added to every outline, so two shifted copies end up a full
             // separation apart.
             if (sep < 0) sep = 0;
