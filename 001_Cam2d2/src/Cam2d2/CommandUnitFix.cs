@@ -3,11 +3,13 @@ using DALVEREX.Genamo;
 using DALVEREX.DORROTRA.CAD;
 
 using System.Windows.Forms;
+using System.Collections.Generic;
 
 namespace Cam2d2
 {
 	public class CommandUnitFix
 	{
+		private readonly HashSet<object> scaledDefinitions = new HashSet<object>();
 		#region IUserCommand Members
 
 		public void GetCommandInfo(out string name, out string unique_id, ref ShortCutEx shortkey)
@@ -23,18 +25,19 @@ namespace Cam2d2
 			// the system is metric.
 			bool Imperial = CoreAPI.CurrentDrawing.Variables.UnitSystem == UnitSystem.Metric;
 			string fromUnit = "mm";
-			double fac = 25.4;
+			double fac = 1 / 25.4;
 
 			if (Imperial)
 			{
 				fromUnit = "Inches";
-				fac = 1 / 25.4;
+				fac = 25.4;
 			}
 
 			if (System.Windows.Forms.MessageBox.Show(LTF.Scale + fromUnit + "?", System.Windows.Forms.Application.ProductName, System.Windows.Forms.MessageBoxButtons.YesNo) != System.Windows.Forms.DialogResult.Yes)
 				return;
 
 			Matrix2d mat = Matrix2d.CreateScaling(fac);
+			scaledDefinitions.Clear();
 
 			foreach (BlockDefinition block in CoreAPI.CurrentDrawing.Blocks)
 				foreach (Entity e in block.Entities)
@@ -51,9 +54,12 @@ namespace Cam2d2
 		/// </summary>
 		private void ScalePart(EntityPart part, Matrix2d mat)
 		{
-			part.Part.Part.Original.Transform(mat);
-			foreach (PartPoly pp in part.Part.Part.Geometry)
-				pp.Transform(mat);
+			if (scaledDefinitions.Add(part.Part.Part))
+			{
+				part.Part.Part.Original.Transform(mat);
+				foreach (PartPoly pp in part.Part.Part.Geometry)
+					pp.Transform(mat);
+			}
 
 			Point2d newpoint = new Point2d(0, 0);
 			newpoint.Transform(part.Matrix);
