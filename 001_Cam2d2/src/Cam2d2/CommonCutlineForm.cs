@@ -45,6 +45,7 @@ namespace Cam2d2
         public CommonCutlineForm()
         {
             InitializeComponent();
+            FormClosed += CommonCutlineForm_FormClosed;
 
             #region Translate form
             DALVEREX.DORROTRA.Translator.TranslateForm(this, true);
@@ -203,6 +204,12 @@ namespace Cam2d2
             // Draws the current preview lines in yellow at width 2; an empty list draws nothing.
             foreach (var arc in cclines)
                 painter.DrawArcT(arc.X1, arc.Y1, arc.X2, arc.Y2, arc.Bulge);
+        }
+
+        private void CommonCutlineForm_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            SystemEvents.OnRedrawWorld -= SystemEvents_OnRedrawWorld;
+            CoreAPI.Redraw();
         }
         #endregion Public Methods
         #region Private Fields
