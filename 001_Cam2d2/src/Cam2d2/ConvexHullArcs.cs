@@ -119,7 +119,9 @@ namespace Cam2d2 {
                     var ea = aidx;
                     var p = FromArc(arcs, points, ref aidx, ref pidx, ref ispoint, hull);
                     if (p == null) {
-                        hull.Add(arcs[ea]);
+                        var rest = new Arc2d(arcs[ea]); // make a copy so the original is not effected
+                        rest.SetStart(hull.End);
+                        if (rest.Length > 1e-9) hull.Add(rest);
                         break;
                     }
 
