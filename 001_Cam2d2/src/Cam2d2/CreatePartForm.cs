@@ -282,6 +282,8 @@ namespace Cam2d2
                 // The name is taken before the translation below, because the text search compares
                 // against world coordinates.
                 string name = GetPartName(partname, pr, usetextaspartname, ref partcnt);
+                // A cancelled text choice stops creating further parts.
+                if (name == null) break;
                 // The part geometry is stored at the origin, and tm puts it back. With extents
                 // Left 100 and Bottom 50, the part starts at (0,0) and tm translates it by
                 // (100,50).
