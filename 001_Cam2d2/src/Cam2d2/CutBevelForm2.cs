@@ -55,6 +55,7 @@ namespace Cam2d2
             // are kept.
             ReplaceEntity(false);
             UpdateBevelInfo(part);
+            UpdateBevelInfo(this.part);
         }
 
         //rebuilds the bevel info of each cutting so it holds one entry per edge.
