@@ -1552,7 +1552,7 @@ namespace Cam2d2
 
                 // The cut is added to the grid one step late. This way the crossing test for a
                 // link never sees the cut that the link starts from.
-                if (i > 0)
+                if (lastCutPoly != null)
                     grid.Add(lastCutPoly);
                 lastCutPoly = cutpoly.ToPoly();
                 // The last node of the path so far becomes the start of the link move. It gets
@@ -1580,10 +1580,17 @@ namespace Cam2d2
             }
             if (poly.NodeCount > 0)
                 polys.Add(poly);
-            // The lead is read from the first operation before the operations are cleared. The
-            // first operation must be a cut here: a part that begins with a point operation gives
-            // a null cast.
-            Lead ld = (ep.Part.OperationsGet(0) as PrepCut).Lead;
+            // The lead is read from the first cut operation before the operations are cleared.
+            Lead ld = default(Lead);
+            for (int i = 0; i < ep.Part.OperationsCount; i++)
+            {
+                PrepCut firstCut = ep.Part.OperationsGet(i) as PrepCut;
+                if (firstCut != null)
+                {
+                    ld = firstCut.Lead;
+                    break;
+                }
+            }
             ep.Part.OperationsClear();
             foreach (PartPoly p in polys)
             {
@@ -1691,6 +1698,7 @@ namespace Cam2d2
                 Region2d r = j.Compute();
                 r.Normalize();
                 
+                if (nonText.Count > 0)
                 foreach (Entity e in txt)
                 {
                     Point2d center = e.SelectionExtents.Center;
@@ -2875,7 +2883,8 @@ namespace Cam2d2
             ProcessForm2 proc = new ProcessForm2(mac, m, co, null, null, true);
             ProcessSettings ps = new ProcessSettings(mac.ToolDiameter * 0.5, mac.ToolDiameter * 0.5);
             ProcessResult res;
-            proc.RunPostProcessor(out res, 1, ad.ajm.dkb());
+            if (!proc.RunPostProcessor(out res, 1, ad.ajm.dkb()) || co == null)
+                return null;
 
             // Output report
             CommandProcess2.RunReportNew(res.SimNodes, co, ad.ajm.dkb(), co.NCFile, false);
