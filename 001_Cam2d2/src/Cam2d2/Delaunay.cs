@@ -55,6 +55,11 @@ namespace Cam2d2 {
                     t.Node.AddChild(c2);
                     t.Node.AddChild(c3);
 
+                    // Each child's edge 0 is the outer edge taken from the split triangle.
+                    LegalizeEdge(c1, 0);
+                    LegalizeEdge(c2, 0);
+                    LegalizeEdge(c3, 0);
+
                     Plot(dag);  
                 }
             }
@@ -146,7 +151,8 @@ namespace Cam2d2 {
             Point2d p2 = new Point2d(bounding.Center.X, bounding.Top + bounding.Height * 3);
             Point2d p3 = new Point2d(bounding.Left - bounding.Width * 3, bounding.Bottom - bounding.Height * 3);
 
-            return new DTriangle(p1,p2,p3);
+            // Clockwise, so points inside lie to the right of every edge, as Contains expects.
+            return new DTriangle(p1,p3,p2);
         }
         internal int GetAdjacentSide(int edge) {
             DTriangle tri = Adjacent[edge];
