@@ -51,9 +51,10 @@ namespace Cam2d2
 		/// </summary>
 		bool updating;
 		/// <summary>
-		/// True while the lead and loop fields are filled from code, so their Validated and
-		/// CheckedChanged handlers skip UpdateLead and UpdateLoops. It starts true so nothing is
-		/// written before the first PrepCut has been shown.
+		/// True while the lead and loop fields are filled from code, or while the selected
+		/// operation is not a plain PrepCut, so their Validated and CheckedChanged handlers skip
+		/// UpdateLead and UpdateLoops. It starts true so nothing is written before the first
+		/// PrepCut has been shown.
 		/// </summary>
 		bool updatinglead = true;
 		
@@ -282,6 +283,7 @@ namespace Cam2d2
 		void	GroupList_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			updating = true;
+			updatinglead = true;
 
 			shared.SelectedGroup = GroupList.SelectedIndex;
 
@@ -1299,6 +1301,7 @@ namespace Cam2d2
 			shared.NewPart(false, true);
 			
 			PrepCut pc = shared.EditedPart.Part.OperationsGet(idx) as PrepCut;
+			if (pc == null) { return; }
 			pc.QualityOverride = UseQuality.Checked ? qualityCombo1.SelectedQuality : Quality.None;
 			
 			pc.InvalidateCache();
