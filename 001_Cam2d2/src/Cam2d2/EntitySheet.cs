@@ -776,6 +776,7 @@ namespace Cam2d2
 
 		public override void Stretch(List<Grip> grips, Vector2d stretch)
 		{
+			Uncache();
 			if (grips.Count == 2 || (grips.Count == 1 && grips[0].ID == 0)) {
 				Geometry.Translate(stretch);
 			} else if (grips.Count == 1 && grips[0].ID == 1) {
