@@ -36,6 +36,8 @@ namespace Cam2d2
 
             LinkListNode<Entity> node;
             CoreAPI.SelectEntity(out node, Rapido.ajm.lkl, null, null);
+            if (node == null)
+                return;
 
             if (!(node.Data is DALVEREX.DORROTRA.CAD.EntityHeightfield hfe))
                 return;
