@@ -35,7 +35,7 @@ namespace Cam2d2
             int count = a.Count;
             if (count != b.Count)
                 return false;
-            if (count == 1)
+            if (count == 1 && grain != GrainType.None && grain != GrainType.Bidirectional)
                 return FindAnglesForPoly(a[0], b[0], grain, res);
 
             double aarea = a.Area;
