@@ -439,9 +439,9 @@ namespace Cam2d2
       movetimer.Interval = 10;
       movetimer.Tick += Movetimer_Tick;
       movetimer.Start();
-      // The UDP client is static and bound to port 11000 once. It is reused by every later
-      // StartLINK and by other instances of this form, because binding the port a second time
-      // would fail.
+      // The UDP client is static and bound to port 11000 when first needed. It is reused by later
+      // StartLINK calls and by other instances of this form until a form with the link on closes,
+      // because binding the port a second time would fail.
       if (udpServer == null)
       {
         udpServer = new UdpClient(11000);
@@ -452,15 +452,29 @@ namespace Cam2d2
 
     /// <summary>
     /// Runs on a pool thread started by StartLINK and loops until EndLINK sets linktask to null;
-    /// the loop only sees that after Receive returns, so it exits after the next datagram arrives.
-    /// It writes LinkA and LinkB, which the UI timer reads every tick.
+    /// the loop only sees that after Receive returns, so it exits after the next datagram arrives,
+    /// or at once when closing the form closes the socket. Each datagram is solved on the UI
+    /// thread, which writes LinkA and LinkB for the UI timer.
     /// </summary>
     private void UDPReceive()
     {
+      var server = udpServer;
       while (linktask != null)
       {
         IPEndPoint RemoteIpEndPoint = new IPEndPoint(IPAddress.Any, 11000);
-        byte[] receiveBytes = udpServer.Receive(ref RemoteIpEndPoint);
+        byte[] receiveBytes;
+        try
+        {
+          receiveBytes = server.Receive(ref RemoteIpEndPoint);
+        }
+        catch (ObjectDisposedException)
+        {
+          return;
+        }
+        catch (SocketException)
+        {
+          return;
+        }
         string receiveString = Encoding.ASCII.GetString(receiveBytes);
         //Example: 11.152358,-6.08613,-3.574336
         string[] receiveVals = receiveString.Split(',');
@@ -475,6 +489,8 @@ namespace Cam2d2
 
           if (d0 && d1 && d2)
           {
+            BeginInvoke(new Action(() =>
+            {
             // X is negated before solving, so an incoming "1,0,-1" is solved as the direction
             // (-1,0,-1) after normalizing.
             var v = new Vector3d(-x, y, z);
@@ -531,6 +547,7 @@ namespace Cam2d2
                 LinkB = rmin + yx2;
               }
             }
+            }));
           }
         }
       }
@@ -642,6 +659,12 @@ namespace Cam2d2
       if (movetimer != null)
       {
         movetimer.Stop();
+      }
+      if (linktask != null)
+      {
+        linktask = null;
+        udpServer.Close();
+        udpServer = null;
       }
     }
 
