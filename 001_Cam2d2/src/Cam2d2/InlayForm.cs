@@ -363,9 +363,10 @@ namespace Cam2d2
             List<PartDef> defs = new List<PartDef>();
             List<EntityText> texts = new List<EntityText>();
             // With Control held, each entity becomes its own nest part and keeps a matrix back to
-            // its drawing position. The layout loop reads Control again and leaves these parts in
-            // place.
-            if (CoreAPI.IsControlDown())
+            // its drawing position. The layout loop uses the same Control state and leaves these
+            // parts in place.
+            bool controlDown = CoreAPI.IsControlDown();
+            if (controlDown)
             {
                 double tadpostool = checkBox1.Checked ? mac.MaxToolDiameter : 0;
                 foreach (Part p in iparts)
@@ -490,7 +491,7 @@ namespace Cam2d2
                 foreach (EntityPart ep in tparts[t])
                 {
                     // Parts made with Control held keep the matrix set when they were built.
-                    if (!CoreAPI.IsControlDown())
+                    if (!controlDown)
                         ep.Matrix = Matrix2d.CreateTranslation(ext.Right, ext.Bottom);
                     ep.Uncache();
                     ext.Append(ep.Extents);
@@ -1433,6 +1434,7 @@ namespace Cam2d2
                 st.GetNextColor();
                 st.GetNextColor();
                 textures.Add(t);
+                AddTexture(t);
                 foreach (int id in p.ids)
                 {
                     (p.parent.ents[id].Data as EntityHatch).Texture = t.tex;
