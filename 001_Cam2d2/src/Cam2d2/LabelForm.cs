@@ -91,8 +91,6 @@ namespace Cam2d2 {
                     }
                 }
             }
-            XJust = TextJustify.Left;
-            YJust = TextJustify.Left;
             SetJustifyToolTip();
             this.comboBox1.SelectedIndex = 0;
             // Sheet extents are cached once so each part's test point is first checked against a
