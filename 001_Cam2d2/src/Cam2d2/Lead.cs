@@ -61,6 +61,7 @@ namespace Cam2d2
             Overcut = l.Overcut;
             Piercing = l.Piercing;
             Dynamic = l.Dynamic;
+            DynamicMinLength = l.DynamicMinLength;
             VerticalPiercing = l.VerticalPiercing;
             ID = l.ID;
             Type = l.Type;
