@@ -125,8 +125,9 @@ namespace Cam2d2 {
     }
 
     /// <summary>
-    /// Starts from the last contour and walks up the parent chain. When the chain ends, it restarts
-    /// from the last contour not yet used. Setting Index to -1 marks a contour as used.
+    /// Starts from the last contour and walks up the parent chain. When the chain ends, or the
+    /// parent still has children not yet used, it restarts from the last contour not yet used.
+    /// Setting Index to -1 marks a contour as used.
     /// </summary>
     public static List<Poly2d> SortFromInToOut(List<Poly2d> polys) {
       List<LevInfo> lev = new List<LevInfo>();
@@ -152,7 +153,7 @@ namespace Cam2d2 {
         // Marks the contour as used. GetIdx and the restart search both skip entries whose Index
         // is negative.
         node.Index = -1;
-        if (parentindex < 0) {
+        if (parentindex < 0 || FindChildren(node.Parent, lev).Count > 0) {
 
           node = null;
           for (int i = lev.Count - 1; i >= 0; i--) {
