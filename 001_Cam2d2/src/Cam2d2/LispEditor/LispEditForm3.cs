@@ -271,7 +271,8 @@ namespace Cam2d2.LispEditor {
             if (docDORROTRALsp == null) {
                 docDORROTRALsp = form.OpenFile(NCLisp2.CommonLSPFile,LispFileType.DORROTRALsp);
                 // The tab is remembered statically so later calls can restore it after removal.
-                tabpage_igemslsp = docDORROTRALsp.Parent as TabPage;
+                if (docDORROTRALsp != null)
+                    tabpage_igemslsp = docDORROTRALsp.Parent as TabPage;
             } else if (docDORROTRALsp.FileName != NCLisp2.CommonLSPFile) {
                 docDORROTRALsp.FileName = NCLisp2.CommonLSPFile;
                 docDORROTRALsp.LoadFile(NCLisp2.CommonLSPFile, Encoding.UTF8);
@@ -307,7 +308,8 @@ namespace Cam2d2.LispEditor {
             // static fields, so switching to advanced mode later shows them again.
             if (!advancedmode) {
                 form.tabControl1.TabPages.Remove(docPreparation.Parent as TabPage);
-                form.tabControl1.TabPages.Remove(docDORROTRALsp.Parent as TabPage);
+                if (docDORROTRALsp != null)
+                    form.tabControl1.TabPages.Remove(docDORROTRALsp.Parent as TabPage);
             }
 
             // Templates are a static list rebuilt for the machine type of each call.
@@ -625,8 +627,8 @@ namespace Cam2d2.LispEditor {
 
         private void openClick(object sender, EventArgs e) {
             openFileDialog1.FileName = "";
-            if (CurrentDocument != null) {
-                var dir = Path.GetDirectoryName(CurrentDocument.FileName);
+            if (CurrentFileName != null) {
+                var dir = Path.GetDirectoryName(CurrentFileName);
                 if (CoreAPI.DirectoryExists(dir, 3000))
                     openFileDialog1.InitialDirectory = dir;
             }
