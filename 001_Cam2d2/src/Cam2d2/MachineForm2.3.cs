@@ -394,20 +394,20 @@ namespace Cam2d2
 			foreach (double ao in mac.AWJAvailableOrifices) if (Calc.Equals(mac.AWJOrifice,ao)) {ok = true; break;}
 			// The orifice list is filled from the checked items just above. If the current orifice
 			// is not among them, the last available one is used. With nothing checked the list is
-			// empty and Count-1 is -1, so the indexer throws.
-			if (!ok) mac.AWJOrifice = mac.AWJAvailableOrifices[mac.AWJAvailableOrifices.Count-1];
+			// empty and the current orifice is kept.
+			if (!ok && mac.AWJAvailableOrifices.Count > 0) mac.AWJOrifice = mac.AWJAvailableOrifices[mac.AWJAvailableOrifices.Count-1];
 			ok = false;
 			// Qualities are matched by Name, not by reference, so the stored quality still counts
 			// as available if the list holds a different instance with the same name.
 			foreach (AbrasiveQuality aq in mac.AWJAvailableQualities) if (mac.AWJAbrasiveQuality.Name == aq.Name) {ok = true; break;}
-			// Falls back to the first checked quality. An empty list throws here, as with the
-			// orifices.
-			if (!ok) mac.AWJAbrasiveQuality = mac.AWJAvailableQualities[0];
+			// Falls back to the first checked quality. An empty list keeps the current one, as with
+			// the orifices.
+			if (!ok && mac.AWJAvailableQualities.Count > 0) mac.AWJAbrasiveQuality = mac.AWJAvailableQualities[0];
 			ok = false;
 			foreach (double t in mac.AWJAvailableMixingTubes) if (Calc.Equals(mac.AWJMixingTube,t)) {ok = true; break;}
-			// Falls back to the last checked mixing tube. An empty list throws here, as with the
-			// orifices.
-			if (!ok) mac.AWJMixingTube = mac.AWJAvailableMixingTubes[mac.AWJAvailableMixingTubes.Count-1];
+			// Falls back to the last checked mixing tube. An empty list keeps the current one, as
+			// with the orifices.
+			if (!ok && mac.AWJAvailableMixingTubes.Count > 0) mac.AWJMixingTube = mac.AWJAvailableMixingTubes[mac.AWJAvailableMixingTubes.Count-1];
 		}
 
 		/// <summary>
