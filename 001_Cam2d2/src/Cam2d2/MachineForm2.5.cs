@@ -146,11 +146,14 @@ namespace Cam2d2
                 if(!Has5X.Checked)
                 {
                     // The default static head (index 0) is read from Livemech\z.json. That path is
-                    // passed to EnumerateFiles as if it were a folder.
+                    // a file, so it is copied as the new head's definition.
                     sourcefold = CoreAPI.PathShared + "Livemech\\z.json";
                     if(Head2TypeStatic.SelectedIndex>0)
                         sourcefold = CoreAPI.PathShared + "Static3axhead3d\\" + Head2TypeStatic.Text;
                 }
+                if (System.IO.File.Exists(sourcefold))
+                    System.IO.File.Copy(sourcefold, System.IO.Path.Combine(fold, "definition.json"));
+                else
                 foreach (var file in System.IO.Directory.EnumerateFiles(sourcefold))
                 {
                     string dest = System.IO.Path.Combine(fold, System.IO.Path.GetFileName(file));
