@@ -79,7 +79,7 @@ namespace Cam2d2
             this.radioButton1.Text = "MATL1_0.pat";
             this.radioButton2.Text = "MATL1_1.pat";
             this.radioButton3.Text = "MATL1_2.pat";
-            this.radioButton4.Text = "MATL1_0.pat";
+            this.radioButton4.Text = "matl1qltpars.pat";
             // Checking a radio button here raises CheckedChanged, which rebuilds fname from label2
             // and calls LoadMaterial again. The comparison is case-insensitive, so a saved path
             // that differs only in case still selects its button. If no button text matches,
@@ -129,10 +129,10 @@ namespace Cam2d2
             {
                 int r = dataGridView1.Rows.Add();
                 dataGridView1.Rows[r].Cells[0].Value = n + " ["+((int)density[n]).ToString()+" kg/m³, "+ machinability[n].ToString() + " mm³/min]";
-                // Falls back to the closest library material when no combo item equals the bare
+                // Falls back to the closest library material when no library material has the bare
                 // name. FindBestIndex returns an index into mats, and that index is used on the
                 // combo because the items were added in mats order.
-                int index = cmb.Items.IndexOf(n);
+                int index = mats.FindIndex(x => x.Name == n);
                 if (index < 0) index = this.FindBestIndex(density[n], machinability[n]);
                 dataGridView1.Rows[r].Cells[1].Value = cmb.Items[index];
 
@@ -232,10 +232,10 @@ namespace Cam2d2
                 // the first MatName are ignored because mat is still null.
                 if (l.StartsWith("MatName"))
                 {
-                    // Drops the first six characters and the last two, leaving the name between
+                    // Drops the first seven characters and the last two, leaving the name between
                     // the key and the line terminator. Any change to the MatName line layout must
                     // keep these two counts in step.
-                    string name = l.Remove(0, 6);
+                    string name = l.Remove(0, 7);
                     name = name.Remove(name.Length - 2);
                     if (mat != null)
                     {
@@ -960,7 +960,7 @@ namespace Cam2d2
                 {
                     if (l.StartsWith("MATAMAP="))
                     {
-                        path = l.Substring(7);
+                        path = l.Substring(8);
                         break;
                     }
                 }
