@@ -77,7 +77,7 @@ namespace Cam2d2
             {
                 if (l.StartsWith("materials:s:\""))
                 {
-                    string s = l.Remove(0, 6);
+                    string s = l.Remove(0, 13);
                     s = s.Remove(s.Length - 2);
                     if (!materials.ContainsKey(s))
                     {
@@ -289,7 +289,7 @@ namespace Cam2d2
                 {
                     if (l.StartsWith("SHARED_SETTINGS=\""))
                     {
-                        shared = l.Substring(7);
+                        shared = GetString(l, "SHARED_SETTINGS=\"");
                         break;
                     }
                 }
@@ -364,7 +364,7 @@ namespace Cam2d2
         {
             SelectedPath = label2.Text;
             SelectedMaterial = comboBox1.Text;
-            SelectedThickness = double.Parse(comboBox2.Text, CultureInfo.InvariantCulture);
+            double.TryParse(comboBox2.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out SelectedThickness);
             if (!materials.ContainsKey(comboBox1.Text))
             {
                 return;
