@@ -298,7 +298,7 @@ namespace Cam2d2
         {
             DIGReaderData readerData = e.ReaderData;
             XmlNode node = readerData.Document.DocumentElement[SCG.irk];
-            if (readerData != null)
+            if ((readerData != null) && (node != null))
             {
                 XmlNode node2 = node[SCG.irl];
                 if (node2 != null)
