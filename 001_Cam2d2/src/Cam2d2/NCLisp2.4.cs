@@ -215,10 +215,12 @@ namespace Cam2d2
                     CoreAPI.SetProgress(progindex / progqty, LTF.Working);
                     progindex++;
                     Application.DoEvents();
-                    // Escape stops the walk early. The file is still finished and cached with only
-                    // the nodes already written.
+                    // Escape cancels the build, so no file is produced or cached.
                     if (CoreAPI.IsEscapeDown())
-                        break;
+                    {
+                        CoreAPI.SetProgress(0.0);
+                        return null;
+                    }
 
                     if (c.PartNode != null && c.PartNode.Data != null)
                     {
@@ -415,7 +417,10 @@ namespace Cam2d2
                     CoreAPI.SetProgress((double)i / progqty, LTF.Working);
                     Application.DoEvents();
                     if (CoreAPI.IsEscapeDown())
-                        break;
+                    {
+                        CoreAPI.SetProgress(0.0);
+                        return null;
+                    }
 
                     PartInstance partInstance = assocParts[i];
                     stringWriter.WriteLine();
