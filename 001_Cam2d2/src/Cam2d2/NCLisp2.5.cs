@@ -162,11 +162,12 @@ namespace Cam2d2
                     cnt++;
                     CoreAPI.SetProgress((double)cnt / total, LTF.Working);
                     // DoEvents keeps the form responsive and lets the Escape check see the key.
-                    // Breaking here leaves prts shorter than Nodes.Count.
+                    // Escape cancels the preparation file, like a cancelled initialization.
                     Application.DoEvents();
                     if (CoreAPI.IsEscapeDown())
                     {
-                        break;
+                        CoreAPI.SetProgress(0.0);
+                        return null;
                     }
                     CutPartData tprt = new CutPartData();
                     CutOrderNode node = (CutOrderNode)cutorder.Nodes[i];
