@@ -176,6 +176,7 @@ namespace Cam2d2
 							PrePiercingData pd = pds[preps.IndexOf(_op)];
 							if (pd == null)
 							{
+								procSet.PrePiercing = new PrePiercingData();
 								this.MeasureByPrep(sw4, cpd.Part, _op, cutorder);
 								double tmp2;
 								_op.WriteLispData(sw4, 1, mac, mat, out tmp2, procSet, cpd.Part.Matrix * Matrix2d.CreateTranslation(-nox, -noy));
