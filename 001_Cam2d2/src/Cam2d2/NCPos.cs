@@ -69,7 +69,7 @@ namespace Cam2d2
                     EntryFeed = Math.Min(VMax, Feed);
                 }
 
-                double d = C1.Start.Distance(pt);
+                double d = C1.End.Distance(Arc.Start);
                 if (Arc.Linear)
                 {
                     // When the rounding covers half or more of a straight piece, the corner radius
