@@ -356,8 +356,8 @@ namespace Cam2d2
 							{
 								PrepCut pcut = cut2 as PrepCut;
 								// prevend is null for the first operation, so a speedup lead on
-								// the first cut builds its line from a null point.
-								if (pcut.Lead.Type == LeadType.Speedup)
+								// the first cut has no line to draw.
+								if (pcut.Lead.Type == LeadType.Speedup && prevend != null)
 									cut_oblique.Add(new Line2d(prevend,start).ToPoly());
 								Poly2d temp2, temp3;
 								PartPoly cutpoly = pcut.Cutting(out temp2,out temp3,mac.ToolDiameter*0.5, mac.ToolDiameter*0.5, false);
@@ -907,6 +907,7 @@ namespace Cam2d2
 			int nops = rd.ReadInteger(where,ml.cdl());
 			Dictionary<PrepCut3dSlave,int> cut3ds = new Dictionary<PrepCut3dSlave, int>();
 			Dictionary<PrepCut4Slave, int> cut4s = new Dictionary<PrepCut4Slave, int>();
+			List<PrepBase> saved = new List<PrepBase>();
 			Dictionary<string,XmlNode> cn = CoreAPI.GetChildNodes(where);
 			for (int i=0;i<nops;i++)
 			{
@@ -937,6 +938,7 @@ namespace Cam2d2
 				op.ReadFromXml(rd,onode);
 				// Operations do not save their part; it is taken from the instance.
 				op.Part = Part;
+				saved.Add(op);
 				if (op is PrepCut3dSlave)
 				{
 					// XmlMasterIndex is static and is set by the slave's own ReadFromXml, so it
@@ -955,19 +957,19 @@ namespace Cam2d2
 				}
 
 				// Skipping an advanced bevel cut leaves later operations at lower positions than
-				// their saved index, so a slave's stored master index only lines up with
-				// OperationsGet while no skipped cut comes before its master.
+				// their saved index, so slaves are relinked through the saved order instead of
+				// OperationsGet.
 				OperationsAddRaw(op);
 			}
 			// Slaves are relinked only after every operation is read, because a slave can be saved
-			// before its master and the master index refers to a position in the finished list.
+			// before its master and the master index refers to a position in the saved order.
 			foreach (KeyValuePair<PrepCut3dSlave, int> kv in cut3ds)
 			{
 				PrepCut3dSlave sl = kv.Key;
 				int master = kv.Value;
 				// The saved index must land on the same kind of master; a slave whose index lands
 				// on any other operation type aborts the whole load.
-				PrepCut3d mop = OperationsGet(master) as PrepCut3d;
+				PrepCut3d mop = saved[master] as PrepCut3d;
 				if (mop == null)
 					throw new Exception("master op wrong");
 				sl.Master = mop;
@@ -976,7 +978,7 @@ namespace Cam2d2
 			{
 				PrepCut4Slave sl = kv.Key;
 				int master = kv.Value;
-				PrepCut4 mop = OperationsGet(master) as PrepCut4;
+				PrepCut4 mop = saved[master] as PrepCut4;
 				if (mop == null)
 					throw new Exception("master of cut4 wrong");
 				sl.Master = mop;
