@@ -211,7 +211,7 @@ namespace Cam2d2
         }
         public override Entity Copy()
         {
-            return new EntityRegionSketch(region);
+            return new EntityRegionSketch(new Region2d(region));
         }
 
         public override DALVEREX.Genamo.Extents2d Extents
