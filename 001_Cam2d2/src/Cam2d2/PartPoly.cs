@@ -789,6 +789,7 @@ namespace Cam2d2 {
 				} else {
 					// The tool vector is scaled to the cut length through the material for the
 					// bevel mode in use.
+					vec = new Vector3d(vec);
 					vec.Length = CalcThickness(vec, mat.Thickness, bevel, this[i].Chamfer);
 					var p3d = new PrepCut3d.Point3DVec(new Point3d(arc.Start.x, arc.Start.y, mat.Thickness), vec, quality);
 					if (!arc.Linear) {
@@ -799,7 +800,7 @@ namespace Cam2d2 {
 					result.Add(p3d);
 				}
 				if (i == EdgeCount - 1) {
-					vec = this[i + 1].ToolDir;
+					vec = new Vector3d(this[i + 1].ToolDir);
 					vec.Length = CalcThickness(vec, mat.Thickness, bevel, this[i + 1].Chamfer);
 					var p3d = new PrepCut3d.Point3DVec(new Point3d(arc.End.x, arc.End.y, mat.Thickness), vec, quality);
 					p3d.Feed = this[i + 1].Feed;
