@@ -475,6 +475,8 @@ namespace Cam2d2
 
     private void PartPropertiesForm_FormClosing(object sender, FormClosingEventArgs e)
     {
+      SystemEvents.OnRedrawWorld -= SystemEvents_OnRedrawWorld;
+
       using (UserConfig uc = new UserConfig(ad.ajm.gnx(), true))
       {
         uc[ad.ajm.isb()] = Size.Width;
