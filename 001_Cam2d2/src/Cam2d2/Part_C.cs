@@ -123,7 +123,7 @@ namespace Cam2d2
             HeightTop = 0;
             // Bottom mode zeroes the top bevel and keeps AngleBottom as given, so only the bottom
             // height is set here.
-            HeightBottom = 8;
+            HeightBottom = thickness;
             AngleTop = 0;
 
             //bottom case does not need any adjument because that angle will be used
