@@ -25,12 +25,12 @@ namespace Cam2d2.PostProcess {
 
         /// <summary>
         /// Unit choice: an explicit machine setting wins; any other value falls back to the unit
-        /// system of the current drawing, not the drawing passed in.
+        /// system of the drawing passed in.
         /// </summary>
         public static bool ComputeIfOutputModeIsImperial(DALVEREX.DORROTRA.Drawing drawing, Machine2 machine) {
             if (machine.OutputUnit == (int)OutputUnits.Millimeters) return false;
             else if (machine.OutputUnit == (int)OutputUnits.Inches) return true;
-            else return (DALVEREX.DORROTRA.CoreAPI.CurrentDrawing.Variables.UnitSystem == DALVEREX.DORROTRA.UnitSystem.USInch);
+            else return (drawing.Variables.UnitSystem == DALVEREX.DORROTRA.UnitSystem.USInch);
         }
 
         public virtual List<string> Result { get { return result;} }
