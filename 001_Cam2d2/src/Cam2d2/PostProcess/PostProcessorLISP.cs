@@ -33,7 +33,7 @@ namespace Cam2d2.PostProcess
         /// the post-procsessor script. It is complemntary information
         /// to allow manual development of the post-processor.
         /// </summary>
-        bool clipboardDumpDevel = true;
+        bool clipboardDumpDevel = false;
 
         /// <summary>
         /// PostProcessorLISP constructor loads the post-processor script.
@@ -269,7 +269,7 @@ namespace Cam2d2.PostProcess
 
         public override void OnDrilling(ProcDataDrilling d)
         {
-            // Only drilling starts with the dump switched on by the field, so every drilling step
+            // Only drilling takes the dump switch from the field; when it is on, every drilling step
             // copies its variables to the clipboard and waits for the user to close a message box.
             StringBuilder clip = clipboardDumpDevel ? new StringBuilder() : null;
 
