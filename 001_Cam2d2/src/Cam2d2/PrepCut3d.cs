@@ -383,10 +383,9 @@ namespace Cam2d2
         public PrepCut3d(PrepCut3d p)
             : base((PrepBase)p)
         {
-            // Only position and cut direction are copied for each point; feeds, arcs, quality and
-            // loop data are reset to the defaults of Add.
+            // Each point is copied with the Point3DVec copy constructor.
             foreach (var pt in p.points)
-                this.Add(new Point3d(pt.Position), new Vector3d(pt.CutDir));
+                this.points.Add(new Point3DVec(pt));
 
             if (p.Leadin != null)
                 this.Leadin = new PrepCut3d.Point3DVec(p.Leadin);
