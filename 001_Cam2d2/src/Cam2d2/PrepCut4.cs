@@ -1026,7 +1026,7 @@ namespace Cam2d2
                     procSet.PrePiercing.Diameter = mac.DrillDiameter;
                     procSet.PrePiercing.Drill = true;
                     procSet.PrePiercing.DrillDepth = abrpoints[0].CutDir.Length;
-                    procSet.PrePiercing.ABC = new Vector3d(abvecs[0].Major, abvecs[0].Minor, cutOnC);
+                    procSet.PrePiercing.ABC = (abvecs != null) ? new Vector3d(abvecs[0].Major, abvecs[0].Minor, cutOnC) : null;
                     piercing = PiercingType.AirStart;
                 }
                 else if (piercing == PiercingType.Stationary || piercing == PiercingType.Circular)
