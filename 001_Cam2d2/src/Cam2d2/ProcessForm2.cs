@@ -158,7 +158,7 @@ public class ProcessForm2 : Form
         textBox1.Visible = true;
         // The file is opened in Notepad even when the existence check fails and its message has
         // been shown.
-        if (ProcessResult.GeneratedOutFile != StringsG.Empty)
+        if (ProcessResult != null && ProcessResult.GeneratedOutFile != StringsG.Empty)
         {
             if (!CoreAPI.FileExists(ProcessResult.GeneratedOutFile, 3000))
             {
