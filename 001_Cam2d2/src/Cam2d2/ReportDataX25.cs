@@ -55,6 +55,7 @@ namespace Cam2d2
             catch
             {
                 fs.Close();
+                throw;
             }
             // Tidy up by closing files.
             fs.Close();
