@@ -522,12 +522,14 @@ namespace Cam2d2 {
             }
             ents.RemoveAt (idx);
             // Bevels are referenced by index in cut operations, so deleting one also removes every
-            // ruled-bevel cut in all parts that points at this index. Cuts with higher indices are
-            // left unchanged.
+            // ruled-bevel cut in parts of this definition that points at this index. Cuts with
+            // higher indices are shifted down by one.
             part.Part.Part.RuledBevels.RemoveAt (idx);
             var parts = CamAPI.FindAllParts(false);
             foreach (LinkListNode<DALVEREX.DORROTRA.Entity> node in parts) {
                 EntityPart ep = node.Data as EntityPart;
+                if (ep.Part.Part != part.Part.Part)
+                    continue;
                 List<PrepBase> remove = new List<PrepBase> ();
                 for (int i = 0; i < ep.Part.OperationsCount; i++) {
                     PrepBase pb = ep.Part.OperationsGet(i);
@@ -535,6 +537,8 @@ namespace Cam2d2 {
                         PrepCut cut = pb as PrepCut;
                         if (cut.bevel == BevelMode.Ruled && cut.Index == idx)
                             remove.Add (pb);
+                        else if (cut.bevel == BevelMode.Ruled && cut.Index > idx)
+                            cut.Index--;
                     }
                 }
                 foreach (PrepBase pb in remove) {
@@ -598,6 +602,8 @@ namespace Cam2d2 {
             foreach (Region2d r in sel) {
 
                 Poly2d poly = FixStartpoint(r[0]);
+                if (poly == null)
+                    break;
                 poly.Clean (0.001);
                 poly.Transform(part.Matrix.Inverse);
                 // Angles are kept in degrees for the user and converted to radians here.
@@ -625,14 +631,15 @@ namespace Cam2d2 {
 
         Poly2d FixStartpoint (Poly2d pl) {
             Point p;
-            CoreAPI.GetPoint(out p, null, LTF.SpecifyStart, (s) => {
+            if (CoreAPI.GetPoint(out p, null, LTF.SpecifyStart, (s) => {
                 s.SetPen(false, 4, 0xFF0000);
                 s.DrawWorldPoly(pl);
                 int idx = pl.ClosestNode (s.TrackingPoint);
                 s.DrawWorldLine(s.TrackingPoint, pl[idx]);
-            }, null, GetPointFlags.SetLastPoint);
-            // Rotates the closed contour so it starts at the node nearest the picked point; the
-            // result of GetPoint is not checked, so p is used as returned.
+            }, null, GetPointFlags.SetLastPoint) != InputResult.OK)
+                return null;
+            // Rotates the closed contour so it starts at the node nearest the picked point; null
+            // is returned when the prompt is not confirmed.
             pl = pl.Split (pl[pl.ClosestNode (p)])[0];
             pl.Closed = true;
             return pl;
