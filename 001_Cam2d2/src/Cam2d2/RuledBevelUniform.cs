@@ -178,6 +178,7 @@ namespace Cam2d2
       // carries its source edge index as a tag.
       var pl3 = OffsetRuled(pl2, -offdist, maxoffset, false);
       poly2 = PolyClip2d.Union(pl3, false, false);
+      if (poly2.Count <= 0) return false;
       pl3 = poly2[0];
       pl3.Clean(0.001);
       FixArcs(pl3);
