@@ -104,7 +104,7 @@ namespace Cam2d2
 		{
 			using (DORROTRAReport2 report = new DORROTRAReport2())
 			{
-				string sheetDirectory = CoreAPI.PathShared + @"Model.MM\Models\";
+				string sheetDirectory = CoreAPI.PathShared + (CoreAPI.CurrentDrawing.Variables.UnitSystem == UnitSystem.Metric ? @"Model.MM\Models\" : @"Model.IN\Models\");
 				int sheetCount = 0;
 				double totalArea = 0.0;
 				double totalWeight = 0.0;
@@ -124,6 +124,8 @@ namespace Cam2d2
 					stream.Close();
 
 					Material2 mat = (drawing.DrawingObjects["CAMVariables"] as CAMVariables).Mat2;
+					if (mat == null)
+						continue;
 
 					List<EntitySheet> sheets = new List<EntitySheet>();
 					CoreAPI.TraverseEntities(drawing.ModelSpace.Data, delegate (LinkListNode<Entity> ent)
