@@ -141,9 +141,10 @@ namespace Cam2d2.Sim3d2{
                     if (pauseTime < 0) pauseTime = 0;
                     pauseTime = pauseTime + 0.5;
 
-                    // drawEndPoint is not checked for null here, so a Z move before any setup or
-                    // move starts the rapid from a null point.
-                    AddRapid(drawEndPoint, new Point3d(toolx, tooly, toolz), curves);
+                    // A Z move before any setup or move has no start point, so no rapid is drawn
+                    // for it.
+                    if (drawEndPoint != null)
+                        AddRapid(drawEndPoint, new Point3d(toolx, tooly, toolz), curves);
 
                     drawEndPoint = new Point3d(toolx, tooly, toolz);
                     rapid = true;
