@@ -98,12 +98,12 @@ namespace Cam2d2
 
                             // Each piece ends at the end of its sub-arc, so the pieces chain
                             // together and the last one ends where the original move ended. The
-                            // end point is also passed as the cut direction vector.
+                            // original cut direction vector is passed on to every piece.
                             newnodes.Add(new SimLine(sa.End.x, sa.End.y, r.Z,
                                 avgspeed,
                                 avgspeed,
                                 r.C,
-                                sa.End.x, sa.End.y, r.Z, stepdist
+                                r.CutDir.x, r.CutDir.y, r.CutDir.z, stepdist
                                 ));
 
                         }
@@ -150,7 +150,7 @@ namespace Cam2d2
                                 avgspeed,
                                 avgspeed,
                                 r.C,
-                                sa.End.x, sa.End.y, r.Z
+                                r.CutDir.x, r.CutDir.y, r.CutDir.z
                                 ));
 
                         }
