@@ -105,13 +105,15 @@ namespace Cam2d2
                 if (n1 == n2) throw new Exception(ad.ajm.uzk());
                 SWList sl = new SWList();
                 SWNode c = n1;
-                sl.Add(n1);
+                SWNode last;
                 do
                 {
-                    c = Remove(c);
-                    sl.Add(c);
+                    last = c;
+                    c = c.next;
+                    Remove(last);
+                    sl.Add(last);
                 }
-                while (c != n2);
+                while (last != n2);
                 return sl;
             }
 
@@ -217,9 +219,7 @@ namespace Cam2d2
             /// </summary>
             public Point3d Get(double z)
             {
-                Vector3d d2 = new(dir.x, dir.y, 0);
-                double a = dir.Angle(d2);
-                double len = (z - pt.z) / Math.Sin(a);
+                double len = (z - pt.z) / dir.z;
                 return pt + dir * len;
             }
             public Point2d Get2d(double z)
@@ -228,9 +228,7 @@ namespace Cam2d2
                 // Heights at or below the node's own z return the node itself, so the outline
                 // never extends below its start height.
                 if (dz <= 1e-9) return new (pt.x,pt.y);
-                Vector3d d2 = new(dir.x, dir.y, 0);
-                double a = dir.Angle(d2);
-                double len = dz / Math.Sin(a);
+                double len = dz / dir.z;
                 Point3d p3 = pt + dir * len;
                 return new (p3.x,p3.y);
             }
