@@ -78,6 +78,7 @@ namespace Cam2d2
                 r.Transform(Part.Matrix);
                 paths.Add(r.ToPath());
             }
+            SystemEvents.OnRedrawWorld -= SystemEvents_OnRedrawWorld;
             SystemEvents.OnRedrawWorld += SystemEvents_OnRedrawWorld;
         }
 
@@ -139,7 +140,7 @@ namespace Cam2d2
             List<Point2d> unord = new List<Point2d>();
             List<Poly2d> unorp = new List<Poly2d>();
             Dictionary<Poly2d, int> unorp2 = new Dictionary<Poly2d, int>();
-            Dictionary<Point2d, int> unord2 = new Dictionary<Point2d, int>();
+            Dictionary<Point2d, Queue<int>> unord2 = new Dictionary<Point2d, Queue<int>>();
             List<PrepBase> ords = new List<PrepBase>();
             // Split and index
             for (int i = 0; i < p.Part.OperationsCount; i++)
@@ -184,14 +185,16 @@ namespace Cam2d2
                     {
                         Point2d pt = p.Part.OperationsGet(i).CutStart;
                         unord.Add(pt);
-                        unord2[pt] = i;
+                        if (!unord2.TryGetValue(pt, out Queue<int> q)) unord2[pt] = q = new Queue<int>();
+                        q.Enqueue(i);
                     }
                 } 
                 else
                 {
                     Point2d pt = p.Part.OperationsGet(i).CutStart;
                     unord.Add(pt);
-                    unord2[pt] = i;
+                    if (!unord2.TryGetValue(pt, out Queue<int> q)) unord2[pt] = q = new Queue<int>();
+                    q.Enqueue(i);
                 }
             }
             Point2d lastpos, endpos;
@@ -206,7 +209,7 @@ namespace Cam2d2
             var np = sort.Sort(unord, lastpos, endpos);
             List<PrepBase> nord = new List<PrepBase>();
             foreach (var pp in np)
-                nord.Add(p.Part.OperationsGet(unord2[pp]));
+                nord.Add(p.Part.OperationsGet(unord2[pp].Dequeue()));
 
             // Contours are ordered by LevSort with the same sorter and corners as the points.
             var npm = LevSort.Sort(unorp, sort, lastpos, endpos);
