@@ -114,6 +114,7 @@ namespace Cam2d2
 						t1 = t2 = 0;
 						t3 = time;
 						f1 = f2 = f0;
+						Deaccel = CalcAccelFromLengthAndDV(f3, f0, length);
 						l0 = l1 = 0;
 						l2 = length;
 					}
@@ -122,6 +123,7 @@ namespace Cam2d2
 						t1 = time;
 						t2 = t3 = 0;
 						f1 = f2 = f3;
+						Accel = CalcAccelFromLengthAndDV(f0, f3, length);
 						l0 = length;
 						l1 = l2 = 0;
 					}
