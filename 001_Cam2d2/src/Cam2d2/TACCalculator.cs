@@ -42,7 +42,7 @@ namespace Cam2d2
             {
                 return false;
             }
-            bool macusestac = !Calc.IsZero(mat.TAC(mac), 1e-6) || !Calc.IsZero(mat.TACFine(mac), 1e-6);
+            bool macusestac = mat.SelectedThickness.AWJFixedTAC ? !Calc.IsZero(mat.SelectedThickness.AWJFixedTACAngle, 1e-6) : !Calc.IsZero(mat.TAC(mac), 1e-6) || !Calc.IsZero(mat.TACFine(mac), 1e-6);
             return mac.HeadType != HeadType.DualHeads && procSet.ApplyTAC && macusestac;
         }
 
