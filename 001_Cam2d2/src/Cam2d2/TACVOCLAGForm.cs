@@ -184,7 +184,7 @@ namespace Cam2d2 {
 
         private void DrawLAG(object sender, System.Windows.Forms.PaintEventArgs e) {
             Panel pnl = sender as Panel;
-            Graphics g = pnl.CreateGraphics();
+            Graphics g = e.Graphics;
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             g.Clear(Color.DarkGray);
             // LAG needs only one point because the origin is added to its extents below; TAC and
@@ -199,8 +199,8 @@ namespace Cam2d2 {
             // Scale factor that stretches y so the data's y-range matches its x-range; the fitted
             // plot then uses the panel evenly instead of flattening small y values. Example: feeds
             // 100..500 (width 400) and values 0.02..0.10 (height 0.08) give fx = 5000. A single
-            // point or equal y values make the height zero.
-            double fx = ext.Width / ext.Height;
+            // point or equal y values make the height zero, and then no stretch is applied.
+            double fx = ext.Height > 0 ? ext.Width / ext.Height : 1.0;
             ext = new Extents2d();
             // Unlike the TAC and VOC plots, the origin is added to the extents so the LAG axis
             // always starts at zero and one point is enough to plot.
@@ -245,7 +245,7 @@ namespace Cam2d2 {
 
         private void DrawVOC(object sender, System.Windows.Forms.PaintEventArgs e) {
             Panel pnl = sender as Panel;
-            Graphics g = pnl.CreateGraphics();
+            Graphics g = e.Graphics;
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             g.Clear(Color.DarkGray);
             // Needs at least two points: PaintScale reads the first and last point, and one point
@@ -257,7 +257,7 @@ namespace Cam2d2 {
             }
             Extents2d ext = new Extents2d();
             foreach (Point2d p in TVL.VOC) { ext.Append(p); }
-            double fx = ext.Width / ext.Height;
+            double fx = ext.Height > 0 ? ext.Width / ext.Height : 1.0;
             ext = new Extents2d();
             foreach (Point2d p in TVL.VOC) {
                 ext.Append(new Point2d(p.x, p.y * fx));
@@ -295,7 +295,7 @@ namespace Cam2d2 {
 
         private void DrawTAC(object sender, System.Windows.Forms.PaintEventArgs e) {
             Panel pnl = sender as Panel;
-            Graphics g = pnl.CreateGraphics();
+            Graphics g = e.Graphics;
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             g.Clear (Color.DarkGray);
             // Same two-point minimum as the VOC plot.
@@ -306,7 +306,7 @@ namespace Cam2d2 {
             }
             Extents2d ext = new Extents2d();
             foreach (Point2d p in TVL.TAC) { ext.Append(p); }
-            double fx = ext.Width / ext.Height;
+            double fx = ext.Height > 0 ? ext.Width / ext.Height : 1.0;
             ext = new Extents2d();
             foreach (Point2d p in TVL.TAC) {
                 ext.Append(new Point2d(p.x, p.y * fx));
