@@ -177,7 +177,7 @@ namespace Cam2d2
                 }
 
                 //create node
-                TVNode node = new TVNode(pv, ang, outer, 0, 0, -1);
+                TVNode node = new TVNode(pv, ang, outer, 0, InnerCorner ? matFeed : 0, -1);
                 node.InnerCorner = InnerCorner;
                 if (InnerCorner)
                     node.Acc = matAccDist;
@@ -632,10 +632,9 @@ namespace Cam2d2
                 else if (FormulaLabForm.LEADOUT != null)
                     a2 = FormulaLabForm.LEADOUT.Arc;
 
-                // Stops at the first point that has no neighbouring segment, so later points get
-                // no forbidden distances.
+                // Points that have no neighbouring segment are skipped.
                 if (a2 == null || a1 == null)
-                    return;
+                    continue;
 
                 Arc2d arc = a1.ToArc2d(0); Arc2d arc2 = a2.ToArc2d(0);
 
@@ -1074,13 +1073,11 @@ namespace Cam2d2
 
                 // The old cut direction is kept as CutDirOriginal, and the new one points from the
                 // shifted bottom point back to Position.
-                n.CutDirOriginal = new Vector3d(n.CutDir);
-                n.CutDir = -cd;                
-                PrepCut3d.Point3DVec p3d = new PrepCut3d.Point3DVec(n.Position, n.CutDir, n.Feed, n.Feed2) { ArcPos = n.ArcPos, CutDirOriginal = n.CutDirOriginal, Q = n.Q };
+                PrepCut3d.Point3DVec p3d = new PrepCut3d.Point3DVec(n.Position, -cd, n.Feed, n.Feed2) { ArcPos = n.ArcPos, CutDirOriginal = new Vector3d(n.CutDir), Q = n.Q };
 
                 res.Add(p3d);
 
-                double an = n.CutDir.Angle(Vector3d.ZAxis);
+                double an = p3d.CutDir.Angle(Vector3d.ZAxis);
 
                 if(prevPos != null)
                 {
