@@ -167,8 +167,11 @@ namespace Cam2d2
 
 			foreach (var v in AllPreps)
 				listBox1.Items.Add(v.First);
-			listBox1.SelectedIndex = 0;
-			SelectPrepCut();
+			if (listBox1.Items.Count > 0)
+			{
+				listBox1.SelectedIndex = 0;
+				SelectPrepCut();
+			}
 		}
 
 		/// <summary>
@@ -194,7 +197,7 @@ namespace Cam2d2
 			foreach (var v in toolSetupControl1.Tools)
 				pc.Tools.Add(new Pair<bool, double>(v.First, v.Second));
 			pc.InvalidateCache();
-			(Dict[pc].Data as EntityPart).Part.Uncache();
+			prt.Part.Uncache();
 			
 			CoreAPI.Redraw();
 		}
@@ -707,6 +710,8 @@ namespace Cam2d2
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+				SystemEvents.OnRedrawWorld -= new EventHandler<RedrawEventArgs>(SystemEvents_OnRedrawWorld);
 			if (disposing && components != null)
 				components.Dispose();
 			base.Dispose(disposing);
