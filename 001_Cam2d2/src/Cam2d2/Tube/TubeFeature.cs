@@ -131,9 +131,9 @@ namespace Cam2d2.Tube
 			Quality = (Quality)rd.ReadInteger(where, ad.ajm.jdr(), (int)Quality.Medium);
 			Overcut = rd.ReadReal(where, ad.ajm.jds(), 0);
 			// Reads the same "real_overcutdistance" key that WriteToXml fills from LeadinLength,
-			// so it replaces the value read just above; when that key is absent, LeadinLength
-			// becomes 0 even if the earlier key held a value.
-			LeadinLength = rd.ReadReal(where, "real_overcutdistance", 0);
+			// so it replaces the value read just above; when that key is absent, the value
+			// read from the earlier key is kept.
+			LeadinLength = rd.ReadReal(where, "real_overcutdistance", LeadinLength);
 			// Missing chamfer keys keep the current values instead of resetting them to zero.
 			ChamferAngle = rd.ReadReal(where, ad.ajm.jdt(), ChamferAngle);
 			ChamferDepth = rd.ReadReal(where, ad.ajm.jdu(), ChamferDepth);
