@@ -79,6 +79,7 @@ namespace Cam2d2.Tube
 			}
 			// The plane-quad intersection segments come back unordered, so they are joined into
 			// one chain starting from the first segment's start.
+			if (wholeGeometry.Count == 0) {return new List<List<FeatureGeometry>>();}
 			wholeGeometry = Util.Join3d(wholeGeometry, wholeGeometry[0].Start, 1e-06)[0];
 			
 			//and split it on bridges...
