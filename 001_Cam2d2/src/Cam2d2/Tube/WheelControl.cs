@@ -120,7 +120,7 @@ namespace Cam2d2.Tube
             {
                 // Converts the horizontal drag since the last move into an angle. A 10 px drag on
                 // a 200 px wide control gives asin(0.05) * 2, about 0.1 rad.
-                double change = Math.Asin((double)(e.X - mousex) / ClientRectangle.Width) * 2;
+                double change = Math.Asin(Calc.Clamp((double)(e.X - mousex) / ClientRectangle.Width, -1, 1)) * 2;
                 Value += change;
 
                 if (NormalizeAngle)
