@@ -426,6 +426,19 @@ namespace Tests.Host
             }
         }
 
+        // Escape at the side pick takes both offsets away again.
+        [Fact]
+        public void OffsetCancelledAtTheSidePickLeavesOnlyTheCurve()
+        {
+            using (var frm = OpenEditor())
+            {
+                SketchXY(frm);
+                AddLine(0, 0, 10, 0);
+                Run(frm, "Offset", Pick(5, 0), Pick(0, 0), Pick(0, 2));
+                Assert.Single(frm.viewportLayout1.Entities);
+            }
+        }
+
         [Fact]
         public void TrimCutsOutThePartBetweenThePoints()
         {

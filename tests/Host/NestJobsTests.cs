@@ -146,6 +146,26 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(items, sheet);
         }
 
+        // A part taller than the sheet, that may not turn, is left out and the others are nested
+        // (the first fill found no sheet that took everything: the nest ran past its sheets).
+        [Fact]
+        public void BeldevanNestLeavesOutAPartTooLargeForTheSheet()
+        {
+            Drawing drw = NewDrawing();
+            var rects = new List<Beldevan.SwRect>();
+            foreach (Extents2d box in new[] { new Extents2d(0, 0, 400, 300), new Extents2d(0, 0, 400, 300), new Extents2d(0, 0, 500, 2000) })
+                rects.Add(new Beldevan.SwRect("", "P" + rects.Count, "", box.ToPoly(), box, false, box.Area, rects.Count, 1, 0));
+            Type bnest = typeof(Beldevan.SwRect).Assembly.GetType("Beldevan.BNest");
+            object nester = System.Activator.CreateInstance(bnest, true);
+            bnest.GetField("Timeout", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(nester, 1);
+            object[] args = { rects, new List<Extents2d> { new Extents2d(0, 0, 2000, 1000) }, "", new List<double> { 10 }, new List<string> { "S" }, new List<bool> { false } };
+            bnest.GetMethod("MultiNest", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(nester, args);
+
+            var items = drw.ModelSpace.Data.Entities.Where(e => e is EntityPoly && e.GetXDATA("RectNestItem", null) != null).Select(e => e.Extents).ToList();
+            Assert.Equal(2, items.Count);
+            Assert.All(items, b => Assert.Equal(400 * 300, b.Width * b.Height, 0));
+        }
+
         // Beldevan shape cut (BCut.Cut2 -> BeldevanCut.CutConvex): a closed outline split at two
         // points gives the two pieces either side: the halves of an octagon 1000 x 800 with 100
         // chamfers and its four corner wastes of 100 x 100 / 2, a square's section away from a
