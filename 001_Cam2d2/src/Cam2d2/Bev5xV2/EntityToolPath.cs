@@ -344,7 +344,7 @@ namespace Cam2d2.Bev5xV2
         {
             // With no rapid path and no default height, the machine's maximum Z movement is used.
             // The material and machine fetched here are not used.
-            if (this.Rapid == null && DefaultRapidZ<0)
+            if ((this.Rapid == null || this.Rapid.points.Count <= 0) && DefaultRapidZ<0)
             {
                 Material2 mat;
                 Machine2 mac;
