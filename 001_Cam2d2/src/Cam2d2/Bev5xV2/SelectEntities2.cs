@@ -113,8 +113,9 @@ namespace Cam2d2.Bev5xV2
             foreach (Entity e in vp.Entities)
             {
                 // Puts back the flags recorded by the constructor, undoing the surfaces-only
-                // filter.
-                e.Selectable = DictSelectable[e];
+                // filter. An entity added since then has no recorded flag and keeps its own.
+                if (DictSelectable.TryGetValue(e, out bool wasSelectable))
+                    e.Selectable = wasSelectable;
             }
         }
 
