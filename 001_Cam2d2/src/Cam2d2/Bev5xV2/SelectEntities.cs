@@ -94,14 +94,14 @@ namespace Cam2d2.Bev5xV2
 			}
 			else if(o.id == ad.ajm.wqt())
 			{
-				// Each mode option acts as a toggle: choosing the active mode again makes
-				// everything selectable and returns to All. Either way, the flags set by a
-				// constructor filter are overwritten.
+				// Each mode option acts as a toggle: choosing the active mode again gives every
+				// entity back its saved flag and returns to All. The options are offered only
+				// when no constructor filter is set.
 				if (selstate == selectState.Toolpaths)
 				{
 					foreach (Entity e in vp.Entities)
 					{
-						e.Selectable = true;
+						e.Selectable = DictSelectable.TryGetValue(e, out bool wasSelectable) ? wasSelectable : true;
 					}
 
 					BevAPI.MainForm.SetPrompt(LTF.SelectObjects);
@@ -124,7 +124,7 @@ namespace Cam2d2.Bev5xV2
 				{
 					foreach (Entity e in vp.Entities)
 					{
-						e.Selectable = true;
+						e.Selectable = DictSelectable.TryGetValue(e, out bool wasSelectable) ? wasSelectable : true;
 					}
 
 					BevAPI.MainForm.SetPrompt(LTF.SelectObjects);
@@ -147,7 +147,7 @@ namespace Cam2d2.Bev5xV2
 				{
 					foreach (Entity e in vp.Entities)
 					{
-						e.Selectable = true;
+						e.Selectable = DictSelectable.TryGetValue(e, out bool wasSelectable) ? wasSelectable : true;
 					}
 
 					BevAPI.MainForm.SetPrompt(LTF.SelectObjects);
