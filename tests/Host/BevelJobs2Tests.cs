@@ -645,6 +645,40 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A toolpath whose drawn rapid holds no points and whose rapid height is unset gets the
+        /// machine's rapid height (100) when the rapids are drawn, as one with no drawn rapid does
+        /// (its height stayed -1, and its moves ran at Z -1, into the part).
+        /// </summary>
+        [Fact]
+        public void RapidsOfAToolpathWithAnEmptyDrawnRapidRunAtTheRapidHeight()
+        {
+            using (var frm = TwoToolpaths())
+            {
+                foreach (EntityToolPath tp in BevelJobsTests.All<EntityToolPath>())
+                {
+                    tp.Rapid = new RapidPoly();
+                    tp.DefaultRapidZ = -1;
+                }
+                BevAPI.GetRapids().Update();
+                Assert.All(BevelJobsTests.All<EntityToolPath>(), tp => Assert.Equal(100, tp.DefaultRapidZ, 6));
+            }
+        }
+
+        /// <summary>
+        /// A drawn rapid shifted 5 along X keeps the tool direction at its points upright (the shift
+        /// was added to the direction).
+        /// </summary>
+        [Fact]
+        public void ShiftingADrawnRapidKeepsItsToolDirections()
+        {
+            var rapid = new RapidPoly(new List<Point3D> { new Point3D(0, 0, 10), new Point3D(10, 0, 10) });
+            rapid.points[0].Second.Direction = new Vector3d(0, 0, 1);
+            rapid.Transform(new devDept.Geometry.Translation(5, 0, 0));
+            Vector3d dir = rapid.points[0].Second.Direction;
+            Assert.Equal(new[] { 0.0, 0, 1 }, new[] { dir.x, dir.y, dir.z }.Select(v => Math.Round(v, 6)));
+        }
+
+        /// <summary>
         /// A length typed into the distance input is worked out as an expression, and a minus
         /// before a bracket negates it: 2*-(1+2) is -6 (it gave -3: the minus was taken as a
         /// subtraction from 2 times nothing).
@@ -728,6 +762,59 @@ namespace Tests.Host
                 Poly3d row = Assert.Single(rows);
                 Assert.Equal("0,0 10,0 10,5 0,5 0,10 10,10 10,15 0,15 0,20 10,20", string.Join(" ", Enumerable.Range(0, row.NodeCount).Select(i => Math.Round(row[i].x, 6) + "," + Math.Round(row[i].y, 6))));
                 Assert.All(Enumerable.Range(0, row.NodeCount), i => Assert.Equal(5, row[i].z, 6));
+            }
+        }
+
+        /// <summary>
+        /// Etch calculated again after the area's right side is typed in at 5: the rows stop at x 5
+        /// (the first calculation's area, the whole top, was kept).
+        /// </summary>
+        [Fact]
+        public void EtchCalculatedAgainTakesTheTypedArea()
+        {
+            using (var frm = B.OpenEditor())
+            {
+                Block();
+                List<Poly3d> rows = null;
+                B.Run(frm, "Etch", () =>
+                {
+                    EtchForm f = Application.OpenForms.OfType<EtchForm>().FirstOrDefault();
+                    if (f == null || B.Field(f, "Triangles") == null) return false;
+                    ((UniEdit)B.Field(f, "Stepover")).Value = 5;
+                    B.Click(f, "Calculate");
+                    ((UniEdit)B.Field(f, "Right")).Value = 5;
+                    B.Click(f, "Calculate");
+                    rows = (List<Poly3d>)B.Field(f, "Rows");
+                    B.Click(f, "Close");
+                    return true;
+                });
+                Assert.Equal(5, rows.SelectMany(r => Enumerable.Range(0, r.NodeCount).Select(i => r[i].x)).Max(), 6);
+            }
+        }
+
+        /// <summary>Etch by contours with a stepover (50) larger than the block's top gives no rows (setting up its progress for none threw).</summary>
+        [Fact]
+        public void EtchByContoursWithAStepoverLargerThanTheAreaGivesNoRows()
+        {
+            using (var frm = B.OpenEditor())
+            {
+                Block();
+                List<Poly3d> rows = null;
+                Exception error = null;
+                B.Run(frm, "Etch", () =>
+                {
+                    EtchForm f = Application.OpenForms.OfType<EtchForm>().FirstOrDefault();
+                    if (f == null || B.Field(f, "Triangles") == null) return false;
+                    ((RadioButton)B.Field(f, "PContour")).Checked = true;
+                    ((UniEdit)B.Field(f, "Stepover")).Value = 50;
+                    try { B.Click(f, "Calculate"); }
+                    catch (Exception e) { error = e; }
+                    rows = (List<Poly3d>)B.Field(f, "Rows");
+                    B.Click(f, "Close");
+                    return true;
+                });
+                Assert.Null(error);
+                Assert.Empty(rows);
             }
         }
 
