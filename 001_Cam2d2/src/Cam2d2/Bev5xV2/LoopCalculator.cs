@@ -47,6 +47,7 @@ namespace Cam2d2.Bev5xV2
             // subcurves, so consecutive subcurves share an end point and the corner stays
             // connected.
             List<Cutting5xNode> altpts = new List<Cutting5xNode>();
+            List<int> runIndex = new List<int>();
             if (pts.Count > 0)
             {
                 int oldindex = pts[0].OriginalIndex;
@@ -60,6 +61,7 @@ namespace Cam2d2.Bev5xV2
                         //store results in new tool
                         altpts.Add(pt); //copy end point to start new curve
                         subcurvespoints.Add(altpts);
+                        runIndex.Add(oldindex);
                         altpts = new List<Cutting5xNode>();
                         oldindex = newindex;
                     }
@@ -68,6 +70,7 @@ namespace Cam2d2.Bev5xV2
                 if (altpts.Count > 0)
                 {
                     subcurvespoints.Add(altpts);
+                    runIndex.Add(oldindex);
                 }
             }
 
@@ -181,7 +184,7 @@ namespace Cam2d2.Bev5xV2
                         // ends of the top/bottom line, so it encodes the tool direction and length
                         // at that position.
                         Cutting5xNode n = new Cutting5xNode(l.StartPoint, new Vector3D(l.EndPoint, l.StartPoint));
-                        n.OriginalIndex = origindex[curv];
+                        n.OriginalIndex = runIndex[origindex[curv]];
                         newpts.Add(n);
                     }
                 }
