@@ -11,6 +11,7 @@ namespace Cam2d2 {
 		private void LensCorrection() {
 			LinkListNode<Entity> ee;
 			CoreAPI.SelectEntity(out ee);
+			if (ee == null) return;
 			EntityImage ei = ee.Data as EntityImage;
 			Turtle.PictureGDIPlus p = ei.Picture as Turtle.PictureGDIPlus;
 			Turtle.PictureWinRGB p2 = new Turtle.PictureWinRGB(p.Width, p.Height);
