@@ -192,6 +192,14 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void EtchCancelledAtTheImagePickMakesNothing()
+        {
+            Drawing drw = NewCamDrawing();
+            Run(Command("CommandEtch"), Key(Keys.Escape));
+            Assert.Empty(All<EntityPart>(drw));
+        }
+
+        [Fact]
         public void FormulaLabOpensItsDialogForAPartWithOperations()
         {
             Drawing drw = NewCamDrawing();

@@ -779,7 +779,7 @@ namespace Tests.Host
             pl.Tag = new Layer("PEN7 cut", 7);
             string hpgl = (string)laser.GetType().GetMethod("CreateHPGL", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(laser, new object[] { new List<Poly2d> { pl } });
             string[] lines = hpgl.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-            Assert.Equal("%-12345X@PJL JOB", lines[0]);
+            Assert.Equal("\u001B%-12345X@PJL JOB", lines[0]);
             Assert.Equal("IN", lines[2]);
             Assert.Equal("7", lines[3]);
             // The start, a move to each corner, the end.
