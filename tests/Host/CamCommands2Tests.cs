@@ -464,6 +464,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ConvertRapidsOfAPartBeginningWithAPointKeepsTheLeadOfItsCut()
+        {
+            // The point, 56 from the cut's start, joins it by a feed move: one cut, with the cut's
+            // lead (the lead was read from the first operation, the point, and threw).
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = Part(Rect(0, 0, 100, 50));
+            PartInstance part = ((EntityPart)node.Data).Part;
+            part.OperationsClear();
+            part.OperationsAdd(new PrepPoint(part.Part) { Pos = new Point2d(50, 25) });
+            part.OperationsAdd(new PrepCut(part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            DORROTRALispEngine.ConvertRapids(node, 1000, 2000, 100);
+            Assert.Equal("L", All<EntityPart>(drw).Single().Part.Operations.OfType<PrepCut>().Single().Lead.Name);
+        }
+
+        [Fact]
         public void LispMachineVariablesAreReadAndSetByTheirLispNameInAnyCase()
         {
             NewCamDrawing();
@@ -905,6 +920,16 @@ namespace Tests.Host
             Drawing drw = NewCamDrawing();
             Add(drw, new EntityLine(0, 0, 100, 0));
             Run(Command("Cam2d2.Etsning"), Number("50").Concat(Number("200")).Concat(Number("48")).Concat(new[] { Pick(50, 0) }).ToArray());
+            Assert.Single(Entities(drw));
+        }
+
+        [Fact]
+        public void EtsningStopsWhenTheSelectionIsCancelled()
+        {
+            // Escape at the pick: nothing is added (the missing pick was read as an entity and threw).
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityLine(0, 0, 100, 0));
+            Run(Command("Cam2d2.Etsning"), Number("50").Concat(Number("200")).Concat(Number("48")).ToArray());
             Assert.Single(Entities(drw));
         }
 

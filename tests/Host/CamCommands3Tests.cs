@@ -356,6 +356,33 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void EditPartDeltaAndQualityEditedOnAPointLeaveTheCutAsItIs()
+        {
+            // The cut shown, then the point: its tool diameter delta and its quality tick change
+            // no cut (both were written to the point as to a cut, and threw).
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = Part(Rect(0, 0, 100, 50));
+            var part = (EntityPart)node.Data;
+            part.Part.OperationsClear();
+            part.Part.OperationsAdd(new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Cutting"));
+            part.Part.OperationsAdd(new PrepPoint(part.Part.Part) { Pos = new Point2d(50, 25) });
+            var shared = new CommandEditPart.SharedVariables { EditedPart = part, entity = node };
+            ProgramFixture.FreshSettings();
+            using (var form = new EditPartForm(shared, drw))
+            {
+                form.Show();
+                form.GroupList.SelectedIndex = 0;
+                form.GroupList.SelectedIndex = 1;
+                Get<UniEdit>(form, "DeltaToolDiam").Value = 0.5;
+                Click(form, "DeltaToolDiam_Validated");
+                Get<CheckBox>(form, "UseQuality").Checked = true;
+            }
+            PrepCut cut = shared.EditedPart.Part.Operations.OfType<PrepCut>().Single();
+            Assert.Equal(0, cut.DeltaKerf);
+            Assert.Equal(Quality.None, cut.QualityOverride);
+        }
+
+        [Fact]
         public void EditPartRapidBeforeTheChosenCutTakesTheNewWayFromTheZeroPoint()
         {
             // Past the licence check: the form's Rapid on the cut that a rapid leads to, first in a part placed at (200, 0).
