@@ -313,9 +313,8 @@ namespace Cam2d2
                 // The file bytes are read into memory first, so the image does not keep the file
                 // on disk open or locked after the stream is disposed.
                 using (System.IO.MemoryStream stream = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(fil)))
-                {
-                    Head2Image.Image = Image.FromStream(stream);
-                }
+                using (Image image = Image.FromStream(stream))
+                    Head2Image.Image = new Bitmap(image);
 
             }
             else
