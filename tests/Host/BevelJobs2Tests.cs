@@ -39,6 +39,27 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A part with a 5-axis cut whose points run at 500 and whose first stretch is an arc,
+        /// mirrored: the mirrored part's cut keeps the feeds and the arc (they were reset to 200
+        /// and a straight line).
+        /// </summary>
+        [Fact]
+        public void AMirroredPartsFiveAxisCutKeepsItsFeedsAndArcs()
+        {
+            NewCamDrawing();
+            EntityPart part = PartWith3dCut();
+            PrepCut3d cut = part.Part.Operations.OfType<PrepCut3d>().Single();
+            foreach (PrepCut3d.Point3DVec p in cut.points)
+                p.Feed = p.Feed2 = 500;
+            cut.points[0].ArcPos = new Point3d(50 + 50 * Math.Cos(Math.PI / 60), 50 * Math.Sin(Math.PI / 60), 0);
+            var mirrored = new List<DALVEREX.DORROTRA.Entity>();
+            part.TransformConvert(Matrix2d.CreateMirroring(new Point2d(0, 0), new Point2d(0, 1)), mirrored);
+            PrepCut3d copy = ((EntityPart)mirrored.Single()).Part.Operations.OfType<PrepCut3d>().Single();
+            Assert.All(copy.points, p => Assert.Equal(500, p.Feed));
+            Assert.NotNull(copy.points[0].ArcPos);
+        }
+
+        /// <summary>
         /// The abrasive waterjet speed studies plot their curves of the picked part's 5-axis cut
         /// (speeds, curvature, cut depth along the path) into the drawing, on an AWJ machine whose
         /// speed the program sets.

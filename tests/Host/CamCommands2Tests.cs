@@ -579,6 +579,18 @@ namespace Tests.Host
             Assert.Equal(100, chamfer[0].Start.z - dirs[0].Direction.z, 6);
         }
 
+        /// <summary>
+        /// A cutoff at 250 on a tube 200 long meets no wall: it has no geometry (it threw).
+        /// </summary>
+        [Fact]
+        public void TubeCutoffBeyondTheTubesEndHasNoGeometry()
+        {
+            NewCamDrawing();
+            var tube = new Cam2d2.Tube.EntityTube(Circle(0, 0, 10), 200, Point2d.Origo);
+            var cut = new Cam2d2.Tube.TubeFeatureCutoff(250, 0, 0, false, 0, 0, 0, 0, 0);
+            Assert.Empty(cut.GetGeometry(tube, new Cam2d2.Tube.Tube3d(tube, true), out _, Cam2d2.Tube.GeometryFlags.None, 0));
+        }
+
         [Fact]
         public void LispMaterialBoolVariableIsSetByAnyNonNilValueAndReadAsT()
         {
