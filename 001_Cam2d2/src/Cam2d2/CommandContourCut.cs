@@ -161,7 +161,8 @@ namespace Cam2d2
             Init();
 
             SystemEvents.OnRedrawWorld += new EventHandler<RedrawEventArgs>(SystemEvents_OnRedrawWorld);
-
+            try
+            {
             escPressed = false;
             // The dialog reopens after each run until a step reports escape or an automatic run
             // finishes every contour. Cancelling the dialog ends the command.
@@ -209,6 +210,12 @@ namespace Cam2d2
                             break;
                     }
                 }
+            }
+            }
+            finally
+            {
+                SystemEvents.OnRedrawWorld -= new EventHandler<RedrawEventArgs>(SystemEvents_OnRedrawWorld);
+                CoreAPI.Redraw();
             }
         }
 
