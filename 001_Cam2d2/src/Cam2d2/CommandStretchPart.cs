@@ -523,14 +523,14 @@ namespace Cam2d2
         /// <summary>
         /// Maps a parameter (a fraction of total length) on old to the same edge and in-edge
         /// fraction on pp. For example, edges of 2, 3 and 5 (total 10) with start 0.35 give edge 1
-        /// at 0.5. If no edge reaches start, the last edge at fraction 0 is used.
+        /// at 0.5. If no edge reaches start, the end of the last edge is used.
         /// </summary>
         private double RemapPar(double start, PartPoly old, PartPoly pp)
         {
             var l = old.Length;
 
             var idx = old.EdgeCount - 1;
-            var par_idx = 0.0;
+            var par_idx = 1.0;
 
             var c = 0.0;
             for (int i = 0; i < old.EdgeCount; i++)
