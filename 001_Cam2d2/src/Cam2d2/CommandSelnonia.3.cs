@@ -596,10 +596,10 @@ namespace Cam2d2
         /// </summary>
         double RemapPar(double start, PartPoly old, PartPoly pp) {
             double len = old.Length;
-            // If no edge matches because start is past the total length fraction, the last edge is
-            // used with pl 0.
+            // If no edge matches because start is past the total length fraction, the end of the
+            // last edge is used.
             int idx = old.EdgeCount - 1;
-            double pl = 0;
+            double pl = 1;
             double add = 0;
             for (int i = 0; i < old.EdgeCount; ++i) {
                 double ln = old.Arc(i).Length;
