@@ -491,7 +491,11 @@ namespace Cam2d2
         private void TestPolyDistance()
         {
             Poly2d p1 = SelectPoly(TXT.AskForPolyP);
+            if (p1 == null)
+                return;
             Poly2d p2 = SelectPoly(TXT.AskForPolyP2);
+            if (p2 == null)
+                return;
             Stopwatch sw = Stopwatch.StartNew();
             double d1 = Distance2d.PolyPoly(p1, p2, true);
             long d2 = sw.ElapsedMilliseconds;
@@ -617,6 +621,8 @@ namespace Cam2d2
             double ofx1 = Math.Abs(thc * Math.Tan(a1));
             double ofx2 = Math.Abs(thc * Math.Tan(a2));
             Poly2d pl = SelectPoly(TXT.SelectCutOrder);
+            if (pl == null)
+                return;
             foreach (Poly2d pd in pl.OffsetUnion(ofx1, OffsetGapType.Round, 0))
             {
                 // Direction is noted before forcing CCW, so the inward offset sign can follow the
