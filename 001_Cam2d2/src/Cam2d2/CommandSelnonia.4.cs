@@ -87,6 +87,8 @@ namespace Cam2d2
 		{
 			Point2d p1;
 			Poly2d pl = SelectPoly(LTF.SelectPolyline);
+			if (pl == null)
+				return;
 			if(CoreAPI.GetPoint(out p1, null, LTF.SpecifyFirstPoint, null,null,GetPointFlags.SetLastPoint) != InputResult.OK)
 			{
 				return;
@@ -471,6 +473,8 @@ namespace Cam2d2
 		private void TestCNC()
 		{
 			Poly2d ca = SelectPoly(LTF.SelectPoly);
+			if (ca == null)
+				return;
 			List<LookAheadSegment> las = new List<LookAheadSegment>();
 			foreach (Arc2d a in ca)
 			{
@@ -591,6 +595,8 @@ namespace Cam2d2
 		private void CCOffset()
 		{
 			Poly2d pot = SelectPoly("Select polyline");
+			if (pot == null)
+				return;
 			List<double> rads2 = new List<double>();
 			foreach (Arc2d ar2 in pot)
 			{
