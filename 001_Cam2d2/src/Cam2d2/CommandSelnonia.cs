@@ -228,6 +228,8 @@ namespace Cam2d2
             CamAPI.GetMatMacOrDefault(out stock, out macine);
 
             Poly2d pl1 = SelectPoly(ad.ajm.jmm());
+            if (pl1 == null)
+                return;
             Poly2d pl2 = new Poly2d(pl1);
             double param;
             pl2.Eval(1, out param);
@@ -427,6 +429,8 @@ namespace Cam2d2
         private void StandoffTest()
         {
             Poly2d stock = SelectPoly(ad.ajm.rxg());
+            if (stock == null)
+                return;
 
             double angle1;
             if (CoreAPI.GetAngle(out angle1, null, ad.ajm.nit(), Math.PI * 0.25) == InputResult.Cancel)
@@ -701,7 +705,10 @@ namespace Cam2d2
 
         private void TestHatch()
         {
-            EntityHatch eh = new EntityHatch(SelectRegion(ad.ajm.rxr()), ad.ajm.rlr(), 0, 1, new Point2d());
+            Region2d reg = SelectRegion(ad.ajm.rxr());
+            if (reg == null)
+                return;
+            EntityHatch eh = new EntityHatch(reg, ad.ajm.rlr(), 0, 1, new Point2d());
             CoreAPI.AddEntity(CoreAPI.CurrentDrawing, eh);
         }
 
