@@ -312,6 +312,23 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ToolSetupsMinimizedDistanceCancelledAtThePartDistanceLeavesThePartsHeads()
+        {
+            // The tool setup's minimize action (the dialog on heads 1 to 3) with a part selected,
+            // cancelled at the part distance: the part keeps the heads it had.
+            Drawing drw = NewCamDrawing();
+            var part = (EntityPart)Part(Rect(0, 0, 50, 50)).Data;
+            part.Selected = true;
+            int heads = part.Tools.Mask;
+            IUserCommand cmd = Registered("Cam2d2.CommandToolSetup");
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+            cmd.GetType().GetField("mat", all).SetValue(cmd, CamAPI.Variables.Mat2);
+            using (var tsf = new ToolSetupForm(7, 100))
+                Run(new Behind(() => cmd.GetType().GetMethod("MinimizeDistance", all).Invoke(cmd, new object[] { tsf, CamAPI.Variables.Mac2 })), Key(Keys.Escape));
+            Assert.Equal(heads, All<EntityPart>(drw).Single().Tools.Mask);
+        }
+
+        [Fact]
         public void StretchPartMovesAMarkInItsWindowOnceWithTheStretch()
         {
             // The outline and its hole both have grips in the window; the mark there moves by the

@@ -103,6 +103,35 @@ namespace Tests.Host
             Assert.Equal("", CoreAPI.BugReportPath);
         }
 
+        [Fact]
+        public void RunBugReportInstallsThePackageAgainAndKeepsTheDataFoldersFiles()
+        {
+            // The files the command saves and puts back: its pattern's key itself here, one file
+            // of that name. Installed twice: both runs set the support path, the file stays as it was.
+            NewCamDrawing();
+            string zip = Path.Combine(dir, "package2.zip"), kept = CoreAPI.PathData + "allfetchpath";
+            using (var z = new Ionic.Zip.ZipFile()) { z.AddEntry("bugreportfolder/report.txt", "r"); z.AddDirectoryByName("bugreportfoldercfg"); z.Save(zip); }
+            var table = (Dictionary<string, string>)typeof(Translator).GetField("ltfdict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            table["openfiledialog_filterzipfile"] = "Zip|*.zip";
+            IUserCommand command = Program.MainForm.GetUserCommand("commandrunbugreport_id");
+            File.WriteAllText(kept, "settings");
+            try
+            {
+                Run(command, FileName(zip));
+                Assert.Equal(CoreAPI.PathData + "bugreportfolder", CoreAPI.BugReportPath);
+                Run(command, FileName(zip));
+                Assert.Equal(CoreAPI.PathData + "bugreportfolder", CoreAPI.BugReportPath);
+                Assert.Equal("settings", File.ReadAllText(kept));
+            }
+            finally
+            {
+                table.Remove("openfiledialog_filterzipfile");
+                File.Delete(kept);
+                File.Delete(kept + "oldpath");
+                CoreAPI.BugReportPath = "";
+            }
+        }
+
         static int EditorRuns(string command, string file, params bool[] run)
         {
             MainForm.SetAppToRun(file, "app");

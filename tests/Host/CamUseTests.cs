@@ -187,6 +187,27 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void CancellingTheRemovalOfMicrojointsErasesTheLinesMarkingThem()
+        {
+            // A joint spread over the outline as above, then the command's removal, cancelled at
+            // its selection: the lines drawn over the joints go with it.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<Entity> node = PartWithHole(drw);
+            IUserCommand cmd = Registered("Cam2d2.CommandMicrojoints");
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
+            cmd.GetType().GetField("mac", all).SetValue(cmd, CamAPI.Variables.Mac2);
+            cmd.GetType().GetField("mat", all).SetValue(cmd, CamAPI.Variables.Mat2);
+            cmd.GetType().GetField("replaced", all).SetValue(cmd, new Set<LinkListNode<Entity>>());
+            var joint = new Lead("", 0, 0, 0, 0, 0, 0, -2, PiercingType.OnContour) { Type = LeadType.Microjoint };
+            node.Data.Selected = true;
+            Run(new Behind(() => cmd.GetType().GetMethod("MultiBridge", all).Invoke(cmd, new object[] { joint, false, 600.0, 1 })));
+            bool removed = true;
+            Run(new Behind(() => removed = (bool)cmd.GetType().GetMethod("Remove", all).Invoke(cmd, null)), Key(Keys.Escape));
+            Assert.False(removed);
+            Assert.Empty(All<EntityLine>(drw));
+        }
+
+        [Fact]
         public void OnATableWithMirroredXTheArcCentresAreMirroredWithTheArcs()
         {
             LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
