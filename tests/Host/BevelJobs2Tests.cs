@@ -733,6 +733,22 @@ namespace Tests.Host
             return m;
         }
 
+        /// <summary>Etch's rows once its window has laid its area over the model and <paramref name="calculate"/> has set and calculated it; the window is closed.</summary>
+        static List<Poly3d> EtchRows(B3D5XV2Form frm, Action<EtchForm> calculate)
+        {
+            List<Poly3d> rows = null;
+            B.Run(frm, "Etch", () =>
+            {
+                EtchForm f = Application.OpenForms.OfType<EtchForm>().FirstOrDefault();
+                if (f == null || B.Field(f, "Triangles") == null) return false;
+                calculate(f);
+                rows = (List<Poly3d>)B.Field(f, "Rows");
+                B.Click(f, "Close");
+                return true;
+            });
+            return rows;
+        }
+
         /// <summary>A click (down and up) where the world point shows, as the window selection takes it.</summary>
         static Func<bool> Click(double x, double y, double z) => () =>
         {
@@ -769,16 +785,10 @@ namespace Tests.Host
             using (var frm = B.OpenEditor())
             {
                 Block();
-                List<Poly3d> rows = null;
-                B.Run(frm, "Etch", () =>
+                List<Poly3d> rows = EtchRows(frm, f =>
                 {
-                    EtchForm f = Application.OpenForms.OfType<EtchForm>().FirstOrDefault();
-                    if (f == null || B.Field(f, "Triangles") == null) return false;
                     ((UniEdit)B.Field(f, "Stepover")).Value = 5;
                     B.Click(f, "Calculate");
-                    rows = (List<Poly3d>)B.Field(f, "Rows");
-                    B.Click(f, "Close");
-                    return true;
                 });
                 Poly3d row = Assert.Single(rows);
                 Assert.Equal("0,0 10,0 10,5 0,5 0,10 10,10 10,15 0,15 0,20 10,20", string.Join(" ", Enumerable.Range(0, row.NodeCount).Select(i => Math.Round(row[i].x, 6) + "," + Math.Round(row[i].y, 6))));
@@ -796,18 +806,12 @@ namespace Tests.Host
             using (var frm = B.OpenEditor())
             {
                 Block();
-                List<Poly3d> rows = null;
-                B.Run(frm, "Etch", () =>
+                List<Poly3d> rows = EtchRows(frm, f =>
                 {
-                    EtchForm f = Application.OpenForms.OfType<EtchForm>().FirstOrDefault();
-                    if (f == null || B.Field(f, "Triangles") == null) return false;
                     ((UniEdit)B.Field(f, "Stepover")).Value = 5;
                     B.Click(f, "Calculate");
                     ((UniEdit)B.Field(f, "Right")).Value = 5;
                     B.Click(f, "Calculate");
-                    rows = (List<Poly3d>)B.Field(f, "Rows");
-                    B.Click(f, "Close");
-                    return true;
                 });
                 Assert.Equal(5, rows.SelectMany(r => Enumerable.Range(0, r.NodeCount).Select(i => r[i].x)).Max(), 6);
             }
@@ -820,19 +824,13 @@ namespace Tests.Host
             using (var frm = B.OpenEditor())
             {
                 Block();
-                List<Poly3d> rows = null;
                 Exception error = null;
-                B.Run(frm, "Etch", () =>
+                List<Poly3d> rows = EtchRows(frm, f =>
                 {
-                    EtchForm f = Application.OpenForms.OfType<EtchForm>().FirstOrDefault();
-                    if (f == null || B.Field(f, "Triangles") == null) return false;
                     ((RadioButton)B.Field(f, "PContour")).Checked = true;
                     ((UniEdit)B.Field(f, "Stepover")).Value = 50;
                     try { B.Click(f, "Calculate"); }
                     catch (Exception e) { error = e; }
-                    rows = (List<Poly3d>)B.Field(f, "Rows");
-                    B.Click(f, "Close");
-                    return true;
                 });
                 Assert.Null(error);
                 Assert.Empty(rows);

@@ -162,12 +162,12 @@ namespace Tests.Host
             Assert.IsType<EntityPart>(drw.ModelSpace.Data.Entities.Single());
         }
 
-        [Fact]
-        public void AfterAMicrojointTheCutGoesOnFromWhereTheToolWasPutDown()
+        /// <summary>
+        /// The microjoint command's spread over the selected part's outline (one joint, 2 wide: a lead
+        /// with a negative overcut and no length), just behind its licence check and dialog.
+        /// </summary>
+        static IUserCommand Microjointed(LinkListNode<Entity> node)
         {
-            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
-            // The microjoint command's spread over the outline (one joint, 2 wide: a lead with a
-            // negative overcut and no length), just behind its licence check and dialog.
             IUserCommand cmd = Registered("Cam2d2.CommandMicrojoints");
             const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
             cmd.GetType().GetField("mac", all).SetValue(cmd, CamAPI.Variables.Mac2);
@@ -176,6 +176,14 @@ namespace Tests.Host
             var joint = new Lead("", 0, 0, 0, 0, 0, 0, -2, PiercingType.OnContour) { Type = LeadType.Microjoint };
             node.Data.Selected = true;
             Run(new Behind(() => cmd.GetType().GetMethod("MultiBridge", all).Invoke(cmd, new object[] { joint, false, 600.0, 1 })));
+            return cmd;
+        }
+
+        [Fact]
+        public void AfterAMicrojointTheCutGoesOnFromWhereTheToolWasPutDown()
+        {
+            LinkListNode<Entity> node = PartWithHole(NewCamDrawing());
+            Microjointed(node);
             CoreAPI.TraverseEntities(e => { if (e.Data is EntityPart) node = e; });
             Assert.Equal(3, ((EntityPart)node.Data).Part.Operations.OfType<PrepCut>().Count());
             List<string> nc = Nc(node);
@@ -193,16 +201,9 @@ namespace Tests.Host
             // its selection: the lines drawn over the joints go with it.
             Drawing drw = NewCamDrawing();
             LinkListNode<Entity> node = PartWithHole(drw);
-            IUserCommand cmd = Registered("Cam2d2.CommandMicrojoints");
-            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Instance;
-            cmd.GetType().GetField("mac", all).SetValue(cmd, CamAPI.Variables.Mac2);
-            cmd.GetType().GetField("mat", all).SetValue(cmd, CamAPI.Variables.Mat2);
-            cmd.GetType().GetField("replaced", all).SetValue(cmd, new Set<LinkListNode<Entity>>());
-            var joint = new Lead("", 0, 0, 0, 0, 0, 0, -2, PiercingType.OnContour) { Type = LeadType.Microjoint };
-            node.Data.Selected = true;
-            Run(new Behind(() => cmd.GetType().GetMethod("MultiBridge", all).Invoke(cmd, new object[] { joint, false, 600.0, 1 })));
+            IUserCommand cmd = Microjointed(node);
             bool removed = true;
-            Run(new Behind(() => removed = (bool)cmd.GetType().GetMethod("Remove", all).Invoke(cmd, null)), Key(Keys.Escape));
+            Run(new Behind(() => removed = (bool)cmd.GetType().GetMethod("Remove", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null)), Key(Keys.Escape));
             Assert.False(removed);
             Assert.Empty(All<EntityLine>(drw));
         }
