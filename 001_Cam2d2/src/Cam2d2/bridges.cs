@@ -92,6 +92,11 @@ namespace Cam2d2 {
               auxpoly = new PartPoly(undo.OldPoly,true);
               if(undo.partnode != null) // undo erased part
                 DORROTRA.CoreAPI.ReplaceEntity(DORROTRA.CoreAPI.CurrentDrawing,undo.partnode,undo.oldpart);
+              if(undos.Count <= 0) { // the first pick undone: the tracker goes too
+                DORROTRA.CoreAPI.CurrentDrawing.EraseEntity(node);
+                node = null;
+                auxpoly = null;
+              }
               DORROTRA.CoreAPI.UpdateGFX(DORROTRA.UpdateGFXMode.Redraw);
               continue;
             }
@@ -222,7 +227,8 @@ namespace Cam2d2 {
 
               // fix the screen
               DORROTRA.CoreAPI.UpdateGFX(DORROTRA.UpdateGFXMode.Redraw );
-            }
+            } else
+              geo[jig.SelectedIndex].Used = false;
           }
         }
       }
