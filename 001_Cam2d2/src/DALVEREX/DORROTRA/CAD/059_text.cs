@@ -54,6 +54,7 @@ namespace DALVEREX.DORROTRA.CAD
 
 							// The next line goes perpendicular to the text direction, below the
 							// current line's base point.
+							linespacingdist=et.GetLineSpacing() * et.Height;
 							bp=bp.Polar( et.Angle - Math.PI * 0.5, linespacingdist );
 
 							// New lines inherit angle, height and justification from the previous
