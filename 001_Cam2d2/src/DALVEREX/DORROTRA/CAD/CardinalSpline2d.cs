@@ -94,10 +94,12 @@ namespace DALVEREX.DORROTRA.CAD
 			get { return closed; }
 			set
 			{
+				List<Point2d> src = GetPoints();
 				closed = value;
-				// Init appends to pnts while also reading from it, so the phantoms are added again
-				// on each call.
-				Init(pnts, closed, tension, startang, endang);
+				// Init rebuilds pnts from the real points, so the phantoms are placed for the new
+				// setting.
+				pnts.Clear();
+				Init(src, closed, tension, startang, endang);
 			}
 		}
 		public int Count
