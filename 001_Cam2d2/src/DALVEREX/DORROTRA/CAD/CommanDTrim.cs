@@ -61,9 +61,9 @@ namespace DALVEREX.DORROTRA.CAD
 
                 if (select.undo)
                 {
-                    // A null entry marks the end of one user step; a trailing one is dropped so
+                    // A null entry marks the end of one user step; trailing ones are dropped so
                     // the loop below undoes the last full step.
-                    if (undos.Count > 0 && undos[undos.Count - 1] == null)
+                    while (undos.Count > 0 && undos[undos.Count - 1] == null)
                         undos.RemoveAt(undos.Count - 1);
 
                     if (undos.Count <= 0)
