@@ -317,8 +317,8 @@ namespace DALVEREX.DORROTRA.CAD
             Poly2d pl = null;
             Point2d pos = null;
 
-            // pl and pos are set only inside the tracking callback, so they hold the poly and
-            // point under the cursor at the last tracked position.
+            // pl and pos are set inside the tracking callback for the preview, and again at the
+            // picked point once it is given.
             if (CoreAPI.GetPoint(out var startPT, null, LTF.SpecifyStart, (s) =>
             {
                 var pt = s.TrackingPoint;
@@ -328,11 +328,14 @@ namespace DALVEREX.DORROTRA.CAD
                 var p = s.GetPainter();
                 p.DrawLineT(pt.x, pt.y, pos.x, pos.y);
 
-            }, null, GetPointFlags.SetLastPoint) == InputResult.Cancel)
+            }, null, GetPointFlags.SetLastPoint) != InputResult.OK)
             {
                 //don't do anything
                 return false;
             }
+
+            pl = r.ClosestPoly(startPT);
+            pos = pl.ClosestPoint(startPT);
 
             pl.Eval(pl.Param(pos), out var ang);
 
