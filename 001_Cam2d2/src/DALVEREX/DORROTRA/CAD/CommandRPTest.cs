@@ -118,7 +118,7 @@ namespace DALVEREX.DORROTRA.CAD
                     // rots holds two solutions as (a0, b0, a1, b1). When both solutions match,
                     // only the first is used so the same pose is not added twice.
                     int j = 4;
-                    if (Math.Abs(rots[0] - rots[2]) < 1e-2 && Math.Abs(rots[1] - rots[2]) < 1e-2)
+                    if (Math.Abs(rots[0] - rots[2]) < 1e-2 && Math.Abs(rots[1] - rots[3]) < 1e-2)
                         j = 2;
                     for (int i = 0; i < j; i += 2)
                     {
