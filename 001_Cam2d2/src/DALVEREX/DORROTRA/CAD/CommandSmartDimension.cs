@@ -136,7 +136,7 @@ namespace DALVEREX.DORROTRA.CAD
         /// </summary>
         private void SketchDimensionCallback(Turtle.Painter painter, object obj1, object obj2, Point2d cursor, Point2d pick1, Point2d pick2, DimAngleMode linearAngMod)
         {
-            EntityDim ebasedim = CreateDimensionFromObjects(obj1, null, cursor, pick1, pick2, linearAngMod);
+            EntityDim ebasedim = CreateDimensionFromObjects(obj1, null, pick1, pick2, cursor, linearAngMod);
 
             if (ebasedim != null)
             {
@@ -493,9 +493,10 @@ namespace DALVEREX.DORROTRA.CAD
             double s = dimline.DistanceInfinite(pt);
 
             // This has no break, so when two offsets both fall within tolerance the last one wins.
-            // An adjacent snap of zero or less would never end the loop.
-            for (double f = dset.FirstDimensionSnap; f <= dset.FirstDimensionSnap + (dset.AdjacentDimensionSnap * 10); f += dset.AdjacentDimensionSnap)
+            // The loop always runs eleven passes, whatever the adjacent snap is.
+            for (int i = 0; i <= 10; i++)
             {
+                double f = dset.FirstDimensionSnap + (dset.AdjacentDimensionSnap * i);
                 if (Calc.Equals(s, f, snap_dist_th))
                 {
                     Point2d ptt = dimline.ClosestPointInfinite(pt);
