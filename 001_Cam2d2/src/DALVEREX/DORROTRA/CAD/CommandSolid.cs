@@ -73,11 +73,13 @@ namespace DALVEREX.DORROTRA.CAD
                             }
                         }
                     }
-                    // The source entities are erased even when no closed area comes out of them;
-                    // CreateSolid then adds nothing.
-                    drw.EraseEntities(sel);
+                    // The source entities are erased only when a closed area comes out of them.
                     big.Add(leftovers.Compute(0));
+                    big.Polys.RemoveAll(p => !p.Closed);
                     big.Normalize();
+                    if (big.Count <= 0)
+                        continue;
+                    drw.EraseEntities(sel);
                     CreateSolid(drw, big, rcolor);
                 }
                 CoreAPI.Redraw();
