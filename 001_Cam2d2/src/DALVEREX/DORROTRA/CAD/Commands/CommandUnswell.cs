@@ -69,7 +69,7 @@ namespace DALVEREX.DORROTRA.CAD.Commands
 					ii = (ii + 1) % poly.EdgeCount;
 				}
 				
-				ii = twoH[1] + 1;
+				ii = (twoH[1] + 1) % poly.EdgeCount;
 				while (ii != twoH[0])
 				{
 					p2.Add(poly.Arc(ii));
@@ -162,6 +162,7 @@ namespace DALVEREX.DORROTRA.CAD.Commands
 								pairs.Add(new Pair<int,int>(idxa[i], idxa[j]));
 								idxa[i] = -1;
 								idxa[j] = -1;
+								break;
 							}
 						}
 					}
