@@ -246,7 +246,7 @@ namespace DALVEREX.DORROTRA.CAD
             double h = ex.Height;
             // Keeps the scaling from dropping to zero when the drawing has no height.
             if ( h < 0.1 ) h = 0.1;
-            double shapeAspect = ex.Width / ex.Height;
+            double shapeAspect = ex.Width / h;
             if ( shapeAspect > screenAspect )
                 h *= shapeAspect / screenAspect;
             DimScaling.Value = h * 0.005;
