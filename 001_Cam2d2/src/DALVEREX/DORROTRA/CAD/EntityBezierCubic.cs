@@ -129,7 +129,8 @@ namespace DALVEREX.DORROTRA.CAD
 
         public override void Stretch(List<Grip> grips, Vector2d stretch)
         {
-            // The stretched curve replaces the old one. The cached path is not rebuilt here.
+            // The stretched curve replaces the old one. The cached path is cleared and rebuilt on the next draw.
+            Uncache();
             curve = ComputeStretchLineFromGrips(grips, stretch);
         }
 
