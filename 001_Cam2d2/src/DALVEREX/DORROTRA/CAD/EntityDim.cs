@@ -550,6 +550,11 @@ namespace DALVEREX.DORROTRA.CAD
             }
 
             // add the two dimension lines
+            if (!hasDimText)
+            {
+                TryAddArcOrLine(dset, dimLine, result);
+            }
+
             if (splitDimLine1 != null)
             {
                 TryAddArcOrLine(dset, splitDimLine1, result);
