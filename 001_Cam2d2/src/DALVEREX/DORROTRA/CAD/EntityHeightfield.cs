@@ -235,7 +235,16 @@ namespace DALVEREX.DORROTRA.CAD
       // The line is moved into the map's local frame, whose origin is the base point.
       l.Translate(-basepoint.x, -basepoint.y);
 
-      return hf.CurveFit3D(hf.Project(l, true));
+      List<Pair<Point3d, Vector3d>> result = hf.CurveFit3D(hf.Project(l, true));
+
+      // Projected points are moved back to drawing coordinates, as in the point-list overload.
+      Matrix3d d = Matrix3d.Translate(basepoint.x, basepoint.y, 0);
+      for (int i = 0; i < result.Count; i++)
+      {
+        result[i].First.Transform(d);
+      }
+
+      return result;
     }
 
     public List<Pair<Point3d, Vector3d>> Project(Poly2d pl, double acc)
