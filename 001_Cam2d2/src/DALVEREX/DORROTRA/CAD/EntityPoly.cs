@@ -221,9 +221,9 @@ namespace DALVEREX.DORROTRA.CAD
 
         public override void Stretch(List<Grip> grips, Vector2d stretch)
         {
-            // The poly is replaced without calling Uncache here, so the cached path is not cleared
-            // by this method.
+            // The poly is replaced, so Uncache clears the cached path.
             poly = ComputeStretchPolyFromGrips(poly, grips, stretch);
+            Uncache();
         }
 
         public override Region2d ToRegion(double tolerance)
