@@ -61,6 +61,7 @@ namespace DALVEREX.DORROTRA.CAD
             // away.
             set {
                 closed = value;
+                Uncache();
                 UpdateControlPoints();
             }
         }
@@ -140,6 +141,7 @@ namespace DALVEREX.DORROTRA.CAD
         public void Add(Point2d pt)
         {
             nodes.Add(new BezierNode(pt, null, null, BezierNodeType.Auto));
+            Uncache();
             UpdateControlPoints();
         }
 
@@ -434,6 +436,7 @@ namespace DALVEREX.DORROTRA.CAD
 
         public override void Stretch(List<Grip> grips, Vector2d stretch)
         {
+            Uncache();
             nodes = ComputeStretchBezierFromGrips(nodes, grips, stretch);
             UpdateControlPoints();
         }
