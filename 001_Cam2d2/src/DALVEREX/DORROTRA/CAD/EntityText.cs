@@ -903,6 +903,7 @@ namespace DALVEREX.DORROTRA.CAD
 			Matrix2d m = invm.Inverse;
 			foreach( EntityText e in lst ) {
 				e.Transform(m);
+				e.Transform(matrix);
 				result.Add(e);
 			}
 			return ActionBehaviour.Done;
