@@ -195,7 +195,7 @@ namespace DALVEREX.DORROTRA.CAD
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
                     Texture tex = new Texture(dlg.FileName);
-                    if (tex != null)
+                    if (tex != null && cur != null)
                     {
                         cur.style = HatchStyle.Texture;
                         cur.Texture = tex;
