@@ -1163,11 +1163,18 @@ namespace DALVEREX.DORROTRA.CAD
 				// combine this with everything we found before
 				extents2d.Append(line2d.Extents);
 			}
-			// The factor is an area ratio, not a length ratio. For example, a 100 by 100 box (area
-			// 10000) against pattern extents of area 50 gives 200, which Scale then applies to
-			// lengths. Extents larger than the box give a ratio below 1, and anything under 0.1 is
-			// raised to 0.1. For example, 10000 / 200000 = 0.05 becomes 0.1.
-			double num = bb.Area / extents2d.Area;
+			// Extents with no area (all families along one line) give no meaningful ratio, so the
+			// pattern is left unscaled, as for an empty pattern.
+			if (!(extents2d.Area > 0.0))
+			{
+				return;
+			}
+			// The factor is the square root of the area ratio, so it is a length ratio. For
+			// example, a 100 by 100 box (area 10000) against pattern extents of area 100 gives 10,
+			// which Scale then applies to lengths. Extents larger than the box give a ratio below
+			// 1, and anything under 0.1 is raised to 0.1. For example, the square root of
+			// 10000 / 2000000 is about 0.07, which becomes 0.1.
+			double num = Math.Sqrt(bb.Area / extents2d.Area);
 			// if too small then pad out the scale factor
 			if (num < 0.1)
 			{
