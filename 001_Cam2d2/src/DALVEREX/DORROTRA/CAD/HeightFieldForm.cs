@@ -481,7 +481,9 @@ namespace DALVEREX.DORROTRA.CAD
                 // Rescales the stored heights to the typed range, so a later Fit starts from the
                 // values already changed.
                 ehf.hf.Fit(MinZ.Value, MaxZ.Value);
+                ehf.Uncache();
                 DisplayHF();
+                CoreAPI.Redraw();
             }
         }
         #endregion
