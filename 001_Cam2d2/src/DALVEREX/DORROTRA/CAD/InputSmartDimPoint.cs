@@ -22,9 +22,8 @@ namespace DALVEREX.DORROTRA.CAD
         {
             snapDrawFunc = extraDrawFunc;
             this.prevSnapObj = prevSnapObj;
-            // The parameter is ignored and the stored pick stays null, so the preview callback
-            // always gets null for pick1.
-            this.prevPickPoint = null;
+            // The earlier pick point is kept and passed to the preview callback as pick1.
+            this.prevPickPoint = prevPickPoint;
             // This keeps the drawing's last point as it was when the input started, so each click
             // can snap against that point and not the one set by an earlier click.
             this.globalLastPoint = CoreAPI.CurrentDrawing.Variables.LastPoint;
