@@ -101,7 +101,7 @@ namespace DALVEREX.DORROTRA.CAD
 
         private void UpdatePreview()
         {
-            FontPreviewInPictureBox(pictureBox1, SelectedFont, boldToggle.Checked, italicToggle.Checked, textBox1.Text);
+            FontPreviewInPictureBox(pictureBox1, selected, boldToggle.Checked, italicToggle.Checked, textBox1.Text);
         }
 
         /// <summary>
