@@ -7,7 +7,11 @@ namespace DALVEREX.DORROTRA
     /// InitializePaletteForBackgroundColor swaps it; both tables share the same length and layout
     /// past the first and eighth entries.
     /// </summary>
-    static int[] RGBValues = ColorUtil.RGBValuesLightBackground;
+    static int[] RGBValues;
+    static ColorUtil()
+    {
+      RGBValues = ColorUtil.RGBValuesLightBackground;
+    }
     /// <summary>
     /// Entry 0 and entry 7 are the ones chosen to contrast with a light background; the rest match
     /// the dark table.
