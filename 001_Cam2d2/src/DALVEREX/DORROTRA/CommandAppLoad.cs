@@ -113,7 +113,8 @@ namespace DALVEREX.DORROTRA
 				if (!File.Exists(l.Path)) dataGridView1.Rows[item].DefaultCellStyle.ForeColor = Color.Red;
 			}
 			UpdateImage();
-			ShowDialog();
+			if (ShowDialog() != DialogResult.OK)
+				button3_Click(this, EventArgs.Empty);
 		}
 
 
