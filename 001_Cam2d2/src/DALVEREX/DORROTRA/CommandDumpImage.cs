@@ -105,15 +105,23 @@ namespace DALVEREX.DORROTRA
                 using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(bmp))
                 {
                   IntPtr hdc = gr.GetHdc();
-                  System.Drawing.Imaging.Metafile mf = new System.Drawing.Imaging.Metafile(sd.FileName, hdc, System.Drawing.Imaging.EmfType.EmfOnly,ad.ajm.ksi());
-                  DALVEREX.Genamo.Extents2d eext = new DALVEREX.Genamo.Extents2d();
-                  foreach (Entity ent in ents)
-                    eext.Append(ent.Extents);
+                  try
+                  {
+                    using (System.Drawing.Imaging.Metafile mf = new System.Drawing.Imaging.Metafile(sd.FileName, hdc, System.Drawing.Imaging.EmfType.EmfOnly,ad.ajm.ksi()))
+                    {
+                      DALVEREX.Genamo.Extents2d eext = new DALVEREX.Genamo.Extents2d();
+                      foreach (Entity ent in ents)
+                        eext.Append(ent.Extents);
 
-                  System.Drawing.Color backcolor = CoreAPI.SystemVariables.TransparentImages ? System.Drawing.Color.Transparent : ColorUtil.ImageBackColor;
-                  imgd.CreateImage(ents, pixw, pixh, eext, mf, 3, backcolor, true,true);
-                  // The device context must be released before the Graphics is disposed.
-                  gr.ReleaseHdc();
+                      System.Drawing.Color backcolor = CoreAPI.SystemVariables.TransparentImages ? System.Drawing.Color.Transparent : ColorUtil.ImageBackColor;
+                      imgd.CreateImage(ents, pixw, pixh, eext, mf, 3, backcolor, true,true);
+                    }
+                  }
+                  finally
+                  {
+                    // The device context must be released before the Graphics is disposed.
+                    gr.ReleaseHdc();
+                  }
                 }
               }
             }
