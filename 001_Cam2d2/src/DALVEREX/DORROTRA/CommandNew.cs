@@ -63,7 +63,10 @@ namespace DALVEREX.DORROTRA
                     {
                         // Opened without adding to the MRU list, without switching to an already
                         // open copy and without a progress window.
+                        object previousDrawing = CoreAPI.CurrentDrawing;
                         CommandOpen.Apply(defaultTemplatePath, false, false, false);
+                        if (object.ReferenceEquals(CoreAPI.CurrentDrawing, previousDrawing))
+                            throw new System.Exception("Default template " + defaultTemplatePath + " could not be opened.");
                         if (CoreAPI.SystemVariables.UseFileLocking)
                         {
                             // Opening the template may leave it locked; the new drawing is not the
