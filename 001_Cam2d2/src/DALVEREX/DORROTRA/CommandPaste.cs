@@ -49,7 +49,7 @@ namespace DALVEREX.DORROTRA {
 			{
                 // Case-insensitive prefix match so any URL format name variant is read the same
                 // way.
-                if ( format.ToUpper().StartsWith("UNIFORM RESOURCE LOCATOR") )
+                if ( format.ToUpper().StartsWith("UNIFORMRESOURCELOCATOR") )
                 {
 					
                     MemoryStream ms = di.GetData(format) as MemoryStream;
@@ -65,7 +65,7 @@ namespace DALVEREX.DORROTRA {
 						string path; //contains the file path
 						// The ASCII reading wins only when it names an existing file; otherwise
 						// the UTF-16 reading is used even if it names nothing.
-						if (File.Exists(ascii))
+						if (File.Exists(ascii.Split('\0')[0]))
 						{
 							path = ascii;
 						}
