@@ -2528,7 +2528,8 @@ namespace DALVEREX.DORROTRA
       try
       {
         byte[] buff = Convert.FromBase64String(data);
-        using (MemoryStream ms = new MemoryStream(buff))
+        // The stream stays open for the lifetime of the image, as GDI+ requires.
+        MemoryStream ms = new MemoryStream(buff);
         {
           return Image.FromStream(ms);
         }
