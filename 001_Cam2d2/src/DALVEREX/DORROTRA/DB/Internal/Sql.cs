@@ -61,7 +61,9 @@ namespace DALVEREX.DORROTRA.DB.Internal
 
 		private static void FinalizeStatement(System.IntPtr stmt)
 		{
-			pinvoke.sqlite3_finalize(stmt);
+			int rc = pinvoke.sqlite3_finalize(stmt);
+			if (rc != 0)
+				throw new Exception("SQL statement failed with error code " + rc + ".");
 		}
 
 		/// <summary>
