@@ -176,12 +176,15 @@ namespace DALVEREX.DORROTRA.DataExchange
         /// </summary>
         void InsertEntity(Drawing target, LinkListNode<BlockDefinition> rootblock, devDept.Eyeshot.Entities.Entity eyent, Set<string> unsupported, Point3D blockBasePoint, LayerKeyedCollection layersin, Dictionary<EntityInsert, devDept.Eyeshot.Entities.BlockReference> insertMap, double globalScale)
         {
-            // The layer collection is copied into a list on every call; a null collection throws
-            // here.
+            // The layer collection is copied into a list on every call; a null collection leaves
+            // the list empty.
             List<devDept.Eyeshot.Layer> layers = new List<devDept.Eyeshot.Layer>();
-            foreach (devDept.Eyeshot.Layer layer in layersin)
+            if (layersin != null)
             {
-                layers.Add(layer);
+                foreach (devDept.Eyeshot.Layer layer in layersin)
+                {
+                    layers.Add(layer);
+                }
             }
 
 
@@ -391,7 +394,7 @@ namespace DALVEREX.DORROTRA.DataExchange
             Matrix2d mat = EllipseProjectionMatrix(attribute.InsertionPoint, attribute.Plane);
             // Scaling by the attribute height before the plane projection gives the text its size,
             // then its orientation and position.
-            att.Matrix = Matrix2d.CreateScaling(att.Height) * mat;
+            att.Matrix = Matrix2d.CreateScaling(attribute.Height) * mat;
             CommitEntity(target, rootblock, att, attribute, blockBasePoint, layers, globalScale);
         }
 
