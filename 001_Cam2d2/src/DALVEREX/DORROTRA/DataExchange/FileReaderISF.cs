@@ -84,7 +84,7 @@ namespace DALVEREX.DORROTRA.DataExchange
                     CoreAPI.BugReportPath = "No Report Available"; //var is used for reporting, overwritten if a report actually is uploaded
                     return false;
                 }
-                string[] settingsfiles = Directory.GetFiles(datapath, "*.dat");
+                string[] settingsfiles = Directory.GetFiles(datapath + @"dorrotra\settings", "*.dat");
                 string[] dimfiles = Directory.GetFiles(datapath + @"dorrotra\settings\dims");
                 string[] drawingfiles = Directory.GetFiles(datapath + @"dorrotra\drawings");
                 CoreAPI.BugReportPath = datapath + @"dorrotra\reports\00*";
