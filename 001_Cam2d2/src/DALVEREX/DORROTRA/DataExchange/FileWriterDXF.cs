@@ -80,10 +80,10 @@ namespace DALVEREX.DORROTRA.DataExchange
                     return nname;
                 }
                 // Anonymous blocks get a generated prefix plus a running index. The loop skips any
-                // index whose name a real block already has.
+                // index whose name a real block or an earlier anonymous block already has.
                 nname = ad.ajm.yah() + annonblkindex.ToString();
                 annonblkindex++;
-                while (drawing.BlockByName(nname) != null)
+                while (drawing.BlockByName(nname) != null || anon_block_names.ContainsValue(nname))
                 {
                     nname = ad.ajm.yah() + annonblkindex.ToString();
                     annonblkindex++;
