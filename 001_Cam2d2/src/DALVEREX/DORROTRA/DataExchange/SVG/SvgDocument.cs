@@ -55,9 +55,9 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
                 box = null;
                 return false;
             }
-            // Any separator run gives empty entries, so "0  0 10 10" with two spaces fails the
-            // count of four.
-            string[] values = s.Split(new char[] { ' ', '\n', '\r', '\t', ',', ';' });
+            // Empty entries from separator runs such as "0,  0 10 10" are dropped before the
+            // count of four is checked.
+            string[] values = s.Split(new char[] { ' ', '\n', '\r', '\t', ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
             if (values.Length != 4)
             {
                 throw new FormatException("Could not parse viewBox, since it contains other then 4 values.");
@@ -112,7 +112,7 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
 
         public void AddNamedObject(string id, SvgObject obj)
         {
-            // The key carries a "url:#" prefix, so lookups must supply the same prefixed form.
+            // The key carries a "url:#" prefix; TryGetNamedObject adds it to a "#id" lookup.
             namedObjects["url:#" + id] = obj;
         }
 
@@ -127,7 +127,7 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
                 name = name.TrimEnd(new char[] { ')' });
                 name = name.Trim();
             }
-            return namedObjects.TryGetValue(name, out obj);
+            return namedObjects.TryGetValue(name.StartsWith("#") ? "url:" + name : name, out obj);
         }
 
         public override Extents2d GetBoundingBox(SvgContext context, SvgTarget target)
