@@ -80,17 +80,20 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
 
 
         /// <summary>
-        /// Copies every property of the named class into this object, overwriting keys already
+        /// Copies every property of each listed class into this object, overwriting keys already
         /// present; an unknown class name is silently ignored.
         /// </summary>
         private void InsertClassAttributes(string val)
         {
-            Dictionary<string, string> attrs;
-            if (Document.Classes.TryGetClass(val, out attrs))
+            foreach (string className in val.Split(new char[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                foreach (KeyValuePair<string, string> item in attrs)
+                Dictionary<string, string> attrs;
+                if (Document.Classes.TryGetClass(className, out attrs))
                 {
-                    Attributes[item.Key] = item.Value;
+                    foreach (KeyValuePair<string, string> item in attrs)
+                    {
+                        Attributes[item.Key] = item.Value;
+                    }
                 }
             }
         }
