@@ -255,6 +255,8 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
                 }
                 while (x0 > geomextents.Left) x0 -= w;
                 for (; x0 < geomextents.Left - w; x0 += w) ;
+                while (y0 > geomextents.Bottom) y0 -= h;
+                for (; y0 < geomextents.Bottom - h; y0 += h) ;
 
                 target.PushClip(geom);
                 SvgContext context2 = new SvgContext(context.Document, context.Target, false, context.DPI, context.TextData);
