@@ -128,6 +128,8 @@ namespace DALVEREX.DORROTRA
                 // we have a radius and an angle
                 // polar coordinates
                 double ang = angle.Value;
+                if (RelativeAngleCheck.Checked)
+                    ang += LastAngle;
 
                 // Polar result is measured from the last point, so distance 10 at 90 degrees from
                 // (0,0) gives (0,10).
@@ -169,6 +171,7 @@ namespace DALVEREX.DORROTRA
 
             RelativePointCheck.Text = ShortKeys.EnterPointToggleRelative + ad.ajm.dvy() + LTF.Relative;
             RelativePointCheck.Checked = relpoint;
+            RelativeAngleCheck.Checked = relang;
         }
 
         /// <summary>
