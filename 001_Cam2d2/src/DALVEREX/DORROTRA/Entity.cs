@@ -172,7 +172,7 @@ namespace DALVEREX.DORROTRA
 		public virtual object GetAttribute(string which)
 		{
 			if (which == atrNames.Color) return color;
-			if (which == atrNames.Layer) return layer.Data.Name;
+			if (which == atrNames.Layer) return layer == null ? null : layer.Data.Name;
 			if (which == atrNames.Length) return ToPoly().Length;
 			if (which == atrNames.Type)
 			{
@@ -582,12 +582,12 @@ namespace DALVEREX.DORROTRA
             if (drw == null) return linetype;
             if (linetype == drw.LineTypeByBlock)
 			{
-				if (rd.BlockLineType == null) return rd.BlockLineType; // can be null
+				if (rd.BlockLineType != null) return rd.BlockLineType; // can be null
 				return linetype;
 			}
 			if (linetype == drw.LineTypeByLayer)
 			{
-				Layer layer = this.Layer.Data;
+				Layer layer = this.Layer == null ? null : this.Layer.Data;
 				if (layer == null) return linetype;
 				return layer.LineType;
 			}
