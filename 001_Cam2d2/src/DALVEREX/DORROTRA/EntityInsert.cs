@@ -97,9 +97,9 @@ namespace DALVEREX.DORROTRA
 			object tag = painter.Tag;
 			if (regenData.blockmatrix != null)
 			{
-				// For nested inserts the outer block matrix is multiplied by this matrix, so a
+				// For nested inserts this matrix is multiplied by the outer block matrix, so a
 				// child's full placement builds up level by level.
-				regenData.blockmatrix = regenData.blockmatrix * this.matrix;
+				regenData.blockmatrix = this.matrix * regenData.blockmatrix;
 			}
 			else
 			{
