@@ -116,7 +116,9 @@ namespace DALVEREX.DORROTRA
 	            		{
 							System.IO.MemoryStream ms = new System.IO.MemoryStream(Convert.FromBase64String(node.InnerText));
 							// The "as" cast yields null if the decoded image is not a Bitmap.
-							result = System.Drawing.Image.FromStream(ms) as System.Drawing.Bitmap;
+							System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
+							result = img is System.Drawing.Bitmap ? new System.Drawing.Bitmap(img) : null;
+							img.Dispose();
 							ms.Close();
 	            		}
 						XmlNode year = preview_node [dig.IMAGE_YEAR];
@@ -130,11 +132,11 @@ namespace DALVEREX.DORROTRA
 						{
 						    string yearstring = year.InnerText;
 						    int yearvalue;
-						    // Only values above 10 get 2000 added, so "23" becomes "2023". Text
+						    // Only values below 100 get 2000 added, so "23" becomes "2023". Text
 						    // that does not parse is shown unchanged.
 						    if (int.TryParse(year.InnerText, out yearvalue))
 						    {
-						        if (yearvalue > 10)
+						        if (yearvalue < 100)
 						        {
 						            // 何故か年がYY表記の時がある
 						            yearvalue += 2000;
