@@ -211,7 +211,14 @@ namespace DALVEREX.DORROTRA
                     if (L != null)
                     {
                         Cons args = new Cons(e.Sender as Widget);
-                        L.CallLispFunction(f, args);
+                        try
+                        {
+                            L.CallLispFunction(f, args);
+                        }
+                        catch (LispException ex)
+                        {
+                            GuppyGUI.Guppy.Message("IGuppy EventWindowClosed", ex.Message);
+                        }
                     }
                 }
             }
