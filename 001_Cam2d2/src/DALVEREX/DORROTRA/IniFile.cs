@@ -21,7 +21,7 @@ namespace DALVEREX.DORROTRA
 			if (System.IO.File.Exists(filename))
 			{
 				string[] array = System.IO.File.ReadAllLines(filename);
-				string sectionName = null;
+				string sectionName = "";
 				foreach (string text in array)
 				{
 					// Headers and '#' comments are matched on the trimmed line. Key and value are
@@ -194,11 +194,11 @@ namespace DALVEREX.DORROTRA
 			{
 				return _default;
 			}
-			// Each channel is clamped to 0–255 after scaling and the cast truncates, e.g. 0.2
-			// gives 51 and 1.5 gives 255. Alpha is always 255.
-			int r = (int)Math.Max(Math.Min(point3d.X * 255.0, 255.0), 0.0);
-			int g = (int)Math.Max(Math.Min(point3d.Y * 255.0, 255.0), 0.0);
-			int b = (int)Math.Max(Math.Min(point3d.Z * 255.0, 255.0), 0.0);
+			// Each channel is clamped to 0–255 after scaling and rounded to the nearest whole
+			// number, e.g. 0.2 gives 51 and 1.5 gives 255. Alpha is always 255.
+			int r = (int)Math.Round(Math.Max(Math.Min(point3d.X * 255.0, 255.0), 0.0));
+			int g = (int)Math.Round(Math.Max(Math.Min(point3d.Y * 255.0, 255.0), 0.0));
+			int b = (int)Math.Round(Math.Max(Math.Min(point3d.Z * 255.0, 255.0), 0.0));
 			return Color.FromArgb(255, r, g, b);
 		}
 
