@@ -937,7 +937,8 @@ namespace DALVEREX.DORROTRA
             {
                 CoreAPI.EchoLine(LTF.InvalidValue);                
                 pendingsnap = null;
-                snaptype = CoreAPI.SystemVariables.DefaultSnapMode;
+                autosnapon = SnapMode.BySystem;
+                snaptype = CoreAPI.SystemVariables.DefaultSnapMode | ObjectSnapType.Point;
             }
         }
 
