@@ -206,10 +206,15 @@ namespace DALVEREX.DORROTRA
             {
                 Extents2d prevbox = this.EntitiesBox;
 
-                // Box scale sets no floor on width or height, so an empty or flat box leaves a
-                // zero divisor in ComputeScale.
+                // Width and height are clamped to 1e-6 so that an empty or flat box does not leave
+                // a zero divisor in ComputeScale.
                 this.primary_ref = prevbox.Width;
                 this.secondary_ref = prevbox.Height;
+
+                if (this.primary_ref < 1e-6)
+                    this.primary_ref = 1e-6;
+                if (this.secondary_ref < 1e-6)
+                    this.secondary_ref = 1e-6;
                 this.mode = ScaleMode.NonUniform;
 
                 CoreAPI.UpdateGFX(UpdateGFXMode.SoftOverlay);
@@ -222,11 +227,11 @@ namespace DALVEREX.DORROTRA
         public override void OnKeyDown(System.Windows.Forms.KeyEventArgs ke)
         {
             // Pressing the default key only ends input while in uniform mode. It sets the scale to
-            // 1, not to defscale, and in non-uniform mode the key goes to the base class.
+            // defscale when one was given, otherwise 1, and in non-uniform mode the key goes to the base class.
             if (CoreAPI.IsDefaultKey(ke) && mode == ScaleMode.Uniform)
             {
-                this.XScale = 1.0;
-                this.YScale = 1.0;
+                this.XScale = defscale ?? 1.0;
+                this.YScale = defscale ?? 1.0;
 
                 CoreAPI.EchoLine(LTF.DefaultScale);
                 InputResult = InputResult.Default;
