@@ -75,6 +75,8 @@ namespace DALVEREX.DORROTRA
 		}
 		private void button1_Click(object sender, EventArgs e)
 		{
+			if (listBox1.SelectedItem == null)
+				return;
 			selectedlwt = (LineWeightID)listBox1.SelectedItem;
 			DialogResult = DialogResult.OK;
 		}
