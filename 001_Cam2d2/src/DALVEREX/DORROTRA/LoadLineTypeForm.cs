@@ -161,7 +161,8 @@ namespace DALVEREX.DORROTRA
 
 		private void Grid_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
 		{
-			button1_Click(sender, e);
+			if (e.RowIndex >= 0)
+				button1_Click(sender, e);
 		}
 
 		private void Grid_SelectionChanged(object sender, EventArgs e)
