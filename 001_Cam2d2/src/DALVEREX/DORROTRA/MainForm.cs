@@ -782,7 +782,7 @@ namespace DALVEREX.DORROTRA
 
         internal void SetDefaultUnits(Drawing d)
         {
-            bool de = System.Globalization.CultureInfo.CurrentCulture.Name == "de-DE";
+            bool de = System.Globalization.CultureInfo.CurrentCulture.Name == "en-US";
             int lu, au, us, lp, ap;
 
             using (var cfg = new UserConfig("DORROTRA"))
@@ -794,7 +794,7 @@ namespace DALVEREX.DORROTRA
                 ap = cfg.Int("AnglePrecision", -1);
             }
 
-            // A missing setting is -1. On a de-DE culture that selects inch units, otherwise the
+            // A missing setting is -1. On an en-US culture that selects inch units, otherwise the
             // drawing default is kept. The values are then written back so they exist next time.
             if (lu < 0)
             {
@@ -2230,17 +2230,19 @@ namespace DALVEREX.DORROTRA
             using (var cfg = new UserConfig("App"))
             {
                 if (!DateTime.TryParse(cfg.String("LastUpdateCheckDate", ""), out storedtime))
-                    storedtime = DateTime.Now;
+                    storedtime = DateTime.MinValue;
                 autoupdate = cfg.Bool("UpdateCheckActivated", true);
             }
             DateTime now = DateTime.Now;
             // Counts whole calendar days, ignoring the time of day. A missing or unreadable stored
-            // date counts as today, so no check happens until 14 days after one is stored.
+            // date counts as long ago, so the check runs and stores today's date.
             int delta = (now.Date - storedtime.Date).Days;
             if (delta >= 14)
             {
                 if (!autoupdate)
                     return;
+                using (var cfg = new UserConfig("App"))
+                    cfg["LastUpdateCheckDate"] = DateTime.Now.Date.ToString(CultureInfo.InvariantCulture);
                 string str = CoreAPI.NewVersionString;
                 if (str == "")
                     return;
@@ -2255,8 +2257,7 @@ namespace DALVEREX.DORROTRA
 
                 if (str != "" && AutoUpdateForm.IsNewer(CoreAPI.VersionString, str))
                 {
-                    // The check date is saved only when a newer version is offered, so without an
-                    // update the check repeats on every start after 14 days.
+                    // The check date is saved again when a newer version is offered.
                     using (var cfg = new UserConfig("App"))
                         cfg["LastUpdateCheckDate"] = DateTime.Now.Date.ToString(CultureInfo.InvariantCulture);
                     AutoUpdateForm.Apply();
@@ -3136,7 +3137,8 @@ namespace DALVEREX.DORROTRA
             ToolStripMenuItem grid = new ToolStripMenuItem(LTF.Grid, null, GridClicked);
 
             coloredparts.Checked = CoreAPI.SystemVariables.ColoredParts;
-            machinetemplate.Checked = CoreAPI.CurrentDrawing.Variables.MachineTemplateVisible;
+            machinetemplate.Checked = CoreAPI.CurrentDrawing != null && CoreAPI.CurrentDrawing.Variables.MachineTemplateVisible;
+            machinetemplate.Enabled = CoreAPI.CurrentDrawing != null;
             console.Checked = panel5.Visible;
             grid.Checked = CoreAPI.SystemVariables.GridOn;
             coloredsheets.Checked = CoreAPI.SystemVariables.FilledSheets;
