@@ -214,9 +214,9 @@ namespace DALVEREX.DORROTRA.Nest2
                             Arc2d ret = b.ArcForwardExt();
                             if (ret.IsCirclePointOnArc(p))
                                 ret.SetEnd(p);
-                            // Unlike the other branches, adding this b-side arc also needs allowa;
+                            // As in the other branches, adding this b-side arc needs only allowb;
                             // the length test drops arcs shortened to almost nothing.
-                            if (ret.Length > 1e-06 && allowa)
+                            if (ret.Length > 1e-06)
                                 res.Add(new BContact(a, b, ret));
                         }
                     }
