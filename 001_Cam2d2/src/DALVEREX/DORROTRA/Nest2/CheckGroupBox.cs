@@ -62,7 +62,7 @@ namespace DALVEREX.DORROTRA.Nest2
         }
 
         [Browsable(true)]
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         public bool Checked
         {
             get
