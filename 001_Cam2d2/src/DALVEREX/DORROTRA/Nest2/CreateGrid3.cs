@@ -266,7 +266,8 @@ namespace DALVEREX.DORROTRA.Nest2
 					TotalLength += 1;
 				}
 			}
-			this.rows[0].Add(new Ival(-1,w+1));
+			this.rows.Add(new List<Ival>());
+			this.rows[this.rows.Count-1].Add(new Ival(-1,w+1));
 			TotalLength += w+2;
 		}
 
