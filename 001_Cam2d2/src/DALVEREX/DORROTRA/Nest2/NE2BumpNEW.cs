@@ -406,6 +406,7 @@ namespace DALVEREX.DORROTRA.Nest2
                 double len0 = se.l.X1 - me.l.X2;
                 if (len0 < len && len0 > -epsilon)
                 {
+                    angles.Clear();
                     Point2d ipt = new Point2d(se.l.X1, me.l.Y2);
                     angles.Add(me.l.Start - ipt);
                     angles.Add(se.l.End - ipt);
@@ -418,6 +419,7 @@ namespace DALVEREX.DORROTRA.Nest2
                 double len0 = x - me.l.X2;
                 if (len0 < len && len0 > -epsilon)
                 {
+                    angles.Clear();
                     Point2d ipt = new Point2d(x, me.l.Y2);
                     angles.Add(se.l.Start - ipt);
                     angles.Add(se.l.End - ipt);
@@ -430,6 +432,7 @@ namespace DALVEREX.DORROTRA.Nest2
                 double len0 = se.l.X1 - x;
                 if (len0 < len && len0 > -epsilon)
                 {
+                    angles.Clear();
                     Point2d ipt = new Point2d(x, se.l.Y1);
                     angles.Add(me.l.Start - ipt);
                     angles.Add(me.l.End - ipt);
