@@ -297,6 +297,10 @@ namespace DALVEREX.DORROTRA.Nest2
 						int num3 = (int)Math.Ceiling((double)num2 / (double)Tools.MaxQty);
 						Matrix2d matrix2d3 = Matrix2d.CreateRotation(first.AlignAngle);
 						Matrix2d alignment = new Matrix2d(matrix2d3) * Matrix2d.CreateRotation(Math.PI);
+						if (first.Rotation == 1)
+						{
+							alignment = new Matrix2d(matrix2d3);
+						}
 						NE2GroupNEW item2 = new NE2GroupNEW(first, first, Tools, PairType.MinBox, matrix2d3, alignment);
 						for (int k = 0; k < num3; k++)
 						{
