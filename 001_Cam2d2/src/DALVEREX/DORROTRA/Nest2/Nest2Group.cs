@@ -275,7 +275,7 @@ namespace DALVEREX.DORROTRA.Nest2
             {
                 Poly2d pr = new Poly2d(i);
 
-                pr.Translate(dir * rr);
+                pr.Translate(res * rr);
 
                 a.Add(pr);
                 b.Add(new Poly2d(i));
