@@ -100,7 +100,7 @@ namespace DALVEREX.DORROTRA.Nest3
 
         public Side SideOf(RatPoint pt)
         {
-            Rat64 a = (-(x) * -(y));
+            Rat64 a = (-(x) * -(pt.y));
             Rat64 b = (-(y) * -(pt.x));
             if (a == b) return Side.Zero;
             else if (a > b) return Side.Left;
