@@ -18,10 +18,10 @@ namespace DALVEREX.DORROTRA.Organizer {
                 initialFormattedValue, dataGridViewCellStyle);
             CalendarEditingControl ctl =
                 DataGridView.EditingControl as CalendarEditingControl;
-            // The cast requires Value to hold a DateTime. The as-check skips the step when the
-            // grid hosts a different editor.
+            // A Value that is not a DateTime falls back to the default new-row value. The as-check
+            // skips the step when the grid hosts a different editor.
             if (ctl != null)
-                ctl.Value = (DateTime)this.Value;
+                ctl.Value = this.Value is DateTime ? (DateTime)this.Value : (DateTime)this.DefaultNewRowValue;
         }
 
         public override Type EditType {
