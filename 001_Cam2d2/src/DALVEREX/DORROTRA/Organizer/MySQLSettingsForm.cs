@@ -428,6 +428,8 @@ namespace DALVEREX.DORROTRA.Organizer
             label6.Text = "Drawing Fields...";
             label6.Refresh();
             dbSQL.SQL("DELETE FROM DrawingFields");
+            foreach (var row in dbAccess.SQL("SELECT * FROM DrawingFields").ToRows())
+                dbSQL.Insert("DrawingFields", row);
             // Every column of the local Drawings table is added to the server's Drawings table
             // before the rows are inserted again, in place of the first pass's rows.
             var fields = dbAccess.DescribeTable("Drawings");
