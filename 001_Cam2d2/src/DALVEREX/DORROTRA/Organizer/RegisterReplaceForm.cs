@@ -53,6 +53,7 @@ namespace DALVEREX.DORROTRA.Organizer {
         private void SetImage() {
             // The box background is repainted first; with no selection the method returns right
             // after.
+            pictureBox1.Image = null;
             Graphics g = pictureBox1.CreateGraphics();
             g.Clear(SystemColors.ButtonFace);
             g.Dispose();
@@ -111,7 +112,11 @@ namespace DALVEREX.DORROTRA.Organizer {
                 fs.Seek(filepos, SeekOrigin.Begin);
                 int sstart = br.ReadInt32();
                 ms = new MemoryStream(br.ReadBytes(sstart));
-                Bitmap img = Image.FromStream(ms) as Bitmap;
+                Bitmap img = null;
+                using (Image src = Image.FromStream(ms)) {
+                    if (src is Bitmap)
+                        img = new Bitmap(src);
+                }
                 ms.Dispose();
                 fs.Close();
                 return img;
