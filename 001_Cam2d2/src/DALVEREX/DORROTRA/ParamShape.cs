@@ -111,9 +111,9 @@ namespace DALVEREX.DORROTRA
                 var shapes = new List<Entity>();
                 foreach (var ent in list)
                 {
-                    // Items that are not Entity are added as null rather than skipped, so the
-                    // count matches what the callback returned.
-                    shapes.Add(ent as Entity);
+                    // Items that are not Entity are skipped.
+                    if (ent is Entity)
+                        shapes.Add((Entity)ent);
                 }
                 return shapes;
             }
