@@ -201,8 +201,8 @@ namespace DALVEREX.DORROTRA
         {
             Picture gp = GetFinalPicture(p);
             base.DrawPicture(gp, x, y);
-            // The gray picture is disposed here even though it is still held in GrayLUT.
-            if (gp != null && gp != p)
+            // Gray pictures held in GrayLUT are reused by later draws, so they are not disposed here.
+            if (gp != null && gp != p && !GrayLUT.ContainsKey(p))
                 gp.Dispose();
         }
 
@@ -210,7 +210,7 @@ namespace DALVEREX.DORROTRA
         {
             Picture gp = GetFinalPicture(p);
             base.DrawPictureT(gp, x, y);
-            if (gp != null && gp != p)
+            if (gp != null && gp != p && !GrayLUT.ContainsKey(p))
                 gp.Dispose();
         }
 
@@ -224,6 +224,14 @@ namespace DALVEREX.DORROTRA
             {
                 base.Pattern = GetFinalPicture(value);
             }
+        }
+
+        public override void Dispose()
+        {
+            foreach (var gray in GrayLUT.Values)
+                gray.Dispose();
+            GrayLUT.Clear();
+            base.Dispose();
         }
     }
 }
