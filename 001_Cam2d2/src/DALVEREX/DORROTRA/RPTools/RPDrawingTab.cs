@@ -94,8 +94,8 @@ namespace DALVEREX.DORROTRA.RPTools
                 // unusable size and the catch returns null.
                 double ratio = wrect.Width / wrect.Height;
 
-                int height = 180;
-                int width = (int)(180.0 * ratio);
+                int height = (int)(180.0 * ratio);
+                int width = 180;
 
                 // For a wide view, e.g. ratio 2.0, this gives width 180 and height 360.
                 if (ratio > 1.0)
