@@ -406,9 +406,10 @@ namespace DALVEREX.DORROTRA.RPTools
             string[] uids = File.ReadAllLines(configfile);
             // Existing quick buttons are removed before reloading so that loading twice does not
             // duplicate them. System buttons are kept.
-            foreach (Control c in Controls)
+            foreach (Control c in Controls.Cast<Control>().ToList())
                 if (c is RPToolButton && !(c is RPSystemButton))
                 {
+                    this.Buttons.Remove((RPToolButton)c);
                     this.Controls.Remove(c);
                     c.Dispose();
                 }
@@ -792,7 +793,7 @@ namespace DALVEREX.DORROTRA.RPTools
                 DrawingsButton.Left = DrawingButtonPos();
                 DrawingsButton.Visible = true;
             }
-            else
+            else if (DrawingsButton != null)
             {
                 DrawingsButton.Visible = false;
             }
