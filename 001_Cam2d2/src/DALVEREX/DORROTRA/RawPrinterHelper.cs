@@ -156,25 +156,24 @@ namespace DALVEREX.DORROTRA
             return success;
         }
         /// <summary>
-        /// Always returns true; the result of SendBytesToPrinter is discarded.
+        /// Returns the result of SendBytesToPrinter.
         /// </summary>
         public static bool SendStringToPrinter(string szPrinterName, string szString)
         {
             IntPtr pBytes;
-            // The count is the character count, which equals the ANSI byte count only for
-            // single-byte code pages.
+            // The count is the number of bytes the string takes in the ANSI code page.
             Int32 dwCount;
-            // How many characters are in the string?
-            dwCount = szString.Length;
+            // How many ANSI bytes does the string take?
+            dwCount = System.Text.Encoding.Default.GetByteCount(szString);
             // Assume that the printer is expecting ANSI text, and then convert
             // the string to ANSI text.
             pBytes = Marshal.StringToCoTaskMemAnsi(szString);
             // Send the converted ANSI string to the printer.
-            SendBytesToPrinter(szPrinterName, pBytes, dwCount);
+            bool bSuccess = SendBytesToPrinter(szPrinterName, pBytes, dwCount);
             // StringToCoTaskMemAnsi allocates with the COM allocator, so it has to be released
             // with FreeCoTaskMem.
             Marshal.FreeCoTaskMem(pBytes);
-            return true;
+            return bSuccess;
         }
     }
 }
