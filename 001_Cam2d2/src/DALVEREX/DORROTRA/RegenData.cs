@@ -54,6 +54,7 @@ namespace DALVEREX.DORROTRA
                 blockmatrix = null;
             }
             this.FlattenAccuracy = rd.FlattenAccuracy;
+            this.Fill = rd.Fill;
             this.ScaledDimensionSettings = rd.ScaledDimensionSettings;
         }
 
