@@ -210,7 +210,7 @@ public class BarcodePropertiesForm : Form
 		bc.BarcodeType = txBarcodeControl1.BarcodeType;
 		bc.ForeColor = txBarcodeControl1.ForeColor;
 		bc.BackColor = txBarcodeControl1.BackColor;
-		int length = textBox1.Text.Length;
+		int length = txBarcodeControl1.Text.Length;
 		// Same widening step as in the text handler: the length must cover both old and new text
 		// before Text is replaced, then it is narrowed to the new length.
 		bc.UpperTextLength = Math.Max(length, bc.Text.Length);
