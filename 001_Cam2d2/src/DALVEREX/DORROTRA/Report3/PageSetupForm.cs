@@ -242,8 +242,8 @@ namespace DALVEREX.DORROTRA.Report3
 			Bottom.Value = ToMM(s.Format.PageMargins.Bottom);
 			Left.Value = ToMM(s.Format.PageMargins.Left);
 			Right.Value = ToMM(s.Format.PageMargins.Right);
-			Width.Value = ToMM(s.Format.PageSize.Width);
-			Height.Value = ToMM(s.Format.PageSize.Height);
+			Width.Value = ToMM(s.Format.Landscape ? s.Format.PageSize.Height : s.Format.PageSize.Width);
+			Height.Value = ToMM(s.Format.Landscape ? s.Format.PageSize.Width : s.Format.PageSize.Height);
 			w = Width.Value;
 			h = Height.Value;
 		}
@@ -257,7 +257,7 @@ namespace DALVEREX.DORROTRA.Report3
 			if(textControl1.PageUnit == MeasuringUnit.Millimeter)
 				return v;
 			else if(textControl1.PageUnit == MeasuringUnit.Point)
-				return v * 25.4 / 100;
+				return v * 25.4 / 72;
 			else if(textControl1.PageUnit == MeasuringUnit.Pixel)
 				return v * 25.4 /96;
 			else if(textControl1.PageUnit == MeasuringUnit.Twips)
@@ -274,7 +274,7 @@ namespace DALVEREX.DORROTRA.Report3
 			if(textControl1.PageUnit == MeasuringUnit.Millimeter)
 				return v;
 			else if(textControl1.PageUnit == MeasuringUnit.Point)
-				return v * 100 / 25.4;
+				return v * 72 / 25.4;
 			else if(textControl1.PageUnit == MeasuringUnit.Pixel)
 				return v * 96 / 25.4;
 			else if(textControl1.PageUnit == MeasuringUnit.Twips)
