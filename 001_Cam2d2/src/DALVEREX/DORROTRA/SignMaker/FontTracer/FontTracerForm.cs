@@ -162,10 +162,12 @@ namespace DALVEREX.DORROTRA.SignMaker.FontTracer
 
         private void FontTracerForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Closing is always cancelled, so the form is only ever hidden and its writer, cache
-            // and choices survive to the next show. The close request is passed on through
-            // UserAction like the buttons.
-            e.Cancel = true;//window only may be hidden
+            // Closing is cancelled unless the application exits or the system shuts down, so the
+            // form is otherwise only hidden and its writer, cache and choices survive to the next
+            // show. The close request is passed on through UserAction like the buttons.
+            if (e.CloseReason != CloseReason.ApplicationExitCall && e.CloseReason != CloseReason.WindowsShutDown) {
+                e.Cancel = true;//window only may be hidden
+            }
             Do(Action.Close);
         }
 
