@@ -135,7 +135,7 @@ namespace DALVEREX.DORROTRA
 				}
 			}
 			if (string.IsNullOrWhiteSpace(helpid)) {
-				helpid = Program.MainForm.LastCommand;
+				helpid = Program.MainForm.LastCommand ?? string.Empty;
 			}
 			string url;
 			// Ctrl-click on a help-edit workstation opens the raw help URL instead of the help
