@@ -194,9 +194,8 @@ namespace DALVEREX.DORROTRA
             set
             {
                 trans = DirectDrawUtil.TransformToMatrix(value);
-                // Only invalidates and does not set redrawFlags, so Paint does nothing unless a
-                // redraw was flagged beforehand.
-                Invalidate();
+                // Flags a full redraw so that Paint draws the world with the new transform.
+                FlagRedraw(false, false);
             }
         }
         
