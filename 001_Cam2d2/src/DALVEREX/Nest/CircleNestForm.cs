@@ -225,9 +225,9 @@ public class CircleNestForm : Form
 		{
 			if (dataGridView1.Rows[i].Selected)
 			{
-				// Rows are added in the same order as parts and the grid cannot sort or add rows,
-				// so a row index also indexes parts.
-				parts[dataGridView1.Rows[i].Index].qty = (int)Quantity.Value;
+				// Each row holds its part in the first cell, so the part is taken from the row and
+				// stays correct whatever order the grid shows.
+				(dataGridView1.Rows[i].Cells[0].Value as R11Rect).qty = (int)Quantity.Value;
 				dataGridView1.Rows[i].Cells[1].Value = (int)Quantity.Value;
 			}
 		}
