@@ -182,6 +182,8 @@ namespace DALVEREX.Nest
                 {
                     // If the extra part pick is cancelled, the dialog opens again rather than
                     // ending the command.
+                    isel = new InputSelect(LTF.SelectObjects, null, InputSelectStyle.UseExisting);
+                    isel.Filter += new EntityFilterDelegate(delegate(Entity e) { return e is EntityPart; });
                     if (isel.Activate() == InputResult.Cancel)
                         continue;
 
