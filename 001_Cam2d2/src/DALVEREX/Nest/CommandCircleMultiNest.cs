@@ -436,7 +436,13 @@ namespace DALVEREX.Nest
         // Each task writes only its own nres slot.
         Parallel.For(0, size, (i) =>
         {
-          nres[i] = Nest(tn[i], bb, rnd.NextDouble() < 0.7, rnd.NextDouble() < 0.7);
+          bool cx, sr;
+          lock (rnd)
+          {
+            cx = rnd.NextDouble() < 0.7;
+            sr = rnd.NextDouble() < 0.7;
+          }
+          nres[i] = Nest(tn[i], bb, cx, sr);
          
         });
 
@@ -773,7 +779,10 @@ namespace DALVEREX.Nest
       for (current = best.Next; current != null; current = current.Next)
       {
         // This adds a drawing point for every candidate compared, and the point is kept in ents.
-        ents.Add(CadAPI.AddPoint(current.Data, (int)ColorMethod.byLayer));
+        lock (ents)
+        {
+          ents.Add(CadAPI.AddPoint(current.Data, (int)ColorMethod.byLayer));
+        }
         //Comparison function - return true if pt is better.
         if (res.Count <= 0)
         {
