@@ -126,8 +126,8 @@ namespace DALVEREX.Nest
                 report.AddDouble("UtilizationBox", utilbox, 2, true, LT.Number.Blank);
                 // Areas are kept in square millimetres; dividing by 1e6 gives square metres, so
                 // 2,500,000 mm² shows as 2.5 m².
-                report.AddDouble("TotSheetArea", partarea / 1e6, UnitType.SquareMeter, UnitType.SquareFoot, 2, 2, true, true, LT.Number.Zero);
-                report.AddDouble("TotPartArea", sheetarea / 1e6, UnitType.SquareMeter, UnitType.SquareFoot, 2, 2, true, true, LT.Number.Blank);
+                report.AddDouble("TotSheetArea", sheetarea / 1e6, UnitType.SquareMeter, UnitType.SquareFoot, 2, 2, true, true, LT.Number.Zero);
+                report.AddDouble("TotPartArea", partarea / 1e6, UnitType.SquareMeter, UnitType.SquareFoot, 2, 2, true, true, LT.Number.Blank);
 
                 double totalpartlength = 0, totaltoollengh = 0;
                 foreach (SheetInv s in sheets)
