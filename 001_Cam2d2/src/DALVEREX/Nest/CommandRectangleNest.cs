@@ -308,7 +308,7 @@ namespace DALVEREX.Nest
             {
                 // Average time per filled sheet, used as the time budget for each later
                 // improvement step.
-                double num1 = (double)stopwatch.ElapsedMilliseconds / (double)rectSheetList1.Count;
+                double num1 = stopwatch.Elapsed.TotalMilliseconds / (double)rectSheetList1.Count;
                 // After sorting, the first sheet is treated as the last, partly filled sheet; its
                 // parts plus all unplaced parts form the pool.
                 rectSheetList1.Sort();
@@ -432,7 +432,7 @@ namespace DALVEREX.Nest
                         sheetpool.RemoveAt(0);
                     }
                     else
-                        pool = last.parts;
+                        pool = new List<RectPart>(last.parts);
                     last.PlotSheet(2);
                 }
                 // Stores copies, so later changes to the working sheets do not change the reported
