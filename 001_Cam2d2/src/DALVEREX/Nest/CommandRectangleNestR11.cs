@@ -306,6 +306,12 @@ namespace DALVEREX.Nest
 
                 while (!changed)
                 {
+                    if (CoreAPI.IsEscapeDown())
+                    {
+                        CoreAPI.CurrentDrawing.EraseEntities(ents);
+                        return;
+                    }
+
                     for (int j = sheets.Count - 1; j >= 0; j--)
                     {
                         CoreAPI.SetProgress(i * 0.01);
