@@ -860,6 +860,8 @@ namespace DALVEREX.Nest
             {
                 for (int i = 1; i < sheets.Count; i++)
                     sheets[i].PlotSheet(3);
+                if (sheets.Count < 2)
+                    return;
                 NormalSheet refsheet = sheets[0];
                 refsheet.PlotSheet(5);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
@@ -975,7 +977,8 @@ namespace DALVEREX.Nest
         private void TestRectNest()
         {
             LinkListNode<Entity> selsheet;
-            CoreAPI.SelectEntity(out selsheet, IGL.GetString("LNG_SELECT_RECTNEST_SHEET"));
+            if (CoreAPI.SelectEntity(out selsheet, IGL.GetString("LNG_SELECT_RECTNEST_SHEET")) != InputResult.OK)
+                return;
             RectSheet sheet = new RectSheet(selsheet.Data.Extents);
             InputSelect isel = new InputSelect(IGL.GetString("LNG_SELECT_REFERENCE_POLYGON"), null, InputSelectStyle.Reselect);
             if (isel.Activate() != InputResult.OK)
@@ -1125,6 +1128,8 @@ namespace DALVEREX.Nest
             while (true)
             {
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
+                if (sheets.Count < 2)
+                    return;
                 RectSheet refsheet = sheets[0];
                 double usarea = refsheet.Length;
                 for (int i = 1; i < sheets.Count; i++)
@@ -1384,7 +1389,8 @@ namespace DALVEREX.Nest
         private void GNest()
         {
             LinkListNode<Entity> sel;
-            CoreAPI.SelectEntity(out sel, IGL.GetString("LNG_SELECT_RECTNEST_SHEET"));
+            if (CoreAPI.SelectEntity(out sel, IGL.GetString("LNG_SELECT_RECTNEST_SHEET")) != InputResult.OK)
+                return;
             // The pick is used only if it is a sheet entity; anything else ends the command.
             if (!(sel.Data is EntitySheet))
                 return;
