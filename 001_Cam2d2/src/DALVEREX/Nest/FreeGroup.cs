@@ -113,11 +113,11 @@ namespace DALVEREX.Nest
 		public bool AddRot(int ang)
 		{
 			// Wraps into 0..359; for example -90 gives 270 and 450 gives 90. A multiple of 360
-			// below zero gives 360.
+			// below zero gives 0.
 			if (ang >= 0)
 				ang = ang%360;
 			else
-				ang = 360 + (ang%360);
+				ang = (360 + (ang%360)) % 360;
 
 			// A rotation that is already listed is not added twice.
 			foreach (int r in rot)
