@@ -24,6 +24,7 @@ namespace DALVEREX.Nest
 		public bool Exact = true; // do an exact placement after the grid placement
 
 		private Dictionary<FreeVariant, Point> vpts = new Dictionary<FreeVariant, Point>();
+		private List<Region2d> bumped = new List<Region2d>(); // placed regions held by the bumper
 
 		public FreeNest() { }
 
@@ -33,6 +34,11 @@ namespace DALVEREX.Nest
 			nestedarea = n.nestedarea;
 			nestedbox = new Extents2d(n.nestedbox);
 			bbox = new Extents2d(n.bbox);
+			foreach (Region2d reg in n.bumped)
+			{
+				bumped.Add(reg);
+				bump.Add(new BumpPart(reg));
+			}
 			foreach (FreeNestResult r in n.res)
 			{
 				res.Add(new FreeNestResult(r));
@@ -75,6 +81,7 @@ namespace DALVEREX.Nest
 			nestedbox = new Extents2d();
 			nestedarea = 0;
 			res.Clear();
+			bumped.Clear();
 			bump = new Bumping();
 			Poly2d pl = sheetbox.ToPoly();
 			// The sheet outline is reversed so the bumper treats it as a hole that parts are
@@ -185,6 +192,7 @@ namespace DALVEREX.Nest
 				mat = mat*t;
 				bb.Transform(t);
 				reg.Transform(t);
+				bumped.Add(reg);
 				// The grid is rebuilt from the bumped geometry so the occupied cells match where
 				// the part really ended up.
 				g = new SpanGrid(reg.Polys, grp.gridsize);
