@@ -40,7 +40,8 @@ namespace DALVEREX.Nest {
         /// <summary>
         /// Runs one height-reduction step. The first call builds the initial nest. Each call then
         /// lowers Height and shifts parts until the augmented overlap is zero. It returns true when
-        /// the lower height was reached, and false on Escape or when Height is 1 or less.
+        /// the lower height was reached, and false on Escape, when Height is 1 or less, or when the
+        /// lower height would be below the tallest part.
         /// </summary>
         public bool Run() {
             if (Stat == null) {
@@ -59,6 +60,9 @@ namespace DALVEREX.Nest {
             // 250 drops by 3, and a height of 50 drops by 1.
             int heightDec = (int)Math.Ceiling(Height * Decrease);
             if (heightDec < 1) heightDec = 1;
+            foreach (GPart p in Parts)
+                if (p.Height > Height - heightDec)
+                    return false;
             Height -= heightDec;
             // The parts sticking out above the new height are pushed down first. After that the
             // penalties are cleared, so the overlap seen at the start belongs to this height
@@ -273,6 +277,8 @@ namespace DALVEREX.Nest {
             }
             // Removes the two border cells from the usable width.
             Width = sheetGrid.Width - 2;
+            for (int i = 0; i < Parts.Count; i++)
+                PlacePart(i, Parts[i].Left, Parts[i].Bottom);
         }
         /// <summary>
         /// Scans rows from the bottom up and returns the first free x in each row. The jump set by
