@@ -329,6 +329,7 @@ namespace DALVEREX.Nest
                 for (int i = 0; i < SheetIndices.Count; ++i)
                 {
                     var ilmut = new List<NFPSGroup>(lmut);
+                    Sheets[SheetIndices[i]].Reset();
                     var tres = NestOnSheet(SheetIndices[i], ref ilmut, ref ltonest);
                     if (tres != null)
                     {
