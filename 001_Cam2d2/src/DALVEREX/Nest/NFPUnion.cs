@@ -313,6 +313,11 @@ namespace DALVEREX.Nest
                      else if (!reg2.Contains(pl[0]))
                         res.Add(pl);
                   }
+                  foreach (Poly2d pl in reg2)
+                  {
+                     if (!reg1.Contains(pl[0]))
+                        res.Add(pl);
+                  }
                   return res;
                }
                if (reg2.Contains(reg1[0][0]))
@@ -323,6 +328,11 @@ namespace DALVEREX.Nest
                      if (pl.Direction == Direction.CW)
                         res.Add(pl);
                      else if (!reg1.Contains(pl[0]))
+                        res.Add(pl);
+                  }
+                  foreach (Poly2d pl in reg1)
+                  {
+                     if (!reg2.Contains(pl[0]))
                         res.Add(pl);
                   }
                   return res;
