@@ -54,9 +54,12 @@ namespace DALVEREX.Nest
                 AddRot(0);
             } else if (Rectangle >= 1) { // rectangle
                 AddRot(0);
-                // A rectangle fills its box, so only 0 and a quarter turn are tried.
+                // A rectangle fills its box in the aligned frame, so 0 and a quarter turn are tried,
+                // both unrotated and around the box align angle.
                 if (Align) {
                     AddRot(System.Math.PI / 2);
+                    AddRot(-AlignAngle);
+                    AddRot(-AlignAngle + System.Math.PI / 2);
                 }
             } else {
                 // Without Align the angles were never computed, so only the zero rotation is
@@ -144,9 +147,9 @@ namespace DALVEREX.Nest
 
             if (Align) {
                 AlignAngle = DALVEREX.Genamo.Calc.AlignBox(pnts);
-                // The second align angle is stored relative to the first, since the hull is built
-                // after rotating by -AlignAngle.
-                AlignAngle2 = DALVEREX.Genamo.Calc.AlignHull(pnts) - AlignAngle;
+                // The second align angle is measured on the unrotated points, like the first, so
+                // both are relative to the original orientation.
+                AlignAngle2 = DALVEREX.Genamo.Calc.AlignHull(pnts);
                 rot = DALVEREX.Genamo.Matrix2d.CreateRotation(-AlignAngle);
             }
 
