@@ -81,6 +81,13 @@ namespace DALVEREX.Nest
                 }
             }
 
+            if (prt == null)
+            {
+                running = false;
+
+                return;
+            }
+
             if (single)
             {
                 checkBox1.Enabled = false;
