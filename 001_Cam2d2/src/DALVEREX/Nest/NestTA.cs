@@ -67,8 +67,8 @@ namespace DALVEREX.Nest {
 			var m = Point2d.Origo.Polar( ang, dist );
 			var e = new Extents2d( Parts[i].Extent );
 			e.Translate( m.x, m.y );
-			// The moved box is clamped to the sheet's left, bottom and top edges. The right edge
-			// is not checked here.
+			// The moved box is clamped to the sheet's right, left, bottom and top edges.
+			if( e.Right > Sheet.Right ) e.Left = Sheet.Right - e.Width;
 			if( e.Left < Sheet.Left ) e.Left = Sheet.Left;
 			if( e.Bottom < Sheet.Bottom ) e.Bottom = Sheet.Bottom;
 			if( e.Top > Sheet.Top ) e.Bottom = Sheet.Top - e.Height;
