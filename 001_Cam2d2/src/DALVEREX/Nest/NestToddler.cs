@@ -66,10 +66,10 @@ namespace DALVEREX.Nest {
 			while( p != null ) {
 				var l = p.Value;
 				w = l.rect.Width; h = l.rect.Height;
-				if( rnd.Next( 2 ) == 0 ) Calc.Swap( ref w, ref h );
-				// A random orientation that does not fit is flipped. Parts are rotated whatever
-				// CanRotate says.
-				if( w > sheet.Width || h > sheet.Height ) Calc.Swap( ref w, ref h );
+				if( l.CanRotate && rnd.Next( 2 ) == 0 ) Calc.Swap( ref w, ref h );
+				// A random orientation that does not fit is flipped. Only parts whose
+				// CanRotate is set are rotated.
+				if( l.CanRotate && ( w > sheet.Width || h > sheet.Height ) ) Calc.Swap( ref w, ref h );
 				if( w <= sheet.Width && h <= sheet.Height ) break;
 				p = p.Next;
 			}
