@@ -44,9 +44,9 @@ namespace DALVEREX.Nest
             }
             else if (overlap > area)
             {
-                // cgdist is not reset here, so a later tie is judged against the distance kept
-                // from an earlier best.
+                // cgdist is set to this best's centre distance, so a later tie is judged against it.
                 area = overlap;
+                cgdist = cg1.Distance(new Point2d(cg2.x + dx, cg2.y + dy));
                 return true;
             }
 
