@@ -104,7 +104,7 @@ namespace DALVEREX.Nest
         /// <summary>
         /// One minus the used fraction of sheet height; 300 used on a 1000 tall sheet gives 0.7.
         /// </summary>
-        public double UtilLength { get { if (needcalc) { Calc(); } return 1 - NestedHeight / sht.BBox.Height; } }
+        public double UtilLength { get { if (needcalc) { Calc(); } return 1 - NestedHeight / (direction == NestDirection.Vertical ? sht.BBox.Width : sht.BBox.Height); } }
         public List<ExactPoly> Polys { get { if (needcalc) { Calc(); } return polys; } }
         public List<Result> Result { get { if (needcalc) { Calc(); } return result; } }
         public double NestedHeight { get { if (needcalc) { Calc(); } return nestedheight; } }
