@@ -158,7 +158,7 @@ namespace DORROTRA.ParamShape
 
         /// <summary>
         /// Replaces Shape with the saved defaults when a file exists. If the file does not hold a
-        /// ParametricShape, the current Shape is kept.
+        /// ParametricShape or cannot be read, the current Shape is kept.
         /// </summary>
         void LoadParameters()
         {
@@ -166,13 +166,22 @@ namespace DORROTRA.ParamShape
             {
                 if (File.Exists(ParameterFile))
                 {
-                    XmlSerializer xs = new XmlSerializer(Shape.GetType());
-                    StreamReader wr = File.OpenText(ParameterFile);
-                    ParametricShape obj3 = xs.Deserialize(wr) as ParametricShape;
+                    ParametricShape obj3;
+                    try
+                    {
+                        XmlSerializer xs = new XmlSerializer(Shape.GetType());
+                        using (StreamReader wr = File.OpenText(ParameterFile))
+                        {
+                            obj3 = xs.Deserialize(wr) as ParametricShape;
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
                     if (obj3 == null)
                         return;
                     this.Shape = obj3;
-                    wr.Close();
                     propertyGrid1.SelectedObject = this.Shape;
                 }
             }
