@@ -40,21 +40,27 @@ using static ad.ajm;
         }
 
         /// <summary>
-        /// Each connection is unfolded on its own, then all regions are laid out together; bend
+        /// Each connection is unfolded and laid out on its own, then the regions are stacked; bend
         /// lines move with them so they stay on their pieces.
         /// </summary>
         public List<Region2d> Unfold(out List<Line2d> bendinglines)
         {
             var renest = new List<Region2d>();
             bendinglines = new List<Line2d>();
+            double ytop = 0.0;
             foreach (var conn in Connections)
             {
                 var qs = conn.GetQuads(true);
                 List<Line2d> conbends;
-                renest.Add(qs.Unfold(out conbends));
+                var reg = qs.Unfold(out conbends);
+                StupidRegionNest.Renest(new List<Region2d> { reg }, conbends);
+                reg.Translate(0, ytop);
+                foreach (var bl in conbends)
+                    bl.Translate(0, ytop);
+                ytop += reg.Extents.Height * 1.1;
+                renest.Add(reg);
                 bendinglines.AddRange(conbends);
             }
-            StupidRegionNest.Renest(renest, bendinglines);
             return renest;
         }
 
