@@ -107,7 +107,8 @@ namespace IceCreamCalculator
 		{
 			InitializeComponent();
 
-			TabButtons.Add(new MyTabButton("+"));
+			NewTabBtn = new MyTabButton("+");
+			TabButtons.Add(NewTabBtn);
 			SelectedIndex = 0;
 		}
 		[Category("MyTabControl")]
