@@ -162,7 +162,7 @@ namespace NestCNSMelbelia
                     foreach (string ss in s)
                     {
                         double d;
-                        if (Double.TryParse(ss, System.Globalization.NumberStyles.Number,
+                        if (Double.TryParse(ss, System.Globalization.NumberStyles.Number & ~System.Globalization.NumberStyles.AllowThousands,
                             System.Globalization.CultureInfo.InvariantCulture, out d))
                         {
                             CNS.AddPartSpecificAuthorizations(p, m, d, d);
