@@ -208,9 +208,13 @@ namespace NestCNSMelbelia
 
         public void AddCopy(SheetProperties s)
         {            
-            // Stores where the other sheet lies relative to this one.
-            Positions.Add(new Vector2d(bb.BottomLeft, s.bb.BottomLeft));
-            Copies.Add(s.n);
+            // Stores where the other sheet and each of its copies lie relative to this one.
+            Vector2d offset = new Vector2d(bb.BottomLeft, s.bb.BottomLeft);
+            for (int i = 0; i < s.Positions.Count; i++)
+            {
+                Positions.Add(offset + s.Positions[i]);
+                Copies.Add(s.Copies[i]);
+            }
             // Adds the other sheet's quantity so an already merged sheet brings all its copies.
             Quantity += s.Quantity;
         }
