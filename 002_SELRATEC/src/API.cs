@@ -1021,7 +1021,7 @@ namespace SELRATEC
 			if (!CoreAPI.CheckLicenseWithErrorMessage("CAM2D")) return false;
 
 			LinkListNode<Entity> e = ToEntity(part);
-			if (!(e.Data is EntityPart)) return false;
+			if (e == null || !(e.Data is EntityPart)) return false;
 			List<LinkListNode<Entity>> list = new List<LinkListNode<Entity>> { e };
 
 			CommandContourCut cmd = new CommandContourCut();
@@ -1345,8 +1345,8 @@ namespace SELRATEC
 			s.Files = info.Files;
 			s.ShowText = info.ShowText;
 			s.TextBelow = info.TextBelow;
-			// OR-assigned: this can switch clamp zones on but never off.
-			s.UseClampZones |= info.UseClampZones;
+			// Assigned directly, so clamp zones can be switched on or off.
+			s.UseClampZones = info.UseClampZones;
 			s.TextHeight = info.TextHeight;
 			s.CollarWidth = info.CollarWidth;
 			s.Quantity = info.Quantity;
