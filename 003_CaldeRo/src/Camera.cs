@@ -31,9 +31,11 @@ namespace CaldeRo
                         WebClient wc = new WebClient();
                         var image_bin = wc.DownloadData("http://" + id);
                         var sr = new MemoryStream(image_bin);
-                        bmp = System.Drawing.Image.FromStream(sr) as System.Drawing.Bitmap;
-                        if (bmp == null)
+                        var loaded = System.Drawing.Image.FromStream(sr) as System.Drawing.Bitmap;
+                        if (loaded == null)
                             throw new Exception("No valid bitmap data fetched from camera");
+                        bmp = new System.Drawing.Bitmap(loaded);
+                        loaded.Dispose();
                         sr.Dispose();
                     }
                     catch (Exception ex)
