@@ -71,11 +71,17 @@ namespace CaldeRo
 
         public static CameraPicture FromStream(Stream str)
         {
-            return CameraPicture.FromBitmap(Bitmap.FromStream(str) as Bitmap);
+            using (var img = Bitmap.FromStream(str))
+            {
+                return CameraPicture.FromBitmap(img as Bitmap);
+            }
         }
         public static CameraPicture FromFile(string filename)
         {
-            return CameraPicture.FromBitmap(Bitmap.FromFile(filename) as Bitmap);
+            using (var img = Bitmap.FromFile(filename))
+            {
+                return CameraPicture.FromBitmap(img as Bitmap);
+            }
         }
     }
 }
