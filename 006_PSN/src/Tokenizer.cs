@@ -99,7 +99,7 @@ namespace PSN
 					case ')': // PLRM ERRATA P.662 
 						throw new Exception("syntaxerror");
 					default:
-						if (cc > 32 && cc < 127)
+						if (cc > 32)
 						{
 							this.buffer.Add((char)src.ReadChar());
 						}
@@ -159,6 +159,8 @@ namespace PSN
 				case 'b':
 					this.buffer.Add('\b');
 					break;
+				case -1:
+					throw new Exception("syntaxerror");
 				case '\r': // a backslash before an end of line drops both
 					if (src.PeekChar() == '\n') src.ReadChar();
 					break;
