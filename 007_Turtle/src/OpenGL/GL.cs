@@ -397,6 +397,7 @@ namespace Turtle.OpenGL {
 
 		[DllImport(module, EntryPoint = "glIsEnabled")]
 		[SuppressUnmanagedCodeSecurity]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool IsEnabled (int cap);
 
 		/// <summary>
