@@ -388,6 +388,8 @@ namespace Turtle
             {
                 if (this.LineWidth < 1.5)
                     DrawLine_ThinDashed(x1, y1, x2, y2);
+                else
+                    DrawPolyLine_ThickDashed(false, new double[] { x1, y1, x2, y2 });
             }
 
         }
@@ -1033,10 +1035,13 @@ namespace Turtle
             GL.Color4((float)r / 255, (float)g / 255, (float)b / 255, (float)(255 - a) / 255);
             GL.Vertex2(x1, y1);
             GL.Vertex2(x2, y1);
-            GL.Vertex2(x2, y2);
             GL.Color4((float)r2 / 255, (float)g2 / 255, (float)b2 / 255, (float)(255 - a2) / 255);
+            GL.Vertex2(x2, y2);
             GL.Vertex2(x1, y2);
             GL.End();
+            byte R0, G0, B0;
+            GFXUtil.DecodeRGB(oldcolor, out R0, out G0, out B0);
+            GL.Color4(R0 / 255f, G0 / 255f, B0 / 255f, (float)Opacity);
             this.Color = oldcolor;
         }
 
@@ -1126,25 +1131,30 @@ namespace Turtle
             // how fans from an arbitrary first vertex still give the right shape.
             OpenGL.GL.StencilFunc(StencilFunction.Always, 0, 1);
             OpenGL.GL.StencilOp(StencilOp.Invert, StencilOp.Invert, StencilOp.Invert);
+            OpenGL.GL.ColorMask(false, false, false, false);
 
-            BeginFill(trans);
             double xmin, ymin, xmax, ymax;
             // The bounding box comes from the emitted fan vertices, so the cover quad spans every
             // pixel the first pass could have touched.
             DrawPathWithTriangleFans(clippedpath, trans, out xmin, out ymin, out xmax, out ymax);
-            EndFill();
 
             OpenGL.GL.ColorMask(true, true, true, true);
             // The second pass draws the bounding box only where the stencil bit is 1. It also
             // zeroes the bit as it goes, so the stencil is clear again for the next fill.
             OpenGL.GL.StencilFunc(StencilFunction.Equal, 1, 1);
             OpenGL.GL.StencilOp(StencilOp.Zero, StencilOp.Zero, StencilOp.Zero);
+            bool usingtransform = BeginFill(trans);
             OpenGL.GL.Begin(BeginMode.Quads);
+            if (usingtransform) GL.TexCoord2(xmin, ymin);
             OpenGL.GL.Vertex2(xmin, ymin);
+            if (usingtransform) GL.TexCoord2(xmax, ymin);
             OpenGL.GL.Vertex2(xmax, ymin);
+            if (usingtransform) GL.TexCoord2(xmax, ymax);
             OpenGL.GL.Vertex2(xmax, ymax);
+            if (usingtransform) GL.TexCoord2(xmin, ymax);
             OpenGL.GL.Vertex2(xmin, ymax);
             OpenGL.GL.End();
+            EndFill();
 
             OpenGL.GL.Disable(EnableCap.StencilTest);
         }
@@ -1357,12 +1367,12 @@ namespace Turtle
             // Filtering is forced off for a blit so pixels copy without blending.
             gpts.UpdateFilterMode(false);
 
-            // Source pixel ranges map to 0..1 over the picture size. For example, src_x = 50 in a
-            // 200-wide picture gives 0.25.
-            double texminx = MathUtil.Map(src_x, 0, gpts.Width, 0, 1);
-            double texminy = MathUtil.Map(src_y, 0, gpts.Height, 0, 1);
-            double texmaxx = MathUtil.Map(src_x + src_w, 0, gpts.Width, 0, 1);
-            double texmaxy = MathUtil.Map(src_y + src_h, 0, gpts.Height, 0, 1);
+            // Source pixel ranges map to 0..1 over the texture size. For example, src_x = 50 in a
+            // 200-wide texture gives 0.25.
+            double texminx = MathUtil.Map(src_x, 0, gpts.TextureWidth, 0, 1);
+            double texminy = MathUtil.Map(src_y, 0, gpts.TextureHeight, 0, 1);
+            double texmaxx = MathUtil.Map(src_x + src_w, 0, gpts.TextureWidth, 0, 1);
+            double texmaxy = MathUtil.Map(src_y + src_h, 0, gpts.TextureHeight, 0, 1);
 
             GL.Enable(EnableCap.Texture2D);
             int c = this.Color;
