@@ -135,8 +135,9 @@ namespace DALVEREX.DORROTRA.CAD
 			// Snap candidates are FirstDimensionSnap, then steps of AdjacentDimensionSnap, eleven
 			// values in all. With 12 and 10 they are 12, 22, ... 112. The loop does not stop at
 			// the first match, so if the tolerance lets two distances match, the last one wins.
-			for (double d = dset.FirstDimensionSnap; d <= dset.FirstDimensionSnap + dset.AdjacentDimensionSnap * 10; d += dset.AdjacentDimensionSnap)
+			for (int i = 0; i <= 10; i++)
 			{
+				double d = dset.FirstDimensionSnap + dset.AdjacentDimensionSnap * i;
 				if (Calc.Equals(pdist, d, pixOffs))
 				{
 					Point2d sp = edge.ClosestPointInfinite(pt);
