@@ -304,6 +304,17 @@ namespace Tests.Host
             Assert.Empty(All<EntityCircle>(drw));
             Assert.Equal(4, All<EntityHatch>(drw).Single().Extents.Width, 2);
         }
+
+        /// <summary>An open line bounds no area: Solid adds nothing and the line stays (it was erased).</summary>
+        [Fact]
+        public void SolidOfAnOpenLineKeepsTheLine()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityLine(0, 0, 10, 0));
+            Run(Cmd("CommandSolid"), P(5, 0), K(Keys.Enter));
+            Assert.Single(All<EntityLine>(drw));
+            Assert.Empty(All<EntityHatch>(drw));
+        }
     
         [Fact]
         public void DimLinearMeasuresThePickedPoints()
@@ -541,6 +552,21 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// That dimension with a blank text exploded: no text, and its line whole from 0 to 30
+        /// at y 10 (only the pieces split round a text were added, so it was lost).
+        /// </summary>
+        [Fact]
+        public void ExplodeOfALinearDimensionWithBlankTextKeepsItsLine()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityDimLinear(new Point2d(0, 0), new Point2d(30, 0), new Point2d(0, 10), " ", false), true);
+            Run(Cmd("CommandExplode"));
+            Assert.Empty(All<EntityText>(drw));
+            Assert.Contains(All<EntityLine>(drw), e => Math.Abs(e.Line.Start.y - 10) < 1e-6 && Math.Abs(e.Line.End.y - 10) < 1e-6
+                && Math.Abs(e.Line.Length - 30) < 1e-6);
+        }
+
+        /// <summary>
         /// The Path page of the array dialog: three copies of the circle at (0, 0), 10 apart, along
         /// the picked line from the picked start toward the picked direction (the cursor tracked
         /// there first, as the input reads the path under it).
@@ -573,6 +599,32 @@ namespace Tests.Host
             Assert.All(at, c => Assert.Equal(50, c.y, 6));
             Assert.Equal(20, at[0].x, 1);
             Assert.Equal(new[] { 10.0, 20 }, new[] { at[1].x - at[0].x, at[2].x - at[0].x }.Select(d => Math.Round(d, 6)));
+        }
+
+        /// <summary>
+        /// The start picked with no cursor tracked before it: the path is the line under the pick
+        /// (it was taken from the tracking only, and the command threw).
+        /// </summary>
+        [Fact]
+        public void ArrayAlongAPathTakesAStartPickedWithoutTracking()
+        {
+            Drawing drw = NewDrawing();
+            Add(drw, new EntityCircle(0, 0, 1), true);
+            Add(drw, new EntityLine(0, 50, 100, 50));
+            Run(Registered("DALVEREX.DORROTRA.CommandZoomExtents"));
+            Run(Cmd("CommandArray"), Dialog<ArrayForm>(f =>
+            {
+                f.tabControl1.SelectedTab = f.tabPage3;
+                f.PathQty.Value = 2;
+                f.PathDist.Value = 10;
+                f.PathX.Value = f.PathY.Value = 0;
+                f.PathRotate.Checked = false;
+                Click(f, "button1_Click");
+            }), P(60, 50), P(20, 50), P(30, 50));
+            var at = All<EntityCircle>(drw).Skip(1).Select(c => c.Circle.Center).ToList();
+            Assert.Equal(2, at.Count);
+            Assert.All(at, c => Assert.Equal(50, c.y, 6));
+            Assert.Equal(20, at[0].x, 1);
         }
 
         [Fact]
