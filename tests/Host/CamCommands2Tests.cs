@@ -249,6 +249,23 @@ namespace Tests.Host
             Assert.Equal(new[] { 260.0, 260, 300, 300 }, SubSheetHole(sheet));
         }
 
+        /// <summary>
+        /// Bridges just behind its check, two parts: Backspace right after the first pick takes
+        /// that pick back whole, so no tracker (void) part is left beside them (it stayed, and the
+        /// freed outline could be bridged into itself).
+        /// </summary>
+        [Fact]
+        public void BridgesUndoOfTheFirstPickLeavesNoTrackerPart()
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 50));
+            Part(Rect(200, 0, 100, 50), "P2");
+            ProgramFixture.FreshSettings();
+            Run(PastCheck("Cam2d2.CommandBridges"), Dialog<BridgesForm>(f => { }), Pick(50, 0), Key(Keys.Back));
+            Assert.Equal(2, Entities(drw).Count);
+            Assert.DoesNotContain(Entities(drw), e => ((EntityPart)e).Part.Part.VoidPart);
+        }
+
         [Fact]
         public void SubSheetMultiMakesASheetOfThePickedPartShrunkByTheTool()
         {
