@@ -260,8 +260,10 @@ namespace Tests.Host
             Drawing drw = NewCamDrawing();
             Part(Rect(0, 0, 100, 50));
             Part(Rect(200, 0, 100, 50), "P2");
+            // Its panel keeps its choices under hidden (empty) ids, the slot other settings share.
             ProgramFixture.FreshSettings();
-            Run(PastCheck("Cam2d2.CommandBridges"), Dialog<BridgesForm>(f => { }), Pick(50, 0), Key(Keys.Back));
+            try { Run(PastCheck("Cam2d2.CommandBridges"), Dialog<BridgesForm>(f => { }), Pick(50, 0), Key(Keys.Back)); }
+            finally { ProgramFixture.FreshSettings(); }
             Assert.Equal(2, Entities(drw).Count);
             Assert.DoesNotContain(Entities(drw), e => ((EntityPart)e).Part.Part.VoidPart);
         }
