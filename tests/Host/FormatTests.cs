@@ -162,6 +162,13 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SvgViewBoxWithCommaAndSpaceBetweenItsNumbersGivesTheSize()
+        {
+            var doc = SvgDocument.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<svg viewBox=\"0, 0, 40  20\"/>")));
+            Assert.Equal(40.0, new SvgContext(doc, new SvgCadRenderTarget(new Drawing()), 96.0, new SvgTextData()).Width, 6);
+        }
+
+        [Fact]
         public void SvgArcFlagsWrittenTogetherWithTheEndPointAreOneDigitEach()
         {
             // Flags 1 (large arc) and 0 (sweep) run into x = 10: a half circle through (5,5).
