@@ -98,6 +98,17 @@ namespace Tests.Host
             Assert.Equal(file, CoreAPI.CurrentDrawing.FileName);
         }
 
+        /// <summary>The DIG preview's info line gives a four-digit year as it is stored.</summary>
+        [Fact]
+        public void DigPreviewInfoGivesAFourDigitYearAsStored()
+        {
+            string file = Path.Combine(dir, "year.dig");
+            File.WriteAllText(file, "<DIG><Preview><Year>2023</Year><Month>5</Month><Day>1</Day><Weekday>1</Weekday></Preview></DIG>");
+            string info = null;
+            new FileReaderDIG().GetPreviewImage(file, ref info);
+            Assert.StartsWith("2023", info);
+        }
+
         /// <summary>With "ForceFilePreview" set, a file whose reader gives no preview (HPGL) is read and drawn: its line on the view's colour, not the crossed placeholder.</summary>
         [Fact]
         public void OpensDialogDrawsAFileWithoutPreviewWhenForced()
