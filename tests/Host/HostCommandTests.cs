@@ -109,6 +109,18 @@ namespace Tests.Host
             Assert.Null(CoreAPI.CurrentDrawing);
         }
 
+        /// <summary>With every drawing closed, the view popup button still shows its menu.</summary>
+        [Fact]
+        public void ViewPopupShowsItsMenuWithNoDrawingOpen()
+        {
+            NewDrawing();
+            Asking(() => Run(Cmd("CommandCloseAll"), AnswerNo()));
+            Assert.Null(CoreAPI.CurrentDrawing);
+            Click(Program.MainForm, "panel1_Click");
+            // The menu closes as a click elsewhere closes it.
+            typeof(ToolStripManager).GetMethod("FireAppClicked", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+
         [Fact]
         public void IdShowsThePickedPoint()
         {
