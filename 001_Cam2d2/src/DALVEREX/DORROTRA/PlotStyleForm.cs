@@ -257,6 +257,8 @@ namespace DALVEREX.DORROTRA
 
         private void dataGridView1_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
+            if (e.RowIndex < 0)
+                return;
             // If double-clicked on lineweight
             if ( e.ColumnIndex == 2 )
             {
