@@ -631,7 +631,9 @@ namespace Cam2d2 {
 
 				int size = CheckLength(br, br.ReadInt32());
 				ms = new System.IO.MemoryStream(br.ReadBytes(size));
-				System.Drawing.Bitmap bm = System.Drawing.Image.FromStream(ms) as System.Drawing.Bitmap;
+				System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
+				System.Drawing.Bitmap bm = img is System.Drawing.Bitmap ? new System.Drawing.Bitmap(img) : null;
+				img.Dispose();
 				ms.Dispose();
 				fs.Close();
 
