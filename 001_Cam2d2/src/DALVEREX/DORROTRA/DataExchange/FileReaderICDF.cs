@@ -99,7 +99,9 @@ namespace DALVEREX.DORROTRA.DataExchange
             MemoryStream ms = new MemoryStream();
             ms.Write(bytes, 0, count);
             ms.Position = 0;
-            var image = Image.FromStream(ms);
+            var src = Image.FromStream(ms);
+            var image = new Bitmap(src);
+            src.Dispose();
             ms.Close();
             ms.Dispose();
             return image;
