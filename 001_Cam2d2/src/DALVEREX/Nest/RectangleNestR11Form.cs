@@ -156,8 +156,8 @@ namespace DALVEREX.Nest
 
 		public void UpdatePartList()
 		{
-			// Row i always shows parts[i]. The quantity and rotation handlers index parts by row
-			// index and depend on this order.
+			// Each row holds its part in the first cell, so the quantity and rotation handlers take
+			// the part from the row whatever order the grid shows.
 			dataGridView1.Rows.Clear();
 			foreach(R11Rect r in parts)
 			{
@@ -211,7 +211,7 @@ namespace DALVEREX.Nest
 				if(dataGridView1.Rows[i].Selected)
 				{
 					// Applies to every selected row.
-					parts[dataGridView1.Rows[i].Index].qty = (int) Quantity.Value;
+					((R11Rect) dataGridView1.Rows[i].Cells[0].Value).qty = (int) Quantity.Value;
 					dataGridView1.Rows[i].Cells[1].Value = (int) Quantity.Value;
 				}
 			}
@@ -225,7 +225,7 @@ namespace DALVEREX.Nest
 			{
 				if(dataGridView1.Rows[i].Selected)
 				{
-					parts[dataGridView1.Rows[i].Index].rotate = Rotation.SelectedIndex == 0;
+					((R11Rect) dataGridView1.Rows[i].Cells[0].Value).rotate = Rotation.SelectedIndex == 0;
 					dataGridView1.Rows[i].Cells[2].Value = Rotation.SelectedIndex == 0 ? LTF.Yes : LTF.No;
 				}
 			}
