@@ -362,6 +362,11 @@ namespace DALVEREX.Nest
                 do
                 {
                     flag = false;
+                    if (CoreAPI.IsEscapeDown())
+                    {
+                        CoreAPI.CurrentDrawing.EraseEntities(entityList);
+                        return;
+                    }
                     for (int index = sheets.Count - 1; index >= 0; --index)
                     {
                         CoreAPI.SetProgress((double)num2 * 0.01);
