@@ -48,10 +48,12 @@ namespace DALVEREX.Nest
 
         public void AutoRotation() {
             Rotation.Clear();
-            // A ratio of 1 means the outer area fills its bounding square, so one rotation is
-            // enough.
+            // A ratio of 1 means the outer area fills its bounding square in the aligned frame, so
+            // one rotation is enough, tried unrotated and at the box align angle.
             if (Square >= 1) { // square
                 AddRot(0);
+                if (Align)
+                    AddRot(-AlignAngle);
             } else if (Rectangle >= 1) { // rectangle
                 AddRot(0);
                 // A rectangle fills its box in the aligned frame, so 0 and a quarter turn are tried,
