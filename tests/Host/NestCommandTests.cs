@@ -214,6 +214,18 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(placed, new Extents2d(0, 0, 100, 50));
         }
 
+        // Strip nest with its sheet pick cancelled (Escape): the command ends, nothing added (the
+        // empty pick was read as the sheet and threw).
+        [Fact]
+        public void StripNestEndsWhenTheSheetPickIsCancelled()
+        {
+            Drawing drw = NewCamDrawing();
+            int count = drw.ModelSpace.Data.Entities.Count();
+            object cmd = Command("DALVEREX.Nest.CommandStripNest");
+            Run(new Behind(() => Invoke(cmd, "GNest")), K(Keys.Escape));
+            Assert.Equal(count, drw.ModelSpace.Data.Entities.Count());
+        }
+
         // Rectangle nest OLD (after its licence check, the parts, distance and corner given): the
         // parts' boxes stacked in the region dragged from the corner (TowerNest); the copies are
         // put where it says.
@@ -478,6 +490,33 @@ namespace Tests.Host
                 f.Close();
             }));
             Assert.Equal(1, listed);
+        }
+
+        // Circle nest R11's dialog, its list sorted by quantity (as a header click sorts it): the
+        // quantity typed for the selected row goes to that row's part (it went to the part first
+        // in the unsorted list).
+        [Fact]
+        public void CircleNestR11QuantityGoesToTheSelectedRowsPartWhenSorted()
+        {
+            NewCamDrawing();
+            ProgramFixture.FreshSettings(); // its settings are under a hidden (empty) id that others share
+            var a = CamAPI.CreatePart(Circle(0, 0, 10), 3, "A");
+            var b = CamAPI.CreatePart(Circle(50, 0, 10), 1, "B");
+            a.Data.Selected = b.Data.Selected = true;
+            List<R11Rect> parts = null;
+            Run(Registered("DALVEREX.Nest.CommandCircleNestR11"), Window("DALVEREX.Nest.CircleNestForm", f =>
+            {
+                parts = (List<R11Rect>)Field(f, "parts");
+                var grid = (DataGridView)Field(f, "dataGridView1");
+                grid.Sort(grid.Columns[1], System.ComponentModel.ListSortDirection.Ascending);
+                grid.ClearSelection();
+                grid.Rows[0].Selected = true;
+                ((UniEdit)Field(f, "Quantity")).Value = 7;
+                Invoke(f, "Quantity_Validated", f, EventArgs.Empty);
+                f.Close();
+            }));
+            Assert.Equal(3, parts.Single(p => p.n == a).qty);
+            Assert.Equal(7, parts.Single(p => p.n == b).qty);
         }
 
         // Nest report (the data set of CommandNestReport behind its licence check): the sheet's row
