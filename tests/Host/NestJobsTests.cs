@@ -329,6 +329,21 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(placed, sheet.Extents);
         }
 
+        // Auto nest's result window with no part left to nest (its quantity set to 0): the nest
+        // ends with nothing placed (the single-part path took the missing part and threw).
+        [Fact]
+        public void AutoNestWithNoQuantityLeftPlacesNothing()
+        {
+            Drawing drw = NewDrawing();
+            LinkListNode<Entity> part = AddPart(drw, 30, 20, 2);
+            var nr = new NestResult();
+            nr.nestdata.AddPart(part.Data as EntityPart);
+            nr.nestdata.Parts[0].Quantity = 0;
+            nr.nestdata.AddSheet(AddSheet(drw, 200, 100).Data as EntitySheet);
+            Invoke(nr, "StartNest");
+            Assert.Empty(Placed(drw, new[] { part.Data }));
+        }
+
         // The NFP nest's span grid (SpanGrid2, as NFPSNest places with it) on a 1.2 grid: two
         // bars 1190 x 7.2 (six rows each) stand at y 0 and 7.2, so a strip one row high goes on
         // at 14.4 (the second bar's row 7 * 1.2 / 1.2 came out a hair over 7 and was taken as
