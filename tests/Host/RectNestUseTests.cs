@@ -79,6 +79,34 @@ namespace Tests.Host
             });
         }
 
+        // R11's dialog, its list sorted by quantity (as a header click sorts it): rotation set
+        // off for the selected row goes to that row's part (it went to the part first in the
+        // unsorted list).
+        [Fact]
+        public void R11RectangleNestRotationGoesToTheSelectedRowsPartWhenSorted()
+        {
+            NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(-500, 0, 30, 20), 3, "A"), b = CamAPI.CreatePart(Rect(-400, 0, 40, 10), 1, "B");
+            a.Data.Selected = b.Data.Selected = true;
+            List<R11Rect> parts = null;
+            Run(Registered("DALVEREX.Nest.CommandRectangleNestR11"), () =>
+            {
+                Form form = Application.OpenForms.OfType<RectangleNestR11Form>().FirstOrDefault(f => f.Visible);
+                if (form == null) return false;
+                parts = Get<List<R11Rect>>(form, "parts");
+                DataGridView grid = AllControls(form).OfType<DataGridView>().First();
+                grid.Sort(grid.Columns[1], System.ComponentModel.ListSortDirection.Ascending);
+                foreach (DataGridViewRow row in grid.Rows)
+                    row.Selected = row.Index == 0;
+                Get<ComboBox>(form, "Rotation").SelectedIndex = 1;
+                form.Close();
+                return true;
+            });
+            Assert.True(parts.Single(p => p.n == a).rotate);
+            Assert.False(parts.Single(p => p.n == b).rotate);
+        }
+
         // R11's sheets button on both sheets boxed, the second part's rotation set off in the
         // dialog: the 14 parts, more than one sheet holds, go over both sheets apart, and the
         // 40 x 10 part is never turned.
