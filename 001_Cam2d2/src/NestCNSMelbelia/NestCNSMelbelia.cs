@@ -645,7 +645,7 @@ namespace NestCNSMelbelia
                 bool malformed = false;
                 foreach(string sangle in rotations)
                 {
-                    if (Double.TryParse(sangle, NumberStyles.Number, CultureInfo.InvariantCulture, out double angle))
+                    if (Double.TryParse(sangle, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double angle))
                     {
                         if(!ForceFlip)
                             CNS.AddPartSpecificAuthorizations(cnspart, flip, angle, angle);
