@@ -1446,6 +1446,7 @@ namespace Turtle
 			GL.Vertex2(x2, y2);
 			GL.Vertex2(x1, y2);
 			GL.End();
+			oldcol = -1;
 			this.Color = oldc;
 		}
 
