@@ -1891,8 +1891,8 @@ namespace Turtle
 
 		/// <summary>
 		/// Non-OpenTK pictures are converted into a temporary texture that is disposed at the end,
-		/// so blitting them repeatedly converts them each time. Filtering is always off here. Note
-		/// that the u/v mapping divides by the picture size, not the texture size.
+		/// so blitting them repeatedly converts them each time. Filtering is always off here. The
+		/// u/v mapping divides by the texture size, which can be larger than the picture.
 		/// </summary>
 		public override void Blit(Picture p, int dst_x, int dst_y, int dst_w, int dst_h, int src_x, int src_y, int src_w, int src_h)
 		{
@@ -1909,10 +1909,10 @@ namespace Turtle
 			glp.UpdateFilterMode(false);
 
 			// map x/y/w/h to 0/1
-			double u1 = MathUtil.Map(src_x, 0, glp.Width, 0, 1);
-			double v1 = MathUtil.Map(src_y, 0, glp.Height, 0, 1);
-			double u2 = MathUtil.Map(src_x + src_w, 0, glp.Width, 0, 1);
-			double v2 = MathUtil.Map(src_y + src_h, 0, glp.Height, 0, 1);
+			double u1 = MathUtil.Map(src_x, 0, glp.TextureWidth, 0, 1);
+			double v1 = MathUtil.Map(src_y, 0, glp.TextureHeight, 0, 1);
+			double u2 = MathUtil.Map(src_x + src_w, 0, glp.TextureWidth, 0, 1);
+			double v2 = MathUtil.Map(src_y + src_h, 0, glp.TextureHeight, 0, 1);
 			
 			GL.Enable(EnableCap.Texture2D);
 			int oldc = Color;
