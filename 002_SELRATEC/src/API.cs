@@ -986,9 +986,8 @@ namespace SELRATEC
 			}
 			if (!CoreAPI.CheckLicenseWithErrorMessage("CAM2D")) return "";
 
-			// Throws when cutorder is not a drawing node. The later null check on cutorder comes
-			// too late to prevent that.
-			EntityCutOrder sheet = ToEntity(cutorder).Data as EntityCutOrder;
+			EntityCutOrder sheet = ToEntity(cutorder)?.Data as EntityCutOrder;
+			if (sheet == null) return "";
 			Material2 mat;
 			Machine2 mac;
 			CamAPI.GetMatMac(out mat, out mac);
