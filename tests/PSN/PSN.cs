@@ -138,6 +138,7 @@ namespace Tests.PSN
         [InlineData("(abc) (abd) lt 2.0 2 eq /a (a) eq 5 3 xor 1 3 bitshift", "true true true 6 8")]
         [InlineData("16#FF 2#101 <4142> (a\\101\\n) length 12 (xxxx) cvs { //add }", "255 5 (AB) 3 (12) {-add-}")]
         [InlineData("(a\\\nb) length (c\\\r\nd) length", "2 2")]
+        [InlineData("/caf\u00e9 5 def caf\u00e9", "5")]
         [InlineData("2147483647 1 add -2147483648 1 sub 65536 65536 mul 2 3 mul dup type", "2147483648 -2147483649 4294967296 6 integertype")]
         public void DictionariesStacksAndTokens(string program, string stack)
         {
