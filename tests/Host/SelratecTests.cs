@@ -109,8 +109,8 @@ namespace Tests.Host
             info.UseClampZones = false;
             Assert.True(API.SetSheetInfo(info));
             Assert.Equal("S2", sheet.Name);
-            // Clamp zones can be switched on through the API but not off.
-            Assert.True(sheet.UseClampZones);
+            // Clamp zones are switched off again as they were switched on.
+            Assert.False(sheet.UseClampZones);
             Assert.Empty(API.GetPartsInsideSheet(node));
         }
 
