@@ -376,6 +376,26 @@ namespace Tests.Host
             }), Dialog<Cam2d2.LispEditor.LispEditForm3>(f => opened = f.CurrentFileName, DialogResult.Cancel));
             Assert.Equal("(setq a 1)", File.ReadAllText(opened));
         }
+
+        [Fact]
+        public void TheReportsPageSetupKeepsALandscapePageLandscapeOnOk()
+        {
+            // The report window's Page setup on an A4 landscape page (stored as OK stores it: the short side as
+            // the width), OK with nothing changed: the dialog showed the short side as the width, so OK turned the
+            // page portrait.
+            bool landscape = false;
+            Run(new Behind(() =>
+            {
+                using (var report = new DALVEREX.DORROTRA.Report3.Report3Form(new Cam2d2.DORROTRALispEngine(), new List<string>()))
+                {
+                    var format = Get<TXTextControl.TextControl>(report, "textControl1").Sections.GetItem().Format;
+                    format.Landscape = true;
+                    typeof(DALVEREX.DORROTRA.Report3.Report3Form).GetMethod("PageSetupButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(report, new object[] { null, EventArgs.Empty });
+                    landscape = format.Landscape;
+                }
+            }), Dialog<DALVEREX.DORROTRA.Report3.PageSetupForm>(f => Click(f, "button1_Click")));
+            Assert.True(landscape);
+        }
     }
 }
 
