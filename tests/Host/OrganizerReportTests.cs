@@ -308,6 +308,52 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ReplaceChooserShowsNoPreviewForAPartWithoutOne()
+        {
+            // The chooser's preview of part 987001 (an ActiveCad file with a preview image), then part 987002,
+            // which has no preview file: the first part's preview stayed in the box.
+            bool before = CoreAPI.SystemVariables.OrganizerUseMySQL;
+            string folder = Directory.CreateDirectory(CoreAPI.PathShared + @"\Organizer\").FullName;
+            string acd = Path.Combine(folder, "987001.acd");
+            File.Delete(Path.Combine(folder, "987002.acd"));
+            File.Delete(Path.Combine(folder, "987002.dig"));
+            using (var png = new MemoryStream())
+            {
+                using (var bmp = new System.Drawing.Bitmap(8, 8))
+                    bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                // The preview's offset at byte 11, and there its byte count and the image.
+                byte[] image = png.ToArray();
+                File.WriteAllBytes(acd, new byte[11].Concat(BitConverter.GetBytes(15)).Concat(BitConverter.GetBytes(image.Length)).Concat(image).ToArray());
+            }
+            bool first = false;
+            System.Drawing.Image second = null;
+            try
+            {
+                CoreAPI.SystemVariables.OrganizerUseMySQL = false;
+                Run(new Behind(() => RegisterReplaceForm.RegisterReplacePart(new List<int> { 987001, 987002 }, new List<string> { "A", "B" })),
+                    Dialog<RegisterReplaceForm>(f =>
+                    {
+                        var list = Get<System.Windows.Forms.ListView>(f, "listView1");
+                        var box = Get<System.Windows.Forms.PictureBox>(f, "pictureBox1");
+                        list.Items[0].Selected = true;
+                        Click(f, "listView1_SelectedIndexChanged");
+                        first = box.Image != null;
+                        list.Items[0].Selected = false;
+                        list.Items[1].Selected = true;
+                        Click(f, "listView1_SelectedIndexChanged");
+                        second = box.Image;
+                    }, System.Windows.Forms.DialogResult.Cancel));
+            }
+            finally
+            {
+                CoreAPI.SystemVariables.OrganizerUseMySQL = before;
+                File.Delete(acd);
+            }
+            Assert.True(first);
+            Assert.Null(second);
+        }
+
+        [Fact]
         public void RegisterDialogOkStoresANewOrderWithItsProducedCount()
         {
             // The register command's dialog with a cut order selected (produce mode): part Q, 5 ordered and 2
