@@ -268,6 +268,53 @@ namespace Tests.Host
             }
         }
             [Fact]
+        public void CopyOfTheOrganizerFileToTheServerKeepsItsDrawingFields()
+        {
+            // The settings window's Copy of the organizer file to this machine's MariaDB: the server's
+            // DrawingFields was emptied and not filled from the file, so its rows were lost.
+            SystemVariables sv = CoreAPI.SystemVariables;
+            var before = new object[] { sv.OrganizerUseMySQL, sv.OrganizerServer, sv.OrganizerPort, sv.OrganizerDB, sv.OrganizerUser, sv.OrganizerPassword };
+            var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("closer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            closer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+            try
+            {
+                sv.OrganizerUseMySQL = false;
+                sv.OrganizerServer = "127.0.0.1";
+                sv.OrganizerPort = "3306";
+                sv.OrganizerDB = "organizer";
+                sv.OrganizerUser = sv.OrganizerPassword = "dorrotra";
+                NewDrawing();
+                DBSQLite3 file = DBSQLite3.Create(CoreAPI.PathShared + @"\organizer.mdb");
+                OrganizerForm.CreateOrganizerDatabase(file);
+                file.SQL("DELETE FROM DrawingFields");
+                file.Insert("DrawingFields", new Row { ["ID"] = 4711 });
+                var server = new DBSQLite3MYSQL(DBSQLite3.ConStrOrganizer);
+                OrganizerForm.CreateOrganizerDatabase(server);
+                server.AddFields("Drawings", file.DescribeTable("Drawings"));
+                Func<System.Windows.Forms.DialogResult, Func<bool>> answer = result => () =>
+                {
+                    System.Windows.Forms.Form box = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                    if (box == null) return false;
+                    box.DialogResult = result;
+                    return true;
+                };
+                Run(new Behind(() => MySQLSettingsForm.Apply("Organizer")), Later(Dialog<MySQLSettingsForm>(f => Click(f, "MYSQLCopyDB_Click"))),
+                    answer(System.Windows.Forms.DialogResult.Yes), answer(System.Windows.Forms.DialogResult.OK));
+                Assert.Equal("4711", string.Join(" ", server.Select("SELECT * FROM DrawingFields").Select(r => r.AsString("ID"))));
+            }
+            finally
+            {
+                closer.Change(300, 300);
+                sv.OrganizerUseMySQL = (bool)before[0];
+                sv.OrganizerServer = (string)before[1];
+                sv.OrganizerPort = (string)before[2];
+                sv.OrganizerDB = (string)before[3];
+                sv.OrganizerUser = (string)before[4];
+                sv.OrganizerPassword = (string)before[5];
+            }
+        }
+
+        [Fact]
         public void ReportOfAPartInAnInchDrawingNamesTheSquareInchesItsAreasAreIn()
         {
             // A 100 x 50 mm plate is 5000 / 645.16 = 7.75 in², as the report's areas are converted: their unit (the
