@@ -1809,15 +1809,22 @@ namespace DALVEREX.DORROTRA
             // The metafile is bound to this device context, which must stay acquired until drawing
             // finishes and is released after CreateImage.
             IntPtr hdc = g.GetHdc();
-            var metafile = new Metafile(
-              filename, hdc, EmfType.EmfOnly, ajm.ksi());
+            try
+            {
+              using (var metafile = new Metafile(
+                filename, hdc, EmfType.EmfOnly, ajm.ksi()))
+              {
+                Extents2d ext = new Extents2d();
+                foreach (var ent in ents)
+                  ext.Append(ent.Extents);
 
-            Extents2d ext = new Extents2d();
-            foreach (var ent in ents)
-              ext.Append(ent.Extents);
-
-            id.CreateImage(ents, pixw, pixh, ext, metafile, border, col, true);
-            g.ReleaseHdc();
+                id.CreateImage(ents, pixw, pixh, ext, metafile, border, col, true);
+              }
+            }
+            finally
+            {
+              g.ReleaseHdc();
+            }
           }
         }
       }
