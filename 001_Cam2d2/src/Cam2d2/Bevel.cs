@@ -37,9 +37,10 @@ namespace Cam2d2
             // major angle from the major axis. There are zero, one or two such directions.
             List<Vector3d> solve = FindVectorsWithAnglesTo(majoraxis, majorAngle, minoraxis, minorAngle);
 
-            // The array is sized for every candidate; rejected slots are filled afterwards from
-            // the accepted ones, so the method returns true only when some candidate passes.
-            abab = new double[solve.Count * 2];
+            // The array is sized for every candidate, and for two pairs at least; rejected slots
+            // are filled afterwards from the accepted ones, so the method returns true only when
+            // some candidate passes.
+            abab = new double[Math.Max(solve.Count, 2) * 2];
 
             // There are two solutions:
             foreach (Vector3d v in solve)
