@@ -481,6 +481,18 @@ namespace Tests.Host
             Assert.Equal("42", ins.GetBlkAttribute("NO", null));
         }
 
+        /// <summary>A block's attribute definition keeps the height it has in the file (it took the unit height).</summary>
+        [Fact]
+        public void DxfAttdefKeepsItsHeight()
+        {
+            string dxf = string.Join("\n", "0", "SECTION", "2", "BLOCKS", "0", "BLOCK", "8", "0", "2", "Tall", "70", "2", "10", "0", "20", "0",
+                "0", "ATTDEF", "8", "0", "10", "0", "20", "0", "40", "2.5", "1", "0", "3", "Number", "2", "NO", "70", "0", "0", "ENDBLK", "0", "ENDSEC") + "\n"
+                + Dxf("0", "INSERT", "8", "0", "2", "Tall", "10", "5", "20", "5");
+            Drawing drw = Open("attdefheight.dxf", dxf);
+            EntityAttDef def = (EntityAttDef)Assert.Single(drw.BlockByName("Tall").Data.Entities.OfType<EntityAttDef>());
+            Assert.Equal(2.5, def.Height, 6);
+        }
+
         /// <summary>
         /// A block's line drawn by block (62 0) inserted by layer on layer Red is drawn red: the
         /// insert handed its own colour code, by layer, to the line, which then drew white.
