@@ -551,6 +551,23 @@ namespace Tests.Host
             Assert.Equal(new Point2d(100, 50), text.Pos);
         }
 
+        /// <summary>
+        /// Data in the standard URL format (its name has no spaces) naming a file, as a single-byte
+        /// NUL-terminated path, inserts that file at the pick (the format was never read, and the
+        /// path was tested before its NUL was cut off).
+        /// </summary>
+        [Fact]
+        public void PasteInsertsTheFileNamedInTheUrlFormat()
+        {
+            Drawing drw = NewDrawing();
+            string file = System.IO.Path.Combine(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "urlpaste")).FullName, "url.plt");
+            System.IO.File.WriteAllText(file, "IN;SP1;PU0,0;PD4000,3000;PU;");
+            var data = new DataObject();
+            data.SetData("UniformResourceLocator", new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes(file + "\0")));
+            Run(new Behind(() => CommandPaste.Apply(data)), Pick(100, 50));
+            Assert.NotEmpty(drw.ModelSpace.Data.Entities);
+        }
+
         [Fact]
         public void CuttingLabCopiesSevenTestCutsPerEdgeOfThePickedPolyline()
         {
