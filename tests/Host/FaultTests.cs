@@ -129,6 +129,48 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>The palette is the light-background one before any background sets it (it was null: the field read the table before its initializer ran).</summary>
+        [Fact]
+        public void ThePaletteIsSetBeforeABackgroundIsChosen()
+        {
+            // A domain of its own, where the program's classes start afresh.
+            AppDomain domain = AppDomain.CreateDomain("palette", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(ReadPaletteEntry);
+                Assert.Equal(0, domain.GetData("entry7"));
+            }
+            finally { AppDomain.Unload(domain); }
+        }
+
+        static void ReadPaletteEntry() => AppDomain.CurrentDomain.SetData("entry7", ColorUtil.CurrentPalette[7]);
+
+        /// <summary>The app list reordered in the dialog, the dialog then closed by its close box (not Cancel), is the list as it was.</summary>
+        [Fact]
+        public void TheAppListIsKeptWhenItsDialogIsClosedByTheCloseBox()
+        {
+            var apps = CoreAPI.LoadedApps.ToList();
+            try
+            {
+                CoreAPI.LoadedApps.Clear();
+                CoreAPI.LoadedApps.Add(new LoadedApp("/tmp/fault-a.lsp", "A", "G", null, true, false, null, "1"));
+                CoreAPI.LoadedApps.Add(new LoadedApp("/tmp/fault-b.lsp", "B", "G", null, true, false, null, "2"));
+                Run(Registered("DALVEREX.DORROTRA.CommandAppLoad"), Dialog<CommandAppLoad>(f =>
+                {
+                    var grid = Get<System.Windows.Forms.DataGridView>(f, "dataGridView1");
+                    grid.ClearSelection();
+                    grid.Rows[1].Selected = true;
+                    Click(f, "button7_Click");
+                }, System.Windows.Forms.DialogResult.Cancel));
+                Assert.Equal("A, B", string.Join(", ", CoreAPI.LoadedApps.Select(l => l.Name)));
+            }
+            finally
+            {
+                CoreAPI.LoadedApps.Clear();
+                CoreAPI.LoadedApps.AddRange(apps);
+            }
+        }
+
         [Fact]
         public void ACircleOfTwoArcsContainsThePointsOnTheirChord()
         {
