@@ -149,6 +149,26 @@ namespace Tests.Host
             Assert.Equal(drw.FileName, Program.MainForm.toolbar.TabControl.ActiveDrawing.caption);
         }
 
+        /// <summary>
+        /// New with the default template in use elsewhere (Open refuses it) makes a drawing of the
+        /// defaults and leaves the drawing open before as it was (it was renamed as the new one).
+        /// </summary>
+        [Fact]
+        public void NewWithTheTemplateInUseLeavesTheOpenDrawingsName()
+        {
+            Drawing open = NewDrawing();
+            string name = open.FileName, tpl = Plt("inuse.plt"), before = CoreAPI.SystemVariables.DefaultTemplate;
+            CoreAPI.SystemVariables.DefaultTemplate = tpl;
+            try
+            {
+                using (new FileStream(tpl, FileMode.Open, FileAccess.Read, FileShare.None))
+                    NewDrawing();
+            }
+            finally { CoreAPI.SystemVariables.DefaultTemplate = before; }
+            Assert.Equal(name, open.FileName);
+            Assert.NotSame(open, CoreAPI.CurrentDrawing);
+        }
+
         /// <summary>With file locking on, an opened file is held: opened again it is refused, closed it is free.</summary>
         [Fact]
         public void OpenWithFileLockingHoldsTheFileUntilItsDrawingCloses()
