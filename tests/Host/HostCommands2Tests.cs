@@ -115,6 +115,30 @@ namespace Tests.Host
             Assert.True(File.Exists(Path.Combine(CoreAPI.PathData, "dorrotra", "settings", "dims", "d.txt")));
         }
 
+        /// <summary>The report's settings files (its settings folder) are copied into the data folder (the data folder's own were listed).</summary>
+        [Fact]
+        public void OpenOfAnIsfCopiesItsSettingsIntoTheDataFolder()
+        {
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "isf")).FullName, "s.isf"), copied = Path.Combine(CoreAPI.PathData, "isfsettings.dat");
+            File.Delete(file);
+            File.Delete(copied);
+            using (var zip = new Ionic.Zip.ZipFile(file))
+            {
+                zip.AddEntry("dorrotra/settings/isfsettings.dat", "settings");
+                zip.AddDirectoryByName("dorrotra/settings/dims");
+                zip.AddDirectoryByName("dorrotra/drawings");
+                zip.AddEntry("dorrotra/REPORT.TXT", "Version: 21.0.0.1234\n");
+                zip.Save();
+            }
+            Func<bool> report = Guppy(), error = () => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).Select(f => f.DialogResult = DialogResult.OK).Any();
+            try
+            {
+                Run(Program.MainForm.GetUserCommand("989d3e52-16fb-42ae-a987-28d18c4ee149"), FileName(file), () => report() || error());
+                Assert.Equal("settings", File.ReadAllText(copied));
+            }
+            finally { File.Delete(copied); }
+        }
+
         [Fact]
         public void ImportSideBySidePlacesTheFileRightOfTheDrawingWithTheSpacing()
         {
