@@ -574,10 +574,6 @@ namespace Tests.Host
         [Fact]
         public void ArrayAlongAPathStepsTheCopiesFromThePickedStart()
         {
-            Drawing drw = NewDrawing();
-            Add(drw, new EntityCircle(0, 0, 1), true);
-            Add(drw, new EntityLine(0, 50, 100, 50));
-            Run(Registered("DALVEREX.DORROTRA.CommandZoomExtents"));
             Func<double, Func<bool>> track = x => Later(() =>
             {
                 EventSink sink = Program.MainForm.ActiveEventSink;
@@ -585,16 +581,7 @@ namespace Tests.Host
                 MoveMouse(x, 50);
                 return true;
             });
-            Run(Cmd("CommandArray"), Dialog<ArrayForm>(f =>
-            {
-                f.tabControl1.SelectedTab = f.tabPage3;
-                f.PathQty.Value = 3;
-                f.PathDist.Value = 10;
-                f.PathX.Value = f.PathY.Value = 0;
-                f.PathRotate.Checked = false;
-                Click(f, "button1_Click");
-            }), P(60, 50), track(20), P(20, 50), track(30), P(30, 50));
-            var at = All<EntityCircle>(drw).Skip(1).Select(c => c.Circle.Center).ToList();
+            var at = ArrayAlongThePath(3, track(20), P(20, 50), track(30), P(30, 50));
             Assert.Equal(3, at.Count);
             Assert.All(at, c => Assert.Equal(50, c.y, 6));
             Assert.Equal(20, at[0].x, 1);
@@ -608,23 +595,29 @@ namespace Tests.Host
         [Fact]
         public void ArrayAlongAPathTakesAStartPickedWithoutTracking()
         {
+            var at = ArrayAlongThePath(2, P(20, 50), P(30, 50));
+            Assert.Equal(2, at.Count);
+            Assert.All(at, c => Assert.Equal(50, c.y, 6));
+            Assert.Equal(20, at[0].x, 1);
+        }
+
+        /// <summary>The array dialog's Path page: qty copies of the circle at (0, 0), 10 apart, along the line (0, 50)-(100, 50) picked at 60; the copies' centres.</summary>
+        static List<Point2d> ArrayAlongThePath(int qty, params Func<bool>[] picks)
+        {
             Drawing drw = NewDrawing();
             Add(drw, new EntityCircle(0, 0, 1), true);
             Add(drw, new EntityLine(0, 50, 100, 50));
             Run(Registered("DALVEREX.DORROTRA.CommandZoomExtents"));
-            Run(Cmd("CommandArray"), Dialog<ArrayForm>(f =>
+            Run(Cmd("CommandArray"), new[] { Dialog<ArrayForm>(f =>
             {
                 f.tabControl1.SelectedTab = f.tabPage3;
-                f.PathQty.Value = 2;
+                f.PathQty.Value = qty;
                 f.PathDist.Value = 10;
                 f.PathX.Value = f.PathY.Value = 0;
                 f.PathRotate.Checked = false;
                 Click(f, "button1_Click");
-            }), P(60, 50), P(20, 50), P(30, 50));
-            var at = All<EntityCircle>(drw).Skip(1).Select(c => c.Circle.Center).ToList();
-            Assert.Equal(2, at.Count);
-            Assert.All(at, c => Assert.Equal(50, c.y, 6));
-            Assert.Equal(20, at[0].x, 1);
+            }), P(60, 50) }.Concat(picks).ToArray());
+            return All<EntityCircle>(drw).Skip(1).Select(c => c.Circle.Center).ToList();
         }
 
         [Fact]

@@ -220,58 +220,36 @@ namespace Tests.Host
             [Fact]
         public void CopyOfTheOrganizerFileToTheServerKeepsEachDrawingsId()
         {
-            // The settings window's Copy of the organizer file to this machine's MariaDB, whose Drawings has
-            // the file's columns: each drawing was inserted a second time (after adding the columns) over
-            // its own id, and every one was reported as copied under another id.
-            SystemVariables sv = CoreAPI.SystemVariables;
-            var before = new object[] { sv.OrganizerUseMySQL, sv.OrganizerServer, sv.OrganizerPort, sv.OrganizerDB, sv.OrganizerUser, sv.OrganizerPassword };
-            var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("closer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-            closer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
-            try
+            // Each drawing was inserted a second time (after adding the columns) over its own id, and every one
+            // was reported as copied under another id.
+            int hook = 0, plate = 0;
+            DBSQLite3MYSQL server = CopyToServer(file =>
             {
-                sv.OrganizerUseMySQL = false;
-                sv.OrganizerServer = "127.0.0.1";
-                sv.OrganizerPort = "3306";
-                sv.OrganizerDB = "organizer";
-                sv.OrganizerUser = sv.OrganizerPassword = "dorrotra";
-                NewDrawing();
-                DBSQLite3 file = DBSQLite3.Create(CoreAPI.PathShared + @"\organizer.mdb");
-                OrganizerForm.CreateOrganizerDatabase(file);
                 file.SQL("DELETE FROM Drawings");
-                int hook = file.Insert("Drawings", new Row { ["PartName"] = "Hook" }), plate = file.Insert("Drawings", new Row { ["PartName"] = "Plate" });
-                var server = new DBSQLite3MYSQL(DBSQLite3.ConStrOrganizer);
-                OrganizerForm.CreateOrganizerDatabase(server);
-                server.AddFields("Drawings", file.DescribeTable("Drawings"));
-                string said = null;
-                Func<System.Windows.Forms.DialogResult, Func<bool>> answer = result => () =>
-                {
-                    System.Windows.Forms.Form box = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
-                    if (box == null) return false;
-                    said = Get<string>(box, "msgbox_text");
-                    box.DialogResult = result;
-                    return true;
-                };
-                Run(new Behind(() => MySQLSettingsForm.Apply("Organizer")), Later(Dialog<MySQLSettingsForm>(f => Click(f, "MYSQLCopyDB_Click"))),
-                    answer(System.Windows.Forms.DialogResult.Yes), answer(System.Windows.Forms.DialogResult.OK));
-                Assert.Equal("Database copied.", said);
-                Assert.Equal("Hook Plate", string.Join(" ", server.Select("SELECT * FROM Drawings WHERE ID IN (" + hook + ", " + plate + ") ORDER BY ID").Select(r => r.AsString("PartName"))));
-            }
-            finally
-            {
-                closer.Change(300, 300);
-                sv.OrganizerUseMySQL = (bool)before[0];
-                sv.OrganizerServer = (string)before[1];
-                sv.OrganizerPort = (string)before[2];
-                sv.OrganizerDB = (string)before[3];
-                sv.OrganizerUser = (string)before[4];
-                sv.OrganizerPassword = (string)before[5];
-            }
+                hook = file.Insert("Drawings", new Row { ["PartName"] = "Hook" });
+                plate = file.Insert("Drawings", new Row { ["PartName"] = "Plate" });
+            }, out string said);
+            Assert.Equal("Database copied.", said);
+            Assert.Equal("Hook Plate", string.Join(" ", server.Select("SELECT * FROM Drawings WHERE ID IN (" + hook + ", " + plate + ") ORDER BY ID").Select(r => r.AsString("PartName"))));
         }
             [Fact]
         public void CopyOfTheOrganizerFileToTheServerKeepsItsDrawingFields()
         {
-            // The settings window's Copy of the organizer file to this machine's MariaDB: the server's
-            // DrawingFields was emptied and not filled from the file, so its rows were lost.
+            // The server's DrawingFields was emptied and not filled from the file, so its rows were lost.
+            DBSQLite3MYSQL server = CopyToServer(file =>
+            {
+                file.SQL("DELETE FROM DrawingFields");
+                file.Insert("DrawingFields", new Row { ["ID"] = 4711 });
+            }, out _);
+            Assert.Equal("4711", string.Join(" ", server.Select("SELECT * FROM DrawingFields").Select(r => r.AsString("ID"))));
+        }
+
+        /// <summary>
+        /// The settings window's Copy of the organizer file, filled by fill, to this machine's MariaDB, whose
+        /// Drawings has the file's columns: the server, and what the copy said.
+        /// </summary>
+        static DBSQLite3MYSQL CopyToServer(Action<DBSQLite3> fill, out string said)
+        {
             SystemVariables sv = CoreAPI.SystemVariables;
             var before = new object[] { sv.OrganizerUseMySQL, sv.OrganizerServer, sv.OrganizerPort, sv.OrganizerDB, sv.OrganizerUser, sv.OrganizerPassword };
             var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("closer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
@@ -286,21 +264,23 @@ namespace Tests.Host
                 NewDrawing();
                 DBSQLite3 file = DBSQLite3.Create(CoreAPI.PathShared + @"\organizer.mdb");
                 OrganizerForm.CreateOrganizerDatabase(file);
-                file.SQL("DELETE FROM DrawingFields");
-                file.Insert("DrawingFields", new Row { ["ID"] = 4711 });
+                fill(file);
                 var server = new DBSQLite3MYSQL(DBSQLite3.ConStrOrganizer);
                 OrganizerForm.CreateOrganizerDatabase(server);
                 server.AddFields("Drawings", file.DescribeTable("Drawings"));
+                string told = null;
                 Func<System.Windows.Forms.DialogResult, Func<bool>> answer = result => () =>
                 {
                     System.Windows.Forms.Form box = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
                     if (box == null) return false;
+                    told = Get<string>(box, "msgbox_text");
                     box.DialogResult = result;
                     return true;
                 };
                 Run(new Behind(() => MySQLSettingsForm.Apply("Organizer")), Later(Dialog<MySQLSettingsForm>(f => Click(f, "MYSQLCopyDB_Click"))),
                     answer(System.Windows.Forms.DialogResult.Yes), answer(System.Windows.Forms.DialogResult.OK));
-                Assert.Equal("4711", string.Join(" ", server.Select("SELECT * FROM DrawingFields").Select(r => r.AsString("ID"))));
+                said = told;
+                return server;
             }
             finally
             {
