@@ -299,9 +299,9 @@ namespace DALVEREX.DORROTRA
             Cam2d2.BevelToolSolver2.CalcVectorRotation(init, axis, target, out ret);
             if (ret == null || ret.Length < 2)
                 throw new Exception(Strings.CommandCuttingLAB_CalcIHEADRotation_Unable_to_solve_rotation_for_cutting_head_);
-            // When the first solution's major rotation is larger than about ±1.57 rad and a second
-            // solution pair exists, that pair is used instead. This keeps the major axis near its middle position.
-            if (Math.Abs(ret[0]) > 1.57 && ret.Length >= 4)
+            // When the first solution's major rotation is larger than about ±1.57 rad, the second
+            // solution pair is used instead. This keeps the major axis near its middle position.
+            if (Math.Abs(ret[0]) > 1.57)
             {
                 majrot = ret[2];
                 minrot = ret[3];
