@@ -2257,9 +2257,6 @@ namespace DALVEREX.DORROTRA
 
                 if (str != "" && AutoUpdateForm.IsNewer(CoreAPI.VersionString, str))
                 {
-                    // The check date is saved again when a newer version is offered.
-                    using (var cfg = new UserConfig("App"))
-                        cfg["LastUpdateCheckDate"] = DateTime.Now.Date.ToString(CultureInfo.InvariantCulture);
                     AutoUpdateForm.Apply();
                 }
             }
