@@ -1,6 +1,6 @@
 namespace AutoRes
 {
-	// Holder of hidden strings, of the same kind as ad.ajm and Lex (MachineForm2.2.cs names it as
+	// Holder of hidden strings, of the same kind as ad.ajm and Lex (MachineForm2.LoadMac.cs names it as
 	// `ad`); its strings are not in the sources, so each one that the callers name is empty.
 	internal static class CamStrings1
 	{
