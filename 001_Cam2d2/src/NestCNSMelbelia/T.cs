@@ -1,7 +1,7 @@
 namespace NestCNSMelbelia
 {
     /// <summary>
-    /// The module's texts by key; like Lex, each is empty (see PLAN.md, hidden strings).
+    /// The module's texts by key; like Lex, each is empty, as the texts' names are hidden strings.
     /// </summary>
     internal static class T
     {

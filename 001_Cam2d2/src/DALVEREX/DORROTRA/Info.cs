@@ -2,7 +2,7 @@ namespace DALVEREX.DORROTRA
 {
     /// <summary>
     /// The point input's hidden strings (its option ids, prompts and the polar flag characters), a
-    /// holder of the same kind as Lex: each accessor gives an empty string (PLAN.md).
+    /// holder of the same kind as Lex: each accessor gives an empty string, as the texts are hidden.
     /// </summary>
     internal static class Info
     {

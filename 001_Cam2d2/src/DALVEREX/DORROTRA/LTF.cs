@@ -6867,7 +6867,7 @@ namespace DALVEREX.DORROTRA
             return Translator.GetString(str);
         }
 
-        // Texts the callers ask for that have no key here: each is empty (see PLAN.md, hidden strings).
+        // Texts the callers ask for that have no key here: each is empty, as the texts' names are hidden strings.
         public static string AddPartButton { get { return ""; } }
         public static string AddSheetsButton { get { return ""; } }
         public static string AddTo { get { return ""; } }

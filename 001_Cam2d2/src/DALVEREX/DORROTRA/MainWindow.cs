@@ -2,7 +2,7 @@ namespace DALVEREX.DORROTRA
 {
     /// <summary>
     /// The stone (slab matching) command's hidden strings, a holder like ad.ajm: each accessor
-    /// gives an empty string (PLAN.md).
+    /// gives an empty string, as the texts are hidden.
     /// </summary>
     public static class MainWindow
     {

@@ -1,7 +1,7 @@
 namespace DALVEREX.Nest
 {
     /// <summary>
-    /// The nest texts by key; like Lex, each is empty (see PLAN.md, hidden strings).
+    /// The nest texts by key; like Lex, each is empty, as the texts' names are hidden strings.
     /// </summary>
     internal static class RG
     {

@@ -1,7 +1,7 @@
 namespace DALVEREX.Nest
 {
     /// <summary>
-    /// The 1D nest's texts by key; like Lex, each is empty (see PLAN.md, hidden strings).
+    /// The 1D nest's texts by key; like Lex, each is empty, as the texts' names are hidden strings.
     /// </summary>
     internal static class Resources
     {
