@@ -25,13 +25,13 @@ namespace SELRATEC
       // The calling assembly is captured here, inside this method, so the registration records the
       // add-in that called it rather than this library.
       var sourceassembly = Assembly.GetCallingAssembly();
-      Dictionary<string, double> p2 = new Dictionary<string, double>();
-      Dictionary<string, string> p3 = new Dictionary<string, string>();
+      Dictionary<string, double> defaults = new Dictionary<string, double>();
+      Dictionary<string, string> types = new Dictionary<string, string>();
       // A repeated parameter name overwrites the earlier entry, so the last definition wins in
       // both dictionaries.
       foreach (var p in parameters)
       {
-        p2[p.Name] = p.Default;
+        defaults[p.Name] = p.Default;
         string type = "R";
         if (p.Distance)
           type = "D";
@@ -39,26 +39,26 @@ namespace SELRATEC
           type = "A";
         else if (p.IsInt)
           type = "I";
-        p3[p.Name] = type;
+        types[p.Name] = type;
       }
-      CoreAPI.RegisterParametricPart(group, name, img, callback, p2, p3, sourceassembly);
+      CoreAPI.RegisterParametricPart(group, name, img, callback, defaults, types, sourceassembly);
     }
     /// <summary>Creates a line entity.</summary>
-    public static object Line(double x1, double y1, double x2, double y2, int color = 258)
+    public static object Line(double x1, double y1, double x2, double y2, int color = CadColor.CurrentColor)
     {
       var p = new EntityLine(x1, y1, x2, y2);
       p.Color = color;
       return p;
     }
     /// <summary>Creates a circle entity.</summary>
-    public static object Circle(double cx, double cy, double radius, int color = 258)
+    public static object Circle(double cx, double cy, double radius, int color = CadColor.CurrentColor)
     {
       var p = new EntityCircle(cx, cy, radius);
       p.Color = color;
       return p;
     }
     /// <summary>Creates a rectangle entity.</summary>
-    public static object Rectangle(double x1, double y1, double x2, double y2, int color = 258)
+    public static object Rectangle(double x1, double y1, double x2, double y2, int color = CadColor.CurrentColor)
     {
       // The corners are fed into an extents box, so their order does not matter; (10,5) and (0,0)
       // give the same rectangle as (0,0) and (10,5).
@@ -70,21 +70,21 @@ namespace SELRATEC
       return p;
     }
     /// <summary>Creates a polyline.</summary>
-    public static object Polyline(DALVEREX.Genamo.Poly2d pl, int color = 258)
+    public static object Polyline(DALVEREX.Genamo.Poly2d pl, int color = CadColor.CurrentColor)
     {
       var p = new EntityPoly(pl);
       p.Color = color;
       return p;
     }
     /// <summary>Creates an ellipse entity.</summary>
-    public static object Ellipse(double x, double y, double r1, double r2, double angle = 0, double startang = 0, double endang = Math.PI*2, int color = 258)
+    public static object Ellipse(double x, double y, double r1, double r2, double angle = 0, double startang = 0, double endang = Math.PI*2, int color = CadColor.CurrentColor)
     {
       var p = new EntityEllipse(new Ellipse2d(new Point2d(x,y),r1,r2,angle,startang,endang));
       p.Color = color;
       return p;
     }
     /// <summary>Creates a point entity.</summary>
-    public static object Point(double x, double y, int color = 258)
+    public static object Point(double x, double y, int color = CadColor.CurrentColor)
     {
       var p = new EntityPoint(x, y);
       p.Color = color;

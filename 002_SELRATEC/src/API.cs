@@ -185,7 +185,7 @@ namespace SELRATEC
 		/// <param name="x2">X End coord</param>
 		/// <param name="y2">Y End coord</param>
 		/// <param name="color">Entity color</param>
-		public static object DrawLine(double x1, double y1, double x2, double y2, int color = 258)
+		public static object DrawLine(double x1, double y1, double x2, double y2, int color = CadColor.CurrentColor)
 		{
 			return CadAPI.AddLine(new Line2d(x1, y1, x2, y2), color);
 		}
@@ -197,7 +197,7 @@ namespace SELRATEC
 		/// <param name="center_y">Y Center coord</param>
 		/// <param name="radius">Radius</param>
 		/// <param name="color">Entity color</param>
-		public static object DrawCircle(double center_x, double center_y, double radius, int color = 258)
+		public static object DrawCircle(double center_x, double center_y, double radius, int color = CadColor.CurrentColor)
 		{
 			return CadAPI.AddCircle(new Circle2d(center_x, center_y, radius), color);
 		}
@@ -205,7 +205,7 @@ namespace SELRATEC
 		/// <summary>
 		/// Draw an arc
 		/// </summary>
-		public static object DrawArc(Arc2d arc, int color = 258)
+		public static object DrawArc(Arc2d arc, int color = CadColor.CurrentColor)
 		{
 			return CadAPI.AddArc(arc, color);
 		}
@@ -213,7 +213,7 @@ namespace SELRATEC
 		/// <summary>
 		/// Draw a polygon
 		/// </summary>
-		public static object DrawPoly(Poly2d poly, int color = 258)
+		public static object DrawPoly(Poly2d poly, int color = CadColor.CurrentColor)
 		{
 			return CadAPI.AddPoly(poly, color);
 		}
@@ -221,7 +221,7 @@ namespace SELRATEC
 		/// <summary>
 		/// Draw a region
 		/// </summary>
-		public static List<object> DrawRegion(Region2d r, int color = 258)
+		public static List<object> DrawRegion(Region2d r, int color = CadColor.CurrentColor)
 		{
 			List<object> list = new List<object>();
 			foreach (LinkListNode<Entity> e in CadAPI.AddRegion(r, color))
@@ -232,7 +232,7 @@ namespace SELRATEC
 		/// <summary>
 		/// Draw a solid region
 		/// </summary>
-		public static object DrawSolidRegion(Region2d r, int color = 258)
+		public static object DrawSolidRegion(Region2d r, int color = CadColor.CurrentColor)
 		{
 			return CadAPI.AddSolidRegion(r, color);
 		}
@@ -240,7 +240,7 @@ namespace SELRATEC
 		/// <summary>
 		/// Draw a rectangle (stored as construction geometry)
 		/// </summary>
-		public static object DrawRectangle(double x1, double y1, double x2, double y2, int color = 258)
+		public static object DrawRectangle(double x1, double y1, double x2, double y2, int color = CadColor.CurrentColor)
 		{
 			Extents2d ext = new Extents2d();
 			ext.Append(new Point2d(x1, y1));
@@ -251,7 +251,7 @@ namespace SELRATEC
 		/// <summary>
 		/// Draw standard text
 		/// </summary>
-		public static object DrawText(string text, double x, double y, double height, int color = 258)
+		public static object DrawText(string text, double x, double y, double height, int color = CadColor.CurrentColor)
 		{
 			return CadAPI.AddText(text, new Point2d(x, y), height, color);
 		}
@@ -259,7 +259,7 @@ namespace SELRATEC
 		/// <summary>
 		/// Draw True Type font text
 		/// </summary>
-		public static object DrawText(string fontname, string text, double x, double y, double height, double angle = 0, int color = 258)
+		public static object DrawText(string fontname, string text, double x, double y, double height, double angle = 0, int color = CadColor.CurrentColor)
 		{
 			EntityText et = new EntityText(fontname, text, new Point2d(x, y), angle * Math.PI / 180.0, height);
 			et.Color = color;
@@ -269,7 +269,7 @@ namespace SELRATEC
 		/// <summary>
 		/// Draw an ellipse
 		/// </summary>
-		public static object DrawEllipse(double x, double y, double r1, double r2, double angle = 0.0, double startang = 0.0, double endang = Math.PI * 2, int color = 258)
+		public static object DrawEllipse(double x, double y, double r1, double r2, double angle = 0.0, double startang = 0.0, double endang = Math.PI * 2, int color = CadColor.CurrentColor)
 		{
 			EntityEllipse ee = new EntityEllipse(new Ellipse2d(new Point2d(x, y), r1, r2, angle, startang, endang));
 			ee.Color = color;
@@ -279,7 +279,7 @@ namespace SELRATEC
 		/// <summary>
 		/// Draw a point.
 		/// </summary>
-		public static object DrawPoint(double x, double y, int color = 258)
+		public static object DrawPoint(double x, double y, int color = CadColor.CurrentColor)
 		{
 			EntityPoint pt = new EntityPoint(x, y);
 			pt.Color = color;
@@ -1129,11 +1129,11 @@ namespace SELRATEC
 			double asp = ext.Width / ext.Height;
 
 			int width = imgsize;
-			int height = (int)((double)width / asp);
+			int height = (int)(width / asp);
 			if (height > width)
 			{
 				height = imgsize;
-				width = (int)((double)height * asp);
+				width = (int)(height * asp);
 			}
 			// Clamp to at least one pixel. A very thin shape, or a zero or NaN aspect ratio, can
 			// otherwise give a 0 width or height.
@@ -1192,11 +1192,11 @@ namespace SELRATEC
 
 			int border = 1;
 			int width = imgsize;
-			int height = (int)((double)width / asp);
+			int height = (int)(width / asp);
 			if (height > width)
 			{
 				height = imgsize;
-				width = (int)((double)height * asp);
+				width = (int)(height * asp);
 			}
 			width = Math.Max(1, width);
 			height = Math.Max(1, height);
@@ -1414,13 +1414,7 @@ namespace SELRATEC
 			EntityPart p = e.Data as EntityPart;
 			if (p == null) return false;
 			PartDef def = p.Part.Part;
-			int quantity = def.Quantity;
-			int filler = def.Filler;
-			int rot = (int)def.Rot;
-			bool flip = def.Mirror;
-			int prio = (int)def.Priority;
-			bool useholes = def.UseHoles;
-			if (opt.AddPart(e, quantity, filler, (RotSteps)rot, flip, (PriorityEnum)prio, useholes))
+			if (opt.AddPart(e, def.Quantity, def.Filler, def.Rot, def.Mirror, def.Priority, def.UseHoles))
 			{
 				return true;
 			}
