@@ -50,7 +50,6 @@ namespace CaldeRo
                     {
                         var ip = System.Net.IPAddress.Parse(id);
                         target = new IPEndPoint(ip, 1645);
-                        string ipstr = ip.ToString();
 
                     }
                     else
@@ -69,10 +68,7 @@ namespace CaldeRo
 
                 scalefactorx = 1;
                 scalefactory = 1;
-                CameraPicture p = GetCalibratedImageAndDispose(caliber, bmp, ref inspos, sheetThickness, do_calibrate, ref scalefactorx, ref scalefactory);
-                if (p == null) return null;
-
-                return p;
+                return GetCalibratedImageAndDispose(caliber, bmp, ref inspos, sheetThickness, do_calibrate, ref scalefactorx, ref scalefactory);
             }
             finally { Cursor.Current = Cursors.Default; }
             
@@ -82,14 +78,14 @@ namespace CaldeRo
         {
             if (string.IsNullOrWhiteSpace(strIP)) return false;
             if (!char.IsNumber(strIP[0])) return false;
-            string[] t = strIP.Split('.');
-            if (t.Length != 4) return false;
+            string[] octets = strIP.Split('.');
+            if (octets.Length != 4) return false;
             short MaxValueFor8Bits = 255;
-            foreach (string ss in t)
+            foreach (string octet in octets)
             {
-                if (ss.Length > 3) return false;
+                if (octet.Length > 3) return false;
                 int val;
-                if (!int.TryParse(ss, out val)) return false;
+                if (!int.TryParse(octet, out val)) return false;
                 if (val > MaxValueFor8Bits) return false;
             }
             return true;
@@ -110,8 +106,7 @@ namespace CaldeRo
                     else
                         find_msg = Encoding.ASCII.GetBytes("FIND-CAM-" + uuid);
                     udpc.Send(find_msg, find_msg.Length, ep);
-                    byte[] data = udpc.Receive(ref ep);
-                    var reply = Encoding.ASCII.GetString(data);
+                    udpc.Receive(ref ep);
                     udpc.Close();
                     return ep;
                 }
@@ -300,9 +295,9 @@ namespace CaldeRo
             int bg = (0xFF00 & b)>>8;
             int bb = (0xFF & b);
 
-            int cr = (int)((double)ar + t * (br-ar));
-            int cg = (int)((double)ag + t * (bg-ag));
-            int cb = (int)((double)ab + t * (bb-ab));
+            int cr = (int)(ar + t * (br-ar));
+            int cg = (int)(ag + t * (bg-ag));
+            int cb = (int)(ab + t * (bb-ab));
 
             return (cr<<16) | (cg<<8) | cb;
         }
