@@ -1242,16 +1242,16 @@ namespace DORROTRA.ILISP
         /// </summary>
         internal static double? GetNumberOrNil(LispEngine L, ref Cons args)
         {
-            object minO = (double)0.0;
-            L.GetArg(ref args, ref minO, true);
-            if (minO == null) return null;
-            if (minO is double)
-                return (double)minO;
-            else if (minO is int)
-                return (double)(int)minO;
+            object bound = 0.0;
+            L.GetArg(ref args, ref bound, true);
+            if (bound == null) return null;
+            if (bound is double)
+                return (double)bound;
+            else if (bound is int)
+                return (double)(int)bound;
             else
-                Errors.BadArgumentType(L, "NUMBER or NIL", minO);
-            return (double?)null;
+                Errors.BadArgumentType(L, "NUMBER or NIL", bound);
+            return null;
         }
         // nil=negative inf, nil=positive inf
         internal static object DefunDistof(LispEngine L, Cons args)

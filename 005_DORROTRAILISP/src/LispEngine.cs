@@ -72,8 +72,7 @@ namespace DORROTRA.ILISP
         {
             LocalVarsSymbol = CreateSymbol("/");
             Scanner sc = new Scanner();
-            string s = (string)Res.Builtins;
-            LispBuiltins = sc.Scan(this, s, "BUILTINS");
+            LispBuiltins = sc.Scan(this, Res.Builtins, "BUILTINS");
 
             Builtins.Register(this);
 
