@@ -275,7 +275,7 @@ namespace Turtle
 					{
 						Picture p = this.MakeCompatiblePicture(value);
 						glpattern = p as PictureOpenTK;
-						owns_glpattern = (object)glpattern == (object)value ? false : true;
+						owns_glpattern = (glpattern != value);
 					}
 				}
 
@@ -1903,7 +1903,7 @@ namespace Turtle
 				return; // error, no context
 			}
 
-			bool created_tmp = (p == realpic) ? false : true;
+			bool created_tmp = (p != realpic);
 
 			ResetTextureTransform();
 			glp.UpdateFilterMode(false);

@@ -179,18 +179,18 @@ namespace Turtle
 				for (int k = 0; k < sp.Width; ++k) {
 					byte r, g, b;
 					GFXUtil.DecodeRGB (sp.GetPixel (k, j), out r, out g, out b);
-					string str = Convert.ToString (r, 16);
-					while (str.Length < 2)
-						str = "0" + str;
-					string str2 = Convert.ToString (g, 16);
-					while (str2.Length < 2)
-						str2 = "0" + str2;
-					string str3 = Convert.ToString (b, 16);
-					while (str3.Length < 2)
-						str3 = "0" + str3;
-					sbdata.Append (str);
-					sbdata.Append (str2);
-					sbdata.Append (str3);
+					string redhex = Convert.ToString (r, 16);
+					while (redhex.Length < 2)
+						redhex = "0" + redhex;
+					string greenhex = Convert.ToString (g, 16);
+					while (greenhex.Length < 2)
+						greenhex = "0" + greenhex;
+					string bluehex = Convert.ToString (b, 16);
+					while (bluehex.Length < 2)
+						bluehex = "0" + bluehex;
+					sbdata.Append (redhex);
+					sbdata.Append (greenhex);
+					sbdata.Append (bluehex);
 					cnt += 6;
 					// Line breaks ignore row boundaries. With six characters per pixel, a break
 					// falls after every 14 pixels (84 characters). The decoder skips the newlines,
@@ -203,9 +203,8 @@ namespace Turtle
 				j--;
 			}
 			sbdata.Append ('\n');
-			string str4 = sbdata.ToString ();
 			data.Clear ();
-			foreach (char c in str4)
+			foreach (char c in sbdata.ToString ())
 				data.Add ((byte)c);
 		}
 
