@@ -7,7 +7,7 @@ namespace DALVEREX.Genamo
 	{
 		private LinkListNode<T> first;
 		private LinkListNode<T> last;
-		private int num;
+		private int count;
 
 		public bool Modified { get; set; }
 
@@ -20,7 +20,7 @@ namespace DALVEREX.Genamo
 		{
 			first = null;
 			last = null;
-			num = 0;
+			count = 0;
 			Modified = true;
 		}
 
@@ -57,7 +57,7 @@ namespace DALVEREX.Genamo
 				newnode.Prev = last;
 				last = newnode;
 			}
-			++num;
+			++count;
 			Modified = true;
 			return newnode;
 		}
@@ -76,7 +76,7 @@ namespace DALVEREX.Genamo
 				newnode.Next = first;
 				first = newnode;
 			}
-			++num;
+			++count;
 			Modified = true;
 			return newnode;
 		}
@@ -97,7 +97,7 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public LinkListNode<T> Erase (LinkListNode<T> nod)
 		{
-			if (nod == null || num == 0)
+			if (nod == null || count == 0)
 				throw (new InvalidOperationException ());
 			LinkListNode<T> next = nod.Next;
 			if (nod.Prev != null)
@@ -108,7 +108,7 @@ namespace DALVEREX.Genamo
 				first = nod.Next;
 			if (nod == last)
 				last = nod.Prev;
-			--num;
+			--count;
 			Modified = true;
 			return next;
 		}
@@ -140,7 +140,7 @@ namespace DALVEREX.Genamo
 
 			if (where == first)
 				first = nod;
-			++num;
+			++count;
 			Modified = true;
 			return nod;
 		}
@@ -266,7 +266,7 @@ namespace DALVEREX.Genamo
 		public int Count
 		{
 			get {
-				return num;
+				return count;
 			}
 		}
 
@@ -276,7 +276,7 @@ namespace DALVEREX.Genamo
 		/// </summary>
 		public void CutNode (LinkListNode<T> nod)
 		{
-			if (nod == null || num == 0)
+			if (nod == null || count == 0)
 				throw (new InvalidOperationException ());
 
 			if (nod.Prev != null)
@@ -287,7 +287,7 @@ namespace DALVEREX.Genamo
 				first = nod.Next;
 			if (nod == last)
 				last = nod.Prev;
-			--num;
+			--count;
 			Modified = true;
 		}
 
@@ -318,7 +318,7 @@ namespace DALVEREX.Genamo
 				last = nod;
 
 			Modified = true;
-			++num;
+			++count;
 		}
 
 		#region IEnumerable Members
