@@ -1424,7 +1424,7 @@ namespace SELRATEC
 		/// <summary>
 		/// Add an entity to the autonest
 		/// </summary>
-		public static bool NestAddEntity(object nest, object entity, int quantity, int filler = 0, int rot = 0, bool flip = false, int prio = 6, bool useholes = true)
+		public static bool NestAddEntity(object nest, object entity, int quantity, int filler = 0, int rot = 0, bool flip = false, int prio = (int)PriorityEnum.None, bool useholes = true)
 		{
 			LISPMelbelia opt = nest as LISPMelbelia;
 			if (opt == null) return false;
