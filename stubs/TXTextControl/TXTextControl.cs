@@ -195,7 +195,7 @@ namespace TXTextControl.DocumentServer.DataSources
     }
 }
 
-// Stand-in for TX Text Control: namespaces the program imports (MainForm.2.cs,
+// Stand-in for TX Text Control: namespaces the program imports (Program.cs,
 // NestCNSMelbelia.cs, Report3Form.cs) but calls nothing from; each holds one empty type so that
 // the imports resolve.
 namespace TXTextControl.Document { public class DocumentNamespace { } }
