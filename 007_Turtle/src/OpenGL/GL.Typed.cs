@@ -1,6 +1,6 @@
 namespace Turtle.OpenGL
 {
-    /// <summary>The opengl32 calls taking the typed names of GLEnums.cs.</summary>
+    /// <summary>The opengl32 calls taking the typed names of the enums beside this file.</summary>
     public static partial class GL
     {
         public static void Begin(BeginMode mode) { Begin((int)mode); }
