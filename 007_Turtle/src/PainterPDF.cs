@@ -1,378 +1,283 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Text;
 
 namespace Turtle
 {
-	class PDFObjectPages : PDFObject
-	{
-		private List<PDFObjectPage> pages = new List<PDFObjectPage> ();
+    /// <summary>
+    /// Painter that writes one PDF page. A pixel is one PDF point (1/72 inch), origin at the
+    /// paper's lower left, so painter coordinates go into the content stream unchanged. The file
+    /// is written on Dispose.
+    /// </summary>
+    public class PainterPDF : Painter
+    {
+        internal readonly List<PDFObject> AllObjects = new List<PDFObject>();
+        public readonly double PaperWidthMM, PaperHeightMM;
+        private readonly string filename;
+        private readonly PDFObjectCatalog catalog;
+        private readonly PDFObjectPage page;
+        private bool clipping = false;
+        private bool disposed = false;
 
-		public PDFObjectPages(PainterPDF writer) : base(writer)
-		{
-		}
+        public PainterPDF(string filename, PaperSize paper, bool landscape)
+        {
+            this.filename = filename;
+            double w, h;
+            PaperSizeMM(paper, out w, out h);
+            PaperWidthMM = landscape ? h : w;
+            PaperHeightMM = landscape ? w : h;
+            PDFObjectPages pages = new PDFObjectPages(this);
+            catalog = new PDFObjectCatalog(this, pages);
+            page = pages.AddPage();
+        }
 
-		public PDFObjectPage AddPage ()
-		{
-			PDFObjectPage page = new PDFObjectPage (writer, this);
-			pages.Add (page);
-			return page;
-		}
+        /// <summary>Portrait width and height of the paper in millimetres.</summary>
+        public static void PaperSizeMM(PaperSize paper, out double w, out double h)
+        {
+            switch (paper)
+            {
+                case PaperSize.A0: w = 841; h = 1189; break;
+                case PaperSize.A1: w = 594; h = 841; break;
+                case PaperSize.A2: w = 420; h = 594; break;
+                case PaperSize.A3: w = 297; h = 420; break;
+                case PaperSize.A5: w = 148; h = 210; break;
+                case PaperSize.Letter: w = 216; h = 279; break;
+                case PaperSize.Legal: w = 216; h = 356; break;
+                default: w = 210; h = 297; break;
+            }
+        }
 
+        /// <summary>A number as PDF writes it: invariant culture, at most four decimals.</summary>
+        public static string RTOS(double d)
+        {
+            return d.ToString("0.####", CultureInfo.InvariantCulture);
+        }
 
-		public override List<byte> FinalOutput ()
-		{
-			List<byte> output = new List<byte> ();
+        private void Emit(string s)
+        {
+            PDFObject.AppendLine(page.Contents.data, s);
+        }
 
-			AppendLine (output, StrUtil.Format (ID) + " 0 obj");
-			AppendLine (output, "<<");
-			AppendLine (output, "/Type /Pages");
-			var kids = new List<string> ();
-			foreach (PDFObjectPage page in pages)
-				kids.Add (page.RefString);
-			AppendLine (output, "/Kids [" + string.Join (" ", kids.ToArray ()) + "]");
-			// /Count always equals the number of entries in /Kids.
-			AppendLine (output, "/Count " + StrUtil.Format (pages.Count));
-			AppendLine (output, ">>");
-			AppendLine (output, "endobj");
+        private string ColorString(int rgb)
+        {
+            return RTOS(GFXUtil.Red(rgb) / 255.0) + " " + RTOS(GFXUtil.Green(rgb) / 255.0) + " " + RTOS(GFXUtil.Blue(rgb) / 255.0);
+        }
 
-			return output;
-		}
-	}
+        /// <summary>Sets colour, width, caps, joins and dashes for a stroke.</summary>
+        private void StrokeState()
+        {
+            Emit(ColorString(Color) + " RG");
+            Emit(RTOS(LineWidth) + " w");
+            Emit((EndCaps == EndCap.Round ? "1" : EndCaps == EndCap.Square ? "2" : "0") + " J");
+            Emit((LineJoin == LineJoin.Round ? "1" : LineJoin == LineJoin.Bevel ? "2" : "0") + " j");
+            double[] dashes = CurrentDashes;
+            if (dashes == null)
+                Emit("[] 0 d");
+            else
+            {
+                double scale = Math.Max(1, LineWidth);
+                StringBuilder sb = new StringBuilder("[");
+                foreach (double d in dashes)
+                    sb.Append(RTOS(d * scale)).Append(' ');
+                Emit(sb.ToString().TrimEnd() + "] 0 d");
+            }
+        }
 
-	class PDFObjectPage : PDFObject
-	{
-		public PDFObjectStream Contents;
+        public override int Width { get { return (int)Math.Round(PaperWidthMM * 72 / 25.4); } }
+        public override int Height { get { return (int)Math.Round(PaperHeightMM * 72 / 25.4); } }
 
-		private PDFObjectResources Resources;
+        public override void MillimetersToPixels(double mmx, double mmy, out double pixx, out double pixy)
+        {
+            pixx = mmx * 72 / 25.4;
+            pixy = mmy * 72 / 25.4;
+        }
 
-		public PDFObjectPages Pages;
+        /// <summary>The clip box is set in a saved graphics state, restored when it changes.</summary>
+        public override Rectangle2i Clip
+        {
+            get { return base.Clip; }
+            set
+            {
+                base.Clip = value;
+                if (clipping)
+                    Emit("Q");
+                clipping = value != null && value != Rectangle2i.Empty;
+                if (clipping)
+                    Emit("q " + value.XMin + " " + value.YMin + " " + value.Width + " " + value.Height + " re W n");
+            }
+        }
 
-		public PDFObjectPage (PainterPDF writer, PDFObjectPages pages) : base(writer)
-		{
-			Contents = new PDFObjectStream(writer);
-			Pages = pages;
-			this.writer = writer;
-		}
+        public override void SetPixel(int x, int y, int rgb)
+        {
+            Emit(ColorString(rgb) + " rg " + x + " " + y + " 1 1 re f");
+        }
 
-		public override List<byte> FinalOutput ()
-		{
-			List<byte> output = new List<byte> ();
+        /// <summary>A PDF page can't be read back; unpainted paper is white.</summary>
+        public override int GetPixel(int x, int y)
+        {
+            return 0xFFFFFF;
+        }
 
-			AppendLine (output, StrUtil.Format (ID) + " 0 obj");
-			AppendLine (output, "<<");
-			AppendLine (output, "/Type /Page");
-			AppendLine (output, "/Parent " + Pages.RefString);
-			AppendLine (output, "/Contents " + Contents.RefString);
-			if (Resources != null)
-				AppendLine (output, "/Resources " + Resources.RefString);
-			// 2.834645669291339 is 72/25.4, the number of PDF points per millimetre. For example,
-			// a paper width of 210 mm becomes 595.28 points.
-			string width_str = PainterPDF.RTOS (writer.PaperWidthMM * 2.834645669291339);
-			string height_str = PainterPDF.RTOS (writer.PaperHeightMM * 2.834645669291339);
-			AppendLine (output, "/MediaBox [0 0 " + width_str + " " + height_str + "]");
-			AppendLine (output, ">>");
-			AppendLine (output, "endobj");
+        public override void Clear(int rgb)
+        {
+            Emit(ColorString(rgb) + " rg 0 0 " + Width + " " + Height + " re f");
+        }
 
-			return output;
-		}
+        public override void DrawLine(double x1, double y1, double x2, double y2)
+        {
+            StrokeState();
+            Emit(RTOS(x1) + " " + RTOS(y1) + " m " + RTOS(x2) + " " + RTOS(y2) + " l S");
+        }
 
-		/// <summary>
-		/// The resources object is created on first use, so a page without images or patterns has
-		/// no /Resources entry.
-		/// </summary>
-		public void AddResource (PDFObject resobj)
-		{
-			if (Resources == null)
-				Resources = new PDFObjectResources (writer);
-			Resources.AddResource (resobj);
-		}
-	}
+        /// <summary>One stroked PDF path; the dashes run on along it.</summary>
+        public override void DrawPolyLine(bool close, params double[] xy)
+        {
+            if (xy == null || xy.Length < 4)
+                return;
+            StrokeState();
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i + 1 < xy.Length; i += 2)
+                sb.Append(RTOS(xy[i])).Append(' ').Append(RTOS(xy[i + 1])).Append(i == 0 ? " m\n" : " l\n");
+            sb.Append(close ? "s" : "S");
+            Emit(sb.ToString());
+        }
 
-	class PDFObjectResources : PDFObject
-	{
-		private List<PDFObjectImage> Images = new List<PDFObjectImage> ();
-		private List<PDFObjectPattern> Patterns = new List<PDFObjectPattern> ();
+        /// <summary>The flattened path as PDF path operators, closing subpaths with h.</summary>
+        private string PathString(GFXPath path)
+        {
+            StringBuilder sb = new StringBuilder();
+            path.Flatten(FlattenTolerance, delegate(double x, double y, FlattenPathOp op)
+            {
+                if (op == FlattenPathOp.Close)
+                    sb.Append("h\n");
+                else
+                    sb.Append(RTOS(x)).Append(' ').Append(RTOS(y)).Append(op == FlattenPathOp.MoveTo ? " m\n" : " l\n");
+            });
+            return sb.ToString();
+        }
 
-		public PDFObjectResources (PainterPDF writer) : base(writer)
-		{
-		}
+        public override void DrawPath(GFXPath path)
+        {
+            StrokeState();
+            Emit(PathString(path) + "S");
+        }
 
-		public override List<byte> FinalOutput ()
-		{
-			List<byte> output = new List<byte> ();
+        /// <summary>The tiling pattern for the current hatch, as lines of PDF code in an 8 by 8 cell.</summary>
+        private PDFObjectPattern HatchPattern()
+        {
+            List<string> code = new List<string>();
+            code.Add(ColorString(Color) + " RG 0.5 w");
+            switch (Hatch)
+            {
+                case Hatch.Horizontal: code.Add("0 2 m 8 2 l 0 6 m 8 6 l S"); break;
+                case Hatch.Vertical: code.Add("2 0 m 2 8 l 6 0 m 6 8 l S"); break;
+                case Hatch.ForwardDiagonal: code.Add("0 8 m 8 0 l S"); break;
+                case Hatch.BackwardDiagonal: code.Add("0 0 m 8 8 l S"); break;
+                case Hatch.Cross: code.Add("0 2 m 8 2 l 0 6 m 8 6 l 2 0 m 2 8 l 6 0 m 6 8 l S"); break;
+                case Hatch.DiagonalCross: code.Add("0 8 m 8 0 l 0 0 m 8 8 l S"); break;
+                default: code.Add(ColorString(Color) + " rg 0 0 4 4 re 4 4 4 4 re f"); break;
+            }
+            return PDFObjectPattern.FindOrCreatePattern(this, 8, 8, code.ToArray());
+        }
 
-			AppendLine (output, StrUtil.Format (ID) + " 0 obj");
-			AppendLine (output, "<<");
-			if (Images.Count > 0) {
-				var img_res = new List<string> ();
-				foreach (PDFObjectImage img in Images)
-					img_res.Add ("/" + img.ResourceName + " " + img.RefString);
-				AppendLine (output, "/XObject <<" + string.Join (" ", img_res.ToArray ()) + " >>");
-			}
-			if (Patterns.Count > 0) {
-				var pat_res = new List<string> ();
-				foreach (PDFObjectPattern pat in Patterns)
-					pat_res.Add ("/" + pat.ResourceName + " " + pat.RefString);
-				AppendLine (output, "/Pattern <<" + string.Join (" ", pat_res.ToArray ()) + " >>");
-			}
-			AppendLine (output, ">>");
-			AppendLine (output, "endobj");
+        /// <summary>The tiling pattern that repeats the Pattern picture, one point per pixel.</summary>
+        private PDFObjectPattern PicturePattern()
+        {
+            PDFObjectImage img = new PDFObjectImage(this, Pattern);
+            PDFObjectPattern pat = PDFObjectPattern.FindOrCreatePattern(this, Pattern.Width, Pattern.Height,
+                "q " + Pattern.Width + " 0 0 " + Pattern.Height + " 0 0 cm /" + img.ResourceName + " Do Q");
+            pat.AddResource(img);
+            return pat;
+        }
 
-			return output;
-		}
+        public override void FillPath(GFXPath path)
+        {
+            PDFObjectPattern pat = null;
+            if (FillStyle == FillStyle.Hatch)
+                pat = HatchPattern();
+            else if (FillStyle == FillStyle.Pattern && Pattern != null)
+                pat = PicturePattern();
+            if (pat != null)
+            {
+                page.AddResource(pat);
+                Emit("/Pattern cs /" + pat.ResourceName + " scn");
+            }
+            else
+                Emit(ColorString(Color) + " rg");
+            Emit(PathString(path) + (FillMode == FillMode.EvenOdd ? "f*" : "f"));
+        }
 
-		public static int uniquecnt = 0;
+        /// <summary>The picture at (x,y), one point per picture pixel.</summary>
+        public override void DrawPicture(Picture p, double x, double y)
+        {
+            PDFObjectImage img = new PDFObjectImage(this, p);
+            page.AddResource(img);
+            Emit("q " + p.Width + " 0 0 " + p.Height + " " + RTOS(x) + " " + RTOS(y) + " cm /" + img.ResourceName + " Do Q");
+        }
 
-		/// <summary>
-		/// Adding an object already in the list does nothing. Any type other than image or pattern
-		/// throws.
-		/// </summary>
-		public void AddResource (PDFObject obj)
-		{
-			if (obj is PDFObjectImage)
-			{
-				if (!Images.Contains (obj as PDFObjectImage))
-					Images.Add (obj as PDFObjectImage);
-			}
-			else if (obj is PDFObjectPattern)
-			{
-				if (!Patterns.Contains (obj as PDFObjectPattern))
-					Patterns.Add (obj as PDFObjectPattern);
-			}
-			else
-				throw new Exception ("Resources of type " + obj.GetType ().UnderlyingSystemType.ToString () + " not supported");
-		}
-	}
+        /// <summary>The picture at (x,y), one unit per picture pixel, through the transform (turned, mirrored).</summary>
+        public override void DrawPictureT(Picture p, double x, double y)
+        {
+            PDFObjectImage img = new PDFObjectImage(this, p);
+            page.AddResource(img);
+            Transform2 t = Transform2.Stretch(p.Width, p.Height) * Transform2.Translate(x, y) * Transform;
+            Emit("q " + RTOS(t.ax) + " " + RTOS(t.ay) + " " + RTOS(t.bx) + " " + RTOS(t.by) + " " + RTOS(t.tx) + " " + RTOS(t.ty) + " cm /" + img.ResourceName + " Do Q");
+        }
 
-	class PDFObjectImage : PDFObject
-	{
-		private int width, height;
-		public readonly string ResourceName;
+        /// <summary>The source box of p scaled onto the destination box.</summary>
+        public override void Blit(Picture p, int dst_x, int dst_y, int dst_w, int dst_h, int src_x, int src_y, int src_w, int src_h)
+        {
+            if (src_w <= 0 || src_h <= 0)
+                return;
+            PDFObjectImage img = new PDFObjectImage(this, p);
+            page.AddResource(img);
+            double sx = (double)dst_w / src_w, sy = (double)dst_h / src_h;
+            Emit("q " + dst_x + " " + dst_y + " " + dst_w + " " + dst_h + " re W n " +
+                RTOS(p.Width * sx) + " 0 0 " + RTOS(p.Height * sy) + " " + RTOS(dst_x - src_x * sx) + " " + RTOS(dst_y - src_y * sy) +
+                " cm /" + img.ResourceName + " Do Q");
+        }
 
-		public PDFObjectImage (PainterPDF writer, Picture pic)
-			: base(writer)
-		{
-			PictureToImageData (pic);
-			width = pic.Width;
-			height = pic.Height;
-			// The counter is static, so image names stay distinct across every image created in
-			// the process.
-			ResourceName = "Image" + StrUtil.Format (imageidcnt++);
-		}
+        public override Picture CreatePictureFromSize(int width, int height)
+        {
+            return new SoftPicture(width, height);
+        }
 
-		static int imageidcnt = 1;
+        public override Picture CreatePictureFromSoftPicture(SoftPicture img)
+        {
+            return img;
+        }
 
-		/// <summary>
-		/// This fills data with hex text for the /ASCIIHexDecode filter. Each pixel is six hex
-		/// digits, two per channel, zero-padded so that 10 becomes "0a".
-		/// </summary>
-		private void PictureToImageData (Picture pic)
-		{
-			SoftPicture sp = pic.ToSoftPicture ();
-			StringBuilder sbdata = new StringBuilder ();
-			int cnt = 0;
-			// Rows are read from the last row of the soft picture up to the first. The picture's
-			// bottom row is therefore the first row of image data.
-			int j = sp.Height - 1;
-			for (int i = 0; i < sp.Height; ++i) {
-				for (int k = 0; k < sp.Width; ++k) {
-					byte r, g, b;
-					GFXUtil.DecodeRGB (sp.GetPixel (k, j), out r, out g, out b);
-					string redhex = Convert.ToString (r, 16);
-					while (redhex.Length < 2)
-						redhex = "0" + redhex;
-					string greenhex = Convert.ToString (g, 16);
-					while (greenhex.Length < 2)
-						greenhex = "0" + greenhex;
-					string bluehex = Convert.ToString (b, 16);
-					while (bluehex.Length < 2)
-						bluehex = "0" + bluehex;
-					sbdata.Append (redhex);
-					sbdata.Append (greenhex);
-					sbdata.Append (bluehex);
-					cnt += 6;
-					// Line breaks ignore row boundaries. With six characters per pixel, a break
-					// falls after every 14 pixels (84 characters). The decoder skips the newlines,
-					// but /Length counts them.
-					if (cnt >= 80) {
-						cnt = 0;
-						sbdata.Append ('\n');
-					}
-				}
-				j--;
-			}
-			sbdata.Append ('\n');
-			data.Clear ();
-			foreach (char c in sbdata.ToString ())
-				data.Add ((byte)c);
-		}
-
-		public override List<byte> FinalOutput ()
-		{
-			List<byte> output = new List<byte> ();
-
-			AppendLine (output, StrUtil.Format (ID) + " 0 obj");
-			AppendLine (output, "<<");
-			AppendLine (output, "/Type /XObject");
-			AppendLine (output, "/Subtype /Image");
-			AppendLine (output, "/Width " + StrUtil.Format (width));
-			AppendLine (output, "/Height " + StrUtil.Format (height));
-			AppendLine (output, "/ColorSpace /DeviceRGB");
-			AppendLine (output, "/BitsPerComponent 8");
-			AppendLine (output, "/Filter /ASCIIHexDecode");
-			AppendLine (output, "/Length " + data.Count);
-			AppendLine (output, ">>");
-			AppendLine (output, "stream");
-			output.AddRange (data);
-			AppendLine (output, "");
-			AppendLine (output, "endstream");
-			AppendLine (output, "endobj");
-
-			return output;
-		}
-	}
-
-	class PDFObjectStream : PDFObject
-	{
-		private PDFObjectLength lengthobject;
-
-		public PDFObjectStream (PainterPDF writer)
-			: base(writer)
-		{
-			// The length goes in its own object because /Length is written as a reference. The
-			// value is read from data.Count only when the length object is output, so data may
-			// still grow after the stream header exists.
-			lengthobject = new PDFObjectLength (writer, this);
-		}
-
-		public override List<byte> FinalOutput ()
-		{
-			List<byte> output = new List<byte> ();
-			AppendLine (output, StrUtil.Format (ID) + " 0 obj");
-			AppendLine (output, "<<");
-			AppendLine (output, "/Length " + lengthobject.RefString);
-			AppendLine (output, ">>");
-			AppendLine (output, "stream");
-			output.AddRange (data);
-			AppendLine (output, "endstream");
-			AppendLine (output, "endobj");
-			return output;
-		}
-	}
-
-	class PDFObjectLength : PDFObject
-	{
-		PDFObject obj;
-
-		public PDFObjectLength (PainterPDF writer, PDFObject obj)
-			: base(writer)
-		{
-			this.obj = obj;
-		}
-
-		public override List<byte> FinalOutput ()
-		{
-			List<byte> output = new List<byte> ();
-
-			AppendLine (output, StrUtil.Format (ID) + " 0 obj");
-			// This must be output after the owning object's data is complete, or the stated length
-			// will not match the stream.
-			AppendLine (output, StrUtil.Format (obj.data.Count));
-			AppendLine (output, "endobj");
-
-			return output;
-		}
-	}
-
-	class PDFObjectPattern : PDFObject
-	{
-		PDFObjectLength lengthobject;
-		PDFObjectResources resources;
-		int width;
-		int height;
-		string[] pattern_code;
-
-		public readonly string ResourceName;
-		private static int patternidcnt = 1;
-
-		public PDFObjectPattern (PainterPDF writer, int width, int height, params string[] patcode)
-			: base(writer)
-		{
-			lengthobject = new PDFObjectLength (writer, this);
-			resources = new PDFObjectResources (writer);
-			ResourceName = "P" + StrUtil.Format(patternidcnt++);
-			this.width = width;
-			this.height = height;
-			pattern_code = patcode;
-		}
-
-		public void AddResource (PDFObject resource)
-		{
-			resources.AddResource (resource);
-		}
-
-		/// <summary>
-		/// This returns the first existing pattern with the same width, height and identical code
-		/// lines, so repeated fills share one object. Resources are not compared.
-		/// </summary>
-		public static PDFObjectPattern FindOrCreatePattern (PainterPDF writer, int width, int height, params string[] patcode)
-		{
-			bool iscorrect = true;
-			foreach (PDFObject obj in writer.AllObjects)
-			{
-				PDFObjectPattern pat = obj as PDFObjectPattern;
-				if (pat == null)
-					continue;
-				if (pat.width != width || pat.height != height || pat.pattern_code.Length != patcode.Length)
-					continue;
-				// Here iscorrect is false while every line matches so far. It is set back to true
-				// on the first differing line.
-				iscorrect = false;
-				for (int i = 0; i < patcode.Length; ++i)
-				{
-					if (patcode[i] != pat.pattern_code[i])
-					{
-						iscorrect = true;
-						break;
-					}
-				}
-				if (!iscorrect)
-					return pat;
-			}
-			// A pattern whose code array is empty matches any empty pattern of the same size.
-			return new PDFObjectPattern (writer, width, height, patcode);
-		}
-
-		public override List<byte> FinalOutput ()
-		{
-			List<byte> output = new List<byte> ();
-			List<byte> stream = new List<byte> ();
-			foreach (string codeline in pattern_code)
-				AppendLine (stream, codeline);
-			AppendLine (output, StrUtil.Format (ID) + " 0 obj");
-			AppendLine (output, "<<");
-			AppendLine (output, "/Type /Pattern");
-			AppendLine (output, "/PatternType 1");
-			AppendLine (output, "/PaintType 1");
-			// TilingType 2 keeps tile spacing constant. XStep and YStep equal the box size, so
-			// tiles abut with no gap or overlap.
-			AppendLine (output, "/TilingType 2");
-			AppendLine (output, "/BBox [0 0 " + StrUtil.Format (width) + " " + StrUtil.Format (height) + "]");
-			AppendLine (output, "/XStep " + StrUtil.Format (width));
-			AppendLine (output, "/YStep " + StrUtil.Format (height));
-			AppendLine (output, "/Resources " + resources.RefString);
-			AppendLine (output, "/Matrix [1 0 0 1 0 0]");
-			// The stream is built here in full, so its length can be written directly instead of
-			// through the length object.
-			AppendLine (output, "/Length " + StrUtil.Format (stream.Count));
-			AppendLine (output, ">>");
-			AppendLine (output, "stream");
-			output.AddRange (stream);
-			AppendLine (output, "endstream");
-			AppendLine (output, "endobj");
-
-			return output;
-		}
-	}
+        /// <summary>Writes the file: header, objects, cross-reference table, trailer.</summary>
+        public override void Dispose()
+        {
+            if (disposed)
+                return;
+            disposed = true;
+            if (clipping)
+                Emit("Q");
+            List<byte> file = new List<byte>();
+            PDFObject.AppendLine(file, "%PDF-1.4");
+            List<int> offsets = new List<int>();
+            // Objects made while writing (none today) would be missed, so iterate a copy.
+            foreach (PDFObject obj in AllObjects.ToArray())
+            {
+                offsets.Add(file.Count);
+                file.AddRange(obj.FinalOutput());
+            }
+            int xref = file.Count;
+            PDFObject.AppendLine(file, "xref");
+            PDFObject.AppendLine(file, "0 " + StrUtil.Format(offsets.Count + 1));
+            PDFObject.AppendLine(file, "0000000000 65535 f ");
+            foreach (int off in offsets)
+                PDFObject.AppendLine(file, off.ToString("D10", CultureInfo.InvariantCulture) + " 00000 n ");
+            PDFObject.AppendLine(file, "trailer");
+            PDFObject.AppendLine(file, "<< /Size " + StrUtil.Format(offsets.Count + 1) + " /Root " + catalog.RefString + " >>");
+            PDFObject.AppendLine(file, "startxref");
+            PDFObject.AppendLine(file, StrUtil.Format(xref));
+            PDFObject.AppendLine(file, "%%EOF");
+            File.WriteAllBytes(filename, file.ToArray());
+        }
+    }
 }
