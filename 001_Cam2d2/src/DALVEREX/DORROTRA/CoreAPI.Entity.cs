@@ -2,7 +2,7 @@ namespace DALVEREX.DORROTRA
 {
     using DALVEREX.Genamo;
 
-    // Members the CAD commands and entities call (hostC).
+    // Members the CAD commands and entities call.
     public static partial class CoreAPI
     {
         /// <summary>
