@@ -94,25 +94,25 @@ namespace Cam2d2
 			best = null;
 			pos = null;
 			idx = -1;
-			double num = 0.0;
+			double bestDistance = 0.0;
 			SinglePoly singlePoly = null;
 			foreach (SinglePoly current in allparts)
 			{
 				// The bounding-box distance is a cheap lower bound; a contour whose box is more
 				// than 0.01 farther than the current best cannot hold a nearer point, so the
 				// costly ClosestPoint call is skipped.
-				if (best == null || current.box.Distance(pt, true) <= num + 0.01)
+				if (best == null || current.box.Distance(pt, true) <= bestDistance + 0.01)
 				{
 					Point2d point2d = current.pl.ClosestPoint(pt);
-					double num2 = point2d.Distance(pt);
-					if (best == null || num2 < num + 0.001)
+					double distance = point2d.Distance(pt);
+					if (best == null || distance < bestDistance + 0.001)
 					{
 						// On a tie (within 0.001) the earlier contour is kept unless the later one
 						// is a void part. The first contour is always taken because best is still
 						// null.
-						if (!Calc.Equals(num2, num, 0.001) || best == null || current.IsVoidPart)
+						if (!Calc.Equals(distance, bestDistance, 0.001) || best == null || current.IsVoidPart)
 						{
-							num = num2;
+							bestDistance = distance;
 							best = current.prt;
 							idx = current.idx;
 							pos = point2d;
@@ -121,22 +121,22 @@ namespace Cam2d2
 							// used.
 							if (!CoreAPI.IsControlDown())
 							{
-								int num3 = current.pl.ClosestSegment(pos);
-								Arc2d arc2d = current.pl.Arc(num3);
+								int segment = current.pl.ClosestSegment(pos);
+								Arc2d arc2d = current.pl.Arc(segment);
 								// Distances along the segment to its end and to its start, from
 								// the 0..1 parameter. For example, on a segment of length 10 at
 								// parameter 0.8, it is 2 to the end and 8 to the start.
-								double num4 = (1.0 - arc2d.Param(pos)) * arc2d.Length;
-								double num5 = arc2d.Param(pos) * arc2d.Length;
+								double toEnd = (1.0 - arc2d.Param(pos)) * arc2d.Length;
+								double toStart = arc2d.Param(pos) * arc2d.Length;
 								// Snaps to a segment end when the pick lies within one maximum
 								// tool diameter of it, and the end is tested first. On a segment
 								// shorter than the tool diameter this means it always snaps to
 								// End.
-								if (num4 < (double)this.mac.MaxToolDiameter)
+								if (toEnd < this.mac.MaxToolDiameter)
 								{
 									pos = arc2d.End;
 								}
-								else if (num5 < (double)this.mac.MaxToolDiameter)
+								else if (toStart < this.mac.MaxToolDiameter)
 								{
 									pos = arc2d.Start;
 								}
@@ -164,15 +164,15 @@ namespace Cam2d2
 			Point2d trackingPoint = s.TrackingPoint;
 			EntityPart entityPart;
 			Point2d point2d;
-			int num;
-			if (this.FindBestPart(this.allparts, trackingPoint, out entityPart, out point2d, out num))
+			int index;
+			if (this.FindBestPart(this.allparts, trackingPoint, out entityPart, out point2d, out index))
 			{
 				PrepCut prepCut = null;
 				// With a script the preview shows only the line to the contour, because CalcLead
 				// would run the script on every repaint.
 				if (!this.form.UseScript)
 				{
-					prepCut = this.CalcLead(entityPart, point2d, num);
+					prepCut = this.CalcLead(entityPart, point2d, index);
 				}
 				s.SetPen(true, 1.0, ColorUtil.DORROTRAIntToRGB(7));
 				s.DrawWorldLine(trackingPoint, point2d);
@@ -195,20 +195,20 @@ namespace Cam2d2
 
 		private PrepCut CalcLead(EntityPart best, Point2d pos, int idx)
 		{
-			Direction dir = this.form.ExternalDirection();
-			bool flag = this.form.CompensateOnExternals();
-			Direction dir2 = this.form.InternalDirection();
-			bool flag2 = this.form.CompensateOnInternals();
+			Direction externalDir = this.form.ExternalDirection();
+			bool compExternal = this.form.CompensateOnExternals();
+			Direction internalDir = this.form.InternalDirection();
+			bool compInternal = this.form.CompensateOnInternals();
 			Point2d point2d = new Point2d(pos);
 			// pos is in world coordinates, but the geometry parameter and the corner test work in
 			// part space, so the point is mapped back through the inverse of the part matrix.
 			point2d.Transform(best.Matrix.Inverse);
-			double num = best.Part.Part.Geometry[idx].Param(point2d);
+			double param = best.Part.Part.Geometry[idx].Param(point2d);
 			Poly2d poly2d = best.Part.Part.Geometry[idx].ToPoly();
 			// A Forward contour is treated as external and any other as internal. This choice
 			// drives the direction, the compensation and which lead is used.
-			bool flag3 = poly2d.Direction == Direction.Forward;
-			bool flag4 = this.IsCornerPoint(poly2d, point2d);
+			bool isExternal = poly2d.Direction == Direction.Forward;
+			bool isCorner = this.IsCornerPoint(poly2d, point2d);
 			PrepCut result = null;
 			if (this.form.UseScript)
 			{
@@ -216,9 +216,9 @@ namespace Cam2d2
 				// script does not set falls back to the default and not to the value from the
 				// previous pick.
 				this.SetDefaultLeads(this.form, this.mat);
-				Poly2d poly2d2 = new Poly2d(poly2d);
-				poly2d2.Transform(best.Matrix);
-				CommandContourCut.SetContourData(this.L, poly2d2, best.Part.Part.Geometry[idx][0].Quality, this.mat.LeadGap, this.form.GapMode, this.form.LeadFac, this.form.TabX, this.form.TabY, this.form.TabXSize, this.form.TabYSize, this.form.PreferBlind);
+				Poly2d worldPoly = new Poly2d(poly2d);
+				worldPoly.Transform(best.Matrix);
+				CommandContourCut.SetContourData(this.L, worldPoly, best.Part.Part.Geometry[idx][0].Quality, this.mat.LeadGap, this.form.GapMode, this.form.LeadFac, this.form.TabX, this.form.TabY, this.form.TabXSize, this.form.TabYSize, this.form.PreferBlind);
 				this.L.DoString(this.form.Script, "<ScriptCutFree>");
 				// The script sends its leads back through these global names. Note that
 				// rm_lead_out_normal fills the external lead and rm_lead_in_normal fills the
@@ -240,50 +240,50 @@ namespace Cam2d2
 					this.LeadAlternative = (Lead)this.L["rm_lead_alternative_normal"];
 				}
 			}
-			this.dir = (flag3 ? dir : dir2);
-			this.comp = (flag3 ? flag : flag2);
-			double num2 = 1.0;
+			this.dir = (isExternal ? externalDir : internalDir);
+			this.comp = (isExternal ? compExternal : compInternal);
+			double sign = 1.0;
 			// The sign is -1 when the contour has to be cut against its own direction. The sign
 			// then chooses the tool outside (on the right) or inside (on the left).
 			if (poly2d.Direction != this.dir)
 			{
-				num2 = -1.0;
+				sign = -1.0;
 			}
 			Compensation compensation = Compensation.Off;
 			if (this.comp)
 			{
-				compensation = ((num2 > 0.0) ? Compensation.ToolOnRight : Compensation.ToolOnLeft);
+				compensation = ((sign > 0.0) ? Compensation.ToolOnRight : Compensation.ToolOnLeft);
 			}
 			// A corner lead comes first; after that the lead follows the contour type. If the
 			// matching lead is disabled, the result is null. LeadAlternative is never chosen here.
-			if (flag4 && this.LeadCorner != null)
+			if (isCorner && this.LeadCorner != null)
 			{
 				this.SelectedLead = this.LeadCorner;
 				// Each PrepCut gets its own copy of the lead, so later changes to the form or
 				// script leads do not reach cuts already made.
-				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, num, num2, new Lead(this.LeadCorner), compensation, "manu. " + (flag3 ? "outer corner" : "inner corner"));
+				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, param, sign, new Lead(this.LeadCorner), compensation, "manu. " + (isExternal ? "outer corner" : "inner corner"));
 			}
-			else if (flag3 && this.LeadExternal != null)
+			else if (isExternal && this.LeadExternal != null)
 			{
 				this.SelectedLead = this.LeadExternal;
-				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, num, num2, new Lead(this.LeadExternal), compensation, "manu. external");
+				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, param, sign, new Lead(this.LeadExternal), compensation, "manu. external");
 			}
-			else if (!flag3 && this.LeadInternal != null)
+			else if (!isExternal && this.LeadInternal != null)
 			{
 				this.SelectedLead = this.LeadInternal;
-				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, num, num2, new Lead(this.LeadInternal), compensation, "manu. internal");
+				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, param, sign, new Lead(this.LeadInternal), compensation, "manu. internal");
 			}
 			return result;
 		}
 
 		private bool IsCornerPoint(Poly2d contour, Point2d pickpoint)
 		{
-			double num;
-			int num2 = contour.ClosestNode(pickpoint, out num);
+			double distance;
+			int node = contour.ClosestNode(pickpoint, out distance);
 			// A point counts as a corner only when it lies exactly on a node (within 1e-6), so
 			// this normally relies on the snapping in FindBestPart. Only outer corners that pass
 			// the system corner angle qualify.
-			return num < 1E-06 && contour.IsOuterCorner(num2, CamAPI.SystemVariables.CornerAngle, true);
+			return distance < 1E-06 && contour.IsOuterCorner(node, CamAPI.SystemVariables.CornerAngle, true);
 		}
 	}
 
@@ -369,34 +369,34 @@ namespace Cam2d2
 			best = null;
 			pos = null;
 			idx = -1;
-			double num = 0.0;
+			double bestDistance = 0.0;
 			SinglePoly singlePoly = null;
 			foreach (SinglePoly current in allparts)
 			{
-				if (best == null || current.box.Distance(pt, true) <= num + 0.01)
+				if (best == null || current.box.Distance(pt, true) <= bestDistance + 0.01)
 				{
 					Point2d point2d = current.pl.ClosestPoint(pt);
-					double num2 = point2d.Distance(pt);
-					if (best == null || num2 < num + 0.001)
+					double distance = point2d.Distance(pt);
+					if (best == null || distance < bestDistance + 0.001)
 					{
-						if (!Calc.Equals(num2, num, 0.001) || best == null || current.IsVoidPart)
+						if (!Calc.Equals(distance, bestDistance, 0.001) || best == null || current.IsVoidPart)
 						{
-							num = num2;
+							bestDistance = distance;
 							best = current.prt;
 							idx = current.idx;
 							pos = point2d;
 							singlePoly = current;
 							if (!CoreAPI.IsControlDown())
 							{
-								int num3 = current.pl.ClosestSegment(pos);
-								Arc2d arc2d = current.pl.Arc(num3);
-								double num4 = (1.0 - arc2d.Param(pos)) * arc2d.Length;
-								double num5 = arc2d.Param(pos) * arc2d.Length;
-								if (num4 < (double)this.mac.MaxToolDiameter)
+								int segment = current.pl.ClosestSegment(pos);
+								Arc2d arc2d = current.pl.Arc(segment);
+								double toEnd = (1.0 - arc2d.Param(pos)) * arc2d.Length;
+								double toStart = arc2d.Param(pos) * arc2d.Length;
+								if (toEnd < this.mac.MaxToolDiameter)
 								{
 									pos = arc2d.End;
 								}
-								else if (num5 < (double)this.mac.MaxToolDiameter)
+								else if (toStart < this.mac.MaxToolDiameter)
 								{
 									pos = arc2d.Start;
 								}
@@ -423,15 +423,15 @@ namespace Cam2d2
 			Point2d trackingPoint = s.TrackingPoint;
 			EntityPart entityPart;
 			Point2d point2d;
-			int num;
-			if (this.FindBestPart(this.allparts, trackingPoint, out entityPart, out point2d, out num))
+			int index;
+			if (this.FindBestPart(this.allparts, trackingPoint, out entityPart, out point2d, out index))
 			{
 				PrepCut prepCut = null;
 				// The lead is computed but not drawn here; it only checks that CalcLead succeeds
 				// on each move.
 				if (!this.form.UseScript)
 				{
-					prepCut = this.CalcLead(entityPart, point2d, num);
+					prepCut = this.CalcLead(entityPart, point2d, index);
 				}
 				s.SetPen(true, 1.0, ColorUtil.DORROTRAIntToRGB(7));
 				s.DrawWorldLine(trackingPoint, point2d);
@@ -440,27 +440,27 @@ namespace Cam2d2
 
 		private PrepCut CalcLead(EntityPart best, Point2d pos, int idx)
 		{
-			Direction dir = this.form.ExternalDirection();
-			bool flag = this.form.CompensateOnExternals();
-			Direction dir2 = this.form.InternalDirection();
-			bool flag2 = this.form.CompensateOnInternals();
+			Direction externalDir = this.form.ExternalDirection();
+			bool compExternal = this.form.CompensateOnExternals();
+			Direction internalDir = this.form.InternalDirection();
+			bool compInternal = this.form.CompensateOnInternals();
 			Point2d point2d = new Point2d(pos);
 			// Maps the world pick point into part space to get the geometry parameter and run the
 			// corner test.
 			point2d.Transform(best.Matrix.Inverse);
-			double num = best.Part.Part.Geometry[idx].Param(point2d);
+			double param = best.Part.Part.Geometry[idx].Param(point2d);
 			Poly2d poly2d = best.Part.Part.Geometry[idx].ToPoly();
-			bool flag3 = poly2d.Direction == Direction.Forward;
-			bool flag4 = this.IsCornerPoint(poly2d, point2d);
+			bool isExternal = poly2d.Direction == Direction.Forward;
+			bool isCorner = this.IsCornerPoint(poly2d, point2d);
 			PrepCut result = null;
 			if (this.form.UseScript)
 			{
 				// Resets the leads to the form defaults so that leads the script leaves out do not
 				// carry over from an earlier pick.
 				this.SetDefaultLeads(this.form, this.mat);
-				Poly2d poly2d2 = new Poly2d(poly2d);
-				poly2d2.Transform(best.Matrix);
-				CommandContourCut.SetContourData(this.L, poly2d2, best.Part.Part.Geometry[idx][0].Quality, this.mat.LeadGap, this.form.GapMode, this.form.LeadFac, this.form.TabX, this.form.TabY, this.form.TabXSize, this.form.TabYSize, this.form.PreferBlind);
+				Poly2d worldPoly = new Poly2d(poly2d);
+				worldPoly.Transform(best.Matrix);
+				CommandContourCut.SetContourData(this.L, worldPoly, best.Part.Part.Geometry[idx][0].Quality, this.mat.LeadGap, this.form.GapMode, this.form.LeadFac, this.form.TabX, this.form.TabY, this.form.TabXSize, this.form.TabYSize, this.form.PreferBlind);
 				this.L.DoString(this.form.Script, "<ScriptCutFree>");
 				if (this.L["rm_lead_out_normal"] != null)
 				{
@@ -481,43 +481,43 @@ namespace Cam2d2
 			}
 			// External contours (Forward) take the external direction and compensation settings,
 			// and all others take the internal ones.
-			this.dir = (flag3 ? dir : dir2);
-			this.comp = (flag3 ? flag : flag2);
-			double num2 = 1.0;
+			this.dir = (isExternal ? externalDir : internalDir);
+			this.comp = (isExternal ? compExternal : compInternal);
+			double sign = 1.0;
 			if (poly2d.Direction != this.dir)
 			{
-				num2 = -1.0;
+				sign = -1.0;
 			}
 			Compensation compensation = Compensation.Off;
 			if (this.comp)
 			{
-				compensation = ((num2 > 0.0) ? Compensation.ToolOnRight : Compensation.ToolOnLeft);
+				compensation = ((sign > 0.0) ? Compensation.ToolOnRight : Compensation.ToolOnLeft);
 			}
 			// Returns null when the lead for the chosen category is disabled, and then the
 			// caller's cutresult stays null.
-			if (flag4 && this.LeadCorner != null)
+			if (isCorner && this.LeadCorner != null)
 			{
 				this.SelectedLead = this.LeadCorner;
-				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, num, num2, new Lead(this.LeadCorner), compensation, "manu. " + (flag3 ? "outer corner" : "inner corner"));
+				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, param, sign, new Lead(this.LeadCorner), compensation, "manu. " + (isExternal ? "outer corner" : "inner corner"));
 			}
-			else if (flag3 && this.LeadExternal != null)
+			else if (isExternal && this.LeadExternal != null)
 			{
 				this.SelectedLead = this.LeadExternal;
-				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, num, num2, new Lead(this.LeadExternal), compensation, "manu. external");
+				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, param, sign, new Lead(this.LeadExternal), compensation, "manu. external");
 			}
-			else if (!flag3 && this.LeadInternal != null)
+			else if (!isExternal && this.LeadInternal != null)
 			{
 				this.SelectedLead = this.LeadInternal;
-				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, num, num2, new Lead(this.LeadInternal), compensation, "manu. internal");
+				result = new PrepCut(best.Part.Part, CuttingSource.Contour, idx, param, sign, new Lead(this.LeadInternal), compensation, "manu. internal");
 			}
 			return result;
 		}
 
 		private bool IsCornerPoint(Poly2d contour, Point2d pickpoint)
 		{
-			double num;
-			int num2 = contour.ClosestNode(pickpoint, out num);
-			return num < 1E-06 && contour.IsOuterCorner(num2, CamAPI.SystemVariables.CornerAngle, true);
+			double distance;
+			int node = contour.ClosestNode(pickpoint, out distance);
+			return distance < 1E-06 && contour.IsOuterCorner(node, CamAPI.SystemVariables.CornerAngle, true);
 		}
 	}
 }
