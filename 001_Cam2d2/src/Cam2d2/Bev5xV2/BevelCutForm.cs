@@ -202,60 +202,60 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
     {
         PartPoly a = pc.Cutting(out var bevstartline, out var bevendline, 1.0, 1.0, true);
         Vector3d v = new Vector3d(0.0, 0.0, 0.0 - Thickness);
-        Point3d point3d = new Point3d(bevstartline.Start.X, bevstartline.Start.y, Thickness);
+        Point3d pierceTop = new Point3d(bevstartline.Start.X, bevstartline.Start.y, Thickness);
         // With vertical piercing, standoff simply lifts the pierce point in z. With tilted
         // piercing it is moved back along the first tool direction instead.
         if (pc.Lead.VerticalPiercing && pc.Standoff != 0.0)
         {
-            point3d.z += pc.Standoff;
+            pierceTop.z += pc.Standoff;
         }
         else if (!pc.Lead.VerticalPiercing && pc.Standoff != 0.0)
         {
-            point3d += GetStandoffDelta(a[0].ToolDir, pc.Standoff);
+            pierceTop += GetStandoffDelta(a[0].ToolDir, pc.Standoff);
         }
-        Point3d point3d2 = point3d + v;
+        Point3d pierceBottom = pierceTop + v;
         // A tilted pierce line follows the first tool direction rather than going straight down
         // through the plate.
         if (!pc.Lead.VerticalPiercing)
         {
-            point3d2 = point3d + a[0].ToolDir;
+            pierceBottom = pierceTop + a[0].ToolDir;
         }
-        Line linetoentity = new Line(point3d.X, point3d.Y, point3d.Z, point3d2.X, point3d2.Y, point3d2.Z);
+        Line linetoentity = new Line(pierceTop.X, pierceTop.Y, pierceTop.Z, pierceBottom.X, pierceBottom.Y, pierceBottom.Z);
         ((Entity)linetoentity).TransformBy(prttrans);
         AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)linetoentity, Color.Blue, regen: false));
-        Point3d point3d3 = new Point3d(a[0].X, a[0].y, Thickness);
-        point3d3 += GetStandoffDelta(a[0].ToolDir, pc.Standoff);
-        Point3d point3d4 = new Point3d(a[a.NodeCount - 1].X, a[a.NodeCount - 1].y, Thickness);
-        point3d4 += GetStandoffDelta(a[a.NodeCount - 1].ToolDir, pc.Standoff);
+        Point3d cutStart = new Point3d(a[0].X, a[0].y, Thickness);
+        cutStart += GetStandoffDelta(a[0].ToolDir, pc.Standoff);
+        Point3d cutEnd = new Point3d(a[a.NodeCount - 1].X, a[a.NodeCount - 1].y, Thickness);
+        cutEnd += GetStandoffDelta(a[a.NodeCount - 1].ToolDir, pc.Standoff);
         if (bevstartline.Length > 0.0)
         {
             // The lead-in is shifted so that its end meets the offset start of the cut path.
-            bevstartline.Translate(point3d3.x - bevstartline.End.x, point3d3.y - bevstartline.End.y);
-            CompositeCurve compositeCurve = BevAPI.Poly2dToCurve(bevstartline, point3d3.z);
-            ((Entity)compositeCurve).LineWeight = 2f;
-            ((Entity)compositeCurve).LineWeightMethod = colorMethodType.byLayer;
-            ((Entity)compositeCurve).TransformBy(prttrans);
-            AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)compositeCurve, Color.Purple, regen: false));
-            double num = CamAPI.DeterminePierceDiameter(mac, mat, pc.Lead.Piercing);
-            if (num > 0.0)
+            bevstartline.Translate(cutStart.x - bevstartline.End.x, cutStart.y - bevstartline.End.y);
+            CompositeCurve leadin = BevAPI.Poly2dToCurve(bevstartline, cutStart.z);
+            ((Entity)leadin).LineWeight = 2f;
+            ((Entity)leadin).LineWeightMethod = colorMethodType.byLayer;
+            ((Entity)leadin).TransformBy(prttrans);
+            AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)leadin, Color.Purple, regen: false));
+            double pierceDiameter = CamAPI.DeterminePierceDiameter(mac, mat, pc.Lead.Piercing);
+            if (pierceDiameter > 0.0)
             {
-                Circle2d circle2d = new Circle2d(bevstartline.Start, num);
-                CompositeCurve compositeCurve2 = BevAPI.Poly2dToCurve(((Geometry2d)circle2d).ToPoly(), point3d3.z);
-                ((Entity)compositeCurve2).LineWeight = 2f;
-                ((Entity)compositeCurve2).LineWeightMethod = colorMethodType.byLayer;
-                ((Entity)compositeCurve2).TransformBy(prttrans);
-                AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)compositeCurve2, Color.Purple, regen: false));
+                Circle2d circle2d = new Circle2d(bevstartline.Start, pierceDiameter);
+                CompositeCurve pierceCircle = BevAPI.Poly2dToCurve(((Geometry2d)circle2d).ToPoly(), cutStart.z);
+                ((Entity)pierceCircle).LineWeight = 2f;
+                ((Entity)pierceCircle).LineWeightMethod = colorMethodType.byLayer;
+                ((Entity)pierceCircle).TransformBy(prttrans);
+                AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)pierceCircle, Color.Purple, regen: false));
             }
         }
         if (bevendline.Length > 0.0)
         {
             // The lead-out is shifted so that its start meets the offset end of the cut path.
-            bevendline.Translate(point3d4.x - bevendline.Start.x, point3d4.y - bevendline.Start.y);
-            CompositeCurve compositeCurve3 = BevAPI.Poly2dToCurve(bevendline, point3d4.z);
-            ((Entity)compositeCurve3).LineWeight = 2f;
-            ((Entity)compositeCurve3).LineWeightMethod = colorMethodType.byLayer;
-            ((Entity)compositeCurve3).TransformBy(prttrans);
-            AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)compositeCurve3, Color.Blue, regen: false));
+            bevendline.Translate(cutEnd.x - bevendline.Start.x, cutEnd.y - bevendline.Start.y);
+            CompositeCurve leadout = BevAPI.Poly2dToCurve(bevendline, cutEnd.z);
+            ((Entity)leadout).LineWeight = 2f;
+            ((Entity)leadout).LineWeightMethod = colorMethodType.byLayer;
+            ((Entity)leadout).TransformBy(prttrans);
+            AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)leadout, Color.Blue, regen: false));
         }
         Quadify(a, pc.Standoff, pc);
     }
@@ -361,15 +361,15 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
                 foreach (devDept.Eyeshot.Entities.Entity entity in entities)
                 {
                     entity.Visible = false;
-                    devDept.Eyeshot.Entities.Entity entity2 = (devDept.Eyeshot.Entities.Entity)entity.Clone();
-                    entity2.LineWeight = 1f;
-                    entity2.Color = (BevAPI.IsDarkBackground ? Color.LightGray : Color.Gray);
-                    entity2.Visible = true;
-                    BevAPI.Viewport.TempEntities.Add(entity2);
-                    entity2.Regen(0.1);
+                    devDept.Eyeshot.Entities.Entity clone = (devDept.Eyeshot.Entities.Entity)entity.Clone();
+                    clone.LineWeight = 1f;
+                    clone.Color = (BevAPI.IsDarkBackground ? Color.LightGray : Color.Gray);
+                    clone.Visible = true;
+                    BevAPI.Viewport.TempEntities.Add(clone);
+                    clone.Regen(0.1);
                 }
                 BevAPI.Invalidate();
-                List<ICurve> list2 = new List<ICurve>();
+                List<ICurve> curves = new List<ICurve>();
                 foreach (PartPoly geometry in prt.Part.Part.Geometry)
                 {
                     CompositeCurve compositeCurve = BevAPI.Poly2dToCurve(geometry.ToPoly(), Thickness);
@@ -377,92 +377,92 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
                     ((Entity)compositeCurve).LineWeightMethod = colorMethodType.byLayer;
                     ((Entity)compositeCurve).TransformBy(prttrans);
                     list.Add(BevAPI.Viewport.Add((Entity)(object)compositeCurve, Color.Blue, regen: false));
-                    list2.Add((ICurve)(object)compositeCurve);
+                    curves.Add((ICurve)(object)compositeCurve);
                 }
                 ShowCutFaces(prt, setcolor: true);
                 BevAPI.Invalidate();
                 List<EventOption> options = new List<EventOption> { Event3d5x.Accept };
                 // This cast throws if the part has no geometry, and the catch then ends the loop.
-                CompositeCurve compositeCurve2 = (CompositeCurve)list2[0];
-                compositeCurve2 = (CompositeCurve)(object)BevAPI.GetICurve(LTF.SelectCurve, list2, null, out var eo, null, options, 3f);
+                CompositeCurve picked = (CompositeCurve)curves[0];
+                picked = (CompositeCurve)(object)BevAPI.GetICurve(LTF.SelectCurve, curves, null, out var eo, null, options, 3f);
                 // Every contour overlay except the picked one is removed. The picked one is
                 // removed further down, once the sub-contour has been read from it.
                 foreach (devDept.Eyeshot.Entities.Entity item in list)
                 {
-                    if ((object)item != compositeCurve2)
+                    if ((object)item != picked)
                     {
                         BevAPI.Viewport.Remove(item);
                     }
                 }
                 BevAPI.Invalidate();
-                if ((object)compositeCurve2 == null || (object)eo == Event3d5x.Accept)
+                if ((object)picked == null || (object)eo == Event3d5x.Accept)
                 {
                     break;
                 }
-                EntityContour entityContour = new EntityContour(compositeCurve2);
+                EntityContour entityContour = new EntityContour(picked);
                 EntityContour contourelem = entityContour.SubContour(out var clockwise, !auto, !auto);
-                BevAPI.Viewport.Remove((devDept.Eyeshot.Entities.Entity)compositeCurve2);
-                // The picked curve's position in list2 is its geometry index, because both lists
+                BevAPI.Viewport.Remove((devDept.Eyeshot.Entities.Entity)picked);
+                // The picked curve's position in curves is its geometry index, because both lists
                 // were filled in the same order.
-                int num = list2.IndexOf((ICurve)compositeCurve2);
-                PartPoly partPoly = new PartPoly(prt.Part.Part.Geometry[num], true);
+                int cidx = curves.IndexOf((ICurve)picked);
+                PartPoly partPoly = new PartPoly(prt.Part.Part.Geometry[cidx], true);
                 // Geometry is moved into drawing coordinates so the picked points, which come from
                 // the transformed curve, match its params.
                 partPoly.Transform(prt.Matrix);
                 Point2d point2d = new Point2d(contourelem.StartPoint.X, contourelem.StartPoint.Y);
                 Point2d end = new Point2d(contourelem.EndPoint.X, contourelem.EndPoint.Y);
-                double num2 = partPoly.Param(point2d);
-                double num3 = partPoly.Param(end);
-                bool flag = false;
+                double startParam = partPoly.Param(point2d);
+                double endParam = partPoly.Param(end);
+                bool fullLoop = false;
                 // Equal start and end params mean the whole closed contour was picked. The end is
                 // pushed one full turn on so the span covers the full loop, and the flag records
                 // this for the overcut rule below.
-                if (Calc.Equals(num2, num3))
+                if (Calc.Equals(startParam, endParam))
                 {
-                    flag = true;
-                    num3 += 1.0;
+                    fullLoop = true;
+                    endParam += 1.0;
                 }
-                double num4;
+                double span;
                 if (clockwise)
                 {
                     // Clockwise span runs forward from start to end, wrapping past 1. Example:
                     // start 0.8, end 0.2 gives 0.2 + 1 - 0.8 = 0.4.
-                    num4 = ((!(num3 >= num2)) ? (num3 + 1.0 - num2) : (num3 - num2));
+                    span = ((!(endParam >= startParam)) ? (endParam + 1.0 - startParam) : (endParam - startParam));
                 }
                 else
                 {
                     // Counter-clockwise span runs backward and is stored as a negative length.
                     // Example: start 0.2, end 0.8 gives 0.2 + 1 - 0.8 = 0.4, stored as -0.4.
-                    num4 = ((!(num3 >= num2)) ? (num2 - num3) : (num2 + 1.0 - num3));
+                    span = ((!(endParam >= startParam)) ? (startParam - endParam) : (startParam + 1.0 - endParam));
                     // A zero span can only come from a full-loop pick here, so it is widened to
                     // one full backward turn.
-                    if (num4 <= 0.0)
+                    if (span <= 0.0)
                     {
-                        num4 = 1.0;
+                        span = 1.0;
                     }
-                    num4 = 0.0 - num4;
+                    span = 0.0 - span;
                 }
                 Lead lead = NormalLead.SelectedLead;
                 Poly2d poly2d = partPoly.ToPoly();
                 // A corner counts as outer only if its turn exceeds pi/60 (3 degrees), so
                 // near-straight joints keep the normal lead.
-                bool flag2 = poly2d.IsOuterCornerAtParam(num2, Math.PI / 60.0);
-                bool flag3 = poly2d.IsOuterCornerAtParam(num2 + num4, Math.PI / 60.0);
+                bool startAtCorner = poly2d.IsOuterCornerAtParam(startParam, Math.PI / 60.0);
+                bool endAtCorner = poly2d.IsOuterCornerAtParam(startParam + span, Math.PI / 60.0);
                 // Both ends at corners use the corner lead whole. Only the start at a corner takes
                 // the corner lead-in with the normal lead-out. Only the end at a corner takes the
                 // corner lead-out on the normal lead.
-                if (flag2 && flag3)
+                if (startAtCorner && endAtCorner)
                 {
                     lead = CornerLead.SelectedLead;
                 }
-                else if (flag2)
+                else if (startAtCorner)
                 {
                     lead = CornerLead.SelectedLead;
                     lead.OutAngle = NormalLead.SelectedLead.OutAngle;
                     lead.OutRadius = NormalLead.SelectedLead.OutRadius;
                     lead.OutLength = NormalLead.SelectedLead.OutLength;
                 }
-                else if (flag3)
+                else if (endAtCorner)
                 {
                     lead.OutAngle = CornerLead.SelectedLead.OutAngle;
                     lead.OutRadius = CornerLead.SelectedLead.OutRadius;
@@ -471,14 +471,14 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
                 lead.VerticalPiercing = !TiltedPiercing.Checked;
                 // Overcut is kept only for a full-loop cut that does not end at an outer corner.
                 // Every partial stretch gets zero overcut.
-                if (!flag || flag3)
+                if (!fullLoop || endAtCorner)
                 {
                     lead.Overcut = 0.0;
                 }
                 // Tool side follows the pick direction, so the kerf stays on the same material
                 // side whichever way the contour was run.
                 Compensation resideRight = ((!clockwise) ? Compensation.ToolOnRight : Compensation.ToolOnLeft);
-                PrepCut prepCut = new PrepCut(prt.Part.Part, CuttingSource.Contour, num, num2, num4, lead, resideRight, LT.rvn());
+                PrepCut prepCut = new PrepCut(prt.Part.Part, CuttingSource.Contour, cidx, startParam, span, lead, resideRight, LT.rvn());
                 prepCut.SpeedByThickness = SpeedByThickness.Checked;
                 prepCut.Standoff = Standoff.Value;
                 prepCut.bevel = BevelMode.NormalBevel;
@@ -494,14 +494,14 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
                 prepCut.BevelLoops = bevelLoopSettings;
                 // Order 2 puts Bottom first. A false result means a two-sided bevel (K, Y or X) is
                 // on the stretch, so the user must choose faces in ModifyBevNums.
-                bool flag4 = CreateBevNum(prt, prepCut, 2, out var notpossible);
+                bool singleSided = CreateBevNum(prt, prepCut, 2, out var notpossible);
                 if (notpossible)
                 {
                     break;
                 }
-                if (!flag4)
+                if (!singleSided)
                 {
-                    ModifyBevNums(prt, prepCut, num);
+                    ModifyBevNums(prt, prepCut, cidx);
                 }
                 // A stretch that starts directional must stay directional with one angle and
                 // direction throughout. Otherwise it is refused and not added.
@@ -525,9 +525,9 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
             finally
             {
                 BevAPI.Viewport.TempEntities.Clear();
-                foreach (devDept.Eyeshot.Entities.Entity entity3 in entities)
+                foreach (devDept.Eyeshot.Entities.Entity hidden in entities)
                 {
-                    entity3.Visible = true;
+                    hidden.Visible = true;
                 }
                 ShowCutFaces(prt, setcolor: false);
                 BevAPI.Invalidate();
@@ -543,20 +543,20 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
     private bool CheckValid(PrepCut pc)
     {
         PartPoly partPoly = pc.GetPoly();
-        double num = pc.ParametricLength;
-        if (num > 1.0)
+        double length = pc.ParametricLength;
+        if (length > 1.0)
         {
-            num = 1.0;
+            length = 1.0;
         }
-        else if (num < -1.0)
+        else if (length < -1.0)
         {
-            num = -1.0;
+            length = -1.0;
         }
-        PartPoly partPoly2 = partPoly.SubPoly(pc.Start, num);
-        ChamferInfo other = partPoly2[0].Chamfer;
-        for (int i = 1; i < partPoly2.EdgeCount; i++)
+        PartPoly stretch = partPoly.SubPoly(pc.Start, length);
+        ChamferInfo other = stretch[0].Chamfer;
+        for (int i = 1; i < stretch.EdgeCount; i++)
         {
-            ChamferInfo chamfer = partPoly2[i].Chamfer;
+            ChamferInfo chamfer = stretch[i].Chamfer;
             if (chamfer.Directional)
             {
                 if (!other.Directional || !Calc.Equals(chamfer.DirectionalAngle, other.DirectionalAngle) || !Calc.Equals(chamfer.DirectionalDir, other.DirectionalDir))
@@ -574,34 +574,34 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
         PartPoly partPoly = pcut.GetPoly();
         Poly2d poly2d = pcut.GetPoly().ToPoly();
         poly2d.Clean();
-        double num = pcut.ParametricLength;
-        if (num > 1.0)
+        double length = pcut.ParametricLength;
+        if (length > 1.0)
         {
-            num = 1.0;
+            length = 1.0;
         }
-        else if (num < -1.0)
+        else if (length < -1.0)
         {
-            num = -1.0;
+            length = -1.0;
         }
-        PartPoly partPoly2 = partPoly.SubPoly(pcut.Start, num);
-        partPoly2.Clean();
-        CompositeCurve compositeCurve = BevAPI.Poly2dToCurve(partPoly2.ToPoly(), Thickness);
+        PartPoly stretch = partPoly.SubPoly(pcut.Start, length);
+        stretch.Clean();
+        CompositeCurve compositeCurve = BevAPI.Poly2dToCurve(stretch.ToPoly(), Thickness);
         ((Entity)compositeCurve).LineWeight = 4f;
         ((Entity)compositeCurve).LineWeightMethod = colorMethodType.byLayer;
         ((Entity)compositeCurve).TransformBy(prttrans);
         devDept.Eyeshot.Entities.Entity item = BevAPI.Viewport.Add((Entity)(object)compositeCurve, Color.Red, regen: false);
-        List<BevelSurface> list = new List<BevelSurface>();
-        Dictionary<BevelSurface, bool> dictionary = new Dictionary<BevelSurface, bool>();
-        Dictionary<int, int> dictionary2 = new Dictionary<int, int>();
-        Dictionary<BevelSurface, Color> dictionary3 = new Dictionary<BevelSurface, Color>();
-        CalcSurfaces(prt, pcut, cidx, partPoly2, list, dictionary, dictionary2, dictionary3);
+        List<BevelSurface> surfaces = new List<BevelSurface>();
+        Dictionary<BevelSurface, bool> selected = new Dictionary<BevelSurface, bool>();
+        Dictionary<int, int> arcidxtobev = new Dictionary<int, int>();
+        Dictionary<BevelSurface, Color> colors = new Dictionary<BevelSurface, Color>();
+        CalcSurfaces(prt, pcut, cidx, stretch, surfaces, selected, arcidxtobev, colors);
         BevAPI.Invalidate();
         try
         {
             List<EventOption> options = BevAPI.ConvertToList(new EventOption(LT.vpo(), LT.vpp(), null, true, true, false, null, true), new EventOption(LT.vpq(), LT.vpr(), null, true, true, false, null, true), new EventOption(LT.vps(), LT.vpt(), null, true, true, false, null, true), new EventOption(LT.vpu(), LT.vpv(), null, true, true, false, null, true), new EventOption(LT.vpw(), LT.vpx(), null, true, true, false, null, true), new EventOption(LT.vpy(), LT.vpz(), null, true, true, false, null, true));
             while (true)
             {
-                SelectBevelSurfaces2 selectBevelSurfaces = new SelectBevelSurfaces2(DALVEREX.DORROTRA.LTF.Select, list, true, options);
+                SelectBevelSurfaces2 selectBevelSurfaces = new SelectBevelSurfaces2(DALVEREX.DORROTRA.LTF.Select, surfaces, true, options);
                 selectBevelSurfaces.Run();
                 if (selectBevelSurfaces.SelectedOption == Event3d5x.Accept)
                 {
@@ -633,29 +633,29 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
                     {
                         CreateBevNum(prt, pcut, 5, out _);
                     }
-                    CalcSurfaces(prt, pcut, cidx, partPoly2, list, dictionary, dictionary2, dictionary3);
+                    CalcSurfaces(prt, pcut, cidx, stretch, surfaces, selected, arcidxtobev, colors);
                 }
                 if (selectBevelSurfaces.SelectedSurfaces != null && selectBevelSurfaces.SelectedSurfaces.Count > 0)
                 {
                     BevelSurface key = selectBevelSurfaces.SelectedSurfaces[0];
-                    dictionary[key] = true;
+                    selected[key] = true;
                     // Only one face can be chosen for each edge, so other surfaces on the same
                     // edge are deselected.
-                    foreach (BevelSurface item2 in list)
+                    foreach (BevelSurface other in surfaces)
                     {
-                        if (item2 != key && item2.PolyIndex == key.PolyIndex && item2.ArcIndex == key.ArcIndex)
+                        if (other != key && other.PolyIndex == key.PolyIndex && other.ArcIndex == key.ArcIndex)
                         {
-                            dictionary[item2] = false;
+                            selected[other] = false;
                         }
                     }
                 }
-                foreach (KeyValuePair<BevelSurface, Color> item3 in dictionary3)
+                foreach (KeyValuePair<BevelSurface, Color> surfaceColor in colors)
                 {
-                    item3.Key.Color = item3.Value;
+                    surfaceColor.Key.Color = surfaceColor.Value;
                 }
-                foreach (KeyValuePair<BevelSurface, bool> item4 in dictionary)
+                foreach (KeyValuePair<BevelSurface, bool> selection in selected)
                 {
-                    item4.Key.Color = (item4.Value ? Color.Red : dictionary3[item4.Key]);
+                    selection.Key.Color = (selection.Value ? Color.Red : colors[selection.Key]);
                 }
                 BevAPI.Invalidate();
             }
@@ -666,23 +666,23 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
         // Each bevelinfo segment is tested at the midpoint of its param range, and the last one
         // runs to 1. The face comes from the selected surface whose edge lies within 0.001 of that
         // point.
-        if (dictionary.Count > 0)
+        if (selected.Count > 0)
         {
             for (int i = 0; i < pcut.bevelinfo.Count; i++)
             {
                 double first = pcut.bevelinfo[i].First;
-                double num2 = 1.0;
+                double next = 1.0;
                 if (i < pcut.bevelinfo.Count - 1)
                 {
-                    num2 = pcut.bevelinfo[i + 1].First;
+                    next = pcut.bevelinfo[i + 1].First;
                 }
-                double u = (first + num2) / 2.0;
-                Point2d point2d = partPoly2.Eval(u);
-                foreach (KeyValuePair<BevelSurface, bool> item5 in dictionary)
+                double u = (first + next) / 2.0;
+                Point2d point2d = stretch.Eval(u);
+                foreach (KeyValuePair<BevelSurface, bool> entry in selected)
                 {
-                    if (item5.Value && poly2d.Arc(item5.Key.ArcIndex).Distance(point2d) < 0.001)
+                    if (entry.Value && poly2d.Arc(entry.Key.ArcIndex).Distance(point2d) < 0.001)
                     {
-                        pcut.bevelinfo[i].Second = item5.Key.Bev;
+                        pcut.bevelinfo[i].Second = entry.Key.Bev;
                         break;
                     }
                 }
@@ -774,33 +774,33 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
     {
         notpossible = false;
         PartPoly partPoly = pc.GetPoly();
-        double num = pc.ParametricLength;
-        if (num > 1.0)
+        double length = pc.ParametricLength;
+        if (length > 1.0)
         {
-            num = 1.0;
+            length = 1.0;
         }
-        else if (num < -1.0)
+        else if (length < -1.0)
         {
-            num = -1.0;
+            length = -1.0;
         }
-        PartPoly partPoly2 = partPoly.SubPoly(pc.Start, num);
-        partPoly2.Clean();
+        PartPoly stretch = partPoly.SubPoly(pc.Start, length);
+        stretch.Clean();
         pc.bevelinfo.Clear();
-        BevelEnum bevelEnum = BevelEnum.None;
+        BevelEnum previous = BevelEnum.None;
         bool result = true;
-        double num2 = 0.0;
-        double num3 = partPoly2.Length;
-        bool flag = false;
-        for (int i = 0; i < partPoly2.EdgeCount; i++)
+        double distance = 0.0;
+        double totalLength = stretch.Length;
+        bool directional = false;
+        for (int i = 0; i < stretch.EdgeCount; i++)
         {
-            Arc2d cut = partPoly2.Arc(i);
+            Arc2d cut = stretch.Arc(i);
             BevelEnum cuttingInfo = GetCuttingInfo(partPoly, cut, part, pc);
-            BevelType bevelType = GetBevelType(partPoly2[i].Chamfer, Thickness);
+            BevelType bevelType = GetBevelType(stretch[i].Chamfer, Thickness);
             if (bevelType == BevelType.Directional)
             {
-                flag = true;
+                directional = true;
             }
-            if (flag && bevelType != BevelType.Directional)
+            if (directional && bevelType != BevelType.Directional)
             {
                 MessageBox.Show(LT.vqa());
                 notpossible = true;
@@ -810,11 +810,11 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
             {
                 result = false;
             }
-            BevelEnum bevelEnum2 = CalcBevEnum(bevelType, cuttingInfo, order, bevelEnum);
-            double u = num2 / num3;
-            num2 += cut.Length;
-            pc.bevelinfo.Add(new Pair<double, BevelEnum>(u, bevelEnum2));
-            bevelEnum = bevelEnum2;
+            BevelEnum current = CalcBevEnum(bevelType, cuttingInfo, order, previous);
+            double u = distance / totalLength;
+            distance += cut.Length;
+            pc.bevelinfo.Add(new Pair<double, BevelEnum>(u, current));
+            previous = current;
         }
         return result;
     }
@@ -1048,12 +1048,12 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
         {
             return true;
         }
-        double num = pc.Start;
-        double num2 = pc.Start + pc.ParametricLength;
+        double start = pc.Start;
+        double end = pc.Start + pc.ParametricLength;
         val *= Math.PI * 2.0;
-        num *= Math.PI * 2.0;
-        num2 *= Math.PI * 2.0;
-        return Calc.IsAngleBetween(val, num, num2, (pc.ParametricLength < 0.0) ? Direction.CW : Direction.CCW);
+        start *= Math.PI * 2.0;
+        end *= Math.PI * 2.0;
+        return Calc.IsAngleBetween(val, start, end, (pc.ParametricLength < 0.0) ? Direction.CW : Direction.CCW);
     }
 
     /// <summary>
@@ -1069,11 +1069,11 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
             Arc2d arc2d = partPoly.Arc(i);
             if (arc2d.Length >= 1E-06)
             {
-                double num = a.Distance(arc2d.MidPoint);
-                double num2 = a.Distance(arc2d.Eval(0.25));
-                double num3 = a.Distance(arc2d.Eval(0.75));
-                double num4 = arc2d.Distance(a.MidPoint);
-                if (num < 1E-06 || num2 < 1E-06 || num3 < 1E-06 || num4 < 1E-06)
+                double midDist = a.Distance(arc2d.MidPoint);
+                double quarterDist = a.Distance(arc2d.Eval(0.25));
+                double threeQuarterDist = a.Distance(arc2d.Eval(0.75));
+                double reverseDist = arc2d.Distance(a.MidPoint);
+                if (midDist < 1E-06 || quarterDist < 1E-06 || threeQuarterDist < 1E-06 || reverseDist < 1E-06)
                 {
                     idx = i;
                     if (pc.bevelinfo.Count > 0)
@@ -1102,11 +1102,11 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
             Arc2d arc2d = pp.Arc(i);
             if (arc2d.Length >= 1E-06)
             {
-                double num = a.Distance(arc2d.MidPoint);
-                double num2 = a.Distance(arc2d.Eval(0.25));
-                double num3 = a.Distance(arc2d.Eval(0.75));
-                double num4 = arc2d.Distance(a.MidPoint);
-                if (num < 1E-06 || num2 < 1E-06 || num3 < 1E-06 || num4 < 1E-06)
+                double midDist = a.Distance(arc2d.MidPoint);
+                double quarterDist = a.Distance(arc2d.Eval(0.25));
+                double threeQuarterDist = a.Distance(arc2d.Eval(0.75));
+                double reverseDist = arc2d.Distance(a.MidPoint);
+                if (midDist < 1E-06 || quarterDist < 1E-06 || threeQuarterDist < 1E-06 || reverseDist < 1E-06)
                 {
                     return true;
                 }
