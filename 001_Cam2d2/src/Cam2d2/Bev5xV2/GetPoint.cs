@@ -1205,131 +1205,131 @@ namespace Cam2d2.Bev5xV2
         {
             // Each marker is 12 pixels across, drawn 6 pixels each side of the point; the rhombus
             // uses 8.
-            double a = onScreen.X + 6;
-            double num = onScreen.Y + 6;
-            double num2 = onScreen.X - 6;
-            double num3 = onScreen.Y - 6;
-            Point3D item = new Point3D(num2, num);
-            Point3D item2 = new Point3D(a, num3);
-            Point3D item3 = new Point3D(num2, num3);
-            Point3D item4 = new Point3D(num2, onScreen.Y);
-            Point3D item5 = new Point3D(onScreen.X, num3);
-            Point3D item6 = new Point3D(onScreen.X, onScreen.Y);
+            double right = onScreen.X + 6;
+            double top = onScreen.Y + 6;
+            double left = onScreen.X - 6;
+            double bottom = onScreen.Y - 6;
+            Point3D topLeft = new Point3D(left, top);
+            Point3D bottomRight = new Point3D(right, bottom);
+            Point3D bottomLeft = new Point3D(left, bottom);
+            Point3D midLeft = new Point3D(left, onScreen.Y);
+            Point3D midBottom = new Point3D(onScreen.X, bottom);
+            Point3D center = new Point3D(onScreen.X, onScreen.Y);
             vp.RenderContext.DrawLines(new Point3D[]
             {
-                item,
-                item3,
-                item3,
-                item2,
-                item4,
-                item6,
-                item6,
-                item5
+                topLeft,
+                bottomLeft,
+                bottomLeft,
+                bottomRight,
+                midLeft,
+                center,
+                center,
+                midBottom
             });
         }
         private void DrawNearest(Point2D onScreen)
         {
-            double a = onScreen.X + 6;
-            double num = onScreen.Y + 6;
-            double num2 = onScreen.X - 6;
-            double num3 = onScreen.Y - 6;
-            Point3D item = new Point3D(num2, num);
-            Point3D item2 = new Point3D(a, num);
-            Point3D item3 = new Point3D(a, num3);
-            Point3D item4 = new Point3D(num2, num3);
+            double right = onScreen.X + 6;
+            double top = onScreen.Y + 6;
+            double left = onScreen.X - 6;
+            double bottom = onScreen.Y - 6;
+            Point3D topLeft = new Point3D(left, top);
+            Point3D topRight = new Point3D(right, top);
+            Point3D bottomRight = new Point3D(right, bottom);
+            Point3D bottomLeft = new Point3D(left, bottom);
             vp.RenderContext.DrawLineLoop(new Point3D[4]
             {
-                item,
-                item2,
-                item4,
-                item3
+                topLeft,
+                topRight,
+                bottomLeft,
+                bottomRight
             });
         }
         public void DrawCross(Point2D onScreen)
         {
-            double a = onScreen.X + 6;
-            double num = onScreen.Y + 6;
-            double num2 = onScreen.X - 6;
-            double num3 = onScreen.Y - 6;
-            Point3D item = new Point3D(num2, num);
-            Point3D item2 = new Point3D(a, num);
-            Point3D item3 = new Point3D(a, num3);
-            Point3D item4 = new Point3D(num2, num3);
+            double right = onScreen.X + 6;
+            double top = onScreen.Y + 6;
+            double left = onScreen.X - 6;
+            double bottom = onScreen.Y - 6;
+            Point3D topLeft = new Point3D(left, top);
+            Point3D topRight = new Point3D(right, top);
+            Point3D bottomRight = new Point3D(right, bottom);
+            Point3D bottomLeft = new Point3D(left, bottom);
             vp.RenderContext.DrawLines(new Point3D[4]
             {
-                item4,
-                item2,
-                item,
-                item3
+                bottomLeft,
+                topRight,
+                topLeft,
+                bottomRight
             });
         }
 
         public void DrawCircle(Point2D onScreen)
         {
-            double num = 6;
-            double result = 0.0;
+            double radius = 6;
+            double y = 0.0;
             List<Point3D> list = new List<Point3D>();
             // The circle marker is a 36-segment loop, one point every 10 degrees.
             for (int i = 0; i < 360; i += 10)
             {
-                double num2 = Utility.DegToRad(i);
-                double a = onScreen.X + num * Math.Cos(num2);
-                result = onScreen.Y + num * Math.Sin(num2);
-                Point3D item = new Point3D(a, result);
-                list.Add(item);
+                double angle = Utility.DegToRad(i);
+                double x = onScreen.X + radius * Math.Cos(angle);
+                y = onScreen.Y + radius * Math.Sin(angle);
+                Point3D point = new Point3D(x, y);
+                list.Add(point);
             }
             vp.RenderContext.DrawLineLoop(list.ToArray());
         }
         public void DrawBox(Point2D onScreen)
         {
-            double a = onScreen.X + 6;
-            double num = onScreen.Y + 6;
-            double num2 = onScreen.X - 6;
-            double num3 = onScreen.Y - 6;
-            Point3D item = new Point3D(num2, num);
-            Point3D item2 = new Point3D(a, num);
-            Point3D item3 = new Point3D(a, num3);
-            Point3D item4 = new Point3D(num2, num3);
+            double right = onScreen.X + 6;
+            double top = onScreen.Y + 6;
+            double left = onScreen.X - 6;
+            double bottom = onScreen.Y - 6;
+            Point3D topLeft = new Point3D(left, top);
+            Point3D topRight = new Point3D(right, top);
+            Point3D bottomRight = new Point3D(right, bottom);
+            Point3D bottomLeft = new Point3D(left, bottom);
             vp.RenderContext.DrawLineLoop(new Point3D[4]
             {
-                item4,
-                item3,
-                item2,
-                item
+                bottomLeft,
+                bottomRight,
+                topRight,
+                topLeft
             });
         }
         private void DrawTriangle(Point2D onScreen)
         {
-            double a = onScreen.X + 6;
-            double num = onScreen.Y + 6;
-            double num2 = onScreen.X - 6;
-            double num3 = onScreen.Y - 6;
-            Point3D item = new Point3D(onScreen.X, num);
-            Point3D item2 = new Point3D(a, num3);
-            Point3D item3 = new Point3D(num2, num3);
+            double right = onScreen.X + 6;
+            double top = onScreen.Y + 6;
+            double left = onScreen.X - 6;
+            double bottom = onScreen.Y - 6;
+            Point3D topPoint = new Point3D(onScreen.X, top);
+            Point3D bottomRight = new Point3D(right, bottom);
+            Point3D bottomLeft = new Point3D(left, bottom);
             vp.RenderContext.DrawLineLoop(new Point3D[3]
             {
-                item3,
-                item2,
-                item
+                bottomLeft,
+                bottomRight,
+                topPoint
             });
         }
         private void DrawRhombus(Point2D onScreen)
         {
-            double a = onScreen.X + 8;
-            double num = onScreen.Y + 8;
-            double num2 = onScreen.X - 8;
-            double num3 = onScreen.Y - 8;
-            Point3D item = new Point3D(onScreen.X, num);
-            Point3D item2 = new Point3D(onScreen.X, num3);
-            Point3D item3 = new Point3D(a, onScreen.Y);
-            Point3D item4 = new Point3D(num2, onScreen.Y);
+            double right = onScreen.X + 8;
+            double top = onScreen.Y + 8;
+            double left = onScreen.X - 8;
+            double bottom = onScreen.Y - 8;
+            Point3D topPoint = new Point3D(onScreen.X, top);
+            Point3D bottomPoint = new Point3D(onScreen.X, bottom);
+            Point3D rightPoint = new Point3D(right, onScreen.Y);
+            Point3D leftPoint = new Point3D(left, onScreen.Y);
             vp.RenderContext.DrawLineLoop(new Point3D[4]
             {
-                item2,
-                item3,
-                item,
-                item4
+                bottomPoint,
+                rightPoint,
+                topPoint,
+                leftPoint
             });
         }
     }
