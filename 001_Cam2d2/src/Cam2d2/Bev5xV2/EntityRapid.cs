@@ -148,8 +148,8 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
     }
     else
     {
-      Point3D p0 = (Point3D) null;
-      Vector3D retractVector = (Vector3D) null;
+      Point3D p0 = null;
+      Vector3D retractVector = null;
       for (int index = 0; index < entityToolPathList1.Count; ++index)
       {
         EntityToolPath entity = entityToolPathList1[index];
@@ -166,7 +166,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
           {
             // The first path has no previous lead-out, so its explicit rapid starts with no
             // joining line.
-            if (p0 != (Point3D) null)
+            if (p0 != null)
               this.Add(new Line(p0, entity.Rapid.StartPoint), block);
             for (int index1 = 0; index1 < entity.Rapid.Vertices.Length - 1; ++index1)
               this.Add(new Line(entity.Rapid.Vertices[index1], entity.Rapid.Vertices[index1 + 1]), block);
@@ -216,19 +216,19 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
     Vector3D av)
   {
     List<Line> lineList = new List<Line>();
-    if (p1 != (Point3D) null)
+    if (p1 != null)
     {
       Point3D point3D = p1 + rv;
       lineList.Add(new Line(p1, point3D));
       lineList.Add(new Line(point3D, new Point3D(point3D.X, point3D.Y, z)));
     }
-    if (p1 != (Point3D) null && p2 != (Point3D) null)
+    if (p1 != null && p2 != null)
     {
       Point3D p1_1 = p1 + rv;
       Point3D p2_1 = p2 + av;
       lineList.Add(new Line(new Point3D(p1_1.X, p1_1.Y, z), new Point3D(p2_1.X, p2_1.Y, z)));
     }
-    if (p2 != (Point3D) null)
+    if (p2 != null)
     {
       Point3D point3D = p2 + av;
       lineList.Add(new Line(new Point3D(point3D.X, point3D.Y, z), point3D));
@@ -245,49 +245,49 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
   {
     // Maps each master path's block name to that path so slave paths sharing the block can find
     // their master.
-    Dictionary<string, EntityToolPath> dictionary = new Dictionary<string, EntityToolPath>();
+    Dictionary<string, EntityToolPath> masters = new Dictionary<string, EntityToolPath>();
     foreach (EntityToolPath ent in ents)
     {
       if (!ent.Slave)
       {
         ToolPathBlock block = ent.GetBlock(null);
-        dictionary[block.BlockName] = ent;
+        masters[block.BlockName] = ent;
       }
     }
     Material2 material2;
     Machine2 machine2;
     CamAPI.GetMatMacOrDefault(out material2, out machine2);
-    double num1 = (double) machine2.ZMaxMovement;
-    Point3D pyr = (Point3D) null;
-    Vector3D vector3D1 = (Vector3D) null;
+    double rapidZ = machine2.ZMaxMovement;
+    Point3D pyr = null;
+    Vector3D prevRetract = null;
     Segment3D axis = new Segment3D(Tube5XForm.Axis.StartPoint, Tube5XForm.Axis.EndPoint);
-    Vector3D vector3D2 = new Vector3D(axis.P0, axis.P1);
+    Vector3D axisDir = new Vector3D(axis.P0, axis.P1);
     for (int index = 0; index < ents.Count; ++index)
     {
       EntityToolPath ent = ents[index];
-      double num2 = ent.Settings.SixAxisRot;
+      double rotation = ent.Settings.SixAxisRot;
       if (ent.Slave)
       {
         // A slave reuses its master's rotation plus the angle between their radial directions
         // around the axis, wrapped into 0..2π.
         Vector3D v = new Vector3D(axis.PointAt(axis.Project(ent.LeadinPos())), ent.LeadinPos());
-        EntityToolPath entityToolPath = dictionary[ent.GetBlock(null).BlockName];
-        Vector3D vector3D3 = new Vector3D(axis.PointAt(axis.Project(entityToolPath.LeadinPos())), entityToolPath.LeadinPos());
+        EntityToolPath master = masters[ent.GetBlock(null).BlockName];
+        Vector3D masterRadial = new Vector3D(axis.PointAt(axis.Project(master.LeadinPos())), master.LeadinPos());
         v.Normalize();
-        vector3D3.Normalize();
+        masterRadial.Normalize();
         Vector3d x = new Vector3d(v.X, v.Y, v.Z);
-        Vector3d v1 = new Vector3d(vector3D3.X, vector3D3.Y, vector3D3.Z);
-        Vector3d i = new Vector3d(vector3D2.X, vector3D2.Y, vector3D2.Z);
-        double num3 = x.DiffrentialAngle(v1, i);
-        if (num3 < 0.0)
-          num3 += 6.283185307179586;
-        num2 = ent.Settings.SixAxisRot + num3;
+        Vector3d v1 = new Vector3d(masterRadial.X, masterRadial.Y, masterRadial.Z);
+        Vector3d i = new Vector3d(axisDir.X, axisDir.Y, axisDir.Z);
+        double angle = x.DiffrentialAngle(v1, i);
+        if (angle < 0.0)
+          angle += Calc.PIx2;
+        rotation = ent.Settings.SixAxisRot + angle;
       }
-      EntityToolPath entityToolPath1 = ents[index];
-      if (entityToolPath1.DefaultRapidZ < 0.0)
-        entityToolPath1.DefaultRapidZ = (double) machine2.ZMaxMovement - axis.P0.Z;
-      num1 = entityToolPath1.DefaultRapidZ;
-      Point3D leadinPos = entityToolPath1.LeadinPos();
+      EntityToolPath toolPath = ents[index];
+      if (toolPath.DefaultRapidZ < 0.0)
+        toolPath.DefaultRapidZ = machine2.ZMaxMovement - axis.P0.Z;
+      rapidZ = toolPath.DefaultRapidZ;
+      Point3D leadinPos = toolPath.LeadinPos();
       Vector3D v2 = new Vector3D(axis.PointAt(axis.Project(leadinPos)), leadinPos);
       // Without six-axis, the retract direction is world Z turned by the path's tube rotation;
       // with six-axis, the rotation also takes the head tilt limit and the first cut's direction
@@ -296,7 +296,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       {
         v2 = new Vector3D(leadinPos, leadinPos + Vector3D.AxisZ);
         Transformation transformation = new Transformation();
-        transformation.Rotation(-num2, axis.P0, axis.P1);
+        transformation.Rotation(-rotation, axis.P0, axis.P1);
         v2.TransformBy(transformation);
       }
       else
@@ -308,55 +308,55 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
         Vector3D v1 = new Vector3D((Point3D) firstCut.EndPoint, (Point3D) firstCut.StartPoint);
         v1.Normalize();
         v1.TransformBy(ent.Transformation);
-        double num3 = rotX + PrepCut3d.ModifyAxisTilt(new Point3d(axis.P0.X, axis.P0.Y, axis.P0.Z), new Vector3d(Tube5XForm.Axis.Direction.X, Tube5XForm.Axis.Direction.Y, Tube5XForm.Axis.Direction.Z), machine2.HeadMaxTilt, new Vector3d(v1.X, v1.Y, v1.Z), rotX, ent.Settings.SixAxisMinimizeTilt);
-        transformation.Rotation(-num3, axis.P0, axis.P1);
+        double headRot = rotX + PrepCut3d.ModifyAxisTilt(new Point3d(axis.P0.X, axis.P0.Y, axis.P0.Z), new Vector3d(Tube5XForm.Axis.Direction.X, Tube5XForm.Axis.Direction.Y, Tube5XForm.Axis.Direction.Z), machine2.HeadMaxTilt, new Vector3d(v1.X, v1.Y, v1.Z), rotX, ent.Settings.SixAxisMinimizeTilt);
+        transformation.Rotation(-headRot, axis.P0, axis.P1);
         v2.TransformBy(transformation);
       }
       v2.Normalize();
-      // Skipped for the first path; pyr and vector3D1 hold the previous lead-out and its retract
+      // Skipped for the first path; pyr and prevRetract hold the previous lead-out and its retract
       // direction.
-      if ((Point3D) pyr != (Point3D) null)
+      if (pyr != null)
       {
-        Line p01_1 = new Line(pyr, pyr + vector3D1 * num1);
-        Point3D rp02 = EntityRapid.CalcRapidCylinderPos(axis, pyr, vector3D1, num1);
+        Line p01_1 = new Line(pyr, pyr + prevRetract * rapidZ);
+        Point3D rp02 = EntityRapid.CalcRapidCylinderPos(axis, pyr, prevRetract, rapidZ);
         Line p01_2 = new Line(pyr, rp02);
         // The previous path's end C and this path's start C are passed along; CreateHelix takes
         // them as r0 and r1.
         double endC = ents[index - 1].EndC;
         double startC = ents[index].StartC;
-        LinearPath linearPath = EntityRapid.CreateHelix(axis, p01_2.StartPoint, p01_2.EndPoint, EntityRapid.CalcRapidCylinderPos(axis, leadinPos, v2, num1), leadinPos, endC, startC);
-        if (position < 0 || position == entityToolPath1.Position)
+        LinearPath linearPath = EntityRapid.CreateHelix(axis, p01_2.StartPoint, p01_2.EndPoint, EntityRapid.CalcRapidCylinderPos(axis, leadinPos, v2, rapidZ), leadinPos, endC, startC);
+        if (position < 0 || position == toolPath.Position)
         {
           this.Add(p01_2, blk);
           this.Add(linearPath, blk);
         }
       }
-      Line l1 = new Line(leadinPos, EntityRapid.CalcRapidCylinderPos(axis, leadinPos, v2, num1));
-      if (position < 0 || position == entityToolPath1.Position)
+      Line l1 = new Line(leadinPos, EntityRapid.CalcRapidCylinderPos(axis, leadinPos, v2, rapidZ));
+      if (position < 0 || position == toolPath.Position)
         this.Add(l1, blk);
-      pyr = entityToolPath1.LeadoutPos();
-      vector3D1 = new Vector3D(axis.PointAt(axis.Project(pyr)), pyr);
+      pyr = toolPath.LeadoutPos();
+      prevRetract = new Vector3D(axis.PointAt(axis.Project(pyr)), pyr);
       if (!ent.Settings.SixAxis)
       {
-        vector3D1 = new Vector3D(pyr, pyr + Vector3D.AxisZ);
+        prevRetract = new Vector3D(pyr, pyr + Vector3D.AxisZ);
         Transformation transformation = new Transformation();
-        transformation.Rotation(-num2, axis.P0, axis.P1);
-        vector3D1.TransformBy(transformation);
+        transformation.Rotation(-rotation, axis.P0, axis.P1);
+        prevRetract.TransformBy(transformation);
       }
       else
       {
-        vector3D1 = new Vector3D(pyr, pyr + Vector3D.AxisZ);
+        prevRetract = new Vector3D(pyr, pyr + Vector3D.AxisZ);
         Transformation transformation = new Transformation();
         double rotX = PrepCut3d.CalcTubeRot(new Line3d(axis.P0.X, axis.P0.Y, axis.P0.Z, axis.P1.X, axis.P1.Y, axis.P1.Z), new Point3d(pyr.X, pyr.Y, pyr.Z));
         Line lastCut = ent.GetBlock(null).mLastCut;
         Vector3D v = new Vector3D((Point3D) lastCut.EndPoint, (Point3D) lastCut.StartPoint);
         v.Normalize();
         v.TransformBy(ent.Transformation);
-        double num3 = rotX + PrepCut3d.ModifyAxisTilt(new Point3d(axis.P0.X, axis.P0.Y, axis.P0.Z), new Vector3d(Tube5XForm.Axis.Direction.X, Tube5XForm.Axis.Direction.Y, Tube5XForm.Axis.Direction.Z), machine2.HeadMaxTilt, new Vector3d(v.X, v.Y, v.Z), rotX, ent.Settings.SixAxisMinimizeTilt);
-        transformation.Rotation(-num3, axis.P0, axis.P1);
-        vector3D1.TransformBy(transformation);
+        double headRot = rotX + PrepCut3d.ModifyAxisTilt(new Point3d(axis.P0.X, axis.P0.Y, axis.P0.Z), new Vector3d(Tube5XForm.Axis.Direction.X, Tube5XForm.Axis.Direction.Y, Tube5XForm.Axis.Direction.Z), machine2.HeadMaxTilt, new Vector3d(v.X, v.Y, v.Z), rotX, ent.Settings.SixAxisMinimizeTilt);
+        transformation.Rotation(-headRot, axis.P0, axis.P1);
+        prevRetract.TransformBy(transformation);
       }
-      vector3D1.Normalize();
+      prevRetract.Normalize();
     }
   }
 
@@ -398,21 +398,21 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
     double r0,
     double r1)
   {
-    double num1 = seg.Project(p2);
-    double num2 = seg.Project(p3);
-    Point3D point3D1 = seg.PointAt(num1);
-    Point3D point3D2 = seg.PointAt(num2);
-    Point3d point3d1 = new Point3d(p1.X, p1.Y, p1.Z);
-    Point3d point3d2 = new Point3d(p2.X, p2.Y, p2.Z);
-    Point3d point3d3 = new Point3d(p3.X, p3.Y, p3.Z);
-    Point3d point3d4 = new Point3d(p4.X, p4.Y, p4.Z);
-    Point3d point3d5 = new Point3d(point3D1.X, point3D1.Y, point3D1.Z);
-    Point3d point3d6 = new Point3d(point3D2.X, point3D2.Y, point3D2.Z);
-    Vector3d v = new Vector3d(point3d1, point3d2);
-    Vector3d v2 = new Vector3d(point3d4, point3d3);
-    Line3d line1 = new Line3d(point3d5, point3d6);
-    Vector3d v1_1 = new Vector3d(point3d5, point3d2);
-    Vector3d v1_2 = new Vector3d(point3d6, point3d3);
+    double startAxisParam = seg.Project(p2);
+    double endAxisParam = seg.Project(p3);
+    Point3D startAxisPoint = seg.PointAt(startAxisParam);
+    Point3D endAxisPoint = seg.PointAt(endAxisParam);
+    Point3d pt1 = new Point3d(p1.X, p1.Y, p1.Z);
+    Point3d pt2 = new Point3d(p2.X, p2.Y, p2.Z);
+    Point3d pt3 = new Point3d(p3.X, p3.Y, p3.Z);
+    Point3d pt4 = new Point3d(p4.X, p4.Y, p4.Z);
+    Point3d axisStart = new Point3d(startAxisPoint.X, startAxisPoint.Y, startAxisPoint.Z);
+    Point3d axisEnd = new Point3d(endAxisPoint.X, endAxisPoint.Y, endAxisPoint.Z);
+    Vector3d v = new Vector3d(pt1, pt2);
+    Vector3d v2 = new Vector3d(pt4, pt3);
+    Line3d line1 = new Line3d(axisStart, axisEnd);
+    Vector3d v1_1 = new Vector3d(axisStart, pt2);
+    Vector3d v1_2 = new Vector3d(axisEnd, pt3);
     // When p2 and p3 project to the same axis point the helix axis would have zero length, so a
     // unit step along seg is used for the direction.
     if (line1 == null || line1.Length < 1E-09)
@@ -421,33 +421,33 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       Point3d p2_1 = new Point3d(seg.P1.X, seg.P1.Y, seg.P1.Z);
       Vector3d vector2 = new Vector3d(p1_1, p2_1);
       vector2.Normalize();
-      line1 = new Line3d(point3d5, point3d5 + vector2);
+      line1 = new Line3d(axisStart, axisStart + vector2);
     }
-    double num3 = v.DiffrentialAngle(v2, line1.Direction);
+    double angle = v.DiffrentialAngle(v2, line1.Direction);
     // A half-turn is ambiguous; the sign is fixed by which way along the axis the helix travels.
-    if (Calc.Equals(Math.Abs(num3), Math.PI))
+    if (Calc.Equals(Math.Abs(angle), Math.PI))
     {
-      num3 = Math.PI;
-      if ((double) num2 > (double) num1)
-        num3 = -num3;
+      angle = Math.PI;
+      if (endAxisParam > startAxisParam)
+        angle = -angle;
     }
     // About one sample per 4 degrees turned, never fewer than 4. Example: a 90° turn gives 22
     // points.
-    int num4 = (int) (Math.Abs(num3) * 57.295779513082323 / 4.0);
-    if (num4 < 4)
-      num4 = 4;
+    int steps = (int) (Math.Abs(angle) * BevAPI.RadToDeg / 4.0);
+    if (steps < 4)
+      steps = 4;
     List<Point3D> points = new List<Point3D>();
     double length1 = v1_1.Length;
     double length2 = v1_2.Length;
-    Vector3d rotated = v1_1.GetRotated(num3, line1.Direction, true);
+    Vector3d rotated = v1_1.GetRotated(angle, line1.Direction, true);
     rotated.Length = Calc.Interpolate(length1, length2, 1.0);
     Point3d p = line1.Eval(1.0) + rotated;
-    Vector3d d = point3d3 - p;
-    for (int index = 0; index < num4; ++index)
+    Vector3d d = pt3 - p;
+    for (int index = 0; index < steps; ++index)
     {
-      double t = (double) index / (double) (num4 - 1);
+      double t = (double) index / (double) (steps - 1);
       Point3d p1_2 = line1.Eval(t);
-      Vector3d v3 = v1_1.GetRotated(num3 * t, line1.Direction, true);
+      Vector3d v3 = v1_1.GetRotated(angle * t, line1.Direction, true);
       v3.Length = Calc.Interpolate(length1, length2, t);
       Vector3d v3_1 = v3 + d * t;
       v3_1.Length = Calc.Interpolate(length1, length2, t);
@@ -489,8 +489,8 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
     Material2 material2;
     CamAPI.GetMatMacOrDefault(out material2, out machine2);
     double rapidZ = to.DefaultRapidZ;
-    Point3D p1 = (Point3D) null;
-    Vector3D p2 = (Vector3D) null;
+    Point3D p1 = null;
+    Vector3D p2 = null;
     Point3D point3D = to.LeadinPos();
     Vector3D vector3D = to.ApproachVector(-1.0);
     if (from != null)
@@ -498,7 +498,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       p1 = from.LeadoutPos();
       p2 = from.RetractVector(-1.0);
     }
-    if (p1 == (Point3D) null && vector3D.Length > 0.0)
+    if (p1 == null && vector3D.Length > 0.0)
     {
       List<Line> range = this.CreateRapidAR(p1, point3D, rapidZ, p2, vector3D);
       List<Point3D> points = new List<Point3D>();
@@ -507,7 +507,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       LinearPath pts = new LinearPath((ICollection<Point3D>) points);
       return BevAPI.LinearPathToPoly3d(pts);
     }
-    if (p1 != (Point3D) null && (vector3D.Length > 0.0 || p2.Length > 0.0))
+    if (p1 != null && (vector3D.Length > 0.0 || p2.Length > 0.0))
     {
       List<Line> lineList = this.CreateRapidAR(p1, point3D, rapidZ, p2, vector3D);
       List<Point3D> points = new List<Point3D>();
