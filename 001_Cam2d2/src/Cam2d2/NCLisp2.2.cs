@@ -28,11 +28,11 @@ namespace Cam2d2 {
 		/// </summary>
 		private object HMZ(List<Point2d> pts, double dx, double dy) {
 			EntityHeightfield entityHeightfield = null;
-			double num = double.MaxValue;
+			double bestDist = double.MaxValue;
 			foreach (EntityHeightfield heightField in HeightFields) {
-				double num2 = heightField.Extents.Distance(pts[0]);
-				if (num2 < num) {
-					num = num2;
+				double dist = heightField.Extents.Distance(pts[0]);
+				if (dist < bestDist) {
+					bestDist = dist;
 					entityHeightfield = heightField;
 				}
 			}
@@ -48,119 +48,119 @@ namespace Cam2d2 {
 			if (list.Count == 1) {
 				Pair<Point3d, Vector3d> pair = list[0];
 				pair.Second = -pair.Second;
-				ILISP.Cons cons = null;
-				ILISP.Cons lst = null;
+				ILISP.Cons point = null;
+				ILISP.Cons pointTail = null;
 				// Only x and y are shifted back by dx/dy. Z is returned as projected.
-				ILISP.LispEngine.GrowList(ref lst, ref cons, pair.First.x - dx);
-				ILISP.LispEngine.GrowList(ref lst, ref cons, pair.First.y - dy);
-				ILISP.LispEngine.GrowList(ref lst, ref cons, pair.First.z);
-				ILISP.Cons cons2 = null;
-				ILISP.Cons lst2 = null;
-				ILISP.LispEngine.GrowList(ref lst2, ref cons2, pair.Second.x);
-				ILISP.LispEngine.GrowList(ref lst2, ref cons2, pair.Second.y);
-				ILISP.LispEngine.GrowList(ref lst2, ref cons2, pair.Second.z);
-				ILISP.Cons cons3 = null;
-				ILISP.Cons lst3 = null;
-				ILISP.LispEngine.GrowList(ref lst3, ref cons3, cons);
-				ILISP.LispEngine.GrowList(ref lst3, ref cons3, cons2);
-				return cons3;
+				ILISP.LispEngine.GrowList(ref pointTail, ref point, pair.First.x - dx);
+				ILISP.LispEngine.GrowList(ref pointTail, ref point, pair.First.y - dy);
+				ILISP.LispEngine.GrowList(ref pointTail, ref point, pair.First.z);
+				ILISP.Cons normal = null;
+				ILISP.Cons normalTail = null;
+				ILISP.LispEngine.GrowList(ref normalTail, ref normal, pair.Second.x);
+				ILISP.LispEngine.GrowList(ref normalTail, ref normal, pair.Second.y);
+				ILISP.LispEngine.GrowList(ref normalTail, ref normal, pair.Second.z);
+				ILISP.Cons result = null;
+				ILISP.Cons resultTail = null;
+				ILISP.LispEngine.GrowList(ref resultTail, ref result, point);
+				ILISP.LispEngine.GrowList(ref resultTail, ref result, normal);
+				return result;
 			}
-			List<object> list2 = new List<object>();
+			List<object> results = new List<object>();
 			foreach (Pair<Point3d, Vector3d> item in list) {
 				item.Second = -item.Second;
-				ILISP.Cons cons4 = null;
-				ILISP.Cons lst4 = null;
-				ILISP.LispEngine.GrowList(ref lst4, ref cons4, item.First.x - dx);
-				ILISP.LispEngine.GrowList(ref lst4, ref cons4, item.First.y - dy);
-				ILISP.LispEngine.GrowList(ref lst4, ref cons4, item.First.z);
-				ILISP.Cons cons5 = null;
-				ILISP.Cons lst5 = null;
-				ILISP.LispEngine.GrowList(ref lst5, ref cons5, item.Second.x);
-				ILISP.LispEngine.GrowList(ref lst5, ref cons5, item.Second.y);
-				ILISP.LispEngine.GrowList(ref lst5, ref cons5, item.Second.z);
-				ILISP.Cons cons6 = null;
-				ILISP.Cons lst6 = null;
-				ILISP.LispEngine.GrowList(ref lst6, ref cons6, cons4);
-				ILISP.LispEngine.GrowList(ref lst6, ref cons6, cons5);
-				list2.Add(cons6);
+				ILISP.Cons point = null;
+				ILISP.Cons pointTail = null;
+				ILISP.LispEngine.GrowList(ref pointTail, ref point, item.First.x - dx);
+				ILISP.LispEngine.GrowList(ref pointTail, ref point, item.First.y - dy);
+				ILISP.LispEngine.GrowList(ref pointTail, ref point, item.First.z);
+				ILISP.Cons normal = null;
+				ILISP.Cons normalTail = null;
+				ILISP.LispEngine.GrowList(ref normalTail, ref normal, item.Second.x);
+				ILISP.LispEngine.GrowList(ref normalTail, ref normal, item.Second.y);
+				ILISP.LispEngine.GrowList(ref normalTail, ref normal, item.Second.z);
+				ILISP.Cons hit = null;
+				ILISP.Cons hitTail = null;
+				ILISP.LispEngine.GrowList(ref hitTail, ref hit, point);
+				ILISP.LispEngine.GrowList(ref hitTail, ref hit, normal);
+				results.Add(hit);
 			}
-			return ILISP.LispEngine.ArrayToList(list2);
+			return ILISP.LispEngine.ArrayToList(results);
 		}
 		/// <summary>
-		/// Arguments are read in the order angle A, axial A, angle B, axial B; the second number is
-		/// stored in arg. Angles are in radians. Returns null when no tube is set.
+		/// Arguments are read in the order angle A, axial A, angle B, axial B. Angles are in
+		/// radians. Returns null when no tube is set.
 		/// </summary>
 		private object LISPTubeDist(ILISP.LispEngine L, ILISP.Cons args) {
-			double arg = 0.0;
-			double arg2 = 0.0;
-			double arg3 = 0.0;
-			double arg4 = 0.0;
-			L.GetNumberArg(ref args, ref arg2);
-			L.GetNumberArg(ref args, ref arg);
-			L.GetNumberArg(ref args, ref arg4);
-			L.GetNumberArg(ref args, ref arg3);
+			double axialA = 0.0;
+			double angleA = 0.0;
+			double axialB = 0.0;
+			double angleB = 0.0;
+			L.GetNumberArg(ref args, ref angleA);
+			L.GetNumberArg(ref args, ref axialA);
+			L.GetNumberArg(ref args, ref angleB);
+			L.GetNumberArg(ref args, ref axialB);
 			L.CheckArgSentinel(args);
 			if (tube == null) {
 				return null;
 			}
-			double num = arg4 - arg2;
+			double deltaAngle = angleB - angleA;
 			// Whole turns are counted separately. For example, a delta of 7π gives 3.5 turns: 3 ×
 			// tube_cntr_length, with 0.5 left over.
-			double num2 = Math.Abs(num / (Math.PI * 2.0));
-			double num3 = arg3 - arg;
-			double num4 = 0.0;
-			num4 += tube_cntr_length * Math.Floor(num2);
+			double turns = Math.Abs(deltaAngle / (Math.PI * 2.0));
+			double axialDist = axialB - axialA;
+			double aroundDist = 0.0;
+			aroundDist += tube_cntr_length * Math.Floor(turns);
 			// The fractional remainder is computed here, but the contour arc below comes from the
 			// contour parameters of the two points, not from this value.
-			num2 -= Math.Floor(num2);
-			double num5 = tube.Contour.Param(tube.GetPointOnTube(arg2));
-			double num6 = tube.Contour.Param(tube.GetPointOnTube(arg4));
-			double num7;
+			turns -= Math.Floor(turns);
+			double paramA = tube.Contour.Param(tube.GetPointOnTube(angleA));
+			double paramB = tube.Contour.Param(tube.GetPointOnTube(angleB));
+			double paramSpan;
 			// The contour parameter wraps in [0,1). It is unwrapped in the direction of rotation.
 			// For example, start 0.9 and end 0.1 with a positive delta gives 1.1 − 0.9 = 0.2 of
 			// the contour length.
-			if (num > 0.0) {
-				if (num6 < num5) {
-					num6 += 1.0;
+			if (deltaAngle > 0.0) {
+				if (paramB < paramA) {
+					paramB += 1.0;
 				}
-				num7 = num6 - num5;
+				paramSpan = paramB - paramA;
 			} else {
-				if (num6 > num5) {
-					num6 -= 1.0;
+				if (paramB > paramA) {
+					paramB -= 1.0;
 				}
-				num7 = num5 - num6;
+				paramSpan = paramA - paramB;
 			}
-			num4 += tube_cntr_length * num7;
+			aroundDist += tube_cntr_length * paramSpan;
 			// The tube is treated as unrolled flat: the result is the straight-line distance of
 			// the axial offset and the length around the contour.
-			return Math.Sqrt(num3 * num3 + num4 * num4);
+			return Math.Sqrt(axialDist * axialDist + aroundDist * aroundDist);
 		}
 		/// <summary>
 		/// Takes a list of (x y extra...) points and a sort mode from 0 to 8 or more. Any extra
 		/// items on a point are kept and appended after x and y in the output.
 		/// </summary>
 		internal static object LISPPointSort(ILISP.LispEngine L, ILISP.Cons args) {
-			object arg = null;
-			L.GetArg(ref args, ref arg, true);
-			ILISP.Cons cons = arg as ILISP.Cons;
-			ILISP.Cons cons2 = cons;
-			if (cons == null) {
-                ILISP.Errors.BadArgumentType(L, ajm.zez(), arg);
+			object pointsArg = null;
+			L.GetArg(ref args, ref pointsArg, true);
+			ILISP.Cons points = pointsArg as ILISP.Cons;
+			ILISP.Cons input = points;
+			if (points == null) {
+                ILISP.Errors.BadArgumentType(L, ajm.zez(), pointsArg);
 			}
-			List<Point2d> list = new List<Point2d>();
-			while (cons != null) {
-				list.Add(GetPointSortPointArg(L, ref cons));
+			List<Point2d> unsorted = new List<Point2d>();
+			while (points != null) {
+				unsorted.Add(GetPointSortPointArg(L, ref points));
 			}
 			// With zero or one point, the input list is returned unchanged. The mode argument is
 			// not read and the sentinel is not checked.
-			if (list.Count <= 1) {
-				return cons2;
+			if (unsorted.Count <= 1) {
+				return input;
 			}
-			int arg2 = 0;
-			L.GetIntArg(ref args, ref arg2);
+			int mode = 0;
+			L.GetIntArg(ref args, ref mode);
 			L.CheckArgSentinel(args);
 			PointSort pointSort;
-			switch (arg2) {
+			switch (mode) {
 				case 0:
 					pointSort = new PointSortSide(true, 0.1);
 					break;
@@ -191,59 +191,59 @@ namespace Cam2d2 {
 					break;
 			}
 			// Sorting starts from the first input point.
-			List<Point2d> list2 = pointSort.Sort(list, new Point2d(list[0]), null);
-			ILISP.Cons cons3 = null;
-			ILISP.Cons lst = null;
-			foreach (Point2d item in list2) {
-				ILISP.Cons cons4 = null;
-				ILISP.Cons lst2 = null;
-				ILISP.LispEngine.GrowList(ref lst2, ref cons4, item.x);
-				ILISP.LispEngine.GrowList(ref lst2, ref cons4, item.y);
-				if (item.Tag is List<object> list3) {
-					foreach (object item2 in list3) {
-						ILISP.LispEngine.GrowList(ref lst2, ref cons4, item2);
+			List<Point2d> sorted = pointSort.Sort(unsorted, new Point2d(unsorted[0]), null);
+			ILISP.Cons result = null;
+			ILISP.Cons resultTail = null;
+			foreach (Point2d item in sorted) {
+				ILISP.Cons point = null;
+				ILISP.Cons pointTail = null;
+				ILISP.LispEngine.GrowList(ref pointTail, ref point, item.x);
+				ILISP.LispEngine.GrowList(ref pointTail, ref point, item.y);
+				if (item.Tag is List<object> extras) {
+					foreach (object extra in extras) {
+						ILISP.LispEngine.GrowList(ref pointTail, ref point, extra);
 					}
 				}
-				ILISP.LispEngine.GrowList(ref lst, ref cons3, cons4);
+				ILISP.LispEngine.GrowList(ref resultTail, ref result, point);
 			}
-			return cons3;
+			return result;
 		}
 		/// <summary>
 		/// Arguments: centre x, centre y, inner radius, outer radius, step, offset. The spiral is
 		/// built from points 0.5 rad apart. Each point advances the radius by the area-based pitch.
 		/// </summary>
 		private object LISPSpiral(ILISP.LispEngine L, ILISP.Cons args) {
-			double arg = 0.0;
-			double arg2 = 0.0;
-			double arg3 = 0.0;
-			double arg4 = 0.0;
-			double arg5 = 0.0;
-			double arg6 = 0.0;
-			L.GetNumberArg(ref args, ref arg);
-			L.GetNumberArg(ref args, ref arg2);
-			L.GetNumberArg(ref args, ref arg3);
-			L.GetNumberArg(ref args, ref arg4);
-			L.GetNumberArg(ref args, ref arg5);
-			L.GetNumberArg(ref args, ref arg6);
-			if (arg4 < arg3) {
+			double centerX = 0.0;
+			double centerY = 0.0;
+			double innerRadius = 0.0;
+			double outerRadius = 0.0;
+			double step = 0.0;
+			double offset = 0.0;
+			L.GetNumberArg(ref args, ref centerX);
+			L.GetNumberArg(ref args, ref centerY);
+			L.GetNumberArg(ref args, ref innerRadius);
+			L.GetNumberArg(ref args, ref outerRadius);
+			L.GetNumberArg(ref args, ref step);
+			L.GetNumberArg(ref args, ref offset);
+			if (outerRadius < innerRadius) {
                 ILISP.Errors.Error(L, ajm.zfa());
 			}
 			// Pitch per turn = π(R²−r²)/step, then scaled to the 0.5 rad step. For example, r=0,
 			// R=10 and step=1 give 314.16 per turn, which is 25 per point.
-			double num = Math.PI * (arg4 * arg4 - arg3 * arg3) / arg5;
-			double num2 = 0.5;
-			double num3 = 0.0;
-			double num4 = num / (Math.PI * 2.0 / num2);
+			double pitch = Math.PI * (outerRadius * outerRadius - innerRadius * innerRadius) / step;
+			double angleStep = 0.5;
+			double angle = 0.0;
+			double radiusStep = pitch / (Math.PI * 2.0 / angleStep);
 			Poly2d poly2d = new Poly2d();
-			poly2d.Add(arg3, 0.0);
-			double num5 = arg3;
+			poly2d.Add(innerRadius, 0.0);
+			double radius = innerRadius;
 			// The spiral is grown out to twice the outer radius, so that the later trim against
 			// the circle always finds a crossing. The 1000-node cap stops runaway growth when the
 			// pitch is tiny, zero or negative.
-			while (num5 < arg4 * 2.0) {
-				num3 += num2;
-				num5 += num4;
-				poly2d.Add(Math.Cos(num3) * num5, Math.Sin(num3) * num5);
+			while (radius < outerRadius * 2.0) {
+				angle += angleStep;
+				radius += radiusStep;
+				poly2d.Add(Math.Cos(angle) * radius, Math.Sin(angle) * radius);
 				if (poly2d.NodeCount > 1000) {
 					MessageBox.Show(ajm.zfb());
 					throw new Exception(ajm.zfc());
@@ -256,20 +256,20 @@ namespace Cam2d2 {
 			Arc2d arc2d = null;
 			// An offset is only applied above 0.0001. Each arc is offset on its own and the pieces
 			// are chained by their start points, and the final end point is appended.
-			if (arg6 > 0.0001) {
-				Poly2d poly2d2 = new Poly2d();
+			if (offset > 0.0001) {
+				Poly2d offsetPoly = new Poly2d();
 				foreach (Arc2d item in poly2d) {
-					arc2d = item.Offset(arg6);
-					poly2d2.AddRaw(new PolyPoint2d(arc2d.Start.x, arc2d.Start.y, arc2d.Bulge));
+					arc2d = item.Offset(offset);
+					offsetPoly.AddRaw(new PolyPoint2d(arc2d.Start.x, arc2d.Start.y, arc2d.Bulge));
 				}
 				if (arc2d != null) {
-					poly2d2.Add(arc2d.End);
+					offsetPoly.Add(arc2d.End);
 				}
-				poly2d = poly2d2;
+				poly2d = offsetPoly;
 			}
 			if (poly2d.NodeCount >= 2) {
 				// The path is trimmed at its first crossing with the outer radius plus the offset.
-				Circle2d c = new Circle2d(0.0, 0.0, arg4 + arg6);
+				Circle2d c = new Circle2d(0.0, 0.0, outerRadius + offset);
 				List<Point2d> list = Intersect2d.PolyCircle(poly2d, c);
 				if (list.Count > 0) {
 					poly2d.Split(poly2d.Param(list[0]), out var poly2d1, out var _);
@@ -278,19 +278,19 @@ namespace Cam2d2 {
 			}
 			// The spiral is built around the origin and moved to the requested centre only after
 			// trimming.
-			poly2d.Translate(arg, arg2);
-			List<object> list2 = new List<object>();
+			poly2d.Translate(centerX, centerY);
+			List<object> segments = new List<object>();
 			// Each segment is returned as (endX endY centreX centreY).
-			foreach (Arc2d item2 in poly2d) {
+			foreach (Arc2d segment in poly2d) {
 				ILISP.Cons cons = null;
 				ILISP.Cons lst = null;
-				ILISP.LispEngine.GrowList(ref lst, ref cons, item2.End.x);
-				ILISP.LispEngine.GrowList(ref lst, ref cons, item2.End.y);
-				ILISP.LispEngine.GrowList(ref lst, ref cons, item2.Center.x);
-				ILISP.LispEngine.GrowList(ref lst, ref cons, item2.Center.y);
-				list2.Add(cons);
+				ILISP.LispEngine.GrowList(ref lst, ref cons, segment.End.x);
+				ILISP.LispEngine.GrowList(ref lst, ref cons, segment.End.y);
+				ILISP.LispEngine.GrowList(ref lst, ref cons, segment.Center.x);
+				ILISP.LispEngine.GrowList(ref lst, ref cons, segment.Center.y);
+				segments.Add(cons);
 			}
-			return ILISP.LispEngine.ArrayToList(list2);
+			return ILISP.LispEngine.ArrayToList(segments);
 		}
 		private object LISPNoLicenseOpen(ILISP.LispEngine L, ILISP.Cons args) {
 			MessageBox.Show(ajm.zfd());
@@ -301,23 +301,23 @@ namespace Cam2d2 {
 		/// items are kept unchanged in Tag.
 		/// </summary>
 		private static Point2d GetPointSortPointArg(ILISP.LispEngine L, ref ILISP.Cons args) {
-			object arg = null;
-			L.GetArg(ref args, ref arg, false);
-			ILISP.Cons cons = arg as ILISP.Cons;
+			object item = null;
+			L.GetArg(ref args, ref item, false);
+			ILISP.Cons cons = item as ILISP.Cons;
 			if (cons == null) {
 				throw new Exception(ajm.zff());
 			}
-			double arg2 = 0.0;
-			double arg3 = 0.0;
-			L.GetNumberArg(ref cons, ref arg2);
-			L.GetNumberArg(ref cons, ref arg3);
-			Point2d point2d = new Point2d(arg2, arg3);
+			double x = 0.0;
+			double y = 0.0;
+			L.GetNumberArg(ref cons, ref x);
+			L.GetNumberArg(ref cons, ref y);
+			Point2d point2d = new Point2d(x, y);
 			List<object> list = new List<object>();
 			point2d.Tag = list;
 			while (cons != null) {
-				object arg4 = null;
-				L.GetArg(ref cons, ref arg4, false);
-				list.Add(arg4);
+				object extra = null;
+				L.GetArg(ref cons, ref extra, false);
+				list.Add(extra);
 			}
 			return point2d;
 		}
@@ -333,22 +333,22 @@ namespace Cam2d2 {
 		/// and default to false.
 		/// </summary>
 		private object LISPCAMInitialize(ILISP.LispEngine L, ILISP.Cons args) {
-			double arg = 1.0;
-			double arg2 = 1.0;
-			bool arg3 = true;
-			bool arg4 = false;
+			double compensationDiameter = 1.0;
+			double bevelCompensationDiameter = 1.0;
+			bool applyTAC = true;
+			bool applyLAG = false;
 			bool prematureAbrasiveSplit = false;
 			bool applyVOC = false;
 			bool piercingAlways = false;
 			bool printJob = false;
 			bool printCost = false;
-			L.GetNumberArg(ref args, ref arg);
-			L.GetNumberArg(ref args, ref arg2);
+			L.GetNumberArg(ref args, ref compensationDiameter);
+			L.GetNumberArg(ref args, ref bevelCompensationDiameter);
 			// The flags are read in the order TAC, VOC, LAG, split, piercing, which differs from
 			// the order in which they are assigned below.
-			arg3 = GetBool(L, ref args);
+			applyTAC = GetBool(L, ref args);
 			applyVOC = GetBool(L, ref args);
-			arg4 = GetBool(L, ref args);
+			applyLAG = GetBool(L, ref args);
 			prematureAbrasiveSplit = GetBool(L, ref args);
 			piercingAlways = GetBool(L, ref args);
 			if (args != null) {
@@ -357,10 +357,10 @@ namespace Cam2d2 {
 			if (args != null) {
 				printCost = GetBool(L, ref args);
 			}
-			procSet.CompensationRadius = arg * 0.5;
-			procSet.BevelCompensationRadius = arg2 * 0.5;
-			procSet.ApplyTAC = arg3;
-			procSet.ApplyLAG = arg4;
+			procSet.CompensationRadius = compensationDiameter * 0.5;
+			procSet.BevelCompensationRadius = bevelCompensationDiameter * 0.5;
+			procSet.ApplyTAC = applyTAC;
+			procSet.ApplyLAG = applyLAG;
 			procSet.ApplyVOC = applyVOC;
 			procSet.PrematureAbrasiveSplit = prematureAbrasiveSplit;
 			procSet.PiercingAlways = piercingAlways;
@@ -385,17 +385,17 @@ namespace Cam2d2 {
 			return Arc2d.CreateCSE(point2d, point2d2, point2d3, ccw).SweepAngle;
 		}
 		private object LISPTransPt(ILISP.LispEngine L, ILISP.Cons args) {
-			double arg = 0.0;
-			double arg2 = 0.0;
-			double arg3 = 0.0;
+			double dx = 0.0;
+			double dy = 0.0;
+			double angle = 0.0;
 			Point2d point2d = GetPointArg(L, ref args, false, true);
-			L.GetNumberArg(ref args, ref arg);
-			L.GetNumberArg(ref args, ref arg2);
-			L.GetNumberArg(ref args, ref arg3);
+			L.GetNumberArg(ref args, ref dx);
+			L.GetNumberArg(ref args, ref dy);
+			L.GetNumberArg(ref args, ref angle);
 			// The point is rotated first and then translated, so the rotation is about the origin,
 			// not about the target position.
-			point2d.Rotate(arg3);
-			point2d.Translate(arg, arg2);
+			point2d.Rotate(angle);
+			point2d.Translate(dx, dy);
 			return new ILISP.Cons(point2d.x, new ILISP.Cons(point2d.y, null));
 		}
 		/// <summary>
@@ -403,42 +403,42 @@ namespace Cam2d2 {
 		/// text back into a single form. The first form scanned is returned.
 		/// </summary>
 		private object LISPGenText(ILISP.LispEngine L, ILISP.Cons args) {
-			double arg = 0.0;
-			double arg2 = 0.0;
-			double arg3 = 0.0;
-			double arg4 = 0.0;
-			double arg5 = 0.0;
-			string arg6 = ajm.dkb();
-			string arg7 = ajm.dkb();
-			string arg8 = ajm.dkb();
+			double posX = 0.0;
+			double posY = 0.0;
+			double thickness = 0.0;
+			double angle = 0.0;
+			double height = 0.0;
+			string text = ajm.dkb();
+			string attribute = ajm.dkb();
+			string fontName = ajm.dkb();
 			// Returns null when GetMatMac fails, before any arguments are read.
 			if (!CamAPI.GetMatMac(out var material, out var m))
 			{
 				return null;
 			}
-			bool arg9 = false;
-			L.GetStringArg(ref args, ref arg6);
-			L.GetNumberArg(ref args, ref arg);
-			L.GetNumberArg(ref args, ref arg2);
-			L.GetNumberArg(ref args, ref arg3);
-			L.GetNumberArg(ref args, ref arg4);
-			L.GetNumberArg(ref args, ref arg5);
-			L.GetStringArg(ref args, ref arg7);
+			bool special = false;
+			L.GetStringArg(ref args, ref text);
+			L.GetNumberArg(ref args, ref posX);
+			L.GetNumberArg(ref args, ref posY);
+			L.GetNumberArg(ref args, ref thickness);
+			L.GetNumberArg(ref args, ref angle);
+			L.GetNumberArg(ref args, ref height);
+			L.GetStringArg(ref args, ref attribute);
 			// The font argument and the flag are optional together. When they are omitted, a
 			// default font is used and method 4 applies.
 			if (args != null) {
-				L.GetStringArg(ref args, ref arg8);
-				arg9 = GetBoolArg(L, ref args);
+				L.GetStringArg(ref args, ref fontName);
+				special = GetBoolArg(L, ref args);
 			} else {
-				arg8 = ajm.edn();
+				fontName = ajm.edn();
 			}
-			EntityText entityText = new EntityText(arg8, arg6, new Point2d(arg, arg2), arg4, arg5);
+			EntityText entityText = new EntityText(fontName, text, new Point2d(posX, posY), angle, height);
 			entityText.XJustify = TextJustify.Center;
 			entityText.YJustify = TextJustify.Center;
 			Point2d center = entityText.Extents.Center;
 			// After centring, the text extents are shifted so that their centre lands on the given
 			// point.
-			Vector2d vector2d = new Point2d(arg, arg2) - entityText.Extents.Center;
+			Vector2d vector2d = new Point2d(posX, posY) - entityText.Extents.Center;
 			Region2d region2d = entityText.ToRegion(0.01);
 			region2d.Translate(vector2d.x, vector2d.y);
 			StringWriter stringWriter = new StringWriter();
@@ -447,7 +447,7 @@ namespace Cam2d2 {
 				obj = new Vector3d(0.0, 0.0, 0.0);
 			}
 			int method = 4;
-			if (arg9) {
+			if (special) {
 				method = 128;
 			}
 			// The global ProcessForm2 flag is switched to the machine setting while writing and
@@ -465,16 +465,16 @@ namespace Cam2d2 {
 				}
 				PolyPoint2d start = poly2d.Start;
 				if (m.UseDORROTRA2LSP) {
-					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqn(), listofdata: false, new Point3d(start.x, start.y, arg3), arg7, poly2d.Length, obj, arg9, null, poly2d.Arc(0).StartAngle, 0.0, false);
+					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqn(), listofdata: false, new Point3d(start.x, start.y, thickness), attribute, poly2d.Length, obj, special, null, poly2d.Arc(0).StartAngle, 0.0, false);
 				} else {
-					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqn(), start.x, start.y, arg3, arg7, poly2d.Length, obj, null, null, poly2d.Arc(0).StartAngle, 0.0, false);
+					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqn(), start.x, start.y, thickness, attribute, poly2d.Length, obj, null, null, poly2d.Arc(0).StartAngle, 0.0, false);
 				}
 				for (int j = 0; j < poly2d.EdgeCount; j++) {
 					Arc2d a = poly2d.Arc(j);
 					// Each arc receives the next arc so the turn angle can be computed. The last
 					// arc gets null.
 					Arc2d b = ((j < poly2d.EdgeCount - 1) ? poly2d.Arc(j + 1) : null);
-					CommandProcess2.WriteArcOrLine(stringWriter, a, arg3, 0.0, 0.0, 0, material.MarkingSpeed, material.MarkingSpeed, method, PrepCut.TurnAngle(a, b), vector3d, 0.0, inkjet: false, obj, -1.0);
+					CommandProcess2.WriteArcOrLine(stringWriter, a, thickness, 0.0, 0.0, 0, material.MarkingSpeed, material.MarkingSpeed, method, PrepCut.TurnAngle(a, b), vector3d, 0.0, inkjet: false, obj, -1.0);
 				}
 				if (m.UseDORROTRA2LSP) {
 					ProcessForm2.WriteCommand(stringWriter, 0, ajm.yqq(), listofdata: false, 0, new Point3d(0.0, 0.0, 0.0));
@@ -487,9 +487,9 @@ namespace Cam2d2 {
 			return (new ILISP.Scanner().Scan(L, stringWriter.ToString(), ajm.zfh()) as List<object>)[0];
 		}
 		private object LISPIndexToObj(ILISP.LispEngine L, ILISP.Cons args) {
-			int arg = 0;
-			L.GetIntArg(ref args, ref arg);
-			if (procSet.PartEntityLUT.TryGetValue(arg, out var value))
+			int index = 0;
+			L.GetIntArg(ref args, ref index);
+			if (procSet.PartEntityLUT.TryGetValue(index, out var value))
 			{
 				return value;
 			}
