@@ -96,8 +96,8 @@ public class ProcessForm2 : Form
         this.SimulateButton.Enabled = sim2d;
         CachedProcessSettings = null;
         this.Action = ProcessAction.None;
-        bool flag = this.cutorder != null;
-        bool flag2 = this.tube != null;
+        bool hasCutOrder = this.cutorder != null;
+        bool hasTube = this.tube != null;
         int width = this.Width;
         // The dialog width is read back from user settings; FormClosing stores it under the same
         // key.
@@ -110,15 +110,15 @@ public class ProcessForm2 : Form
         // enabled only for a tube, which overrides the sim2d argument.
         if (this.cutorder == null)
         {
-            this.SimulateButton.Enabled = flag | flag2;
-            this.CostEstimateButton.Enabled = flag;
-            this.ReportButton.Enabled = flag;
-            this.NCButton.Enabled = (flag | flag2);
+            this.SimulateButton.Enabled = hasCutOrder | hasTube;
+            this.CostEstimateButton.Enabled = hasCutOrder;
+            this.ReportButton.Enabled = hasCutOrder;
+            this.NCButton.Enabled = (hasCutOrder | hasTube);
         }
         this.ViewNCButton.Enabled = false;
         // An NC file left over from an earlier run lets the view button work straight away. The
         // result carries no simulation nodes.
-        if (flag && cutorder.NCFile != null && CoreAPI.FileExists(cutorder.NCFile, 1000))
+        if (hasCutOrder && cutorder.NCFile != null && CoreAPI.FileExists(cutorder.NCFile, 1000))
         {
             this.ProcessResult = new ProcessResult(cutorder.NCFile, new List<SimNode>());
             this.ViewNCButton.Enabled = true;
@@ -234,12 +234,12 @@ public class ProcessForm2 : Form
     {
         if (machine.ReportCreateAutomatically && cutorder != null)
         {
-            string text = Path.GetFileNameWithoutExtension(ProcessResult.GeneratedOutFile);
-            if (text == StringsG.Empty)
+            string reportName = Path.GetFileNameWithoutExtension(ProcessResult.GeneratedOutFile);
+            if (reportName == StringsG.Empty)
             {
-                text = CamStrings.job;
+                reportName = CamStrings.job;
             }
-            text += CamStrings.TheReportFilename2;
+            reportName += CamStrings.TheReportFilename2;
             if (!Directory.Exists(machine.ReportFolder))
             {
                 try
@@ -254,22 +254,22 @@ public class ProcessForm2 : Form
             }
             // The folder is joined by plain concatenation, so ReportFolder must end with a path
             // separator.
-            string text2 = machine.ReportFolder + text + StringsG.docxext;
+            string reportFile = machine.ReportFolder + reportName + StringsG.docxext;
             if (machine.ReportCreatePDF)
             {
-                text2 = machine.ReportFolder + text + StringsG.pdfext;
+                reportFile = machine.ReportFolder + reportName + StringsG.pdfext;
             }
             // This setting puts the report beside the NC file but keeps the .docx or .pdf
             // extension chosen above.
             if (machine.ReportSameAsNC)
             {
                 string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(ProcessResult.GeneratedOutFile);
-                text2 = Path.Combine(Path.GetDirectoryName(ProcessResult.GeneratedOutFile), fileNameWithoutExtension) + CamStrings.TheReportFilename2 + Path.GetExtension(text2);
+                reportFile = Path.Combine(Path.GetDirectoryName(ProcessResult.GeneratedOutFile), fileNameWithoutExtension) + CamStrings.TheReportFilename2 + Path.GetExtension(reportFile);
             }
 
             // CachedProcessSettings must be non-null at this point; the constructor and Uncache
             // both clear it.
-            CommandProcess2.RunReportNew(ProcessResult.SimNodes, cutorder, text2, ProcessResult.GeneratedOutFile, CachedProcessSettings.PrintJob);
+            CommandProcess2.RunReportNew(ProcessResult.SimNodes, cutorder, reportFile, ProcessResult.GeneratedOutFile, CachedProcessSettings.PrintJob);
             
             if (machine.ReportMakeBackup)
             {
@@ -286,12 +286,12 @@ public class ProcessForm2 : Form
                 }
                 // A backup is made only when the backup folder differs from the report folder and
                 // the report exists. Copy failures are ignored.
-                if (machine.ReportBackupFolder != machine.ReportFolder && CoreAPI.FileExists(text2, 3000))
+                if (machine.ReportBackupFolder != machine.ReportFolder && CoreAPI.FileExists(reportFile, 3000))
                 {
-                    string destFileName = machine.ReportBackupFolder + Path.GetFileName(text2);
+                    string destFileName = machine.ReportBackupFolder + Path.GetFileName(reportFile);
                     try
                     {
-                        File.Copy(text2, destFileName, overwrite: true);
+                        File.Copy(reportFile, destFileName, overwrite: true);
                         return;
                     }
                     catch
@@ -311,12 +311,12 @@ public class ProcessForm2 : Form
     {
         if (machine.ReportCreateAutomaticallyCost && cutorder != null)
         {
-            string text = Path.GetFileNameWithoutExtension(ProcessResult.GeneratedOutFile);
-            if (text == StringsG.Empty)
+            string reportName = Path.GetFileNameWithoutExtension(ProcessResult.GeneratedOutFile);
+            if (reportName == StringsG.Empty)
             {
-                text = CamStrings.job;
+                reportName = CamStrings.job;
             }
-            text += CamStrings.TheReportFilenameCost;
+            reportName += CamStrings.TheReportFilenameCost;
             if (!Directory.Exists(machine.ReportFolderCost))
             {
                 try
@@ -329,17 +329,17 @@ public class ProcessForm2 : Form
                     return;
                 }
             }
-            string text2 = machine.ReportFolderCost + text + StringsG.docxext;
+            string reportFile = machine.ReportFolderCost + reportName + StringsG.docxext;
             if (machine.ReportCreatePDFCost)
             {
-                text2 = machine.ReportFolderCost + text + StringsG.pdfext;
+                reportFile = machine.ReportFolderCost + reportName + StringsG.pdfext;
             }
             if (machine.ReportSameAsNCCost)
             {
                 string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(ProcessResult.GeneratedOutFile);
-                text2 = Path.Combine(Path.GetDirectoryName(ProcessResult.GeneratedOutFile), fileNameWithoutExtension) + CamStrings.TheReportFilenameCost + Path.GetExtension(text2);
+                reportFile = Path.Combine(Path.GetDirectoryName(ProcessResult.GeneratedOutFile), fileNameWithoutExtension) + CamStrings.TheReportFilenameCost + Path.GetExtension(reportFile);
             }
-            CostEstimateForm.RunAutoReport(ProcessResult.SimNodes, cutorder, text2, ProcessResult.GeneratedOutFile, CachedProcessSettings.PrintCost);
+            CostEstimateForm.RunAutoReport(ProcessResult.SimNodes, cutorder, reportFile, ProcessResult.GeneratedOutFile, CachedProcessSettings.PrintCost);
             if (machine.ReportMakeBackupCost)
             {
 
@@ -354,12 +354,12 @@ public class ProcessForm2 : Form
                         return;
                     }
                 }
-                if (machine.ReportBackupFolderCost != machine.ReportFolderCost && CoreAPI.FileExists(text2, 3000))
+                if (machine.ReportBackupFolderCost != machine.ReportFolderCost && CoreAPI.FileExists(reportFile, 3000))
                 {
-                    string destFileName = machine.ReportBackupFolderCost + Path.GetFileName(text2);
+                    string destFileName = machine.ReportBackupFolderCost + Path.GetFileName(reportFile);
                     try
                     {
-                        File.Copy(text2, destFileName, overwrite: true);
+                        File.Copy(reportFile, destFileName, overwrite: true);
                         return;
                     }
                     catch
@@ -438,19 +438,19 @@ public class ProcessForm2 : Form
             listofdata = false;
         }
         StringBuilder stringBuilder;
-        string text = StringsG.Empty;
+        string indentText = StringsG.Empty;
         if (indent != 0)
         {
-            text = new string('\t', indent);
+            indentText = new string('\t', indent);
         }
 
         if (listofdata)
         {
-            stringBuilder = new StringBuilder(text + CamStrings.LT + cmdname + CamStrings.SLTN);
+            stringBuilder = new StringBuilder(indentText + CamStrings.LT + cmdname + CamStrings.SLTN);
         }
         else
         {
-            stringBuilder = new StringBuilder(text + CamStrings.LT + cmdname + CamStrings.h6);
+            stringBuilder = new StringBuilder(indentText + CamStrings.LT + cmdname + CamStrings.h6);
         }
 
         for (int i = 0; i < data.Length; i++)
@@ -569,12 +569,12 @@ public class ProcessForm2 : Form
         {
             stringBuilder.Append(CamStrings.RTlb);
         }
-        string text2 = stringBuilder.ToString();
+        string line = stringBuilder.ToString();
         if (writer != null)
         {
-            writer.WriteLine(text2);
+            writer.WriteLine(line);
         }
-        return text2;
+        return line;
     }
 
     private static string EscapeString(string p)
