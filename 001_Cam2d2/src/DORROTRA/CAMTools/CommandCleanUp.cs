@@ -49,16 +49,16 @@ namespace DORROTRA.CAMTools
 		{
 			List<Arc2d> segsin = new List<Arc2d>();
 			List<Arc2d> result = new List<Arc2d>();
-			int num1 = 0;
+			int countBefore = 0;
 			foreach (LinkListNode<Entity> ent in ents)
 			{
 				Poly2d poly2d = ent.Data.ToPoly();
 				// A circle counts as one segment in the before/after count, whatever edge count
 				// its poly has.
 				if (ent.Data is EntityCircle)
-					++num1;
+					++countBefore;
 				else
-					num1 += poly2d.EdgeCount;
+					countBefore += poly2d.EdgeCount;
 				foreach (Arc2d arc2d in poly2d)
 					segsin.Add(arc2d);
 			}
@@ -74,7 +74,7 @@ namespace DORROTRA.CAMTools
 				foreach (Arc2d a in result)
 					join2d.Add(a);
 				Region2d region2d1 = join2d.Compute(tol);
-				int num2 = 0;
+				int countAfter = 0;
 				region2d1.Clean();
 				foreach (Poly2d poly in region2d1.Polys)
 				{
@@ -95,7 +95,7 @@ namespace DORROTRA.CAMTools
 								if (poly2d.IsCircular(out circle2d, 0.999999) && circle2d.Radius < 1E+12)
 								{
 									CadAPI.AddCircle(circle2d, 258);
-									++num2;
+									++countAfter;
 								}
 								else
 								{
@@ -105,7 +105,7 @@ namespace DORROTRA.CAMTools
 									// 0.0005 it is 0.00005.
 									poly2d.Clean(System.Math.Min(0.0001, tol * 0.1));
 									CadAPI.SmartAddPoly(poly2d, 258);
-									num2 += poly2d.EdgeCount;
+									countAfter += poly2d.EdgeCount;
 								}
 							}
 						}
@@ -114,13 +114,13 @@ namespace DORROTRA.CAMTools
 							poly.MergeArcs(tol * 0.1);
 							poly.Clean(System.Math.Min(0.0001, tol * 0.1));
 							CadAPI.SmartAddPoly(poly, 258);
-							num2 += poly.EdgeCount;
+							countAfter += poly.EdgeCount;
 						}
 					}
 				}
 				if (silent)
 					return;
-				CoreAPI.TemporaryInfoText = LTF.SegmentsBeforeAfter + ad.ajm.dvy() + num1.ToString() + ad.ajm.dox() + num2.ToString();
+				CoreAPI.TemporaryInfoText = LTF.SegmentsBeforeAfter + ad.ajm.dvy() + countBefore.ToString() + ad.ajm.dox() + countAfter.ToString();
 			}
 		}
 
@@ -131,12 +131,12 @@ namespace DORROTRA.CAMTools
 		private static int MergeArcs(Arc2d A, Arc2d B, out Arc2d res1, out Arc2d res2, double acc)
 		{
 			res1 = res2 = null;
-			double num1 = B.Distance(A.Start);
-			double num2 = B.Distance(A.End);
-			double num3 = B.Distance(A.MidPoint);
-			double num4 = A.Distance(B.Start);
-			double num5 = A.Distance(B.End);
-			double num6 = A.Distance(B.MidPoint);
+			double aStartToB = B.Distance(A.Start);
+			double aEndToB = B.Distance(A.End);
+			double aMidToB = B.Distance(A.MidPoint);
+			double bStartToA = A.Distance(B.Start);
+			double bEndToA = A.Distance(B.End);
+			double bMidToA = A.Distance(B.MidPoint);
 			// When the endpoints match in either direction, matching midpoints mean a duplicate.
 			// Otherwise the arcs share ends but bulge differently and both are kept.
 			if (A.Start.Distance(B.Start) < acc && A.End.Distance(B.End) < acc || A.Start.Distance(B.End) < acc && A.End.Distance(B.Start) < acc)
@@ -147,12 +147,12 @@ namespace DORROTRA.CAMTools
 				res2 = B;
 				return 2;
 			}
-			if (num4 <= acc && num5 <= acc && num6 <= acc)
+			if (bStartToA <= acc && bEndToA <= acc && bMidToA <= acc)
 			{
 				res1 = A;
 				return 1;
 			}
-			if (num1 <= acc && num2 <= acc && num3 <= acc)
+			if (aStartToB <= acc && aEndToB <= acc && aMidToB <= acc)
 			{
 				res1 = B;
 				return 1;
@@ -187,9 +187,9 @@ namespace DORROTRA.CAMTools
 			// The joined candidate goes through A's start, the shared end and B's end. It is
 			// accepted only if both midpoints lie within acc of it.
 			Arc2d a = Arc2d.Create3p(A.Start, A.End, B.End);
-			double num7 = a.Distance(A.MidPoint);
-			double num8 = a.Distance(B.MidPoint);
-			if (num7 <= acc && num8 <= acc)
+			double aMidToJoined = a.Distance(A.MidPoint);
+			double bMidToJoined = a.Distance(B.MidPoint);
+			if (aMidToJoined <= acc && bMidToJoined <= acc)
 			{
 				res1 = a;
 				return 1;
@@ -205,19 +205,19 @@ namespace DORROTRA.CAMTools
 			List<Arc2d> arc2dList = new List<Arc2d>();
 			for (int index1 = 0; index1 < arcs.Count; ++index1)
 			{
-				bool flag = false;
+				bool duplicate = false;
 				int index2 = index1 + 1;
 				if (index2 < arcs.Count - 1 && arcs[index1].MidPoint.Distance(arcs[index2].MidPoint) < 1E-06)
 				{
 					if (arcs[index1].End.Distance(arcs[index2].End) < 1E-06)
 					{
 						if (arcs[index1].Start.Distance(arcs[index2].Start) < 1E-06)
-							flag = true;
+							duplicate = true;
 					}
 					else if (arcs[index1].End.Distance(arcs[index2].Start) < 1E-06 && arcs[index1].Start.Distance(arcs[index2].End) < 1E-06)
-						flag = true;
+						duplicate = true;
 				}
-				if (!flag)
+				if (!duplicate)
 					arc2dList.Add(arcs[index1]);
 			}
 			return arc2dList;
