@@ -49,41 +49,41 @@ namespace Cam2d2
 
 		public PartPoly Calculate(PartPoly top, PartPoly bot, double thick, double acc)
 		{
-			PartPoly partPoly = top.SubPoly(tp, tl);
-			PartPoly partPoly2 = bot.SubPoly(bp, bl);
+			PartPoly topRange = top.SubPoly(tp, tl);
+			PartPoly botRange = bot.SubPoly(bp, bl);
 			// A negative tl marks the top range as running backwards.
-			bool flag = tl < 0.0;
-			PartPoly partPoly3 = new PartPoly();
+			bool reversed = tl < 0.0;
+			PartPoly result = new PartPoly();
 			DALVEREX.Genamo.Poly2d poly2d = new DALVEREX.Genamo.Poly2d();
 			for (int i = 1; i < con.Count; i++)
 			{
-				double first = con[i - 1].First;
-				double second = con[i - 1].Second;
-				double first2 = con[i].First;
-				double second2 = con[i].Second;
-				double num3 = first2 - first;
-				double num4 = second2 - second;
+				double topStart = con[i - 1].First;
+				double botStart = con[i - 1].Second;
+				double topEnd = con[i].First;
+				double botEnd = con[i].Second;
+				double topSpan = topEnd - topStart;
+				double botSpan = botEnd - botStart;
 				// Spans where neither top nor bottom advances by more than 1E-06 add no nodes.
-				if (num3 > 1E-06 || num4 > 1E-06)
+				if (topSpan > 1E-06 || botSpan > 1E-06)
 				{
-					PartPoly partPoly4 = partPoly.SubPoly(first, num3);
-					PartPoly partPoly5 = partPoly2.SubPoly(second, num4);
+					PartPoly topPiece = topRange.SubPoly(topStart, topSpan);
+					PartPoly botPiece = botRange.SubPoly(botStart, botSpan);
 					// Both outlines use the same flatten mode, reversed when tl is negative, so
 					// their parameters run the same way.
-					DALVEREX.Genamo.Poly2d p = partPoly4.ToPoly().Flatten(acc, flag ? DALVEREX.Genamo.FlattenMode.Reversed : DALVEREX.Genamo.FlattenMode.Standard);
-					DALVEREX.Genamo.Poly2d p2 = partPoly5.ToPoly().Flatten(acc, flag ? DALVEREX.Genamo.FlattenMode.Reversed : DALVEREX.Genamo.FlattenMode.Standard);
+					DALVEREX.Genamo.Poly2d topFlat = topPiece.ToPoly().Flatten(acc, reversed ? DALVEREX.Genamo.FlattenMode.Reversed : DALVEREX.Genamo.FlattenMode.Standard);
+					DALVEREX.Genamo.Poly2d botFlat = botPiece.ToPoly().Flatten(acc, reversed ? DALVEREX.Genamo.FlattenMode.Reversed : DALVEREX.Genamo.FlattenMode.Standard);
 					List<double> list = new List<double>();
-					GetParsPoly(p, list, acc);
-					GetParsPoly(p2, list, acc);
+					GetParsPoly(topFlat, list, acc);
+					GetParsPoly(botFlat, list, acc);
 					list.Sort();
 					// Breakpoints from both flattened outlines are merged, so every top vertex and
 					// every bottom vertex gets its own node.
 					list = DALVEREX.Genamo.Calc.Unique(list, 1E-06);
-					double num5 = partPoly4.Length;
+					double topPieceLength = topPiece.Length;
 					foreach (double item in list)
 					{
-						DALVEREX.Genamo.Point2d point2d = p.Eval(item);
-						DALVEREX.Genamo.Point2d point2d2 = p2.Eval(item);
+						DALVEREX.Genamo.Point2d point2d = topFlat.Eval(item);
+						DALVEREX.Genamo.Point2d point2d2 = botFlat.Eval(item);
 						poly2d.Add(point2d2);
 						DALVEREX.Genamo.Point3d point3d = new DALVEREX.Genamo.Point3d(point2d.x, point2d.y, 0d);
 						// Tool direction points from the top point down to the matching bottom
@@ -92,55 +92,55 @@ namespace Cam2d2
 						PartPoint partPoint = new PartPoint(point2d.x, point2d.y, 0.0)
 						{
 							ToolDir = toolDir,
-							Quality = GetQuality(partPoly4, item * num5)
+							Quality = GetQuality(topPiece, item * topPieceLength)
 						};
-						partPoly3.Add(partPoint);
+						result.Add(partPoint);
 					}
 				}
 			}
-			int num6 = 0;
-			for (int j = 1; j < partPoly3.NodeCount; j++)
+			int anchor = 0;
+			for (int j = 1; j < result.NodeCount; j++)
 			{
 				// Only nodes whose tool direction leans at least 0.1 degrees from straight down
 				// (-Z) act as anchors; nodes between two anchors get their directions reblended.
-				if (Math.Abs(partPoly3[j].ToolDir.Angle(-DALVEREX.Genamo.Vector3d.ZAxis) * 57.29577951308232) >= 0.1)
+				if (Math.Abs(result[j].ToolDir.Angle(-DALVEREX.Genamo.Vector3d.ZAxis) * DALVEREX.Genamo.Calc.RadToDeg) >= 0.1)
 				{
-					DALVEREX.Genamo.Vector3d vector3d = partPoly3[num6].ToolDir;
-					DALVEREX.Genamo.Vector3d vector3d2 = partPoly3[j].ToolDir;
-					double num7 = partPoly3.Param(partPoly3[num6]);
-					double num8 = partPoly3.Param(partPoly3[j]) - num7;
-					for (int k = num6 + 1; k < j; k++)
+					DALVEREX.Genamo.Vector3d fromDir = result[anchor].ToolDir;
+					DALVEREX.Genamo.Vector3d toDir = result[j].ToolDir;
+					double anchorParam = result.Param(result[anchor]);
+					double paramSpan = result.Param(result[j]) - anchorParam;
+					for (int k = anchor + 1; k < j; k++)
 					{
 						// Fraction of the way from the previous anchor to this one along the
 						// result; e.g. params 0.2 and 0.6 put a node at 0.3 at t = 0.25.
-						double num9 = (partPoly3.Param(partPoly3[k]) - num7) / num8;
-						DALVEREX.Genamo.Vector3d vector3d3 = vector3d + num9 * (vector3d2 - vector3d);
-						DALVEREX.Genamo.Point3d point3d = new DALVEREX.Genamo.Point3d(partPoly3[k].x, partPoly3[k].y, 0.0);
-						DALVEREX.Genamo.Point3d point3d2 = new DALVEREX.Genamo.Point3d(partPoly3[k].x, partPoly3[k].y, 0.0 - thick);
-						DALVEREX.Genamo.Point3d point3d3 = point3d + vector3d3;
-						DALVEREX.Genamo.Point3d point3d4 = point3d + partPoly3[k].ToolDir;
-						DALVEREX.Genamo.Vector3d vector3d4 = point3d2 - point3d3;
+						double t = (result.Param(result[k]) - anchorParam) / paramSpan;
+						DALVEREX.Genamo.Vector3d blended = fromDir + t * (toDir - fromDir);
+						DALVEREX.Genamo.Point3d point3d = new DALVEREX.Genamo.Point3d(result[k].x, result[k].y, 0.0);
+						DALVEREX.Genamo.Point3d bottom = new DALVEREX.Genamo.Point3d(result[k].x, result[k].y, 0.0 - thick);
+						DALVEREX.Genamo.Point3d blendedTip = point3d + blended;
+						DALVEREX.Genamo.Point3d originalTip = point3d + result[k].ToolDir;
+						DALVEREX.Genamo.Vector3d newDir = bottom - blendedTip;
 						// A zero vector can't be normalized, so a tiny x offset keeps the
 						// direction defined when the blended tip lands exactly on the bottom
 						// point.
-						if (vector3d4.Length < 1E-09)
-							vector3d4.x += 0.0001;
-						vector3d4.Normalize();
-						double num10 = point3d2.Distance(point3d4);
+						if (newDir.Length < 1E-09)
+							newDir.x += 0.0001;
+						newDir.Normalize();
+						double tipDist = bottom.Distance(originalTip);
 						// Length floor of 0.01 keeps the rebuilt tool direction from collapsing to
 						// zero.
-						if (num10 <= 0.01)
-							num10 = 0.01;
-						vector3d4 *= num10;
+						if (tipDist <= 0.01)
+							tipDist = 0.01;
+						newDir *= tipDist;
 						// The new direction runs from the top point to a point past the bottom
 						// point, along the line through the interpolated tip, at the node's
 						// original tip distance.
-						partPoly3[k].ToolDir = point3d2 + vector3d4 - point3d;
+						result[k].ToolDir = bottom + newDir - point3d;
 					}
-					num6 = j;
+					anchor = j;
 				}
 			}
-			return partPoly3;
+			return result;
 		}
 
 		private void PlotVector(PartPoint pp, double thick, int col)
