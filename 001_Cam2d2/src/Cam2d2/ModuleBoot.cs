@@ -159,10 +159,10 @@ namespace Cam2d2
                     }
                     foreach (CutOrderNode node in order.Nodes)
                     {
-                        object obj2;
-                        if ((node.FileID >= 0) && e.ReaderData.ObjectCache.TryGetValue(node.FileID, out obj2))
+                        object cached;
+                        if ((node.FileID >= 0) && e.ReaderData.ObjectCache.TryGetValue(node.FileID, out cached))
                         {
-                            EntityPart part = obj2 as EntityPart;
+                            EntityPart part = cached as EntityPart;
                             if (part == null)
                             {
                                 // A file ID that resolves to something other than an EntityPart
@@ -324,10 +324,10 @@ namespace Cam2d2
                         XmlAttribute attribute2 = node6.Attributes[SCG.irm];
                         if (attribute2 != null)
                         {
-                            int num2 = int.Parse(attribute2.Value);
+                            int defId = int.Parse(attribute2.Value);
                             PartDef def = new PartDef();
                             def.ReadFromXml(readerData, node6);
-                            readerData.ObjectCache[num2] = def;
+                            readerData.ObjectCache[defId] = def;
                         }
                     }
                     {
@@ -340,10 +340,10 @@ namespace Cam2d2
                                 XmlAttribute attribute3 = node8.Attributes[SCG.irm];
                                 if (attribute3 != null)
                                 {
-                                    int num3 = int.Parse(attribute3.Value);
+                                    int instanceId = int.Parse(attribute3.Value);
                                     PartInstance instance = new PartInstance();
                                     instance.ReadFromXml(readerData, node8);
-                                    readerData.ObjectCache[num3] = instance;
+                                    readerData.ObjectCache[instanceId] = instance;
                                 }
                             }
                         }
@@ -368,15 +368,15 @@ namespace Cam2d2
                     set.Add(entity);
                 }
             }
-            Set<object> set2 = null;
-            bool flag = false;
+            Set<object> limitObjects = null;
+            bool limited = false;
             if (e.LimitEnts != null)
             {
-                flag = true;
+                limited = true;
                 // The full entity set is replaced by only the limited part entities plus the parts
                 // named by cut orders in the limit.
                 set = new Set<Entity>();
-                set2 = new Set<object>();
+                limitObjects = new Set<object>();
                 foreach (LinkListNode<Entity> node2 in e.LimitEnts)
                 {
                     EntityPart data = node2.Data as EntityPart;
@@ -386,9 +386,9 @@ namespace Cam2d2
                         PartInstance part = data.Part;
                         PartDef def = part.Part;
                         PartID partid = def.Partid;
-                        set2.Add(part);
-                        set2.Add(def);
-                        set2.Add(partid);
+                        limitObjects.Add(part);
+                        limitObjects.Add(def);
+                        limitObjects.Add(partid);
                     }
                     EntityCutOrder order = node2.Data as EntityCutOrder;
                     if (order != null)
@@ -401,10 +401,10 @@ namespace Cam2d2
                                 PartInstance instance2 = part2.Part;
                                 PartDef def2 = instance2.Part;
                                 PartID item = def2.Partid;
-                                set2.Add(part2);
-                                set2.Add(instance2);
-                                set2.Add(def2);
-                                set2.Add(item);
+                                limitObjects.Add(part2);
+                                limitObjects.Add(instance2);
+                                limitObjects.Add(def2);
+                                limitObjects.Add(item);
                                 set.Add(node3.Part);
                             }
                         }
@@ -417,29 +417,29 @@ namespace Cam2d2
             newChild.AppendChild(node5);
             XmlNode node6 = writerData.Document.CreateElement(SCG.irl);
             newChild.AppendChild(node6);
-            Set<PartInstance> set3 = new Set<PartInstance>();
+            Set<PartInstance> instances = new Set<PartInstance>();
             foreach (Entity entity2 in set)
             {
                 EntityPart part3 = entity2 as EntityPart;
                 if (part3 != null)
                 {
-                    int num4;
+                    int partidFid;
                     // The writer's object cache check writes each shared part ID and definition
                     // once, even when many instances use it.
-                    if (!writerData.ObjectCache.ContainsKey(part3.Part.Part.Partid) && (!flag || set2.Contains(part3.Part.Part.Partid)))
+                    if (!writerData.ObjectCache.ContainsKey(part3.Part.Part.Partid) && (!limited || limitObjects.Contains(part3.Part.Part.Partid)))
                     {
-                        XmlNode parentNode = writerData.CreateFIDObject(node6, SCG.irp, part3.Part.Part.Partid, out num4);
+                        XmlNode parentNode = writerData.CreateFIDObject(node6, SCG.irp, part3.Part.Part.Partid, out partidFid);
                         part3.Part.Part.Partid.WriteToXml(writerData, ref parentNode);
                     }
-                    if (!writerData.ObjectCache.ContainsKey(part3.Part.Part) && (!flag || set2.Contains(part3.Part.Part)))
+                    if (!writerData.ObjectCache.ContainsKey(part3.Part.Part) && (!limited || limitObjects.Contains(part3.Part.Part)))
                     {
-                        int num5;
-                        XmlNode node8 = writerData.CreateFIDObject(node5, SCG.irq, part3.Part.Part, out num5);
+                        int defFid;
+                        XmlNode node8 = writerData.CreateFIDObject(node5, SCG.irq, part3.Part.Part, out defFid);
                         part3.Part.Part.WriteToXml(writerData, ref node8);
                     }
-                    if (!flag || set2.Contains(part3.Part))
+                    if (!limited || limitObjects.Contains(part3.Part))
                     {
-                        set3.Add(part3.Part);
+                        instances.Add(part3.Part);
                     }
                 }
             }
@@ -447,10 +447,10 @@ namespace Cam2d2
             // the objects they refer to are already cached.
             XmlNode node9 = writerData.Document.CreateElement(SCG.iro);
             newChild.AppendChild(node9);
-            foreach (PartInstance instance3 in set3)
+            foreach (PartInstance instance3 in instances)
             {
-                int num6;
-                XmlNode node10 = writerData.CreateFIDObject(node9, SCG.irr, instance3, out num6);
+                int instanceFid;
+                XmlNode node10 = writerData.CreateFIDObject(node9, SCG.irr, instance3, out instanceFid);
                 instance3.WriteToXml(writerData, ref node10);
             }
         }
