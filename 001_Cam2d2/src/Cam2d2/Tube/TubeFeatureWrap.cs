@@ -94,20 +94,20 @@ namespace Cam2d2.Tube
 		{
 			// Worked example: perimeter length 200, outline start Y 30 above BasePoint, base angle
 			// at param 0.9; 0.9 + 30/200 = 1.05, which wraps to 0.05.
-			double num = Contour.Start.Y - BasePoint.y;
+			double dy = Contour.Start.Y - BasePoint.y;
 			Point2d point2d = quadpol.ClosestPoint(bodyent.GetPointOnTube(Angle));
 			double value = quadpol.Param(point2d);
-			double num2 = num / quadpol.Length;
-			double num3 = value + num2;
+			double paramOffset = dy / quadpol.Length;
+			double param = value + paramOffset;
 			// These two loops bring the parameter into [0, 1) so the point can be evaluated on the
 			// closed perimeter.
-			for (; num3 < 0.0; num3 += 1.0)
+			for (; param < 0.0; param += 1.0)
 			{
 			}
-			for (; num3 >= 1.0; num3 -= 1.0)
+			for (; param >= 1.0; param -= 1.0)
 			{
 			}
-			Point2d point = quadpol.Eval(num3);
+			Point2d point = quadpol.Eval(param);
 			return quadpol.ClosestPoint(point);
 		}
 
@@ -353,31 +353,31 @@ namespace Cam2d2.Tube
 
 		private Vector2d GetNormal(Poly2d ply, Point2d where, double cornerTol = 0.0001)
 		{
-			int num = ply.ClosestSegment(where);
-			Arc2d arc2d = ply.Arc(num);
+			int segment = ply.ClosestSegment(where);
+			Arc2d arc2d = ply.Arc(segment);
 			Vector2d vector2d = Vector2d.CreateFromAngle(arc2d.Tangent(where));
 			// At a corner the result is the bisector of the reversed tangent and the neighbouring
 			// segment's tangent, not a segment normal.
 			if (where.Distance(arc2d.Start) <= cornerTol)
 			{
-				int num2 = num - 1;
-				if (num2 < 0 && ply.Closed)
+				int prev = segment - 1;
+				if (prev < 0 && ply.Closed)
 				{
-					num2 = ply.EdgeCount - 1;
+					prev = ply.EdgeCount - 1;
 				}
-				Vector2d tan = Vector2d.CreateFromAngle(ply.Arc(num2).EndTangent);
+				Vector2d tan = Vector2d.CreateFromAngle(ply.Arc(prev).EndTangent);
 				vector2d = -vector2d;
 				double delta = vector2d.AngleCCW(tan) * 0.5;
 				vector2d.Rotate(delta);
 			}
 			else if (where.Distance(arc2d.End) <= cornerTol)
 			{
-				int num3 = num + 1;
-				if (num3 >= ply.EdgeCount && ply.Closed)
+				int next = segment + 1;
+				if (next >= ply.EdgeCount && ply.Closed)
 				{
-					num3 = 0;
+					next = 0;
 				}
-				Vector2d tan2 = Vector2d.CreateFromAngle(ply.Arc(num3).StartTangent);
+				Vector2d tan2 = Vector2d.CreateFromAngle(ply.Arc(next).StartTangent);
 				vector2d = -vector2d;
 				double delta2 = vector2d.AngleCCW(tan2) * 0.5;
 				vector2d.Rotate(delta2);
