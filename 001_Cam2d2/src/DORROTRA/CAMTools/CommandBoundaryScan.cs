@@ -108,65 +108,65 @@ namespace DORROTRA.CAMTools
 				{
 					// Bridge edges are appended after count2 was read, so the loops never visit
 					// them, and extents2dList has no entries for them.
-					double num1 = (double)index1 / (double)count2;
-					CoreAPI.SetProgress(num1, ((int)(num1 * 100.0)).ToString());
+					double progress = (double)index1 / (double)count2;
+					CoreAPI.SetProgress(progress, ((int)(progress * 100.0)).ToString());
 					System.Windows.Forms.Application.DoEvents();
 					Arc2d a = arc2dList1[index1];
-					double num2 = toldouble;
-					Arc2d arc2d1 = null;
+					double bestStartGap = toldouble;
+					Arc2d startBridge = null;
 					for (int index2 = 0; index2 < count2; ++index2)
 					{
 						if (CoreAPI.IsEscapeDown())
 							return;
 						if (extents2dList[index1].Overlaps(extents2dList[index2]) && index2 != index1)
 						{
-							Arc2d arc2d2 = arc2dList1[index2];
-							double num3 = arc2d2.Distance(a.Start);
+							Arc2d startEdge = arc2dList1[index2];
+							double startGap = startEdge.Distance(a.Start);
 							// If an endpoint already touches another edge it is connected, so no
 							// bridge is made from it, even when a nearer-looking candidate was
 							// seen earlier.
-							if (num3 < 1E-20)
+							if (startGap < 1E-20)
 							{
-								arc2d1 = null;
+								startBridge = null;
 								break;
 							}
-							if (num3 < toldouble && num3 < num2)
+							if (startGap < toldouble && startGap < bestStartGap)
 							{
 								// The bridge is a straight segment (bulge 0) from the endpoint to
 								// the closest point on the nearest edge within tolerance. With
 								// tolerance 0.5 and edges at 0.3 and 0.1, only the 0.1 one is
 								// used.
-								arc2d1 = new Arc2d(a.Start, arc2d2.ClosestPoint(a.Start), 0.0);
-								num2 = num3;
+								startBridge = new Arc2d(a.Start, startEdge.ClosestPoint(a.Start), 0.0);
+								bestStartGap = startGap;
 							}
 						}
 					}
-					if (arc2d1 != null)
-						arc2dList1.Add(arc2d1);
-					Arc2d arc2d3 = null;
-					double num4 = toldouble;
+					if (startBridge != null)
+						arc2dList1.Add(startBridge);
+					Arc2d endBridge = null;
+					double bestEndGap = toldouble;
 					for (int index3 = 0; index3 < count2; ++index3)
 					{
 						if (CoreAPI.IsEscapeDown())
 							return;
 						if (extents2dList[index1].Overlaps(extents2dList[index3]) && index3 != index1)
 						{
-							Arc2d arc2d4 = arc2dList1[index3];
-							double num5 = arc2d4.Distance(a.End);
-							if (num5 < 1E-20)
+							Arc2d endEdge = arc2dList1[index3];
+							double endGap = endEdge.Distance(a.End);
+							if (endGap < 1E-20)
 							{
-								arc2d3 = null;
+								endBridge = null;
 								break;
 							}
-							if (num5 < toldouble && num5 < num4)
+							if (endGap < toldouble && endGap < bestEndGap)
 							{
-								arc2d3 = new Arc2d(a.End, arc2d4.ClosestPoint(a.End), 0.0);
-								num4 = num5;
+								endBridge = new Arc2d(a.End, endEdge.ClosestPoint(a.End), 0.0);
+								bestEndGap = endGap;
 							}
 						}
 					}
-					if (arc2d3 != null)
-						arc2dList1.Add(arc2d3);
+					if (endBridge != null)
+						arc2dList1.Add(endBridge);
 				}
 			}
 			CoreAPI.SetProgress(0.0, ad.ajm.dkb());
