@@ -119,21 +119,21 @@ namespace Cam2d2
             CameraCalibration currentCalibration = icf.CurrentCalibration;
             int xPoints = currentCalibration.XPoints;
             int yPoints = currentCalibration.YPoints;
-            PointF[,] pointFArray1 = new PointF[xPoints, yPoints];
-            PointF[,] pointFArray2 = new PointF[xPoints, yPoints];
+            PointF[,] worldPoints = new PointF[xPoints, yPoints];
+            PointF[,] mappedPoints = new PointF[xPoints, yPoints];
             List<Point2d> sketchPoints = new List<Point2d>();
-            for (int index1 = 0; index1 < yPoints; ++index1)
+            for (int row = 0; row < yPoints; ++row)
             {
                 // Resuming after an undo into the previous row starts at the column after the
                 // points already in that row, not at zero.
-                int num1 = sketchPoints.Count % xPoints;
-                while (num1 < xPoints)
+                int column = sketchPoints.Count % xPoints;
+                while (column < xPoints)
                 {
-                    int num2 = num1 + 1;
-                    var p = $"Point: {num2.ToString()},{(index1 + 1).ToString()} of Points: {xPoints.ToString()} by {yPoints.ToString()}";
+                    int columnNumber = column + 1;
+                    var p = $"Point: {columnNumber.ToString()},{(row + 1).ToString()} of Points: {xPoints.ToString()} by {yPoints.ToString()}";
                     // World position follows from the grid index and spacing; with DX = 10, column
                     // 3 (index 2) is at x = 20.
-                    PointF pointF = new PointF((float)(num1 * currentCalibration.DX), (float)(index1 * currentCalibration.DY));
+                    PointF pointF = new PointF((float)(column * currentCalibration.DX), (float)(row * currentCalibration.DY));
                     InputCameraCalibrationPoints camCalibInput = new InputCameraCalibrationPoints(p);
                     // Redraws every clicked point as a cross, so the user can see which points are
                     // done.
@@ -161,26 +161,26 @@ namespace Cam2d2
                             if (sketchPoints.Count > 0)
                             {
                                 sketchPoints.RemoveAt(sketchPoints.Count - 1);
-                                num1--;
+                                column--;
                             }
-                            if (num1 < 0)   // We move to previous line
+                            if (column < 0)   // We move to previous line
                             {
                                 // Minus two because the for loop adds one, which puts the row back
                                 // one step; the loop's start then sets the column from the count
                                 // of points kept.
-                                index1 -= 2;
-                                num1 = xPoints - 1;
+                                row -= 2;
+                                column = xPoints - 1;
                                 break;
                             }
                         }
                         else
                         {
                             PointF selectedPoint = this.TPF(camCalibInput.SelectedPoint);
-                            pointFArray2[num1, index1] = selectedPoint;
-                            pointFArray1[num1, index1] = pointF;
+                            mappedPoints[column, row] = selectedPoint;
+                            worldPoints[column, row] = pointF;
                             sketchPoints.Add(new DALVEREX.Genamo.Point2d((double)selectedPoint.X, (double)selectedPoint.Y));
-                            ++num1;
-                            if (num1 >= xPoints)
+                            ++column;
+                            if (column >= xPoints)
                                 break;
                         }
                     }
@@ -189,8 +189,8 @@ namespace Cam2d2
             CoreAPI.WriteLine("Collected " + (xPoints * yPoints).ToString() + " Points");
             // Only reached when every grid point was picked, so the arrays are complete before
             // they are marked valid and saved.
-            icf.CurrentCalibration.WorldPoints = pointFArray1;
-            icf.CurrentCalibration.MappedPoints = pointFArray2;
+            icf.CurrentCalibration.WorldPoints = worldPoints;
+            icf.CurrentCalibration.MappedPoints = mappedPoints;
             icf.CurrentCalibration.HaveValidPoints = true;
             icf.CurrentCalibration.Save(CommandICAMCalibrate.SuggestedCalibrationFileName(icf.CurrentCalibration));
         }
