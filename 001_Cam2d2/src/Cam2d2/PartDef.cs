@@ -912,12 +912,12 @@ namespace Cam2d2
                 p.Clean(1e-3);
                 // Holes (clockwise) are reversed around each union so PolyClip2d.Union sees the
                 // orientation it expects, then reversed back so the hole keeps its direction.
-                bool flag = p.Direction == Direction.Clockwise;
+                bool isHole = p.Direction == Direction.Clockwise;
                 // Offsetting out by the tool radius and then back in removes features narrower
                 // than the tool diameter and rounds convex corners to that radius; this is a
                 // morphological closing of the contour.
                 Poly2d negpoly = p.Offset(offradius, OffsetGapType.Miter, 0.0);
-                if (flag)
+                if (isHole)
                     negpoly.Reverse();
                 // The union resolves self-intersections created by the offset. If it yields
                 // several loops, only the one with the largest area is kept, so each input contour
@@ -941,13 +941,13 @@ namespace Cam2d2
                         }
                     }
 
-                    if (flag) negpoly.Reverse();
+                    if (isHole) negpoly.Reverse();
 
                     negpoly.Clean(1e-3);
                     // Offsetting back by the same radius returns the contour to its original size
                     // with narrow features removed.
                     negpoly = negpoly.Offset(-offradius, OffsetGapType.Miter, 0.0);
-                    if (flag) negpoly.Reverse();
+                    if (isHole) negpoly.Reverse();
                     r = PolyClip2d.Union(negpoly, false, false);
                     if (r.Count > 0)
                     {
@@ -967,7 +967,7 @@ namespace Cam2d2
                             }
                         }
 
-                        if (flag) negpoly.Reverse();
+                        if (isHole) negpoly.Reverse();
                         negpolys.Add(negpoly);
                     }
                 }
