@@ -119,13 +119,13 @@ namespace Cam2d2 {
         t2 = new Point2d(t2.Tag as Point2d);
       if (t3.Tag != null && t3.Tag is Point2d)
         t3 = new Point2d(t3.Tag as Point2d);
-      double num = t1.SquaredDistance(tour[v1 + 1]);
-      double num1 = t2.SquaredDistance(tour[v2 + 1]);
-      double num2 = t1.SquaredDistance(tour[v2]);
-      double num3 = t3.SquaredDistance(tour[v2 + 1]);
+      double oldEdge1 = t1.SquaredDistance(tour[v1 + 1]);
+      double oldEdge2 = t2.SquaredDistance(tour[v2 + 1]);
+      double newEdge1 = t1.SquaredDistance(tour[v2]);
+      double newEdge2 = t3.SquaredDistance(tour[v2 + 1]);
       // A reversal is made only when it shortens the two edges by more than 10 percent. This
       // avoids churning over tiny gains.
-      if ((num2 + num3) * 1.10 < num + num1) {
+      if ((newEdge1 + newEdge2) * 1.10 < oldEdge1 + oldEdge2) {
         ReverseSubtour(tour, v1 + 1, v2);
       } else {
         return false;
@@ -256,11 +256,11 @@ namespace Cam2d2 {
     }
 
     private bool TwoOpt(List<Point2d> tour, int v1, int v2) {
-      double num = tour[v1].SquaredDistance(tour[v1 + 1]);
-      double num1 = tour[v2].SquaredDistance(tour[v2 + 1]);
-      double num2 = tour[v1].SquaredDistance(tour[v2]);
-      double num3 = tour[v1 + 1].SquaredDistance(tour[v2 + 1]);
-      if ((num2 + num3) * 1.10 < num + num1) {
+      double oldEdge1 = tour[v1].SquaredDistance(tour[v1 + 1]);
+      double oldEdge2 = tour[v2].SquaredDistance(tour[v2 + 1]);
+      double newEdge1 = tour[v1].SquaredDistance(tour[v2]);
+      double newEdge2 = tour[v1 + 1].SquaredDistance(tour[v2 + 1]);
+      if ((newEdge1 + newEdge2) * 1.10 < oldEdge1 + oldEdge2) {
         ReverseSubtour(tour, v1 + 1, v2);
       } else {
         return false;
