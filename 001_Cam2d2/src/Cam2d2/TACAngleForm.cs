@@ -53,22 +53,22 @@ namespace Cam2d2
 		}
 		private void Calculate()
 		{
-			double num = this.thickness;
-			double num2 = (this.B.Value - this.A.Value) / 2.0;
-			if (Math.Abs(num) < 1E-06)
+			double thick = this.thickness;
+			double halfDiff = (this.B.Value - this.A.Value) / 2.0;
+			if (Math.Abs(thick) < 1E-06)
 			{
 				this.V.Value = 0.0;
 				return;
 			}
-			double num3 = num2 / num;
-			if (Math.Abs(num3) <= 1E-06)
+			double tangent = halfDiff / thick;
+			if (Math.Abs(tangent) <= 1E-06)
 			{
 				this.V.Value = 0.0;
 				return;
 			}
 			// Half the width difference over the thickness is the tangent of the taper; with
 			// A=100, B=98, thickness 10 this gives atan(-0.1) negated, about 5.71 degrees.
-			this.V.Value = -Math.Atan(num3) * 180.0 / 3.1415926535897931;
+			this.V.Value = -Math.Atan(tangent) * 180.0 / Math.PI;
 		}
 		private void B_Validated(object sender, EventArgs e)
 		{
@@ -80,11 +80,11 @@ namespace Cam2d2
 		}
 		private void CalcFromAngle()
 		{
-			double num = this.thickness;
-			double num2 = this.V.Value * 3.1415926535897931 / 180.0;
+			double thick = this.thickness;
+			double angle = this.V.Value * Math.PI / 180.0;
 			// Inverse of Calculate: with A=100, V=5.71 degrees, thickness 10 this gives B close to
 			// 98. A is never recomputed, so it acts as the reference width.
-			this.B.Value = this.A.Value - 2.0 * Math.Tan(num2) * num;
+			this.B.Value = this.A.Value - 2.0 * Math.Tan(angle) * thick;
 		}
 		protected override void Dispose(bool disposing)
 		{
