@@ -63,10 +63,10 @@ namespace NestCNSMelbelia
                 // Numeric order applies only when both names parse, so "9" comes before "10". If
                 // either name is text, the pair falls back to ordinal string order, where "10"
                 // comes before "9".
-                bool num1 = int.TryParse(pp1.pdef.Name, out int a);
-                bool num2 = int.TryParse(pp2.pdef.Name, out int b);
+                bool firstIsNumber = int.TryParse(pp1.pdef.Name, out int a);
+                bool secondIsNumber = int.TryParse(pp2.pdef.Name, out int b);
 
-                if (num1 && num2)
+                if (firstIsNumber && secondIsNumber)
                     return a.CompareTo(b) * sortOrderModifier;
                 else
                     return pp1.pdef.Name.CompareTo(pp2.pdef.Name) * sortOrderModifier;
