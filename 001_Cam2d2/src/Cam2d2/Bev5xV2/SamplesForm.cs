@@ -48,19 +48,19 @@ namespace Cam2d2.Bev5xV2
 				// Any failure while scanning or loading thumbnails is swallowed, so the gallery
 				// just shows whatever was added before the failure.
 				string[] files = Directory.GetFiles(DALVEREX.DORROTRA.CoreAPI.PathRes + "Samples\\", "*.*");
-				foreach (string text in files)
+				foreach (string file in files)
 				{
-					if (ValidModelFile(text))
+					if (ValidModelFile(file))
 					{
-						string fileName = Path.GetFileName(text);
-						string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(text);
+						string fileName = Path.GetFileName(file);
+						string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(file);
 						// The thumbnail must sit next to the model with the same base name and a
 						// .jpg extension; without one the item falls back to the "unknown" image
 						// key.
-						string text2 = DALVEREX.DORROTRA.CoreAPI.PathRes + "Samples\\" + fileNameWithoutExtension + ".jpg";
-						if (File.Exists(text2))
+						string thumbnail = DALVEREX.DORROTRA.CoreAPI.PathRes + "Samples\\" + fileNameWithoutExtension + ".jpg";
+						if (File.Exists(thumbnail))
 						{
-							Image image = Image.FromFile(text2);
+							Image image = Image.FromFile(thumbnail);
 							if (image != null)
 							{
 								imageList1.Images.Add(fileNameWithoutExtension, image);
@@ -86,10 +86,10 @@ namespace Cam2d2.Bev5xV2
 		{
 			// Upper-casing first makes the extension match case-insensitive.
 			s = s.ToUpper();
-			string[] array = new string[8] { ".DAT", ".OCC", ".DOC", ".PRZ", ".PRT", ".BXP", ".BXS", ".BIS" };
-			foreach (string text in array)
+			string[] extensions = new string[8] { ".DAT", ".OCC", ".DOC", ".PRZ", ".PRT", ".BXP", ".BXS", ".BIS" };
+			foreach (string extension in extensions)
 			{
-				if (s.EndsWith(text))
+				if (s.EndsWith(extension))
 				{
 					return true;
 				}
