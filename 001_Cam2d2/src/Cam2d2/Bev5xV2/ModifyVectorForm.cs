@@ -68,7 +68,7 @@ namespace Cam2d2.Bev5xV2
             ToolTilt.Value = Vector3D.AngleBetween(Vector3D.AxisZ, vz);
             // ToolTilt is in radians, so maxtilt is converted from degrees before the comparison.
             // For example, 60 degrees times 0.01745 gives about 1.047 rad.
-            pictureBox1.Visible = ToolTilt.Value > maxtilt * 0.017453292519943295;
+            pictureBox1.Visible = ToolTilt.Value > maxtilt * BevAPI.DegToRad;
             Refresh();
         }
         /// <summary>
@@ -91,8 +91,8 @@ namespace Cam2d2.Bev5xV2
             {
                 ForwardValue -= Math.PI * 2.0;
             }
-            TiltValue *= 57.29577951308232;
-            ForwardValue *= 57.29577951308232;
+            TiltValue *= BevAPI.RadToDeg;
+            ForwardValue *= BevAPI.RadToDeg;
         }
 
         private void uniEdit1_Validated(object sender, EventArgs e)
@@ -111,8 +111,8 @@ namespace Cam2d2.Bev5xV2
             Plane p3 = (Plane)p4.Clone();
             // Each plane is rotated by its own angle about an axis that lies within it. Their
             // intersection line gives the new direction.
-            p3.Rotate(-Tilt.Value * 0.017453292519943295, mEvent.dir, mEvent.basePoint);
-            p2.Rotate(-Forward.Value * 0.017453292519943295, c, mEvent.basePoint);
+            p3.Rotate(-Tilt.Value * BevAPI.DegToRad, mEvent.dir, mEvent.basePoint);
+            p2.Rotate(-Forward.Value * BevAPI.DegToRad, c, mEvent.basePoint);
             // If the rotated planes are parallel, they do not intersect, and the current point
             // stays unchanged.
             if (Plane.Intersection(p2, p3, out Segment3D segment) == planeIntersectionType.IsIntersecting)
@@ -125,11 +125,11 @@ namespace Cam2d2.Bev5xV2
                 Point3D pt2 = mEvent.basePoint - vector;
                 CalcVals(pt, out var ang1c, out var ang3c);
                 CalcVals(pt2, out var ang1b, out var ang3b);
-                double n = Tilt.Value;
-                double n2 = Forward.Value;
-                double num = Math.Abs(ang1c - n) + Math.Abs(ang3c - n2);
-                double num2 = Math.Abs(ang1b - n) + Math.Abs(ang3b - n2);
-                if (num < num2)
+                double tilt = Tilt.Value;
+                double forward = Forward.Value;
+                double plusError = Math.Abs(ang1c - tilt) + Math.Abs(ang3c - forward);
+                double minusError = Math.Abs(ang1b - tilt) + Math.Abs(ang3b - forward);
+                if (plusError < minusError)
                 {
                     mEvent.currentPoint = mEvent.basePoint + vector;
                 }
