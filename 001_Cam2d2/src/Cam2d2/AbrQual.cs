@@ -109,7 +109,7 @@ namespace Cam2d2
             Set(q, thick);
             // Converts radians to degrees. Turns of 3° or less run at High, 45° or more run at
             // Low, and speeds in between are linear.
-            v *= (double)(57.29577951308232);
+            v *= Calc.RadToDeg;
             if (v >= 45f)
                 return Low;
             if (v <= 3f)

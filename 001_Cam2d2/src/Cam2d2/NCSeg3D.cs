@@ -280,11 +280,11 @@ namespace Cam2d2
                 // 0.01745... converts degrees to radians. Above lfcorner the feed is LowFeed;
                 // between hfcorner and lfcorner it is interpolated linearly. For example, with hf
                 // 30 and lf 90, a 60° turn gives par 0.5.
-                if (TurnAngle1 > lfcorner * 0.0174532925199432955)
+                if (TurnAngle1 > lfcorner * DALVEREX.Genamo.Calc.DegToRad)
                 {
                     EntryFeed = LowFeed1;
                 }
-                else if (TurnAngle1 > hfcorner * 0.0174532925199432955)
+                else if (TurnAngle1 > hfcorner * DALVEREX.Genamo.Calc.DegToRad)
                 {
                     double par = DALVEREX.Genamo.Calc.Map(TurnAngle1 * (180 / Math.PI), hfcorner, lfcorner, 0, 1);
                     EntryFeed = DALVEREX.Genamo.Calc.Interpolate(Feed1, LowFeed1, par);
@@ -294,11 +294,11 @@ namespace Cam2d2
 
             if (Loop2 == false)
             {
-                if (TurnAngle2 > lfcorner * 0.0174532925199432955)
+                if (TurnAngle2 > lfcorner * DALVEREX.Genamo.Calc.DegToRad)
                 {
                     ExitFeed = LowFeed2;
                 }
-                else if (TurnAngle2 > hfcorner * 0.0174532925199432955)
+                else if (TurnAngle2 > hfcorner * DALVEREX.Genamo.Calc.DegToRad)
                 {
                     double par = DALVEREX.Genamo.Calc.Map(TurnAngle2 * (180 / Math.PI), hfcorner, lfcorner, 0, 1);
                     ExitFeed = DALVEREX.Genamo.Calc.Interpolate(Feed2, LowFeed2, par);

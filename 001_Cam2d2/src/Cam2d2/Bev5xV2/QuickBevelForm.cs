@@ -134,14 +134,14 @@ namespace Cam2d2.Bev5xV2
                     // The angle is entered in degrees and stored in radians (degrees times pi/180,
                     // so 45 becomes about 0.7854). The top button negates it, which is the only
                     // difference between the two branches.
-                    ch.AngleBottom = -Ang.Value * 0.017453292519943295;
+                    ch.AngleBottom = -Ang.Value * BevAPI.DegToRad;
                     ch.HeightBottom = height;
                     ch.AngleTop = 0;
                     ch.HeightTop = 0;
                 }
                 else
                 {
-                    ch.AngleBottom = Ang.Value * 0.017453292519943295;
+                    ch.AngleBottom = Ang.Value * BevAPI.DegToRad;
                     ch.HeightBottom = height;
                     ch.AngleTop = 0;
                     ch.HeightTop = 0;

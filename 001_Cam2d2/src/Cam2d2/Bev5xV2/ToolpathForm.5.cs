@@ -353,7 +353,7 @@ namespace Cam2d2.Bev5xV2
                 {
 	                // Angles are in degrees in mac and converted to radians, e.g. 30 * 0.01745 =
 	                // 0.5236.
-	                cv.Standoff = Calc.GetStandoffDist( mac.StandoffStartAngle * 0.017453292519943295, mac.HeadMaxTilt * 0.017453292519943295, mac.StandoffDistance, cv.ToolTilt );
+	                cv.Standoff = Calc.GetStandoffDist( mac.StandoffStartAngle * BevAPI.DegToRad, mac.HeadMaxTilt * BevAPI.DegToRad, mac.StandoffDistance, cv.ToolTilt );
                 }
 			}
 

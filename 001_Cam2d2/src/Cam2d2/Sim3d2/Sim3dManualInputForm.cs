@@ -267,7 +267,7 @@ namespace Cam2d2.Sim3d2
                 // it returns a non-negative error.
                 return -1;
             }
-            Vector3d toolVector = hd.GetToolVector(0.0, b * 57.29577951308232);
+            Vector3d toolVector = hd.GetToolVector(0.0, b * Calc.RadToDeg);
             toolVector.Normalize();
             toolVector.RotateZ(DBG_PositionDegrees * Constants.DEGS2RADS);
             double[] cValues;
