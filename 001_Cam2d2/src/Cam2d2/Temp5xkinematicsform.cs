@@ -68,7 +68,7 @@ public class Temp5xkinematicsform : Form
                 return;
             if (!ZipFile.IsZipFile(openFileDialog.FileName))
             {
-                int num = (int) MessageBox.Show(LTF.NotPossible + ajm.gkx());
+                MessageBox.Show(LTF.NotPossible + ajm.gkx());
             }
             else
             {
@@ -94,17 +94,17 @@ public class Temp5xkinematicsform : Form
                             // FileMode.Create overwrites files already there; files in an existing
                             // folder that the archive lacks stay in place.
                             using (FileStream fileStream = new FileStream(path2, FileMode.Create))
-                                zipEntry.Extract((Stream) fileStream);
+                                zipEntry.Extract(fileStream);
                         }
                     }
                 }
                 // An existing list entry is reused so reimporting never adds a duplicate name;
                 // setting SelectedIndex raises HeadType_SelectedIndexChanged, which writes
                 // mac.HeadDefinition and reloads the preview.
-                int num = this.HeadType.Items.IndexOf((object) fileNameWithoutExtension);
-                if (num < 0)
-                    num = this.HeadType.Items.Add((object) fileNameWithoutExtension);
-                this.HeadType.SelectedIndex = num;
+                int index = this.HeadType.Items.IndexOf(fileNameWithoutExtension);
+                if (index < 0)
+                    index = this.HeadType.Items.Add(fileNameWithoutExtension);
+                this.HeadType.SelectedIndex = index;
             }
         }
     }
@@ -116,15 +116,15 @@ public class Temp5xkinematicsform : Form
         {
             string fileName = Path.GetFileName(directory);
             if (File.Exists(directory + ajm.gky()))
-                this.HeadType.Items.Add((object) fileName);
+                this.HeadType.Items.Add(fileName);
         }
         // If the stored definition is missing, the first entry is chosen; the selection event then
         // writes that name to mac even if the dialog is later closed another way. With an empty
         // list the index stays -1.
-        int num = this.HeadType.Items.IndexOf((object) this.mac.HeadDefinition);
-        if (num < 0 && this.HeadType.Items.Count > 0)
-            num = 0;
-        this.HeadType.SelectedIndex = num;
+        int index = this.HeadType.Items.IndexOf(this.mac.HeadDefinition);
+        if (index < 0 && this.HeadType.Items.Count > 0)
+            index = 0;
+        this.HeadType.SelectedIndex = index;
         // mac.HeadPos must lie in 0..3, the four HeadPos items, or this assignment throws.
         this.HeadPos.SelectedIndex = this.mac.HeadPos;
         this.HeadSecondaryTilt.Value = this.mac.HeadMaxTilt;
@@ -218,7 +218,7 @@ public class Temp5xkinematicsform : Form
                 }
                 else
                 {
-                    int num = (int) MessageBox.Show(LTF.NotAllowed);
+                    MessageBox.Show(LTF.NotAllowed);
                 }
             }
             else
@@ -231,15 +231,15 @@ public class Temp5xkinematicsform : Form
                     string destFileName = path1 + ajm.drl() + Path.GetFileName(file);
                     File.Copy(file, destFileName);
                 }
-                int index = this.HeadType.Items.IndexOf((object) Value);
+                int index = this.HeadType.Items.IndexOf(Value);
                 if (index < 0)
-                    index = this.HeadType.Items.Add((object) Value);
+                    index = this.HeadType.Items.Add(Value);
                 this.HeadType.SelectedIndex = index;
             }
         }
         catch
         {
-            int num = (int) MessageBox.Show(ajm.gla());
+            MessageBox.Show(ajm.gla());
         }
     }
 
@@ -350,7 +350,7 @@ public class Temp5xkinematicsform : Form
         this.TACOn.UseVisualStyleBackColor = true;
         this.HeadKinematic.DropDownStyle = ComboBoxStyle.DropDownList;
         this.HeadKinematic.FormattingEnabled = true;
-        this.HeadKinematic.Items.AddRange(new object[3]{(object) ajm.glm(), (object) ajm.gln(), (object) ajm.glo()});
+        this.HeadKinematic.Items.AddRange(new object[3]{ajm.glm(), ajm.gln(), ajm.glo()});
         this.HeadKinematic.Location = new Point(6, 36);
         this.HeadKinematic.Name = ajm.glp();
         this.HeadKinematic.Size = new Size(164, 21);
@@ -414,7 +414,7 @@ public class Temp5xkinematicsform : Form
         this.pictureBox3.MouseDown += new MouseEventHandler(this.pictureBox3_MouseDown);
         this.HeadPos.DropDownStyle = ComboBoxStyle.DropDownList;
         this.HeadPos.FormattingEnabled = true;
-        this.HeadPos.Items.AddRange(new object[4]{(object) ajm.dmw(), (object) ajm.fwo(), (object) ajm.fwp(), (object) ajm.fwq()});
+        this.HeadPos.Items.AddRange(new object[4]{ajm.dmw(), ajm.fwo(), ajm.fwp(), ajm.fwq()});
         this.HeadPos.Location = new Point(229, 249);
         this.HeadPos.Margin = new Padding(2);
         this.HeadPos.Name = ajm.gmb();
