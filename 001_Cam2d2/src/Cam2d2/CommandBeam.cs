@@ -1620,7 +1620,7 @@ namespace Cam2d2
 				NestedArea += p.variant.Area;
 				NestedQuantity += p.variant.Qty;
 
-				bb.Tag = (object) idx;
+				bb.Tag = idx;
 				Boxes.Add(bb);
 				return rr;
 			}

@@ -224,9 +224,9 @@ namespace Cam2d2
             this.MarkingLabelDir.FormattingEnabled = true;
             this.MarkingLabelDir.Items.AddRange(new object[3]
             {
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.MarkingLabelDirItem1()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.MarkingLabelDirItem2()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.MarkingLabelDirItem3())
+                componentResourceManager.GetString(LayoutResourceExtensions.MarkingLabelDirItem1()),
+                componentResourceManager.GetString(LayoutResourceExtensions.MarkingLabelDirItem2()),
+                componentResourceManager.GetString(LayoutResourceExtensions.MarkingLabelDirItem3())
             });
             componentResourceManager.ApplyResources(this.MarkingLabelDir, LayoutResourceExtensions.MarkingLabelDir());
             this.MarkingLabelDir.Name = LayoutResourceExtensions.MarkingLabelDir();
@@ -624,10 +624,10 @@ namespace Cam2d2
             this.comboBox1.FormattingEnabled = true;
             this.comboBox1.Items.AddRange(new object[4]
             {
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.ComboBox1Item1()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.ComboBox1Item2()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.ComboBox1Item3()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.ComboBox1Item4())
+                componentResourceManager.GetString(LayoutResourceExtensions.ComboBox1Item1()),
+                componentResourceManager.GetString(LayoutResourceExtensions.ComboBox1Item2()),
+                componentResourceManager.GetString(LayoutResourceExtensions.ComboBox1Item3()),
+                componentResourceManager.GetString(LayoutResourceExtensions.ComboBox1Item4())
             });
             componentResourceManager.ApplyResources(this.comboBox1, LayoutResourceExtensions.ComboBox1());
             this.comboBox1.Name = LayoutResourceExtensions.ComboBox1();
@@ -928,14 +928,14 @@ namespace Cam2d2
             this.AxisDirection.FormattingEnabled = true;
             this.AxisDirection.Items.AddRange(new object[8]
             {
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem1()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem2()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem3()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem4()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem5()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem6()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem7()),
-                (object) componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem8())
+                componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem1()),
+                componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem2()),
+                componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem3()),
+                componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem4()),
+                componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem5()),
+                componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem6()),
+                componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem7()),
+                componentResourceManager.GetString(LayoutResourceExtensions.AxisDirectionItem8())
             });
             componentResourceManager.ApplyResources(this.AxisDirection, LayoutResourceExtensions.AxisDirection());
             this.AxisDirection.Name = LayoutResourceExtensions.AxisDirection();
