@@ -531,10 +531,10 @@ namespace Cam2d2.Bev5xV2
                 CompCurve compCurve = list[0].Key;
                 CompCurve botCurve = list[0].Value;
                 double t = compCurve.ParamAtLength(total);
-                List<CompCurve> list2 = compCurve.Split(t);
-                List<CompCurve> list3 = botCurve.Split(t);
+                List<CompCurve> topSplit = compCurve.Split(t);
+                List<CompCurve> botSplit = botCurve.Split(t);
                 list.Clear();
-                list.Add(new KeyValuePair<CompCurve, CompCurve>(list2[0], list3[0]));
+                list.Add(new KeyValuePair<CompCurve, CompCurve>(topSplit[0], botSplit[0]));
                 return list;
             }
             count = curves.Count;
@@ -542,19 +542,19 @@ namespace Cam2d2.Bev5xV2
             {
                 // The modulo lets a closed contour wrap from the last piece back to the first. The
                 // last piece is cut where the accumulated length reaches total.
-                CompCurve compCurve2 = curves[i % count].Key;
-                CompCurve compCurve3 = curves[i % count].Value;
-                double segLength = compCurve2.Length;
+                CompCurve topPiece = curves[i % count].Key;
+                CompCurve botPiece = curves[i % count].Value;
+                double segLength = topPiece.Length;
                 if (done + segLength <= total)
                 {
-                    list.Add(new KeyValuePair<CompCurve, CompCurve>(compCurve2, compCurve3));
+                    list.Add(new KeyValuePair<CompCurve, CompCurve>(topPiece, botPiece));
                 }
                 else
                 {
-                    double t2 = compCurve2.ParamAtLength(total - done);
-                    List<CompCurve> list4 = compCurve2.Split(t2);
-                    List<CompCurve> list5 = compCurve3.Split(t2);
-                    list.Add(new KeyValuePair<CompCurve, CompCurve>(list4[0], list5[0]));
+                    double t2 = topPiece.ParamAtLength(total - done);
+                    List<CompCurve> topPieceSplit = topPiece.Split(t2);
+                    List<CompCurve> botPieceSplit = botPiece.Split(t2);
+                    list.Add(new KeyValuePair<CompCurve, CompCurve>(topPieceSplit[0], botPieceSplit[0]));
                 }
                 if (done + segLength > total)
                 {
@@ -747,8 +747,8 @@ namespace Cam2d2.Bev5xV2
                             }
                             if (par < 1.0)
                             {
-                                List<CompCurve> list2 = compCurve.Split(par);
-                                list.Add(list2[1]);
+                                List<CompCurve> split = compCurve.Split(par);
+                                list.Add(split[1]);
                             }
                         }
                         i++;
@@ -773,27 +773,27 @@ namespace Cam2d2.Bev5xV2
             int count;
             if (done >= total)
             {
-                CompCurve compCurve2 = list[0];
-                double t = compCurve2.ParamAtLength(total);
-                List<CompCurve> list3 = compCurve2.Split(t);
+                CompCurve first = list[0];
+                double t = first.ParamAtLength(total);
+                List<CompCurve> firstSplit = first.Split(t);
                 list.Clear();
-                list.Add(list3[0]);
+                list.Add(firstSplit[0]);
                 return list;
             }
             count = curves.Count;
             do
             {
-                CompCurve compCurve3 = curves[i % count];
-                double segLength = compCurve3.Length;
+                CompCurve piece = curves[i % count];
+                double segLength = piece.Length;
                 if (done + segLength <= total)
                 {
-                    list.Add(compCurve3);
+                    list.Add(piece);
                 }
                 else
                 {
-                    double t2 = compCurve3.ParamAtLength(total - done);
-                    List<CompCurve> list4 = compCurve3.Split(t2);
-                    list.Add(list4[0]);
+                    double t2 = piece.ParamAtLength(total - done);
+                    List<CompCurve> pieceSplit = piece.Split(t2);
+                    list.Add(pieceSplit[0]);
                 }
                 if (done + segLength > total)
                 {
