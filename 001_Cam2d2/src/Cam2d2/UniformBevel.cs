@@ -86,57 +86,57 @@ namespace Cam2d2
 		/// neighbour. Both polys are then restarted at the pair nearest start and reparameterised
 		/// over 0..1, and the pairs come back as sorted (top, bottom) parameters.
 		/// </summary>
-		private static List<Pair<double, double>> FixConnections(ref Poly2d pl2, ref Poly2d pl3, Point2d start)
+		private static List<Pair<double, double>> FixConnections(ref Poly2d bot, ref Poly2d top, Point2d start)
 		{
-			List<Pair<double, double>> list;
-			List<Pair<Point2d, Point2d>> list2 = new List<Pair<Point2d, Point2d>>();
+			List<Pair<double, double>> result;
+			List<Pair<Point2d, Point2d>> pointPairs = new List<Pair<Point2d, Point2d>>();
 			int closestpair = 0;
 			double closestdist = double.MaxValue;
-			for (int i = 0; i < pl3.NodeCount; i++)
+			for (int i = 0; i < top.NodeCount; i++)
 			{
-				if (pl3[i].Tag != null)
+				if (top[i].Tag != null)
 				{
-					int j = (int)pl3[i].Tag;
-					list2.Add(new Pair<Point2d, Point2d>((Point2d)pl3[i], (Point2d)pl2[j]));
-					double d = pl2[j].Distance(start);
+					int j = (int)top[i].Tag;
+					pointPairs.Add(new Pair<Point2d, Point2d>(top[i], bot[j]));
+					double d = bot[j].Distance(start);
 					if (d < closestdist)
 					{
 						closestdist = d;
-						closestpair = list2.Count - 1;
+						closestpair = pointPairs.Count - 1;
 					}
 					// Neighbours j-1 and j+1 are read without wrapping, so a tag of 0 or the last
 					// index relies on how Poly2d indexing behaves.
-					if (Calc.Equals(pl3[i].Distance(pl2[j]), pl3[i].Distance(pl2[j - 1])))
-						list2.Add(new Pair<Point2d, Point2d>((Point2d)pl3[i], (Point2d)pl2[j-1]));
-					if (Calc.Equals(pl3[i].Distance(pl2[j]), pl3[i].Distance(pl2[j + 1])))
-						list2.Add(new Pair<Point2d, Point2d>((Point2d)pl3[i], (Point2d)pl2[j + 1]));
+					if (Calc.Equals(top[i].Distance(bot[j]), top[i].Distance(bot[j - 1])))
+						pointPairs.Add(new Pair<Point2d, Point2d>(top[i], bot[j-1]));
+					if (Calc.Equals(top[i].Distance(bot[j]), top[i].Distance(bot[j + 1])))
+						pointPairs.Add(new Pair<Point2d, Point2d>(top[i], bot[j + 1]));
 				}
 			}
 			// Splitting at the chosen pair makes both contours start at matching points, so
 			// parameter 0 and 1 line up on both.
-			pl3 = pl3.Split(new Point2d[] { list2[closestpair].First })[0];
-			pl2 = pl2.Split(new Point2d[] { list2[closestpair].Second })[0];
-			pl2.Closed = pl3.Closed = true;
-			pl3.Clean();
-			pl2.Clean();
-			PartPoly pp1 = new PartPoly(pl3, null);
-			PartPoly pp2 = new PartPoly(pl2, null);
+			top = top.Split(new Point2d[] { pointPairs[closestpair].First })[0];
+			bot = bot.Split(new Point2d[] { pointPairs[closestpair].Second })[0];
+			bot.Closed = top.Closed = true;
+			top.Clean();
+			bot.Clean();
+			PartPoly pp1 = new PartPoly(top, null);
+			PartPoly pp2 = new PartPoly(bot, null);
 			var sub1 = pp1.SubPoly(0, 1);
 			var sub2 = pp2.SubPoly(0, 1);
-			pl3 = sub1.ToPoly();
-			pl3.Closed = true;
-			pl2 = sub2.ToPoly();
-			pl2.Closed = true;
+			top = sub1.ToPoly();
+			top.Closed = true;
+			bot = sub2.ToPoly();
+			bot.Closed = true;
 
-			list = new List<Pair<double, double>>();
+			result = new List<Pair<double, double>>();
 			// The start and end pairs are always present, so the sort yields a mapping that spans
 			// the whole range.
-			list.Add(new Pair<double, double>(0, 0));
-			list.Add(new Pair<double, double>(1, 1));
-			foreach (var pr in list2)
+			result.Add(new Pair<double, double>(0, 0));
+			result.Add(new Pair<double, double>(1, 1));
+			foreach (var pr in pointPairs)
 			{
-				var x = pl3.Param(pr.First);
-				var y = pl2.Param(pr.Second);
+				var x = top.Param(pr.First);
+				var y = bot.Param(pr.Second);
 				// On a closed poly the start point has parameter 0 as well as 1; a value paired
 				// with a point beyond the middle is taken as the end, so pairs do not cross the
 				// seam.
@@ -148,17 +148,17 @@ namespace Cam2d2
 					x = 1;
 				if (x == 1 && y == 1)
 					continue;
-				list.Add(new Pair<double, double>(x, y));
+				result.Add(new Pair<double, double>(x, y));
 			}
 			// Pairs are ordered by top parameter with a tolerance, then by bottom parameter, so
 			// several bottom points for one top node stay in order.
-			list.Sort(delegate(Pair<double, double> aa, Pair<double, double> bb)
+			result.Sort(delegate(Pair<double, double> aa, Pair<double, double> bb)
 			{
 				if (!Calc.Equals(aa.First, bb.First))
 					return aa.First.CompareTo(bb.First);
 				return aa.Second.CompareTo(bb.Second);
 			});
-			return list;
+			return result;
 		}
 
 		/// <summary>
