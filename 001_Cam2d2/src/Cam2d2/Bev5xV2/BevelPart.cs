@@ -248,45 +248,45 @@ namespace Cam2d2.Bev5xV2
                 arccount -= 1;
             for (int index = 0; index < arccount; index++)
             {
-                int index2 = Calc.Mod(index + 1, arcs.Count);
-                Arc2d arc2d1 = arcs[index];
-                Arc2d arc2d2 = arcs[index2];
+                int nextIndex = Calc.Mod(index + 1, arcs.Count);
+                Arc2d arc = arcs[index];
+                Arc2d next = arcs[nextIndex];
                 // Ends closer than 0.01 are snapped together; otherwise neighbouring offset edges
                 // are cut or extended to meet.
-                if (arc2d1.End.Distance(arc2d2.Start) < 0.01)
+                if (arc.End.Distance(next.Start) < 0.01)
                 {
-                    arc2d2.SetStart(arc2d1.End);
+                    next.SetStart(arc.End);
                 }
                 else
                 {
 
-                    List<Point2d> point2dList = Intersect2d.ArcArc(arc2d1, arc2d2);
+                    List<Point2d> point2dList = Intersect2d.ArcArc(arc, next);
                     if (point2dList.Count > 1)
                     {
                         Point2d point2d = point2dList[1];
                         // Of two intersections, the one nearer the first arc's current end is
                         // kept.
-                        if (arc2d1.End.Distance(point2dList[0]) <= arc2d1.End.Distance(point2dList[1]))
+                        if (arc.End.Distance(point2dList[0]) <= arc.End.Distance(point2dList[1]))
                             point2d = point2dList[0];
-                        arc2d1.SetEnd(point2d);
-                        arc2d2.SetStart(point2d);
+                        arc.SetEnd(point2d);
+                        next.SetStart(point2d);
 
                     }
                     else if (point2dList.Count > 0)
                     {
                         Point2d point2d = point2dList[0];
-                        arc2d1.SetEnd(point2d);
-                        arc2d2.SetStart(point2d);
+                        arc.SetEnd(point2d);
+                        next.SetStart(point2d);
                     }
                     else
                     {
                         // When the arcs do not cross, their full lines or circles are intersected
                         // to extend them; with no result both arcs stay unchanged.
-                        Point2d point2d = FilletArcs(arc2d1, arc2d2);
+                        Point2d point2d = FilletArcs(arc, next);
                         if (point2d != null)
                         {
-                            arc2d1.SetEnd(point2d);
-                            arc2d2.SetStart(point2d);
+                            arc.SetEnd(point2d);
+                            next.SetStart(point2d);
                         }
                     }
                 }
