@@ -211,8 +211,8 @@ namespace Cam2d2.Tube
 							// crosses the band edge, so this is exact only for straight segments.
 							double dy2 = towrap.Start.Y + dylimit;
 							Line2d.CreateFromArc(arc2d).ProjectHorizontal(dy2, ref x);
-							arc2d.Split(arc2d.Param(new Point2d(x, dy2)), out Arc2d arc2d2, out Arc2d item);
-							munched.Add(arc2d2);
+							arc2d.Split(arc2d.Param(new Point2d(x, dy2)), out Arc2d head, out Arc2d item);
+							munched.Add(head);
 							rest.Add(item);
 							ret = 1;
 						}
@@ -220,8 +220,8 @@ namespace Cam2d2.Tube
 						{
 							double dy2 = towrap.Start.Y;
 							Line2d.CreateFromArc(arc2d).ProjectHorizontal(dy2, ref x);
-							arc2d.Split(arc2d.Param(new Point2d(x, dy2)), out Arc2d arc2d3, out Arc2d item);
-							munched.Add(arc2d3);
+							arc2d.Split(arc2d.Param(new Point2d(x, dy2)), out Arc2d head, out Arc2d item);
+							munched.Add(head);
 							rest.Add(item);
 							ret = 1;
 						}
@@ -229,8 +229,8 @@ namespace Cam2d2.Tube
 						{
 							double dy2 = towrap.Start.Y;
 							Line2d.CreateFromArc(arc2d).ProjectHorizontal(dy2, ref x);
-							arc2d.Split(arc2d.Param(new Point2d(x, dy2)), out Arc2d arc2d4, out Arc2d item);
-							munched.Add(arc2d4);
+							arc2d.Split(arc2d.Param(new Point2d(x, dy2)), out Arc2d head, out Arc2d item);
+							munched.Add(head);
 							rest.Add(item);
 							ret = -1;
 						}
@@ -238,8 +238,8 @@ namespace Cam2d2.Tube
 						{
 							double dy2 = towrap.Start.Y - dylimit;
 							Line2d.CreateFromArc(arc2d).ProjectHorizontal(dy2, ref x);
-							arc2d.Split(arc2d.Param(new Point2d(x, dy2)), out Arc2d arc2d5, out Arc2d item);
-							munched.Add(arc2d5);
+							arc2d.Split(arc2d.Param(new Point2d(x, dy2)), out Arc2d head, out Arc2d item);
+							munched.Add(head);
 							rest.Add(item);
 							ret = -1;
 						}
