@@ -94,17 +94,17 @@ namespace Cam2d2
 				poly2d.Direction = Direction.Undefined;
 				// A negative offset shrinks the hole by one tool diameter. For example, a 100 mm
 				// wide hole with a 10 mm tool gives 80 mm, since each side moves in by 10.
-				Region2d region2d2 = poly2d.OffsetUnion(0.0 - mac.ToolDiameter, OffsetGapType.Square, 0.0);
-				region2d2.Normalize();
+				Region2d shrunk = poly2d.OffsetUnion(0.0 - mac.ToolDiameter, OffsetGapType.Square, 0.0);
+				shrunk.Normalize();
 				if (candidates[0].Second.Count > 0)
 				{
 					Region2d leads = candidates[0].Second;
-					region2d2 = SubstractLeadGeometry(region2d2, leads);
+					shrunk = SubstractLeadGeometry(shrunk, leads);
 				}
 				poly2d = null;
 				// Offset and lead subtraction can split the hole into pieces. Only the piece under
 				// the pick is kept; if none holds it, the pick is dropped.
-				foreach (Poly2d item in region2d2)
+				foreach (Poly2d item in shrunk)
 				{
 					if (item.Contains(pickpt))
 					{
@@ -123,9 +123,9 @@ namespace Cam2d2
 				// the picked spot, OK moves it by the chosen offset.
 				InputResult inputResult = CoreAPI.GetPoint(out pt, pickpt, LTF.SpecifyPoint, delegate(XORDrawer s)
 				{
-					Region2d region2d3 = new Region2d(SheetGeom);
-					region2d3.Translate(s.TrackingPoint - pickpt);
-					s.DrawWorldRegion(region2d3);
+					Region2d preview = new Region2d(SheetGeom);
+					preview.Translate(s.TrackingPoint - pickpt);
+					s.DrawWorldRegion(preview);
 					s.DrawWorldLine(s.TrackingPoint, pickpt);
 				}, pickpt, GetPointFlags.SetLastPoint);
 				switch (inputResult)
@@ -185,23 +185,23 @@ namespace Cam2d2
 								// are added, so only their area is taken from the new sheet.
 								if (poly2d.Direction == Direction.Positive && hole.Contains(poly2d.Start))
 								{
-									Region2d region2d = new Region2d();
+									Region2d leads = new Region2d();
 									for (int j = 0; j < entityPart.Part.OperationsCount; j++)
 									{
 										PrepBase prepBase = entityPart.Part.OperationsGet(j);
 										if (prepBase.Index == i && prepBase is PrepCut && prepBase.Source == CuttingSource.Contour)
 										{
-											region2d.Add((prepBase as PrepCut).GetLeadCollisionGeometry(mac, mat));
+											leads.Add((prepBase as PrepCut).GetLeadCollisionGeometry(mac, mat));
 										}
 									}
-									region2d.Transform(entityPart.Matrix * item);
-									Region2d region2d2 = poly2d.OffsetUnion(off, OffsetGapType.Square, 0.0);
-									region2d2 = AddLeadGeometry(region2d2, region2d);
-									foreach (Poly2d item2 in region2d2)
+									leads.Transform(entityPart.Matrix * item);
+									Region2d grown = poly2d.OffsetUnion(off, OffsetGapType.Square, 0.0);
+									grown = AddLeadGeometry(grown, leads);
+									foreach (Poly2d piece in grown)
 									{
-										if (item2.Direction == Direction.Positive)
+										if (piece.Direction == Direction.Positive)
 										{
-											res.Add(item2);
+											res.Add(piece);
 										}
 									}
 								}
@@ -210,11 +210,11 @@ namespace Cam2d2
 					}
 				}
 			});
-			foreach (Poly2d item3 in sht.Geometry)
+			foreach (Poly2d sheetHole in sht.Geometry)
 			{
-				if (item3.Direction == Direction.Negative && hole.Contains(item3.Start))
+				if (sheetHole.Direction == Direction.Negative && hole.Contains(sheetHole.Start))
 				{
-					res.Add(item3.OffsetUnion(0.0 - off, OffsetGapType.Square, 0.0));
+					res.Add(sheetHole.OffsetUnion(0.0 - off, OffsetGapType.Square, 0.0));
 				}
 			}
 			res.Normalize();
