@@ -61,22 +61,22 @@ namespace Cam2d2.Bev5xV2
       // Parallel or coincident planes have no single intersection line, so no direction can be
       // derived.
       if (Plane.Intersection(u, plane3, out line) != planeIntersectionType.Line)
-        return (Vector3D) null;
+        return null;
       Vector3D vector3D = new Vector3D(line.P0, line.P1);
       vector3D.Length = dir.Length;
       // The intersection line has no sense of direction, so both opposite candidates are built and
       // scored.
-      Point3D point3D1 = basePoint + vector3D;
-      Point3D point3D2 = basePoint - vector3D;
+      Point3D plusPoint = basePoint + vector3D;
+      Point3D minusPoint = basePoint - vector3D;
       double tilt1;
       double forward1;
-      ModifyVector.CalcVals(plane1, plane2, point3D1, out tilt1, out forward1);
+      ModifyVector.CalcVals(plane1, plane2, plusPoint, out tilt1, out forward1);
       double tilt2;
       double forward2;
-      ModifyVector.CalcVals(plane1, plane2, point3D2, out tilt2, out forward2);
+      ModifyVector.CalcVals(plane1, plane2, minusPoint, out tilt2, out forward2);
       // Keeps the candidate whose recomputed angles lie closest to the requested ones. On a tie,
       // basePoint - vector3D wins.
-      return new Vector3D(basePoint, Math.Abs(tilt1 - tilt) + Math.Abs(forward1 - forward) >= Math.Abs(tilt2 - tilt) + Math.Abs(forward2 - forward) ? point3D2 : point3D1);
+      return new Vector3D(basePoint, Math.Abs(tilt1 - tilt) + Math.Abs(forward1 - forward) >= Math.Abs(tilt2 - tilt) + Math.Abs(forward2 - forward) ? minusPoint : plusPoint);
     }
 
     /// <summary>
@@ -84,12 +84,12 @@ namespace Cam2d2.Bev5xV2
     /// </summary>
     private static void CalcVals(Plane p1, Plane p3, Point3D pt, out double TiltValue, out double ForwardValue)
     {
-      Point2D vector1 = (Point2D) p1.Project(pt);
-      Point2D vector2 = (Point2D) p3.Project(pt);
-      Point2d point2d1 = new Point2d(vector1.X, vector1.Y);
-      Point2d point2d2 = new Point2d(vector2.X, vector2.Y);
-      TiltValue = Point2d.Origo.Angle(point2d1);
-      ForwardValue = Point2d.Origo.Angle(point2d2);
+      Point2D tiltProjected = (Point2D) p1.Project(pt);
+      Point2D forwardProjected = (Point2D) p3.Project(pt);
+      Point2d tiltPoint = new Point2d(tiltProjected.X, tiltProjected.Y);
+      Point2d forwardPoint = new Point2d(forwardProjected.X, forwardProjected.Y);
+      TiltValue = Point2d.Origo.Angle(tiltPoint);
+      ForwardValue = Point2d.Origo.Angle(forwardPoint);
       // Wraps values above pi downward, e.g. 3pi/2 becomes -pi/2, which is -90 degrees.
       if (TiltValue > Math.PI)
         TiltValue -= 2.0 * Math.PI;
@@ -111,21 +111,21 @@ namespace Cam2d2.Bev5xV2
         Line curve = new Line(this.basePoint, this.PickedPos);
         this.vp.Draw((ICurve) curve, 0.0f, new Color?(), false);
       }
-      if (this.currentPoint != (Point3D) null)
+      if (this.currentPoint != null)
       {
         this.vp.RenderContext.SetLineSize(3f, true, false);
         this.vp.RenderContext.EnableThickLines();
         this.vp.RenderContext.SetColorWireframe(Color.Blue, false);
         this.vp.Draw((ICurve) new Line(this.basePoint, this.currentPoint), 0.0f, new Color?(), false);
       }
-      if (!(this.currentPoint != (Point3D) null) || !(this.PickedPos != (Point3D) null))
+      if (!(this.currentPoint != null) || !(this.PickedPos != null))
         return;
-      Line curve1 = new Line(this.PickedPos, this.currentPoint);
+      Line dashed = new Line(this.PickedPos, this.currentPoint);
       this.vp.RenderContext.SetLineSize(1f, true, false);
       this.vp.RenderContext.EnableLineStipple(true);
       this.vp.RenderContext.SetLineStipple(1, (ushort) 3855, this.vp.Viewports[0].Camera);
       this.vp.RenderContext.SetColorWireframe(Color.Blue, false);
-      this.vp.Draw((ICurve) curve1, 0.0f, new Color?(), false);
+      this.vp.Draw((ICurve) dashed, 0.0f, new Color?(), false);
       // Turn stippling off again so later overlay drawing is not dashed.
       this.vp.RenderContext.EnableLineStipple(false);
     }
@@ -187,28 +187,28 @@ namespace Cam2d2.Bev5xV2
       this.mode = m;
       if (this.mode == 0)
         return;
-      Point2D point2D1 = new Point2D(-this.qlength, -this.qlength);
-      Point2D point2D2 = new Point2D(this.qlength, -this.qlength);
-      Point2D point2D3 = new Point2D(this.qlength, this.qlength);
-      Point2D point2D4 = new Point2D(-this.qlength, this.qlength);
+      Point2D bottomLeft = new Point2D(-this.qlength, -this.qlength);
+      Point2D bottomRight = new Point2D(this.qlength, -this.qlength);
+      Point2D topRight = new Point2D(this.qlength, this.qlength);
+      Point2D topLeft = new Point2D(-this.qlength, this.qlength);
       Vector3D vector3D = Vector3D.Cross(this.dir, this.vector);
-      Point3D point3D1 = this.basePoint + this.dir;
-      Point3D point3D2 = this.basePoint + this.vector;
-      Point3D point3D3 = this.basePoint + vector3D;
+      Point3D dirEnd = this.basePoint + this.dir;
+      Point3D vectorEnd = this.basePoint + this.vector;
+      Point3D crossEnd = this.basePoint + vector3D;
       if (this.mode == 1)
-        this.CurPlane = new Plane(this.basePoint, point3D2, point3D3);
+        this.CurPlane = new Plane(this.basePoint, vectorEnd, crossEnd);
       else if (this.mode == 2)
-        this.CurPlane = new Plane(this.basePoint, point3D1, point3D3);
+        this.CurPlane = new Plane(this.basePoint, dirEnd, crossEnd);
       else
-        this.CurPlane = new Plane(this.basePoint, point3D2, point3D1);
-      Vector3D vector3D1 = this.CurPlane.AxisZ;
+        this.CurPlane = new Plane(this.basePoint, vectorEnd, dirEnd);
+      Vector3D offset = this.CurPlane.AxisZ;
       // The parallel copy passes through currentPoint, so dragging cannot change its offset from
       // the helper plane.
-      vector3D1.Length = this.CurPlane.DistanceTo(this.currentPoint);
+      offset.Length = this.CurPlane.DistanceTo(this.currentPoint);
       this.CurPlane2 = (Plane) this.CurPlane.Clone();
-      this.CurPlane2.Translate(vector3D1);
+      this.CurPlane2.Translate(offset);
       // The quad is a square of side 2 * qlength on the helper plane.
-      this.CurQuad = new Quad(this.CurPlane, point2D1, point2D2, point2D3, point2D4);
+      this.CurQuad = new Quad(this.CurPlane, bottomLeft, bottomRight, topRight, topLeft);
       this.vp.Entities.Add((Entity) this.CurQuad, 0, Color.FromArgb(10, Color.Red));
       BevAPI.Invalidate();
     }
