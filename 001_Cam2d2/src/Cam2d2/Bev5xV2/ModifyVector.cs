@@ -103,7 +103,7 @@ namespace Cam2d2.Bev5xV2
     {
       // Draws a thin line to the raw picked position, a thick line to the constrained current
       // point, and a dashed line joining the two.
-      if (this.PickedPos != (Point3D) null)
+      if (this.PickedPos != null)
       {
         this.vp.RenderContext.EnableThickLines();
         this.vp.RenderContext.SetLineSize(1f, true, false);
@@ -136,8 +136,8 @@ namespace Cam2d2.Bev5xV2
       if (this.CurPlane == (Plane) null)
         return;
       if (!BevAPI.GetCamRay(point).IntersectWith(this.CurPlane, out this.PickedPos))
-        this.PickedPos = (Point3D) null;
-      if (this.PickedPos != (Point3D) null)
+        this.PickedPos = null;
+      if (this.PickedPos != null)
       {
         Vector3D vector3D = new Vector3D(this.basePoint, this.PickedPos);
         // Scale the pick to qlength so the picked point stays at a fixed distance from basePoint.
@@ -172,7 +172,7 @@ namespace Cam2d2.Bev5xV2
       this.CurPlane = (Plane) null;
       this.CurQuad = (Quad) null;
       this.CurLine = (Line) null;
-      this.PickedPos = (Point3D) null;
+      this.PickedPos = null;
       this.mode = 0;
     }
 
