@@ -165,7 +165,7 @@ public class Temp5xkinematicsform : Form
                 this.pictureBox3.Image = (Image) new Bitmap(image);
         }
         else
-            this.pictureBox3.Image = (Image) null;
+            this.pictureBox3.Image = null;
     }
 
     private void button1_Click(object sender, EventArgs e)

@@ -1028,7 +1028,7 @@ namespace Cam2d2.Bev5xV2
           }
 
           Point3D endpoint1 = null;
-          while (endpoint1 == (Point3D)null)
+          while (endpoint1 == null)
           {
             endpoint1 = BevAPI.GetPoint(LTF.SpecifyEnd, out ev, prevpoint, delegate (Point2D mouse, Point3D pt)
             {
@@ -1041,7 +1041,7 @@ namespace Cam2d2.Bev5xV2
                 BevAPI.Viewport.Draw(c);
               }
             }, mouseEvents, GetPointAccept.Ends);
-            if (endpoint1 == (Point3D)null)
+            if (endpoint1 == null)
             {
               // cancel?
               if (ev == toggleevent)

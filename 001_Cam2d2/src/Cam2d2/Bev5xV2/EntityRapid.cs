@@ -139,7 +139,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       entityToolPathList1[index].Position = index;
     // With no tool paths there is nothing to end after, so the stored end rapid is dropped.
     if (entityToolPathList1.Count <= 0)
-      this.EndRapid = (RapidPoly) null;
+      this.EndRapid = null;
     if (Tube5XForm.Axis != null)
     {
       this.CreateTubeRapids(block, entityToolPathList1, position);
@@ -517,7 +517,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       LinearPath pts = new LinearPath((ICollection<Point3D>) points);
       return BevAPI.LinearPathToPoly3d(pts);
     }
-    return (Poly3d) null;
+    return null;
   }
 
   private void Add(LinearPath l1, RapidBlock blk)

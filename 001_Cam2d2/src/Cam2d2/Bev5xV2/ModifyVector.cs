@@ -133,7 +133,7 @@ namespace Cam2d2.Bev5xV2
     public override void OnMouseMove(Point point)
     {
       // Dragging is active only while CreatePlane has set up a helper plane.
-      if (this.CurPlane == (Plane) null)
+      if (this.CurPlane == null)
         return;
       if (!BevAPI.GetCamRay(point).IntersectWith(this.CurPlane, out this.PickedPos))
         this.PickedPos = null;
@@ -169,9 +169,9 @@ namespace Cam2d2.Bev5xV2
       if (this.CurLine != null)
         this.vp.Entities.Remove((Entity) this.CurLine);
       // CurPlane2 is left as is. It is used only while CurPlane is non-null.
-      this.CurPlane = (Plane) null;
-      this.CurQuad = (Quad) null;
-      this.CurLine = (Line) null;
+      this.CurPlane = null;
+      this.CurQuad = null;
+      this.CurLine = null;
       this.PickedPos = null;
       this.mode = 0;
     }
