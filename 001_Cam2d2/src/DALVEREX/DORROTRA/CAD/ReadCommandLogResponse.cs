@@ -1,4 +1,4 @@
-namespace DALVEREX.DORROTRA.ServiceReference1
+namespace DALVEREX.DORROTRA.ChangeLogService
 {
     [System.ServiceModel.MessageContract] public class ReadCommandLogResponse { }
 }

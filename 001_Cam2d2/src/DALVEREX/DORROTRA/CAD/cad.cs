@@ -229,53 +229,53 @@ namespace DALVEREX.DORROTRA
 
 }
 
-namespace DALVEREX.DORROTRA.ServiceReference1
+namespace DALVEREX.DORROTRA.ChangeLogService
 {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="https://changelog.example/webservices/", ConfigurationName="ServiceReference1.ChangeLogSoap")]
     public interface ChangeLogSoap
     {
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/ReadCommandLog", ReplyAction="*")]
-        DALVEREX.DORROTRA.ServiceReference1.ReadCommandLogResponse ReadCommandLog(DALVEREX.DORROTRA.ServiceReference1.ReadCommandLogRequest request);
+        DALVEREX.DORROTRA.ChangeLogService.ReadCommandLogResponse ReadCommandLog(DALVEREX.DORROTRA.ChangeLogService.ReadCommandLogRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/ReadCommandLog", ReplyAction="*")]
-        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ServiceReference1.ReadCommandLogResponse> ReadCommandLogAsync(DALVEREX.DORROTRA.ServiceReference1.ReadCommandLogRequest request);
+        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ChangeLogService.ReadCommandLogResponse> ReadCommandLogAsync(DALVEREX.DORROTRA.ChangeLogService.ReadCommandLogRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/ReadDatabase", ReplyAction="*")]
-        DALVEREX.DORROTRA.ServiceReference1.ReadDatabaseResponse ReadDatabase(DALVEREX.DORROTRA.ServiceReference1.ReadDatabaseRequest request);
+        DALVEREX.DORROTRA.ChangeLogService.ReadDatabaseResponse ReadDatabase(DALVEREX.DORROTRA.ChangeLogService.ReadDatabaseRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/ReadDatabase", ReplyAction="*")]
-        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ServiceReference1.ReadDatabaseResponse> ReadDatabaseAsync(DALVEREX.DORROTRA.ServiceReference1.ReadDatabaseRequest request);
+        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ChangeLogService.ReadDatabaseResponse> ReadDatabaseAsync(DALVEREX.DORROTRA.ChangeLogService.ReadDatabaseRequest request);
 
         [System.ServiceModel.OperationContractAttribute(Action = "https://changelog.example/webservices/ReadDatabaseSub", ReplyAction = "*")]
-        DALVEREX.DORROTRA.ServiceReference1.ReadDatabaseSubResponse ReadDatabaseSub(DALVEREX.DORROTRA.ServiceReference1.ReadDatabaseSubRequest request);
+        DALVEREX.DORROTRA.ChangeLogService.ReadDatabaseSubResponse ReadDatabaseSub(DALVEREX.DORROTRA.ChangeLogService.ReadDatabaseSubRequest request);
 
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/ReadDatabaseSub", ReplyAction="*")]
-        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ServiceReference1.ReadDatabaseSubResponse> ReadDatabaseSubAsync(DALVEREX.DORROTRA.ServiceReference1.ReadDatabaseSubRequest request);
+        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ChangeLogService.ReadDatabaseSubResponse> ReadDatabaseSubAsync(DALVEREX.DORROTRA.ChangeLogService.ReadDatabaseSubRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/ReadLTF", ReplyAction="*")]
-        DALVEREX.DORROTRA.ServiceReference1.ReadLTFResponse ReadLTF(DALVEREX.DORROTRA.ServiceReference1.ReadLTFRequest request);
+        DALVEREX.DORROTRA.ChangeLogService.ReadLTFResponse ReadLTF(DALVEREX.DORROTRA.ChangeLogService.ReadLTFRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/ReadLTF", ReplyAction="*")]
-        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ServiceReference1.ReadLTFResponse> ReadLTFAsync(DALVEREX.DORROTRA.ServiceReference1.ReadLTFRequest request);
+        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ChangeLogService.ReadLTFResponse> ReadLTFAsync(DALVEREX.DORROTRA.ChangeLogService.ReadLTFRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/WriteDatabase", ReplyAction="*")]
-        DALVEREX.DORROTRA.ServiceReference1.WriteDatabaseResponse WriteDatabase(DALVEREX.DORROTRA.ServiceReference1.WriteDatabaseRequest request);
+        DALVEREX.DORROTRA.ChangeLogService.WriteDatabaseResponse WriteDatabase(DALVEREX.DORROTRA.ChangeLogService.WriteDatabaseRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/WriteDatabase", ReplyAction="*")]
-        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ServiceReference1.WriteDatabaseResponse> WriteDatabaseAsync(DALVEREX.DORROTRA.ServiceReference1.WriteDatabaseRequest request);
+        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ChangeLogService.WriteDatabaseResponse> WriteDatabaseAsync(DALVEREX.DORROTRA.ChangeLogService.WriteDatabaseRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/WriteDatabaseList", ReplyAction="*")]
-        DALVEREX.DORROTRA.ServiceReference1.WriteDatabaseListResponse WriteDatabaseList(DALVEREX.DORROTRA.ServiceReference1.WriteDatabaseListRequest request);
+        DALVEREX.DORROTRA.ChangeLogService.WriteDatabaseListResponse WriteDatabaseList(DALVEREX.DORROTRA.ChangeLogService.WriteDatabaseListRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="https://changelog.example/webservices/WriteDatabaseList", ReplyAction="*")]
-        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ServiceReference1.WriteDatabaseListResponse> WriteDatabaseListAsync(DALVEREX.DORROTRA.ServiceReference1.WriteDatabaseListRequest request);
+        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ChangeLogService.WriteDatabaseListResponse> WriteDatabaseListAsync(DALVEREX.DORROTRA.ChangeLogService.WriteDatabaseListRequest request);
 
         [System.ServiceModel.OperationContractAttribute(Action = "https://changelog.example/webservices/LastID", ReplyAction = "*")]
-        DALVEREX.DORROTRA.ServiceReference1.LastIDResponse LastID(DALVEREX.DORROTRA.ServiceReference1.LastIDRequest request);
+        DALVEREX.DORROTRA.ChangeLogService.LastIDResponse LastID(DALVEREX.DORROTRA.ChangeLogService.LastIDRequest request);
 
         [System.ServiceModel.OperationContractAttribute(Action = "https://changelog.example/webservices/LastID", ReplyAction = "*")]
-        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ServiceReference1.LastIDResponse> LastIDAsync(DALVEREX.DORROTRA.ServiceReference1.LastIDRequest request);
+        System.Threading.Tasks.Task<DALVEREX.DORROTRA.ChangeLogService.LastIDResponse> LastIDAsync(DALVEREX.DORROTRA.ChangeLogService.LastIDRequest request);
     }
 }
 namespace TrajectoryCalculator
