@@ -1123,7 +1123,7 @@ namespace Tests.Host
                     return true;
                 }, () =>
                 {
-                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().FullName == "NestCNSMelbelia.Form1" && x.Visible);
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().FullName == "NestCNSMelbelia.NestingForm" && x.Visible);
                     if (form == null) return false;
                     nest = true;
                     form.DialogResult = DialogResult.Cancel; // its Close button

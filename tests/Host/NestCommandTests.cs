@@ -281,7 +281,7 @@ namespace Tests.Host
             var off = CamAPI.CreatePart(Rect(200, 10, 30, 20), 1, "C");
             on1.Data.Selected = true;
             int found = -1;
-            Run((IUserCommand)Command("NestCNSMelbelia.CommandMelbelia2"), P(50, 0), Window("NestCNSMelbelia.Form1", f =>
+            Run((IUserCommand)Command("NestCNSMelbelia.CommandMelbelia2"), P(50, 0), Window("NestCNSMelbelia.NestingForm", f =>
             {
                 found = ((System.Collections.ICollection)Field(f, "dictparts")).Count;
                 f.DialogResult = DialogResult.Cancel; // its Close button
@@ -301,7 +301,7 @@ namespace Tests.Host
             CamAPI.CreatePart(Rect(200, 0, 10, 10), 2, "Q");
             string parts = null;
             int sheets = 0;
-            Run((IUserCommand)Command("NestCNSMelbelia.CommandMelbelia"), P(50, 0), K(Keys.Enter), Window("NestCNSMelbelia.Form1", f =>
+            Run((IUserCommand)Command("NestCNSMelbelia.CommandMelbelia"), P(50, 0), K(Keys.Enter), Window("NestCNSMelbelia.NestingForm", f =>
             {
                 parts = string.Join(",", ((System.Collections.IDictionary)Field(f, "dictparts")).Values.Cast<NestCNSMelbelia.PartProperties>().Select(p => p.pdef.Name + p.Quantity));
                 sheets = ((System.Collections.ICollection)Field(f, "Sheets")).Count;
@@ -322,7 +322,7 @@ namespace Tests.Host
             var sheet = CamAPI.CreateSheet(Rect(0, 0, 100, 50), 0, "S");
             Assembly asm = typeof(MainForm).Assembly;
             var none = new List<LinkListNode<Entity>>();
-            object frm = System.Activator.CreateInstance(asm.GetType("NestCNSMelbelia.Form1"), new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { sheet }, none, false, false, false);
+            object frm = System.Activator.CreateInstance(asm.GetType("NestCNSMelbelia.NestingForm"), new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { sheet }, none, false, false, false);
             Invoke(frm, "Respond", LTF.PerformNest);
             var res = (Form)System.Activator.CreateInstance(asm.GetType("NestCNSMelbelia.ResultForm"), Field(frm, "order"), Field(frm, "dictparts"), Field(frm, "dictsheets"), Field(frm, "Settings"), false);
             var view = (EventSink)System.Activator.CreateInstance(asm.GetType("NestCNSMelbelia.InputNestResult"), res);

@@ -201,7 +201,7 @@ namespace Tests.Host
             LinkListNode<Entity> part = AddPart(drw, 30, 20, 6);
             LinkListNode<Entity> sheet = AddSheet(drw, 100, 50);
             Assembly asm = typeof(NestCNSMelbelia.LISPMelbelia).Assembly;
-            Type form1 = asm.GetType("NestCNSMelbelia.Form1"), result = asm.GetType("NestCNSMelbelia.ResultForm");
+            Type form1 = asm.GetType("NestCNSMelbelia.NestingForm"), result = asm.GetType("NestCNSMelbelia.ResultForm");
             var none = new List<LinkListNode<Entity>>();
             object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { sheet }, none, false, false, false);
             form1.GetMethod("Respond", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { LTF.PerformNest });

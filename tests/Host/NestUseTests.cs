@@ -29,7 +29,7 @@ namespace Tests.Host
         static void CnsNest(double? gap, List<LinkListNode<Entity>> parts, bool renest, LinkListNode<Entity> sheet, params LinkListNode<Entity>[] obstacles)
         {
             Assembly asm = typeof(NestCNSMelbelia.LISPMelbelia).Assembly;
-            Type form1 = asm.GetType("NestCNSMelbelia.Form1"), result = asm.GetType("NestCNSMelbelia.ResultForm");
+            Type form1 = asm.GetType("NestCNSMelbelia.NestingForm"), result = asm.GetType("NestCNSMelbelia.ResultForm");
             object frm = System.Activator.CreateInstance(form1, parts, new List<LinkListNode<Entity>> { sheet }, obstacles.ToList(), renest, false, false);
             var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);
             settings.PartDistanceByMaterial = gap == null;
@@ -222,7 +222,7 @@ namespace Tests.Host
             LinkListNode<Entity> part = CamAPI.CreatePart(new Extents2d(-500, -500, -470, -480).ToPoly(), 10, "P");
             LinkListNode<Entity> used = CamAPI.CreateSheet(new Extents2d(0, 0, 100, 50).ToPoly(), 0, "S"), next = CamAPI.CreateSheet(new Extents2d(200, 0, 300, 50).ToPoly(), 0, "S");
             next.Data.Selected = true;
-            Type form1 = typeof(NestCNSMelbelia.LISPMelbelia).Assembly.GetType("NestCNSMelbelia.Form1"), result = form1.Assembly.GetType("NestCNSMelbelia.ResultForm");
+            Type form1 = typeof(NestCNSMelbelia.LISPMelbelia).Assembly.GetType("NestCNSMelbelia.NestingForm"), result = form1.Assembly.GetType("NestCNSMelbelia.ResultForm");
             const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
             object frm = System.Activator.CreateInstance(form1, new List<LinkListNode<Entity>> { part }, new List<LinkListNode<Entity>> { used }, new List<LinkListNode<Entity>>(), false, false, false);
             var settings = (NestCNSMelbelia.NestSettings)form1.GetField("Settings").GetValue(frm);

@@ -105,7 +105,7 @@ namespace NestCNSMelbelia
             if (obstacles == null)
                 obstacles = new List<LinkListNode<Entity>>();
 
-            Form1 frm = new Form1(parts, sheets, obstacles, renest, curmat, start);
+            NestingForm frm = new NestingForm(parts, sheets, obstacles, renest, curmat, start);
 
             InputNonModalDialog inp = new InputNonModalDialog(frm);
 
@@ -292,7 +292,7 @@ namespace NestCNSMelbelia
             ref List<LinkListNode<Entity>> sheets,
             ref List<LinkListNode<Entity>> obstacles,
             Material2 mat,
-            Form1 frm)
+            NestingForm frm)
         {
             // Initialisera listor
             sheets = new List<LinkListNode<Entity>>();
@@ -376,7 +376,7 @@ namespace NestCNSMelbelia
         /// Builds a sheet that exists only in memory and is not on the drawing, then registers it
         /// for nesting.
         /// </summary>
-        static void AddStandardSheet(List<LinkListNode<Entity>> sheets, Material2 mat, Form1 frm)
+        static void AddStandardSheet(List<LinkListNode<Entity>> sheets, Material2 mat, NestingForm frm)
         {
             // Standardstorlek 1000x1000 när inga sheets finns
             double w = 1000, h = 1000;

@@ -14,7 +14,7 @@ namespace NestCNSMelbelia
     /// </summary>
     class ResultForm : Form
     {
-        public Form1 nstfrm;
+        public NestingForm nstfrm;
         public Solution FinalSolution;
 
         readonly CNS.Order order;

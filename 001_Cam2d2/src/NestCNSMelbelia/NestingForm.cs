@@ -11,7 +11,7 @@ namespace NestCNSMelbelia
     /// button sets Response and hides the form, which hands control back to CommandMelbelia.Apply;
     /// Close (Cancel) ends the command.
     /// </summary>
-    class Form1 : Form
+    class NestingForm : Form
     {
         public string Response = LTF.EmptyString;
         public bool performnest;
@@ -25,7 +25,7 @@ namespace NestCNSMelbelia
         ListBox partlist = new ListBox();
         ListBox sheetlist = new ListBox();
 
-        public Form1(List<LinkListNode<Entity>> parts, List<LinkListNode<Entity>> sheets, List<LinkListNode<Entity>> obstacles, bool renest, bool curmat, bool start)
+        public NestingForm(List<LinkListNode<Entity>> parts, List<LinkListNode<Entity>> sheets, List<LinkListNode<Entity>> obstacles, bool renest, bool curmat, bool start)
         {
             ClientSize = new System.Drawing.Size(460, 330);
             partlist.SetBounds(10, 10, 215, 270);
