@@ -507,15 +507,15 @@ namespace DALVEREX.DORROTRA.CAD
 
 					foreach (BlockDefinition bdef in drw.Blocks)
 					{
-						UncacheDimEntsRecursive(bdef);
+						UncacheDimEntsOfBlock(bdef);
 					}
 				}
 			}
 		}
 
-		private void UncacheDimEntsRecursive(BlockDefinition bdef)
+		private void UncacheDimEntsOfBlock(BlockDefinition bdef)
 		{
-			// Despite the name, this only goes through each block's top-level entities. It clears
+			// This only goes through the block's top-level entities. It clears
 			// cached geometry so dimensions redraw with the new style.
 			foreach (Entity e in bdef.Entities)
 			{
