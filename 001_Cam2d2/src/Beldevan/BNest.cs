@@ -57,26 +57,26 @@ namespace Beldevan
 		/// </summary>
 		private void Mutate(List<SwRect> tonest)
 		{
-			int num = 0 + 80;
-			int num2 = num + 20;
-			int num3 = num2 + 20;
-			int num4 = num3 + 5;
-			int num5 = num4 + 5;
-			int num6 = rnd.Next(num5);
-			if (num6 < num)
+			int oneCutLimit = 0 + 80;
+			int twoCutsLimit = oneCutLimit + 20;
+			int swapLimit = twoCutsLimit + 20;
+			int twoSwapsLimit = swapLimit + 5;
+			int totalWeight = twoSwapsLimit + 5;
+			int roll = rnd.Next(totalWeight);
+			if (roll < oneCutLimit)
 			{
 				Cut(tonest);
 			}
-			else if (num6 < num2)
+			else if (roll < twoCutsLimit)
 			{
 				Cut(tonest);
 				Cut(tonest);
 			}
-			else if (num6 < num3)
+			else if (roll < swapLimit)
 			{
 				Swap(tonest);
 			}
-			else if (num6 < num4)
+			else if (roll < twoSwapsLimit)
 			{
 				Swap(tonest);
 				Swap(tonest);
@@ -95,28 +95,28 @@ namespace Beldevan
 		/// </summary>
 		private void FixPrio(List<SwRect> tonest)
 		{
-			List<SwRect> list = new List<SwRect>();
-			List<SwRect> list2 = new List<SwRect>();
-			List<SwRect> list3 = new List<SwRect>();
+			List<SwRect> prio0Parts = new List<SwRect>();
+			List<SwRect> prio1Parts = new List<SwRect>();
+			List<SwRect> otherParts = new List<SwRect>();
 			foreach (SwRect item in tonest)
 			{
 				if (item.prio == 0)
 				{
-					list.Add(item);
+					prio0Parts.Add(item);
 				}
 				else if (item.prio == 1)
 				{
-					list2.Add(item);
+					prio1Parts.Add(item);
 				}
 				else
 				{
-					list3.Add(item);
+					otherParts.Add(item);
 				}
 			}
 			tonest.Clear();
-			tonest.AddRange(list);
-			tonest.AddRange(list2);
-			tonest.AddRange(list3);
+			tonest.AddRange(prio0Parts);
+			tonest.AddRange(prio1Parts);
+			tonest.AddRange(otherParts);
 		}
 
 		/// <summary>
@@ -125,9 +125,9 @@ namespace Beldevan
 		/// </summary>
 		private void Cut(List<SwRect> tonest)
 		{
-			int num = rnd.Next(tonest.Count);
-			SwRect item = tonest[num];
-			tonest.RemoveAt(num);
+			int index = rnd.Next(tonest.Count);
+			SwRect item = tonest[index];
+			tonest.RemoveAt(index);
 			tonest.Insert(rnd.Next(tonest.Count), item);
 		}
 
@@ -139,19 +139,19 @@ namespace Beldevan
 		private void Swap(List<SwRect> tonest)
 		{
 			int index = rnd.Next(tonest.Count);
-			int num = rnd.Next(tonest.Count);
+			int other = rnd.Next(tonest.Count);
 			for (int i = 0; i < 20; i++)
 			{
-				if (RectEqual(tonest[index], tonest[num]))
+				if (RectEqual(tonest[index], tonest[other]))
 				{
-					num = rnd.Next(tonest.Count);
+					other = rnd.Next(tonest.Count);
 				}
 			}
-			if (index != num)
+			if (index != other)
 			{
 				SwRect value = tonest[index];
-				tonest[index] = tonest[num];
-				tonest[num] = value;
+				tonest[index] = tonest[other];
+				tonest[other] = value;
 			}
 		}
 
@@ -215,14 +215,14 @@ namespace Beldevan
 		private double ActionNestSheet(SwSheet tonest, bool addbottom = true)
 		{
 			Extents2d sheet = new Extents2d(tonest.sheet);
-			List<SwRect> list = tonest.tonest.Select((SwRect r) => new SwRect(r)).ToList();
-			double num = sheet.Left;
+			List<SwRect> parts = tonest.tonest.Select((SwRect r) => new SwRect(r)).ToList();
+			double right = sheet.Left;
 			// Both lists are sorted ascending once, so First always holds the smallest area and
 			// the smallest edge among parts not yet handled. SplitActions uses them to drop free
 			// regions that no remaining part could fill.
 			LinkList<double> minarealist = new LinkList<double>();
 			LinkList<double> minedgelist = new LinkList<double>();
-			foreach (SwRect item in list)
+			foreach (SwRect item in parts)
 			{
 				LinkListNode<double> ap = minarealist.AddLast(item.Width * item.Height);
 				item.ap = ap;
@@ -231,17 +231,17 @@ namespace Beldevan
 			}
 			minarealist.Sort();
 			minedgelist.Sort();
-			List<SwAction> list2 = new List<SwAction> { new SwAction(sheet) };
+			List<SwAction> actions = new List<SwAction> { new SwAction(sheet) };
 			if (addbottom)
 			{
-				list2[0].AddBottom(sheet.Left, sheet.Right);
+				actions[0].AddBottom(sheet.Left, sheet.Right);
 			}
-			list2[0].AddLeft(sheet.Bottom, sheet.Top);
+			actions[0].AddLeft(sheet.Bottom, sheet.Top);
 			double ma = 0.0;
 			double mwh = 0.0;
-			foreach (SwRect item2 in list)
+			foreach (SwRect item2 in parts)
 			{
-				SwCorner swCorner = FindBestCornerZone1(list2, item2, tonest.sht);
+				SwCorner swCorner = FindBestCornerZone1(actions, item2, tonest.sht);
 				if (swCorner != null)
 				{
 					item2.pos = swCorner.pos;
@@ -250,9 +250,9 @@ namespace Beldevan
 						item2.Rotated = !item2.Rotated;
 					}
 					item2.placed = true;
-					if (item2.pos.x + item2.Width > num)
+					if (item2.pos.x + item2.Width > right)
 					{
-						num = item2.pos.x + item2.Width;
+						right = item2.pos.x + item2.Width;
 					}
 					minarealist.Erase(item2.ap);
 					minedgelist.Erase(item2.whp);
@@ -264,7 +264,7 @@ namespace Beldevan
 					{
 						mwh = minedgelist.First.Data;
 					}
-					SplitActions(ref list2, item2.Extents, ma, mwh);
+					SplitActions(ref actions, item2.Extents, ma, mwh);
 					// Only one part may take the corner zone, so the first one that fits ends this
 					// pass.
 					break;
@@ -273,12 +273,12 @@ namespace Beldevan
 			// After the corner pass the whole corner square is cut out of the free regions,
 			// whether or not a part went there, so later parts cannot use its leftover space.
 			Extents2d extents2d = new Extents2d(sheet.Left, sheet.Bottom, sheet.Left + Zone1Width, sheet.Bottom + Zone1Height);
-			SplitActions(ref list2, extents2d, ma, mwh);
-			foreach (SwRect item3 in list)
+			SplitActions(ref actions, extents2d, ma, mwh);
+			foreach (SwRect item3 in parts)
 			{
 				if (!item3.placed)
 				{
-					SwCorner swCorner2 = FindBestCornerZone2(list2, item3, tonest.sht);
+					SwCorner swCorner2 = FindBestCornerZone2(actions, item3, tonest.sht);
 					if (swCorner2 != null)
 					{
 						item3.pos = swCorner2.pos;
@@ -287,9 +287,9 @@ namespace Beldevan
 							item3.Rotated = !item3.Rotated;
 						}
 						item3.placed = true;
-						if (item3.pos.x + item3.Width > num)
+						if (item3.pos.x + item3.Width > right)
 						{
-							num = item3.pos.x + item3.Width;
+							right = item3.pos.x + item3.Width;
 						}
 						minarealist.Erase(item3.ap);
 						minedgelist.Erase(item3.whp);
@@ -301,15 +301,15 @@ namespace Beldevan
 						{
 							mwh = minedgelist.First.Data;
 						}
-						SplitActions(ref list2, item3.Extents, ma, mwh);
+						SplitActions(ref actions, item3.Extents, ma, mwh);
 					}
 				}
 			}
 			// The full left strip is blocked the same way before the general pass. Parts placed
 			// after this point can only sit to the right of the strip.
 			Extents2d extents2d2 = new Extents2d(sheet.Left, sheet.Bottom, sheet.Left + Zone1Width, sheet.Top);
-			SplitActions(ref list2, extents2d2, ma, mwh);
-			foreach (SwRect item4 in list)
+			SplitActions(ref actions, extents2d2, ma, mwh);
+			foreach (SwRect item4 in parts)
 			{
 				if (item4.placed)
 				{
@@ -328,7 +328,7 @@ namespace Beldevan
 				{
 					mwh = minedgelist.First.Data;
 				}
-				SwCorner swCorner3 = FindBestCorner2(list2, item4, ma, mwh, tonest.sht);
+				SwCorner swCorner3 = FindBestCorner2(actions, item4, ma, mwh, tonest.sht);
 				if (swCorner3 != null)
 				{
 					item4.pos = swCorner3.pos;
@@ -337,16 +337,16 @@ namespace Beldevan
 						item4.Rotated = !item4.Rotated;
 					}
 					item4.placed = true;
-					if (item4.pos.x + item4.Width > num)
+					if (item4.pos.x + item4.Width > right)
 					{
-						num = item4.pos.x + item4.Width;
+						right = item4.pos.x + item4.Width;
 					}
-					SplitActions(ref list2, item4.Extents, ma, mwh);
+					SplitActions(ref actions, item4.Extents, ma, mwh);
 				}
 			}
-			tonest.res = new List<SwRect>(list);
+			tonest.res = new List<SwRect>(parts);
 			tonest.Util = -1.0;
-			return num;
+			return right;
 		}
 
 		private SwCorner FindBestCorner2(IEnumerable<SwAction> action, SwRect r, double ma, double mwh, Extents2d sht)
@@ -513,33 +513,33 @@ namespace Beldevan
 			{
 				swRect.Rotated = !swRect.Rotated;
 			}
-			double num = swRect.pos.x + ToolDiameter * 0.5;
-			double num2 = swRect.pos.y + ToolDiameter * 0.5;
-			double num3 = num + swRect.Width - ToolDiameter;
-			double num4 = num2 + swRect.Height - ToolDiameter;
-			double num5 = num3 - num;
-			double num6 = num4 - num2;
-			double num7 = sht.Left + Zone1Width;
-			double num8 = sht.Bottom + Zone1Height;
-			if (bb.IsShape && num < sht.Left + Anti)
+			double left = swRect.pos.x + ToolDiameter * 0.5;
+			double bottom = swRect.pos.y + ToolDiameter * 0.5;
+			double right = left + swRect.Width - ToolDiameter;
+			double top = bottom + swRect.Height - ToolDiameter;
+			double width = right - left;
+			double height = top - bottom;
+			double zoneRight = sht.Left + Zone1Width;
+			double zoneTop = sht.Bottom + Zone1Height;
+			if (bb.IsShape && left < sht.Left + Anti)
 			{
 				return false;
 			}
-			if (num < num7 && num2 < num8)
+			if (left < zoneRight && bottom < zoneTop)
 			{
-				if (!Calc.Equals(num, sht.Left) || !Calc.Equals(num2, sht.Bottom) || num3 < num7 || num4 < num8)
+				if (!Calc.Equals(left, sht.Left) || !Calc.Equals(bottom, sht.Bottom) || right < zoneRight || top < zoneTop)
 				{
 					return false;
 				}
 			}
-			else if (num < num7)
+			else if (left < zoneRight)
 			{
-				if (!Calc.Equals(num, sht.Left) || num3 < num7)
+				if (!Calc.Equals(left, sht.Left) || right < zoneRight)
 				{
 					return false;
 				}
 			}
-			else if (num5 < WasteWidth || num6 < WasteHeight)
+			else if (width < WasteWidth || height < WasteHeight)
 			{
 				return false;
 			}
@@ -554,8 +554,8 @@ namespace Beldevan
 		/// </summary>
 		private void SplitActions(ref List<SwAction> action, Extents2d bb, double minarea, double minwh)
 		{
-			List<SwAction> list = new List<SwAction>();
-			List<SwAction> list2 = new List<SwAction>();
+			List<SwAction> pieces = new List<SwAction>();
+			List<SwAction> kept = new List<SwAction>();
 			for (int i = 0; i < action.Count; i++)
 			{
 				SwAction swAction = action[i];
@@ -564,7 +564,7 @@ namespace Beldevan
 					if (!(swAction.Area < minarea) && !(swAction.Width < minwh) && !(swAction.Height < minwh))
 					{
 						swAction.UpdateIntervals(bb);
-						list2.Add(swAction);
+						kept.Add(swAction);
 					}
 					continue;
 				}
@@ -572,52 +572,52 @@ namespace Beldevan
 				{
 					if (item.Area >= minarea && item.Width >= minwh && item.Height >= minwh)
 					{
-						list.Add(item);
+						pieces.Add(item);
 					}
 				}
 			}
 			// Both lists are sorted by area, largest first, so the containment scan can stop at
 			// the first kept region smaller than the piece.
-			list2.Sort((SwAction a, SwAction b) => b.Area.CompareTo(a.Area));
-			list.Sort((SwAction a, SwAction b) => b.Area.CompareTo(a.Area));
+			kept.Sort((SwAction a, SwAction b) => b.Area.CompareTo(a.Area));
+			pieces.Sort((SwAction a, SwAction b) => b.Area.CompareTo(a.Area));
 			// The scan covers only the regions that existed before this call. New pieces are
 			// checked against each other in the loop below.
-			int count = list2.Count;
-			for (int j = 0; j < list.Count; j++)
+			int count = kept.Count;
+			for (int j = 0; j < pieces.Count; j++)
 			{
-				SwAction swAction2 = list[j];
-				bool flag = false;
+				SwAction swAction2 = pieces[j];
+				bool contained = false;
 				for (int k = 0; k < count; k++)
 				{
-					SwAction swAction3 = list2[k];
+					SwAction swAction3 = kept[k];
 					if (swAction3.Area < swAction2.Area)
 					{
 						break;
 					}
 					if (swAction3.Contains(swAction2, 1E-06))
 					{
-						flag = true;
+						contained = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!contained)
 				{
-					for (int num = j - 1; num >= 0; num--)
+					for (int prev = j - 1; prev >= 0; prev--)
 					{
-						SwAction swAction4 = list[num];
+						SwAction swAction4 = pieces[prev];
 						if (swAction4.Contains(swAction2, 1E-06))
 						{
-							flag = true;
+							contained = true;
 							break;
 						}
 					}
 				}
-				if (!flag)
+				if (!contained)
 				{
-					list2.Add(swAction2);
+					kept.Add(swAction2);
 				}
 			}
-			action = list2;
+			action = kept;
 		}
 
 		/// <summary>
@@ -628,30 +628,30 @@ namespace Beldevan
 		{
 			Stopwatch stopwatch = new Stopwatch();
 			stopwatch.Start();
-			double num = 0.0;
-			List<SwRect> list = new List<SwRect>();
-			List<SwRect> list2 = new List<SwRect>();
-			int num2 = 0;
-			int num3 = 0;
-			int num4 = 0;
-			List<SwRect> list3 = new List<SwRect>();
+			double partArea = 0.0;
+			List<SwRect> toNest = new List<SwRect>();
+			List<SwRect> fillers = new List<SwRect>();
+			int nextId = 0;
+			int partCount = 0;
+			int excludedCount = 0;
+			List<SwRect> excluded = new List<SwRect>();
 			foreach (SwRect part in parts)
 			{
 				Extents2d extents = part.bb;
-				num3 += part.qty;
+				partCount += part.qty;
 				// A part is excluded when neither its given orientation nor its allowed rotation
 				// reaches WasteWidth by WasteHeight.
 				if ((extents.Width < WasteWidth || extents.Height < WasteHeight) && (!part.AllowRotate || extents.Width < WasteHeight || extents.Height < WasteWidth))
 				{
-					num4 += part.qty;
-					list3.Add(part);
+					excludedCount += part.qty;
+					excluded.Add(part);
 					continue;
 				}
 				// Unpaired shapes must have room for a suction pad, otherwise they are excluded.
 				if (part.IsShape && !part.IsPaired && !SuctionOk(part.pl, out var _))
 				{
-					num4 += part.qty;
-					list3.Add(part);
+					excludedCount += part.qty;
+					excluded.Add(part);
 					continue;
 				}
 				double area = part.area;
@@ -659,7 +659,7 @@ namespace Beldevan
 				{
 					// Each unit of the quantity becomes its own rectangle with quantity 1 and a
 					// running id.
-					SwRect swRect = new SwRect(part.OrderNr, part.OrderId, part.Rack, part.pl, extents, part.AllowRotate, area, num2++, 1, part.prio);
+					SwRect swRect = new SwRect(part.OrderNr, part.OrderId, part.Rack, part.pl, extents, part.AllowRotate, area, nextId++, 1, part.prio);
 					swRect.IsShape = part.IsShape;
 					if (swRect.IsShape)
 					{
@@ -670,17 +670,17 @@ namespace Beldevan
 						swRect.pl2 = new Poly2d(part.pl2);
 						swRect.IsPaired = true;
 					}
-					num += part.area;
-					list.Add(swRect);
+					partArea += part.area;
+					toNest.Add(swRect);
 				}
 			}
-			if (num3 <= 0)
+			if (partCount <= 0)
 			{
 				return;
 			}
-			log = log + "Num of parts to nest: " + num3.ToString() + "\n";
-			log = log + "Num of parts excluded due minWH/minArea limits (280x0mm): " + num4.ToString() + "\n";
-			foreach (SwRect item in list3)
+			log = log + "Num of parts to nest: " + partCount.ToString() + "\n";
+			log = log + "Num of parts excluded due minWH/minArea limits (280x0mm): " + excludedCount.ToString() + "\n";
+			foreach (SwRect item in excluded)
 			{
 				log = log + "\tOrder: " + item.OrderId + " " + item.OrderNr + " " + item.Rack + " x" + item.qty + "\n";
 			}
@@ -689,8 +689,8 @@ namespace Beldevan
 			{
 				extents2d.Append(entity.Extents);
 			}
-			List<SwSheet> list4 = new List<SwSheet>();
-			double num5 = 0.0;
+			List<SwSheet> nestSheets = new List<SwSheet>();
+			double sheetArea = 0.0;
 			for (int i = 0; i < sheets.Count; i++)
 			{
 				Extents2d extents2d2 = sheets[i];
@@ -698,49 +698,49 @@ namespace Beldevan
 				// never overlap the drawing or each other.
 				extents2d2.Translate(extents2d.Right + 100.0, extents2d.Bottom);
 				extents2d.Append(extents2d2);
-				num5 += extents2d2.Area;
+				sheetArea += extents2d2.Area;
 				Extents2d extents2d3 = new Extents2d(extents2d2);
 				extents2d3.Offset(ToolDiameter * 0.5);
-				list4.Add(new SwSheet(new List<SwRect>(), extents2d3, extents2d2, extents2d2.Area, ToolDiameter, NestName, list4.Count + 1, thickness[i], sheetnames[i], lowes[i]));
+				nestSheets.Add(new SwSheet(new List<SwRect>(), extents2d3, extents2d2, extents2d2.Area, ToolDiameter, NestName, nestSheets.Count + 1, thickness[i], sheetnames[i], lowes[i]));
 			}
 			// Copies of the last sheet are added until the total sheet area is at least ten times
 			// the total part area. This ensures the nest never runs out of sheets.
-			while (num5 < num * 10.0)
+			while (sheetArea < partArea * 10.0)
 			{
 				Extents2d extents2d4 = new Extents2d(sheets[sheets.Count - 1]);
 				extents2d4.Translate(extents2d.Right + 100.0, extents2d.Bottom);
 				extents2d.Append(extents2d4);
-				num5 += extents2d4.Area;
+				sheetArea += extents2d4.Area;
 				Extents2d extents2d5 = new Extents2d(extents2d4);
 				extents2d5.Offset(ToolDiameter * 0.5);
-				list4.Add(new SwSheet(new List<SwRect>(), extents2d5, extents2d4, extents2d4.Area, ToolDiameter, NestName, list4.Count + 1, thickness[sheets.Count - 1], sheetnames[sheets.Count - 1], lowes[sheets.Count - 1]));
+				nestSheets.Add(new SwSheet(new List<SwRect>(), extents2d5, extents2d4, extents2d4.Area, ToolDiameter, NestName, nestSheets.Count + 1, thickness[sheets.Count - 1], sheetnames[sheets.Count - 1], lowes[sheets.Count - 1]));
 			}
-			List<SwSheet> list5 = PerformMultiNest2(list, list2, list4);
-			if (list5 == null)
+			List<SwSheet> nested = PerformMultiNest2(toNest, fillers, nestSheets);
+			if (nested == null)
 			{
-				list5 = new List<SwSheet>();
+				nested = new List<SwSheet>();
 			}
-			int num6 = 0;
-			double num7 = 0.0;
-			for (int j = 0; j < list5.Count; j++)
+			int nestedCount = 0;
+			double util = 0.0;
+			for (int j = 0; j < nested.Count; j++)
 			{
-				list5[j].Util = -1.0;
-				num6 += list5[j].CountNested;
-				if (j < list5.Count - 1)
+				nested[j].Util = -1.0;
+				nestedCount += nested[j].CountNested;
+				if (j < nested.Count - 1)
 				{
-					num7 += list5[j].Util;
+					util += nested[j].Util;
 				}
 			}
 			// Full sheets count their Util, but the last sheet counts UtilBox. The result is
 			// averaged over the number of sheets used.
-			if (list5.Count > 0)
+			if (nested.Count > 0)
 			{
-				num7 += list5[list5.Count - 1].UtilBox;
-				num7 /= (double)list5.Count;
+				util += nested[nested.Count - 1].UtilBox;
+				util /= (double)nested.Count;
 			}
-			log = log + "Num of parts nested: " + num6.ToString() + "\n";
-			log = log + "Num of sheets used: " + list5.Count.ToString() + "\n";
-			log = log + "Utility: " + Format.RealToString(num7 * 100.0, 2, true) + "%\n";
+			log = log + "Num of parts nested: " + nestedCount.ToString() + "\n";
+			log = log + "Num of sheets used: " + nested.Count.ToString() + "\n";
+			log = log + "Utility: " + Format.RealToString(util * 100.0, 2, true) + "%\n";
 			log = log + "Nest time: " + Format.SecondsToString((double)stopwatch.ElapsedMilliseconds * 0.001) + "\n";
 		}
 
@@ -752,15 +752,15 @@ namespace Beldevan
 		public static bool SuctionOk(Poly2d pl, out double q)
 		{
 			q = 0.0;
-			int num = 50;
+			int steps = 50;
 			Extents2d extents = pl.Extents;
-			double num2 = (extents.Width - BCut.SuctionSafeX - BCut.SuctionZero) / (double)num;
-			double num3 = (extents.Height - BCut.SuctionSafeY) / (double)num;
-			for (int i = 0; i < num; i++)
+			double stepX = (extents.Width - BCut.SuctionSafeX - BCut.SuctionZero) / (double)steps;
+			double stepY = (extents.Height - BCut.SuctionSafeY) / (double)steps;
+			for (int i = 0; i < steps; i++)
 			{
-				for (int j = 0; j < num; j++)
+				for (int j = 0; j < steps; j++)
 				{
-					Point2d point2d = new Point2d(extents.Left + BCut.SuctionZero + (double)i * num2, extents.Bottom + (double)j * num3);
+					Point2d point2d = new Point2d(extents.Left + BCut.SuctionZero + (double)i * stepX, extents.Bottom + (double)j * stepY);
 					Extents2d bb = new Extents2d(point2d.x, point2d.y, point2d.x + BCut.SuctionSafeX, point2d.y + BCut.SuctionSafeY);
 					if (BoxOk(pl, bb))
 					{
@@ -799,19 +799,19 @@ namespace Beldevan
 			{
 				return null;
 			}
-			List<List<SwRect>> list = new List<List<SwRect>>();
+			List<List<SwRect>> prioGroups = new List<List<SwRect>>();
 			// Sorts by priority, then by area with the largest first, so the first greedy fill
 			// places big parts early.
 			parts.Sort((SwRect a, SwRect b) => (a.prio != b.prio) ? a.prio.CompareTo(b.prio) : b.area.CompareTo(a.area));
-			int num = -999;
+			int lastPrio = -999;
 			foreach (SwRect part in parts)
 			{
-				if (part.prio != num)
+				if (part.prio != lastPrio)
 				{
-					list.Add(new List<SwRect>());
+					prioGroups.Add(new List<SwRect>());
 				}
-				list[list.Count - 1].Add(part);
-				num = part.prio;
+				prioGroups[prioGroups.Count - 1].Add(part);
+				lastPrio = part.prio;
 			}
 			int lastsheet = -1;
 			return NestPrio(parts, ref lastsheet, sheets, Timeout, MaxRuntime);
@@ -821,9 +821,9 @@ namespace Beldevan
 		{
 			timelimit *= 1000;
 			maxruntime *= 60000;
-			List<LinkListNode<Entity>> list = new List<LinkListNode<Entity>>();
-			List<SwSheet> list2 = new List<SwSheet>();
-			bool flag = false;
+			List<LinkListNode<Entity>> label = new List<LinkListNode<Entity>>();
+			List<SwSheet> best = new List<SwSheet>();
+			bool zoomed = false;
 			for (int prio = 0; prio < prios.Count; prio++)
 			{
 				Stopwatch stopwatch = new Stopwatch();
@@ -832,155 +832,155 @@ namespace Beldevan
 				{
 					break;
 				}
-				List<SwRect> list3 = prios[prio];
+				List<SwRect> rest = prios[prio];
 				for (int i = 0; i <= lastsheet; i++)
 				{
 					SwSheet sheet = sheets[i];
-					list3 = Improve3(ref sheet, list3, out var _, lastsheet: false);
+					rest = Improve3(ref sheet, rest, out var _, lastsheet: false);
 					sheets[i] = sheet;
 				}
-				List<SwRect> list4 = new List<SwRect>(list3);
-				int num = -1;
+				List<SwRect> prioParts = new List<SwRect>(rest);
+				int lastUsed = -1;
 				Stopwatch stopwatch2 = new Stopwatch();
 				stopwatch2.Start();
 				for (int j = lastsheet + 1; j < sheets.Count; j++)
 				{
-					sheets[j].tonest = new List<SwRect>(list3);
+					sheets[j].tonest = new List<SwRect>(rest);
 					ActionNestSheet(sheets[j]);
-					list3 = sheets[j].CleanLists();
-					if (list3.Count <= 0)
+					rest = sheets[j].CleanLists();
+					if (rest.Count <= 0)
 					{
-						num = j;
+						lastUsed = j;
 						break;
 					}
 				}
-				double num2 = (double)stopwatch2.ElapsedMilliseconds / (double)(num - lastsheet);
-				if (num2 < 1.0)
+				double msPerSheet = (double)stopwatch2.ElapsedMilliseconds / (double)(lastUsed - lastsheet);
+				if (msPerSheet < 1.0)
 				{
-					num2 = 1.0;
+					msPerSheet = 1.0;
 				}
-				int num3 = (int)(num2 * 20.0);
+				int budget = (int)(msPerSheet * 20.0);
 				while (true)
 				{
-					list3 = ZoneInit(list4, sheets, lastsheet, num);
-					for (int k = lastsheet + 1; k <= num; k++)
+					rest = ZoneInit(prioParts, sheets, lastsheet, lastUsed);
+					for (int k = lastsheet + 1; k <= lastUsed; k++)
 					{
-						sheets[k].tonest.AddRange(list3);
+						sheets[k].tonest.AddRange(rest);
 						ActionNestSheet(sheets[k]);
-						list3 = sheets[k].CleanLists();
+						rest = sheets[k].CleanLists();
 					}
-					if (list3.Count <= 0)
+					if (rest.Count <= 0)
 					{
 						break;
 					}
-					num++;
+					lastUsed++;
 				}
-				int num4 = 0;
+				int iteration = 0;
 				stopwatch2.Restart();
-				double num5 = 0.0;
+				double bestUtil = 0.0;
 				while (stopwatch2.ElapsedMilliseconds <= timelimit && stopwatch.ElapsedMilliseconds <= maxruntime)
 				{
-					num4++;
+					iteration++;
 					if (CoreAPI.IsEscapeDown())
 					{
 						break;
 					}
 					Application.DoEvents();
-					List<SwRect> list5 = new List<SwRect>(sheets[num].tonest);
-					bool flag2 = false;
-					for (int l = lastsheet + 1; l < num; l++)
+					List<SwRect> left = new List<SwRect>(sheets[lastUsed].tonest);
+					bool anyImproved = false;
+					for (int l = lastsheet + 1; l < lastUsed; l++)
 					{
 						SwSheet sheet = sheets[l];
-						list5 = Improve(ref sheet, list5, num3, breakonimprove: true, out var improved, lastsheet: false);
+						left = Improve(ref sheet, left, budget, breakonimprove: true, out var improved, lastsheet: false);
 						sheets[l] = sheet;
 						if (improved)
 						{
-							flag2 = true;
+							anyImproved = true;
 						}
-						if (list5.Count == 0)
+						if (left.Count == 0)
 						{
-							sheets[num].Clear();
-							num--;
+							sheets[lastUsed].Clear();
+							lastUsed--;
 							break;
 						}
 					}
-					if (list5.Count > 0)
+					if (left.Count > 0)
 					{
-						if (!flag2)
+						if (!anyImproved)
 						{
-							SwSheet swSheet = sheets[num];
-							Improve(ref swSheet, new List<SwRect>(), num3, breakonimprove: false, out var improved2, lastsheet: true);
+							SwSheet swSheet = sheets[lastUsed];
+							Improve(ref swSheet, new List<SwRect>(), budget, breakonimprove: false, out var improved2, lastsheet: true);
 							if (improved2)
 							{
-								sheets[num] = swSheet;
+								sheets[lastUsed] = swSheet;
 							}
 						}
 						else
 						{
 							do
 							{
-								sheets[num].Clear();
-								SwSheet sheet = sheets[num];
-								list5.Sort((SwRect a, SwRect b) => b.area.CompareTo(a.area));
-								list5 = Improve(ref sheet, list5, num3 * 2, breakonimprove: false, out var _, lastsheet: true);
-								sheets[num] = sheet;
-								if (list5.Count > 0)
+								sheets[lastUsed].Clear();
+								SwSheet sheet = sheets[lastUsed];
+								left.Sort((SwRect a, SwRect b) => b.area.CompareTo(a.area));
+								left = Improve(ref sheet, left, budget * 2, breakonimprove: false, out var _, lastsheet: true);
+								sheets[lastUsed] = sheet;
+								if (left.Count > 0)
 								{
-									num++;
+									lastUsed++;
 								}
 							}
-							while (list5.Count > 0);
+							while (left.Count > 0);
 						}
 					}
-					int num6 = 0;
-					double num7 = 0.0;
-					for (int m = 0; m <= num; m++)
+					int nestedCount = 0;
+					double util = 0.0;
+					for (int m = 0; m <= lastUsed; m++)
 					{
 						sheets[m].Util = -1.0;
-						if (m < num || num == 0)
+						if (m < lastUsed || lastUsed == 0)
 						{
-							num6 += sheets[m].CountNested;
-							num7 += sheets[m].Util;
+							nestedCount += sheets[m].CountNested;
+							util += sheets[m].Util;
 						}
 					}
-					if (num > 0)
+					if (lastUsed > 0)
 					{
-						num7 /= (double)num;
+						util /= (double)lastUsed;
 					}
-					double num8 = (double)(timelimit - stopwatch2.ElapsedMilliseconds) * 0.001;
-					if (num7 > num5)
+					double timeLeft = (double)(timelimit - stopwatch2.ElapsedMilliseconds) * 0.001;
+					if (util > bestUtil)
 					{
-						num5 = num7;
-						for (int n = 0; n < list2.Count; n++)
+						bestUtil = util;
+						for (int n = 0; n < best.Count; n++)
 						{
-							list2[n].Clear();
-							list2[n].Plot(last: false);
+							best[n].Clear();
+							best[n].Plot(last: false);
 						}
-						list2.Clear();
-						for (int num9 = 0; num9 <= num; num9++)
+						best.Clear();
+						for (int s = 0; s <= lastUsed; s++)
 						{
-							list2.Add(new SwSheet(sheets[num9]));
+							best.Add(new SwSheet(sheets[s]));
 						}
-						for (int num10 = 0; num10 < list2.Count; num10++)
+						for (int t = 0; t < best.Count; t++)
 						{
-							list2[num10].Plot(num10 == list2.Count - 1);
+							best[t].Plot(t == best.Count - 1);
 						}
-						CoreAPI.CurrentDrawing.EraseEntities(list);
-						list.Clear();
-						list.Add(CadAPI.AddText(NestName + " " + Format.RealToString(num5 * 100.0, 3, true) + "%", new Point2d(sheets[0].sheet.Left, sheets[0].sheet.Top + 300.0), sheets[0].sheet.Height * 0.3));
-						if (!flag)
+						CoreAPI.CurrentDrawing.EraseEntities(label);
+						label.Clear();
+						label.Add(CadAPI.AddText(NestName + " " + Format.RealToString(bestUtil * 100.0, 3, true) + "%", new Point2d(sheets[0].sheet.Left, sheets[0].sheet.Top + 300.0), sheets[0].sheet.Height * 0.3));
+						if (!zoomed)
 						{
-							flag = true;
+							zoomed = true;
 							DirectDrawUtil.ZoomExtents(CoreAPI.CurrentDrawing);
 						}
 						CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 						stopwatch2.Restart();
 					}
-					CoreAPI.TemporaryInfoText = "Iteration: " + num4 + " Nested parts: " + Format.RealToString(num5 * 100.0, 3, true) + "% Time left: " + Format.SecondsToString(num8) + " Total time: " + Format.SecondsToString((double)stopwatch.ElapsedMilliseconds * 0.001);
+					CoreAPI.TemporaryInfoText = "Iteration: " + iteration + " Nested parts: " + Format.RealToString(bestUtil * 100.0, 3, true) + "% Time left: " + Format.SecondsToString(timeLeft) + " Total time: " + Format.SecondsToString((double)stopwatch.ElapsedMilliseconds * 0.001);
 				}
-				lastsheet = num;
+				lastsheet = lastUsed;
 			}
-			return list2;
+			return best;
 		}
 
 		/// <summary>
@@ -993,8 +993,8 @@ namespace Beldevan
 			maxruntime *= 60000;
 			Stopwatch stopwatch = new Stopwatch();
 			stopwatch.Start();
-			List<SwRect> list = new List<SwRect>(tonest);
-			int num = -1;
+			List<SwRect> allParts = new List<SwRect>(tonest);
+			int lastUsed = -1;
 			Stopwatch stopwatch2 = new Stopwatch();
 			stopwatch2.Start();
 			for (int i = lastsheet + 1; i < sheets.Count; i++)
@@ -1004,164 +1004,164 @@ namespace Beldevan
 				tonest = sheets[i].CleanLists();
 				if (tonest.Count <= 0)
 				{
-					num = i;
+					lastUsed = i;
 					break;
 				}
 			}
-			if (num < 0)
+			if (lastUsed < 0)
 			{
-				num = sheets.Count - 1;
+				lastUsed = sheets.Count - 1;
 			}
 			// The average time to fill one sheet, times 20, becomes each Improve budget in
 			// milliseconds. For example, 150 ms over 3 sheets gives 50 ms, so each budget is 1000
 			// ms. The average is floored at 1 ms.
-			double num2 = (double)stopwatch2.ElapsedMilliseconds / (double)(num - lastsheet);
-			if (num2 < 1.0)
+			double msPerSheet = (double)stopwatch2.ElapsedMilliseconds / (double)(lastUsed - lastsheet);
+			if (msPerSheet < 1.0)
 			{
-				num2 = 1.0;
+				msPerSheet = 1.0;
 			}
-			int num3 = (int)(num2 * 20.0);
+			int budget = (int)(msPerSheet * 20.0);
 			// Large parts are spread round-robin over the sheets, and the rest are renested. Any
 			// leftovers add one more sheet and the loop repeats while sheets remain.
 			while (true)
 			{
-				tonest = ZoneInit(list, sheets, lastsheet, num);
-				for (int j = lastsheet + 1; j <= num; j++)
+				tonest = ZoneInit(allParts, sheets, lastsheet, lastUsed);
+				for (int j = lastsheet + 1; j <= lastUsed; j++)
 				{
 					sheets[j].tonest.AddRange(tonest);
 					ActionNestSheet(sheets[j]);
 					tonest = sheets[j].CleanLists();
 				}
-				if (tonest.Count <= 0 || num >= sheets.Count - 1)
+				if (tonest.Count <= 0 || lastUsed >= sheets.Count - 1)
 				{
 					break;
 				}
-				num++;
+				lastUsed++;
 			}
 			DirectDrawUtil.ZoomExtents(CoreAPI.CurrentDrawing);
 			CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
-			List<LinkListNode<Entity>> list2 = new List<LinkListNode<Entity>>();
-			int num4 = 0;
+			List<LinkListNode<Entity>> label = new List<LinkListNode<Entity>>();
+			int iteration = 0;
 			stopwatch2.Restart();
-			double num5 = 0.0;
-			List<SwSheet> list3 = new List<SwSheet>();
-			int num6 = 0;
-			bool flag = false;
+			double bestUtil = 0.0;
+			List<SwSheet> best = new List<SwSheet>();
+			int maxSheet = 0;
+			bool zoomed = false;
 			// stopwatch2 restarts on every improvement, so timelimit is the idle time allowed
 			// since the last gain. maxruntime caps the whole run. Escape stops the run early.
 			while (stopwatch2.ElapsedMilliseconds <= timelimit && stopwatch.ElapsedMilliseconds <= maxruntime)
 			{
-				num4++;
+				iteration++;
 				if (CoreAPI.IsEscapeDown())
 				{
 					break;
 				}
 				Application.DoEvents();
-				List<SwRect> list4 = new List<SwRect>(sheets[num].tonest);
-				bool flag2 = false;
+				List<SwRect> left = new List<SwRect>(sheets[lastUsed].tonest);
+				bool anyImproved = false;
 				// Tries to move the last sheet's parts into earlier sheets. If it becomes empty,
 				// it is dropped.
-				for (int k = lastsheet + 1; k < num; k++)
+				for (int k = lastsheet + 1; k < lastUsed; k++)
 				{
 					SwSheet sheet = sheets[k];
-					list4 = Improve(ref sheet, list4, num3, breakonimprove: true, out var improved, lastsheet: false);
+					left = Improve(ref sheet, left, budget, breakonimprove: true, out var improved, lastsheet: false);
 					sheets[k] = sheet;
 					if (improved)
 					{
-						flag2 = true;
+						anyImproved = true;
 					}
-					if (list4.Count == 0)
+					if (left.Count == 0)
 					{
-						sheets[num].Clear();
-						num--;
+						sheets[lastUsed].Clear();
+						lastUsed--;
 						break;
 					}
 				}
-				if (list4.Count > 0)
+				if (left.Count > 0)
 				{
 					// If no earlier sheet changed, only the last sheet is compacted. Otherwise it
 					// is renested from its leftovers, which may spill onto new sheets.
-					if (!flag2)
+					if (!anyImproved)
 					{
-						SwSheet swSheet = sheets[num];
-						Improve(ref swSheet, new List<SwRect>(), num3, breakonimprove: false, out var improved2, lastsheet: true);
+						SwSheet swSheet = sheets[lastUsed];
+						Improve(ref swSheet, new List<SwRect>(), budget, breakonimprove: false, out var improved2, lastsheet: true);
 						if (improved2)
 						{
-							sheets[num] = swSheet;
+							sheets[lastUsed] = swSheet;
 						}
 					}
 					else
 					{
 						do
 						{
-							sheets[num].Clear();
-							SwSheet sheet = sheets[num];
-							list4.Sort((SwRect a, SwRect b) => b.area.CompareTo(a.area));
-							list4 = Improve(ref sheet, list4, num3 * 2, breakonimprove: false, out var _, lastsheet: true);
-							sheets[num] = sheet;
-							if (list4.Count > 0 && num < sheets.Count - 1)
+							sheets[lastUsed].Clear();
+							SwSheet sheet = sheets[lastUsed];
+							left.Sort((SwRect a, SwRect b) => b.area.CompareTo(a.area));
+							left = Improve(ref sheet, left, budget * 2, breakonimprove: false, out var _, lastsheet: true);
+							sheets[lastUsed] = sheet;
+							if (left.Count > 0 && lastUsed < sheets.Count - 1)
 							{
-								num++;
+								lastUsed++;
 							}
 							else
 							{
 								break;
 							}
 						}
-						while (list4.Count > 0);
+						while (left.Count > 0);
 					}
 				}
-				int num7 = 0;
-				double num8 = 0.0;
-				for (int l = lastsheet + 1; l <= num; l++)
+				int nestedCount = 0;
+				double util = 0.0;
+				for (int l = lastsheet + 1; l <= lastUsed; l++)
 				{
 					sheets[l].Util = -1.0;
-					num7 += sheets[l].CountNested;
-					if (l < num)
+					nestedCount += sheets[l].CountNested;
+					if (l < lastUsed)
 					{
-						num8 += sheets[l].Util;
+						util += sheets[l].Util;
 					}
 				}
-				num8 += sheets[num].UtilBox;
-				num8 /= (double)(num - lastsheet);
-				double num9 = (double)(timelimit - stopwatch2.ElapsedMilliseconds) * 0.001;
+				util += sheets[lastUsed].UtilBox;
+				util /= (double)(lastUsed - lastsheet);
+				double timeLeft = (double)(timelimit - stopwatch2.ElapsedMilliseconds) * 0.001;
 				// Only a strictly better score is kept. The earlier plot and label are cleared
 				// before the new snapshot is drawn.
-				if (num8 > num5)
+				if (util > bestUtil)
 				{
-					num6 = num7;
-					num5 = num8;
-					for (int m = 0; m < list3.Count; m++)
+					maxSheet = nestedCount;
+					bestUtil = util;
+					for (int m = 0; m < best.Count; m++)
 					{
-						list3[m].Clear();
-						list3[m].Plot(last: false);
+						best[m].Clear();
+						best[m].Plot(last: false);
 					}
-					list3.Clear();
-					for (int n = lastsheet + 1; n <= num; n++)
+					best.Clear();
+					for (int n = lastsheet + 1; n <= lastUsed; n++)
 					{
-						list3.Add(new SwSheet(sheets[n]));
+						best.Add(new SwSheet(sheets[n]));
 					}
-					for (int num10 = 0; num10 < list3.Count; num10++)
+					for (int t = 0; t < best.Count; t++)
 					{
-						list3[num10].Plot(num10 == list3.Count - 1);
+						best[t].Plot(t == best.Count - 1);
 					}
-					CoreAPI.CurrentDrawing.EraseEntities(list2);
-					list2.Clear();
-					list2.Add(CadAPI.AddText(NestName + " " + Format.RealToString(num5 * 100.0, 3, true) + "%", new Point2d(sheets[0].sheet.Left, sheets[0].sheet.Top + 300.0), sheets[0].sheet.Height * 0.3));
-					if (!flag)
+					CoreAPI.CurrentDrawing.EraseEntities(label);
+					label.Clear();
+					label.Add(CadAPI.AddText(NestName + " " + Format.RealToString(bestUtil * 100.0, 3, true) + "%", new Point2d(sheets[0].sheet.Left, sheets[0].sheet.Top + 300.0), sheets[0].sheet.Height * 0.3));
+					if (!zoomed)
 					{
-						flag = true;
+						zoomed = true;
 						DirectDrawUtil.ZoomExtents(CoreAPI.CurrentDrawing);
 					}
 					CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 					stopwatch2.Restart();
 				}
-				CoreAPI.TemporaryInfoText = "Iteration: " + num4 + " Max sheet: " + num6 + " Sheets: " + list3.Count + " Nested parts: " + Format.RealToString(num5 * 100.0, 3, true) + "% Time left: " + Format.SecondsToString(num9) + " Total time: " + Format.SecondsToString((double)stopwatch.ElapsedMilliseconds * 0.001);
+				CoreAPI.TemporaryInfoText = "Iteration: " + iteration + " Max sheet: " + maxSheet + " Sheets: " + best.Count + " Nested parts: " + Format.RealToString(bestUtil * 100.0, 3, true) + "% Time left: " + Format.SecondsToString(timeLeft) + " Total time: " + Format.SecondsToString((double)stopwatch.ElapsedMilliseconds * 0.001);
 			}
 			stopwatch.Stop();
-			CoreAPI.TemporaryInfoText = "COMPLETED! Max sheet:" + num6 + " Sheets: " + list3.Count + " Nested parts: " + Format.RealToString(num5 * 100.0, 3, true) + " Total time: " + Format.SecondsToString((double)stopwatch.ElapsedMilliseconds * 0.001);
-			lastsheet = num;
-			return list3;
+			CoreAPI.TemporaryInfoText = "COMPLETED! Max sheet:" + maxSheet + " Sheets: " + best.Count + " Nested parts: " + Format.RealToString(bestUtil * 100.0, 3, true) + " Total time: " + Format.SecondsToString((double)stopwatch.ElapsedMilliseconds * 0.001);
+			lastsheet = lastUsed;
+			return best;
 		}
 
 		/// <summary>
@@ -1170,54 +1170,54 @@ namespace Beldevan
 		/// </summary>
 		private List<SwRect> ZoneInit(List<SwRect> tonest, List<SwSheet> sheets, int lastsheet, int endsheet)
 		{
-			List<SwRect> list = new List<SwRect>();
-			List<SwRect> list2 = new List<SwRect>();
-			List<SwRect> list3 = new List<SwRect>();
+			List<SwRect> cornerParts = new List<SwRect>();
+			List<SwRect> stripParts = new List<SwRect>();
+			List<SwRect> rest = new List<SwRect>();
 			for (int i = 0; i < tonest.Count; i++)
 			{
 				SwRect swRect = tonest[i];
 				if ((swRect.Width > Zone1Width && swRect.Height > Zone1Height) || (swRect.AllowRotate && swRect.Height > Zone1Width && swRect.Width > Zone1Height))
 				{
-					list.Add(swRect);
+					cornerParts.Add(swRect);
 				}
 				else if ((swRect.Width > Zone1Width && swRect.Height > WasteHeight) || (swRect.AllowRotate && swRect.Height > Zone1Width && swRect.Width > WasteHeight))
 				{
-					list2.Add(swRect);
+					stripParts.Add(swRect);
 				}
 				else
 				{
-					list3.Add(swRect);
+					rest.Add(swRect);
 				}
 			}
 			for (int j = lastsheet + 1; j <= endsheet; j++)
 			{
 				sheets[j].Clear();
 			}
-			while (list.Count > 0)
+			while (cornerParts.Count > 0)
 			{
 				for (int k = lastsheet + 1; k <= endsheet; k++)
 				{
-					sheets[k].tonest.Add(list[0]);
-					list.RemoveAt(0);
-					if (list.Count <= 0)
+					sheets[k].tonest.Add(cornerParts[0]);
+					cornerParts.RemoveAt(0);
+					if (cornerParts.Count <= 0)
 					{
 						break;
 					}
 				}
 			}
-			while (list2.Count > 0)
+			while (stripParts.Count > 0)
 			{
 				for (int l = lastsheet + 1; l <= endsheet; l++)
 				{
-					sheets[l].tonest.Add(list2[0]);
-					list2.RemoveAt(0);
-					if (list2.Count <= 0)
+					sheets[l].tonest.Add(stripParts[0]);
+					stripParts.RemoveAt(0);
+					if (stripParts.Count <= 0)
 					{
 						break;
 					}
 				}
 			}
-			return list3;
+			return rest;
 		}
 
 		/// <summary>
@@ -1231,17 +1231,17 @@ namespace Beldevan
 			swSheet.tonest.Clear();
 			swSheet.tonest.AddRange(s.res);
 			swSheet.tonest.AddRange(tonest);
-			List<SwRect> list = new List<SwRect>(swSheet.tonest);
+			List<SwRect> order = new List<SwRect>(swSheet.tonest);
 			// Starts from largest-first, which is the usual greedy order.
-			list.Sort((SwRect a, SwRect b) => b.area.CompareTo(a.area));
+			order.Sort((SwRect a, SwRect b) => b.area.CompareTo(a.area));
 			Stopwatch stopwatch = new Stopwatch();
 			stopwatch.Start();
 			improved = false;
 			while (stopwatch.ElapsedMilliseconds < timelimit)
 			{
 				Application.DoEvents();
-				Mutate(list);
-				swSheet.tonest = list;
+				Mutate(order);
+				swSheet.tonest = order;
 				ActionNestSheet(swSheet, lastsheet);
 				if (swSheet.CompareTo(s) < 0)
 				{
