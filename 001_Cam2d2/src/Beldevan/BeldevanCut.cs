@@ -100,13 +100,13 @@ namespace Beldevan
 				{
 					// For paired parts the extents are grown to include the paired triangle, so
 					// the containment test and the CutExt box cover both halves.
-					bool flag = poly.GetXDATA(dqx(), dmw()) == dmx();
+					bool paired = poly.GetXDATA(dqx(), dmw()) == dmx();
 					Poly2d poly2d = new Poly2d(poly.Poly);
 					// Removes near-duplicate nodes within 0.001 before extents are taken, so
 					// degenerate edges do not affect later splitting.
 					poly2d.Clean(0.001);
 					Extents2d extents2d = poly2d.Extents;
-					if (flag)
+					if (paired)
 					{
 						Poly2d poly2d2 = SwRect.CreatePairedTriangle(poly2d, 0.0);
 						extents2d.Append(poly2d2.Extents);
@@ -191,29 +191,29 @@ namespace Beldevan
 			// Picks whichever of edges 0, 1 and 2 starts furthest right; that edge is treated as
 			// the line between shape and triangle. This assumes the polyline has at least three
 			// edges.
-			int num = 0;
-			if (pl.Arc(1).Start.X > pl.Arc(num).Start.X)
+			int dividingEdge = 0;
+			if (pl.Arc(1).Start.X > pl.Arc(dividingEdge).Start.X)
 			{
-				num = 1;
+				dividingEdge = 1;
 			}
-			if (pl.Arc(2).Start.X > pl.Arc(num).Start.X)
+			if (pl.Arc(2).Start.X > pl.Arc(dividingEdge).Start.X)
 			{
-				num = 2;
+				dividingEdge = 2;
 			}
-			Line2d line2d = new Line2d(pl.Arc(num).Start, pl.Arc(num).End);
+			Line2d line2d = new Line2d(pl.Arc(dividingEdge).Start, pl.Arc(dividingEdge).End);
 			Poly2d poly2d2 = SwRect.CreatePairedTriangle(pl, 0.0);
-			List<Point2d> list = new List<Point2d>();
+			List<Point2d> hullPoints = new List<Point2d>();
 			for (int i = 0; i < pl.NodeCount; i++)
 			{
-				list.Add(new Point2d(pl[i]));
+				hullPoints.Add(new Point2d(pl[i]));
 			}
 			for (int j = 0; j < poly2d2.NodeCount; j++)
 			{
-				list.Add(new Point2d(poly2d2[j]));
+				hullPoints.Add(new Point2d(poly2d2[j]));
 			}
 			// From here on pl is the hull of shape and triangle; poly2d3 keeps the hull for the
 			// final SHAPEPART entry, while poly2d keeps the original shape.
-			pl = new Poly2d(ConvexHull2d.GrahamScan(list));
+			pl = new Poly2d(ConvexHull2d.GrahamScan(hullPoints));
 			pl.Closed = true;
 			pl.Direction = Direction.CCW;
 			Poly2d poly2d3 = new Poly2d(pl);
@@ -231,7 +231,7 @@ namespace Beldevan
 			{
 				return new List<Poly2d>();
 			}
-			List<Poly2d> list2 = new List<Poly2d>();
+			List<Poly2d> cuts = new List<Poly2d>();
 			// With no waste corners the hull is its bounding box: first the dividing line is cut
 			// and the triangle is lifted off, then the outer edge of the shape is cut.
 			if (q == null && q2 == null && q3 == null && q4 == null)
@@ -241,14 +241,14 @@ namespace Beldevan
 				// clear of the cut end.
 				poly2d4.Add(Arc2d.CreateSED(poly2d4.End, new Point2d(poly2d4.End.x + LeadLength, poly2d4.End.y + LeadLength), System.Math.PI / 2.0));
 				poly2d4.Tag = 1;
-				list2.Add(poly2d4);
+				cuts.Add(poly2d4);
 				nc.Add(BCutResult.Cut(poly2d4, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCut bCut = new BCut();
 				BCutResult bCutResult = new BCutResult();
 				double dist;
-				List<int> list3 = bCut.CalcSuction(sheet, poly2d2, poly2d4.End, out dist);
-				bCutResult.AddPiece(poly2d2, BCutPieceType.SUCTION, rsw(), list3, dist);
+				List<int> cups = bCut.CalcSuction(sheet, poly2d2, poly2d4.End, out dist);
+				bCutResult.AddPiece(poly2d2, BCutPieceType.SUCTION, rsw(), cups, dist);
 				nc.Add(bCutResult);
 				// The triangle has been lifted off, so the remaining piece for suction is the
 				// original shape rather than the hull.
@@ -272,17 +272,17 @@ namespace Beldevan
 					poly2d4.Add(Arc2d.CreateSED(extents2d.TopLeft, new Point2d(extents2d.Left + LeadLength, extents2d.Top + LeadLength), System.Math.PI / 2.0));
 				}
 				poly2d4.Tag = 1;
-				list2.Add(poly2d4);
+				cuts.Add(poly2d4);
 				nc.Add(BCutResult.Cut(poly2d4, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				bCutResult = new BCutResult();
-				list3 = bCut.CalcSuction(sheet, pl, poly2d4.End, out dist);
-				bCutResult.AddPiece(pl, BCutPieceType.SUCTION, rsw(), list3, dist);
+				cups = bCut.CalcSuction(sheet, pl, poly2d4.End, out dist);
+				bCutResult.AddPiece(pl, BCutPieceType.SUCTION, rsw(), cups, dist);
 				nc.Add(bCutResult);
 				bCutResult = new BCutResult();
 				bCutResult.AddPiece(poly2d3, BCutPieceType.SHAPEPART, rsx());
 				nc.Add(bCutResult);
-				return list2;
+				return cuts;
 			}
 			// Only the Q1, Q2 and no-waste cases are handled for paired parts; if only Q3 or Q4
 			// waste exists, an empty list is returned and nothing is planned.
@@ -290,18 +290,18 @@ namespace Beldevan
 			{
 				// Q1 waste has to be removed before the dividing line can run out to the top
 				// right.
-				RemoveQ1(pl, q, q1pl, nc, list2, sheet);
+				RemoveQ1(pl, q, q1pl, nc, cuts, sheet);
 				Poly2d poly2d5 = new Poly2d(new Point2d(line2d.Start.x + LeadLength, line2d.Start.y), line2d.Start, line2d.End);
 				poly2d5.Add(Arc2d.CreateSED(poly2d5.End, new Point2d(poly2d5.End.x + LeadLength, poly2d5.End.y + LeadLength), System.Math.PI / 2.0));
 				poly2d5.Tag = 1;
-				list2.Add(poly2d5);
+				cuts.Add(poly2d5);
 				nc.Add(BCutResult.Cut(poly2d5, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCut bCut2 = new BCut();
 				BCutResult bCutResult2 = new BCutResult();
 				double dist2;
-				List<int> list4 = bCut2.CalcSuction(sheet, poly2d2, poly2d5.End, out dist2);
-				bCutResult2.AddPiece(poly2d2, BCutPieceType.SUCTION, rsw(), list4, dist2);
+				List<int> cups = bCut2.CalcSuction(sheet, poly2d2, poly2d5.End, out dist2);
+				bCutResult2.AddPiece(poly2d2, BCutPieceType.SUCTION, rsw(), cups, dist2);
 				nc.Add(bCutResult2);
 				pl = poly2d;
 				Poly2d poly2d6 = q3pl != null ? new Poly2d(q3pl) : new Poly2d(new Point2d(extents2d.Left, extents2d.Bottom + 1.0), extents2d.BottomLeft);
@@ -313,23 +313,23 @@ namespace Beldevan
 				poly2d5.Add(extents2d.TopLeft);
 				poly2d5.Add(Arc2d.CreateSED(extents2d.TopLeft, new Point2d(extents2d.Left + LeadLength, extents2d.Top + LeadLength), System.Math.PI / 2.0));
 				poly2d5.Tag = 1;
-				list2.Add(poly2d5);
+				cuts.Add(poly2d5);
 				nc.Add(BCutResult.Cut(poly2d5, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				bCutResult2 = new BCutResult();
-				list4 = bCut2.CalcSuction(sheet, pl, poly2d5.End, out dist2);
-				bCutResult2.AddPiece(pl, BCutPieceType.SUCTION, rsw(), list4, dist2);
+				cups = bCut2.CalcSuction(sheet, pl, poly2d5.End, out dist2);
+				bCutResult2.AddPiece(pl, BCutPieceType.SUCTION, rsw(), cups, dist2);
 				nc.Add(bCutResult2);
 				// Q3 waste is removed after the shape has been lifted, using the original shape pl
 				// for the strip split.
 				if (q3 != null)
 				{
-					RemoveQ3(pl, q3, q3pl, nc, list2, sheet);
+					RemoveQ3(pl, q3, q3pl, nc, cuts, sheet);
 				}
 				bCutResult2 = new BCutResult();
 				bCutResult2.AddPiece(poly2d3, BCutPieceType.SHAPEPART, rsx());
 				nc.Add(bCutResult2);
-				return list2;
+				return cuts;
 			}
 			if (q2 != null)
 			{
@@ -338,14 +338,14 @@ namespace Beldevan
 				// edge.
 				if (extents2d.Bottom > sheet.Bottom + 0.0001)
 				{
-					list2.Add(poly2d7);
+					cuts.Add(poly2d7);
 					nc.Add(BCutResult.Cut(poly2d7, NormalSpeed));
 					nc.Add(BCutResult.CutOff());
 				}
 				// Q4 waste comes off before the Q2 edge and the dividing line are cut.
 				if (q4 != null)
 				{
-					RemoveQ4(pl, q4, q4pl, nc, list2, sheet);
+					RemoveQ4(pl, q4, q4pl, nc, cuts, sheet);
 				}
 				Point2d p = new Point2d(q2pl.Start.x + LeadLength, q2pl.Start.y + LeadLength);
 				Poly2d poly2d8 = new Poly2d();
@@ -354,38 +354,38 @@ namespace Beldevan
 				poly2d8.Add(Arc2d.CreateSED(p, q2pl.Start, System.Math.PI * 3.0 / 2.0));
 				poly2d8.Add(q2pl, reverse: false);
 				poly2d8.Tag = 1;
-				list2.Add(poly2d8);
+				cuts.Add(poly2d8);
 				nc.Add(BCutResult.Cut(poly2d8, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				poly2d8 = new Poly2d(new Point2d(line2d.Start.x + LeadLength, line2d.Start.y), line2d.Start, line2d.End);
 				poly2d8.Add(Arc2d.CreateSED(poly2d8.End, new Point2d(poly2d8.End.x + LeadLength, poly2d8.End.y + LeadLength), System.Math.PI / 2.0));
 				poly2d8.Tag = 1;
-				list2.Add(poly2d8);
+				cuts.Add(poly2d8);
 				nc.Add(BCutResult.Cut(poly2d8, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCut bCut3 = new BCut();
 				BCutResult bCutResult3 = new BCutResult();
 				double dist3;
-				List<int> list5 = bCut3.CalcSuction(sheet, poly2d2, poly2d8.End, out dist3);
-				bCutResult3.AddPiece(poly2d2, BCutPieceType.SUCTION, rsw(), list5, dist3);
+				List<int> cups = bCut3.CalcSuction(sheet, poly2d2, poly2d8.End, out dist3);
+				bCutResult3.AddPiece(poly2d2, BCutPieceType.SUCTION, rsw(), cups, dist3);
 				nc.Add(bCutResult3);
 				pl = poly2d;
 				poly2d8 = new Poly2d();
 				poly2d8.Add(Arc2d.CreateSED(new Point2d(line2d.End.x + LeadLength, line2d.End.y + LeadLength), line2d.End, System.Math.PI));
 				poly2d8.Add(extents2d.BottomLeft);
 				poly2d8.Tag = 1;
-				list2.Add(poly2d8);
+				cuts.Add(poly2d8);
 				nc.Add(BCutResult.Cut(poly2d8, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				bCutResult3 = new BCutResult();
-				list5 = bCut3.CalcSuction(sheet, pl, poly2d8.End, out dist3);
-				bCutResult3.AddPiece(pl, BCutPieceType.SUCTION, rsw(), list5, dist3);
+				cups = bCut3.CalcSuction(sheet, pl, poly2d8.End, out dist3);
+				bCutResult3.AddPiece(pl, BCutPieceType.SUCTION, rsw(), cups, dist3);
 				nc.Add(bCutResult3);
-				RemoveQ2(pl, q2, q2pl, nc, list2, sheet);
+				RemoveQ2(pl, q2, q2pl, nc, cuts, sheet);
 				bCutResult3 = new BCutResult();
 				bCutResult3.AddPiece(poly2d3, BCutPieceType.SHAPEPART, rsx());
 				nc.Add(bCutResult3);
-				return list2;
+				return cuts;
 			}
 			return new List<Poly2d>();
 		}
@@ -400,10 +400,10 @@ namespace Beldevan
 			BCut bCut = new BCut();
 			Extents2d extents = q2.Extents;
 			double dist;
-			List<int> list = bCut.CalcSuction(sheet, q2, extents.TopLeft, out dist);
+			List<int> cups = bCut.CalcSuction(sheet, q2, extents.TopLeft, out dist);
 			// More than one cup is taken as enough grip to lift the waste in one piece after a
 			// single left-side cut.
-			if (list.Count > 1)
+			if (cups.Count > 1)
 			{
 				Poly2d poly2d = new Poly2d();
 				poly2d.Add(Arc2d.CreateSED(new Point2d(extents.Left + LeadLength, extents.Bottom - LeadLength), extents.BottomLeft, System.Math.PI));
@@ -413,18 +413,18 @@ namespace Beldevan
 				nc.Add(BCutResult.Cut(poly2d, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCutResult bCutResult = new BCutResult();
-				List<int> list2 = bCut.CalcSuction(sheet, q2, poly2d.End, out dist);
-				bCutResult.AddPiece(q2, BCutPieceType.SUCTION, rsy(), list2, dist);
+				List<int> liftCups = bCut.CalcSuction(sheet, q2, poly2d.End, out dist);
+				bCutResult.AddPiece(q2, BCutPieceType.SUCTION, rsy(), liftCups, dist);
 				nc.Add(bCutResult);
 				bCutResult = new BCutResult();
 				bCutResult.AddPiece(q2, BCutPieceType.SMALL);
 				nc.Add(bCutResult);
 				return;
 			}
-			List<Poly2d> list3 = SplitStrips(pl, q2, WasteWidth);
-			for (int i = 0; i < list3.Count; i++)
+			List<Poly2d> strips = SplitStrips(pl, q2, WasteWidth);
+			for (int i = 0; i < strips.Count; i++)
 			{
-				Poly2d poly2d2 = list3[i];
+				Poly2d poly2d2 = strips[i];
 				Point2d lastpt = null;
 				foreach (Poly2d item in SplitShapeWaste(poly2d2, WasteHeight))
 				{
@@ -433,7 +433,7 @@ namespace Beldevan
 					poly2d3.Direction = Direction.CCW;
 					// Only the last strip gets the breaking loop at the end of its cut; the other
 					// strips end straight.
-					tocut.Add(CutQ2New2(item, pl, nc, ref lastpt, i == list3.Count - 1));
+					tocut.Add(CutQ2New2(item, pl, nc, ref lastpt, i == strips.Count - 1));
 					BCutResult bCutResult2 = new BCutResult();
 					bCutResult2.AddPiece(poly2d3, BCutPieceType.SMALL);
 					nc.Add(bCutResult2);
@@ -487,8 +487,8 @@ namespace Beldevan
 			BCut bCut = new BCut();
 			Extents2d extents = q4.Extents;
 			double dist;
-			List<int> list = bCut.CalcSuction(sheet, q4, extents.BottomLeft, out dist);
-			if (list.Count > 1)
+			List<int> cups = bCut.CalcSuction(sheet, q4, extents.BottomLeft, out dist);
+			if (cups.Count > 1)
 			{
 				Poly2d poly2d = new Poly2d(q4pl);
 				poly2d.Reverse();
@@ -499,16 +499,16 @@ namespace Beldevan
 				nc.Add(BCutResult.Cut(poly2d2, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCutResult bCutResult = new BCutResult();
-				List<int> list2 = bCut.CalcSuction(sheet, q4, poly2d2.End, out dist);
-				bCutResult.AddPiece(q4, BCutPieceType.SUCTION, rsy(), list2, dist);
+				List<int> liftCups = bCut.CalcSuction(sheet, q4, poly2d2.End, out dist);
+				bCutResult.AddPiece(q4, BCutPieceType.SUCTION, rsy(), liftCups, dist);
 				nc.Add(bCutResult);
 				bCutResult = new BCutResult();
 				bCutResult.AddPiece(q4, BCutPieceType.SMALL);
 				nc.Add(bCutResult);
 				return;
 			}
-			List<Poly2d> list3 = SplitStrips(pl, q4, WasteWidth);
-			Q4(list3, tocut, nc, pl.Extents);
+			List<Poly2d> strips = SplitStrips(pl, q4, WasteWidth);
+			Q4(strips, tocut, nc, pl.Extents);
 			nc.Add(BCutResult.CutOff());
 		}
 
@@ -520,8 +520,8 @@ namespace Beldevan
 			BCut bCut = new BCut();
 			Extents2d extents = q3.Extents;
 			double dist;
-			List<int> list = bCut.CalcSuction(sheet, q3, extents.TopLeft, out dist);
-			if (list.Count > 1)
+			List<int> cups = bCut.CalcSuction(sheet, q3, extents.TopLeft, out dist);
+			if (cups.Count > 1)
 			{
 				Poly2d poly2d = new Poly2d();
 				// Above the sheet bottom, the cut runs along the bottom, rounds the corner with a
@@ -543,25 +543,25 @@ namespace Beldevan
 				nc.Add(BCutResult.Cut(poly2d, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCutResult bCutResult = new BCutResult();
-				List<int> list2 = bCut.CalcSuction(sheet, q3, poly2d.End, out dist);
-				bCutResult.AddPiece(q3, BCutPieceType.SUCTION, rsy(), list2, dist);
+				List<int> liftCups = bCut.CalcSuction(sheet, q3, poly2d.End, out dist);
+				bCutResult.AddPiece(q3, BCutPieceType.SUCTION, rsy(), liftCups, dist);
 				nc.Add(bCutResult);
 				bCutResult = new BCutResult();
 				bCutResult.AddPiece(q3, BCutPieceType.SMALL);
 				nc.Add(bCutResult);
 				return;
 			}
-			List<Poly2d> list3 = SplitStrips(pl, q3, WasteWidth);
-			for (int i = 0; i < list3.Count; i++)
+			List<Poly2d> strips = SplitStrips(pl, q3, WasteWidth);
+			for (int i = 0; i < strips.Count; i++)
 			{
-				Poly2d poly2d2 = list3[i];
+				Poly2d poly2d2 = strips[i];
 				Point2d lastpt = null;
 				foreach (Poly2d item in SplitShapeWaste(poly2d2, WasteHeight))
 				{
 					Poly2d poly2d3 = new Poly2d(item);
 					poly2d3.Closed = true;
 					poly2d3.Direction = Direction.CCW;
-					tocut.Add(CutQ3New(item, nc, ref lastpt, sheet, i == list3.Count - 1));
+					tocut.Add(CutQ3New(item, nc, ref lastpt, sheet, i == strips.Count - 1));
 					BCutResult bCutResult2 = new BCutResult();
 					bCutResult2.AddPiece(poly2d3, BCutPieceType.SMALL);
 					nc.Add(bCutResult2);
@@ -588,7 +588,7 @@ namespace Beldevan
 			}
 			pl.Clean();
 			Extents2d extents = pl.Extents;
-			bool flag = false;
+			bool onSheetBottom = false;
 			if (extents.Bottom < sheet.Bottom + 0.0001)
 			{
 				// The first node is moved directly below the second by LeadLength, turning the
@@ -600,7 +600,7 @@ namespace Beldevan
 				{
 					pl.Reverse();
 				}
-				flag = true;
+				onSheetBottom = true;
 			}
 			else
 			{
@@ -612,7 +612,7 @@ namespace Beldevan
 				poly2d = new Poly2d(pl);
 			}
 			// Sections on the sheet bottom never get a breaking loop, even in the last strip.
-			if (flag)
+			if (onSheetBottom)
 			{
 				poly2d = new Poly2d(pl);
 			}
@@ -622,7 +622,7 @@ namespace Beldevan
 				poly2d2.Add(lastpt);
 				// When the section is on the sheet bottom, the chaining move goes straight to the
 				// start; otherwise it first rises 5 above the section.
-				if (flag)
+				if (onSheetBottom)
 				{
 					poly2d2.Add(poly2d.Start);
 				}
@@ -648,8 +648,8 @@ namespace Beldevan
 			BCut bCut = new BCut();
 			Extents2d extents = q1.Extents;
 			double dist;
-			List<int> list = bCut.CalcSuction(sheet, q1, extents.TopLeft, out dist);
-			if (list.Count > 1)
+			List<int> cups = bCut.CalcSuction(sheet, q1, extents.TopLeft, out dist);
+			if (cups.Count > 1)
 			{
 				Poly2d poly2d = new Poly2d();
 				Point2d point2d = new Point2d(q1pl.Start.x + LeadLength, q1pl.Start.y - LeadLength);
@@ -673,8 +673,8 @@ namespace Beldevan
 				BCutResult bCutResult = new BCutResult();
 				// Suction is computed from q1pl.End here, unlike the other corners, which use the
 				// cut end.
-				List<int> list2 = bCut.CalcSuction(sheet, q1, q1pl.End, out dist);
-				bCutResult.AddPiece(q1, BCutPieceType.SUCTION, rsy(), list2, dist);
+				List<int> liftCups = bCut.CalcSuction(sheet, q1, q1pl.End, out dist);
+				bCutResult.AddPiece(q1, BCutPieceType.SUCTION, rsy(), liftCups, dist);
 				nc.Add(bCutResult);
 				bCutResult = new BCutResult();
 				bCutResult.AddPiece(q1, BCutPieceType.SMALL);
@@ -685,10 +685,10 @@ namespace Beldevan
 			Poly2d poly2d2 = new Poly2d(q1);
 			Line2d line2d = new Line2d(new Point2d(extents2d.Right, extents2d.Center.y), new Point2d(extents2d.Left, extents2d.Center.y));
 			poly2d2.Mirror(line2d.Start, line2d.End);
-			List<Poly2d> list3 = SplitStrips(pl, poly2d2, WasteWidth);
+			List<Poly2d> strips = SplitStrips(pl, poly2d2, WasteWidth);
 			// Passing the mirror line makes Q4 emit no Q4 on/off markers and mirror every cut back
 			// into place.
-			Q4(list3, tocut, nc, extents2d, lastcuton: false, line2d);
+			Q4(strips, tocut, nc, extents2d, lastcuton: false, line2d);
 			nc.Add(BCutResult.CutOff());
 		}
 
@@ -763,12 +763,12 @@ namespace Beldevan
 				}
 				// The quadrant points of an arc are candidates too, because an arc's extreme point
 				// may lie between its end points.
-				List<Point2d> list = new List<Point2d>();
-				list.Add(new Point2d(item.Center.x + item.Radius, item.Center.y));
-				list.Add(new Point2d(item.Center.x, item.Center.y + item.Radius));
-				list.Add(new Point2d(item.Center.x - item.Radius, item.Center.y));
-				list.Add(new Point2d(item.Center.x, item.Center.y - item.Radius));
-				foreach (Point2d item2 in list)
+				List<Point2d> quadrantPoints = new List<Point2d>();
+				quadrantPoints.Add(new Point2d(item.Center.x + item.Radius, item.Center.y));
+				quadrantPoints.Add(new Point2d(item.Center.x, item.Center.y + item.Radius));
+				quadrantPoints.Add(new Point2d(item.Center.x - item.Radius, item.Center.y));
+				quadrantPoints.Add(new Point2d(item.Center.x, item.Center.y - item.Radius));
+				foreach (Point2d item2 in quadrantPoints)
 				{
 					if (item.IsCirclePointOnArc(item2))
 					{
@@ -783,16 +783,16 @@ namespace Beldevan
 					}
 				}
 			}
-			List<Poly2d> list2 = pl.Split(pl.Param(a), pl.Param(a2));
-			if (list2.Count == 2)
+			List<Poly2d> halves = pl.Split(pl.Param(a), pl.Param(a2));
+			if (halves.Count == 2)
 			{
-				Poly2d poly2d = list2[0];
-				Poly2d poly2d2 = list2[1];
+				Poly2d poly2d = halves[0];
+				Poly2d poly2d2 = halves[1];
 				// The half whose start is nearer the top point is taken as the left half.
 				if (poly2d.Start.Distance(a) > poly2d2.Start.Distance(a))
 				{
-					poly2d = list2[1];
-					poly2d2 = list2[0];
+					poly2d = halves[1];
+					poly2d2 = halves[0];
 				}
 				FindRight(poly2d2, out q1, out q4);
 				FindLeft(poly2d, out q2, out q3);
@@ -887,10 +887,10 @@ namespace Beldevan
 			SplitStrips(pl, q2, WasteWidth);
 			SplitStrips(pl, q3, WasteWidth);
 			SplitStrips(pl, q4, WasteWidth);
-			List<Poly2d> list = new List<Poly2d>();
+			List<Poly2d> cuts = new List<Poly2d>();
 			if (q != null)
 			{
-				RemoveQ1(pl, q, q1pl, nc, list, sheet);
+				RemoveQ1(pl, q, q1pl, nc, cuts, sheet);
 			}
 			if (q2 == null)
 			{
@@ -902,13 +902,13 @@ namespace Beldevan
 						{
 							Poly2d poly2d = new Poly2d(new Point2d(extents2d.Right + LeadLength, extents2d.Bottom), new Point2d(extents2d.Left + 1.0, extents2d.Bottom));
 							poly2d.Add(Arc2d.CreateSED(poly2d.End, new Point2d(extents2d.Left, extents2d.Bottom + 1.0), System.Math.PI));
-							list.Add(poly2d);
+							cuts.Add(poly2d);
 							nc.Add(BCutResult.Cut(poly2d, NormalSpeed));
 						}
 						else
 						{
 							Poly2d poly2d2 = new Poly2d(new Point2d(extents2d.Left, extents2d.Bottom - LeadLength), new Point2d(extents2d.Left, extents2d.Bottom + 1.0));
-							list.Add(poly2d2);
+							cuts.Add(poly2d2);
 							nc.Add(BCutResult.Cut(poly2d2, NormalSpeed, suction: false));
 						}
 					}
@@ -929,7 +929,7 @@ namespace Beldevan
 						Poly2d poly2d5 = poly2d4.Split(param)[0];
 						poly2d5.Add(Arc2d.CreateSED(poly2d5.End, new Point2d(q3pl.Start.x, q3pl.Start.y + 1.0), poly2d5.LastEdge.EndTangent));
 						poly2d3.Add(poly2d5, reverse: false);
-						list.Add(poly2d3);
+						cuts.Add(poly2d3);
 						nc.Add(BCutResult.Cut(poly2d3, NormalSpeed));
 					}
 				}
@@ -938,11 +938,11 @@ namespace Beldevan
 					if (extents2d.Bottom > sheet.Bottom + 0.0001)
 					{
 						Poly2d poly2d6 = new Poly2d(new Point2d(extents2d.Right + LeadLength, extents2d.Bottom), q4pl.Start);
-						list.Add(poly2d6);
+						cuts.Add(poly2d6);
 						nc.Add(BCutResult.Cut(poly2d6, NormalSpeed, suction: false));
 						nc.Add(BCutResult.CutOff());
 					}
-					RemoveQ4(pl, q4, q4pl, nc, list, sheet);
+					RemoveQ4(pl, q4, q4pl, nc, cuts, sheet);
 					if (q3pl == null)
 					{
 						// When Q4 reaches the bottom-left corner, the lead starts inside q4pl
@@ -954,20 +954,20 @@ namespace Beldevan
 							Point2d p2 = new Point2d(extents2d.Left, extents2d.Bottom + 1.0);
 							Poly2d poly2d7 = new Poly2d(start, p);
 							poly2d7.Add(Arc2d.CreateSED(p, p2, System.Math.PI));
-							list.Add(poly2d7);
+							cuts.Add(poly2d7);
 							nc.Add(BCutResult.Cut(poly2d7, NormalSpeed, suction: false));
 						}
 						else if (extents2d.Bottom < sheet.Bottom + 0.0001)
 						{
 							Poly2d poly2d8 = new Poly2d(new Point2d(extents2d.Left, extents2d.Bottom - LeadLength), new Point2d(extents2d.Left, extents2d.Bottom + 1.0));
-							list.Add(poly2d8);
+							cuts.Add(poly2d8);
 							nc.Add(BCutResult.Cut(poly2d8, NormalSpeed, suction: false));
 						}
 						else
 						{
 							Poly2d poly2d9 = new Poly2d(q4pl.Start, new Point2d(extents2d.Left + 1.0, extents2d.Bottom));
 							poly2d9.Add(Arc2d.CreateSED(poly2d9.End, new Point2d(extents2d.Left, extents2d.Bottom + 1.0), System.Math.PI));
-							list.Add(poly2d9);
+							cuts.Add(poly2d9);
 							nc.Add(BCutResult.Cut(poly2d9, NormalSpeed, suction: false));
 						}
 					}
@@ -983,7 +983,7 @@ namespace Beldevan
 						poly2d10.Add(poly2d12, reverse: false);
 						poly2d10.Points.Insert(0, new PolyPoint2d(FindLeadPos(q4pl, 3), 0.0));
 						poly2d10.Clean();
-						list.Add(poly2d10);
+						cuts.Add(poly2d10);
 						nc.Add(BCutResult.Cut(poly2d10, NormalSpeed, suction: false));
 					}
 				}
@@ -995,7 +995,7 @@ namespace Beldevan
 					if (extents2d.Bottom > sheet.Bottom + 0.0001)
 					{
 						Poly2d poly2d13 = new Poly2d(new Point2d(extents2d.Right + LeadLength, extents2d.Bottom), new Point2d(extents2d.Left, extents2d.Bottom));
-						list.Add(poly2d13);
+						cuts.Add(poly2d13);
 						nc.Add(BCutResult.Cut(poly2d13, NormalSpeed, suction: false));
 						nc.Add(BCutResult.CutOff());
 					}
@@ -1017,13 +1017,13 @@ namespace Beldevan
 						poly2d14.Add(q3pl.End);
 						poly2d14.Add(poly2d15, reverse: false);
 					}
-					list.Add(poly2d14);
+					cuts.Add(poly2d14);
 					nc.Add(BCutResult.Cut(poly2d14, NormalSpeed, suction: false));
 					nc.Add(BCutResult.CutOff());
 				}
 				if (q4 != null)
 				{
-					RemoveQ4(pl, q4, q4pl, nc, list, sheet);
+					RemoveQ4(pl, q4, q4pl, nc, cuts, sheet);
 				}
 			}
 			if (q2 == null)
@@ -1040,14 +1040,14 @@ namespace Beldevan
 				Poly2d poly2d16 = new Poly2d(line2d.Start, line2d.End);
 				poly2d16.Add(Arc2d.CreateSED(poly2d16.End, new Point2d(poly2d16.End.x + LeadLength, poly2d16.End.y + LeadLength), System.Math.PI / 2.0));
 				poly2d16.Tag = 1;
-				list.Add(poly2d16);
+				cuts.Add(poly2d16);
 				nc.Add(BCutResult.Cut(poly2d16, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCut bCut2 = new BCut();
 				BCutResult bCutResult = new BCutResult();
 				double dist;
-				List<int> list2 = bCut2.CalcSuction(sheet, pl, poly2d16.End, out dist);
-				bCutResult.AddPiece(pl, BCutPieceType.SUCTION, rsw(), list2, dist);
+				List<int> cups = bCut2.CalcSuction(sheet, pl, poly2d16.End, out dist);
+				bCutResult.AddPiece(pl, BCutPieceType.SUCTION, rsw(), cups, dist);
 				nc.Add(bCutResult);
 			}
 			else
@@ -1078,49 +1078,49 @@ namespace Beldevan
 				}
 				poly2d17.Clean();
 				nc.Add(BCutResult.Cut(poly2d17, NormalSpeed));
-				list.Add(poly2d17);
+				cuts.Add(poly2d17);
 				nc.Add(BCutResult.CutOff());
 				BCutResult bCutResult2 = new BCutResult();
 				double dist2;
-				List<int> list3 = bCut3.CalcSuction(sheet, pl, poly2d17.End, out dist2);
+				List<int> cups = bCut3.CalcSuction(sheet, pl, poly2d17.End, out dist2);
 				// The shape is lifted using SUCTION2 and unloaded before the Q2 waste is
 				// processed.
-				bCutResult2.AddPiece(pl, BCutPieceType.SUCTION2, rsw(), list3, dist2);
+				bCutResult2.AddPiece(pl, BCutPieceType.SUCTION2, rsw(), cups, dist2);
 				nc.Add(bCutResult2);
 				nc.Add(BCutResult.ShapeUnload());
-				RemoveQ2(pl, q2, q2pl, nc, list, sheet);
+				RemoveQ2(pl, q2, q2pl, nc, cuts, sheet);
 			}
 			if (q3 != null)
 			{
-				RemoveQ3(pl, q3, q3pl, nc, list, sheet);
+				RemoveQ3(pl, q3, q3pl, nc, cuts, sheet);
 			}
 			BCutResult bCutResult3 = new BCutResult();
 			bCutResult3.AddPiece(pl, BCutPieceType.SHAPEPART, rsx());
 			nc.Add(bCutResult3);
-			List<Poly2d> list4 = new List<Poly2d>();
-			// Indexing list[0] assumes at least one cut was produced; every branch above adds one.
-			list4.Add(list[0]);
-			for (int i = 1; i < list.Count; i++)
+			List<Poly2d> joined = new List<Poly2d>();
+			// Indexing cuts[0] assumes at least one cut was produced; every branch above adds one.
+			joined.Add(cuts[0]);
+			for (int i = 1; i < cuts.Count; i++)
 			{
-				Poly2d poly2d19 = list[i];
+				Poly2d poly2d19 = cuts[i];
 				if (poly2d19.Tag != null)
 				{
-					list4.Add(poly2d19);
+					joined.Add(poly2d19);
 					continue;
 				}
-				Poly2d poly2d20 = list4[list4.Count - 1];
+				Poly2d poly2d20 = joined[joined.Count - 1];
 				// Only untagged cuts that continue within 1e-6 of an untagged predecessor are
 				// merged; tagged cuts always stay separate.
 				if (poly2d19.Start.Distance(poly2d20.End) < 1E-06 && poly2d20.Tag == null)
 				{
-					list4[list4.Count - 1].Add(poly2d19, reverse: false);
+					joined[joined.Count - 1].Add(poly2d19, reverse: false);
 				}
 				else
 				{
-					list4.Add(poly2d19);
+					joined.Add(poly2d19);
 				}
 			}
-			return list4;
+			return joined;
 		}
 
 		/// <summary>
@@ -1180,12 +1180,12 @@ namespace Beldevan
 				Poly2d poly2d2 = new Poly2d(poly2d);
 				Poly2d poly2d3 = SplitSection(poly2d2, extents.BottomLeft, extents.TopRight, extents.BottomRight);
 				poly2d3.Reverse();
-				List<Poly2d> list = SplitShapeWaste(poly2d, WasteHeight);
+				List<Poly2d> sections = SplitShapeWaste(poly2d, WasteHeight);
 				// The last section is left attached and comes away with the strip's edge cut
 				// (poly2d3).
-				for (int j = 0; j < list.Count - 1; j++)
+				for (int j = 0; j < sections.Count - 1; j++)
 				{
-					Poly2d poly2d4 = CutQ4(list[j]);
+					Poly2d poly2d4 = CutQ4(sections[j]);
 					poly2d4.Points.Insert(0, new PolyPoint2d(poly2d4.Start.x + LeadLength, poly2d4.Start.y, 0.0));
 					if (mirror != null)
 					{
@@ -1215,8 +1215,8 @@ namespace Beldevan
 				}
 				tocut.Add(poly2d3);
 				// Only the last strip's edge cut can stay live, and only when lastcuton is true.
-				bool flag = i == sq4.Count - 1 && lastcuton;
-				nc.Add(BCutResult.Cut(poly2d3, NormalSpeed, flag));
+				bool cutOn = i == sq4.Count - 1 && lastcuton;
+				nc.Add(BCutResult.Cut(poly2d3, NormalSpeed, cutOn));
 				if (i < sq4.Count - 1)
 				{
 					nc.Add(BCutResult.CutOff());
@@ -1322,10 +1322,10 @@ namespace Beldevan
 		/// </summary>
 		private static Poly2d CreateLoop(Poly2d pl)
 		{
-			double num = 80.0 * System.Math.PI / 180.0;
-			double num2 = 3.0 * System.Math.PI / 4.0;
+			double minTangent = 80.0 * System.Math.PI / 180.0;
+			double maxTangent = 3.0 * System.Math.PI / 4.0;
 			Arc2d arc2d = pl.Arc(pl.EdgeCount - 1);
-			if (arc2d.EndTangent < num || arc2d.EndTangent > num2)
+			if (arc2d.EndTangent < minTangent || arc2d.EndTangent > maxTangent)
 			{
 				return pl;
 			}
@@ -1404,10 +1404,10 @@ namespace Beldevan
 		private static void AddLead2(ref Poly2d pl, double lead, Extents2d plbb)
 		{
 			pl.Clean(0.0001);
-			double num = pl.Arc(0).StartTangent + System.Math.PI;
-			num = Calc.NormalizeAngle(num);
+			double angle = pl.Arc(0).StartTangent + System.Math.PI;
+			angle = Calc.NormalizeAngle(angle);
 			Poly2d poly2d = new Poly2d();
-			Point2d p = pl.Start.Polar(num, lead);
+			Point2d p = pl.Start.Polar(angle, lead);
 			if (p.x <= pl.Start.x + 1.0)
 			{
 				p.x = pl.Start.x + 1.0;
@@ -1420,7 +1420,7 @@ namespace Beldevan
 				return;
 			}
 			p.x += lead;
-			Arc2d arc2d = Arc2d.CreateSED(pl.Start, p, num);
+			Arc2d arc2d = Arc2d.CreateSED(pl.Start, p, angle);
 			arc2d.Reverse();
 			poly2d.Add(arc2d);
 			poly2d.Add(pl, reverse: false);
@@ -1490,37 +1490,37 @@ namespace Beldevan
 			Extents2d extents = pl.Extents;
 			double x = extents.Right + 1.0;
 			double x2 = extents.Left - 1.0;
-			List<Poly2d> list = new List<Poly2d>();
+			List<Poly2d> sections = new List<Poly2d>();
 			if (pl != null && pl.Length > 1E-06)
 			{
 				Extents2d extents2d = pl.Extents;
 				// A height of zero gives 0/0 for the band height; such pieces are excluded only if
 				// their length is also at or below 1e-6.
-				int num = (int)System.Math.Ceiling(extents2d.Height / h);
-				double num2 = extents2d.Height / (double)num;
-				num--;
-				for (int i = 0; i <= num; i++)
+				int count = (int)System.Math.Ceiling(extents2d.Height / h);
+				double step = extents2d.Height / (double)count;
+				count--;
+				for (int i = 0; i <= count; i++)
 				{
-					if (i == num)
+					if (i == count)
 					{
-						list.Add(pl);
+						sections.Add(pl);
 						break;
 					}
-					Point2d p = new Point2d(x, extents2d.Top - (double)i * num2 - num2);
-					Point2d p2 = new Point2d(x2, extents2d.Top - (double)i * num2 - num2);
+					Point2d p = new Point2d(x, extents2d.Top - (double)i * step - step);
+					Point2d p2 = new Point2d(x2, extents2d.Top - (double)i * step - step);
 					Line2d line = new Line2d(p, p2);
-					List<Point2d> list2 = new List<Point2d>();
-					Intersect2d.PolyLine(pl, line, list2);
-					if (list2.Count == 2)
+					List<Point2d> hits = new List<Point2d>();
+					Intersect2d.PolyLine(pl, line, hits);
+					if (hits.Count == 2)
 					{
-						double par = pl.Param(list2[0]);
-						double par2 = pl.Param(list2[1]);
+						double par = pl.Param(hits[0]);
+						double par2 = pl.Param(hits[1]);
 						Poly2d item = Extract(ref pl, par, par2, hor: true);
-						list.Add(item);
+						sections.Add(item);
 					}
 				}
 			}
-			return list;
+			return sections;
 		}
 
 		/// <summary>
@@ -1530,29 +1530,29 @@ namespace Beldevan
 		private static Poly2d Clean(Poly2d q, Extents2d bb)
 		{
 			Poly2d poly2d = new Poly2d();
-			List<Line2d> list = new List<Line2d>();
-			list.Add(new Line2d(bb.BottomLeft, bb.TopLeft));
-			list.Add(new Line2d(bb.BottomRight, bb.TopRight));
-			list.Add(new Line2d(bb.BottomLeft, bb.BottomRight));
-			list.Add(new Line2d(bb.TopLeft, bb.TopRight));
+			List<Line2d> edges = new List<Line2d>();
+			edges.Add(new Line2d(bb.BottomLeft, bb.TopLeft));
+			edges.Add(new Line2d(bb.BottomRight, bb.TopRight));
+			edges.Add(new Line2d(bb.BottomLeft, bb.BottomRight));
+			edges.Add(new Line2d(bb.TopLeft, bb.TopRight));
 			foreach (Arc2d item in q)
 			{
-				bool flag = true;
+				bool keep = true;
 				if (item.Linear)
 				{
-					foreach (Line2d item2 in list)
+					foreach (Line2d item2 in edges)
 					{
 						Geometry2d geometry2d = item2;
-						double num = geometry2d.Distance(item.Start);
-						double num2 = geometry2d.Distance(item.End);
-						if (num < 1E-06 && num2 < 1E-06)
+						double startDist = geometry2d.Distance(item.Start);
+						double endDist = geometry2d.Distance(item.End);
+						if (startDist < 1E-06 && endDist < 1E-06)
 						{
-							flag = false;
+							keep = false;
 							break;
 						}
 					}
 				}
-				if (flag)
+				if (keep)
 				{
 					poly2d.Add(item);
 				}
@@ -1574,34 +1574,34 @@ namespace Beldevan
 			Extents2d extents = pl.Extents;
 			double y = extents.Top + 1.0;
 			double y2 = extents.Bottom - 1.0;
-			List<Poly2d> list = new List<Poly2d>();
+			List<Poly2d> strips = new List<Poly2d>();
 			if (q1 != null && q1.Length > 1E-06)
 			{
 				Extents2d extents2d = q1.Extents;
-				int num = (int)System.Math.Ceiling(extents2d.Width / w);
-				double num2 = extents2d.Width / (double)num;
-				num--;
-				for (int i = 0; i <= num; i++)
+				int count = (int)System.Math.Ceiling(extents2d.Width / w);
+				double step = extents2d.Width / (double)count;
+				count--;
+				for (int i = 0; i <= count; i++)
 				{
-					if (i == num)
+					if (i == count)
 					{
-						list.Add(q1);
+						strips.Add(q1);
 						break;
 					}
-					Point2d p = new Point2d(extents2d.Right - (double)i * num2 - num2, y);
-					Line2d line = new Line2d(new Point2d(extents2d.Right - (double)i * num2 - num2, y2), p);
-					List<Point2d> list2 = new List<Point2d>();
-					Intersect2d.PolyLine(q1, line, list2);
-					if (list2.Count == 2)
+					Point2d p = new Point2d(extents2d.Right - (double)i * step - step, y);
+					Line2d line = new Line2d(new Point2d(extents2d.Right - (double)i * step - step, y2), p);
+					List<Point2d> hits = new List<Point2d>();
+					Intersect2d.PolyLine(q1, line, hits);
+					if (hits.Count == 2)
 					{
-						double par = q1.Param(list2[0]);
-						double par2 = q1.Param(list2[1]);
+						double par = q1.Param(hits[0]);
+						double par2 = q1.Param(hits[1]);
 						Poly2d item = Extract(ref q1, par, par2, hor: false);
-						list.Add(item);
+						strips.Add(item);
 					}
 				}
 			}
-			return list;
+			return strips;
 		}
 
 		/// <summary>
@@ -1651,15 +1651,15 @@ namespace Beldevan
 				for (int j = 0; j < grid.Count(i); j++)
 				{
 					SpanGrid.Interval interval = grid.GetInterval(i, j);
-					double num = (double)i * grid.Gridsize + grid.Pos.Y * grid.Gridsize + (double)dy * grid.Gridsize;
-					double num2 = (double)interval.x1 * grid.Gridsize + grid.Pos.X * grid.Gridsize + (double)dx * grid.Gridsize;
-					double num3 = (double)interval.x2 * grid.Gridsize + grid.Pos.X * grid.Gridsize + (double)dx * grid.Gridsize;
-					CadAPI.AddLine(new Line2d(num2, num, num3 + grid.Gridsize, num), col);
-					CadAPI.AddLine(new Line2d(num2, num + grid.Gridsize, num3 + grid.Gridsize, num + grid.Gridsize), col);
-					CadAPI.AddLine(new Line2d(num2, num, num2, num + grid.Gridsize), col);
-					CadAPI.AddLine(new Line2d(num3 + grid.Gridsize, num, num3 + grid.Gridsize, num + grid.Gridsize), col);
-					CadAPI.AddLine(new Line2d(num2 + grid.Gridsize, num, num2 + grid.Gridsize, num + grid.Gridsize), col);
-					CadAPI.AddLine(new Line2d(num3, num, num3, num + grid.Gridsize), col);
+					double y = (double)i * grid.Gridsize + grid.Pos.Y * grid.Gridsize + (double)dy * grid.Gridsize;
+					double x1 = (double)interval.x1 * grid.Gridsize + grid.Pos.X * grid.Gridsize + (double)dx * grid.Gridsize;
+					double x2 = (double)interval.x2 * grid.Gridsize + grid.Pos.X * grid.Gridsize + (double)dx * grid.Gridsize;
+					CadAPI.AddLine(new Line2d(x1, y, x2 + grid.Gridsize, y), col);
+					CadAPI.AddLine(new Line2d(x1, y + grid.Gridsize, x2 + grid.Gridsize, y + grid.Gridsize), col);
+					CadAPI.AddLine(new Line2d(x1, y, x1, y + grid.Gridsize), col);
+					CadAPI.AddLine(new Line2d(x2 + grid.Gridsize, y, x2 + grid.Gridsize, y + grid.Gridsize), col);
+					CadAPI.AddLine(new Line2d(x1 + grid.Gridsize, y, x1 + grid.Gridsize, y + grid.Gridsize), col);
+					CadAPI.AddLine(new Line2d(x2, y, x2, y + grid.Gridsize), col);
 				}
 			}
 		}
@@ -1685,12 +1685,12 @@ namespace Beldevan
 				{
 					continue;
 				}
-				List<Point2d> list = new List<Point2d>();
-				list.Add(new Point2d(item.Center.x + item.Radius, item.Center.y));
-				list.Add(new Point2d(item.Center.x, item.Center.y + item.Radius));
-				list.Add(new Point2d(item.Center.x - item.Radius, item.Center.y));
-				list.Add(new Point2d(item.Center.x, item.Center.y - item.Radius));
-				foreach (Point2d item2 in list)
+				List<Point2d> quadrantPoints = new List<Point2d>();
+				quadrantPoints.Add(new Point2d(item.Center.x + item.Radius, item.Center.y));
+				quadrantPoints.Add(new Point2d(item.Center.x, item.Center.y + item.Radius));
+				quadrantPoints.Add(new Point2d(item.Center.x - item.Radius, item.Center.y));
+				quadrantPoints.Add(new Point2d(item.Center.x, item.Center.y - item.Radius));
+				foreach (Point2d item2 in quadrantPoints)
 				{
 					if (item.IsCirclePointOnArc(item2) && CompareLeft(item2, a))
 					{
@@ -1698,9 +1698,9 @@ namespace Beldevan
 					}
 				}
 			}
-			List<Poly2d> list2 = left.Split(left.Param(a));
-			q2 = list2[0];
-			q3 = list2[1];
+			List<Poly2d> halves = left.Split(left.Param(a));
+			q2 = halves[0];
+			q3 = halves[1];
 		}
 
 		/// <summary>
@@ -1724,12 +1724,12 @@ namespace Beldevan
 				{
 					continue;
 				}
-				List<Point2d> list = new List<Point2d>();
-				list.Add(new Point2d(item.Center.x + item.Radius, item.Center.y));
-				list.Add(new Point2d(item.Center.x, item.Center.y + item.Radius));
-				list.Add(new Point2d(item.Center.x - item.Radius, item.Center.y));
-				list.Add(new Point2d(item.Center.x, item.Center.y - item.Radius));
-				foreach (Point2d item2 in list)
+				List<Point2d> quadrantPoints = new List<Point2d>();
+				quadrantPoints.Add(new Point2d(item.Center.x + item.Radius, item.Center.y));
+				quadrantPoints.Add(new Point2d(item.Center.x, item.Center.y + item.Radius));
+				quadrantPoints.Add(new Point2d(item.Center.x - item.Radius, item.Center.y));
+				quadrantPoints.Add(new Point2d(item.Center.x, item.Center.y - item.Radius));
+				foreach (Point2d item2 in quadrantPoints)
 				{
 					if (item.IsCirclePointOnArc(item2) && CompareRight(item2, a))
 					{
@@ -1737,9 +1737,9 @@ namespace Beldevan
 					}
 				}
 			}
-			List<Poly2d> list2 = right.Split(right.Param(a));
-			q4 = list2[0];
-			q1 = list2[1];
+			List<Poly2d> halves = right.Split(right.Param(a));
+			q4 = halves[0];
+			q1 = halves[1];
 		}
 
 		/// <summary>
