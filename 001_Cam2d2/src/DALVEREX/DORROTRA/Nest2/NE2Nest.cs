@@ -188,12 +188,12 @@ namespace DALVEREX.DORROTRA.Nest2
 		{
 			// A mirroring transform flips winding order, so the sheet and obstacles are reversed
 			// back after transforming to keep their orientation consistent.
-			bool num = SheetTransform.IsMirroring();
+			bool mirroring = SheetTransform.IsMirroring();
 			double area = original.Area;
 			original.Transform(SheetTransform);
 			Extents2d extents = original.Extents;
 			s.Transform(SheetTransform);
-			if (num)
+			if (mirroring)
 			{
 				s.ReversePolys();
 			}
@@ -205,7 +205,7 @@ namespace DALVEREX.DORROTRA.Nest2
 			extents2 = s.Extents;
 			// The sheet counts as rectangular when its outline fills its bounding box, e.g. a 100
 			// by 50 sheet with area 5000.
-			bool flag = Calc.Equals(extents2.Area, s.Area);
+			bool rect = Calc.Equals(extents2.Area, s.Area);
 			// Reverses the sheet outline and adds a box grown by 1 around it, so the region
 			// becomes a frame whose inside is the free material and whose outside is blocked on
 			// the grid.
@@ -213,14 +213,14 @@ namespace DALVEREX.DORROTRA.Nest2
 			Extents2d extents2d = s.Extents;
 			extents2d.Offset(1.0);
 			s.Add(extents2d.ToPoly());
-			List<Region2d> list = new List<Region2d>();
+			List<Region2d> sheetObstacles = new List<Region2d>();
 			if (obstacles != null)
 			{
 				foreach (Region2d obstacle in obstacles)
 				{
 					Region2d region2d = new Region2d(obstacle);
 					region2d.Transform(SheetTransform * matrix2d);
-					if (num)
+					if (mirroring)
 					{
 						region2d.ReversePolys();
 					}
@@ -228,40 +228,40 @@ namespace DALVEREX.DORROTRA.Nest2
 					// block a placement.
 					if (region2d.Extents.Overlaps(extents2d))
 					{
-						list.Add(region2d);
+						sheetObstacles.Add(region2d);
 					}
 				}
 			}
 			// mat maps nested coordinates back to the caller's sheet space: first undo the origin
 			// shift, then the sheet transform.
-			SheetInfo item = new SheetInfo(s, matrix2d.Inverse * SheetTransform.Inverse, extents, area, flag, name, GridSize, list);
+			SheetInfo item = new SheetInfo(s, matrix2d.Inverse * SheetTransform.Inverse, extents, area, rect, name, GridSize, sheetObstacles);
 			Sheets.Add(item);
 			return Sheets.Count - 1;
 		}
 
 		public List<NE2GroupNEW> Prepare()
 		{
-			List<NE2GroupNEW> list = new List<NE2GroupNEW>();
+			List<NE2GroupNEW> groups = new List<NE2GroupNEW>();
 			foreach (NE2Part part in parts)
 			{
 				part.Reset();
 				// One group entry is added per batch of at most MaxQty parts, e.g. quantity 7 with
 				// MaxQty 3 gives 3 entries, all sharing one group object.
-				int num = (int)Math.Ceiling((double)part.Quantity / (double)Tools.MaxQty);
+				int batches = (int)Math.Ceiling((double)part.Quantity / (double)Tools.MaxQty);
 				NE2GroupNEW item = new NE2GroupNEW(part, Tools);
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < batches; i++)
 				{
-					list.Add(item);
+					groups.Add(item);
 				}
 			}
-			SortArea(list);
-			tomutate = new List<NE2GroupNEW>(list);
-			return list;
+			SortArea(groups);
+			tomutate = new List<NE2GroupNEW>(groups);
+			return groups;
 		}
 
 		public List<List<NE2GroupNEW>> PreparePairs()
 		{
-			List<Pair<NE2Part, double>> list = new List<Pair<NE2Part, double>>();
+			List<Pair<NE2Part, double>> densities = new List<Pair<NE2Part, double>>();
 			foreach (NE2Part part in parts)
 			{
 				Matrix2d matrix2d = Matrix2d.CreateRotation(part.AlignAngle);
@@ -274,27 +274,27 @@ namespace DALVEREX.DORROTRA.Nest2
 				// Pair density: twice the part area over the area of the paired cluster's box;
 				// pairs closest to 1 are tried first.
 				double second = part.Area * 2.0 / box.Extents.Area;
-				list.Add(new Pair<NE2Part, double>(part, second));
+				densities.Add(new Pair<NE2Part, double>(part, second));
 			}
-			list.Sort((Pair<NE2Part, double> a, Pair<NE2Part, double> b) => b.Second.CompareTo(a.Second));
-			List<List<NE2GroupNEW>> list2 = new List<List<NE2GroupNEW>>();
+			densities.Sort((Pair<NE2Part, double> a, Pair<NE2Part, double> b) => b.Second.CompareTo(a.Second));
+			List<List<NE2GroupNEW>> candidates = new List<List<NE2GroupNEW>>();
 			// Candidate j pairs the j densest parts and leaves the rest single; j stops after 11,
 			// so at most 11 candidate orders are built.
-			for (int j = 1; j <= list.Count; j++)
+			for (int j = 1; j <= densities.Count; j++)
 			{
-				List<NE2GroupNEW> list3 = new List<NE2GroupNEW>();
-				int num = 0;
-				foreach (Pair<NE2Part, double> item in list)
+				List<NE2GroupNEW> order = new List<NE2GroupNEW>();
+				int rank = 0;
+				foreach (Pair<NE2Part, double> item in densities)
 				{
-					num++;
+					rank++;
 					NE2Part first = item.First;
 					first.Reset();
-					if (num <= j)
+					if (rank <= j)
 					{
 						// Half the quantity, rounded down, becomes pairs; an odd leftover part is
 						// nested as a single group.
-						int num2 = first.Quantity / 2;
-						int num3 = (int)Math.Ceiling((double)num2 / (double)Tools.MaxQty);
+						int pairs = first.Quantity / 2;
+						int batches = (int)Math.Ceiling((double)pairs / (double)Tools.MaxQty);
 						Matrix2d matrix2d3 = Matrix2d.CreateRotation(first.AlignAngle);
 						Matrix2d alignment = new Matrix2d(matrix2d3) * Matrix2d.CreateRotation(Math.PI);
 						if (first.Rotation == 1)
@@ -302,39 +302,39 @@ namespace DALVEREX.DORROTRA.Nest2
 							alignment = new Matrix2d(matrix2d3);
 						}
 						NE2GroupNEW item2 = new NE2GroupNEW(first, first, Tools, PairType.MinBox, matrix2d3, alignment);
-						for (int k = 0; k < num3; k++)
+						for (int k = 0; k < batches; k++)
 						{
-							list3.Add(item2);
+							order.Add(item2);
 						}
-						num3 = first.Quantity - num2 * 2;
-						num3 = (int)Math.Ceiling((double)num3 / (double)Tools.MaxQty);
-						if (num3 > 0)
+						batches = first.Quantity - pairs * 2;
+						batches = (int)Math.Ceiling((double)batches / (double)Tools.MaxQty);
+						if (batches > 0)
 						{
 							item2 = new NE2GroupNEW(first, Tools);
-							for (int l = 0; l < num3; l++)
+							for (int l = 0; l < batches; l++)
 							{
-								list3.Add(item2);
+								order.Add(item2);
 							}
 						}
 					}
 					else
 					{
-						int num4 = (int)Math.Ceiling((double)first.Quantity / (double)Tools.MaxQty);
+						int batches = (int)Math.Ceiling((double)first.Quantity / (double)Tools.MaxQty);
 						NE2GroupNEW item3 = new NE2GroupNEW(first, Tools);
-						for (int m = 0; m < num4; m++)
+						for (int m = 0; m < batches; m++)
 						{
-							list3.Add(item3);
+							order.Add(item3);
 						}
 					}
 				}
-				list2.Add(list3);
+				candidates.Add(order);
 				if (j <= 10)
 				{
 					continue;
 				}
 				break;
 			}
-			return list2;
+			return candidates;
 		}
 
 		public void SortArea(List<NE2GroupNEW> l)
@@ -354,11 +354,11 @@ namespace DALVEREX.DORROTRA.Nest2
 				part.Reset();
 			}
 			NE2TotalResult nE2TotalResult = new NE2TotalResult(TotalParts);
-			List<NE2GroupNEW> list = new List<NE2GroupNEW>();
-			List<NE2GroupNEW> list2 = new List<NE2GroupNEW>();
+			List<NE2GroupNEW> fillers = new List<NE2GroupNEW>();
+			List<NE2GroupNEW> left = new List<NE2GroupNEW>();
 			foreach (NE2GroupNEW item in tonest)
 			{
-				list2.Add(item);
+				left.Add(item);
 			}
 			for (int i = 0; i < Sheets.Count; i++)
 			{
@@ -366,9 +366,9 @@ namespace DALVEREX.DORROTRA.Nest2
 				// sheets stay untouched between runs.
 				SheetInfo sheet = new SheetInfo(Sheets[i]);
 				sheet.Reset();
-				// list2 is replaced by whatever did not fit, so each following sheet receives only
+				// left is replaced by whatever did not fit, so each following sheet receives only
 				// the leftovers.
-				nE2TotalResult.Add(NestSheet(i, sheet, ref list2, ref list));
+				nE2TotalResult.Add(NestSheet(i, sheet, ref left, ref fillers));
 			}
 			return nE2TotalResult;
 		}
@@ -401,7 +401,7 @@ namespace DALVEREX.DORROTRA.Nest2
 
 		public List<NE2GroupNEW> Mutate()
 		{
-			List<NE2GroupNEW> list = new List<NE2GroupNEW>();
+			List<NE2GroupNEW> result = new List<NE2GroupNEW>();
 			// Fewer than two groups leaves nothing to reorder, and the distinct-index loop below
 			// would never end.
 			if (tomutate.Count < 2)
@@ -411,87 +411,87 @@ namespace DALVEREX.DORROTRA.Nest2
 			// Weighted choice over 95: 15 swap, 15 move before another entry, 15 join equal
 			// groups, 50 pair or unpair. The copy and area-sort bands have zero width and are
 			// never taken.
-			int num = 15;
-			int num2 = num + 15;
-			int num3 = num2;
-			int num4 = num3;
-			int num5 = num4 + 15;
-			int num6 = num5 + 50;
-			int num7 = rnd.Next(num6);
-			int num8 = rnd.Next(tomutate.Count);
+			int swapLimit = 15;
+			int moveLimit = swapLimit + 15;
+			int copyLimit = moveLimit;
+			int sortLimit = copyLimit;
+			int joinLimit = sortLimit + 15;
+			int totalWeight = joinLimit + 50;
+			int roll = rnd.Next(totalWeight);
+			int sel = rnd.Next(tomutate.Count);
 			// Half the time the first pick comes from a hotspot index recorded by the last
 			// accepted result, to focus changes where that layout had trouble.
 			if (HotSpots.Count > 0 && rnd.NextDouble() < 0.5)
 			{
-				num8 = HotSpots[rnd.Next(HotSpots.Count)];
+				sel = HotSpots[rnd.Next(HotSpots.Count)];
 			}
-			int num9 = num8;
-			while (num9 == num8)
+			int sel2 = sel;
+			while (sel2 == sel)
 			{
-				num9 = rnd.Next(tomutate.Count);
+				sel2 = rnd.Next(tomutate.Count);
 			}
-			if (num7 < num)
+			if (roll < swapLimit)
 			{
-				list = Swap(list, num8, num9);
+				result = Swap(result, sel, sel2);
 			}
-			else if (num7 < num2)
+			else if (roll < moveLimit)
 			{
 				for (int i = 0; i < tomutate.Count; i++)
 				{
-					if (i != num8)
+					if (i != sel)
 					{
-						if (i == num9)
+						if (i == sel2)
 						{
-							list.Add(tomutate[num8]);
+							result.Add(tomutate[sel]);
 						}
-						list.Add(tomutate[i]);
+						result.Add(tomutate[i]);
 					}
 				}
 			}
-			else if (num7 < num3)
+			else if (roll < copyLimit)
 			{
-				list = new List<NE2GroupNEW>(tomutate);
+				result = new List<NE2GroupNEW>(tomutate);
 			}
-			else if (num7 < num4)
+			else if (roll < sortLimit)
 			{
-				list = new List<NE2GroupNEW>(tomutate);
-				SortArea(list);
+				result = new List<NE2GroupNEW>(tomutate);
+				SortArea(result);
 			}
-			else if (num7 < num5)
+			else if (roll < joinLimit)
 			{
-				list = JoinAll(tomutate);
+				result = JoinAll(tomutate);
 			}
-			else if (num7 < num6)
+			else if (roll < totalWeight)
 			{
-				if (tomutate[num8].Parts.Count > 1)
+				if (tomutate[sel].Parts.Count > 1)
 				{
 					if (rnd.NextDouble() > 0.4)
 					{
-						Cluster(list, num8);
+						Cluster(result, sel);
 					}
 					else
 					{
 						// Splitting a pair puts two single entries in place of each pair entry,
 						// keeping the part count.
-						NE2GroupNEW item = new NE2GroupNEW(tomutate[num8].Parts[0], Tools);
+						NE2GroupNEW item = new NE2GroupNEW(tomutate[sel].Parts[0], Tools);
 						for (int j = 0; j < tomutate.Count; j++)
 						{
-							if (tomutate[j] == tomutate[num8])
+							if (tomutate[j] == tomutate[sel])
 							{
-								list.Add(item);
-								list.Add(item);
+								result.Add(item);
+								result.Add(item);
 								continue;
 							}
-							list.Add(tomutate[j]);
+							result.Add(tomutate[j]);
 						}
 					}
 				}
 				else
 				{
-					Cluster(list, num8);
+					Cluster(result, sel);
 				}
 			}
-			return list;
+			return result;
 		}
 
 		private List<NE2GroupNEW> JoinAll(List<NE2GroupNEW> tomutate)
@@ -542,53 +542,53 @@ namespace DALVEREX.DORROTRA.Nest2
 			}
 			Matrix2d matrix2d2 = ((rnd.NextDouble() > 0.8) ? Matrix2d.CreateRotation(a.AlignAngle) : new Matrix2d());
 			matrix2d = matrix2d2 * matrix2d;
-			List<NE2GroupNEW> list = new List<NE2GroupNEW>();
-			List<NE2GroupNEW> list2 = new List<NE2GroupNEW>();
-			List<NE2GroupNEW> list3 = new List<NE2GroupNEW>();
+			List<NE2GroupNEW> before = new List<NE2GroupNEW>();
+			List<NE2GroupNEW> after = new List<NE2GroupNEW>();
+			List<NE2GroupNEW> same = new List<NE2GroupNEW>();
 			// Entries sharing the selected group are pulled out and put back as a block at the
 			// selected index, between those that came before and after it.
 			for (int i = 0; i < tomutate.Count; i++)
 			{
 				if (tomutate[i] == tomutate[sel])
 				{
-					list3.Add(tomutate[i]);
+					same.Add(tomutate[i]);
 				}
 				else if (i < sel)
 				{
-					list.Add(tomutate[i]);
+					before.Add(tomutate[i]);
 				}
 				else
 				{
-					list2.Add(tomutate[i]);
+					after.Add(tomutate[i]);
 				}
 			}
 			NE2GroupNEW item = new NE2GroupNEW(a, a, Tools, type, matrix2d2, matrix2d);
 			// With single entries, every two become one pair; an odd one stays single, e.g. 5
 			// entries give 2 pairs plus 1 single.
-			int num = list3.Count / 2;
-			foreach (NE2GroupNEW item2 in list)
+			int pairs = same.Count / 2;
+			foreach (NE2GroupNEW item2 in before)
 			{
 				tonest.Add(item2);
 			}
 			if (tomutate[sel].Parts.Count > 1)
 			{
-				for (int j = 0; j < list3.Count; j++)
+				for (int j = 0; j < same.Count; j++)
 				{
 					tonest.Add(item);
 				}
 			}
 			else
 			{
-				for (int k = 0; k < num; k++)
+				for (int k = 0; k < pairs; k++)
 				{
 					tonest.Add(item);
 				}
-				if (num * 2 < list3.Count)
+				if (pairs * 2 < same.Count)
 				{
 					tonest.Add(tomutate[sel]);
 				}
 			}
-			foreach (NE2GroupNEW item3 in list2)
+			foreach (NE2GroupNEW item3 in after)
 			{
 				tonest.Add(item3);
 			}
@@ -600,45 +600,45 @@ namespace DALVEREX.DORROTRA.Nest2
 		/// </summary>
 		private PairType CalcType()
 		{
-			int num = 40;
-			int num2 = num + 30;
-			int num3 = num2 + 10;
-			int num4 = num3 + 10;
-			int num5 = num4 + 5;
-			int num6 = num5 + 5;
-			int num7 = num6 + 60;
-			int num8 = num7;
-			int num9 = rnd.Next(num8);
+			int minBoxLimit = 40;
+			int maxOverlapLimit = minBoxLimit + 30;
+			int minLengthLimit = maxOverlapLimit + 10;
+			int cgDistLimit = minLengthLimit + 10;
+			int xLimit = cgDistLimit + 5;
+			int yLimit = xLimit + 5;
+			int minWasteLimit = yLimit + 60;
+			int totalWeight = minWasteLimit;
+			int roll = rnd.Next(totalWeight);
 			PairType result = PairType.MinBox;
-			if (num9 < num)
+			if (roll < minBoxLimit)
 			{
 				result = PairType.MinBox;
 			}
-			else if (num9 < num2)
+			else if (roll < maxOverlapLimit)
 			{
 				result = PairType.MaxOverlap;
 			}
-			else if (num9 < num3)
+			else if (roll < minLengthLimit)
 			{
 				result = PairType.MinLength;
 			}
-			else if (num9 < num4)
+			else if (roll < cgDistLimit)
 			{
 				result = PairType.CGDist;
 			}
-			else if (num9 < num5)
+			else if (roll < xLimit)
 			{
 				result = PairType.X;
 			}
-			else if (num9 < num6)
+			else if (roll < yLimit)
 			{
 				result = PairType.Y;
 			}
-			else if (num9 < num7)
+			else if (roll < minWasteLimit)
 			{
 				result = PairType.MinWaste;
 			}
-			else if (num9 < num8)
+			else if (roll < totalWeight)
 			{
 				result = PairType.Staggered;
 			}
@@ -648,46 +648,46 @@ namespace DALVEREX.DORROTRA.Nest2
 		private NE2SheetResult NestSheet(int sheetidx, SheetInfo sheet, ref List<NE2GroupNEW> n, ref List<NE2GroupNEW> nf)
 		{
 			NE2SheetResult nE2SheetResult = new NE2SheetResult(sheetidx, sheet.area, new Extents2d(sheet.Original), sheet.mat, 0);
-			int num = 0;
-			double num2 = 0.0;
+			int maxPriority = 0;
+			double nestArea = 0.0;
 			foreach (NE2GroupNEW item in n)
 			{
-				if (item.Priority > num)
+				if (item.Priority > maxPriority)
 				{
-					num = item.Priority;
+					maxPriority = item.Priority;
 				}
 				item.ResetLastRow();
-				num2 += item.NestArea;
+				nestArea += item.NestArea;
 			}
 			// Keeps the tool-count loop below from running zero times.
 			if (Tools.MaxQty < Tools.MinQty)
 			{
 				Tools.MaxQty = Tools.MinQty;
 			}
-			double num3 = num2 / sheet.Original.Width;
-			List<NE2GroupNEW> list = new List<NE2GroupNEW>();
+			double estimatedLength = nestArea / sheet.Original.Width;
+			List<NE2GroupNEW> unplaced = new List<NE2GroupNEW>();
 			// Tries tool counts from largest to smallest and priority levels from 0 upward; only
 			// groups failing at the largest count are returned as unplaced.
-			for (int num4 = Tools.MaxQty; num4 >= Tools.MinQty; num4--)
+			for (int qty = Tools.MaxQty; qty >= Tools.MinQty; qty--)
 			{
-				for (int i = 0; i <= num; i++)
+				for (int i = 0; i <= maxPriority; i++)
 				{
 					for (int j = 0; j < n.Count; j++)
 					{
 						NE2GroupNEW nE2GroupNEW = n[j];
-						if (nE2GroupNEW.Priority != i || nE2GroupNEW.MinQty(num4) < num4)
+						if (nE2GroupNEW.Priority != i || nE2GroupNEW.MinQty(qty) < qty)
 						{
 							continue;
 						}
-						bool flag = NestGroup(nE2GroupNEW, sheet, nE2SheetResult, num4 - 1, j);
-						if (num4 == Tools.MaxQty && !flag)
+						bool placed = NestGroup(nE2GroupNEW, sheet, nE2SheetResult, qty - 1, j);
+						if (qty == Tools.MaxQty && !placed)
 						{
-							list.Add(nE2GroupNEW);
+							unplaced.Add(nE2GroupNEW);
 						}
 					}
 				}
 			}
-			n = list;
+			n = unplaced;
 			// Subtracts the part spacing so the trailing gap after the last row is not counted in
 			// the used length.
 			nE2SheetResult.SetHeight(sheet.grid.NestedLength - PartDistance);
@@ -697,10 +697,10 @@ namespace DALVEREX.DORROTRA.Nest2
 
 		private bool NestGroup(NE2GroupNEW g, SheetInfo sheet, NE2SheetResult res, int headidx, int boxidx = -1)
 		{
-			double num = 1E-06;
-			int num2 = -1;
+			double tolerance = 1E-06;
+			int best = -1;
 			Point2d point = default(Point2d);
-			double num3 = double.MaxValue;
+			double bestY = double.MaxValue;
 			for (int i = 0; i < g.VariantCount(headidx); i++)
 			{
 				SpanGrid2 grid = g.Variant(i, headidx).Grid;
@@ -710,24 +710,24 @@ namespace DALVEREX.DORROTRA.Nest2
 				{
 					continue;
 				}
-				double num4 = center.y + grid.Centroid.y;
-				if (num2 < 0 || num4 < num3 - num || (Calc.Equals(num4, num3, num) && center.x < point.x))
+				double y = center.y + grid.Centroid.y;
+				if (best < 0 || y < bestY - tolerance || (Calc.Equals(y, bestY, tolerance) && center.x < point.x))
 				{
-					num2 = i;
+					best = i;
 					point = center;
-					num3 = num4;
+					bestY = y;
 				}
 			}
-			if (num2 >= 0)
+			if (best >= 0)
 			{
-				NE2Variant nE2Variant = g.Variant(num2, headidx);
+				NE2Variant nE2Variant = g.Variant(best, headidx);
 				Vector2d vector2d = sheet.grid.Stamp(nE2Variant.Grid, point, Exact, boxidx);
 				Matrix2d trans = Matrix2d.CreateTranslation(vector2d.x, vector2d.y);
-				bool flag = nE2Variant.Parts.Count > 1;
+				bool paired = nE2Variant.Parts.Count > 1;
 				for (int j = 0; j < nE2Variant.Parts.Count; j++)
 				{
 					nE2Variant.Parts[j].NestedQty += nE2Variant.Tools;
-					res.Add(nE2Variant.Parts[j], nE2Variant.Trans[j] * trans * sheet.mat, filler: false, nE2Variant.Tools, nE2Variant.ToolDist, Tools.Direction, flag);
+					res.Add(nE2Variant.Parts[j], nE2Variant.Trans[j] * trans * sheet.mat, filler: false, nE2Variant.Tools, nE2Variant.ToolDist, Tools.Direction, paired);
 				}
 				return true;
 			}
