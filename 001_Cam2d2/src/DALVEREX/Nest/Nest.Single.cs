@@ -88,17 +88,17 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             {
                 return;
             }
-            double num = singleNestForm.partdistance;
+            double partdist = singleNestForm.partdistance;
             // A negative gap would make the half-gap offsets below shrink the parts, so it is
             // clamped to zero.
-            if (num < 0.0)
+            if (partdist < 0.0)
             {
-                num = 0.0;
+                partdist = 0.0;
             }
             // Rotation choice: 0 searches angles freely, 1 and 6 disallow the 90 degree grid
             // rotation, and 2 to 5 step by 5, 15, 45 or 90 degrees (see SingleNesting).
-            int num2 = singleNestForm.rotationidx;
-            List<Poly2d> list = new List<Poly2d>();
+            int rotidx = singleNestForm.rotationidx;
+            List<Poly2d> polys = new List<Poly2d>();
             Extents2d extents2d = new Extents2d();
             area = 0.0;
             foreach (LinkListNode<Entity> selectedEntite2 in ss.SelectedEntites)
@@ -136,7 +136,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                         if (item.Closed && item.Direction == Direction.CounterClockwise)
                         {
                             extents2d.Append(item.Extents);
-                            list.Add(new Poly2d(item));
+                            polys.Add(new Poly2d(item));
                             area += item.Area;
                         }
                         else if (!item.Closed)
@@ -147,14 +147,14 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                             Poly2d poly2d2 = item.Swell(0.001);
                             poly2d2.Direction = Direction.CounterClockwise;
                             extents2d.Append(poly2d2.Extents);
-                            list.Add(poly2d2);
+                            polys.Add(poly2d2);
                         }
                     }
                 }
             }
             // Overlapping outlines from several selected entities are merged so each part is
             // nested as one shape set.
-            list = new Region2d(list).Union().Polys;
+            polys = new Region2d(polys).Union().Polys;
             // Computed before the extents are reset below, since the tolerance depends on the
             // selection size.
             acc = Math.Max(extents2d.Width, extents2d.Height) / 1000.0;
@@ -173,7 +173,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 CoreAPI.Echo(LTF.PressESC);
                 // Sheet mode nests from quadrant 0 (bottom-left) with 40 coarse angle steps, i.e.
                 // 9 degrees each.
-                SingleNesting(list, clampedExtents, 40, num, 0, 0.0, num2);
+                SingleNesting(polys, clampedExtents, 40, partdist, 0, 0.0, rotidx);
                 return;
             }
             Point2d point2d = default(Point2d);
@@ -183,62 +183,62 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             }
             // A single outline gets faster special cases: circles and true rectangles are laid out
             // directly and don't need the polygon nester.
-            if (list.Count == 1)
+            if (polys.Count == 1)
             {
                 // A 0.9999 tolerance means only outlines that are almost exactly round take the
                 // circle path.
-                if (list[0].IsCircular(out var res, 0.9999))
+                if (polys[0].IsCircular(out var res, 0.9999))
                 {
-                    DynamicCircleNest(res, ss.SelectedEntites, num, point2d);
+                    DynamicCircleNest(res, ss.SelectedEntites, partdist, point2d);
                     return;
                 }
-                List<Point2d> list2 = new List<Point2d>();
-                foreach (PolyPoint2d point in list[0].Flatten(acc, FlattenMode.Line2Line).Points)
+                List<Point2d> points = new List<Point2d>();
+                foreach (PolyPoint2d point in polys[0].Flatten(acc, FlattenMode.Line2Line).Points)
                 {
-                    list2.Add(new Point2d(point));
+                    points.Add(new Point2d(point));
                 }
                 // Rotation that aligns the outline with its minimum box. Any rotation mode other
                 // than 0 keeps the part at its drawn angle.
-                double num3 = Calc.AlignBox(list2);
-                if (num2 != 0)
+                double align = Calc.AlignBox(points);
+                if (rotidx != 0)
                 {
-                    num3 = 0.0;
+                    align = 0.0;
                 }
-                Poly2d poly2d3 = new Poly2d(list[0]);
-                poly2d3.Rotate(0.0 - num3);
+                Poly2d poly2d3 = new Poly2d(polys[0]);
+                poly2d3.Rotate(0.0 - align);
                 double area = poly2d3.Area;
                 // The outline is a rectangle when its area equals its box area to within 0.01
                 // percent. In that case simple grid placement is optimal.
                 if (Calc.Equals(area, poly2d3.Extents.Area, area * 0.0001))
                 {
-                    DynamicRectangleNest(poly2d3, num3, ss.SelectedEntites, num, point2d, num2 != 1 && num2 != 6);
+                    DynamicRectangleNest(poly2d3, align, ss.SelectedEntites, partdist, point2d, rotidx != 1 && rotidx != 6);
                     return;
                 }
             }
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < polys.Count; i++)
             {
                 // Arc fitting then chord flattening give polygons with bounded error (acc) for the
                 // collision search.
-                list[i] = list[i].ArcFit(acc * 0.5);
-                list[i] = list[i].Flatten(acc, FlattenMode.LineChord);
-                extents2d.Append(list[i].Extents);
+                polys[i] = polys[i].ArcFit(acc * 0.5);
+                polys[i] = polys[i].Flatten(acc, FlattenMode.LineChord);
+                extents2d.Append(polys[i].Extents);
             }
-            if (DynamicSingleNest(list, num, point2d, num2 != 1 && num2 != 6, out var tr))
+            if (DynamicSingleNest(polys, partdist, point2d, rotidx != 1 && rotidx != 6, out var tr))
             {
                 // Quadrant of the dragged corner relative to the first point: 0 up-right, 1
                 // up-left, 2 down-left, 3 down-right. The rule matches GetQuadrant.
-                int num4 = 3;
+                int quad = 3;
                 if (tr.X >= point2d.x && tr.Y >= point2d.y)
                 {
-                    num4 = 0;
+                    quad = 0;
                 }
                 else if (tr.X <= point2d.x && tr.Y >= point2d.y)
                 {
-                    num4 = 1;
+                    quad = 1;
                 }
                 else if (tr.X <= point2d.x && tr.Y <= point2d.y)
                 {
-                    num4 = 2;
+                    quad = 2;
                 }
                 Extents2d extents2d2 = new Extents2d(point2d, tr);
                 // The dragged rectangle is drawn as a temporary outline while nesting runs and is
@@ -246,7 +246,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 LinkListNode<Entity> toErase = CadAPI.AddPoly(extents2d2.ToPoly(), 2);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 CoreAPI.Echo(LTF.PressESC);
-                SingleNesting(list, extents2d2, 40, num, num4, 0.0, num2);
+                SingleNesting(polys, extents2d2, 40, partdist, quad, 0.0, rotidx);
                 drawingOrExcept.EraseEntity(toErase);
             }
         }
@@ -287,14 +287,14 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             height = Math.Abs(s.TrackingPoint.Y - pos.Y);
             // The width and height get one gap added because the outer half-gap margins of the
             // first and last row and column are not needed inside the rectangle.
-            List<Matrix2d> list3 = (rotate ? RectangleNest.Calculate(width + partdist, height + partdist, box.Width, box.Height) : RectangleNest.CalculateNoRot(width + partdist, height + partdist, box.Width, box.Height));
-            for (int num = 0; num < list3.Count; num++)
+            List<Matrix2d> placements = (rotate ? RectangleNest.Calculate(width + partdist, height + partdist, box.Width, box.Height) : RectangleNest.CalculateNoRot(width + partdist, height + partdist, box.Width, box.Height));
+            for (int i = 0; i < placements.Count; i++)
             {
                 // Order matters: move the box corner to the origin, apply the grid cell, move to
                 // the pick point, then remove the half-gap margin.
-                list3[num] = Matrix2d.CreateTranslation(0.0 - ll.X, 0.0 - ll.Y) * list3[num] * Matrix2d.CreateTranslation(pos.X, pos.Y) * pd;
+                placements[i] = Matrix2d.CreateTranslation(0.0 - ll.X, 0.0 - ll.Y) * placements[i] * Matrix2d.CreateTranslation(pos.X, pos.Y) * pd;
             }
-            foreach (Matrix2d item2 in list3)
+            foreach (Matrix2d item2 in placements)
             {
                 Extents2d extents2d2 = new Extents2d(box);
                 extents2d2.Transform(item2);
@@ -319,7 +319,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                     s.DrawWorldPoly(poly2d);
                 }
             }
-            SetProgress(0, list3.Count, width, height);
+            SetProgress(0, placements.Count, width, height);
         }, null, GetPointFlags.SetLastPoint) != InputResult.OK)
         {
             return false;
@@ -354,12 +354,12 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             s.DrawWorldPoly(extents2d.ToPoly());
             width = Math.Abs(s.TrackingPoint.X - pos.X);
             height = Math.Abs(s.TrackingPoint.Y - pos.Y);
-            List<Matrix2d> list3 = (rotate ? RectangleNest.Calculate(width + partdist, height + partdist, box.Width, box.Height) : RectangleNest.CalculateNoRot(width + partdist, height + partdist, box.Width, box.Height));
-            for (int num = 0; num < list3.Count; num++)
+            List<Matrix2d> placements = (rotate ? RectangleNest.Calculate(width + partdist, height + partdist, box.Width, box.Height) : RectangleNest.CalculateNoRot(width + partdist, height + partdist, box.Width, box.Height));
+            for (int i = 0; i < placements.Count; i++)
             {
-                list3[num] = Matrix2d.CreateTranslation(0.0 - ll.X, 0.0 - ll.Y) * list3[num] * Matrix2d.CreateTranslation(pos.X, pos.Y) * pd;
+                placements[i] = Matrix2d.CreateTranslation(0.0 - ll.X, 0.0 - ll.Y) * placements[i] * Matrix2d.CreateTranslation(pos.X, pos.Y) * pd;
                 Extents2d extents2d2 = new Extents2d(box);
-                extents2d2.Transform(list3[num]);
+                extents2d2.Transform(placements[i]);
                 if (quad == 1)
                 {
                     extents2d2.Translate(0.0 - extents2d2.Width - 2.0 * (extents2d2.Left - pos.X), 0.0);
@@ -375,10 +375,10 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 // The preview rectangle is drawn at the part's true size, without the half-gap
                 // margin.
                 extents2d2.Offset((0.0 - partdist) * 0.5);
-                Poly2d obj = extents2d2.ToPoly();
-                s.DrawWorldPoly(obj);
+                Poly2d outline = extents2d2.ToPoly();
+                s.DrawWorldPoly(outline);
             }
-            SetProgress(0, list3.Count, width, height);
+            SetProgress(0, placements.Count, width, height);
         }, null, GetPointFlags.SetLastPoint) != InputResult.OK)
         {
             return;
@@ -455,13 +455,13 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
         }
         double width = Math.Abs(pt.X - pos.X);
         double height = Math.Abs(pt.Y - pos.Y);
-        List<Point2d> list = CalcPositions(box, ref pos, radius, keeporiginal, pt, partdist);
-        for (int num = 0; num < list.Count; num++)
+        List<Point2d> centres = CalcPositions(box, ref pos, radius, keeporiginal, pt, partdist);
+        for (int i = 0; i < centres.Count; i++)
         {
-            Point2d point2d = list[num];
+            Point2d point2d = centres[i];
             // keeporiginal is always false here; when set, the first position would reuse the
             // selected entity rather than add a copy.
-            if (keeporiginal && num == 0)
+            if (keeporiginal && i == 0)
             {
                 continue;
             }
@@ -473,7 +473,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 CoreAPI.AddEntity(CoreAPI.CurrentDrawing, entity);
             }
         }
-        SetProgress(0, list.Count, width, height);
+        SetProgress(0, centres.Count, width, height);
     }
 
     private static List<Point2d> CalcPositions(Extents2d box, ref Point2d pos, double radius, bool keeporiginal, Point2d corner, double partdist)
@@ -558,21 +558,21 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
     {
         int totcnt = 0;
         List<SingleNestResult> nestresult = new List<SingleNestResult>();
-        List<Poly2d> list = new List<Poly2d>();
+        List<Poly2d> kept = new List<Poly2d>();
         foreach (Poly2d poly in polys)
         {
             if (poly.Length > 1E-06)
             {
-                list.Add(poly);
+                kept.Add(poly);
             }
         }
         polys.Clear();
-        polys.AddRange(list);
+        polys.AddRange(kept);
         // The half-gap growth matches the half-gap offset of the parts, so parts may reach the
         // real sheet edge.
         sheet.Offset(partdist * 0.5);
         SetSheetTransform(quad);
-        double num = 0.0;
+        double totalArea = 0.0;
         // Both sheet and parts are mirrored so every search fills from the bottom-left. PlotBest
         // mirrors the results back.
         sheet.Transform(SheetTransform);
@@ -608,25 +608,25 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 }
             }
             polys[i] = polys[i].Flatten(acc, FlattenMode.LineChord);
-            num += polys[i].Area;
+            totalArea += polys[i].Area;
         }
-        list.Clear();
+        kept.Clear();
         foreach (Poly2d poly2d3 in polys)
         {
             // Slivers under 0.1 in area and anything still open are dropped. When nothing is left
             // there is nothing to nest, and the result is zero.
             if (poly2d3.Area > 0.1 && poly2d3.Closed)
             {
-                list.Add(poly2d3);
+                kept.Add(poly2d3);
             }
         }
         polys.Clear();
-        polys.AddRange(list);
+        polys.AddRange(kept);
         if (polys.Count <= 0)
         {
             return 0;
         }
-        SingleNestResult singleNestResult = new SingleNestResult(sheet, num);
+        SingleNestResult singleNestResult = new SingleNestResult(sheet, totalArea);
         // multipletools is always false here, since Execute returns before nesting when it is set.
         if (!multipletools)
         {
@@ -640,41 +640,41 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
         }
         if (rotidx == 0)
         {
-            List<Point2d> list2 = new List<Point2d>();
+            List<Point2d> hullPoints = new List<Point2d>();
             foreach (Poly2d poly2d4 in polys)
             {
                 for (int j = 0; j < poly2d4.NodeCount; j++)
                 {
-                    list2.Add(poly2d4.Points[j]);
+                    hullPoints.Add(poly2d4.Points[j]);
                 }
             }
-            List<Point2d> pls = ConvexHull2d.GrahamScan(list2);
-            List<double> list3 = new List<double>();
+            List<Point2d> pls = ConvexHull2d.GrahamScan(hullPoints);
+            List<double> angles = new List<double>();
             // Angles that make the hull's height fit the sheet height or width, each tried in four
             // 90 degree turns, because these often fill a sheet edge exactly.
-            double num2 = 0.0 - Calc.AlignHeight(pls, sheet.Height);
-            if (num2 != 0.0)
+            double alignAngle = 0.0 - Calc.AlignHeight(pls, sheet.Height);
+            if (alignAngle != 0.0)
             {
-                list3.Add(num2);
-                list3.Add(num2 + Math.PI / 2.0);
-                list3.Add(num2 + Math.PI);
-                list3.Add(num2 + 270.0 * (Math.PI / 180.0));
+                angles.Add(alignAngle);
+                angles.Add(alignAngle + Math.PI / 2.0);
+                angles.Add(alignAngle + Math.PI);
+                angles.Add(alignAngle + 270.0 * (Math.PI / 180.0));
             }
-            num2 = 0.0 - Calc.AlignHeight(pls, sheet.Width);
-            if (num2 != 0.0)
+            alignAngle = 0.0 - Calc.AlignHeight(pls, sheet.Width);
+            if (alignAngle != 0.0)
             {
-                list3.Add(num2);
-                list3.Add(num2 + Math.PI / 2.0);
-                list3.Add(num2 + Math.PI);
-                list3.Add(num2 + 270.0 * (Math.PI / 180.0));
+                angles.Add(alignAngle);
+                angles.Add(alignAngle + Math.PI / 2.0);
+                angles.Add(alignAngle + Math.PI);
+                angles.Add(alignAngle + 270.0 * (Math.PI / 180.0));
             }
             // Coarse angle step: 360/cnt degrees, for example 9 degrees when cnt is 40.
-            double num3 = 360.0 / (double)cnt * (Math.PI / 180.0);
-            for (double num4 = 0.0; num4 < Math.PI * 2.0; num4 += num3)
+            double coarseStep = 360.0 / (double)cnt * (Math.PI / 180.0);
+            for (double angle = 0.0; angle < Math.PI * 2.0; angle += coarseStep)
             {
-                list3.Add(num4);
+                angles.Add(angle);
             }
-            foreach (double item in list3)
+            foreach (double item in angles)
             {
                 if (CoreAPI.IsEscapeDown())
                 {
@@ -706,12 +706,12 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                         }
                         Application.DoEvents();
                         // Six samples at m/7 of the step, centred near the earlier best angle.
-                        double num5 = (double)m / 7.0;
-                        double ang = nestresult[l].Angle - num3 * 0.5 + num5 * num3;
+                        double fraction = (double)m / 7.0;
+                        double ang = nestresult[l].Angle - coarseStep * 0.5 + fraction * coarseStep;
                         Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, ang, nestresult[l].PairType, rotate);
                     }
                 }
-                num3 /= 8.0;
+                coarseStep /= 8.0;
             }
             CoreAPI.EchoLine("Testing random rotation...");
             Random random = new Random(42);
@@ -719,7 +719,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             // 10 angles within 3 degrees of a random base, and a fixed seed keeps runs repeatable.
             while (true)
             {
-                double num6 = random.NextDouble() * (Math.PI * 2.0);
+                double baseAngle = random.NextDouble() * (Math.PI * 2.0);
                 for (int n = 0; n < 10; n++)
                 {
                     if (CoreAPI.IsEscapeDown())
@@ -727,8 +727,8 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                         return singleNestResult.Count;
                     }
                     Application.DoEvents();
-                    double num7 = random.NextDouble();
-                    double ang2 = num6 + num7 * 3.0 * (Math.PI / 180.0);
+                    double offset = random.NextDouble();
+                    double ang2 = baseAngle + offset * 3.0 * (Math.PI / 180.0);
                     Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, ang2, 0, rotate);
                     Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, ang2, 1, rotate);
                     Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, ang2, 2, rotate);
@@ -738,7 +738,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 }
             }
         }
-        double num8;
+        double angleStep;
         if (rotidx == 1)
         {
             Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, 0.0, 2, false);
@@ -747,36 +747,36 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
         {
             if (rotidx == 2)
             {
-                num8 = 5.0 * (Math.PI / 180.0);
+                angleStep = 5.0 * (Math.PI / 180.0);
             }
             else if (rotidx == 3)
             {
-                num8 = 15.0 * (Math.PI / 180.0);
+                angleStep = 15.0 * (Math.PI / 180.0);
             }
             else if (rotidx == 4)
             {
-                num8 = 45.0 * (Math.PI / 180.0);
+                angleStep = 45.0 * (Math.PI / 180.0);
             }
             else if (rotidx == 5)
             {
-                num8 = Math.PI / 2.0;
+                angleStep = Math.PI / 2.0;
             }
             else
             {
                 // Rotation index 6 tries 0 and 180 degrees only, and does not turn the grid by 90
                 // degrees.
-                num8 = Math.PI;
+                angleStep = Math.PI;
             }
-            for (double num9 = 0.0; num9 < Math.PI * 2.0; num9 += num8)
+            for (double angle = 0.0; angle < Math.PI * 2.0; angle += angleStep)
             {
                 if (CoreAPI.IsEscapeDown())
                 {
                     return singleNestResult.Count;
                 }
                 Application.DoEvents();
-                Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, num9, 0, rotate);
-                Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, num9, 1, rotate);
-                Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, num9, 2, rotate);
+                Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, angle, 0, rotate);
+                Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, angle, 1, rotate);
+                Single(polys, sheet, ref totcnt, ref singleNestResult, nestresult, angle, 2, rotate);
             }
         }
         return singleNestResult.Count;
@@ -796,7 +796,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
         CoreAPI.GetInt(ref value2, ad.ajm.wwz());
         sheet.Offset(partdist * 0.5);
         SetSheetTransform(quad);
-        double num = 0.0;
+        double totalArea = 0.0;
         sheet.Transform(SheetTransform);
         for (int i = 0; i < polys.Count; i++)
         {
@@ -815,20 +815,20 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 }
                 polys[i] = poly2d.OffsetRound(partdist * 0.5);
             }
-            num += polys[i].Area;
+            totalArea += polys[i].Area;
         }
-        SingleNestResult singleNestResult = new SingleNestResult(sheet, num);
-        double num2 = 360.0 / (double)cnt * (Math.PI / 180.0);
-        for (double num3 = 0.0; num3 < Math.PI * 2.0; num3 += num2)
+        SingleNestResult singleNestResult = new SingleNestResult(sheet, totalArea);
+        double step = 360.0 / (double)cnt * (Math.PI / 180.0);
+        for (double angle = 0.0; angle < Math.PI * 2.0; angle += step)
         {
             if (CoreAPI.IsEscapeDown())
             {
                 return singleNestResult.Count;
             }
             Application.DoEvents();
-            Single2(polys, sheet, ref totcnt, ref singleNestResult, nestresult, num3, 0, value2, value);
-            Single2(polys, sheet, ref totcnt, ref singleNestResult, nestresult, num3, 1, value2, value);
-            Single2(polys, sheet, ref totcnt, ref singleNestResult, nestresult, num3, 2, value2, value);
+            Single2(polys, sheet, ref totcnt, ref singleNestResult, nestresult, angle, 0, value2, value);
+            Single2(polys, sheet, ref totcnt, ref singleNestResult, nestresult, angle, 1, value2, value);
+            Single2(polys, sheet, ref totcnt, ref singleNestResult, nestresult, angle, 2, value2, value);
         }
         return nestresult.Count;
     }
@@ -902,12 +902,12 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
         singleNestResult.Polys = new List<Poly2d>();
         singleNestResult.PolyBox = new Extents2d();
         singleNestResult.PairType = 4;
-        List<Point2d> list = new List<Point2d>();
+        List<Point2d> points = new List<Point2d>();
         foreach (Poly2d poly in polys)
         {
             for (int i = 0; i < poly.NodeCount; i++)
             {
-                list.Add(new Point2d(poly[i]));
+                points.Add(new Point2d(poly[i]));
             }
         }
         foreach (Poly2d poly2 in polys)
@@ -915,11 +915,11 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             singleNestResult.Polys.Add(new Poly2d(poly2));
             singleNestResult.PolyBox.Append(poly2.Extents);
         }
-        Circle2d circle2d = BoundingCircle.Calculate(list);
-        List<Point2d> list2 = CircleNest.Calculate(sheet.Width, sheet.Height, circle2d.Radius, -1, true);
+        Circle2d circle2d = BoundingCircle.Calculate(points);
+        List<Point2d> centres = CircleNest.Calculate(sheet.Width, sheet.Height, circle2d.Radius, -1, true);
         double x = circle2d.Center.X;
         double y = circle2d.Center.Y;
-        foreach (Point2d item in list2)
+        foreach (Point2d item in centres)
         {
             singleNestResult.Parts.Add(Matrix2d.CreateTranslation(item.X - x, item.Y - y));
             // Extents are set from the circles, since PlotBest lines up the layout's lower-left
@@ -975,10 +975,10 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
         {
             return;
         }
-        for (int num = maxcnt; num >= mincnt; num--)
+        for (int qty = maxcnt; qty >= mincnt; qty--)
         {
             singleNestResult = new SingleNestResult(singleNestResult);
-            singleNestResult.SetQuantity(num);
+            singleNestResult.SetQuantity(qty);
             Application.DoEvents();
             best.Add(singleNestResult);
             totcnt++;
@@ -998,19 +998,19 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
     /// </summary>
     private void SetProgress(int totcnt, int p, double w, double h)
     {
-        double num = Math.Abs(w * h);
-        if (num <= 0.0)
+        double boxArea = Math.Abs(w * h);
+        if (boxArea <= 0.0)
         {
-            num = area;
+            boxArea = area;
         }
-        double num2 = (double)(totcnt % 101) / 100.0;
-        double num3 = 100.0 * ((double)p * area / num);
+        double progress = (double)(totcnt % 101) / 100.0;
+        double percent = 100.0 * ((double)p * area / boxArea);
         string localizedNumberString = Format.DistToString(CoreAPI.CurrentDrawing, w, true, false);
         string localizedNumberString2 = Format.DistToString(CoreAPI.CurrentDrawing, h, true, false);
-        CoreAPI.TemporaryInfoText = ad.ajm.dql() + p + ad.ajm.dne() + localizedNumberString + ad.ajm.juj() + localizedNumberString2 + ad.ajm.dne() + Format.RealToString(num3, 2, true) + ad.ajm.drf();
-        if (num2 > 0.0)
+        CoreAPI.TemporaryInfoText = ad.ajm.dql() + p + ad.ajm.dne() + localizedNumberString + ad.ajm.juj() + localizedNumberString2 + ad.ajm.dne() + Format.RealToString(percent, 2, true) + ad.ajm.drf();
+        if (progress > 0.0)
         {
-            CoreAPI.SetProgress(num2, Format.RealToString(num3, 2, true) + ad.ajm.drf());
+            CoreAPI.SetProgress(progress, Format.RealToString(percent, 2, true) + ad.ajm.drf());
         }
         else
         {
@@ -1027,8 +1027,8 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
         int a = 250;
         resrect = null;
         Matrix2d mat = Matrix2d.CreateRotation(rotation);
-        List<Poly2d> list = new List<Poly2d>();
-        List<Poly2d> list2 = new List<Poly2d>();
+        List<Poly2d> rotated = new List<Poly2d>();
+        List<Poly2d> partners = new List<Poly2d>();
         Extents2d extents2d = new Extents2d();
         Extents2d e = new Extents2d();
         double area = 0.0;
@@ -1038,45 +1038,45 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             area += poly2d.Area;
             poly2d.Transform(mat);
             extents2d.Append(poly2d.Extents);
-            list.Add(poly2d);
+            rotated.Add(poly2d);
         }
         Matrix2d mat2 = new Matrix2d();
         if (pairtype == 0)
         {
-            mat2 = Pair.PairMinBoxArea(list, a);
+            mat2 = Pair.PairMinBoxArea(rotated, a);
         }
         else if (pairtype == 1)
         {
-            mat2 = Pair.PairMaxBoxOverlap(list, a);
+            mat2 = Pair.PairMaxBoxOverlap(rotated, a);
         }
         else if (pairtype == 3)
         {
-            mat2 = Pair.Cluster(list, a);
+            mat2 = Pair.Cluster(rotated, a);
         }
         if (pairtype != 2)
         {
-            int count = list.Count;
+            int count = rotated.Count;
             for (int i = 0; i < count; i++)
             {
-                Poly2d poly2d2 = new Poly2d(list[i]);
+                Poly2d poly2d2 = new Poly2d(rotated[i]);
                 poly2d2.Transform(mat2);
                 e.Append(poly2d2.Extents);
-                list2.Add(poly2d2);
+                partners.Add(poly2d2);
             }
             // For paired modes the box covers both the part and its partner, so the paired grid
             // spaces pairs.
             extents2d.Append(e);
-            resrect = PairedRectangle(list, list2, extents2d, rotation, pairtype, rect, mat2, area, allow90);
+            resrect = PairedRectangle(rotated, partners, extents2d, rotation, pairtype, rect, mat2, area, allow90);
         }
         double width = rect.Width;
         double height = rect.Height;
-        SingleNestResult singleNestResult = SingleNest.Nest(list, list2, Math.Max(width, height) / (double)a, width, height, mat2);
+        SingleNestResult singleNestResult = SingleNest.Nest(rotated, partners, Math.Max(width, height) / (double)a, width, height, mat2);
         if (singleNestResult == null)
         {
             return singleNestResult;
         }
-        singleNestResult.Polys = list;
-        singleNestResult.PairPolys = list2;
+        singleNestResult.Polys = rotated;
+        singleNestResult.PairPolys = partners;
         singleNestResult.PolyBox = extents2d;
         singleNestResult.Angle = rotation;
         singleNestResult.PairType = pairtype;
@@ -1125,15 +1125,15 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             for (int j = 0; j < grid.Count(i); j++)
             {
                 SpanGrid.Interval interval = grid.GetInterval(i, j);
-                double num = (double)i * grid.Gridsize + grid.Pos.Y * grid.Gridsize + (double)dy * grid.Gridsize;
+                double y = (double)i * grid.Gridsize + grid.Pos.Y * grid.Gridsize + (double)dy * grid.Gridsize;
                 double x = (double)interval.x1 * grid.Gridsize + grid.Pos.X * grid.Gridsize + (double)dx * grid.Gridsize;
                 double x2 = (double)interval.x2 * grid.Gridsize + grid.Pos.X * grid.Gridsize + (double)dx * grid.Gridsize;
-                CadAPI.AddLine(new Line2d(x, num, x2 + grid.Gridsize, num), col);
-                CadAPI.AddLine(new Line2d(x, num + grid.Gridsize, x2 + grid.Gridsize, num + grid.Gridsize), col);
-                CadAPI.AddLine(new Line2d(x, num, x, num + grid.Gridsize), col);
-                CadAPI.AddLine(new Line2d(x2 + grid.Gridsize, num, x2 + grid.Gridsize, num + grid.Gridsize), col);
-                CadAPI.AddLine(new Line2d(x + grid.Gridsize, num, x + grid.Gridsize, num + grid.Gridsize), col);
-                CadAPI.AddLine(new Line2d(x2, num, x2, num + grid.Gridsize), col);
+                CadAPI.AddLine(new Line2d(x, y, x2 + grid.Gridsize, y), col);
+                CadAPI.AddLine(new Line2d(x, y + grid.Gridsize, x2 + grid.Gridsize, y + grid.Gridsize), col);
+                CadAPI.AddLine(new Line2d(x, y, x, y + grid.Gridsize), col);
+                CadAPI.AddLine(new Line2d(x2 + grid.Gridsize, y, x2 + grid.Gridsize, y + grid.Gridsize), col);
+                CadAPI.AddLine(new Line2d(x + grid.Gridsize, y, x + grid.Gridsize, y + grid.Gridsize), col);
+                CadAPI.AddLine(new Line2d(x2, y, x2, y + grid.Gridsize), col);
             }
         }
     }
