@@ -130,7 +130,7 @@ namespace DALVEREX.Nest
                     {
                         // One screen pixel in world units, used to draw each part rectangle
                         // slightly smaller so its outline stays visible.
-                        double num = 1.0 * DirectDrawUtil.WorldScale;
+                        double margin = 1.0 * DirectDrawUtil.WorldScale;
                         s.DrawWorldRectangle(s.TrackingPoint.x, s.TrackingPoint.y, p1.x, p1.y);
                         // Nests again on every mouse move, giving a live preview of the count,
                         // length and utilisation for the current rectangle.
@@ -141,7 +141,7 @@ namespace DALVEREX.Nest
                         foreach (RectPart part in rectSheet.parts)
                         {
                             Extents2d extents2d = new Extents2d(part.part);
-                            extents2d.Offset(-num);
+                            extents2d.Offset(-margin);
                             extents2d.Transform(part.mat * rectSheet.mat);
                             s.DrawWorldRectangle(extents2d.Left, extents2d.Bottom, extents2d.Right, extents2d.Top);
                         }
@@ -209,8 +209,8 @@ namespace DALVEREX.Nest
         {
             Drawing currentDrawing = CoreAPI.CurrentDrawing;
             Random rnd = new Random();
-            double num1 = 0.0;
-            int num2 = 0;
+            double bestLength = 0.0;
+            int bestCount = 0;
             // Starts from the largest side first, then shuffles slightly so the first run is not
             // always the same.
             parts.Sort((Comparison<RectPart>)((p1, p2) => Math.Max(p2.part.Width, p2.part.Height).CompareTo(Math.Max(p1.part.Width, p1.part.Height))));
@@ -219,9 +219,9 @@ namespace DALVEREX.Nest
             RectangleTestNest rectangleTestNest = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
-            int num3 = 0;
-            int num4 = 0;
-            long num5 = 0;
+            int iteration = 0;
+            int pulse = 0;
+            long lastPulse = 0;
             while (!CoreAPI.IsEscapeDown())
             {
                 List<RectPart> rectPartList2 = rectangleTestNest.Calculate(sheet, parts, partdist);
@@ -229,30 +229,30 @@ namespace DALVEREX.Nest
                 sheet.Update();
                 // A result is better when more parts fit, or the same count fits in a shorter
                 // length; the first result is always taken.
-                if (num1 == 0.0 || sheet.Length < num1 && sheet.Count == num2 || sheet.Count > num2)
+                if (bestLength == 0.0 || sheet.Length < bestLength && sheet.Count == bestCount || sheet.Count > bestCount)
                 {
                     // Remembers the order that gave the best result, so later shuffles start from
                     // it and not from a worse order.
                     rectPartList.Clear();
                     foreach (RectPart rectPart in parts)
                         rectPartList.Add(rectPart);
-                    num1 = sheet.Length;
-                    num2 = sheet.Count;
+                    bestLength = sheet.Length;
+                    bestCount = sheet.Count;
                     sheet.PlotSheet(1);
-                    CoreAPI.TemporaryInfoText = num2.ToString() + ad.ajm.dox() + parts.Count.ToString() + ad.ajm.dne() + Format.DistToString(currentDrawing, num1, true, true) + ad.ajm.dne() + Format.RealToString(sheet.UtilBox * 100.0, 2, true) + ad.ajm.drf();
+                    CoreAPI.TemporaryInfoText = bestCount.ToString() + ad.ajm.dox() + parts.Count.ToString() + ad.ajm.dne() + Format.DistToString(currentDrawing, bestLength, true, true) + ad.ajm.dne() + Format.RealToString(sheet.UtilBox * 100.0, 2, true) + ad.ajm.drf();
                     CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 }
                 // The progress bar only pulses every 300 ms to show that the search is running; it
                 // is not real progress.
-                if (stopwatch.ElapsedMilliseconds - num5 > 300L)
+                if (stopwatch.ElapsedMilliseconds - lastPulse > 300L)
                 {
-                    num5 = stopwatch.ElapsedMilliseconds;
-                    CoreAPI.SetProgress((double)num4 / 100.0);
-                    ++num4;
-                    if (num4 > 100)
-                        num4 = 0;
+                    lastPulse = stopwatch.ElapsedMilliseconds;
+                    CoreAPI.SetProgress((double)pulse / 100.0);
+                    ++pulse;
+                    if (pulse > 100)
+                        pulse = 0;
                 }
-                ++num3;
+                ++iteration;
                 // Restores the best order found, with every part active again, and then shuffles
                 // it a little.
                 parts.Clear();
@@ -308,7 +308,7 @@ namespace DALVEREX.Nest
             {
                 // Average time per filled sheet, used as the time budget for each later
                 // improvement step.
-                double num1 = stopwatch.Elapsed.TotalMilliseconds / (double)rectSheetList1.Count;
+                double msPerSheet = stopwatch.Elapsed.TotalMilliseconds / (double)rectSheetList1.Count;
                 // After sorting, the first sheet is treated as the last, partly filled sheet; its
                 // parts plus all unplaced parts form the pool.
                 rectSheetList1.Sort();
@@ -329,7 +329,7 @@ namespace DALVEREX.Nest
                 List<RectSheet> sheets1 = new List<RectSheet>();
                 foreach (RectSheet sheet in rectSheetList1)
                     sheets1.Add(new RectSheet(sheet));
-                Improve(sheets1, rectSheetList1, parts1, ref last, rnd, num1, partdist, rectSheetList2);
+                Improve(sheets1, rectSheetList1, parts1, ref last, rnd, msPerSheet, partdist, rectSheetList2);
                 foreach (RectSheet rectSheet in sheets1)
                     rectSheet.PlotSheet(1);
                 CoreAPI.SetProgress(0.0);
@@ -347,10 +347,10 @@ namespace DALVEREX.Nest
             CoreAPI.TemporaryInfoText = LTF.Sheets + ad.ajm.dki() + (solution.Count + 1).ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(AverageUtil(solution) * 100.0, 2, true) + ad.ajm.dqk() + LTF.Last + ad.ajm.dki() + pool.Count.ToString();
             // Each attempt gets 40 times the average time per sheet, for example 25 ms per sheet
             // gives 1000 ms.
-            double num1 = ms * 40.0;
+            double limit = ms * 40.0;
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
-            int num2 = 1;
+            int pulse = 1;
             List<LinkListNode<DALVEREX.DORROTRA.Entity>> entityList = new List<LinkListNode<DALVEREX.DORROTRA.Entity>>();
             // The outline of the last sheet is drawn as a temporary entity and erased on Escape or
             // at the next redraw.
@@ -358,10 +358,10 @@ namespace DALVEREX.Nest
             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
             while (true)
             {
-                bool flag;
+                bool improved;
                 do
                 {
-                    flag = false;
+                    improved = false;
                     if (CoreAPI.IsEscapeDown())
                     {
                         CoreAPI.CurrentDrawing.EraseEntities(entityList);
@@ -369,18 +369,18 @@ namespace DALVEREX.Nest
                     }
                     for (int index = sheets.Count - 1; index >= 0; --index)
                     {
-                        CoreAPI.SetProgress((double)num2 * 0.01);
+                        CoreAPI.SetProgress((double)pulse * 0.01);
                         // Progress cycles from 0 to 100 and starts again, because the search has
                         // no known end.
-                        num2 = (num2 + 1) % 101;
+                        pulse = (pulse + 1) % 101;
                         if (CoreAPI.IsEscapeDown())
                         {
                             CoreAPI.CurrentDrawing.EraseEntities(entityList);
                             return;
                         }
-                        if (ImproveSheet(sheets[index], pool, num1, rnd, partdist))
+                        if (ImproveSheet(sheets[index], pool, limit, rnd, partdist))
                         {
-                            flag = true;
+                            improved = true;
                             sheets[index].PlotSheet(2);
                             entityList.Add(CadAPI.AddPoly(sheets[index].Poly(), 2));
                             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
@@ -391,13 +391,13 @@ namespace DALVEREX.Nest
                     }
                     // When no sheet improved, the last sheet is reshuffled instead; the loop
                     // repeats until some sheet improves.
-                    if (!flag && pool.Count > 2 && SingleNest2(pool, last, partdist, num1, rnd))
+                    if (!improved && pool.Count > 2 && SingleNest2(pool, last, partdist, limit, rnd))
                     {
                         last.PlotSheet(2);
                         CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                     }
                 }
-                while (!flag);
+                while (!improved);
                 sheets.Sort();
                 // The sheets now hold every part, so the lowest ranked sheet after sorting is
                 // emptied into the pool and becomes the new last sheet.
@@ -418,7 +418,7 @@ namespace DALVEREX.Nest
                 else
                 {
                     last.Clear();
-                    SingleNest2(pool, last, partdist, num1, rnd);
+                    SingleNest2(pool, last, partdist, limit, rnd);
                     last.PlotSheet(2);
                 }
                 // When the last sheet cannot hold the whole pool and a spare exists, the pool is
@@ -426,11 +426,11 @@ namespace DALVEREX.Nest
                 if (last.Count < pool.Count && sheetpool.Count > 0)
                 {
                     last.Clear();
-                    ImproveSheet(last, pool, num1, rnd, partdist);
+                    ImproveSheet(last, pool, limit, rnd, partdist);
                     if (pool.Count > 0)
                     {
                         sheetpool[0].Clear();
-                        SingleNest2(pool, sheetpool[0], partdist, num1, rnd);
+                        SingleNest2(pool, sheetpool[0], partdist, limit, rnd);
                         sheets.Insert(0, last);
                         sheets[0].PlotSheet(2);
                         last = sheetpool[0];
@@ -459,7 +459,7 @@ namespace DALVEREX.Nest
         /// </summary>
         private bool SingleNest2(List<RectPart> parts, RectSheet sheet, double partdist, double lim, Random rnd)
         {
-            double num = sheet.Length;
+            double bestLength = sheet.Length;
             int count1 = sheet.Count;
             List<RectPart> rectPartList = new List<RectPart>((IEnumerable<RectPart>)parts);
             RectangleTestNest test = new RectangleTestNest(allowrotate);
@@ -474,13 +474,13 @@ namespace DALVEREX.Nest
                 RectSheet rectSheet = new RectSheet(sheet.sheet);
                 rectSheet.parts = rectPartList1;
                 rectSheet.Update();
-                if (num == 0.0 || rectSheet.Length < num && rectSheet.Count == count1 || rectSheet.Count > count1)
+                if (bestLength == 0.0 || rectSheet.Length < bestLength && rectSheet.Count == count1 || rectSheet.Count > count1)
                 {
                     // Every passed part is marked active again; only the sheet keeps the placed
                     // parts.
                     foreach (RectPart rectPart in parts)
                         rectPart.active = true;
-                    num = rectSheet.Length;
+                    bestLength = rectSheet.Length;
                     count1 = rectSheet.Count;
                     sheet.parts = rectSheet.parts;
                     sheet.Update();
@@ -521,12 +521,12 @@ namespace DALVEREX.Nest
             while (stopwatch.ElapsedMilliseconds < lim)
             {
                 List<RectPart> rectPartList3 = test.Calculate(sheet, rectPartList1, partdist);
-                double num = 0.0;
+                double area = 0.0;
                 foreach (RectPart rectPart1 in rectPartList3)
-                    num += rectPart1.area;
+                    area += rectPart1.area;
                 // Accepts only a real gain in covered area; 1e-9 stops rounding noise from
                 // counting as an improvement.
-                if (num / sheet.sheet.Area > sheet.UtilSheet + 1E-09)
+                if (area / sheet.sheet.Area > sheet.UtilSheet + 1E-09)
                 {
                     sheet.parts = rectPartList3;
                     sheet.Update();
@@ -556,10 +556,10 @@ namespace DALVEREX.Nest
         {
             if (sheets.Count <= 0)
                 return 0.0;
-            double num = 0.0;
+            double sum = 0.0;
             foreach (RectSheet sheet in sheets)
-                num += sheet.UtilSheet;
-            return num / (double)sheets.Count;
+                sum += sheet.UtilSheet;
+            return sum / (double)sheets.Count;
         }
 
         /// <summary>
@@ -571,14 +571,14 @@ namespace DALVEREX.Nest
             // A swap needs two different entries; with fewer the loop in Swap would never end.
             if (tonest.Count <= 1)
                 return;
-            double num = rnd.NextDouble();
-            if (num < 0.5)
+            double roll = rnd.NextDouble();
+            if (roll < 0.5)
             {
                 Swap(tonest, rnd);
             }
             else
             {
-                if (num < 0.8)
+                if (roll < 0.8)
                 {
                     Swap(tonest, rnd);
                     Swap(tonest, rnd);
