@@ -27,7 +27,7 @@ public class TowerNest
 		// Landscape sheets are packed turned a quarter turn, so the skyline always grows along the
 		// longer side. Fixed-orientation rectangles are flipped to compensate, and everything is
 		// flipped back at the end.
-		bool flag = false;
+		bool turned = false;
 		if (sheet.Width > sheet.Height)
 		{
 			foreach (TowerRectangle rectangle in rectangles)
@@ -38,7 +38,7 @@ public class TowerNest
 				}
 			}
 			sheet.Rotate(Math.PI / 2.0);
-			flag = true;
+			turned = true;
 		}
 		rectangles.Sort();
 		foreach (TowerRectangle rectangle2 in rectangles)
@@ -48,16 +48,16 @@ public class TowerNest
 		skyline = new LinkList<Point2d>();
 		skyline.AddFirst(sheet.BottomLeft);
 		skyline.AddLast(sheet.TopRight);
-		List<TowerRectangle> list = new List<TowerRectangle>();
+		List<TowerRectangle> placed = new List<TowerRectangle>();
 		// Fill the lowest, narrowest gap with the widest rectangle that fits. If nothing fits,
 		// raise the gap to a neighbour's level. Stop when the lowest gap already reaches the sheet
 		// top.
 		while (skyline.Count > 1)
 		{
 			LinkListNode<Point2d> linkListNode = FindLowestGap();
-			double num = GapSize(linkListNode);
+			double gapWidth = GapSize(linkListNode);
 			double height = skyline.Last.Data.Y - linkListNode.Data.Y;
-			TowerRectangle towerRectangle = FindRectangle(num, height);
+			TowerRectangle towerRectangle = FindRectangle(gapWidth, height);
 			if (towerRectangle == null)
 			{
 				if (linkListNode.Data.Y >= skyline.Last.Data.Y)
@@ -68,20 +68,20 @@ public class TowerNest
 				continue;
 			}
 			AddRectangle(linkListNode, towerRectangle);
-			list.Add(towerRectangle);
+			placed.Add(towerRectangle);
 		}
 		// The first pass leaves the skyline with raised gaps. It is rebuilt from the actual
 		// placements, so RemoveTowers sees the true outline.
 		skyline.Clear();
 		skyline.AddFirst(sheet.BottomLeft);
 		skyline.AddLast(sheet.TopRight);
-		foreach (TowerRectangle item in list)
+		foreach (TowerRectangle item in placed)
 		{
 			InsertRectangle(item);
 		}
 		CleanSkyline();
-		RemoveTowers(ref list);
-		if (flag)
+		RemoveTowers(ref placed);
+		if (turned)
 		{
 			foreach (TowerRectangle rectangle3 in rectangles)
 			{
@@ -90,7 +90,7 @@ public class TowerNest
 					rectangle3.Rotated = !rectangle3.Rotated;
 				}
 			}
-			foreach (TowerRectangle item2 in list)
+			foreach (TowerRectangle item2 in placed)
 			{
 				// Turns positions back into sheet orientation. After a -90 degree turn the stored
 				// corner is the top-left, so Height is subtracted to get the bottom.
@@ -99,7 +99,7 @@ public class TowerNest
 				item2.Pos.y -= item2.Height;
 			}
 		}
-		return list;
+		return placed;
 	}
 
 	/// <summary>
@@ -146,28 +146,28 @@ public class TowerNest
 		{
 			return;
 		}
-		int num;
+		int tallest;
 		TowerRectangle towerRectangle;
-		bool flag;
+		bool moved;
 		do
 		{
-			num = TallestRect(res);
-			towerRectangle = new TowerRectangle(res[num]);
-			double num2 = towerRectangle.Pos.Y + towerRectangle.Height;
+			tallest = TallestRect(res);
+			towerRectangle = new TowerRectangle(res[tallest]);
+			double top = towerRectangle.Pos.Y + towerRectangle.Height;
 			RemoveRectangle(towerRectangle);
 			CleanSkyline();
 			if (towerRectangle.AllowRotation && towerRectangle.Height > towerRectangle.Width)
 			{
 				towerRectangle.Rotated = !towerRectangle.Rotated;
 			}
-			flag = false;
+			moved = false;
 			LinkListNode<Point2d> linkListNode = null;
 			bool found = false;
 			while (skyline.Count > 1)
 			{
 				linkListNode = FindLowestGap();
-				double num3 = GapSize(linkListNode);
-				if (!(towerRectangle.Width > num3))
+				double gapWidth = GapSize(linkListNode);
+				if (!(towerRectangle.Width > gapWidth))
 				{
 					found = true;
 					break;
@@ -180,18 +180,18 @@ public class TowerNest
 			}
 			// If no gap is found, the rectangle is not put back into the skyline, although it
 			// stays in res.
-			if (found && !(towerRectangle.Height + linkListNode.Data.y > num2))
+			if (found && !(towerRectangle.Height + linkListNode.Data.y > top))
 			{
-				res.RemoveAt(num);
+				res.RemoveAt(tallest);
 				AddRectangle(linkListNode, towerRectangle);
 				res.Add(towerRectangle);
-				if (towerRectangle.Height + linkListNode.Data.y != num2)
+				if (towerRectangle.Height + linkListNode.Data.y != top)
 				{
-					flag = true;
+					moved = true;
 				}
 			}
 		}
-		while (flag);
+		while (moved);
 	}
 
 	/// <summary>
@@ -202,7 +202,7 @@ public class TowerNest
 	{
 		double y = r.Pos.Y;
 		double x = r.Pos.x;
-		double num = r.Pos.x + r.Width;
+		double right = r.Pos.x + r.Width;
 		for (LinkListNode<Point2d> linkListNode = skyline.First; linkListNode.Next != null; linkListNode = linkListNode.Next)
 		{
 			double y2 = linkListNode.Data.Y;
@@ -212,30 +212,30 @@ public class TowerNest
 			{
 				continue;
 			}
-			if (x2 >= num)
+			if (x2 >= right)
 			{
 				break;
 			}
-			if (x2 < x && x3 > num)
+			if (x2 < x && x3 > right)
 			{
 				linkListNode = skyline.Insert(linkListNode.Next, new Point2d(x, y));
-				linkListNode = skyline.Insert(linkListNode.Next, new Point2d(num, y2));
+				linkListNode = skyline.Insert(linkListNode.Next, new Point2d(right, y2));
 				break;
 			}
-			if (x2 >= x && x3 <= num)
+			if (x2 >= x && x3 <= right)
 			{
 				linkListNode.Data.y = y;
 				continue;
 			}
-			if (x2 <= x && x3 <= num)
+			if (x2 <= x && x3 <= right)
 			{
 				linkListNode = skyline.Insert(linkListNode.Next, new Point2d(x, y));
 				continue;
 			}
-			if (x2 >= x && x3 >= num)
+			if (x2 >= x && x3 >= right)
 			{
 				skyline.Insert(linkListNode, new Point2d(x2, y));
-				linkListNode.Data.x = num;
+				linkListNode.Data.x = right;
 				break;
 			}
 			MessageBox.Show("Unable to update the skyline.");
@@ -270,8 +270,8 @@ public class TowerNest
 	/// </summary>
 	private void AddRectangle(LinkListNode<Point2d> pos, TowerRectangle rect)
 	{
-		double num = pos.Data.Y + rect.Height;
-		LinkListNode<Point2d> linkListNode = skyline.Insert(pos, new Point2d(pos.Data.X, num));
+		double top = pos.Data.Y + rect.Height;
+		LinkListNode<Point2d> linkListNode = skyline.Insert(pos, new Point2d(pos.Data.X, top));
 		pos.Data.x += rect.Width;
 		rect.Pos.x = linkListNode.Data.X;
 		rect.Pos.y = pos.Data.Y;
@@ -331,42 +331,42 @@ public class TowerNest
 	/// </summary>
 	private void InsertRectangle(TowerRectangle r)
 	{
-		double num = r.Pos.Y + r.Height;
+		double top = r.Pos.Y + r.Height;
 		double x = r.Pos.x;
-		double num2 = r.Pos.x + r.Width;
+		double right = r.Pos.x + r.Width;
 		for (LinkListNode<Point2d> linkListNode = skyline.First; linkListNode.Next != null; linkListNode = linkListNode.Next)
 		{
 			double x2 = linkListNode.Data.X;
 			double x3 = linkListNode.Next.Data.X;
 			double y = linkListNode.Data.Y;
-			if (x3 <= x || y >= num)
+			if (x3 <= x || y >= top)
 			{
 				continue;
 			}
-			if (x2 >= num2)
+			if (x2 >= right)
 			{
 				break;
 			}
-			if (x2 < x && x3 > num2)
+			if (x2 < x && x3 > right)
 			{
-				linkListNode = skyline.Insert(linkListNode.Next, new Point2d(x, num));
-				linkListNode = skyline.Insert(linkListNode.Next, new Point2d(num2, y));
+				linkListNode = skyline.Insert(linkListNode.Next, new Point2d(x, top));
+				linkListNode = skyline.Insert(linkListNode.Next, new Point2d(right, y));
 				break;
 			}
-			if (x2 >= x && x3 <= num2)
+			if (x2 >= x && x3 <= right)
 			{
-				linkListNode.Data.y = num;
+				linkListNode.Data.y = top;
 				continue;
 			}
-			if (x2 <= x && x3 <= num2)
+			if (x2 <= x && x3 <= right)
 			{
-				linkListNode = skyline.Insert(linkListNode.Next, new Point2d(x, num));
+				linkListNode = skyline.Insert(linkListNode.Next, new Point2d(x, top));
 				continue;
 			}
-			if (x2 >= x && x3 >= num2)
+			if (x2 >= x && x3 >= right)
 			{
-				skyline.Insert(linkListNode, new Point2d(x2, num));
-				linkListNode.Data.x = num2;
+				skyline.Insert(linkListNode, new Point2d(x2, top));
+				linkListNode.Data.x = right;
 				break;
 			}
 			MessageBox.Show("Unable to update the skyline.");
@@ -381,8 +381,8 @@ public class TowerNest
 	private TowerRectangle FindRectangle(double spanw, double spanh)
 	{
 		TowerRectangle towerRectangle = null;
-		double num = 0.0;
-		double num2 = 0.0;
+		double bestWidth = 0.0;
+		double bestArea = 0.0;
 		bool swap = false;
 		foreach (TowerRectangle rectangle in rectangles)
 		{
@@ -392,28 +392,28 @@ public class TowerNest
 			}
 			double width = rectangle.Width;
 			double height = rectangle.Height;
-			double num3 = width * height;
+			double area = width * height;
 			// Whenever it is taken, this break returns the current match without checking the rest
 			// of the list.
-			if (towerRectangle != null && width < num)
+			if (towerRectangle != null && width < bestWidth)
 			{
 				break;
 			}
 			if (width < spanw + 1E-06 && height < spanh + 1E-06)
 			{
-				if (towerRectangle == null || width > num || (Math.Abs(width - num) < 1E-06 && num3 > num2))
+				if (towerRectangle == null || width > bestWidth || (Math.Abs(width - bestWidth) < 1E-06 && area > bestArea))
 				{
 					towerRectangle = rectangle;
-					num = width;
-					num2 = num3;
+					bestWidth = width;
+					bestArea = area;
 					swap = false;
 				}
 			}
-			else if (rectangle.AllowRotation && height < spanw + 1E-06 && width < spanh + 1E-06 && (towerRectangle == null || height > num || (Math.Abs(height - num) < 1E-06 && num3 > num2)))
+			else if (rectangle.AllowRotation && height < spanw + 1E-06 && width < spanh + 1E-06 && (towerRectangle == null || height > bestWidth || (Math.Abs(height - bestWidth) < 1E-06 && area > bestArea)))
 			{
 				towerRectangle = rectangle;
-				num = height;
-				num2 = num3;
+				bestWidth = height;
+				bestArea = area;
 				swap = true;
 				break;
 			}
@@ -438,16 +438,16 @@ public class TowerNest
 	private LinkListNode<Point2d> FindLowestGap()
 	{
 		LinkListNode<Point2d> linkListNode = skyline.First;
-		double num = GapSize(linkListNode);
+		double width = GapSize(linkListNode);
 		double y = linkListNode.Data.Y;
 		for (LinkListNode<Point2d> linkListNode2 = skyline.First; linkListNode2.Next != null; linkListNode2 = linkListNode2.Next)
 		{
-			double num2 = GapSize(linkListNode2);
+			double width2 = GapSize(linkListNode2);
 			double y2 = linkListNode2.Data.Y;
-			if (y2 < y || (y2 == y && num2 < num))
+			if (y2 < y || (y2 == y && width2 < width))
 			{
 				linkListNode = linkListNode2;
-				num = num2;
+				width = width2;
 				y = y2;
 			}
 		}
