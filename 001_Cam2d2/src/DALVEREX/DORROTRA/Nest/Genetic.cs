@@ -11,35 +11,35 @@ namespace DALVEREX.DORROTRA.Nest
 		/// </summary>
 		public static List<List<T>> CrossoverPMX<T>(List<T> parent1, List<T> parent2, Random rnd)
 		{
-			List<T> list = new List<T>(parent1);
-			List<T> list2 = new List<T>(parent2);
-			int num = rnd.Next(parent1.Count);
-			int num2 = rnd.Next(parent1.Count);
+			List<T> child1 = new List<T>(parent1);
+			List<T> child2 = new List<T>(parent2);
+			int start = rnd.Next(parent1.Count);
+			int end = rnd.Next(parent1.Count);
 			// Segment length wraps; for example count 10, start 7, end 2 gives 5 positions: 7, 8,
 			// 9, 0, 1. Equal cut points swap nothing.
-			int num3 = num2 - num;
-			if (num3 < 0)
+			int length = end - start;
+			if (length < 0)
 			{
-				num3 += parent1.Count;
+				length += parent1.Count;
 			}
-			Dictionary<T, T> dictionary = new Dictionary<T, T>(num3 * 2);
-			Dictionary<T, T> dictionary2 = new Dictionary<T, T>(num3 * 2);
-			for (int i = 0; i < num3; i++)
+			Dictionary<T, T> map1to2 = new Dictionary<T, T>(length * 2);
+			Dictionary<T, T> map2to1 = new Dictionary<T, T>(length * 2);
+			for (int i = 0; i < length; i++)
 			{
-				int num4 = (i + num) % parent1.Count;
-				T t = list[num4];
-				T t2 = list2[num4];
-				list[num4] = t2;
-				list2[num4] = t;
-				dictionary[t] = t2;
-				dictionary2[t2] = t;
+				int pos = (i + start) % parent1.Count;
+				T t = child1[pos];
+				T t2 = child2[pos];
+				child1[pos] = t2;
+				child2[pos] = t;
+				map1to2[t] = t2;
+				map2to1[t2] = t;
 			}
-			Genetic.checkUnmappedElements<T>(list, dictionary2, num, num2);
-			Genetic.checkUnmappedElements<T>(list2, dictionary, num, num2);
+			Genetic.checkUnmappedElements<T>(child1, map2to1, start, end);
+			Genetic.checkUnmappedElements<T>(child2, map1to2, start, end);
 			return new List<List<T>>
 			{
-				list,
-				list2
+				child1,
+				child2
 			};
 		}
 
@@ -49,30 +49,30 @@ namespace DALVEREX.DORROTRA.Nest
 		/// </summary>
 		public static T SelectBest<T>(List<T> n, int q, Random rnd) where T : IComparable
 		{
-			int num = -1;
+			int best = -1;
 			for (int i = 0; i < q; i++)
 			{
-				int num2 = rnd.Next(n.Count);
-				if (num < 0 || n[num2].CompareTo(n[num]) < 0)
+				int pick = rnd.Next(n.Count);
+				if (best < 0 || n[pick].CompareTo(n[best]) < 0)
 				{
-					num = num2;
+					best = pick;
 				}
 			}
-			return n[num];
+			return n[best];
 		}
 
 		public static T SelectWorst<T>(List<T> n, int q, Random rnd) where T : IComparable
 		{
-			int num = -1;
+			int worst = -1;
 			for (int i = 0; i < q; i++)
 			{
-				int num2 = rnd.Next(n.Count);
-				if (num < 0 || n[num2].CompareTo(n[num]) > 0)
+				int pick = rnd.Next(n.Count);
+				if (worst < 0 || n[pick].CompareTo(n[worst]) > 0)
 				{
-					num = num2;
+					worst = pick;
 				}
 			}
-			return n[num];
+			return n[worst];
 		}
 
 		private static void checkUnmappedElements<T>(List<T> offspring, Dictionary<T, T> mapping, int mappingStart, int mappingEnd)
@@ -95,10 +95,10 @@ namespace DALVEREX.DORROTRA.Nest
 
 		private static bool isInsideMappedRegion(int position, int startPoint, int endPoint)
 		{
-			bool flag = position >= startPoint && position < endPoint;
+			bool inside = position >= startPoint && position < endPoint;
 			// Handles a segment that wraps around, where start is greater than end.
-			bool flag2 = startPoint > endPoint && (position >= startPoint || position < endPoint);
-			return flag || flag2;
+			bool insideWrapped = startPoint > endPoint && (position >= startPoint || position < endPoint);
+			return inside || insideWrapped;
 		}
 	}
 }
