@@ -261,9 +261,9 @@ namespace DALVEREX.DORROTRA
     {
       var center = GetPoint3dArg(L, ref args);
       double radius = 0;
-      int num = 0;
+      int count = 0;
       L.GetNumberArg(ref args, ref radius);
-      L.GetIntArg(ref args, ref num);
+      L.GetIntArg(ref args, ref count);
       L.CheckArgSentinel(args);
 
       List<Point3d> pts = new List<Point3d>();
@@ -275,9 +275,9 @@ namespace DALVEREX.DORROTRA
 
       devDept.Geometry.Plane plane = new devDept.Geometry.Plane(new devDept.Geometry.Vector3D(pVec.x, pVec.y, pVec.z));
 
-      // With num 4 the step is 90 degrees. With num 0 the loop never runs and the result is nil.
-      double step = 360 / (double)num;
-      for ( int i = 0; i < num;i++)
+      // With count 4 the step is 90 degrees. With count 0 the loop never runs and the result is nil.
+      double step = 360 / (double)count;
+      for ( int i = 0; i < count;i++)
       {
         double angle = i * step;
 
@@ -607,12 +607,12 @@ namespace DALVEREX.DORROTRA
       var pt = GetPointArg(L, ref args);
       double testdist = 0.0;
       L.GetNumberArg(ref args, ref testdist);
-      int num = 1;
+      int count = 1;
       if (args != null)
-        L.GetIntArg(ref args, ref num);
+        L.GetIntArg(ref args, ref count);
       L.CheckArgSentinel(args);
 
-      if (num <= 0)
+      if (count <= 0)
         return null;
 
       // The range query is a square of half-width testdist, not a circle. Points near the corners
@@ -624,12 +624,12 @@ namespace DALVEREX.DORROTRA
       if (rslts.Count == 0)
         return null;
 
-      // A single hit is returned without comparing distances, even when num asks for more.
+      // A single hit is returned without comparing distances, even when count asks for more.
       if (rslts.Count == 1)
         return new Cons(rslts[0].Data, null);
 
       // 1 closest
-      if (num == 1)
+      if (count == 1)
       {
         var minDist = pt.Distance(rslts[0]);
         int minIdx = 0;
@@ -648,7 +648,7 @@ namespace DALVEREX.DORROTRA
       // multiple
       rslts.Sort((a, b) => a.Distance(pt).CompareTo(b.Distance(pt)));
       List<object> l = new List<object>();
-      for (int cnt = 0; cnt < Math.Min(num, rslts.Count); cnt++)
+      for (int cnt = 0; cnt < Math.Min(count, rslts.Count); cnt++)
       {
         l.Add(rslts[cnt].Data);
       }
@@ -1495,40 +1495,40 @@ namespace DALVEREX.DORROTRA
     object LISPGetInt(LispEngine L, Cons args)
     {
       string str = null;
-      int num = 0;
+      int value = 0;
       // Without bounds the full int range is accepted.
-      int num2 = int.MinValue;
-      int num3 = int.MaxValue;
+      int min = int.MinValue;
+      int max = int.MaxValue;
       L.GetStringArg(ref args, ref str);
-      L.GetIntArg(ref args, ref num);
+      L.GetIntArg(ref args, ref value);
       if (args != null)
-        L.GetIntArg(ref args, ref num2);
+        L.GetIntArg(ref args, ref min);
       if (args != null)
-        L.GetIntArg(ref args, ref num3);
+        L.GetIntArg(ref args, ref max);
       L.CheckArgSentinel(args);
 
-      var res = CoreAPI.GetInt(ref num, str, num2, num3);
+      var res = CoreAPI.GetInt(ref value, str, min, max);
       if (res != InputResult.OK)
         return null;
-      return num;
+      return value;
     }
     object LISPGetReal(LispEngine L, Cons args)
     {
       string str = null;
-      double num = 0;
-      double num2 = double.MinValue;
-      double num3 = double.MaxValue;
+      double value = 0;
+      double min = double.MinValue;
+      double max = double.MaxValue;
       L.GetStringArg(ref args, ref str);
-      L.GetNumberArg(ref args, ref num);
+      L.GetNumberArg(ref args, ref value);
       if (args != null)
-        L.GetNumberArg(ref args, ref num2);
+        L.GetNumberArg(ref args, ref min);
       if (args != null)
-        L.GetNumberArg(ref args, ref num3);
+        L.GetNumberArg(ref args, ref max);
       L.CheckArgSentinel(args);
-      var res = CoreAPI.GetDouble(ref num, str, num2, num3, ajm.dkb());
+      var res = CoreAPI.GetDouble(ref value, str, min, max, ajm.dkb());
       if (res != InputResult.OK)
         return null;
-      return num;
+      return value;
     }
     object LispGetDist(LispEngine L, Cons args)
     {
