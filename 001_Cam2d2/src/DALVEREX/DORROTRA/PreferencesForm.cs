@@ -250,20 +250,20 @@ public partial class PreferencesForm : Form
     private void FillPlotStylesList(string selectname)
     {
         PlotStylesList.Items.Clear();
-        List<PlotStyle> list = CommandPlotPDF2.LoadPlotStyles();
-        foreach (PlotStyle plotStyle in list)
+        List<PlotStyle> styles = CommandPlotPDF2.LoadPlotStyles();
+        foreach (PlotStyle plotStyle in styles)
         {
             PlotStylesList.Items.Add(plotStyle);
         }
-        int num = 0;
-        foreach (object obj in PlotStylesList.Items)
+        int index = 0;
+        foreach (object item in PlotStylesList.Items)
         {
-            if (obj.ToString().ToUpper() == selectname.ToUpper())
+            if (item.ToString().ToUpper() == selectname.ToUpper())
             {
-                PlotStylesList.SelectedIndex = num;
+                PlotStylesList.SelectedIndex = index;
                 return;
             }
-            num++;
+            index++;
         }
         PlotStylesList.SelectedIndex = 0;
     }
@@ -299,19 +299,19 @@ public partial class PreferencesForm : Form
     {
         LangCombo.Items.Clear();
         LangCombo.Items.Add(new LangInfo(string.Empty));
-        string text = string.Empty;
+        string language = string.Empty;
         if (CoreAPI.IsChinaLock)
         {
-            text = LTF.DefaultLanguageCHINA;
+            language = LTF.DefaultLanguageCHINA;
         }
         else
         {
             using (UserConfig userConfig = new UserConfig(LTF.dorrotra_ctableconf, false, false))
             {
-                text = userConfig.String(LTF.ctc_language, string.Empty);
-                if (text == LTF.SystemLanguage)
+                language = userConfig.String(LTF.ctc_language, string.Empty);
+                if (language == LTF.SystemLanguage)
                 {
-                    text = string.Empty;
+                    language = string.Empty;
                 }
             }
         }
@@ -319,14 +319,14 @@ public partial class PreferencesForm : Form
         {
             // English is skipped, and any name that fails to build a LangInfo is ignored, so a bad
             // resource entry only drops that language.
-            string[] array = Translator.LoadLTFResource()[0].Split(';');
-            foreach (string text2 in array)
+            string[] names = Translator.LoadLTFResource()[0].Split(';');
+            foreach (string name in names)
             {
-                if (text2.ToUpperInvariant() != LTF.EN.ToUpperInvariant())
+                if (name.ToUpperInvariant() != LTF.EN.ToUpperInvariant())
                 {
                     try
                     {
-                        LangInfo langinfo = new LangInfo(text2);
+                        LangInfo langinfo = new LangInfo(name);
                         LangCombo.Items.Add(langinfo);
                     }
                     catch (Exception)
@@ -338,10 +338,10 @@ public partial class PreferencesForm : Form
         catch
         {
         }
-        foreach (object obj in LangCombo.Items)
+        foreach (object item in LangCombo.Items)
         {
-            LangInfo langInfo = (LangInfo)obj;
-            if (langInfo.Culture != null && langInfo.Culture.TwoLetterISOLanguageName == text)
+            LangInfo langInfo = (LangInfo)item;
+            if (langInfo.Culture != null && langInfo.Culture.TwoLetterISOLanguageName == language)
             {
                 LangCombo.SelectedItem = langInfo;
                 break;
@@ -395,7 +395,7 @@ public partial class PreferencesForm : Form
     {
         // Set whenever a setting that only takes effect on restart changes (material cache,
         // graphics driver, language); a single warning is shown at the end.
-        bool flag = false;
+        bool restartNeeded = false;
         CoreAPI.SystemVariables.GradientBackground = GradientViewport.Checked;
         CoreAPI.SystemVariables.RGBGradientTop = ColorToRGB(TopColor.BackColor);
         CoreAPI.SystemVariables.RGBGradientBottom = ColorToRGB(BottomColor.BackColor);
@@ -418,14 +418,14 @@ public partial class PreferencesForm : Form
         CoreAPI.SystemVariables.GridSnap = SnapToGrid.Checked;
         // The change test must read the old shared path before it is overwritten two lines below;
         // the cache is rebuilt only when the path really changed.
-        bool flag2 = CoreAPI.SystemVariables.PathShared != SharedPathCombo.Text;
+        bool sharedChanged = CoreAPI.SystemVariables.PathShared != SharedPathCombo.Text;
         // Runs before the new path is stored, while the old path is still known, so an empty new
         // folder can be seeded with the old folder's contents.
         CopySharedFilesIfEmpty(CoreAPI.SystemVariables.PathShared, SharedPathCombo.Text);
         CoreAPI.SystemVariables.PathShared = SharedPathCombo.Text;
         // Reads CoreAPI.PathShared, so it has to run after the new shared path has been assigned.
         CreateSharedFolders();
-        if (flag2 && MainForm.MMCache != null)
+        if (sharedChanged && MainForm.MMCache != null)
         {
             MainForm.MMCache.Recache();
         }
@@ -434,7 +434,7 @@ public partial class PreferencesForm : Form
         CoreAPI.SystemVariables.ShowCaptions = ShowCaptions.Checked;
         if (CoreAPI.SystemVariables.UseMacMatCaching != UseMacMatCaching.Checked)
         {
-            flag = true;
+            restartNeeded = true;
         }
         CoreAPI.SystemVariables.UseMacMatCaching = UseMacMatCaching.Checked;
         CoreAPI.SystemVariables.ReverseZoom = reverseZoom.Checked;
@@ -496,24 +496,24 @@ public partial class PreferencesForm : Form
         CoreAPI.SystemVariables.UndoSteps = UndoSteps.IntValue;
         CoreAPI.SystemVariables.AutoSaveDelayMinutes = AutosaveDelay.IntValue;
         ColorUtil.ReinitializeGlobalPalette();
-        string text;
+        string language;
         // Index 0 is the empty LangInfo entry meaning the system language, stored as an empty
         // string; LangCombo is sorted, and this relies on that entry staying first.
         if (LangCombo.SelectedIndex <= 0)
         {
-            text = string.Empty;
+            language = string.Empty;
         }
         else
         {
-            text = (LangCombo.SelectedItem as LangInfo).Culture.TwoLetterISOLanguageName;
+            language = (LangCombo.SelectedItem as LangInfo).Culture.TwoLetterISOLanguageName;
         }
         // A driver change is written and flagged for restart only when it differs from the current
         // one.
-        string text2 = (!UseOpenGL.Checked) ? LTF.GDI_GRAPHICS : LTF.OPENGL;
-        if (CoreAPI.SystemVariables.GraphicDriver != text2)
+        string graphicDriver = (!UseOpenGL.Checked) ? LTF.GDI_GRAPHICS : LTF.OPENGL;
+        if (CoreAPI.SystemVariables.GraphicDriver != graphicDriver)
         {
-            flag = true;
-            CoreAPI.SystemVariables.GraphicDriver = text2;
+            restartNeeded = true;
+            CoreAPI.SystemVariables.GraphicDriver = graphicDriver;
         }
         CoreAPI.SystemVariables.UseFileLocking = UseFileLocking.Checked;
         CoreAPI.SystemVariables.FilledReports = FilledReports.Checked;
@@ -524,30 +524,30 @@ public partial class PreferencesForm : Form
         // file rather than the system variables.
         using (UserConfig userConfig = new UserConfig(LTF.dorrotra_ctableconf, false, false))
         {
-            if (userConfig.String(LTF.ctc_language, string.Empty) != text)
+            if (userConfig.String(LTF.ctc_language, string.Empty) != language)
             {
-                userConfig[LTF.ctc_language] = text;
-                flag = true;
+                userConfig[LTF.ctc_language] = language;
+                restartNeeded = true;
             }
             // Skips the first combo entry, which is always the "<Default>" placeholder added in
             // LoadSharedPaths, so only real folders are saved.
-            List<string> list = new List<string>();
-            bool flag3 = true;
-            foreach (object obj in SharedPathCombo.Items)
+            List<string> paths = new List<string>();
+            bool first = true;
+            foreach (object entry in SharedPathCombo.Items)
             {
-                string item = (string)obj;
-                if (flag3)
+                string item = (string)entry;
+                if (first)
                 {
-                    flag3 = false;
+                    first = false;
                 }
                 else
                 {
-                    list.Add(item);
+                    paths.Add(item);
                 }
             }
             // Saved joined by the same separator LoadSharedPaths splits on, so the list
             // round-trips; empty entries are dropped when read back.
-            userConfig[LTF.ctc_shared] = string.Join(LTF.csc, list);
+            userConfig[LTF.ctc_shared] = string.Join(LTF.csc, paths);
             userConfig[LTF.ctc_plotstyle] = PlotStylesList.Text;
         }
         // A failure to save the system variables is swallowed, so OK still closes the dialog with
@@ -563,7 +563,7 @@ public partial class PreferencesForm : Form
         base.DialogResult = DialogResult.OK;
         // The restart warning is shown after DialogResult is set, so the dialog closes as OK
         // whatever the user does with the message.
-        if (flag)
+        if (restartNeeded)
         {
             MessageBox.Show(LTF.SystemNeedsToBeRestarted);
         }
@@ -608,7 +608,7 @@ public partial class PreferencesForm : Form
     /// </summary>
     internal static bool CopyDirectory(string SourcePath, string DestinationPath, bool overwriteexisting)
     {
-        bool flag = false;
+        bool ok = false;
         try
         {
             SourcePath = (SourcePath.EndsWith(LTF.End) ? SourcePath : (SourcePath + LTF.End));
@@ -631,17 +631,17 @@ public partial class PreferencesForm : Form
                     DirectoryInfo directoryInfo = new DirectoryInfo(path);
                     if (!PreferencesForm.CopyDirectory(path, DestinationPath + directoryInfo.Name, overwriteexisting))
                     {
-                        flag = false;
+                        ok = false;
                     }
                 }
             }
-            flag = true;
+            ok = true;
         }
         catch (Exception)
         {
-            flag = false;
+            ok = false;
         }
-        return flag;
+        return ok;
     }
 
     /// <summary>
@@ -699,10 +699,10 @@ public partial class PreferencesForm : Form
             {
                 return;
             }
-            int num = SharedPathCombo.Items.IndexOf(path + directorySeparatorChar);
-            if (num >= 0)
+            int index = SharedPathCombo.Items.IndexOf(path + directorySeparatorChar);
+            if (index >= 0)
             {
-                SharedPathCombo.Items.RemoveAt(num);
+                SharedPathCombo.Items.RemoveAt(index);
             }
             // Inserted at index 1, just below the placeholder, after removing any earlier copy, so
             // the newest folder comes first with no duplicates; trimming to six keeps the
@@ -766,10 +766,10 @@ public partial class PreferencesForm : Form
     /// </summary>
     private void UpdateBackgroundGroup()
     {
-        bool flag = GradientViewport.Checked;
-        BottomColor.Enabled = flag;
-        lblBottomColor.Enabled = flag;
-        lblTopColor.Text = ((!flag) ? LTF.Color : LTF.TopColor);
+        bool gradient = GradientViewport.Checked;
+        BottomColor.Enabled = gradient;
+        lblBottomColor.Enabled = gradient;
+        lblTopColor.Text = ((!gradient) ? LTF.Color : LTF.TopColor);
     }
 
     private void ShowGrid_CheckedChanged(object sender, EventArgs e)
@@ -788,11 +788,11 @@ public partial class PreferencesForm : Form
     /// </summary>
     private void ToggleControlsByCheckbox(Control groupcontrol, CheckBox checkbox)
     {
-        foreach (Control obj in groupcontrol.Controls)
+        foreach (Control control in groupcontrol.Controls)
         {
-            if (obj != checkbox)
+            if (control != checkbox)
             {
-                obj.Enabled = checkbox.Checked;
+                control.Enabled = checkbox.Checked;
             }
         }
     }
@@ -946,8 +946,8 @@ public partial class PreferencesForm : Form
     /// </summary>
     private void ProxyPort_Validating(object sender, System.ComponentModel.CancelEventArgs e)
     {
-        int num;
-        if (!int.TryParse(ProxyPort.Text, out num))
+        int port;
+        if (!int.TryParse(ProxyPort.Text, out port))
         {
             e.Cancel = true;
         }
