@@ -22,7 +22,7 @@ namespace DALVEREX.DORROTRA.CAD
 			CoreAPI.UnselectAll();
 			// Cutting edges with their extents cached once, so the overlap tests do not recompute
 			// them for every pick.
-			List<Pair<LinkListNode<Entity>, Extents2d>> list = new List<Pair<LinkListNode<Entity>, Extents2d>>();
+			List<Pair<LinkListNode<Entity>, Extents2d>> cutting = new List<Pair<LinkListNode<Entity>, Extents2d>>();
 			ExtendSelect extendSelect = new ExtendSelect(drawingOrExcept);
 			for (;;)
 			{
@@ -41,10 +41,10 @@ namespace DALVEREX.DORROTRA.CAD
 					{
 						// A new edge set replaces the old one; a cancelled edge selection keeps
 						// the previous set.
-						list.Clear();
+						cutting.Clear();
 						foreach (LinkListNode<Entity> linkListNode in inputSelect.SelectedEntites)
 						{
-							list.Add(new Pair<LinkListNode<Entity>, Extents2d>(linkListNode, linkListNode.Data.Extents));
+							cutting.Add(new Pair<LinkListNode<Entity>, Extents2d>(linkListNode, linkListNode.Data.Extents));
 						}
 					}
 					CoreAPI.EchoLine(ajm.dkb());
@@ -53,13 +53,13 @@ namespace DALVEREX.DORROTRA.CAD
 				{
 					// With no edges chosen, every entity on a visible layer in model space becomes
 					// a cutting edge, including the entity being extended.
-					if (list.Count <= 0)
+					if (cutting.Count <= 0)
 					{
 						for (LinkListNode<Entity> linkListNode2 = drawingOrExcept.ModelSpace.Data.Entities.First; linkListNode2 != null; linkListNode2 = linkListNode2.Next)
 						{
 							if (linkListNode2.Data.Layer != null && linkListNode2.Data.Layer.Data.Visible)
 							{
-								list.Add(new Pair<LinkListNode<Entity>, Extents2d>(linkListNode2, linkListNode2.Data.Extents));
+								cutting.Add(new Pair<LinkListNode<Entity>, Extents2d>(linkListNode2, linkListNode2.Data.Extents));
 							}
 						}
 					}
@@ -71,16 +71,16 @@ namespace DALVEREX.DORROTRA.CAD
 						{
 							// Normalised 0..1 position of the pick along the arc: below 0.5 means
 							// the start end is extended, otherwise the end.
-							double num = ellipse.Param01(ellipse.Param(ellipse.ClosestPoint(extendSelect.PickedPoint)));
+							double pickParam = ellipse.Param01(ellipse.Param(ellipse.ClosestPoint(extendSelect.PickedPoint)));
 							// The complementary arc, from EndParam round to StartParam a turn on, is the gap
 							// the extension may cover; intersections are searched only there.
 							Ellipse2d ellipse2d = new Ellipse2d(ellipse);
 							ellipse2d.StartParam = ellipse.EndParam;
 							ellipse2d.EndParam = ellipse.StartParam + Math.PI * 2.0;
 							Point2d pt = null;
-							if (this.FindClosestInt(ellipse2d, list, num, ref pt))
+							if (this.FindClosestInt(ellipse2d, cutting, pickParam, ref pt))
 							{
-								if (num < 0.5)
+								if (pickParam < 0.5)
 								{
 									ellipse.StartParam = ellipse.Param(pt) - Math.PI * 2.0;
 								}
@@ -94,8 +94,8 @@ namespace DALVEREX.DORROTRA.CAD
 								drawingOrExcept.EraseEntity(extendSelect.SelectedEntity);
 								// The extended curve takes the erased one's place among the cutting edges, so a
 								// later pick of this run can reach it.
-								int k = list.FindIndex(c => c.First == extendSelect.SelectedEntity);
-								if (k >= 0) list[k] = new Pair<LinkListNode<Entity>, Extents2d>(linkListNode3, linkListNode3.Data.Extents);
+								int k = cutting.FindIndex(c => c.First == extendSelect.SelectedEntity);
+								if (k >= 0) cutting[k] = new Pair<LinkListNode<Entity>, Extents2d>(linkListNode3, linkListNode3.Data.Extents);
 							}
 						}
 					}
@@ -114,20 +114,20 @@ namespace DALVEREX.DORROTRA.CAD
 						Poly2d poly2d = extendSelect.SelectedEntity.Data.ToRegion(0.0)[0];
 						// The poly is treated as parameterised 0..1 here, so 0.5 splits it into
 						// the start half and the end half.
-						double num2 = poly2d.Param(poly2d.ClosestPoint(extendSelect.PickedPoint));
+						double pickPos = poly2d.Param(poly2d.ClosestPoint(extendSelect.PickedPoint));
 						Arc2d arc2d = poly2d.LastEdge;
 						// The first edge is reversed so its End is the point to move, letting one
 						// FindClosestInt serve both ends.
-						if (num2 < 0.5)
+						if (pickPos < 0.5)
 						{
 							arc2d = poly2d.FirstEdge;
 							arc2d.Reverse();
 						}
 						Point2d pt2 = null;
-						if (this.FindClosestInt(arc2d, list, ref pt2))
+						if (this.FindClosestInt(arc2d, cutting, ref pt2))
 						{
 							arc2d.SetEnd(pt2);
-							if (num2 < 0.5)
+							if (pickPos < 0.5)
 							{
 								// Reversed back, so Start is the new first vertex and the bulge
 								// again runs forward along the poly.
@@ -146,8 +146,8 @@ namespace DALVEREX.DORROTRA.CAD
 							drawingOrExcept.EraseEntity(extendSelect.SelectedEntity);
 							// The extended curve takes the erased one's place among the cutting edges, so a
 							// later pick of this run can reach it.
-							int k = list.FindIndex(c => c.First == extendSelect.SelectedEntity);
-							if (k >= 0) list[k] = new Pair<LinkListNode<Entity>, Extents2d>(linkListNode4, linkListNode4.Data.Extents);
+							int k = cutting.FindIndex(c => c.First == extendSelect.SelectedEntity);
+							if (k >= 0) cutting[k] = new Pair<LinkListNode<Entity>, Extents2d>(linkListNode4, linkListNode4.Data.Extents);
 						}
 					}
 				}
@@ -170,57 +170,57 @@ namespace DALVEREX.DORROTRA.CAD
 		/// </summary>
 		private bool FindClosestInt(Ellipse2d e1, List<Pair<LinkListNode<Entity>, Extents2d>> cutting, double par, ref Point2d pt)
 		{
-			double num = -1.0;
+			double bestParam = -1.0;
 			Extents2d extents = e1.Extents;
-			int num2 = 0;
-			while (num2 < cutting.Count)
+			int index = 0;
+			while (index < cutting.Count)
 			{
-				Pair<LinkListNode<Entity>, Extents2d> pair = cutting[num2];
+				Pair<LinkListNode<Entity>, Extents2d> pair = cutting[index];
 				if (pair.Second.Overlaps(extents))
 				{
-					List<Point2d> list = new List<Point2d>();
+					List<Point2d> hits = new List<Point2d>();
 					if (pair.First.Data is EntityEllipse)
 					{
 						Ellipse2d ellipse = (pair.First.Data as EntityEllipse).Ellipse;
-						list = Intersect2d.EllipseEllipse(e1, ellipse);
+						hits = Intersect2d.EllipseEllipse(e1, ellipse);
 					}
 					else
 					{
-						list = Intersect2d.RegionEllipse(pair.First.Data.ToRegion(CoreAPI.SystemVariables.FlattenAccuracy), e1);
+						hits = Intersect2d.RegionEllipse(pair.First.Data.ToRegion(CoreAPI.SystemVariables.FlattenAccuracy), e1);
 					}
-					for (int i = 0; i < list.Count; i++)
+					for (int i = 0; i < hits.Count; i++)
 					{
-						Point2d point2d = e1.ClosestPoint(list[i]);
+						Point2d point2d = e1.ClosestPoint(hits[i]);
 						// Hits at the gap's ends are the existing arc endpoints and are skipped so
 						// the arc does not extend onto itself.
 						if (!point2d.Equals(e1.End, 0.0001) && !point2d.Equals(e1.Start, 0.0001))
 						{
-							double num3 = e1.Param01(e1.Param(point2d));
+							double param = e1.Param01(e1.Param(point2d));
 							if (par < 0.5)
 							{
-								if (num < 0.0 || num3 > num)
+								if (bestParam < 0.0 || param > bestParam)
 								{
 									pt = point2d;
-									num = num3;
+									bestParam = param;
 								}
 							}
-							else if (num < 0.0 || num3 < num)
+							else if (bestParam < 0.0 || param < bestParam)
 							{
 								pt = point2d;
-								num = num3;
+								bestParam = param;
 							}
 						}
 					}
 				}
-				num2++;
+				index++;
 			}
 			// A found hit at parameter exactly 0 counts as not found.
-			return num > 0.0;
+			return bestParam > 0.0;
 		}
 
 		private bool FindClosestInt(Arc2d a1, List<Pair<LinkListNode<Entity>, Extents2d>> cutting, ref Point2d pt)
 		{
-			double num = -1.0;
+			double bestDist = -1.0;
 			// A ray from the end along its tangent, long enough to reach past every cutting edge;
 			// only hits ahead of the end (Param > 0) are taken.
 			Extents2d reach = new Extents2d(a1.End, a1.End);
@@ -240,16 +240,16 @@ namespace DALVEREX.DORROTRA.CAD
 					{
 						// Once a hit exists, the ray is cut at it, so later edges must overlap the
 						// shorter segment to be tested.
-						if (this.ExtentsLineOverlap(pair.Second, line2d) && (num < 0.0 || pair.Second.Overlaps(line2d.Extents)))
+						if (this.ExtentsLineOverlap(pair.Second, line2d) && (bestDist < 0.0 || pair.Second.Overlaps(line2d.Extents)))
 						{
 							foreach (Point2d point2d in Intersect2d.EllipseLine(ellipse, line2d))
 							{
 								if (!point2d.Equals(a1.End, 1E-06))
 								{
-									double num2 = line2d.Start.Distance(point2d);
-									if (line2d.Param(point2d) > 0.0 && num2 > 0.0 && (num < 0.0 || num2 < num))
+									double dist = line2d.Start.Distance(point2d);
+									if (line2d.Param(point2d) > 0.0 && dist > 0.0 && (bestDist < 0.0 || dist < bestDist))
 									{
-										num = num2;
+										bestDist = dist;
 										pt = point2d;
 										// Shortening the ray means any later hit must lie nearer
 										// than this one.
@@ -262,18 +262,18 @@ namespace DALVEREX.DORROTRA.CAD
 					}
 					if (pair.Second.Overlaps(arc2d.Extents))
 					{
-						List<Point2d> list = Intersect2d.EllipseArc(ellipse, arc2d);
-						for (int j = 0; j < list.Count; j++)
+						List<Point2d> hits = Intersect2d.EllipseArc(ellipse, arc2d);
+						for (int j = 0; j < hits.Count; j++)
 						{
-							Point2d point2d2 = arc2d.ClosestPoint(list[j]);
+							Point2d point2d2 = arc2d.ClosestPoint(hits[j]);
 							if (!point2d2.Equals(a1.End, 0.0001) && !point2d2.Equals(a1.Start, 0.0001))
 							{
 								// Smallest positive parameter on the remainder arc is the first
 								// boundary met after the end.
-								double num2 = arc2d.Param(point2d2);
-								if (num2 > 0.0 && (num < 0.0 || num2 < num))
+								double dist = arc2d.Param(point2d2);
+								if (dist > 0.0 && (bestDist < 0.0 || dist < bestDist))
 								{
-									num = num2;
+									bestDist = dist;
 									pt = point2d2;
 								}
 							}
@@ -285,18 +285,18 @@ namespace DALVEREX.DORROTRA.CAD
 					Region2d region2d = pair.First.Data.ToRegion(CoreAPI.SystemVariables.FlattenAccuracy);
 					if (a1.Linear)
 					{
-						if (this.ExtentsLineOverlap(pair.Second, line2d) && (num < 0.0 || pair.Second.Overlaps(line2d.Extents)))
+						if (this.ExtentsLineOverlap(pair.Second, line2d) && (bestDist < 0.0 || pair.Second.Overlaps(line2d.Extents)))
 						{
-							List<Point2d> list2 = new List<Point2d>();
-							Intersect2d.RegionLine(region2d, line2d, list2);
-							foreach (Point2d point2d3 in list2)
+							List<Point2d> lineHits = new List<Point2d>();
+							Intersect2d.RegionLine(region2d, line2d, lineHits);
+							foreach (Point2d point2d3 in lineHits)
 							{
 								if (!point2d3.Equals(a1.End, 1E-06))
 								{
-									double num2 = line2d.Start.Distance(point2d3);
-									if (line2d.Param(point2d3) > 0.0 && num2 > 0.0 && (num < 0.0 || num2 < num))
+									double dist = line2d.Start.Distance(point2d3);
+									if (line2d.Param(point2d3) > 0.0 && dist > 0.0 && (bestDist < 0.0 || dist < bestDist))
 									{
-										num = num2;
+										bestDist = dist;
 										pt = point2d3;
 										line2d.End = pt;
 									}
@@ -308,17 +308,17 @@ namespace DALVEREX.DORROTRA.CAD
 					{
 						if (pair.Second.Overlaps(arc2d.Extents))
 						{
-							List<Point2d> list3 = new List<Point2d>();
-							Intersect2d.RegionArc(region2d, arc2d, list3);
-							for (int k = 0; k < list3.Count; k++)
+							List<Point2d> arcHits = new List<Point2d>();
+							Intersect2d.RegionArc(region2d, arc2d, arcHits);
+							for (int k = 0; k < arcHits.Count; k++)
 							{
-								Point2d point2d4 = arc2d.ClosestPoint(list3[k]);
+								Point2d point2d4 = arc2d.ClosestPoint(arcHits[k]);
 								if (!point2d4.Equals(a1.End, 0.0001) && !point2d4.Equals(a1.Start, 0.0001))
 								{
-									double num2 = arc2d.Param(point2d4);
-									if (num2 > 0.0 && (num < 0.0 || num2 < num))
+									double dist = arc2d.Param(point2d4);
+									if (dist > 0.0 && (bestDist < 0.0 || dist < bestDist))
 									{
-										num = num2;
+										bestDist = dist;
 										pt = point2d4;
 									}
 								}
@@ -327,7 +327,7 @@ namespace DALVEREX.DORROTRA.CAD
 					}
 				}
 			}
-			return num > 0.0;
+			return bestDist > 0.0;
 		}
 	}
 }
