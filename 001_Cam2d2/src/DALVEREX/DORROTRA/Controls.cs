@@ -141,14 +141,14 @@ namespace DALVEREX.DORROTRA
 		/// </summary>
 		private static Extents2d ComputeZoomedInViewport(double zoompercent, Extents2d from, Point2d zoomat)
 		{
-			double num = zoompercent / 100.0;
-			double num4;
-			double num5;
-			CommandZoom.ComputeForOneDimension(from.Left, from.Right, zoomat.x, from.Width * num, out num4, out num5);
-			double num6;
-			double num7;
-			CommandZoom.ComputeForOneDimension(from.Bottom, from.Top, zoomat.y, from.Height * num, out num6, out num7);
-			return new Extents2d(num4, num6, num5, num7);
+			double scale = zoompercent / 100.0;
+			double left;
+			double right;
+			CommandZoom.ComputeForOneDimension(from.Left, from.Right, zoomat.x, from.Width * scale, out left, out right);
+			double bottom;
+			double top;
+			CommandZoom.ComputeForOneDimension(from.Bottom, from.Top, zoomat.y, from.Height * scale, out bottom, out top);
+			return new Extents2d(left, bottom, right, top);
 		}
 
 		/// <summary>
@@ -159,15 +159,15 @@ namespace DALVEREX.DORROTRA
 		/// </summary>
 		private static void ComputeForOneDimension(double frommin, double frommax, double at, double tosize, out double tomin, out double tomax)
 		{
-			double num = tosize / 2.0;
-			double num2 = frommin + num;
-			double num3 = frommax - num;
+			double half = tosize / 2.0;
+			double lowest = frommin + half;
+			double highest = frommax - half;
 			// Divides by zero when the old range has zero size, so frommin must differ from
 			// frommax.
-			double num4 = CommandZoom.Fraction(frommin, frommax, at);
-			double num5 = CommandZoom.Lerp(num2, num3, num4);
-			tomin = num5 - num;
-			tomax = num5 + num;
+			double fraction = CommandZoom.Fraction(frommin, frommax, at);
+			double centre = CommandZoom.Lerp(lowest, highest, fraction);
+			tomin = centre - half;
+			tomax = centre + half;
 		}
 
 		/// <summary>

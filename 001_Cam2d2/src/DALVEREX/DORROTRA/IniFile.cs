@@ -20,19 +20,19 @@ namespace DALVEREX.DORROTRA
 			this.filename = filename;
 			if (System.IO.File.Exists(filename))
 			{
-				string[] array = System.IO.File.ReadAllLines(filename);
+				string[] lines = System.IO.File.ReadAllLines(filename);
 				string sectionName = "";
-				foreach (string text in array)
+				foreach (string line in lines)
 				{
 					// Headers and '#' comments are matched on the trimmed line. Key and value are
 					// cut from the untrimmed line, so leading spaces stay in the key and the value
 					// keeps everything after the first '='.
-					string text2 = text.Trim();
-					if (text2.StartsWith("[") && text2.EndsWith("]"))
+					string trimmed = line.Trim();
+					if (trimmed.StartsWith("[") && trimmed.EndsWith("]"))
 					{
 						// Strips every leading and trailing bracket, space and tab, so "[ Main ]"
 						// and "[[Main]]" both name section "Main".
-						sectionName = text2.Trim(new char[]
+						sectionName = trimmed.Trim(new char[]
 						{
 							'[', ']', ' ', '\t'
 						});
@@ -40,15 +40,15 @@ namespace DALVEREX.DORROTRA
 					else
 					{
 						// Comment lines are not stored, so a later UpdateFile drops them.
-						if (!text2.StartsWith("#"))
+						if (!trimmed.StartsWith("#"))
 						{
-							int num;
-							// A line with no '=', or starting with '=' (num 0), is dropped. A
+							int eq;
+							// A line with no '=', or starting with '=' (eq 0), is dropped. A
 							// repeated key keeps its last value.
-							if ((num = text.IndexOf('=')) > 0)
+							if ((eq = line.IndexOf('=')) > 0)
 							{
-								string key = text.Substring(0, num);
-								string value = text.Substring(num + 1);
+								string key = line.Substring(0, eq);
+								string value = line.Substring(eq + 1);
 								Dictionary<string, string> dictionary;
 								if (!this.data.TryGetValue(sectionName, out dictionary))
 								{
@@ -102,11 +102,11 @@ namespace DALVEREX.DORROTRA
 		{
 			this.GenerateSection(section);
 			// Channels are stored as 0–1 fractions, e.g. R 255 gives "1" and R 51 gives "0.2".
-			double num = (double)value.R / 255.0;
-			double num2 = (double)value.G / 255.0;
-			double num3 = (double)value.B / 255.0;
-			string value2 = this.FormatFloat(num) + ", " + this.FormatFloat(num2) + ", " + this.FormatFloat(num3);
-			this.Write(section, key, value2);
+			double r = (double)value.R / 255.0;
+			double g = (double)value.G / 255.0;
+			double b = (double)value.B / 255.0;
+			string rgb = this.FormatFloat(r) + ", " + this.FormatFloat(g) + ", " + this.FormatFloat(b);
+			this.Write(section, key, rgb);
 		}
 
 		public void Write(string section, string key, DALVEREX.Genamo.Point3d p)
@@ -274,12 +274,12 @@ namespace DALVEREX.DORROTRA
 
 		public DALVEREX.Genamo.Point3d ReadPoint3d(string section, string key, DALVEREX.Genamo.Point3d _default)
 		{
-			string text = this.ReadString(section, key, null);
-			if (text == null)
+			string value = this.ReadString(section, key, null);
+			if (value == null)
 			{
 				return _default;
 			}
-			string[] array = text.Split(new char[]
+			string[] parts = value.Split(new char[]
 			{
 				','
 			});
@@ -288,34 +288,34 @@ namespace DALVEREX.DORROTRA
 			double z;
 			// Needs exactly three components. NumberStyles.Float allows the space the writers put
 			// after each ','.
-			if (array.Length == 3 && double.TryParse(array[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x) && double.TryParse(array[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y) && double.TryParse(array[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out z))
+			if (parts.Length == 3 && double.TryParse(parts[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x) && double.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y) && double.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out z))
 			{
 				return new DALVEREX.Genamo.Point3d(x, y, z);
 			}
 			// Unlike ReadInt and ReadFloat, a present but malformed value throws instead of
 			// returning _default.
-			throw new Exception("3D Point in [" + section + "]:" + key + " is invalid: " + text);
+			throw new Exception("3D Point in [" + section + "]:" + key + " is invalid: " + value);
 		}
 
 		public DALVEREX.Genamo.Point2d ReadPoint2d(string section, string key, DALVEREX.Genamo.Point2d _default)
 		{
-			string text = this.ReadString(section, key, null);
-			if (text == null)
+			string value = this.ReadString(section, key, null);
+			if (value == null)
 			{
 				return _default;
 			}
-			string[] array = text.Split(new char[]
+			string[] parts = value.Split(new char[]
 			{
 				','
 			});
 			double x;
 			double y;
 			// Needs exactly two components; any other count or a non-number throws below.
-			if (array.Length == 2 && double.TryParse(array[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x) && double.TryParse(array[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y))
+			if (parts.Length == 2 && double.TryParse(parts[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x) && double.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y))
 			{
 				return new DALVEREX.Genamo.Point2d(x, y);
 			}
-			throw new Exception("2D Point in [" + section + "]:" + key + " is invalid: " + text);
+			throw new Exception("2D Point in [" + section + "]:" + key + " is invalid: " + value);
 		}
 
 		public DALVEREX.Genamo.Vector3d ReadVector3d(string section, string key, DALVEREX.Genamo.Vector3d _default)
@@ -351,16 +351,16 @@ namespace DALVEREX.DORROTRA
 			if (this.modified)
 			{
 				this.modified = false;
-				List<string> list = new List<string>();
+				List<string> lines = new List<string>();
 				foreach (KeyValuePair<string, Dictionary<string, string>> eDictionary in this.data)
 				{
-					list.Add("[" + eDictionary.Key + "]");
+					lines.Add("[" + eDictionary.Key + "]");
 					foreach (KeyValuePair<string, string> eDictionary2 in eDictionary.Value)
 					{
-						list.Add(eDictionary2.Key + "=" + eDictionary2.Value);
+						lines.Add(eDictionary2.Key + "=" + eDictionary2.Value);
 					}
 				}
-				System.IO.File.WriteAllLines(this.filename, list.ToArray());
+				System.IO.File.WriteAllLines(this.filename, lines.ToArray());
 			}
 		}
 
@@ -472,36 +472,36 @@ namespace DALVEREX.DORROTRA
 			int i = 0;
 			int length = instr.Length;
 			StringBuilder stringBuilder = new StringBuilder();
-			string text = escapeChar.ToString();
-			string oldValue = text + text;
+			string escape = escapeChar.ToString();
+			string oldValue = escape + escape;
 			while (i < length)
 			{
 				char c = IniFile.ReadNextChar(instr, ref i);
 				switch (c)
 				{
 				case '\0':
-					stringBuilder.Append(text + "0");
+					stringBuilder.Append(escape + "0");
 					break;
 				case '\a':
-					stringBuilder.Append(text + "a");
+					stringBuilder.Append(escape + "a");
 					break;
 				case '\b':
-					stringBuilder.Append(text + "b");
+					stringBuilder.Append(escape + "b");
 					break;
 				case '\f':
-					stringBuilder.Append(text + "f");
+					stringBuilder.Append(escape + "f");
 					break;
 				case '\n':
-					stringBuilder.Append(text + "n");
+					stringBuilder.Append(escape + "n");
 					break;
 				case '\r':
-					stringBuilder.Append(text + "r");
+					stringBuilder.Append(escape + "r");
 					break;
 				case '\t':
-					stringBuilder.Append(text + "t");
+					stringBuilder.Append(escape + "t");
 					break;
 				case '\v':
-					stringBuilder.Append(text + "v");
+					stringBuilder.Append(escape + "v");
 					break;
 				default:
 					if (c == escapeChar)

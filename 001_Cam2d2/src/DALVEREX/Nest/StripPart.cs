@@ -141,8 +141,8 @@ public class StripPart : IComparable
 		region2d.Transform(prt.Matrix);
 		// The flatten tolerance scales with part height: a part 250 high is flattened with a
 		// tolerance of 0.5.
-		double num = region2d.Extents.Height / 500.0;
-		region2d = region2d.Flatten(num, FlattenMode.Max);
+		double accuracy = region2d.Extents.Height / 500.0;
+		region2d = region2d.Flatten(accuracy, FlattenMode.Max);
 		region2d.Clean(0.01);
 		active = false;
 		area = region2d.Area;
@@ -154,16 +154,16 @@ public class StripPart : IComparable
 		// 90, 180 and 270 degrees after the unrotated index 0.
 		if (rot > 0.0)
 		{
-			double num2 = rot;
-			while (num2 < Math.PI * 2.0)
+			double angle = rot;
+			while (angle < Math.PI * 2.0)
 			{
-				Matrix2d matrix2d = Matrix2d.CreateRotation(num2);
+				Matrix2d matrix2d = Matrix2d.CreateRotation(angle);
 				Region2d region2d2 = new Region2d(region2d);
 				region2d2.Transform(matrix2d);
 				parts.Add(region2d2);
 				mat.Add(matrix2d);
 				bb.Add(region2d2.Extents);
-				num2 += rot;
+				angle += rot;
 			}
 		}
 		if (mirror)
@@ -171,9 +171,9 @@ public class StripPart : IComparable
 			// Mirrors about the Y axis, then applies each rotation including zero. When rot is 0,
 			// only a single mirrored copy is added.
 			Matrix2d matrix2d2 = Matrix2d.CreateMirroring(new Point2d(0.0, 0.0), new Point2d(0.0, 1.0));
-			for (double num3 = 0.0; num3 < Math.PI * 2.0; num3 += rot)
+			for (double mirrorAngle = 0.0; mirrorAngle < Math.PI * 2.0; mirrorAngle += rot)
 			{
-				Matrix2d matrix2d3 = matrix2d2 * Matrix2d.CreateRotation(num3);
+				Matrix2d matrix2d3 = matrix2d2 * Matrix2d.CreateRotation(mirrorAngle);
 				Region2d region2d3 = new Region2d(region2d);
 				region2d3.Transform(matrix2d3);
 				// Mirroring flips the winding of each loop, so each loop is reversed to restore

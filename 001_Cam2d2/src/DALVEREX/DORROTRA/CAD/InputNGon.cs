@@ -70,22 +70,22 @@ namespace DALVEREX.DORROTRA.CAD
             Poly2d poly2d = new Poly2d();
             // Angle between neighbouring corners, 2π / numedge; a hexagon gives 6.2832 / 6 ≈
             // 1.0472 (60°). numedge of zero makes this infinite.
-            double num1 = 6.2831853071795862 / (double) numedge;
-            double num2 = 0.0;
+            double step = 6.2831853071795862 / (double) numedge;
+            double angle = 0.0;
             // For an inscribed circle the distance to pos is the apothem, so the corner radius is
             // r / cos(half step); a hexagon with r = 10 gets corners at 10 / cos(30°) ≈ 11.547.
             if (inscrib)
-                r /= Math.Cos(num1 / 2.0);
+                r /= Math.Cos(step / 2.0);
             for (int index = 0; index < numedge; ++index)
             {
-                poly2d.Add(c.Polar(num2, r));
-                num2 += num1;
+                poly2d.Add(c.Polar(angle, r));
+                angle += step;
             }
             // Turns the first corner toward pos, so the cursor sets rotation as well as size.
             poly2d.Rotate(rot, c);
             // In inscribed mode the half-step turn puts an edge midpoint, not a corner, under pos.
             if (inscrib)
-                poly2d.Rotate(num1 / 2.0, c);
+                poly2d.Rotate(step / 2.0, c);
             poly2d.Closed = true;
             return poly2d;
         }
