@@ -46,10 +46,10 @@ namespace DALVEREX.DORROTRA
 
 		private static Pen CreatePen(LineTypeID id, Color color)
 		{
-			float num = 2f;
+			float width = 2f;
 			// GDI+ scales DashPattern entries by pen width, so with width 2 the Dashed pattern
 			// {6,2} draws 12 px dashes and 4 px gaps. Types without a case get a solid pen.
-			Pen pen = new Pen(color, num);
+			Pen pen = new Pen(color, width);
 			switch (id)
 			{
 			case LineTypeID.Dashed:
@@ -115,17 +115,17 @@ namespace DALVEREX.DORROTRA
 			// Sample line is 48 px long, starts 4 px in at the vertical centre, and the label
 			// starts 4 px after it. E.g. Left 0, Top 10, Height 20 gives a line from x 4 to 52 at
 			// y 20 and text at x 56.
-			float num = (float)bounds.Top + (float)bounds.Height * 0.5f;
-			float num2 = 48f;
+			float y = (float)bounds.Top + (float)bounds.Height * 0.5f;
+			float sampleLength = 48f;
 			using (Pen pen = LineTypeNewForm.CreatePen(id, color))
 			{
-				g.DrawLine(pen, (float)(bounds.Left + 4), num, (float)bounds.Left + 4f + num2, num);
+				g.DrawLine(pen, (float)(bounds.Left + 4), y, (float)bounds.Left + 4f + sampleLength, y);
 			}
 			using (Brush brush = new SolidBrush(color))
 			{
-				string text = LineTypeNewForm.LineTypeToString(id);
-				SizeF sizeF = g.MeasureString(text, font);
-				g.DrawString(text, font, brush, (float)bounds.Left + num2 + 8f, num - sizeF.Height * 0.5f);
+				string name = LineTypeNewForm.LineTypeToString(id);
+				SizeF sizeF = g.MeasureString(name, font);
+				g.DrawString(name, font, brush, (float)bounds.Left + sampleLength + 8f, y - sizeF.Height * 0.5f);
 			}
 		}
 

@@ -188,16 +188,16 @@ public class CircleNestForm : Form
 	private void dataGridView1_SelectionChanged(object sender, EventArgs e)
 	{
 		CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
-		int num = -1;
+		int row = -1;
 		if (dataGridView1.SelectedRows.Count > 0)
 		{
-			num = dataGridView1.SelectedRows[0].Index;
+			row = dataGridView1.SelectedRows[0].Index;
 		}
 		R11Rect r11Rect = null;
 		// A row whose quantity cell is empty is treated like no selection.
-		if (num >= 0 && dataGridView1.Rows[num].Cells[1].Value != null)
+		if (row >= 0 && dataGridView1.Rows[row].Cells[1].Value != null)
 		{
-			r11Rect = dataGridView1.Rows[num].Cells[0].Value as R11Rect;
+			r11Rect = dataGridView1.Rows[row].Cells[0].Value as R11Rect;
 			Quantity.Value = r11Rect.qty;
 		}
 		if (r11Rect == null)
@@ -365,22 +365,22 @@ public class CircleNestForm : Form
 	private void Dir_SelectedIndexChanged(object sender,
 		EventArgs e)
 	{
-		int num = Corner.SelectedIndex;
-		int num2 = Dir.SelectedIndex;
+		int corner = Corner.SelectedIndex;
+		int direction = Dir.SelectedIndex;
 		// SelectedIndex is -1 while a combo has no selection, which would give a negative index,
 		// so it is clamped to zero.
-		if (num < 0)
+		if (corner < 0)
 		{
-			num = 0;
+			corner = 0;
 		}
-		if (num2 < 0)
+		if (direction < 0)
 		{
-			num2 = 0;
+			direction = 0;
 		}
 		// Row-major index into images: each of the five corners owns three consecutive glyphs, one
 		// per direction. Corner 1 with direction 2 gives 1*3+2 = 5; the largest is 4*3+2 = 14, the
 		// last of the fifteen glyphs.
-		int index = num * 3 + num2;
+		int index = corner * 3 + direction;
 		pictureBox2.Image = images[index];
 	}
 

@@ -212,24 +212,24 @@ namespace DALVEREX.DORROTRA.RPTools
 			int height = this.Image.Height;
 			// Integer halving centres the image horizontally; for example a 54-wide button and
 			// 32-wide image give x = 27 - 16 = 11.
-			float num = (float)(this.Width / 2 - width / 2);
-			float num2;
+			float x = (float)(this.Width / 2 - width / 2);
+			float y;
 			// With a caption the image sits 2 pixels from the top so the text fits below it;
 			// without one it is centred vertically.
 			if (this.caption != null)
 			{
-				num2 = 2f;
+				y = 2f;
 			}
 			else
 			{
-				num2 = (float)(this.Height / 2 - height / 2);
+				y = (float)(this.Height / 2 - height / 2);
 			}
 			if (this.Enabled)
 			{
-				graphics.DrawImage(this.Image, num, num2, (float)width, (float)height);
+				graphics.DrawImage(this.Image, x, y, (float)width, (float)height);
 				return;
 			}
-			ControlPaint.DrawImageDisabled(graphics, this.Image, (int)num, (int)num2, Color.Transparent);
+			ControlPaint.DrawImageDisabled(graphics, this.Image, (int)x, (int)y, Color.Transparent);
 		}
 
 		private void DrawCaption(Graphics graphics)
@@ -523,16 +523,16 @@ namespace DALVEREX.DORROTRA.RPTools
 			RPToolBar.removefromquicktext = removefromquicktext;
 			RPToolBar.addtocustomtext = addtocustomtext;
 			RPToolBar.removefromcustomtext = removefromcustomtext;
-			int num = 108;
+			int fullHeight = 108;
 			if (RPToolBar.ShowCaptions)
 			{
 				// 108 is the full height; hiding group buttons removes GroupButtonHeight, and
 				// hiding captions removes 17 more, e.g. 108 - 20 - 17 = 71.
-				this.Height = num - (showgroupbuttons ? 0 : RPToolBar.GroupButtonHeight);
+				this.Height = fullHeight - (showgroupbuttons ? 0 : RPToolBar.GroupButtonHeight);
 			}
 			else
 			{
-				this.Height = num - (showgroupbuttons ? 0 : RPToolBar.GroupButtonHeight) - 17;
+				this.Height = fullHeight - (showgroupbuttons ? 0 : RPToolBar.GroupButtonHeight) - 17;
 			}
 			this.Width = 1000;
 			// Only the first supplied system image is kept for all later toolbars.
@@ -685,15 +685,15 @@ namespace DALVEREX.DORROTRA.RPTools
 					RPToolButton rptoolButton2 = rptoolButton;
 					if (rptoolButton2.LeftMenu != null)
 					{
-						foreach (object obj2 in rptoolButton2.LeftMenu.Items)
+						foreach (object entry in rptoolButton2.LeftMenu.Items)
 						{
-							RPMenuItem rpmenuItem = obj2 as RPMenuItem;
+							RPMenuItem rpmenuItem = entry as RPMenuItem;
 							if (rpmenuItem != null)
 							{
-								string text = rpmenuItem.Tag as string;
-								if (text != null)
+								string tag = rpmenuItem.Tag as string;
+								if (tag != null)
 								{
-									RPToolButton.AllItems[text] = rpmenuItem;
+									RPToolButton.AllItems[tag] = rpmenuItem;
 								}
 								this.FindRecurseRPMenuItem(rpmenuItem.DropDownItems);
 							}
