@@ -523,8 +523,8 @@ namespace DALVEREX.Nest
         static CircleResult Pattern5(double width, double height, double radius)
         {
             CircleResult res = new CircleResult();
-            List<double> list1 = new List<double>();
-            List<double> list2 = new List<double>();
+            List<double> ys = new List<double>();
+            List<double> xs = new List<double>();
 
             double rad2 = radius * 2;
 
@@ -535,12 +535,12 @@ namespace DALVEREX.Nest
             {
                 if (last_t % 2 == 1)
                 {
-                    list2.Add(first_x);
+                    xs.Add(first_x);
                     first_x += rad2;
                 }
                 else
                 {
-                    list2.Add(last_x);
+                    xs.Add(last_x);
                     last_x -= rad2;
                 }
                 last_t++;
@@ -552,12 +552,12 @@ namespace DALVEREX.Nest
             {
                 if (last_t % 2 == 1)
                 {
-                    list1.Add(first_y);
+                    ys.Add(first_y);
                     first_y += rad2;
                 }
                 else
                 {
-                    list1.Add(last_y);
+                    ys.Add(last_y);
                     last_y -= rad2;
                 }
                 last_t++;
@@ -565,30 +565,30 @@ namespace DALVEREX.Nest
 
             // At least two lines are needed in each direction to measure the gap between the last
             // pair.
-            if (list1.Count < 2 || list2.Count < 2)
+            if (ys.Count < 2 || xs.Count < 2)
                 return res;
 
-            for (int ix = 0; ix < list2.Count; ix++)
+            for (int ix = 0; ix < xs.Count; ix++)
             {
-                for (int iy = 0; iy < list1.Count; iy++)
+                for (int iy = 0; iy < ys.Count; iy++)
                 {
-                    res.Add(list2[ix], list1[iy]);
+                    res.Add(xs[ix], ys[iy]);
                 }
             }
 
-            double helth1 = Math.Abs(list2[list2.Count - 1] - list2[list2.Count - 2]) * 0.5;
-            double helth2 = Math.Abs(list1[list1.Count - 1] - list1[list1.Count - 2]) * 0.5;
+            double helth1 = Math.Abs(xs[xs.Count - 1] - xs[xs.Count - 2]) * 0.5;
+            double helth2 = Math.Abs(ys[ys.Count - 1] - ys[ys.Count - 2]) * 0.5;
             double line1_helth = Math.Sqrt(rad2 * rad2 - helth2 * helth2);
             double line2_helth = Math.Sqrt(rad2 * rad2 - helth1 * helth1);
 
-            double x1 = Math.Max(list2[list2.Count - 1], list2[list2.Count - 2]) - line1_helth;
-            double y1 = (list1[list1.Count - 1] + list1[list1.Count - 2]) / 2;
-            double xx = (list2[list2.Count - 1] + list2[list2.Count - 2]) / 2;
-            double yy = Math.Max(list1[list1.Count - 1], list1[list1.Count - 2]) - line2_helth;
-            double x2 = Math.Min(list2[list2.Count - 1], list2[list2.Count - 2]) + line1_helth;
-            double y2 = (list1[list1.Count - 1] + list1[list1.Count - 2]) / 2;
-            double xx2 = (list2[list2.Count - 1] + list2[list2.Count - 2]) / 2;
-            double yy2 = Math.Min(list1[list1.Count - 1], list1[list1.Count - 2]) + line2_helth;
+            double x1 = Math.Max(xs[xs.Count - 1], xs[xs.Count - 2]) - line1_helth;
+            double y1 = (ys[ys.Count - 1] + ys[ys.Count - 2]) / 2;
+            double xx = (xs[xs.Count - 1] + xs[xs.Count - 2]) / 2;
+            double yy = Math.Max(ys[ys.Count - 1], ys[ys.Count - 2]) - line2_helth;
+            double x2 = Math.Min(xs[xs.Count - 1], xs[xs.Count - 2]) + line1_helth;
+            double y2 = (ys[ys.Count - 1] + ys[ys.Count - 2]) / 2;
+            double xx2 = (xs[xs.Count - 1] + xs[xs.Count - 2]) / 2;
+            double yy2 = Math.Min(ys[ys.Count - 1], ys[ys.Count - 2]) + line2_helth;
 
             // If the two lines of extra circles would collide, the plain grid is returned.
             if (new Point2d(x1, y1).Distance(new Point2d(xx, yy)) < rad2)

@@ -1100,21 +1100,21 @@ namespace DALVEREX.DORROTRA.CAD
 			// Hatching works on a private copy, so nothing done to the lines during generation can
 			// reach the shared entry in Patterns.
 			hatchPattern = new HatchPattern(hatchPattern);
-			List<Line2d> list = new List<Line2d>();
+			List<Line2d> segments = new List<Line2d>();
 			foreach (HatchLine line in hatchPattern.Lines)
 			{
 				// Each family appends its clipped segments to the same list, so the list holds all
 				// families in Lines order.
-				entityHatch.GenerateHatch(line, list);
+				entityHatch.GenerateHatch(line, segments);
 			}
-			List<Entity> list2 = new List<Entity>();
-			foreach (Line2d line2d in list)
+			List<Entity> entities = new List<Entity>();
+			foreach (Line2d line2d in segments)
 			{
 				EntityLine entityLine = new EntityLine(line2d);
 				// Every segment gets color 0, so the thumbnail shows the pattern shape only and
 				// ignores any per-line color.
 				entityLine.Color = 0;
-				list2.Add(entityLine);
+				entities.Add(entityLine);
 			}
 			// The picture is w by h pixels, matching the extents, so the drawing maps one-to-one
 			// onto the image.
@@ -1125,7 +1125,7 @@ namespace DALVEREX.DORROTRA.CAD
 				// The painter is disposed when the using block ends. The image is read only after
 				// that, once drawing is finished. Rendering goes through the current drawing, so
 				// CoreAPI.CurrentDrawing must be set when thumbnails are made.
-				imageDumper.CreateImage(CoreAPI.CurrentDrawing, painterGDIPlus, list2, extents2d, 0, System.Drawing.Color.White, true, true, true);
+				imageDumper.CreateImage(CoreAPI.CurrentDrawing, painterGDIPlus, entities, extents2d, 0, System.Drawing.Color.White, true, true, true);
 			}
 			return pictureGDIPlus.Image;
 		}
@@ -1174,15 +1174,15 @@ namespace DALVEREX.DORROTRA.CAD
 			// which Scale then applies to lengths. Extents larger than the box give a ratio below
 			// 1, and anything under 0.1 is raised to 0.1. For example, the square root of
 			// 10000 / 2000000 is about 0.07, which becomes 0.1.
-			double num = Math.Sqrt(bb.Area / extents2d.Area);
+			double scale = Math.Sqrt(bb.Area / extents2d.Area);
 			// if too small then pad out the scale factor
-			if (num < 0.1)
+			if (scale < 0.1)
 			{
 				// so we never get zero for the scale factor
-				num = 0.1;
+				scale = 0.1;
 			}
 			// apply that scale factor
-			Scale(num);
+			Scale(scale);
 		}
 	}
 }
