@@ -2896,7 +2896,7 @@ namespace DALVEREX.DORROTRA
             UInt32 msgid = (UInt32)msg.Msg;
 
             #region copy data message
-            if (msgid == 0x004A && !this.user_command_active)
+            if (msgid == Program.WM_COPYDATA && !this.user_command_active)
             {
                 // Copy data message
                 Program.COPYDATASTRUCT cdata =
