@@ -109,7 +109,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkb(), (object)this.autype, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkb(), this.autype, value);
                 this.autype = value;
             }
         }
@@ -137,7 +137,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkd(), (object)this.lastpoint, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkd(), this.lastpoint, value);
                 this.lastpoint = value;
             }
         }
@@ -150,7 +150,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xke(), (object)this.lutype, (object)value);
+                this.RecordPropertyChange(ad.ajm.xke(), this.lutype, value);
                 this.lutype = value;
             }
         }
@@ -170,7 +170,7 @@ namespace DALVEREX.DORROTRA
                 // the setter throws.
                 if ((int)this.unisys != 0 && this.unisys != UnitSystem.USInch)
                     throw new Exception(LTF.NotPossible);
-                this.RecordPropertyChange(ad.ajm.xip(), (object)this.unisys, (object)value);
+                this.RecordPropertyChange(ad.ajm.xip(), this.unisys, value);
                 this.unisys = value;
                 // The event fires after the new value is stored, so handlers see the updated
                 // system.
@@ -186,7 +186,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkf(), (object)this.currentlinetypeid, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkf(), this.currentlinetypeid, value);
                 this.currentlinetypeid = value;
             }
         }
@@ -199,7 +199,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkg(), (object)this.currentlt, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkg(), this.currentlt, value);
                 this.currentlt = value;
             }
         }
@@ -212,7 +212,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkh(), (object)this.currentlayer, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkh(), this.currentlayer, value);
                 this.currentlayer = value;
             }
         }
@@ -225,7 +225,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xki(), (object)this.curcol, (object)value);
+                this.RecordPropertyChange(ad.ajm.xki(), this.curcol, value);
                 this.curcol = value;
             }
         }
@@ -238,7 +238,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkj(), (object)this.curlwt, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkj(), this.curlwt, value);
                 this.curlwt = value;
             }
         }
@@ -251,7 +251,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkk(), (object)this.globltscale, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkk(), this.globltscale, value);
                 this.globltscale = value;
             }
         }
@@ -264,7 +264,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkl(), (object)this.curltscale, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkl(), this.curltscale, value);
                 this.curltscale = value;
             }
         }
@@ -282,7 +282,7 @@ namespace DALVEREX.DORROTRA
                     value = 0.001;
                 if (value > 1000.0)
                     value = 1000.0;
-                this.RecordPropertyChange(ad.ajm.xkl(), (object)this.curltscale, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkl(), this.curltscale, value);
                 this.lwtscale = value;
             }
         }
@@ -313,7 +313,7 @@ namespace DALVEREX.DORROTRA
                 // Null is silently ignored, so the previous block name is kept.
                 if (value == null)
                     return;
-                this.RecordPropertyChange(ad.ajm.xkm(), (object)this.cmdinsblknam, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkm(), this.cmdinsblknam, value);
                 this.cmdinsblknam = value;
             }
         }
@@ -326,7 +326,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkn(), (object)this.cmdinsflags, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkn(), this.cmdinsflags, value);
                 this.cmdinsflags = value;
             }
         }
@@ -339,7 +339,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xko(), (object)this.cmdinspos, (object)value);
+                this.RecordPropertyChange(ad.ajm.xko(), this.cmdinspos, value);
                 this.cmdinspos = value;
             }
         }
@@ -352,7 +352,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkp(), (object)this.cmdinsang, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkp(), this.cmdinsang, value);
                 this.cmdinsang = value;
             }
         }
@@ -365,7 +365,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkq(), (object)this.cmdinsscale, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkq(), this.cmdinsscale, value);
                 this.cmdinsscale = value;
             }
         }
@@ -378,7 +378,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkr(), (object)this.limit1, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkr(), this.limit1, value);
                 this.limit1 = value;
             }
         }
@@ -391,7 +391,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xks(), (object)this.limit2, (object)value);
+                this.RecordPropertyChange(ad.ajm.xks(), this.limit2, value);
                 this.limit2 = value;
             }
         }
@@ -404,7 +404,7 @@ namespace DALVEREX.DORROTRA
             }
             set
             {
-                this.RecordPropertyChange(ad.ajm.xkt(), (object)this.gridmode, (object)value);
+                this.RecordPropertyChange(ad.ajm.xkt(), this.gridmode, value);
                 this.gridmode = value;
             }
         }
@@ -422,7 +422,7 @@ namespace DALVEREX.DORROTRA
                 value = Math.Abs(value);
                 if (value < 1E-06)
                     value = 1E-06;
-                this.RecordPropertyChange(ad.ajm.nqy(), (object)this.griddx, (object)value);
+                this.RecordPropertyChange(ad.ajm.nqy(), this.griddx, value);
                 this.griddx = value;
             }
         }
@@ -438,7 +438,7 @@ namespace DALVEREX.DORROTRA
                 value = Math.Abs(value);
                 if (value < 1E-06)
                     value = 1E-06;
-                this.RecordPropertyChange(ad.ajm.nqx(), (object)this.griddy, (object)value);
+                this.RecordPropertyChange(ad.ajm.nqx(), this.griddy, value);
                 this.griddy = value;
             }
         }

@@ -57,20 +57,20 @@ namespace DALVEREX.DORROTRA.CAD
         #endregion
 
         #region Public Members
-        public int PlotSize { get { return plotsize; } set { RecordPropertyChange("PlotSize", (object)plotsize, (object)value); plotsize = value; } }
-        public bool PlotPortrait { get { return plotportrait; } set { RecordPropertyChange("PlotPortrait", (object)plotportrait, (object)value); plotportrait = value; } }
-        public HatchStyle HatchStyleMode { get { return hatchstylemode; } set { RecordPropertyChange("HatchStyleMode", (object)hatchstylemode, (object)value); hatchstylemode = value; } }
-        public double HatchAngle { get { return hatchangle; } set { RecordPropertyChange("HatchAngle", (object)hatchangle, (object)value); hatchangle = value; } }
-        public double TextHeight { get { return textheight; } set { RecordPropertyChange("TextHeight", (object)textheight, (object)value); textheight = value; } }
-        public int NGonEdges { get { return ngonedges; } set { RecordPropertyChange("NGonEdges", (object)ngonedges, (object)value); ngonedges = value; } }
-        public double CircleDefaultRadius { get { return circledefaultradius; } set { RecordPropertyChange("CircleDefaultRadius", (object)circledefaultradius, (object)value); circledefaultradius = value; } }
-        public double SwellRadius { get { return swellradius; } set { RecordPropertyChange("SwellRadius", (object)swellradius, (object)value); swellradius = value; } }
-        public double ObroundRadius { get { return obroundradius; } set { RecordPropertyChange("ObroundRadius", (object)obroundradius, (object)value); obroundradius = value; } }
-        public double ChamferDist1 { get { return chamferdist1; } set { RecordPropertyChange("ChamferDist1", (object)chamferdist1, (object)value); chamferdist1 = value; } }
-        public double ChamferDist2 { get { return chamferdist2; } set { RecordPropertyChange("ChamferDist2", (object)chamferdist2, (object)value); chamferdist2 = value; } }
+        public int PlotSize { get { return plotsize; } set { RecordPropertyChange("PlotSize", plotsize, value); plotsize = value; } }
+        public bool PlotPortrait { get { return plotportrait; } set { RecordPropertyChange("PlotPortrait", plotportrait, value); plotportrait = value; } }
+        public HatchStyle HatchStyleMode { get { return hatchstylemode; } set { RecordPropertyChange("HatchStyleMode", hatchstylemode, value); hatchstylemode = value; } }
+        public double HatchAngle { get { return hatchangle; } set { RecordPropertyChange("HatchAngle", hatchangle, value); hatchangle = value; } }
+        public double TextHeight { get { return textheight; } set { RecordPropertyChange("TextHeight", textheight, value); textheight = value; } }
+        public int NGonEdges { get { return ngonedges; } set { RecordPropertyChange("NGonEdges", ngonedges, value); ngonedges = value; } }
+        public double CircleDefaultRadius { get { return circledefaultradius; } set { RecordPropertyChange("CircleDefaultRadius", circledefaultradius, value); circledefaultradius = value; } }
+        public double SwellRadius { get { return swellradius; } set { RecordPropertyChange("SwellRadius", swellradius, value); swellradius = value; } }
+        public double ObroundRadius { get { return obroundradius; } set { RecordPropertyChange("ObroundRadius", obroundradius, value); obroundradius = value; } }
+        public double ChamferDist1 { get { return chamferdist1; } set { RecordPropertyChange("ChamferDist1", chamferdist1, value); chamferdist1 = value; } }
+        public double ChamferDist2 { get { return chamferdist2; } set { RecordPropertyChange("ChamferDist2", chamferdist2, value); chamferdist2 = value; } }
 
-        public double HatchSpacing { get { return hatchspacing; } set { RecordPropertyChange("HatchSpacing", (object)hatchspacing, (object)value); hatchspacing = value; } }
-        public double HatchScale { get { return hatchscale; } set { RecordPropertyChange("HatchScale", (object)hatchscale, (object)value); hatchscale = value; } }
+        public double HatchSpacing { get { return hatchspacing; } set { RecordPropertyChange("HatchSpacing", hatchspacing, value); hatchspacing = value; } }
+        public double HatchScale { get { return hatchscale; } set { RecordPropertyChange("HatchScale", hatchscale, value); hatchscale = value; } }
         public string HatchPattern { get { return hatchpattern; } set { RecordPropertyChange("HatchPattern", hatchpattern, value); hatchpattern = value; } }
 
         public double DefaultOffsetDistance
@@ -83,7 +83,7 @@ namespace DALVEREX.DORROTRA.CAD
                 if (value < 0)
                     throw new Exception("Value must be positive: " + value);
                 // The change is recorded as "DefaultOffsetDist", not under the property name.
-                RecordPropertyChange("DefaultOffsetDist", (object)defoffsetdist, (object)value);
+                RecordPropertyChange("DefaultOffsetDist", defoffsetdist, value);
                 defoffsetdist = value;
             }
         }
@@ -101,7 +101,7 @@ namespace DALVEREX.DORROTRA.CAD
                                             64,65,66,67,68,
                                             96,97,98,99,100 }, v => v == value))
                     throw new Exception("Not valid point style: " + value);
-                RecordPropertyChange("PointStyle", (object)ptstyle, (object)value);
+                RecordPropertyChange("PointStyle", ptstyle, value);
                 ptstyle = value;
             }
         }
@@ -113,7 +113,7 @@ namespace DALVEREX.DORROTRA.CAD
                 // Zero is accepted; only negative sizes are refused.
                 if (value < 0)
                     throw new Exception("Value must be positive: " + value);
-                RecordPropertyChange("PointSize", (object)ptsize, (object)value);
+                RecordPropertyChange("PointSize", ptsize, value);
                 ptsize = value;
             }
         }
@@ -125,7 +125,7 @@ namespace DALVEREX.DORROTRA.CAD
             {
                 if (value < 0)
                     throw new Exception("Value must be positive: " + value);
-                RecordPropertyChange("FilletRadius", (object)filletrad, (object)value);
+                RecordPropertyChange("FilletRadius", filletrad, value);
                 filletrad = value;
             }
         }

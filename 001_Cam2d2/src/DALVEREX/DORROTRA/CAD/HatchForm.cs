@@ -69,23 +69,23 @@ namespace DALVEREX.DORROTRA.CAD
             comboBox2.Items.Clear();
             foreach (KeyValuePair<string, HatchPattern> KVP in HatchPattern.Patterns)
             {
-                _ = comboBox2.Items.Add((object)KVP.Key);
+                _ = comboBox2.Items.Add(KVP.Key);
             }
             // A stored pattern name not in the list falls back to the first entry, which needs at
             // least one registered pattern. Setting SelectedIndex fires
             // comboBox2_SelectedIndexChanged, which writes HatchPattern back and draws the
             // thumbnail.
-            int idx = comboBox2.Items.IndexOf((object)CadAPI.Variables.HatchPattern);
+            int idx = comboBox2.Items.IndexOf(CadAPI.Variables.HatchPattern);
             if (idx < 0) idx = 0;
             comboBox2.SelectedIndex = idx;
 
             comboBox1.Items.Clear();
             // This order fixes indices 0 to 3 used below and in comboBox1_SelectedIndexChanged;
             // keep them in step.
-            _ = comboBox1.Items.Add((object)LTF.Diagonal);            
-            _ = comboBox1.Items.Add((object)LTF.Cross);
-            _ = comboBox1.Items.Add((object)LTF.Solid);
-            _ = comboBox1.Items.Add((object)LTF.Pattern);
+            _ = comboBox1.Items.Add(LTF.Diagonal);            
+            _ = comboBox1.Items.Add(LTF.Cross);
+            _ = comboBox1.Items.Add(LTF.Solid);
+            _ = comboBox1.Items.Add(LTF.Pattern);
 
             // Texture and any other mode show as Solid (index 2). Selecting it fires
             // comboBox1_SelectedIndexChanged, which then stores Solid.
