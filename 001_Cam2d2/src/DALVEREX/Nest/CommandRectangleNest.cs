@@ -213,9 +213,9 @@ namespace DALVEREX.Nest
             int bestCount = 0;
             // Starts from the largest side first, then shuffles slightly so the first run is not
             // always the same.
-            parts.Sort((Comparison<RectPart>)((p1, p2) => Math.Max(p2.part.Width, p2.part.Height).CompareTo(Math.Max(p1.part.Width, p1.part.Height))));
+            parts.Sort((p1, p2) => Math.Max(p2.part.Width, p2.part.Height).CompareTo(Math.Max(p1.part.Width, p1.part.Height)));
             Mutate(parts, rnd);
-            List<RectPart> rectPartList = new List<RectPart>((IEnumerable<RectPart>)parts);
+            List<RectPart> rectPartList = new List<RectPart>(parts);
             RectangleTestNest rectangleTestNest = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
@@ -273,7 +273,7 @@ namespace DALVEREX.Nest
         {
             Drawing currentDrawing = CoreAPI.CurrentDrawing;
             Random rnd = new Random();
-            parts.Sort((Comparison<RectPart>)((p1, p2) => Math.Max(p2.part.Width, p2.part.Height).CompareTo(Math.Max(p1.part.Width, p1.part.Height))));
+            parts.Sort((p1, p2) => Math.Max(p2.part.Width, p2.part.Height).CompareTo(Math.Max(p1.part.Width, p1.part.Height)));
             Mutate(parts, rnd);
             RectangleTestNest rectangleTestNest = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
@@ -461,7 +461,7 @@ namespace DALVEREX.Nest
         {
             double bestLength = sheet.Length;
             int count1 = sheet.Count;
-            List<RectPart> rectPartList = new List<RectPart>((IEnumerable<RectPart>)parts);
+            List<RectPart> rectPartList = new List<RectPart>(parts);
             RectangleTestNest test = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
@@ -514,7 +514,7 @@ namespace DALVEREX.Nest
                 rectPartList1.Add(new RectPart(part));
             foreach (RectPart rectPart in pool)
                 rectPartList1.Add(new RectPart(rectPart));
-            List<RectPart> rectPartList2 = new List<RectPart>((IEnumerable<RectPart>)rectPartList1);
+            List<RectPart> rectPartList2 = new List<RectPart>(rectPartList1);
             RectangleTestNest test = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
