@@ -33,8 +33,7 @@ namespace DALVEREX.DORROTRA
         public string Coord(string name, double value)
         {
             string valuestr = Format.DistToString(CoreAPI.CurrentDrawing, value, false, false);
-            string result = name + valuestr;
-            return result;
+            return name + valuestr;
         }
 
         #endregion

@@ -65,8 +65,7 @@ namespace DALVEREX.DORROTRA.Nest2
 
         public Arc2d ArcForward()
         {
-            Arc2d arc = new Arc2d(this.Arc);
-            return arc;
+            return new Arc2d(this.Arc);
         }
 
         public Arc2d ArcBackward()
