@@ -382,8 +382,8 @@ namespace DALVEREX.Nest
         {
             // Normalizing changes the caller's vector only if Vector2d is a reference type.
             dir.Normalize();
-            List<Poly2d> list1 = new List<Poly2d>();
-            List<Poly2d> list2 = new List<Poly2d>();
+            List<Poly2d> placed = new List<Poly2d>();
+            List<Poly2d> moved = new List<Poly2d>();
             Extents2d ext = new Extents2d();
             foreach (ExactPoly poly in pl)
             {
@@ -393,19 +393,19 @@ namespace DALVEREX.Nest
             foreach (ExactPoly poly in pl)
             {
                 Poly2d p = new Poly2d(poly);
-                list1.Add(new Poly2d(p));
+                placed.Add(new Poly2d(p));
                 p.Translate(dir * mag);
-                list2.Add(p);
+                moved.Add(p);
             }
             // The search range is 3 × mag, so it covers the whole return trip.
-            double res = DALVEREX.Genamo.BumpDistance.Distance(list2, list1, dir.Angle + Math.PI, mag * 3, null);
+            double res = DALVEREX.Genamo.BumpDistance.Distance(moved, placed, dir.Angle + Math.PI, mag * 3, null);
             return mag - res;
         }
 
         public static double SeparationDistance(List<Poly2d> pl, Vector2d dir)
         {
             dir.Normalize();
-            List<Poly2d> list1 = new List<Poly2d>();
+            List<Poly2d> moved = new List<Poly2d>();
             Extents2d ext = new Extents2d();
             foreach (Poly2d poly in pl)
             {
@@ -416,9 +416,9 @@ namespace DALVEREX.Nest
             {
                 Poly2d p = new Poly2d(poly);
                 p.Translate(dir * mag);
-                list1.Add(p);
+                moved.Add(p);
             }
-            double res = DALVEREX.Genamo.BumpDistance.Distance(list1, pl, dir.Angle + Math.PI, mag * 3, null);
+            double res = DALVEREX.Genamo.BumpDistance.Distance(moved, pl, dir.Angle + Math.PI, mag * 3, null);
             return mag - res;
         }
 

@@ -82,9 +82,9 @@ public class Variant : IComparable
 	/// </summary>
 	public void CalcGrid()
 	{
-		int num = 50;
-		List<Poly2d> list = new List<Poly2d>();
-		List<Poly2d> list2 = new List<Poly2d>();
+		int gridCount = 50;
+		List<Poly2d> outlines = new List<Poly2d>();
+		List<Poly2d> withPartners = new List<Poly2d>();
 		Extents2d extents2d = new Extents2d();
 		Extents2d extents2d2 = new Extents2d();
 		foreach (Poly2d item in OffsetGeometry)
@@ -96,20 +96,20 @@ public class Variant : IComparable
 			Poly2d poly2d = new Poly2d(item);
 			extents2d.Append(poly2d.Extents);
 			extents2d2.Append(poly2d.Extents);
-			list.Add(poly2d);
-			list2.Add(poly2d);
+			outlines.Add(poly2d);
+			withPartners.Add(poly2d);
 		}
-		// Paired copies are added to list2, so the UV step sees both the original and its partner.
+		// Paired copies are added to withPartners, so the UV step sees both the original and its partner.
 		// Grid spacing is the larger box side over 50.
-		pm1 = Pair.PairMinBoxArea(list, num);
-		foreach (Poly2d item2 in list)
+		pm1 = Pair.PairMinBoxArea(outlines, gridCount);
+		foreach (Poly2d item2 in outlines)
 		{
 			Poly2d poly2d2 = new Poly2d(item2);
 			poly2d2.Transform(pm1);
 			extents2d2.Append(poly2d2.Extents);
-			list2.Add(poly2d2);
+			withPartners.Add(poly2d2);
 		}
-		SingleNest.CalcUV(list2, Math.Max(extents2d2.Width, extents2d2.Height) / (double)num, extents2d2, out u1, out v1, true);
+		SingleNest.CalcUV(withPartners, Math.Max(extents2d2.Width, extents2d2.Height) / (double)gridCount, extents2d2, out u1, out v1, true);
 		GridPrepared = true;
 	}
 
