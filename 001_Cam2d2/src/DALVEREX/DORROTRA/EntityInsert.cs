@@ -249,11 +249,11 @@ namespace DALVEREX.DORROTRA
 		public override Region2d ToRegion(double tolerance)
 		{
 			Region2d region2d = new Region2d();
-			List<Entity> list = new List<Entity>();
+			List<Entity> entities = new List<Entity>();
 			// The block is fully exploded, with nested inserts included, so the region is built
 			// only from plain geometry in drawing space.
-			this.Explode(list, new Matrix2d(), true);
-			foreach (Entity entity in list)
+			this.Explode(entities, new Matrix2d(), true);
+			foreach (Entity entity in entities)
 			{
 				foreach (Poly2d poly2d in entity.ToRegion(tolerance).Polys)
 				{
@@ -270,29 +270,29 @@ namespace DALVEREX.DORROTRA
 		public override void OnDoubleClick(LinkListNode<Entity> self)
 		{
 			EntityInsert entityInsert = this.Copy() as EntityInsert;
-			List<IAttribute> list = new List<IAttribute>();
+			List<IAttribute> attributes = new List<IAttribute>();
 			foreach (Entity entity in this.ReferencedBlock.Data.Entities)
 			{
 				if (entity is IAttribute)
 				{
-					list.Add(entity.Copy() as IAttribute);
+					attributes.Add(entity.Copy() as IAttribute);
 				}
 			}
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < attributes.Count; i++)
 			{
 				// Values already stored on this insert override the block's default attribute
 				// values.
-				list[i].Value = entityInsert.GetBlkAttribute(list[i].Key, list[i].Value);
+				attributes[i].Value = entityInsert.GetBlkAttribute(attributes[i].Key, attributes[i].Value);
 			}
-			if (list.Count <= 0)
+			if (attributes.Count <= 0)
 			{
 				return;
 			}
-			if (!EditAttributesForm.Show(list))
+			if (!EditAttributesForm.Show(attributes))
 			{
 				return;
 			}
-			foreach (IAttribute attribute in list)
+			foreach (IAttribute attribute in attributes)
 			{
 				// The GUID string is used as the default, so a key that has not been stored yet
 				// always counts as changed and gets written.
@@ -350,17 +350,17 @@ namespace DALVEREX.DORROTRA
 				if (recursive && entity is EntityInsert)
 				{
 					EntityInsert entityInsert = entity as EntityInsert;
-					List<Entity> list = new List<Entity>();
-					entityInsert.Explode(list, matrix2d, recursive);
-					result.AddRange(list);
-					dictionary[entityInsert] = list;
+					List<Entity> exploded = new List<Entity>();
+					entityInsert.Explode(exploded, matrix2d, recursive);
+					result.AddRange(exploded);
+					dictionary[entityInsert] = exploded;
 				}
 				else
 				{
-					List<Entity> list2 = new List<Entity>();
-					entity.TransformConvert(matrix2d, list2);
-					result.AddRange(list2);
-					dictionary[entity] = list2;
+					List<Entity> converted = new List<Entity>();
+					entity.TransformConvert(matrix2d, converted);
+					result.AddRange(converted);
+					dictionary[entity] = converted;
 				}
 			}
 			return ActionBehaviour.Done;
@@ -391,11 +391,11 @@ namespace DALVEREX.DORROTRA
 			wd.WriteMatrix(where, "\u27ec\u0683â¾•î­±ظ™ل¼ˆ\u0592ل´¥âµ¨قھلŒ، \u05fc\u27f9لڈˆژ\u0676", this.matrix);
 			if (this.definition != null)
 			{
-				int num;
+				int fid;
 				// The block definition is saved by object id rather than inline, so every insert
 				// of the same block refers to one definition.
-				wd.FindObjectOrCreateIt(this.definition.Data, out num);
-				wd.WriteInteger(where, "\u27f1ù‰\u206câœ”\u2ae7ثڑقڑظٹط؛ؤ£â‘´سپ‡ؤ…ظ…رقƒ\u27f9", num);
+				wd.FindObjectOrCreateIt(this.definition.Data, out fid);
+				wd.WriteInteger(where, "\u27f1ù‰\u206câœ”\u2ae7ثڑقڑظٹط؛ؤ£â‘´سپ‡ؤ…ظ…رقƒ\u27f9", fid);
 			}
 		}
 
@@ -417,17 +417,17 @@ namespace DALVEREX.DORROTRA
 			// ReadMatrix is given a default of null, so the matrix can be null after loading. The
 			// snap code checks for this.
 			this.matrix = rd.ReadMatrix(where, "\u27ec\u0683â¾•î­±ظ™ل¼ˆ\u0592ل´¥âµ¨قھلŒ، \u05fc\u27f9لڈˆژ\u0676", null);
-			int num = -1;
+			int fid = -1;
 			// A missing or unreadable block id is swallowed here and left as -1. It then fails the
 			// lookup below and throws.
 			try
 			{
-				num = rd.ReadInteger(where, "\u27f1ù‰\u206câœ”\u2ae7ثڑقڑظٹط؛ؤ£â‘´سپ‡ؤ…ظ…رقƒ\u27f9");
+				fid = rd.ReadInteger(where, "\u27f1ù‰\u206câœ”\u2ae7ثڑقڑظٹط؛ؤ£â‘´سپ‡ؤ…ظ…رقƒ\u27f9");
 			}
 			catch (Exception)
 			{
 			}
-			LinkListNode<BlockDefinition> linkListNode = rd.GetCachedObject(num) as LinkListNode<BlockDefinition>;
+			LinkListNode<BlockDefinition> linkListNode = rd.GetCachedObject(fid) as LinkListNode<BlockDefinition>;
 			if (linkListNode == null)
 			{
 				throw new Exception("\u27ec\u0683â¾•î­±ظ™ل¼ˆ\u0592ل´¥âµ¨قھلŒ\u27c5ف‘â´®î¯‡âڈ³âگ¼ع°\u05fc\u27f9لڈˆژ\u0676.KROJ");

@@ -31,15 +31,15 @@ namespace DALVEREX.DORROTRA.CAD
 				return;
 			}
 			InputSelect inputSelect = new InputSelect(LTF.SelectObjects, null, InputSelectStyle.UseExisting);
-			int num = 0;
+			int failed = 0;
 			if (inputSelect.Activate() == InputResult.OK)
 			{
 				List<LinkListNode<Entity>> selectedEntites = inputSelect.SelectedEntites;
-				num = CommandExplode.Apply(currentDrawing, 0, selectedEntites);
+				failed = CommandExplode.Apply(currentDrawing, 0, selectedEntites);
 			}
-			if (num != 0)
+			if (failed != 0)
 			{
-				CoreAPI.EchoLine(num.ToString() + ajm.dne() + LTF.ObjectsCouldNotBeExploded);
+				CoreAPI.EchoLine(failed.ToString() + ajm.dne() + LTF.ObjectsCouldNotBeExploded);
 			}
 		}
 
@@ -51,12 +51,12 @@ namespace DALVEREX.DORROTRA.CAD
 		{
 			foreach (LinkListNode<Entity> linkListNode in sel)
 			{
-				List<Entity> list = new List<Entity>();
+				List<Entity> exploded = new List<Entity>();
 				LinkListNode<Entity> linkListNode2 = null;
 				IExplodable explodable = linkListNode.Data as IExplodable;
 				if (explodable != null)
 				{
-					if (explodable.Explode(list, new Matrix2d(), false) != ActionBehaviour.Done)
+					if (explodable.Explode(exploded, new Matrix2d(), false) != ActionBehaviour.Done)
 					{
 						numnotpossible++;
 					}
@@ -69,12 +69,12 @@ namespace DALVEREX.DORROTRA.CAD
 				{
 					numnotpossible++;
 				}
-				// Any parts Explode produced are added even when it failed, because list is filled
+				// Any parts Explode produced are added even when it failed, because exploded is filled
 				// before the result is checked.
-				List<LinkListNode<Entity>> list2 = new List<LinkListNode<Entity>>();
-				foreach (Entity entity in list)
+				List<LinkListNode<Entity>> added = new List<LinkListNode<Entity>>();
+				foreach (Entity entity in exploded)
 				{
-					list2.Add(CoreAPI.AddEntity(drw, entity));
+					added.Add(CoreAPI.AddEntity(drw, entity));
 				}
 				// Only a successful explode removes the source, and only after its parts are in
 				// the drawing.
@@ -85,9 +85,9 @@ namespace DALVEREX.DORROTRA.CAD
 					if (linkListNode2.Data is EntityInsert)
 					{
 						EntityInsert entityInsert = linkListNode2.Data as EntityInsert;
-						foreach (LinkListNode<Entity> linkListNode3 in list2)
+						foreach (LinkListNode<Entity> linkListNode3 in added)
 						{
-							linkListNode3.Data.ParentBlockplodedRemap(entityInsert.ReferencedBlock, list2);
+							linkListNode3.Data.ParentBlockplodedRemap(entityInsert.ReferencedBlock, added);
 						}
 					}
 					drw.EraseEntity(linkListNode2);
