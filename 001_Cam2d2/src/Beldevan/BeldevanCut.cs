@@ -155,9 +155,9 @@ namespace Beldevan
 			{
 				Poly2d poly2d = selectedEntite.Data.ToPoly();
 				List<BCutResult> results = new List<BCutResult>();
-				List<Poly2d> list = CutConvex(poly2d, results, new Extents2d(0.0, 0.0, 6000.0, 3210.0));
+				List<Poly2d> cuts = CutConvex(poly2d, results, new Extents2d(0.0, 0.0, 6000.0, 3210.0));
 				BCut bCut = new BCut();
-				foreach (Poly2d item in list)
+				foreach (Poly2d item in cuts)
 				{
 					item.Clean();
 					if (item.Tag != null)
@@ -165,8 +165,8 @@ namespace Beldevan
 						double dist;
 						// Suction is computed against the whole shape, not the cut piece, starting
 						// from the start of the cut.
-						List<int> list2 = bCut.CalcSuction(new Extents2d(0.0, 0.0, 6000.0, 3210.0), poly2d, item.Start, out dist);
-						List<LinkListNode<Entity>> suctionEntities = bCut.PlotSuction(list2, 0.0, 6, new Extents2d(0.0, 0.0, 6000.0, 3210.0), item.Start);
+						List<int> cups = bCut.CalcSuction(new Extents2d(0.0, 0.0, 6000.0, 3210.0), poly2d, item.Start, out dist);
+						List<LinkListNode<Entity>> suctionEntities = bCut.PlotSuction(cups, 0.0, 6, new Extents2d(0.0, 0.0, 6000.0, 3210.0), item.Start);
 						CoreAPI.Redraw();
 						CoreAPI.Halt();
 						CoreAPI.CurrentDrawing.EraseEntities(suctionEntities);
@@ -466,11 +466,11 @@ namespace Beldevan
 				poly2d2.Add(lastpt);
 				// The move goes up to 5 above the section and out past its right edge by at least
 				// LeadLength, so the head does not cross the glass it is about to cut.
-				double num = System.Math.Max(extents2d.Right + LeadLength, poly2d.Start.x);
-				poly2d2.Add(new Point2d(num, extents2d.Top + 5.0));
-				if (num > poly2d.Start.x)
+				double x = System.Math.Max(extents2d.Right + LeadLength, poly2d.Start.x);
+				poly2d2.Add(new Point2d(x, extents2d.Top + 5.0));
+				if (x > poly2d.Start.x)
 				{
-					poly2d2.Add(new Point2d(num, poly2d.Start.y));
+					poly2d2.Add(new Point2d(x, poly2d.Start.y));
 				}
 				poly2d2.Add(poly2d.Start);
 				nc.Add(BCutResult.Cut(poly2d2, SuperSpeed, suction: false));

@@ -49,9 +49,9 @@ namespace DALVEREX.DORROTRA
             this.LogItm = itm;
             foreach (LogVersion version in Versions)
             {
-                int num = this.comboBox1.Items.Add(version.VerStr());
-                this.dict[version.id] = num;
-                this.vdict[num] = version.id;
+                int index = this.comboBox1.Items.Add(version.VerStr());
+                this.dict[version.id] = index;
+                this.vdict[index] = version.id;
             }
             NetSpell.SpellChecker.Dictionary.WordDictionary wordDictionary = new NetSpell.SpellChecker.Dictionary.WordDictionary();
             wordDictionary.DictionaryFile = ad.ajm.kfn();
@@ -435,7 +435,7 @@ namespace DALVEREX.DORROTRA
         private KeyValuePair<string, int> GetWord(int pos)
         {
             KeyValuePair<string, int> keyValuePair = new KeyValuePair<string, int>(ad.ajm.dkb(), -1);
-            int num = pos;
+            int start = pos;
             if (pos < 0 || pos >= this.richTextBox1.Text.Length)
             {
                 return keyValuePair;
@@ -451,22 +451,22 @@ namespace DALVEREX.DORROTRA
                 {
                     break;
                 }
-                num--;
+                start--;
             }
-            string text = ad.ajm.dkb();
-            for (int j = num; j < this.richTextBox1.Text.Length; j++)
+            string word = ad.ajm.dkb();
+            for (int j = start; j < this.richTextBox1.Text.Length; j++)
             {
                 char c = this.richTextBox1.Text[j];
                 if (char.IsWhiteSpace(c))
                 {
                     break;
                 }
-                text += c.ToString();
+                word += c.ToString();
             }
-            text = text.Trim();
-            if (text != ad.ajm.dkb())
+            word = word.Trim();
+            if (word != ad.ajm.dkb())
             {
-                keyValuePair = new KeyValuePair<string, int>(text, num);
+                keyValuePair = new KeyValuePair<string, int>(word, start);
             }
             return keyValuePair;
         }

@@ -292,16 +292,16 @@ namespace DALVEREX.DORROTRA
                 string str = e.InnerText;
                 if (convertLinearUnits)
                 {
-                    double num;
-                    if (double.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out num))
+                    double value;
+                    if (double.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
                     {
                         // The stored thickness is in millimetres. For imperial drawings, 2.5
                         // becomes about 0.098425 and is shown with three decimals plus the inch
                         // symbol. Metric uses two decimals.
                         if(!metric)
-                            num = UnitConverter.Convert(num, UnitType.Millimeter, UnitType.Inch);
+                            value = UnitConverter.Convert(value, UnitType.Millimeter, UnitType.Inch);
                             
-                        str = Format.RealToString(num, metric ? 2 : 3, false) + UnitConverter.GetLogic(metric ? UnitType.Millimeter : UnitType.Inch).Symbol;   
+                        str = Format.RealToString(value, metric ? 2 : 3, false) + UnitConverter.GetLogic(metric ? UnitType.Millimeter : UnitType.Inch).Symbol;   
                     }
                 }
                 infostrings.Add(str);

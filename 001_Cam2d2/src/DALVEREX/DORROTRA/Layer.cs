@@ -173,12 +173,12 @@ namespace DALVEREX.DORROTRA
 			wd.WriteBool(where, "ك â‚¬âپ°ف³ل€¡â ¢ọ€€لٹ‌ء‌ؤ‚â®»â‚‚", this.visible);
 			// Zero is written when there is no line type node. On read, any id of zero or less
 			// becomes the drawing's Continuous line type.
-			int num = 0;
+			int fid = 0;
 			if (this.linetype != null)
 			{
-				wd.FindObjectOrCreateIt(this.linetype.Data, out num);
+				wd.FindObjectOrCreateIt(this.linetype.Data, out fid);
 			}
-			wd.WriteInteger(where, ",ጾ፛፾ጱቍ", num);
+			wd.WriteInteger(where, ",ጾ፛፾ጱቍ", fid);
 			// The id is written only when it is not Continuous. On read a missing value defaults
 			// to 3, so Continuous must stay equal to 3 or this round trip will break.
 			if (this.linetypeid != LineTypeID.Continuous)

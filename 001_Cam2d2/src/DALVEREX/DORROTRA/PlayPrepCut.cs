@@ -178,28 +178,28 @@ public class PlayPrepCut : System.Windows.Forms.Form
 			this.ForceLoops.Checked = this.pc.ForceLoops;
 			this.SpeedByEdgeLength.Checked = !this.pc.SpeedByThickness;
 			this.SpeedByThickness.Checked = this.pc.SpeedByThickness;
-			int num = 0;
+			int accuracyIndex = 0;
 			// Accuracy maps 0.01, 0.005, 0.001 to indices 0, 1, 2; any other stored value shows as
 			// index 0 and becomes 0.01 on apply.
 			if (this.pc.RuledAcc == 0.01)
 			{
-				num = 0;
+				accuracyIndex = 0;
 			}
 			else
 			{
 				if (this.pc.RuledAcc == 0.005)
 				{
-					num = 1;
+					accuracyIndex = 1;
 				}
 				else
 				{
 					if (this.pc.RuledAcc == 0.001)
 					{
-						num = 2;
+						accuracyIndex = 2;
 					}
 				}
 			}
-			this.Accuracy.SelectedIndex = num;
+			this.Accuracy.SelectedIndex = accuracyIndex;
 			if (this.ruled)
 			{
 				this.SpeedByThickness.Enabled = (this.SpeedByEdgeLength.Enabled = false);

@@ -196,9 +196,9 @@ namespace DALVEREX.Nest
         // with 200.
         for (int p = 0; p < popsize * crpr; p++)
         {
-          int num = 2;
-          var p1 = Genetic.SelectBest(poplast, num, rnd);
-          var p2 = Genetic.SelectBest(poplast, num, rnd);
+          int tournamentSize = 2;
+          var p1 = Genetic.SelectBest(poplast, tournamentSize, rnd);
+          var p2 = Genetic.SelectBest(poplast, tournamentSize, rnd);
 
           var imp = Genetic.CrossoverPMX(p1.tonest, p2.tonest, rnd);
           // flipper is above 1, so rnd.NextDouble() < flipper is always true and the X rule is
@@ -210,9 +210,9 @@ namespace DALVEREX.Nest
 
         for (int p = 0; p < popsize * mtpr; p++)
         {
-          int num = 2;
+          int tournamentSize = 2;
           // Mutation starts from a weak member chosen by SelectWorst.
-          var selected = Genetic.SelectWorst(poplast, num, rnd);
+          var selected = Genetic.SelectWorst(poplast, tournamentSize, rnd);
           var n = selected.tonest.Select(c => new MyCircle(c)).ToList();
           Swap(n);
           res = Nest(n, bb, (rnd.NextDouble() < flipper), true);
