@@ -606,7 +606,7 @@ namespace Beldevan
                     else if (r.releaseclamps.Count > 0)
                     {
                         for (int i = 0; i < r.releaseclamps.Count; i++)
-                            CadAPI.AddSolidPoly(((Geometry2d)clamps[r.releaseclamps[i]]).ToPoly(), 3);
+                            CadAPI.AddSolidPoly(clamps[r.releaseclamps[i]].ToPoly(), 3);
                         CoreAPI.TemporaryInfoText = ad.ajm.dln();
                         CoreAPI.Redraw();
                         CoreAPI.Halt();
@@ -796,7 +796,7 @@ namespace Beldevan
             // bottom and a diagonally hatched remainder.
             Extents2d safe = new Extents2d(sht.Left + safew, sht.Bottom - safey * 0.5, sht.Left + safex, sht.Bottom + 30);
             Extents2d safe2 = new Extents2d(sht.Left + safew, sht.Bottom - safey * 0.5, sht.Left + safex + safey2, sht.Bottom + safey);
-            EntityHatch h1 = new EntityHatch(((Geometry2d)safe).ToPoly(), HatchStyle.Cross, Math.PI * 0.75, 30, safe2.BottomLeft);
+            EntityHatch h1 = new EntityHatch(safe.ToPoly(), HatchStyle.Cross, Math.PI * 0.75, 30, safe2.BottomLeft);
 
             Poly2d pl = new Poly2d();
             pl.Add(safe.BottomRight);
@@ -813,7 +813,7 @@ namespace Beldevan
             CoreAPI.AddEntity(CoreAPI.CurrentDrawing, h2);
             CoreAPI.AddEntity(CoreAPI.CurrentDrawing, h1);
             CadAPI.AddPoly(pl, 3);
-            CadAPI.AddPoly( ((Geometry2d)safe).ToPoly(), 1);
+            CadAPI.AddPoly( safe.ToPoly(), 1);
         }
 
         /// <summary>
@@ -847,13 +847,13 @@ namespace Beldevan
 
                 Point2d srel = new Point2d(pt.x + SuctionZero, sheet.Bottom + BCut.SuctionBot + (i - 1) * BCut.SuctionDist);
                 Extents2d s = new Extents2d(srel.x - sx2 + q, srel.y - sy2, srel.x + sx2 + q, srel.y + sy2);
-                ents.Add(CadAPI.AddPoly(((Geometry2d)s).ToPoly(), col));
+                ents.Add(CadAPI.AddPoly(s.ToPoly(), col));
             }
             foreach (int s in suc)
             {
                 Point2d srel = new Point2d(pt.x + SuctionZero, sheet.Bottom + BCut.SuctionBot + (s - 1) * BCut.SuctionDist);
                 Extents2d ss = new Extents2d(srel.x - sx2 + q, srel.y - sy2, srel.x + sx2 + q, srel.y + sy2);
-                ents.Add(CadAPI.AddSolidPoly(((Geometry2d)ss).ToPoly(), col));
+                ents.Add(CadAPI.AddSolidPoly(ss.ToPoly(), col));
             }
             return ents;
         }
@@ -2057,13 +2057,13 @@ namespace Beldevan
                     // merge.
                     if (bb.TopLeft.Distance(parts[i].BottomLeft) < 0.000001 && bb.TopRight.Distance(parts[i].BottomRight) < 0.000001)
                     {
-                        bb.Append((Extents2d)parts[i]);
+                        bb.Append(parts[i]);
                         parts.RemoveAt(i);
                         return true;
                     }
                     if (bb.BottomLeft.Distance(parts[i].TopLeft) < 0.000001 && bb.BottomRight.Distance(parts[i].TopRight) < 0.000001)
                     {
-                        bb.Append((Extents2d)parts[i]);
+                        bb.Append(parts[i]);
                         parts.RemoveAt(i);
                         return true;
                     }
@@ -2079,8 +2079,8 @@ namespace Beldevan
                 CutExt bb2 = parts[i];
                 if (bb2.Tag == null)
                     continue;
-                Poly2d poly = ((Geometry2d)bb).ToPoly();
-                Poly2d poly2 = ((Geometry2d)bb2).ToPoly();
+                Poly2d poly = bb.ToPoly();
+                Poly2d poly2 = bb2.ToPoly();
 
                 if (DoMergeL(bb, bb2) || DoMergeL(bb2, bb))
                     return true;
@@ -2208,13 +2208,13 @@ namespace Beldevan
                 {
                     if (bb.BottomRight.Distance(parts[i].BottomLeft) < 0.000001 && bb.TopRight.Distance(parts[i].TopLeft) < 0.000001)
                     {
-                        bb.Append((Extents2d)parts[i]);
+                        bb.Append(parts[i]);
                         parts.RemoveAt(i);
                         return true;
                     }
                     if (bb.BottomLeft.Distance(parts[i].BottomRight) < 0.000001 && bb.TopLeft.Distance(parts[i].TopRight) < 0.000001)
                     {
-                        bb.Append((Extents2d)parts[i]);
+                        bb.Append(parts[i]);
                         parts.RemoveAt(i);
                         return true;
                     }
