@@ -45,14 +45,14 @@ namespace DALVEREX.Nest
                 if (!CamAPI.GetMatMac(out m, out mach))
                     return;
                 Drawing drw = CoreAPI.GetDrawingOrExcept();
-                InputSelect inputSelect = new InputSelect(LTF.SelectObjects, (string)null, InputSelectStyle.UseExisting);
-                inputSelect.Filter += (EntityFilterDelegate)(e =>
+                InputSelect inputSelect = new InputSelect(LTF.SelectObjects, null, InputSelectStyle.UseExisting);
+                inputSelect.Filter += e =>
                 {
                     // Only parts that are not void parts can be selected.
                     if (!(e is EntityPart))
                         return false;
                     return !(e as EntityPart).Part.Part.VoidPart;
-                });
+                };
                 if (inputSelect.Activate() != InputResult.OK)
                     return;
                 List<RectPart> parts = new List<RectPart>();
@@ -97,8 +97,8 @@ namespace DALVEREX.Nest
                 {
                     if (demo)
                     {
-                        InputSelect inputSelect2 = new InputSelect(LTF.SelectSheets, (string)null, InputSelectStyle.UseExisting);
-                        inputSelect2.Filter += (EntityFilterDelegate)(e => e is Cam2d2.EntitySheet);
+                        InputSelect inputSelect2 = new InputSelect(LTF.SelectSheets, null, InputSelectStyle.UseExisting);
+                        inputSelect2.Filter += e => e is Cam2d2.EntitySheet;
                         if (inputSelect2.Activate() != InputResult.OK)
                             return;
                         foreach (LinkListNode<DALVEREX.DORROTRA.Entity> selectedEntite in inputSelect2.SelectedEntites)
@@ -123,10 +123,10 @@ namespace DALVEREX.Nest
                 {
                     // The first corner is kept as the last point so the second pick can drag a
                     // rectangle from it.
-                    if (CoreAPI.GetPoint(out p1, (Point2d)null, LTF.SpecifyCorner, (PaintDelegate)null, (Point2d)null, GetPointFlags.SetLastPoint) != InputResult.OK)
+                    if (CoreAPI.GetPoint(out p1, null, LTF.SpecifyCorner, null, null, GetPointFlags.SetLastPoint) != InputResult.OK)
                         return;
                     Point2d p2;
-                    if (CoreAPI.GetPoint(out p2, (Point2d)null, LTF.SpecifyCorner, (PaintDelegate)(s =>
+                    if (CoreAPI.GetPoint(out p2, null, LTF.SpecifyCorner, s =>
                     {
                         // One screen pixel in world units, used to draw each part rectangle
                         // slightly smaller so its outline stays visible.
@@ -145,7 +145,7 @@ namespace DALVEREX.Nest
                             extents2d.Transform(part.mat * rectSheet.mat);
                             s.DrawWorldRectangle(extents2d.Left, extents2d.Bottom, extents2d.Right, extents2d.Top);
                         }
-                    }), (Point2d)null, GetPointFlags.SetLastPoint) != InputResult.OK)
+                    }, null, GetPointFlags.SetLastPoint) != InputResult.OK)
                         return;
                     // The preview leaves parts marked as placed, so they are reset before the real
                     // search.
@@ -169,12 +169,12 @@ namespace DALVEREX.Nest
                 if (dlg.sheet && dlg.remove)
                 {
                     List<LinkListNode<DALVEREX.DORROTRA.Entity>> cprogs = new List<LinkListNode<DALVEREX.DORROTRA.Entity>>();
-                    CoreAPI.TraverseEntities((CoreAPI.EntityTraverseDelegate)(ent =>
+                    CoreAPI.TraverseEntities(ent =>
                     {
                         if (!(ent.Data is EntityPart))
                             return;
                         cprogs.Add(ent);
-                    }));
+                    });
                     Cam2d2.PartBrowserForm.CleanNestedParts(cprogs, inputSelect.SelectedEntites);
                 }
             }

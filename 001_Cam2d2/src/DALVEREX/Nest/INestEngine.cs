@@ -37,8 +37,8 @@ namespace DALVEREX.Nest {
             foreach( var p in r1 ) {
                 int cnt = p.EdgeCount;
                 for( int j = 1; j <= cnt; j++ ) {
-                    var a = new Point2d( ( Point2d )p.Points[j - 1] );
-                    var b = new Point2d( ( Point2d )p.Points[j % cnt] );
+                    var a = new Point2d( p.Points[j - 1] );
+                    var b = new Point2d( p.Points[j % cnt] );
 
                     // Edges of the slid region are shifted by Dl before clipping so the band tests
                     // see where it lies after the slide.

@@ -553,7 +553,7 @@ namespace DALVEREX.Nest
 			ext.Offset(DIST * 1.1);
 			List<Poly2d> nearpolys = new List<Poly2d>();
 			foreach (ExactPoly poly in AccGrid.Collect(ext))
-				nearpolys.Add((Poly2d)poly);
+				nearpolys.Add(poly);
 			
 			// Moves of 1e-6 or less are ignored as noise.
 			double dx = BumpDistance.Distance(offpolys, nearpolys, Math.PI * 1.5, DIST, null);
@@ -729,7 +729,7 @@ namespace DALVEREX.Nest
 				return null;
 			List<Poly2d> polms = new List<Poly2d>();
 			foreach (ExactPoly poly in polys)
-				polms.Add((Poly2d)poly);
+				polms.Add(poly);
 			return new SpanGrid(polms, gridsize);
 		}
 

@@ -605,7 +605,7 @@ namespace DALVEREX.Nest
                 {
                     // Only the Points of each node are used, so curved parts between nodes do not
                     // add to the hull.
-                    p1.Add((DALVEREX.Genamo.Point2d)pl.Points[i]);                    
+                    p1.Add(pl.Points[i]);                    
                 }                
             }
 
@@ -614,7 +614,7 @@ namespace DALVEREX.Nest
             {
                 for (int i = 0; i < pl.NodeCount; i++)
                 {
-                    p2.Add((DALVEREX.Genamo.Point2d)pl.Points[i]);
+                    p2.Add(pl.Points[i]);
                 }
             }
 

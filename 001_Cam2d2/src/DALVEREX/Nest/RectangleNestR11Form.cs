@@ -107,7 +107,7 @@ namespace DALVEREX.Nest
 			pr.bb = bb;
 			pr.rotate = true;
 			List<DALVEREX.DORROTRA.Entity> g = new List<Entity>();
-			g.Add((Entity) (p.Data as EntityPart));
+			g.Add(p.Data as EntityPart);
 			ImageDumper2 d = new ImageDumper2();
 			pr.img = d.CreateImage(g, pictureBox1.Width, pictureBox1.Height, 5, Color.Black, true, true);
 

@@ -411,7 +411,7 @@ namespace DALVEREX.Nest
                 {
                     Poly2d p2 = new Poly2d(p);
                     p2.Transform(m);
-                    box.Append(((Geometry2d)p2).Extents);
+                    box.Append(p2.Extents);
                 }
                 l.Add(new Pair<Matrix2d, Point2d>(m, box.TopLeft));
             }
@@ -430,7 +430,7 @@ namespace DALVEREX.Nest
                 {
                     Poly2d p2 = new Poly2d(pl);
                     p2.Transform(p.First);
-                    Extents.Append(((Geometry2d)p2).Extents);
+                    Extents.Append(p2.Extents);
                 }
                 Parts.Add(p.First);
             }
@@ -449,7 +449,7 @@ namespace DALVEREX.Nest
                 {
                     Poly2d p2 = new Poly2d(p);
                     p2.Transform(m);
-                    box.Append(((Geometry2d)p2).Extents);
+                    box.Append(p2.Extents);
                 }
                 l.Add(new Pair<Matrix2d, Point2d>(m, box.BottomLeft));
             }
@@ -465,7 +465,7 @@ namespace DALVEREX.Nest
                 {
                     Poly2d p2 = new Poly2d(pl);
                     p2.Transform(p.First);
-                    Extents.Append(((Geometry2d)p2).Extents);
+                    Extents.Append(p2.Extents);
                 }
                 Parts.Add(p.First);
             }

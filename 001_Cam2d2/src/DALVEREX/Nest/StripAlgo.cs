@@ -323,9 +323,9 @@ namespace DALVEREX.Nest
 
 			double t = FindMin(lst, mint, maxt, idxlst, ref area, horizontal);
 			if (horizontal)
-				((Geometry2d)pt).Translate(t, 0);
+				pt.Translate(t, 0);
 			else
-				((Geometry2d)pt).Translate(0, t);
+				pt.Translate(0, t);
 			totcount++;
 			return true;
 		}
