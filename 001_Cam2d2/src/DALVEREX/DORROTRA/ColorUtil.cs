@@ -195,7 +195,7 @@ namespace DALVEREX.DORROTRA
     }
     public static int DORROTRAIntToRGB(int index)
     {
-      return DORROTRAIntToRGB(index,(int)0xffffff);
+      return DORROTRAIntToRGB(index,0xffffff);
     }
 
 

@@ -179,7 +179,7 @@ namespace DALVEREX.DORROTRA
 
             // The program starts at the outline's start point. RTOS3 formats with 3 digits through
             // Format.RealToString.
-            test.AppendLine(string.Format(Strings.CommandCuttingLAB_GenerateTestCut_X_0_1F__Y_0_1F_O10_00__Z250_U0_0_W100_0_E0_0_A0_0_B0_0_C0_2F15_7_F6337, RTOS3(((Point2d)outer.Start).X), RTOS3(((Point2d)outer.Start).Y)));
+            test.AppendLine(string.Format(Strings.CommandCuttingLAB_GenerateTestCut_X_0_1F__Y_0_1F_O10_00__Z250_U0_0_W100_0_E0_0_A0_0_B0_0_C0_2F15_7_F6337, RTOS3(outer.Start.X), RTOS3(outer.Start.Y)));
 
             test.AppendLine(Strings.CommandCuttingLAB_GenerateTestCut_M98_P__prcnt__P__open__L____tholedourpath____P__get__RG____tholedourpath____primary__RG__P__get__RL____tholedourpath____primary__RL__P__close__L______F6337__P__prcnt__L____M98_P3_N__P__open__L____tholedourpath____L___N__P__get__O____tholedourpath____primary__O__L___Q__P__get__MK____tholedourpath____primary__MK__L___R__P__get__SD____tholedourpath____primary__SD__L_____C0_Q4__F6337_N);
             test.AppendLine(Strings.CommandCuttingLAB_GenerateTestCut_Revision_0);

@@ -199,7 +199,7 @@ namespace DALVEREX.DORROTRA
         {
             // One white pixel stretched as background, so undrawn paper is white rather than
             // transparent.
-            background.SetPixel(-1, -1, (int)0x00FFFFFF); // any nondrawn pixel gets drawing default color (white)
+            background.SetPixel(-1, -1, 0x00FFFFFF); // any nondrawn pixel gets drawing default color (white)
 
             painter.DrawPicture(background, 0, 0);
         }

@@ -59,7 +59,7 @@ namespace DALVEREX.DORROTRA
       }
       else if (original.Count == 1)
       {
-          lwt = (LineWeightID)original.Any;
+          lwt = original.Any;
       }
       else if (original.Count > 1) // there are at least two different LineWeightIDs present
       {

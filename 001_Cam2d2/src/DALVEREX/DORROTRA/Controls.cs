@@ -92,7 +92,7 @@ namespace DALVEREX.DORROTRA
 			// Takes the view currently shown, moves it by the vector and animates to the result
 			// rather than jumping.
 			Extents2d extents2d = DirectDrawUtil.VisibleWorldRect(CoreAPI.CurrentDrawing);
-			((Geometry2d)extents2d).Translate(panvector);
+			extents2d.Translate(panvector);
 			CommandZoomExtents.AnimateTo(extents2d, milliseconds);
 		}
 
@@ -318,7 +318,7 @@ namespace DALVEREX.DORROTRA
 			// A flat or point-like object would give a zero-size viewport, so its extents are
 			// widened by 1 first.
 			if (extents.Width < 1E-06 || extents.Height < 1E-06) { extents.Offset(1.0); }
-			((Geometry2d)extents).Scale(1.05, extents.Center);
+			extents.Scale(1.05, extents.Center);
 			CommandZoomExtents.AnimateTo(extents, 400.0);
 			return true;
 		}

@@ -565,7 +565,7 @@ namespace DALVEREX.DORROTRA
             // masking to 24 bits gives the RGB. For example, -0x00FF00 becomes 0x00FF00. When
             // plotting, the raw negative value is passed on unchanged.
             if (regdat.ForPlotting) return color;
-            return ((-color) & (int)0xffffff);
+            return ((-color) & 0xffffff);
         }
 		#endregion
 

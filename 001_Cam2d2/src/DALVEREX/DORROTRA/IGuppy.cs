@@ -862,7 +862,7 @@ namespace DALVEREX.DORROTRA
             List<object> items = new List<object>();
             for (int i = 0; i < choice.Count; i++)
             {
-                items.Add((object)choice[i]);
+                items.Add(choice[i]);
             }
             return LispEngine.ArrayToList(items);
         }

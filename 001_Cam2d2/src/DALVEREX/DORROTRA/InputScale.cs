@@ -198,7 +198,7 @@ namespace DALVEREX.DORROTRA
                 // The distance pick can move LastPoint, so it is put back before the new origin is
                 // asked for with oldPoint as its base.
                 CoreAPI.CurrentDrawing.Variables.LastPoint = oldPoint;
-                CoreAPI.GetPoint(out this.origin, oldPoint, LTF.SpecifyDistance, (PaintDelegate)null, (Point2d)null, GetPointFlags.SetLastPoint);
+                CoreAPI.GetPoint(out this.origin, oldPoint, LTF.SpecifyDistance, null, null, GetPointFlags.SetLastPoint);
                 CoreAPI.UpdateGFX(UpdateGFXMode.SoftOverlay);
                 PrintPrompt();
             }

@@ -199,10 +199,10 @@ namespace DALVEREX.DORROTRA
                 {
                     //resolve the snap that is closest to the cursor pos
                     int i = 0;
-                    double dist = ((Geometry2d)pos).Distance(snappts[i].Third);
+                    double dist = pos.Distance(snappts[i].Third);
                     for (int j = 1; j < snappts.Count; j++)
                     {
-                        double dist2 = ((Geometry2d)pos).Distance(snappts[j].Third);
+                        double dist2 = pos.Distance(snappts[j].Third);
                         if (dist2 < dist)
                         {
                             dist = dist2;

@@ -429,7 +429,7 @@ namespace DALVEREX.DORROTRA
             L.CheckArgSentinel(args);
 
             {
-                return (object)toolbar.AddTab(tabname);
+                return toolbar.AddTab(tabname);
             }
         }
 

@@ -715,7 +715,7 @@ namespace DALVEREX.DORROTRA
                 {
                     if (Tools[i].First && Tools[i + 1].First || !SpaceInactiveEqual)
                     {
-                        RectangleF dr = (RectangleF)DistRects[i];
+                        RectangleF dr = DistRects[i];
                         if (dr.Contains(mousepos))
                         {
                             double d = Tools[i + 1].Second - Tools[i].Second;
@@ -728,7 +728,7 @@ namespace DALVEREX.DORROTRA
                 {
                     if (Tools[i].First || !SpaceInactiveEqual)
                     {
-                        RectangleF pr = (RectangleF)PosRects[i];
+                        RectangleF pr = PosRects[i];
                         if (pr.Contains(mousepos))
                         {
                             double d = Tools[i].Second;
@@ -746,7 +746,7 @@ namespace DALVEREX.DORROTRA
                         string name = (previ.ToString() + ad.ajm.dty() + i.ToString());
                         if (ActiveRects.ContainsKey(name))
                         {
-                            RectangleF dr = (RectangleF)ActiveRects[name];
+                            RectangleF dr = ActiveRects[name];
                             if (dr.Contains(mousepos))
                             {
                                 double d = Tools[i].Second - Tools[previ].Second;

@@ -652,7 +652,7 @@ namespace DALVEREX.DORROTRA
                 var size = Program.MainForm.MainPanel.ClientSize;
                 var hplist = new List<Point2i>();
                 foreach (var p in poly.Points)
-                    hplist.Add(DirectDrawUtil.ToScreen(CoreAPI.CurrentDrawing, (Point2d)p));
+                    hplist.Add(DirectDrawUtil.ToScreen(CoreAPI.CurrentDrawing, p));
 
                 var ht = new PictureHitTest(crossing ? HitTestMode.Crossing : HitTestMode.Window, hplist, size.Width,
                                             size.Height);
@@ -695,7 +695,7 @@ namespace DALVEREX.DORROTRA
                 var size = Program.MainForm.MainPanel.ClientSize;
                 var hplist = new List<Point2i>();
                 foreach (var p in poly.Points)
-                    hplist.Add(DirectDrawUtil.ToScreen(CoreAPI.CurrentDrawing, (Point2d)p));
+                    hplist.Add(DirectDrawUtil.ToScreen(CoreAPI.CurrentDrawing, p));
                 var ht = new PictureHitTest(HitTestMode.Fence, hplist, size.Width, size.Height);
                 var regdata = CoreAPI.CurrentDrawing.CreateRegenData();
                 var fencedEnts = new List<Tuple<double, LinkListNode<Entity>>>();

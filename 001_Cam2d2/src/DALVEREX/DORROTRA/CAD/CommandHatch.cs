@@ -178,13 +178,13 @@ namespace DALVEREX.DORROTRA.CAD
                     // Every picked point adds the region around it. The loop ends only when point
                     // input stops returning OK.
                     while (CoreAPI.GetPoint(out p,
-                                            (Point2d)null,
+                                            null,
                                             LTF.SpecifyPoint,
                                             (XORDrawer s) =>
                                             {
                                                 PaintSelected(s);
                                             },
-                                            (Point2d)null,
+                                            null,
                                             GetPointFlags.SetLastPoint) == InputResult.OK)
                     {
                         BoundaryPoly2d outline = new BoundaryPoly2d();

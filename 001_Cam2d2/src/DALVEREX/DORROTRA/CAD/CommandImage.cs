@@ -84,7 +84,7 @@ namespace DALVEREX.DORROTRA.CAD
 
                                          s.DrawRectangle(x, y, p2.X, p2.Y);
                                      },
-                                     (Point2d)null,
+                                     null,
                                      GetPointFlags.SetLastPoint) != InputResult.Cancel)
                 {
                     ent.Transform(Matrix2d.CreateTranslation(p.x, p.y));

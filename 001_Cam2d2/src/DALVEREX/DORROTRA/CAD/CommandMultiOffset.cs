@@ -30,16 +30,16 @@ namespace DALVEREX.DORROTRA.CAD
       if (offsetDistance.Activate() == InputResult.Cancel)
         return;
       double selectedDistance = offsetDistance.SelectedDistance;
-      InputSelect inputSelect = new InputSelect(LTF.SelectObjects, (string) null, InputSelectStyle.UseExisting);
+      InputSelect inputSelect = new InputSelect(LTF.SelectObjects, null, InputSelectStyle.UseExisting);
       // Only closed shapes are accepted: circles, full ellipses and closed polylines.
-      inputSelect.Filter += (EntityFilterDelegate) (ent =>
+      inputSelect.Filter += ent =>
       {
         if (ent is EntityCircle)
           return true;
         if (ent is EntityEllipse entityEllipse && !entityEllipse.Ellipse.IsArc())
           return true;
         return ent is EntityPoly entityPoly && entityPoly.Poly.Closed;
-      });
+      };
       if (inputSelect.Activate() != InputResult.OK || inputSelect.SelectedEntites.Count <= 0)
         return;
       Region2d reg = new Region2d();

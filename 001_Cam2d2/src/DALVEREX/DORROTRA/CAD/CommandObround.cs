@@ -21,10 +21,10 @@ namespace DALVEREX.DORROTRA.CAD
       CoreAPI.UnselectAll();
       // Only Cancel on the radius stops the command; any other result than Cancel goes on with r
       // as returned.
-      if (CoreAPI.GetPoint(out point1, (Point2d) null, LTF.SpecifyFirstPoint, (PaintDelegate) null, (Point2d) null, GetPointFlags.SetLastPoint) != InputResult.OK || CoreAPI.GetDist(out r, point1, LTF.SpecifyRadius, new double?(CadAPI.Variables.ObroundRadius), (PaintDelegate) (s => new EntityCircle(new Circle2d(point1, point1.Distance(s.TrackingPoint))).DirectDraw(s.GetPainter(), CoreAPI.CurrentDrawing.CreateRegenData(), DirectDrawMode.Normal, CoreAPI.CurrentDrawing))) == InputResult.Cancel)
+      if (CoreAPI.GetPoint(out point1, null, LTF.SpecifyFirstPoint, null, null, GetPointFlags.SetLastPoint) != InputResult.OK || CoreAPI.GetDist(out r, point1, LTF.SpecifyRadius, new double?(CadAPI.Variables.ObroundRadius), s => new EntityCircle(new Circle2d(point1, point1.Distance(s.TrackingPoint))).DirectDraw(s.GetPainter(), CoreAPI.CurrentDrawing.CreateRegenData(), DirectDrawMode.Normal, CoreAPI.CurrentDrawing)) == InputResult.Cancel)
         return;
       Point2d point2;
-      if (CoreAPI.GetPoint(out point2, (Point2d) null, LTF.SpecifySecondPoint, (PaintDelegate) (s =>
+      if (CoreAPI.GetPoint(out point2, null, LTF.SpecifySecondPoint, s =>
       {
         s.DrawWorldLine(point1, s.TrackingPoint);
         Poly2d poly2d = new Poly2d();
@@ -32,7 +32,7 @@ namespace DALVEREX.DORROTRA.CAD
         poly2d.Add(s.TrackingPoint);
         // Preview swells the segment toward the tracking point by r, matching the final shape.
         new EntityPoly(poly2d.Swell(r)).DirectDraw(s.GetPainter(), CoreAPI.CurrentDrawing.CreateRegenData(), DirectDrawMode.Normal, CoreAPI.CurrentDrawing);
-      }), point1, GetPointFlags.SetLastPoint) != InputResult.OK)
+      }, point1, GetPointFlags.SetLastPoint) != InputResult.OK)
         return;
       // The radius is stored only after both points succeed, so a cancel keeps the previous
       // default.

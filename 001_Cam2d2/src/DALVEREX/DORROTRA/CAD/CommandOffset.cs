@@ -45,13 +45,13 @@ namespace DALVEREX.DORROTRA.CAD
                 {
                     CoreAPI.Echo(LTF.SelectObject + Translation.CurveInputMode);
                     InputEntity inputEntity = new InputEntity();
-                    inputEntity.Filter += (EntityFilterDelegate)(e => e is IOffsettable);
+                    inputEntity.Filter += e => e is IOffsettable;
                     if (inputEntity.Activate() != InputResult.OK)
                         break;
                     // Highlights the picked curve while the side is asked for.
                     inputEntity.SelectedEntity.Data.Selected = true;
                     Point2d cursorPoint;
-                    if (CoreAPI.GetPoint(out cursorPoint, (Point2d)null, LTF.SpecifySide, (PaintDelegate)null, (Point2d)null, GetPointFlags.SetLastPoint) != InputResult.OK)
+                    if (CoreAPI.GetPoint(out cursorPoint, null, LTF.SpecifySide, null, null, GetPointFlags.SetLastPoint) != InputResult.OK)
                     {
                         // On cancel, the curves already offset are reselected before leaving.
                         foreach (Entity entity in entityList1)

@@ -18,7 +18,7 @@ namespace DALVEREX.DORROTRA.CAD
             Drawing drawingOrExcept = CoreAPI.GetDrawingOrExcept();
             CoreAPI.UnselectAll();
             Point2d point2d;
-            while (CoreAPI.GetPoint(out point2d, (Point2d)null, LTF.SpecifyPoint, (PaintDelegate)null, (Point2d)null, GetPointFlags.SetLastPoint) == InputResult.OK)
+            while (CoreAPI.GetPoint(out point2d, null, LTF.SpecifyPoint, null, null, GetPointFlags.SetLastPoint) == InputResult.OK)
             {
                 CadAPI.AddPoint(point2d, 258);
                 // Records each placed point as the drawing's last point.

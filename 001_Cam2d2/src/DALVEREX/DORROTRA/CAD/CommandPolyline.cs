@@ -15,7 +15,7 @@ namespace DALVEREX.DORROTRA.CAD
 			Drawing drawingOrExcept = CoreAPI.GetDrawingOrExcept();
 			CoreAPI.UnselectAll();
 			Point2d firstPoint;
-			InputResult point = CoreAPI.GetPoint(out firstPoint, drawingOrExcept.Variables.LastPoint, LTF.SpecifyFirstPoint, (PaintDelegate)null, (Point2d)null, GetPointFlags.SetLastPoint);
+			InputResult point = CoreAPI.GetPoint(out firstPoint, drawingOrExcept.Variables.LastPoint, LTF.SpecifyFirstPoint, null, null, GetPointFlags.SetLastPoint);
 			// On cancel nothing has been added yet.
 			if (point == InputResult.Cancel)
 			{

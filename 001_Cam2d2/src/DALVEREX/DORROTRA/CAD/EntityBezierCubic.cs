@@ -151,7 +151,7 @@ namespace DALVEREX.DORROTRA.CAD
                     result = curve.Eval(0.50);
                     return true;
                 case ObjectSnapType.Nearest:
-                    result = curve.ClosestPoint((Point2d)pickpoint);
+                    result = curve.ClosestPoint(pickpoint);
                     return true;
                 default:
                     return base.ResolveSnap(type, pickpoint, lastpoint, ref result);

@@ -135,7 +135,7 @@ namespace DALVEREX.DORROTRA.CAD
 
 			// When the center grip is not among the moved grips, the new radius is the distance
 			// from the first moved quadrant grip, after the drag, to the unchanged center.
-			double r = ((Point2d)grips[0] + stretch).Distance(circle.Center);
+			double r = (grips[0] + stretch).Distance(circle.Center);
 			Point2d c = new Point2d(circle.Center);
 			// Dragging the center grip moves the whole circle and keeps the radius, even if
 			// quadrant grips are selected as well.
@@ -171,7 +171,7 @@ namespace DALVEREX.DORROTRA.CAD
 			{
 				// Otherwise only grips[0] sets the radius. For example, a quadrant at (10,0) on a
 				// circle centered at the origin, dragged by (5,0), gives radius 15.
-				double r = ((Point2d)grips[0] + stretch).Distance(circle.Center);
+				double r = (grips[0] + stretch).Distance(circle.Center);
 				circle.Radius = r;
 			}
 		}

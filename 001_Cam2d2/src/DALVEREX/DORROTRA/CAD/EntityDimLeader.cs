@@ -144,7 +144,7 @@ namespace DALVEREX.DORROTRA.CAD
 		{	
 			// The new position is the grip's own point plus the offset, and the grip ID is used as
 			// the node index.
-			ply[grips[0].ID]=new PolyPoint2d((Point2d)grips[0]+stretch);
+			ply[grips[0].ID]=new PolyPoint2d(grips[0]+stretch);
 			Uncache();
 		}
 

@@ -84,7 +84,7 @@ namespace DALVEREX.DORROTRA.CAD
         /// </summary>
         public override void OnDoubleClick(LinkListNode<Entity> self)
         {
-            DORROTRA.CAD.ImageTracer.CommandImageTracer.Apply((object)(self.Data as EntityImage));
+            DORROTRA.CAD.ImageTracer.CommandImageTracer.Apply(self.Data as EntityImage);
         }
 
         public Matrix2d Matrix

@@ -141,7 +141,7 @@ namespace DALVEREX.DORROTRA.CAD
 				poly.Closed = recordType==EmfPlusRecordType.WmfPolygon;
 				if (recordType==EmfPlusRecordType.WmfPolygon && !brush_transparent)
 				{
-					LinkListNode<Entity> hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start));
+					LinkListNode<Entity> hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, poly.Start));
 					hatch.Data.Color = -brushcolor;
 				}
 
@@ -305,7 +305,7 @@ namespace DALVEREX.DORROTRA.CAD
 
 				if (!brush_transparent)
 				{
-					LinkListNode<Entity> hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, (Point2d)poly.Start));
+					LinkListNode<Entity> hatch = drawing.AddEntity(rootblock, new EntityHatch(poly, HatchStyle.Solid, 0, 0, poly.Start));
 					hatch.Data.Color = -brushcolor;
 				}
 

@@ -720,7 +720,7 @@ namespace DALVEREX.DORROTRA.CAD
         /// </summary>
         public IEnumerator GetEnumerator()
         {
-            return (IEnumerator)this;
+            return this;
         }
 
         #endregion
@@ -939,7 +939,7 @@ namespace DALVEREX.DORROTRA.CAD
 
             for (int i = 0; i < MaxOctaves + 1; i++)
             {
-                EA[i] = (double)Math.Pow(lac, -i * h);
+                EA[i] = Math.Pow(lac, -i * h);
             }
         }
         public FbmBase(double h, double lac, int seed)
@@ -950,7 +950,7 @@ namespace DALVEREX.DORROTRA.CAD
 
             for (int i = 0; i < MaxOctaves + 1; i++)
             {
-                EA[i] = (double)Math.Pow(lac, -i * h);
+                EA[i] = Math.Pow(lac, -i * h);
             }
         }
         public double Persistance
@@ -962,7 +962,7 @@ namespace DALVEREX.DORROTRA.CAD
                 h = value;
                 for (int i = 0; i < MaxOctaves + 1; i++)
                 {
-                    EA[i] = (double)Math.Pow(lac, -i * h);
+                    EA[i] = Math.Pow(lac, -i * h);
                 }
             }
         }
@@ -974,7 +974,7 @@ namespace DALVEREX.DORROTRA.CAD
                 lac = value;
                 for (int i = 0; i < MaxOctaves + 1; i++)
                 {
-                    EA[i] = (double)Math.Pow(lac, -i * h);
+                    EA[i] = Math.Pow(lac, -i * h);
                 }
             }
         }

@@ -573,7 +573,7 @@ namespace DALVEREX.DORROTRA.CAD
 			{
 				// Every node here holds an EntityLine made by MakeLine, so the as-cast result is
 				// used without a check.
-				Entity firstent = (Entity)((LinkListNode<Entity>)addedlines[0]).Data;
+				Entity firstent = addedlines[0].Data;
 				EntityLine firstline = firstent as EntityLine;
 				MakeLine(prevpt, firstline.Line.Start);
 				CoreAPI.EchoLine(CoreAPI.NotifyString(LTF.Close));

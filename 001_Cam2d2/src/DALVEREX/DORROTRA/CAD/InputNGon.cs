@@ -33,7 +33,7 @@ namespace DALVEREX.DORROTRA.CAD
                 res.Add(new CmdOption("35894", LTF.Circumscribed, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandNGonToggle)));
             else
                 res.Add(new CmdOption("35894", LTF.Inscribed, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandNGonToggle)));
-            res.Add((CmdOption) null);
+            res.Add(null);
             base.GetCmdOptions(res);
         }
 
@@ -44,7 +44,7 @@ namespace DALVEREX.DORROTRA.CAD
             {
                 this.inscribed = !this.inscribed;
                 CoreAPI.EchoLine(Translation.CmdOptionChanged);
-                CoreAPI.Echo(this.MakePrompt(this.PromptString(), (string) null));
+                CoreAPI.Echo(this.MakePrompt(this.PromptString(), null));
                 // Repaints the overlay so the preview shows the new mode at once.
                 CoreAPI.UpdateGFX(UpdateGFXMode.Overlay);
             }
@@ -100,7 +100,7 @@ namespace DALVEREX.DORROTRA.CAD
         public override void OnActivate(bool active)
         {
             if (active)
-                CoreAPI.Echo(this.MakePrompt(this.PromptString(), (string) null));
+                CoreAPI.Echo(this.MakePrompt(this.PromptString(), null));
             base.OnActivate(active);
         }
 

@@ -11,7 +11,7 @@ namespace DALVEREX.DORROTRA.CAD
         private bool first = true;
 
         public OffsetDistance(string prompt, double defdist)
-          : base(prompt, (Point2d) null, new double?(defdist))
+          : base(prompt, null, new double?(defdist))
         {
         }
 
@@ -22,7 +22,7 @@ namespace DALVEREX.DORROTRA.CAD
             {
                 res.Add(new CmdOption("35896", LTF.Chamfer, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandOffsetChamfer)));
                 res.Add(new CmdOption("35897", LTF.Arc, null, CommandOptionFlag.Console | CommandOptionFlag.RightMenu, new ShortCutEx(ShortKeys.CommandOffsetArc)));
-                res.Add((CmdOption) null);
+                res.Add(null);
             }
             base.GetCmdOptions(res);
         }
@@ -38,7 +38,7 @@ namespace DALVEREX.DORROTRA.CAD
                 CommandMultiOffset.gapmode = DALVEREX.Genamo.OffsetGapType.Chamfer;
                 CoreAPI.EchoLine(CoreAPI.NotifyString(LTF.Chamfer));
                 // Repeats the prompt with the default distance after the option echo.
-                CoreAPI.Echo(this.MakePrompt(this.prompt, Format.DistToString((Drawing) CoreAPI.CurrentDrawing, this.defdist.Value, false, false)));
+                CoreAPI.Echo(this.MakePrompt(this.prompt, Format.DistToString(CoreAPI.CurrentDrawing, this.defdist.Value, false, false)));
             }
             else if (opt.ID == "35897")
             {
@@ -46,7 +46,7 @@ namespace DALVEREX.DORROTRA.CAD
                 CommandOffset.gapmode = OffsetGapMode.Round;
                 CommandMultiOffset.gapmode = DALVEREX.Genamo.OffsetGapType.Arc;
                 CoreAPI.EchoLine(CoreAPI.NotifyString(LTF.Arc));
-                CoreAPI.Echo(this.MakePrompt(this.prompt, Format.DistToString((Drawing) CoreAPI.CurrentDrawing, this.defdist.Value, false, false)));
+                CoreAPI.Echo(this.MakePrompt(this.prompt, Format.DistToString(CoreAPI.CurrentDrawing, this.defdist.Value, false, false)));
             }
             else
                 base.OnCmdOption(opt);

@@ -578,8 +578,8 @@ namespace DALVEREX.DORROTRA.CAD {
             // Snapshot taken before the sort empties objs, so it can be restored.
             List<SObj> objsx = new List<SObj>(objs);
             objs.Sort(delegate (SObj a, SObj b) {
-                var dist1 = ((Geometry2d)center).Distance(a.pmid);
-                var dist2 = ((Geometry2d)center).Distance(b.pmid);
+                var dist1 = center.Distance(a.pmid);
+                var dist2 = center.Distance(b.pmid);
                 return dist1.CompareTo(dist2);
             });
             List<List<SObj>> rows = new List<List<SObj>>();

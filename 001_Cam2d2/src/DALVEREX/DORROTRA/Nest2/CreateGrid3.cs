@@ -119,18 +119,18 @@ namespace DALVEREX.DORROTRA.Nest2
 			int b = pl.EdgeCount;
 			int leftmost = 0;
 			for(int i=1;i<c;i++)
-				if(((Point2d)pl[i]).CompareTo(pl[leftmost]) <= 0) leftmost = i;
+				if(pl[i].CompareTo(pl[leftmost]) <= 0) leftmost = i;
 
 			// The walk starts at the lowest-left node, and each edge is given to the right or left
 			// side by its direction against that node order.
-			bool right = ((Point2d)pl[leftmost]).CompareTo(pl[leftmost+1]) <= 0;
+			bool right = pl[leftmost].CompareTo(pl[leftmost+1]) <= 0;
 			Nullable<double>[] scan = new Nullable<double>[height];
 			int miny = height;
 			int maxy = -1;
 
 			for(int i=0;i<b;i++) {
 				int id = leftmost+i;
-				bool edgeright = ((Point2d)pl[id]).CompareTo(pl[id+1]) <= 0;
+				bool edgeright = pl[id].CompareTo(pl[id+1]) <= 0;
 				// Each time the direction changes, the run collected so far is flushed and a new
 				// one begins, so every monotone run adds one value per row.
 				if(edgeright != right) {

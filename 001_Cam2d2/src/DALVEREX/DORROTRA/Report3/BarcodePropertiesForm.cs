@@ -65,7 +65,7 @@ public class BarcodePropertiesForm : Form
 		this.barcode = barcode;
 		this.ds = ds;
 		this.table = table;
-		bc = (TXBarcodeControl)barcode.Barcode;
+		bc = barcode.Barcode;
 	}
 
 	public static bool Edit(BarcodeFrame barcode, string table, DataSourceManager ds)

@@ -2489,7 +2489,7 @@ namespace DALVEREX.DORROTRA.Report3
 			pages.MoveNext();
 			for(int i = 0, l = this.textControl1.GetPages().Count; i < l; ++i)
 			{
-				var page = (TXTextControl.Page)pages.Current;
+				var page = pages.Current;
 				if(page.Length == 1)
 				{
 					textControl1.Select(page.Start-1,1);

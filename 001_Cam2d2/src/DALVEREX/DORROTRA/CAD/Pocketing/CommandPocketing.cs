@@ -129,7 +129,7 @@ namespace DALVEREX.DORROTRA.CAD.Pocketing {
         /// Returns null both on cancel and on an empty pick, and Execute then stops.
         /// </summary>
         List<LinkListNode<Entity>> GetUserSelection() {
-            var selectObjectsPrompt = new InputSelect(LTF.SelectObjects, (string)null, InputSelectStyle.UseExisting);
+            var selectObjectsPrompt = new InputSelect(LTF.SelectObjects, null, InputSelectStyle.UseExisting);
             selectObjectsPrompt.DeselectObjectAfter = false;
             if(selectObjectsPrompt.Activate() != InputResult.Cancel) {
                 if(selectObjectsPrompt.SelectedEntites.Count > 0)
