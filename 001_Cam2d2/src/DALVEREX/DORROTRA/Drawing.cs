@@ -876,9 +876,9 @@ namespace DALVEREX.DORROTRA
 				ent.LineWeightID = Variables.CurrentLineWeight;
 			}
 
-			// LineTypeID 0 and a scale of 0 or less mean not set and are replaced by the current
+			// LineTypeID.Undefined and a scale of 0 or less mean not set and are replaced by the current
 			// values.
-			if ((int)ent.LineTypeID == 0)
+			if (ent.LineTypeID == LineTypeID.Undefined)
 			{
 				ent.LineTypeID = this.Variables.CurrentLineTypeID;
 			}

@@ -166,9 +166,9 @@ namespace DALVEREX.DORROTRA
                 // Setting the same value is a no-op, so no undo step or change event is raised.
                 if (this.unisys == value)
                     return;
-                // The unit system can only be changed while it is still zero or USInch; otherwise
+                // The unit system can only be changed while it is still Metric or USInch; otherwise
                 // the setter throws.
-                if ((int)this.unisys != 0 && this.unisys != UnitSystem.USInch)
+                if (this.unisys != UnitSystem.Metric && this.unisys != UnitSystem.USInch)
                     throw new Exception(LTF.NotPossible);
                 this.RecordPropertyChange(ad.ajm.xip(), this.unisys, value);
                 this.unisys = value;

@@ -613,7 +613,7 @@ namespace DALVEREX.DORROTRA
 				if (this.layer == null) return 0;
 				lindex = this.layer.Data.LineWeightID;
 			}
-			else if ((int)lwtindex == 0) // ByBlock
+			else if (lwtindex == LineWeightID.ByBlock)
 			{
 				lindex = regdat.BlockLineWeightIndex;
 				// inherit from block
@@ -764,7 +764,7 @@ namespace DALVEREX.DORROTRA
 				{
 					if (layer != null) lw = LineWeight.LineWeightMillimeter(layer.LineWeightID);
 				}
-				else if ((int)lwi == 0) // By block
+				else if (lwi == LineWeightID.ByBlock)
 				{
 					lw = LineWeight.LineWeightMillimeter(regdat.BlockLineWeightIndex);
 					// inherit from block

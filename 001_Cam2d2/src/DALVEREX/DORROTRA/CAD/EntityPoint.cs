@@ -59,7 +59,7 @@ namespace DALVEREX.DORROTRA.CAD
             {
                 return;
             }
-            Turtle.MarkType mtype = (Turtle.MarkType)0;
+            Turtle.MarkType mtype = Turtle.MarkType.None;
             int ptype = CadAPI.Variables.PointStyle;
             // The low three bits of PointStyle choose the centre mark. Values not listed, such as
             // 1, add no mark.
