@@ -215,7 +215,7 @@ namespace DALVEREX.Nest
             // always the same.
             parts.Sort((p1, p2) => Math.Max(p2.part.Width, p2.part.Height).CompareTo(Math.Max(p1.part.Width, p1.part.Height)));
             Mutate(parts, rnd);
-            List<RectPart> rectPartList = new List<RectPart>(parts);
+            List<RectPart> bestOrder = new List<RectPart>(parts);
             RectangleTestNest rectangleTestNest = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
@@ -224,8 +224,8 @@ namespace DALVEREX.Nest
             long lastPulse = 0;
             while (!CoreAPI.IsEscapeDown())
             {
-                List<RectPart> rectPartList2 = rectangleTestNest.Calculate(sheet, parts, partdist);
-                sheet.parts = rectPartList2;
+                List<RectPart> placed = rectangleTestNest.Calculate(sheet, parts, partdist);
+                sheet.parts = placed;
                 sheet.Update();
                 // A result is better when more parts fit, or the same count fits in a shorter
                 // length; the first result is always taken.
@@ -233,9 +233,9 @@ namespace DALVEREX.Nest
                 {
                     // Remembers the order that gave the best result, so later shuffles start from
                     // it and not from a worse order.
-                    rectPartList.Clear();
+                    bestOrder.Clear();
                     foreach (RectPart rectPart in parts)
-                        rectPartList.Add(rectPart);
+                        bestOrder.Add(rectPart);
                     bestLength = sheet.Length;
                     bestCount = sheet.Count;
                     sheet.PlotSheet(1);
@@ -256,7 +256,7 @@ namespace DALVEREX.Nest
                 // Restores the best order found, with every part active again, and then shuffles
                 // it a little.
                 parts.Clear();
-                foreach (RectPart rectPart in rectPartList)
+                foreach (RectPart rectPart in bestOrder)
                 {
                     rectPart.active = true;
                     parts.Add(rectPart);
@@ -278,8 +278,8 @@ namespace DALVEREX.Nest
             RectangleTestNest rectangleTestNest = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
-            List<RectSheet> rectSheetList1 = new List<RectSheet>();
-            List<RectSheet> rectSheetList2 = new List<RectSheet>();
+            List<RectSheet> filled = new List<RectSheet>();
+            List<RectSheet> spares = new List<RectSheet>();
             Set<LinkListNode<DALVEREX.DORROTRA.Entity>> set = new Set<LinkListNode<DALVEREX.DORROTRA.Entity>>();
             for (int index = 0; index < sheets.Count; ++index)
             {
@@ -291,49 +291,49 @@ namespace DALVEREX.Nest
                 sheets[index].parts = rectPartList;
                 sheets[index].Update();
                 if (rectPartList.Count > 0)
-                    rectSheetList1.Add(sheets[index]);
+                    filled.Add(sheets[index]);
                 else
-                    rectSheetList2.Add(sheets[index]);
+                    spares.Add(sheets[index]);
             }
 
             // No sheet could take any part, so there is nothing to improve.
-            if (rectSheetList1.Count <= 0)
+            if (filled.Count <= 0)
                 return;
-            if (rectSheetList1.Count == 1)
+            if (filled.Count == 1)
             {
                 // Only one sheet got parts, so this is the same as the single sheet search.
-                SingleNest(parts, rectSheetList1[0], partdist);
+                SingleNest(parts, filled[0], partdist);
             }
             else
             {
                 // Average time per filled sheet, used as the time budget for each later
                 // improvement step.
-                double msPerSheet = stopwatch.Elapsed.TotalMilliseconds / (double)rectSheetList1.Count;
+                double msPerSheet = stopwatch.Elapsed.TotalMilliseconds / (double)filled.Count;
                 // After sorting, the first sheet is treated as the last, partly filled sheet; its
                 // parts plus all unplaced parts form the pool.
-                rectSheetList1.Sort();
-                for (int index = 0; index < rectSheetList1.Count; ++index)
-                    rectSheetList1[index].PlotSheet(1);
-                List<RectPart> parts1 = new List<RectPart>();
-                foreach (RectPart part in rectSheetList1[0].parts)
-                    parts1.Add(part);
+                filled.Sort();
+                for (int index = 0; index < filled.Count; ++index)
+                    filled[index].PlotSheet(1);
+                List<RectPart> pool = new List<RectPart>();
+                foreach (RectPart part in filled[0].parts)
+                    pool.Add(part);
                 foreach (RectPart rectPart in parts)
                 {
                     // After nesting, active marks parts that no sheet took.
                     if (rectPart.active)
-                        parts1.Add(rectPart);
+                        pool.Add(rectPart);
                 }
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
-                RectSheet last = rectSheetList1[0];
-                rectSheetList1.RemoveAt(0);
-                List<RectSheet> sheets1 = new List<RectSheet>();
-                foreach (RectSheet sheet in rectSheetList1)
-                    sheets1.Add(new RectSheet(sheet));
-                Improve(sheets1, rectSheetList1, parts1, ref last, rnd, msPerSheet, partdist, rectSheetList2);
-                foreach (RectSheet rectSheet in sheets1)
+                RectSheet last = filled[0];
+                filled.RemoveAt(0);
+                List<RectSheet> solution = new List<RectSheet>();
+                foreach (RectSheet sheet in filled)
+                    solution.Add(new RectSheet(sheet));
+                Improve(solution, filled, pool, ref last, rnd, msPerSheet, partdist, spares);
+                foreach (RectSheet rectSheet in solution)
                     rectSheet.PlotSheet(1);
                 CoreAPI.SetProgress(0.0);
-                CoreAPI.TemporaryInfoText = LTF.Sheets + ad.ajm.dki() + (sheets1.Count + 1).ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(AverageUtil(sheets1) * 100.0, 2, true) + ad.ajm.dqk() + LTF.Last + ad.ajm.dki() + last.Count.ToString() + ad.ajm.dox() + parts1.Count.ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(last.UtilBox * 100.0, 2, true) + ad.ajm.drf();
+                CoreAPI.TemporaryInfoText = LTF.Sheets + ad.ajm.dki() + (solution.Count + 1).ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(AverageUtil(solution) * 100.0, 2, true) + ad.ajm.dqk() + LTF.Last + ad.ajm.dki() + last.Count.ToString() + ad.ajm.dox() + pool.Count.ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(last.UtilBox * 100.0, 2, true) + ad.ajm.drf();
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
             }
         }
@@ -460,34 +460,34 @@ namespace DALVEREX.Nest
         private bool SingleNest2(List<RectPart> parts, RectSheet sheet, double partdist, double lim, Random rnd)
         {
             double bestLength = sheet.Length;
-            int count1 = sheet.Count;
-            List<RectPart> rectPartList = new List<RectPart>(parts);
+            int bestCount = sheet.Count;
+            List<RectPart> startOrder = new List<RectPart>(parts);
             RectangleTestNest test = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
             while (stopwatch.ElapsedMilliseconds < lim)
             {
-                List<RectPart> rectPartList1 = test.Calculate(sheet, parts, partdist);
-                if (rectPartList1.Count <= 0) return false;
+                List<RectPart> placed = test.Calculate(sheet, parts, partdist);
+                if (placed.Count <= 0) return false;
                 // Trial result on a fresh sheet of the same size, so the current sheet is only
                 // replaced by a better result.
                 RectSheet rectSheet = new RectSheet(sheet.sheet);
-                rectSheet.parts = rectPartList1;
+                rectSheet.parts = placed;
                 rectSheet.Update();
-                if (bestLength == 0.0 || rectSheet.Length < bestLength && rectSheet.Count == count1 || rectSheet.Count > count1)
+                if (bestLength == 0.0 || rectSheet.Length < bestLength && rectSheet.Count == bestCount || rectSheet.Count > bestCount)
                 {
                     // Every passed part is marked active again; only the sheet keeps the placed
                     // parts.
                     foreach (RectPart rectPart in parts)
                         rectPart.active = true;
                     bestLength = rectSheet.Length;
-                    count1 = rectSheet.Count;
+                    bestCount = rectSheet.Count;
                     sheet.parts = rectSheet.parts;
                     sheet.Update();
                     return true;
                 }
                 parts.Clear();
-                foreach (RectPart rectPart in rectPartList)
+                foreach (RectPart rectPart in startOrder)
                 {
                     rectPart.active = true;
                     parts.Add(rectPart);
@@ -508,43 +508,43 @@ namespace DALVEREX.Nest
           Random rnd,
           double partdist)
         {
-            List<RectPart> rectPartList1 = new List<RectPart>();
+            List<RectPart> trial = new List<RectPart>();
             // Works on copies, so a failed attempt leaves the sheet and the pool unchanged.
             foreach (RectPart part in sheet.parts)
-                rectPartList1.Add(new RectPart(part));
+                trial.Add(new RectPart(part));
             foreach (RectPart rectPart in pool)
-                rectPartList1.Add(new RectPart(rectPart));
-            List<RectPart> rectPartList2 = new List<RectPart>(rectPartList1);
+                trial.Add(new RectPart(rectPart));
+            List<RectPart> startOrder = new List<RectPart>(trial);
             RectangleTestNest test = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
             while (stopwatch.ElapsedMilliseconds < lim)
             {
-                List<RectPart> rectPartList3 = test.Calculate(sheet, rectPartList1, partdist);
+                List<RectPart> placed = test.Calculate(sheet, trial, partdist);
                 double area = 0.0;
-                foreach (RectPart rectPart1 in rectPartList3)
-                    area += rectPart1.area;
+                foreach (RectPart placedPart in placed)
+                    area += placedPart.area;
                 // Accepts only a real gain in covered area; 1e-9 stops rounding noise from
                 // counting as an improvement.
                 if (area / sheet.sheet.Area > sheet.UtilSheet + 1E-09)
                 {
-                    sheet.parts = rectPartList3;
+                    sheet.parts = placed;
                     sheet.Update();
                     pool.Clear();
-                    foreach (RectPart rectPart2 in rectPartList1)
+                    foreach (RectPart trialPart in trial)
                     {
-                        if (rectPart2.active)
-                            pool.Add(rectPart2);
+                        if (trialPart.active)
+                            pool.Add(trialPart);
                     }
                     return true;
                 }
-                rectPartList1.Clear();
-                foreach (RectPart rectPart in rectPartList2)
+                trial.Clear();
+                foreach (RectPart rectPart in startOrder)
                 {
                     rectPart.active = true;
-                    rectPartList1.Add(rectPart);
+                    trial.Add(rectPart);
                 }
-                Mutate(rectPartList1, rnd);
+                Mutate(trial, rnd);
             }
             return false;
         }
