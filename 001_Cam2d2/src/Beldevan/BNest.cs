@@ -239,23 +239,23 @@ namespace Beldevan
 			actions[0].AddLeft(sheet.Bottom, sheet.Top);
 			double ma = 0.0;
 			double mwh = 0.0;
-			foreach (SwRect item2 in parts)
+			foreach (SwRect part in parts)
 			{
-				SwCorner swCorner = FindBestCornerZone1(actions, item2, tonest.sht);
-				if (swCorner != null)
+				SwCorner corner = FindBestCornerZone1(actions, part, tonest.sht);
+				if (corner != null)
 				{
-					item2.pos = swCorner.pos;
-					if (swCorner.rot)
+					part.pos = corner.pos;
+					if (corner.rot)
 					{
-						item2.Rotated = !item2.Rotated;
+						part.Rotated = !part.Rotated;
 					}
-					item2.placed = true;
-					if (item2.pos.x + item2.Width > right)
+					part.placed = true;
+					if (part.pos.x + part.Width > right)
 					{
-						right = item2.pos.x + item2.Width;
+						right = part.pos.x + part.Width;
 					}
-					minarealist.Erase(item2.ap);
-					minedgelist.Erase(item2.whp);
+					minarealist.Erase(part.ap);
+					minedgelist.Erase(part.whp);
 					if (minarealist.First != null)
 					{
 						ma = minarealist.First.Data;
@@ -264,7 +264,7 @@ namespace Beldevan
 					{
 						mwh = minedgelist.First.Data;
 					}
-					SplitActions(ref actions, item2.Extents, ma, mwh);
+					SplitActions(ref actions, part.Extents, ma, mwh);
 					// Only one part may take the corner zone, so the first one that fits ends this
 					// pass.
 					break;
@@ -272,27 +272,27 @@ namespace Beldevan
 			}
 			// After the corner pass the whole corner square is cut out of the free regions,
 			// whether or not a part went there, so later parts cannot use its leftover space.
-			Extents2d extents2d = new Extents2d(sheet.Left, sheet.Bottom, sheet.Left + Zone1Width, sheet.Bottom + Zone1Height);
-			SplitActions(ref actions, extents2d, ma, mwh);
-			foreach (SwRect item3 in parts)
+			Extents2d cornerZone = new Extents2d(sheet.Left, sheet.Bottom, sheet.Left + Zone1Width, sheet.Bottom + Zone1Height);
+			SplitActions(ref actions, cornerZone, ma, mwh);
+			foreach (SwRect part in parts)
 			{
-				if (!item3.placed)
+				if (!part.placed)
 				{
-					SwCorner swCorner2 = FindBestCornerZone2(actions, item3, tonest.sht);
-					if (swCorner2 != null)
+					SwCorner corner = FindBestCornerZone2(actions, part, tonest.sht);
+					if (corner != null)
 					{
-						item3.pos = swCorner2.pos;
-						if (swCorner2.rot)
+						part.pos = corner.pos;
+						if (corner.rot)
 						{
-							item3.Rotated = !item3.Rotated;
+							part.Rotated = !part.Rotated;
 						}
-						item3.placed = true;
-						if (item3.pos.x + item3.Width > right)
+						part.placed = true;
+						if (part.pos.x + part.Width > right)
 						{
-							right = item3.pos.x + item3.Width;
+							right = part.pos.x + part.Width;
 						}
-						minarealist.Erase(item3.ap);
-						minedgelist.Erase(item3.whp);
+						minarealist.Erase(part.ap);
+						minedgelist.Erase(part.whp);
 						if (minarealist.First != null)
 						{
 							ma = minarealist.First.Data;
@@ -301,25 +301,25 @@ namespace Beldevan
 						{
 							mwh = minedgelist.First.Data;
 						}
-						SplitActions(ref actions, item3.Extents, ma, mwh);
+						SplitActions(ref actions, part.Extents, ma, mwh);
 					}
 				}
 			}
 			// The full left strip is blocked the same way before the general pass. Parts placed
 			// after this point can only sit to the right of the strip.
-			Extents2d extents2d2 = new Extents2d(sheet.Left, sheet.Bottom, sheet.Left + Zone1Width, sheet.Top);
-			SplitActions(ref actions, extents2d2, ma, mwh);
-			foreach (SwRect item4 in parts)
+			Extents2d leftStrip = new Extents2d(sheet.Left, sheet.Bottom, sheet.Left + Zone1Width, sheet.Top);
+			SplitActions(ref actions, leftStrip, ma, mwh);
+			foreach (SwRect part in parts)
 			{
-				if (item4.placed)
+				if (part.placed)
 				{
 					continue;
 				}
 				// The part is removed from the minimum lists before it is placed, so ma and mwh
 				// describe only the parts still to come. A region that only this part could use is
 				// then dropped once the part is placed.
-				minarealist.Erase(item4.ap);
-				minedgelist.Erase(item4.whp);
+				minarealist.Erase(part.ap);
+				minedgelist.Erase(part.whp);
 				if (minarealist.First != null)
 				{
 					ma = minarealist.First.Data;
@@ -328,20 +328,20 @@ namespace Beldevan
 				{
 					mwh = minedgelist.First.Data;
 				}
-				SwCorner swCorner3 = FindBestCorner2(actions, item4, ma, mwh, tonest.sht);
-				if (swCorner3 != null)
+				SwCorner corner = FindBestCorner2(actions, part, ma, mwh, tonest.sht);
+				if (corner != null)
 				{
-					item4.pos = swCorner3.pos;
-					if (swCorner3.rot)
+					part.pos = corner.pos;
+					if (corner.rot)
 					{
-						item4.Rotated = !item4.Rotated;
+						part.Rotated = !part.Rotated;
 					}
-					item4.placed = true;
-					if (item4.pos.x + item4.Width > right)
+					part.placed = true;
+					if (part.pos.x + part.Width > right)
 					{
-						right = item4.pos.x + item4.Width;
+						right = part.pos.x + part.Width;
 					}
-					SplitActions(ref actions, item4.Extents, ma, mwh);
+					SplitActions(ref actions, part.Extents, ma, mwh);
 				}
 			}
 			tonest.res = new List<SwRect>(parts);
