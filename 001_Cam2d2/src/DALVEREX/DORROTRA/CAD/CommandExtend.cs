@@ -55,11 +55,11 @@ namespace DALVEREX.DORROTRA.CAD
 					// a cutting edge, including the entity being extended.
 					if (cutting.Count <= 0)
 					{
-						for (LinkListNode<Entity> linkListNode2 = drawingOrExcept.ModelSpace.Data.Entities.First; linkListNode2 != null; linkListNode2 = linkListNode2.Next)
+						for (LinkListNode<Entity> node = drawingOrExcept.ModelSpace.Data.Entities.First; node != null; node = node.Next)
 						{
-							if (linkListNode2.Data.Layer != null && linkListNode2.Data.Layer.Data.Visible)
+							if (node.Data.Layer != null && node.Data.Layer.Data.Visible)
 							{
-								cutting.Add(new Pair<LinkListNode<Entity>, Extents2d>(linkListNode2, linkListNode2.Data.Extents));
+								cutting.Add(new Pair<LinkListNode<Entity>, Extents2d>(node, node.Data.Extents));
 							}
 						}
 					}
@@ -89,13 +89,13 @@ namespace DALVEREX.DORROTRA.CAD
 									ellipse.EndParam = ellipse.Param(pt);
 								}
 								EntityEllipse entityEllipse = new EntityEllipse(ellipse);
-								LinkListNode<Entity> linkListNode3 = CoreAPI.AddEntity(drawingOrExcept, entityEllipse);
-								extendSelect.SelectedEntity.Data.CopyBasePropertiesTo(linkListNode3.Data);
+								LinkListNode<Entity> extended = CoreAPI.AddEntity(drawingOrExcept, entityEllipse);
+								extendSelect.SelectedEntity.Data.CopyBasePropertiesTo(extended.Data);
 								drawingOrExcept.EraseEntity(extendSelect.SelectedEntity);
 								// The extended curve takes the erased one's place among the cutting edges, so a
 								// later pick of this run can reach it.
 								int k = cutting.FindIndex(c => c.First == extendSelect.SelectedEntity);
-								if (k >= 0) cutting[k] = new Pair<LinkListNode<Entity>, Extents2d>(linkListNode3, linkListNode3.Data.Extents);
+								if (k >= 0) cutting[k] = new Pair<LinkListNode<Entity>, Extents2d>(extended, extended.Data.Extents);
 							}
 						}
 					}
@@ -141,13 +141,13 @@ namespace DALVEREX.DORROTRA.CAD
 								poly2d.Points[poly2d.Points.Count - 2] = new PolyPoint2d(arc2d.Start.X, arc2d.Start.Y, arc2d.Bulge);
 								poly2d.Points[poly2d.Points.Count - 1] = new PolyPoint2d(arc2d.End.X, arc2d.End.Y, 0.0);
 							}
-							LinkListNode<Entity> linkListNode4 = CadAPI.SmartAddPoly(poly2d, 1);
-							extendSelect.SelectedEntity.Data.CopyBasePropertiesTo(linkListNode4.Data);
+							LinkListNode<Entity> extended = CadAPI.SmartAddPoly(poly2d, 1);
+							extendSelect.SelectedEntity.Data.CopyBasePropertiesTo(extended.Data);
 							drawingOrExcept.EraseEntity(extendSelect.SelectedEntity);
 							// The extended curve takes the erased one's place among the cutting edges, so a
 							// later pick of this run can reach it.
 							int k = cutting.FindIndex(c => c.First == extendSelect.SelectedEntity);
-							if (k >= 0) cutting[k] = new Pair<LinkListNode<Entity>, Extents2d>(linkListNode4, linkListNode4.Data.Extents);
+							if (k >= 0) cutting[k] = new Pair<LinkListNode<Entity>, Extents2d>(extended, extended.Data.Extents);
 						}
 					}
 				}
@@ -265,16 +265,16 @@ namespace DALVEREX.DORROTRA.CAD
 						List<Point2d> hits = Intersect2d.EllipseArc(ellipse, arc2d);
 						for (int j = 0; j < hits.Count; j++)
 						{
-							Point2d point2d2 = arc2d.ClosestPoint(hits[j]);
-							if (!point2d2.Equals(a1.End, 0.0001) && !point2d2.Equals(a1.Start, 0.0001))
+							Point2d hit = arc2d.ClosestPoint(hits[j]);
+							if (!hit.Equals(a1.End, 0.0001) && !hit.Equals(a1.Start, 0.0001))
 							{
 								// Smallest positive parameter on the remainder arc is the first
 								// boundary met after the end.
-								double dist = arc2d.Param(point2d2);
+								double dist = arc2d.Param(hit);
 								if (dist > 0.0 && (bestDist < 0.0 || dist < bestDist))
 								{
 									bestDist = dist;
-									pt = point2d2;
+									pt = hit;
 								}
 							}
 						}
@@ -289,15 +289,15 @@ namespace DALVEREX.DORROTRA.CAD
 						{
 							List<Point2d> lineHits = new List<Point2d>();
 							Intersect2d.RegionLine(region2d, line2d, lineHits);
-							foreach (Point2d point2d3 in lineHits)
+							foreach (Point2d hit in lineHits)
 							{
-								if (!point2d3.Equals(a1.End, 1E-06))
+								if (!hit.Equals(a1.End, 1E-06))
 								{
-									double dist = line2d.Start.Distance(point2d3);
-									if (line2d.Param(point2d3) > 0.0 && dist > 0.0 && (bestDist < 0.0 || dist < bestDist))
+									double dist = line2d.Start.Distance(hit);
+									if (line2d.Param(hit) > 0.0 && dist > 0.0 && (bestDist < 0.0 || dist < bestDist))
 									{
 										bestDist = dist;
-										pt = point2d3;
+										pt = hit;
 										line2d.End = pt;
 									}
 								}
@@ -312,14 +312,14 @@ namespace DALVEREX.DORROTRA.CAD
 							Intersect2d.RegionArc(region2d, arc2d, arcHits);
 							for (int k = 0; k < arcHits.Count; k++)
 							{
-								Point2d point2d4 = arc2d.ClosestPoint(arcHits[k]);
-								if (!point2d4.Equals(a1.End, 0.0001) && !point2d4.Equals(a1.Start, 0.0001))
+								Point2d hit = arc2d.ClosestPoint(arcHits[k]);
+								if (!hit.Equals(a1.End, 0.0001) && !hit.Equals(a1.Start, 0.0001))
 								{
-									double dist = arc2d.Param(point2d4);
+									double dist = arc2d.Param(hit);
 									if (dist > 0.0 && (bestDist < 0.0 || dist < bestDist))
 									{
 										bestDist = dist;
-										pt = point2d4;
+										pt = hit;
 									}
 								}
 							}
