@@ -101,23 +101,23 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             List<Poly2d> polys = new List<Poly2d>();
             Extents2d extents2d = new Extents2d();
             area = 0.0;
-            foreach (LinkListNode<Entity> selectedEntite2 in ss.SelectedEntites)
+            foreach (LinkListNode<Entity> selected in ss.SelectedEntites)
             {
-                Region2d region2d = selectedEntite2.Data.ToRegion();
-                if (selectedEntite2.Data is Cam2d2.EntityPart)
+                Region2d region2d = selected.Data.ToRegion();
+                if (selected.Data is Cam2d2.EntityPart)
                 {
-                    if ((selectedEntite2.Data as Cam2d2.EntityPart).Tools.Count > 1)
+                    if ((selected.Data as Cam2d2.EntityPart).Tools.Count > 1)
                     {
                         multipletools = true;
                     }
                     // For CAM parts the collision outline replaces the plain region, and the
                     // part's other objects are moved by the part matrix so they are compared in
                     // drawing coordinates.
-                    region2d = new Region2d((selectedEntite2.Data as Cam2d2.EntityPart).CollisionGeometry(true, true, true, false));
-                    foreach (Cam2d2.PartPoly otherObject in (selectedEntite2.Data as Cam2d2.EntityPart).Part.Part.OtherObjects)
+                    region2d = new Region2d((selected.Data as Cam2d2.EntityPart).CollisionGeometry(true, true, true, false));
+                    foreach (Cam2d2.PartPoly otherObject in (selected.Data as Cam2d2.EntityPart).Part.Part.OtherObjects)
                     {
                         Poly2d poly2d = new Poly2d(otherObject.ToPoly());
-                        poly2d.Transform((selectedEntite2.Data as Cam2d2.EntityPart).Matrix);
+                        poly2d.Transform((selected.Data as Cam2d2.EntityPart).Matrix);
                         region2d.Add(poly2d);
                     }
                 }
@@ -204,14 +204,14 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 {
                     align = 0.0;
                 }
-                Poly2d poly2d3 = new Poly2d(polys[0]);
-                poly2d3.Rotate(0.0 - align);
-                double area = poly2d3.Area;
+                Poly2d aligned = new Poly2d(polys[0]);
+                aligned.Rotate(0.0 - align);
+                double area = aligned.Area;
                 // The outline is a rectangle when its area equals its box area to within 0.01
                 // percent. In that case simple grid placement is optimal.
-                if (Calc.Equals(area, poly2d3.Extents.Area, area * 0.0001))
+                if (Calc.Equals(area, aligned.Extents.Area, area * 0.0001))
                 {
-                    DynamicRectangleNest(poly2d3, align, ss.SelectedEntites, partdist, point2d, rotidx != 1 && rotidx != 6);
+                    DynamicRectangleNest(aligned, align, ss.SelectedEntites, partdist, point2d, rotidx != 1 && rotidx != 6);
                     return;
                 }
             }
@@ -240,13 +240,13 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 {
                     quad = 2;
                 }
-                Extents2d extents2d2 = new Extents2d(point2d, tr);
+                Extents2d dragged = new Extents2d(point2d, tr);
                 // The dragged rectangle is drawn as a temporary outline while nesting runs and is
                 // erased afterwards.
-                LinkListNode<Entity> toErase = CadAPI.AddPoly(extents2d2.ToPoly(), 2);
+                LinkListNode<Entity> toErase = CadAPI.AddPoly(dragged.ToPoly(), 2);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 CoreAPI.Echo(LTF.PressESC);
-                SingleNesting(polys, extents2d2, 40, partdist, quad, 0.0, rotidx);
+                SingleNesting(polys, dragged, 40, partdist, quad, 0.0, rotidx);
                 drawingOrExcept.EraseEntity(toErase);
             }
         }
@@ -294,10 +294,10 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 // the pick point, then remove the half-gap margin.
                 placements[i] = Matrix2d.CreateTranslation(0.0 - ll.X, 0.0 - ll.Y) * placements[i] * Matrix2d.CreateTranslation(pos.X, pos.Y) * pd;
             }
-            foreach (Matrix2d item2 in placements)
+            foreach (Matrix2d placement in placements)
             {
-                Extents2d extents2d2 = new Extents2d(box);
-                extents2d2.Transform(item2);
+                Extents2d cell = new Extents2d(box);
+                cell.Transform(placement);
                 double m = 0.0;
                 double m2 = 0.0;
                 // For left or downward drags each copy is mirrored about the pick point by
@@ -305,17 +305,17 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 // to [pos-a-w, pos-a].
                 if (quad == 1 || quad == 2)
                 {
-                    m = 0.0 - extents2d2.Width - 2.0 * (extents2d2.Left - pos.X);
+                    m = 0.0 - cell.Width - 2.0 * (cell.Left - pos.X);
                 }
                 if (quad == 3 || quad == 2)
                 {
-                    m2 = 0.0 - extents2d2.Height - 2.0 * (extents2d2.Bottom - pos.Y);
+                    m2 = 0.0 - cell.Height - 2.0 * (cell.Bottom - pos.Y);
                 }
-                Matrix2d matrix2d3 = item2 * Matrix2d.CreateTranslation(m, m2);
+                Matrix2d cellMatrix = placement * Matrix2d.CreateTranslation(m, m2);
                 foreach (Poly2d pl2 in pls)
                 {
                     Poly2d poly2d = new Poly2d(pl2);
-                    poly2d.Transform(matrix2d3);
+                    poly2d.Transform(cellMatrix);
                     s.DrawWorldPoly(poly2d);
                 }
             }
@@ -358,24 +358,24 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             for (int i = 0; i < placements.Count; i++)
             {
                 placements[i] = Matrix2d.CreateTranslation(0.0 - ll.X, 0.0 - ll.Y) * placements[i] * Matrix2d.CreateTranslation(pos.X, pos.Y) * pd;
-                Extents2d extents2d2 = new Extents2d(box);
-                extents2d2.Transform(placements[i]);
+                Extents2d cell = new Extents2d(box);
+                cell.Transform(placements[i]);
                 if (quad == 1)
                 {
-                    extents2d2.Translate(0.0 - extents2d2.Width - 2.0 * (extents2d2.Left - pos.X), 0.0);
+                    cell.Translate(0.0 - cell.Width - 2.0 * (cell.Left - pos.X), 0.0);
                 }
                 else if (quad == 2)
                 {
-                    extents2d2.Translate(0.0 - extents2d2.Width - 2.0 * (extents2d2.Left - pos.X), 0.0 - extents2d2.Height - 2.0 * (extents2d2.Bottom - pos.Y));
+                    cell.Translate(0.0 - cell.Width - 2.0 * (cell.Left - pos.X), 0.0 - cell.Height - 2.0 * (cell.Bottom - pos.Y));
                 }
                 else if (quad == 3)
                 {
-                    extents2d2.Translate(0.0, 0.0 - extents2d2.Height - 2.0 * (extents2d2.Bottom - pos.Y));
+                    cell.Translate(0.0, 0.0 - cell.Height - 2.0 * (cell.Bottom - pos.Y));
                 }
                 // The preview rectangle is drawn at the part's true size, without the half-gap
                 // margin.
-                extents2d2.Offset((0.0 - partdist) * 0.5);
-                Poly2d outline = extents2d2.ToPoly();
+                cell.Offset((0.0 - partdist) * 0.5);
+                Poly2d outline = cell.ToPoly();
                 s.DrawWorldPoly(outline);
             }
             SetProgress(0, placements.Count, width, height);
@@ -393,27 +393,27 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
         {
             list[i] = Matrix2d.CreateTranslation(0.0 - ll.X, 0.0 - ll.Y) * list[i] * Matrix2d.CreateTranslation(pos.X, pos.Y) * pd;
         }
-        foreach (Matrix2d item2 in list)
+        foreach (Matrix2d placement in list)
         {
-            Extents2d extents2d2 = new Extents2d(box);
-            extents2d2.Transform(item2);
+            Extents2d cell = new Extents2d(box);
+            cell.Transform(placement);
             double m = 0.0;
             double m2 = 0.0;
             if (quad == 1 || quad == 2)
             {
-                m = 0.0 - extents2d2.Width - 2.0 * (extents2d2.Left - pos.X);
+                m = 0.0 - cell.Width - 2.0 * (cell.Left - pos.X);
             }
             if (quad == 3 || quad == 2)
             {
-                m2 = 0.0 - extents2d2.Height - 2.0 * (extents2d2.Bottom - pos.Y);
+                m2 = 0.0 - cell.Height - 2.0 * (cell.Bottom - pos.Y);
             }
             // The rotation comes first so that the copied, unrotated entities are squared up
             // before the grid placement.
-            Matrix2d matrix2d3 = Matrix2d.CreateRotation(0.0 - align) * item2 * Matrix2d.CreateTranslation(m, m2);
+            Matrix2d cellMatrix = Matrix2d.CreateRotation(0.0 - align) * placement * Matrix2d.CreateTranslation(m, m2);
             foreach (LinkListNode<Entity> ent in ents)
             {
                 Entity entity = ent.Data.Copy();
-                entity.Transform(matrix2d3);
+                entity.Transform(cellMatrix);
                 CoreAPI.AddEntity(CoreAPI.CurrentDrawing, entity);
             }
         }
@@ -600,24 +600,24 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 {
                     poly2d.Reverse();
                 }
-                Poly2d poly2d2 = poly2d.OffsetRound(partdist * 0.5);
+                Poly2d grown = poly2d.OffsetRound(partdist * 0.5);
                 // An offset that collapses to nothing leaves the unoffset outline in place.
-                if (poly2d2.NodeCount > 0)
+                if (grown.NodeCount > 0)
                 {
-                    polys[i] = poly2d2;
+                    polys[i] = grown;
                 }
             }
             polys[i] = polys[i].Flatten(acc, FlattenMode.LineChord);
             totalArea += polys[i].Area;
         }
         kept.Clear();
-        foreach (Poly2d poly2d3 in polys)
+        foreach (Poly2d poly in polys)
         {
             // Slivers under 0.1 in area and anything still open are dropped. When nothing is left
             // there is nothing to nest, and the result is zero.
-            if (poly2d3.Area > 0.1 && poly2d3.Closed)
+            if (poly.Area > 0.1 && poly.Closed)
             {
-                kept.Add(poly2d3);
+                kept.Add(poly);
             }
         }
         polys.Clear();
@@ -641,11 +641,11 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
         if (rotidx == 0)
         {
             List<Point2d> hullPoints = new List<Point2d>();
-            foreach (Poly2d poly2d4 in polys)
+            foreach (Poly2d poly in polys)
             {
-                for (int j = 0; j < poly2d4.NodeCount; j++)
+                for (int j = 0; j < poly.NodeCount; j++)
                 {
-                    hullPoints.Add(poly2d4.Points[j]);
+                    hullPoints.Add(poly.Points[j]);
                 }
             }
             List<Point2d> pls = ConvexHull2d.GrahamScan(hullPoints);
@@ -1058,10 +1058,10 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             int count = rotated.Count;
             for (int i = 0; i < count; i++)
             {
-                Poly2d poly2d2 = new Poly2d(rotated[i]);
-                poly2d2.Transform(mat2);
-                e.Append(poly2d2.Extents);
-                partners.Add(poly2d2);
+                Poly2d partner = new Poly2d(rotated[i]);
+                partner.Transform(mat2);
+                e.Append(partner.Extents);
+                partners.Add(partner);
             }
             // For paired modes the box covers both the part and its partner, so the paired grid
             // spaces pairs.
