@@ -585,16 +585,16 @@ namespace Beldevan
 			int count = kept.Count;
 			for (int j = 0; j < pieces.Count; j++)
 			{
-				SwAction swAction2 = pieces[j];
+				SwAction piece = pieces[j];
 				bool contained = false;
 				for (int k = 0; k < count; k++)
 				{
-					SwAction swAction3 = kept[k];
-					if (swAction3.Area < swAction2.Area)
+					SwAction keptAction = kept[k];
+					if (keptAction.Area < piece.Area)
 					{
 						break;
 					}
-					if (swAction3.Contains(swAction2, 1E-06))
+					if (keptAction.Contains(piece, 1E-06))
 					{
 						contained = true;
 						break;
@@ -604,8 +604,8 @@ namespace Beldevan
 				{
 					for (int prev = j - 1; prev >= 0; prev--)
 					{
-						SwAction swAction4 = pieces[prev];
-						if (swAction4.Contains(swAction2, 1E-06))
+						SwAction earlier = pieces[prev];
+						if (earlier.Contains(piece, 1E-06))
 						{
 							contained = true;
 							break;
@@ -614,7 +614,7 @@ namespace Beldevan
 				}
 				if (!contained)
 				{
-					kept.Add(swAction2);
+					kept.Add(piece);
 				}
 			}
 			action = kept;
@@ -684,36 +684,36 @@ namespace Beldevan
 			{
 				log = log + "\tOrder: " + item.OrderId + " " + item.OrderNr + " " + item.Rack + " x" + item.qty + "\n";
 			}
-			Extents2d extents2d = new Extents2d();
+			Extents2d drawn = new Extents2d();
 			foreach (Entity entity in CoreAPI.CurrentDrawing.ModelSpace.Data.Entities)
 			{
-				extents2d.Append(entity.Extents);
+				drawn.Append(entity.Extents);
 			}
 			List<SwSheet> nestSheets = new List<SwSheet>();
 			double sheetArea = 0.0;
 			for (int i = 0; i < sheets.Count; i++)
 			{
-				Extents2d extents2d2 = sheets[i];
+				Extents2d placedSheet = sheets[i];
 				// Each sheet is placed 100 units right of everything already drawn, so sheets
 				// never overlap the drawing or each other.
-				extents2d2.Translate(extents2d.Right + 100.0, extents2d.Bottom);
-				extents2d.Append(extents2d2);
-				sheetArea += extents2d2.Area;
-				Extents2d extents2d3 = new Extents2d(extents2d2);
-				extents2d3.Offset(ToolDiameter * 0.5);
-				nestSheets.Add(new SwSheet(new List<SwRect>(), extents2d3, extents2d2, extents2d2.Area, ToolDiameter, NestName, nestSheets.Count + 1, thickness[i], sheetnames[i], lowes[i]));
+				placedSheet.Translate(drawn.Right + 100.0, drawn.Bottom);
+				drawn.Append(placedSheet);
+				sheetArea += placedSheet.Area;
+				Extents2d usable = new Extents2d(placedSheet);
+				usable.Offset(ToolDiameter * 0.5);
+				nestSheets.Add(new SwSheet(new List<SwRect>(), usable, placedSheet, placedSheet.Area, ToolDiameter, NestName, nestSheets.Count + 1, thickness[i], sheetnames[i], lowes[i]));
 			}
 			// Copies of the last sheet are added until the total sheet area is at least ten times
 			// the total part area. This ensures the nest never runs out of sheets.
 			while (sheetArea < partArea * 10.0)
 			{
-				Extents2d extents2d4 = new Extents2d(sheets[sheets.Count - 1]);
-				extents2d4.Translate(extents2d.Right + 100.0, extents2d.Bottom);
-				extents2d.Append(extents2d4);
-				sheetArea += extents2d4.Area;
-				Extents2d extents2d5 = new Extents2d(extents2d4);
-				extents2d5.Offset(ToolDiameter * 0.5);
-				nestSheets.Add(new SwSheet(new List<SwRect>(), extents2d5, extents2d4, extents2d4.Area, ToolDiameter, NestName, nestSheets.Count + 1, thickness[sheets.Count - 1], sheetnames[sheets.Count - 1], lowes[sheets.Count - 1]));
+				Extents2d copySheet = new Extents2d(sheets[sheets.Count - 1]);
+				copySheet.Translate(drawn.Right + 100.0, drawn.Bottom);
+				drawn.Append(copySheet);
+				sheetArea += copySheet.Area;
+				Extents2d copyUsable = new Extents2d(copySheet);
+				copyUsable.Offset(ToolDiameter * 0.5);
+				nestSheets.Add(new SwSheet(new List<SwRect>(), copyUsable, copySheet, copySheet.Area, ToolDiameter, NestName, nestSheets.Count + 1, thickness[sheets.Count - 1], sheetnames[sheets.Count - 1], lowes[sheets.Count - 1]));
 			}
 			List<SwSheet> nested = PerformMultiNest2(toNest, fillers, nestSheets);
 			if (nested == null)

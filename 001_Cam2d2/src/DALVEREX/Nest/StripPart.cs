@@ -158,11 +158,11 @@ public class StripPart : IComparable
 			while (angle < Math.PI * 2.0)
 			{
 				Matrix2d matrix2d = Matrix2d.CreateRotation(angle);
-				Region2d region2d2 = new Region2d(region2d);
-				region2d2.Transform(matrix2d);
-				parts.Add(region2d2);
+				Region2d rotated = new Region2d(region2d);
+				rotated.Transform(matrix2d);
+				parts.Add(rotated);
 				mat.Add(matrix2d);
-				bb.Add(region2d2.Extents);
+				bb.Add(rotated.Extents);
 				angle += rot;
 			}
 		}
@@ -170,21 +170,21 @@ public class StripPart : IComparable
 		{
 			// Mirrors about the Y axis, then applies each rotation including zero. When rot is 0,
 			// only a single mirrored copy is added.
-			Matrix2d matrix2d2 = Matrix2d.CreateMirroring(new Point2d(0.0, 0.0), new Point2d(0.0, 1.0));
+			Matrix2d mirrorMatrix = Matrix2d.CreateMirroring(new Point2d(0.0, 0.0), new Point2d(0.0, 1.0));
 			for (double mirrorAngle = 0.0; mirrorAngle < Math.PI * 2.0; mirrorAngle += rot)
 			{
-				Matrix2d matrix2d3 = matrix2d2 * Matrix2d.CreateRotation(mirrorAngle);
-				Region2d region2d3 = new Region2d(region2d);
-				region2d3.Transform(matrix2d3);
+				Matrix2d mirrorRotation = mirrorMatrix * Matrix2d.CreateRotation(mirrorAngle);
+				Region2d mirrored = new Region2d(region2d);
+				mirrored.Transform(mirrorRotation);
 				// Mirroring flips the winding of each loop, so each loop is reversed to restore
 				// its original direction.
-				for (int i = 0; i < region2d3.Count; i++)
+				for (int i = 0; i < mirrored.Count; i++)
 				{
-					region2d3[i].Reverse();
+					mirrored[i].Reverse();
 				}
-				parts.Add(region2d3);
-				mat.Add(matrix2d3);
-				bb.Add(region2d3.Extents);
+				parts.Add(mirrored);
+				mat.Add(mirrorRotation);
+				bb.Add(mirrored.Extents);
 				if (rot == 0.0)
 				{
 					break;

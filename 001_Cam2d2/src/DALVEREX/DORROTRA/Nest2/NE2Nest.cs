@@ -264,13 +264,13 @@ namespace DALVEREX.DORROTRA.Nest2
 			List<Pair<NE2Part, double>> densities = new List<Pair<NE2Part, double>>();
 			foreach (NE2Part part in parts)
 			{
-				Matrix2d matrix2d = Matrix2d.CreateRotation(part.AlignAngle);
-				Matrix2d matrix2d2 = new Matrix2d(matrix2d) * Matrix2d.CreateRotation(Math.PI);
+				Matrix2d firstAlign = Matrix2d.CreateRotation(part.AlignAngle);
+				Matrix2d secondAlign = new Matrix2d(firstAlign) * Matrix2d.CreateRotation(Math.PI);
 				if (part.Rotation == 1)
 				{
-					matrix2d2 = new Matrix2d(matrix2d);
+					secondAlign = new Matrix2d(firstAlign);
 				}
-				Region2d box = NE2GroupNEW.CalcCluster(part, part, matrix2d, ref matrix2d2, PairType.MinBox);
+				Region2d box = NE2GroupNEW.CalcCluster(part, part, firstAlign, ref secondAlign, PairType.MinBox);
 				// Pair density: twice the part area over the area of the paired cluster's box;
 				// pairs closest to 1 are tried first.
 				double second = part.Area * 2.0 / box.Extents.Area;
@@ -295,35 +295,35 @@ namespace DALVEREX.DORROTRA.Nest2
 						// nested as a single group.
 						int pairs = first.Quantity / 2;
 						int batches = (int)Math.Ceiling((double)pairs / (double)Tools.MaxQty);
-						Matrix2d matrix2d3 = Matrix2d.CreateRotation(first.AlignAngle);
-						Matrix2d alignment = new Matrix2d(matrix2d3) * Matrix2d.CreateRotation(Math.PI);
+						Matrix2d firstAlign = Matrix2d.CreateRotation(first.AlignAngle);
+						Matrix2d alignment = new Matrix2d(firstAlign) * Matrix2d.CreateRotation(Math.PI);
 						if (first.Rotation == 1)
 						{
-							alignment = new Matrix2d(matrix2d3);
+							alignment = new Matrix2d(firstAlign);
 						}
-						NE2GroupNEW item2 = new NE2GroupNEW(first, first, Tools, PairType.MinBox, matrix2d3, alignment);
+						NE2GroupNEW group = new NE2GroupNEW(first, first, Tools, PairType.MinBox, firstAlign, alignment);
 						for (int k = 0; k < batches; k++)
 						{
-							order.Add(item2);
+							order.Add(group);
 						}
 						batches = first.Quantity - pairs * 2;
 						batches = (int)Math.Ceiling((double)batches / (double)Tools.MaxQty);
 						if (batches > 0)
 						{
-							item2 = new NE2GroupNEW(first, Tools);
+							group = new NE2GroupNEW(first, Tools);
 							for (int l = 0; l < batches; l++)
 							{
-								order.Add(item2);
+								order.Add(group);
 							}
 						}
 					}
 					else
 					{
 						int batches = (int)Math.Ceiling((double)first.Quantity / (double)Tools.MaxQty);
-						NE2GroupNEW item3 = new NE2GroupNEW(first, Tools);
+						NE2GroupNEW group = new NE2GroupNEW(first, Tools);
 						for (int m = 0; m < batches; m++)
 						{
-							order.Add(item3);
+							order.Add(group);
 						}
 					}
 				}
@@ -531,17 +531,17 @@ namespace DALVEREX.DORROTRA.Nest2
 		{
 			NE2Part a = tomutate[sel].Parts[0];
 			PairType type = CalcType();
-			Matrix2d matrix2d = ((!(rnd.NextDouble() > 0.9)) ? Matrix2d.CreateRotation(Math.PI) : new Matrix2d());
+			Matrix2d secondMatrix = ((!(rnd.NextDouble() > 0.9)) ? Matrix2d.CreateRotation(Math.PI) : new Matrix2d());
 			if (a.Rotation == 1)
 			{
-				matrix2d = new Matrix2d();
+				secondMatrix = new Matrix2d();
 			}
 			if (a.Mirror && rnd.NextDouble() > 0.8)
 			{
-				matrix2d *= Matrix2d.CreateMirroring(Point2d.Origo, new Point2d(1.0, 0.0));
+				secondMatrix *= Matrix2d.CreateMirroring(Point2d.Origo, new Point2d(1.0, 0.0));
 			}
-			Matrix2d matrix2d2 = ((rnd.NextDouble() > 0.8) ? Matrix2d.CreateRotation(a.AlignAngle) : new Matrix2d());
-			matrix2d = matrix2d2 * matrix2d;
+			Matrix2d firstMatrix = ((rnd.NextDouble() > 0.8) ? Matrix2d.CreateRotation(a.AlignAngle) : new Matrix2d());
+			secondMatrix = firstMatrix * secondMatrix;
 			List<NE2GroupNEW> before = new List<NE2GroupNEW>();
 			List<NE2GroupNEW> after = new List<NE2GroupNEW>();
 			List<NE2GroupNEW> same = new List<NE2GroupNEW>();
@@ -562,35 +562,35 @@ namespace DALVEREX.DORROTRA.Nest2
 					after.Add(tomutate[i]);
 				}
 			}
-			NE2GroupNEW item = new NE2GroupNEW(a, a, Tools, type, matrix2d2, matrix2d);
+			NE2GroupNEW pair = new NE2GroupNEW(a, a, Tools, type, firstMatrix, secondMatrix);
 			// With single entries, every two become one pair; an odd one stays single, e.g. 5
 			// entries give 2 pairs plus 1 single.
 			int pairs = same.Count / 2;
-			foreach (NE2GroupNEW item2 in before)
+			foreach (NE2GroupNEW entry in before)
 			{
-				tonest.Add(item2);
+				tonest.Add(entry);
 			}
 			if (tomutate[sel].Parts.Count > 1)
 			{
 				for (int j = 0; j < same.Count; j++)
 				{
-					tonest.Add(item);
+					tonest.Add(pair);
 				}
 			}
 			else
 			{
 				for (int k = 0; k < pairs; k++)
 				{
-					tonest.Add(item);
+					tonest.Add(pair);
 				}
 				if (pairs * 2 < same.Count)
 				{
 					tonest.Add(tomutate[sel]);
 				}
 			}
-			foreach (NE2GroupNEW item3 in after)
+			foreach (NE2GroupNEW entry in after)
 			{
-				tonest.Add(item3);
+				tonest.Add(entry);
 			}
 		}
 
