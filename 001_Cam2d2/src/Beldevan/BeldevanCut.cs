@@ -185,9 +185,9 @@ namespace Beldevan
 		/// </summary>
 		public static List<Poly2d> CutConvexPaired(Poly2d pl, List<BCutResult> nc, Extents2d sheet)
 		{
-			Poly2d poly2d = new Poly2d(pl);
-			poly2d.Closed = true;
-			poly2d.Direction = Direction.CCW;
+			Poly2d shape = new Poly2d(pl);
+			shape.Closed = true;
+			shape.Direction = Direction.CCW;
 			// Picks whichever of edges 0, 1 and 2 starts furthest right; that edge is treated as
 			// the line between shape and triangle. This assumes the polyline has at least three
 			// edges.
@@ -200,29 +200,29 @@ namespace Beldevan
 			{
 				dividingEdge = 2;
 			}
-			Line2d line2d = new Line2d(pl.Arc(dividingEdge).Start, pl.Arc(dividingEdge).End);
-			Poly2d poly2d2 = SwRect.CreatePairedTriangle(pl, 0.0);
+			Line2d dividingLine = new Line2d(pl.Arc(dividingEdge).Start, pl.Arc(dividingEdge).End);
+			Poly2d triangle = SwRect.CreatePairedTriangle(pl, 0.0);
 			List<Point2d> hullPoints = new List<Point2d>();
 			for (int i = 0; i < pl.NodeCount; i++)
 			{
 				hullPoints.Add(new Point2d(pl[i]));
 			}
-			for (int j = 0; j < poly2d2.NodeCount; j++)
+			for (int j = 0; j < triangle.NodeCount; j++)
 			{
-				hullPoints.Add(new Point2d(poly2d2[j]));
+				hullPoints.Add(new Point2d(triangle[j]));
 			}
-			// From here on pl is the hull of shape and triangle; poly2d3 keeps the hull for the
-			// final SHAPEPART entry, while poly2d keeps the original shape.
+			// From here on pl is the hull of shape and triangle; hullCopy keeps the hull for the
+			// final SHAPEPART entry, while shape keeps the original shape.
 			pl = new Poly2d(ConvexHull2d.GrahamScan(hullPoints));
 			pl.Closed = true;
 			pl.Direction = Direction.CCW;
-			Poly2d poly2d3 = new Poly2d(pl);
+			Poly2d hullCopy = new Poly2d(pl);
 			Poly2d q4pl = null;
 			Poly2d q3pl = null;
 			Poly2d q2pl = null;
 			Poly2d q1pl = null;
 			Extents2d q4bb = null;
-			Extents2d extents2d = pl.Extents;
+			Extents2d hullBox = pl.Extents;
 			Poly2d q;
 			Poly2d q2;
 			Poly2d q3;
@@ -236,51 +236,51 @@ namespace Beldevan
 			// and the triangle is lifted off, then the outer edge of the shape is cut.
 			if (q == null && q2 == null && q3 == null && q4 == null)
 			{
-				Poly2d poly2d4 = new Poly2d(new Point2d(line2d.Start.x + LeadLength, line2d.Start.y), line2d.Start, line2d.End);
+				Poly2d cut = new Poly2d(new Point2d(dividingLine.Start.x + LeadLength, dividingLine.Start.y), dividingLine.Start, dividingLine.End);
 				// Lead-out is a quarter arc of LeadLength up and to the right, leaving the glass
 				// clear of the cut end.
-				poly2d4.Add(Arc2d.CreateSED(poly2d4.End, new Point2d(poly2d4.End.x + LeadLength, poly2d4.End.y + LeadLength), System.Math.PI / 2.0));
-				poly2d4.Tag = 1;
-				cuts.Add(poly2d4);
-				nc.Add(BCutResult.Cut(poly2d4, NormalSpeed));
+				cut.Add(Arc2d.CreateSED(cut.End, new Point2d(cut.End.x + LeadLength, cut.End.y + LeadLength), System.Math.PI / 2.0));
+				cut.Tag = 1;
+				cuts.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCut bCut = new BCut();
 				BCutResult bCutResult = new BCutResult();
 				double dist;
-				List<int> cups = bCut.CalcSuction(sheet, poly2d2, poly2d4.End, out dist);
-				bCutResult.AddPiece(poly2d2, BCutPieceType.SUCTION, rsw(), cups, dist);
+				List<int> cups = bCut.CalcSuction(sheet, triangle, cut.End, out dist);
+				bCutResult.AddPiece(triangle, BCutPieceType.SUCTION, rsw(), cups, dist);
 				nc.Add(bCutResult);
 				// The triangle has been lifted off, so the remaining piece for suction is the
 				// original shape rather than the hull.
-				pl = poly2d;
-				poly2d4 = new Poly2d();
+				pl = shape;
+				cut = new Poly2d();
 				// When the part sits on the sheet's bottom edge there is nothing to cut below it,
 				// so only the left side is cut, running down past the bottom by LeadLength.
-				if (extents2d.Bottom < sheet.Bottom + 0.0001)
+				if (hullBox.Bottom < sheet.Bottom + 0.0001)
 				{
-					poly2d4.Add(Arc2d.CreateSED(new Point2d(extents2d.Left + LeadLength, extents2d.Top + LeadLength), new Point2d(extents2d.Left, extents2d.Top), System.Math.PI));
-					poly2d4.Add(new Point2d(extents2d.Left, extents2d.Bottom - LeadLength));
+					cut.Add(Arc2d.CreateSED(new Point2d(hullBox.Left + LeadLength, hullBox.Top + LeadLength), new Point2d(hullBox.Left, hullBox.Top), System.Math.PI));
+					cut.Add(new Point2d(hullBox.Left, hullBox.Bottom - LeadLength));
 				}
 				else
 				{
-					poly2d4.Add(new Point2d(extents2d.Right + LeadLength, extents2d.Bottom));
+					cut.Add(new Point2d(hullBox.Right + LeadLength, hullBox.Bottom));
 					// The bottom cut stops 1 unit before the corner and turns up with a small arc,
 					// so the corner is rounded rather than overcut.
-					poly2d4.Add(new Point2d(extents2d.Left + 1.0, extents2d.Bottom));
-					poly2d4.Add(Arc2d.CreateSED(new Point2d(extents2d.Left + 1.0, extents2d.Bottom), new Point2d(extents2d.Left, extents2d.Bottom + 1.0), System.Math.PI));
-					poly2d4.Add(extents2d.TopLeft);
-					poly2d4.Add(Arc2d.CreateSED(extents2d.TopLeft, new Point2d(extents2d.Left + LeadLength, extents2d.Top + LeadLength), System.Math.PI / 2.0));
+					cut.Add(new Point2d(hullBox.Left + 1.0, hullBox.Bottom));
+					cut.Add(Arc2d.CreateSED(new Point2d(hullBox.Left + 1.0, hullBox.Bottom), new Point2d(hullBox.Left, hullBox.Bottom + 1.0), System.Math.PI));
+					cut.Add(hullBox.TopLeft);
+					cut.Add(Arc2d.CreateSED(hullBox.TopLeft, new Point2d(hullBox.Left + LeadLength, hullBox.Top + LeadLength), System.Math.PI / 2.0));
 				}
-				poly2d4.Tag = 1;
-				cuts.Add(poly2d4);
-				nc.Add(BCutResult.Cut(poly2d4, NormalSpeed));
+				cut.Tag = 1;
+				cuts.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				bCutResult = new BCutResult();
-				cups = bCut.CalcSuction(sheet, pl, poly2d4.End, out dist);
+				cups = bCut.CalcSuction(sheet, pl, cut.End, out dist);
 				bCutResult.AddPiece(pl, BCutPieceType.SUCTION, rsw(), cups, dist);
 				nc.Add(bCutResult);
 				bCutResult = new BCutResult();
-				bCutResult.AddPiece(poly2d3, BCutPieceType.SHAPEPART, rsx());
+				bCutResult.AddPiece(hullCopy, BCutPieceType.SHAPEPART, rsx());
 				nc.Add(bCutResult);
 				return cuts;
 			}
@@ -291,33 +291,33 @@ namespace Beldevan
 				// Q1 waste has to be removed before the dividing line can run out to the top
 				// right.
 				RemoveQ1(pl, q, q1pl, nc, cuts, sheet);
-				Poly2d poly2d5 = new Poly2d(new Point2d(line2d.Start.x + LeadLength, line2d.Start.y), line2d.Start, line2d.End);
-				poly2d5.Add(Arc2d.CreateSED(poly2d5.End, new Point2d(poly2d5.End.x + LeadLength, poly2d5.End.y + LeadLength), System.Math.PI / 2.0));
-				poly2d5.Tag = 1;
-				cuts.Add(poly2d5);
-				nc.Add(BCutResult.Cut(poly2d5, NormalSpeed));
+				Poly2d cut = new Poly2d(new Point2d(dividingLine.Start.x + LeadLength, dividingLine.Start.y), dividingLine.Start, dividingLine.End);
+				cut.Add(Arc2d.CreateSED(cut.End, new Point2d(cut.End.x + LeadLength, cut.End.y + LeadLength), System.Math.PI / 2.0));
+				cut.Tag = 1;
+				cuts.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCut bCut2 = new BCut();
 				BCutResult bCutResult2 = new BCutResult();
 				double dist2;
-				List<int> cups = bCut2.CalcSuction(sheet, poly2d2, poly2d5.End, out dist2);
-				bCutResult2.AddPiece(poly2d2, BCutPieceType.SUCTION, rsw(), cups, dist2);
+				List<int> cups = bCut2.CalcSuction(sheet, triangle, cut.End, out dist2);
+				bCutResult2.AddPiece(triangle, BCutPieceType.SUCTION, rsw(), cups, dist2);
 				nc.Add(bCutResult2);
-				pl = poly2d;
-				Poly2d poly2d6 = q3pl != null ? new Poly2d(q3pl) : new Poly2d(new Point2d(extents2d.Left, extents2d.Bottom + 1.0), extents2d.BottomLeft);
+				pl = shape;
+				Poly2d leftEdge = q3pl != null ? new Poly2d(q3pl) : new Poly2d(new Point2d(hullBox.Left, hullBox.Bottom + 1.0), hullBox.BottomLeft);
 				// q3pl runs from the left extreme downward, so it is reversed so the cut climbs
 				// from the bottom up to the top-left corner.
-				poly2d6.Reverse();
-				poly2d5 = new Poly2d(new Point2d(poly2d6.Start.x + LeadLength, poly2d6.Start.y), poly2d6.Start);
-				poly2d5.Add(poly2d6, reverse: false);
-				poly2d5.Add(extents2d.TopLeft);
-				poly2d5.Add(Arc2d.CreateSED(extents2d.TopLeft, new Point2d(extents2d.Left + LeadLength, extents2d.Top + LeadLength), System.Math.PI / 2.0));
-				poly2d5.Tag = 1;
-				cuts.Add(poly2d5);
-				nc.Add(BCutResult.Cut(poly2d5, NormalSpeed));
+				leftEdge.Reverse();
+				cut = new Poly2d(new Point2d(leftEdge.Start.x + LeadLength, leftEdge.Start.y), leftEdge.Start);
+				cut.Add(leftEdge, reverse: false);
+				cut.Add(hullBox.TopLeft);
+				cut.Add(Arc2d.CreateSED(hullBox.TopLeft, new Point2d(hullBox.Left + LeadLength, hullBox.Top + LeadLength), System.Math.PI / 2.0));
+				cut.Tag = 1;
+				cuts.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				bCutResult2 = new BCutResult();
-				cups = bCut2.CalcSuction(sheet, pl, poly2d5.End, out dist2);
+				cups = bCut2.CalcSuction(sheet, pl, cut.End, out dist2);
 				bCutResult2.AddPiece(pl, BCutPieceType.SUCTION, rsw(), cups, dist2);
 				nc.Add(bCutResult2);
 				// Q3 waste is removed after the shape has been lifted, using the original shape pl
@@ -327,19 +327,19 @@ namespace Beldevan
 					RemoveQ3(pl, q3, q3pl, nc, cuts, sheet);
 				}
 				bCutResult2 = new BCutResult();
-				bCutResult2.AddPiece(poly2d3, BCutPieceType.SHAPEPART, rsx());
+				bCutResult2.AddPiece(hullCopy, BCutPieceType.SHAPEPART, rsx());
 				nc.Add(bCutResult2);
 				return cuts;
 			}
 			if (q2 != null)
 			{
-				Poly2d poly2d7 = new Poly2d(new Point2d(extents2d.Right + LeadLength, extents2d.Bottom), extents2d.BottomLeft);
+				Poly2d bottomCut = new Poly2d(new Point2d(hullBox.Right + LeadLength, hullBox.Bottom), hullBox.BottomLeft);
 				// The bottom edge is only cut when the part is not flush with the sheet's bottom
 				// edge.
-				if (extents2d.Bottom > sheet.Bottom + 0.0001)
+				if (hullBox.Bottom > sheet.Bottom + 0.0001)
 				{
-					cuts.Add(poly2d7);
-					nc.Add(BCutResult.Cut(poly2d7, NormalSpeed));
+					cuts.Add(bottomCut);
+					nc.Add(BCutResult.Cut(bottomCut, NormalSpeed));
 					nc.Add(BCutResult.CutOff());
 				}
 				// Q4 waste comes off before the Q2 edge and the dividing line are cut.
@@ -348,42 +348,42 @@ namespace Beldevan
 					RemoveQ4(pl, q4, q4pl, nc, cuts, sheet);
 				}
 				Point2d p = new Point2d(q2pl.Start.x + LeadLength, q2pl.Start.y + LeadLength);
-				Poly2d poly2d8 = new Poly2d();
+				Poly2d cut = new Poly2d();
 				// The lead-in arc is 3π/2, entering q2pl from LeadLength to the lower right of its
 				// start.
-				poly2d8.Add(Arc2d.CreateSED(p, q2pl.Start, System.Math.PI * 3.0 / 2.0));
-				poly2d8.Add(q2pl, reverse: false);
-				poly2d8.Tag = 1;
-				cuts.Add(poly2d8);
-				nc.Add(BCutResult.Cut(poly2d8, NormalSpeed));
+				cut.Add(Arc2d.CreateSED(p, q2pl.Start, System.Math.PI * 3.0 / 2.0));
+				cut.Add(q2pl, reverse: false);
+				cut.Tag = 1;
+				cuts.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
-				poly2d8 = new Poly2d(new Point2d(line2d.Start.x + LeadLength, line2d.Start.y), line2d.Start, line2d.End);
-				poly2d8.Add(Arc2d.CreateSED(poly2d8.End, new Point2d(poly2d8.End.x + LeadLength, poly2d8.End.y + LeadLength), System.Math.PI / 2.0));
-				poly2d8.Tag = 1;
-				cuts.Add(poly2d8);
-				nc.Add(BCutResult.Cut(poly2d8, NormalSpeed));
+				cut = new Poly2d(new Point2d(dividingLine.Start.x + LeadLength, dividingLine.Start.y), dividingLine.Start, dividingLine.End);
+				cut.Add(Arc2d.CreateSED(cut.End, new Point2d(cut.End.x + LeadLength, cut.End.y + LeadLength), System.Math.PI / 2.0));
+				cut.Tag = 1;
+				cuts.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCut bCut3 = new BCut();
 				BCutResult bCutResult3 = new BCutResult();
 				double dist3;
-				List<int> cups = bCut3.CalcSuction(sheet, poly2d2, poly2d8.End, out dist3);
-				bCutResult3.AddPiece(poly2d2, BCutPieceType.SUCTION, rsw(), cups, dist3);
+				List<int> cups = bCut3.CalcSuction(sheet, triangle, cut.End, out dist3);
+				bCutResult3.AddPiece(triangle, BCutPieceType.SUCTION, rsw(), cups, dist3);
 				nc.Add(bCutResult3);
-				pl = poly2d;
-				poly2d8 = new Poly2d();
-				poly2d8.Add(Arc2d.CreateSED(new Point2d(line2d.End.x + LeadLength, line2d.End.y + LeadLength), line2d.End, System.Math.PI));
-				poly2d8.Add(extents2d.BottomLeft);
-				poly2d8.Tag = 1;
-				cuts.Add(poly2d8);
-				nc.Add(BCutResult.Cut(poly2d8, NormalSpeed));
+				pl = shape;
+				cut = new Poly2d();
+				cut.Add(Arc2d.CreateSED(new Point2d(dividingLine.End.x + LeadLength, dividingLine.End.y + LeadLength), dividingLine.End, System.Math.PI));
+				cut.Add(hullBox.BottomLeft);
+				cut.Tag = 1;
+				cuts.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				bCutResult3 = new BCutResult();
-				cups = bCut3.CalcSuction(sheet, pl, poly2d8.End, out dist3);
+				cups = bCut3.CalcSuction(sheet, pl, cut.End, out dist3);
 				bCutResult3.AddPiece(pl, BCutPieceType.SUCTION, rsw(), cups, dist3);
 				nc.Add(bCutResult3);
 				RemoveQ2(pl, q2, q2pl, nc, cuts, sheet);
 				bCutResult3 = new BCutResult();
-				bCutResult3.AddPiece(poly2d3, BCutPieceType.SHAPEPART, rsx());
+				bCutResult3.AddPiece(hullCopy, BCutPieceType.SHAPEPART, rsx());
 				nc.Add(bCutResult3);
 				return cuts;
 			}
