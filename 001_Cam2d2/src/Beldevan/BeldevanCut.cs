@@ -405,15 +405,15 @@ namespace Beldevan
 			// single left-side cut.
 			if (cups.Count > 1)
 			{
-				Poly2d poly2d = new Poly2d();
-				poly2d.Add(Arc2d.CreateSED(new Point2d(extents.Left + LeadLength, extents.Bottom - LeadLength), extents.BottomLeft, System.Math.PI));
-				poly2d.Add(extents.TopLeft);
-				poly2d.Add(Arc2d.CreateSED(extents.TopLeft, new Point2d(extents.Left + LeadLength, extents.Top + LeadLength), System.Math.PI / 2.0));
-				tocut.Add(poly2d);
-				nc.Add(BCutResult.Cut(poly2d, NormalSpeed));
+				Poly2d cut = new Poly2d();
+				cut.Add(Arc2d.CreateSED(new Point2d(extents.Left + LeadLength, extents.Bottom - LeadLength), extents.BottomLeft, System.Math.PI));
+				cut.Add(extents.TopLeft);
+				cut.Add(Arc2d.CreateSED(extents.TopLeft, new Point2d(extents.Left + LeadLength, extents.Top + LeadLength), System.Math.PI / 2.0));
+				tocut.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCutResult bCutResult = new BCutResult();
-				List<int> liftCups = bCut.CalcSuction(sheet, q2, poly2d.End, out dist);
+				List<int> liftCups = bCut.CalcSuction(sheet, q2, cut.End, out dist);
 				bCutResult.AddPiece(q2, BCutPieceType.SUCTION, rsy(), liftCups, dist);
 				nc.Add(bCutResult);
 				bCutResult = new BCutResult();
@@ -424,19 +424,19 @@ namespace Beldevan
 			List<Poly2d> strips = SplitStrips(pl, q2, WasteWidth);
 			for (int i = 0; i < strips.Count; i++)
 			{
-				Poly2d poly2d2 = strips[i];
+				Poly2d strip = strips[i];
 				Point2d lastpt = null;
-				foreach (Poly2d item in SplitShapeWaste(poly2d2, WasteHeight))
+				foreach (Poly2d item in SplitShapeWaste(strip, WasteHeight))
 				{
-					Poly2d poly2d3 = new Poly2d(item);
-					poly2d3.Closed = true;
-					poly2d3.Direction = Direction.CCW;
+					Poly2d section = new Poly2d(item);
+					section.Closed = true;
+					section.Direction = Direction.CCW;
 					// Only the last strip gets the breaking loop at the end of its cut; the other
 					// strips end straight.
 					tocut.Add(CutQ2New2(item, pl, nc, ref lastpt, i == strips.Count - 1));
-					BCutResult bCutResult2 = new BCutResult();
-					bCutResult2.AddPiece(poly2d3, BCutPieceType.SMALL);
-					nc.Add(bCutResult2);
+					BCutResult piece = new BCutResult();
+					piece.AddPiece(section, BCutPieceType.SMALL);
+					nc.Add(piece);
 				}
 				// Each strip ends with a CutOff step, so sections of one strip are cut as one live
 				// sequence.
@@ -490,16 +490,16 @@ namespace Beldevan
 			List<int> cups = bCut.CalcSuction(sheet, q4, extents.BottomLeft, out dist);
 			if (cups.Count > 1)
 			{
-				Poly2d poly2d = new Poly2d(q4pl);
-				poly2d.Reverse();
-				AddLead2(ref poly2d, LeadLength, pl.Extents);
-				Poly2d poly2d2 = new Poly2d();
-				poly2d2.Add(poly2d, reverse: false);
-				tocut.Add(poly2d2);
-				nc.Add(BCutResult.Cut(poly2d2, NormalSpeed));
+				Poly2d edge = new Poly2d(q4pl);
+				edge.Reverse();
+				AddLead2(ref edge, LeadLength, pl.Extents);
+				Poly2d cut = new Poly2d();
+				cut.Add(edge, reverse: false);
+				tocut.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCutResult bCutResult = new BCutResult();
-				List<int> liftCups = bCut.CalcSuction(sheet, q4, poly2d2.End, out dist);
+				List<int> liftCups = bCut.CalcSuction(sheet, q4, cut.End, out dist);
 				bCutResult.AddPiece(q4, BCutPieceType.SUCTION, rsy(), liftCups, dist);
 				nc.Add(bCutResult);
 				bCutResult = new BCutResult();
@@ -523,27 +523,27 @@ namespace Beldevan
 			List<int> cups = bCut.CalcSuction(sheet, q3, extents.TopLeft, out dist);
 			if (cups.Count > 1)
 			{
-				Poly2d poly2d = new Poly2d();
+				Poly2d cut = new Poly2d();
 				// Above the sheet bottom, the cut runs along the bottom, rounds the corner with a
 				// 1-unit arc and climbs to q3pl.Start. When flush with the sheet bottom, only the
 				// left side is cut, downward past the edge.
 				if (extents.Bottom > sheet.Bottom + 0.0001)
 				{
-					poly2d = new Poly2d(new Point2d(extents.Right + LeadLength, extents.Bottom), new Point2d(extents.Left + 1.0, extents.Bottom));
-					poly2d.Add(Arc2d.CreateSED(new Point2d(extents.Left + 1.0, extents.Bottom), new Point2d(extents.Left, extents.Bottom + 1.0), System.Math.PI));
-					poly2d.Add(q3pl.Start);
-					poly2d.Add(Arc2d.CreateSED(q3pl.Start, new Point2d(q3pl.Start.x + LeadLength, q3pl.Start.y + LeadLength), System.Math.PI / 2.0));
+					cut = new Poly2d(new Point2d(extents.Right + LeadLength, extents.Bottom), new Point2d(extents.Left + 1.0, extents.Bottom));
+					cut.Add(Arc2d.CreateSED(new Point2d(extents.Left + 1.0, extents.Bottom), new Point2d(extents.Left, extents.Bottom + 1.0), System.Math.PI));
+					cut.Add(q3pl.Start);
+					cut.Add(Arc2d.CreateSED(q3pl.Start, new Point2d(q3pl.Start.x + LeadLength, q3pl.Start.y + LeadLength), System.Math.PI / 2.0));
 				}
 				else
 				{
-					poly2d.Add(Arc2d.CreateSED(new Point2d(extents.Left + LeadLength, extents.Top + LeadLength), extents.TopLeft, System.Math.PI));
-					poly2d.Add(new Point2d(extents.Left, extents.Bottom - LeadLength));
+					cut.Add(Arc2d.CreateSED(new Point2d(extents.Left + LeadLength, extents.Top + LeadLength), extents.TopLeft, System.Math.PI));
+					cut.Add(new Point2d(extents.Left, extents.Bottom - LeadLength));
 				}
-				tocut.Add(poly2d);
-				nc.Add(BCutResult.Cut(poly2d, NormalSpeed));
+				tocut.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCutResult bCutResult = new BCutResult();
-				List<int> liftCups = bCut.CalcSuction(sheet, q3, poly2d.End, out dist);
+				List<int> liftCups = bCut.CalcSuction(sheet, q3, cut.End, out dist);
 				bCutResult.AddPiece(q3, BCutPieceType.SUCTION, rsy(), liftCups, dist);
 				nc.Add(bCutResult);
 				bCutResult = new BCutResult();
@@ -554,17 +554,17 @@ namespace Beldevan
 			List<Poly2d> strips = SplitStrips(pl, q3, WasteWidth);
 			for (int i = 0; i < strips.Count; i++)
 			{
-				Poly2d poly2d2 = strips[i];
+				Poly2d strip = strips[i];
 				Point2d lastpt = null;
-				foreach (Poly2d item in SplitShapeWaste(poly2d2, WasteHeight))
+				foreach (Poly2d item in SplitShapeWaste(strip, WasteHeight))
 				{
-					Poly2d poly2d3 = new Poly2d(item);
-					poly2d3.Closed = true;
-					poly2d3.Direction = Direction.CCW;
+					Poly2d section = new Poly2d(item);
+					section.Closed = true;
+					section.Direction = Direction.CCW;
 					tocut.Add(CutQ3New(item, nc, ref lastpt, sheet, i == strips.Count - 1));
-					BCutResult bCutResult2 = new BCutResult();
-					bCutResult2.AddPiece(poly2d3, BCutPieceType.SMALL);
-					nc.Add(bCutResult2);
+					BCutResult piece = new BCutResult();
+					piece.AddPiece(section, BCutPieceType.SMALL);
+					nc.Add(piece);
 				}
 				nc.Add(BCutResult.CutOff());
 			}
@@ -651,7 +651,7 @@ namespace Beldevan
 			List<int> cups = bCut.CalcSuction(sheet, q1, extents.TopLeft, out dist);
 			if (cups.Count > 1)
 			{
-				Poly2d poly2d = new Poly2d();
+				Poly2d cut = new Poly2d();
 				Point2d point2d = new Point2d(q1pl.Start.x + LeadLength, q1pl.Start.y - LeadLength);
 				// An arc lead is used only when its end stays above the shape's bottom; otherwise
 				// a straight horizontal lead is used.
@@ -659,16 +659,16 @@ namespace Beldevan
 				{
 					Arc2d arc2d = Arc2d.CreateSED(q1pl.Start, point2d, q1pl.Arc(0).StartTangent + System.Math.PI);
 					arc2d.Reverse();
-					poly2d.Add(arc2d);
+					cut.Add(arc2d);
 				}
 				else
 				{
-					poly2d.Add(new Point2d(q1pl.Start.x + LeadLength, q1pl.Start.y));
+					cut.Add(new Point2d(q1pl.Start.x + LeadLength, q1pl.Start.y));
 				}
-				poly2d.Add(q1pl, reverse: false);
-				poly2d.Add(Arc2d.CreateSED(q1pl.End, new Point2d(q1pl.End.x + LeadLength, q1pl.End.y + LeadLength), System.Math.PI / 2.0));
-				tocut.Add(poly2d);
-				nc.Add(BCutResult.Cut(poly2d, NormalSpeed));
+				cut.Add(q1pl, reverse: false);
+				cut.Add(Arc2d.CreateSED(q1pl.End, new Point2d(q1pl.End.x + LeadLength, q1pl.End.y + LeadLength), System.Math.PI / 2.0));
+				tocut.Add(cut);
+				nc.Add(BCutResult.Cut(cut, NormalSpeed));
 				nc.Add(BCutResult.CutOff());
 				BCutResult bCutResult = new BCutResult();
 				// Suction is computed from q1pl.End here, unlike the other corners, which use the
@@ -681,14 +681,14 @@ namespace Beldevan
 				nc.Add(bCutResult);
 				return;
 			}
-			Extents2d extents2d = pl.Extents;
-			Poly2d poly2d2 = new Poly2d(q1);
-			Line2d line2d = new Line2d(new Point2d(extents2d.Right, extents2d.Center.y), new Point2d(extents2d.Left, extents2d.Center.y));
-			poly2d2.Mirror(line2d.Start, line2d.End);
-			List<Poly2d> strips = SplitStrips(pl, poly2d2, WasteWidth);
+			Extents2d plBox = pl.Extents;
+			Poly2d mirrored = new Poly2d(q1);
+			Line2d mirrorLine = new Line2d(new Point2d(plBox.Right, plBox.Center.y), new Point2d(plBox.Left, plBox.Center.y));
+			mirrored.Mirror(mirrorLine.Start, mirrorLine.End);
+			List<Poly2d> strips = SplitStrips(pl, mirrored, WasteWidth);
 			// Passing the mirror line makes Q4 emit no Q4 on/off markers and mirror every cut back
 			// into place.
-			Q4(strips, tocut, nc, extents2d, lastcuton: false, line2d);
+			Q4(strips, tocut, nc, plBox, lastcuton: false, mirrorLine);
 			nc.Add(BCutResult.CutOff());
 		}
 
