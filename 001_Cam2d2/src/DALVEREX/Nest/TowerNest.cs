@@ -380,7 +380,7 @@ public class TowerNest
 	/// </summary>
 	private TowerRectangle FindRectangle(double spanw, double spanh)
 	{
-		TowerRectangle towerRectangle = null;
+		TowerRectangle best = null;
 		double bestWidth = 0.0;
 		double bestArea = 0.0;
 		bool swap = false;
@@ -395,40 +395,40 @@ public class TowerNest
 			double area = width * height;
 			// Whenever it is taken, this break returns the current match without checking the rest
 			// of the list.
-			if (towerRectangle != null && width < bestWidth)
+			if (best != null && width < bestWidth)
 			{
 				break;
 			}
 			if (width < spanw + 1E-06 && height < spanh + 1E-06)
 			{
-				if (towerRectangle == null || width > bestWidth || (Math.Abs(width - bestWidth) < 1E-06 && area > bestArea))
+				if (best == null || width > bestWidth || (Math.Abs(width - bestWidth) < 1E-06 && area > bestArea))
 				{
-					towerRectangle = rectangle;
+					best = rectangle;
 					bestWidth = width;
 					bestArea = area;
 					swap = false;
 				}
 			}
-			else if (rectangle.AllowRotation && height < spanw + 1E-06 && width < spanh + 1E-06 && (towerRectangle == null || height > bestWidth || (Math.Abs(height - bestWidth) < 1E-06 && area > bestArea)))
+			else if (rectangle.AllowRotation && height < spanw + 1E-06 && width < spanh + 1E-06 && (best == null || height > bestWidth || (Math.Abs(height - bestWidth) < 1E-06 && area > bestArea)))
 			{
-				towerRectangle = rectangle;
+				best = rectangle;
 				bestWidth = height;
 				bestArea = area;
 				swap = true;
 				break;
 			}
 		}
-		if (towerRectangle == null)
+		if (best == null)
 		{
 			return null;
 		}
-		towerRectangle.Nested++;
-		TowerRectangle towerRectangle2 = new TowerRectangle(towerRectangle);
+		best.Nested++;
+		TowerRectangle placed = new TowerRectangle(best);
 		if (swap)
 		{
-			towerRectangle2.Rotated = !towerRectangle2.Rotated;
+			placed.Rotated = !placed.Rotated;
 		}
-		return towerRectangle2;
+		return placed;
 	}
 
 	/// <summary>
@@ -437,21 +437,21 @@ public class TowerNest
 	/// </summary>
 	private LinkListNode<Point2d> FindLowestGap()
 	{
-		LinkListNode<Point2d> linkListNode = skyline.First;
-		double width = GapSize(linkListNode);
-		double y = linkListNode.Data.Y;
-		for (LinkListNode<Point2d> linkListNode2 = skyline.First; linkListNode2.Next != null; linkListNode2 = linkListNode2.Next)
+		LinkListNode<Point2d> lowest = skyline.First;
+		double width = GapSize(lowest);
+		double y = lowest.Data.Y;
+		for (LinkListNode<Point2d> node = skyline.First; node.Next != null; node = node.Next)
 		{
-			double width2 = GapSize(linkListNode2);
-			double y2 = linkListNode2.Data.Y;
+			double width2 = GapSize(node);
+			double y2 = node.Data.Y;
 			if (y2 < y || (y2 == y && width2 < width))
 			{
-				linkListNode = linkListNode2;
+				lowest = node;
 				width = width2;
 				y = y2;
 			}
 		}
-		return linkListNode;
+		return lowest;
 	}
 
 	/// <summary>
