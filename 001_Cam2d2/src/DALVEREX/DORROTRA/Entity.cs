@@ -565,7 +565,7 @@ namespace DALVEREX.DORROTRA
             // masking to 24 bits gives the RGB. For example, -0x00FF00 becomes 0x00FF00. When
             // plotting, the raw negative value is passed on unchanged.
             if (regdat.ForPlotting) return color;
-            return ((-color) & (int)0xffffff);
+            return ((-color) & 0xffffff);
         }
 		#endregion
 
@@ -613,7 +613,7 @@ namespace DALVEREX.DORROTRA
 				if (this.layer == null) return 0;
 				lindex = this.layer.Data.LineWeightID;
 			}
-			else if ((int)lwtindex == 0) // ByBlock
+			else if (lwtindex == LineWeightID.ByBlock)
 			{
 				lindex = regdat.BlockLineWeightIndex;
 				// inherit from block
@@ -764,7 +764,7 @@ namespace DALVEREX.DORROTRA
 				{
 					if (layer != null) lw = LineWeight.LineWeightMillimeter(layer.LineWeightID);
 				}
-				else if ((int)lwi == 0) // By block
+				else if (lwi == LineWeightID.ByBlock)
 				{
 					lw = LineWeight.LineWeightMillimeter(regdat.BlockLineWeightIndex);
 					// inherit from block

@@ -45,14 +45,14 @@ namespace DALVEREX.Nest
                 if (!CamAPI.GetMatMac(out m, out mach))
                     return;
                 Drawing drw = CoreAPI.GetDrawingOrExcept();
-                InputSelect inputSelect = new InputSelect(LTF.SelectObjects, (string)null, InputSelectStyle.UseExisting);
-                inputSelect.Filter += (EntityFilterDelegate)(e =>
+                InputSelect inputSelect = new InputSelect(LTF.SelectObjects, null, InputSelectStyle.UseExisting);
+                inputSelect.Filter += e =>
                 {
                     // Only parts that are not void parts can be selected.
                     if (!(e is EntityPart))
                         return false;
                     return !(e as EntityPart).Part.Part.VoidPart;
-                });
+                };
                 if (inputSelect.Activate() != InputResult.OK)
                     return;
                 List<RectPart> parts = new List<RectPart>();
@@ -97,8 +97,8 @@ namespace DALVEREX.Nest
                 {
                     if (demo)
                     {
-                        InputSelect inputSelect2 = new InputSelect(LTF.SelectSheets, (string)null, InputSelectStyle.UseExisting);
-                        inputSelect2.Filter += (EntityFilterDelegate)(e => e is Cam2d2.EntitySheet);
+                        InputSelect inputSelect2 = new InputSelect(LTF.SelectSheets, null, InputSelectStyle.UseExisting);
+                        inputSelect2.Filter += e => e is Cam2d2.EntitySheet;
                         if (inputSelect2.Activate() != InputResult.OK)
                             return;
                         foreach (LinkListNode<DALVEREX.DORROTRA.Entity> selectedEntite in inputSelect2.SelectedEntites)
@@ -123,14 +123,14 @@ namespace DALVEREX.Nest
                 {
                     // The first corner is kept as the last point so the second pick can drag a
                     // rectangle from it.
-                    if (CoreAPI.GetPoint(out p1, (Point2d)null, LTF.SpecifyCorner, (PaintDelegate)null, (Point2d)null, GetPointFlags.SetLastPoint) != InputResult.OK)
+                    if (CoreAPI.GetPoint(out p1, null, LTF.SpecifyCorner, null, null, GetPointFlags.SetLastPoint) != InputResult.OK)
                         return;
                     Point2d p2;
-                    if (CoreAPI.GetPoint(out p2, (Point2d)null, LTF.SpecifyCorner, (PaintDelegate)(s =>
+                    if (CoreAPI.GetPoint(out p2, null, LTF.SpecifyCorner, s =>
                     {
                         // One screen pixel in world units, used to draw each part rectangle
                         // slightly smaller so its outline stays visible.
-                        double num = 1.0 * DirectDrawUtil.WorldScale;
+                        double margin = 1.0 * DirectDrawUtil.WorldScale;
                         s.DrawWorldRectangle(s.TrackingPoint.x, s.TrackingPoint.y, p1.x, p1.y);
                         // Nests again on every mouse move, giving a live preview of the count,
                         // length and utilisation for the current rectangle.
@@ -141,11 +141,11 @@ namespace DALVEREX.Nest
                         foreach (RectPart part in rectSheet.parts)
                         {
                             Extents2d extents2d = new Extents2d(part.part);
-                            extents2d.Offset(-num);
+                            extents2d.Offset(-margin);
                             extents2d.Transform(part.mat * rectSheet.mat);
                             s.DrawWorldRectangle(extents2d.Left, extents2d.Bottom, extents2d.Right, extents2d.Top);
                         }
-                    }), (Point2d)null, GetPointFlags.SetLastPoint) != InputResult.OK)
+                    }, null, GetPointFlags.SetLastPoint) != InputResult.OK)
                         return;
                     // The preview leaves parts marked as placed, so they are reset before the real
                     // search.
@@ -169,12 +169,12 @@ namespace DALVEREX.Nest
                 if (dlg.sheet && dlg.remove)
                 {
                     List<LinkListNode<DALVEREX.DORROTRA.Entity>> cprogs = new List<LinkListNode<DALVEREX.DORROTRA.Entity>>();
-                    CoreAPI.TraverseEntities((CoreAPI.EntityTraverseDelegate)(ent =>
+                    CoreAPI.TraverseEntities(ent =>
                     {
                         if (!(ent.Data is EntityPart))
                             return;
                         cprogs.Add(ent);
-                    }));
+                    });
                     Cam2d2.PartBrowserForm.CleanNestedParts(cprogs, inputSelect.SelectedEntites);
                 }
             }
@@ -209,54 +209,54 @@ namespace DALVEREX.Nest
         {
             Drawing currentDrawing = CoreAPI.CurrentDrawing;
             Random rnd = new Random();
-            double num1 = 0.0;
-            int num2 = 0;
+            double bestLength = 0.0;
+            int bestCount = 0;
             // Starts from the largest side first, then shuffles slightly so the first run is not
             // always the same.
-            parts.Sort((Comparison<RectPart>)((p1, p2) => Math.Max(p2.part.Width, p2.part.Height).CompareTo(Math.Max(p1.part.Width, p1.part.Height))));
+            parts.Sort((p1, p2) => Math.Max(p2.part.Width, p2.part.Height).CompareTo(Math.Max(p1.part.Width, p1.part.Height)));
             Mutate(parts, rnd);
-            List<RectPart> rectPartList = new List<RectPart>((IEnumerable<RectPart>)parts);
+            List<RectPart> bestOrder = new List<RectPart>(parts);
             RectangleTestNest rectangleTestNest = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
-            int num3 = 0;
-            int num4 = 0;
-            long num5 = 0;
+            int iteration = 0;
+            int pulse = 0;
+            long lastPulse = 0;
             while (!CoreAPI.IsEscapeDown())
             {
-                List<RectPart> rectPartList2 = rectangleTestNest.Calculate(sheet, parts, partdist);
-                sheet.parts = rectPartList2;
+                List<RectPart> placed = rectangleTestNest.Calculate(sheet, parts, partdist);
+                sheet.parts = placed;
                 sheet.Update();
                 // A result is better when more parts fit, or the same count fits in a shorter
                 // length; the first result is always taken.
-                if (num1 == 0.0 || sheet.Length < num1 && sheet.Count == num2 || sheet.Count > num2)
+                if (bestLength == 0.0 || sheet.Length < bestLength && sheet.Count == bestCount || sheet.Count > bestCount)
                 {
                     // Remembers the order that gave the best result, so later shuffles start from
                     // it and not from a worse order.
-                    rectPartList.Clear();
+                    bestOrder.Clear();
                     foreach (RectPart rectPart in parts)
-                        rectPartList.Add(rectPart);
-                    num1 = sheet.Length;
-                    num2 = sheet.Count;
+                        bestOrder.Add(rectPart);
+                    bestLength = sheet.Length;
+                    bestCount = sheet.Count;
                     sheet.PlotSheet(1);
-                    CoreAPI.TemporaryInfoText = num2.ToString() + ad.ajm.dox() + parts.Count.ToString() + ad.ajm.dne() + Format.DistToString(currentDrawing, num1, true, true) + ad.ajm.dne() + Format.RealToString(sheet.UtilBox * 100.0, 2, true) + ad.ajm.drf();
+                    CoreAPI.TemporaryInfoText = bestCount.ToString() + ad.ajm.dox() + parts.Count.ToString() + ad.ajm.dne() + Format.DistToString(currentDrawing, bestLength, true, true) + ad.ajm.dne() + Format.RealToString(sheet.UtilBox * 100.0, 2, true) + ad.ajm.drf();
                     CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 }
                 // The progress bar only pulses every 300 ms to show that the search is running; it
                 // is not real progress.
-                if (stopwatch.ElapsedMilliseconds - num5 > 300L)
+                if (stopwatch.ElapsedMilliseconds - lastPulse > 300L)
                 {
-                    num5 = stopwatch.ElapsedMilliseconds;
-                    CoreAPI.SetProgress((double)num4 / 100.0);
-                    ++num4;
-                    if (num4 > 100)
-                        num4 = 0;
+                    lastPulse = stopwatch.ElapsedMilliseconds;
+                    CoreAPI.SetProgress((double)pulse / 100.0);
+                    ++pulse;
+                    if (pulse > 100)
+                        pulse = 0;
                 }
-                ++num3;
+                ++iteration;
                 // Restores the best order found, with every part active again, and then shuffles
                 // it a little.
                 parts.Clear();
-                foreach (RectPart rectPart in rectPartList)
+                foreach (RectPart rectPart in bestOrder)
                 {
                     rectPart.active = true;
                     parts.Add(rectPart);
@@ -273,13 +273,13 @@ namespace DALVEREX.Nest
         {
             Drawing currentDrawing = CoreAPI.CurrentDrawing;
             Random rnd = new Random();
-            parts.Sort((Comparison<RectPart>)((p1, p2) => Math.Max(p2.part.Width, p2.part.Height).CompareTo(Math.Max(p1.part.Width, p1.part.Height))));
+            parts.Sort((p1, p2) => Math.Max(p2.part.Width, p2.part.Height).CompareTo(Math.Max(p1.part.Width, p1.part.Height)));
             Mutate(parts, rnd);
             RectangleTestNest rectangleTestNest = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
-            List<RectSheet> rectSheetList1 = new List<RectSheet>();
-            List<RectSheet> rectSheetList2 = new List<RectSheet>();
+            List<RectSheet> filled = new List<RectSheet>();
+            List<RectSheet> spares = new List<RectSheet>();
             Set<LinkListNode<DALVEREX.DORROTRA.Entity>> set = new Set<LinkListNode<DALVEREX.DORROTRA.Entity>>();
             for (int index = 0; index < sheets.Count; ++index)
             {
@@ -291,49 +291,49 @@ namespace DALVEREX.Nest
                 sheets[index].parts = rectPartList;
                 sheets[index].Update();
                 if (rectPartList.Count > 0)
-                    rectSheetList1.Add(sheets[index]);
+                    filled.Add(sheets[index]);
                 else
-                    rectSheetList2.Add(sheets[index]);
+                    spares.Add(sheets[index]);
             }
 
             // No sheet could take any part, so there is nothing to improve.
-            if (rectSheetList1.Count <= 0)
+            if (filled.Count <= 0)
                 return;
-            if (rectSheetList1.Count == 1)
+            if (filled.Count == 1)
             {
                 // Only one sheet got parts, so this is the same as the single sheet search.
-                SingleNest(parts, rectSheetList1[0], partdist);
+                SingleNest(parts, filled[0], partdist);
             }
             else
             {
                 // Average time per filled sheet, used as the time budget for each later
                 // improvement step.
-                double num1 = stopwatch.Elapsed.TotalMilliseconds / (double)rectSheetList1.Count;
+                double msPerSheet = stopwatch.Elapsed.TotalMilliseconds / (double)filled.Count;
                 // After sorting, the first sheet is treated as the last, partly filled sheet; its
                 // parts plus all unplaced parts form the pool.
-                rectSheetList1.Sort();
-                for (int index = 0; index < rectSheetList1.Count; ++index)
-                    rectSheetList1[index].PlotSheet(1);
-                List<RectPart> parts1 = new List<RectPart>();
-                foreach (RectPart part in rectSheetList1[0].parts)
-                    parts1.Add(part);
+                filled.Sort();
+                for (int index = 0; index < filled.Count; ++index)
+                    filled[index].PlotSheet(1);
+                List<RectPart> pool = new List<RectPart>();
+                foreach (RectPart part in filled[0].parts)
+                    pool.Add(part);
                 foreach (RectPart rectPart in parts)
                 {
                     // After nesting, active marks parts that no sheet took.
                     if (rectPart.active)
-                        parts1.Add(rectPart);
+                        pool.Add(rectPart);
                 }
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
-                RectSheet last = rectSheetList1[0];
-                rectSheetList1.RemoveAt(0);
-                List<RectSheet> sheets1 = new List<RectSheet>();
-                foreach (RectSheet sheet in rectSheetList1)
-                    sheets1.Add(new RectSheet(sheet));
-                Improve(sheets1, rectSheetList1, parts1, ref last, rnd, num1, partdist, rectSheetList2);
-                foreach (RectSheet rectSheet in sheets1)
+                RectSheet last = filled[0];
+                filled.RemoveAt(0);
+                List<RectSheet> solution = new List<RectSheet>();
+                foreach (RectSheet sheet in filled)
+                    solution.Add(new RectSheet(sheet));
+                Improve(solution, filled, pool, ref last, rnd, msPerSheet, partdist, spares);
+                foreach (RectSheet rectSheet in solution)
                     rectSheet.PlotSheet(1);
                 CoreAPI.SetProgress(0.0);
-                CoreAPI.TemporaryInfoText = LTF.Sheets + ad.ajm.dki() + (sheets1.Count + 1).ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(AverageUtil(sheets1) * 100.0, 2, true) + ad.ajm.dqk() + LTF.Last + ad.ajm.dki() + last.Count.ToString() + ad.ajm.dox() + parts1.Count.ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(last.UtilBox * 100.0, 2, true) + ad.ajm.drf();
+                CoreAPI.TemporaryInfoText = LTF.Sheets + ad.ajm.dki() + (solution.Count + 1).ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(AverageUtil(solution) * 100.0, 2, true) + ad.ajm.dqk() + LTF.Last + ad.ajm.dki() + last.Count.ToString() + ad.ajm.dox() + pool.Count.ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(last.UtilBox * 100.0, 2, true) + ad.ajm.drf();
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
             }
         }
@@ -347,10 +347,10 @@ namespace DALVEREX.Nest
             CoreAPI.TemporaryInfoText = LTF.Sheets + ad.ajm.dki() + (solution.Count + 1).ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(AverageUtil(solution) * 100.0, 2, true) + ad.ajm.dqk() + LTF.Last + ad.ajm.dki() + pool.Count.ToString();
             // Each attempt gets 40 times the average time per sheet, for example 25 ms per sheet
             // gives 1000 ms.
-            double num1 = ms * 40.0;
+            double limit = ms * 40.0;
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
-            int num2 = 1;
+            int pulse = 1;
             List<LinkListNode<DALVEREX.DORROTRA.Entity>> entityList = new List<LinkListNode<DALVEREX.DORROTRA.Entity>>();
             // The outline of the last sheet is drawn as a temporary entity and erased on Escape or
             // at the next redraw.
@@ -358,10 +358,10 @@ namespace DALVEREX.Nest
             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
             while (true)
             {
-                bool flag;
+                bool improved;
                 do
                 {
-                    flag = false;
+                    improved = false;
                     if (CoreAPI.IsEscapeDown())
                     {
                         CoreAPI.CurrentDrawing.EraseEntities(entityList);
@@ -369,18 +369,18 @@ namespace DALVEREX.Nest
                     }
                     for (int index = sheets.Count - 1; index >= 0; --index)
                     {
-                        CoreAPI.SetProgress((double)num2 * 0.01);
+                        CoreAPI.SetProgress((double)pulse * 0.01);
                         // Progress cycles from 0 to 100 and starts again, because the search has
                         // no known end.
-                        num2 = (num2 + 1) % 101;
+                        pulse = (pulse + 1) % 101;
                         if (CoreAPI.IsEscapeDown())
                         {
                             CoreAPI.CurrentDrawing.EraseEntities(entityList);
                             return;
                         }
-                        if (ImproveSheet(sheets[index], pool, num1, rnd, partdist))
+                        if (ImproveSheet(sheets[index], pool, limit, rnd, partdist))
                         {
-                            flag = true;
+                            improved = true;
                             sheets[index].PlotSheet(2);
                             entityList.Add(CadAPI.AddPoly(sheets[index].Poly(), 2));
                             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
@@ -391,13 +391,13 @@ namespace DALVEREX.Nest
                     }
                     // When no sheet improved, the last sheet is reshuffled instead; the loop
                     // repeats until some sheet improves.
-                    if (!flag && pool.Count > 2 && SingleNest2(pool, last, partdist, num1, rnd))
+                    if (!improved && pool.Count > 2 && SingleNest2(pool, last, partdist, limit, rnd))
                     {
                         last.PlotSheet(2);
                         CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                     }
                 }
-                while (!flag);
+                while (!improved);
                 sheets.Sort();
                 // The sheets now hold every part, so the lowest ranked sheet after sorting is
                 // emptied into the pool and becomes the new last sheet.
@@ -418,7 +418,7 @@ namespace DALVEREX.Nest
                 else
                 {
                     last.Clear();
-                    SingleNest2(pool, last, partdist, num1, rnd);
+                    SingleNest2(pool, last, partdist, limit, rnd);
                     last.PlotSheet(2);
                 }
                 // When the last sheet cannot hold the whole pool and a spare exists, the pool is
@@ -426,11 +426,11 @@ namespace DALVEREX.Nest
                 if (last.Count < pool.Count && sheetpool.Count > 0)
                 {
                     last.Clear();
-                    ImproveSheet(last, pool, num1, rnd, partdist);
+                    ImproveSheet(last, pool, limit, rnd, partdist);
                     if (pool.Count > 0)
                     {
                         sheetpool[0].Clear();
-                        SingleNest2(pool, sheetpool[0], partdist, num1, rnd);
+                        SingleNest2(pool, sheetpool[0], partdist, limit, rnd);
                         sheets.Insert(0, last);
                         sheets[0].PlotSheet(2);
                         last = sheetpool[0];
@@ -459,35 +459,35 @@ namespace DALVEREX.Nest
         /// </summary>
         private bool SingleNest2(List<RectPart> parts, RectSheet sheet, double partdist, double lim, Random rnd)
         {
-            double num = sheet.Length;
-            int count1 = sheet.Count;
-            List<RectPart> rectPartList = new List<RectPart>((IEnumerable<RectPart>)parts);
+            double bestLength = sheet.Length;
+            int bestCount = sheet.Count;
+            List<RectPart> startOrder = new List<RectPart>(parts);
             RectangleTestNest test = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
             while (stopwatch.ElapsedMilliseconds < lim)
             {
-                List<RectPart> rectPartList1 = test.Calculate(sheet, parts, partdist);
-                if (rectPartList1.Count <= 0) return false;
+                List<RectPart> placed = test.Calculate(sheet, parts, partdist);
+                if (placed.Count <= 0) return false;
                 // Trial result on a fresh sheet of the same size, so the current sheet is only
                 // replaced by a better result.
                 RectSheet rectSheet = new RectSheet(sheet.sheet);
-                rectSheet.parts = rectPartList1;
+                rectSheet.parts = placed;
                 rectSheet.Update();
-                if (num == 0.0 || rectSheet.Length < num && rectSheet.Count == count1 || rectSheet.Count > count1)
+                if (bestLength == 0.0 || rectSheet.Length < bestLength && rectSheet.Count == bestCount || rectSheet.Count > bestCount)
                 {
                     // Every passed part is marked active again; only the sheet keeps the placed
                     // parts.
                     foreach (RectPart rectPart in parts)
                         rectPart.active = true;
-                    num = rectSheet.Length;
-                    count1 = rectSheet.Count;
+                    bestLength = rectSheet.Length;
+                    bestCount = rectSheet.Count;
                     sheet.parts = rectSheet.parts;
                     sheet.Update();
                     return true;
                 }
                 parts.Clear();
-                foreach (RectPart rectPart in rectPartList)
+                foreach (RectPart rectPart in startOrder)
                 {
                     rectPart.active = true;
                     parts.Add(rectPart);
@@ -508,43 +508,43 @@ namespace DALVEREX.Nest
           Random rnd,
           double partdist)
         {
-            List<RectPart> rectPartList1 = new List<RectPart>();
+            List<RectPart> trial = new List<RectPart>();
             // Works on copies, so a failed attempt leaves the sheet and the pool unchanged.
             foreach (RectPart part in sheet.parts)
-                rectPartList1.Add(new RectPart(part));
+                trial.Add(new RectPart(part));
             foreach (RectPart rectPart in pool)
-                rectPartList1.Add(new RectPart(rectPart));
-            List<RectPart> rectPartList2 = new List<RectPart>((IEnumerable<RectPart>)rectPartList1);
+                trial.Add(new RectPart(rectPart));
+            List<RectPart> startOrder = new List<RectPart>(trial);
             RectangleTestNest test = new RectangleTestNest(allowrotate);
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
             while (stopwatch.ElapsedMilliseconds < lim)
             {
-                List<RectPart> rectPartList3 = test.Calculate(sheet, rectPartList1, partdist);
-                double num = 0.0;
-                foreach (RectPart rectPart1 in rectPartList3)
-                    num += rectPart1.area;
+                List<RectPart> placed = test.Calculate(sheet, trial, partdist);
+                double area = 0.0;
+                foreach (RectPart placedPart in placed)
+                    area += placedPart.area;
                 // Accepts only a real gain in covered area; 1e-9 stops rounding noise from
                 // counting as an improvement.
-                if (num / sheet.sheet.Area > sheet.UtilSheet + 1E-09)
+                if (area / sheet.sheet.Area > sheet.UtilSheet + 1E-09)
                 {
-                    sheet.parts = rectPartList3;
+                    sheet.parts = placed;
                     sheet.Update();
                     pool.Clear();
-                    foreach (RectPart rectPart2 in rectPartList1)
+                    foreach (RectPart trialPart in trial)
                     {
-                        if (rectPart2.active)
-                            pool.Add(rectPart2);
+                        if (trialPart.active)
+                            pool.Add(trialPart);
                     }
                     return true;
                 }
-                rectPartList1.Clear();
-                foreach (RectPart rectPart in rectPartList2)
+                trial.Clear();
+                foreach (RectPart rectPart in startOrder)
                 {
                     rectPart.active = true;
-                    rectPartList1.Add(rectPart);
+                    trial.Add(rectPart);
                 }
-                Mutate(rectPartList1, rnd);
+                Mutate(trial, rnd);
             }
             return false;
         }
@@ -556,10 +556,10 @@ namespace DALVEREX.Nest
         {
             if (sheets.Count <= 0)
                 return 0.0;
-            double num = 0.0;
+            double sum = 0.0;
             foreach (RectSheet sheet in sheets)
-                num += sheet.UtilSheet;
-            return num / (double)sheets.Count;
+                sum += sheet.UtilSheet;
+            return sum / (double)sheets.Count;
         }
 
         /// <summary>
@@ -571,14 +571,14 @@ namespace DALVEREX.Nest
             // A swap needs two different entries; with fewer the loop in Swap would never end.
             if (tonest.Count <= 1)
                 return;
-            double num = rnd.NextDouble();
-            if (num < 0.5)
+            double roll = rnd.NextDouble();
+            if (roll < 0.5)
             {
                 Swap(tonest, rnd);
             }
             else
             {
-                if (num < 0.8)
+                if (roll < 0.8)
                 {
                     Swap(tonest, rnd);
                     Swap(tonest, rnd);
