@@ -1,4 +1,4 @@
-// Stand-in for the native nesting engine liblcns.dll that 001_Cam2d2/src/CNS.cs imports by ordinal.
+// Stand-in for the native nesting engine liblcns.dll that Cam2d2/src/CNS.cs imports by ordinal.
 // A small bottom-left / first-fit engine: each part copy is placed by the bounding box of its
 // outline (in every orientation the part allows) on the sheets, in sheet priority order, keeping
 // the interpart gap between parts, the sheet gaps to the border, inside the sheet outline and off

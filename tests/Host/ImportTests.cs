@@ -12,7 +12,7 @@ namespace Tests.Host
 {
     /// <summary>
     /// PostScript and IGES files opened and imported through the readers the running program
-    /// registers (006_PSN behind FileReaderEPS, 004_DALVEREXReader behind FileReaderDALVEREX).
+    /// registers (PSN behind FileReaderEPS, DALVEREXReader behind FileReaderDALVEREX).
     /// </summary>
     [Collection("Program")]
     public class ImportTests
