@@ -156,8 +156,7 @@ namespace Cam2d2
                 Ents.Add(l);
             }
 
-            // Despite its name, this collects the shortest distance between consecutive points.
-            double MaxPointDis = double.MaxValue;
+            double MinPointDis = double.MaxValue;
             double MaxTiltChange = 0;
             for (int i = 1; i < t.Count; i++)
             {
@@ -169,8 +168,8 @@ namespace Cam2d2
                     MaxTiltChange = ab;
 
                 double dist = p0.Distance(p1);
-                if (dist < MaxPointDis)
-                    MaxPointDis = dist;
+                if (dist < MinPointDis)
+                    MinPointDis = dist;
 
                 Point3d pc = t[i - 1].ArcPos;
                 Point3D ps = new Point3D(p0.x, p0.y, p0.z);
@@ -201,7 +200,7 @@ namespace Cam2d2
                 model1.Entities.Add(e, c);
             }
 
-            label3.Text = ad.ajm.fzp() + MaxPointDis.ToString(ad.ajm.dud());
+            label3.Text = ad.ajm.fzp() + MinPointDis.ToString(ad.ajm.dud());
             // Converts radians to degrees for display.
             label4.Text = ad.ajm.fzq() + (MaxTiltChange * 180 / Math.PI).ToString(ad.ajm.ece());
             model1.Invalidate();
