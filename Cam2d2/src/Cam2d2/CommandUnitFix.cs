@@ -21,13 +21,12 @@ namespace Cam2d2
 		public void Execute()
 		{
 			// Metric drawings are scaled from inches to millimetres by 25.4, and other drawings
-			// from millimetres to inches by 1/25.4. The flag is named Imperial but is true when
-			// the system is metric.
-			bool Imperial = CoreAPI.CurrentDrawing.Variables.UnitSystem == UnitSystem.Metric;
+			// from millimetres to inches by 1/25.4.
+			bool metric = CoreAPI.CurrentDrawing.Variables.UnitSystem == UnitSystem.Metric;
 			string fromUnit = "mm";
 			double fac = 1 / 25.4;
 
-			if (Imperial)
+			if (metric)
 			{
 				fromUnit = "Inches";
 				fac = 25.4;
