@@ -322,19 +322,19 @@ namespace DALVEREX.DORROTRA.CAD.Pocketing.Internal {
         }
 
         /// <summary>
-        /// Despite the parameter names, this checks whether the first candidate beats the best
+        /// Whether the test node beats the best node
         /// found so far. A lower Y wins; on the same line the one nearer in X wins; any candidate
         /// beats none.
         /// </summary>
-        static bool Closer(Node currentNode, Node leftNode, Node rightNode) {
-            if(rightNode == null)
+        static bool Closer(Node currentNode, Node testNode, Node bestNode) {
+            if(bestNode == null)
                 return true;
-            else if(leftNode.Y < rightNode.Y)
+            else if(testNode.Y < bestNode.Y)
                 return true;
-            else if(SameY(leftNode, rightNode)) {
-                var dl = DistX(currentNode, leftNode);
-                var dr = DistX(currentNode, rightNode);
-                if(dl < dr)
+            else if(SameY(testNode, bestNode)) {
+                var testDist = DistX(currentNode, testNode);
+                var bestDist = DistX(currentNode, bestNode);
+                if(testDist < bestDist)
                     return true;
             }
             return false;
