@@ -276,9 +276,9 @@ namespace DALVEREX.DORROTRA
         /// <summary>
         /// The previews' frame: the border, in pixels, of the sheet preview.
         /// </summary>
-        public static class mathod
+        public static class SheetPreview
         {
-            public const int rendererdirectraytracing = 3;
+            public const int BorderPixels = 3;
         }
 
         /// <summary>
