@@ -405,11 +405,11 @@ namespace Cam2d2 {
 		}
 
 		private void OverlapCollide() {
-			List<LinkListNode<Entity>> list1 = CamAPI.FindAllParts(false);
+			List<LinkListNode<Entity>> allParts = CamAPI.FindAllParts(false);
 			List<LinkListNode<Entity>> movelist = CamAPI.SelectParts();
 			List<EntitySheet> sheets = CamAPI.FindAllSheets();
 			Region2d rs = new Region2d();
-			foreach (LinkListNode<Entity> e in list1) {
+			foreach (LinkListNode<Entity> e in allParts) {
 				Region2d p = new Region2d((e.Data as EntityPart).Part.Part.Original);
 				p.Transform((e.Data as EntityPart).Matrix);
 				rs.Add(p.Flatten(0.1));
@@ -433,7 +433,7 @@ namespace Cam2d2 {
 			List<RigidBody> bs = CreateBody(rs);
 			// The grid cell size is the larger extent divided by the number of parts. This value
 			// is infinite when no parts exist.
-			ExtentsGrid2d<RigidBody> grid = new ExtentsGrid2d<RigidBody>(Math.Max(rs.Extents.Width, rs.Extents.Height) / list1.Count);
+			ExtentsGrid2d<RigidBody> grid = new ExtentsGrid2d<RigidBody>(Math.Max(rs.Extents.Width, rs.Extents.Height) / allParts.Count);
 			foreach (RigidBody b in bs)
 				grid.Add(b);
 			List<RigidBody> mov = CreateBody(rm);
