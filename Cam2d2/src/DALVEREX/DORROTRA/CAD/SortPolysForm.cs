@@ -424,20 +424,20 @@ namespace DALVEREX.DORROTRA.CAD
 				}
 				else if (res[0].Count == 1)
 				{
-					SObj obj2 = res[0][0];
+					SObj first = res[0][0];
 
-					double d1 = obj2.p1.pt.SquaredDistance(obj.p1.pt);
-					double d2 = obj2.p1.pt.SquaredDistance(obj.p2.pt);
-					double d3 = obj2.p2.pt.SquaredDistance(obj.p1.pt);
-					double d4 = obj2.p2.pt.SquaredDistance(obj.p2.pt);
+					double d1 = first.p1.pt.SquaredDistance(obj.p1.pt);
+					double d2 = first.p1.pt.SquaredDistance(obj.p2.pt);
+					double d3 = first.p2.pt.SquaredDistance(obj.p1.pt);
+					double d4 = first.p2.pt.SquaredDistance(obj.p2.pt);
 
 					if (d1 <= d2 && d1 <= d3 && d1 <= d4)
 					{
-						obj2.Reverse();
+						first.Reverse();
 					}
 					else if (d2 <= d1 && d2 <= d3 && d2 <= d4)
 					{
-						obj2.Reverse();
+						first.Reverse();
 						obj.Reverse();
 					}
 					else if (!(d3 <= d1 && d3 <= d2 && d3 <= d4))
