@@ -107,8 +107,8 @@ namespace DALVEREX.DORROTRA.DataExchange {
             }
 
             if (unknownTokens.Count > 0) {
-                List<string> list2 = new List<string>(unknownTokens);
-                string token       = string.Join(", ", list2);
+                List<string> unknownList = new List<string>(unknownTokens);
+                string token       = string.Join(", ", unknownList);
                 MessageBox.Show(CT.HPGL_UNKNOWN + token);
             }
         }
