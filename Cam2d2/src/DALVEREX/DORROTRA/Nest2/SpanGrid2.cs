@@ -422,7 +422,7 @@ namespace DALVEREX.DORROTRA.Nest2 {
         }
 
         public List<Extents2d> GetExtents() {
-            List<Extents2d> list1 = new List<Extents2d>();
+            List<Extents2d> rects = new List<Extents2d>();
 
             for (int i = 0; i < rows.Count; i++) {
                 Extents2d extents = new Extents2d();
@@ -434,10 +434,10 @@ namespace DALVEREX.DORROTRA.Nest2 {
                     Point2d p1 = new Point2d(BasePoint.x + rows[i][j], BasePoint.y + i * GridSize);
                     Point2d p2 = new Point2d(BasePoint.x + rows[i][j + 1], BasePoint.y + i * GridSize + GridSize);
                     Extents2d rect = new Extents2d(p1, p2);
-                    list1.Add(rect);
+                    rects.Add(rect);
                 }
             }
-            return list1;
+            return rects;
         }
 
         /// <summary>
