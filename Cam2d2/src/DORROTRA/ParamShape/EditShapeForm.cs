@@ -166,22 +166,22 @@ namespace DORROTRA.ParamShape
             {
                 if (File.Exists(ParameterFile))
                 {
-                    ParametricShape obj3;
+                    ParametricShape loaded;
                     try
                     {
                         XmlSerializer xs = new XmlSerializer(Shape.GetType());
                         using (StreamReader wr = File.OpenText(ParameterFile))
                         {
-                            obj3 = xs.Deserialize(wr) as ParametricShape;
+                            loaded = xs.Deserialize(wr) as ParametricShape;
                         }
                     }
                     catch (Exception)
                     {
                         return;
                     }
-                    if (obj3 == null)
+                    if (loaded == null)
                         return;
-                    this.Shape = obj3;
+                    this.Shape = loaded;
                     propertyGrid1.SelectedObject = this.Shape;
                 }
             }
