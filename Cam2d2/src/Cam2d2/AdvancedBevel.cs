@@ -165,17 +165,17 @@ namespace Cam2d2
 
 		private Quality GetQuality(PartPoly pl, double target)
 		{
-			double num = 0.0;
+			double covered = 0.0;
 			for (int i = 0; i < pl.EdgeCount; i++)
 			{
 				double length = pl.Arc(i).Length;
 				// Takes the quality of the edge that holds the given length, with 1E-06 tolerance;
 				// past the end it falls back to the last node.
-				if (num + length > target + 1E-06)
+				if (covered + length > target + 1E-06)
 				{
 					return pl[i].Quality;
 				}
-				num += length;
+				covered += length;
 			}
 			return pl[pl.NodeCount - 1].Quality;
 		}
@@ -183,28 +183,28 @@ namespace Cam2d2
 		private static void GetPars(PartPoly pl, List<double> pars, double acc)
 		{
 			double length = pl.Length;
-			double num = 0.0;
+			double covered = 0.0;
 			pars.Add(0.0);
 			DALVEREX.Genamo.Poly2d poly2d = pl.ToPoly();
 			poly2d = poly2d.Flatten(acc, DALVEREX.Genamo.FlattenMode.Default);
 			for (int i = 0; i < poly2d.EdgeCount; i++)
 			{
 				DALVEREX.Genamo.Arc2d arc2d = poly2d.Arc(i);
-				num += arc2d.Length;
-				pars.Add(num / length);
+				covered += arc2d.Length;
+				pars.Add(covered / length);
 			}
 		}
 
 		private static void GetParsPoly(DALVEREX.Genamo.Poly2d p, List<double> pars, double acc)
 		{
 			double length = p.Length;
-			double num = 0.0;
+			double covered = 0.0;
 			pars.Add(0.0);
 			for (int i = 0; i < p.EdgeCount; i++)
 			{
 				DALVEREX.Genamo.Arc2d arc2d = p.Arc(i);
-				num += arc2d.Length;
-				pars.Add(num / length);
+				covered += arc2d.Length;
+				pars.Add(covered / length);
 			}
 		}
 	}
