@@ -425,7 +425,7 @@ namespace Cam2d2.Bev5xV2 {
 		/// width and colour. Lines with any other field count are skipped.
 		/// </summary>
 		private void LoadBosseFile(string text) {
-			int num = 0;
+			int color5Count = 0;
 
 			foreach (string s in text.Split('\n')) {
 				var els = s.Split(' ');
@@ -452,7 +452,7 @@ namespace Cam2d2.Bev5xV2 {
 
 					// This counts the lines whose colour code is 5.
 					if ((int)Format.ParseReal(els[7]) == 5) {
-						num++;
+						color5Count++;
 					}
 
 
