@@ -378,9 +378,9 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
     if (Intersect3d.LineCylinderParametric(ray, BevAPI.Point3d(seg.P0), BevAPI.Point3d(seg.P1), z, out out1, out out2))
     {
       // The larger parameter is the exit point, since pos is expected inside the cylinder.
-      double num = Math.Max(out1, out2);
-      if (num > 0.0)
-        rp02 = BevAPI.Point3D(ray.Eval(num));
+      double exit = Math.Max(out1, out2);
+      if (exit > 0.0)
+        rp02 = BevAPI.Point3D(ray.Eval(exit));
     }
     return rp02;
   }
