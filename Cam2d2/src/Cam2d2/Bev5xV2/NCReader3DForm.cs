@@ -879,9 +879,9 @@ namespace Cam2d2.Bev5xV2
                 return;
             if (!(ent.EntityData is int))
                 return;
-            int num = (int)ent.EntityData;
-            if(num >= 0)
-                frm.LineNr = num;
+            int lineNr = (int)ent.EntityData;
+            if(lineNr >= 0)
+                frm.LineNr = lineNr;
         }
 
         protected override void Startup()
