@@ -325,15 +325,15 @@ namespace Cam2d2.Bev5xV2
     {
       Extents3d extents = new Extents3d(pt, dist + 0.2);
       Point3d min=null;
-      var num = double.MaxValue;
+      var minDist = double.MaxValue;
       foreach (var tri in grid.Collect(extents))
       {
         var pt2 = tri.ClosestPoint(pt);
         var d = pt.Distance(pt2);
-        if (d<num)
+        if (d<minDist)
         {
           min = pt2;
-          num = d;
+          minDist = d;
         }
       }
       if (min == null) return null;
@@ -507,14 +507,14 @@ namespace Cam2d2.Bev5xV2
 
     private Point3D FindClosestPoint(Point3D pt, List<Point3D> pts)
     {
-      var num = double.MaxValue;
+      var minDist = double.MaxValue;
       Point3D min = null;
       foreach (var p in pts)
       {
         var d=p.DistanceTo(pt);
-        if (d<num)
+        if (d<minDist)
         {
-          num = d;
+          minDist = d;
           min = p;
         }
       }
