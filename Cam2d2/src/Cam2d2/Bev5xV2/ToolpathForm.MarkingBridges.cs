@@ -208,8 +208,8 @@ namespace Cam2d2.Bev5xV2
 				foreach (ICurve ic in marking.CurveList) { pts.Add(ic.EndPoint); }
 				Point3D snapPoint = BevAPI.Snap(pts, BevAPI.Viewport.currentMousePos, BevAPI.Viewport.PickBoxSize / 2);
 				if (snapPoint != null) { selpt = snapPoint; }
-				marking.ClosestPointTo(selpt, out double num);
-				marking = marking.SetStart(num);
+				marking.ClosestPointTo(selpt, out double t);
+				marking = marking.SetStart(t);
 			}
 			marking.Regen(0.1);
 
