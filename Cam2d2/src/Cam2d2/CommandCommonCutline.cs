@@ -1413,9 +1413,9 @@ namespace Cam2d2
 			inverse.Reverse();
 
 			List<Point2d> pts = new List<Point2d>();
-			int num = pt.EdgeCount;
+			int edgeCount = pt.EdgeCount;
 
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < edgeCount; i++)
 			{
 				Arc2d arc = pt.Arc(i);
 				if (arc.Length < diam * 0.5)
@@ -1423,7 +1423,7 @@ namespace Cam2d2
 
 				Point2d pa = new Point2d(arc.Start);
 				// Maps edge i to the index of the same corner in the reversed copy.
-				int offsi = (num - i) % num;
+				int offsi = (edgeCount - i) % edgeCount;
 
 				// Corners marked here get a lead straight back along the path. All other
 				// candidates get a lead at right angles to it.
@@ -1665,31 +1665,31 @@ namespace Cam2d2
 
 			int oi = FindLastIdx(res, kd, ref kdidx);
 			// Everything is reversed first, which mirrors the index FindLastIdx returned. That is
-			// why start_i is num - oi - 1.
+			// why start_i is count - oi - 1.
 			foreach (PartPoly pl in res)
 				pl.Reverse();
 			res.Reverse();
 
-			int num = res.Count;
-			if (num == 1)
+			int count = res.Count;
+			if (count == 1)
 				return res;
-			int start_i = (num - oi) - 1;
+			int start_i = (count - oi) - 1;
 
-			double dist1 = lastpoint.Distance(res[(start_i + 1) % num].Start);
-			double dist2 = lastpoint.Distance(res[Calc.Mod(start_i - 1, num)].End);
+			double dist1 = lastpoint.Distance(res[(start_i + 1) % count].Start);
+			double dist2 = lastpoint.Distance(res[Calc.Mod(start_i - 1, count)].End);
 
 			if (dist2 < dist1)
 			{
 				foreach (PartPoly pl in res)
 					pl.Reverse();
 				res.Reverse();
-				start_i = (num - start_i) - 1;
+				start_i = (count - start_i) - 1;
 			}
 
 			List<PartPoly> npp = new List<PartPoly>();
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
-				npp.Add(res[(start_i + 1 + i) % num]);
+				npp.Add(res[(start_i + 1 + i) % count]);
 			}
 
 			return npp;
