@@ -1610,12 +1610,12 @@ namespace Cam2d2
                         testPoints.Add(e.MidPoint);
 
                     // Only edges longer than three spacings are subdivided. Example: an edge of 20
-                    // with spacing 5 gives num 4 and points at 0.25, 0.5 and 0.75; the 0.9999
+                    // with spacing 5 gives parts 4 and points at 0.25, 0.5 and 0.75; the 0.9999
                     // bound stops the end point from being added through rounding.
                     if (e.Length > 3 * maxEdgeDist)
                     {
-                        int num = (int)Math.Ceiling(e.Length / maxEdgeDist);
-                        double icnt = 1.0 / num;
+                        int parts = (int)Math.Ceiling(e.Length / maxEdgeDist);
+                        double icnt = 1.0 / parts;
                         double val = icnt;
                         while (val < 0.9999)
                         {
