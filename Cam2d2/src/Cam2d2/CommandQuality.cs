@@ -1510,15 +1510,15 @@ namespace Cam2d2
             PlaneSweep2d ss = new PlaneSweep2d();
             List<Point2d> ress = new List<Point2d>();
 
-            int num = a.EdgeCount;
+            int edgeCount = a.EdgeCount;
 
-            for (int n = 0; n < num; n++)
+            for (int n = 0; n < edgeCount; n++)
             {
                 ss.Add(a.Arc(n), 0);
 
             }
-            num = b.EdgeCount;
-            for (int n = 0; n < num; n++)
+            edgeCount = b.EdgeCount;
+            for (int n = 0; n < edgeCount; n++)
             {
                 ss.Add(b.Arc(n), 0 + 1);
             }
