@@ -771,10 +771,10 @@ namespace Cam2d2
 		}
         private void TestPolyArea()
 		{
-            int num = 10000;
+            int polyCount = 10000;
 
             List<Poly2d> polys = new List<Poly2d>();
-            for(int i = 0; i < num; i++)
+            for(int i = 0; i < polyCount; i++)
 			{
                 int nodes = 10 + rnd.Next(1000);
                 polys.Add(SlumpPoly(nodes));
