@@ -1165,11 +1165,11 @@ namespace Cam2d2
         {
             double t1, t2;
             List<Point2d> res = new List<Point2d>();
-            int num = Intersect2d.CircleLineParametric(c, l, out t1, out t2);
+            int hits = Intersect2d.CircleLineParametric(c, l, out t1, out t2);
             // Only intersections within the segment, allowing 1e-6 at either end, are kept.
-            if (num > 0 && t1 > -1e-6 && t1 < 1 + 1e-6)
+            if (hits > 0 && t1 > -1e-6 && t1 < 1 + 1e-6)
                 res.Add(new Point2d(l.X1 + l.DX * t1, l.Y1 + l.DY * t1));
-            if (num > 1 && t2 > -1e-6 && t2 < 1 + 1e-6)
+            if (hits > 1 && t2 > -1e-6 && t2 < 1 + 1e-6)
                 res.Add(new Point2d(l.X1 + l.DX * t2, l.Y1 + l.DY * t2));
 
             return res;
