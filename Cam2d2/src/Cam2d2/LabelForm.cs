@@ -308,17 +308,17 @@ namespace Cam2d2 {
         }
 
         private void button6_Click(object sender, EventArgs e) {
-            int num = this.comboBox1.SelectedIndex;
-            if (num > 0) {
-                this.comboBox1.Items.RemoveAt(num);
-                this.savedlabels.RemoveAt(num);
+            int index = this.comboBox1.SelectedIndex;
+            if (index > 0) {
+                this.comboBox1.Items.RemoveAt(index);
+                this.savedlabels.RemoveAt(index);
                 // After removing the last entry, the previous one is selected. Index 0 always
                 // remains, so a valid selection exists.
-                if (num >= this.comboBox1.Items.Count) {
-                    num--;
+                if (index >= this.comboBox1.Items.Count) {
+                    index--;
                 }
-                if (num >= 0) {
-                    this.comboBox1.SelectedIndex = num;
+                if (index >= 0) {
+                    this.comboBox1.SelectedIndex = index;
                 }
             }
         }
