@@ -255,13 +255,13 @@ namespace Cam2d2
 		/// Sets only the flag matching t; the other processes keep their availability. A type
 		/// outside the five listed changes nothing.
 		/// </summary>
-		public bool AvailableForType(MachineType t, bool flag)
+		public bool AvailableForType(MachineType t, bool available)
 		{
-			if (t == MachineType.AWJ) AvailableAWJ = flag;
-			if (t == MachineType.WATER) AvailableWater = flag;
-			if (t == MachineType.PLASMA) AvailablePlasma = flag;
-			if (t == MachineType.GAS) AvailableOxyfuel = flag;
-			if (t == MachineType.LASER) AvailableLaser = flag;
+			if (t == MachineType.AWJ) AvailableAWJ = available;
+			if (t == MachineType.WATER) AvailableWater = available;
+			if (t == MachineType.PLASMA) AvailablePlasma = available;
+			if (t == MachineType.GAS) AvailableOxyfuel = available;
+			if (t == MachineType.LASER) AvailableLaser = available;
 			return false;
 		}
 
