@@ -514,18 +514,18 @@ namespace Cam2d2 {
 			return arg;
 		}
 		private double GetSpeed(ILISP.LispEngine L, ref ILISP.Cons args) {
-			double num = GetDouble(L, ref args);
-			if (num <= 0.0) {
+			double speed = GetDouble(L, ref args);
+			if (speed <= 0.0) {
 				ILISP.Errors.Error(L, ajm.zfi());
 			}
-			return num;
+			return speed;
 		}
 		private double GetAcceleration(ILISP.LispEngine L, ref ILISP.Cons args) {
-			double num = GetDouble(L, ref args);
-			if (num <= 0.0) {
+			double acceleration = GetDouble(L, ref args);
+			if (acceleration <= 0.0) {
 				ILISP.Errors.Error(L, ajm.zfj());
 			}
-			return num;
+			return acceleration;
 		}
 		/// <summary>
 		/// A nil argument gives an empty list. A non-list argument raises a bad-type error.
