@@ -187,20 +187,20 @@ namespace Cam2d2
                 else if (arc.SweepAngle > mac.LargestSegmentAngle * Math.PI / 180)
                 {
                     //divide our arc in parts, to make PA2000 happy
-                    int num = (int)Math.Ceiling(arc.SweepAngle / (mac.LargestSegmentAngle * Math.PI / 180.0));
+                    int pieces = (int)Math.Ceiling(arc.SweepAngle / (mac.LargestSegmentAngle * Math.PI / 180.0));
 
-                    // Example: a sweep of 200 degrees with a 90 degree limit gives num = 3, so the
+                    // Example: a sweep of 200 degrees with a 90 degree limit gives pieces = 3, so the
                     // arc is split at 1/3 and 2/3 into three equal parts.
-                    if (num <= 1)
+                    if (pieces <= 1)
                         ply2.Add(arc);
                     else
                     {
-                        // Split positions are fractions of the arc, num - 1 of them evenly spaced
+                        // Split positions are fractions of the arc, pieces - 1 of them evenly spaced
                         // between 0 and 1.
-                        double r = 1.0 / num;
+                        double r = 1.0 / pieces;
                         double chance = r;
                         List<double> poss = new List<double>();
-                        for (int i = 0; i < num - 1; i++)
+                        for (int i = 0; i < pieces - 1; i++)
                         {
                             poss.Add(chance);
                             chance += r;
