@@ -115,11 +115,11 @@ namespace Cam2d2.Tube
 		{
 			List<FeatureGeometry> result = new List<FeatureGeometry>();
 
-			int num = 0;
+			int pointIndex = 0;
 			// Tagging points with their index runs before the quad-tagged contour is built.
 			foreach (PolyPoint2d point2d in bodyent.Contour.Points)
 			{
-				point2d.Tag = num++;
+				point2d.Tag = pointIndex++;
 			}
 			Poly2d quadpol = bodygeom.GetContourPolyTaggedWithQuads();
 
@@ -296,9 +296,9 @@ namespace Cam2d2.Tube
 		{
 			base.ReadFromXML(rd, where);
 
-			int num = rd.ReadInteger(where, ad.ajm.vad(), 0);
+			int count = rd.ReadInteger(where, ad.ajm.vad(), 0);
 			Contour = new Poly2d();
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
 				PolyPoint2d polyPoint2d = new PolyPoint2d();
 				polyPoint2d.x = rd.ReadReal(where, ad.ajm.ffz() + i.ToString());
