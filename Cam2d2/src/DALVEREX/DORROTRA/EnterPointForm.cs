@@ -215,7 +215,7 @@ namespace DALVEREX.DORROTRA
         /// Solve consumes the leading expression and leaves the rest in str; an empty rest means
         /// one value, a leading comma means a second value follows.
         /// </summary>
-        private bool ParsePoint(ref Point2d pt, ref double? num)
+        private bool ParsePoint(ref Point2d pt, ref double? rad)
         {
             string str = PointEdit.Text;
             double val;
@@ -231,17 +231,17 @@ namespace DALVEREX.DORROTRA
             // Typed values are in the default linear units and are stored in millimetres.
             if (str.Length == 0)
             {
-                num = UnitConverter.Convert(val, UnitType.DefaultLinearUnits, UnitType.Millimeter);
+                rad = UnitConverter.Convert(val, UnitType.DefaultLinearUnits, UnitType.Millimeter);
                 return true;
             }
 
             if (str[0] == ',')
             {
                 str = str.Remove(0, 1);
-                double result2;
+                double second;
                 try
                 {
-                    result2 = ExpressionSolver.Solve(ref str);
+                    second = ExpressionSolver.Solve(ref str);
                 }
                 catch
                 {
@@ -250,7 +250,7 @@ namespace DALVEREX.DORROTRA
 
                 pt = new Point2d(
                     UnitConverter.Convert(val, UnitType.DefaultLinearUnits, UnitType.Millimeter),
-                    UnitConverter.Convert(result2, UnitType.DefaultLinearUnits, UnitType.Millimeter));
+                    UnitConverter.Convert(second, UnitType.DefaultLinearUnits, UnitType.Millimeter));
                 return true;
             }
 
