@@ -113,8 +113,8 @@ public class BarcodePropertiesForm : Form
 		txBarcodeControl1.BarcodeType = (BarcodeType)Enum.Parse(typeof(BarcodeType), comboBox1.Text, ignoreCase: true);
 		// Keeps the saved text and length only while the chosen type matches the barcode being
 		// edited; any other type starts from its default text and minimum length.
-		bool flag = txBarcodeControl1.BarcodeType == bc.BarcodeType;
-		if (flag)
+		bool sameType = txBarcodeControl1.BarcodeType == bc.BarcodeType;
+		if (sameType)
 		{
 			textBox1.Text = txBarcodeControl1.Text;
 		}
@@ -129,7 +129,7 @@ public class BarcodePropertiesForm : Form
 			// sit above the old maximum; a failure is shown to the user and not thrown.
 			numericUpDown1.Maximum = TXBarcodeControl.GetMaximumTextLength(txBarcodeControl1.BarcodeType);
 			numericUpDown1.Minimum = TXBarcodeControl.GetMinimumTextLength(txBarcodeControl1.BarcodeType);
-			if (flag)
+			if (sameType)
 			{
 				numericUpDown1.Value = upperTextLength;
 			}
