@@ -212,7 +212,7 @@ namespace Fenlatra.Nest
 	{
 		private LinkListNode<T> first;
 		private LinkListNode<T> last;
-		private int num;
+		private int count;
 
 		public bool Modified { get; set; }
 
@@ -225,7 +225,7 @@ namespace Fenlatra.Nest
 		{
 			first = null;
 			last = null;
-			num = 0;
+			count = 0;
 			Modified = true;
 		}
 
@@ -262,7 +262,7 @@ namespace Fenlatra.Nest
 				newnode.Prev = last;
 				last = newnode;
 			}
-			++num;
+			++count;
 			Modified = true;
 			return newnode;
 		}
@@ -281,7 +281,7 @@ namespace Fenlatra.Nest
 				newnode.Next = first;
 				first = newnode;
 			}
-			++num;
+			++count;
 			Modified = true;
 			return newnode;
 		}
@@ -302,7 +302,7 @@ namespace Fenlatra.Nest
 		/// </summary>
 		public LinkListNode<T> Erase (LinkListNode<T> nod)
 		{
-			if (nod == null || num == 0)
+			if (nod == null || count == 0)
 				throw (new InvalidOperationException ());
 			LinkListNode<T> next = nod.Next;
 			if (nod.Prev != null)
@@ -313,7 +313,7 @@ namespace Fenlatra.Nest
 				first = nod.Next;
 			if (nod == last)
 				last = nod.Prev;
-			--num;
+			--count;
 			Modified = true;
 			return next;
 		}
@@ -345,7 +345,7 @@ namespace Fenlatra.Nest
 
 			if (where == first)
 				first = nod;
-			++num;
+			++count;
 			Modified = true;
 			return nod;
 		}
@@ -471,7 +471,7 @@ namespace Fenlatra.Nest
 		public int Count
 		{
 			get {
-				return num;
+				return count;
 			}
 		}
 
@@ -481,7 +481,7 @@ namespace Fenlatra.Nest
 		/// </summary>
 		public void CutNode (LinkListNode<T> nod)
 		{
-			if (nod == null || num == 0)
+			if (nod == null || count == 0)
 				throw (new InvalidOperationException ());
 
 			if (nod.Prev != null)
@@ -492,7 +492,7 @@ namespace Fenlatra.Nest
 				first = nod.Next;
 			if (nod == last)
 				last = nod.Prev;
-			--num;
+			--count;
 			Modified = true;
 		}
 
@@ -523,7 +523,7 @@ namespace Fenlatra.Nest
 				last = nod;
 
 			Modified = true;
-			++num;
+			++count;
 		}
 
 		#region IEnumerable Members
