@@ -213,16 +213,15 @@ namespace Cam2d2.Bev5xV2
                 cm.Add(0, Color.Blue);
                 cm.Add(0.5, Color.Yellow);
                 cm.Add(1, Color.Red);
-                // The names are swapped here: miny ends up as the largest feed and maxy as the
-                // smallest, so the ratio below runs from 0 at the slowest to 1 at the fastest.
-                double miny = double.MinValue;
-                double maxy = double.MaxValue;
+                // The ratio below runs from 0 at the slowest feed to 1 at the fastest.
+                double maxFeed = double.MinValue;
+                double minFeed = double.MaxValue;
                 foreach (BevAbrInfo b in binfo)
                 {
-                    if (b.feed < maxy)
-                        maxy = b.feed;
-                    if (b.feed > miny)
-                        miny = b.feed;
+                    if (b.feed < minFeed)
+                        minFeed = b.feed;
+                    if (b.feed > maxFeed)
+                        maxFeed = b.feed;
                 }
                 double dist = 0;
                 Poly2d apl = new Poly2d();
@@ -230,7 +229,7 @@ namespace Cam2d2.Bev5xV2
                 Poly2d feedln = new Poly2d();
                 foreach (BevAbrInfo b in binfo)
                 {
-                    Color col = cm.Get((b.feed - maxy) / (miny - maxy));
+                    Color col = cm.Get((b.feed - minFeed) / (maxFeed - minFeed));
                     PlotArc3d(b.top, -ColorUtil.ColorToRGB(col));
                     feedln.Add(dist, b.feed);
                     feedln.Add(dist + b.top.Length, b.feed);
