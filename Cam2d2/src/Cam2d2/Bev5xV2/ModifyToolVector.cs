@@ -252,20 +252,20 @@ namespace Cam2d2.Bev5xV2
             // untransformed in the model's rest pose.
             line.Transform(current.Inverse);
 
-            double maxdist = double.MaxValue;
+            double minU = double.MaxValue;
             foreach (Triangle3d t in triangles)
             {
                 double u;
                 // u > 0 keeps only hits in front of the camera point, and the smallest u is the
                 // nearest surface.
-                if (Intersect3d.TriangleLineParametric(t, line, out u) && u > 0 && u < maxdist)
+                if (Intersect3d.TriangleLineParametric(t, line, out u) && u > 0 && u < minU)
                 {
-                    maxdist = u;
+                    minU = u;
                 }
             }
-            if (maxdist < double.MaxValue)
+            if (minU < double.MaxValue)
             {
-                Point3d ip = line.Eval(maxdist);
+                Point3d ip = line.Eval(minU);
                 // The local hit is mapped back to world space, so the radius measured in
                 // OnMouseDown is a world distance.
                 ip.Transform(current);
