@@ -432,22 +432,22 @@ namespace Cam2d2
             d = 0;
             CadAPI.AddLine(new Line2d(0.0, 10.0, r1, 10.0), 6);
             double ca = 0;
-            double maxe = double.MaxValue;
-            double maxec = 0;
+            double minEe = double.MaxValue;
+            double maxEe = 0;
             foreach (double ld in sizes)
             {
                 double ls = (ld / l);
                 double err = Math.Abs(s - ls);
                 // ee is 1 minus the gap between the random ratio s and each segment's share of the
-                // total length; ca sums these, maxe holds the smallest and maxec the largest.
+                // total length; ca sums these, minEe holds the smallest and maxEe the largest.
                 double ee = 1 -  err;
                 ca += ee;
                 CadAPI.AddText(Format.RealToString(ee, 3, true), new Point2d(d, 2), 3.0, 1);
                 d += ld;
-                if (ee < maxe) maxe = ee;
-                if (ee > maxec) maxec = ee;
+                if (ee < minEe) minEe = ee;
+                if (ee > maxEe) maxEe = ee;
             }
-			CoreAPI.EchoLine(cm.cm(8286) + ca.ToString() + cm.cm(8287) + maxe.ToString() + cm.cm(8288) + maxec.ToString());
+			CoreAPI.EchoLine(cm.cm(8286) + ca.ToString() + cm.cm(8287) + minEe.ToString() + cm.cm(8288) + maxEe.ToString());
 		}
 		
 		private void BPolyTest()
