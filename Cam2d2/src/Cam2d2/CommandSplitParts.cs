@@ -229,7 +229,7 @@ namespace Cam2d2
 		/// </summary>
 		double CalcFit(Region2d reg, Poly2d pl)
 		{
-			double maxim = double.MaxValue;
+			double minSum = double.MaxValue;
 			Direction dir = pl.Direction;
 			foreach (var p in reg)
 			{
@@ -238,10 +238,10 @@ namespace Cam2d2
 					double sum = 0;
 					foreach (var a in pl)
 						sum += p.Distance(a.MidPoint);
-					if (sum < maxim) maxim = sum;
+					if (sum < minSum) minSum = sum;
 				}
 			}
-			return maxim;
+			return minSum;
 		}
 
 		EntityPart BestOriginal(Point2d pt, List<EntityPart> newparts)
