@@ -333,18 +333,18 @@ namespace DALVEREX.DORROTRA.Nest2
         /// </summary>
         internal int MinQty(int heads)
         {
-            int maxnq = int.MaxValue;
+            int minnq = int.MaxValue;
             for (int i = 0; i < VariantCount(heads - 1); i++)
             {
                 foreach (var p in Variant(i, heads - 1).Parts)
                 {
                     int nq = p.Quantity - p.NestedQty;
-                    if (nq < maxnq)
-                        maxnq = nq;
+                    if (nq < minnq)
+                        minnq = nq;
 
                 }
             }
-            return maxnq;
+            return minnq;
         }
 
         /// <summary>
