@@ -315,21 +315,21 @@ namespace DORROTRA.Piping
         /// </summary>
         private Point3d ClosestIntersection(Line3d line, QuadStrip q)
         {
-            double max = double.MaxValue;
+            double minT = double.MaxValue;
             double t;
             foreach (Quad3d quad in q.Quads)
             {
                 if (Intersect3d.QuadLineParametric(quad, line, out t))
                 {
-                    if (t < max)
-                        max = t;
+                    if (t < minT)
+                        minT = t;
                 }
             }
-            if (max == double.MaxValue)
+            if (minT == double.MaxValue)
             {
                 return null;
             }
-            return line.Eval(max);
+            return line.Eval(minT);
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace DORROTRA.Piping
             foreach (Point3d p in p1s)
             {
                 Line3d l=new Line3d(p, p + vec);
-                double max = double.MaxValue;
+                double minU = double.MaxValue;
                 foreach (Plane3d pl in planes)
                 {
                     double u;
@@ -81,13 +81,13 @@ namespace DORROTRA.Piping
                     }
                     else
                     {
-                        if (u < max)
-                            max = u;
+                        if (u < minU)
+                            minU = u;
                     }
                 }
-                if (max == double.MinValue)
+                if (minU == double.MinValue)
                     throw new Exception("failed to trim. can't have  a negative intime");
-                p2s.Add(l.Eval(max));
+                p2s.Add(l.Eval(minU));
             }
             return p2s;
         }
@@ -115,7 +115,7 @@ namespace DORROTRA.Piping
             foreach (Point3d p in p1s)
             {
                 Line3d l = new Line3d(p, p + vec);
-                double max = double.MaxValue;
+                double minU = double.MaxValue;
                 foreach (Plane3d pl in planes)
                 {
                     double u;
@@ -125,11 +125,11 @@ namespace DORROTRA.Piping
                     }
                     else
                     {
-                        if (u < max)
-                            max = u;
+                        if (u < minU)
+                            minU = u;
                     }
                 }
-                p2s.Add(l.Eval(max));
+                p2s.Add(l.Eval(minU));
             }
             return p2s;
         }
