@@ -489,7 +489,7 @@ namespace Cam2d2.Bev5xV2
         private static EntityContour FindConnectedContour(EntityContour top, List<Segment3D> cons, List<EntityContour> cntrs)
         {
             // Starts above any possible angle, so the first match always wins.
-            double maxangle = 361 * BevAPI.DegToRad;
+            double minangle = 361 * BevAPI.DegToRad;
             EntityContour b = null;
 
 
@@ -513,9 +513,9 @@ namespace Cam2d2.Bev5xV2
                             v.Normalize();
                             double angle = Vector3D.AngleBetween(Vector3D.AxisZ, v);
 
-                            if (angle < maxangle)
+                            if (angle < minangle)
                             {
-                                maxangle = angle;
+                                minangle = angle;
                                 b = lowerContour;
                             }
                         }
