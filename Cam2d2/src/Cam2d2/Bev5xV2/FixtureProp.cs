@@ -356,16 +356,16 @@ namespace Cam2d2.Bev5xV2
             Intersect2d.PolyLine(pl1, ln, inters);
             // Highest intersection of the probe with pl1, starting from 0; if the probe misses pl1
             // the height stays 0 and the notch ends at ToolDiameter.
-            double minY = 0;
+            double maxY = 0;
             foreach (var pt in inters)
-                if (pt.y > minY)
-                    minY = pt.y;
+                if (pt.y > maxY)
+                    maxY = pt.y;
 
             var thick2 = Thickness * 0.5 + SlotGap * 0.5;
             // Bottom edge at -1 so the notch clearly opens through the slab base; the top is
             // raised by ToolDiameter so the two notches overlap by twice ToolDiameter where they
             // meet.
-            Extents2d bb1 = new Extents2d(pos1 - thick2, -1, pos1 + thick2, minY*0.5+ToolDiameter);
+            Extents2d bb1 = new Extents2d(pos1 - thick2, -1, pos1 + thick2, maxY*0.5+ToolDiameter);
             var reg1 = new Region2d(new Poly2d[] { pl1 });
             var reg2 = new Region2d(new Poly2d[] { bb1.ToPoly() });
             var reg3 = ClipperBoolean.Subtract(reg1, reg2);
@@ -376,7 +376,7 @@ namespace Cam2d2.Bev5xV2
 
             // Runs from ToolDiameter below the half height to 1 above the slab top, so the notch
             // opens through the top edge.
-            Extents2d bb2 = new Extents2d(pos2 - thick2,minY * 0.5 - ToolDiameter, pos2 + thick2, pl2.Extents.Top + 1);
+            Extents2d bb2 = new Extents2d(pos2 - thick2,maxY * 0.5 - ToolDiameter, pos2 + thick2, pl2.Extents.Top + 1);
             var reg12 = new Region2d(new Poly2d[] { pl2 });
             var reg22 = new Region2d(new Poly2d[] { bb2.ToPoly() });
             var reg32 = ClipperBoolean.Subtract(reg12, reg22);
