@@ -17,8 +17,8 @@ namespace Cam2d2
             {
                 // Reading with default true and writing it back stores the value, so the option
                 // shows up in the settings form.
-                bool isMetric = u.Bool(STR.cut2_fast_mode2, true);
-                u[STR.cut2_fast_mode2] = isMetric;
+                bool do_nest = u.Bool(STR.cut2_fast_mode2, true);
+                u[STR.cut2_fast_mode2] = do_nest;
             }
             UserConfigEditForm.Apply(STR.cut2_group);
         }
