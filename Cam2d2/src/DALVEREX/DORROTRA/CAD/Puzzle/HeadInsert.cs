@@ -72,10 +72,10 @@ namespace DALVEREX.DORROTRA.CAD.Puzzle
             {
                 set
                 {
-                    int count = points.Count - 1;
-                    // The end guide uses heading value from points[count-2], at End's distance
+                    int last = points.Count - 1;
+                    // The end guide uses heading value from points[last-2], at End's distance
                     // from it.
-                    points[count] = points[count-2].Polar(value, points[count-1].Distance(points[count-2]));
+                    points[last] = points[last-2].Polar(value, points[last-1].Distance(points[last-2]));
                 }
             }
 
