@@ -585,11 +585,11 @@ namespace Cam2d2.Bev5xV2
 		{
 			using (UserConfig cfg = new UserConfig(ad.ajm.vte(), false, false))
 			{
-				string[] array = new string[this.comboBox1.Items.Count];
+				string[] names = new string[this.comboBox1.Items.Count];
 				for (int i = 0; i < this.comboBox1.Items.Count; i++)
-					array[i] = comboBox1.Items[i].ToString();
+					names[i] = comboBox1.Items[i].ToString();
 				// ';' separates the names, which is why button4 replaces it in new names.
-				string str = String.Join(";", array);
+				string str = String.Join(";", names);
 				cfg["DPname"] = str;
 				cfg["DPcurrname"] = this.comboBox1.Text;
 			}
