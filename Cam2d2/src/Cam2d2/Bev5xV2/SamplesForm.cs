@@ -134,17 +134,17 @@ namespace Cam2d2.Bev5xV2
 			string path = Path.ChangeExtension(DALVEREX.DORROTRA.CoreAPI.PathRes + "Samples\\" + dict[listViewItem.Text], ".url");
 			if (File.Exists(path))
 			{
-				string[] array = File.ReadAllLines(path);
-				if (array.Length > 1)
+				string[] lines = File.ReadAllLines(path);
+				if (lines.Length > 1)
 				{
-					linkLabel1.Text = array[0];
-					Link = array[1];
+					linkLabel1.Text = lines[0];
+					Link = lines[1];
 					linkLabel1.Enabled = true;
 				}
-				else if (array.Length != 0)
+				else if (lines.Length != 0)
 				{
-					Link = array[0];
-					linkLabel1.Text = array[0];
+					Link = lines[0];
+					linkLabel1.Text = lines[0];
 					linkLabel1.Enabled = true;
 				}
 			}
