@@ -278,10 +278,10 @@ public partial class PreferencesForm : Form
         SharedPathCombo.Items.Add("<" + LTF.Default + ">");
         using (UserConfig config = new UserConfig(LTF.dorrotra_ctableconf, false, false))
         {
-            string[] array = config.String(LTF.ctc_shared, string.Empty).Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < Math.Min(5, array.Length); i++)
+            string[] paths = config.String(LTF.ctc_shared, string.Empty).Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < Math.Min(5, paths.Length); i++)
             {
-                SharedPathCombo.Items.Add(array[i]);
+                SharedPathCombo.Items.Add(paths[i]);
             }
         }
     }
