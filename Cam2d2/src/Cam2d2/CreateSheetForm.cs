@@ -132,7 +132,7 @@ namespace Cam2d2
 			List<Entity> ents = new List<Entity>();
 			ents.Add(sheet);
 			DALVEREX.DORROTRA.ImageDumper2 dumper = new DALVEREX.DORROTRA.ImageDumper2();
-			bitmap = dumper.CreateImage(ents,pictureBox1.Width,pictureBox1.Height,ImageDumper2.SheetPreview.BorderPixels,DALVEREX.DORROTRA.ColorUtil.RGBToColor(DALVEREX.DORROTRA.CoreAPI.SystemVariables.RGBGradientTop),true,true) as Bitmap;
+			bitmap = dumper.CreateImage(ents,pictureBox1.Width,pictureBox1.Height,ImageDumper2.mathod.rendererdirectraytracing,DALVEREX.DORROTRA.ColorUtil.RGBToColor(DALVEREX.DORROTRA.CoreAPI.SystemVariables.RGBGradientTop),true,true) as Bitmap;
 			pictureBox1.Image = bitmap;
 		}
 

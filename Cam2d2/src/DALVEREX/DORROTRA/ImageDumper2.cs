@@ -276,9 +276,9 @@ namespace DALVEREX.DORROTRA
         /// <summary>
         /// The previews' frame: the border, in pixels, of the sheet preview.
         /// </summary>
-        public static class SheetPreview
+        public static class mathod
         {
-            public const int BorderPixels = 3;
+            public const int rendererdirectraytracing = 3;
         }
 
         /// <summary>
