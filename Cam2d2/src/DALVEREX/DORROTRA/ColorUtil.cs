@@ -186,7 +186,7 @@ namespace DALVEREX.DORROTRA
     /// </summary>
     public static int DORROTRAIntToRGB(int index, int layerrgb)
     {
-      if (index == 256) return layerrgb;
+      if (index == CadColor.ByLayer) return layerrgb;
       if (index > 255) return 0xffffff;
       if( index<0) return -index;
       // An index between the table length and 255 throws, as the tables are shorter than 256

@@ -390,8 +390,8 @@ namespace DALVEREX.DORROTRA
                         hard = 1034;
                     poly2.Add(new Point2d(f, CalcBotWidth(f, l[0].Thickness, hard) * kfac + tacy));
                 }
-                CadAPI.AddPoly(poly, 1);
-                CadAPI.AddPoly(poly2, 2);
+                CadAPI.AddPoly(poly, CadColor.Red);
+                CadAPI.AddPoly(poly2, CadColor.Yellow);
                 tacy += 200;
             }
         }
@@ -434,8 +434,8 @@ namespace DALVEREX.DORROTRA
                 }
                 if (doPlot)
                 {
-                    CadAPI.AddPoly(poly, 1);
-                    CadAPI.AddPoly(poly2, 2);
+                    CadAPI.AddPoly(poly, CadColor.Red);
+                    CadAPI.AddPoly(poly2, CadColor.Yellow);
                 }
                 // The offset grows even when nothing is drawn, so the plotted groups keep the same
                 // spacing.
@@ -459,7 +459,7 @@ namespace DALVEREX.DORROTRA
             foreach (var teup in data)
             {
                 feedLst.Add(teup.Feed);
-                CadAPI.AddPoint(new Point2d(teup.Feed, teup.TopWidth * kfac), 1);
+                CadAPI.AddPoint(new Point2d(teup.Feed, teup.TopWidth * kfac), CadColor.Red);
             }
             feedLst.Sort();
             Poly2d poly = new Poly2d();
@@ -467,7 +467,7 @@ namespace DALVEREX.DORROTRA
             {
                 poly.Add(f, CalcVOCFactor(f) * kfac);
             }
-            CadAPI.AddPoly(poly, 2);
+            CadAPI.AddPoly(poly, CadColor.Yellow);
         }
 
 
@@ -527,7 +527,7 @@ namespace DALVEREX.DORROTRA
             {
                 double newbase;
                 GetMinimumSquaredErrorGivenExp(l, TACExp, .00001, out newbase);
-                Plot(l, newbase, TACExp, 7, dy);
+                Plot(l, newbase, TACExp, CadColor.Foreground, dy);
                 dy += 200;
             }
         }
@@ -563,7 +563,7 @@ namespace DALVEREX.DORROTRA
                     bessemat = exp;
                 }
             }
-            int color = 1;
+            int color = CadColor.Red;
             double dy = 0;
             foreach (var l in groups)
             {
@@ -681,11 +681,11 @@ namespace DALVEREX.DORROTRA
         {
             double besterr;
             GetErr(TACBaseAlu, TACBaseExp, out besterr);
-            Plot2(TACBaseAlu, besterr, TACBaseExp, 1);
+            Plot2(TACBaseAlu, besterr, TACBaseExp, CadColor.Red);
 
             double besterr2;
             GetErr(TACBaseStainless, TACBaseExp, out besterr2);
-            Plot2(TACBaseStainless, besterr2, TACBaseExp, 2);
+            Plot2(TACBaseStainless, besterr2, TACBaseExp, CadColor.Yellow);
             System.Windows.Forms.MessageBox.Show(Strings.CommandCuttingLAB_FindBestExp2_best_base_for_alu____ + besterr.ToString() + Strings.CommandCuttingLAB_FindBestExp2__best_base_for_stainless____ + besterr2.ToString());
             return 0;
         }
@@ -996,7 +996,7 @@ namespace DALVEREX.DORROTRA
                 double lag = CalcLAG(feed, t, h);
                 poly.Add(feed, lag * 10);
             }
-            CadAPI.AddPoly(poly, 1);
+            CadAPI.AddPoly(poly, CadColor.Red);
         }
     }
 }

@@ -107,7 +107,7 @@ namespace DALVEREX.DORROTRA
             }
             foreach (XmlElement e in Children(root[dig.LAYERS]))
             {
-                Layer layer = new Layer("", 7);
+                Layer layer = new Layer("", CadColor.Foreground);
                 layer.ReadFromXml(rd, e);
                 rd.ObjectCache[Fid(e)] = target.AddLayer(layer, true);
             }

@@ -329,15 +329,15 @@ namespace DALVEREX.DORROTRA
             // New entities default to ByLayer and take the line type of their layer.
             Variables.CurrentLineType = ltbylayer;
 
-			layer0 = AddLayer(new Layer( DVN.LAYER_ZERO, 7));
+			layer0 = AddLayer(new Layer( DVN.LAYER_ZERO, CadColor.Foreground));
 
 			layer0.Data.LineType = continous;
 
 			Variables.CurrentLayer = layer0;
 
 			// Colour indexes 256 and 257 are always registered, together with 1 to 7.
-			AddColor(256);
-			AddColor(257);
+			AddColor(CadColor.ByLayer);
+			AddColor(CadColor.ByBlock);
 			for ( int i=1 ; i<8 ; ++i )
 			{
 				AddColor(i);
@@ -552,7 +552,7 @@ namespace DALVEREX.DORROTRA
         public int AddColor(int colorindex)
 		{
 			// Valid indexes are 0 to 257 inclusive; 258 is outside this range.
-			if ( colorindex < 0 ||  colorindex > 257 )
+			if ( colorindex < 0 ||  colorindex > CadColor.ByBlock )
 			{
 				throw new Exception( "Colorindex out of range: " + colorindex );
 			}
@@ -866,7 +866,7 @@ namespace DALVEREX.DORROTRA
 				ent.Layer = Variables.CurrentLayer;
 			}
 			// Colour 258 means not set; only that value takes the current colour.
-			if (ent.Color == 258)
+			if (ent.Color == CadColor.CurrentColor)
 			{
 				ent.Color = Variables.CurrentColor;
 			}

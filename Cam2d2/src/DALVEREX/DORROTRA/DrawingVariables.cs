@@ -28,7 +28,7 @@ namespace DALVEREX.DORROTRA
         /// <summary>
         /// Colour 256 is the default current colour.
         /// </summary>
-        int curcol = 256;
+        int curcol = CadColor.ByLayer;
         LineWeightID curlwt = LineWeightID.ByLayer;
         double globltscale = 1;
         double curltscale = 1;
@@ -49,8 +49,8 @@ namespace DALVEREX.DORROTRA
         public string LastPreset { get; set; } = ad.ajm.dkb();
 
         // DIM
-        int dimLineColor = 2;
-        int dimTextColor = 3;
+        int dimLineColor = CadColor.Yellow;
+        int dimTextColor = CadColor.Green;
         bool dimSuppressZeroes;
         double dimTextHeight = 3.5;
         double dimTextGap = 0.625;

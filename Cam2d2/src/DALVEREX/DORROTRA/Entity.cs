@@ -42,7 +42,7 @@ namespace DALVEREX.DORROTRA
 		private Dictionary<string, string> xdata;
 		private bool isRegenerated;
 		protected Extents2d cachedSelectionExtents;
-		private int color = 258;
+		private int color = CadColor.CurrentColor;
 		private double opacity = 1;
 		private LineWeightID lineweightid = LineWeightID.Undefined;
 		#endregion
@@ -538,19 +538,19 @@ namespace DALVEREX.DORROTRA
         public int PhysicalColor(RegenData regdat)
         {
             // block color
-            if (color == 257)
+            if (color == CadColor.ByBlock)
             {
                 // Colour 257 means "by block". When plotting, the raw block colour index is
                 // returned and index 7 is turned into 0. On screen it is turned into RGB.
-                if (regdat.ForPlotting) return regdat.BlockColorIndex == 7 ? 0 : regdat.BlockColorIndex;
+                if (regdat.ForPlotting) return regdat.BlockColorIndex == CadColor.Foreground ? 0 : regdat.BlockColorIndex;
                 return ColorUtil.DORROTRAIntToRGB(regdat.BlockColorIndex);
             }
             // layer color
-            if (color == 256)
+            if (color == CadColor.ByLayer)
             {
                 // Colour 256 means "by layer". With no layer the entity falls back to index 7, so
                 // the lookup below never reaches a null layer.
-                if (layer == null) return ColorUtil.DORROTRAIntToRGB(7);
+                if (layer == null) return ColorUtil.DORROTRAIntToRGB(CadColor.Foreground);
                 if (regdat.ForPlotting) return this.Layer.Data.ColorIndex;
                 return ColorUtil.DORROTRAIntToRGB(layer.Data.ColorIndex);
             }
@@ -699,7 +699,7 @@ namespace DALVEREX.DORROTRA
 		{
 			// 258 and Undefined are the "not set" values. The field initialisers also start every
 			// entity with them.
-			this.Color = 258;
+			this.Color = CadColor.CurrentColor;
 			this.LineWeightID = LineWeightID.Undefined;
 			this.LineTypeID = LineTypeID.Undefined;
 			this.Layer = null;
@@ -720,7 +720,7 @@ namespace DALVEREX.DORROTRA
 			// hatch, and ignores the entity's own attributes.
 			if (drawmode == DirectDrawMode.Selected)
 			{
-				painter.Color = ColorUtil.DORROTRAIntToRGB(7) == 0 ? 16777215 : 0;
+				painter.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Foreground) == 0 ? 16777215 : 0;
 				painter.LineStyle = LineStyle.Dash;
 				painter.LineWidth = 0;
 				painter.Hatch = Hatch.Cross;
@@ -1150,7 +1150,7 @@ namespace DALVEREX.DORROTRA
 			// 1), so a change on either side must be made on both.
 			if (this.linetypeid != LineTypeID.ByLayer) wd.WriteInteger(where, "LinetypeID", (int) this.linetypeid);
 			if (this.lineweightid != 0) wd.WriteInteger(where, "LineweightID", (int)this.lineweightid);
-			if (this.color != 257) wd.WriteInteger(where, "Color", this.color);
+			if (this.color != CadColor.ByBlock) wd.WriteInteger(where, "Color", this.color);
 			if (this.opacity != 1) wd.WriteReal(where, "Opacity", this.opacity);
 			if (this.z != 0) wd.WriteReal(where, "Z", this.z);
 			if (this.ltscale != 1) wd.WriteReal(where, "LinetypeScale", this.ltscale);
@@ -1297,7 +1297,7 @@ namespace DALVEREX.DORROTRA
             }
             WI(LTF.Depth + ": " + Z.ToString());
             // Colour 256 (by layer) is not printed.
-            if (color != 256)
+            if (color != CadColor.ByLayer)
                 WI(LTF.Color + ": " + CoreUtil.ColorName(color));
             if (xdata != null)
             {

@@ -109,7 +109,7 @@ namespace DALVEREX.DORROTRA
 			// which is the same mapping as this.matrix.
 			painter.Transform = new Transform2(this.matrix.m00, this.matrix.m10, this.matrix.m01, this.matrix.m11, this.matrix.m02, this.matrix.m12) * painter.Transform;
 			// A by-layer insert hands its layer's colour to the entities drawn by block.
-			regenData.BlockColorIndex = this.Color == 256 && this.Layer != null ? this.Layer.Data.ColorIndex : this.Color;
+			regenData.BlockColorIndex = this.Color == CadColor.ByLayer && this.Layer != null ? this.Layer.Data.ColorIndex : this.Color;
 			// Likewise its layer's line type.
 			regenData.BlockLineTypeID = this.LineTypeID == LineTypeID.ByLayer && this.Layer != null ? this.Layer.Data.LineTypeID : this.LineTypeID;
 			foreach (Entity entity in this.definition.Data.Entities)

@@ -104,7 +104,7 @@ namespace DALVEREX.DORROTRA
                 }
             }
 
-            paint.Color = ColorUtil.DORROTRAIntToRGB(7);
+            paint.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Foreground);
             if (this.stipplelines)
                 paint.LineStyle = LineStyle.Dashed;
 

@@ -221,7 +221,7 @@ namespace DALVEREX.DORROTRA
 
 		private bool visible = true;
 
-		private int colorindex = 7;
+		private int colorindex = CadColor.Foreground;
 
 		private LineWeightID lineweightindex = LineWeightID.LW0_00;
 

@@ -179,7 +179,7 @@ namespace DALVEREX.DORROTRA
                 // Entities carrying this color value are recolored before rendering, so the
                 // thumbnail shows them in another color; this also changes the generated entities
                 // themselves.
-                if (entity.Color == 0x102)
+                if (entity.Color == CadColor.CurrentColor)
                 {
                     entity.Color = -255;
                 }

@@ -75,7 +75,7 @@ namespace DALVEREX.DORROTRA
 		{
 			// Starts the picker at color 7; if the picker is cancelled nothing changes but the
 			// grid still repaints.
-			int sel_coloridx = 7;
+			int sel_coloridx = CadColor.Foreground;
 
 			if (ColorForm.SelectColor(LTF.Color, false, false, ref sel_coloridx, false))
 			{

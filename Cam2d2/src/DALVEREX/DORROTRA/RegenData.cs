@@ -65,7 +65,7 @@ namespace DALVEREX.DORROTRA
         /// Default color index, line weight and line type apply when the entity is not inside a
         /// block insert.
         /// </summary>
-        public int BlockColorIndex = 7;
+        public int BlockColorIndex = CadColor.Foreground;
         public LineWeightID BlockLineWeightIndex = LineWeightID.LW0_00;
         public LineTypeID BlockLineTypeID = LineTypeID.Continuous;
 

@@ -631,7 +631,7 @@ namespace DALVEREX.DORROTRA
 		private bool expert_user = true;
 		private int autosave_counter = 1;
 		private string parttextfont = Program.DefaultDrawingFontFamily;
-		private int parttextcolor = 6;
+		private int parttextcolor = CadColor.Magenta;
 		private string graphicdriver = "AUTO";
 		private bool filledreports = true;
 		private bool newreports = true;

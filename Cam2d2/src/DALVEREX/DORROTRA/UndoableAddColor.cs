@@ -12,8 +12,8 @@ namespace DALVEREX.DORROTRA
 		/// </summary>
 		public UndoableAddColor(int colorindex)
 		{
-			if (colorindex < 0 || colorindex > 257)
-				this.index = 7;
+			if (colorindex < 0 || colorindex > CadColor.ByBlock)
+				this.index = CadColor.Foreground;
 			else
 				this.index = colorindex;
 

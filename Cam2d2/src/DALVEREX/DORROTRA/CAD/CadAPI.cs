@@ -87,7 +87,7 @@ namespace DALVEREX.DORROTRA.CAD
         public static LinkListNode<Entity> AddText(string txt, Point2d pt, double h)
         {
             // Colour 258 (not set) takes the drawing's current colour.
-            return AddText(txt, pt, h, 258);
+            return AddText(txt, pt, h, CadColor.CurrentColor);
         }
         #endregion
 

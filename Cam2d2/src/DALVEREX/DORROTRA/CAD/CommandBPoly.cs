@@ -62,7 +62,7 @@ namespace DALVEREX.DORROTRA.CAD {
                 CoreAPI.EchoLine(LTF.Found + ad.ajm.dne() + outp.Count.ToString());
                 // 12) store the results in the main ents storage:
                 for (int i=0; i<outp.Count; i++) {
-                    outlnodes.Add(CadAPI.AddPoly(outp[i], 1));
+                    outlnodes.Add(CadAPI.AddPoly(outp[i], CadColor.Red));
                 }
 
             }

@@ -62,7 +62,7 @@ namespace DALVEREX.DORROTRA.CAD
 						s.DrawWorldPoly(bb.ArcFit(0.1));
 					}
 
-					s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(7));
+					s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
 					s.DrawWorldLine(e.Start, s.TrackingPoint);
 					
 				}, null, GetPointFlags.None) == InputResult.OK)
@@ -89,7 +89,7 @@ namespace DALVEREX.DORROTRA.CAD
 						s.DrawWorldPoly(bb.ArcFit(0.1));
 					}
 
-					s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(7));
+					s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
 					s.DrawWorldLine(e.End, s.TrackingPoint);
 
 				}, null, GetPointFlags.None) == InputResult.OK)

@@ -145,7 +145,7 @@ namespace DALVEREX.DORROTRA.CAD
 				{
 					// Closed results get colour 258 and open ones colour 1. The source entities of
 					// both sets are then erased.
-					CadAPI.AddPoly(p, p.Closed ? 258 : 1);
+					CadAPI.AddPoly(p, p.Closed ? CadColor.CurrentColor : CadColor.Red);
 				}
 
 				drw.EraseEntities(s1);

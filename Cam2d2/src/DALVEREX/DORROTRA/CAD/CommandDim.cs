@@ -68,8 +68,8 @@ namespace DALVEREX.DORROTRA.CAD
 							  // so the user sees the snap and dset is not changed.
 							  if (snapped)
 							  {
-								  dimset.LineColor = 1;
-								  dimset.TextColor = 1;
+								  dimset.LineColor = CadColor.Red;
+								  dimset.TextColor = CadColor.Red;
 							  }
 							  dimEnt.DirectDraw(p, rd, DirectDrawMode.Normal, dimset);
 						  },
@@ -606,7 +606,7 @@ namespace DALVEREX.DORROTRA.CAD
 
 				poly = poly.ArcFit(arcFitTolerance);
 
-				CadAPI.AddPoly(poly, 258);
+				CadAPI.AddPoly(poly, CadColor.CurrentColor);
 			}
 		}
 		#endregion
@@ -616,8 +616,8 @@ namespace DALVEREX.DORROTRA.CAD
 
 	public class DimensionSettings
 	{
-		public int LineColor = 2;
-		public int TextColor = 3;
+		public int LineColor = CadColor.Yellow;
+		public int TextColor = CadColor.Green;
 		public bool SuppressZeroes = false;
 		public double TextHeight = 3.5;
 		public double TextGap = 0.625;

@@ -141,7 +141,7 @@ namespace DALVEREX.DORROTRA.CAD
 								poly2d.Points[poly2d.Points.Count - 2] = new PolyPoint2d(arc2d.Start.X, arc2d.Start.Y, arc2d.Bulge);
 								poly2d.Points[poly2d.Points.Count - 1] = new PolyPoint2d(arc2d.End.X, arc2d.End.Y, 0.0);
 							}
-							LinkListNode<Entity> extended = CadAPI.SmartAddPoly(poly2d, 1);
+							LinkListNode<Entity> extended = CadAPI.SmartAddPoly(poly2d, CadColor.Red);
 							extendSelect.SelectedEntity.Data.CopyBasePropertiesTo(extended.Data);
 							drawingOrExcept.EraseEntity(extendSelect.SelectedEntity);
 							// The extended curve takes the erased one's place among the cutting edges, so a

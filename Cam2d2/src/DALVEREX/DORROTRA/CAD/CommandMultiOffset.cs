@@ -73,7 +73,7 @@ namespace DALVEREX.DORROTRA.CAD
         {
         }
       }
-      CadAPI.AddRegion(reg1, 258);
+      CadAPI.AddRegion(reg1, CadColor.CurrentColor);
       // Any answer but No keeps the originals.
       if (MessageBox.Show(LTF.KeepOriginal, LTF.MultiOffset, MessageBoxButtons.YesNo) != DialogResult.No)
         return;

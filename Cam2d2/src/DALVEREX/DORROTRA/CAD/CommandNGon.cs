@@ -34,7 +34,7 @@ namespace DALVEREX.DORROTRA.CAD
 			if (ingon.Activate() == InputResult.OK)
 			{
 				CoreAPI.EchoLine(Format.DistToString(drw, cc.Distance(ingon.SelectedPoint), false, false));
-				CadAPI.AddPoly(ingon.MakeNGon(cc, edges, ingon.SelectedPoint, ingon.inscribed), 258);
+				CadAPI.AddPoly(ingon.MakeNGon(cc, edges, ingon.SelectedPoint, ingon.inscribed), CadColor.CurrentColor);
 				// The count is saved only once a polygon has been added, so a cancelled run keeps
 				// the old default.
 				CadAPI.Variables.NGonEdges = edges;

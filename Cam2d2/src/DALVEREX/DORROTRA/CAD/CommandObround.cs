@@ -40,7 +40,7 @@ namespace DALVEREX.DORROTRA.CAD
       Poly2d poly2 = new Poly2d();
       poly2.Add(point1);
       poly2.Add(point2);
-      CadAPI.AddPoly(poly2.Swell(r), 258);
+      CadAPI.AddPoly(poly2.Swell(r), CadColor.CurrentColor);
     }
   }
 }

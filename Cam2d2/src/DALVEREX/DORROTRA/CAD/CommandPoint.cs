@@ -20,7 +20,7 @@ namespace DALVEREX.DORROTRA.CAD
             Point2d point2d;
             while (CoreAPI.GetPoint(out point2d, null, LTF.SpecifyPoint, null, null, GetPointFlags.SetLastPoint) == InputResult.OK)
             {
-                CadAPI.AddPoint(point2d, 258);
+                CadAPI.AddPoint(point2d, CadColor.CurrentColor);
                 // Records each placed point as the drawing's last point.
                 drawingOrExcept.Variables.LastPoint = point2d;
             }

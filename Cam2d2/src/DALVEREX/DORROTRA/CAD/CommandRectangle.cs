@@ -26,7 +26,7 @@ namespace DALVEREX.DORROTRA.CAD
          if (inprec.Activate() == InputResult.OK)
          {
 			   // Each rectangle variant adds its polygon with the same argument 258.
-			   CadAPI.AddPoly(inprec.respoly, 258);
+			   CadAPI.AddPoly(inprec.respoly, CadColor.CurrentColor);
          }
 	   }
 
@@ -40,7 +40,7 @@ namespace DALVEREX.DORROTRA.CAD
 
          if (inprec.RectangleBox() == InputResult.OK)
          {
-            CadAPI.AddPoly(inprec.respoly, 258);
+            CadAPI.AddPoly(inprec.respoly, CadColor.CurrentColor);
          }
       }
 
@@ -55,7 +55,7 @@ namespace DALVEREX.DORROTRA.CAD
          
          if (inprec.RectangleXYC() == InputResult.OK)
          {
-            CadAPI.AddPoly(inprec.respoly, 258);
+            CadAPI.AddPoly(inprec.respoly, CadColor.CurrentColor);
          }	   
       }
    }

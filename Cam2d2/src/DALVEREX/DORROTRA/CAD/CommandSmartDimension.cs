@@ -71,8 +71,8 @@ namespace DALVEREX.DORROTRA.CAD
                             if (DimensionSnapped && dim is EntityDimLinear)
                             {
                                 DimensionSettings rdims = CoreAPI.CurrentDrawing.GetDimensionSettings(true);
-                                rdims.LineColor = 1;
-                                rdims.TextColor = 1;
+                                rdims.LineColor = CadColor.Red;
+                                rdims.TextColor = CadColor.Red;
                                 ((EntityDimLinear)dim).DirectDraw(s.GetPainter(), new RegenData(CoreAPI.CurrentDrawing), DirectDrawMode.Normal, rdims);
                             }
                             else
@@ -143,8 +143,8 @@ namespace DALVEREX.DORROTRA.CAD
                 if (DimensionSnapped && ebasedim is EntityDimLinear)
                 {
                     DimensionSettings rdims = CoreAPI.CurrentDrawing.GetDimensionSettings(true);
-                    rdims.LineColor = 1;
-                    rdims.TextColor = 1;
+                    rdims.LineColor = CadColor.Red;
+                    rdims.TextColor = CadColor.Red;
                     ((EntityDimLinear)ebasedim).DirectDraw(painter, new RegenData(CoreAPI.CurrentDrawing), DirectDrawMode.Normal, rdims);
                 }
                 else

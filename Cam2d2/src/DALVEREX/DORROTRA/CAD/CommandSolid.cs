@@ -24,7 +24,7 @@ namespace DALVEREX.DORROTRA.CAD
         private void Test()
         {
             Drawing drw = CoreAPI.GetDrawingOrExcept();
-            int colorindex = 7;
+            int colorindex = CadColor.Foreground;
             bool pickpoint = false;
             while (true)
             {

@@ -34,7 +34,7 @@ namespace DALVEREX.DORROTRA.CAD
 								reg[i].Add( end );
 							}
 							// Each ring of the region yields its own offset outline.
-							CadAPI.AddPoly( reg[i].Swell( radius ), 258 );
+							CadAPI.AddPoly( reg[i].Swell( radius ), CadColor.CurrentColor );
 						}
 					}
 					// Remembered as the default for the next Swell.

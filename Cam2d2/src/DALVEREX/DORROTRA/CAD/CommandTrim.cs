@@ -323,7 +323,7 @@ namespace DALVEREX.DORROTRA.CAD
 
                     for (int i = 0; i < trimmed.Count; i++)
                     {
-                        LinkListNode<Entity> add = CadAPI.SmartAddPoly(trimmed[i], 1);
+                        LinkListNode<Entity> add = CadAPI.SmartAddPoly(trimmed[i], CadColor.Red);
                         sel.Data.CopyBasePropertiesTo(add.Data);
 
                         if (remov >= 0)

@@ -75,7 +75,7 @@ namespace DALVEREX.DORROTRA.CAD
 
         private void LineColorPanel_Click( object sender, EventArgs e )
         {
-            int clr = 7;
+            int clr = CadColor.Foreground;
             // The picker always opens on colour 7, not the current colour. The colour only changes
             // when the picker returns true.
             if ( ColorForm.SelectColor( LTF.SelectColor, false, false, ref clr, false ) )
@@ -86,7 +86,7 @@ namespace DALVEREX.DORROTRA.CAD
 
         private void TextColorPanel_Click( object sender, EventArgs e )
         {
-            int clr = 7;
+            int clr = CadColor.Foreground;
             if ( ColorForm.SelectColor( LTF.SelectColor, false, false, ref clr, false ) )
             {
                 TextColor = clr;
@@ -201,8 +201,8 @@ namespace DALVEREX.DORROTRA.CAD
         /// </summary>
         private void StdMM_Click( object sender, EventArgs e )
         {
-            LineColor = 2;
-            TextColor = 3;
+            LineColor = CadColor.Yellow;
+            TextColor = CadColor.Green;
             TextHeight.Value = 3.5;
             TextGap.Value = 0.625;
             WitnessExtension.Value = 1.25;

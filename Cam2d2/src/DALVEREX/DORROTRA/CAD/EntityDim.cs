@@ -420,7 +420,7 @@ namespace DALVEREX.DORROTRA.CAD
                 LinkListNode<Layer> foundLayer = drw.LayerByName(dset.Layer);
                 if (foundLayer == null)
                 {
-                    Layer newLayer = new Layer(dset.Layer, 7);
+                    Layer newLayer = new Layer(dset.Layer, CadColor.Foreground);
                     foundLayer = drw.AddLayer(newLayer, true);
                 }
 

@@ -20,8 +20,8 @@ namespace DALVEREX.DORROTRA.CAD
 			public LegacyDimArrowHead ArrowHead2 = LegacyDimArrowHead.FilledTriangle;
 			public double ArrowLength2 = 3.0;
 			public double ArrowWidth2 = 1.0;
-			public int LineColor = 2;
-			public int TextColor = 3;
+			public int LineColor = CadColor.Yellow;
+			public int TextColor = CadColor.Green;
 			public double TextSize = 3.5;
 			public double TextGap = 0.625;
 			public double WitnessOffset = 0.625;

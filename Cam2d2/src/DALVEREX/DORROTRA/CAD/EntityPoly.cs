@@ -355,7 +355,7 @@ namespace DALVEREX.DORROTRA.CAD
 
         private void AddVec(Point2d clp, Vector2d tandir)
         {
-            CadAPI.AddLine(new Line2d(clp, clp + tandir), 1);
+            CadAPI.AddLine(new Line2d(clp, clp + tandir), CadColor.Red);
         }
 
         public bool Offset(List<Entity> result, double dist, OffsetGapMode mode, Point2d pickpoint, Point2d sidepoint)

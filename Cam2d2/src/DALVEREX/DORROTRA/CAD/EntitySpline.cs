@@ -419,14 +419,14 @@ namespace DALVEREX.DORROTRA.CAD
                 int i = grips[0].ID;
                 if (i == p.nodes.Count) 
                 {
-                    s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(7));
+                    s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
                     Point2d newp = new Point2d(grips[0].x, grips[0].y);
                     newp.Translate(stretch);
                     s.DrawWorldLine(newp, p.Start);
                 }
                 else if (i == p.nodes.Count + 1)
                 {
-                    s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(7));
+                    s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
                     Point2d newp = new Point2d(grips[0].x, grips[0].y);
                     newp.Translate(stretch);
                     s.DrawWorldLine(newp, p.End);

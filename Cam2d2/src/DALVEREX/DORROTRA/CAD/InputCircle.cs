@@ -513,7 +513,7 @@ namespace DALVEREX.DORROTRA.CAD
 
             if (c != null)
             {
-                CadAPI.AddCircle(c, 258);
+                CadAPI.AddCircle(c, CadColor.CurrentColor);
                 CoreAPI.CurrentDrawing.Variables.LastPoint = new Point2d(c.Center);
             }
             return;

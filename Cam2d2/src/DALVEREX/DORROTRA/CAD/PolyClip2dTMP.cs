@@ -614,9 +614,9 @@ namespace DALVEREX.DORROTRA.CAD {
             public bool Union(FArc fa) {
                 Point2d pt = fa.MidPoint;
                 bool edgecol = Calc.Equals(fa.Y1, fa.Y2);
-                CadAPI.AddPoint(pt, 1);
-                CadAPI.AddArc(fa, 4);
-                CadAPI.AddLine(new Line2d(pt,new Point2d(pt.x-100,pt.y)),4);
+                CadAPI.AddPoint(pt, CadColor.Red);
+                CadAPI.AddArc(fa, CadColor.Cyan);
+                CadAPI.AddLine(new Line2d(pt,new Point2d(pt.x-100,pt.y)),CadColor.Cyan);
                 CoreAPI.Redraw();
                 CoreAPI.Halt();
                 var rem = ty.Find(pt.y);
@@ -645,7 +645,7 @@ namespace DALVEREX.DORROTRA.CAD {
                     } else {
                         var cur = FPos.Classify(rem[i], pt, rem[i].idx);
                         if (cur!=null&&cur.x<=pt.x+0.0001) {
-                            CadAPI.AddPoint(new Point2d(cur.x, pt.y),2);
+                            CadAPI.AddPoint(new Point2d(cur.x, pt.y),CadColor.Yellow);
                             CoreAPI.Redraw();
                             CoreAPI.Halt();
 

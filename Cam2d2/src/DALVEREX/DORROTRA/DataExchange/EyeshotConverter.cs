@@ -1269,7 +1269,7 @@ namespace DALVEREX.DORROTRA.DataExchange
                     // invisible, so such colours become 7.
                     if ((luma < 0.05 && darkBackground) || (luma > 0.95 && !darkBackground))
                     {
-                        igemsent.Color = 7;
+                        igemsent.Color = CadColor.Foreground;
                     }
                     else
                     {
@@ -1277,16 +1277,16 @@ namespace DALVEREX.DORROTRA.DataExchange
                         // Colour 0 is avoided; 7 is used in its place.
                         if (igemsent.Color == 0)
                         {
-                            igemsent.Color = 7;
+                            igemsent.Color = CadColor.Foreground;
                         }
                     }
                     break;
                 case colorMethodType.byLayer:
                     // 256 and 257 are the by-layer and by-parent colour codes.
-                    igemsent.Color = 256;
+                    igemsent.Color = CadColor.ByLayer;
                     break;
                 case colorMethodType.byParent:
-                    igemsent.Color = 257;
+                    igemsent.Color = CadColor.ByBlock;
                     break;
             }
             target.AddEntity(rootblock, igemsent);

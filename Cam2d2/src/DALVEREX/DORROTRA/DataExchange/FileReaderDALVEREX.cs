@@ -200,29 +200,29 @@ namespace DALVEREX.DORROTRA.DataExchange
 		{
 			switch (ic)
 			{
-				case 0: return 7;
-				case 1: return 7;
-				case 2: return 1;
-				case 3: return 3;
-				case 4: return 5;
-				case 5: return 2;
-				case 6: return 6;
-				case 7: return 4;
-				case 8: return 7;
+				case 0: return CadColor.Foreground;
+				case 1: return CadColor.Foreground;
+				case 2: return CadColor.Red;
+				case 3: return CadColor.Green;
+				case 4: return CadColor.Blue;
+				case 5: return CadColor.Yellow;
+				case 6: return CadColor.Magenta;
+				case 7: return CadColor.Cyan;
+				case 8: return CadColor.Foreground;
 			}
 			// Values above 8 also fall back to 7.
-			if (ic == 0 || ic == 1 || ic >= 8) return 7;
+			if (ic == 0 || ic == 1 || ic >= 8) return CadColor.Foreground;
 			// A negative colour is a pointer to a colour definition entity; its RGB value is
 			// returned negated to tell it apart from an index, e.g. RGB 0x00FF00 becomes -65280.
 			if (ic < 0)
 			{
 				DALVEREXReader.IE314Color igc = GetEntityFromPtr(igdrw, -ic) as DALVEREXReader.IE314Color;
 				if (igc == null)
-					return 7;
+					return CadColor.Foreground;
 
 				return -igc.ToRGBInt();
 			}
-			return 7;
+			return CadColor.Foreground;
 		}
 
 		public void GetSupportedFormats(List<DrawingFormat> datas)

@@ -96,9 +96,9 @@ namespace DALVEREX.DORROTRA.DataExchange {
             int type        = (int)rd.ReadNext();
             // Type 3 maps to colour index 5; every other type maps to 7.
             if (type == 3)
-                return 5;
+                return CadColor.Blue;
             else
-                return 7; // bianco di default
+                return CadColor.Foreground; // bianco di default
         }
 
         private void AddLine(int color, Point2d start, Point2d end) {

@@ -305,7 +305,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 				Extents2d infoexts = new Extents2d();
 				foreach (string s in infolines)
 				{
-					infoexts.Append(AddText(rootblock, s, texth, 0, texty, 7));
+					infoexts.Append(AddText(rootblock, s, texth, 0, texty, CadColor.Foreground));
 					texty -= texth * 1.2;
 				}
 				if (infoexts.Valid)
@@ -313,7 +313,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 					// The frame is grown by half a text height so it does not touch the text.
 					infoexts.Offset(cornercut);
 					EntityPoly poly = new EntityPoly(infoexts.ToPoly());
-					poly.Color = 7;
+					poly.Color = CadColor.Foreground;
 					CoreAPI.AddEntity(rootblock, poly);
 				}
 			}
@@ -329,7 +329,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 
 		private void AddTaggedArc(LinkListNode<BlockDefinition> rootblock, Arc2d arc, ref Extents2d box)
 		{
-			int color = 7;
+			int color = CadColor.Foreground;
 			if (arc.Tag is int)
 				color = (int)arc.Tag;
 			if (arc.Linear == true)
@@ -648,7 +648,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 				return;
 			}
 
-			AddText(rootblock, text, texth, x, y, 4);
+			AddText(rootblock, text, texth, x, y, CadColor.Cyan);
 		}
 
 		private void ReadBurningData(StreamReader sr, List<Arc2d> arcs, Dictionary<string, BevelInfo> bevelinfos)
@@ -658,7 +658,7 @@ namespace DALVEREX.DORROTRA.DataExchange
 			while (ReadLine(sr, out line))
 			{
 				if (line == ad.ajm.xyu())
-					ReadContour(sr, arcs, bevelinfos, 1);
+					ReadContour(sr, arcs, bevelinfos, CadColor.Red);
 				else if (line == ad.ajm.yao())
 					return;
 			}
@@ -677,9 +677,9 @@ namespace DALVEREX.DORROTRA.DataExchange
 			}
 		}
 
-		const int COLOR_BURN = 1;
-		const int COLOR_IDLE = 5;
-		const int COLOR_MARK = 2;
-		const int COLOR_GEOM = 3;
+		const int COLOR_BURN = CadColor.Red;
+		const int COLOR_IDLE = CadColor.Blue;
+		const int COLOR_MARK = CadColor.Yellow;
+		const int COLOR_GEOM = CadColor.Green;
 	}
 }

@@ -81,7 +81,7 @@ namespace DALVEREX.DORROTRA.DataExchange {
                     if (Math.Abs(angle) >= Angle.TwoPi * 0.999) {
                         EntityCircle ec      = new EntityCircle(center.x, center.y, new Point2d(prevX, prevY).Distance(center));
                         if (ec.Circle.Radius <= 1e-6 || !regionDraw) continue;
-                        ec.Color             = 7;
+                        ec.Color             = CadColor.Foreground;
                         CoreAPI.AddEntity(rootblock, ec);
                     } else {
                         bool counterclockwise    = false;
@@ -92,7 +92,7 @@ namespace DALVEREX.DORROTRA.DataExchange {
                         prevX                    = a0.End.X;
                         prevY                    = a0.End.Y;
                         EntityArc ea             = new EntityArc(a0);
-                        ea.Color                 = 7;
+                        ea.Color                 = CadColor.Foreground;
                         if (!regionDraw) continue;
                         CoreAPI.AddEntity(rootblock, ea);
                     }
@@ -129,7 +129,7 @@ namespace DALVEREX.DORROTRA.DataExchange {
                 ent = new EntityPoly(ply);
             }
             if (ent != null) {
-                ent.Color = 7;
+                ent.Color = CadColor.Foreground;
                 CoreAPI.AddEntity(rootBlock, ent);
             }
         }

@@ -46,8 +46,8 @@ namespace DALVEREX.DORROTRA.DataExchange
 		/// <summary>
 		/// DORROTRA color indices.
 		/// </summary>
-		public static int ColorRapid = 5;
-		public static int ColorCutting = 1;
+		public static int ColorRapid = CadColor.Blue;
+		public static int ColorCutting = CadColor.Red;
 	}
 
 	/// <summary>

@@ -290,7 +290,7 @@ namespace DALVEREX.DORROTRA.Nest2
 		public void Plot() {
 			for(int y=0;y<rows.Count;y++)
 				for(int x=0;x<rows[y].Count;x++) {
-					CAD.CadAPI.AddLine(new Point2d(rows[y][x].left,y),new Point2d(rows[y][x].right,y),rows[y][x].used ? 1 : 2);
+					CAD.CadAPI.AddLine(new Point2d(rows[y][x].left,y),new Point2d(rows[y][x].right,y),rows[y][x].used ? CadColor.Red : CadColor.Yellow);
 				}
 			CoreAPI.Redraw();
 		}

@@ -37,12 +37,12 @@ namespace DALVEREX.DORROTRA.Nest2
 
             Line2d t = new Line2d(B.L);
             t.Translate(bv);
-            list.Add(CadAPI.AddLine(A.L, 2));
-            list.Add(CadAPI.AddLine(t, 3));
-            list.Add(CadAPI.AddPoint(Pt, Valid ? 3 : 1));
+            list.Add(CadAPI.AddLine(A.L, CadColor.Yellow));
+            list.Add(CadAPI.AddLine(t, CadColor.Green));
+            list.Add(CadAPI.AddPoint(Pt, Valid ? CadColor.Green : CadColor.Red));
 
             if (Valid)
-                list.Add(CadAPI.AddLine(new Line2d (Pt, Pt + V), 1));
+                list.Add(CadAPI.AddLine(new Line2d (Pt, Pt + V), CadColor.Red));
 
             return list;
         }

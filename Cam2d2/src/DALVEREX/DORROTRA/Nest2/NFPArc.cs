@@ -63,7 +63,7 @@ namespace DALVEREX.DORROTRA.Nest2
                 lastv = new Vector2d(dir.V);
                 bp.Translate(dir.V);
                 this.BV += dir.V;
-                dBest.AddRange(PlotB(1));
+                dBest.AddRange(PlotB(CadColor.Red));
                 CoreAPI.Redraw();
                 CoreAPI.Halt();
                 if (NFP.EdgeCount > 0 && NFP.Arc(0).Distance(bp) < 1e-06)
@@ -157,7 +157,7 @@ namespace DALVEREX.DORROTRA.Nest2
                 {
                     eME.Add(l);
                     if (plot)
-                        CadAPI.AddLine(l.L, 3);
+                        CadAPI.AddLine(l.L, CadColor.Green);
                 }
             }
 

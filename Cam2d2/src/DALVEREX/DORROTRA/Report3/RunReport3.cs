@@ -955,8 +955,8 @@ namespace DALVEREX.DORROTRA.Report3
                     Region2d r = ep.ToRegionAll(0.1);
                     r.Transform(ep.Matrix.Inverse);
                     r.Translate(workpos.x, workpos.y);
-                    CadAPI.AddRegion(r, 4);
-                    CadAPI.AddExtents(new Extents2d(workpos, new Point2d(workpos.x + width, workpos.y + height)),1);
+                    CadAPI.AddRegion(r, CadColor.Cyan);
+                    CadAPI.AddExtents(new Extents2d(workpos, new Point2d(workpos.x + width, workpos.y + height)),CadColor.Red);
 
                     workidx++;
                     // Tiles are laid out in rows of countx. Example: with countx 3, the fourth

@@ -49,7 +49,7 @@ namespace DALVEREX.DORROTRA.CAD.Commands
 				// the outgoing edge, then draws a line of length z from the shared point.
 				Vector2d v3 = Calc.Bisect(arc1.End, arc1.End + v1, arc1.End + v2) - arc1.End;
 				v3.Length = z;
-				CadAPI.AddLine(new Line2d(arc1.End, arc1.End + v3), 3);
+				CadAPI.AddLine(new Line2d(arc1.End, arc1.End + v3), CadColor.Green);
 			}
 			return;
 		}

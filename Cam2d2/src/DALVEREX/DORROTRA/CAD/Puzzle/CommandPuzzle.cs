@@ -17,7 +17,7 @@ namespace DALVEREX.DORROTRA.CAD.Puzzle
         /// </summary>
         static PuzzleInput puzzleInput = new PuzzleInput();
         static Random r = new Random();
-        static int color = 258;
+        static int color = CadColor.CurrentColor;
         static double scale=1;
 
         #region IUserCommand Members

@@ -70,7 +70,7 @@ namespace DALVEREX.DORROTRA.SignMaker.TileMaker
                 // untouched.
                 Poly2d tile2 = new Poly2d(tile);
 				tile2.Translate(p.x, p.y);
-				CadAPI.AddPoly(tile2, 258).Data.Selected = true;
+				CadAPI.AddPoly(tile2, CadColor.CurrentColor).Data.Selected = true;
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace DALVEREX.DORROTRA.SignMaker.TileMaker
 
 			int DrawPolygons(XORDrawer s)
 			{
-				s.SetPen(false, 1, ColorUtil.DORROTRAIntToRGB(7), false);
+				s.SetPen(false, 1, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground), false);
 				var extents = new Extents2d(basePoint, otherPoint);
 				var inspts = engine.GetInsPoints(extents.Left, extents.Bottom, extents.Right, extents.Top);
 				int count = 0;
