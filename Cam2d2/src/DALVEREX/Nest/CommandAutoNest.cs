@@ -344,7 +344,7 @@ namespace DALVEREX.Nest
                             Region2d reg = GetArea(pos);
                             if (reg != null)
                             {
-                                CadAPI.AddRegion(reg, 2);
+                                CadAPI.AddRegion(reg, CadColor.Yellow);
                                 // The new area is also drawn into the drawing through AddRegion
                                 // before it is wrapped as a sheet.
                                 EntitySheet sheet = new EntitySheet(ad.ajm.wup(), reg, 0.0);

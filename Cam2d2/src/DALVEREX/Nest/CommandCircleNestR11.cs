@@ -373,7 +373,7 @@ namespace DALVEREX.Nest
                 // Plot the new best.
                 foreach (SWCircleSheet sheet in active)
                 {
-                    sheet.Plot(1);
+                    sheet.Plot(CadColor.Red);
                 }
 
                 CoreAPI.Redraw();
@@ -634,7 +634,7 @@ namespace DALVEREX.Nest
 
             SWCircleSheet bestsheet = InitialNests(sheet, circles);
 
-            bestsheet.Plot(1);
+            bestsheet.Plot(CadColor.Red);
             CoreAPI.Redraw();
 
             int improved = 1;
@@ -705,7 +705,7 @@ namespace DALVEREX.Nest
                     CoreAPI.TemporaryInfoText = "Nest " + improved.ToString() + ": " + bestsheet.Count.ToString() + "/" + circles.Count.ToString() + " " + Format.DistToString(CoreAPI.CurrentDrawing, bestsheet.Nestedlength, true, true) + " " + Format.RealToString(bestsheet.BoxUtil * 100.0, 2, true) + "";
 
                     // Plot the new best.
-                    bestsheet.Plot(1);
+                    bestsheet.Plot(CadColor.Red);
 
                     CoreAPI.Redraw();
                 }
@@ -1383,7 +1383,7 @@ namespace DALVEREX.Nest
 
             SWCircleSheet sheet = new SWCircleSheet(sp, ep, partdist, corner, dir);
 
-            LinkListNode<Entity> eln = CadAPI.AddPoly(new Extents2d(sp, ep).ToPoly(), 7);
+            LinkListNode<Entity> eln = CadAPI.AddPoly(new Extents2d(sp, ep).ToPoly(), CadColor.Foreground);
 
             SingleSheetNest(sheet, circles);
 

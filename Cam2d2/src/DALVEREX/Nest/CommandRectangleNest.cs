@@ -238,7 +238,7 @@ namespace DALVEREX.Nest
                         bestOrder.Add(rectPart);
                     bestLength = sheet.Length;
                     bestCount = sheet.Count;
-                    sheet.PlotSheet(1);
+                    sheet.PlotSheet(CadColor.Red);
                     CoreAPI.TemporaryInfoText = bestCount.ToString() + ad.ajm.dox() + parts.Count.ToString() + ad.ajm.dne() + Format.DistToString(currentDrawing, bestLength, true, true) + ad.ajm.dne() + Format.RealToString(sheet.UtilBox * 100.0, 2, true) + ad.ajm.drf();
                     CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 }
@@ -313,7 +313,7 @@ namespace DALVEREX.Nest
                 // parts plus all unplaced parts form the pool.
                 filled.Sort();
                 for (int index = 0; index < filled.Count; ++index)
-                    filled[index].PlotSheet(1);
+                    filled[index].PlotSheet(CadColor.Red);
                 List<RectPart> pool = new List<RectPart>();
                 foreach (RectPart part in filled[0].parts)
                     pool.Add(part);
@@ -331,7 +331,7 @@ namespace DALVEREX.Nest
                     solution.Add(new RectSheet(sheet));
                 Improve(solution, filled, pool, ref last, rnd, msPerSheet, partdist, spares);
                 foreach (RectSheet rectSheet in solution)
-                    rectSheet.PlotSheet(1);
+                    rectSheet.PlotSheet(CadColor.Red);
                 CoreAPI.SetProgress(0.0);
                 CoreAPI.TemporaryInfoText = LTF.Sheets + ad.ajm.dki() + (solution.Count + 1).ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(AverageUtil(solution) * 100.0, 2, true) + ad.ajm.dqk() + LTF.Last + ad.ajm.dki() + last.Count.ToString() + ad.ajm.dox() + pool.Count.ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(last.UtilBox * 100.0, 2, true) + ad.ajm.drf();
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
@@ -354,7 +354,7 @@ namespace DALVEREX.Nest
             List<LinkListNode<DALVEREX.DORROTRA.Entity>> entityList = new List<LinkListNode<DALVEREX.DORROTRA.Entity>>();
             // The outline of the last sheet is drawn as a temporary entity and erased on Escape or
             // at the next redraw.
-            entityList.Add(CadAPI.AddPoly(last.Poly(), 5));
+            entityList.Add(CadAPI.AddPoly(last.Poly(), CadColor.Blue));
             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
             while (true)
             {
@@ -381,8 +381,8 @@ namespace DALVEREX.Nest
                         if (ImproveSheet(sheets[index], pool, limit, rnd, partdist))
                         {
                             improved = true;
-                            sheets[index].PlotSheet(2);
-                            entityList.Add(CadAPI.AddPoly(sheets[index].Poly(), 2));
+                            sheets[index].PlotSheet(CadColor.Yellow);
+                            entityList.Add(CadAPI.AddPoly(sheets[index].Poly(), CadColor.Yellow));
                             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                         }
                         // Once the pool is empty no sheet can improve, so the scan stops early.
@@ -393,7 +393,7 @@ namespace DALVEREX.Nest
                     // repeats until some sheet improves.
                     if (!improved && pool.Count > 2 && SingleNest2(pool, last, partdist, limit, rnd))
                     {
-                        last.PlotSheet(2);
+                        last.PlotSheet(CadColor.Yellow);
                         CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                     }
                 }
@@ -409,7 +409,7 @@ namespace DALVEREX.Nest
                         pool.Add(part);
                     }
                     last.Clear();
-                    last.PlotSheet(2);
+                    last.PlotSheet(CadColor.Yellow);
                     // The old last sheet goes back to the spares.
                     sheetpool.Insert(0, last);
                     last = sheets[0];
@@ -419,7 +419,7 @@ namespace DALVEREX.Nest
                 {
                     last.Clear();
                     SingleNest2(pool, last, partdist, limit, rnd);
-                    last.PlotSheet(2);
+                    last.PlotSheet(CadColor.Yellow);
                 }
                 // When the last sheet cannot hold the whole pool and a spare exists, the pool is
                 // spread over the last sheet and one spare.
@@ -432,13 +432,13 @@ namespace DALVEREX.Nest
                         sheetpool[0].Clear();
                         SingleNest2(pool, sheetpool[0], partdist, limit, rnd);
                         sheets.Insert(0, last);
-                        sheets[0].PlotSheet(2);
+                        sheets[0].PlotSheet(CadColor.Yellow);
                         last = sheetpool[0];
                         sheetpool.RemoveAt(0);
                     }
                     else
                         pool = new List<RectPart>(last.parts);
-                    last.PlotSheet(2);
+                    last.PlotSheet(CadColor.Yellow);
                 }
                 // Stores copies, so later changes to the working sheets do not change the reported
                 // solution.
@@ -447,7 +447,7 @@ namespace DALVEREX.Nest
                     solution.Add(new RectSheet(sheet));
                 CoreAPI.CurrentDrawing.EraseEntities(entityList);
                 entityList.Clear();
-                entityList.Add(CadAPI.AddPoly(last.Poly(), 5));
+                entityList.Add(CadAPI.AddPoly(last.Poly(), CadColor.Blue));
                 CoreAPI.TemporaryInfoText = LTF.Sheets + ad.ajm.dki() + (solution.Count + 1).ToString() + ad.ajm.dne() + LTF.Util + ad.ajm.dki() + Format.RealToString(AverageUtil(solution) * 100.0, 2, true) + ad.ajm.dqk() + LTF.Last + ad.ajm.dki() + last.Count.ToString() + ad.ajm.dox() + pool.Count.ToString();
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
             }

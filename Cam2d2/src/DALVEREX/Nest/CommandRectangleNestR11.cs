@@ -226,7 +226,7 @@ namespace DALVEREX.Nest
             // for refilling the last sheet.
             double mstoimprovement = (double)timeout.ElapsedMilliseconds / active.Count;
 
-            for (int i = 0; i < active.Count; i++) { active[i].PlotSheet(1); }
+            for (int i = 0; i < active.Count; i++) { active[i].PlotSheet(CadColor.Red); }
             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 
             if (active.Count <= 0) { return; }
@@ -296,7 +296,7 @@ namespace DALVEREX.Nest
             int i = 1;
 
             List<LinkListNode<Entity>> ents =  new List<LinkListNode<Entity>>();
-            ents.Add(CAD.CadAPI.AddPoly(last.Poly, 5));
+            ents.Add(CAD.CadAPI.AddPoly(last.Poly, CadColor.Blue));
             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 
             for (; ; )
@@ -329,7 +329,7 @@ namespace DALVEREX.Nest
                         {
                             changed = true;
                             plot = true;
-                            ents.Add(CAD.CadAPI.AddPoly(sheets[j].Poly, 2));
+                            ents.Add(CAD.CadAPI.AddPoly(sheets[j].Poly, CadColor.Yellow));
                             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                         }
 
@@ -343,7 +343,7 @@ namespace DALVEREX.Nest
                     // only if it holds more than two parts.
                     if (!changed && last.Count > 2 && NestSheet(last, null, timelimit, true, true, false, true))
                     {
-                        ents.Add(CAD.CadAPI.AddPoly(last.Poly, 2));
+                        ents.Add(CAD.CadAPI.AddPoly(last.Poly, CadColor.Yellow));
                         CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                         plot = true;
                         break; // call DrawInfo
@@ -358,7 +358,7 @@ namespace DALVEREX.Nest
                 {
                     // All parts placed on existing sheets, remove current sheet.
                     last.Clear();
-                    last.PlotSheet(2);
+                    last.PlotSheet(CadColor.Yellow);
                     CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 
                     sheetpool.Insert(0, last);
@@ -391,11 +391,11 @@ namespace DALVEREX.Nest
                 ents.Clear();
                 if (plot)
                 {
-                    foreach (SWRectSheet s in sheets) { s.PlotSheet(1); }
-                    last.PlotSheet(1);
+                    foreach (SWRectSheet s in sheets) { s.PlotSheet(CadColor.Red); }
+                    last.PlotSheet(CadColor.Red);
                 }
 
-                ents.Add(CAD.CadAPI.AddPoly(last.Poly, 5));
+                ents.Add(CAD.CadAPI.AddPoly(last.Poly, CadColor.Blue));
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 if (plot) { DrawMultiInfo(sheets, last, pool); }
             }
@@ -487,7 +487,7 @@ namespace DALVEREX.Nest
                 return false;
             }
 
-            LinkListNode<Entity> frame = CAD.CadAPI.AddPoly(new Extents2d(p1, p2).ToPoly(), 7);
+            LinkListNode<Entity> frame = CAD.CadAPI.AddPoly(new Extents2d(p1, p2).ToPoly(), CadColor.Foreground);
             NestSheet(sheet, rects, -1, false, false, false, true);
             CoreAPI.CurrentDrawing.EraseEntity(frame);
             return true;
@@ -705,7 +705,7 @@ namespace DALVEREX.Nest
             if (!silent)
             {
                 CoreAPI.TemporaryInfoText = ad.ajm.dql() + improvements.ToString() + ad.ajm.dne() + sheet.Count.ToString() + ad.ajm.dox() + bestrects.Count.ToString() + ad.ajm.dne() + Format.DistToString(CoreAPI.CurrentDrawing, sheet.Nestedlength, true, true) + ad.ajm.dne() + Format.RealToString(sheet.BoxUtil * 100, 2, true) + ad.ajm.drf();
-                sheet.PlotSheet(1);
+                sheet.PlotSheet(CadColor.Red);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
             }
         }
@@ -788,7 +788,7 @@ namespace DALVEREX.Nest
                 if (r.Rotated) { mat = Matrix2d.CreateRotation(Math.PI / 2, r.bb.BottomLeft) * Matrix2d.CreateTranslation(r.pos.x - r.bb.Left + r.bb.Height, r.pos.y - r.bb.Bottom) * stinv; }
                 else { mat = Matrix2d.CreateTranslation(r.pos.x - r.bb.Left, r.pos.y - r.bb.Bottom) * stinv; }
                 pol.Transform(mat);
-                ents.Add(CAD.CadAPI.AddPoly(pol, 2));
+                ents.Add(CAD.CadAPI.AddPoly(pol, CadColor.Yellow));
             }
         }
 

@@ -243,7 +243,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
                 Extents2d dragged = new Extents2d(point2d, tr);
                 // The dragged rectangle is drawn as a temporary outline while nesting runs and is
                 // erased afterwards.
-                LinkListNode<Entity> toErase = CadAPI.AddPoly(dragged.ToPoly(), 2);
+                LinkListNode<Entity> toErase = CadAPI.AddPoly(dragged.ToPoly(), CadColor.Yellow);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 CoreAPI.Echo(LTF.PressESC);
                 SingleNesting(polys, dragged, 40, partdist, quad, 0.0, rotidx);
@@ -1115,7 +1115,7 @@ namespace DALVEREX.Nest;public class CommandSingle : IUserCommand
             extents2d.Append(list[list.Count - 1].Extents);
         }
         double gridsize = Math.Max(extents2d.Width, extents2d.Height) / (double)gridcount;
-        PlotGrid(new SpanGrid(list, gridsize), 0, 0, 1);
+        PlotGrid(new SpanGrid(list, gridsize), 0, 0, CadColor.Red);
     }
 
     private static void PlotGrid(SpanGrid grid, int dx, int dy, int col)

@@ -157,7 +157,7 @@ namespace DALVEREX.Nest
 						if( r.placed )
 						{
 							added.Add( CadAPI.AddSolidPoly( r.Extents.ToPoly(), 165 ) );
-							added.Add( CadAPI.AddPoly( r.Extents.ToPoly(), 2 ) );
+							added.Add( CadAPI.AddPoly( r.Extents.ToPoly(), CadColor.Yellow ) );
 						}
 					}
 
@@ -216,7 +216,7 @@ namespace DALVEREX.Nest
 					if( r.placed )
 					{
 						added.Add( CadAPI.AddSolidPoly( r.Extents.ToPoly(), 165 ) );
-						added.Add( CadAPI.AddPoly( r.Extents.ToPoly(), 2 ) );
+						added.Add( CadAPI.AddPoly( r.Extents.ToPoly(), CadColor.Yellow ) );
 					}
 				}
 
@@ -538,10 +538,10 @@ namespace DALVEREX.Nest
 
 			foreach( SWAction a in action )
 			{
-				added.Add( CadAPI.AddPoly( a.Extents.ToPoly(), 2 ) );
+				added.Add( CadAPI.AddPoly( a.Extents.ToPoly(), CadColor.Yellow ) );
 
 				foreach( Line2d l in a.Intervals() )
-					added.Add( CadAPI.AddLine( l, 5 ) );
+					added.Add( CadAPI.AddLine( l, CadColor.Blue ) );
 
 				CoreAPI.UpdateGFX( UpdateGFXMode.Redraw );
 				CoreAPI.Halt();

@@ -144,7 +144,7 @@ namespace DALVEREX.Nest
                     // The part geometry is copied before the placement matrix is applied, so the
                     // engine's part keeps its untransformed shape.
                     nestedpoly.Transform(r.m);
-                    CadAPI.AddPoly(nestedpoly, 4);
+                    CadAPI.AddPoly(nestedpoly, CadColor.Cyan);
                 }
             }
             CoreAPI.EchoLine(IGL.GetString("LNG_RESULTS"));
@@ -192,7 +192,7 @@ namespace DALVEREX.Nest
                 extents.Append(reg.Extents);
             }
             Poly2d bounds = extents.ToPoly();
-            CadAPI.AddPoly(bounds, 1);
+            CadAPI.AddPoly(bounds, CadColor.Red);
             // The outer boundary is reversed so its orientation is opposite to the part outlines
             // before it joins the bumping set. It is added last, so the part indices 0..n-1 stay
             // aligned with regions and parts.
@@ -233,7 +233,7 @@ namespace DALVEREX.Nest
                     ent.Transform(bumping.Parts[i].mat);
                     toerase.Add(CoreAPI.AddEntity(CoreAPI.CurrentDrawing, ent));
                 }
-                CadAPI.AddLine(new Line2d(useen, useen.Polar(outang, 100)), 3);
+                CadAPI.AddLine(new Line2d(useen, useen.Polar(outang, 100)), CadColor.Green);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
             }
         }
@@ -407,7 +407,7 @@ namespace DALVEREX.Nest
                 Region2d s = sheets[i];
                 Extents2d ext2 = s.Extents;
                 s.Translate(ext.Right - ext2.Left + 10, 0);
-                CadAPI.AddRegion(s, 1);
+                CadAPI.AddRegion(s, CadColor.Red);
                 ext.Append(s.Extents);
             }
             for (int i = 0; i < polys.Count; i++)
@@ -420,7 +420,7 @@ namespace DALVEREX.Nest
                 {
                     Extents2d ext2 = s.Extents;
                     s.Translate(ext.Right - ext2.Left + 10, 0);
-                    CadAPI.AddRegion(s, 2);
+                    CadAPI.AddRegion(s, CadColor.Yellow);
                     ext.Append(s.Extents);
                 }
             }
@@ -501,7 +501,7 @@ namespace DALVEREX.Nest
                 sn.LengthDecreased();
 
                 Line2d l = new Line2d(sn.sheet.TopRight, sn.sheet.BottomRight);
-                parts.Add(CadAPI.AddLine(l, 5));
+                parts.Add(CadAPI.AddLine(l, CadColor.Blue));
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 
                 // lastover is the baseline for judging whether the following move rounds improved
@@ -542,7 +542,7 @@ namespace DALVEREX.Nest
                         sn.ActivateAll();
                         
                         Line2d l2 = new Line2d(sn.sheet.TopRight, sn.sheet.BottomRight);
-                        parts.Add(CadAPI.AddLine(l2, 6));
+                        parts.Add(CadAPI.AddLine(l2, CadColor.Magenta));
                         CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                     }
                     int movesmade = 0;
@@ -622,7 +622,7 @@ namespace DALVEREX.Nest
             foreach (StripPart p in sn.parts)
                 parts.Add(p.Plot());
             Line2d l = new Line2d(sn.sheet.TopRight, sn.sheet.BottomRight);
-            parts.Add(CadAPI.AddLine(l, 2));
+            parts.Add(CadAPI.AddLine(l, CadColor.Yellow));
             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
         }
 
@@ -837,7 +837,7 @@ namespace DALVEREX.Nest
                     }
                     ns.res = res;
                     ns.parts = temp;
-                    ns.PlotSheet(1);
+                    ns.PlotSheet(CadColor.Red);
                     goodsheets.Add(ns);
                 }
             }
@@ -859,11 +859,11 @@ namespace DALVEREX.Nest
             while (true)
             {
                 for (int i = 1; i < sheets.Count; i++)
-                    sheets[i].PlotSheet(3);
+                    sheets[i].PlotSheet(CadColor.Green);
                 if (sheets.Count < 2)
                     return;
                 NormalSheet refsheet = sheets[0];
-                refsheet.PlotSheet(5);
+                refsheet.PlotSheet(CadColor.Blue);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 // The pool starts with every part of the reference sheet. ImproveNormalSheet takes
                 // from it whatever another sheet absorbs.
@@ -879,7 +879,7 @@ namespace DALVEREX.Nest
                         if (ImproveNormalSheet(engine, sheets[i], pool))
                         {
                             goodsolution = true;
-                            sheets[i].PlotSheet(2);
+                            sheets[i].PlotSheet(CadColor.Yellow);
                             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                         }
                         if (pool.Count <= 0)
@@ -905,7 +905,7 @@ namespace DALVEREX.Nest
                 } else
                 {
                     refsheet.Clear();
-                    refsheet.PlotSheet(5);
+                    refsheet.PlotSheet(CadColor.Blue);
                     // Removing index 0 and re-sorting makes the next sheet in sort order the new
                     // reference.
                     sheets.RemoveAt(0);
@@ -1033,7 +1033,7 @@ namespace DALVEREX.Nest
                         toplot.Add(r);
                     usarea = sheet.Length;
                     count = sheet.Count;
-                    sheet.PlotSheet(1);
+                    sheet.PlotSheet(CadColor.Red);
                     CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 }
 
@@ -1103,7 +1103,7 @@ namespace DALVEREX.Nest
                 if(s.Count > 0)
                 {
                     usesheets.Add(s);
-                    s.PlotSheet(3);
+                    s.PlotSheet(CadColor.Green);
                     CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                     CoreAPI.Halt();
                 }
@@ -1133,8 +1133,8 @@ namespace DALVEREX.Nest
                 RectSheet refsheet = sheets[0];
                 double usarea = refsheet.Length;
                 for (int i = 1; i < sheets.Count; i++)
-                    sheets[i].PlotSheet(3);
-                refsheet.PlotSheet(5);
+                    sheets[i].PlotSheet(CadColor.Green);
+                refsheet.PlotSheet(CadColor.Blue);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 List<RectPart> pool = new List<RectPart>(refsheet.parts);
                 bool goodsolution = false;
@@ -1148,7 +1148,7 @@ namespace DALVEREX.Nest
                         if (ImproveSheet(sheets[i], pool, limit, rnd, partdist))
                         {
                             goodsolution = true;
-                            sheets[i].PlotSheet(2);
+                            sheets[i].PlotSheet(CadColor.Yellow);
                             CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                         }
                         if (pool.Count <= 0)
@@ -1167,7 +1167,7 @@ namespace DALVEREX.Nest
                 else
                 {
                     refsheet.Clear();
-                    refsheet.PlotSheet(5);
+                    refsheet.PlotSheet(CadColor.Blue);
                     sheets.RemoveAt(0);
                 }
                 sheets.Sort();

@@ -46,7 +46,7 @@ namespace DALVEREX.Nest {
         public bool Run() {
             if (Stat == null) {
                 Initialize();
-                Plot(1);
+                Plot(CadColor.Red);
             }
             if (Height <= 1)
                 return false;
@@ -78,7 +78,7 @@ namespace DALVEREX.Nest {
             // so the way out without success is the Escape key.
             while (lastOverlap>0) {
                 if (CoreAPI.IsControlDown()) {
-                    Plot(3);
+                    Plot(CadColor.Green);
                     CoreAPI.TemporaryInfoText = LTF._("Costmin: ") + lastOverlap + LTF._(" Iteration: ") + Overlap() + LTF._(" Cycles: ") + cycles + LTF._(" timeout: ") + minCostCycles + LTF._(" random: ") + randomCycles;
                 }
                 // Pumps messages so the CAD view stays live and the key state stays current while

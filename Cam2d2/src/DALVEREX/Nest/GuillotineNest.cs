@@ -44,8 +44,8 @@ namespace DALVEREX.Nest {
 					CoreAPI.CurrentDrawing.EraseEntities( p1 );
 					p1.Clear();
 					foreach( var p in r ) {
-						p1.Add( CadAPI.AddSolidPoly( p, 1 ) );
-							p1.Add( CadAPI.AddPoly( p, 2 ) );
+						p1.Add( CadAPI.AddSolidPoly( p, CadColor.Red ) );
+							p1.Add( CadAPI.AddPoly( p, CadColor.Yellow ) );
 					}
 					CoreAPI.UpdateGFX( UpdateGFXMode.Redraw );
 				}

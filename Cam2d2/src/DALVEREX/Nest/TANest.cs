@@ -26,7 +26,7 @@ namespace DALVEREX.Nest {
 			Decrease( 0.99D );
 			CoreAPI.CurrentDrawing.EraseEntities( ents );
 			ents.Clear();
-			foreach( var prt in Parts ) ents.AddRange( CadAPI.AddRegion( prt.Region, 3 ) );
+			foreach( var prt in Parts ) ents.AddRange( CadAPI.AddRegion( prt.Region, CadColor.Green ) );
 			CoreAPI.UpdateGFX( UpdateGFXMode.Redraw );
 			var move = new List<int>();
 			for( int i = 0; i < Parts.Count; i++ ) move.Add( i );
@@ -44,7 +44,7 @@ namespace DALVEREX.Nest {
 				if( m ) {
 					CoreAPI.CurrentDrawing.EraseEntities( ents );
 					ents.Clear();
-					foreach( var prt in Parts ) ents.AddRange( CadAPI.AddRegion( prt.Region, 3 ) );
+					foreach( var prt in Parts ) ents.AddRange( CadAPI.AddRegion( prt.Region, CadColor.Green ) );
 					CoreAPI.UpdateGFX( UpdateGFXMode.Redraw );
 					CoreAPI.TemporaryInfoText = Overlap().ToString();
 				}

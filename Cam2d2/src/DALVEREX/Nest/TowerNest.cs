@@ -246,7 +246,7 @@ public class TowerNest
 	{
 		for (LinkListNode<Point2d> linkListNode = skyline.First; linkListNode.Next != null; linkListNode = linkListNode.Next)
 		{
-			CadAPI.AddLine(new Line2d(linkListNode.Data, new Point2d(linkListNode.Next.Data.X, linkListNode.Data.Y)), 1);
+			CadAPI.AddLine(new Line2d(linkListNode.Data, new Point2d(linkListNode.Next.Data.X, linkListNode.Data.Y)), DALVEREX.DORROTRA.CadColor.Red);
 		}
 	}
 

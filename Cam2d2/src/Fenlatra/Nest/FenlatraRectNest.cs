@@ -299,7 +299,7 @@ namespace Fenlatra.Nest
                 // repeats the first point.
                 for (int i = 1; i < pts.Count; i++)
                 {
-                    DALVEREX.DORROTRA.CAD.CadAPI.AddLine(new DALVEREX.Genamo.Line2d(pts[i - 1].x, pts[i - 1].y, pts[i].x, pts[i].y), 1);
+                    DALVEREX.DORROTRA.CAD.CadAPI.AddLine(new DALVEREX.Genamo.Line2d(pts[i - 1].x, pts[i - 1].y, pts[i].x, pts[i].y), DALVEREX.DORROTRA.CadColor.Red);
                 }
             }
             File.WriteAllText(fname, sb.ToString());
@@ -387,7 +387,7 @@ namespace Fenlatra.Nest
 
             FenlatraRectNest engine = new FenlatraRectNest();
             engine.NestSheet(ss, rects, time_lim, false, false, true);
-            ss.PlotSheet(2);
+            ss.PlotSheet(DALVEREX.DORROTRA.CadColor.Yellow);
             ss.CreateResult(@"c:\jdoe\repos\nest_res.csv");
         }
 
