@@ -267,7 +267,7 @@ namespace Cam2d2
                 org.Add(ent.Data.ToPoly());
             Poly2d ps = ConvexHullArcs.Hull(org);
             ps.Clean();
-            CadAPI.AddPoly(ps, 4);
+            CadAPI.AddPoly(ps, CadColor.Cyan);
         }
 
         #region Utils
@@ -314,8 +314,8 @@ namespace Cam2d2
             // beside the dilation result.
             BGrid bp = new BGrid(b1.w + b2.w * 2, b1.h + b2.h * 2);
             bp.Blit(b1, b2.w, b2.h);
-            CadAPI.AddRegion(bp.Boundary(), 2);
-            CadAPI.AddRegion(bd.Boundary(), 2);
+            CadAPI.AddRegion(bp.Boundary(), CadColor.Yellow);
+            CadAPI.AddRegion(bd.Boundary(), CadColor.Yellow);
         }
         private void Cluster()
         {
@@ -349,9 +349,9 @@ namespace Cam2d2
                     pair.Translate(-extb.Left, -extb.Bottom);
                     pair.Translate(exts.Right + 5 * d, exts.Bottom);
                     extb = pair.Extents;
-                    CadAPI.AddRegion(pair, 2);
+                    CadAPI.AddRegion(pair, CadColor.Yellow);
                     CadAPI.AddText(Format.RealToString(pval, 4, true),
-                                   new Point2d(extb.Left, extb.Bottom - d), d, 3);
+                                   new Point2d(extb.Left, extb.Bottom - d), d, CadColor.Green);
                     exts.Append(extb);
                     if (pval > tval)
                     {
@@ -365,7 +365,7 @@ namespace Cam2d2
                 org[0].Rotate(Math.PI);
 
             }
-            CadAPI.AddRegion(tres, 6);
+            CadAPI.AddRegion(tres, CadColor.Magenta);
             CoreAPI.EchoLine(tval.ToString());
 
         }
@@ -397,16 +397,16 @@ namespace Cam2d2
             foreach (Line2d l in lines)
             {
                 verts.Add(DualOfLine(l.Start, l.End));
-                CadAPI.AddPoint(verts[verts.Count - 1], 2);
+                CadAPI.AddPoint(verts[verts.Count - 1], CadColor.Yellow);
             }
             // The hull of the dual points, taken back to lines, gives the outer envelope of the
             // chosen lines.
             Poly2d dual = new Poly2d(ConvexHull2d.GrahamScan(verts)) { Closed = true };
-            CadAPI.AddPoly(dual, 1);
+            CadAPI.AddPoly(dual, CadColor.Red);
             List<Point2d> verts2 = new List<Point2d>();
             foreach (Arc2d a in dual)
                 verts2.Add(DualOfLine(a.Start, a.End));
-            CadAPI.AddPoly(new Poly2d(verts2) { Closed = true }, 3);
+            CadAPI.AddPoly(new Poly2d(verts2) { Closed = true }, CadColor.Green);
         }
 
         /// <summary>
@@ -462,7 +462,7 @@ namespace Cam2d2
             }
             Poly2d best = others[ind];
             s.Rotate(ang, s.Centroid);
-            CadAPI.AddPoly(s, 1);
+            CadAPI.AddPoly(s, CadColor.Red);
         }
 
         private void TurnGraph()
@@ -490,7 +490,7 @@ namespace Cam2d2
             // show the fit.
             s.Translate(d.Centroid - s.Centroid);
 
-            CadAPI.AddPoly(s, 2);
+            CadAPI.AddPoly(s, CadColor.Yellow);
         }
 
         internal static double TurnAngle(Arc2d a1, Arc2d a2)

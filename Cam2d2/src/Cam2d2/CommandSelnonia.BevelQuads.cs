@@ -289,23 +289,23 @@ namespace Cam2d2
                 el1.Transform(m);
                 el2.Transform(m);
 
-                CadAPI.AddPoint(new Point2d(ps.x, ps.y), 4);
-                CadAPI.AddPoint(new Point2d(pe.x, pe.y), 5);
-                CadAPI.AddLine(new Line2d(el1.Start.x, el1.Start.y, el1.End.x, el1.End.y), 4);
-                CadAPI.AddLine(new Line2d(el2.Start.x, el2.Start.y, el2.End.x, el2.End.y), 5);
-                CadAPI.AddPoly(pres, 6);
+                CadAPI.AddPoint(new Point2d(ps.x, ps.y), CadColor.Cyan);
+                CadAPI.AddPoint(new Point2d(pe.x, pe.y), CadColor.Blue);
+                CadAPI.AddLine(new Line2d(el1.Start.x, el1.Start.y, el1.End.x, el1.End.y), CadColor.Cyan);
+                CadAPI.AddLine(new Line2d(el2.Start.x, el2.Start.y, el2.End.x, el2.End.y), CadColor.Blue);
+                CadAPI.AddPoly(pres, CadColor.Magenta);
 
                 CoreAPI.EchoLine(e1 + ", " + e2 + ": " + d1 + ", " + d2);
 
-                CadAPI.AddPoly(q2, 1);
+                CadAPI.AddPoly(q2, CadColor.Red);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 CoreAPI.Halt();
 
-                CadAPI.AddPoly(pp1, 2);
+                CadAPI.AddPoly(pp1, CadColor.Yellow);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 CoreAPI.Halt();
 
-                CadAPI.AddPoly(pp2, 3);
+                CadAPI.AddPoly(pp2, CadColor.Green);
                 CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                 CoreAPI.Halt();
             }
@@ -706,7 +706,7 @@ namespace Cam2d2
 
             poly.Closed = true;
             poly.Clean(0.01);
-            CadAPI.AddPoly(poly, 1);
+            CadAPI.AddPoly(poly, CadColor.Red);
             SkeletonSweep.Compute(reg);
         }
         private void GuidInfo()
@@ -866,11 +866,11 @@ namespace Cam2d2
         {
             foreach (PartLevNode pl in parts)
             {
-                CadAPI.AddPoly(pl.Geometry, 1);
+                CadAPI.AddPoly(pl.Geometry, CadColor.Red);
                 CoreAPI.RedrawHalt();
                 foreach (HoleLevNode ho in pl.Holes)
                 {
-                    CadAPI.AddPoly(ho.Geometry, 2);
+                    CadAPI.AddPoly(ho.Geometry, CadColor.Yellow);
                     CoreAPI.RedrawHalt();
 
                     PlotLevelsRecursive(ho.Parts);
@@ -919,14 +919,14 @@ namespace Cam2d2
 
             foreach (LevInfo l in levels)
             {
-                CadAPI.AddPoly(l.Pl, l.ghost ? 2 : 1);
+                CadAPI.AddPoly(l.Pl, l.ghost ? CadColor.Yellow : CadColor.Red);
                 string s = $"{l.Index}\r\n{l.Parent}\r\n";
                 foreach (int a in l.Children)
                 {
                     s += a + "\r\n";
                 }
 
-                CadAPI.AddText(l.Level + "\r\n" + s, l.Pl.Start, 10, 1);
+                CadAPI.AddText(l.Level + "\r\n" + s, l.Pl.Start, 10, CadColor.Red);
             }
         }
 
@@ -947,7 +947,7 @@ namespace Cam2d2
                 e2d.Append(node.Data.ToRegion().Extents);
             }
 
-            CadAPI.AddPoly(e2d.ToPoly(), 1);
+            CadAPI.AddPoly(e2d.ToPoly(), CadColor.Red);
 
             input = new InputSelect(LTF.Poly, null, InputSelectStyle.UseExisting);
             res = input.Activate();
@@ -971,7 +971,7 @@ namespace Cam2d2
                 return;
             }
 
-            CadAPI.AddPoly(totalnest, 2);
+            CadAPI.AddPoly(totalnest, CadColor.Yellow);
 
             Extents2d pl2 = totalnest.Extents;
 
@@ -1009,7 +1009,7 @@ namespace Cam2d2
 
                 if (Nest(ref nestpl, nested, box))
                 {
-                    CadAPI.AddPoly(nestpl, 3);
+                    CadAPI.AddPoly(nestpl, CadColor.Green);
                     System.Windows.Forms.Application.DoEvents();
                     nested.Add(new Poly2d(nestpl));
                 }

@@ -90,15 +90,15 @@ namespace Cam2d2
             double t = arc.Param(pt1);
             Point2d o1 = arc.Eval(t);
             Point2d o2 = line.Eval(t);
-            CadAPI.AddPoint(o1, 1);
-            CadAPI.AddPoint(o2, 2);
+            CadAPI.AddPoint(o1, CadColor.Red);
+            CadAPI.AddPoint(o2, CadColor.Yellow);
 		}	
 		
 		private void PlotCollisionGeometry()
 		{
 			var poly = (CamAPI.SelectPart().Data as EntityPart).CollisionGeometry(false, true, true, false);
 			foreach (Poly2d p in poly)
-				CadAPI.AddPoly(p, 1);
+				CadAPI.AddPoly(p, CadColor.Red);
 		}		
 		
 		private void FastInsideArcTest()
@@ -125,9 +125,9 @@ namespace Cam2d2
 			foreach (Poly2d p in regions)
 			{
 				if (p.Closed)
-					CadAPI.AddPoly(p, 1);
+					CadAPI.AddPoly(p, CadColor.Red);
 				else
-					CadAPI.AddPoly(p, 2);
+					CadAPI.AddPoly(p, CadColor.Yellow);
 			}			
 		}
 		
@@ -142,7 +142,7 @@ namespace Cam2d2
 			Poly2d res = MyOffset(poly, off);
 			
 			
-			CadAPI.AddPoly(res, 1);
+			CadAPI.AddPoly(res, CadColor.Red);
 
 			Region2d union = PolyClip2d.Union(res, false, false);
 			if (union.Count <= 0)
@@ -152,7 +152,7 @@ namespace Cam2d2
 			}
 			Poly2d resultpoly = union[0];
 			resultpoly.Clean(0.001);
-			CadAPI.AddPoly(resultpoly, 3);
+			CadAPI.AddPoly(resultpoly, CadColor.Green);
 		}
 		
 		private Poly2d MyOffset(Poly2d pl, double off)
@@ -302,7 +302,7 @@ namespace Cam2d2
 			foreach (LinkListNode<Entity> l in CamAPI.SelectParts())
 			{
 				var poly = (l.Data as EntityPart).CollisionGeometry(true, true, true, false);
-				CadAPI.AddRegion(new Region2d(poly), 1);
+				CadAPI.AddRegion(new Region2d(poly), CadColor.Red);
 			}
 		}
 		
@@ -314,7 +314,7 @@ namespace Cam2d2
 			Region2d region = new Region2d();
 			foreach (LinkListNode<Entity> l in select.SelectedEntites)
 				region.Add(l.Data.ToRegion());
-			CadAPI.AddRegion((ClipperBoolean.Union(region)), 1);
+			CadAPI.AddRegion((ClipperBoolean.Union(region)), CadColor.Red);
 		}
 
 		private void DebugBoolean()
@@ -342,7 +342,7 @@ namespace Cam2d2
 
 			if (v != null)
 				reg1.Translate(v);
-			CadAPI.AddRegion(reg1, 1);
+			CadAPI.AddRegion(reg1, CadColor.Red);
 
 		}
 		
@@ -374,7 +374,7 @@ namespace Cam2d2
             if (angle > Math.PI)
                 angle -= Math.PI;
             v = Vector2d.CreateFromAngleAndLength(angle, l);
-            CadAPI.AddLine(new Line2d(r.Centroid, r.Centroid + v), 4);
+            CadAPI.AddLine(new Line2d(r.Centroid, r.Centroid + v), CadColor.Cyan);
             d = Bump.Bump(r, v, out angle);
             v.Length = d;
             r.Translate(v);            
@@ -406,7 +406,7 @@ namespace Cam2d2
             Point2d pt;
             CoreAPI.GetPoint(out pt, null, LTF.Bump, delegate (XORDrawer s)  {     s.GetPainter(); dir = s.TrackingPoint - center;}, center, GetPointFlags.SetLastPoint);
             DoBump(Bump, target, dir);
-            CadAPI.AddRegion(target, 1);
+            CadAPI.AddRegion(target, CadColor.Red);
 		}	
 		
 		private void TestFindEqualArea()
@@ -421,16 +421,16 @@ namespace Cam2d2
             foreach (double ld in sizes)
             {
                  l += ld;
-                 CadAPI.AddLine(new Line2d(d, 0, d + ld, 0), 1);
-                 CadAPI.AddCircle(new Circle2d(d, 0, 1), 2);
+                 CadAPI.AddLine(new Line2d(d, 0, d + ld, 0), CadColor.Red);
+                 CadAPI.AddCircle(new Circle2d(d, 0, 1), CadColor.Yellow);
                  d += ld;
 			}
-            CadAPI.AddCircle(new Circle2d(d, 0, 1), 2);
+            CadAPI.AddCircle(new Circle2d(d, 0, 1), CadColor.Yellow);
 			
             double r1 = 1 + r.Next(20);
             double s = r1 / l;
             d = 0;
-            CadAPI.AddLine(new Line2d(0.0, 10.0, r1, 10.0), 6);
+            CadAPI.AddLine(new Line2d(0.0, 10.0, r1, 10.0), CadColor.Magenta);
             double ca = 0;
             double maxe = double.MaxValue;
             double maxec = 0;
@@ -442,7 +442,7 @@ namespace Cam2d2
                 // total length; ca sums these, maxe holds the smallest and maxec the largest.
                 double ee = 1 -  err;
                 ca += ee;
-                CadAPI.AddText(Format.RealToString(ee, 3, true), new Point2d(d, 2), 3.0, 1);
+                CadAPI.AddText(Format.RealToString(ee, 3, true), new Point2d(d, 2), 3.0, CadColor.Red);
                 d += ld;
                 if (ee < maxe) maxe = ee;
                 if (ee > maxec) maxec = ee;
@@ -463,7 +463,7 @@ namespace Cam2d2
 				return;
 			// Only the first selected poly is merged.
 			polys[0].MergeArcs(eps);
-			CadAPI.AddPoly(polys[0], 6);
+			CadAPI.AddPoly(polys[0], CadColor.Magenta);
 		}
 		
 		private void Etch()
@@ -564,7 +564,7 @@ namespace Cam2d2
 			Point2d pt1;
 			if (CoreAPI.GetPoint(out pt1, null, cm.cm(8292), null, pt0, GetPointFlags.SetLastPoint) != InputResult.OK)
 				return;
-			CadAPI.AddArrow(new Line2d(pt0, pt1), 11, 258);
+			CadAPI.AddArrow(new Line2d(pt0, pt1), 11, CadColor.CurrentColor);
 		}
 		
 		private void FindIntersections()
@@ -579,11 +579,11 @@ namespace Cam2d2
 			p1.Direction = Direction.CW;
 			List<Point2d> interss = Intersect2d.PolyPoly(p0, p1);
 			foreach (Point2d pt in interss)
-				CadAPI.AddPoint(pt, 1);
+				CadAPI.AddPoint(pt, CadColor.Red);
 			interss.Clear();
 			Intersect2d.PolySelfIntersect(p0, interss);
 			foreach (Point2d pt in interss)
-				CadAPI.AddPoint(pt, 2);
+				CadAPI.AddPoint(pt, CadColor.Yellow);
 		}
 
         private void PlotConvHullPos(Region2d reg, int p)
@@ -612,7 +612,7 @@ namespace Cam2d2
            if (p > ppd.Count)
                p = ppd.Count;
            for (int ii = 0; ii < p; ++ii)
-                CadAPI.AddPoint(ppd[ii].First, 3);
+                CadAPI.AddPoint(ppd[ii].First, CadColor.Green);
         }
 
         private Poly2d SelectPoly(string prompt)
@@ -678,7 +678,7 @@ namespace Cam2d2
             Vector2d va = Bump.BumpOnce(bump, target, pt - center);
             target.Translate(va);
 
-            CadAPI.AddRegion(target, 1);
+            CadAPI.AddRegion(target, CadColor.Red);
        }
 
 

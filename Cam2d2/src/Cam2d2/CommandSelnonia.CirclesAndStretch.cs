@@ -53,11 +53,11 @@ namespace Cam2d2
             for (int i = 0; i < selected.Count; i++) {
                 if (intersactions[i].Count > 0) {
                     foreach (Poly2d p in selected[i].Split(intersactions[i])) {
-                        CadAPI.AddPoly(p, 7);
+                        CadAPI.AddPoly(p, CadColor.Foreground);
                     }
                 }
                 else {
-                    CadAPI.AddPoly(selected[i], 7);
+                    CadAPI.AddPoly(selected[i], CadColor.Foreground);
                 }
             }
             // The originals are erased only after all pieces are added. Split points are computed
@@ -82,7 +82,7 @@ namespace Cam2d2
             Poly2d conv = ConvexHull2d.GrahamScan(reg);
             MessageBox.Show(st.ElapsedMilliseconds.ToString());
             Poly2d arcfitted = conv.ArcFit(0.1);
-            CadAPI.AddPoly(arcfitted, 2);
+            CadAPI.AddPoly(arcfitted, CadColor.Yellow);
             Arc2d maxradarc = arcfitted.Arc(0);
             // Keeps the longest true arc of the hull fit. The circle is added only if at least one
             // edge is non-linear.
@@ -95,7 +95,7 @@ namespace Cam2d2
                 }
             }
             if(maxradarc.Linear == false)
-                CadAPI.AddCircle(new Circle2d(maxradarc.Center, maxradarc.Radius), 1);
+                CadAPI.AddCircle(new Circle2d(maxradarc.Center, maxradarc.Radius), CadColor.Red);
         }
 
         void TestCircleFit() {
@@ -114,7 +114,7 @@ namespace Cam2d2
                 points.AddRange(poly.ToPoints());
             }
             Circle2d bob = Circle2d.LeastSquareFit(points, 256, 1e-6);
-            CadAPI.AddCircle(bob, 1);
+            CadAPI.AddCircle(bob, CadColor.Red);
         }
 
         void TestCircleSelect() {
@@ -282,9 +282,9 @@ namespace Cam2d2
             for (int i = 0; i < ord.Count; i++) {
                 Poly2d poly = ord[i];
                 if(i > 0) {
-                    CadAPI.AddLine(ord[i - 1].Start, ord[i].Start, 3);
+                    CadAPI.AddLine(ord[i - 1].Start, ord[i].Start, CadColor.Green);
                 }
-                CadAPI.AddPoly(poly, 2);
+                CadAPI.AddPoly(poly, CadColor.Yellow);
                 CoreAPI.RedrawHalt();
             }
             return ord;
@@ -500,7 +500,7 @@ namespace Cam2d2
 							polly.Add(new Point2d(x + point.x, y + point.y));
 						}
                         polly.Closed = true;
-						CadAPI.AddPoly(polly, 2);
+						CadAPI.AddPoly(polly, CadColor.Yellow);
 					}
 				}
 			}

@@ -105,7 +105,7 @@ namespace Cam2d2
 			{
 				return;
 			}
-			CadAPI.AddPoly(ClipToLine(pl, new Line2d(p1, p2)), 1);
+			CadAPI.AddPoly(ClipToLine(pl, new Line2d(p1, p2)), CadColor.Red);
 		}
 		/// <summary>
 		/// Clip poly to just one side of the line l
@@ -236,7 +236,7 @@ namespace Cam2d2
 				Poly2d center;
 				Poly2d leadpoly;
 				var part = pc.Cutting(out leadpoly, out center, cmac.ToolDiameter*0.5, cmac.ToolDiameter * 0.5);
-				CadAPI.AddPoly(part.ToPoly(), 2);
+				CadAPI.AddPoly(part.ToPoly(), CadColor.Yellow);
 				List<Point3DVec> lines = part.ToPoint3DVec(pc.bevel, pc.QualityOverride);
 				lines = FormulaLabForm.PlanFeeds3(lines, pc.Compensation, false, false, false, true, 0.1, 0, null, 0, 0.1, false, 0);
 				lines = Offset(lines, 0, pc.Compensation, true);
@@ -249,7 +249,7 @@ namespace Cam2d2
 					Point2d end = new Point2d(arc.EndPoint.x, arc.EndPoint.y);
 					fromdata.Add(Arc2d.Create3p(start, mid, end));
 				}
-				CadAPI.AddPoly(fromdata, 4);
+				CadAPI.AddPoly(fromdata, CadColor.Cyan);
 			}
 			if(ep.Part.OperationsGet(0) is PrepCut4)
 			{
@@ -260,7 +260,7 @@ namespace Cam2d2
 					{
 						Point3d p1 = vec.Position;
 						Point3d p2 = vec.Position + vec.CutDir;
-						CadAPI.AddLine(new Line2d(p1.x,p1.y,p2.x,p2.y), 2);
+						CadAPI.AddLine(new Line2d(p1.x,p1.y,p2.x,p2.y), CadColor.Yellow);
 					}
 				}
 			}
@@ -282,7 +282,7 @@ namespace Cam2d2
 				string[] nums = line.Split(new char[] { ';' });
 				c.Add(double.Parse(nums[0]), double.Parse(nums[1]));
 			}
-			CadAPI.AddPoly(c, 1);
+			CadAPI.AddPoly(c, CadColor.Red);
 			Extents2d ext = new Line2d(c.Start, c.End).Extents;
 			Poly2d box = new Poly2d();
 			box.Add(ext.TopLeft);
@@ -290,7 +290,7 @@ namespace Cam2d2
 			box.Add(ext.BottomRight);
 			box.Add(ext.TopRight);
 			box.Closed = true;
-			CadAPI.AddPoly(box, 4);
+			CadAPI.AddPoly(box, CadColor.Cyan);
 			ext = box.Extents;
 			Bezier2d best =  new Bezier2d(c.Start, c.Start, c.End, c.End);
 			Bezier2d theRest = null;
@@ -325,13 +325,13 @@ namespace Cam2d2
 			if(theRest != null)
 			{
 				var ent = new EntityBezierCubic(theRest);
-				ent.Color = 2;
+				ent.Color = CadColor.Yellow;
 				CoreAPI.AddEntity(CoreAPI.CurrentDrawing, ent);
 			}
 			if (theRest != null)
 			{
 				var ent = new EntityBezierCubic(theRest);
-				ent.Color = 6;
+				ent.Color = CadColor.Magenta;
 				CoreAPI.AddEntity(CoreAPI.CurrentDrawing, ent);
 			}
 		}
@@ -457,15 +457,15 @@ namespace Cam2d2
 				 fe.Add(new Point2d(i * lenunitductor, cc.GetFeed(i)));
 				i += step;
 			}
-			CadAPI.AddPoly(par, 2);
-			CadAPI.AddPoly(fe, 3);
+			CadAPI.AddPoly(par, CadColor.Yellow);
+			CadAPI.AddPoly(fe, CadColor.Green);
 			Poly2d par2 = new Poly2d();
 			for (double j = 0;  j <= 1.001; j+= 0.002)
 			{
 				double tp = cc.GetFeedPar(j);
 				par2.Add(new Point2d(length*j, tp));
 			}
-			CadAPI.AddPoly(par2, 4);
+			CadAPI.AddPoly(par2, CadColor.Cyan);
 		}
 		/// <summary>
 		/// Tests a poly to see if it complies with the cnc standard.
@@ -561,13 +561,13 @@ namespace Cam2d2
 			CoreAPI.GetPoint(out start, null, "Bend line - Start point", null, null, GetPointFlags.SetLastPoint);
 			Point2d length;
 			CoreAPI.GetPoint(out length, null, "Bend line - length", null, start, GetPointFlags.SetLastPoint);
-			CadAPI.AddLine(start, length, 2);
+			CadAPI.AddLine(start, length, CadColor.Yellow);
 			Point2d tangenter;
 			CoreAPI.GetPoint(out tangenter, null, "Bend line - tangent", null, start, GetPointFlags.SetLastPoint);
-			CadAPI.AddLine(start, tangenter, 1);
+			CadAPI.AddLine(start, tangenter, CadColor.Red);
 			double tang = Math.Abs( tangenter.x - start.x);
 			double len = length.Y - start.Y;
-			CadAPI.AddArc(Bend(start, start.Angle(tangenter), tang, len), 6);
+			CadAPI.AddArc(Bend(start, start.Angle(tangenter), tang, len), CadColor.Magenta);
 		}
 		/// <summary>
 		/// Draw an arc
@@ -610,7 +610,7 @@ namespace Cam2d2
 				}
 			}
 
-			CadAPI.AddRegion(pot.Offset(rads2, 0.01, true), 2);
+			CadAPI.AddRegion(pot.Offset(rads2, 0.01, true), CadColor.Yellow);
 		}
 		/// <summary>
 		/// What is the distance between two arcs?
@@ -622,7 +622,7 @@ namespace Cam2d2
 			Arc2d a1 = (arc1.Data as EntityArc).Arc;
 			Arc2d a2 = (arc2.Data as EntityArc).Arc;
 
-			CadAPI.AddLine(ArcArcClosestLine(a1, a2), 1);
+			CadAPI.AddLine(ArcArcClosestLine(a1, a2), CadColor.Red);
 		}
 		/// <summary>
 		/// Check the line between two arcs
@@ -706,7 +706,7 @@ namespace Cam2d2
 			time.Stop();
 			if (p != null)
 			{
-				CadAPI.AddLine(p, 2);
+				CadAPI.AddLine(p, CadColor.Yellow);
 				CoreAPI.EchoLine(p.Length.ToString() + ". Time elapsed(ms): " + time.ElapsedMilliseconds.ToString());
 			}
 		}

@@ -183,7 +183,7 @@ namespace Cam2d2
             List<MPR.RigidBody> stat = CreateBody(rm);
 
             foreach(MPR.RigidBody rb in stat)
-                CadAPI.AddPoly(rb.pl, 2);
+                CadAPI.AddPoly(rb.pl, CadColor.Yellow);
 
             CoreAPI.Redraw();
 
@@ -246,7 +246,7 @@ namespace Cam2d2
             bm.Translate(new Vector2d(p.x - bm.Center.x, p.y - bm.Center.y));
 
             // Add polygons to db
-            CadAPI.AddPoly(bm.pl, 2);
+            CadAPI.AddPoly(bm.pl, CadColor.Yellow);
 
             foreach(MPR.RigidBody s in stat)
             {
@@ -448,9 +448,9 @@ namespace Cam2d2
             }
 
             CadAPI.AddPoly(lengr);
-            CadAPI.AddPoly(jour, 2);
-            CadAPI.AddPoly(bendr, 3);
-            CadAPI.AddPoly(rath, 4);
+            CadAPI.AddPoly(jour, CadColor.Yellow);
+            CadAPI.AddPoly(bendr, CadColor.Green);
+            CadAPI.AddPoly(rath, CadColor.Cyan);
         }
 
         private void BendEllipse()
@@ -468,7 +468,7 @@ namespace Cam2d2
             // The guide arc runs on a radius of circle radius + minor radius. It starts at 90
             // degrees and its arc length equals the ellipse major diameter.
             Arc2d tw = Arc2d.CreateCSL(otus.Center, otus.Center.Polar(Math.PI / 2, otus.Radius + el.MinorRadius), el.MajorRadius * 2);
-            CadAPI.AddArc(tw, 2);
+            CadAPI.AddArc(tw, CadColor.Yellow);
 
             double maxR = otus.Radius + el.MinorRadius;
             double maxC = el.MajorRadius * 2;
@@ -498,7 +498,7 @@ namespace Cam2d2
             
             plt.Closed = true;
             plt = plt.ArcFit(0.001);
-            CadAPI.AddPoly(plt, 3);
+            CadAPI.AddPoly(plt, CadColor.Green);
         }
 
         private void TestArcOffset()
@@ -577,7 +577,7 @@ namespace Cam2d2
             CadAPI.AddPoly(ring.ToPoly());
 
             for(int i = 0; i < ring.NodeCount; i++)
-                PlotVector(ring[i], 2, 1);
+                PlotVector(ring[i], CadColor.Yellow, 1);
 
             theta *= Calc.RAD2DEG;
             ank *= Calc.RAD2DEG;
@@ -666,8 +666,8 @@ namespace Cam2d2
                             lue.Reverse();
                         }
 
-                        CadAPI.AddPoly(ringer, 2);
-                        CadAPI.AddPoly(lue, 4);
+                        CadAPI.AddPoly(ringer, CadColor.Yellow);
+                        CadAPI.AddPoly(lue, CadColor.Cyan);
 
                         for(int q = 0; q < ringer.EdgeCount; q++)
                             slacker.Add(new Pair<Arc2d, Arc2d>(ringer.Arc(q), lue.Arc(q)));
@@ -677,8 +677,8 @@ namespace Cam2d2
 
                 for(int q = 0; q < all[i].Count; q++)
                 {
-                    CadAPI.AddArc(all[i][q].First, 2);
-                    CadAPI.AddArc(all[i][q].Second, 4);
+                    CadAPI.AddArc(all[i][q].First, CadColor.Yellow);
+                    CadAPI.AddArc(all[i][q].Second, CadColor.Cyan);
 
                     slacker.Add(all[i][q]);
                 }

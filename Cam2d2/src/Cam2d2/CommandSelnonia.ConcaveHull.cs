@@ -687,8 +687,8 @@ namespace Cam2d2
             CoreAPI.GetRectangle(out ext, null, 0);
 
             Poly2d p = Calc.RandomPoly(5, 10, ext);
-            CadAPI.AddExtents(ext, 2);
-            CadAPI.AddPoly(p, 1);
+            CadAPI.AddExtents(ext, CadColor.Yellow);
+            CadAPI.AddPoly(p, CadColor.Red);
         }
 
         private void OpenNestFile()
@@ -825,7 +825,7 @@ namespace Cam2d2
             Region2d a = SelectRegions("Select region A");
             Region2d b = SelectRegions("select region B");
 
-            CadAPI.AddRegion(PolyClip2d.Intersect(a, b), 1);
+            CadAPI.AddRegion(PolyClip2d.Intersect(a, b), CadColor.Red);
         }
             
         private void TestMinBBox()
@@ -861,12 +861,12 @@ namespace Cam2d2
 
             Point2d p0 = ifIsDynamic.Center;
 
-            CadAPI.AddLine(p0, ep1, 2);
+            CadAPI.AddLine(p0, ep1, CadColor.Yellow);
 
             Vector2d v = FindMinBox(ifIsStatic, ifIsDynamic, p0, ep1);
             ifIsDynamic.Translate(v);
 
-            CadAPI.AddExtents(ifIsDynamic, 3);
+            CadAPI.AddExtents(ifIsDynamic, CadColor.Green);
         }
 
         private Vector2d FindMinBox(Extents2d boxStationary, Extents2d boxMoving, Point2d p1, Point2d p2)

@@ -419,7 +419,7 @@ namespace Cam2d2 {
 				rs.Add(CalcSheet(s));
 			}
 
-			CadAPI.AddRegion(rs, 2);
+			CadAPI.AddRegion(rs, CadColor.Yellow);
 			CoreAPI.Redraw();
 
 			Region2d rm = new Region2d();

@@ -139,7 +139,7 @@ namespace Cam2d2
             allok = RemoveOverlap(allok, 0.3);
 
             foreach (Line2d l in allok)
-                CadAPI.AddLine(l, 1);
+                CadAPI.AddLine(l, CadColor.Red);
 
             CoreAPI.CurrentDrawing.EraseEntities(insel.SelectedEntites);
         }
@@ -180,7 +180,7 @@ namespace Cam2d2
             newarcs = CommandCleanUp.RemoveExactOverlap(newarcs);
 
             foreach (Arc2d a in newarcs)
-                CadAPI.AddArc(a, 2);
+                CadAPI.AddArc(a, CadColor.Yellow);
         }
 
         /// <summary>
@@ -423,7 +423,7 @@ namespace Cam2d2
 
             foreach(PartPoly l in def.Geometry)
             {
-                CadAPI.AddPoly(l.ToPoly(),2);
+                CadAPI.AddPoly(l.ToPoly(),CadColor.Yellow);
             }
         }
 
@@ -482,8 +482,8 @@ namespace Cam2d2
 
             Arc2d arc;
             Poly2d res = GetLead(pl, par, false, 0, Math.PI / 10.0, 5, out arc);
-            CadAPI.AddPoly(res, 1);
-            CadAPI.AddArc(arc,2);
+            CadAPI.AddPoly(res, CadColor.Red);
+            CadAPI.AddArc(arc,CadColor.Yellow);
         }
 
         /// <summary>
@@ -513,13 +513,13 @@ namespace Cam2d2
             // Steps from the segment start perpendicular to the normal by |radius|, giving the
             // centre the lead turns around.
             Point2d temp = arc.Start.Polar(normal - Math.PI / 2.0 * dir, rad);
-            CadAPI.AddPoint(temp, 3);
+            CadAPI.AddPoint(temp, CadColor.Green);
 
             Point2d temp2 = temp.Polar(normal + Math.PI + angle * dir - Math.PI / 2.0 * dir, rad);
-            CadAPI.AddPoint(temp2, 4);
+            CadAPI.AddPoint(temp2, CadColor.Cyan);
 
             Point2d temp3 = temp2.Polar(normal + Math.PI + angle * dir, length);
-            CadAPI.AddPoint(temp3, 5);
+            CadAPI.AddPoint(temp3, CadColor.Blue);
 
             Poly2d res = new Poly2d();
             res.Add(temp3);
@@ -785,12 +785,12 @@ namespace Cam2d2
             Poly2d pl3;
             List<Pair<double, double>> l;
             RuledBevelUniform.Calculate(e.Data.ToPoly(), mat.Thickness, Math.PI / 180.0 * 15, Math.PI / 180.0 * 45, out pl2, out pl3, out l);
-            CadAPI.AddPoly(pl3, 1);
-            CadAPI.AddPoly(pl2, 3);
+            CadAPI.AddPoly(pl3, CadColor.Red);
+            CadAPI.AddPoly(pl2, CadColor.Green);
 
             foreach (Pair<double, double> lol in l)
             {
-                CadAPI.AddLine(new Line2d(pl2.Eval(lol.First), pl3.Eval(lol.Second)), 6);
+                CadAPI.AddLine(new Line2d(pl2.Eval(lol.First), pl3.Eval(lol.Second)), CadColor.Magenta);
             }
         }
 

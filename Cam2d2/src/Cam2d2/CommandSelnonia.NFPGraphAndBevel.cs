@@ -88,7 +88,7 @@ namespace Cam2d2
 				{
 					if (edge.visited == false)
 					{
-						if(stepmode)CadAPI.AddArc(edge,7);
+						if(stepmode)CadAPI.AddArc(edge,CadColor.Foreground);
 						edgelist.AddLast(edge);
 					}
 				}
@@ -128,8 +128,8 @@ namespace Cam2d2
 				cnt++;
 				if (stepmode)
 				{
-					CadAPI.AddPoint(nfpnode, 1);
-					CadAPI.AddArc(nfpedge, 1);
+					CadAPI.AddPoint(nfpnode, CadColor.Red);
+					CadAPI.AddArc(nfpedge, CadColor.Red);
 					CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 					CoreAPI.Halt();
 				}
@@ -147,7 +147,7 @@ namespace Cam2d2
 					}
 					if (stepmode)
 					{
-						CadAPI.AddPoly(pl, pl.Direction == Direction.CW ? 3 : 2);
+						CadAPI.AddPoly(pl, pl.Direction == Direction.CW ? CadColor.Green : CadColor.Yellow);
 					}
 				}
 
@@ -191,7 +191,7 @@ namespace Cam2d2
 				cnt++;
 				if (stepmode)
 				{
-					CadAPI.AddArc(nfpedge, 1);
+					CadAPI.AddArc(nfpedge, CadColor.Red);
 					CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 					CoreAPI.Halt();
 				}
@@ -285,7 +285,7 @@ namespace Cam2d2
 			{
 				if (stepmode)
 				{
-					if(node.edges.Count > 0)CadAPI.AddPoint(node, 2);
+					if(node.edges.Count > 0)CadAPI.AddPoint(node, CadColor.Yellow);
 				}
 				if (node.edges.Count > 0)
 				{
@@ -448,8 +448,8 @@ namespace Cam2d2
 				double t = pl.Param(p);
 				Vector2d slope1 = GetSlope2(pl,t,asize);
 				Vector2d slope2 = GetSlope2(pl, t, -asize);
-				CadAPI.AddLine(new Line2d(p,p+slope1*wsize),1);
-				CadAPI.AddLine(new Line2d(p,p+slope2*wsize),2);
+				CadAPI.AddLine(new Line2d(p,p+slope1*wsize),CadColor.Red);
+				CadAPI.AddLine(new Line2d(p,p+slope2*wsize),CadColor.Yellow);
 			}
 		}
 
@@ -465,7 +465,7 @@ namespace Cam2d2
 			}
 			foreach (Point2d p in lpl)
 			{
-				CadAPI.AddPoint(p, 3);
+				CadAPI.AddPoint(p, CadColor.Green);
 			}
 			CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 			CoreAPI.Halt();

@@ -182,10 +182,10 @@ namespace Cam2d2
                     CoreAPI.CurrentDrawing.EraseEntities(bestSheet);
                     bestSheet.Clear();
 
-                    bestSheet.AddRange(CadAPI.AddRegion(sgBest.region, 1));
+                    bestSheet.AddRange(CadAPI.AddRegion(sgBest.region, CadColor.Red));
                     foreach (Circle2d h in sgBest.HotSpot())
                     {
-                        bestSheet.Add(CadAPI.AddCircle(h, 2));
+                        bestSheet.Add(CadAPI.AddCircle(h, CadColor.Yellow));
                     }
                     CoreAPI.EchoLine(minOverAll.ToString() + " mm² in " + watch.ElapsedMilliseconds.ToString() + " ms " + totalruns.ToString() + " körningar ");
                     CoreAPI.Redraw();
@@ -437,7 +437,7 @@ namespace Cam2d2
             double len = bin.Bump(reg2,1000);
             reg2.Translate(0, -len);
 
-           CadAPI.AddRegion(reg2, 1);
+           CadAPI.AddRegion(reg2, CadColor.Red);
         }
         private void NFPSlide()
         {
@@ -511,7 +511,7 @@ namespace Cam2d2
             }
 
             // Needs at least two selected parts, since the tests below read toNestp[1].
-            CadAPI.AddRegion(toNestp[0].region, 1);
+            CadAPI.AddRegion(toNestp[0].region, CadColor.Red);
             TestPair(toNestp[0], toNestp[1], PairType.MinWaste);
             TestPair(toNestp[0], toNestp[1], PairType.CGDist);
             TestPair(toNestp[0], toNestp[1], PairType.MaxOverlap);
@@ -528,7 +528,7 @@ namespace Cam2d2
             Region2d r2 = new Region2d(p2.region);
             r2.Translate(v);
             List<LinkListNode<Entity>> list = new List<LinkListNode<Entity>>();
-            list.AddRange(CadAPI.AddRegion(r2, 2));
+            list.AddRange(CadAPI.AddRegion(r2, CadColor.Yellow));
             CoreAPI.Redraw();
             CoreAPI.TemporaryInfoText = pt.ToString();
             // Halt waits for the user so each pair type can be seen before its preview is erased.
@@ -643,10 +643,10 @@ namespace Cam2d2
 
             foreach (Point2d i in res)
             {
-                CadAPI.AddCircle(new Circle2d(i, diameter), 7);
+                CadAPI.AddCircle(new Circle2d(i, diameter), CadColor.Foreground);
             }
             Extents2d ext = new Extents2d(first, ret);
-            CadAPI.AddPoly(ext.ToPoly(), 7);
+            CadAPI.AddPoly(ext.ToPoly(), CadColor.Foreground);
         }
         private static bool IsValid(Point2d pt, double radius, List<Circle2d> res)
         {

@@ -392,7 +392,7 @@ namespace Cam2d2
         {
             LinkListNode<Entity> ent;
             CoreAPI.SelectEntity(out ent, "", null, null);
-            CadAPI.AddPoly(BevelOffset.PoorTrimAdvancedBevel(new PartPoly(ent.Data.ToPoly(), null), 0.2, true).ToPoly(), 1);
+            CadAPI.AddPoly(BevelOffset.PoorTrimAdvancedBevel(new PartPoly(ent.Data.ToPoly(), null), 0.2, true).ToPoly(), CadColor.Red);
         }
 
         void TestBoolTags()
@@ -413,11 +413,11 @@ namespace Cam2d2
             {
                 foreach (Arc2d a in p)
                 {
-                    CadAPI.AddArc(a, 1);
+                    CadAPI.AddArc(a, CadColor.Red);
 
                     // Assumes every union arc kept an integer source tag.
                     Arc2d ta = poly.Arc((int)a.Tag);
-                    CadAPI.AddLine(new Line2d(a.MidPoint, ta.MidPoint), 3);
+                    CadAPI.AddLine(new Line2d(a.MidPoint, ta.MidPoint), CadColor.Green);
                 }
             }
         }
@@ -453,7 +453,7 @@ namespace Cam2d2
                 CoreAPI.CurrentDrawing.EraseEntities(temp_entities);
                 temp_entities.Clear();
 
-                temp_entities.Add(CadAPI.AddPoly(dp, 1));
+                temp_entities.Add(CadAPI.AddPoly(dp, CadColor.Red));
 
                 CoreAPI.Redraw();
                 // Pauses after each poly; the elapsed time printed includes that wait.
@@ -514,7 +514,7 @@ namespace Cam2d2
             CoreAPI.EchoLine(sw.ElapsedMilliseconds.ToString());
 
             foreach (Poly2d p in nfp)
-                CadAPI.AddPoly(p, 1);
+                CadAPI.AddPoly(p, CadColor.Red);
         }
 
         /// <summary>

@@ -186,8 +186,8 @@ namespace Cam2d2
                 // The arcs are drawn only when Biarc reports success, in colours 1 and 5.
                 if (Calc.Biarc(p2, v1, p3, v2, ref a1, ref a2))
                 {
-                    CadAPI.AddArc(a1, 1);
-                    CadAPI.AddArc(a2, 5);
+                    CadAPI.AddArc(a1, CadColor.Red);
+                    CadAPI.AddArc(a2, CadColor.Blue);
                 }
             }
         }
@@ -202,17 +202,17 @@ namespace Cam2d2
                 sg.Add(new Line2d(seg.Start, seg.End));
             for (int i = 0; i < 20; i++)
                 for (int j = 0; j < 20; j++)
-                    CadAPI.AddExtents(sg.GetBox(i, j), 5);
+                    CadAPI.AddExtents(sg.GetBox(i, j), CadColor.Blue);
             foreach (Arc2d seg in outer)
             {
                 Line2d test = new Line2d(seg.Start, seg.End);
-                LinkListNode<Entity> n = CadAPI.AddLine(test, 1);
+                LinkListNode<Entity> n = CadAPI.AddLine(test, CadColor.Red);
                 CoreAPI.RedrawHalt();
                 // The callback draws each cell the chord passes through, halts for a redraw, then
                 // erases the cell again.
                 sg.Traverse(test, delegate (int x, int y)
                 {
-                    LinkListNode<Entity> n2 = CadAPI.AddExtents(sg.GetBox(x, y), 2);
+                    LinkListNode<Entity> n2 = CadAPI.AddExtents(sg.GetBox(x, y), CadColor.Yellow);
                     CoreAPI.RedrawHalt();
                     CoreAPI.CurrentDrawing.EraseEntity(n2);
                 });
@@ -391,7 +391,7 @@ namespace Cam2d2
             Poly2d pl = CamAPI.SelectPoly(TXT.PickPoint);
             double offset = 0;
             CoreAPI.GetDist(out offset, null, TXT.OffsetDist);
-            CadAPI.AddPoly(Offset2d.GetRawOffsetRound(pl, offset), 2);
+            CadAPI.AddPoly(Offset2d.GetRawOffsetRound(pl, offset), CadColor.Yellow);
         }
         private void Quadrants()
         {
@@ -404,13 +404,13 @@ namespace Cam2d2
             // Marks each of the four quadrant points (0, 90, 180 and 270 degrees) that lies on the
             // arc's sweep.
             if (ac.IsCirclePointOnArc(ac.Center.Polar(0, ac.Radius)))
-                CadAPI.AddPoint(ac.Center.Polar(0, ac.Radius), 1);
+                CadAPI.AddPoint(ac.Center.Polar(0, ac.Radius), CadColor.Red);
             if (ac.IsCirclePointOnArc(ac.Center.Polar(Math.PI * 0.5, ac.Radius)))
-                CadAPI.AddPoint(ac.Center.Polar(Math.PI * 0.5, ac.Radius), 1);
+                CadAPI.AddPoint(ac.Center.Polar(Math.PI * 0.5, ac.Radius), CadColor.Red);
             if (ac.IsCirclePointOnArc(ac.Center.Polar(Math.PI, ac.Radius)))
-                CadAPI.AddPoint(ac.Center.Polar(Math.PI, ac.Radius), 1);
+                CadAPI.AddPoint(ac.Center.Polar(Math.PI, ac.Radius), CadColor.Red);
             if (ac.IsCirclePointOnArc(ac.Center.Polar(Math.PI + Math.PI * 0.5, ac.Radius)))
-                CadAPI.AddPoint(ac.Center.Polar(Math.PI + Math.PI * 0.5, ac.Radius), 1);
+                CadAPI.AddPoint(ac.Center.Polar(Math.PI + Math.PI * 0.5, ac.Radius), CadColor.Red);
         }
         private void FastForwardParts()
         {
@@ -569,20 +569,20 @@ namespace Cam2d2
             {
                 Extents2d bbdist = new Extents2d(p, p);
                 bbdist.Offset(dist);
-                dbg.Add(CadAPI.AddPoint(p, 2));
-                dbg.Add(CadAPI.AddExtents(bbdist, 2));
+                dbg.Add(CadAPI.AddPoint(p, CadColor.Yellow));
+                dbg.Add(CadAPI.AddExtents(bbdist, CadColor.Yellow));
                 CoreAPI.RedrawHalt();
                 List<Point2d> nearby = grid.Collect(bbdist);
                 foreach (Point2d neigh in nearby)
                 {
-                    dbg.Add(CadAPI.AddPoint(neigh, 4));
+                    dbg.Add(CadAPI.AddPoint(neigh, CadColor.Cyan));
                 }
                 CoreAPI.RedrawHalt();
                 // With no neighbours, GetMinDist returns double.MaxValue, so the point is kept.
                 if (GetMinDist(p, nearby) >= dist)
                 {
                     grid.Add(p);
-                    dbg.Add(CadAPI.AddPoint(p, 1));
+                    dbg.Add(CadAPI.AddPoint(p, CadColor.Red));
                     CoreAPI.RedrawHalt();
                 }
                 // The debug markers are erased after every point. The kept points live only in the
@@ -639,8 +639,8 @@ namespace Cam2d2
                     Poly2d iner = inner[0];
                     FixCorners(pd, pl, Math.Abs(ofx1), ofx2);
                     FixCorners(iner, pl, Math.Abs(ofx1), ofx2);
-                    CadAPI.AddPoly(pd, 2);
-                    CadAPI.AddPoly(iner, 1);
+                    CadAPI.AddPoly(pd, CadColor.Yellow);
+                    CadAPI.AddPoly(iner, CadColor.Red);
                     int lastidx = -1;
                     foreach (PolyPoint2d pp in iner.Points)
                     {
@@ -656,8 +656,8 @@ namespace Cam2d2
                             // When tags skip source vertices, a line to the vertex before the skip
                             // is drawn as well, in colour 5.
                             if (lastidx >= 0 && idx > lastidx + 1)
-                                CadAPI.AddLine(pp, pd[idx - 1], 5);
-                            CadAPI.AddLine(pp, pt1, idx == lastidx ? 6 : 3);
+                                CadAPI.AddLine(pp, pd[idx - 1], CadColor.Blue);
+                            CadAPI.AddLine(pp, pt1, idx == lastidx ? CadColor.Magenta : CadColor.Green);
                             lastidx = idx;
                         }
                     }

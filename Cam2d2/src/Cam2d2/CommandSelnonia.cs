@@ -185,15 +185,15 @@ namespace Cam2d2
             arc2.Translate(20, 0);
             arc3.Translate(30, 0);
 
-            CadAPI.AddArc(arc1, 1);
-            CadAPI.AddArc(arc2, 2);
-            CadAPI.AddArc(arc3, 3);
+            CadAPI.AddArc(arc1, CadColor.Red);
+            CadAPI.AddArc(arc2, CadColor.Yellow);
+            CadAPI.AddArc(arc3, CadColor.Green);
 
             // Colour-4 points mark each start point, so a moved start is visible after SetStart.
-            CadAPI.AddPoint(arc.Start, 4);
-            CadAPI.AddPoint(arc1.Start, 4);
-            CadAPI.AddPoint(arc2.Start, 4);
-            CadAPI.AddPoint(arc3.Start, 4);
+            CadAPI.AddPoint(arc.Start, CadColor.Cyan);
+            CadAPI.AddPoint(arc1.Start, CadColor.Cyan);
+            CadAPI.AddPoint(arc2.Start, CadColor.Cyan);
+            CadAPI.AddPoint(arc3.Start, CadColor.Cyan);
         }
 
         private void TestArcSACA()
@@ -214,8 +214,8 @@ namespace Cam2d2
 
             Arc2d arc = Arc2d.CreateSACA(start, startAngle, end, endAngle);
 
-            CadAPI.AddArc(arc, 1);
-            CadAPI.AddLine(arc.End, arc.End.Polar(endAngle, 100), 2);
+            CadAPI.AddArc(arc, CadColor.Red);
+            CadAPI.AddLine(arc.End, arc.End.Polar(endAngle, 100), CadColor.Yellow);
         }
 
         private void TestTiltForwardCut()
@@ -510,7 +510,7 @@ namespace Cam2d2
                         ci.Radius += 1;
                         if (ci.Radius < 3)
                             ci.Radius = 3;
-                        CadAPI.AddCircle(ci, 1, null, null, LineWeightID.LW1_00);
+                        CadAPI.AddCircle(ci, CadColor.Red, null, null, LineWeightID.LW1_00);
                     }
                 }
             }
@@ -586,7 +586,7 @@ namespace Cam2d2
                     rect.Translate(closesPoint - rect.Center);
                 }
 
-                CadAPI.AddExtents(rect, 1);
+                CadAPI.AddExtents(rect, CadColor.Red);
             }
         }
         private void TestMacMultiChange()
@@ -596,7 +596,7 @@ namespace Cam2d2
 
         private void TestAlignedBox()
         {
-            CadAPI.AddPoly(Calc.AlignedBox(SelectRegions(ad.ajm.jkm()).Flatten(0.01).GetPoints()), 6);
+            CadAPI.AddPoly(Calc.AlignedBox(SelectRegions(ad.ajm.jkm()).Flatten(0.01).GetPoints()), CadColor.Magenta);
         }
 
         private void TestBoolExtract()
@@ -722,7 +722,7 @@ namespace Cam2d2
                     {
                         // With l fixed at 0, this plots only the points where j + k = 100.
                         if (j + k + l == 100)
-                            CadAPI.AddPoint(new Point2d(j + k * 1.9 + l * 1.9, j + k * 0.7 + l * 1.7), 1);
+                            CadAPI.AddPoint(new Point2d(j + k * 1.9 + l * 1.9, j + k * 0.7 + l * 1.7), CadColor.Red);
                     }
                 }
             }
@@ -789,7 +789,7 @@ namespace Cam2d2
             CreateSpiral(allSpirals, root, 1, toolsize, ref final);
 
             sw.Stop();
-            CadAPI.AddPoly(final, 2);
+            CadAPI.AddPoly(final, CadColor.Yellow);
         }
 
         private List<Poly2d> SplitSpiral(List<Poly2d> polys, double d)
@@ -850,7 +850,7 @@ namespace Cam2d2
                 }
 
                 foreach (Poly2d pl in splits)
-                    CadAPI.AddPoly(pl, 2);
+                    CadAPI.AddPoly(pl, CadColor.Yellow);
             }
             catch
             {
