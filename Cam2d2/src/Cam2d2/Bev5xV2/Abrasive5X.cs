@@ -698,7 +698,7 @@ namespace Cam2d2.Bev5xV2
                 vx.Length = h * 20;
                 vx.Rotate270();
 
-                CadAPI.AddLine(new Line2d(pt.x, pt.y, pt.x + vx.x, pt.y + vx.y), 4);
+                CadAPI.AddLine(new Line2d(pt.x, pt.y, pt.x + vx.x, pt.y + vx.y), CadColor.Cyan);
             }
             CoreAPI.EchoLine(min.ToString() + " : " + max.ToString());
         }
@@ -843,8 +843,8 @@ namespace Cam2d2.Bev5xV2
 				}
 				pl2.Add(new Point2d(d, radvals[n]));
 			}
-			CadAPI.AddPoly(pl1, 1);
-			CadAPI.AddPoly(pl2, 2);
+			CadAPI.AddPoly(pl1, CadColor.Red);
+			CadAPI.AddPoly(pl2, CadColor.Yellow);
 			return null;
 		}
 
@@ -985,7 +985,7 @@ namespace Cam2d2.Bev5xV2
             Vector2d b1 = new Vector2d(b.x, b.y);
             b1.Length = v3 * 40;
             b1.Rotate270();
-            CadAPI.AddLine(new Line2d(pt.x, pt.y, pt.x + b1.x, pt.y + b1.y), 1);
+            CadAPI.AddLine(new Line2d(pt.x, pt.y, pt.x + b1.x, pt.y + b1.y), CadColor.Red);
             return v3;
         }
         /// <summary>

@@ -102,8 +102,8 @@ namespace Cam2d2.Bev5xV2
             if (plot)
             {
                 var pt = arc.Arc.Eval(t);
-                CadAPI.AddArc(arc.Arc, 2);
-                CadAPI.AddLine(new Line2d(pt.x, pt.y, pt.x + outVec.x, pt.y + outVec.y), 1);
+                CadAPI.AddArc(arc.Arc, CadColor.Yellow);
+                CadAPI.AddLine(new Line2d(pt.x, pt.y, pt.x + outVec.x, pt.y + outVec.y), CadColor.Red);
             }
             // The plot above draws the result in local coordinates, so it must come before this
             // transform back to world.

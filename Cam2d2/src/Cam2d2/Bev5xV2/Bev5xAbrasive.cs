@@ -212,9 +212,9 @@ namespace Cam2d2.Bev5xV2 {
                 lowpoly.Add(new Point2d(d, low));
             }
             if(debug) {
-                CadAPI.AddPoly(pospoly, 5);
-                CadAPI.AddPoly(lowpoly, 3);
-                CadAPI.AddPoly(intpoly, 2);
+                CadAPI.AddPoly(pospoly, CadColor.Blue);
+                CadAPI.AddPoly(lowpoly, CadColor.Green);
+                CadAPI.AddPoly(intpoly, CadColor.Yellow);
             }
 
             // 4. Balance - reduce prev and next segment so can accelerate / decelerate from this point to low
@@ -233,7 +233,7 @@ namespace Cam2d2.Bev5xV2 {
             binfo = DoDivide(binfo);  // acc -> hi, dec -> lo
 
             if(debug) {
-                CadAPI.AddPoly(InfoToPoly(binfo), 4);
+                CadAPI.AddPoly(InfoToPoly(binfo), CadColor.Cyan);
             }
 
             // -1. Convert speeds to colors

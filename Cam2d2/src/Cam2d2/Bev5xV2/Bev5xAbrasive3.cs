@@ -259,9 +259,9 @@ namespace Cam2d2.Bev5xV2
                         dist += len;
                     }
                 }
-                CadAPI.AddPoly(apl, 2);
-                CadAPI.AddPoly(apl2, 2);
-                CadAPI.AddPoly(feedln, 4);
+                CadAPI.AddPoly(apl, CadColor.Yellow);
+                CadAPI.AddPoly(apl2, CadColor.Yellow);
+                CadAPI.AddPoly(feedln, CadColor.Cyan);
             }
             outpts.Clear();
             foreach (BevAbrInfo bi in binfo)
@@ -351,8 +351,8 @@ namespace Cam2d2.Bev5xV2
             Line2d acc2l = new Line2d(p2, p2 + acc2);
             if (plot)
             {
-                CadAPI.AddLine(acc1l, 3);
-                CadAPI.AddLine(acc2l, 6);
+                CadAPI.AddLine(acc1l, CadColor.Green);
+                CadAPI.AddLine(acc2l, CadColor.Magenta);
             }
             // Segments at or below the minimum line length are kept whole with their balanced
             // feed.
@@ -403,9 +403,9 @@ namespace Cam2d2.Bev5xV2
             // find the intersections with the speedprofiles
             if (plot)
             {
-                CadAPI.AddLine(acc1l, 4);
-                CadAPI.AddLine(acc2l, 5);
-                CadAPI.AddPoly(fe, 6);
+                CadAPI.AddLine(acc1l, CadColor.Cyan);
+                CadAPI.AddLine(acc2l, CadColor.Blue);
+                CadAPI.AddPoly(fe, CadColor.Magenta);
             }
             // When the start feed already equals the high feed no ramp is needed and the ramp is
             // collapsed to its start.

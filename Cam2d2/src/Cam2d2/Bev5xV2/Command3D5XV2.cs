@@ -327,7 +327,7 @@ namespace Cam2d2.Bev5xV2
       foreach (var ent in BevAPI.MainForm.PolysToMove)
       {
         ent.Data.Selected = true;
-        CadAPI.AddCircle(new Circle2d(ent.Data.ToPoly().Start, 1), 2);
+        CadAPI.AddCircle(new Circle2d(ent.Data.ToPoly().Start, 1), CadColor.Yellow);
         CoreAPI.RedrawHalt();
       }
     }

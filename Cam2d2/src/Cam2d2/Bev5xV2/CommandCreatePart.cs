@@ -621,7 +621,7 @@ namespace Cam2d2.Bev5xV2
                         devDept.Eyeshot.Entities.Point point = ent as devDept.Eyeshot.Entities.Point;
 
                         EntityPoint p2 = new EntityPoint(point.StartPoint.X, point.StartPoint.Y);
-                        p2.Color = 6;
+                        p2.Color = CadColor.Magenta;
                         Ent.Part.Part.AttachedObjects.Add(p2);
                     }
                 }

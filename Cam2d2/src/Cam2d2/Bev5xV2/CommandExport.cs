@@ -170,7 +170,7 @@ namespace Cam2d2.Bev5xV2
 
                 foreach (Poly2d p in polysToMove)
                 {
-                    BevAPI.MainForm.PolysToMove.Add(CadAPI.SmartAddPoly(p, 258));
+                    BevAPI.MainForm.PolysToMove.Add(CadAPI.SmartAddPoly(p, CadColor.CurrentColor));
                 }
                 BevAPI.MainForm.Response = ad.ajm.jnx();
                 BevAPI.MainForm.Close();

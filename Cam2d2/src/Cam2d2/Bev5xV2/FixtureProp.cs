@@ -261,7 +261,7 @@ namespace Cam2d2.Bev5xV2
             // Places the plate flush against the right edge of everything already drawn.
             ext = DirectDrawUtil.ExtentsAll(false, false);
             reg.Translate(ext.Right, 0);
-            BevAPI.MainForm.PolysToMove.AddRange(CadAPI.AddRegion(reg, 1));
+            BevAPI.MainForm.PolysToMove.AddRange(CadAPI.AddRegion(reg, CadColor.Red));
             ext = reg.Extents;
             ext.Right += 10;
 
@@ -270,11 +270,11 @@ namespace Cam2d2.Bev5xV2
                 var p = xpolys[i];
                 var tr = p.Extents;
                 p.Translate(ext.Right - tr.Left, ext.Bottom - tr.Bottom);
-                BevAPI.MainForm.PolysToMove.Add(CadAPI.AddPoly(p, 2));
+                BevAPI.MainForm.PolysToMove.Add(CadAPI.AddPoly(p, CadColor.Yellow));
                 Point2d pos = p.Extents.BottomLeft;
                 pos.x += 5;
                 pos.y += 5 + Thickness;
-                BevAPI.MainForm.PolysToMove.Add(CadAPI.AddText("Slab V" + (i + 1), pos, 10, 2));
+                BevAPI.MainForm.PolysToMove.Add(CadAPI.AddText("Slab V" + (i + 1), pos, 10, CadColor.Yellow));
                 ext.Append(p.Extents);
                 ext.Right += 10;
             }
@@ -283,11 +283,11 @@ namespace Cam2d2.Bev5xV2
                 var p = ypolys[i];
                 var tr = p.Extents;
                 p.Translate(ext.Right - tr.Left, ext.Bottom - tr.Bottom);
-                BevAPI.MainForm.PolysToMove.Add(CadAPI.AddPoly(p, 3));
+                BevAPI.MainForm.PolysToMove.Add(CadAPI.AddPoly(p, CadColor.Green));
                 Point2d pos = p.Extents.BottomLeft;
                 pos.x += 5;
                 pos.y += 5 + Thickness;
-                BevAPI.MainForm.PolysToMove.Add(CadAPI.AddText("Slab H" + (i + 1), pos, 10, 3));
+                BevAPI.MainForm.PolysToMove.Add(CadAPI.AddText("Slab H" + (i + 1), pos, 10, CadColor.Green));
                 ext.Append(p.Extents);
                 ext.Right += 10;
             }

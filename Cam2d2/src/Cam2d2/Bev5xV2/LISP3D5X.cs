@@ -369,20 +369,20 @@ namespace Cam2d2.Bev5xV2
             {
                 if (AList[i].Linear)
                 {
-                    CadAPI.AddLine(AList[i].Start, AList[i].End, 2);
+                    CadAPI.AddLine(AList[i].Start, AList[i].End, CadColor.Yellow);
                 }
                 else
                 {
-                    CadAPI.AddArc(AList[i], 2);
+                    CadAPI.AddArc(AList[i], CadColor.Yellow);
                 }
 
                 if (BList[i].Linear)
                 {
-                    CadAPI.AddLine(BList[i].Start, BList[i].End, 3);
+                    CadAPI.AddLine(BList[i].Start, BList[i].End, CadColor.Green);
                 }
                 else
                 {
-                    CadAPI.AddArc(BList[i], 3);
+                    CadAPI.AddArc(BList[i], CadColor.Green);
                 }
 
                 if (i > 0)
@@ -396,8 +396,8 @@ namespace Cam2d2.Bev5xV2
 
                         if (!AList[i - 1].IsOn(cp1, 1e-6) && !AList[i].IsOn(cp2, 1e-6))
                         {
-                            CadAPI.AddCircle(c, 6);
-                            CadAPI.AddLine(c.Center, AList[i - 1].End, 6);
+                            CadAPI.AddCircle(c, CadColor.Magenta);
+                            CadAPI.AddLine(c.Center, AList[i - 1].End, CadColor.Magenta);
                         }
                     }
                 }
@@ -759,7 +759,7 @@ namespace Cam2d2.Bev5xV2
                 Poly2d pa = (Poly2d)arc1.Flatten(0.001, FlattenMode.TangencyPreserved);
                 for (int j = 1; j < pa.NodeCount; ++j)
                 {
-                    CadAPI.AddLine(pa[j - 1], pa[j], 3);
+                    CadAPI.AddLine(pa[j - 1], pa[j], CadColor.Green);
                     Point3d p1 = new Point3d(pa[j - 1].X, pa[j - 1].Y, t);
                     Point3d p2 = new Point3d(pa[j].X, pa[j].Y, t);
                     sb.AppendLine(FormulaLabForm.BosseLine(p1, p2, 1));
@@ -768,20 +768,20 @@ namespace Cam2d2.Bev5xV2
                     Vector3d vf2 = arc1.InterpolateVectors(v1, v2, arc1.Param(pa[j]), false, false);
                     Point2d pt1s = new Point2d(pa[j - 1].x + vf1.x, pa[j - 1].y + vf1.y);
                     Point2d pt2s = new Point2d(pa[j].x + vf2.x, pa[j].y + vf2.y);
-                    CadAPI.AddLine(pt1s, pt2s, 5);
+                    CadAPI.AddLine(pt1s, pt2s, CadColor.Blue);
                     p1 = new Point3d(pt1s.X, pt1s.Y, 0);
                     p2 = new Point3d(pt2s.X, pt2s.Y, 0);
                     sb.AppendLine(FormulaLabForm.BosseLine(p1, p2, 5));
 
                     if (i == 0)
                     {
-                        CadAPI.AddLine(pa[j - 1], pt1s, 2);
+                        CadAPI.AddLine(pa[j - 1], pt1s, CadColor.Yellow);
                         p1 = new Point3d(pa[j - 1].X, pa[j - 1].Y, t);
                         p2 = new Point3d(pt1s.X, pt1s.Y, 0);
                         sb.AppendLine(FormulaLabForm.BosseLine(p1, p2, 2));
                     }
 
-                    CadAPI.AddLine(pa[j], pt2s, 2);
+                    CadAPI.AddLine(pa[j], pt2s, CadColor.Yellow);
                     p1 = new Point3d(pa[j].X, pa[j].Y, t);
                     p2 = new Point3d(pt2s.X, pt2s.Y, 0);
                     sb.AppendLine(FormulaLabForm.BosseLine(p1, p2, 2));

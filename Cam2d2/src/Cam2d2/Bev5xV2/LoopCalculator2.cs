@@ -53,18 +53,18 @@ namespace Cam2d2.Bev5xV2{
                         CoreAPI.EchoLine(" >> " + (topCorner ? "in " : "out") + ", " + (botCorner ? "in " : "out"));
                         CoreAPI.EchoLine("Tilt " + tilt);
                         CoreAPI.EchoLine("Angle " + ang);
-                        CadAPI.AddPoint(new Point2d(pts[i].Position.x, pts[i].Position.y), 2);
+                        CadAPI.AddPoint(new Point2d(pts[i].Position.x, pts[i].Position.y), CadColor.Yellow);
                         // Draws the cut direction as a segment from the point, its length being
                         // the XY part of CutDir.
-                        CadAPI.AddLine(new Point2d(pts[i].Position.x, pts[i].Position.y), new Point2d(pts[i].Position.x + pts[i].CutDir.x, pts[i].Position.y + pts[i].CutDir.y), 2);
+                        CadAPI.AddLine(new Point2d(pts[i].Position.x, pts[i].Position.y), new Point2d(pts[i].Position.x + pts[i].CutDir.x, pts[i].Position.y + pts[i].CutDir.y), CadColor.Yellow);
                         Arc3d prevt = Point3DVec.PrevArcTop(pts, i);
                         Arc3d nextt = Point3DVec.NextArcTop(pts, i);
                         Arc3d prevb = Point3DVec.PrevArcBot(pts, i);
                         Arc3d nextb = Point3DVec.NextArcBot(pts, i);
-                        if (prevt != null) CadAPI.AddArc(ToArc2d(prevt), 4);
-                        if (nextt != null) CadAPI.AddArc(ToArc2d(nextt), 6);
-                        if (nextb != null) CadAPI.AddArc(ToArc2d(nextb), 5);
-                        if (prevb != null) CadAPI.AddArc(ToArc2d(prevb), 3);
+                        if (prevt != null) CadAPI.AddArc(ToArc2d(prevt), CadColor.Cyan);
+                        if (nextt != null) CadAPI.AddArc(ToArc2d(nextt), CadColor.Magenta);
+                        if (nextb != null) CadAPI.AddArc(ToArc2d(nextb), CadColor.Blue);
+                        if (prevb != null) CadAPI.AddArc(ToArc2d(prevb), CadColor.Green);
                     }
                 }
             }

@@ -611,12 +611,12 @@ namespace Cam2d2.Bev5xV2 {
                 v2.Length = l.Length();
                 poly3.Add(pt1);
                 poly4.Add(pt2);
-                CadAPI.AddLine(pt1, pt2, 4);
+                CadAPI.AddLine(pt1, pt2, CadColor.Cyan);
             }
-            CadAPI.AddPoly(poly1, 1);
+            CadAPI.AddPoly(poly1, CadColor.Red);
             CadAPI.AddPoly(poly2, col);
-            CadAPI.AddPoly(poly3, 3);
-            CadAPI.AddPoly(poly4, 3);
+            CadAPI.AddPoly(poly3, CadColor.Green);
+            CadAPI.AddPoly(poly4, CadColor.Green);
         }
 
         /// <summary>

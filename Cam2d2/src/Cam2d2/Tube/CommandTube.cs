@@ -43,7 +43,7 @@ namespace Cam2d2.Tube
 				if (!poly2d.IsConvex())
 				{
 					poly2d = MakeConvex(poly2d);
-					CadAPI.AddPoly(poly2d, 258);
+					CadAPI.AddPoly(poly2d, CadColor.CurrentColor);
 				}
 				contour = poly2d;
 				return true;

@@ -274,7 +274,7 @@ namespace Cam2d2.Tube
             if (Intersect2d.PolyLine(Contour, line, pts) <= 0)
             {
                 CadAPI.AddLine(line);
-                CadAPI.AddPoly(Contour, 2); // debugging, show result of splitting
+                CadAPI.AddPoly(Contour, CadColor.Yellow); // debugging, show result of splitting
                 throw new Exception(ad.ajm.ziv());
             }
 
@@ -559,7 +559,7 @@ namespace Cam2d2.Tube
                 {
                     SetDirectPainterAttribs(painter, regdata, mode);
                     if (!selected)
-                        painter.Color = ColorUtil.DORROTRAIntToRGB(2);
+                        painter.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Yellow);
                     painter.DrawPathT(cachedtop);
                 }
                 if (cachedbottom != null && DirectDrawUtil.IsTransformedRectangleVisible(painter, cachedbottom.Extents))
