@@ -80,11 +80,11 @@ namespace Cam2d2
                         tmin = Minor;
                         if (drawtext)
                         {
-                            CadAPI.AddArc(def.Arc.ToArc2d(), 2);
+                            CadAPI.AddArc(def.Arc.ToArc2d(), CadColor.Yellow);
                             Point2d pp = def.Arc.ToArc2d().Eval(t);
-                            CadAPI.AddPoint(pp, 1);
+                            CadAPI.AddPoint(pp, CadColor.Red);
                             CadAPI.AddText((Major * 180 / System.Math.PI).ToString(RTF.sCoordinateFormat) + "/" +
-                                (Minor * 180 / System.Math.PI).ToString(RTF.sCoordinateFormat), pp, .01, 3);
+                                (Minor * 180 / System.Math.PI).ToString(RTF.sCoordinateFormat), pp, .01, CadColor.Green);
                         }
                     }
                 }

@@ -72,7 +72,7 @@ namespace Cam2d2
             PartPoly offppoly = TrimExtend(thickness, ma, pps);
 
             if (showdebug)
-                DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(offppoly.ToPoly(), 4);
+                DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(offppoly.ToPoly(), CadColor.Cyan);
 
             // A loop is trimmed only when it is shorter than 20% of the total path length. Longer
             // crossings are kept.

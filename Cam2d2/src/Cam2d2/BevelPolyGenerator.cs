@@ -487,10 +487,10 @@ namespace Cam2d2
       for (int i = 0; i < offsetInfos.Count; i++)
       {
         OffsetInfo oi = offsetInfos[i];
-        CadAPI.AddArc(oi.topTrimmedArc, 2);
-        CadAPI.AddArc(oi.bottomTrimmedArc,3);
+        CadAPI.AddArc(oi.topTrimmedArc, DALVEREX.DORROTRA.CadColor.Yellow);
+        CadAPI.AddArc(oi.bottomTrimmedArc,DALVEREX.DORROTRA.CadColor.Green);
         Point3d p3d = new Point3d(oi.topTrimmedArc.Start.x, oi.topTrimmedArc.Y1, 0);
-        AddDebugVector(p3d, p3d + oi.StartVector, 7);
+        AddDebugVector(p3d, p3d + oi.StartVector, DALVEREX.DORROTRA.CadColor.Foreground);
 
         if (oi.EndMode == CornerMode.OuterLoopTopBevel || oi.EndMode == CornerMode.OuterLoopBotBevel)
         {
@@ -500,12 +500,12 @@ namespace Cam2d2
           {
             throw new PartToComplexException("Detected a complex part corner loop");
           }
-          CadAPI.AddPoly(loop, oi.EndMode == CornerMode.OuterLoopTopBevel ? 4 : 5);
+          CadAPI.AddPoly(loop, oi.EndMode == CornerMode.OuterLoopTopBevel ? DALVEREX.DORROTRA.CadColor.Cyan : DALVEREX.DORROTRA.CadColor.Blue);
           foreach (PolyPoint2d pnt in loop.Points)
           {
             Vector3d v = pnt.Tag as Vector3d;
             Vector2d v2 = new Vector2d(v.x, v.y);
-            CadAPI.AddLine(new Line2d(pnt, pnt + v2), 6);
+            CadAPI.AddLine(new Line2d(pnt, pnt + v2), DALVEREX.DORROTRA.CadColor.Magenta);
           }
         }
       }

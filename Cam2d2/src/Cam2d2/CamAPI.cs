@@ -1132,7 +1132,7 @@ namespace Cam2d2 {
         internal static void DrawZeroMark(Painter painter, double posx, double posy, bool selected = false) {
             painter.Transform.Apply(posx, posy, out double x, out double y, true);
             painter.AntiGrain = true;
-            painter.Color = ColorUtil.DORROTRAIntToRGB(7);
+            painter.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Foreground);
             int radius = SystemVariables.ZeroPointPixelRadius;
             painter.DrawCircle(x, y, radius);
 

@@ -544,7 +544,7 @@ namespace Cam2d2
 				List<LinkListNode<Entity>> en = new List<LinkListNode<Entity>>();
 
 				en.Add(CadAPI.AddSolidRegion(r, col));
-				en.AddRange(CadAPI.AddRegion(r, 7));
+				en.AddRange(CadAPI.AddRegion(r, CadColor.Foreground));
 				return en;
 			}
 
@@ -2446,7 +2446,7 @@ namespace Cam2d2
 					{
 						best = x;
 						CoreAPI.CurrentDrawing.EraseEntities(plotted);
-						plotted = best.Plot(1, 2);
+						plotted = best.Plot(CadColor.Red, CadColor.Yellow);
 						CoreAPI.Redraw();
 					}
 				}
@@ -2482,7 +2482,7 @@ namespace Cam2d2
 							{
 								best = x;
 								CoreAPI.CurrentDrawing.EraseEntities(plotted);
-								plotted = best.Plot(6, 2);
+								plotted = best.Plot(CadColor.Magenta, CadColor.Yellow);
 								CoreAPI.Redraw();
 							}
 						}
@@ -2511,7 +2511,7 @@ namespace Cam2d2
 					{
 						best = x;
 						CoreAPI.CurrentDrawing.EraseEntities(plotted);
-						plotted = best.Plot(1, 2);
+						plotted = best.Plot(CadColor.Red, CadColor.Yellow);
 						CoreAPI.Redraw();
 					}
 				}
@@ -2754,7 +2754,7 @@ namespace Cam2d2
 			double grid = height / 500.0;
 			CoreAPI.GetDouble(ref grid, "", null, null, "");
 			CoreAPI.EchoLine("" + grid.ToString());
-			CadAPI.AddLine(new Line2d(new Point2d(bb.Left, bb.Bottom + height), new Point2d(bb.Right, bb.Bottom + height)), 2);
+			CadAPI.AddLine(new Line2d(new Point2d(bb.Left, bb.Bottom + height), new Point2d(bb.Right, bb.Bottom + height)), CadColor.Yellow);
 
 			List<BeamGroup> groups = new List<BeamGroup>();
 			foreach (BeamPart bp in parts)
@@ -2844,7 +2844,7 @@ namespace Cam2d2
 					r.Transform(Matrix2d.CreateRotation(o.First));
 					Extents2d bb = r.Extents;
 					r.Translate(-bb.Left, -bb.Bottom);
-					PlotPair(totbb, r, 1, dist);
+					PlotPair(totbb, r, CadColor.Red, dist);
 					ls.Add(new BeamVariant(SpanGrid3.Create(r, grid), g, 1));
 				}
 				g.Variants.AddRange(ls);
@@ -2863,32 +2863,32 @@ namespace Cam2d2
 					if (pv.Count > 0)
 					{
 						pairs.Add(pv[0]);
-						PlotPair(totbb, pv[0].Grid.Region, 2, dist);
+						PlotPair(totbb, pv[0].Grid.Region, CadColor.Yellow, dist);
 					}
 					pv = g.CreatePair(v, PairType3.MinBox, true, sheet);
 					if (pv.Count > 0)
 					{
 						pairs.Add(pv[0]);
-						PlotPair(totbb, pv[0].Grid.Region, 4, dist);
+						PlotPair(totbb, pv[0].Grid.Region, CadColor.Cyan, dist);
 					}
 					pv = g.CreatePair(v, PairType3.MaxOverlap, true, sheet);
 					if (pv.Count > 0)
-						PlotPair(totbb, pv[0].Grid.Region, 2, dist);
+						PlotPair(totbb, pv[0].Grid.Region, CadColor.Yellow, dist);
 					pv = g.CreatePair(v, PairType3.X, true, sheet);
 					if (pv.Count > 0)
 					{
 						pairs.Add(pv[0]);
-						PlotPair(totbb, pv[0].Grid.Region, 4, dist);
+						PlotPair(totbb, pv[0].Grid.Region, CadColor.Cyan, dist);
 					}
 
 					double dx = SpanGrid3.Pair(v.Grid.Region, v.Grid.Region, PairType3.X, grid).x;
 					Extents2d ext = v.Grid.Region.Extents;
 					int cnt = (int)Math.Floor((sheet.Width - ext.Width) / dx) + 1;
 					if (cnt > g.Qty) cnt = g.Qty;
-					if (cnt > 2) PlotPair(totbb, g.CreateRow(v, dx, cnt).Grid.Region, 3, dist);
+					if (cnt > 2) PlotPair(totbb, g.CreateRow(v, dx, cnt).Grid.Region, CadColor.Green, dist);
 					cnt--;
-					if (cnt > 2) PlotPair(totbb, g.CreateRow(v, dx, cnt).Grid.Region, 3, dist);
-					for (cnt /= 2; cnt > 2; cnt /= 2) PlotPair(totbb, g.CreateRow(v, dx, cnt).Grid.Region, 3, dist);
+					if (cnt > 2) PlotPair(totbb, g.CreateRow(v, dx, cnt).Grid.Region, CadColor.Green, dist);
+					for (cnt /= 2; cnt > 2; cnt /= 2) PlotPair(totbb, g.CreateRow(v, dx, cnt).Grid.Region, CadColor.Green, dist);
 				}
 			}
 
@@ -2905,7 +2905,7 @@ namespace Cam2d2
 				List<BeamVariant> pv = first.CreatePair(v, PairType3.BestOverlap, true, sheet);
 				if (pv.Count > 0)
 				{
-					Region2d r = PlotPair(totbb, pv[0].Grid.Region, 2, dist);
+					Region2d r = PlotPair(totbb, pv[0].Grid.Region, CadColor.Yellow, dist);
 					regs.Add(r);
 					boxes.Add(r.Extents);
 					hulls.Add(ConvexHull2d.GrahamScan(r.Flatten(grid, default(FlattenMode))));
@@ -2913,7 +2913,7 @@ namespace Cam2d2
 				pv = first.CreatePair(v, PairType3.MinBox, true, sheet);
 				if (pv.Count > 0)
 				{
-					Region2d r = PlotPair(totbb, pv[0].Grid.Region, 4, dist);
+					Region2d r = PlotPair(totbb, pv[0].Grid.Region, CadColor.Cyan, dist);
 					regs.Add(r);
 					boxes.Add(r.Extents);
 					hulls.Add(ConvexHull2d.GrahamScan(r.Flatten(grid, default(FlattenMode))));
@@ -2951,13 +2951,13 @@ namespace Cam2d2
 				}
 			}
 
-			CadAPI.AddExtents(regs[iboxarea].Extents, 6);
+			CadAPI.AddExtents(regs[iboxarea].Extents, CadColor.Magenta);
 			if (iboxlen != iboxarea)
-				CadAPI.AddExtents(regs[iboxlen].Extents, 6);
+				CadAPI.AddExtents(regs[iboxlen].Extents, CadColor.Magenta);
 			if (ihullarea != iboxarea && ihullarea != iboxlen)
-				CadAPI.AddExtents(regs[ihullarea].Extents, 6);
+				CadAPI.AddExtents(regs[ihullarea].Extents, CadColor.Magenta);
 			if (ihulllen != iboxarea && ihulllen != iboxlen && ihulllen != ihullarea)
-				CadAPI.AddExtents(regs[ihulllen].Extents, 6);
+				CadAPI.AddExtents(regs[ihulllen].Extents, CadColor.Magenta);
 		}
 
 		private Region2d PlotPair(Extents2d totbb, Region2d r, int col, double dist)
@@ -3093,7 +3093,7 @@ namespace Cam2d2
 					CoreAPI.CurrentDrawing.EraseEntities(plotted);
 					plotted.Clear();
 					plotted.Add(CadAPI.AddSolidRegion(b.Sheet.Region, 153));
-					plotted.AddRange(CadAPI.AddRegion(b.Sheet.Region, 1));
+					plotted.AddRange(CadAPI.AddRegion(b.Sheet.Region, CadColor.Red));
 
 					string info = Format.RealToString(best.NestedExtents.Height, 4, true) + "" + sw.Elapsed.ToString() + "" + Format.RealToString(best.UtilBox * 100, 2, true) + "" + best.Groups.Count.ToString() + "" + tbest.ToString() + "" + best.NestedQuantity.ToString();
 					if (maxt <= 0) CoreAPI.EchoLine(info);
@@ -3105,7 +3105,7 @@ namespace Cam2d2
 					// the best height found so far.
 					b.LowerBound = best.NestedExtents.Height * 0.95;
 					best.LowerBound = b.LowerBound;
-					plotted.Add(CadAPI.AddLine(new Line2d(new Point2d(best.NestedExtents.Left - 10, best.NestedExtents.Bottom + b.LowerBound), new Point2d(best.NestedExtents.Right + 10, best.NestedExtents.Bottom + b.LowerBound)), 6));
+					plotted.Add(CadAPI.AddLine(new Line2d(new Point2d(best.NestedExtents.Left - 10, best.NestedExtents.Bottom + b.LowerBound), new Point2d(best.NestedExtents.Right + 10, best.NestedExtents.Bottom + b.LowerBound)), CadColor.Magenta));
 					progress.Add(new Pair<long, double>(sw.ElapsedMilliseconds, best.NestedExtents.Height));
 					if (maxt > 0 && isfirst) CommandZoomExtents.Apply();
 				}
@@ -3170,7 +3170,7 @@ namespace Cam2d2
 				double t = GetT(T0, Tn, n, i);
 				p.Add(new Point2d(i, (t - T0) / range * n));
 			}
-			CadAPI.AddPoly(p, 1);
+			CadAPI.AddPoly(p, CadColor.Red);
 		}
 
 		#endregion
@@ -3306,7 +3306,7 @@ namespace Cam2d2
 			{
 				for (int i = 0; i <= j; i++)
 				{
-					d.Add(CadAPI.AddSolidRegion(rs[i], 1));
+					d.Add(CadAPI.AddSolidRegion(rs[i], CadColor.Red));
 				}
 				CoreAPI.Redraw();
 				CoreAPI.Halt();
@@ -3332,7 +3332,7 @@ namespace Cam2d2
 					int cntmax = (int)Math.Floor((w - r.Extents.Width) / dx) + 1;
 					for (int i = 0; i < cntmax; i++)
 					{
-						CadAPI.AddSolidRegion(r, 1);
+						CadAPI.AddSolidRegion(r, CadColor.Red);
 						r.Translate(dx, 0);
 					}
 				}

@@ -260,7 +260,7 @@ namespace Cam2d2
 			{
 				foreach (var rs in res)
 				{
-					CadAPI.AddPoly(rs.ToPoly().ArcFit(0.001), 258);
+					CadAPI.AddPoly(rs.ToPoly().ArcFit(0.001), CadColor.CurrentColor);
 				}
 			}
 
@@ -2017,7 +2017,7 @@ namespace Cam2d2
 								merg[j].mpart2 = oldpart2;
 							}
 							if (merg[j].merged && cconly)
-								CadAPI.AddArc(merg[j].arc, 3);
+								CadAPI.AddArc(merg[j].arc, CadColor.Green);
 							// Pieces 0.05 or shorter are dropped.
 							if (merg[j].arc.Length > 0.05)
 								edges.Add(merg[j]);

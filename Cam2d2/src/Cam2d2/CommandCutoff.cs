@@ -162,7 +162,7 @@ namespace Cam2d2
 
             foreach (var t in Delaunay.Calculate(pts))
             {
-                DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(t.ToPoly(), 2);
+                DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(t.ToPoly(), CadColor.Yellow);
             }
         }
 
@@ -198,7 +198,7 @@ namespace Cam2d2
             outerpoly = ms.Compute();
 
 
-            CadAPI.AddPoly(outerpoly, 3);
+            CadAPI.AddPoly(outerpoly, CadColor.Green);
 
             // Two points 10 units left of the sheet close the skyline into a loop that covers the
             // left sheet edge.

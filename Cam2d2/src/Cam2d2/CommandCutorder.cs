@@ -1147,7 +1147,7 @@ namespace Cam2d2
 				// already exist while redrawing a rapid; they are erased at the end.
 				foreach (Poly2d poly in polys)
 				{
-					tempPoly.Add(CadAPI.AddPoly(poly, 2));
+					tempPoly.Add(CadAPI.AddPoly(poly, CadColor.Yellow));
 				}
 				CoreAPI.Redraw();
 

@@ -283,8 +283,8 @@ namespace Cam2d2
 		/// </summary>
 		private void FitCallback(Arc2d a1, Arc2d a2)
 		{
-			LinkListNode<Entity> e1 = DALVEREX.DORROTRA.CAD.CadAPI.AddArc(a1, 1);
-			LinkListNode<Entity> e2 = DALVEREX.DORROTRA.CAD.CadAPI.AddArc(a2, 2);
+			LinkListNode<Entity> e1 = DALVEREX.DORROTRA.CAD.CadAPI.AddArc(a1, CadColor.Red);
+			LinkListNode<Entity> e2 = DALVEREX.DORROTRA.CAD.CadAPI.AddArc(a2, CadColor.Yellow);
 			CoreAPI.RedrawHalt();
 			CoreAPI.CurrentDrawing.EraseEntity(e1);
 			CoreAPI.CurrentDrawing.EraseEntity(e2);
@@ -468,7 +468,7 @@ namespace Cam2d2
 		private void InterpolateTest()
 		{
 			Arc2d arc = Arc2d.CreateCRAA(Point2d.Origo, 100, 0, Math.PI / 2, Direction.Counterclockwise);
-			CadAPI.AddArc(arc, 7);
+			CadAPI.AddArc(arc, CadColor.Foreground);
 			Vector3d d1 = new Vector3d(0, 1, -5);
 			Vector3d d2 = new Vector3d(0, 5, 5);
 
@@ -478,7 +478,7 @@ namespace Cam2d2
 				Vector3d dir = arc.InterpolateVectors(d1, d2, t);
 				dir.Length *= 4;
 				Point2d pt = arc.Eval(t);
-				CadAPI.AddLine(new Line2d(pt.x, pt.y, pt.x + dir.x, pt.y + dir.y), 1);
+				CadAPI.AddLine(new Line2d(pt.x, pt.y, pt.x + dir.x, pt.y + dir.y), CadColor.Red);
 			}
 			MessageBox.Show(watch.ElapsedMilliseconds + "");
 		}
@@ -503,7 +503,7 @@ namespace Cam2d2
 			}
 			Arc2d c = new Arc2d(arc);
 			c.Translate(dx, dy);
-			CadAPI.AddArc(c, oddcolor ? 5 : 7);
+			CadAPI.AddArc(c, oddcolor ? CadColor.Blue : CadColor.Foreground);
 		}
 		private Vector2d GetOffsetBisector(Arc2d a1, Arc2d a2, double signedDist)
 		{
@@ -686,7 +686,7 @@ namespace Cam2d2
 		}
 		static Poly2d TestMaxArcError()
 		{
-			const int PEN1 = 7, PEN4 = 1;
+			const int PEN1 = CadColor.Foreground, PEN4 = CadColor.Red;
 
 			Arc2d major, minor;
 			major = new Arc2d(100, 100, 200, 300, 0.75);

@@ -315,7 +315,7 @@ namespace Cam2d2
 
             foreach (NCBlock b in blocks)
             {
-                b.Plot(1);
+                b.Plot(CadColor.Red);
                 CoreAPI.EchoLine(b.ToString());
             }
         }

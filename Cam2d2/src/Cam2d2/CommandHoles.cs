@@ -414,7 +414,7 @@ namespace Cam2d2
                         // Marks the nearest candidate with a small square and its outline as the
                         // cursor moves.
                         s.DrawWorldRectangle(center.X - 1, center.Y - 1, center.X + 1, center.Y + 1);
-                        s.SetPen(false, 4, ColorUtil.DORROTRAIntToRGB(2));
+                        s.SetPen(false, 4, ColorUtil.DORROTRAIntToRGB(CadColor.Yellow));
                         s.DrawWorldBresenCircle(center, outradius);
                     }
                 }, null, GetPointFlags.SetLastPoint) == InputResult.OK)

@@ -34,7 +34,7 @@ namespace Cam2d2
 			InputSelect isel = new InputSelect(LTF.SelectObjects, null, InputSelectStyle.Reselect);
 
 			double textheight; //textheight now implemented in sheet
-			int textcolor = 6; //Colors are base on Drawing Color and not Autocad color.)
+			int textcolor = CadColor.Magenta; //Colors are base on Drawing Color and not Autocad color.)
 
 			// Välj ark.
 			if (isel.Activate() != InputResult.OK)
@@ -249,7 +249,7 @@ namespace Cam2d2
 			Extents2d sheetext = sheet.Extents;
 
 			double textheight = sheet.TextHeight;
-			int textcolor = 6; //Colors are base on Drawing Color and not Autocad color.)
+			int textcolor = CadColor.Magenta; //Colors are base on Drawing Color and not Autocad color.)
 
 			List<EntityText> textents = new List<EntityText>();
 			Region2d unionpolys = new Region2d(); // SolidUnion, som används sist och som bekräftar den slutgiltiga ytan. 

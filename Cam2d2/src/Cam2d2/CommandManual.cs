@@ -305,7 +305,7 @@ namespace Cam2d2
     }
     void SystemEvents_OnRedrawWorld(object sender, RedrawEventArgs e) {
       int lm_frstcol = DALVEREX.DORROTRA.ColorUtil.DORROTRAIntToRGB(104);
-      int lm_seccol = DALVEREX.DORROTRA.ColorUtil.DORROTRAIntToRGB(5);
+      int lm_seccol = DALVEREX.DORROTRA.ColorUtil.DORROTRAIntToRGB(CadColor.Blue);
       if (leadstart != null && leadend != null) {
         Line2d l = new Line2d(leadend, leadstart);
         if (l.Length > 0.000001) {

@@ -196,7 +196,7 @@ namespace Cam2d2
 								pta.Transform(ep.Matrix);
 								ptb.Transform(ep.Matrix);
 
-								LinkListNode<Entity> llnode = CadAPI.AddLine(new Line2d(pta, ptb), 2);
+								LinkListNode<Entity> llnode = CadAPI.AddLine(new Line2d(pta, ptb), CadColor.Yellow);
 								speedups.Add(llnode);
 								dictspeedup.Add(llnode, new Pair<LinkListNode<Entity>, PrepCut>(node, pr));
 							}

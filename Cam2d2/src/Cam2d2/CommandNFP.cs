@@ -60,7 +60,7 @@ namespace Cam2d2
 			Region2d reg = NFP.Calculate(r2, r1);
 			reg.Translate(pt1.x, pt1.y);
 
-			CadAPI.AddRegion(reg, 2);
+			CadAPI.AddRegion(reg, CadColor.Yellow);
 
 			Point2d ptx;
 			if (CoreAPI.GetPoint(out ptx, null, ajm.dkb(),
@@ -93,7 +93,7 @@ namespace Cam2d2
 
 			// Final placement repeats the snap using the clicked point.
 			r2.Translate(reg.ClosestPoint(ptx) - r2.Centroid);
-			CadAPI.AddRegion(r2, 3);
+			CadAPI.AddRegion(r2, CadColor.Green);
 		}
 	}
 }

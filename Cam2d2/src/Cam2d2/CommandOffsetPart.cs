@@ -159,7 +159,7 @@ namespace Cam2d2
                     Poly2d poly = new Poly2d(ent.Poly);
                     double ang = Calc.AlignMER(poly);
                     Region2d reg = new Region2d(ent.ToPoly());
-                    temps.AddRange(CadAPI.AddRegion(reg, 2));
+                    temps.AddRange(CadAPI.AddRegion(reg, CadColor.Yellow));
                     map[reg] = ent;
                     regs.Add(reg);
                     rects[ent] = ang;

@@ -68,7 +68,7 @@ namespace Cam2d2 {
 					var ent = selected_ent_node.Data.Copy();
 					ent.Transform(m);
 					ent.LineType = CoreAPI.CurrentDrawing.Continuous;
-					ent.Color = 6;
+					ent.Color = CadColor.Magenta;
 
 					part.AttachedObjects.Add(ent);
 				}

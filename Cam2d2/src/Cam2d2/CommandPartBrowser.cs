@@ -50,7 +50,7 @@ namespace Cam2d2 {
 			/// </summary>
 			public void SystemEvents_OnRedrawWorld(object sender, DALVEREX.DORROTRA.RedrawEventArgs e) {
 				XORDrawer xd=new XORDrawer(e.painter);
-				xd.SetPen(false, 3, ColorUtil.DORROTRAIntToRGB(2), false);
+				xd.SetPen(false, 3, ColorUtil.DORROTRAIntToRGB(CadColor.Yellow), false);
 				foreach(Region2d region in whatToShow) {
 					foreach(Poly2d poly in region) {
 						xd.DrawWorldPoly(poly);

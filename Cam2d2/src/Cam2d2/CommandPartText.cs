@@ -123,7 +123,7 @@ namespace Cam2d2
                             // computed position are not applied here.
                             EntityText nameEnt = new EntityText(CamConfig.Font, pd.Name, pd.NamePos, pd.NameRot, pd.NameHeight);
 
-                            nameEnt.Color = 6;
+                            nameEnt.Color = CadColor.Magenta;
                             // Shifts the text so its extents centre sits on the anchor, because
                             // the entity is built from an insertion point, not its centre.
                             Vector2d delta = pd.NamePos - nameEnt.Extents.Center;
@@ -144,7 +144,7 @@ namespace Cam2d2
                             Point2d pp = FindBestPos(pd.Original, h, name, cnt, CamConfig.Font, ref pd.NameRot);
                             EntityText nameEnt = new EntityText(CamConfig.Font, name, pp, 0.0, h);
 
-                            nameEnt.Color = 6;
+                            nameEnt.Color = CadColor.Magenta;
 
                             Vector2d delta = pp - nameEnt.Extents.Center;
 

@@ -1131,7 +1131,7 @@ namespace Cam2d2
 				double off = 10 * DirectDrawUtil.WorldScale * (comp == Compensation.ToolOnRight ? 1 : -1);
 				arc = arc.Offset(off);
 			}
-			s.SetPen(false, 1, DALVEREX.DORROTRA.ColorUtil.DORROTRAIntToColor(7).ToArgb() & 0xffffff, false);
+			s.SetPen(false, 1, DALVEREX.DORROTRA.ColorUtil.DORROTRAIntToColor(CadColor.Foreground).ToArgb() & 0xffffff, false);
 			Turtle.Point2i m = DALVEREX.DORROTRA.DirectDrawUtil.ToScreen(DALVEREX.DORROTRA.CoreAPI.CurrentDrawing, arc.Start);
 			s.GetPainter().DrawMark(m.X, m.Y, Turtle.MarkType.Circle, 10);
 		}

@@ -264,7 +264,7 @@ namespace Cam2d2
                     tracker.SetPen(false, 3, 0xFF0000);
                     tracker.DrawWorldPoly(cutpol);
 
-                    tracker.SetPen(false, 5, ColorUtil.DORROTRAIntToRGB(7));
+                    tracker.SetPen(false, 5, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
                     tracker.DrawWorldLine(frompt, frompt.Polar(frompt.Angle(tracker.TrackingPoint), dist));
 
                     tracker.SetPen(false, 0, 0xFFFFFF);

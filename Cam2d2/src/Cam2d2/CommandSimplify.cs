@@ -63,7 +63,7 @@ namespace Cam2d2
             // original area of zero would divide by zero.
             double areaPerc = ((newArea / origArea) * 100) - 100;
             CoreAPI.TemporaryInfoText = nbInit + Main.Language("to") + nbCout + Main.Language("points") + Format.AreaToString(CoreAPI.CurrentDrawing, newArea - origArea, false, true) + Main.Language("sizeof") + Format.RealToString(areaPerc, 2, true) + Main.Language("ofarea");
-            CadAPI.AddPoly(pl, 258);
+            CadAPI.AddPoly(pl, CadColor.CurrentColor);
         }
 
         /// <summary>

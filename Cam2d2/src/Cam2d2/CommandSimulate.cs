@@ -30,7 +30,7 @@ namespace Cam2d2
 
 			PartPoly p = new PartPoly((sel.Data as EntityPoly).Poly, null);
 			p.Clean();
-			CadAPI.AddPoly(p.ToPoly(), 1);
+			CadAPI.AddPoly(p.ToPoly(), CadColor.Red);
 		}
 
 		#endregion

@@ -46,7 +46,7 @@ namespace Cam2d2
                     var grips = GetGrips(part);
                     foreach (var g in grips)
                     {
-                        SelectionEntities.Add(CadAPI.AddPoint(g, 2));
+                        SelectionEntities.Add(CadAPI.AddPoint(g, CadColor.Yellow));
                     }
                 }
             }
@@ -358,7 +358,7 @@ namespace Cam2d2
 
 
                         Region2d r = new Region2d(new Poly2d[] { poly_e.ToPoly() });
-                        sampleEntities.AddRange(CadAPI.AddRegion(r, 2));
+                        sampleEntities.AddRange(CadAPI.AddRegion(r, CadColor.Yellow));
                         selections[r] = poly_e;
                         regions.Add(r);
                         rects[poly_e] = alignAngle;

@@ -331,7 +331,7 @@ namespace Cam2d2 {
 
 
         private void MakeInvolventPlate() {
-            EntityCircle ec = CadAPI.AddCircle(new Circle2d(0, 0, 2.5), 7).Data as EntityCircle;
+            EntityCircle ec = CadAPI.AddCircle(new Circle2d(0, 0, 2.5), CadColor.Foreground).Data as EntityCircle;
 
             Poly2d pl = new Poly2d();
 
@@ -345,7 +345,7 @@ namespace Cam2d2 {
                 pl.Add(Math.Cos(u) * r, Math.Sin(u) * r);
             }
 
-            EntityPoly ep = CadAPI.AddPoly(pl, 7).Data as EntityPoly;
+            EntityPoly ep = CadAPI.AddPoly(pl, CadColor.Foreground).Data as EntityPoly;
         }
 
         public void Execute() {
@@ -382,7 +382,7 @@ namespace Cam2d2 {
                 GetOffsetDir(lastArc, null, ofDirs, signedDistance, miterLimit);
 
             for (int i = 0; i < ofDirs.Count; i++)
-                CadAPI.AddLine(ofDirs[i], 1);
+                CadAPI.AddLine(ofDirs[i], CadColor.Red);
         }
 
         private void GetOffsetDir(Arc2d lastArc, Arc2d nextArc, List<Line2d> ofDirs, double signedDistance, double miterLimit) {
@@ -542,7 +542,7 @@ namespace Cam2d2 {
                 }
 
                 if (i_tj >= 0) {
-                    CadAPI.AddLine(tangents[i_tj], 258);
+                    CadAPI.AddLine(tangents[i_tj], CadColor.CurrentColor);
                     return tangents[i_tj].End;
                 }
             } else if (lastinp.SnappedObject.ResolveSnap(ObjectSnapType.Tangent, lastinp.SelectedPoint, ip.SelectedPoint, ref snp)) {
@@ -556,7 +556,7 @@ namespace Cam2d2 {
 
                 if (tan != null) {
                     Line2d line = new Line2d(tan, ip.SelectedPoint);
-                    CadAPI.AddLine(line, 258);
+                    CadAPI.AddLine(line, CadColor.CurrentColor);
                     return line.End;
                 }
             }

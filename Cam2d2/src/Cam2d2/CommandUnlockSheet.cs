@@ -41,7 +41,7 @@ namespace Cam2d2
 					if (poly.Direction == Direction.CounterClockwise)
 						reg.Add(poly);
 					else
-						CadAPI.AddPoly(poly, 258);
+						CadAPI.AddPoly(poly, CadColor.CurrentColor);
 				}
 
 				// The new sheet is built from the old one, so it keeps the old properties. Its
@@ -54,7 +54,7 @@ namespace Cam2d2
 				foreach (EntityText text in sheet.ExtraTexts)
 				{
 					Entity e = text.Copy();
-					e.Color = 7;
+					e.Color = CadColor.Foreground;
 					CoreAPI.AddEntity(CoreAPI.CurrentDrawing, e);
 				}
 				// The old sheet is erased only after its outlines and texts have been copied out

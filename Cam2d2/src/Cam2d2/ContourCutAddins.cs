@@ -174,7 +174,7 @@ namespace Cam2d2
 				{
 					prepCut = this.CalcLead(entityPart, point2d, index);
 				}
-				s.SetPen(true, 1.0, ColorUtil.DORROTRAIntToRGB(7));
+				s.SetPen(true, 1.0, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
 				s.DrawWorldLine(trackingPoint, point2d);
 				if (prepCut != null)
 				{
@@ -433,7 +433,7 @@ namespace Cam2d2
 				{
 					prepCut = this.CalcLead(entityPart, point2d, index);
 				}
-				s.SetPen(true, 1.0, ColorUtil.DORROTRAIntToRGB(7));
+				s.SetPen(true, 1.0, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
 				s.DrawWorldLine(trackingPoint, point2d);
 			}
 		}

@@ -206,7 +206,7 @@ namespace Cam2d2
                         return names[0];
                     // A temporary outline marks the part whose texts are being chosen. It is
                     // erased on both the OK and the cancel path, so it never stays in the drawing.
-                    var addedtext = CadAPI.AddRegion(partreg, 1); // Zeigt zu überprüfende Texte
+                    var addedtext = CadAPI.AddRegion(partreg, CadColor.Red); // Zeigt zu überprüfende Texte
                     CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                     partname = names[0];
                     if (InputStringForm.Show(LTF.PartText, LTF.Name, ref partname, false, false, true, names.ToArray()))
@@ -335,7 +335,7 @@ namespace Cam2d2
                                 var clonedent = OtherObjectCopy(ent);
                                 clonedent.Transform(mbm);
                                 clonedent.LineType = CoreAPI.CurrentDrawing.Continuous;
-                                clonedent.Color = 6;
+                                clonedent.Color = CadColor.Magenta;
                                 def.AttachedObjects.Add(clonedent);
                             }
                         }
@@ -353,7 +353,7 @@ namespace Cam2d2
                                 {
                                     var clonedent = OtherObjectCopy(ent);
                                     clonedent.Transform(mbm);
-                                    clonedent.Color = 6;
+                                    clonedent.Color = CadColor.Magenta;
                                     def.AttachedObjects.Add(clonedent);
                                 }
                             }
@@ -503,7 +503,7 @@ namespace Cam2d2
                                 var clonedent = OtherObjectCopy(ent);
                                 clonedent.Transform(fromWorldtm);
                                 clonedent.LineType = CoreAPI.CurrentDrawing.Continuous;
-                                clonedent.Color = 6;
+                                clonedent.Color = CadColor.Magenta;
                                 def.AttachedObjects.Add(clonedent);
                             }
                         }
@@ -521,7 +521,7 @@ namespace Cam2d2
                                 {
                                     var clonedent = OtherObjectCopy(ent);
                                     clonedent.Transform(fromWorldtm);
-                                    clonedent.Color = 6;
+                                    clonedent.Color = CadColor.Magenta;
                                     def.AttachedObjects.Add(clonedent);
                                 }
                             }
@@ -747,7 +747,7 @@ namespace Cam2d2
             foreach (var p in contours)
             {
                 EntityPoly entpoly = new EntityPoly(p);
-                entpoly.Color = 7;
+                entpoly.Color = CadColor.Foreground;
                 ents.Add(entpoly);
             }
             foreach (var ent in otherobjects)
@@ -756,7 +756,7 @@ namespace Cam2d2
                 if (data is EntityPoint)
                 {
                     var pt = new EntityPoint((data as EntityPoint).Point);
-                    pt.Color = 6;
+                    pt.Color = CadColor.Magenta;
                     ents.Add(pt);
                     continue;
                 }
@@ -764,7 +764,7 @@ namespace Cam2d2
                 foreach (var p in test.Polys)
                 {
                     EntityPoly entpoly = new EntityPoly(p);
-                    entpoly.Color = 6;
+                    entpoly.Color = CadColor.Magenta;
                     ents.Add(entpoly);
                 }
             }
@@ -1060,7 +1060,7 @@ namespace Cam2d2
 
         private void ColorColor(object sender, EventArgs e)
         {
-            int cll = 1;
+            int cll = CadColor.Red;
             // When a colour is already set, the picker starts from it. Otherwise it starts at 1.
             if (ColorBtn.Text == "")
                 cll = ColorUtil.ColorToDORROTRAInt(ColorBtn.BackColor);
@@ -1088,7 +1088,7 @@ namespace Cam2d2
                 ColorBtn.Text = DALVEREX.DORROTRA.LTF.Automatic;
                 return;
             }
-            int cll = 1;
+            int cll = CadColor.Red;
             if (ColorForm.SelectColor(DALVEREX.DORROTRA.LTF.Color, true, cancancel: true, ref cll))
             {
                 ColorBtn.BackColor = ColorUtil.DORROTRAIntToColor(cll);

@@ -696,8 +696,8 @@ namespace Cam2d2
 			copy.Transform(img.Matrix.Inverse);
 			imgpoly.Transform(img.Matrix.Inverse);
 			imgpoly.Closed = true;
-			CadAPI.AddPoly(imgpoly,1);
-			CadAPI.AddPoly(copy,2);
+			CadAPI.AddPoly(imgpoly,CadColor.Red);
+			CadAPI.AddPoly(copy,CadColor.Yellow);
 			return img.Matrix;
 		}
 		

@@ -1180,9 +1180,9 @@ namespace Cam2d2
                     CoreAPI.TemporaryInfoText = Format.DistToString(CoreAPI.CurrentDrawing, tlenNew);
                     s.SetPen(false, 3, 0xFF0000);
                     s.DrawWorldPoly(cutpol);
-                    s.SetPen(false, 5, snapped ? ColorUtil.DORROTRAIntToRGB(2) : ColorUtil.DORROTRAIntToRGB(7));
+                    s.SetPen(false, 5, snapped ? ColorUtil.DORROTRAIntToRGB(CadColor.Yellow) : ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
                     s.DrawWorldLine(frompt, frompt.Polar(frompt.Angle(tp), tlen));
-                    s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(7));
+                    s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
                 }, frompt, GetPointFlags.SetLastPoint);
             //again we use LastPoint to pass the fromPoint
             if (inp1 == InputResult.OK)
@@ -1320,7 +1320,7 @@ namespace Cam2d2
             PrepCut.CalcBevEnum(pp2, prepcut.bevelinfo);
             // The tilt limit is converted from degrees to radians.
             var temp = BevelPolyGenerator.Compute(pp2, mac.ToolDiameter * 0.5, mat.Thickness, prepcut.ParametricLength < 0, mac.HeadMaxTilt * (Math.PI / 180), prepcut.SpeedByThickness, false, 0, 0, false);
-            CadAPI.AddPoly(temp.ToPoly(), 6);
+            CadAPI.AddPoly(temp.ToPoly(), CadColor.Magenta);
         }
 
         //undo

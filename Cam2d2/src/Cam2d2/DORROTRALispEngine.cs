@@ -715,16 +715,16 @@ namespace Cam2d2
                 Circle2d ci;
                 if (p.Closed && p.IsCircular(out ci))
                 {
-                    ents.Add(CadAPI.AddCircle(ci, 7));
+                    ents.Add(CadAPI.AddCircle(ci, CadColor.Foreground));
                 }
                 else
                 {
                     foreach (Arc2d a in p)
                     {
                         if (a.Linear)
-                            ents.Add(CadAPI.AddLine(a.Start, a.End, 7));
+                            ents.Add(CadAPI.AddLine(a.Start, a.End, CadColor.Foreground));
                         else
-                            ents.Add(CadAPI.AddArc(a, 7));
+                            ents.Add(CadAPI.AddArc(a, CadColor.Foreground));
                     }
                 }
             }
@@ -1163,7 +1163,7 @@ namespace Cam2d2
 
 
             List<Line2d> lines = new List<Line2d>();
-            int col = 258;
+            int col = CadColor.CurrentColor;
             
             foreach (LinkListNode<Entity> n in entities)
             {
@@ -1277,7 +1277,7 @@ namespace Cam2d2
         {
             List<LinkListNode<Entity>> entities = GetEntitiesArg(L, ref args);
             List<Line2d> lines = new List<Line2d>();
-            int col = 258;
+            int col = CadColor.CurrentColor;
             foreach (LinkListNode<Entity> n in entities)
             {
                 if (n.Data is EntityLine)
@@ -2437,7 +2437,7 @@ namespace Cam2d2
             if (!CamAPI.GetMatMac(out m, out mac))
                 return null;
 
-            CadAPI.AddCircle(new Circle2d(0, 0, 100), 7);
+            CadAPI.AddCircle(new Circle2d(0, 0, 100), CadColor.Foreground);
            
             Poly2d p = new Poly2d();
             for (int i = 0; i < 8; i++)
@@ -2447,7 +2447,7 @@ namespace Cam2d2
                 p.Add(x,y);
             }
             p.Closed = true;
-            CadAPI.AddPoly(p, 2);
+            CadAPI.AddPoly(p, CadColor.Yellow);
 
 
             return null;
@@ -2597,7 +2597,7 @@ namespace Cam2d2
 
         object LISPAddArc(LispEngine L, Cons args)
         {
-            int color = 258;
+            int color = CadColor.CurrentColor;
 
             // Center,Entry,Exit,Rotation
             Point2d pptCenter = GetPointArg(L, ref args, false, true);
@@ -2619,7 +2619,7 @@ namespace Cam2d2
 
         object LISPAddLine(LispEngine L, Cons args)
         {
-            int color = 258;
+            int color = CadColor.CurrentColor;
 
             Point2d pptSt = GetPointArg(L, ref args, false, true);
             Point2d pptEn = GetPointArg(L, ref args, false, true);
@@ -3512,7 +3512,7 @@ namespace Cam2d2
 
         object LISPAddPoint(LispEngine L, Cons args)
         {
-            int color = 258;
+            int color = CadColor.CurrentColor;
             Point2d p = GetPointArg(L, ref args, false, true);
             if (args != null)
                 L.GetIntArg(ref args, ref color);
@@ -3539,7 +3539,7 @@ namespace Cam2d2
 
         object LISPAddText(LispEngine L, Cons args)
         {
-            int color = 258;
+            int color = CadColor.CurrentColor;
             double size = 1;
             double angle = 0;
             string txt = ad.ajm.dkb();
@@ -3619,7 +3619,7 @@ namespace Cam2d2
         /// </summary>
         object LispCadPolyEnd(LispEngine L, Cons args)
         {
-            int color = 258;
+            int color = CadColor.CurrentColor;
             object ds = null;
             L.GetArg(ref args, ref ds, true);
             Poly2d p = ds as Poly2d;
@@ -3647,7 +3647,7 @@ namespace Cam2d2
         /// </summary>
         object LISPAddHatch(LispEngine L, Cons args)
         {
-            int color = 258;
+            int color = CadColor.CurrentColor;
             Point2d pos = null;
             double angle = Calc.PI / 4;
             double spacing = 0;
@@ -3726,7 +3726,7 @@ namespace Cam2d2
 
         object LISPAddCircle(LispEngine L, Cons args)
         {
-            int color = 258;
+            int color = CadColor.CurrentColor;
             Point2d pos = GetPointArg(L, ref args, false, true);
             double dia = 1;
             L.GetNumberArg(ref args, ref dia);
@@ -3754,7 +3754,7 @@ namespace Cam2d2
                 Errors.Error(L, ad.ajm.tgz());
                 return null;
             }
-            int col = 258;
+            int col = CadColor.CurrentColor;
             bool closed = false;
             if (args != null)
                 L.GetIntArg(ref args, ref col);
@@ -3785,7 +3785,7 @@ namespace Cam2d2
 
         object LISPAddRectangle(LispEngine L, Cons args)
         {
-            int color = 258;
+            int color = CadColor.CurrentColor;
             Point2d p0 = GetPointArg(L, ref args, false, true);
             Point2d p1 = GetPointArg(L, ref args, false, true);
 

@@ -905,7 +905,7 @@ namespace Cam2d2
 		
 		void	button2_Click(object sender, EventArgs e)
 		{
-			CadAPI.AddRegion(new Region2d(shared.EditedPart.CollisionGeometry(false, true, true, false)), 2);
+			CadAPI.AddRegion(new Region2d(shared.EditedPart.CollisionGeometry(false, true, true, false)), CadColor.Yellow);
 		}
 		
 		/// <summary>

@@ -333,7 +333,7 @@ namespace Cam2d2
       //endloop 
       painter.LineWidth = 1;
       painter.LineStyle = LineStyle.Solid;
-      painter.Color = ColorUtil.DORROTRAIntToRGB(7);
+      painter.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Foreground);
       CamAPI.DrawZeroMark(painter, zeroPoint.x, zeroPoint.y, mode == DirectDrawMode.Selected);
     }
 

@@ -337,7 +337,7 @@ namespace Cam2d2
                         }
                         else
                         {
-                            l.text.Color = 6;
+                            l.text.Color = CadColor.Magenta;
                         }
                         Transform2 tempo = painter.Transform;
                         // Label text already holds drawing-space coordinates, so it is drawn with
@@ -1909,13 +1909,13 @@ namespace Cam2d2
                 if (CheckCircle(out c, po))
                 {
                     EntityCircle ec = new EntityCircle(c);
-                    ec.Color = 7;
+                    ec.Color = CadColor.Foreground;
                     result.Add(ec);
                 }
                 else
                 {
                     EntityPoly ep = new EntityPoly(po);
-                    ep.Color = 7;
+                    ep.Color = CadColor.Foreground;
                     result.Add(ep);
                 }
             }
@@ -1928,13 +1928,13 @@ namespace Cam2d2
                 if (po.IsCircular(out c, 0.999))
                 {
                     EntityCircle ec = new EntityCircle(c);
-                    ec.Color = 6;
+                    ec.Color = CadColor.Magenta;
                     result.Add(ec);
                 }
                 else
                 {
                     EntityPoly ep = new EntityPoly(po);
-                    ep.Color = 6;
+                    ep.Color = CadColor.Magenta;
                     result.Add(ep);
                 }
             }
@@ -1955,7 +1955,7 @@ namespace Cam2d2
                 {
                     Entity e = new EntityPoly(ply.ToPoly());
                     e.Transform(m);
-                    e.Color = 7;
+                    e.Color = CadColor.Foreground;
                     result.Add(e);
                 }
             }

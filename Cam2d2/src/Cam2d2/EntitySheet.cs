@@ -549,7 +549,7 @@ namespace Cam2d2
 					painter.DrawPathT(cached_collar_path);
 				}
 				if (drawmode != DirectDrawMode.Selected) {
-					painter.Color=ColorUtil.DORROTRAIntToRGB(6);
+					painter.Color=ColorUtil.DORROTRAIntToRGB(CadColor.Magenta);
 				}
 				painter.DrawPathT(cached_geometry_path);
 			}
@@ -822,7 +822,7 @@ namespace Cam2d2
 				if (which != "") {
 					EntityText etext=new EntityText(CoreAPI.SystemVariables.PartTextFont, which, Point2d.Origo, 0, Math.Max(0.001, SubtextHeight));
 					etext.Transform(Matrix2d.CreateTranslation(pi.Pos.x, pi.Pos.y));
-					etext.Color=6;
+					etext.Color=CadColor.Magenta;
 					ExtraTexts.Add(etext);
 				}
 				res.Add(pi.ToString());

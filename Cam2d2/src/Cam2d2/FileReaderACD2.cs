@@ -237,7 +237,7 @@ namespace Cam2d2 {
 		int ReadColor(BinaryReader br) {
 			int col = br.ReadInt32();
 			if (col == 0)
-				col = 256;
+				col = CadColor.ByLayer;
 			return col;
 		}
 
@@ -444,7 +444,7 @@ namespace Cam2d2 {
 						if (ins != null) {
 							foreach (Entity blent in ins.ReferencedBlock.Data.Entities) {
 								if (blent != null) {
-									if (blent.Color == 2 || blent.Color == 76) {
+									if (blent.Color == CadColor.Yellow || blent.Color == 76) {
 										Entity newent = blent.Copy();
 										newent.Transform(ins.Matrix);
 										AddEntityScaled(drw, block, newent);

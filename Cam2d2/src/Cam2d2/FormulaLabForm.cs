@@ -953,7 +953,7 @@ namespace Cam2d2
                 engage.Add(cumul, pl[i].CutDir.Length);
             }
 
-            CadAPI.AddPoly(engage, 2);
+            CadAPI.AddPoly(engage, DALVEREX.DORROTRA.CadColor.Yellow);
         }
 
 
@@ -1027,13 +1027,13 @@ namespace Cam2d2
             for (int i = 1; i < res.Count; i++)
             {
                 Arc3d c = new Arc3d(res[i - 1].Position, res[i - 1].ArcPos, res[i].Position);
-                LinkListNode<DALVEREX.DORROTRA.Entity> e = CadAPI.AddArc(c.ToArc2d(0), 3);
+                LinkListNode<DALVEREX.DORROTRA.Entity> e = CadAPI.AddArc(c.ToArc2d(0), DALVEREX.DORROTRA.CadColor.Green);
                 e.Data.SetXDATA(ad.ajm.fgy(), res[i - 1].Feed.ToString(ad.ajm.dud()));
                 e.Data.SetXDATA(ad.ajm.ecf(), res[i - 1].Feed2.ToString(ad.ajm.dud()));
 
                 if (res[i - 1].TacPos)
                 {
-                    CadAPI.AddCircle(new DALVEREX.Genamo.Circle2d(res[i - 1].Position.X, res[i - 1].Position.Y, 1), 2);
+                    CadAPI.AddCircle(new DALVEREX.Genamo.Circle2d(res[i - 1].Position.X, res[i - 1].Position.Y, 1), DALVEREX.DORROTRA.CadColor.Yellow);
                 }
             }
         }
@@ -1073,7 +1073,7 @@ namespace Cam2d2
             foreach (NCSeg3D c in split)
             {
                 if (!c.Outer1)
-                    DALVEREX.DORROTRA.CAD.CadAPI.AddPoint(new Point2d(c.Arc.StartPoint.x, c.Arc.StartPoint.y), 3);
+                    DALVEREX.DORROTRA.CAD.CadAPI.AddPoint(new Point2d(c.Arc.StartPoint.x, c.Arc.StartPoint.y), DALVEREX.DORROTRA.CadColor.Green);
 
                 double acc = (c.ExitFeed * c.ExitFeed - c.EntryFeed * c.EntryFeed) / (2 * c.Arc.Length);
 
@@ -1089,8 +1089,8 @@ namespace Cam2d2
                 p2.Add(cum2, acc * scale * 0.1);
             }
 
-            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(p, 2);
-            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(p2, 4);
+            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(p, DALVEREX.DORROTRA.CadColor.Yellow);
+            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(p2, DALVEREX.DORROTRA.CadColor.Cyan);
         }
 
         private static bool SplitOvercut(List<Point3DVec> pl, double overcut)
@@ -1270,28 +1270,28 @@ namespace Cam2d2
             Point2d p13 = new Point2d(a.EndPoint.x, a.EndPoint.y);
             Arc2d af = Arc2d.Create3p(p11, p12, p13);
 
-            int col = 1;
+            int col = DALVEREX.DORROTRA.CadColor.Red;
 
             switch (q)
             {
                 case Quality.XRough:
-                    col = 1;
+                    col = DALVEREX.DORROTRA.CadColor.Red;
                     break;
 
                 case Quality.Rough:
-                    col = 5;
+                    col = DALVEREX.DORROTRA.CadColor.Blue;
                     break;
 
                 case Quality.Medium:
-                    col = 3;
+                    col = DALVEREX.DORROTRA.CadColor.Green;
                     break;
 
                 case Quality.Fine:
-                    col = 4;
+                    col = DALVEREX.DORROTRA.CadColor.Cyan;
                     break;
 
                 case Quality.XFine:
-                    col = 6;
+                    col = DALVEREX.DORROTRA.CadColor.Magenta;
                     break;
             }
 
@@ -1861,7 +1861,7 @@ namespace Cam2d2
 
                 if (plot)
                 {
-                    CadAPI.AddArc(c.ToArc2d(0), split[i].SplitNode ? 3 : 4);
+                    CadAPI.AddArc(c.ToArc2d(0), split[i].SplitNode ? DALVEREX.DORROTRA.CadColor.Green : DALVEREX.DORROTRA.CadColor.Cyan);
                 }
 
                 if (split[i].Arc.Length < shortest)
@@ -2020,7 +2020,7 @@ namespace Cam2d2
             {
                 foreach (NCSeg3D s in nclist)
                 {
-                    CadAPI.AddArc(s.Arc.ToArc2d(0), s.SplitNode ? 2 : 6);
+                    CadAPI.AddArc(s.Arc.ToArc2d(0), s.SplitNode ? DALVEREX.DORROTRA.CadColor.Yellow : DALVEREX.DORROTRA.CadColor.Magenta);
                 }
             }
 
@@ -2047,7 +2047,7 @@ namespace Cam2d2
                         {
                             double par = l / s.Arc.Length;
 
-                            DALVEREX.DORROTRA.CAD.CadAPI.AddPoint(s.Arc.Eval(par), 2);
+                            DALVEREX.DORROTRA.CAD.CadAPI.AddPoint(s.Arc.Eval(par), DALVEREX.DORROTRA.CadColor.Yellow);
                         }
                     }
                 }
@@ -2057,7 +2057,7 @@ namespace Cam2d2
         }
 
 
-        static void PlotSegs(List<NCSeg3D> segs, int col = 3)
+        static void PlotSegs(List<NCSeg3D> segs, int col = DALVEREX.DORROTRA.CadColor.Green)
         {
             Poly2d p = new Poly2d();
 
@@ -2071,14 +2071,14 @@ namespace Cam2d2
 
                 if (s.SplitNode)
                 {
-                    CadAPI.AddLine(p1, p1 - v1, 2);
+                    CadAPI.AddLine(p1, p1 - v1, DALVEREX.DORROTRA.CadColor.Yellow);
                 }
                 else
                 {
-                    CadAPI.AddLine(p1, p1 - v1, 6);
+                    CadAPI.AddLine(p1, p1 - v1, DALVEREX.DORROTRA.CadColor.Magenta);
                 }
 
-                CadAPI.AddLine(p2, p2 - v2, 6);
+                CadAPI.AddLine(p2, p2 - v2, DALVEREX.DORROTRA.CadColor.Magenta);
                 var segArc = CadAPI.AddArc(s.Arc.ToArc2d(0), col);
 
                 segArc.Data.SetXDATA(ad.ajm.fgy(), s.Feed1.ToString(ad.ajm.dud()));

@@ -366,16 +366,16 @@ namespace Cam2d2
                 Point2d p = arc.Eval(i);
                 toolDir.Length *= 20;
                 Line2d l = new Line2d(p, p + new Vector2d(toolDir.x, toolDir.y));
-                DALVEREX.DORROTRA.CAD.CadAPI.AddLine(l, 1);
+                DALVEREX.DORROTRA.CAD.CadAPI.AddLine(l, DALVEREX.DORROTRA.CadColor.Red);
                 Vector2d tang = Vector2d.CreateFromAngleAndLength(arc.Tangent(p), 10);
                 Line2d tl = new Line2d(p, p + tang);
-                DALVEREX.DORROTRA.CAD.CadAPI.AddLine(tl, 3);
+                DALVEREX.DORROTRA.CAD.CadAPI.AddLine(tl, DALVEREX.DORROTRA.CadColor.Green);
                 Point2d pp = new Line2d(l.MidPoint, tl.MidPoint).MidPoint;
-                DALVEREX.Genamo.LinkListNode<DALVEREX.DORROTRA.Entity> text = DALVEREX.DORROTRA.CAD.CadAPI.AddText(DALVEREX.DORROTRA.Format.RealToString((tang.SmallestAngle(new Vector2d(toolDir.x, toolDir.y)) * (180 / Math.PI)), 2, true) + " deg", pp, 1.5, 3);
+                DALVEREX.Genamo.LinkListNode<DALVEREX.DORROTRA.Entity> text = DALVEREX.DORROTRA.CAD.CadAPI.AddText(DALVEREX.DORROTRA.Format.RealToString((tang.SmallestAngle(new Vector2d(toolDir.x, toolDir.y)) * (180 / Math.PI)), 2, true) + " deg", pp, 1.5, DALVEREX.DORROTRA.CadColor.Green);
                 ((DALVEREX.DORROTRA.CAD.EntityText)text.Data).XJustify = DALVEREX.DORROTRA.CAD.TextJustify.Center;
                 ((DALVEREX.DORROTRA.CAD.EntityText)text.Data).YJustify = DALVEREX.DORROTRA.CAD.TextJustify.Center;
             }
-            DALVEREX.DORROTRA.CAD.CadAPI.AddArc(arc, 2);
+            DALVEREX.DORROTRA.CAD.CadAPI.AddArc(arc, DALVEREX.DORROTRA.CadColor.Yellow);
         }
 
         /// <summary>

@@ -390,7 +390,7 @@ namespace Cam2d2
                         if (!tparts.ContainsKey(p.tex))
                             tparts[p.tex] = new List<EntityPart>();
                         tparts[p.tex].Add(ent);
-                        EntityText txt = AddText(pd.Name, parts[p.parent.ids[id]], TextHeight.Value, 7);
+                        EntityText txt = AddText(pd.Name, parts[p.parent.ids[id]], TextHeight.Value, CadColor.Foreground);
                         texts.Add(txt);
                     }
                 }
@@ -419,7 +419,7 @@ namespace Cam2d2
                         if (!tparts.ContainsKey(p.tex))
                             tparts[p.tex] = new List<EntityPart>();
                         tparts[p.tex].Add(ent);
-                        EntityText txt = AddText(pd.Name, parts[p.parent.ids[id]], TextHeight.Value, 7);
+                        EntityText txt = AddText(pd.Name, parts[p.parent.ids[id]], TextHeight.Value, CadColor.Foreground);
                         texts.Add(txt);
                     }
                 }
@@ -474,7 +474,7 @@ namespace Cam2d2
                     // Labels are still made one per entity, all carrying the Part name.
                     foreach (int id in p.ids)
                     {
-                        EntityText txt = AddText(name, parts[p.parent.ids[id]], TextHeight.Value, 7);
+                        EntityText txt = AddText(name, parts[p.parent.ids[id]], TextHeight.Value, CadColor.Foreground);
                         texts.Add(txt);
                     }
                 }
@@ -506,7 +506,7 @@ namespace Cam2d2
                 CadAPI.AddTextureRegion(new Region2d { texExt.ToPoly() }, t.tex);
                 Point2d tex = texExt.BottomLeft;
                 tex.y -= TextHeight.Value * 1.5;
-                CadAPI.AddText(t.name, tex, TextHeight.Value, 7);
+                CadAPI.AddText(t.name, tex, TextHeight.Value, CadColor.Foreground);
                 // The next texture row starts vdist above the top of this one.
                 pt.y = ext.Top + vdist;
             }
@@ -527,7 +527,7 @@ namespace Cam2d2
                     {
                         Region2d reg = lln.Data.ToRegion();
                         reg.Transform(translate2);
-                        CadAPI.AddRegion(reg, 0x0102);
+                        CadAPI.AddRegion(reg, CadColor.CurrentColor);
                     }
                     // This moves the entities so that bb's lower-left corner is the block origin.
                     // The insert at bb.Left, bb.Bottom puts them back where they were.
@@ -1229,7 +1229,7 @@ namespace Cam2d2
         {
             // 7 is the picker's starting colour index. The texture is added only if the name
             // dialog is confirmed, with the colour number as the default name.
-            int col = 7;
+            int col = CadColor.Foreground;
             if (ColorForm.SelectColor(LTF.Color, true, true, ref col))
             {
                 InlayTexture t = new InlayTexture(new Texture(ColorUtil.DORROTRAIntToColor(col)), col.ToString());

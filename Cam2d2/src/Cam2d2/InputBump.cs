@@ -210,7 +210,7 @@ namespace Cam2d2 {
 			for(int i=0; i<polys.Count; i++) {
 				bb.Append(polys[i].Extents);
 				if(debug)
-					CadAPI.AddPoly(polys[i],6);
+					CadAPI.AddPoly(polys[i],CadColor.Magenta);
 			}
 			// The grid is rebuilt on the next click with the acc set below. acc steps 2, 1, 0.5
 			// and 0.1 for curqual 0 to 3.
@@ -664,13 +664,13 @@ namespace Cam2d2 {
 
 			if(debug) {
 				foreach(Poly2d v in all)
-					CadAPI.AddPoly(v, v.Direction == Direction.Right ? 2 : 3);
+					CadAPI.AddPoly(v, v.Direction == Direction.Right ? CadColor.Yellow : CadColor.Green);
 				foreach(Poly2d v in polys)
-					CadAPI.AddPoly(v, 4);
+					CadAPI.AddPoly(v, CadColor.Cyan);
 			}
 
 			if(debug)
-				CadAPI.AddPoly(bb0.ToPoly(),1);
+				CadAPI.AddPoly(bb0.ToPoly(),CadColor.Red);
 
 			SpanGrid md = new SpanGrid(all, grid.Gridsize);
 

@@ -1239,7 +1239,7 @@ namespace Cam2d2
             }
             catch (Exception)
             {
-                CadAPI.AddRegion(r, 6);
+                CadAPI.AddRegion(r, CadColor.Magenta);
                 return b;
             }
             return b;

@@ -73,7 +73,7 @@ namespace Cam2d2
                         s.DrawWorldPoly(swelled);
                         s.DrawWorldLine((Point2d)RapidPoly.Last, s.TrackingPoint);
 
-                        s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(7));
+                        s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
                         if (endpt != null)
                             s.DrawWorldLine(s.TrackingPoint, endpt);
                     }, startpt, GetPointFlags.SetLastPoint, out snap, options, out chosen);

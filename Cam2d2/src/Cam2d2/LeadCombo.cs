@@ -248,7 +248,7 @@ namespace Cam2d2
         {
             get
             {
-                return ColorUtil.DORROTRAIntToColor(1);
+                return ColorUtil.DORROTRAIntToColor(CadColor.Red);
             }
         }
 

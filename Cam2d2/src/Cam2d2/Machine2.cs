@@ -1648,7 +1648,7 @@ namespace Cam2d2
             }
             else
             {
-                tempit = CoreAPI.CurrentDrawing.AddLayer(new Layer("CAMMACHINELAYER", 7), true);
+                tempit = CoreAPI.CurrentDrawing.AddLayer(new Layer("CAMMACHINELAYER", CadColor.Foreground), true);
             }
             // The layer is locked so the template cannot be edited as ordinary geometry.
             tempit.Data.Locked = true;

@@ -85,7 +85,7 @@ namespace Cam2d2
         {
             string s = GetString(L, ref args);
             // Color defaults to 1 and height to 20 when the script omits them.
-            int color = 1;
+            int color = CadColor.Red;
             double height = 20;
             L.GetIntArg(ref args, ref color);
             L.GetNumberArg(ref args, ref height);

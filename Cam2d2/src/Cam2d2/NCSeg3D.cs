@@ -74,16 +74,16 @@ namespace Cam2d2
 
             if (TestPlot)
             {
-                CadAPI.AddArc(arc1, 3);
-                CadAPI.AddArc(arc2, 4);
+                CadAPI.AddArc(arc1, DALVEREX.DORROTRA.CadColor.Green);
+                CadAPI.AddArc(arc2, DALVEREX.DORROTRA.CadColor.Cyan);
             }
 
             DALVEREX.Genamo.Arc2d arc1_offset = arc1.Offset(signedOffset);
             DALVEREX.Genamo.Arc2d arc2_offset = arc2.Offset(signedOffset);
             if (TestPlot)
             {
-                CadAPI.AddArc(arc1_offset, 3);
-                CadAPI.AddArc(arc2_offset, 4);
+                CadAPI.AddArc(arc1_offset, DALVEREX.DORROTRA.CadColor.Green);
+                CadAPI.AddArc(arc2_offset, DALVEREX.DORROTRA.CadColor.Cyan);
             }
 
             // If the offset ends still meet, the offset path has no gap at the corner, so the
@@ -156,9 +156,9 @@ namespace Cam2d2
 
             if (TestPlot)
             {
-                CadAPI.AddPoint(intersect, 1);
-                CadAPI.AddLine(intersect, p1, 5);
-                CadAPI.AddLine(intersect, p2, 5);
+                CadAPI.AddPoint(intersect, DALVEREX.DORROTRA.CadColor.Red);
+                CadAPI.AddLine(intersect, p1, DALVEREX.DORROTRA.CadColor.Blue);
+                CadAPI.AddLine(intersect, p2, DALVEREX.DORROTRA.CadColor.Blue);
             }
 
             // The arcs are local 2D copies, so trimming them only measures the corner lengths and

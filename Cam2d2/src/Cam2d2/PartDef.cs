@@ -1676,7 +1676,7 @@ namespace Cam2d2
             {
                 if (drawmode != DirectDrawMode.Selected)
                 {
-                    painter.Color = ColorUtil.DORROTRAIntToRGB(6);
+                    painter.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Magenta);
                 }
                 painter.DrawPathT(cached_other_objects);
             }
@@ -1686,7 +1686,7 @@ namespace Cam2d2
             {
                 if (drawmode != DirectDrawMode.Selected)
                 {
-                    painter.Color = ColorUtil.DORROTRAIntToRGB(cached_have_inkjet ? 51 : 6);
+                    painter.Color = ColorUtil.DORROTRAIntToRGB(cached_have_inkjet ? 51 : CadColor.Magenta);
                 }
                 painter.DrawPathT(cached_inkjet_objects);
             }
@@ -1756,7 +1756,7 @@ namespace Cam2d2
             {
                 // The border is made lighter on a light background and darker otherwise, shifting
                 // brightness by 0.4 either way so the outline stands out from the fill.
-                if (ColorUtil.IsLightColor(ColorUtil.DORROTRAIntToRGB(7)))
+                if (ColorUtil.IsLightColor(ColorUtil.DORROTRAIntToRGB(CadColor.Foreground)))
                     return ColorUtil.ColorToRGB(ColorUtil.ChangeColorBrightness((Color)PartColor, 0.4));
                 else
                     return ColorUtil.ColorToRGB(ColorUtil.ChangeColorBrightness((Color)PartColor, -0.4));

@@ -558,28 +558,28 @@ namespace Cam2d2
 								Region2d reg = cut;
 								// In ghost mode every point keeps the cut region and colour 1,
 								// whatever its type.
-								int pre_color = 1;
+								int pre_color = CadColor.Red;
 								if (!ghost)
 								{
 									if (pc.Type == PointType.Cutting)
 									{
 										reg = cut; // because point is not shown in shaded selection, it is nice to keep it red...
-										pre_color = 1;
+										pre_color = CadColor.Red;
 									}
 									else if (pc.Type == PointType.Marking)
 									{
 										reg = mark;
-										pre_color = 2;
+										pre_color = CadColor.Yellow;
 									}
 									else if (pc.Type == PointType.Piercing)
 									{
 										reg = cut;
-										pre_color = 1;
+										pre_color = CadColor.Red;
 									}
 									else if (pc.Type == PointType.Subroutine)
 									{
 										reg = cut;
-										pre_color = 1;
+										pre_color = CadColor.Red;
 									}
 									else
 									{
@@ -667,7 +667,7 @@ namespace Cam2d2
 						}
 						if (cut.Count > 0)
 						{
-							mfp.Color = ColorUtil.DORROTRAIntToRGB(1);
+							mfp.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Red);
 							cached_extents.Append(cut.Extents);
 							mfp.DrawPathT(DirectDrawUtil.ToPath(cut));
 						}
@@ -731,13 +731,13 @@ namespace Cam2d2
 						}
 						if (cut_orth.Count > 0)
 						{
-							mfp.Color = ColorUtil.DORROTRAIntToRGB(5);
+							mfp.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Blue);
 							cached_extents.Append(cut_orth.Extents);
 							mfp.DrawPathT(DirectDrawUtil.ToPath(cut_orth));
 						}
 						if (mark.Count > 0)
 						{
-							mfp.Color = ColorUtil.DORROTRAIntToRGB(2);
+							mfp.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Yellow);
 							cached_extents.Append(mark.Extents);
 							mfp.DrawPathT(DirectDrawUtil.ToPath(mark));
 						}
@@ -757,7 +757,7 @@ namespace Cam2d2
 						}
 						if (loops.Count > 0)
 						{
-							mfp.Color = ColorUtil.DORROTRAIntToRGB(6);
+							mfp.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Magenta);
 							cached_extents.Append(loops.Extents);
 							mfp.DrawPathT(DirectDrawUtil.ToPath(loops));
 						}
@@ -770,7 +770,7 @@ namespace Cam2d2
 						if (gui.Count > 0)
 						{
 							mfp.LineStyle = LineStyle.Dash;
-							mfp.Color = ColorUtil.DORROTRAIntToRGB(5);
+							mfp.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Blue);
 							cached_extents.Append(gui.Extents);
 							mfp.DrawPathT(DirectDrawUtil.ToPath(gui));
 						}
@@ -778,7 +778,7 @@ namespace Cam2d2
 						{
 							mfp.LineStyle = LineStyle.Solid;
 							mfp.LineWidth = 3;
-							mfp.Color = ColorUtil.DORROTRAIntToRGB(2);
+							mfp.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Yellow);
 							mfp.DrawPathT(DirectDrawUtil.ToPath(cut_oblique));
 						}
 					}

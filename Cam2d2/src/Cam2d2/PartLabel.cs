@@ -162,7 +162,7 @@ namespace Cam2d2
             EntityPart ep = node.Data as EntityPart;
             List<Poly2d> loops = ep.CollisionGeometry(false, true, true, false);
             foreach (Poly2d l in loops)
-                CadAPI.AddPoly(l, 1);
+                CadAPI.AddPoly(l, CadColor.Red);
         }
     }
 
@@ -173,7 +173,7 @@ namespace Cam2d2
         public EntityRegionSketch(Region2d reg)
         {
             region = reg;
-            Color = 2;
+            Color = CadColor.Yellow;
             LineWeightID = LineWeightID.LW1_00;
         }
         public override bool Regenerate(Painter painter)

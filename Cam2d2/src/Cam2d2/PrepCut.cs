@@ -587,7 +587,7 @@ namespace Cam2d2
 				bool plot=false;
 				if(CoreAPI.IsControlDown() && CoreAPI.IsShiftDown())
 				{
-					CadAPI.AddPoly(toppol.ToPoly(),1);
+					CadAPI.AddPoly(toppol.ToPoly(),CadColor.Red);
 					CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 					CoreAPI.Halt();
 					plot=true;
@@ -598,7 +598,7 @@ namespace Cam2d2
 				#region plotting
 				if(plot)
 				{
-					CadAPI.AddPoly(cutpol.ToPoly(),2);
+					CadAPI.AddPoly(cutpol.ToPoly(),CadColor.Yellow);
 					CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
 					CoreAPI.Halt();
 				}
@@ -1297,7 +1297,7 @@ namespace Cam2d2
 				{
 					if(CoreAPI.IsShiftDown())
 					{
-						CadAPI.AddPoint(pnts[0],5);
+						CadAPI.AddPoint(pnts[0],CadColor.Blue);
 					}
 					lin.Points[1]=new PolyPoint2d(pnts[0]);
 				}
@@ -1668,11 +1668,11 @@ namespace Cam2d2
 				{
 					if(Intersect2d.ArcArc(aop,aon).Count>0)
 						continue;
-					CadAPI.AddPoint(next.StartPoint,1);
-					CadAPI.AddArc(ap,2);
-					CadAPI.AddArc(an,2);
-					CadAPI.AddArc(aop,3);
-					CadAPI.AddArc(aon,3);
+					CadAPI.AddPoint(next.StartPoint,CadColor.Red);
+					CadAPI.AddArc(ap,CadColor.Yellow);
+					CadAPI.AddArc(an,CadColor.Yellow);
+					CadAPI.AddArc(aop,CadColor.Green);
+					CadAPI.AddArc(aon,CadColor.Green);
 				}
 			}
 			return sr;
@@ -1736,23 +1736,23 @@ namespace Cam2d2
 				PrepCut3d.Point3DVec prev=split[i-1];
 				Arc3d arc=new Arc3d(prev.Position,prev.ArcPos,split[i].Position);
 				double olen=prev.CutDir.Length;
-				CadAPI.AddLine(new Line2d(prev.Position.x,prev.Position.y,prev.Position.x+prev.CutDir.x,prev.Position.y+prev.CutDir.y),1);
+				CadAPI.AddLine(new Line2d(prev.Position.x,prev.Position.y,prev.Position.x+prev.CutDir.x,prev.Position.y+prev.CutDir.y),CadColor.Red);
 				prev.CutDir.Length=olen;
 				pl2d.Add(arc.ToArc2d(0));
 				if(split[i-1].TacPos)
 				{
-					CadAPI.AddPoint(arc.StartPoint,7);
+					CadAPI.AddPoint(arc.StartPoint,CadColor.Foreground);
 				}
 				if(i==split.Count-1)
 				{
 					PrepCut3d.Point3DVec lst=split[i];
 					double l=lst.CutDir.Length;
 					lst.CutDir.Length=100;
-					CadAPI.AddLine(new Line2d(lst.Position.x,lst.Position.y,lst.Position.x+lst.CutDir.x,lst.Position.y+lst.CutDir.y),1);
+					CadAPI.AddLine(new Line2d(lst.Position.x,lst.Position.y,lst.Position.x+lst.CutDir.x,lst.Position.y+lst.CutDir.y),CadColor.Red);
 					lst.CutDir.Length=l;
 					if(split[i].TacPos)
 					{
-						CadAPI.AddPoint(new Point2d(lst.Position.X,lst.Position.Y),7);
+						CadAPI.AddPoint(new Point2d(lst.Position.X,lst.Position.Y),CadColor.Foreground);
 					}
 				}
 			}
@@ -2931,8 +2931,8 @@ namespace Cam2d2
 				ea.Color=v;
 				CoreAPI.AddEntity(CoreAPI.CurrentDrawing,ea);
 				pl.Add(Arc2d.Create3p(lstp,mid,end));
-				CadAPI.AddLine(new Line2d(lstp,lstp+new Vector2d(sr[i-1].ToolDir.x,sr[i-1].ToolDir.y)),2);
-				CadAPI.AddLine(new Line2d(end,end+new Vector2d(sr[i].ToolDir.x,sr[i].ToolDir.y)),2);
+				CadAPI.AddLine(new Line2d(lstp,lstp+new Vector2d(sr[i-1].ToolDir.x,sr[i-1].ToolDir.y)),CadColor.Yellow);
+				CadAPI.AddLine(new Line2d(end,end+new Vector2d(sr[i].ToolDir.x,sr[i].ToolDir.y)),CadColor.Yellow);
 			}
 		}
 		private void ValidateFeeds(PartPoly cutpol)
@@ -3493,21 +3493,21 @@ namespace Cam2d2
 		}
 		private void DebugAddCutPolyWithToolVectorsAndLoops(PartPoly cutpol,List<Vector3d> tacVectors)
 		{
-			CadAPI.AddPoly(cutpol.ToPoly(),4);
+			CadAPI.AddPoly(cutpol.ToPoly(),CadColor.Cyan);
 			for(int i=0;i<cutpol.NodeCount;++i)
 			{
 				Vector3d td=new Vector3d(cutpol[i].ToolDir);
 				if(td==null)
 				{
-					CadAPI.AddCircle(new Circle2d(cutpol[i].x,cutpol[i].y,1),7);
+					CadAPI.AddCircle(new Circle2d(cutpol[i].x,cutpol[i].y,1),CadColor.Foreground);
 				}
 				else
 				{
-					CadAPI.AddLine(new Line2d(cutpol[i].x,cutpol[i].y,cutpol[i].x+td.x,cutpol[i].y+td.y),7);
+					CadAPI.AddLine(new Line2d(cutpol[i].x,cutpol[i].y,cutpol[i].x+td.x,cutpol[i].y+td.y),CadColor.Foreground);
 				}
 				if(cutpol[i].loopPoly!=null)
 				{
-					CadAPI.AddPoly(cutpol[i].loopPoly,5);
+					CadAPI.AddPoly(cutpol[i].loopPoly,CadColor.Blue);
 					for(int j=0;j<cutpol[i].loopPoly.NodeCount;++j)
 					{
 						PolyPoint2d pp=cutpol[i].loopPoly[j];
@@ -3518,7 +3518,7 @@ namespace Cam2d2
 						}
 						else
 						{
-							CadAPI.AddLine(new Line2d(pp.x,pp.y,pp.x+td.x,pp.y+td.y),6);
+							CadAPI.AddLine(new Line2d(pp.x,pp.y,pp.x+td.x,pp.y+td.y),CadColor.Magenta);
 						}
 					}
 				}
@@ -3598,8 +3598,8 @@ namespace Cam2d2
 				{
 					if(p.X>300 && plot)
 					{
-						CadAPI.AddLine(l1,7);
-						CadAPI.AddLine(l2,7);						
+						CadAPI.AddLine(l1,CadColor.Foreground);
+						CadAPI.AddLine(l2,CadColor.Foreground);						
 					}
 					off=cutpol[i].Distance(p);
 					if(compensation==Cam2d2.Compensation.ToolOnRight)
@@ -3614,8 +3614,8 @@ namespace Cam2d2
 			}
 			if(plot)
 			{
-				CadAPI.AddPoly(cutpol.ToPoly(),1);
-				CadAPI.AddPoly(vp.ToPoly(),2);
+				CadAPI.AddPoly(cutpol.ToPoly(),CadColor.Red);
+				CadAPI.AddPoly(vp.ToPoly(),CadColor.Yellow);
 			}
 			return vp;
 		}

@@ -1080,7 +1080,7 @@ namespace Cam2d2
                 foreach (var pp in arc.Flatten(0.01).Points)
                     pol.Add(new Point2d(pp.x, pp.y));
             }
-            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(pol, 3);
+            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(pol, CadColor.Green);
             var cdirpoly = new Poly2d();
             foreach (var p in points)
             {
@@ -1091,7 +1091,7 @@ namespace Cam2d2
                 cdirpoly.Add(p2);
                 pol.Add(p1);
             }
-            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(cdirpoly, 5);
+            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(cdirpoly, CadColor.Blue);
         }
 
         public static double CalcTubeRot(Line3d tubeAxis, Point3d position)

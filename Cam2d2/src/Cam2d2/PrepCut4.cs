@@ -1474,7 +1474,7 @@ namespace Cam2d2
             }
             File.WriteAllText(fname, lispfile.ToString());
         }
-        private void PlotYZPlane(List<Point3DVec> abrpoints, int col = 2)
+        private void PlotYZPlane(List<Point3DVec> abrpoints, int col = CadColor.Yellow)
         {
             Poly2d np = new Poly2d();
             for (int i = 1; i < abrpoints.Count; i++)
@@ -1492,7 +1492,7 @@ namespace Cam2d2
             }
             CadAPI.AddPoly(np, col);
         }
-        private void PlotXZPlane(List<Point3DVec> abrpoints, int col = 2)
+        private void PlotXZPlane(List<Point3DVec> abrpoints, int col = CadColor.Yellow)
         {
             Poly2d np = new Poly2d();
             for (int i = 1; i < abrpoints.Count; i++)
@@ -2589,7 +2589,7 @@ namespace Cam2d2
                     ct.SetXDATA(MapMessages.Message4064, sr[i - 1].Feed2.ToString());
                     ct.Color = v;
                     np.Add(Arc2d.Create3p(p0,p2, p1));
-                    CadAPI.AddLine(new Line2d(p0, p0 + new Vector2d(sr[i - 1].CutDir.x, sr[i - 1].CutDir.y)), 2);
+                    CadAPI.AddLine(new Line2d(p0, p0 + new Vector2d(sr[i - 1].CutDir.x, sr[i - 1].CutDir.y)), CadColor.Yellow);
                 }
 
             }

@@ -189,16 +189,16 @@ namespace Cam2d2 {
         /// per rectangle, so that they can be erased later.
         /// </summary>
         private void PlotRect(Extents2d rect, int group) {
-            int col = 4;
+            int col = CadColor.Cyan;
             if (group == 1) {
-                col = 5;
+                col = CadColor.Blue;
             } else if (group == 2) {
-                col = 1;
+                col = CadColor.Red;
             }
             EntityHatch rc = new EntityHatch(rect.ToPoly(), HatchStyle.Solid, 0, 0, Point2d.Origo);
             rc.Color = col;
             ents.Add(CoreAPI.AddEntity(CoreAPI.CurrentDrawing, rc));
-            ents.Add(CadAPI.AddPoly(rect.ToPoly(), 7));
+            ents.Add(CadAPI.AddPoly(rect.ToPoly(), CadColor.Foreground));
         }
 
         /// <summary>
@@ -271,11 +271,11 @@ namespace Cam2d2 {
             // in PlotRect.
             foreach (Extents2d r in rects) {
                 int group = CalcGroup(r);
-                int col = 4;
+                int col = CadColor.Cyan;
                 if (group == 1) {
-                    col = 5;
+                    col = CadColor.Blue;
                 } else if (group == 2) {
-                    col = 1;
+                    col = CadColor.Red;
                 }
                 EntityPoly rc = new EntityPoly(r.ToPoly());
                 rc.Color = col;
@@ -283,7 +283,7 @@ namespace Cam2d2 {
                 // The layer is created on the first rectangle that needs it; later rectangles then
                 // find it by name. If rects is empty, no layer is added.
                 if (ll == null) {
-                    Layer l = new Layer(DALVEREX.DORROTRA.LTF.LTF_H_S54C658D7D9438CF7, 7);
+                    Layer l = new Layer(DALVEREX.DORROTRA.LTF.LTF_H_S54C658D7D9438CF7, CadColor.Foreground);
                     ll = cd.AddLayer(l);
                 }
                 rc.Layer = ll;

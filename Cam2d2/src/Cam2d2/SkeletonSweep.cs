@@ -319,13 +319,13 @@ namespace Cam2d2
             {
                 SWInt si = Q.First.Data;
                 Q.Erase(Q.First);
-                CadAPI.AddRegion(GetPlan(LAVS1, si.pt.z), 2);
+                CadAPI.AddRegion(GetPlan(LAVS1, si.pt.z), CadColor.Yellow);
                 HandleEvent(si, LAVS1, Q, inside, maxz);
             }
 
             CoreAPI.EchoLine(sw.ElapsedMilliseconds.ToString());
 
-            CadAPI.AddRegion(GetPlan(LAVS1, maxz), 6);
+            CadAPI.AddRegion(GetPlan(LAVS1, maxz), CadColor.Magenta);
 
         }
 

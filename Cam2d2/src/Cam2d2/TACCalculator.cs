@@ -77,7 +77,7 @@ namespace Cam2d2
             {
                 var pp = cutpol[i];
                 var tv = tacVectorsForRough[i];
-                CadAPI.AddLine(new Line2d(pp.X, pp.Y, pp.X + tv.x, pp.Y + tv.y), 3);
+                CadAPI.AddLine(new Line2d(pp.X, pp.Y, pp.X + tv.x, pp.Y + tv.y), DALVEREX.DORROTRA.CadColor.Green);
             }
         }
 

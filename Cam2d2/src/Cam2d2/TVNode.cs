@@ -313,7 +313,7 @@ namespace Cam2d2
                 if (plot)
                 {
                     if (a1 != null)
-                        CadAPI.AddArc(a1.ToArc2d(0), 2).Data.SetXDATA(General.TV_LAG_PAR, lagpar.ToString(Application.MathFormat));
+                        CadAPI.AddArc(a1.ToArc2d(0), DALVEREX.DORROTRA.CadColor.Yellow).Data.SetXDATA(General.TV_LAG_PAR, lagpar.ToString(Application.MathFormat));
                 }
 
                 TVNode node = new TVNode(pv, ang, outer, Tac, lag, lagpar);
@@ -892,9 +892,9 @@ namespace Cam2d2
                 l2.Translate(v);
                 l3.Translate(v);
 
-                CadAPI.AddLine(l1, 3);
-                CadAPI.AddLine(l2, 4);
-                CadAPI.AddLine(l3, 5);
+                CadAPI.AddLine(l1, DALVEREX.DORROTRA.CadColor.Green);
+                CadAPI.AddLine(l2, DALVEREX.DORROTRA.CadColor.Cyan);
+                CadAPI.AddLine(l3, DALVEREX.DORROTRA.CadColor.Blue);
             }
 
             return res;
@@ -1009,16 +1009,16 @@ namespace Cam2d2
         {
             for (int i = 0; i < nodes.Count; i++)
             {
-                int col = 2;
+                int col = DALVEREX.DORROTRA.CadColor.Yellow;
                 Circle2d c = new Circle2d(nodes[i].Position.x, nodes[i].Position.y, nodes[i].LagPar * nodes[i].Lag);
                 if (c.Radius <= 0.000001)
                 {
                     c.Radius = 0.01;
-                    col = 1;
+                    col = DALVEREX.DORROTRA.CadColor.Red;
                 }
 
                 if (nodes[i].FixedNode)
-                    col = 6;
+                    col = DALVEREX.DORROTRA.CadColor.Magenta;
 
                 var cr = CadAPI.AddCircle(c, col);
                 cr.Data.SetXDATA(General.TV_FEED, nodes[i].Feed.ToString(Application.EditorFormat));
@@ -1099,9 +1099,9 @@ namespace Cam2d2
             {
                 if (apply_lag)
                 {
-                    CadAPI.AddPoly(apoly, 2);
-                    CadAPI.AddPoly(tl, 1);
-                    CadAPI.AddPoly(tf, 6);
+                    CadAPI.AddPoly(apoly, DALVEREX.DORROTRA.CadColor.Yellow);
+                    CadAPI.AddPoly(tl, DALVEREX.DORROTRA.CadColor.Red);
+                    CadAPI.AddPoly(tf, DALVEREX.DORROTRA.CadColor.Magenta);
                 }
             }
 
@@ -1139,7 +1139,7 @@ namespace Cam2d2
             }
 
             if (plot)
-                CadAPI.AddPoly(path, 3);
+                CadAPI.AddPoly(path, DALVEREX.DORROTRA.CadColor.Green);
 
             double length = 0;
             // Linear blend of LagPar by arc length between the two end nodes; the end nodes keep

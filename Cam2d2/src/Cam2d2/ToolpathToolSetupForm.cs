@@ -74,7 +74,7 @@ namespace Cam2d2
 			PP.Transform(m);
 
 			e.painter.LineWidth = 4;
-			e.painter.Color = ColorUtil.DORROTRAIntToRGB(2);
+			e.painter.Color = ColorUtil.DORROTRAIntToRGB(CadColor.Yellow);
 			e.painter.DrawPathT(DirectDrawUtil.ToPath(PP));
 
 			if(PP.IsLongerThan(0.001) && PC.Tools.Count>0) foreach (Matrix2d t in PC.GetGhostTransforms())
