@@ -167,9 +167,9 @@ namespace Beldevan
                     DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(p.ToPoly(), 252);
                         if (p.pl != null)
                         {
-                            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(p.pl, 2);
+                            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(p.pl, CadColor.Yellow);
                             if (p.IsPaired)
-                                DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(SwRect.CreatePairedTriangle(p.pl,0), 2);
+                                DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(SwRect.CreatePairedTriangle(p.pl,0), CadColor.Yellow);
                         }
                     }
                 foreach (CutExt p in parts)
@@ -178,9 +178,9 @@ namespace Beldevan
                 {
                     if (p.pl != null)
                     {
-                        DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(p.pl, 2);
+                        DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(p.pl, CadColor.Yellow);
                         if (p.IsPaired)
-                            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(SwRect.CreatePairedTriangle(p.pl, 0), 2);
+                            DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(SwRect.CreatePairedTriangle(p.pl, 0), CadColor.Yellow);
                     }
                 }
             }
@@ -195,7 +195,7 @@ namespace Beldevan
                 parts.RemoveAt(idx);
             }
             if (simulate)
-                DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(origsheet.ToPoly(), 6);
+                DALVEREX.DORROTRA.CAD.CadAPI.AddPoly(origsheet.ToPoly(), CadColor.Magenta);
 
             List<BCutResult> nc = new List<BCutResult>();
 
@@ -576,7 +576,7 @@ namespace Beldevan
                         //We must move to left edge of sheet...
                         Line2d l3 = new Line2d(pos, new Point2d(clamppos, pos.y));
                         RapidTime += l3.Length;
-                        ents.Add(CadAPI.AddLine(l3, 3));
+                        ents.Add(CadAPI.AddLine(l3, CadColor.Green));
                         pos.x = clamppos;
                         CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                     }
@@ -587,7 +587,7 @@ namespace Beldevan
                 {
                     if (r.clamps.Count > 0)
                     {
-                        PlotClamps(r.clamps, sht, 6 ,lowe);
+                        PlotClamps(r.clamps, sht, CadColor.Magenta ,lowe);
                         for (int i = 0; i < r.clamps.Count; i++)
                         {
                             // The clamp rectangles from GetClamps are moved in place. The moves
@@ -599,14 +599,14 @@ namespace Beldevan
                     }
                     else if (r.sideclamp)
                     {                        
-                        CadAPI.AddSolidPoly(GetSafety(sht).ToPoly(), 2);
+                        CadAPI.AddSolidPoly(GetSafety(sht).ToPoly(), CadColor.Yellow);
                         CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                         CoreAPI.Halt();
                     }
                     else if (r.releaseclamps.Count > 0)
                     {
                         for (int i = 0; i < r.releaseclamps.Count; i++)
-                            CadAPI.AddSolidPoly(clamps[r.releaseclamps[i]].ToPoly(), 3);
+                            CadAPI.AddSolidPoly(clamps[r.releaseclamps[i]].ToPoly(), CadColor.Green);
                         CoreAPI.TemporaryInfoText = ad.ajm.dln();
                         CoreAPI.Redraw();
                         CoreAPI.Halt();
@@ -617,7 +617,7 @@ namespace Beldevan
                         {
                             Line2d l3 = new Line2d(pos, r.rapid);
                             RapidTime += l3.Length;
-                            ents.Add(CadAPI.AddLine(l3, 3));
+                            ents.Add(CadAPI.AddLine(l3, CadColor.Green));
                         }
                         pos = r.rapid;
                         CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
@@ -633,7 +633,7 @@ namespace Beldevan
                             {
                                 Line2d l3 = new Line2d(pos, arc.Start);
                                 RapidTime += l3.Length;
-                                ents.Add(CadAPI.AddLine(l3, 3));
+                                ents.Add(CadAPI.AddLine(l3, CadColor.Green));
                             }
 
                             // Speeds up to NormalSpeed count as normal, speeds up to HighSpeed as
@@ -646,11 +646,11 @@ namespace Beldevan
                             else NormalTime += arc.Length;
 
 
-                            int co = 5;
+                            int co = CadColor.Blue;
                             if (r.speed[i] > NormalSpeed)
-                                co = 1;
+                                co = CadColor.Red;
                             if (r.speed[i] > HighSpeed)
-                                co = 2;
+                                co = CadColor.Yellow;
 
                             // Mirrors the x = 120 split in CreateNC. SetStart changes the arc
                             // stored in nc, so only the left part is drawn, and it is drawn in the
@@ -664,7 +664,7 @@ namespace Beldevan
                                 CoreAPI.TemporaryInfoText = ad.ajm.doh();
                                 CoreAPI.Halt();
                                 arc.SetStart(l);
-                                co = 2;
+                                co = CadColor.Yellow;
                             }
                             ents.Add(CadAPI.AddArc(arc, co));
 
@@ -692,8 +692,8 @@ namespace Beldevan
                         } else
                                         if (r.piecetype == BCutPieceType.SUCTION || r.piecetype == BCutPieceType.SUCTION2)                                                                                           
                     {
-                        ents.Add(CadAPI.AddSolidPoly(r.piece, 2));
-                        ents.AddRange(PlotSuction(r.suction, r.suctionQ, 1, sht, r.piece.Extents.BottomLeft));
+                        ents.Add(CadAPI.AddSolidPoly(r.piece, CadColor.Yellow));
+                        ents.AddRange(PlotSuction(r.suction, r.suctionQ, CadColor.Red, sht, r.piece.Extents.BottomLeft));
                         CoreAPI.UpdateGFX(UpdateGFXMode.Redraw);
                         CoreAPI.Halt();
                     }
@@ -808,12 +808,12 @@ namespace Beldevan
             pl.Closed = true;
 
             EntityHatch h2 = new EntityHatch(pl, HatchStyle.Diagonal, Math.PI * 0.75, 30, safe2.BottomLeft);
-            h2.Color = 3;
-            h1.Color = 1;
+            h2.Color = CadColor.Green;
+            h1.Color = CadColor.Red;
             CoreAPI.AddEntity(CoreAPI.CurrentDrawing, h2);
             CoreAPI.AddEntity(CoreAPI.CurrentDrawing, h1);
-            CadAPI.AddPoly(pl, 3);
-            CadAPI.AddPoly( safe.ToPoly(), 1);
+            CadAPI.AddPoly(pl, CadColor.Green);
+            CadAPI.AddPoly( safe.ToPoly(), CadColor.Red);
         }
 
         /// <summary>

@@ -166,12 +166,12 @@ namespace Beldevan
 						// Suction is computed against the whole shape, not the cut piece, starting
 						// from the start of the cut.
 						List<int> cups = bCut.CalcSuction(new Extents2d(0.0, 0.0, 6000.0, 3210.0), poly2d, item.Start, out dist);
-						List<LinkListNode<Entity>> suctionEntities = bCut.PlotSuction(cups, 0.0, 6, new Extents2d(0.0, 0.0, 6000.0, 3210.0), item.Start);
+						List<LinkListNode<Entity>> suctionEntities = bCut.PlotSuction(cups, 0.0, CadColor.Magenta, new Extents2d(0.0, 0.0, 6000.0, 3210.0), item.Start);
 						CoreAPI.Redraw();
 						CoreAPI.Halt();
 						CoreAPI.CurrentDrawing.EraseEntities(suctionEntities);
 					}
-					CadAPI.AddPoly(FilletPoly(item, 1.0), 2);
+					CadAPI.AddPoly(FilletPoly(item, 1.0), CadColor.Yellow);
 					CoreAPI.Redraw();
 					CoreAPI.Halt();
 				}

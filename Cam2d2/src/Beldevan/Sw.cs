@@ -855,7 +855,7 @@ namespace Beldevan
 
                 pl.SetXDATA(Sys.RectNestAntiCut, Format.RealToString(BeldevanCut.Anti, 2, true));
 
-                pl.Color = 6;
+                pl.Color = CadColor.Magenta;
                 ents.Add(CoreAPI.AddEntity(CoreAPI.CurrentDrawing, pl));
                 var s = Format.RealToString(Util * 100, 2, true) + "%";
                 // On the last sheet the text shows UtilBox, which is measured against used length,
@@ -864,7 +864,7 @@ namespace Beldevan
                     s = Format.RealToString(UtilBox * 100, 2, true) + "%";
 
                 var theight = sheet.Height * 0.2;
-                ents.Add(CadAPI.AddText(s, new Point2d(sheet.Left, sheet.Bottom - theight - theight * 0.5), theight, 2));
+                ents.Add(CadAPI.AddText(s, new Point2d(sheet.Left, sheet.Bottom - theight - theight * 0.5), theight, CadColor.Yellow));
 
                 // Guide lines at ZW across and ZH up from the sheet corner.
                 var l1 = new Line2d(sht.Left + ZW, sht.Bottom, sht.Left + ZW, sht.Top);
@@ -875,7 +875,7 @@ namespace Beldevan
                 if (last)
                 {
                     var l3 = new Line2d(ext.Right, sht.Bottom, ext.Right, sht.Top);
-                    ents.Add(CadAPI.AddLine(l3, 1));
+                    ents.Add(CadAPI.AddLine(l3, CadColor.Red));
                 }
 
             }

@@ -48,7 +48,7 @@ namespace DALVEREX.DORROTRA.CAD.ImageTracer
             foreach (Poly2d poly in fitted.Polys)
             {
                 poly.Transform(ei.Matrix);
-                CadAPI.AddPoly(poly, 256);
+                CadAPI.AddPoly(poly, CadColor.ByLayer);
             }
         }
     }

@@ -198,7 +198,7 @@ namespace DORROTRA.CAMTools
 						sw.Start();
 						// The marker point is tracked with the found outlines so the final erase
 						// removes both.
-						LinkListNode<Entity> linkListNode2 = CadAPI.AddPoint(inputBscanPoint.SelectedPoint, 2);
+						LinkListNode<Entity> linkListNode2 = CadAPI.AddPoint(inputBscanPoint.SelectedPoint, CadColor.Yellow);
 						linkListNodeList1.Add(linkListNode2);
 						Region2d region2d = boundaryPoly2d.Compute(inputBscanPoint.SelectedPoint, new BoundaryPoly2d.BPolyProgressDelegate(Progress), false);
 						if (region2d == null || region2d.Count <= 0)

@@ -94,7 +94,7 @@ namespace DORROTRA.CAMTools
 								// circles. The radius bound rejects near-straight fits.
 								if (poly2d.IsCircular(out circle2d, 0.999999) && circle2d.Radius < 1E+12)
 								{
-									CadAPI.AddCircle(circle2d, 258);
+									CadAPI.AddCircle(circle2d, CadColor.CurrentColor);
 									++countAfter;
 								}
 								else
@@ -104,7 +104,7 @@ namespace DORROTRA.CAMTools
 									// capped at 0.0001. With tol 0.01 it is 0.0001, and with tol
 									// 0.0005 it is 0.00005.
 									poly2d.Clean(System.Math.Min(0.0001, tol * 0.1));
-									CadAPI.SmartAddPoly(poly2d, 258);
+									CadAPI.SmartAddPoly(poly2d, CadColor.CurrentColor);
 									countAfter += poly2d.EdgeCount;
 								}
 							}
@@ -113,7 +113,7 @@ namespace DORROTRA.CAMTools
 						{
 							poly.MergeArcs(tol * 0.1);
 							poly.Clean(System.Math.Min(0.0001, tol * 0.1));
-							CadAPI.SmartAddPoly(poly, 258);
+							CadAPI.SmartAddPoly(poly, CadColor.CurrentColor);
 							countAfter += poly.EdgeCount;
 						}
 					}

@@ -173,28 +173,28 @@ namespace DORROTRA.CAMTools
                             if (startcount != 1)
                             {
                                 EntityPoint ep = new EntityPoint(a1.Start.x, a1.Start.y);
-                                ep.Color = 1;
+                                ep.Color = CadColor.Red;
                                 eps.Add(ep);
                                 touchcount++;
                             }
                             if (endcount != 1)
                             {
                                 EntityPoint ep = new EntityPoint(a1.End.x, a1.End.y);
-                                ep.Color = 1;
+                                ep.Color = CadColor.Red;
                                 eps.Add(ep);
                                 touchcount++;
                             }
                             if (ipt1 != null)
                             {
                                 EntityPoint ep = new EntityPoint(ipt1.x, ipt1.y);
-                                ep.Color = 2;
+                                ep.Color = CadColor.Yellow;
                                 eps.Add(ep);
                                 touchcount++;
                             }
                             if (ipt2 != null)
                             {
                                 EntityPoint ep = new EntityPoint(ipt2.x, ipt2.y);
-                                ep.Color = 2;
+                                ep.Color = CadColor.Yellow;
                                 eps.Add(ep);
                                 touchcount++;
                             }

@@ -42,7 +42,7 @@ namespace DORROTRA.CAMTools
             // shape's final edge.
             poly.Closed = true;
 
-            CadAPI.AddPoly(poly, 258);
+            CadAPI.AddPoly(poly, CadColor.CurrentColor);
         }
 
         #endregion

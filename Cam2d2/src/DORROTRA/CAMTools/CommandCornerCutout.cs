@@ -111,14 +111,14 @@ namespace DORROTRA.CAMTools
                             CoreAPI.CurrentDrawing.EraseEntity(node2);
 
                             if (arc1.Linear)
-                                arcs[i].Second = CadAPI.AddLine(arc1.Start, arc1.End, 7);
+                                arcs[i].Second = CadAPI.AddLine(arc1.Start, arc1.End, CadColor.Foreground);
                             else
-                                arcs[i].Second = CadAPI.AddArc(arc1, 7);
+                                arcs[i].Second = CadAPI.AddArc(arc1, CadColor.Foreground);
 
                             if (arc2.Linear)
-                                arcs[(i + 1) % cnt].Second = CadAPI.AddLine(arc2.Start, arc2.End, 7);
+                                arcs[(i + 1) % cnt].Second = CadAPI.AddLine(arc2.Start, arc2.End, CadColor.Foreground);
                             else
-                                arcs[(i + 1) % cnt].Second = CadAPI.AddArc(arc2, 7);
+                                arcs[(i + 1) % cnt].Second = CadAPI.AddArc(arc2, CadColor.Foreground);
 
                             Arc2d newarc = Arc2d.Create3p(arc1.Start, intpt, arc2.Start);
                             // Mode 3 mirrors the relief arc across its chord and mode 1 uses its
@@ -130,7 +130,7 @@ namespace DORROTRA.CAMTools
                                 else
                                     newarc = newarc.Complement();
                             }
-                            CadAPI.AddArc(newarc, 7);
+                            CadAPI.AddArc(newarc, CadColor.Foreground);
                         }
                     }
                 }

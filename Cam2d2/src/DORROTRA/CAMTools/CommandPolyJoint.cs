@@ -93,7 +93,7 @@ namespace DORROTRA.CAMTools
                 Region2d outerclip = PolyClip2d.Union(toclip, false, false);
 
                 foreach (Poly2d p in outerclip.Polys)
-                    CadAPI.AddPoly(p, 258);
+                    CadAPI.AddPoly(p, CadColor.CurrentColor);
             } while (true);
         }
 

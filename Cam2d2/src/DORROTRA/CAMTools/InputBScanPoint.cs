@@ -16,7 +16,7 @@ namespace DORROTRA.CAMTools
 		/// Colour index given to new outlines. The option dialog starts from the same index,
 		/// whatever colour is current.
 		/// </summary>
-		public int Color = 258;
+		public int Color = CadColor.CurrentColor;
 
 		public InputBScanPoint(Drawing drw)
 			: base(null, GetPointFlags.None, null)
@@ -32,7 +32,7 @@ namespace DORROTRA.CAMTools
 		{
 			if (opt.ID == ad.ajm.xli())
 			{
-				int cindex = 258;
+				int cindex = CadColor.CurrentColor;
 				if (ColorForm.SelectColor(LTF.SelectColor, false, true, ref cindex, false))
 					Color = cindex;
 				CoreAPI.EchoLine(CoreAPI.NotifyString(LTF.Color + ad.ajm.kmc() + CoreUtil.ColorName(Color)));

@@ -49,7 +49,7 @@ namespace DORROTRA.ParamShape
             {
                 // Entities with color 258 are recoloured to -255 before drawing. This changes the
                 // generated entities themselves.
-                if (entity.Color == 258)
+                if (entity.Color == CadColor.CurrentColor)
                     entity.Color = -255;
             }
 

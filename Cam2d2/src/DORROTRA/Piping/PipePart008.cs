@@ -117,7 +117,7 @@ namespace DORROTRA.Piping
                 var e = new EntityLine(bl);
                 // Colour 1 keeps bend lines apart from the cutting outlines, which keep their
                 // default colour.
-                e.Color = 1;
+                e.Color = CadColor.Red;
                 entities.Add(e);
             }
             return entities;
