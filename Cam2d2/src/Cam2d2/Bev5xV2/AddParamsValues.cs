@@ -305,7 +305,7 @@ namespace Cam2d2.Bev5xV2 {
                     editorService.DropDownControl(bx);
                     // If no row is selected, the value passed in is returned unchanged.
                     if (bx.SelectedItem == null) return value;
-                    else return GetPiercing((int)bx.SelectedIndex);
+                    else return GetPiercing(bx.SelectedIndex);
                 }
                 return value;
             }

@@ -318,10 +318,10 @@ namespace Cam2d2.Bev5xV2
         {
             if (curves.Count<=0)
                 return double.MaxValue;
-            double ret = BevAPI.DistToCurve((ICurve)curves[0], pos);
+            double ret = BevAPI.DistToCurve(curves[0], pos);
             for (int i=1;i<curves.Count;i++)
             {
-                double dist = BevAPI.DistToCurve((ICurve)curves[i], pos);
+                double dist = BevAPI.DistToCurve(curves[i], pos);
                 if (dist<ret)
                     ret = dist;
             }

@@ -221,7 +221,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
             pierceBottom = pierceTop + a[0].ToolDir;
         }
         Line linetoentity = new Line(pierceTop.X, pierceTop.Y, pierceTop.Z, pierceBottom.X, pierceBottom.Y, pierceBottom.Z);
-        ((Entity)linetoentity).TransformBy(prttrans);
+        linetoentity.TransformBy(prttrans);
         AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)linetoentity, Color.Blue, regen: false));
         Point3d cutStart = new Point3d(a[0].X, a[0].y, Thickness);
         cutStart += GetStandoffDelta(a[0].ToolDir, pc.Standoff);
@@ -232,18 +232,18 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
             // The lead-in is shifted so that its end meets the offset start of the cut path.
             bevstartline.Translate(cutStart.x - bevstartline.End.x, cutStart.y - bevstartline.End.y);
             CompositeCurve leadin = BevAPI.Poly2dToCurve(bevstartline, cutStart.z);
-            ((Entity)leadin).LineWeight = 2f;
-            ((Entity)leadin).LineWeightMethod = colorMethodType.byLayer;
-            ((Entity)leadin).TransformBy(prttrans);
+            leadin.LineWeight = 2f;
+            leadin.LineWeightMethod = colorMethodType.byLayer;
+            leadin.TransformBy(prttrans);
             AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)leadin, Color.Purple, regen: false));
             double pierceDiameter = CamAPI.DeterminePierceDiameter(mac, mat, pc.Lead.Piercing);
             if (pierceDiameter > 0.0)
             {
                 Circle2d circle2d = new Circle2d(bevstartline.Start, pierceDiameter);
-                CompositeCurve pierceCircle = BevAPI.Poly2dToCurve(((Geometry2d)circle2d).ToPoly(), cutStart.z);
-                ((Entity)pierceCircle).LineWeight = 2f;
-                ((Entity)pierceCircle).LineWeightMethod = colorMethodType.byLayer;
-                ((Entity)pierceCircle).TransformBy(prttrans);
+                CompositeCurve pierceCircle = BevAPI.Poly2dToCurve(circle2d.ToPoly(), cutStart.z);
+                pierceCircle.LineWeight = 2f;
+                pierceCircle.LineWeightMethod = colorMethodType.byLayer;
+                pierceCircle.TransformBy(prttrans);
                 AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)pierceCircle, Color.Purple, regen: false));
             }
         }
@@ -252,9 +252,9 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
             // The lead-out is shifted so that its start meets the offset end of the cut path.
             bevendline.Translate(cutEnd.x - bevendline.Start.x, cutEnd.y - bevendline.Start.y);
             CompositeCurve leadout = BevAPI.Poly2dToCurve(bevendline, cutEnd.z);
-            ((Entity)leadout).LineWeight = 2f;
-            ((Entity)leadout).LineWeightMethod = colorMethodType.byLayer;
-            ((Entity)leadout).TransformBy(prttrans);
+            leadout.LineWeight = 2f;
+            leadout.LineWeightMethod = colorMethodType.byLayer;
+            leadout.TransformBy(prttrans);
             AddEntity(pc, BevAPI.Viewport.Add((Entity)(object)leadout, Color.Blue, regen: false));
         }
         Quadify(a, pc.Standoff, pc);
@@ -281,7 +281,7 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
                 {
                     PartPoint item = new PartPoint(bpl[i].loopPoly[j])
                     {
-                        ToolDir = (Vector3d)((Geometry2d)bpl[i].loopPoly[j]).Tag
+                        ToolDir = (Vector3d)bpl[i].loopPoly[j].Tag
                     };
                     partPoly.Add(item);
                 }
@@ -373,9 +373,9 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
                 foreach (PartPoly geometry in prt.Part.Part.Geometry)
                 {
                     CompositeCurve compositeCurve = BevAPI.Poly2dToCurve(geometry.ToPoly(), Thickness);
-                    ((Entity)compositeCurve).LineWeight = 3f;
-                    ((Entity)compositeCurve).LineWeightMethod = colorMethodType.byLayer;
-                    ((Entity)compositeCurve).TransformBy(prttrans);
+                    compositeCurve.LineWeight = 3f;
+                    compositeCurve.LineWeightMethod = colorMethodType.byLayer;
+                    compositeCurve.TransformBy(prttrans);
                     list.Add(BevAPI.Viewport.Add((Entity)(object)compositeCurve, Color.Blue, regen: false));
                     curves.Add((ICurve)(object)compositeCurve);
                 }
@@ -401,10 +401,10 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
                 }
                 EntityContour entityContour = new EntityContour(picked);
                 EntityContour contourelem = entityContour.SubContour(out var clockwise, !auto, !auto);
-                BevAPI.Viewport.Remove((devDept.Eyeshot.Entities.Entity)picked);
+                BevAPI.Viewport.Remove(picked);
                 // The picked curve's position in curves is its geometry index, because both lists
                 // were filled in the same order.
-                int cidx = curves.IndexOf((ICurve)picked);
+                int cidx = curves.IndexOf(picked);
                 PartPoly partPoly = new PartPoly(prt.Part.Part.Geometry[cidx], true);
                 // Geometry is moved into drawing coordinates so the picked points, which come from
                 // the transformed curve, match its params.
@@ -586,9 +586,9 @@ public class BevelCutForm : NonModalForm, IHelpIDOverride
         PartPoly stretch = partPoly.SubPoly(pcut.Start, length);
         stretch.Clean();
         CompositeCurve compositeCurve = BevAPI.Poly2dToCurve(stretch.ToPoly(), Thickness);
-        ((Entity)compositeCurve).LineWeight = 4f;
-        ((Entity)compositeCurve).LineWeightMethod = colorMethodType.byLayer;
-        ((Entity)compositeCurve).TransformBy(prttrans);
+        compositeCurve.LineWeight = 4f;
+        compositeCurve.LineWeightMethod = colorMethodType.byLayer;
+        compositeCurve.TransformBy(prttrans);
         devDept.Eyeshot.Entities.Entity item = BevAPI.Viewport.Add((Entity)(object)compositeCurve, Color.Red, regen: false);
         List<BevelSurface> surfaces = new List<BevelSurface>();
         Dictionary<BevelSurface, bool> selected = new Dictionary<BevelSurface, bool>();

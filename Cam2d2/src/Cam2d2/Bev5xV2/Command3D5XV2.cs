@@ -208,7 +208,7 @@ namespace Cam2d2.Bev5xV2
         var curve = BevAPI.Poly2dToICurve(geom.ToPoly(), Plane.XY);
         if (curve != null && curve is devDept.Eyeshot.Entities.CompositeCurve)
         {
-          (curve as devDept.Eyeshot.Entities.Entity).EntityData = (object)geom;
+          (curve as devDept.Eyeshot.Entities.Entity).EntityData = geom;
           (curve as devDept.Eyeshot.Entities.Entity).LineWeight = 3f;
           (curve as devDept.Eyeshot.Entities.Entity).LineWeightMethod = colorMethodType.byLayer;
           vp.Add(curve as devDept.Eyeshot.Entities.Entity, Color.Purple, false);
@@ -395,7 +395,7 @@ namespace Cam2d2.Bev5xV2
       Plane pln = new Plane();
       if (vp.SketchPlane != null)
         pln = vp.SketchPlane;
-      Vector3D pv = (Vector3D)((Vector2D)pln.AxisZ).Clone();
+      Vector3D pv = (Vector3D)pln.AxisZ.Clone();
       pv.Length = mat.Thickness;
       InputSelect snpts = new InputSelect(LTF.SelectObjects, null, InputSelectStyle.Reselect);
       var insel = snpts.Activate();
@@ -508,7 +508,7 @@ namespace Cam2d2.Bev5xV2
       Plane pln = new Plane();
       if (vp.SketchPlane != null)
         pln = vp.SketchPlane;
-      Vector3D pv = (Vector3D)((Vector2D)pln.AxisZ).Clone();
+      Vector3D pv = (Vector3D)pln.AxisZ.Clone();
       Plane dp = Plane.XY;
       // Example: with a thickness of 10, hatches sit on the plane z = 10.
       dp.Origin.Z = mat.Thickness;
@@ -573,7 +573,7 @@ namespace Cam2d2.Bev5xV2
               // The top plane is the sketch plane raised by the material thickness along its
               // normal.
               var endplane = (Plane)pln.Clone();
-              Vector3D epv = (Vector3D)((Vector2D)endplane.AxisZ).Clone();
+              Vector3D epv = (Vector3D)endplane.AxisZ.Clone();
               epv.Length = mat.Thickness;
               endplane.Translate(epv);
               var opolys = new Region2d();

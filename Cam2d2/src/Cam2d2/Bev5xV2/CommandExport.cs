@@ -97,7 +97,7 @@ namespace Cam2d2.Bev5xV2
                     // every edge of the solid is taken.
                     if (b.SelectionMode == selectionFilterType.Face)
                     {
-                        foreach (Brep.Face face in ((Brep)b).Faces)
+                        foreach (Brep.Face face in b.Faces)
                         {
                             if (BevAPI.IsFaceSelected(b, face))
                             {
@@ -272,7 +272,7 @@ namespace Cam2d2.Bev5xV2
                 }
                 else if (e is devDept.Eyeshot.Entities.Region)
                 {
-                    surfs.Add((Surface)((devDept.Eyeshot.Entities.Region)e).ConvertToSurface());
+                    surfs.Add(((devDept.Eyeshot.Entities.Region)e).ConvertToSurface());
                 }
                 else if (e is EntityContour)
                 {

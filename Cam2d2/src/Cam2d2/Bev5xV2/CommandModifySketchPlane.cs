@@ -135,9 +135,9 @@ namespace Cam2d2.Bev5xV2
 					{
 						// The normal goes through Vector2D and back before cloning; the offset
 						// vector is then scaled to the typed distance along that result.
-						Vector3D v = (Vector3D)((Vector2D)vp.SketchPlane.AxisZ).Clone();
+						Vector3D v = (Vector3D)vp.SketchPlane.AxisZ.Clone();
 						v.Length = di.Distance;
-						Plane plane = new Plane(vp.SketchPlane.Origin + v, (Vector3D)((Vector2D)vp.ActiveViewport.Grids[2].Plane.AxisZ).Clone());
+						Plane plane = new Plane(vp.SketchPlane.Origin + v, (Vector3D)vp.ActiveViewport.Grids[2].Plane.AxisZ.Clone());
 						vp.SketchPlane = plane;
 						vp.ActiveViewport.Grids[1].Plane = plane;
 						End();
@@ -187,7 +187,7 @@ namespace Cam2d2.Bev5xV2
 			{
 				return;
 			}
-			Plane plane = new Plane(closest.P1, (Vector3D)((Vector2D)vp.ActiveViewport.Grids[2].Plane.AxisZ).Clone());
+			Plane plane = new Plane(closest.P1, (Vector3D)vp.ActiveViewport.Grids[2].Plane.AxisZ.Clone());
 			vp.SketchPlane = plane;
 			vp.ActiveViewport.Grids[1].Plane = plane;
 			End();

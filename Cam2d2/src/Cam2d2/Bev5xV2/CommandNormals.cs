@@ -49,7 +49,7 @@ namespace Cam2d2.Bev5xV2
         public FlipNormalsEvent(string Caption) : base(Caption)
         {
             // Option "flip all", short key A.
-            EventOption o2 = new EventOption(Language.G("bev5xv2.flipAll"), LTF.All, new ShortKey(System.Windows.Forms.Keys.A), true, true, true, (Image)null, true);
+            EventOption o2 = new EventOption(Language.G("bev5xv2.flipAll"), LTF.All, new ShortKey(System.Windows.Forms.Keys.A), true, true, true, null, true);
             this.AddOption(Event3d5x.Accept);
             this.AddOption(o2);
         }
@@ -108,13 +108,13 @@ namespace Cam2d2.Bev5xV2
                 // reverse U. Either one reverses the normal.
                 if (ent is ConicalSurface)
                 {
-                    ((ent as ConicalSurface) as Surface).ReverseV();
+                    (ent as ConicalSurface).ReverseV();
                     vp.Entities.Regen();
                     vp.Invalidate();
                 }
                 else if (ent is CylindricalSurface)
                 {
-                    ((ent as CylindricalSurface) as Surface).ReverseV();
+                    (ent as CylindricalSurface).ReverseV();
                     vp.Entities.Regen();
                     vp.Invalidate();
                 }
@@ -133,11 +133,11 @@ namespace Cam2d2.Bev5xV2
         {
             if (ent is ConicalSurface)
             {
-                ((ent as ConicalSurface) as Surface).ReverseV();
+                (ent as ConicalSurface).ReverseV();
             }
             else if (ent is CylindricalSurface)
             {
-                ((ent as CylindricalSurface) as Surface).ReverseV();
+                (ent as CylindricalSurface).ReverseV();
             }
             else if (ent is Surface)
             {

@@ -68,7 +68,7 @@ namespace Cam2d2.Bev5xV2
             // The form must exist before RecalcCons and RecalcLines run, because both read
             // frm.IsClosed.
             frm = new ConnectForm(tp, this);
-            frm.Owner = (Form)BevAPI.MainForm;
+            frm.Owner = BevAPI.MainForm;
             frm.FormClosed += new FormClosedEventHandler(frm_FormClosed);
             // The normal toolpath, rapid and contour displays are hidden so they don't cover the
             // edit view. Cleanup turns them back on.

@@ -17,7 +17,7 @@ namespace Cam2d2.Bev5xV2
         public static void Apply()
         {
             Point3D p;
-            CompCurve cc = new CompCurve((devDept.Eyeshot.Entities.ICurve)BevAPI.GetContour(LTF.SelectCurve, false, null, out p), 0.001);
+            CompCurve cc = new CompCurve(BevAPI.GetContour(LTF.SelectCurve, false, null, out p), 0.001);
             var pp = cc.Flatten2(0.01);
             Poly2d poly = new Poly2d();
             foreach (var dp in pp)

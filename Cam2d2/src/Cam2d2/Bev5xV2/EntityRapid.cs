@@ -32,10 +32,10 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
 
   public override object Clone()
   {
-    EntityRapid entityRapid = new EntityRapid((BlockReference) this);
+    EntityRapid entityRapid = new EntityRapid(this);
     if (this.EndRapid != null)
       entityRapid.EndRapid = new RapidPoly(this.EndRapid);
-    return (object) entityRapid;
+    return entityRapid;
   }
 
   /// <summary>
@@ -51,7 +51,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
   internal static EntityRapid Create()
   {
     RapidBlock block = new RapidBlock();
-    BevAPI.Viewport.Add((Block) block, block.BlockName);
+    BevAPI.Viewport.Add(block, block.BlockName);
     return new EntityRapid(new Transformation(1.0), block.BlockName);
   }
 
@@ -74,7 +74,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       if (entity is EntityToolPath)
       {
         EntityToolPath entityToolPath = entity as EntityToolPath;
-        if ((Point3D) entityToolPath.MeasurePoint != (Point3D) null)
+        if ((Point3D) entityToolPath.MeasurePoint != null)
           entityToolPathList3.Add(entityToolPath);
         else if (entityToolPath.Position >= 0)
           entityToolPathList1.Add(entityToolPath);
@@ -82,13 +82,13 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
           entityToolPathList2.Add(entityToolPath);
       }
     }
-    entityToolPathList3.Sort((Comparison<EntityToolPath>) ((a, b) => a.Position.CompareTo(b.Position)));
-    entityToolPathList1.Sort((Comparison<EntityToolPath>) ((a, b) => a.Position.CompareTo(b.Position)));
-    entityToolPathList1.AddRange((IEnumerable<EntityToolPath>) entityToolPathList2);
+    entityToolPathList3.Sort((a, b) => a.Position.CompareTo(b.Position));
+    entityToolPathList1.Sort((a, b) => a.Position.CompareTo(b.Position));
+    entityToolPathList1.AddRange(entityToolPathList2);
     // Final order: measured paths (sorted by Position) first, then non-negative Positions
     // ascending, then negative Positions in the order the viewport holds them. Update relies on
     // this same order when it renumbers.
-    entityToolPathList1.InsertRange(0, (IEnumerable<EntityToolPath>) entityToolPathList3);
+    entityToolPathList1.InsertRange(0, entityToolPathList3);
     List<Point3D> positions = new List<Point3D>();
     for (int index = 0; index < entityToolPathList1.Count; ++index)
     {
@@ -121,7 +121,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       if (entity is EntityToolPath)
       {
         EntityToolPath entityToolPath = entity as EntityToolPath;
-        if ((Point3D) entityToolPath.MeasurePoint != (Point3D) null)
+        if ((Point3D) entityToolPath.MeasurePoint != null)
           entityToolPathList3.Add(entityToolPath);
         else if (entityToolPath.Position >= 0)
           entityToolPathList1.Add(entityToolPath);
@@ -129,10 +129,10 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
           entityToolPathList2.Add(entityToolPath);
       }
     }
-    entityToolPathList3.Sort((Comparison<EntityToolPath>) ((a, b) => a.Position.CompareTo(b.Position)));
-    entityToolPathList1.Sort((Comparison<EntityToolPath>) ((a, b) => a.Position.CompareTo(b.Position)));
-    entityToolPathList1.AddRange((IEnumerable<EntityToolPath>) entityToolPathList2);
-    entityToolPathList1.InsertRange(0, (IEnumerable<EntityToolPath>) entityToolPathList3);
+    entityToolPathList3.Sort((a, b) => a.Position.CompareTo(b.Position));
+    entityToolPathList1.Sort((a, b) => a.Position.CompareTo(b.Position));
+    entityToolPathList1.AddRange(entityToolPathList2);
+    entityToolPathList1.InsertRange(0, entityToolPathList3);
     // Renumbers every path 0..n-1 in the chosen order, so negative or duplicate Positions become
     // unique. The position filter below compares against these new numbers.
     for (int index = 0; index < entityToolPathList1.Count; ++index)
@@ -143,7 +143,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
     if (Tube5XForm.Axis != null)
     {
       this.CreateTubeRapids(block, entityToolPathList1, position);
-      BevAPI.Viewport.Entities.Regen((RegenOptions) null);
+      BevAPI.Viewport.Entities.Regen(null);
       BevAPI.Viewport.Invalidate();
     }
     else
@@ -189,7 +189,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
         }
         else if ((position < 0 || position == entity.Position) && index == entityToolPathList1.Count - 1)
         {
-          foreach (Line entity1 in this.CreateRapidAR(entity.LeadoutPos(), (Point3D) null, BevAPI.ZMaxMovement, entity.RetractVector(-1.0), (Vector3D) null))
+          foreach (Line entity1 in this.CreateRapidAR(entity.LeadoutPos(), null, BevAPI.ZMaxMovement, entity.RetractVector(-1.0), null))
             this.Add(entity1, block);
         }
         // Carried to the next iteration as the start of the following rapid.
@@ -198,7 +198,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       }
       if (this.EndRapid != null)
         this.AddStop(this.EndRapid.Stop3D(), block);
-      BevAPI.Viewport.Entities.Regen((RegenOptions) null);
+      BevAPI.Viewport.Entities.Regen(null);
       BevAPI.Viewport.Invalidate();
     }
   }
@@ -305,7 +305,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
         Transformation transformation = new Transformation();
         double rotX = PrepCut3d.CalcTubeRot(new Line3d(axis.P0.X, axis.P0.Y, axis.P0.Z, axis.P1.X, axis.P1.Y, axis.P1.Z), new Point3d(leadinPos.X, leadinPos.Y, leadinPos.Z));
         Line firstCut = ent.GetBlock(null).mFirstCut;
-        Vector3D v1 = new Vector3D((Point3D) firstCut.EndPoint, (Point3D) firstCut.StartPoint);
+        Vector3D v1 = new Vector3D(firstCut.EndPoint, firstCut.StartPoint);
         v1.Normalize();
         v1.TransformBy(ent.Transformation);
         double headRot = rotX + PrepCut3d.ModifyAxisTilt(new Point3d(axis.P0.X, axis.P0.Y, axis.P0.Z), new Vector3d(Tube5XForm.Axis.Direction.X, Tube5XForm.Axis.Direction.Y, Tube5XForm.Axis.Direction.Z), machine2.HeadMaxTilt, new Vector3d(v1.X, v1.Y, v1.Z), rotX, ent.Settings.SixAxisMinimizeTilt);
@@ -349,7 +349,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
         Transformation transformation = new Transformation();
         double rotX = PrepCut3d.CalcTubeRot(new Line3d(axis.P0.X, axis.P0.Y, axis.P0.Z, axis.P1.X, axis.P1.Y, axis.P1.Z), new Point3d(pyr.X, pyr.Y, pyr.Z));
         Line lastCut = ent.GetBlock(null).mLastCut;
-        Vector3D v = new Vector3D((Point3D) lastCut.EndPoint, (Point3D) lastCut.StartPoint);
+        Vector3D v = new Vector3D(lastCut.EndPoint, lastCut.StartPoint);
         v.Normalize();
         v.TransformBy(ent.Transformation);
         double headRot = rotX + PrepCut3d.ModifyAxisTilt(new Point3d(axis.P0.X, axis.P0.Y, axis.P0.Z), new Vector3d(Tube5XForm.Axis.Direction.X, Tube5XForm.Axis.Direction.Y, Tube5XForm.Axis.Direction.Z), machine2.HeadMaxTilt, new Vector3d(v.X, v.Y, v.Z), rotX, ent.Settings.SixAxisMinimizeTilt);
@@ -454,7 +454,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       Point3d p2_1 = p1_2 + v3_1;
       points.Add(new Point3D(p2_1.x, p2_1.y, p2_1.z));
     }
-    return new LinearPath((ICollection<Point3D>) points);
+    return new LinearPath(points);
   }
 
   /// <summary>
@@ -474,7 +474,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
     List<Point3D> points = new List<Point3D>();
     points.Add(point3D1);
     points.Add(point3D2);
-    LinearPath pts = new LinearPath((ICollection<Point3D>) points);
+    LinearPath pts = new LinearPath(points);
     return BevAPI.LinearPathToPoly3d(pts);
   }
 
@@ -504,7 +504,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       List<Point3D> points = new List<Point3D>();
       points.Add(range[0].StartPoint);
       points.Add(range[0].EndPoint);
-      LinearPath pts = new LinearPath((ICollection<Point3D>) points);
+      LinearPath pts = new LinearPath(points);
       return BevAPI.LinearPathToPoly3d(pts);
     }
     if (p1 != null && (vector3D.Length > 0.0 || p2.Length > 0.0))
@@ -514,7 +514,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       for (int index = 1; index < lineList.Count - 1; ++index)
         points.Add(lineList[index].StartPoint);
       points.Add(lineList[lineList.Count - 1].StartPoint);
-      LinearPath pts = new LinearPath((ICollection<Point3D>) points);
+      LinearPath pts = new LinearPath(points);
       return BevAPI.LinearPathToPoly3d(pts);
     }
     return null;
@@ -531,7 +531,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
     // Called before the line type name is assigned, since that name is looked up right after.
     BevAPI.CheckDashDot();
     l1.LineTypeName = ad.ajm.jdx();
-    blk.Entities.Add((Entity) l1);
+    blk.Entities.Add(l1);
   }
 
   private void Add(Line l1, RapidBlock blk)
@@ -544,7 +544,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
     l1.LineTypeMethod = colorMethodType.byEntity;
     BevAPI.CheckDashDot();
     l1.LineTypeName = ad.ajm.jdx();
-    blk.Entities.Add((Entity) l1);
+    blk.Entities.Add(l1);
   }
 
   private void AddStop(List<Point3D> pts, RapidBlock blk)
@@ -560,7 +560,7 @@ public class EntityRapid : BlockReference, ISupportDoubleClick
       point.LineWeight = 8f;
       point.RegenMode = regenType.FullRegen;
       point.LineTypeMethod = colorMethodType.byEntity;
-      blk.Entities.Add((Entity) point);
+      blk.Entities.Add(point);
     }
   }
 

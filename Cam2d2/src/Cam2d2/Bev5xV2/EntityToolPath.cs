@@ -427,7 +427,7 @@ namespace Cam2d2.Bev5xV2
             {
                 // Only the direction of the stored first cut is used, after it is moved into world
                 // coordinates. The line starts at the world lead-in position.
-                Line l = (Line)((Line)(BevAPI.Viewport.Blocks[this.BlockName] as ToolPathBlock).mFirstCut).Clone();
+                Line l = (Line)(BevAPI.Viewport.Blocks[this.BlockName] as ToolPathBlock).mFirstCut.Clone();
                 l.TransformBy(Transformation);
                 l = new Line(LeadinPos(), LeadinPos() + l.Direction);
                 return l;
@@ -439,7 +439,7 @@ namespace Cam2d2.Bev5xV2
             get
             {
                 // Same as FirstCut, but built from the last cut and the lead-out position.
-                Line l = (Line)((Line)(BevAPI.Viewport.Blocks[this.BlockName] as ToolPathBlock).mLastCut).Clone();
+                Line l = (Line)(BevAPI.Viewport.Blocks[this.BlockName] as ToolPathBlock).mLastCut.Clone();
                 l.TransformBy(Transformation);
                 l = new Line(LeadoutPos(), LeadoutPos() + l.Direction);
                 return l;

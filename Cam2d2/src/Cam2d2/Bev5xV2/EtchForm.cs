@@ -561,7 +561,7 @@ namespace Cam2d2.Bev5xV2
                 var p = res[i];
                 if (i > 0)
                 {
-                    var ps = p.ClosestPoint(res[i - 1].Start as Point2d);
+                    var ps = p.ClosestPoint(res[i - 1].Start);
                     var psp = p.SubPoly(p.Param(ps), 1);
                     psp.Closed = true;
                     res[i] = psp;

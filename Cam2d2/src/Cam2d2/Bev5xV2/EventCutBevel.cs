@@ -19,7 +19,7 @@ namespace Cam2d2.Bev5xV2
         protected override void Startup()
         {
             frm = new BevelCutForm(prt, first);
-            frm.Owner = (System.Windows.Forms.Form)BevAPI.MainForm;
+            frm.Owner = BevAPI.MainForm;
             frm.FormClosed += frm_FormClosed;
             frm.Show();
         }

@@ -53,7 +53,7 @@ namespace Cam2d2.Bev5xV2
             props.DY = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, ext.DY, false, true);
             props.DZ = DALVEREX.DORROTRA.Format.DistToString(CoreAPI.CurrentDrawing, ext.DZ, false, true);
 
-            props.Version = ((Control)BevAPI.Viewport).ProductVersion;
+            props.Version = BevAPI.Viewport.ProductVersion;
 
             // CreateBox builds the box at the origin, so it is moved to the extents minimum; a box
             // 10 x 5 x 2 with its minimum at (3,4,0) spans (3,4,0) to (13,9,2).

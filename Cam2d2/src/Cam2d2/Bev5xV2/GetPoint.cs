@@ -791,7 +791,7 @@ namespace Cam2d2.Bev5xV2
                     var ht = vp.FindClosestTriangle(m, mouseLocation);
                     if (ht != null && ht.Count > 0)
                     {
-                        int i = (int)ht[0].TriangleIndex;
+                        int i = ht[0].TriangleIndex;
                         IndexTriangle t = m.Triangles[i];
                         LinearPath l = new LinearPath(new[] { m.Vertices[t.V1], m.Vertices[t.V2], m.Vertices[t.V3] });
                         GetSnapsFromEntity(l, snapPoints, sray, usesnap, null);

@@ -393,7 +393,7 @@ namespace Cam2d2.Bev5xV2
                 cur.LineWeightMethod = devDept.Eyeshot.Entities.colorMethodType.byLayer;
                 cur.LineWeight = 3;
                 BevAPI.Viewport.Add(cur, Color.Purple);
-                ((Workspace)vp).Invalidate();
+                vp.Invalidate();
             }
             dragging = false;
             dragseg = null;
@@ -440,10 +440,10 @@ namespace Cam2d2.Bev5xV2
             // When not dragging, only the rapid paths of this event can become the hovered path;
             // other entities under the cursor are ignored.
             cur = null;
-            int[] intersections = ((Workspace)vp).GetAllEntitiesUnderMouseCursor(point, true);
+            int[] intersections = vp.GetAllEntitiesUnderMouseCursor(point, true);
             foreach (int idx in intersections)
             {
-                EyeshotCollection<Entity> all = ((Workspace)vp).Entities;
+                EyeshotCollection<Entity> all = vp.Entities;
                 Entity item = all[idx];
                 if (item is LinearPath)
                 {

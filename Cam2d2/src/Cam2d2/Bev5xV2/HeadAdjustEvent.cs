@@ -18,7 +18,7 @@ namespace Cam2d2.Bev5xV2
                 (Entity e) => e is EntityToolPath && !(e as EntityToolPath).Slave);
 
             frm = new HeadAdjustForm(tp);
-            frm.Owner = (Form)BevAPI.MainForm;
+            frm.Owner = BevAPI.MainForm;
             // The command stays open while the modeless form is shown and ends only when the form
             // is closed.
             frm.FormClosed += Frm_FormClosed;

@@ -756,7 +756,7 @@ namespace Cam2d2.Bev5xV2
                 Vector3d v1 = cutpol[i].ToolDir;
                 Vector3d v2 = cutpol[i + 1].ToolDir;
 
-                Poly2d pa = (Poly2d)arc1.Flatten(0.001, FlattenMode.TangencyPreserved);
+                Poly2d pa = arc1.Flatten(0.001, FlattenMode.TangencyPreserved);
                 for (int j = 1; j < pa.NodeCount; ++j)
                 {
                     CadAPI.AddLine(pa[j - 1], pa[j], CadColor.Green);
@@ -899,7 +899,7 @@ namespace Cam2d2.Bev5xV2
                 layer.Geometry.Clear();
                 foreach (Poly2d p in origin)
                 {
-                    layer.Geometry.Add(new PartPoly(p, (PartPoly)null));
+                    layer.Geometry.Add(new PartPoly(p, null));
                 }
 
                 Bev5xViewport v = new Bev5xViewport();

@@ -764,7 +764,7 @@ namespace Cam2d2.Bev5xV2
         {
             // The extension follows the end tangent going forward, or runs backward along the
             // start tangent, and has exactly dist length.
-            Vector3D v1 = forward ? (Vector3D)c.EndTangent() : (Vector3D)c.StartTangent();
+            Vector3D v1 = forward ? c.EndTangent() : c.StartTangent();
             Point3D init = forward ? (Point3D)c.EndPoint.Clone() : (Point3D)c.StartPoint.Clone();
             v1.Length = dist;
             Line l = forward ? new Line(init, init + v1) : new Line(init - v1, init);
@@ -794,7 +794,7 @@ namespace Cam2d2.Bev5xV2
         private bool ExtendLoopMax(CompCurve c, Point3D bpt, bool forward, out CompCurve tc1, double minlength = 0)
         {
             tc1 = null;
-            Vector3D v1 = forward ? (Vector3D)c.EndTangent() : (Vector3D)c.StartTangent();
+            Vector3D v1 = forward ? c.EndTangent() : c.StartTangent();
             Segment3D seg = forward ? new Segment3D((Point3D)c.EndPoint.Clone(), c.EndPoint + v1) : new Segment3D((Point3D)c.StartPoint.Clone(), c.StartPoint - v1);
 
             Genamo.Line3d newline = new Genamo.Line3d(seg.P0.X, seg.P0.Y, seg.P0.Z, seg.P1.X, seg.P1.Y, seg.P1.Z);
@@ -844,7 +844,7 @@ namespace Cam2d2.Bev5xV2
         private bool ExtendLoop(CompCurve c, Point3D bpt, bool forward, double maxtilt, out CompCurve tc1)
         {
             tc1 = null;
-            Vector3D v1 = forward ? (Vector3D)c.EndTangent() : (Vector3D)c.StartTangent();
+            Vector3D v1 = forward ? c.EndTangent() : c.StartTangent();
             Segment3D seg = forward ? new Segment3D((Point3D)c.EndPoint.Clone(), c.EndPoint + v1) : new Segment3D((Point3D)c.StartPoint.Clone(), c.StartPoint - v1);
 
             Genamo.Line3d newline = new Genamo.Line3d(seg.P0.X, seg.P0.Y, seg.P0.Z, seg.P1.X, seg.P1.Y, seg.P1.Z);

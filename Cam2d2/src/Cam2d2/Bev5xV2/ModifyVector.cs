@@ -84,8 +84,8 @@ namespace Cam2d2.Bev5xV2
     /// </summary>
     private static void CalcVals(Plane p1, Plane p3, Point3D pt, out double TiltValue, out double ForwardValue)
     {
-      Point2D tiltProjected = (Point2D) p1.Project(pt);
-      Point2D forwardProjected = (Point2D) p3.Project(pt);
+      Point2D tiltProjected = p1.Project(pt);
+      Point2D forwardProjected = p3.Project(pt);
       Point2d tiltPoint = new Point2d(tiltProjected.X, tiltProjected.Y);
       Point2d forwardPoint = new Point2d(forwardProjected.X, forwardProjected.Y);
       TiltValue = Point2d.Origo.Angle(tiltPoint);
@@ -109,14 +109,14 @@ namespace Cam2d2.Bev5xV2
         this.vp.RenderContext.SetLineSize(1f, true, false);
         this.vp.RenderContext.SetColorWireframe(Color.Blue, false);
         Line curve = new Line(this.basePoint, this.PickedPos);
-        this.vp.Draw((ICurve) curve, 0.0f, new Color?(), false);
+        this.vp.Draw(curve, 0.0f, new Color?(), false);
       }
       if (this.currentPoint != null)
       {
         this.vp.RenderContext.SetLineSize(3f, true, false);
         this.vp.RenderContext.EnableThickLines();
         this.vp.RenderContext.SetColorWireframe(Color.Blue, false);
-        this.vp.Draw((ICurve) new Line(this.basePoint, this.currentPoint), 0.0f, new Color?(), false);
+        this.vp.Draw(new Line(this.basePoint, this.currentPoint), 0.0f, new Color?(), false);
       }
       if (!(this.currentPoint != null) || !(this.PickedPos != null))
         return;
@@ -125,7 +125,7 @@ namespace Cam2d2.Bev5xV2
       this.vp.RenderContext.EnableLineStipple(true);
       this.vp.RenderContext.SetLineStipple(1, (ushort) 3855, this.vp.Viewports[0].Camera);
       this.vp.RenderContext.SetColorWireframe(Color.Blue, false);
-      this.vp.Draw((ICurve) dashed, 0.0f, new Color?(), false);
+      this.vp.Draw(dashed, 0.0f, new Color?(), false);
       // Turn stippling off again so later overlay drawing is not dashed.
       this.vp.RenderContext.EnableLineStipple(false);
     }
@@ -165,9 +165,9 @@ namespace Cam2d2.Bev5xV2
     private void Clear()
     {
       if (this.CurQuad != null)
-        this.vp.Entities.Remove((Entity) this.CurQuad);
+        this.vp.Entities.Remove(this.CurQuad);
       if (this.CurLine != null)
-        this.vp.Entities.Remove((Entity) this.CurLine);
+        this.vp.Entities.Remove(this.CurLine);
       // CurPlane2 is left as is. It is used only while CurPlane is non-null.
       this.CurPlane = null;
       this.CurQuad = null;
@@ -209,14 +209,14 @@ namespace Cam2d2.Bev5xV2
       this.CurPlane2.Translate(offset);
       // The quad is a square of side 2 * qlength on the helper plane.
       this.CurQuad = new Quad(this.CurPlane, bottomLeft, bottomRight, topRight, topLeft);
-      this.vp.Entities.Add((Entity) this.CurQuad, 0, Color.FromArgb(10, Color.Red));
+      this.vp.Entities.Add(this.CurQuad, 0, Color.FromArgb(10, Color.Red));
       BevAPI.Invalidate();
     }
 
     protected override void Startup()
     {
       this.frm = new ModifyVectorForm(this);
-      this.frm.Owner = (Form) BevAPI.MainForm;
+      this.frm.Owner = BevAPI.MainForm;
       this.frm.FormClosed += new FormClosedEventHandler(this.Frm_FormClosed);
       this.frm.Show();
       Plane plane = new Plane(this.basePoint, this.vp.ActiveViewport.Camera.ViewNormal);
@@ -229,7 +229,7 @@ namespace Cam2d2.Bev5xV2
     public void Reset()
     {
       if (this.Arrow != null)
-        this.vp.Entities.Remove((Entity) this.Arrow);
+        this.vp.Entities.Remove(this.Arrow);
       this.Clear();
       Plane plane = new Plane(this.basePoint, this.vp.ActiveViewport.Camera.ViewNormal);
       this.qlength = this.vp.GetWorldLength(plane, 100);
@@ -248,7 +248,7 @@ namespace Cam2d2.Bev5xV2
     {
       this.frm.Close();
       if (this.Arrow != null)
-        this.vp.Entities.Remove((Entity) this.Arrow);
+        this.vp.Entities.Remove(this.Arrow);
       this.Clear();
       base.Cleanup();
     }

@@ -184,8 +184,8 @@ namespace Cam2d2.Bev5xV2
         BevAPI.Viewport.Fingers.Display = true;
         foreach (var pair in created) 
         {
-          BevAPI.Viewport.Remove(pair.Value.First as Entity);
-          BevAPI.Viewport.Remove(pair.Value.Second as Entity);
+          BevAPI.Viewport.Remove(pair.Value.First);
+          BevAPI.Viewport.Remove(pair.Value.Second);
         }
         BevAPI.Invalidate();
         var sb=new StringBuilder();

@@ -32,7 +32,7 @@ namespace Cam2d2.Bev5xV2
             this.Active = r.Active;
             this.Name = r.Name;
             this.Conditional = r.Conditional;
-            if (r.Direction != (DALVEREX.Genamo.Vector3d)null)
+            if (r.Direction != null)
                 this.Direction = new DALVEREX.Genamo.Vector3d(r.Direction);
         }
 
@@ -48,9 +48,9 @@ namespace Cam2d2.Bev5xV2
         /// </summary>
         public void Set(DALVEREX.Genamo.Vector3d dir)
         {
-            if (dir == (DALVEREX.Genamo.Vector3d)null)
+            if (dir == null)
             {
-                this.Direction = (DALVEREX.Genamo.Vector3d)null;
+                this.Direction = null;
             }
             else
             {

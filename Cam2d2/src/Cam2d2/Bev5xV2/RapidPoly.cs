@@ -48,7 +48,7 @@ namespace Cam2d2.Bev5xV2
         public DALVEREX.Genamo.Poly3d ToPoly3d()
         {
             if (this.points == null)
-                return (DALVEREX.Genamo.Poly3d)null;
+                return null;
             DALVEREX.Genamo.Poly3d p = new DALVEREX.Genamo.Poly3d();
             foreach (DALVEREX.Genamo.Pair<DALVEREX.Genamo.Point3d, RapidInfo> point in this.points)
                 p.Add(new DALVEREX.Genamo.Point3d(point.First));
@@ -59,7 +59,7 @@ namespace Cam2d2.Bev5xV2
                 int index = nodeCount - 1;
                 // The node tag refers to the same RapidInfo object, not a copy, so edits through
                 // the Poly3d show up here.
-                p[index].Tag = (object)this.points[index].Second;
+                p[index].Tag = this.points[index].Second;
             }
             return p;
         }
@@ -68,10 +68,10 @@ namespace Cam2d2.Bev5xV2
         {
             System.Collections.Generic.List<devDept.Geometry.Point3D> pointList = new System.Collections.Generic.List<devDept.Geometry.Point3D>();
             if (this.points == null)
-                return (devDept.Eyeshot.Entities.LinearPath)null;
+                return null;
             foreach (DALVEREX.Genamo.Pair<DALVEREX.Genamo.Point3d, RapidInfo> point in this.points)
                 pointList.Add(new devDept.Geometry.Point3D(point.First.x, point.First.y, point.First.z));
-            return new devDept.Eyeshot.Entities.LinearPath((System.Collections.Generic.ICollection<devDept.Geometry.Point3D>)pointList);
+            return new devDept.Eyeshot.Entities.LinearPath(pointList);
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Cam2d2.Bev5xV2
                 // Direction goes through Point3D.TransformBy, less the transformed origin, so only
                 // rotation and scale of t are applied to it.
                 point.First.z = point3d.Z;
-                if ((DALVEREX.Genamo.Vector3d)null != point.Second.Direction)
+                if (null != point.Second.Direction)
                 {
                     point3d = new devDept.Geometry.Point3D(point.Second.Direction.x, point.Second.Direction.y, point.Second.Direction.z);
                     point3d.TransformBy(t);
@@ -179,7 +179,7 @@ namespace Cam2d2.Bev5xV2
             get
             {
                 if (this.points == null)
-                    return (devDept.Geometry.Point3D)null;
+                    return null;
                 return new devDept.Geometry.Point3D(this.points[0].First.x, this.points[0].First.y, this.points[0].First.z);
             }
         }
@@ -189,7 +189,7 @@ namespace Cam2d2.Bev5xV2
             get
             {
                 if (this.points == null)
-                    return (devDept.Geometry.Point3D)null;
+                    return null;
                 // An empty list gives index -1, which throws.
                 int index = this.points.Count - 1;
                 return new devDept.Geometry.Point3D(this.points[index].First.x, this.points[index].First.y, this.points[index].First.z);
@@ -201,7 +201,7 @@ namespace Cam2d2.Bev5xV2
             get
             {
                 if (this.points == null)
-                    return (devDept.Geometry.Point3D[])null;
+                    return null;
                 System.Collections.Generic.List<devDept.Geometry.Point3D> pointList = new System.Collections.Generic.List<devDept.Geometry.Point3D>();
                 foreach (DALVEREX.Genamo.Pair<DALVEREX.Genamo.Point3d, RapidInfo> point in this.points)
                     pointList.Add(new devDept.Geometry.Point3D(point.First.x, point.First.y, point.First.z));

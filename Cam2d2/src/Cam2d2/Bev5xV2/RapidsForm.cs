@@ -1997,7 +1997,7 @@ namespace Cam2d2.Bev5xV2 {
                             }
                             stops[idx][cidx].Direction = new Vector3d(mtv.ResDir.X, mtv.ResDir.Y, mtv.ResDir.Z);
                         } else if (mtv.Remove) {
-                            stops[idx][cidx].Set((Vector3d)null);
+                            stops[idx][cidx].Set(null);
                         }
 
                         DrawStops();
@@ -2041,7 +2041,7 @@ namespace Cam2d2.Bev5xV2 {
             groupBox1.Focus();
             for (int i = 0; i < stops.Count; i++) {
                 foreach (KeyValuePair<int, RapidInfo> kv in stops[i]) {
-                    kv.Value.Set((Vector3d)null);
+                    kv.Value.Set(null);
                 }
             }
             DrawStops();

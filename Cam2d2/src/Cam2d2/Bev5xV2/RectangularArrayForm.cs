@@ -465,7 +465,7 @@ namespace Cam2d2.Bev5xV2
         {
             try 
             { 
-                Axis = BevAPI.GetAxis(LTF.SelectAxis) as Line;
+                Axis = BevAPI.GetAxis(LTF.SelectAxis);
             }
             catch { }
         }

@@ -735,7 +735,7 @@ namespace Cam2d2.Bev5xV2
                 {
                     Entity e = LoadEntity(vp, br, version);
                     if (e != null)
-                        block.Entities.Add(e as Entity);
+                        block.Entities.Add(e);
                 }
                 int lecount = br.ReadInt32();
                 for (int p = 0; p < lecount; p++)
@@ -833,7 +833,7 @@ namespace Cam2d2.Bev5xV2
                 vp.Blocks.Add(key, block);
                 int ecount = br.ReadInt32();
                 for (int j = 0; j < ecount; j++)
-                    block.Entities.Add(LoadEntity(vp, br, version) as Entity);
+                    block.Entities.Add(LoadEntity(vp, br, version));
             }
         }
         private static void SaveFixtureBlocks(List<KeyValuePair<string, FixtureBlock>> blocks, BinaryWriter bw)
@@ -861,7 +861,7 @@ namespace Cam2d2.Bev5xV2
                 vp.Blocks.Add(key, block);
                 int ecount = br.ReadInt32();
                 for (int j = 0; j < ecount; j++)
-                    block.Entities.Add(LoadEntity(vp, br, version) as Entity);
+                    block.Entities.Add(LoadEntity(vp, br, version));
             }
         }
         private static void SaveNormalBlocks(List<KeyValuePair<string, Block>> blocks, BinaryWriter bw, string rootblock)
@@ -895,7 +895,7 @@ namespace Cam2d2.Bev5xV2
                 int ecount = br.ReadInt32();
                 for (int j = 0; j < ecount; j++)
                 {
-                    Entity e = LoadEntity(vp, br, version) as Entity;
+                    Entity e = LoadEntity(vp, br, version);
                     if (e != null)
                         block.Entities.Add(e);
                 }
@@ -1000,7 +1000,7 @@ namespace Cam2d2.Bev5xV2
 
             foreach (PartPoint pt in p)
             {
-                PartPoint pp = pt as PartPoint;
+                PartPoint pp = pt;
                 bw.Write(pp.X);
                 bw.Write(pp.Y);
                 bw.Write(pp.Bulge);

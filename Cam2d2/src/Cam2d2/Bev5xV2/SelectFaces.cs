@@ -292,7 +292,7 @@ namespace Cam2d2.Bev5xV2
 			var f = s.Faces[faceindex];
 			if (!SDict.ContainsKey(faceindex))
 			{
-				SDict[faceindex] = f.ConvertToSurface(null)[0] as Surface;
+				SDict[faceindex] = f.ConvertToSurface(null)[0];
 			}
 			var surf = SDict[faceindex];
 			foreach (var l in f.Loops)
@@ -316,7 +316,7 @@ namespace Cam2d2.Bev5xV2
 							var p3d = crv.PointAt(crv.Domain.Mid);
 							if (!SDict.ContainsKey(idx))
 							{
-								SDict[idx] = s.Faces[idx].ConvertToSurface(null)[0] as Surface;
+								SDict[idx] = s.Faces[idx].ConvertToSurface(null)[0];
 							}
 							var newsurf = SDict[idx];
 							surf.Project(p3d, out Point2D uv1);

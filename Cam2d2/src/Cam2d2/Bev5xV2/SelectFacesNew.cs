@@ -537,7 +537,7 @@ namespace Cam2d2.Bev5xV2
             if (highlighted)
             {
                 retdata = Color.FromArgb(retdata.A, System.Windows.Forms.ControlPaint.Dark(retdata));
-                byte newa = (byte)retdata.A;
+                byte newa = retdata.A;
                 if (newa < 255)
                     newa = 200;
                 retdata = Color.FromArgb(newa, retdata.R, retdata.G, (byte)Math.Min(retdata.B + 30, 255));

@@ -91,7 +91,7 @@ namespace Cam2d2.Bev5xV2
         {
             List<DALVEREX.Genamo.Point2d> pts = new List<DALVEREX.Genamo.Point2d>();
             foreach (DALVEREX.Genamo.PolyPoint2d pp in pl.Points)
-                pts.Add((DALVEREX.Genamo.Point2d)pp);
+                pts.Add(pp);
             return Curvature(pts);
         }
 

@@ -281,7 +281,7 @@ namespace Cam2d2.Bev5xV2
         private double ScreenDist(Point3D p1, Point3D p2)
         {
             Point2D a = vp.WorldToScreen(p2), b = vp.WorldToScreen(p1);
-            return ((Point2D)b).DistanceTo(a);
+            return b.DistanceTo(a);
         }
 
         /// <summary>

@@ -576,7 +576,7 @@ namespace Cam2d2.Bev5xV2
             List<CompCurve> list = new List<CompCurve>();
             foreach (CompCurve curf in curves)
             {
-                CompCurve curve = curf as CompCurve;
+                CompCurve curve = curf;
                 List<double> pars = new List<double>();
                 for (int i = 0; i < qualityPos.Count; i++)
                 {
@@ -763,7 +763,7 @@ namespace Cam2d2.Bev5xV2
             {
                 foreach (CompCurve curf in curves)
                 {
-                    CompCurve curve = curf as CompCurve;
+                    CompCurve curve = curf;
                     BevAPI.Viewport.Add(curve.ToCompositeCurve(), System.Drawing.Color.DarkGreen, false);
                 }
                 BevAPI.Viewport.Add(SubCurve.ToCompositeCurve(), System.Drawing.Color.DarkMagenta, false);

@@ -222,7 +222,7 @@ namespace Cam2d2.Bev5xV2
                 if (i < 1)
                     return;
                 ToolpathItem pp = listBox1.Items[i] as ToolpathItem;
-                (pp as ToolpathItem).tp.Rapid = null;
+                pp.tp.Rapid = null;
                 listBox1.Items.RemoveAt(i);
                 listBox1.Items.Insert(i - 1, pp);
                 listBox1.SelectedIndex = i - 1;
@@ -256,7 +256,7 @@ namespace Cam2d2.Bev5xV2
             if (i >= listBox1.Items.Count - 1 || i < 0)
                 return;
             ToolpathItem pp = listBox1.Items[i] as ToolpathItem;
-            (pp as ToolpathItem).tp.Rapid = null;
+            pp.tp.Rapid = null;
             listBox1.Items.RemoveAt(i);
             listBox1.Items.Insert(i + 1, pp);
             listBox1.SelectedIndex = i + 1;
@@ -760,7 +760,7 @@ namespace Cam2d2.Bev5xV2
                 if (i < 1)
                     return;
                 ToolpathItem pp = listBox1.Items[i] as ToolpathItem;
-                (pp as ToolpathItem).tp.Rapid = null;
+                pp.tp.Rapid = null;
                 listBox1.Items.RemoveAt(i);
                 listBox1.Items.Insert(0, pp);
                 listBox1.SelectedIndex = 0;
@@ -792,7 +792,7 @@ namespace Cam2d2.Bev5xV2
             if (i >= listBox1.Items.Count - 1 || i < 0)
                 return;
             ToolpathItem pp = listBox1.Items[i] as ToolpathItem;
-            (pp as ToolpathItem).tp.Rapid = null;
+            pp.tp.Rapid = null;
             listBox1.Items.RemoveAt(i);
             listBox1.Items.Add(pp);
             listBox1.SelectedIndex = listBox1.Items.Count - 1;
