@@ -441,7 +441,7 @@ namespace Cam2d2.Sim3d2
                     // afterwards.
                     Transformation save = hu.BlockRef.Transformation;
                     hu.BlockRef.Transformation = new Transformation(1.0);
-                    hu.Triangles = CollisionDetection2.ToTriangle3d((BlockReference)hu.BlockRef, (Design)vplayout);
+                    hu.Triangles = CollisionDetection2.ToTriangle3d(hu.BlockRef, (Design)vplayout);
                     DALVEREX.Genamo.Extents3d e = new DALVEREX.Genamo.Extents3d();
                     foreach (Triangle3d t in hu.Triangles)
                     {

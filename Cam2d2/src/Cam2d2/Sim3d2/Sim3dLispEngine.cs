@@ -22,21 +22,21 @@ namespace Cam2d2.Sim3d2
 
             // NOTE: if these grow, use a CONSTS switch
             // constants for BDEF.DALVEREX file
-            this[ad.ajm.vas()] = (int)0;
-            this[ad.ajm.vat()] = (int)1;
-            this[ad.ajm.vau()] = (int)2;
-            this[ad.ajm.vav()] = (int)4;
-            this[ad.ajm.vaw()] = (int)8;
+            this[ad.ajm.vas()] = 0;
+            this[ad.ajm.vat()] = 1;
+            this[ad.ajm.vau()] = 2;
+            this[ad.ajm.vav()] = 4;
+            this[ad.ajm.vaw()] = 8;
 
-            this[ad.ajm.vax()] = (int)2;
-            this[ad.ajm.vay()] = (int)2;
-            this[ad.ajm.vaz()] = (int)2;
+            this[ad.ajm.vax()] = 2;
+            this[ad.ajm.vay()] = 2;
+            this[ad.ajm.vaz()] = 2;
 
             // constants for state file
-            this[ad.ajm.vba()] = (int)0x400;//CUTON;
-            this[ad.ajm.vbb()] = (int)0x80;//NOCOLLISION;
-            this[ad.ajm.vbc()] = (int)0x100;//POSROT
-            this[ad.ajm.vbd()] = (int)0x200;//DEVSUBMINOR3
+            this[ad.ajm.vba()] = 0x400;//CUTON;
+            this[ad.ajm.vbb()] = 0x80;//NOCOLLISION;
+            this[ad.ajm.vbc()] = 0x100;//POSROT
+            this[ad.ajm.vbd()] = 0x200;//DEVSUBMINOR3
 
             this.Defun(ad.ajm.vbe(), LispUNIT);
 
