@@ -252,7 +252,7 @@ namespace Cam2d2.Tube
             {
                 Quad3d quad = new Quad3d(new Point3d(ln.Start.x, ln.Start.y, 0.0), new Point3d(ln.End.x, ln.End.y, 0.0),
                                          new Point3d(ln.End.x, ln.End.y, Length), new Point3d(ln.Start.x, ln.Start.y, Length));
-                quad.Tag = (object)(i++);
+                quad.Tag = i++;
                 ret.Add(quad);
             }
             return ret;

@@ -128,7 +128,7 @@ namespace Cam2d2.Tube
             
             if(this!=null)
             {
-                TubeFeatureHole thf = (TubeFeatureHole)this;
+                TubeFeatureHole thf = this;
                 // The header gets the sideways offset and the angle for LatitudeTilt, so the
                 // latitude tilt is expressed as an off-centre shift plus an angle.
                 ofdist = thf.AngleToOffCenter(bodyent, thf.LatitudeTilt);
