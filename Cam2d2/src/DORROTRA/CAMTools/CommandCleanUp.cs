@@ -26,7 +26,7 @@ namespace DORROTRA.CAMTools
 			if (CoreAPI.GetDist(out toldouble, null, LTF.SpecifyTolerance, CTApi.Variables.CleanUpTolerance) != InputResult.Cancel)
 			{
 				CTApi.Variables.CleanUpTolerance = toldouble;
-				InputSelect inputSelect = new InputSelect(LTF.SelectObjects, (string)null, InputSelectStyle.UseExisting);
+				InputSelect inputSelect = new InputSelect(LTF.SelectObjects, null, InputSelectStyle.UseExisting);
 				inputSelect.Filter += delegate (Entity ent)
 				{
 					if (!(ent is EntityArc) && !(ent is EntityPoly) && (!(ent is EntityCircle) && !(ent is EntityLine)) && (!(ent is EntitySpline) && !(ent is EntityEllipse)))

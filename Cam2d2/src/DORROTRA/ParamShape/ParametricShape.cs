@@ -59,7 +59,7 @@ namespace DORROTRA.ParamShape
                 return GetDefaultThumbnail(width, height);
 
             ImageDumper2 id = new ImageDumper2();
-            var result =  id.CreateImage(entities,width,height) as Bitmap;
+            var result =  id.CreateImage(entities,width,height);
             if (result == null)
                 return GetDefaultThumbnail(width, height);
 

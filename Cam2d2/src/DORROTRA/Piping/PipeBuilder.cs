@@ -24,7 +24,7 @@ using static ad.ajm;
         {
             // A param of 0 gives the connection start and 1 its end; values outside that range lie
             // on the extended line.
-            var p = new Line3d((Point3d)where.Start, (Point3d)where.End).Eval(param);
+            var p = new Line3d(where.Start, where.End).Eval(param);
             Knot k = new Knot(p.x, p.y, p.z, xw, yh, xr, yr, true, where);
             where.Junctions.Add(k);
             Knots.Add(k);

@@ -95,7 +95,7 @@ namespace DORROTRA.Piping
         /// </summary>
         Vector3d MakeUpVector(Knot k2, Knot k3)
         {
-            Vector3d uphill = (Point3d)k3 - (Point3d)k2;
+            Vector3d uphill = k3 - k2;
             uphill.Normalize();
             Vector3d updir = Vector3d.ZAxis.Cross(uphill);
             return updir;
