@@ -121,7 +121,7 @@ namespace NestCNSMelbelia
                     else
                     {
                         CNS.AddOpenCuttingPathToPart(p,
-                            new CNS.Point() { x = ((Point2d)reg[i][0]).X, y = ((Point2d)reg[i][0]).Y },
+                            new CNS.Point() { x = reg[i][0].X, y = reg[i][0].Y },
                             reg[i].ToElements(), 0.1); 
                     }
                 }
@@ -131,7 +131,7 @@ namespace NestCNSMelbelia
                 foreach (Poly2d po in oreg)
                 {
                     CNS.AddOpenCuttingPathToPart(p,
-                        new CNS.Point() { x = ((Point2d)po[0]).X, y = ((Point2d)po[0]).Y },
+                        new CNS.Point() { x = po[0].X, y = po[0].Y },
                         po.ToElements(), 0.00001);
                 }
 

@@ -68,7 +68,7 @@ namespace NestCNSMelbelia
                 if (Visible && performnest)
                 {
                     performnest = false;
-                    BeginInvoke((Action)(() => Respond(LTF.PerformNest)));
+                    BeginInvoke(() => Respond(LTF.PerformNest));
                 }
             };
         }
