@@ -34,7 +34,7 @@ namespace Cam2d2
             a = (double)(s + (Math.Floor((l + 0.0001) / Acc) - 1.0) * Feed);
             if (a < (double)s) // Should never happen here
                 return s;
-            if (a > (double)High)
+            if (a > High)
                 return High;
             return a;
         }
@@ -60,7 +60,7 @@ namespace Cam2d2
             a = (double)(s + ((Math.Floor((l + 0.0001) / Dec)) - 1) * Feed);
             if (a < (double)s) //should never happend
                 return s;
-            if (a > (double)High)
+            if (a > High)
                 return High;
             return a;
         }
@@ -164,25 +164,25 @@ namespace Cam2d2
                 // The low speed never exceeds the high speed before the per-quality factors are
                 // applied.
                 if (speed2 > speed1) speed2 = speed1;
-                speed1 *= (double)Mat.HighFac[(int)q];
-                speed2 *= (double)Mat.LowFac[(int)q];
+                speed1 *= Mat.HighFac[(int)q];
+                speed2 *= Mat.LowFac[(int)q];
 
-                High = (double)speed1;
+                High = speed1;
                 // Without clamping, High may go beyond the machine's maximum cutting speed, and
                 // Low is not raised to the machine minimum.
                 if (clamp)
-                    High = (double)Math.Min((double)speed1, Mac.SpeedMaxCutting);
-                Low = (double)Math.Min((double)speed2, (double)High);
+                    High = Math.Min((double)speed1, Mac.SpeedMaxCutting);
+                Low = Math.Min((double)speed2, High);
                 if (clamp && Low < Mac.SpeedMinCutting)
-                    Low = (double)Math.Min(Mac.SpeedMinCutting, High);
+                    Low = Math.Min(Mac.SpeedMinCutting, High);
                 Steps = Math.Max(1, Mat.Steps[(int)q]);
                 // Zero speeds become 1 to avoid zero feeds downstream.
                 if (Low == 0)
                     Low = 1;
                 if (High == 0)
                     High = 1;
-                Dec = ((double)Mat.DecDist[(int)q]) / (Steps);
-                Acc = ((double)Mat.AccDist[(int)q]) / (Steps);
+                Dec = Mat.DecDist[(int)q] / (Steps);
+                Acc = Mat.AccDist[(int)q] / (Steps);
                 Feed = (double)(High - Low) / (Steps);
             }
         }

@@ -125,15 +125,15 @@ namespace Cam2d2
             // ceiling a, if the rest of the edge still allows slowing back down to the end speed.
             if (vs < q.High - 0.0001 && vs < a - 0.0001)
             {
-                target = (double)vs + (double)q.Feed;
+                target = (double)vs + q.Feed;
                 if (target > q.High)
-                    target = (double)q.High;
+                    target = q.High;
                 if (target > a)
                     target = (double)a;
                 // One Acc distance, plus the start intersect correction, is spent reaching the new
                 // step. rest is the length left after the split point.
-                rest = l - (double)q.Acc - (double)StartDist;
-                if (q.Reach(target, ve, rest - (double)EndDist, Qual, StartThickness))
+                rest = l - q.Acc - StartDist;
+                if (q.Reach(target, ve, rest - EndDist, Qual, StartThickness))
                 {
                     // A remainder of almost zero would leave an empty second piece.
                     if (Math.Abs((double)rest) <= 0.0001)
@@ -147,12 +147,12 @@ namespace Cam2d2
             // Deceleration branch: the split sits at the point from which the distance needed to
             // get from vs down to ve remains, less one Dec distance and plus the end correction.
             rest = q.Distance(vs, ve, Qual, StartThickness);
-            rest -= (double)q.Dec;
-            rest += (double)EndDist;
+            rest -= q.Dec;
+            rest += EndDist;
             if (rest <= 0.000001)
                 return false;
             // Drops one Feed step but never below the end speed.
-            target = (double)vs - (double)q.Feed;
+            target = (double)vs - q.Feed;
             if (target < ve)
                 target = (double)ve;
             SplitEdge(out e1, out e2, (l - rest) / l, target);
@@ -164,7 +164,7 @@ namespace Cam2d2
         {
             // Can go negative when the intersect corrections are longer than the segment; callers
             // use it as a distance in step counts.
-            get { return (double)Seg.Length - (double)StartDist - (double)EndDist; }
+            get { return (double)Seg.Length - StartDist - EndDist; }
         }
 
     };
@@ -270,7 +270,7 @@ namespace Cam2d2
         {
             if (pressure <= 0.000001)
                 pressure = 1;
-            return my * ((double)Math.PI) * (double)(orfice / 2000) * (orfice / 2000) * (double)Math.Sqrt((double)(pressure * 100000 * 2 / 999.13)) * (double)60000;
+            return my * Math.PI * (double)(orfice / 2000) * (orfice / 2000) * (double)Math.Sqrt((double)(pressure * 100000 * 2 / 999.13)) * (double)60000;
         }
 
         public void Add(AbrEdge e)
@@ -309,7 +309,7 @@ namespace Cam2d2
                 { // for each
                     double dir = Math.PI;
                     node2 = node1;
-                    node2 = (LinkListNode<AbrEdge>)node2.Next;
+                    node2 = node2.Next;
                     if ((object)node2 != null)
                     {
                         e1 = node1.Data;
@@ -349,7 +349,7 @@ namespace Cam2d2
             for (LinkListNode<AbrEdge> it1 = Nodes.First; (object)it1 != null; it1 = it1.Next)
             {
                 it2 = it1;
-                it2 = (LinkListNode<AbrEdge>)it2.Next;
+                it2 = it2.Next;
                 if ((object)it2 == null)
                     break;
                 it1.Data.EndSpeed = it2.Data.StartSpeed = Math.Min(it1.Data.EndSpeed, it2.Data.StartSpeed);
@@ -358,7 +358,7 @@ namespace Cam2d2
             for (LinkListNode<AbrEdge> it1 = Nodes.First; (object)it1 != null; it1 = it1.Next)
             {
                 it2 = it1;
-                it2 = (LinkListNode<AbrEdge>)it2.Next;
+                it2 = it2.Next;
                 double startSpeed = it1.Data.StartSpeed;
                 double endSpeed = it1.Data.EndSpeed;
                 double length = it1.Data.Length;
@@ -529,8 +529,8 @@ namespace Cam2d2
                 pos2 = ins.Polar((double)(b2.Tangent(ins) - Math.PI * 0.5), -loff);
             a.SetStart(pos1);
             b.SetEnd(pos2);
-            e1.EndDist = (double)(a.Length);
-            e2.StartDist = (double)(b.Length);
+            e1.EndDist = a.Length;
+            e2.StartDist = b.Length;
         }
         #endregion
 
@@ -564,9 +564,9 @@ namespace Cam2d2
             foreach (AbrEdge iter in Nodes)
             {
                 if (iter.StartSpeed < minspeed)
-                    minspeed = (double)iter.StartSpeed;
+                    minspeed = iter.StartSpeed;
                 if (iter.StartSpeed > maxspeed)
-                    maxspeed = (double)iter.StartSpeed;
+                    maxspeed = iter.StartSpeed;
             }
             CoreAPI.WriteLine("Calculating feed for: " + Qual.Feed.ToString() + "/" + Qual.Dec.ToString());
             foreach (AbrEdge iter in Nodes)
@@ -575,7 +575,7 @@ namespace Cam2d2
                 // Maps speed onto 0..255 for a blue-to-red color. When every speed is equal the
                 // divisor is zero.
                 int c = (int)((double)(iter.StartSpeed - minspeed) / (double)(maxspeed - minspeed) * (double)(255.5));
-                Color r = Color.FromArgb((int)c, 0, (int)(255 - c));
+                Color r = Color.FromArgb(c, 0, 255 - c);
                 CadAPI.AddArc(a, -ColorUtil.ColorToRGB(r));
                 CoreAPI.WriteLine((iter.StartSpeed).ToString() + " Dist: " + iter.Seg.Length.ToString() + " LenMod: " + iter.Length.ToString());
             }
@@ -626,7 +626,7 @@ namespace Cam2d2
             List<AbrasiveResult> r = new List<AbrasiveResult>();
             Abrasive abr = new Abrasive(mat, mac);
             abr.comp = comp;
-            abr.Offset = (double)radius;
+            abr.Offset = radius;
             abr.AltMode = altmode;
             LinkList<AbrEdge> a = new LinkList<AbrEdge>();
             // Create AbrEdge sequence from polygon
@@ -650,9 +650,9 @@ namespace Cam2d2
             for (it = abr.Nodes.First; (object)it != null; it = it.Next)
             {
                 if (altmode)
-                    r.Add(new AbrasiveResult(new Arc2d(it.Data.Seg), (double)it.Data.StartSpeed, (double)it.Data.EndSpeed, (Quality)it.Data.Qual, it.Data.OrgSeg));
+                    r.Add(new AbrasiveResult(new Arc2d(it.Data.Seg), it.Data.StartSpeed, it.Data.EndSpeed, it.Data.Qual, it.Data.OrgSeg));
                 else
-                    r.Add(new AbrasiveResult(new Arc2d(it.Data.Seg), (double)it.Data.StartSpeed, (double)it.Data.StartSpeed, (Quality)it.Data.Qual, it.Data.OrgSeg));
+                    r.Add(new AbrasiveResult(new Arc2d(it.Data.Seg), it.Data.StartSpeed, it.Data.StartSpeed, it.Data.Qual, it.Data.OrgSeg));
             }
             return r;
         }

@@ -2045,7 +2045,7 @@ namespace Cam2d2
                 {
                     // Steps in automatic mode is ceil(thickness × stepfac), kept between 2 and 8.
                     // For example, 20 mm at 0.15 gives 3.
-                    this.Steps = (int)Math.Ceiling((double)e.StartThickness * newstepfac);
+                    this.Steps = (int)Math.Ceiling(e.StartThickness * newstepfac);
                     if (this.Steps < 2)
                     {
                         this.Steps = 2;

@@ -2400,7 +2400,7 @@ namespace Cam2d2
 				CreatePairs(rr, Matrix2d.CreateMirroring(Point2d.Origo, new Point2d(1, 0)), pairs, 4);
 
 			Point2d p1;
-			CoreAPI.GetPoint(out p1, (Point2d)null, "", (PaintDelegate)null, (Point2d)null, GetPointFlags.SetLastPoint);
+			CoreAPI.GetPoint(out p1, null, "", null, null, GetPointFlags.SetLastPoint);
 			Point2d p2;
 			CoreAPI.GetCorner(out p2, p1, "", null);
 			// The tiny enlargement lets parts that meet the picked corner exactly still count as
@@ -2823,7 +2823,7 @@ namespace Cam2d2
 			double dist = 10;
 			CoreAPI.GetDist(out dist, null, "", dist, null);
 			Point2d pt;
-			CoreAPI.GetPoint(out pt, (Point2d)null, "", (PaintDelegate)null, (Point2d)null, GetPointFlags.SetLastPoint);
+			CoreAPI.GetPoint(out pt, null, "", null, null, GetPointFlags.SetLastPoint);
 			Extents2d totbb = new Extents2d(pt, pt);
 
 			//single variants

@@ -60,7 +60,7 @@ namespace Cam2d2 {
         // loop through the rapids until we get a hit
         // loop through each poly in the rapid list and see if they intersect the pickbox
         foreach(RapidDef rd in rapids)
-          if(Intersect2d.PolyPoly(((Geometry2d)DORROTRA.DirectDrawUtil.GetWorldPickBox(DORROTRA.CoreAPI.CurrentDrawing)).ToPoly(),rd.Geom).Count > 0)
+          if(Intersect2d.PolyPoly(DORROTRA.DirectDrawUtil.GetWorldPickBox(DORROTRA.CoreAPI.CurrentDrawing).ToPoly(),rd.Geom).Count > 0)
           {
             // found a hit
             rapid = rd;

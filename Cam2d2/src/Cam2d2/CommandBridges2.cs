@@ -641,14 +641,14 @@ namespace Cam2d2
                 {
                     // The geometry is found through the poly Tag, so Bridge2Geometry must set its
                     // poly's Tag to itself.
-                    var geom = (Bridge2Geometry)((DALVEREX.Genamo.Geometry2d)l.Pl).Tag;
+                    var geom = (Bridge2Geometry)l.Pl.Tag;
                     voidCluster.geometries.Add(geom);
                     geom.Cluster = voidCluster;
                 }
                 else if (l.Level %2 == 1)
                 {
                     var cluster = new Bridge2Cluster();
-                    var geom = (Bridge2Geometry)((DALVEREX.Genamo.Geometry2d)l.Pl).Tag;
+                    var geom = (Bridge2Geometry)l.Pl.Tag;
                     cluster.geometries.Add(geom);
                     geom.Cluster = cluster;
                     foreach (var ch in l.Children)

@@ -192,7 +192,7 @@ namespace Cam2d2
 					pl.Clean(0.001);
 					// A half part distance offset, e.g. part distance 4 gives offset 2, so two
 					// parts 4 apart produce offsets lying on the same line.
-					Offset(new PartPoly(pl, (PartPoly)null), partdistance * 0.5, grid, i, j, orgEdges);
+					Offset(new PartPoly(pl, null), partdistance * 0.5, grid, i, j, orgEdges);
 				}
 			}
 
@@ -2682,8 +2682,8 @@ namespace Cam2d2
 							// This relies on each arc's Tag holding its extents, which
 							// GeometryGridArc2d sets. Pairs whose boxes are farther apart than
 							// maxdist are skipped.
-							Extents2d ea1 = ((Geometry2d)arc1).Tag as Extents2d;
-							Extents2d ea2 = ((Geometry2d)arc2).Tag as Extents2d;
+							Extents2d ea1 = arc1.Tag as Extents2d;
+							Extents2d ea2 = arc2.Tag as Extents2d;
 
 							double d = Distance2d.ExtentsExtents(ea1, ea2);
 							if (d > maxdist)

@@ -202,8 +202,8 @@ namespace Cam2d2
 
             // Two points 10 units left of the sheet close the skyline into a loop that covers the
             // left sheet edge.
-            outerpoly.Add(new Point2d(sheetext.Left-10,  ((Point2d)outerpoly.End).Y));
-            outerpoly.Add(new Point2d(sheetext.Left - 10, ((Point2d)outerpoly.Start).Y));
+            outerpoly.Add(new Point2d(sheetext.Left-10,  outerpoly.End.Y));
+            outerpoly.Add(new Point2d(sheetext.Left - 10, outerpoly.Start.Y));
             outerpoly.Closed = true;
             outerpoly.Direction = Direction.CCW;
             outerpoly = RemoveSmall(outerpoly, material.PartDistance);

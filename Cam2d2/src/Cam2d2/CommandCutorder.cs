@@ -811,7 +811,7 @@ namespace Cam2d2
 				EntityPart ep = cutorder.Nodes[i].Part;
 				if (ep != null)
 				{
-					Geometry2d geom = (Geometry2d)ep.Part.ToRegionAll();
+					Geometry2d geom = ep.Part.ToRegionAll();
 					geom.Transform(ep.Matrix);
 					Extents2d partExt = geom.Extents;
 					// The first part has no rapid from an earlier part, so boxing starts at the

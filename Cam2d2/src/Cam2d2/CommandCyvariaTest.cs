@@ -42,7 +42,7 @@ namespace Cam2d2
 			}
 			else
 			{
-				return ((DALVEREX.Genamo.LinkListNode<Entity>)entity).Data.As<DALVEREX.DORROTRA.CAD.EntityPoly>().Poly;
+				return entity.Data.As<DALVEREX.DORROTRA.CAD.EntityPoly>().Poly;
 			}
 		}
 		/// <summary>
@@ -58,7 +58,7 @@ namespace Cam2d2
 			}
 			else
 			{
-				return ((LinkListNode<Entity>)entity).Data.As<DALVEREX.DORROTRA.CAD.EntitySpline>().Bezier[0];
+				return entity.Data.As<DALVEREX.DORROTRA.CAD.EntitySpline>().Bezier[0];
 			}
 		}
 

@@ -536,7 +536,7 @@ namespace Cam2d2
             for (int i = 0; i < l.Count; i++)
             {
                 var poly = l[i];
-                double d = poly.Distance((Point2d)cur);
+                double d = poly.Distance(cur);
                 if (d < best)
                 {
                     best = d;

@@ -587,7 +587,7 @@ namespace Cam2d2
 		/// </summary>
 		private bool InputLead2(ref Lead thelead, double inlen, double outlen, double startparam, double paramlen, Poly2d qg, bool backward)
 		{
-			PartPoly p2 = new PartPoly(qg, (PartPoly)null);
+			PartPoly p2 = new PartPoly(qg, null);
 			Poly2d temppp = p2.SubPoly(startparam, paramlen).ToPoly();
 			temppp.Clean();
 			

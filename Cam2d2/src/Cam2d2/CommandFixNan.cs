@@ -24,7 +24,7 @@ namespace Cam2d2
 			{
 				// An entity with any NaN or infinite bound is queued for deletion, since its
 				// extents can't be used.
-				Extents2d ext = (ient.Data as Entity).Extents;
+				Extents2d ext = ient.Data.Extents;
 				if (double.IsNaN(ext.Left) || double.IsInfinity(ext.Left)
 					|| double.IsNaN(ext.Right) || double.IsInfinity(ext.Right)
 					|| double.IsNaN(ext.Bottom) || double.IsInfinity(ext.Bottom)

@@ -220,7 +220,7 @@ namespace Cam2d2
             Point2d topRight = new Point2d(400.0, 500.0);
             Point2d topLeft = new Point2d(200.0, 450.0);
             Point2d result;
-            CoreAPI.GetPoint(out result, (Point2d)null, "input move point", new PaintDelegate((XORDrawer s) =>
+            CoreAPI.GetPoint(out result, null, "input move point", new PaintDelegate((XORDrawer s) =>
             {
                 Painter painter = s.GetPainter();
                 s.DrawWorldPoly(ext.ToPoly());
@@ -234,7 +234,7 @@ namespace Cam2d2
                 PointF pointF = CameraCalibration.UVMapQuad((float)widthPercent, (float)heightPercent, this.TPF(lowLeft), this.TPF(lowRight), this.TPF(topLeft), this.TPF(topRight));
                 painter.Color = 16711680;
                 painter.DrawMarkT((double)pointF.X, (double)pointF.Y, MarkType.Star, 5);
-            }), (Point2d)null, GetPointFlags.SetLastPoint);
+            }), null, GetPointFlags.SetLastPoint);
         }
 
         private PointF TPF(DALVEREX.Genamo.Point2d pt)
@@ -259,7 +259,7 @@ namespace Cam2d2
 
             public override void GetCmdOptions(List<CmdOption> res)
             {
-                res.Add(new CmdOption(LTF.Undo, LTF.Undo, (Image)null, CommandOptionFlag.RightMenu | CommandOptionFlag.Console, new ShortCutEx("717a23a8-78ea-44c5-aa65-eaa58078b81d")));
+                res.Add(new CmdOption(LTF.Undo, LTF.Undo, null, CommandOptionFlag.RightMenu | CommandOptionFlag.Console, new ShortCutEx("717a23a8-78ea-44c5-aa65-eaa58078b81d")));
                 base.GetCmdOptions(res);
             }
 

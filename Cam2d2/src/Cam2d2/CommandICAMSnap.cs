@@ -72,7 +72,7 @@ namespace Cam2d2
                 out insertPos,
                 new Point2d(defaultX, defaultY),
                 LTF.SpecifyPoint,
-                (PaintDelegate)null, (Point2d)null,
+                null, null,
                 GetPointFlags.SetLastPoint) == InputResult.Cancel)
                 return;
 
@@ -80,8 +80,8 @@ namespace Cam2d2
             // default even if the snapshot fails.
             using (UserConfig user_config = new UserConfig(CmdGroupID.Biskob, false, false))
             {
-                user_config["snapshot_insertion_point_lastX"] = (object)insertPos.X;
-                user_config["snapshot_insertion_point_lastY"] = (object)insertPos.Y;
+                user_config["snapshot_insertion_point_lastX"] = insertPos.X;
+                user_config["snapshot_insertion_point_lastY"] = insertPos.Y;
             }
 
             // Only one camera image is kept in the drawing; older ones are removed first.

@@ -70,7 +70,7 @@ namespace Cam2d2
                 // Each selected part is replaced by a copy before it is edited, so changes are
                 // made on a fresh entity in the drawing rather than on the shared original.
                 pp = (EntityPart)pp.Copy();
-                CoreAPI.ReplaceEntity(CoreAPI.CurrentDrawing, (LinkListNode<Entity>)p, pp);
+                CoreAPI.ReplaceEntity(CoreAPI.CurrentDrawing, p, pp);
             }
 
             using (var d = new LabelForm(sp.SelectedEntites))

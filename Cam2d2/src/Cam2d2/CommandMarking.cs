@@ -136,7 +136,7 @@ namespace Cam2d2
                             if (ply.NodeCount == 1)
                             {
                                 PrepPoint newprep = new PrepPoint(newpartdef);
-                                newprep.Attribute = (string)attribute;
+                                newprep.Attribute = attribute;
                                 newprep.Pos = new Point2d(ply.Start);
 
                                 // A single point is stored twice, as a degenerate two-node
@@ -354,7 +354,7 @@ namespace Cam2d2
                             if (ply.NodeCount == 1)
                             {
                                 PrepPoint newprep = new PrepPoint(newpartdef);
-                                newprep.Attribute = (string)attribute;
+                                newprep.Attribute = attribute;
                                 newprep.Pos = new Point2d(ply.Start);
 
                                 // The point is stored both as a degenerate two-node polyline and
@@ -600,7 +600,7 @@ namespace Cam2d2
                         else if (ply.NodeCount == 1)
                         {
                             PrepPoint newprep = new PrepPoint(newpart.Part.Part);
-                            newprep.Attribute = (string)attribute;
+                            newprep.Attribute = attribute;
                             newprep.Pos = new Point2d(ply.Start.x, ply.Start.y);
                             newpart.Part.OperationsAdd(newprep);
                             changed = true;

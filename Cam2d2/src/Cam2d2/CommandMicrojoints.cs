@@ -536,7 +536,7 @@ namespace Cam2d2
 			// further from the cursor.
 			if (old.Compensation == Compensation.ToolOnLeft && ep.Part.Part.VoidPart)
 			{
-				Geometry2d cursorPos = (Geometry2d)CoreAPI.CursorWorldPosition;
+				Geometry2d cursorPos = CoreAPI.CursorWorldPosition;
 				double dist1 = cursorPos.Distance(pnew.LeadoutPoly.End);
 				Lead backup = pnew.Lead;
 

@@ -349,7 +349,7 @@ namespace Cam2d2
             for (int i = 0; i < prt.Part.Part.Geometry.Count; i++)
             {
                 Poly2d p = prt.Part.Part.Geometry[i].ToPoly();
-                ((Geometry2d)p).Transform(prt.Matrix);
+                p.Transform(prt.Matrix);
                 EntityPoly ent = new EntityPoly(p);
                 res.Add(ent);
             }

@@ -123,8 +123,8 @@ namespace Cam2d2
                 lead2pm.Mirror(p0, tanline.End);
                 // Lead-outs are mirrored across the end tangent of their own piece, since they
                 // attach at that end and not at p0.
-                exlead1pm.Mirror((Point2d)pl1.End, ((Point2d)pl1.End).Polar(pl1.Arc(pl1.EdgeCount - 1).EndTangent, 1d));
-                exlead2pm.Mirror((Point2d)pl2.End, ((Point2d)pl2.End).Polar(pl2.Arc(pl2.EdgeCount - 1).EndTangent, 1d));
+                exlead1pm.Mirror(pl1.End, pl1.End.Polar(pl1.Arc(pl1.EdgeCount - 1).EndTangent, 1d));
+                exlead2pm.Mirror(pl2.End, pl2.End.Polar(pl2.Arc(pl2.EdgeCount - 1).EndTangent, 1d));
 
 
 

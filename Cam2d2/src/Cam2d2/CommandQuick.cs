@@ -675,7 +675,7 @@ namespace Cam2d2
 				s.DrawWorldLine(frompt, frompt.Polar(frompt.Angle(wp), dirdist));
 				s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(104));
 				s.DrawWorldLine(frompt, wp);
-			}, null, GetPointFlags.SetLastPoint,out ost,(List<CmdOption>)null,out coch);
+			}, null, GetPointFlags.SetLastPoint,out ost,null,out coch);
 			if (ir == InputResult.OK)
 			{
 				// Snapping is applied again to the final point only when an object snap of type

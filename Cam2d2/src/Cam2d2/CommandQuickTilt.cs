@@ -81,7 +81,7 @@ namespace Cam2d2
                 Poly2d b = new Poly2d(a);
                 double angend;
                 b.Eval(1, out angend);
-                b.Add(((Point2d)a.End).Polar(angend, lag));
+                b.Add(a.End.Polar(angend, lag));
 
                 // Fraction of the way along the cut where the lead-out blend starts, dist before
                 // the end; for length 100 and dist 10 it is 0.9. A dist at least the length gives
@@ -336,7 +336,7 @@ namespace Cam2d2
                     Poly2d b = new Poly2d(a);
                     double angend;
                     b.Eval(1, out angend);
-                    b.Add(((Point2d)a.End).Polar(angend, lag));
+                    b.Add(a.End.Polar(angend, lag));
 
                     double p0 = (a.Length - dist) / a.Length;
                     double p1 = (b.Length - dist - lag) / b.Length;

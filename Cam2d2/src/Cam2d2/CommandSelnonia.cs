@@ -235,7 +235,7 @@ namespace Cam2d2
             pl2.Eval(1, out param);
             // pl2 is pl1 extended past its end by angleSpan along the end direction. This gives
             // the bevel's second rail extra length to lean forward.
-            pl2.Add(((Point2d)pl1.End).Polar(param, angleSpan));
+            pl2.Add(pl1.End.Polar(param, angleSpan));
             // These are the normalized parameters where the tilt begins. Example: a 100-long path
             // with angleLength 5 gives 0.95 on pl1. With angleSpan 5, pl2 is 105 long, giving
             // (105-5-5)/105 ≈ 0.905.
@@ -345,8 +345,8 @@ namespace Cam2d2
                 // gives one variant for each side of the contour.
                 lin1m.Mirror(start, line1.End);
                 lin2m.Mirror(start, line1.End);
-                lout1m.Mirror((Point2d)poly1.End, ((Point2d)poly1.End).Polar(poly1.Arc(poly1.EdgeCount - 1).EndTangent, 1));
-                lout2m.Mirror((Point2d)poly2.End, ((Point2d)poly2.End).Polar(poly2.Arc(poly2.EdgeCount - 1).EndTangent, 1));
+                lout1m.Mirror(poly1.End, poly1.End.Polar(poly1.Arc(poly1.EdgeCount - 1).EndTangent, 1));
+                lout2m.Mirror(poly2.End, poly2.End.Polar(poly2.Arc(poly2.EdgeCount - 1).EndTangent, 1));
 
                 if (CoreAPI.GetPoint(out mousePoint, null, LTF.Lead, delegate(XORDrawer x)
                 {

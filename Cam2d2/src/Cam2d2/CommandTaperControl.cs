@@ -206,7 +206,7 @@ namespace Cam2d2
             {
                 if (rg.Path != null)
                 {
-                    EntityPart ep = (EntityPart)((TaperGeometry)rg).Entity.Data;
+                    EntityPart ep = (EntityPart)rg.Entity.Data;
 
                     PartPoly pp;
                     if (rg.Source == CuttingSource.Contour)
@@ -249,7 +249,7 @@ namespace Cam2d2
                 foreach (var g in currentGeoms)
                 {
                     TaperGeometry rg = g as TaperGeometry;
-                    EntityPart ep = (EntityPart)((TaperGeometry)rg).Entity.Data;
+                    EntityPart ep = (EntityPart)rg.Entity.Data;
 
                     PartPoly pp;
                     if (rg.Source == CuttingSource.Contour)
@@ -294,7 +294,7 @@ namespace Cam2d2
                     TaperGeometry rg = c as TaperGeometry;
 
                     // Apply here
-                    EntityPart ep = (EntityPart)((TaperGeometry)rg).Entity.Data;
+                    EntityPart ep = (EntityPart)rg.Entity.Data;
 
                     PartPoly pp = null;
                     if (rg.Source == CuttingSource.Contour)

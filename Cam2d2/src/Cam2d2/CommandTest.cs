@@ -257,7 +257,7 @@ namespace Cam2d2 {
 
                 // The loop covers the codes from space to 255. It skips the control range after
                 // '~' and the soft hyphen, which have no outline.
-                for (char c = (char)(' '); c <= 255; c++) {
+                for (char c = ' '; c <= 255; c++) {
                     if ((c > '~' && c < (char)(161)) || c == (char)(173)) //SoftHyphen
                         continue;
                     string str = new string(c, 1);

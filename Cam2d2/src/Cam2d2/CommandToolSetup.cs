@@ -100,7 +100,7 @@ namespace Cam2d2
                     List<Poly2d> geo = ep.GetGeometry();
                     if (geo.Count > 0 && geo[0].NodeCount > 0)
                     {
-                        Point2d position = new Point2d((Point2d)geo[0][0]);
+                        Point2d position = new Point2d(geo[0][0]);
                         for (int i = 1; i <= 12; ++i)
                         {
                             if ((mask & 1) != 0)
@@ -178,7 +178,7 @@ namespace Cam2d2
             List<Poly2d> pl = new List<Poly2d>();
             foreach (LinkListNode<Entity> ent in sel.SelectedEntites)
             {
-                EntityPart ep = (Entity)ent.Data as EntityPart;
+                EntityPart ep = ent.Data as EntityPart;
                 Region2d reg = ep.Part.ToRegionAll();
                 reg.Transform(ep.Matrix);
                 e2d.Append(reg.Extents);

@@ -747,7 +747,7 @@ namespace Cam2d2
             var prepcut = new PrepCut(part.Part.Part, CuttingSource.Contour, polyidx, startparam, finallen, test, forwardsel ? Compensation.ToolOnRight : Compensation.ToolOnLeft, "Temp")
             { bevel = BevelMode.NormalBevel  };
             prepcut.SpeedByThickness = radioButton1.Checked;
-            prepcut.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
+            prepcut.QualityOverride = UseQuality.Checked ? qualityCombo1.SelectedQuality : Quality.None;
             prepcut.Standoff = Standoff.Value;
             CreateBevNum(part, prepcut, comboBox1.SelectedIndex);
             //if by some random chance (mat and bev got adjusted after the first cut) the order of the bevels were to create a locked entity, set the bevelmode to directional.
@@ -774,7 +774,7 @@ namespace Cam2d2
             lead.VerticalPiercing = !checkBox1.Checked;
             var prepcut2 = new PrepCut(part.Part.Part, CuttingSource.Contour, polyidx, startparam, finallen, lead, forwardsel ? Compensation.ToolOnRight : Compensation.ToolOnLeft, "Bevel Cutting")  { bevel = BevelMode.NormalBevel };
             prepcut2.SpeedByThickness = radioButton1.Checked;
-            prepcut2.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
+            prepcut2.QualityOverride = UseQuality.Checked ? qualityCombo1.SelectedQuality : Quality.None;
             prepcut2.Standoff = Standoff.Value;
             CreateBevNum(part, prepcut2, comboBox1.SelectedIndex);
             //if by some random chance (mat and bev got adjusted after the first cut) the order of the bevels were to create a locked entity, set the bevelmode to directional.
@@ -911,7 +911,7 @@ namespace Cam2d2
             var prepcut = new PrepCut(part.Part.Part, CuttingSource.Contour, polyidx, startparam, finallen, test, forward ? Compensation.ToolOnRight : Compensation.ToolOnLeft, "Temp")
             { bevel = BevelMode.NormalBevel };
             prepcut.SpeedByThickness = radioButton1.Checked;
-            prepcut.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
+            prepcut.QualityOverride = UseQuality.Checked ? qualityCombo1.SelectedQuality : Quality.None;
             prepcut.Standoff = Standoff.Value;
             CreateBevNum(part, prepcut, comboBox1.SelectedIndex);
             Poly2d rootpoly1, lead1;
@@ -932,7 +932,7 @@ namespace Cam2d2
             { bevel = BevelMode.NormalBevel };
             prepcut2.SpeedByThickness = radioButton1.Checked;
             prepcut2.ForceLoops = ForceLoops.Checked;
-            prepcut2.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
+            prepcut2.QualityOverride = UseQuality.Checked ? qualityCombo1.SelectedQuality : Quality.None;
             prepcut2.Standoff = Standoff.Value;
             CreateBevNum(part, prepcut2, comboBox1.SelectedIndex);
             Poly2d root, lead2;
@@ -1457,7 +1457,7 @@ namespace Cam2d2
             var bev = new PrepCut(part.Part.Part, CuttingSource.AdvancedBevel, adv, adv2.tp, adv2.tl, leadx, right ? Compensation.ToolOnRight : Compensation.ToolOnLeft, "Temp");
             leadx.VerticalPiercing = !checkBox1.Checked;
             bev.SpeedByThickness = radioButton1.Checked;
-            bev.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
+            bev.QualityOverride = UseQuality.Checked ? qualityCombo1.SelectedQuality : Quality.None;
             bev.Standoff = Standoff.Value;
             bev.bevel = BevelMode.Advanced;
             bev.AdvancedOvercut = overcut;
@@ -1548,7 +1548,7 @@ namespace Cam2d2
             bev.RuledAcc = acc;
             bev.bevel = BevelMode.Ruled;
             bev.AdvancedOvercut = overcut;
-            bev.QualityOverride = UseQuality.Checked ? (Quality)qualityCombo1.SelectedQuality : Quality.None;
+            bev.QualityOverride = UseQuality.Checked ? qualityCombo1.SelectedQuality : Quality.None;
             bev.Standoff = Standoff.Value;
             part.Part.OperationsAdd(bev);
             //Config of tool..

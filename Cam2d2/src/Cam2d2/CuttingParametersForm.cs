@@ -450,7 +450,7 @@ namespace Cam2d2
 		private void button5_Click(object sender, EventArgs e)
 		{
 			using (Dialog p = new Dialog("", new string[] { "YH\u00a0m%\u007fJ\u00a6C", "" })) {
-				GuppyGUI.CompositeWidget root = (GuppyGUI.CompositeWidget)p.Contents;
+				GuppyGUI.CompositeWidget root = p.Contents;
 				root.WrapCount = 3;
 				GuppyGUI.Label lOrifice = new GuppyGUI.Label(root, LTF.Orifice);
 				GuppyGUI.Label lMixingTube = new GuppyGUI.Label(root, LTF.MixingTube);

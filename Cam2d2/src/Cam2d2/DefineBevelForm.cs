@@ -401,7 +401,7 @@ namespace Cam2d2
             top.Translate(-top.Extents.Left, 0);
             top.Add(new Point2d(-25 * mat.Thickness, p.y));
 
-            top.Add(new Point2d(-25 * mat.Thickness, ((Point2d)top.Start).y));
+            top.Add(new Point2d(-25 * mat.Thickness, top.Start.y));
             top.Closed = true;
 
             top.Translate(-top.Extents.Left, 0);
@@ -575,7 +575,7 @@ namespace Cam2d2
                 double tl = Math.Abs(mat.Thickness / Math.Cos(ang));
                 v.Normalize();
                 v *= tl;
-                Point3d start = new Point3d(((Point2d)advcut[i]).x, ((Point2d)advcut[i]).y, 0);
+                Point3d start = new Point3d(advcut[i].x, advcut[i].y, 0);
                 Point3d end = start + v;
                 Line2d line = new Line2d(new Point2d(start.x, start.y), new Point2d(end.x, end.y));
                 lines.Add(line);
@@ -883,8 +883,8 @@ namespace Cam2d2
             }
             for (int i = 0; i < advcut.NodeCount - 1; i++)
             {
-                Point3d t1 = new Point3d(((Point2d)advcut[i]).x, ((Point2d)advcut[i]).y, 0);
-                Point3d t2 = new Point3d(((Point2d)advcut[i + 1]).x, ((Point2d)advcut[i + 1]).y, 0);
+                Point3d t1 = new Point3d(advcut[i].x, advcut[i].y, 0);
+                Point3d t2 = new Point3d(advcut[i + 1].x, advcut[i + 1].y, 0);
                 if(selected)
                 {
                     Point3d pt1 = t1, pt2 = t1 + advcut[i].ToolDir;
@@ -937,7 +937,7 @@ namespace Cam2d2
             Line3d li2 = new Line3d(qsplit.Point(3), qsplit.Point(2));
             Vector3d vc1 = qsplit.Point(3) - qsplit.Point(2);
             Point3d tp = li1.Start + vc1;
-            int n = (int)(((Geometry2d)new Point2d(tp.x, 
+            int n = (int)((new Point2d(tp.x, 
                 tp.y)).Distance(new Point2d(li1.End.x, li1.End.y)) / 10);
             double step = 1.0 / n;
             if (n <= 0)
@@ -1182,7 +1182,7 @@ namespace Cam2d2
                 if (CoreAPI.SystemVariables.GradientBackground)
                 {
                     return ColorUtil.DORROTRAIntToColor(
-                        -(int)CoreAPI.SystemVariables.RGBGradientBottom);
+                        -CoreAPI.SystemVariables.RGBGradientBottom);
                 }
                 return TopColor;
             }
@@ -1192,7 +1192,7 @@ namespace Cam2d2
             get
             {
                 return ColorUtil.DORROTRAIntToColor(
-                    -(int)CoreAPI.SystemVariables.RGBGradientTop);
+                    -CoreAPI.SystemVariables.RGBGradientTop);
             }
         }
 
@@ -1362,7 +1362,7 @@ namespace Cam2d2
                 }
                 else { continue; }
 
-                double dist = ((Geometry2d)top[i]).Distance(bot[j]);
+                double dist = top[i].Distance(bot[j]);
                 if (dist > maxl) continue;
                 // Ties within 0.1 of the best distance are kept only when a tangent corner is
                 // involved. Otherwise the nearer corner replaces the list.

@@ -451,7 +451,7 @@ namespace Cam2d2
 					label3.Text = LTF.Cut;
 					UseQuality.Checked = true;
 					qualityCombo1.Enabled = true;
-					qualityCombo1.SelectedQuality = (Quality)pc.QualityOverride;
+					qualityCombo1.SelectedQuality = pc.QualityOverride;
 				}
 			}
 			else

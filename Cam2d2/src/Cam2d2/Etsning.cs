@@ -107,11 +107,11 @@ namespace Cam2d2
                 // Height is normalised to 0..1 over the field's full range, so feed runs from
                 // minfeed at the lowest point to maxfeed at the highest; a flat field makes b
                 // zero and the division undefined.
-                Func<int, double> feedAt = k => minfeed + (((Point2d)pline[k]).y - a) / b * (maxfeed - minfeed);
+                Func<int, double> feedAt = k => minfeed + (pline[k].y - a) / b * (maxfeed - minfeed);
 
                 for (int j = 0; j < pline.NodeCount; j++)
                 {
-                    PartPoint p = new PartPoint(l.Start.x + hfe.basepoint.x, ((Point2d)pline[j]).x + hfe.basepoint.y, 0d);
+                    PartPoint p = new PartPoint(l.Start.x + hfe.basepoint.x, pline[j].x + hfe.basepoint.y, 0d);
 
                     p.Feed = p.Feed2 = feedAt(j);
                     // Feed2 is the next node's feed, so the feed ramps along the edge as the

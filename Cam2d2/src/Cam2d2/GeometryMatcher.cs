@@ -445,13 +445,13 @@ namespace Cam2d2
                 Arc2d beval = b.Arc(barc);
                 
                 // the amount that the two arc to make sure closely correlate.
-                double abdist = ((Geometry2d)aeval).Distance(beval.End);
-                double badist = ((Geometry2d)beval).Distance(aeval.End);
+                double abdist = aeval.Distance(beval.End);
+                double badist = beval.Distance(aeval.End);
 
                 // Checks the midpoint of the remaining part of each edge as well as the ends, so
                 // shapes that touch only at their ends are not taken as equal.
-                double aefulldist = ((Geometry2d)aeval).Distance(beval.Eval((1 + barcdist) / 2));
-                double befulldist = ((Geometry2d)beval).Distance(aeval.Eval((1 + aarcdist) / 2));
+                double aefulldist = aeval.Distance(beval.Eval((1 + barcdist) / 2));
+                double befulldist = beval.Distance(aeval.Eval((1 + aarcdist) / 2));
 
                 // these checks to make sure that arcs are near lining up
                 // need to continue with the next segments.

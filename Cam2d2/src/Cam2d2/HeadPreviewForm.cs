@@ -306,7 +306,7 @@ namespace Cam2d2
         var ml = new List<Mesh>();
         foreach (var ent in u.Block.Entities)
           if (ent is Mesh msh)
-            ml.Add(msh as Mesh);
+            ml.Add(msh);
         if (ml.Count > 0)
         {
           if (stat)

@@ -71,7 +71,7 @@ namespace Cam2d2
                         // operator needs to check for collisions.
                         Poly2d swelled = Swell(preview, mac.ToolOutsideDiameter * 0.5);
                         s.DrawWorldPoly(swelled);
-                        s.DrawWorldLine((Point2d)RapidPoly.Last, s.TrackingPoint);
+                        s.DrawWorldLine(RapidPoly.Last, s.TrackingPoint);
 
                         s.SetPen(true, 1, ColorUtil.DORROTRAIntToRGB(CadColor.Foreground));
                         if (endpt != null)

@@ -67,7 +67,7 @@ namespace Cam2d2
 			{
 				if(comboBox1.Items.Count > 0)
 				{
-					return GetLead((string)comboBox1.Text);
+					return GetLead(comboBox1.Text);
 				}
 				else
 				{

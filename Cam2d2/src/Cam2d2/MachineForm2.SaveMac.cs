@@ -497,7 +497,7 @@ namespace Cam2d2
 			int temp = 0;
 			foreach (var obj in cb.Items)
 			{
-				temp = (int)System.Windows.Forms.TextRenderer.MeasureText(obj.ToString(), cb.Font).Width;
+				temp = System.Windows.Forms.TextRenderer.MeasureText(obj.ToString(), cb.Font).Width;
 				if (temp > width)
 				{
 					width = temp;

@@ -155,8 +155,8 @@ namespace Cam2d2
         /// </summary>
         private void EnableLiftHeight()
         {
-            int zAxisType = (int)mac.ZAxisType;
-            int zSensorType = (int)mac.ZSensorType;
+            int zAxisType = mac.ZAxisType;
+            int zSensorType = mac.ZSensorType;
 
             bool liftz = true;
             bool liftheight = true;

@@ -484,7 +484,7 @@ namespace Cam2d2 {
 			}
 			ProcessForm2.UseDORROTRA2LSP = useDORROTRA2LSP;
 			stringWriter.Write(ajm.zfg());
-			return (new ILISP.Scanner().Scan(L, stringWriter.ToString(), ajm.zfh()) as List<object>)[0];
+			return new ILISP.Scanner().Scan(L, stringWriter.ToString(), ajm.zfh())[0];
 		}
 		private object LISPIndexToObj(ILISP.LispEngine L, ILISP.Cons args) {
 			int index = 0;

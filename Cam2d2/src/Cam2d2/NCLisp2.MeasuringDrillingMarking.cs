@@ -37,12 +37,12 @@ namespace Cam2d2
                         cut = cut.SubPoly(starta, 1 - 2 * starta);
                     }
                 }
-                points.Add((Point2d)cut.Start);
+                points.Add(cut.Start);
                 // Points are sampled at a tenth of ZMeasureDist, far denser than needed. Measure
                 // later thins them to the real minimum spacing, so the density here only sets how
                 // closely kept points can follow the contour.
                 foreach (var e in cut.Measure(mac.ZMeasureDist * .1))
-                    points.Add((Point2d)e.End);
+                    points.Add(e.End);
             }
             else if (pb is PrepCut4)
             {
@@ -60,9 +60,9 @@ namespace Cam2d2
                             cut = cut.SubPoly(starta, 1 - 2 * starta);
                         }
                     }
-                    points.Add((Point2d)cut.Start);
+                    points.Add(cut.Start);
                     foreach (var e in cut.Measure(mac.ZMeasureDist * .1))
-                        points.Add((Point2d)e.End);
+                        points.Add(e.End);
                 }
             }
             else if (pb is PrepMark)
@@ -74,9 +74,9 @@ namespace Cam2d2
                     return points;
                 foreach (var cutting in pb.ToRegion())
                 {
-                    points.Add((Point2d)cutting.Start);
+                    points.Add(cutting.Start);
                     foreach (var e in cutting.Measure(mac.ZMeasureDist * .1))
-                        points.Add((Point2d)e.End);
+                        points.Add(e.End);
                 }
             }
             else if (pb is PrepPoint)
@@ -299,7 +299,7 @@ namespace Cam2d2
                                                     Transform2.Dimension3DDrillRect,
                                                     pi.Part.Name,
                                                     pi.Part.Customer,
-                                                    ((DateTime)pi.Part.Date).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                                                    pi.Part.Date.ToString(System.Globalization.CultureInfo.InvariantCulture),
                                                     pi.Part.Quantity,
                                                     pi.Part.VoidPart,
                                                     ext,
@@ -317,7 +317,7 @@ namespace Cam2d2
                                                     (int)LispConstant.CONF_GENERIC_PART,
                                                     pi.Part.Name,
                                                     pi.Part.Customer,
-                                                    ((DateTime)pi.Part.Date).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                                                    pi.Part.Date.ToString(System.Globalization.CultureInfo.InvariantCulture),
                                                     pi.Part.Quantity,
                                                     pi.Part.VoidPart,
                                                     ext,
@@ -593,7 +593,7 @@ namespace Cam2d2
                         WPart(sw, (int)LispConstant.CONF_GENERIC_PART,
                                                         pi.Part.Name,
                                                         pi.Part.Customer,
-                                                        ((DateTime)pi.Part.Date).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                                                        pi.Part.Date.ToString(System.Globalization.CultureInfo.InvariantCulture),
                                                         pi.Part.Quantity,
                                                         pi.Part.VoidPart,
                                                         ext,
@@ -692,7 +692,7 @@ namespace Cam2d2
                                     WPart(sw, (int)LispConstant.CONF_GENERIC_PART,
                                                     pi.Part.Name,
                                                     pi.Part.Customer,
-                                                    ((DateTime)pi.Part.Date).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                                                    pi.Part.Date.ToString(System.Globalization.CultureInfo.InvariantCulture),
                                                     pi.Part.Quantity,
                                                     pi.Part.VoidPart,
                                                     ext,
@@ -731,7 +731,7 @@ namespace Cam2d2
                                     WPart(sw, (int)LispConstant.CONF_GENERIC_PART,
                                                     pi.Part.Name,
                                                     pi.Part.Customer,
-                                                    ((DateTime)pi.Part.Date).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                                                    pi.Part.Date.ToString(System.Globalization.CultureInfo.InvariantCulture),
                                                     pi.Part.Quantity,
                                                     pi.Part.VoidPart,
                                                     ext,

@@ -480,7 +480,7 @@ namespace Cam2d2
                                 }
 
                                 Point3d p3d = new Point3d(Format.ParseReal(partsarr[j + 1]), Format.ParseReal(partsarr[j + 2]), Format.ParseReal(partsarr[j + 3]));
-                                ProcessForm2.WriteCommand(stringWriter, 2, UtilAPI.INSTR_ANGLE, p3d.x, p3d.y, p3d.z, nav, (String)partsarr[j]);
+                                ProcessForm2.WriteCommand(stringWriter, 2, UtilAPI.INSTR_ANGLE, p3d.x, p3d.y, p3d.z, nav, partsarr[j]);
                                 index += 3;
                             }
                             stringWriter.WriteLine(UtilAPI.INSTR_ENDSEQ);

@@ -170,7 +170,7 @@ namespace Cam2d2
                         return null;
                     }
                     CutPartData tprt = new CutPartData();
-                    CutOrderNode node = (CutOrderNode)cutorder.Nodes[i];
+                    CutOrderNode node = cutorder.Nodes[i];
                     if (node.PartNode != null && node.PartNode.Data != null)
                     {
                         EntityPart ep = (EntityPart)node.PartNode.Data;
@@ -367,7 +367,7 @@ namespace Cam2d2
             for (int i = 0; i < cutorder.Nodes.Count; i++)
             {
                 CutPartData prtData = prts[i];
-                CutOrderNode node = (CutOrderNode)cutorder.Nodes[i];
+                CutOrderNode node = cutorder.Nodes[i];
 
                 if (node.Stop)
                 {
@@ -379,12 +379,12 @@ namespace Cam2d2
                     foreach (PolyPoint2d p in node.Rapid.Points)
                     {
                         Vector3d normal = new Vector3d(0, 0, 0);
-                        ProcessForm2.WriteCommand(sw, 1, IGFORMAT.MOVETOSAFEHEIGHT, new Point3d(p.x - ZeroX, p.y - ZeroY, mat.Thickness), node.RapidAttribute, (int)CommandMove.GOTOXY, normal, false, null);
+                        ProcessForm2.WriteCommand(sw, 1, IGFORMAT.MOVETOSAFEHEIGHT, new Point3d(p.x - ZeroX, p.y - ZeroY, mat.Thickness), node.RapidAttribute, CommandMove.GOTOXY, normal, false, null);
                     }
                 }
                 if (prtData.Part != null)
                 {
-                    if (mac.ZAxisOption == (int)ZAxisOption.ArgosLaserBeamWell && mac.ZMeasure && (int)mac.ZMeasureType == 1)
+                    if (mac.ZAxisOption == (int)ZAxisOption.ArgosLaserBeamWell && mac.ZMeasure && mac.ZMeasureType == 1)
                     {
                         WritePart(sw, i, ref curmode, prtData.Part, cutorder.ZeroPoint.x, cutorder.ZeroPoint.y, 0, pIdGrpId, pInstGrpId);
                         this.MeasureByPart(sw, prtData.Part, cutorder);
@@ -437,7 +437,7 @@ namespace Cam2d2
                                         if (tileRow >= procSet.TileRows)
                                         {
                                             Vector3d nv = new Vector3d(0, 0, 0);
-                                            ProcessForm2.WriteCommand(sw, 1, IGFORMAT.MOVETOSAFEHEIGHT, new Point3d(procSet.TileStopX, procSet.TileStopY, mat.Thickness), NONE, (int)CommandMove.MOVETO, nv, false, null);
+                                            ProcessForm2.WriteCommand(sw, 1, IGFORMAT.MOVETOSAFEHEIGHT, new Point3d(procSet.TileStopX, procSet.TileStopY, mat.Thickness), NONE, CommandMove.MOVETO, nv, false, null);
                                             ProcessForm2.WriteCommand(sw, 1, IGFORMAT.PROGSTOP, true, (int)CommandInstruction.PROGSTOP, false, NONE);
                                             tileRow = 0;
                                         }
@@ -741,7 +741,7 @@ namespace Cam2d2
         {
             // Measurement per operation runs only on a laser-beam-well Z axis with Z measuring in
             // mode 2. Mode 1 is handled per part in the cutting pass instead.
-            if (!(mac.ZAxisOption == (int)ZAxisOption.ArgosLaserBeamWell && mac.ZMeasure && (int)mac.ZMeasureType == 2))
+            if (!(mac.ZAxisOption == (int)ZAxisOption.ArgosLaserBeamWell && mac.ZMeasure && mac.ZMeasureType == 2))
             {
                 return;
             }

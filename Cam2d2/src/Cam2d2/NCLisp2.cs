@@ -573,10 +573,10 @@ namespace Cam2d2
             Region2d rg = new Region2d();
             // Each element must be a list of (x y bulge) lists. A point with fewer numbers relies
             // on GetNumberArg to report the problem.
-            foreach (object part in (List<object>)LispEngine.ListToArray(allparts))
+            foreach (object part in LispEngine.ListToArray(allparts))
             {
                 Poly2d pg = new Poly2d();
-                foreach (object pt in (List<object>)LispEngine.ListToArray(part as Cons))
+                foreach (object pt in LispEngine.ListToArray(part as Cons))
                 {
                     Cons asCons = pt as Cons;
                     double x = 0;

@@ -193,7 +193,7 @@ namespace Cam2d2
             {
                 if ((region.Count == 1) &&( region[0].NodeCount == 1))
                 {
-                    Point2d pt = (Point2d)region[0][0];
+                    Point2d pt = region[0][0];
                     painter.DrawMarkT(pt.x, pt.y, MarkType.Star5, 3);
                 }
                 else

@@ -226,7 +226,7 @@ namespace Cam2d2
         /// Deep copy: the chamfer, tool direction and loop polygon get new instances so edits to
         /// the copy do not reach the source point.
         /// </summary>
-        public PartPoint(PartPoint tocopy) : base((PolyPoint2d)tocopy)
+        public PartPoint(PartPoint tocopy) : base(tocopy)
         {
             Quality = tocopy.Quality;
             Chamfer = new ChamferInfo(tocopy.Chamfer);

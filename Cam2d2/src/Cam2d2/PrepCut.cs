@@ -566,8 +566,8 @@ namespace Cam2d2
 				// The leads were built on the uncompensated contour, so they are moved to meet the
 				// new path ends. The lead-in end goes to the path start and the lead-out start to
 				// the path end.
-				lin.Translate((Point2d)cutpol.Start-lin.End);
-				lout.Translate((Point2d)cutpol.End-lout.Start);
+				lin.Translate(cutpol.Start-lin.End);
+				lout.Translate(cutpol.End-lout.Start);
 				SaveCache(mat,mac,off,bevoffs,cutpol,lin,lout);
 				return cutpol;
 			}
@@ -607,8 +607,8 @@ namespace Cam2d2
 				{
 					cutpol=BevelOffset.ApplyOvercut(cutpol,AdvancedOvercut);
 				}
-				lin.Translate((Point2d)cutpol.Start-lin.End);
-				lout.Translate((Point2d)cutpol.End-lout.Start);
+				lin.Translate(cutpol.Start-lin.End);
+				lout.Translate(cutpol.End-lout.Start);
 				SaveCache(mat,mac,off,bevoffs,cutpol,lin,lout);
 				return cutpol;
 			}
@@ -718,8 +718,8 @@ namespace Cam2d2
 						          BevelLoops.TurnAngle.ToRadians(),
 						          BevelLoops.Off);
 					}
-					lin.Translate((Point2d)cutpol.Start-lin.End);
-					lout.Translate((Point2d)cutpol.End-lout.Start);
+					lin.Translate(cutpol.Start-lin.End);
+					lout.Translate(cutpol.End-lout.Start);
 					SaveCache(mat,mac,off,bevoffs,cutpol,lin,lout);
 					return cutpol;
 				}
@@ -742,8 +742,8 @@ namespace Cam2d2
 					{
 						cutpol[i].ToolDir=toold;
 					}
-					lin.Translate((Point2d)cutpol.Start-lin.End);
-					lout.Translate((Point2d)cutpol.End-lout.Start);
+					lin.Translate(cutpol.Start-lin.End);
+					lout.Translate(cutpol.End-lout.Start);
 					SaveCache(mat,mac,off,bevoffs,cutpol,lin,lout);
 					return cutpol;
 				}
@@ -3062,8 +3062,8 @@ namespace Cam2d2
 						ret[ret.NodeCount-1].Bulge=first.Bulge;
 						PartPoint zx=new PartPoint(cutpol[i]);
 						zx.loopPoly=null;
-						(zx as Point2d).x=second.Start.X;
-						(zx as Point2d).y=second.Start.Y;
+						zx.x=second.Start.X;
+						zx.y=second.Start.Y;
 						zx.Bulge=second.Bulge;
 						zx.ToolDir=newarcnow.InterpolateVectors(cutpol[i].ToolDir,cutpol[i+1].ToolDir,nt,false,false);
 						double feed=Calc.Interpolate(cutpol[i].Feed,cutpol[i].Feed2,nt);
@@ -3152,8 +3152,8 @@ namespace Cam2d2
 							Point2d p=ca.Eval(ti);
 							PartPoint pp=new PartPoint(cutpol[i]);
 							pp.loopPoly=null;
-							(pp as Point2d).x=p.x;
-							(pp as Point2d).y=p.y;
+							pp.x=p.x;
+							pp.y=p.y;
 							pp.Bulge=0;
 							pp.Feed=Calc.Map(ti,0,1,cutpol[i].Feed,cutpol[i].Feed2);
 							pp.Feed2=Calc.Map(ti+mid,0,1,cutpol[i].Feed,cutpol[i].Feed2);
@@ -3210,8 +3210,8 @@ namespace Cam2d2
 							Point2d p=ca.Eval(ti);
 							PartPoint pp=new PartPoint(cutpol[i]);
 							pp.loopPoly=null;
-							(pp as Point2d).x=p.x;
-							(pp as Point2d).y=p.y;
+							pp.x=p.x;
+							pp.y=p.y;
 							pp.Bulge=0;
 							pp.ToolDir=tda.Interpolate(tdb,ti);
 							pp.Feed=Calc.Map(ti,0,1,cutpol[i].Feed,cutpol[i].Feed2);

@@ -381,7 +381,7 @@ namespace Cam2d2
         }
 
         public PrepCut3d(PrepCut3d p)
-            : base((PrepBase)p)
+            : base(p)
         {
             // Each point is copied with the Point3DVec copy constructor.
             foreach (var pt in p.points)
@@ -1371,7 +1371,7 @@ namespace Cam2d2
                 else
                 {
                     double d = vecs[i - 1].Position.Distance(vecs[i].Position);
-                    PartPoint ppt = new PartPoint(((Point2d)pp[pp.NodeCount - 1]).X + d, 0, 0);
+                    PartPoint ppt = new PartPoint(pp[pp.NodeCount - 1].X + d, 0, 0);
                     ppt.ToolDir = -vecs[i].CutDir;
                     pp.AddRaw(ppt);
                 }

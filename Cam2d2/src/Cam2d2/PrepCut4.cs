@@ -1205,7 +1205,7 @@ namespace Cam2d2
                 CommandProcess2.WriteArcOrLine(sw, leadout, b4.z, 0, 0, indent,
                     abrpoints[abrpoints.Count - 1].Feed, abrpoints[abrpoints.Count - 1].Feed,
                     (2), PrepCut.TurnAngle(lastArc, leadout), b1, planeAngles[planeAngles.Count - 1],
-                    false, (object)b3, lolen);
+                    false, b3, lolen);
 
 
             int idt = 1;
@@ -1564,7 +1564,7 @@ namespace Cam2d2
                 else
                 {
                     double d = vecs[i - 1].Position.Distance(vecs[i].Position);
-                    PartPoint p = new PartPoint(((Point2d)pp[pp.NodeCount - 1]).X + d, 0, 0);
+                    PartPoint p = new PartPoint(pp[pp.NodeCount - 1].X + d, 0, 0);
                     p.ToolDir = -vecs[i].CutDir;
                     pp.AddRaw(p);
                 }
@@ -3110,7 +3110,7 @@ namespace Cam2d2
                 int m = 0;
                 for (int i = 0; i < dx.Subcurve.EdgeCount; i++)
                 {
-                    Arc3d arc = (Arc3d)dx.Subcurve.Arc(i);
+                    Arc3d arc = dx.Subcurve.Arc(i);
 
                     wd.WriteReal(where, MapMessages.Message4180 + m, arc.StartPoint.X);
                     wd.WriteReal(where, MapMessages.Message4181 + m, arc.StartPoint.Y);
@@ -3121,7 +3121,7 @@ namespace Cam2d2
                     wd.WriteReal(where, MapMessages.Message4182 + m, arc.MidPoint.Z);
                     m++;
                 }
-                Arc3d larc = (Arc3d)dx.Subcurve.Arc(dx.Subcurve.EdgeCount - 1);
+                Arc3d larc = dx.Subcurve.Arc(dx.Subcurve.EdgeCount - 1);
 
                 wd.WriteReal(where, MapMessages.Message4180 + m, larc.EndPoint.X);
                 wd.WriteReal(where, MapMessages.Message4181 + m, larc.EndPoint.Y);

@@ -42,7 +42,7 @@ namespace Cam2d2
                 if (Points.NodeCount <= 0)
                     return null;
                 else
-                    return new Point2d((Point2d)Points.Start);
+                    return new Point2d(Points.Start);
             }
         }
         public override Point2d CutEnd
@@ -52,7 +52,7 @@ namespace Cam2d2
                 if (Points.NodeCount <= 0)
                     return null;
                 else
-                    return new Point2d((Point2d)Points.End);
+                    return new Point2d(Points.End);
             }
         }
         public override Region2d ToRegion()

@@ -124,8 +124,8 @@ namespace Cam2d2
 
         public List<Pair<Arc2d, Arc2d>> CalcArcs(double thickness, double minlen = 0.2)
         {
-            PartPoly pp1 = new PartPoly(p1, (PartPoly)null);
-            PartPoly pp2 = new PartPoly(p2, (PartPoly)null);
+            PartPoly pp1 = new PartPoly(p1, null);
+            PartPoly pp2 = new PartPoly(p2, null);
 
             return CalcArcs(minlen, pp1, pp2);
             

@@ -48,7 +48,7 @@ namespace Cam2d2 {
             CamAPI.GetMatMac(out mat, out mac);
             
             var v = singleViewportLayout1;
-            ((Control)v).MouseDoubleClick +=  v_MouseDoubleClick;
+            v.MouseDoubleClick +=  v_MouseDoubleClick;
             v.Viewports[0].Pan.MouseButton = new MouseButton(MouseButtons.Middle, modifierKeys.None);
             v.Viewports[0].Rotate.MouseButton = new MouseButton(MouseButtons.Right, modifierKeys.None);
             v.Viewports[0].Zoom.MouseButton = new MouseButton(MouseButtons.Middle, modifierKeys.Ctrl);

@@ -155,8 +155,8 @@ namespace Cam2d2
 						// A one-entity list makes the image show only this sheet.
 						report.AddEMF("SheetImage", entities, 300, 300, 300, 300, "");
 						report.AddString("SheetName", sheet.Name, "");
-						report.AddDouble("SheetWidth", ((Geometry2d)sheet.Geometry).Extents.Width, UnitType.Millimeter, UnitType.Inch, 1, 2, true, true, "");
-						report.AddDouble("SheetHeight", ((Geometry2d)sheet.Geometry).Extents.Height, UnitType.Millimeter, UnitType.Inch, 1, 2, true, true, "");
+						report.AddDouble("SheetWidth", sheet.Geometry.Extents.Width, UnitType.Millimeter, UnitType.Inch, 1, 2, true, true, "");
+						report.AddDouble("SheetHeight", sheet.Geometry.Extents.Height, UnitType.Millimeter, UnitType.Inch, 1, 2, true, true, "");
 						report.AddDouble("SheetArea", area, UnitType.SquareMeter, UnitType.SquareFoot, 3, 3, true, true, "");
 						report.AddDouble("SheetWeight", sheet.Geometry.Area * mat.Thickness * mat.Density * 1e-09, UnitType.KiloGram, UnitType.USPound, 3, 3, true, true, "");
 						report.AddString("SheetInfo", sheet.Info, "");
@@ -417,7 +417,7 @@ namespace Cam2d2
 						EntitySheet sheet = ent.Data as EntitySheet;
 						// The extents are stored with the sheet because IsPartInsideSheet takes
 						// the pair.
-						sheets.Add(new Pair<EntitySheet, Extents2d>(sheet, ((Geometry2d)sheet.Geometry).Extents));
+						sheets.Add(new Pair<EntitySheet, Extents2d>(sheet, sheet.Geometry.Extents));
 						return;
 					}
 					if (ent.Data is EntityPart)

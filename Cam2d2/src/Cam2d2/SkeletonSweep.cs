@@ -299,7 +299,7 @@ namespace Cam2d2
                 {
                     // Vertex i lies between edge i-1 and edge i; the Mod wraps i-1 to the last
                     // edge for the first vertex.
-                    SWNode n = new(new(((Point2d)pl[i]).x, ((Point2d)pl[i]).y, 0), pls[Calc.Mod(i - 1, pls.Count)], pls[i]);
+                    SWNode n = new(new(pl[i].x, pl[i].y, 0), pls[Calc.Mod(i - 1, pls.Count)], pls[i]);
                     lav.Add(n);
                 }
                 LAVS1.Add(lav);

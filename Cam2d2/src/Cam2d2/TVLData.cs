@@ -239,8 +239,8 @@ namespace Cam2d2
             // count. A count of 1 divides by zero here.
             int cnt = Math.Max(t1.TAC.Count, t2.TAC.Count);
 
-            double left = ((Point2d)TACPoly.Start).X;
-            double right = ((Point2d)TACPoly.End).X;
+            double left = TACPoly.Start.X;
+            double right = TACPoly.End.X;
 
 
             for (int i = 0; i < cnt; i++)
@@ -425,18 +425,18 @@ namespace Cam2d2
         private double GetY(Poly2d pl, double x)
         {
             // Clamps to the end values outside the feed range instead of extrapolating.
-            if (x <= ((Point2d)pl.Start).x)
+            if (x <= pl.Start.x)
             {
-                return ((Point2d)pl.Start).y;
+                return pl.Start.y;
             }
-            if (x >= ((Point2d)pl.End).x)
+            if (x >= pl.End.x)
             {
-                return ((Point2d)pl.End).y;
+                return pl.End.y;
             }
 
             for (int i = 1; i < pl.NodeCount; i++)
             {
-                if (x <= ((Point2d)pl[i]).x)
+                if (x <= pl[i].x)
                 {
                     Arc2d ar = pl.Arc(i - 1);
 
@@ -445,7 +445,7 @@ namespace Cam2d2
             }
 
 
-            return ((Point2d)pl.End).y;
+            return pl.End.y;
 
         }
 

@@ -161,8 +161,8 @@ public class Temp5xkinematicsform : Form
         {
             // The file is read into memory first so the image does not keep the file on disk open.
             using (MemoryStream memoryStream = new MemoryStream(File.ReadAllBytes(path)))
-            using (Image image = Image.FromStream((Stream) memoryStream))
-                this.pictureBox3.Image = (Image) new Bitmap(image);
+            using (Image image = Image.FromStream(memoryStream))
+                this.pictureBox3.Image = new Bitmap(image);
         }
         else
             this.pictureBox3.Image = null;

@@ -198,8 +198,8 @@ namespace Cam2d2
 						ProjectVectorZ(ref dir1, mat.Thickness);
 						ProjectVectorZ(ref dir2, mat.Thickness);
 
-						Point3d projectedEnd1 = new Point3d(((Point2d)prevpt).X + dir1.x, ((Point2d)prevpt).y + dir1.y, dir1.z);
-						Point3d projectedEnd2 = new Point3d(((Point2d)nextpt).X + dir2.x, ((Point2d)nextpt).y + dir2.y, dir2.z);
+						Point3d projectedEnd1 = new Point3d(prevpt.X + dir1.x, prevpt.y + dir1.y, dir1.z);
+						Point3d projectedEnd2 = new Point3d(nextpt.X + dir2.x, nextpt.y + dir2.y, dir2.z);
 
 						// Fast distance
 						if (projectedEnd1.Distance(projectedEnd2) < mac.MinLineLength)
@@ -410,8 +410,8 @@ namespace Cam2d2
 
 				Arc2d arcBeginning = GetSubArc(geometry, 0, startt + realt);
 				PartPoint beginningpt = new PartPoint(prevpt); // deep copy from prevpt
-				((Point2d)beginningpt).x = arcBeginning.X1;
-				((Point2d)beginningpt).y = arcBeginning.Y1;
+				beginningpt.x = arcBeginning.X1;
+				beginningpt.y = arcBeginning.Y1;
 
 				beginningpt.Bulge = doFlatten ? 0 : arcBeginning.Bulge;
 				if (arcBeginning.Start.Distance(arcBeginning.End) < mac.MinChordLength)
@@ -423,8 +423,8 @@ namespace Cam2d2
 
 				// A point carrying a loop polygon takes its tool direction from the loop's tagged
 				// end vector instead of ToolDir.
-				Vector3d startDir = beginningpt.loopPoly != null ? ((Geometry2d)beginningpt.loopPoly.Last).Tag as Vector3d : beginningpt.ToolDir;
-				Vector3d endDir = nextpt.loopPoly != null ? ((Geometry2d)nextpt.loopPoly.First).Tag as Vector3d : nextpt.ToolDir;
+				Vector3d startDir = beginningpt.loopPoly != null ? beginningpt.loopPoly.Last.Tag as Vector3d : beginningpt.ToolDir;
+				Vector3d endDir = nextpt.loopPoly != null ? nextpt.loopPoly.First.Tag as Vector3d : nextpt.ToolDir;
 
 				for (int i = 0; i < numSplits; i++)
 				{
@@ -444,8 +444,8 @@ namespace Cam2d2
 					 // Sub-points are copies of prevpt, so the loop polygon is cleared to avoid
 					 // repeating it on each piece.
 					 newpt.loopPoly = null;
-					 ((Point2d)newpt).x = arc.X1;
-					 ((Point2d)newpt).y = arc.Y1;
+					 newpt.x = arc.X1;
+					 newpt.y = arc.Y1;
 					 newpt.Bulge = arc.Bulge;
 
 					 if (doFlatten || arc.Start.Distance(arc.End) < mac.MinChordLength)

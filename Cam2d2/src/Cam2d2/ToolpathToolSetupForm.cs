@@ -70,7 +70,7 @@ namespace Cam2d2
 			Matrix2d m = (Dict[PC].Data as EntityPart).Matrix;
 			Poly2d PP, po;
 
-			PP = PC.Cutting(out PP, out po, 0, 0, false).ToPoly() as Poly2d;
+			PP = PC.Cutting(out PP, out po, 0, 0, false).ToPoly();
 			PP.Transform(m);
 
 			e.painter.LineWidth = 4;
@@ -668,7 +668,7 @@ namespace Cam2d2
 			if (pc == null) return;
 			pc.Tools.Clear();
 			LinkListNode<Entity> node = new LinkListNode<Entity>();
-			node.Data = prt as Entity;
+			node.Data = prt;
 			List<int> polyidxs = new List<int>();
 			if (pc.Source == CuttingSource.OtherObject)
 			{

@@ -15,7 +15,7 @@ namespace Cam2d2
 			is2d = true;
 		}
 
-		public ZeroPoint(ZeroPoint toCopy):base((Point3d)toCopy)
+		public ZeroPoint(ZeroPoint toCopy):base(toCopy)
 		{
 			is2d = toCopy.is2d;
 		}
