@@ -33,6 +33,26 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// The head adjust window (as HeadAdjustEvent opens it) on that toolpath lists each of its
+        /// points, the last with no point after it among them (its Load read past the last one and threw).
+        /// </summary>
+        [Fact]
+        public void HeadAdjustWindowListsEachPointOfTheToolpath()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                EntityToolPath tp = ToolpathOnBevelledBlock(frm, 1);
+                var pths = new List<List<PrepCut3d.Point3DVec>>();
+                tp.Recalculate(false, pths);
+                using (var f = new HeadAdjustForm(tp) { Owner = frm })
+                {
+                    f.Show();
+                    Assert.Equal(pths.Sum(p => p.Count - 1) + 1, ((System.Windows.Forms.ListBox)BevelJobsTests.Field(f, "listBox1")).Items.Count);
+                }
+            }
+        }
+
         /// <summary>The toolpath above on the block made k times as large.</summary>
         static EntityToolPath ToolpathOnBevelledBlock(B3D5XV2Form frm, double k)
         {

@@ -946,11 +946,12 @@ namespace Cam2d2.Bev5xV2
                 {
                     // The last point of each sub-path is skipped, except in the final sub-path.
                     // Joined sub-paths therefore do not list the shared point twice. The last
-                    // point of the last sub-path reads pth[j + 1] past the end.
+                    // point of the last sub-path, having no next point, pairs with itself.
                     if (j < pth.Count - 1 || i == pths.Count - 1)
                     {
                         Point3DVec p = pth[j];
-                        HeadAdjustPos ponew = new HeadAdjustPos(p.Position, p.CutDir, p.ArcPos, pth[j + 1].Position, pth[j + 1].CutDir);
+                        Point3DVec pn = j < pth.Count - 1 ? pth[j + 1] : p;
+                        HeadAdjustPos ponew = new HeadAdjustPos(p.Position, p.CutDir, p.ArcPos, pn.Position, pn.CutDir);
                         // The ends of each sub-path act as standoff keys. Points between them get
                         // interpolated standoff.
                         ponew.MainPos = (j == 0 || j == pth.Count - 1);
