@@ -96,6 +96,35 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// The end rapid of the last toolpath (no toolpath follows it) given in the toolpath window
+        /// as a height: it rises that height from the lead-out (going on to above the next
+        /// toolpath, it read the missing one and threw).
+        /// </summary>
+        [Fact]
+        public void EndRapidGivenAsAHeightRisesThatHighFromTheLeadOut()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                AddBlockEdges(0, 0, 60, 40, 10);
+                BevelJobsTests.Run(frm, "AutoToolPath", BevelJobsTests.Dialog<AutoForm>(f => { }));
+                RapidPoly end = null;
+                BevelJobsTests.Run(frm, "ToolPath", InputDriver.Later(BevelJobsTests.Window<ToolpathForm>(f =>
+                {
+                    ((ListBox)BevelJobsTests.Field(f, "listBox1")).SelectedIndex = 0;
+                    BevelJobsTests.Click(f, "RapidAfterBtn");
+                })), BevelJobsTests.Key(Keys.W), BevelJobsTests.Typed('5'), InputDriver.Dialog<DALVEREX.DORROTRA.InputStringForm>(f => { }),
+                BevelJobsTests.Window<ToolpathForm>(f =>
+                {
+                    end = ((EntityRapid)BevelJobsTests.Field(f, "Rapids")).EndRapid;
+                    BevelJobsTests.Click(f, "CloseBtn");
+                }));
+                Point3D leadout = Assert.Single(BevelJobsTests.All<EntityToolPath>()).LeadoutPos();
+                DALVEREX.Genamo.Point3d top = Assert.Single(end.points).First;
+                Assert.Equal(new[] { leadout.X, leadout.Y, leadout.Z + 5 }.Select(v => Math.Round(v, 6)), new[] { top.x, top.y, top.z }.Select(v => Math.Round(v, 6)));
+            }
+        }
+
+        /// <summary>
         /// The quick bevel window on a part's bevel surfaces (100 x 50, 1 thick): it shows, outlining
         /// the part's top face, and its top bevel of 45 degrees round the outline picked closed
         /// from (50, 0) counter-clockwise gives a ruled cut whose tool leans 45 degrees out of the

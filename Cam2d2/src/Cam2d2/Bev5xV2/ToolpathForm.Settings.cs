@@ -687,15 +687,16 @@ namespace Cam2d2.Bev5xV2
                         if (o.id == OptionHeight.id)
                         {
                             // The default height is the lift from p1 up to the top travel height;
-                            // OK replaces every pick with up, across and down to p1 level above
-                            // p2. This path reads p2 without checking it for null.
+                            // OK replaces every pick with up, and across to above p2 at that
+                            // height when there is a p2.
                             double height = BevAPI.ZMaxMovement - p1.Z;
                             if (CoreAPI.GetDouble(ref height , LTF.Height ) == InputResult.OK)
                             {
                                 pts.Clear();
                                 pts.Add(p1);
                                 pts.Add(new Point3D(p1.X, p1.Y, p1.Z + height));
-                                pts.Add(new Point3D(p2.X, p2.Y, p1.Z + height));
+                                if (p2 != null)
+                                    pts.Add(new Point3D(p2.X, p2.Y, p1.Z + height));
                                 break;
                             }
                         }
