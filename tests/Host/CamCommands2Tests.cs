@@ -1059,6 +1059,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TrimmingALoopFromABevelPathBlendsTheToolDirectionsWhereItCrosses()
+        {
+            // A bevel's offset path turning back across its first edge (0,0 - 10,0) at 9,0 by a
+            // drop from 9,1 to 9,-1: the short loop is cut off, and the joint takes the tool
+            // directions half along the drop and 0.9 along the first edge, averaged. They were
+            // read on the edges already cut to the joint: the drop's start, the first edge's end.
+            var path = new PartPoly();
+            double[][] nodes = { new[] { 0.0, 0, 0, 0 }, new[] { 10.0, 0, 1, 0 }, new[] { 9.0, 1, 0, 0 }, new[] { 9.0, -1, 0, 2 }, new[] { 20.0, -1, 0, 0 } };
+            foreach (double[] n in nodes)
+                path.Add(new PartPoint(n[0], n[1]) { ToolDir = new Vector3d(n[2], n[3], -1) });
+            PartPoint joint = BevelOffset.PoorTrimAdvancedBevel(path)[1];
+            Assert.Equal(new[] { 9, 0, 0.45, 0.5, -1 }, new[] { joint.x, joint.y, joint.ToolDir.x, joint.ToolDir.y, joint.ToolDir.z }.Select(v => Math.Round(v, 6)));
+        }
+
+        [Fact]
         public void RuledBevel3d5xOpensTheEditorWithThePickedOutlinesOnTopAndBottom()
         {
             // The part's outline (moved to 200,0) picked as the top, the outline round it as the

@@ -172,6 +172,10 @@ namespace Cam2d2
                             remove[(remove.NodeCount - 1)] = new PolyPoint2d(lastInt, 0.0);
                             if (remove.Length < totalLength * loopfactor && remove.Length > 0.000000001)
                             {
+                                // tool dir, read on both arcs before they are cut:
+                                double pa = (double)(arc.Param(lastInt));
+                                double pba = (double)(oarc.Param(lastInt));
+
                                 // Erases every arc strictly between oarc and the current arc. oarc
                                 // itself stays and is shortened to end at the intersection.
                                 otherArc = otherArc.Next;
@@ -180,10 +184,6 @@ namespace Cam2d2
 
                                 curArc.Data.SetStart(lastInt);
                                 curArc.Prev.Data.SetEnd(lastInt);
-
-                                // tool dir:                                
-                                double pa = (double)(arc.Param(lastInt));
-                                double pba = (double)(oarc.Param(lastInt));
 
                                 // Tool directions are blended linearly along each arc's parameter.
                                 // Both arcs' values at the crossing are then averaged, so the
