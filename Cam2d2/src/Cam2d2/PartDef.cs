@@ -1522,6 +1522,24 @@ namespace Cam2d2
             NameType = rd.ReadInteger(where, ad.ajm.uwc(), NameCount > 0 ? 1 : 0);
 
 
+            int acount = rd.ReadInteger(where, ad.ajm.uwd(), 0);
+            for (int i = 0; i < acount; i++)
+            {
+                string _cnt = i.ToString();
+                AdvancedBevel a = new AdvancedBevel(rd.ReadInteger(where, ad.ajm.uwh() + _cnt, 0), rd.ReadInteger(where, ad.ajm.uwi() + _cnt, 0),
+                                                    rd.ReadReal(where, ad.ajm.uwk() + _cnt, 0.0), rd.ReadReal(where, ad.ajm.uwj() + _cnt, 0.0),
+                                                    rd.ReadReal(where, ad.ajm.uwg() + _cnt, 0.0), rd.ReadReal(where, ad.ajm.uwf() + _cnt, 0.0),
+                                                    rd.ReadBool(where, ad.ajm.uwe() + _cnt, false));
+                a.Accuracy = rd.ReadReal(where, ad.ajm.uwl() + _cnt, a.Accuracy);
+                int concnt = rd.ReadInteger(where, ad.ajm.uwm() + _cnt, 0);
+                a.con.Clear();
+                for (int j = 0; j < concnt; j++)
+                {
+                    a.con.Add(new Pair<double, double>(rd.ReadReal(where, ad.ajm.uwn() + _cnt + ad.ajm.fis() + j, 0.0), rd.ReadReal(where, ad.ajm.uwo() + _cnt + ad.ajm.fis() + j, 0.0)));
+                }
+                Advanced.Add(a);
+            }
+
             // Ruled bevels
             int rcount = rd.ReadInteger(where,ad.ajm.uwp(), 0);
             int cnt2 = 0;
