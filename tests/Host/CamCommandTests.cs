@@ -187,6 +187,22 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ContourCutOfPickedContoursEndsWhenThePickIsCancelled()
+        {
+            // Past its licence check, the contours to cut picked one by one (the fourth choice),
+            // the pick cancelled with Escape: the command ends and the part keeps no cut.
+            Drawing drw = NewCamDrawing();
+            FreshSettings();
+            CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1");
+            Run(PastCheck("Cam2d2.CommandContourCut"), Dialog<ContourCutForm>(f =>
+            {
+                Get<ComboBox>(f, "comboContour").SelectedIndex = 3;
+                Click(f, "OkBtn_Click");
+            }), Key(Keys.Escape));
+            Assert.Equal(0, All<EntityPart>(drw).Single().Part.OperationsCount);
+        }
+
+        [Fact]
         public void DisconnectToolpathMovesTheCutsToAVoidPart()
         {
             Drawing drw = NewCamDrawing();

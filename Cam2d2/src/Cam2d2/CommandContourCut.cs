@@ -194,7 +194,8 @@ namespace Cam2d2
                         if (form.Contour == 3)
                         {
                             multi = SelectPartContours();
-                            selection = CreateSelection(multi);
+                            if (multi != null)
+                                selection = CreateSelection(multi);
                         }
                         else
                         {
