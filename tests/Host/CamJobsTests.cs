@@ -207,6 +207,27 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// Two texts of a part marked, one with the attribute M1 and one with none: only the first
+        /// is etched (the empty attribute was looked for on the new text record, never on the
+        /// marking, so both were).
+        /// </summary>
+        [Fact]
+        public void ATextMarkedWithNoAttributeIsNotEtched()
+        {
+            Drawing drw = NewCamDrawing();
+            CamAPI.CreateSheet(Rect(0, 0, 1000, 500), 5, "S1");
+            LinkListNode<Entity> node = CamAPI.CreatePart(Rect(10, 10, 100, 50), 1, "P1");
+            PartDef def = ((EntityPart)node.Data).Part.Part;
+            foreach (string attribute in new[] { "M1", "" })
+            {
+                def.AttachedObjects.Add(new EntityText("Arial", "T" + attribute, new Point2d(20, 20), 0, 10));
+                ((EntityPart)node.Data).Part.OperationsAdd(new PrepText(def, CuttingSource.AttachedObject, def.AttachedObjects.Count - 1, attribute, false));
+            }
+            PostProcessorLISP post = Process(drw, node, "(defun on-text () (write (strcat \"E \" pd-text)))\n");
+            Assert.Equal(new[] { "E TM1" }, post.Result.Where(l => l.StartsWith("E ")));
+        }
+
+        /// <summary>
         /// On a table whose X is the drawing's Y and whose Y is the drawing's -X (axis direction
         /// 5), a drilling at 30, 20 of a part placed at 10, 10 (40, 30 from the zero point at the
         /// origin) is at 30, -40 (it was at -30, 40).

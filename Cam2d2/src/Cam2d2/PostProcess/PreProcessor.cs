@@ -711,7 +711,7 @@ namespace Cam2d2.PostProcess
             this.HandleActivatePart(sourceNode.Part, sourceNode.AttributeMessage);
 
             ProcDataText txt = new ProcDataText();
-            if (txt.Attribute == "")
+            if (ptxt.Attribute == "")
                 return;
             EntityText e = ptxt.Entity;
             // The text's direction turns with the part, as its position does.
