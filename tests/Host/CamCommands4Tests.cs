@@ -368,6 +368,23 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void APrePiercedDrillingLeadOnAMachineWithoutDrillsIsPrePiercedCircular()
+        {
+            // Pre-piercing on, the lead pierces by drilling, the machine has no drilling tools:
+            // the pre-pierce point is pierced circular, and says so (it said drilling).
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.HasDrillingTools = false;
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            var cut = new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Drilling), Compensation.Off, "");
+            part.Part.OperationsAdd(cut);
+            var procSet = new ProcessSettings(0.5, 0.5) { PrePiercing = new PrePiercingData(), CurrentOperations = new List<PrepBase> { cut } };
+            Call(cut, "WriteLispData", new StringWriter(), 1, mac, CamAPI.Variables.Mat2, 0.0, procSet, new Matrix2d());
+            Assert.False(procSet.PrePiercing.Drill);
+            Assert.Equal((int)PiercingType.Circular, procSet.PrePiercing.Ptype);
+        }
+
+        [Fact]
         public void TheDividerCutsALineTwiceTheLongestLineIntoTwoHalves()
         {
             // A 200 long cut on the default machine (longest line 100): 0, 100, 200. It made three

@@ -2327,7 +2327,7 @@ namespace Cam2d2
 					procSet.PrePiercing.X=lastarc.Start.x-zeroX+standoff.x;
 					procSet.PrePiercing.Y=lastarc.Start.y-zeroY+standoff.y;
 					procSet.PrePiercing.Z=mat.Thickness+standoff.z;
-					procSet.PrePiercing.Ptype=(int)this.lead.Piercing;
+					procSet.PrePiercing.Ptype=(int)piercing;
 					procSet.PrePiercing.Leadname=lead.Name;
 					procSet.PrePiercing.Nodename=Name;
 					procSet.PrePiercing.Cutdir=FixToolDirLength(tooldir,mat.Thickness);

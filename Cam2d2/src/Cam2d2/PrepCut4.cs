@@ -1034,7 +1034,7 @@ namespace Cam2d2
                     procSet.PrePiercing.X = cutOnX;
                     procSet.PrePiercing.Y = cutOnY;
                     procSet.PrePiercing.Z = cutOnZ;
-                    procSet.PrePiercing.Ptype = (int)lead.Piercing;
+                    procSet.PrePiercing.Ptype = (int)piercing;
                     procSet.PrePiercing.Leadname = MapMessages.MessageStandard;
                     procSet.PrePiercing.Nodename = this.Name;
                     // Without tilted piercing only the z part of the tool direction is passed on.
