@@ -586,6 +586,28 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void QualityPaintOnAnOtherObjectBehindAnEmptyOnePaintsThePickedOne()
+        {
+            // Behind the quality command's Paint button: a part whose other objects are an empty
+            // one, then a line from 20,20 to 80,20; the line painted Fine from end to end (the
+            // empty one was taken for it).
+            NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            var line = new Poly2d();
+            line.Add(new Point2d(20, 20));
+            line.Add(new Point2d(80, 20));
+            ((EntityPart)a.Data).Part.Part.OtherObjects.AddRange(new[] { new PartPoly(), new PartPoly(line) });
+            var quality = new CommandQuality();
+            // As its OK path leaves them: the machine, the part to work on and its first state.
+            foreach (var f in new[] { Tuple.Create("mac", (object)CamAPI.Variables.Mac2), Tuple.Create("workpart", (object)a), Tuple.Create("original_part", (object)a.Data) })
+                typeof(CommandQuality).GetField(f.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(quality, f.Item2);
+            MethodInfo paint = typeof(CommandQuality).GetMethod("DoPaint", BindingFlags.NonPublic | BindingFlags.Instance);
+            Run(new Behind(() => paint.Invoke(quality, new object[] { a, Quality.Fine })), Hover(20, 21), Pick(20, 21), Pick(80, 21), Key(Keys.Escape));
+            PartPoly painted = All<EntityPart>(CoreAPI.CurrentDrawing).Single().Part.Part.OtherObjects[1];
+            Assert.Equal(Quality.Fine, painted[0].Quality);
+        }
+
+        [Fact]
         public void Process3WritesTheProgramOfTheCutOrderAndHandsItToTheShell()
         {
             CutOrderAndScript("(defun on-header () (write (strcat \"N \" pd-header-machine)))\n");

@@ -952,10 +952,12 @@ namespace Cam2d2
                     bool other_object;
                     PartPoly pp;
                     // Region indices at or past other_objects_startindex refer to OtherObjects and
-                    // are rebased to that list.
+                    // are rebased to that list, counting the empty ones the region leaves out.
                     if (arc_index >= other_objects_startindex)
                     {
                         arc_index -= other_objects_startindex;
+                        for (int k = 0; k <= arc_index; k++)
+                            if (part.Part.Part.OtherObjects[k].NodeCount == 0) arc_index++;
                         pp = part.Part.Part.OtherObjects[arc_index];
                         other_object = true;
                     }
