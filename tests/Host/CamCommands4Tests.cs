@@ -368,6 +368,23 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void APrePiercedDrillingLeadOnAMachineWithoutDrillsIsPrePiercedCircular()
+        {
+            // Pre-piercing on, the lead pierces by drilling, the machine has no drilling tools:
+            // the pre-pierce point is pierced circular, and says so (it said drilling).
+            NewCamDrawing();
+            Machine2 mac = CamAPI.Variables.Mac2;
+            mac.HasDrillingTools = false;
+            var part = (EntityPart)CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "P1").Data;
+            var cut = new PrepCut(part.Part.Part, CuttingSource.Contour, 0, 0, 1, new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Drilling), Compensation.Off, "");
+            part.Part.OperationsAdd(cut);
+            var procSet = new ProcessSettings(0.5, 0.5) { PrePiercing = new PrePiercingData(), CurrentOperations = new List<PrepBase> { cut } };
+            Call(cut, "WriteLispData", new StringWriter(), 1, mac, CamAPI.Variables.Mat2, 0.0, procSet, new Matrix2d());
+            Assert.False(procSet.PrePiercing.Drill);
+            Assert.Equal((int)PiercingType.Circular, procSet.PrePiercing.Ptype);
+        }
+
+        [Fact]
         public void TheDividerCutsALineTwiceTheLongestLineIntoTwoHalves()
         {
             // A 200 long cut on the default machine (longest line 100): 0, 100, 200. It made three
@@ -566,6 +583,28 @@ namespace Tests.Host
             Assert.Equal("300 0 400 50", string.Join(" ", new[] { outline.Left, outline.Bottom, outline.Right, outline.Top }.Select(v => Math.Round(v, 6))));
             PartPoly cloned = ((EntityPart)b.Data).Part.Part.Geometry.Single();
             Assert.Equal(new[] { 100.0 }, Enumerable.Range(0, cloned.EdgeCount).Where(i => cloned[i].Quality == Quality.Fine).Select(i => Math.Round(cloned.Arc(i).Length, 6)));
+        }
+
+        [Fact]
+        public void QualityPaintOnAnOtherObjectBehindAnEmptyOnePaintsThePickedOne()
+        {
+            // Behind the quality command's Paint button: a part whose other objects are an empty
+            // one, then a line from 20,20 to 80,20; the line painted Fine from end to end (the
+            // empty one was taken for it).
+            NewCamDrawing();
+            LinkListNode<Entity> a = CamAPI.CreatePart(Rect(0, 0, 100, 50), 1, "A");
+            var line = new Poly2d();
+            line.Add(new Point2d(20, 20));
+            line.Add(new Point2d(80, 20));
+            ((EntityPart)a.Data).Part.Part.OtherObjects.AddRange(new[] { new PartPoly(), new PartPoly(line) });
+            var quality = new CommandQuality();
+            // As its OK path leaves them: the machine, the part to work on and its first state.
+            foreach (var f in new[] { Tuple.Create("mac", (object)CamAPI.Variables.Mac2), Tuple.Create("workpart", (object)a), Tuple.Create("original_part", (object)a.Data) })
+                typeof(CommandQuality).GetField(f.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(quality, f.Item2);
+            MethodInfo paint = typeof(CommandQuality).GetMethod("DoPaint", BindingFlags.NonPublic | BindingFlags.Instance);
+            Run(new Behind(() => paint.Invoke(quality, new object[] { a, Quality.Fine })), Hover(20, 21), Pick(20, 21), Pick(80, 21), Key(Keys.Escape));
+            PartPoly painted = All<EntityPart>(CoreAPI.CurrentDrawing).Single().Part.Part.OtherObjects[1];
+            Assert.Equal(Quality.Fine, painted[0].Quality);
         }
 
         [Fact]
