@@ -65,9 +65,12 @@ namespace Tests.Host
         {
             Drawing drw = NewCamDrawing();
             Add(drw, new EntityCircle(0, 0, 8)).Data.Selected = true;
+            Add(drw, new EntityLine(20, 0, 40, 0)).Data.Selected = true;
             Run(Command<PRIRITIACircles>());
             EntityPart part = Entities(drw).OfType<EntityPart>().Single();
             Assert.Equal(20, part.Extents.Width, 3);
+            // The line is no hole: it stays in the drawing.
+            Assert.Single(Entities(drw).OfType<EntityLine>());
         }
         static LinkListNode<Entity> Part(Poly2d outline, string name = "P1") => CamAPI.CreatePart(outline, 1, name);
 

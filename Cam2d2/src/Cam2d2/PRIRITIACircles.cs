@@ -24,16 +24,20 @@ namespace Cam2d2 {
 
 
 			List<Circle2d> circles = new List<Circle2d>();
+			List<LinkListNode<DALVEREX.DORROTRA.Entity>> found = new List<LinkListNode<DALVEREX.DORROTRA.Entity>>();
 			foreach (var n in inputobject.SelectedEntites) {
 				// Real circles are used directly; other closed contours count only if IsCircular
 				// accepts them with tolerance 0.9.
 				if (n.Data is DALVEREX.DORROTRA.CAD.EntityCircle) {
 					circles.Add(new Circle2d((n.Data as DALVEREX.DORROTRA.CAD.EntityCircle).Circle));
+					found.Add(n);
 				} else {
 					Poly2d ptemp = n.Data.ToPoly();
 					Circle2d res;
-					if (ptemp.Closed && ptemp.IsCircular(out res, 0.9))
+					if (ptemp.Closed && ptemp.IsCircular(out res, 0.9)) {
 						circles.Add(res);
+						found.Add(n);
+					}
 				}
 			}
 
@@ -92,9 +96,8 @@ namespace Cam2d2 {
                 }
             }
 
-            // All selected entities are erased, including ones that were not recognised as
-            // circles.
-            DALVEREX.DORROTRA.CoreAPI.CurrentDrawing.EraseEntities(inputobject.SelectedEntites);
+            // Only the entities recognised as circles are erased; the rest of the selection stays.
+            DALVEREX.DORROTRA.CoreAPI.CurrentDrawing.EraseEntities(found);
 
 		}
         
