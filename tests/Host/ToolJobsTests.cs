@@ -126,6 +126,7 @@ namespace Tests.Host
             HeightMap hf = All<EntityHeightfield>(drw).Single().hf;
             Assert.Equal(100, hf.Max, 6);
             Assert.Equal(50, hf.GetLerp(50, 25), 6);
+            Assert.Equal(37.5, hf.GetBicubic(37.5, 25), 6);
         }
 
         [Fact]

@@ -414,7 +414,7 @@ namespace DALVEREX.DORROTRA.CAD
             x /= SizeX;
             y /= SizeY;
 
-            // From here x and y are in sample-index units and are passed as such to GetLerp.
+            // From here x and y are in sample-index units; Berp takes the samples -1..2 around i, j.
             x *= (w - 1);
             y *= (h - 1);
 
@@ -424,25 +424,25 @@ namespace DALVEREX.DORROTRA.CAD
             double fracti = x - i;
             double fractj = y - j;
 
-            double h00 = GetLerp(x, y);
-            double h10 = GetLerp(x + 1.0, y);
-            double h20 = GetLerp(x + 2.0, y);
-            double h30 = GetLerp(x + 3.0, y);
+            double h00 = Get(i - 1, j - 1);
+            double h10 = Get(i, j - 1);
+            double h20 = Get(i + 1, j - 1);
+            double h30 = Get(i + 2, j - 1);
 
-            double h01 = GetLerp(x, y + 1.0);
-            double h11 = GetLerp(x + 1.0, y + 1.0);
-            double h21 = GetLerp(x + 2.0, y + 1.0);
-            double h31 = GetLerp(x + 3.0, y + 1.0);
+            double h01 = Get(i - 1, j);
+            double h11 = Get(i, j);
+            double h21 = Get(i + 1, j);
+            double h31 = Get(i + 2, j);
 
-            double h02 = GetLerp(x, y + 2.0);
-            double h12 = GetLerp(x + 1.0, y + 2.0);
-            double h22 = GetLerp(x + 2.0, y + 2.0);
-            double h32 = GetLerp(x + 3.0, y + 2.0);
+            double h02 = Get(i - 1, j + 1);
+            double h12 = Get(i, j + 1);
+            double h22 = Get(i + 1, j + 1);
+            double h32 = Get(i + 2, j + 1);
 
-            double h03 = GetLerp(x, y + 3.0);
-            double h13 = GetLerp(x + 1.0, y + 3.0);
-            double h23 = GetLerp(x + 2.0, y + 3.0);
-            double h33 = GetLerp(x + 3.0, y + 3.0);
+            double h03 = Get(i - 1, j + 2);
+            double h13 = Get(i, j + 2);
+            double h23 = Get(i + 1, j + 2);
+            double h33 = Get(i + 2, j + 2);
 
             double v0 = Berp(h00, h10, h20, h30, fracti);
             double v1 = Berp(h01, h11, h21, h31, fracti);
