@@ -98,11 +98,10 @@ namespace Beldevan
             trn += Lex.WIN_write_lock();
 
 
+            // The nest's folder is created before the drawing is saved into it.
+            Directory.CreateDirectory(nester.ISOFolder + nester.NestName);
             //Save current Drawing
             CoreAPI.SaveCurrentDrawing(nester.ISOFolder + nester.NestName + Lex.WHv_write_lock() + nester.NestName + Lex.otl_write_lock());
-            // The report folder is created after the drawing is saved, before the report text is
-            // written into it.
-            Directory.CreateDirectory(nester.ISOFolder + nester.NestName);
             File.WriteAllText(nester.ISOFolder + nester.NestName + Lex.WIO_write_lock(), trn);
             // Opens the report with the program the shell associates with its file type.
             Process.Start(nester.ISOFolder + nester.NestName + Lex.WIO_write_lock());
