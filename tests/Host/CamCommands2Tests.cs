@@ -268,6 +268,26 @@ namespace Tests.Host
             Assert.DoesNotContain(Entities(drw), e => ((EntityPart)e).Part.Part.VoidPart);
         }
 
+        /// <summary>
+        /// Bridges with the radius ticked, the first part picked, then a bridge across to the
+        /// second: the bridge's corners are rounded by the largest tool's radius, 0.75 (1.5
+        /// across), not by its diameter.
+        /// </summary>
+        [Fact]
+        public void BridgesWithTheRadiusTickedRoundsTheBridgeByTheToolsRadius()
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 50));
+            Part(Rect(200, 0, 100, 50), "P2");
+            ProgramFixture.FreshSettings();
+            try { Run(PastCheck("Cam2d2.CommandBridges"), Dialog<BridgesForm>(f => Get<CheckBox>(f, "checkBox1").Checked = true), Pick(50, 0), Pick(150, 25)); }
+            finally { ProgramFixture.FreshSettings(); }
+            Poly2d cut = Entities(drw).Cast<EntityPart>().Single(e => e.Part.Part.VoidPart).Part.Part.Geometry[0].ToPoly();
+            List<Arc2d> arcs = Enumerable.Range(0, cut.EdgeCount).Select(cut.Arc).Where(a => a.Bulge != 0).ToList();
+            Assert.NotEmpty(arcs);
+            Assert.All(arcs, a => Assert.Equal(0.75, a.Radius, 6));
+        }
+
         [Fact]
         public void SubSheetMultiMakesASheetOfThePickedPartShrunkByTheTool()
         {

@@ -29,8 +29,8 @@ namespace Cam2d2 {
             get { return compensationCombo1.SelectedCompensation; }
         }
         public double Radius {
-            // Returns the full largest tool diameter when checked, and 0 otherwise.
-            get { return (checkBox1.Checked)? CamAPI.MaxToolDiameter() :0; }
+            // Returns the largest tool's radius when checked, and 0 otherwise.
+            get { return (checkBox1.Checked)? CamAPI.MaxToolDiameter()*0.5 :0; }
         }
         public double BridgeWidth {
             get { return uniEdit1.Value; }
