@@ -591,11 +591,11 @@ namespace Cam2d2 {
 		private object LISPSimToolSet2(ILISP.LispEngine L, ILISP.Cons args) {
 			int index = GetInt(L, ref args);
 			List<double> list = new List<double>();
-			// When no offset list is given, numtools − 1 zeros are used. In that case the speed
-			// and the numbers read after it are taken from an empty argument list.
+			// When the offset list is nil, numtools − 1 zeros are used.
 			if (args != null) {
 				list = GetDoubleArray(L, ref args);
-			} else {
+			}
+			if (list.Count == 0) {
 				for (int i = 0; i < numtools - 1; i++) {
 					list.Add(0.0);
 				}
