@@ -1243,6 +1243,21 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void LeadFormWithNoLeadFileListsAndChoosesTheCallersLead()
+        {
+            // No lead file for the machine, opened as the edit part form opens it (its lead L7,
+            // added if missing): L7 is listed beside the default lead and chosen. The default
+            // lead's selection took the caller's place, and a copy of the default was added.
+            NewCamDrawing();
+            File.Delete((CoreAPI.PathShared + @"PROFILES\Leadins\" + CamAPI.Variables.Mac2.Type + ".xml").Replace('\\', '/'));
+            using (var f = new LeadForm(LeadType.External, CamAPI.Variables.Mac2.Type, true, 0) { selectedlead = new Lead("L7", 7, 0, 0, 7, 0, 0, 0, PiercingType.Direct), addifnotexists = true })
+            {
+                Click(f, "LeadForm_Load");
+                Assert.Equal("L7 7", f.selectedlead.Name + " " + f.selectedlead.InLength);
+            }
+        }
+
+        [Fact]
         public void ALeadComboSetToANameSelectsThatLeadNotOneWhoseNameStartsWithIt()
         {
             // The machine's lead list holds "Long" (9 in) before "L" (4 in); the combo set to the

@@ -752,6 +752,11 @@ namespace Cam2d2
 		{
 			List<Lead> files = LoadLeads(mactype, leadtype);
 			listBox1.Items.Clear();
+			// selectedlead is copied before the list is filled, because the SelectedIndex changes
+			// below overwrite selectedlead via UpdateData.
+			Lead fin = null;
+			if (selectedlead != null)
+				fin = new Lead(selectedlead);
 			if (files.Count <= 0)
 			{
 				Lead l = new Lead();
@@ -759,11 +764,6 @@ namespace Cam2d2
 				listBox1.Items.Add(l);
 				listBox1.SelectedIndex = 0;
 			}
-			// selectedlead is copied before the list is filled, because the SelectedIndex changes
-			// below overwrite selectedlead via UpdateData.
-			Lead fin = null;
-			if (selectedlead != null)
-				fin = new Lead(selectedlead);
 			foreach (Lead l in files)
 			{
 				int i = listBox1.Items.Add(l);
