@@ -148,6 +148,7 @@ namespace Cam2d2 {
 					if (inserttype != FileReaderACD2.createblocktypeinsert) continue;
 
 					ACDBlockInfo insblki = BlockInfos[ins.ReferencedBlock.Data.Name];
+					ReadUnits(ins, inst, pinfo, insblki.entmap, contourmap, newpartdef);
 				} else if (acdtype == FileReaderACD2.createblocktypeother) {
 					// Points are always recorded as attached objects, even for reused defs, so
 					// reused defs grow their attached list with each instance.
