@@ -271,6 +271,26 @@ namespace Tests.Host
             Assert.DoesNotContain(Entities(drw), e => ((EntityPart)e).Part.Part.VoidPart);
         }
 
+        /// <summary>
+        /// Bridges with the radius ticked, the first part picked, then a bridge across to the
+        /// second: the bridge's corners are rounded by the largest tool's radius, 0.75 (1.5
+        /// across), not by its diameter.
+        /// </summary>
+        [Fact]
+        public void BridgesWithTheRadiusTickedRoundsTheBridgeByTheToolsRadius()
+        {
+            Drawing drw = NewCamDrawing();
+            Part(Rect(0, 0, 100, 50));
+            Part(Rect(200, 0, 100, 50), "P2");
+            ProgramFixture.FreshSettings();
+            try { Run(PastCheck("Cam2d2.CommandBridges"), Dialog<BridgesForm>(f => Get<CheckBox>(f, "checkBox1").Checked = true), Pick(50, 0), Pick(150, 25)); }
+            finally { ProgramFixture.FreshSettings(); }
+            Poly2d cut = Entities(drw).Cast<EntityPart>().Single(e => e.Part.Part.VoidPart).Part.Part.Geometry[0].ToPoly();
+            List<Arc2d> arcs = Enumerable.Range(0, cut.EdgeCount).Select(cut.Arc).Where(a => a.Bulge != 0).ToList();
+            Assert.NotEmpty(arcs);
+            Assert.All(arcs, a => Assert.Equal(0.75, a.Radius, 6));
+        }
+
         [Fact]
         public void SubSheetMultiMakesASheetOfThePickedPartShrunkByTheTool()
         {
@@ -565,6 +585,20 @@ namespace Tests.Host
             Assert.Equal(50.0, (double)zyx[0], 6);
             Assert.Equal(10.0, (double)zyx[1], 6);
             Assert.Equal(0.0, (double)zyx[2], 6);
+        }
+
+        [Fact]
+        public void LispSimToolSet2WithANilOffsetListTakesZeroOffsets()
+        {
+            // A set-up for two tools, then the second tool-set call with nil offsets, speed 1000:
+            // a tool set with one zero offset (nil gave no offsets, and the call failed).
+            NewCamDrawing();
+            var lisp = new NCLisp2(null, null, CamAPI.Variables.Mac2, CamAPI.Variables.Mat2, null, null, 0);
+            Action<string, object[]> call = (name, args) => typeof(NCLisp2).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(lisp, new object[] { lisp, DORROTRA.ILISP.LispEngine.ArrayToList(args.ToList()) });
+            call("LISPSimSetup", new object[] { 0.0, 0.0, 0.0, 3000.0, 1500.0, 3000.0, 2, 0.0, 0.0, null, 0, 10000.0, 0.0, 0.0, 0.0, 50.0 });
+            call("LISPSimToolSet2", new object[] { 1, null, 1000.0, 0.0, 0.0 });
+            Assert.Equal(new[] { 0.0 }, ((SimToolset)lisp.SimNodes.Last()).ToolDists);
         }
 
         [Fact]
