@@ -312,11 +312,11 @@ namespace Cam2d2 {
 		}
 
 		private bool RightOuter(Point2d cur, Point2d prev, Point2d next) {
-			return (cur.Side(prev, next, 1e-06) == Side.Left && (prev.y < cur.y || next.y > cur.y));
+			return (cur.Side(prev, next, 1e-06) == Side.Right && (prev.y < cur.y || next.y > cur.y));
 		}
 
 		private bool LeftOuter(Point2d cur, Point2d prev, Point2d next) {
-			return (cur.Side(prev, next, 1e-06) == Side.Left && (prev.y > cur.y || next.y < cur.y));
+			return (cur.Side(prev, next, 1e-06) == Side.Right && (prev.y > cur.y || next.y < cur.y));
 		}
 
 		private Line2d FindBestRay(Region2d regm, Region2d regs, Vector2d dir) {
