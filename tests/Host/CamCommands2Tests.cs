@@ -490,6 +490,31 @@ namespace Tests.Host
             Run(Command("Cam2d2.CommandSelnonia"), Number("1000").ToArray());
         }
 
+        [Fact]
+        public void SelnoniaGlideCollideSlidesTheMovingEntitiesUpToTheStationaryOnes()
+        {
+            // The 20 square picked first as moving, at 300, glided toward the cursor at 0: it stops
+            // at the stationary square at 100, drawn with its sides at 120 and 140.
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityPoly(Rect(300, 0, 20, 20)));
+            Add(drw, new EntityPoly(Rect(100, 0, 20, 20)));
+            var pic = new global::Turtle.PictureWinRGB(400, 40);
+            MoveMouse(0, 10);
+            Func<bool> hover = () =>
+            {
+                EventSink sink = Program.MainForm.ActiveEventSink;
+                if (sink == null || sink.GetType().Name == "InputRoot") return false;
+                using (var p = new global::Turtle.PainterWinRGB(pic))
+                {
+                    p.Clear(1);
+                    sink.TriggerTempGraphics(new XORDrawer(p) { TrackingPoint = new Point2d(0, 10) });
+                }
+                return true;
+            };
+            Run(new Behind(() => Call(Command("Cam2d2.CommandSelnonia"), "GlideCollide")), Pick(300, 10), Key(Keys.Enter), Pick(100, 10), Key(Keys.Enter), hover);
+            Assert.Equal(new[] { 120, 140 }, Enumerable.Range(100, 200).Where(x => pic.GetPixel(x, 5) != 1));
+        }
+
         static object CallLisp(string function, params object[] args)
         {
             var engine = new DORROTRALispEngine();

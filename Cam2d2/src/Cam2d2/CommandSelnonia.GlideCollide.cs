@@ -59,15 +59,15 @@ namespace Cam2d2 {
 		private void GlideCollide() {
 			InputSelect iis = new InputSelect("Select moving entities:", CAD.SelectableFilter, InputSelectStyle.Reselect);
 			if (iis.Activate() != InputResult.OK) return;
-			Region2d regs = new Region2d();
-			foreach (LinkListNode<Entity> e in iis.SelectedEntites)
-				regs.Add(e.Data.ToRegion());
-
-			iis = new InputSelect("Select stationary entities:", CAD.SelectableFilter, InputSelectStyle.Reselect);
-			if (iis.Activate() != InputResult.OK) return;
 			Region2d regm = new Region2d();
 			foreach (LinkListNode<Entity> e in iis.SelectedEntites)
 				regm.Add(e.Data.ToRegion());
+
+			iis = new InputSelect("Select stationary entities:", CAD.SelectableFilter, InputSelectStyle.Reselect);
+			if (iis.Activate() != InputResult.OK) return;
+			Region2d regs = new Region2d();
+			foreach (LinkListNode<Entity> e in iis.SelectedEntites)
+				regs.Add(e.Data.ToRegion());
 			Point2d cg = regm.Centroid;
 			DirectDrawUtil.ToPath(regm);
 			Point2d p;
@@ -98,7 +98,7 @@ namespace Cam2d2 {
 					if (len > 1e-06 || first) {
 						first = false;
 						v.Length = len;
-						// The stationary region is moved by the bump length, then new directions
+						// The moving region is moved by the bump length, then new directions
 						// are found by projecting the target onto each contact tangent. The loop
 						// restarts with the shortest of these, which gives a slide along the
 						// surface.
