@@ -113,11 +113,12 @@ namespace Tests.Host
                     ((ListBox)BevelJobsTests.Field(f, "listBox1")).SelectedIndex = 0;
                     BevelJobsTests.Click(f, "RapidAfterBtn");
                 })), BevelJobsTests.Key(Keys.W), BevelJobsTests.Typed('5'), InputDriver.Dialog<DALVEREX.DORROTRA.InputStringForm>(f => { }),
-                BevelJobsTests.Window<ToolpathForm>(f =>
+                // The window shows again once the end rapid is set.
+                () => Application.OpenForms.OfType<ToolpathForm>().Any(f => f.Visible) && BevelJobsTests.Window<ToolpathForm>(f =>
                 {
                     end = ((EntityRapid)BevelJobsTests.Field(f, "Rapids")).EndRapid;
                     BevelJobsTests.Click(f, "CloseBtn");
-                }));
+                })());
                 Point3D leadout = Assert.Single(BevelJobsTests.All<EntityToolPath>()).LeadoutPos();
                 DALVEREX.Genamo.Point3d top = Assert.Single(end.points).First;
                 Assert.Equal(new[] { leadout.X, leadout.Y, leadout.Z + 5 }.Select(v => Math.Round(v, 6)), new[] { top.x, top.y, top.z }.Select(v => Math.Round(v, 6)));
