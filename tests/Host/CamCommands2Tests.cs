@@ -619,10 +619,8 @@ namespace Tests.Host
             // a tool set with one zero offset (nil gave no offsets, and the call failed).
             NewCamDrawing();
             var lisp = new NCLisp2(null, null, CamAPI.Variables.Mac2, CamAPI.Variables.Mat2, null, null, 0);
-            Action<string, object[]> call = (name, args) => typeof(NCLisp2).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(lisp, new object[] { lisp, DORROTRA.ILISP.LispEngine.ArrayToList(args.ToList()) });
-            call("LISPSimSetup", new object[] { 0.0, 0.0, 0.0, 3000.0, 1500.0, 3000.0, 2, 0.0, 0.0, null, 0, 10000.0, 0.0, 0.0, 0.0, 50.0 });
-            call("LISPSimToolSet2", new object[] { 1, null, 1000.0, 0.0, 0.0 });
+            Call(lisp, "LISPSimSetup", lisp, DORROTRA.ILISP.LispEngine.ArrayToList(new List<object> { 0.0, 0.0, 0.0, 3000.0, 1500.0, 3000.0, 2, 0.0, 0.0, null, 0, 10000.0, 0.0, 0.0, 0.0, 50.0 }));
+            Call(lisp, "LISPSimToolSet2", lisp, DORROTRA.ILISP.LispEngine.ArrayToList(new List<object> { 1, null, 1000.0, 0.0, 0.0 }));
             Assert.Equal(new[] { 0.0 }, ((SimToolset)lisp.SimNodes.Last()).ToolDists);
         }
 

@@ -601,8 +601,7 @@ namespace Tests.Host
             // As its OK path leaves them: the machine, the part to work on and its first state.
             foreach (var f in new[] { Tuple.Create("mac", (object)CamAPI.Variables.Mac2), Tuple.Create("workpart", (object)a), Tuple.Create("original_part", (object)a.Data) })
                 typeof(CommandQuality).GetField(f.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(quality, f.Item2);
-            MethodInfo paint = typeof(CommandQuality).GetMethod("DoPaint", BindingFlags.NonPublic | BindingFlags.Instance);
-            Run(new Behind(() => paint.Invoke(quality, new object[] { a, Quality.Fine })), Hover(20, 21), Pick(20, 21), Pick(80, 21), Key(Keys.Escape));
+            Run(new Behind(() => Call(quality, "DoPaint", a, Quality.Fine)), Hover(20, 21), Pick(20, 21), Pick(80, 21), Key(Keys.Escape));
             PartPoly painted = All<EntityPart>(CoreAPI.CurrentDrawing).Single().Part.Part.OtherObjects[1];
             Assert.Equal(Quality.Fine, painted[0].Quality);
         }
