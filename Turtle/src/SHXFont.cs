@@ -373,7 +373,8 @@ namespace Turtle
 					case 0x07: /*subshape */
 						UInt32 shpnum = 0;
 						byte hb, lb;
-						if (BigFontSkip) break;
+						// Each form reads its operands before the skip check, so a skipped subshape
+						// still moves idx past its shape number.
 						switch (FontType)
 						{
 							case SHXFontType.Shapes:
@@ -394,11 +395,11 @@ namespace Turtle
 									hb = sd[idx++];
 									lb = sd[idx++];
 									shpnum = (UInt32)lb | ((UInt32)hb << 8);
-									if (BigFontSkip) break;
 									double xoffs = sd[idx++] * scale;
 									double yoffs = sd[idx++] * scale;
 									double scalex = sd[idx++] * scale;
 									double scaley = sd[idx++] * scale;
+									if (BigFontSkip) break;
 									// The extended form draws the subglyph into its own path from
 									// (0,0), stretches it to scalex by scaley and places it at the
 									// pen position this glyph started at, offset by xoffs, yoffs.

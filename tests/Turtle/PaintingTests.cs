@@ -244,5 +244,16 @@ namespace Tests.Turtle
             Assert.Equal(4, adv);
             Assert.Throws<InvalidDataException>(() => f.RawGetGlyph('A', out adv));
         }
+
+        [Fact]
+        public void ShxVerticalOnlySubshapeSkipsItsShapeNumber()
+        {
+            // 'S': a vertical-only subshape 'P' (skipped with its number), then 4 right; 'P' run as
+            // a vector code would go 5 right.
+            byte[] data = ShxFont(new KeyValuePair<ushort, byte[]>('S', new byte[] { (byte)'S', 0, 0x0E, 0x07, (byte)'P', 0x40, 0x00 }));
+            double adv;
+            SHXFont.Read(new MemoryStream(data)).RawGetGlyph('S', out adv);
+            Assert.Equal(4, adv);
+        }
     }
 }
