@@ -5,9 +5,9 @@ namespace Turtle.OpenGL {
 	using System.Security;
 	
 	/// <summary>
-	/// Direct imports from opengl32.dll. Every call acts on the context current on the calling
-	/// thread, so MakeCurrent must come first. SuppressUnmanagedCodeSecurity skips the runtime's
-	/// security stack walk on each call.
+	/// Direct imports from opengl32.dll, the buffer calls through wglGetProcAddress. Every call
+	/// acts on the context current on the calling thread, so MakeCurrent must come first.
+	/// SuppressUnmanagedCodeSecurity skips the runtime's security stack walk on each call.
 	/// </summary>
 	public static partial class GL    {    	
 		#region OPENGL32.DLL
@@ -474,27 +474,36 @@ namespace Turtle.OpenGL {
 		[SuppressUnmanagedCodeSecurity]
 		public static extern void DrawArrays(int mode, int first, int count);
 
-		[DllImport(module, EntryPoint = "glBindBuffer")]
+		/// <summary>
+		/// The buffer calls are OpenGL 1.5, which opengl32.dll does not export: their addresses
+		/// come from the current context's driver through wglGetProcAddress.
+		/// </summary>
+		static T Proc<T>(string name)
+		{
+			return Marshal.GetDelegateForFunctionPointer<T>(WGL.wglGetProcAddress(name));
+		}
+
 		[SuppressUnmanagedCodeSecurity]
-		public static extern void BindBuffer(int target, int bufferid);
+		delegate void BindBufferProc(int target, int bufferid);
+		public static void BindBuffer(int target, int bufferid) { Proc<BindBufferProc>("glBindBuffer")(target, bufferid); }
 
 		/// <summary>
 		/// size is in bytes, not floats: 100 floats are 400. Pass the first array element.
 		/// </summary>
-		[DllImport(module, EntryPoint = "glBufferData")]
 		[SuppressUnmanagedCodeSecurity]
-		public static extern void BufferData(int target, int size, ref float data, int usage);
+		delegate void BufferDataProc(int target, int size, ref float data, int usage);
+		public static void BufferData(int target, int size, ref float data, int usage) { Proc<BufferDataProc>("glBufferData")(target, size, ref data, usage); }
 
 		/// <summary>
 		/// buffers must hold at least n entries.
 		/// </summary>
-		[DllImport(module, EntryPoint = "glGenBuffers")]
 		[SuppressUnmanagedCodeSecurity]
-		public static extern void GenBuffers(int n, [Out]int[] buffers);
+		delegate void GenBuffersProc(int n, [Out]int[] buffers);
+		public static void GenBuffers(int n, [Out]int[] buffers) { Proc<GenBuffersProc>("glGenBuffers")(n, buffers); }
 
-		[DllImport(module, EntryPoint = "glDeleteBuffers")]
 		[SuppressUnmanagedCodeSecurity]
-		public static extern void DeleteBuffers(int n, [In]int[] buffers);
+		delegate void DeleteBuffersProc(int n, [In]int[] buffers);
+		public static void DeleteBuffers(int n, [In]int[] buffers) { Proc<DeleteBuffersProc>("glDeleteBuffers")(n, buffers); }
 
 		/// <summary>
 		/// elementtype is GL_UNSIGNED_BYTE, GL_UNSIGNED_SHORT or GL_UNSIGNED_INT; with an element

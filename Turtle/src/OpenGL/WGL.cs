@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace Turtle.OpenGL
 {
-    /// <summary>The Win32 pixel format and WGL context calls GLContextWindows makes.</summary>
+    /// <summary>The Win32 pixel format and WGL calls that GLContextWindows and GL's buffer calls make.</summary>
     public static class WGL
     {
         [Flags]
@@ -85,6 +85,10 @@ namespace Turtle.OpenGL
 
         [DllImport("opengl32.dll")]
         public static extern bool wglMakeCurrent(IntPtr hdc, IntPtr hrc);
+
+        /// <summary>Zero for a name the current context's driver does not have.</summary>
+        [DllImport("opengl32.dll")]
+        public static extern IntPtr wglGetProcAddress(string name);
 
         [DllImport("opengl32.dll")]
         public static extern bool wglDescribeLayerPlane(IntPtr hdc, int format, int layer, uint size, ref LAYERPLANEDESCRIPTOR lpd);
