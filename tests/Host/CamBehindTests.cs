@@ -185,6 +185,17 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ManualEndsWhenThePickOfTheToolpathIsCancelled()
+        {
+            // Escape at the pick of the toolpath (or Enter for a new one): the command ends, no
+            // window for cutting with no part (its Rapid threw on the missing part).
+            Drawing drw = NewCamDrawing();
+            ProgramFixture.FreshSettings();
+            Run(PastCheck("Cam2d2.CommandManual"), Key(Keys.Escape), Pressed<ManualForm>("RapidBtn_Click"), Pick(10, 0));
+            Assert.Empty(All<EntityPart>(drw));
+        }
+
+        [Fact]
         public void CutBevelCutsThePartOnceRoundWithItsTopBevel()
         {
             // The 100 x 50 part, 10 thick, bevelled 30 degrees through the whole top (V), picked;

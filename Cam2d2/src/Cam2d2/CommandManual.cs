@@ -71,7 +71,7 @@ namespace Cam2d2
         CurrentPart = FullCopyPart(workpart);
         OldPartEnt = workpart;
         NewPartCreated = false;
-      }
+      } else return;
       CurrentPartInserted = false;
       leadstart = null; leadend = null;
       bool abort = false;
