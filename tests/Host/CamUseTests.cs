@@ -384,6 +384,17 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void APolyLeadEndsWhenThePointOnThePickedContourIsCancelled()
+        {
+            // The contour picked, Escape at the point on it: the command ends, the outline as it was.
+            Drawing drw = NewCamDrawing();
+            drw.AddEntity(new EntityPoly(Rect(0, 0, 100, 50)));
+            Run(PastCheck("Cam2d2.CommandPolyLead", "Apply"), Dialog<LeadForm>(f => f.selectedlead = new Lead("", 5, 0, 0, 5, 0, 0, 2, PiercingType.OnContour)),
+                Pick(50, 0), Key(Keys.Escape));
+            Assert.Equal(300, All<EntityPoly>(drw).Single().Poly.Length, 6);
+        }
+
+        [Fact]
         public void TheCostEstimateShowsTheSimulatedTimeInSeconds()
         {
             // A 1000 long cut at 1000 a minute (the simulation's times are milliseconds): one minute.

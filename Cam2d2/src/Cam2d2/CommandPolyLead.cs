@@ -68,11 +68,12 @@ namespace Cam2d2
                 oldpoly.Reverse();
 
                 Point2d insp;
-                CoreAPI.GetPoint(out insp, null, lls.nad.mje, delegate(DALVEREX.DORROTRA.XORDrawer xd)
+                if (CoreAPI.GetPoint(out insp, null, lls.nad.mje, delegate(DALVEREX.DORROTRA.XORDrawer xd)
                 {
                     Point2d pclp = ctl.ClosestPoint(xd.TrackingPoint);
                     xd.GetPainter().DrawLineT(xd.TrackingPoint.x, xd.TrackingPoint.y, pclp.x, pclp.y);
-                }, null, DALVEREX.DORROTRA.GetPointFlags.SetLastPoint);
+                }, null, DALVEREX.DORROTRA.GetPointFlags.SetLastPoint) != DALVEREX.DORROTRA.InputResult.OK)
+                    break;
 
                 Point2d p0 = ctl.ClosestPoint(insp);
                 Double t0 = ctl.Param(p0);
