@@ -363,6 +363,21 @@ namespace Tests.Host
             Assert.Equal(14.4, place(Rect(0, 0, 1190, 1.2)), 6);
         }
 
+        // The span grid's min-waste pair (SpanGrid2.Cluster, as the cluster command pairs with it): a
+        // 4 x 4 square with a 30 x 30 U whose notch is 10 wide goes in the notch, as near the U's
+        // centre (x 15) as the grid lets it (every spot between touching one arm and touching the
+        // other was stepped over, so it went against an arm, 2 off).
+        [Fact]
+        public void SpanGridClusterSetsASquareInAUsNotchNearestItsCentre()
+        {
+            var u = new Poly2d(new Point2d(0, 0), new Point2d(30, 0), new Point2d(30, 30), new Point2d(20, 30), new Point2d(20, 10), new Point2d(10, 10), new Point2d(10, 30), new Point2d(0, 30)) { Closed = true };
+            var square = new Region2d(Rect(100, 100, 4, 4));
+            square.Translate(DALVEREX.DORROTRA.Nest2.SpanGrid2.Cluster(new Region2d(u), square, 150));
+            Extents2d e = square.Extents;
+            Assert.True(e.Left >= 10 - 1e-6 && e.Right <= 20 + 1e-6 && e.Bottom >= 10 - 1e-6, $"({e.Left}, {e.Bottom})");
+            Assert.Equal(15, (e.Left + e.Right) / 2, 0);
+        }
+
         // The span grid's side-by-side pair (SpanGrid3.XSeparation): a 5 x 5 square at y 3 set
         // beside a 10 x 20 rectangle at the origin moves only along x, to x 10 (it was also moved
         // down 6, twice its rows' offset, as g2's row i was laid on g1's row i - 6, not i + 6).

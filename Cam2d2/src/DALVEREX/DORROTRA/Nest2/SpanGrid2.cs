@@ -1025,10 +1025,7 @@ namespace DALVEREX.DORROTRA.Nest2 {
                     if (pc.IsBetter(offs.x, offs.y, pos)) {
                         bestpos = pos;
                     }
-                    // A negative dx would walk the scan backwards, so it is reset to one cell.
-                    if(dx <= 0) {
-                        dx = d;
-                    }
+                    dx = d;
                 }
             }
             return (pair.Stamp(g2, bestpos, true) - originDiff);
