@@ -67,6 +67,17 @@ namespace Tests.Host
             NestInPickedRegion("DALVEREX.Nest.CommandRectangleNest", Dialog<RectangleNestForm>(f => Click(f, "button4_Click")));
         }
 
+        // The rectangle nest's placing (RectNest.Nest) on a 100 x 50 sheet at the origin: the first
+        // 30 x 20 rectangle goes in its corner and the sheet is left as it was (its grid grew the
+        // sheet itself by 0.1, so the rectangle went at -0.1, off the sheet).
+        [Fact]
+        public void RectNestPlacesTheFirstRectangleInTheSheetsCorner()
+        {
+            var sheet = new Extents2d(0, 0, 100, 50);
+            Extents2d first = RectNest.Nest(sheet, new List<Extents2d> { new Extents2d(0, 0, 30, 20) })[0];
+            Assert.Equal("0 0 0 0 100 50", string.Join(" ", first.Left, first.Bottom, sheet.Left, sheet.Bottom, sheet.Right, sheet.Top));
+        }
+
         // R11: its dialog stays open beside the drawing (non-modal); its corner button hides it.
         [Fact]
         public void R11RectangleNestFillsThePickedRegionAndEndsOnEscape()

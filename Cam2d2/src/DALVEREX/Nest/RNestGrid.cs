@@ -15,9 +15,9 @@ namespace DALVEREX.Nest{
 
 		public RNestGrid(Extents2d bb, int r, int c)
 		{
-			box = bb;
-			// The box is grown slightly so rectangles lying on the sheet edge still fall inside
-			// the grid.
+			box = new Extents2d(bb);
+			// A copy of the box is grown slightly so rectangles lying on the sheet edge still fall
+			// inside the grid; the caller's sheet stays as it is.
 			box.Offset(0.1);
 			rows = r;	cols = c;
 			cellw = box.Width / cols; cellh = box.Height / rows;
