@@ -420,6 +420,31 @@ namespace Tests.Host
             }), Dialog<DALVEREX.DORROTRA.Report3.PageSetupForm>(f => Click(f, "button1_Click")));
             Assert.True(landscape);
         }
+
+        [Fact]
+        public void AFieldInsertedInItsOwnTablesMergeBlockTakesTheColumnsBareName()
+        {
+            // The template's table list on table Orders, column Name inserted with the cursor in the block
+            // "Table:Orders": the field is Name (the block's table came out ":Orders", so it was Orders.Name).
+            string name = null;
+            Run(new Behind(() =>
+            {
+                using (var report = new DALVEREX.DORROTRA.Report3.Report3Form(new Cam2d2.DORROTRALispEngine(), new List<string>()))
+                {
+                    report.MainDataSet = new System.Data.DataSet();
+                    report.MainDataSet.Tables.Add("Orders").Columns.Add("Name");
+                    var tables = Get<ComboBox>(report, "TableCombo");
+                    tables.Items.Add("Orders");
+                    tables.SelectedIndex = 0;
+                    Get<ListBox>(report, "TableList").SelectedIndex = 0;
+                    var text = Get<TXTextControl.TextControl>(report, "textControl1");
+                    text.SubTextParts.Add(new TXTextControl.SubTextPart("Table:Orders", 1));
+                    typeof(DALVEREX.DORROTRA.Report3.Report3Form).GetMethod("InsertMergeField", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(report, null);
+                    name = text.ApplicationFields.GetItem().Name;
+                }
+            }));
+            Assert.Equal("Name", name);
+        }
     }
 }
 

@@ -1938,9 +1938,9 @@ namespace DALVEREX.DORROTRA.Report3
 			var subPart = this.textControl1.SubTextParts.GetItem();
 			if (subPart != null && subPart.Name.StartsWith("Table:"))
 			{
-				// Substring(5) keeps the ':' of "Table:", so a block "Table:Orders" yields
-				// ":Orders"; callers compare this string with plain table names.
-				return subPart.Name.Substring(5);
+				// A block "Table:Orders" yields "Orders"; callers compare this string with plain
+				// table names.
+				return subPart.Name.Substring(6);
 			}
 			if (this.ribbonReportingTab1.DataSourceManager.MasterDataTableInfo != null)
 			{
