@@ -177,10 +177,11 @@ namespace DALVEREX.DORROTRA.Organizer
             List<EntityPart> lall = new List<EntityPart>();
             List<int> oldids = new List<int>();
             List<int> prodcnts = new List<int>();
+            List<LinkListNode<Entity>> nodes = new List<LinkListNode<Entity>>();
 
             // Runs over the list rows but reads parts[i], so both must be the same length and
-            // order. lall, oldids and prodcnts are appended together and stay index-aligned for
-            // LispScript.
+            // order. lall, oldids, prodcnts and nodes are appended together and stay index-aligned
+            // for LispScript.
             for (int i = 0; i < listView1.Items.Count; ++i)
             {
                 progressBar1.Value = i + 1;
@@ -200,10 +201,11 @@ namespace DALVEREX.DORROTRA.Organizer
                     if (UpdateQty.Checked)
                         ep.Part.Part.Quantity -= p;
                     lall.Add(ep);
+                    nodes.Add(parts[i]);
                 }
             }
             CoreAPI.UpdateGFX(UpdateGFXMode.SoftRedraw);
-            LispScript(lall, oldids, orders, sheets, prodcnts, parts);
+            LispScript(lall, oldids, orders, sheets, prodcnts, nodes);
         }
 
         /// <summary>
