@@ -168,6 +168,25 @@ namespace Tests.Host
             Assert.Equal(40, swept.Extents.Left, 6);
         }
 
+        /// <summary>
+        /// A 100 square whose bottom and top edges have the same directional bevel (45 degrees
+        /// toward +y, 1 thick, tool 1) and whose sides have none: each edge is swept on its own,
+        /// so the top edge gives a strip 100 wide and 1 + sqrt 2 high above the square.
+        /// </summary>
+        [Fact]
+        public void CollisionGeometrySweepsTwoSeparateDirectionalBevelRunsApart()
+        {
+            NewCamDrawing();
+            var def = new PartDef(new Region2d { Rect(0, 0, 100, 100) }, "P1", 1, 0, 0);
+            PartPoly sq = def.Geometry.Single();
+            foreach (int i in new[] { 0, 2 })
+                sq[i].Chamfer = new ChamferInfo { Directional = true, DirectionalAngle = Math.PI / 4, DirectionalDir = Math.PI / 2 };
+            var part = new EntityPart(new PartInstance(def), new Matrix2d());
+            Poly2d top = part.CollisionGeometry(false).Single(p => p.Extents.Top > 100);
+            Assert.Equal(100 * (1 + Math.Sqrt(2)), top.Area, 4);
+            Assert.Equal(100, top.Extents.Bottom, 6);
+        }
+
         /// <summary>A step that notes whether the command asked for input; it then ends it.</summary>
         static Func<bool> Asked(Action noted) => () =>
         {

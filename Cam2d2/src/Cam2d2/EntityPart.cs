@@ -1110,7 +1110,9 @@ namespace Cam2d2
                 }
             }
 
-            if (res.Count >= 2 && IsSameDirectionalChamfer(res[0][0].Chamfer, res[res.Count - 1][0].Chamfer))
+            // The first and last runs are one run across the start only when the first and last
+            // edges carry the same bevel.
+            if (res.Count >= 2 && IsSameDirectionalChamfer(pply[0].Chamfer, pply[pply.NodeCount - 1].Chamfer))
             {
                 PartPoly last = res[res.Count - 1];
                 last.Pop();
