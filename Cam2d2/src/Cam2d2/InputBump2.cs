@@ -437,8 +437,9 @@ namespace Cam2d2
             }
 
             Painter p = s.GetPainter();
-            // With Shift held, the part follows the cursor with no collision handling. Only the
-            // base point moves.
+            // With Shift held, the parts stay where they are, drawn pink, and only the base point
+            // cg follows the cursor, with no collision handling: the parts then keep that offset
+            // from the cursor and turn about the new cg.
             if (CoreAPI.IsShiftDown())
             {
                 p.Color = 0xFFC0CB;
