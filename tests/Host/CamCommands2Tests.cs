@@ -860,7 +860,7 @@ namespace Tests.Host
         [Fact]
         public void LispCirclePointsLieAtTheRadiusAsked()
         {
-            Assert.Equal("(2.0 2.0 2.0 2.0)", Lisp("(mapcar '(lambda (p) (distance p '(0 0 0))) (LispCirclePoints '(0 0 5) 2 4))", "LispCirclePoints"));
+            Assert.Equal("(2.0 2.0 2.0 2.0)", Lisp("(mapcar '(lambda (p) (distance p '(0 0 5))) (LispCirclePoints '(0 0 5) 2 4))", "LispCirclePoints"));
         }
 
         [Fact]

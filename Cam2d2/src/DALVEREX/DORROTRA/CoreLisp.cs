@@ -284,10 +284,10 @@ namespace DALVEREX.DORROTRA
         var vx = (devDept.Geometry.Vector3D)plane.AxisX.Clone();
         Vector3d pt = new Vector3d(vx.X, vx.Y, vx.Z);
         pt.Length = radius;
-        // Each point is the plane's X axis scaled to radius and then rotated about the normal.
-        // Points lie around the origin and are not offset by center.
+        // Each point is the plane's X axis scaled to radius, rotated about the normal and
+        // offset by center.
         pt = pt.GetRotated(angle * (Math.PI / 180.0), pVec, false);
-        pts.Add(pt.ToPoint());
+        pts.Add(center + pt);
       }
       return ToPointList(pts);
     }
