@@ -197,6 +197,25 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void SvgClipPathInUserSpaceClipsAtItsOwnCoordinates()
+        {
+            // A 100 square drawn through a clip path holding a 50 wide rectangle. The names are hidden as above,
+            // so the shapes paint with a gradient "g" (black without stops), the one paint found by name here.
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<svg width=\"100\" height=\"100\"><k clipPathUnits=\"userSpaceOnUse\"><r width=\"50\" height=\"100\" fill=\"#g\" stroke=\"#g\"/></k><r width=\"100\" height=\"100\" fill=\"#g\" stroke=\"#g\" clip-path=\"url(#c)\"/><g/></svg>");
+            var doc = SvgDocument.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml.OuterXml)));
+            var clip = new SvgClipPath(xml.DocumentElement.ChildNodes[0], doc, doc);
+            clip.Children.Add(new SvgShapeRect(xml.DocumentElement.ChildNodes[0].ChildNodes[0], doc, clip));
+            doc.AddNamedObject("c", clip);
+            doc.AddNamedObject("g", (SvgObject)System.Activator.CreateInstance(typeof(SvgDocument).Assembly.GetType("DALVEREX.DORROTRA.DataExchange.SVG.SvgGradient"),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, new object[] { SvgGradientMode.Linear, xml.DocumentElement.ChildNodes[2], doc, doc }, null));
+            var drw = new Drawing();
+            var target = new SvgCadRenderTarget(drw);
+            new SvgShapeRect(xml.DocumentElement.ChildNodes[1], doc, doc).Render(target, new SvgContext(doc, target, 96.0, new SvgTextData()));
+            Assert.Equal(50.0, Entities(drw).Max(e => e.Extents.TopRight.X), 6);
+        }
+
+        [Fact]
         public void SvgWithoutAnSvgElementThrows()
         {
             Assert.ThrowsAny<Exception>(() => Open("none.svg", "<html/>"));

@@ -170,10 +170,11 @@ namespace DALVEREX.DORROTRA.DataExchange.SVG
                             // Transform the clip path by the appropriate coordinates for clipPathUnits
                             if (clippath.Attributes.TryGetValue("clipPathUnits", out string clippathunits))
                             {
-                                // Any value other than userSpaceOnUse leaves the collected path
-                                // unchanged; an empty bounding box also leaves it unchanged.
+                                // Any value other than userSpaceOnUse scales the collected path
+                                // to the object's bounding box; an empty bounding box leaves it
+                                // unchanged.
                                 var userspace = clippathunits == "userSpaceOnUse";
-                                if (userspace)
+                                if (!userspace)
                                 {
                                     var box = new SvgTargetCollector(SvgCollectFlags.BoundingBox);
                                     obj.Render(box, new SvgContext(this.Document, this.Target, false, this.DPI, TextData));
