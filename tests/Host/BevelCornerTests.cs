@@ -53,6 +53,34 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// The head adjust window solves its own points (major axis limited to +-300 degrees) after
+        /// the head angles of a shorter path were calculated (one point): each point gets valid angles (it weighed its start
+        /// candidates with the other path's solutions and read past their end).
+        /// </summary>
+        [Fact]
+        public void HeadAdjustWindowSolvesItsPointsAfterAnotherPathWasCalculated()
+        {
+            using (var frm = BevelJobsTests.OpenEditor())
+            {
+                EntityToolPath tp = ToolpathOnBevelledBlock(frm, 1);
+                // Models of the default head's units, which the window shows.
+                foreach (HeadDefinitionUnit u in new HeadDefinition().Units)
+                    System.IO.File.WriteAllText(System.IO.Directory.CreateDirectory(DALVEREX.DORROTRA.CoreAPI.PathShared + "StaticHeads").FullName + "/" + new Cam2d2.Sim3d2.HeadUnit(u).Name + ".stl",
+                        "solid p\nfacet normal 0 0 1\nouter loop\nvertex 0 0 0\nvertex 1 0 0\nvertex 0 1 0\nendloop\nendfacet\nendsolid p\n");
+                CamAPI.Variables.Mac2.HeadPrimaryMin = -300;
+                CamAPI.Variables.Mac2.HeadPrimaryMax = 300;
+                HeadAdjustForm.Calculate(new List<PrepCut3d.Point3DVec> { new PrepCut3d.Point3DVec(new DALVEREX.Genamo.Point3d(0, 0, 0), new DALVEREX.Genamo.Vector3d(0.5, 0, 1), Quality.None) }, new HeadDefinition(), false, 0);
+                using (var f = new HeadAdjustForm(tp) { Owner = frm })
+                {
+                    f.Show();
+                    var vectors = (List<AB5XVEC>)BevelJobsTests.Field(f, "Vectors");
+                    Assert.Equal(((System.Windows.Forms.ListBox)BevelJobsTests.Field(f, "listBox1")).Items.Count, vectors.Count);
+                    Assert.All(vectors, v => Assert.True(v.Valid));
+                }
+            }
+        }
+
         /// <summary>The toolpath above on the block made k times as large.</summary>
         static EntityToolPath ToolpathOnBevelledBlock(B3D5XV2Form frm, double k)
         {

@@ -53,10 +53,9 @@ namespace Cam2d2.Bev5xV2
         private double minminlimit = -90;
         private double minmaxlimit = 90;
         /// <summary>
-        /// Shared cache of solver output, one array per HeadPos entry, filled only by the static
-        /// CalcVecRots. Because it is static, the form's instance methods read whatever the last
-        /// static Calculate produced. If that run had a different point count, indexing can go out
-        /// of range.
+        /// Shared cache of solver output, one array per HeadPos entry, filled by CalcVecRots. Both
+        /// the static Calculate and the form's Recalc fill it for their own points before they
+        /// read it.
         /// </summary>
         private static List<double[]> vecrots;
         private List<devDept.Eyeshot.Control.Labels.Label> Labels = new List<devDept.Eyeshot.Control.Labels.Label>();
@@ -1140,11 +1139,12 @@ namespace Cam2d2.Bev5xV2
 
         /// <summary>
         /// Form version of the path walk. It uses the form's limits and the displayed head's axes,
-        /// but reads the static vecrots cache. Active points chosen with Advance Next are not read
-        /// here.
+        /// and first fills the static vecrots cache for the form's points from the same head
+        /// definition. Active points chosen with Advance Next are not read here.
         /// </summary>
         private void Recalc()
         {
+            CalcVecRots(HeadPos, mac.GetHeadDefinition());
             double startmaj, startmin;
             this.CalcBestStart(0, out startmaj, out startmin);
             Vectors.Clear();
