@@ -424,7 +424,7 @@ namespace Tests.Host
         }
 
         /// <summary>Two blocks 10 apart and a toolpath on each, with their rapids, on a bevel head (not flat mode).</summary>
-        static B3D5XV2Form TwoToolpaths()
+        internal static B3D5XV2Form TwoToolpaths()
         {
             var frm = BevelJobsTests.OpenEditor();
             AddBlockEdges();
@@ -978,6 +978,31 @@ namespace Tests.Host
                 var c = Assert.Single(B.All<Circle>());
                 Assert.Equal(4, c.Radius, 6);
                 Assert.Equal(0, c.Center.DistanceTo(new Point3D(80, 10, 0)), 6);
+            }
+        }
+
+        /// <summary>
+        /// A job saved and read again (its contents, past the file's header) keeps its toolpath's
+        /// microjoint: lead-in 2, lead-out 5, no tilted piercing, speed-up (the two lengths came
+        /// back swapped).
+        /// </summary>
+        [Fact]
+        public void ASavedJobReadAgainKeepsTheMicrojointsLeads()
+        {
+            using (var frm = BevelJobs2Tests.TwoToolpaths())
+            {
+                ToolPathBlock Block(EntityToolPath tp) => (ToolPathBlock)BevAPI.Viewport.Blocks[tp.BlockName];
+                Block(B.All<EntityToolPath>()[0]).MicroJoints.Add(new Microjoint5X(new Point3D(0, 0, 0), 0.5, 3, 2, 5, PiercingType.Stationary, false, true));
+                Type io = typeof(B3D5XV2Form).Assembly.GetType("Cam2d2.Bev5xV2.SaveLoad");
+                var ms = new System.IO.MemoryStream();
+                io.GetMethod("Save", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(Bev5xViewport), typeof(System.IO.BinaryWriter) }, null).Invoke(null, new object[] { BevAPI.Viewport, new System.IO.BinaryWriter(ms) });
+                BevAPI.Viewport.Clear();
+                ms.Position = 0;
+                io.GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(Bev5xViewport), typeof(System.IO.BinaryReader) }, null).Invoke(null, new object[] { BevAPI.Viewport, new System.IO.BinaryReader(ms) });
+                Microjoint5X mj = Assert.Single(B.All<EntityToolPath>().SelectMany(tp => Block(tp).MicroJoints));
+                Assert.Equal(new[] { 2.0, 5 }, new[] { mj.lin, mj.lout });
+                Assert.False(mj.TiltedPiercing);
+                Assert.True(mj.SpeedUp);
             }
         }
 

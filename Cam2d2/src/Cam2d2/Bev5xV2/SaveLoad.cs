@@ -762,7 +762,7 @@ namespace Cam2d2.Bev5xV2
                                 tilt = br.ReadBoolean();
                         }
                         Point3D pos = LoadPoint3D(br);
-                        block.MicroJoints.Add(new Microjoint5X(pos, high, low, start, end, pt, sa, tilt));
+                        block.MicroJoints.Add(new Microjoint5X(pos, high, low, end, start, pt, sa, tilt));
                     }
                 }
                 if (version > 3015)
