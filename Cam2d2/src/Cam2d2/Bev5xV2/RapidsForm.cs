@@ -919,8 +919,7 @@ namespace Cam2d2.Bev5xV2 {
                         if (opt == undo) {
                             pts.RemoveAt(pts.Count - 1);
                         } else if (opt == def) {
-                            o = null;
-                            BevAPI.SetSketchPlane(o);
+                            BevAPI.SetSketchPlane(null);
                             BevAPI.Invalidate();
                         } else if (opt.id == apl.id) {
                             // lift along custom defined Z axis
@@ -1015,8 +1014,8 @@ namespace Cam2d2.Bev5xV2 {
                             BevAPI.SetSketchPlane(o);
                             BevAPI.Invalidate();
                         } else if (opt.id == rx.id) {
-                            // Rotating needs a current plane; o is null after the default option
-                            // is chosen.
+                            // The default option clears the sketch plane but keeps o, so this
+                            // rotates the last plane set.
                             o.Origin = (Point3D)pts[pts.Count - 1].Clone();
                             o.Rotate((90 * Math.PI) / 180, o.AxisX, o.Origin);
                             BevAPI.SetSketchPlane(o);
