@@ -583,7 +583,7 @@ namespace Cam2d2.Bev5xV2
 
                 EntityToolPath path1 = EntityToolPath.Create(resPoly, path, cut);
                 path1.Name = ajm.gtn();
-                path1.Settings = settings;
+                path1.Settings = new ToolPathSettings(settings);
 
                 // Lead-in e Lead-out
 
@@ -595,16 +595,16 @@ namespace Cam2d2.Bev5xV2
                 // The LISP flags are set only by LEADINANGLE and LEADOUTANGLE. In that case the
                 // default lead is rotated by the angle of the vector stored by the setter, rather
                 // than replaced by it.
-                if (path1.Settings.Leads.LeadinLISP)
+                if (settings.Leads.LeadinLISP)
                 {
                     leadin.Rotate(path1.Settings.Leads.LeadinVector.Angle);
                 }
 
-                // The computed leads are written back over the stored vectors, so a second call
-                // with the same settings rotates by the new stored angle.
+                // The computed leads are written over the path's copy of the stored vectors, so
+                // the script's settings keep the angles for its next call.
                 path1.Settings.Leads.LeadinVector = new devDept.Geometry.Vector3D(leadin.x, leadin.y, 0);
 
-                if (path1.Settings.Leads.LeadoutLISP)
+                if (settings.Leads.LeadoutLISP)
                 {
                     leadout.Rotate(path1.Settings.Leads.LeadoutVector.Angle);
                 }
