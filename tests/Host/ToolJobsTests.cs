@@ -130,6 +130,16 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void HeightMapDistributesAValueAtItsFarCornerOntoThatSample()
+        {
+            // Fractions 1, 1 of a 3 x 3 map: the whole value lands on its last sample (the next
+            // column and row were written, past the array's end).
+            var map = new HeightMap(3, 3, 2, 2);
+            map.Distibute(1.0, 1.0, 5);
+            Assert.Equal(5, map.Get(2, 2), 6);
+        }
+
+        [Fact]
         public void ConvexHullOfTheSelectionIsAddedAsAClosedOutline()
         {
             Drawing drw = NewDrawing();

@@ -309,8 +309,9 @@ namespace DALVEREX.DORROTRA.CAD
         {
             double fi = x * (w - 1);
             double fj = y * (h - 1);
-            int i = (int)fi;
-            int j = (int)fj;
+            // A fraction of 1.0 takes the last cell's far corner, so i + 1 and j + 1 stay on the grid.
+            int i = Math.Min((int)fi, w - 2);
+            int j = Math.Min((int)fj, h - 2);
 
             int iplus = i + 1;
             int jplus = j + 1;
