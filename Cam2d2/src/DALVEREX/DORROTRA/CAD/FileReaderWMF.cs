@@ -491,6 +491,11 @@ namespace DALVEREX.DORROTRA.CAD
 			{
 				return null;
 			}
+			finally
+			{
+				// The loaded metafile holds its file until it is released.
+				if (metafile != null) metafile.Dispose();
+			}
 		}
 	}
 }
