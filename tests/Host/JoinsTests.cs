@@ -205,6 +205,13 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void TheGCodeParserFindsTheArcCenterFromTheRadiusWord()
+        {
+            var data = TrajectoryCalculator.CNCParser.ParseGCode("G1 X10 Y0\nG2 X0 Y10 R10", new TrajectoryCalculator.CNCParserSettings());
+            Assert.Equal(new[] { 10.0, 10.0 }, new[] { data[1].ArcCenter.x, data[1].ArcCenter.y }.Select(v => Math.Round(v, 9)));
+        }
+
+        [Fact]
         public void TheGCodeParserPutsEachVariableByItsWholeNumber()
         {
             var data = TrajectoryCalculator.CNCParser.ParseGCode("#1=5\n#12=7\nG1 X#12 Y#1", new TrajectoryCalculator.CNCParserSettings());

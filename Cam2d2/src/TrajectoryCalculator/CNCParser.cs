@@ -175,6 +175,8 @@ namespace TrajectoryCalculator
             line = line.Replace('a', 'A');
 
             bool Idefined = false;
+            // The arc start, from which a radius word finds the center.
+            double startX = AxPos.X, startY = AxPos.Y;
 
             // "D0" is replaced first, so "D00" becomes "R0" before the second replace can match
             // it.
@@ -274,7 +276,7 @@ namespace TrajectoryCalculator
                 }
                 else if (cmd == "R" || cmd == "r")
                 {
-                    R = val;
+                    R = val * scalefactor;
                     RMode = true;
                     DoMove = true;
                 }
@@ -289,6 +291,16 @@ namespace TrajectoryCalculator
 
             if (MoveMode == 2 || MoveMode == 3)
             {
+                if (RMode)
+                {
+                    // The center lies on the chord's bisector, right of it for a clockwise arc
+                    // and left for a counterclockwise one; a negative radius takes the arc over
+                    // 180 degrees and the center to the other side.
+                    double dx = AxPos.X - startX, dy = AxPos.Y - startY;
+                    double h = Math.Sqrt(Math.Max(0, R * R / (dx * dx + dy * dy) - 0.25)) * Math.Sign(R) * (MoveMode == 2 ? 1 : -1);
+                    I = (startX + AxPos.X) / 2 + h * dy;
+                    J = (startY + AxPos.Y) / 2 - h * dx;
+                }
                 cnclinedata.ArcCenter = new Point2d(I, J);
                 cnclinedata.CCW = MoveMode == 3;
             }
