@@ -37,6 +37,13 @@ namespace PSN {
                 throw new Stop(PostScriptError.typecheck, "findfont wants name or string object for id");
             }
 
+            // A font registered by definefont is returned as it was defined.
+            newFont = ps.FontDirectory.TryGet(fid) as TDict;
+            if (newFont != null) {
+                ps.PushOp(newFont);
+                return;
+            }
+
             // The font dictionary lives in global memory with room for the few entries put below.
             newFont = new TDict(ps.GlobalMemory, 10);
 

@@ -160,6 +160,12 @@ namespace Tests.PSN
         }
 
         [Fact]
+        public void FindfontReturnsTheFontThatDefinefontRegistered()
+        {
+            Assert.Equal("3", Stack("/T3 << /FontType 3 >> definefont pop /T3 findfont /FontType get"));
+        }
+
+        [Fact]
         public void EndOfTheBaseDictionaryStackIsAnError()
         {
             Assert.Equal("dictstackunderflow", Assert.ThrowsAny<Exception>(() => new RecordingDevice().Run("end")).Message);
