@@ -1276,8 +1276,8 @@ namespace Turtle
 		/// Stencil-parity fill. The first pass draws nothing to colour (StencilFunc Never) but
 		/// inverts stencil bit 0 for every fan triangle. Pixels covered an odd number of times end
 		/// with bit 1, which gives even-odd filling of concave shapes and holes. The second pass
-		/// draws the bounding quad where the bit is 1. The stencil is cleared only by Clear, and
-		/// the second pass inverts nothing, so bits left at 1 remain until the next Clear.
+		/// draws the bounding quad where the bit is 1 and sets the bits it draws back to 0, so the
+		/// next fill starts from a clear stencil.
 		/// </summary>
 		public void InternalRenderCompiledRegion(GLVBO vbo, Transform2 t)
 		{
@@ -1305,7 +1305,7 @@ namespace Turtle
 			
 			GL.ColorMask(true, true, true, true);
 			GL.StencilFunc(StencilFunction.Equal, 1, 1);
-			GL.StencilOp(StencilOp.Keep, StencilOp.Keep, StencilOp.Keep);
+			GL.StencilOp(StencilOp.Keep, StencilOp.Keep, StencilOp.Zero);
 			
 			// Draw quad
 			usetex = BeginFill(null);
@@ -1605,12 +1605,16 @@ namespace Turtle
 			GL.StencilOp(StencilOp.Invert, StencilOp.Invert, StencilOp.Invert);
 
 			double xmin, ymin, xmax, ymax;
+			// A hatch's stipple leaves out the same pixels here as in the cover pass, so none keeps
+			// its bit.
+			BeginFill(trans);
 			DrawPathWithTriangleFans(clipped, trans, out xmin, out ymin, out xmax, out ymax);
+			EndFill();
 
 			// Reenable color buffer
 			GL.ColorMask(true, true, true, true);
 			GL.StencilFunc(StencilFunction.Equal, 1, 1);
-			GL.StencilOp(StencilOp.Keep, StencilOp.Keep, StencilOp.Keep);
+			GL.StencilOp(StencilOp.Keep, StencilOp.Keep, StencilOp.Zero);
 
 			// Draw quad
 			bool usetex = BeginFill(trans);
