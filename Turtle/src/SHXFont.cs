@@ -228,7 +228,10 @@ namespace Turtle
 				case 1:
 					return (UInt32)cb[0];
 				case 2:
-					// First byte is the low byte: UTF-16 'A' (41 00) gives 0x0041.
+					// A bigfont's codes hold the lead byte as the high byte: Shift-JIS 88 9F gives
+					// 0x889F. Elsewhere the first byte is the low byte: UTF-16 'A' (41 00) gives 0x0041.
+					if (FontType == SHXFontType.BigFont)
+						return ((UInt32)cb[0] << 8) | cb[1];
 					return ((UInt32)cb[1] << 8) | cb[0];
 				case 3:
 					return ((UInt32)cb[2] << 16) | ((UInt32)cb[1] << 8) | cb[0];
@@ -244,6 +247,9 @@ namespace Turtle
 			// All four bytes of the id are converted; only the first resulting character is
 			// returned.
 			byte[] b = BitConverter.GetBytes(glyphId);
+			// A bigfont's double-byte code goes lead byte (its high byte) first.
+			if (FontType == SHXFontType.BigFont && glyphId > 0xFF)
+				Array.Reverse(b, 0, 2);
 			byte[] cb = Encoding.Convert(FontEncoding, Encoding.UTF32, b);
 			return BitConverter.ToInt32(cb, 0);
 		}

@@ -255,5 +255,28 @@ namespace Tests.Turtle
             SHXFont.Read(new MemoryStream(data)).RawGetGlyph('S', out adv);
             Assert.Equal(4, adv);
         }
+
+        [Fact]
+        public void ShxBigfontFindsADoubleByteCharacter()
+        {
+            // A Shift-JIS bigfont: the info shape 0 and shape 0x889F ('\u4E9C', bytes 88 9F), 4 right.
+            Encoding sjis = Encoding.GetEncoding(932);
+            byte[] info = Concat(Encoding.ASCII.GetBytes("Big\0"), new byte[] { 8, 2, 0 });
+            byte[] glyph = { 0, 0x40, 0x00 };
+            var ms = new MemoryStream();
+            var bw = new BinaryWriter(ms);
+            bw.Write(Encoding.ASCII.GetBytes("AutoCAD-86 bigfont 1.0\r\n\x1a"));
+            bw.Write((ushort)0); bw.Write((ushort)2); bw.Write((ushort)1);
+            bw.Write((ushort)0x81); bw.Write((ushort)0x9F);
+            int data = (int)ms.Length + 2 * 8;
+            bw.Write((ushort)0); bw.Write((ushort)info.Length); bw.Write((uint)data);
+            bw.Write((ushort)0x889F); bw.Write((ushort)glyph.Length); bw.Write((uint)(data + info.Length));
+            bw.Write(info); bw.Write(glyph);
+            SHXFont f = SHXFont.Read(new MemoryStream(ms.ToArray()), sjis);
+            double adv;
+            f.RawGetGlyph(0x4E9C, out adv);
+            Assert.Equal(4, adv);
+            Assert.Contains(0x4E9C, f.GetAllRunes());
+        }
     }
 }
