@@ -558,8 +558,8 @@ namespace Cam2d2.Bev5xV2
                     }
                 }
 
-                // The region is built on XY, whatever plane each curve lies in.
-                Region r = new Region(iCurves, Plane.XY);
+                // The region lies in the plane of its curves.
+                Region r = new Region(iCurves);
                 if (r != null)
                 {
                     BevAPI.Viewport.Add(r.ConvertToSurface(), BevAPI.MainForm.GetSurfaceColor());
