@@ -700,6 +700,20 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A drawn rapid turned a quarter turn about Y by a matrix turns the tool direction at its
+        /// points with it: upright becomes +X (the direction kept its old orientation).
+        /// </summary>
+        [Fact]
+        public void TurningADrawnRapidByAMatrixTurnsItsToolDirections()
+        {
+            var rapid = new RapidPoly(new List<Point3D> { new Point3D(0, 0, 10), new Point3D(10, 0, 10) });
+            rapid.points[0].Second.Direction = new Vector3d(0, 0, 1);
+            rapid.Transform(Matrix3d.Rotate(Point3d.Origo, Vector3d.YAxis, Math.PI / 2));
+            Vector3d dir = rapid.points[0].Second.Direction;
+            Assert.Equal(new[] { 1.0, 0, 0 }, new[] { dir.x, dir.y, dir.z }.Select(v => Math.Round(v, 6)));
+        }
+
+        /// <summary>
         /// A length typed into the distance input is worked out as an expression, and a minus
         /// before a bracket negates it: 2*-(1+2) is -6 (it gave -3: the minus was taken as a
         /// subtraction from 2 times nothing).

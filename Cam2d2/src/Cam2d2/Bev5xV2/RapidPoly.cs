@@ -116,15 +116,18 @@ namespace Cam2d2.Bev5xV2
         }
 
         /// <summary>
-        /// Only positions change here; stored directions keep their old orientation, unlike the
-        /// Eyeshot overload.
+        /// As the Eyeshot overload, stored directions get only the rotation and scale of t.
         /// </summary>
         public void Transform(DALVEREX.Genamo.Matrix3d t)
         {
             if (this.points == null)
                 return;
             foreach (DALVEREX.Genamo.Pair<DALVEREX.Genamo.Point3d, RapidInfo> point in this.points)
+            {
                 point.First.Transform(t);
+                if (null != point.Second.Direction)
+                    point.Second.Direction.Transform(t);
+            }
         }
 
         /// <summary>
