@@ -142,5 +142,22 @@ namespace Tests.Host
             Assert.Equal(0, ab.x * 180 / Math.PI, 2);
             Assert.Equal(-30, ab.y * 180 / Math.PI, 2);
         }
+
+        /// <summary>
+        /// The motor path of the 45 degree head for two points whose tool leans 30 degrees, the
+        /// second turned 10 degrees about Z: its second angles are the first's with A 10 degrees
+        /// on (every step cost 1, so the path took the first candidate found, A 221 degrees on).
+        /// </summary>
+        [Fact]
+        public void MotorPathOfTwoPointsMovesTheMotorsLeast()
+        {
+            var cut = new PartPoly();
+            for (int i = 0; i < 2; i++)
+                cut.Add(new PartPoint(10 * i, 0) { ToolDir = new DALVEREX.Genamo.Vector3d(0.5 * Math.Cos(i * 10 * Math.PI / 180), 0.5 * Math.Sin(i * 10 * Math.PI / 180), -Math.Sqrt(0.75)) });
+            List<MotorAngles> path = HeadKinematic.TOPS45.ComputeOptimalPath(cut);
+            Assert.Equal(2, path.Count);
+            Assert.Equal(10, Math.Abs(path[1].A - path[0].A) * 180 / Math.PI, 3);
+            Assert.Equal(0, path[1].B - path[0].B, 3);
+        }
     }
 }

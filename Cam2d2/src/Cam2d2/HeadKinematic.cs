@@ -418,7 +418,8 @@ namespace Cam2d2
                     foreach (MotorAngles ma in potentialMotorAnglesForNextPoint)
                     {
                         dij.Add(ma);
-                        dij.Connect(nma, ma, 1);
+                        // The step costs the motors' travel, so the shortest path moves them least.
+                        dij.Connect(nma, ma, Math.Abs(ma.A - nma.A) + Math.Abs(ma.B - nma.B));
                     }
                 }
             }
