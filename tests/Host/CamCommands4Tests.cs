@@ -173,6 +173,27 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void RedefineRapidOfTheTrailingRapidKeepsItsPickedPoint()
+        {
+            // Redefine rapid on the list's last entry, the rapid added after the last part (a node
+            // with no part): picked through 1000,1000 and ended, that point is the trailing rapid.
+            NewCamDrawing();
+            LinkListNode<Entity> part = CamAPI.CreatePart(Rect(0, 0, 200, 200), 1, "P1");
+            LinkListNode<Entity> node = CommandCutorder.CreateCutorderRaw(new List<LinkListNode<Entity>> { part });
+            var rapid = new Poly2d();
+            rapid.Add(new Point2d(500, 500));
+            ((EntityCutOrder)node.Data).Nodes.Add(new CutOrderNode(null, rapid));
+            var cmd = new CommandCutorder();
+            cmd.cutorder = (EntityCutOrder)node.Data;
+            typeof(CommandCutorder).GetField("node", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, node);
+            Run(new Behind(() => typeof(CommandCutorder).GetMethod("RedefineRapid", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { 1 })),
+                Pick(1000, 1000), Key(Keys.Return));
+            Poly2d trailing = cmd.cutorder.Nodes[1].Rapid;
+            Assert.Equal(1, trailing.NodeCount);
+            Assert.Equal(1000, trailing[0].X, 6);
+        }
+
+        [Fact]
         public void ManualLineGoesOnTheContourOfTheLastCut()
         {
             // The manual toolpath's Line on a picked void part whose last cut (20,0 to 30,0) is on

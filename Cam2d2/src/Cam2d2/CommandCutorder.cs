@@ -1249,7 +1249,8 @@ namespace Cam2d2
 			{
 				ptf = cutorder.Nodes[idx - 1].Part.CutEnd;
 			}
-			Point2d ptt = cutorder.Nodes[idx].Part.CutStart;
+			// The trailing rapid has no part, so it has no point to end at.
+			Point2d ptt = cutorder.Nodes[idx].Part == null ? null : cutorder.Nodes[idx].Part.CutStart;
 
 			RapidJigger rj = new RapidJigger();
 			Poly2d poly = rj.InputRapids(ptf, ptt);
@@ -1260,9 +1261,13 @@ namespace Cam2d2
 			}
 			// The jigger returns the from and to points as its first and last nodes; only the
 			// points between them are stored as the rapid, because the node's own ends come from
-			// the previous part and this part.
+			// the previous part and this part. The trailing rapid keeps its last picked point, as
+			// in AddRapids.
 			poly.Points.RemoveAt(0);
-			poly.Points.RemoveAt(poly.NodeCount - 1);
+			if (ptt != null)
+			{
+				poly.Points.RemoveAt(poly.NodeCount - 1);
+			}
 			// A rapid drawn straight from start to end leaves no middle points, so the node gets a
 			// null rapid and the method reports false.
 			if (poly.NodeCount <= 0)
