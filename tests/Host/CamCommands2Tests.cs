@@ -557,6 +557,21 @@ namespace Tests.Host
             Assert.Equal(new[] { 120, 140 }, Enumerable.Range(100, 200).Where(x => pic.GetPixel(x, 5) != 1));
         }
 
+        [Fact]
+        public void SelnoniaDragLeadGivesTheSecondContourItsOvercutToo()
+        {
+            // Drag lead with a lead of overcut 10 on two 100 squares, each picked and started at
+            // the middle of its bottom edge and its lead placed below: both run 10 past one turn.
+            Drawing drw = NewCamDrawing();
+            Add(drw, new EntityPoly(Rect(0, 0, 100, 100)));
+            Add(drw, new EntityPoly(Rect(200, 0, 100, 100)));
+            Run(new Behind(() => Call(Command("Cam2d2.CommandSelnonia"), "TestDragLead")), Dialog<LeadForm>(f => f.selectedlead.Overcut = 10),
+                Pick(50, 0), Pick(50, 0), Pick(40, -20), Pick(250, 0), Pick(250, 0), Pick(240, -20));
+            List<EntityPoly> cuts = All<EntityPoly>(drw);
+            Assert.Equal(2, cuts.Count);
+            Assert.Equal(cuts[0].Poly.Length, cuts[1].Poly.Length, 6);
+        }
+
         static object CallLisp(string function, params object[] args)
         {
             var engine = new DORROTRALispEngine();

@@ -275,6 +275,7 @@ namespace Cam2d2
                 return;
 
             Lead inlead = lf.selectedlead;
+            double overcut = inlead.Overcut;
 
             while (true)
             {
@@ -317,15 +318,15 @@ namespace Cam2d2
                     // Closed contours run all the way round plus the overcut in either direction.
                     // Example: with length 200 and overcut 4, p = 1.02, which is 2% past one full
                     // turn.
-                    double p = (l + inlead.Overcut) / l;
+                    double p = (l + overcut) / l;
 
                     poly1 = pl.SubPoly(para, p);
                     poly2 = pl.SubPoly(para, -p);
                 }
 
                 // The overcut is already built into poly1 and poly2. Zeroing it keeps GetLeadin
-                // and GetLeadout from adding it again. This changes the selected lead for every
-                // later pick in the loop.
+                // and GetLeadout from adding it again; later picks take it from overcut, read
+                // before the loop.
                 inlead.Overcut = 0;
 
                 Poly2d lin1 = inlead.GetLeadin(poly1);
