@@ -150,11 +150,10 @@ namespace Cam2d2 {
 					ACDBlockInfo insblki = BlockInfos[ins.ReferencedBlock.Data.Name];
 					ReadUnits(ins, inst, pinfo, insblki.entmap, contourmap, newpartdef);
 				} else if (acdtype == FileReaderACD2.createblocktypeother) {
-					// Points are always recorded as attached objects, even for reused defs, so
-					// reused defs grow their attached list with each instance.
+					// Points are recorded as attached objects.
 					if (ent is EntityPoint) {
 						contourmap.Add(new ContourData(CuttingSource.AttachedObject, newattidx++));
-						inst.Part.AttachedObjects.Add(ent);
+						if (newpartdef) inst.Part.AttachedObjects.Add(ent);
 					} else {
 						Poly2d p = ent.ToPoly();
 						contourmap.Add(new ContourData(CuttingSource.OtherObject, newotheridx++));
