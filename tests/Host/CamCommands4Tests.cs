@@ -194,6 +194,24 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void ExplodeOfABlockWithACutOrderEndingInARapidGivesTheOrderTheExplodedPart()
+        {
+            // A block holding a part and its cut order, which ends in a rapid-only node: exploding
+            // its insert gives the order the part the explode made.
+            Drawing drw = NewCamDrawing();
+            LinkListNode<BlockDefinition> block = drw.AddBlock(new BlockDefinition("b"));
+            LinkListNode<Entity> part = drw.AddEntity(block, new EntityPart(new PartInstance(new PartDef(new PartPoly(Rect(0, 0, 100, 50)), "P1", 1)), new Matrix2d()));
+            var order = new EntityCutOrder();
+            order.Add(part);
+            order.Add(null);
+            drw.AddEntity(block, order);
+            LinkListNode<Entity> insert = drw.AddEntity(new EntityInsert(block, Matrix2d.CreateTranslation(5, 1)));
+            object notExploded = typeof(MainForm).Assembly.GetType("DALVEREX.DORROTRA.CAD.CommandExplode").GetMethod("Apply").Invoke(null, new object[] { drw, 0, new List<LinkListNode<Entity>> { insert } });
+            Assert.Equal(0, notExploded);
+            Assert.Same(All<EntityPart>(drw).Single(), All<EntityCutOrder>(drw).Single().Nodes[0].Part);
+        }
+
+        [Fact]
         public void ManualLineGoesOnTheContourOfTheLastCut()
         {
             // The manual toolpath's Line on a picked void part whose last cut (20,0 to 30,0) is on

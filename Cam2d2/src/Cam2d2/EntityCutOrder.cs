@@ -886,6 +886,9 @@ namespace Cam2d2
       {
         //find the entry in the translate table
         //assign a new node for that part and be done with it
+        //a rapid only node has no part to remap
+        if (node.Part == null)
+          continue;
         LinkListNode<Entity> res;
         if (translate.TryGetValue(node.Part, out res))
           node.PartNode = res;
