@@ -479,6 +479,7 @@ namespace Cam2d2
             wd.WriteReal(where, ad.ajm.thh(), Overcut);
             wd.WriteInteger(where, ad.ajm.thi(), (int)Piercing);
             wd.WriteBool(where, ad.ajm.thj(), Dynamic);
+            wd.WriteReal(where, "DYNMINLEN", DynamicMinLength);
             wd.WriteInteger(where, ad.ajm.thk(), (int)Type);
             wd.WriteBool(where, ad.ajm.nlv(), VerticalPiercing);
             wd.WriteBool(where, ad.ajm.thl(), Dimpled);
@@ -496,6 +497,7 @@ namespace Cam2d2
             Overcut = rd.ReadReal(where, ad.ajm.thh());
             Piercing = (PiercingType)rd.ReadInteger(where, ad.ajm.thi());
             Dynamic = rd.ReadBool(where, ad.ajm.thj());
+            DynamicMinLength = rd.ReadReal(where, "DYNMINLEN");
             Type = (LeadType)rd.ReadInteger(where, ad.ajm.thk());
             // The defaults apply to files saved without these entries.
             VerticalPiercing = rd.ReadBool(where, ad.ajm.nlv(), true);
