@@ -1119,6 +1119,26 @@ namespace Tests.Host
         }
 
         [Fact]
+        public void DisconnectedRuledBevelCutKeepsItsOvercut()
+        {
+            // The joined outlines' ruled bevel cut once round with an overcut of 5, its toolpath
+            // disconnected into a void part: the copied cut runs the 300 round and the overcut's 5
+            // (the copy had no overcut).
+            NewCamDrawing();
+            CamAPI.Variables.Mat2.SelectedThickness.Thickness = 10;
+            LinkListNode<Entity> part = Part(Rect(0, 0, 100, 50));
+            Add(CoreAPI.CurrentDrawing, new EntityPoly(Rect(-5, -5, 110, 60)));
+            RuledBevelOf(part, Later(Pressed<RuledBevelForm>("button13_Click")), Hover(50, 0), Pick(50, 0), Hover(50, -5), Pick(50, -5),
+                Pick(50, 0), Pick(50, -5), Key(Keys.Enter), Key(Keys.Enter), Hover(100, 25), Pick(100, 25), Hover(105, 25), Pick(105, 25));
+            ((EntityPart)part.Data).Part.OperationsAdd(new PrepCut(((EntityPart)part.Data).Part.Part, CuttingSource.RuledBevel, 0, 0, 1,
+                new Lead("L", 0, 0, 0, 0, 0, 0, 0, PiercingType.Direct), Compensation.Off, "Ruled") { bevel = BevelMode.Ruled, AdvancedOvercut = 5 });
+            CommandDisconnectToolpath.Apply(new List<LinkListNode<Entity>> { part });
+            PrepCut copy = (PrepCut)Entities(CoreAPI.CurrentDrawing).OfType<EntityPart>().Single(p => p.Part.Part.VoidPart).Part.OperationsGet(0);
+            Poly2d lin, lout;
+            Assert.Equal(305, copy.Cutting(out lin, out lout).ToPoly().Length, 6);
+        }
+
+        [Fact]
         public void UniformRuledBevelStartsAtThePickedCornerAndPointsTheCornersWithinTheMostAngle()
         {
             // 20 degrees (30 the most) round the 100 x 50 outline, started at its corner 100,50:

@@ -192,6 +192,7 @@ namespace Cam2d2
 			this.ForceLoops=cut.ForceLoops;
 			this.LoopMinRadius = cut.LoopMinRadius;
 			this.QualityOverride = cut.QualityOverride;
+			this.AdvancedOvercut=cut.AdvancedOvercut;
 			foreach(CutEvent i in cut.Events)
 			{
 				Events.Add(new CutEvent(i.Name,i.Par));
