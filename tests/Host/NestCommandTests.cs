@@ -340,6 +340,31 @@ namespace Tests.Host
             AssertOnSheetWithoutOverlap(placed, sheet.Data.Extents);
         }
 
+        // A CNS assembly group of one 60 x 20 part whose rotations are the user's 90, on a 30 x 100
+        // sheet: the group's copy of the part is nested turned 90 (the copy lost the user's
+        // rotations, kept the default 0 and nothing fitted).
+        [Fact]
+        public void CnsAssemblyGroupNestsItsPartAtTheUsersRotation()
+        {
+            NewCamDrawing();
+            var pp = new NestCNSMelbelia.PartProperties(CamAPI.CreatePart(Rect(0, 0, 60, 20), 1, "P"), 1, Color.Red);
+            pp.RotationStep = NestCNSMelbelia.RotSteps.RUser;
+            pp.UserRotation = "90";
+            var group = new NestCNSMelbelia.GroupAssembly("G", 1, Color.Red);
+            group.Parts.Add(new Pair<NestCNSMelbelia.PartProperties, int>(pp, 1));
+            CNS.Order order = CNS.NewLaunchingOrder();
+            CNS.AddNonRectangularSheet(order, 1, new[] { 0.0, 30, 30, 0, 0 }.Zip(new[] { 0.0, 0, 100, 100, 0 }, (x, y) => new CNS.Element { x = x, y = y }).ToArray());
+            Invoke(group, "AddGroupToOrder", order, false, NestCNSMelbelia.MirrorPartEnum.No, new Dictionary<CNS.Part, NestCNSMelbelia.PartProperties>());
+            CNS.Solution solution = CNS.GetSolution(CNS.LaunchLocalComputation(order, 1));
+            var nested = new CNS.Part();
+            double x0 = 0, y0 = 0, angle = 0;
+            bool flip = false;
+            if (CNS.GetNumberOfNestings(solution) > 0)
+                CNS.GetNestedPart(CNS.GetNesting(solution, 0), 0, ref nested, ref x0, ref y0, ref flip, ref angle);
+            CNS.DeleteLaunchingOrder(order);
+            Assert.Equal(90, angle);
+        }
+
         // The licence checks: each command behind one stops there, asks for nothing and adds
         // nothing to the drawing (Beldevan cut and process included).
         [Fact]

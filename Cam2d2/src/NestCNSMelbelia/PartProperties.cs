@@ -224,6 +224,7 @@ namespace NestCNSMelbelia
             this.Filler = pp.Filler;
            
             this.RotationStep = pp.RotationStep;
+            this.UserRotation = pp.UserRotation;
             this.Flip = pp.Flip;
             this.ForceFlip = pp.ForceFlip;
             this.Priority = pp.Priority;
